@@ -1,0 +1,26 @@
+using System.Workflow.ComponentModel;
+using System.Workflow.ComponentModel.Design;
+using System.Workflow.ComponentModel.Compiler;
+using System.Workflow.ComponentModel.Serialization;
+using System.Workflow.Runtime;
+using System.Workflow.Activities;
+using System.Workflow.Activities.Rules;
+using System.Workflow.Runtime.Hosting;
+using System.Drawing.Design;
+using Obnevio.Workflow.MetadataServiceProvider;
+using AttributeDef = Obnevio.Project.Script.RuntimeLibrary.Common.AttributeDef;
+using Obnevio.Workflow;
+using SecurityType = Obnevio.Workflow.MemberSecurityType;
+
+namespace Obnevio.Workflow.Activities.AssignTemplate
+{
+    /// <summary>
+    /// None is 0, so a field that is never set means no template action is taken.
+    /// </summary>
+    public enum AssignTemplateAction
+    {
+        None = 0,
+        AssignByName = 1,
+        Remove = 2
+    }
+}

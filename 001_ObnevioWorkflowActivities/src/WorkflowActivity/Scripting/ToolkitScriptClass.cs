@@ -1,0 +1,95 @@
+using System.Xml.XPath;
+using System.Security;
+using System.Security.Permissions;
+using System.Runtime.Remoting;
+using System.Runtime.Serialization.Formatters.Binary;
+
+namespace WorkflowActivity.Scripting
+{
+    /// <summary>
+    /// The ToolkitScriptClass is the class through which Toolkit scripts run.
+    /// </summary>
+    /// <remarks>We strongly recommend you use the SDKScript for any
+    /// new Toolkit scripts.</remarks>
+    public abstract class ToolkitScriptClass : BaseScriptClass
+    {
+        /// <summary>
+        /// Created on first read of Connection or Entry and shared by both; released in
+        /// Dispose(bool).
+        /// </summary>
+        private ConnectionWrapper wrapper;
+
+        /// <summary>
+        /// Gets the Connection object, which is an instance of the Obnevio Database class.
+        /// This property can not be set by scripting
+        /// </summary>
+        protected internal LFSO80Lib.ILFConnection Connection
+        {
+            get
+            {
+                if (wrapper == null)
+                    wrapper = this.Context.ObnevioApi.Connect80();
+                // The cast expects an 8.0 connection object, which Connect80 is relied on to
+                // supply.
+                return (LFSO80Lib.ILFConnection)wrapper.Connection;
+            }
+            // Assigning is accepted so older scripts still compile, but the value is discarded.
+            set { /* This is here for legacy.  It really does nothing */ }
+        }
+
+        /// <summary>
+        /// Gets a Database object.
+        /// </summary>
+        protected LFSO80Lib.ILFDatabase Database
+        {
+            get
+            {
+                // Returns null rather than throwing when Database is not an 8.0 database.
+                return Connection.Database as LFSO80Lib.ILFDatabase;
+            }
+        }
+
+        /// <summary>
+        /// Gets a Database or Repository object.
+        /// </summary>
+        protected LFSO80Lib.ILFDatabase Repository
+        {
+            get
+            {
+                return Database;
+            }
+        }
+
+        /// <summary>
+        /// Returns the entry that the "..\General\Script\Entry" activity field or activity token specifies.
+        /// This property can not be set by scripting
+        /// </summary>
+        protected internal LFSO80Lib.ILFEntry Entry
+        {
+            get
+            {
+                if (wrapper == null)
+                    wrapper = this.Context.ObnevioApi.Connect80();
+                // Null when the activity has no bound entry; throws when the bound entry id is
+                // zero or negative.
+                return (LFSO80Lib.ILFEntry)wrapper.BoundEntry;
+            }
+            set { /* This is here for legacy.  It really does nothing */ }
+        }
+
+        /// <summary>
+        /// Releases object references.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            // Nulling the field after disposal makes repeated calls safe and lets a later read
+            // reconnect.
+            if (wrapper != null)
+            {
+                wrapper.Dispose();
+                wrapper = null;
+            }
+            base.Dispose(disposing);
+        }
+    }
+}

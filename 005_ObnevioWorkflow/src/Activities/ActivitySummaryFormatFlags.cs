@@ -1,0 +1,36 @@
+using System;
+
+namespace Obnevio.Workflow.Activities
+{
+    /// <summary>
+    /// Specifies format options used when converting activities to summary strings.
+    /// </summary>
+    [Flags]
+    public enum ActivitySummaryFormatFlags
+    {
+        /// <summary>
+        /// No special formatting.
+        /// </summary>
+        Default = 0,
+
+        /// <summary>
+        /// Format object names as bullet points.
+        /// </summary>
+        BulletPoint = 1,
+
+        /// <summary>
+        /// Insert a colon after object names and a new line before object attribute values.
+        /// </summary>
+        ColonNewLine = 2,
+
+        /// <summary>
+        /// Include the attribute, even when the value is blank.
+        /// </summary>
+        IncludeEvenWhenBlank = 4,
+
+        /// <summary>
+        /// Indent attribute values.
+        /// </summary>
+        Indent = 8,
+    }
+}

@@ -1,0 +1,33 @@
+namespace Obnevio.Connection.Lfso
+{
+    /// <summary>
+    /// Represents the border style of an <see cref="ILFTextboxAnnotation"/>.
+    /// </summary>
+    public enum BorderStyle
+    {
+        /// <summary>
+        /// Indicates a solid line.
+        /// </summary>
+        Line = 0,
+
+        /// <summary>
+        /// Indicates a line of blocks and spaces.
+        /// </summary>
+        LineSpace = 1,
+
+        /// <summary>
+        /// Indicates a line of dots.
+        /// </summary>
+        Dot = 2,
+
+        /// <summary>
+        /// Indicates a line of blocks and dots.
+        /// </summary>
+        LineDot = 3,
+
+        /// <summary>
+        /// Indicates a line of blocks and two dots.
+        /// </summary>
+        LineDotDot = 4
+    }
+}

@@ -1,0 +1,25 @@
+namespace Obnevio.Connection.Lfso
+{
+    /// <summary>
+    /// Specifies the regime the licenses are based on.
+    /// </summary>
+    public enum LFLicenseRegime
+    {
+        /// <summary>
+        /// License is classic.
+        /// </summary>
+        Classic,
+        /// <summary>
+        /// License is avante.
+        /// </summary>
+        Avante,
+        /// <summary>
+        /// License is Rio.
+        /// </summary>
+        Rio,
+        /// <summary>
+        /// License is unkown.
+        /// </summary>
+        Unknown
+    }
+}

@@ -1,0 +1,42 @@
+using Obnevio.Connection.Lfso;
+
+using L_COR = Obnevio.Connection.Lfso.LFSO82;
+
+namespace Obnevio.Connection.Lfso.LFSO82
+{
+    /// <summary>
+    /// Collection of secured domain accounts. Each item is wrapped when it is read, not stored.
+    /// </summary>
+    internal class LFSecuredDomainAccountCollection82 : LFSecuredDomainAccountCollection
+    {
+        internal LFSecuredDomainAccountCollection82(LFSO82Lib.ILFSecuredDomainAccountCollection backingObject, LFConnection connection) : base(backingObject, connection)
+        {
+        }
+
+        private LFSO82Lib.ILFSecuredDomainAccountCollection LFSO
+        {
+            get
+            {
+                return ((LFSO82Lib.ILFSecuredDomainAccountCollection)this.BackingObject);
+            }
+        }
+
+        public override int Count
+        {
+            get
+            {
+                return this.LFSO.Count;
+            }
+        }
+
+        /// <summary>
+        /// The index goes straight to the COM indexer. CreateTrustee picks the concrete trustee
+        /// wrapper for the item.
+        /// </summary>
+        public override ILFSecurableTrustee get_Item(int index)
+        {
+            LFSO82Lib.ILFSecurableTrustee trustee = (LFSO82Lib.ILFSecurableTrustee)LFSO[index];
+            return LFSecurableTrustee82.CreateTrustee(trustee, this.Connection);
+        }
+    }
+}

@@ -1,0 +1,21 @@
+namespace Obnevio.Connection.Lfso
+{
+    /// <summary>
+    /// Specifies which group members to retrieve during a RetrieveDomainAccount dialog handler invocation.
+    /// </summary>
+    public enum RetrieveDomainAccountOption
+    {
+        /// <summary>
+        /// Retrieve direct users
+        /// </summary>
+        DirectUsersOnly,
+        /// <summary>
+        /// Retrieve users and direct members
+        /// </summary>
+        DirectUsersAndGroups,
+        /// <summary>
+        /// Retrieve all user
+        /// </summary>
+        AllUsers
+    }
+}

@@ -1,0 +1,59 @@
+using Obnevio.RepositoryAccess;
+
+namespace Obnevio.Connection.Lfso.RepositoryAccess91
+{
+    /// <summary>
+    /// Wraps one EntryAccessRule as an access control entry.
+    /// </summary>
+    internal class LFAccessControlEntryRA : LFAccessControlEntry
+    {
+        internal LFAccessControlEntryRA(EntryAccessRule rule, LFConnection connection) : base(rule, connection) { }
+
+        /// <summary>
+        /// The setter ignores assignments, so the scope always reflects the underlying rule.
+        /// </summary>
+        public override LFEntryAceScope Scope 
+        { 
+            get
+            {
+                return EnumRA.ParseEntryAceScope(Info.EntryAccessScope);
+            }
+            set
+            {
+            }
+        }
+
+        public override string TrusteeName
+        {
+            get
+            {
+                return Info.IdentityReference.Value;
+            }
+        }
+
+        private EntryAccessRule Info
+        {
+            get
+            {
+                return (EntryAccessRule)BackingObject;
+            }
+        }
+
+        /// <summary>
+        /// True only when every flag of the mapped right is set on the rule.
+        /// </summary>
+        public override bool GetIsAllowed(LFAccessRight right)
+        {
+            return Info.EntryRights.HasFlag(EnumRA.Parse(right));
+        }
+
+        /// <summary>
+        /// Reports denied whenever the flag is absent, so for any right exactly one of allowed and
+        /// denied is true.
+        /// </summary>
+        public override bool GetIsDenied(LFAccessRight right)
+		{
+			return !Info.EntryRights.HasFlag(EnumRA.Parse(right));
+		}
+    }
+}

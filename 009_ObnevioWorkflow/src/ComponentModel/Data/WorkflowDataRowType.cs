@@ -1,0 +1,12 @@
+namespace Obnevio.Workflow.ComponentModel.Data
+{
+    /// <summary>
+    /// Values are implicit: Attributes 0, Row 1, Eof 2; reordering changes them.
+    /// </summary>
+    public enum WorkflowDataRowType
+    {
+        Attributes,
+        Row,
+        Eof
+    }
+}

@@ -1,0 +1,38 @@
+using System.Diagnostics.CodeAnalysis;
+using Obnevio.Workflow.Connection;
+
+
+namespace Obnevio.Workflow.Operations.DirectoryServices
+{
+  /// <summary>
+  /// The operation that changes an user provider.
+  /// </summary>
+  internal sealed class ChangeUserProviderOperation : WcfOperationBase
+  {
+    /// <summary>
+    /// The user provider data used to change an user provider.
+    /// </summary>
+    private ComponentModel.DataContracts.UserProviderOptionsData providerData;
+
+    /// <inheritdoc />
+    protected override KnownOperation Operation => KnownOperation.ChangeUserProvider;
+
+    /// <inheritdoc />
+    public override void Initialize(WcfOperationContext context)
+    {
+      providerData = context.Parameters.GetParameter<ComponentModel.DataContracts.UserProviderOptionsData>("Value");
+      if (providerData == null)
+        throw WER.NewArgumentNullException("Value");
+      PermissionChecker.CheckPermission(ComponentModel.WorkflowServerActionTypes.OtherServerFunctionsFlag);
+      base.Initialize(context);
+    }
+
+    /// <inheritdoc />
+    public override WcfOperationResult Execute(WcfOperationContext context)
+    {
+      Runtime.DirectoryServicesSystem system = ServerApplication.GetSystem<Runtime.DirectoryServicesSystem>();
+      ComponentModel.DirectoryServices.WorkflowUserProviderProxy proxy = system.ChangeProvider(providerData);
+      return WcfOperationResult.Create(proxy.Id);
+    }
+  }
+}

@@ -1,0 +1,36 @@
+using Obnevio.Workflow.ComponentModel;
+
+namespace Obnevio.Workflow.Runtime.Options
+{
+    /// <summary>
+    /// Will set the current server's main and worker thread id's based on the options saved in the database if the option type is <see cref="WorkflowServerOptionType.MainTaskThreadId"/>, <see cref="WorkflowServerOptionType.Worker1TaskThreadId"/> or <see cref="WorkflowServerOptionType.Worker2TaskThreadId"/>
+    /// </summary>
+    internal class TaskThreadInfoOptionHandler : IOptionHandler
+    {
+        public void NotifyOptionValueChanged(WorkflowServerOptionType optionType, object newValue)
+        {
+            switch (optionType)
+            {
+                case WorkflowServerOptionType.MainTaskThreadId:
+                case WorkflowServerOptionType.Worker1TaskThreadId:
+                case WorkflowServerOptionType.Worker2TaskThreadId:
+                    SetNewTaskThreadInfo(optionType, newValue);
+                    break;
+            }
+        }
+        
+        /// <summary>
+        /// A value that is not a string becomes null and is passed on as null. If the task database
+        /// subsystem is not registered, the change is dropped.
+        /// </summary>
+        private void SetNewTaskThreadInfo(WorkflowServerOptionType optionType, object newValue)
+        {
+            string info = newValue as string;
+            var databaseSubsystem = Workflow.ServerApplication.GetSystem<TaskDatabaseSubsystem>();
+            if (databaseSubsystem != null)
+            {
+                databaseSubsystem.SetTaskThreadInfo(optionType, info);
+            }
+        }
+    }
+}

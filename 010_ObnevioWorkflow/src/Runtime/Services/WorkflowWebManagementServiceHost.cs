@@ -1,0 +1,66 @@
+using System;
+using System.ComponentModel.Design;
+using System.Diagnostics;
+using System.ServiceModel;
+using System.ServiceModel.Description;
+
+namespace Obnevio.Workflow.Runtime.Services
+{
+    /// <summary>
+    /// A helper class that is used to manage the service host for the Web Management 
+    /// Service.  Using this class allows the Workflow Service to start and stop 
+    /// the listening service for the duration of the Service's execution.
+    /// </summary>
+    class WorkflowWebManagementServiceHost
+    {
+        static ServiceHost serviceHost;
+        static IAsyncResult close;
+
+        internal static ServiceHost Host
+        {
+            get { return serviceHost; }
+        }
+
+        internal static void StartService()
+        {
+            try
+            {
+                // Create a new service instance if we're not already running
+                if (serviceHost == null)
+                {
+                    ServiceHost host = new ServiceHost(typeof(WorkflowWebManagementService),
+                        new Uri("http://localhost/wfs"));
+
+                    host.Open();
+                    WfLog.Log(String.Format(@"Web Communication services started."));
+                    serviceHost = host;
+                }
+            }
+            catch (Exception ex)
+            {
+                WfLog.HandleException(ex, WorkflowLogLevel.Communication);
+            }
+        }
+
+        internal static void StopService()
+        {
+            if (serviceHost != null && serviceHost.State != CommunicationState.Closed)
+            {
+                WfLog.Trace("Communication services shutting down. ");
+                close = serviceHost.BeginClose(null, null);
+            }
+        }
+
+
+        internal static void EndStopService()
+        {
+            if (close != null)
+            {
+                Stopwatch sw = new Stopwatch();
+                sw.Start();
+                serviceHost.EndClose(close);
+                WfLog.Trace("Communication services shut down. {0}", CommonWorkflowSR.Convert.ConvertTimeSpanToShortString(sw.Elapsed, 2, false));
+            }
+        }
+    }
+}
