@@ -149,7 +149,7 @@ namespace Obnevio.Workflow.Activities.Scripting
 
                 // Only the current language is filled in; the other language's folder stays null
                 // until Language switches to it and the getter runs again.
-                if (Language == ScriptLanguage.VB && scriptFolders.VB == null)
+                if (Language == ScriptLanguage.VisualBasic && scriptFolders.VB == null)
                 {
                     scriptFolders.VB = CreateDefaultFolder();
                     IScriptDocument script = GenerateDefaultScript();
