@@ -4,8 +4,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Text;
 using System.Reflection;
-using Obnevio.Workflow.WorkflowExceptions;
-using Obnevio.Workflow.Exceptions;
 using System.IO;
 
 namespace Obnevio.Workflow
@@ -525,7 +523,7 @@ namespace Obnevio.Workflow
         {
             if (String.IsNullOrEmpty(rangeMessage))
             {
-                return new ArgumentOutOfRangeException(arg, FormatErrorMessage((int)ErrorType.Argument, WFErr.ArgumentOutOfRange, arg));
+                return new ArgumentOutOfRangeException(arg, FormatErrorMessage((int)ErrorType.Argument, WFErr.ArgumentOutOfRangeDefault, arg));
             }
             else
             {
@@ -544,7 +542,7 @@ namespace Obnevio.Workflow
         {
             if (String.IsNullOrEmpty(rangeMessage))
             {
-                return new ArgumentOutOfRangeException(arg, value, FormatErrorMessage((int)ErrorType.Argument, WFErr.ArgumentOutOfRange, arg));
+                return new ArgumentOutOfRangeException(arg, value, FormatErrorMessage((int)ErrorType.Argument, WFErr.ArgumentOutOfRangeDefault, arg));
             }
             else
             {

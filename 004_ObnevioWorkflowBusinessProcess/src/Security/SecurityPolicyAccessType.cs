@@ -5,11 +5,11 @@ namespace Obnevio.Workflow.BusinessProcess.Security
     /// </summary>
     public enum SecurityPolicyAccessType
     {
-        [CommonBusinessProcessDisplayName("Start")]
+        [CommonWorkflowDisplayName("Start")]
         Start,
-        [CommonBusinessProcessDisplayName("ViewDetails")]
+        [CommonWorkflowDisplayName("ViewDetails")]
         View,
-        [CommonBusinessProcessDisplayName("Edit")]
+        [CommonWorkflowDisplayName("Edit")]
         Edit,
         Unknown
     }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Xml;
 using Obnevio.Project.TaskScheduler;
 using Obnevio.Serialization;
+using Obnevio.Workflow.BusinessProcess;
 
 namespace Obnevio.Workflow.ComponentModel.Objects {
   /// <summary>

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Xml;
 using Obnevio.Serialization;
+using Obnevio.Workflow.BusinessProcess;
 
 namespace Obnevio.Workflow.ComponentModel.Objects {
   /// <summary>

@@ -1,4 +1,5 @@
 using Obnevio.Serialization;
+using Obnevio.Workflow.BusinessProcess;
 using System;
 using System.Collections.Generic;
 using System.Xml;
