@@ -1,0 +1,194 @@
+using System.Data.Common;
+
+namespace Obnevio.Workflow.Database
+{
+    public static partial class CommandBuilder
+    {
+        /// <summary>
+        /// Published workflows (workflow), the code and assemblies of each version
+        /// (workflow_code) and the objects a version links to (workflow_link).
+        /// </summary>
+        public static class PublishedWorkflows
+        {
+            const string Running = "status not in (1, 2, 3)";
+
+            public static void BuildGetAllWorkflowsCommand(DbCommand command)
+            {
+                Text(command, "select workflow_id, name, description from workflow order by name");
+            }
+
+            public static void BuildGetWorkflowInfoCommand(DbCommand command)
+            {
+                Text(command, "select workflow_id, name, description from workflow where workflow_id = @workflow_id");
+            }
+
+            public static void BuildGetWorkflowIdFromNameCommand(DbCommand command)
+            {
+                Text(command, "select workflow_id from workflow where lower(name) = lower(@workflow_name)");
+            }
+
+            public static void BuildGetWorkflowNameFromIdCommand(DbCommand command)
+            {
+                Text(command, "select name from workflow where workflow_id = @workflow_id");
+            }
+
+            public static void BuildGetWorkflowDisplayNameFromIdCommand(DbCommand command)
+            {
+                Text(command, "select name from workflow where workflow_id = @workflow_id");
+            }
+
+            /// <summary>
+            /// Stores a version's code and assembly and makes it the workflow's current version.
+            /// </summary>
+            public static void BuildCodeStorageCommand(DbCommand command)
+            {
+                Text(command, "with stored as (insert into workflow_code (workflow_id, version, code, assembly, last_update) values (@workflow_id, @version, @code, @assembly, @last_update) "
+                    + "on conflict (workflow_id, version) do update set code = excluded.code, assembly = excluded.assembly, last_update = excluded.last_update returning workflow_id, version) "
+                    + "update workflow set current_ver = stored.version from stored where workflow.workflow_id = stored.workflow_id");
+            }
+
+            public static void BuildUpdateCSharpScriptAssembly(DbCommand command)
+            {
+                Text(command, "update workflow_code set cs_script_assembly = @assembly where workflow_id = @workflow_id and version = @version");
+            }
+
+            public static void BuildUpdateVBScriptAssembly(DbCommand command)
+            {
+                Text(command, "update workflow_code set vb_script_assembly = @assembly where workflow_id = @workflow_id and version = @version");
+            }
+
+            public static void BuildGetWorkflowAssemblyCommand(DbCommand command)
+            {
+                Text(command, "select assembly from workflow_code where workflow_id = @workflow_id and version = @version");
+            }
+
+            public static void BuildGetWorkflowCodeCommand(DbCommand command)
+            {
+                Text(command, "select code from workflow_code where workflow_id = @workflow_id and version = @version");
+            }
+
+            public static void BuildGetLastestVersionInfoCommand(DbCommand command)
+            {
+                Text(command, "select version, last_update from workflow_code where workflow_id = @workflow_id order by version desc limit 1");
+            }
+
+            public static void BuildGetLatestWorkflowVersionNumberCommand(DbCommand command)
+            {
+                Text(command, "select coalesce(max(version), 0) from workflow_code where workflow_id = @workflow_id");
+            }
+
+            public static void BuildGetWorkflowVersionsCommand(DbCommand command)
+            {
+                Text(command, "select version, last_update from workflow_code where workflow_id = @workflow_id order by version");
+            }
+
+            public static void BuildDeleteWorkflowVersionCommand(DbCommand command)
+            {
+                Text(command, "delete from workflow_code where workflow_id = @workflow_id and version = @version");
+            }
+
+            public static void BuildDeleteCodeCommand(DbCommand command)
+            {
+                Text(command, "delete from workflow_code where workflow_id = @workflow_id");
+            }
+
+            public static void BuildDeleteWorkflowCommand(DbCommand command)
+            {
+                Text(command, "delete from workflow where workflow_id = @workflow_id");
+            }
+
+            /// <summary>
+            /// Persisted instances that have not completed, been suspended or terminated.
+            /// </summary>
+            public static void BuildGetDoesWorkflowHaveRunningInstancesQuery(DbCommand command)
+            {
+                Text(command, "select instance_id from instance_state where owner_id = @workflow_id and " + Running + " limit 1");
+            }
+
+            public static void BuildGetCountRunningInstancesCommand(DbCommand command)
+            {
+                Text(command, "select count(*) from instance_state where owner_id = @workflow_id and version = @version and " + Running);
+            }
+
+            public static void BuildUpdateWorkflowSearchInstanceVersionCommand(DbCommand command)
+            {
+                Text(command, "update search_instance set version = @version where instance_id = @instance_id");
+            }
+
+            public static void BuildPublishWorkflowTemplateCommand(DbCommand command)
+            {
+                Text(command, "insert into workflow_template (name, description) values (@name, @description) returning template_id as templated");
+            }
+        }
+
+        /// <summary>
+        /// Workflow templates and their designer code.
+        /// </summary>
+        public static class TemplateWorkflows
+        {
+            public static void BuildGetWorkflowTemplatesCommand(DbCommand command)
+            {
+                Text(command, "select template_id, name, description from workflow_template order by name");
+            }
+
+            public static void BuildGetTemplateIdFromNameCommand(DbCommand command)
+            {
+                Text(command, "select template_id from workflow_template where lower(name) = lower(@template_name)");
+            }
+
+            public static void BuildGetWorkflowTemplateCodeCommand(DbCommand command)
+            {
+                Text(command, "select code from workflow_template_code where template_id = @template_id");
+            }
+
+            public static void BuildInsertWorkflowTemplateCodeCommand(DbCommand command)
+            {
+                Text(command, "insert into workflow_template_code (template_id, code, last_update) values (@template_id, @code, @last_update)");
+            }
+
+            public static void BuildUpdateWorkflowTemplateCodeCommand(DbCommand command)
+            {
+                Text(command, "update workflow_template_code set code = @code, last_update = @last_update where template_id = @template_id");
+            }
+
+            public static void BuildUpdateWorkflowTemplateCommand(DbCommand command)
+            {
+                Text(command, "update workflow_template set name = @name, description = @desc where template_id = @template_id");
+            }
+
+            public static void BuildDeleteWorkflowTemplateCodeCommand(DbCommand command)
+            {
+                Text(command, "delete from workflow_template_code where template_id = @template_id");
+            }
+
+            public static void BuildDeleteWorkflowTemplateCommand(DbCommand command)
+            {
+                Text(command, "delete from workflow_template where template_id = @template_id");
+            }
+        }
+
+        public static class WorkflowLinks
+        {
+            public static void BuildAddPropertyCommand(DbCommand command)
+            {
+                Text(command, "insert into workflow_link (workflow_id, workflow_version, object_id, object_type, object_uuid) values (@workflow_id, @workflow_version, @object_id, @object_type, @object_uuid)");
+            }
+        }
+
+        /// <summary>
+        /// The rules that start workflows.
+        /// </summary>
+        public static class StartingRules
+        {
+            public static void BuildGetWorkflowsStartingRulesCommand(DbCommand command, bool enabledOnly, bool includeConditions)
+            {
+                Text(command, "select rule_id, rule_name, rule_type, action_id from starting_rule where action_id = @workflow_id order by rule_id");
+            }
+
+            public static void BuildDeleteStaringRuleByWorkflowIdCommand(DbCommand command)
+            {
+                Text(command, "delete from starting_rule where action_id = @action_id");
+            }
+        }
+    }
+}
