@@ -238,7 +238,7 @@ namespace Obnevio.Workflow.Activities.Condition
             // The server option can force the task to never run directly, so it always goes
             // through the pending path.
             executeOptions.NeverExecuteDirectly = (bool)ServerApplication.GetOptions().GetServerOption(
-                 WorkflowServerOptionType.tmeWkfWaitConditionActivityDoesntUseTimer);
+                 WorkflowServerOptionType.RunWaitForEntryChangedActivityAsATask);
             return executeOptions;
         }
 

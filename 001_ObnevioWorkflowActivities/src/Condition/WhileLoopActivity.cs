@@ -142,10 +142,10 @@ namespace Obnevio.Workflow.Activities.Condition
             if (!maxIterationsEnabled)
             {
                 Obnevio.Workflow.Runtime.OptionsSystem opt = ServerApplication.GetOptions();
-                maxIterationsEnabled = (bool)opt.GetServerOption(WorkflowServerOptionType.ServerOptLoopIterationsMaxEnabled);
+                maxIterationsEnabled = (bool)opt.GetServerOption(WorkflowServerOptionType.ServerInfiniteLoopProtectionEnabled);
                 if (maxIterationsEnabled)
                 {
-                    maximumIterations = (int)opt.GetServerOption(WorkflowServerOptionType.ServerOptLoopIterationsMaxCount);
+                    maximumIterations = (int)opt.GetServerOption(WorkflowServerOptionType.ServerInfiniteLoopProtectionMaxIterations);
                 }
             }
 

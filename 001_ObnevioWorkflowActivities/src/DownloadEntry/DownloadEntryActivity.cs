@@ -145,7 +145,7 @@ namespace Obnevio.Workflow.Activities.DownloadEntry
         {
             ExecuteTaskOptions options = base.CreateExecuteOptions(context);
             // The server option can force remote execution, which disables direct execution.
-            options.NeverExecuteDirectly = (bool)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.AlwaysExecuteRemote);
+            options.NeverExecuteDirectly = (bool)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.RunDownloadActivitiesAsTasks);
             return options;
         }
 

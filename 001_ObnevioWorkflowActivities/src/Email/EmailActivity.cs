@@ -188,7 +188,7 @@ namespace Obnevio.Workflow.Activities.Email
 		protected override ExecuteTaskOptions CreateExecuteOptions(System.Workflow.ComponentModel.ActivityExecutionContext context)
 		{
 			ExecuteTaskOptions options = base.CreateExecuteOptions(context);
-			object opt = ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.OverrideEmailQueue);
+			object opt = ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.RunEmailActivitiesAsTasks);
 			// The server option is cast straight to bool, so it must always hold a boolean value;
 			// true forces queuing instead of direct sending.
 			options.NeverExecuteDirectly = (bool)opt;

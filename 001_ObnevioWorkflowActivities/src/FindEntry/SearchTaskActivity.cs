@@ -93,7 +93,7 @@ namespace Obnevio.Workflow.Activities.FindEntry
 			var executeTaskOptions = base.CreateExecuteOptions(context);
 			// A server-wide setting decides this, not the step. When it is set, the search always
 			// goes through a server job, even if it could run in process.
-			executeTaskOptions.NeverExecuteDirectly = (bool)Obnevio.Workflow.ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.NeverExecuteSearchDirectly);
+			executeTaskOptions.NeverExecuteDirectly = (bool)Obnevio.Workflow.ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.RunSearchActivityAsTask);
 			return executeTaskOptions;
 		}
 

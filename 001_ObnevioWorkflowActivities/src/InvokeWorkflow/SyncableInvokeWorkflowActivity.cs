@@ -278,7 +278,7 @@ namespace Obnevio.Workflow.Activities.InvokeWorkflow
                         break;
 
                     case EntryRefreshOption.UseServerDefault:
-                        preventRefresh = (bool)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.RefreshInformationOnProcessStart);
+                        preventRefresh = (bool)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.DisableInvokeActivityEntryRefresh);
                         break;
                 }
             }
@@ -340,7 +340,7 @@ namespace Obnevio.Workflow.Activities.InvokeWorkflow
             }
 
             // limit number of active workflows we can invoke until we are out of resources
-            int workflowLimit = (int)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.InvokeWorkflowInvokingDepth);
+            int workflowLimit = (int)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.InvokeStackOverflowDepth);
             
             ITokenService tokenService = ActivityUtils.GetTokenService(executionContext);
             Dictionary<string, object> parameterValues = this.ProcessInputParameters(executionContext, tokenService);

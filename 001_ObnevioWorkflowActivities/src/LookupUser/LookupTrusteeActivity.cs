@@ -244,7 +244,7 @@ namespace Obnevio.Workflow.Activities.LookupUser {
             ExecuteTaskOptions executeOptions = base.CreateExecuteOptions(context);
 
             // Run directly is disabled for round robin starts (we need node level behavior)
-            executeOptions.NeverExecuteDirectly = (bool)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.CheckRoundRobinOnTask);
+            executeOptions.NeverExecuteDirectly = (bool)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.RunLookupTrusteeActivitiesAsTasks);
             return executeOptions;
         }
 

@@ -37,7 +37,7 @@ namespace Obnevio.Workflow.Activities.RenameEntry
                 int attempts = 0;
                 // Loop bound comes from a server option; if it is 0 or less, no rename is
                 // attempted but the result still reports the entry.
-                int maxRetry = (int)Obnevio.Workflow.ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.MaximumRetryRename);
+                int maxRetry = (int)Obnevio.Workflow.ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.RenameEntryActivityMaxRetries);
 
                 // A blank name skips the loop entirely, so the entry keeps its current name and is
                 // returned unchanged.

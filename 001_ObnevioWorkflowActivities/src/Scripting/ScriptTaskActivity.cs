@@ -74,7 +74,7 @@ namespace Obnevio.Workflow.Activities.Scripting
         {
             ExecuteTaskOptions options = base.CreateExecuteOptions(context);
             // The server option is unboxed to bool, so it must hold a bool or this throws.
-            options.NeverExecuteDirectly = (bool)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.ForceScriptTaskBasedOnVersion);
+            options.NeverExecuteDirectly = (bool)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.RunScriptsAsTasks);
             return options;
         }
 

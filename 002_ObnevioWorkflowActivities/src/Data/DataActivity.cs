@@ -187,7 +187,7 @@ namespace Obnevio.Workflow.Activities.Data
       {
         // The option value is cast straight to bool, so the server option must hold a boolean or
         // this getter throws.
-        return (bool)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.LastestDataActivityDatabaseServerExecution);
+        return (bool)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.RunDataActivitiesOutOffProcess);
       }
     }
 
@@ -236,7 +236,7 @@ namespace Obnevio.Workflow.Activities.Data
     protected virtual ActivityExecutionStatus QueueTask(ActivityExecutionContext executionContext, IDataService service, DataTaskOptions taskOptions)
     {
       ExecuteTaskOptions options = CreateExecuteOptions(executionContext);
-      options.NeverExecuteDirectly = (bool)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.NeverExecuteDataActivityDirectly);
+      options.NeverExecuteDirectly = (bool)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.RunDataActivitiesAsTasks);
 
       ExecuteTaskResult result = service.Execute(options, taskOptions);
       TaskToken = result.TaskToken;
@@ -544,7 +544,7 @@ namespace Obnevio.Workflow.Activities.Data
 
                   // The cast requires the option to hold an int; sizes are compared as long
                   // against this limit.
-                  int columnSizeLimit = (int)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.ColumnSizeLimit);
+                  int columnSizeLimit = (int)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.DataActivityLargeColumnThreshold);
                   foreach (KeyValuePair<string, long> columnSize in additionalDataResults.ColumnSizes)
                   {
                     // Can't process streams

@@ -16,7 +16,7 @@ namespace Obnevio.Workflow.Activities.DistributedProcessing
             // server is looked up by name and type.
             if (string.IsNullOrEmpty(serverName))
             {
-                var serverId = (int)optionsSystem.GetServerOption(WorkflowServerOptionType.DistributedProcessingServer);
+                var serverId = (int)optionsSystem.GetServerOption(WorkflowServerOptionType.DefaultDistributedProcessingServer);
                 xml = optionsSystem.GetExternalObjectXml(serverId, true);
                 // Blank or whitespace-only XML means the server was not found, so an error is
                 // thrown here instead of parsing an empty document.

@@ -139,7 +139,7 @@ namespace Obnevio.Workflow.Activities.DocumentEditing
             ExecuteTaskOptions ret = base.CreateExecuteOptions(context);
             // Read from the server options on every execution, so a change applies to the next
             // run. The value must be a boxed bool, or the unboxing throws.
-            ret.NeverExecuteDirectly = (bool)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.DEBUG_NeverExecuteDocumentEditingActivitiesDirectly);
+            ret.NeverExecuteDirectly = (bool)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.RunDocumentEditingActivitiesAsTasks);
             return ret;
         }
         /// <summary>

@@ -182,7 +182,7 @@ namespace Obnevio.Workflow.Activities.PDF
     {
       var opts = base.CreateExecuteOptions(context);
       // Unboxing throws if the server option is missing or is not a bool.
-      opts.NeverExecuteDirectly = (bool)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.NeverSplitPDF);
+      opts.NeverExecuteDirectly = (bool)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.RunPDFActivitiesOutOffProcess);
       return opts;
     }
 

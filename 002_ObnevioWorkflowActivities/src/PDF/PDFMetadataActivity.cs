@@ -141,7 +141,7 @@ namespace Obnevio.Workflow.Activities.PDF
 			// The server option decides whether the task may finish in this call; when true the
 			// service is told never to execute directly, so CreateTask is expected to see a
 			// pending result.
-			options.NeverExecuteDirectly = ( bool )ServerApplication.GetOptions().GetServerOption( WorkflowServerOptionType.ActivityRequiresKPProcessing );
+			options.NeverExecuteDirectly = ( bool )ServerApplication.GetOptions().GetServerOption( WorkflowServerOptionType.RunPDFActivitiesAsTasks );
 			return options;
 		}
 

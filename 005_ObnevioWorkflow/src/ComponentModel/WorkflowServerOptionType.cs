@@ -768,6 +768,99 @@ namespace Obnevio.Workflow.ComponentModel
         [EnumMember]
         [WorkflowServerBoolOption(false)]
         ResolveTrusteesByIdThenName = 20001,
+        /// <summary>
+        /// Options read by the server, the runtime and the activities; numbered from 30000.
+        /// </summary>
+        [EnumMember]
+        [WorkflowServerBoolOption(false)]
+        AdvancedSkipEntryVerification = 30000,
+        [EnumMember]
+        [WorkflowServerBoolOption(true)]
+        AdvancedSupportNewWorkflow = 30001,
+        [EnumMember]
+        [WorkflowServerBoolOption(false)]
+        AllowAnonymousDatabaseQueries = 30002,
+        [EnumMember]
+        [WorkflowServerBoolOption(true)]
+        AllowDirectStartOperation = 30003,
+        [EnumMember]
+        [WorkflowServerBoolOption(false)]
+        AllowV8ClientCompatibility = 30004,
+        [EnumMember]
+        [WorkflowServerIntOption(300, Min = 1)]
+        BindingCacheTimeOut = 30005,
+        [EnumMember]
+        [WorkflowServerBoolOption(true, IsWorkflowOption = true)]
+        BpTrackAverageDuration = 30006,
+        [EnumMember]
+        [WorkflowServerBoolOption(false)]
+        DebugDatabase = 30007,
+        [EnumMember]
+        [WorkflowServerIntOption(30, Min = 1)]
+        DebugRuntime = 30008,
+        [EnumMember]
+        [WorkflowServerBoolOption(false)]
+        DisableActivitiesDirectExecution = 30009,
+        [EnumMember]
+        [WorkflowServerBoolOption(false)]
+        EnableLongRunningTasks = 30010,
+        [EnumMember]
+        [WorkflowServerBoolOption(false)]
+        ExternalWorkerProcess = 30011,
+        [EnumMember]
+        [WorkflowServerBoolOption(true)]
+        IncludeLFSOLibraryScripting = 30012,
+        [EnumMember]
+        [WorkflowServerBoolOption(true)]
+        IncludeMicrosfotSystemAssembliesScripting = 30013,
+        [EnumMember]
+        [WorkflowServerBoolOption(true)]
+        IncludeObnevioGenericAssembliesScripting = 30014,
+        [EnumMember]
+        [WorkflowServerBoolOption(false)]
+        OptionDisableLfsoV9 = 30015,
+        [EnumMember]
+        [WorkflowServerBoolOption(false)]
+        SAPerformanceHighThroughput = 30016,
+        [EnumMember]
+        [WorkflowServerStringOption("")]
+        ScriptSystemPublicKeyOverride = 30017,
+        [EnumMember]
+        [WorkflowServerIntOption(60, Min = 1)]
+        ScriptTimeout = 30018,
+        [EnumMember]
+        [WorkflowServerBoolOption(false)]
+        ServerSystemMaintenance_ConsiderTaskLongRunning = 30019,
+        [EnumMember]
+        [WorkflowServerBoolOption(false)]
+        ServiceIgnoresActivityAuthentication = 30020,
+        [EnumMember]
+        [WorkflowServerBoolOption(false)]
+        ShowAuthenticationProviderInformation = 30021,
+        [EnumMember]
+        [WorkflowServerIntOption(15, Min = 1)]
+        StickyNoteCascadeHeightFactor = 30022,
+        [EnumMember]
+        [WorkflowServerIntOption(15, Min = 1)]
+        StickyNoteCascadeWidthFactor = 30023,
+        [EnumMember]
+        [WorkflowServerBoolOption(false, IsWorkflowOption = true)]
+        TrackWorkflowParameters = 30024,
+        [EnumMember]
+        [WorkflowServerBoolOption(false)]
+        UnrestrictedFileProcessing = 30025,
+        [EnumMember]
+        [WorkflowServerBoolOption(false, IsWorkflowOption = true)]
+        UseDelayedTracingServiceWriting = 30026,
+        [EnumMember]
+        [WorkflowServerBoolOption(true)]
+        UseQueues = 30027,
+        [EnumMember]
+        [WorkflowServerStringOption("", IsWorkflowOption = true)]
+        Version = 30028,
+        [EnumMember]
+        [WorkflowServerIntOption(5, Min = 1)]
+        WorkflowDbConnectTimeout = 30029,
     }
     #endregion
 }

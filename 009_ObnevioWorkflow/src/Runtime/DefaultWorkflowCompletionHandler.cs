@@ -69,13 +69,13 @@ namespace Obnevio.Workflow.Runtime
             // The set ignores case, so the same address given in the administrator and specific
             // lists, differing only by case, is mailed once.
             var ret = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-            bool sendAllAdmins = options.GetGlobalLocalWorkflowOptionFlag(workflowID, WorkflowServerOptionType.TerminationEmailSendOnlyUsers);
-            bool usersOptionAll = options.GetServerOption<bool>(WorkflowServerOptionType.TerminationEmailAllAdministrators);
-            bool includeAdminsToo = options.GetWorkflowOption<bool>(workflowID, WorkflowServerOptionType.TerminationEmailAllAdministratorsAndUsers);
+            bool sendAllAdmins = options.GetGlobalLocalWorkflowOptionFlag(workflowID, WorkflowServerOptionType.SendTerminationEmailToOnlyAdmins);
+            bool usersOptionAll = options.GetServerOption<bool>(WorkflowServerOptionType.GlobalSendTerminationEmailToAdmins);
+            bool includeAdminsToo = options.GetWorkflowOption<bool>(workflowID, WorkflowServerOptionType.SendTerminationEmailToAdmins);
             MailAddressCollection adminMailAddress = new MailAddressCollection();
             MailAddressCollection specificMailAddresses = new MailAddressCollection();
-            string allAdminsString = options.GetServerOption < string>(WorkflowServerOptionType.TerminationEmailAdminAddress);
-            string specificMailAddressesString = options.GetWorkflowOption<string>(workflowID, WorkflowServerOptionType.TerminationEmailAddresses);
+            string allAdminsString = options.GetServerOption < string>(WorkflowServerOptionType.GlobalAdminEmails);
+            string specificMailAddressesString = options.GetWorkflowOption<string>(workflowID, WorkflowServerOptionType.WorkflowAdminEmails);
 
             // A malformed address string is logged and skipped, leaving that collection empty, so
             // one bad option cannot prevent mail to the other list.
@@ -153,7 +153,7 @@ namespace Obnevio.Workflow.Runtime
             // tracked. That lets the termination email include emails sent from instance
             // callbacks.
             bool sendTerminationEmail = Context.Status == WorkflowStatus.Terminated;
-            sendTerminationEmail &= options.GetGlobalLocalWorkflowOptionFlag(Context.WorkflowId, WorkflowServerOptionType.TerminationEmailOnTerminateEnabled);
+            sendTerminationEmail &= options.GetGlobalLocalWorkflowOptionFlag(Context.WorkflowId, WorkflowServerOptionType.SendEmailOnTermination);
             Context.SendTerminationEmail = sendTerminationEmail;
 
             if (IsDebuggingEnabled(context))
@@ -975,7 +975,7 @@ namespace Obnevio.Workflow.Runtime
                 return true;
             }
 
-            if (options.GetWorkflowOption<bool>(context.WorkflowId, WorkflowServerOptionType.DebugModeEnabled))
+            if (options.GetWorkflowOption<bool>(context.WorkflowId, WorkflowServerOptionType.WorkflowDebuggingEnabled))
             {
                 return true;
             }
@@ -984,7 +984,7 @@ namespace Obnevio.Workflow.Runtime
             // general debug mode is off.
             if (context.Status == WorkflowStatus.Terminated)
             {
-                if (options.GetGlobalLocalWorkflowOptionFlag(context.WorkflowId, WorkflowServerOptionType.TerminateDebugModeEnabled))
+                if (options.GetGlobalLocalWorkflowOptionFlag(context.WorkflowId, WorkflowServerOptionType.EnableDebuggingOnWorkflowTermination))
                     return true;
             }
 
@@ -1003,11 +1003,11 @@ namespace Obnevio.Workflow.Runtime
                 Context.CheckDebugFlags(WorkflowCompletionHandlerContext.CompletionSteps.SendTerminationEmail);
                 var options = ServerApplication.GetOptions();
                 bool sendTerminationEmail = Context.Status == WorkflowStatus.Terminated;
-                sendTerminationEmail &= options.GetGlobalLocalWorkflowOptionFlag(Context.WorkflowId, WorkflowServerOptionType.TerminationEmailOnTerminateEnabled);
+                sendTerminationEmail &= options.GetGlobalLocalWorkflowOptionFlag(Context.WorkflowId, WorkflowServerOptionType.SendEmailOnTermination);
 
                 if (sendTerminationEmail)
                 {
-                    int maxEmails = options.GetWorkflowOption<int>(Context.WorkflowId, WorkflowServerOptionType.TerminationEmailMaxCount);
+                    int maxEmails = options.GetWorkflowOption<int>(Context.WorkflowId, WorkflowServerOptionType.MaxTerminationEmailsPerHour);
                     var runtime = ServerApplication.Instance.GetWorkflowRuntime(Context.WorkflowId) as ObnevioWorkflowRuntime;
                     if (runtime != null)
                     {
@@ -1025,10 +1025,10 @@ namespace Obnevio.Workflow.Runtime
                             var allPeopleToEmail = GetPeopleToMailForWorkflow(options, Context.WorkflowId);
                             if (allPeopleToEmail.Count > 0)
                             {
-                                string emailPrefix = options.GetWorkflowOption<string>(Context.WorkflowId, WorkflowServerOptionType.TerminationEmailPrefix);
+                                string emailPrefix = options.GetWorkflowOption<string>(Context.WorkflowId, WorkflowServerOptionType.TerminatedEmailSubjectPrefix);
 
                                 // if we need to add tokens to the email, we need to add them to the email when we're constructing it
-                                Context.IncludeTokensInEmail = options.GetWorkflowOption<bool>(Context.WorkflowId, WorkflowServerOptionType.TerminationIncludeTokens);
+                                Context.IncludeTokensInEmail = options.GetWorkflowOption<bool>(Context.WorkflowId, WorkflowServerOptionType.ShowDiagnosticsInTerminationEmail);
                                 var emailMessage = new TerminatedInstanceEmail(this.Context);
                                 emailMessage.EmailPrefix = emailPrefix;
                                 emailMessage.PrepareEmailForSend(null);

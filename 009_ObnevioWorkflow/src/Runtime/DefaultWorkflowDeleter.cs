@@ -68,7 +68,7 @@ namespace Obnevio.Workflow.Runtime
         {
             // A ProcessId above zero marks the workflow as a business process; the profile XML is
             // read only in that case.
-            this.ProcessId = (int)Context.Options.GetWorkflowOption(this.Context.WorkflowId, Obnevio.Workflow.ComponentModel.WorkflowServerOptionType.BusinessProcessID, true);
+            this.ProcessId = (int)Context.Options.GetWorkflowOption(this.Context.WorkflowId, Obnevio.Workflow.ComponentModel.WorkflowServerOptionType.BusinessProcessId, true);
             if (this.IsBusinessProcess)
             {
                 this.ProfileXml = (string)Context.Options.GetWorkflowOption(this.Context.WorkflowId, Obnevio.Workflow.ComponentModel.WorkflowServerOptionType.BusinessProcessProfile, true);

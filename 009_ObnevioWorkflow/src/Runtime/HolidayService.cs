@@ -146,7 +146,7 @@ namespace Obnevio.Workflow.Runtime
 
 				// Bit n marks DayOfWeek n as a weekend day, with Sunday as 0. For example, a value
 				// of 65 (1 + 64) sets Sunday and Saturday.
-				int weekendBits = (int)optionsSystem.GetServerOption(WorkflowServerOptionType.OfficialWeekendDays);
+				int weekendBits = (int)optionsSystem.GetServerOption(WorkflowServerOptionType.DefaultWeekendDays);
 
 				foreach (DayOfWeek day in Enum.GetValues(typeof(DayOfWeek)))
 				{

@@ -320,7 +320,7 @@ namespace Obnevio.Workflow.Runtime
                     // blocked. If the option cannot be read, the flag stays as it is.
                     if (workItem.Blocked)
                     {
-                        var option = (int)ServerApplication.GetOptions().GetWorkflowOption(Runtime.GetWorkflowId(), WorkflowServerOptionType.PersistanceUnblockRule, true);
+                        var option = (int)ServerApplication.GetOptions().GetWorkflowOption(Runtime.GetWorkflowId(), WorkflowServerOptionType.WorkflowIsBlockedStrategy, true);
                         SqlBoolean persistTimers = option == 1;
                         if (persistTimers && (workItem.NextTimer != SqlDateTime.MaxValue))
                         {
@@ -365,7 +365,7 @@ namespace Obnevio.Workflow.Runtime
             bool result;
             if (this.unloadOnIdle==null)
             {
-                result = (bool)ServerApplication.GetOptions().GetWorkflowOption(this.Runtime.GetWorkflowId(), WorkflowServerOptionType.UnloadInstancesOnIdle, true);
+                result = (bool)ServerApplication.GetOptions().GetWorkflowOption(this.Runtime.GetWorkflowId(), WorkflowServerOptionType.WorkflowUnloadOnIdle, true);
             }
             else
             {
@@ -409,7 +409,7 @@ namespace Obnevio.Workflow.Runtime
                 // example, an interval of 300 sets the next attempt five minutes ahead.
                 byte[] serializedContext = context.SaveToBinary();
                 DateTime nextAttempt = DateTime.UtcNow;
-                int retryInterval = (int)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.RetryCompletionTaskInterval);
+                int retryInterval = (int)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.WorkflowCompletionRetryTimeInSeconds);
                 nextAttempt = nextAttempt.AddSeconds(retryInterval);
 
                 using (var dbHelper = new PersistenceDBHelper())

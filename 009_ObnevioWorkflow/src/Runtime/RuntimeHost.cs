@@ -322,7 +322,7 @@ namespace Obnevio.Workflow.Runtime
                 // applies, so single-instance mode is on unless turned off.
                 bool singleInstance = (bool)this.options.GetWorkflowOption(
                     this.WorkflowId,
-                    Obnevio.Workflow.ComponentModel.WorkflowServerOptionType.SingleInstance,
+                    Obnevio.Workflow.ComponentModel.WorkflowServerOptionType.WorkflowSingleInstanceExecution,
                     true);
 
                 if (singleInstance == false)

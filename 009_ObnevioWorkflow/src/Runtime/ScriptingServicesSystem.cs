@@ -147,7 +147,7 @@ namespace Obnevio.Workflow.Runtime
             {
                 // The option is read as whole minutes on each fast-level collection pass, so a
                 // changed timeout takes effect on the next pass without a restart.
-                TimeSpan removeTimeSpan = TimeSpan.FromMinutes((int)this.options.GetServerOption(WorkflowServerOptionType.ScriptInstanceTimeout));
+                TimeSpan removeTimeSpan = TimeSpan.FromMinutes((int)this.options.GetServerOption(WorkflowServerOptionType.ScriptingDomainTimeout));
                 this.ProcessDomainsForCleanup(removeTimeSpan, DateTime.UtcNow);
             }
         }
@@ -261,7 +261,7 @@ namespace Obnevio.Workflow.Runtime
             // relative to the current directory.
             if (null != optionsSystem)
             {
-                basePath = (string)optionsSystem.GetServerOption(WorkflowServerOptionType.ScriptPath);
+                basePath = (string)optionsSystem.GetServerOption(WorkflowServerOptionType.ScriptingApplicationBase);
                 // With no script path configured, the fallback path comes from the "!" directory's
                 // Windows file reference.
                 if (String.IsNullOrEmpty(basePath))
@@ -402,13 +402,13 @@ namespace Obnevio.Workflow.Runtime
             {
                 throw new ScriptException(WorkflowErrors.ScriptNotAllowed)
                 {
-                    TerminateWorkflow = (bool)options.GetServerOption(WorkflowServerOptionType.ScriptTerminateTask),
-                    TerminationReason = (string)options.GetServerOption(WorkflowServerOptionType.ScriptTerminationReason),
+                    TerminateWorkflow = (bool)options.GetServerOption(WorkflowServerOptionType.ScriptingTerminateDisabledScripts),
+                    TerminationReason = (string)options.GetServerOption(WorkflowServerOptionType.ScriptingTerminateReason),
                 };
             }
 
             AppDomainSetup setup = new AppDomainSetup();
-            setup.LoaderOptimization = (LoaderOptimization)this.options.GetServerOption(WorkflowServerOptionType.ScriptLoaderOptimization);
+            setup.LoaderOptimization = (LoaderOptimization)this.options.GetServerOption(WorkflowServerOptionType.ScriptingLoaderOptimization);
 
             String setupConfig = GetScriptDomainConfigurationFile(assemblyFile);
             if (!String.IsNullOrEmpty(setupConfig))
@@ -425,7 +425,7 @@ namespace Obnevio.Workflow.Runtime
             // Configuration lookup order is ScriptConfig\WorkflowId.Version.config, then
             // ScriptConfig\WorkflowId.config, then ScriptConfig\GlobalScriptConfig.config, e.g.
             // 12.3.config before 12.config. Paths are relative to the current directory.
-            if (options.GetGlobalLocalWorkflowOptionFlag(assemblyFile.WorkflowId, WorkflowServerOptionType.ScriptUseAssemblyConfiguration))
+            if (options.GetGlobalLocalWorkflowOptionFlag(assemblyFile.WorkflowId, WorkflowServerOptionType.CheckForScriptConfigurationFiles))
             {
                 // First use the workflow version's configuration
                 String directory = "ScriptConfig";
@@ -462,7 +462,7 @@ namespace Obnevio.Workflow.Runtime
         /// <returns></returns>
         internal ScriptAppDomain CreateScriptDomain(ScriptAssemblyFile assemblyFile, IScriptController controller, DomainSetupCallback domainSetupCallback)
         {
-            int scriptingIsolationLevel = (int)this.options.GetServerOption(WorkflowServerOptionType.ScriptScriptingIsolationLevel);
+            int scriptingIsolationLevel = (int)this.options.GetServerOption(WorkflowServerOptionType.ScriptingDomainLevel);
 
             string domainKey = this.GetScriptingDomainKey(assemblyFile, scriptingIsolationLevel);
 
@@ -539,14 +539,14 @@ namespace Obnevio.Workflow.Runtime
         {
             // The global switch is required for every language; a language without its own switch
             // depends on the global switch alone.
-            bool eligible = (bool)this.options.GetServerOption(WorkflowServerOptionType.ScriptEnableScripting);
+            bool eligible = (bool)this.options.GetServerOption(WorkflowServerOptionType.ScriptingEnabled);
             switch (language)
             {
                 case ScriptLanguage.CSharp:
-                    eligible = eligible && (bool)this.options.GetServerOption(WorkflowServerOptionType.ScriptEnableCSharpScripting);
+                    eligible = eligible && (bool)this.options.GetServerOption(WorkflowServerOptionType.ScriptingCSharpAllowed);
                     break;
                 case ScriptLanguage.VisualBasic:
-                    eligible = eligible && (bool)this.options.GetServerOption(WorkflowServerOptionType.ScriptEnableVBScripting);
+                    eligible = eligible && (bool)this.options.GetServerOption(WorkflowServerOptionType.ScriptingVBAllowed);
                     break;
             }
 

@@ -146,7 +146,7 @@ namespace Obnevio.Workflow.Database
                             int flags;
                             if (!flagsMap.TryGetValue(instance.WorkflowId, out flags))
                             {
-                                flags = (int)serverOptions.GetWorkflowOption(instance.WorkflowId, WorkflowServerOptionType.UserFlags, true);
+                                flags = (int)serverOptions.GetWorkflowOption(instance.WorkflowId, WorkflowServerOptionType.WorkflowFlags, true);
                                 flagsMap[instance.WorkflowId] = flags;
                             }
                             instance.Flags = flags;

@@ -478,14 +478,14 @@ namespace Obnevio.Workflow.Runtime
                 throw WER.NewException(507);
             }
             // To reduce Amount of Concurrent Queries
-            int ADOPerServerLimit = (int)optionsSystem.GetServerOption(WorkflowServerOptionType.MaximumNumberOfConcurrentDatabaseQueries);
+            int ADOPerServerLimit = (int)optionsSystem.GetServerOption(WorkflowServerOptionType.MaxADOConnections);
 
             // If No Limit is Set or if ADOQueryCount not Exhausted For ADOQuery
             // This Not apply For Designer Query
             if (!isADOQuery || ADOPerServerLimit == -1 || ADOQueryCount < ADOPerServerLimit)
             {
-                string user = (string)optionsSystem.GetServerOption(WorkflowServerOptionType.DatabaseQueryUser);
-                string password = new SecureString((string)optionsSystem.GetServerOption(WorkflowServerOptionType.DatabaseQueryPassword), true, "<encryption-key>").Decrypt();
+                string user = (string)optionsSystem.GetServerOption(WorkflowServerOptionType.ADOReportingUser);
+                string password = new SecureString((string)optionsSystem.GetServerOption(WorkflowServerOptionType.ADOReportingPassword), true, "<encryption-key>").Decrypt();
 
                 // The query user and password must both be set, even though the connection below
                 // is built by DbHelper.

@@ -9,7 +9,7 @@ namespace Obnevio.Workflow.Runtime
         public void NotifyOptionValueChanged(WorkflowServerOptionType optionType, object newValue)
         {
             // Values that are not bool are ignored and leave the current setting as it is.
-            if (optionType == WorkflowServerOptionType.NotifyPublishOldWorkflowEnabled && newValue is bool notifyOldWorkflowOptionEnabled)
+            if (optionType == WorkflowServerOptionType.NotifyPublishingOldWorkflow && newValue is bool notifyOldWorkflowOptionEnabled)
             {
                 if(notifyOldWorkflowOptionEnabled)
                 {

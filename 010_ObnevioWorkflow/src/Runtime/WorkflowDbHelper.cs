@@ -401,10 +401,10 @@ namespace Obnevio.Workflow.Runtime
             AllowedScriptReferences references = new AllowedScriptReferences();
             // Each option is unboxed directly. A value of another type, or a null for the bool
             // options, throws.
-            references.AllowLFSO = (bool)options.GetServerOption(WorkflowServerOptionType.AllowLFSOScriptReferences);
-            references.AllowGeneralGAC = (bool)options.GetServerOption(WorkflowServerOptionType.AllowGeneralGACScriptReferences);
-            references.AllowFramework = (bool)options.GetServerOption(WorkflowServerOptionType.AllowFrameworkScriptReferences);
-            references.FrameworkKeys = (string)options.GetServerOption(WorkflowServerOptionType.FrameworkKeyScriptReferences);
+            references.AllowLFSO = (bool)options.GetServerOption(WorkflowServerOptionType.ScriptingAllowLfsoReferences);
+            references.AllowGeneralGAC = (bool)options.GetServerOption(WorkflowServerOptionType.ScriptingAllowAllGACReferences);
+            references.AllowFramework = (bool)options.GetServerOption(WorkflowServerOptionType.ScriptingAllowAllDotNetReferences);
+            references.FrameworkKeys = (string)options.GetServerOption(WorkflowServerOptionType.ScriptingFrameworkKeyTokens);
 
             using (ServerOptionHelper helper = new ServerOptionHelper())
             {
@@ -1179,7 +1179,7 @@ namespace Obnevio.Workflow.Runtime
             if (options != null)
             {
                 output.Flags = (int)options.GetWorkflowOption(
-                    workflowId, WorkflowServerOptionType.RegistrationFlags, true);
+                    workflowId, WorkflowServerOptionType.WorkflowFlags, true);
             }
 
             output.WorkflowViewUrl = ServerApplication.GetUrlToWorkflow(name, version);

@@ -38,10 +38,10 @@ namespace Obnevio.Workflow.Runtime
             OptionsSystem options = ServerApplication.GetOptions();
             // The option names say seconds, but the values are read as hours here and in
             // OnAfterWorkLoop, so an option value of 6 gives a 6 hour cooldown.
-            this.logCompressionCooldownCheck = TimeSpan.FromHours((int)options.GetServerOption(WorkflowServerOptionType.LogCompressionSeconds));
-            this.logDeletionCooldownCheck = TimeSpan.FromHours((int)options.GetServerOption(WorkflowServerOptionType.LogDeletionSeconds));
-            this.trackingCleanupCooldown = TimeSpan.FromMinutes((int)options.GetServerOption(WorkflowServerOptionType.TrackingCleanupIntervalMinutes));
-            this.reportingCleanupCooldown = TimeSpan.FromMinutes((int)options.GetServerOption(WorkflowServerOptionType.ReportingCleanupIntervalMinutes));
+            this.logCompressionCooldownCheck = TimeSpan.FromHours((int)options.GetServerOption(WorkflowServerOptionType.LogFileCompressionFrequency));
+            this.logDeletionCooldownCheck = TimeSpan.FromHours((int)options.GetServerOption(WorkflowServerOptionType.LogFilePurgingFrequency));
+            this.trackingCleanupCooldown = TimeSpan.FromMinutes((int)options.GetServerOption(WorkflowServerOptionType.TrackingArchiveFrequency));
+            this.reportingCleanupCooldown = TimeSpan.FromMinutes((int)options.GetServerOption(WorkflowServerOptionType.ReportingArchiveFrequency));
 
             // Setting the last check into the future delays the first run after startup: log jobs
             // wait 10 minutes plus their cooldown, so with 6 hours the first compression check
@@ -73,7 +73,7 @@ namespace Obnevio.Workflow.Runtime
                     // later waits out the current cooldown before the first run.
                     this.lastLogCompressionCheck = utcTimeNow;
 
-                    if ((bool)options.GetServerOption(WorkflowServerOptionType.LogCompressionEnabled))
+                    if ((bool)options.GetServerOption(WorkflowServerOptionType.CompressLogFiles))
                     {
                         // Both jobs can become due in one pass; they are combined into one work
                         // item so one processor handles compression and deletion together.
@@ -84,7 +84,7 @@ namespace Obnevio.Workflow.Runtime
                 {
                     this.lastLogDeletionCheck = utcTimeNow;
 
-                    if ((bool)options.GetServerOption(WorkflowServerOptionType.LogDeletionEnabled))
+                    if ((bool)options.GetServerOption(WorkflowServerOptionType.DeleteOldLogFiles))
                     {
                         queuedTasks      |= LogFileCleanupTasks.Delete;
                     }
@@ -99,10 +99,10 @@ namespace Obnevio.Workflow.Runtime
             }
 
             // update cooldown timers in case they were changed
-            this.logCompressionCooldownCheck = TimeSpan.FromHours((int)options.GetServerOption(WorkflowServerOptionType.LogCompressionSeconds));
-            this.logDeletionCooldownCheck    = TimeSpan.FromHours((int)options.GetServerOption(WorkflowServerOptionType.LogDeletionSeconds));
-            this.trackingCleanupCooldown     = TimeSpan.FromMinutes((int)options.GetServerOption(WorkflowServerOptionType.TrackingCleanupIntervalMinutes));
-            this.reportingCleanupCooldown    = TimeSpan.FromMinutes((int)options.GetServerOption(WorkflowServerOptionType.ReportingCleanupIntervalMinutes));
+            this.logCompressionCooldownCheck = TimeSpan.FromHours((int)options.GetServerOption(WorkflowServerOptionType.LogFileCompressionFrequency));
+            this.logDeletionCooldownCheck    = TimeSpan.FromHours((int)options.GetServerOption(WorkflowServerOptionType.LogFilePurgingFrequency));
+            this.trackingCleanupCooldown     = TimeSpan.FromMinutes((int)options.GetServerOption(WorkflowServerOptionType.TrackingArchiveFrequency));
+            this.reportingCleanupCooldown    = TimeSpan.FromMinutes((int)options.GetServerOption(WorkflowServerOptionType.ReportingArchiveFrequency));
         }
 
         /// <summary>
@@ -122,8 +122,8 @@ namespace Obnevio.Workflow.Runtime
                 // The expiration time is taken when the work item runs, not when it was queued;
                 // for a setting of 30 days, files older than now minus 30 days are past
                 // expiration.
-                processor.LogExpirationTime = DateTime.UtcNow.AddDays((-1 * (int)options.GetServerOption(WorkflowServerOptionType.LogDeletionDays)));
-                processor.MergeOverflowLogs = (bool)options.GetServerOption(WorkflowServerOptionType.LogMergeOverflow);
+                processor.LogExpirationTime = DateTime.UtcNow.AddDays((-1 * (int)options.GetServerOption(WorkflowServerOptionType.LogFileKeepTime)));
+                processor.MergeOverflowLogs = (bool)options.GetServerOption(WorkflowServerOptionType.MergeOverflowLogs);
 
                 processor.ProcessLogs(
                     tasks.HasFlag(LogFileCleanupTasks.Compress),
@@ -178,14 +178,14 @@ namespace Obnevio.Workflow.Runtime
             try
             {
                 OptionsSystem options       = ServerApplication.GetOptions();
-                int           olderThanDays = (int)options.GetServerOption(WorkflowServerOptionType.TrackingCleanupDays);
-                TimeSpan      timeout       = TimeSpan.FromSeconds((int)options.GetServerOption(WorkflowServerOptionType.TrackingCleanupTimeout));
+                int           olderThanDays = (int)options.GetServerOption(WorkflowServerOptionType.TrackingArchiveTime);
+                TimeSpan      timeout       = TimeSpan.FromSeconds((int)options.GetServerOption(WorkflowServerOptionType.TrackingArchiveTimeout));
 
                 // The chunked mode is chosen only by the exact value 1; any other value uses the
                 // single-call stored procedure.
-                if ((int)options.GetServerOption(WorkflowServerOptionType.TrackingCleanupUsingChunkedDelete) == 1)
+                if ((int)options.GetServerOption(WorkflowServerOptionType.TrackingArchiveCleanupMethod) == 1)
                 {
-                    int chunkSize = (int) options.GetServerOption(WorkflowServerOptionType.TrackingCleanupChunkSize);
+                    int chunkSize = (int) options.GetServerOption(WorkflowServerOptionType.TrackingArchiveChunkSize);
                     // Zero or negative chunk sizes fall back to 500 rows per batch instead of
                     // being passed to the database.
                     if ( chunkSize < 1 )
@@ -250,7 +250,7 @@ namespace Obnevio.Workflow.Runtime
             {
                 // The message table cleanup reuses the tracking cleanup timeout; it has no timeout
                 // setting of its own.
-                TimeSpan cleanupTimeout = TimeSpan.FromSeconds((int)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.TrackingCleanupTimeout));
+                TimeSpan cleanupTimeout = TimeSpan.FromSeconds((int)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.TrackingArchiveTimeout));
 
                 if (loggingContext != null && loggingContext.IsLoggingMessages)
                 {
@@ -286,12 +286,12 @@ namespace Obnevio.Workflow.Runtime
             try
             {
                 OptionsSystem options       = ServerApplication.GetOptions();
-                int           olderThanDays = (int)options.GetServerOption(WorkflowServerOptionType.ReportingCleanupDays);
-                TimeSpan      timeout       = TimeSpan.FromSeconds((int)options.GetServerOption(WorkflowServerOptionType.ReportingCleanupTimeout));
+                int           olderThanDays = (int)options.GetServerOption(WorkflowServerOptionType.ReportingArchiveTime);
+                TimeSpan      timeout       = TimeSpan.FromSeconds((int)options.GetServerOption(WorkflowServerOptionType.ReportingArchiveTimeout));
 
-                if ((int)options.GetServerOption(WorkflowServerOptionType.ReportingCleanupUsingChunkedDelete) == 1)
+                if ((int)options.GetServerOption(WorkflowServerOptionType.ReportingArchiveCleanupMethod) == 1)
                 {
-                    int chunkSize = (int)options.GetServerOption(WorkflowServerOptionType.ReportingCleanupChunkSize);
+                    int chunkSize = (int)options.GetServerOption(WorkflowServerOptionType.ReportingArchiveChunkSize);
                     if (chunkSize < 1)
                     {
                         // The trace text says tracking archive although this is the reporting

@@ -31,25 +31,25 @@ namespace Obnevio.Workflow.Runtime
             // One token handler is shared by both global token fields so they are applied by the
             // same object.
             var tokenHandler = new TokenOptionsHandler();
-            this.handlerMap[WorkflowServerOptionType.CustomServerValidationScript] = new CustomServerValidationOptionHandler();
+            this.handlerMap[WorkflowServerOptionType.UseCustomServerCertificateValidation] = new CustomServerValidationOptionHandler();
             
             this.handlerMap[WorkflowServerOptionType.UseSSL] = new UseSSLOptionHandler();
-            this.handlerMap[WorkflowServerOptionType.RemoveProfileConnectionOption] = new RemoveProfileConnectionOptionHandler();
-            this.handlerMap[WorkflowServerOptionType.RemoveCommonProfilesOption] = new RemoveCommonProfilesOptionHandler();
+            this.handlerMap[WorkflowServerOptionType.RemoveProfileConnection] = new RemoveProfileConnectionOptionHandler();
+            this.handlerMap[WorkflowServerOptionType.RemoveSystemProfiles] = new RemoveCommonProfilesOptionHandler();
 
-            this.handlerMap[WorkflowServerOptionType.UseLFSOptions] = new UseLFSOOptionHandler();
-            this.handlerMap[WorkflowServerOptionType.GlobalTokenField1] = tokenHandler;
-            this.handlerMap[WorkflowServerOptionType.GlobalTokenField2] = tokenHandler;
-            this.handlerMap[WorkflowServerOptionType.NotifyPublishOldWorkflowOption] = new NotifyPublishOldWorkflowOptionHandler();
+            this.handlerMap[WorkflowServerOptionType.UseLFSOForConnections] = new UseLFSOOptionHandler();
+            this.handlerMap[WorkflowServerOptionType.ProcessDoubleSlashEscapesInTokens] = tokenHandler;
+            this.handlerMap[WorkflowServerOptionType.ProcessUriSchemeProtectionInTokens] = tokenHandler;
+            this.handlerMap[WorkflowServerOptionType.NotifyPublishingOldWorkflow] = new NotifyPublishOldWorkflowOptionHandler();
             
 
             // The three task thread info options share one handler instance so it sees all related
             // settings.
             var taskThreadInfoHandler = new TaskThreadInfoOptionHandler();
-            this.handlerMap[WorkflowServerOptionType.TaskThreadInfoMaxAge] = taskThreadInfoHandler;
-            this.handlerMap[WorkflowServerOptionType.TaskThreadInfoMaximumAge] = taskThreadInfoHandler;
-            this.handlerMap[WorkflowServerOptionType.TaskThreadInfoMaximumCount] = taskThreadInfoHandler;
-            this.handlerMap[WorkflowServerOptionType.WebWorkflowOption] = new WebWorkflowOptionHandler();
+            this.handlerMap[WorkflowServerOptionType.TaskThreadSetupInfo_GeneralTasks] = taskThreadInfoHandler;
+            this.handlerMap[WorkflowServerOptionType.TaskThreadSetupInfo_ExternalTasks] = taskThreadInfoHandler;
+            this.handlerMap[WorkflowServerOptionType.TaskThreadSetupInfo_CustomTasks] = taskThreadInfoHandler;
+            this.handlerMap[WorkflowServerOptionType.WebWorkflowUriBase] = new WebWorkflowOptionHandler();
             this.handlerMap[WorkflowServerOptionType.ResolveTrusteesByIdThenName] = new ResolveTrusteesByIdThenNameHandler();
         }
 

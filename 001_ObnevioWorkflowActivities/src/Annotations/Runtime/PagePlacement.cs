@@ -155,8 +155,8 @@ namespace Obnevio.Workflow.Activities.Annotations.Runtime
                 int iteration = 0;
                 // All four cascade settings are unboxed straight to int, so each server option
                 // must hold an int. resetY is a divisor and must not be zero.
-                int maxIterations = (int)options.GetServerOption(WorkflowServerOptionType.MaxCascadeIterations);
-                int newX = (int)options.GetServerOption(WorkflowServerOptionType.StickyNoteCascadeAmount);
+                int maxIterations = (int)options.GetServerOption(WorkflowServerOptionType.AnnotationCascadePasses);
+                int newX = (int)options.GetServerOption(WorkflowServerOptionType.AnnotationCascadeStep);
                 int resetX = (int)options.GetServerOption(WorkflowServerOptionType.StickyNoteCascadeWidthFactor);
                 int resetY = (int)options.GetServerOption(WorkflowServerOptionType.StickyNoteCascadeHeightFactor);
                 int newY = Y;
@@ -466,8 +466,8 @@ namespace Obnevio.Workflow.Activities.Annotations.Runtime
             }
 
             var options = ServerApplication.GetOptions();
-            double scalingFactorX = image.DPIX / (double)options.GetServerOption(WorkflowServerOptionType.MaxDefaultDpiX);
-            double scalingFactorY = image.DPIY / (double)options.GetServerOption(WorkflowServerOptionType.MaxDefaultDpiY);
+            double scalingFactorX = image.DPIX / (double)options.GetServerOption(WorkflowServerOptionType.DefaultImageDPIX);
+            double scalingFactorY = image.DPIY / (double)options.GetServerOption(WorkflowServerOptionType.DefaultImageDPIY);
             // The DPI scale is kept between 1 and 5, so low-DPI pages never shrink the box and
             // very high-DPI pages enlarge it at most fivefold.
             scalingFactorX = Math.Max(1, scalingFactorX);

@@ -263,7 +263,7 @@ namespace Obnevio.Workflow.Activities.Email.Runtime
 
             if (externalObjectData == null)
             {
-                int externalId = (int)optionsSystem.GetServerOption(WorkflowServerOptionType.DefaultEmailServer);
+                int externalId = (int)optionsSystem.GetServerOption(WorkflowServerOptionType.DefaultEmailServerId);
                 if (externalId > 0)
                 {
                     externalObjectData = optionsSystem.GetExternalObject(externalId, true, false);
@@ -406,7 +406,7 @@ namespace Obnevio.Workflow.Activities.Email.Runtime
                 // set, the task fails with EmailFromAddressMissing.
                 if (string.IsNullOrEmpty(fromMail))
                 {
-                    string defaultFromPostfix = (String)optionsSystem.GetServerOption(WorkflowServerOptionType.EmailFromAddressDefaultPostfix);
+                    string defaultFromPostfix = (String)optionsSystem.GetServerOption(WorkflowServerOptionType.DefaultEmailAddress);
                     if (string.IsNullOrEmpty(defaultFromPostfix))
                     {
                         throw WER.NewInvalidOperationException(WEC.EmailFromAddressMissing);
@@ -425,7 +425,7 @@ namespace Obnevio.Workflow.Activities.Email.Runtime
             catch (FormatException ex)
             {
                 ExceptionHandler.DiagnosticException(ex);
-                string defaultFromPostfix = (String)optionsSystem.GetServerOption(WorkflowServerOptionType.EmailFromAddressDefaultPostfix);
+                string defaultFromPostfix = (String)optionsSystem.GetServerOption(WorkflowServerOptionType.DefaultEmailAddress);
                 if (string.IsNullOrEmpty(defaultFromPostfix))
                 {
                     throw;
@@ -449,7 +449,7 @@ namespace Obnevio.Workflow.Activities.Email.Runtime
             }
             else
             {
-                mailSubject = (String)optionsSystem.GetServerOption(WorkflowServerOptionType.EmailSubjectDefault);
+                mailSubject = (String)optionsSystem.GetServerOption(WorkflowServerOptionType.DefaultEmailSubject);
             }
             // Only subjects that are not plain ASCII are cut down. A 70-character subject that
             // contains "é" keeps its first 60 characters, while a 200-character ASCII subject

@@ -89,7 +89,7 @@ namespace Obnevio.Workflow.Activities.Email.Runtime
             string keyCode = serverOptions.GetKeyCode();
             // The server-wide send timeout is read on every call so cached clients pick up a
             // changed value.
-            int serverDefaultTimeout = (int)(ServerApplication.GetOptions().GetServerOption(Obnevio.Workflow.ComponentModel.WorkflowServerOptionType.SMTP_SEND_TIMOUT));
+            int serverDefaultTimeout = (int)(ServerApplication.GetOptions().GetServerOption(Obnevio.Workflow.ComponentModel.WorkflowServerOptionType.DefaultEmailServerTimeout));
 
             if (this.clientCache.TryGetValue(keyCode, out client))
             {

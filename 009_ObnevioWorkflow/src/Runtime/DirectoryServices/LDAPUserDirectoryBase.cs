@@ -353,7 +353,7 @@ namespace Obnevio.Workflow.Runtime.DirectoryServices
                 // are pooled.
                 DateTime start = DateTime.UtcNow;
                 TimeSpan? timeout = null;
-                int timeoutInt = (int)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.DirectorySearchTimeout);
+                int timeoutInt = (int)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.TrusteeDirectorySearchTimeout);
                 // A timeout of zero or less means no time limit.
                 if (timeoutInt > 0)
                 {

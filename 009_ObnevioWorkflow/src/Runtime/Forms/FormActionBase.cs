@@ -81,7 +81,7 @@ namespace Obnevio.Workflow.Runtime.Forms
         {
             // return the value instead of the configured setting since this way also is used by
             // the ReportingForm classes which do not have access to a configured runtime.
-            return (Int32)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.OperationTimeout);
+            return (Int32)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.FormsFileGeneralOperationTimeout);
         }
 
         /// <summary>

@@ -55,7 +55,7 @@ namespace Obnevio.Workflow.Runtime.Forms
         /// </summary>
         protected override int GetOperationTimeout()
         {
-            return (int)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.FormsFileDownload_TimeoutInMilliseconds);
+            return (int)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.FormsFileDownloadOperationTimeout);
         }
 
         private void VerifyFreeSpace(long length, WFDirectoryInfo directoryInformation)

@@ -33,7 +33,7 @@ namespace Obnevio.Workflow.Runtime.Scripting
             this.isolationLevel = isolationLevel;
             // The option overrides the default of two minutes; the field initializer runs first,
             // then this assignment.
-            this.disconnectTimeoutValue = (int)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.ScriptAppDomainDisconnectAfterMinutes);
+            this.disconnectTimeoutValue = (int)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.ScriptDisconnectTimeout);
         }
 
         int disconnectTimeoutValue = 2;

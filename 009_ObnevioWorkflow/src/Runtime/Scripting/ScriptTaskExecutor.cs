@@ -143,7 +143,7 @@ namespace Obnevio.Workflow.Runtime.Scripting
         if (errors != null)
         {
           bool shouldReportScriptErrorsAsWarnings = false;
-          int reportScriptErrorsAsWarnings = (int)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.ReportScriptErrorsAsWarnings);
+          int reportScriptErrorsAsWarnings = (int)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.ScriptingUnhandledExceptionProcessingLevel);
           // An explicit per-activity setting overrides the server option, and then retry checking
           // follows CheckForRetryableErrors instead.
           if (options.AdvancedOptions != null && options.AdvancedOptions.ReportScriptErrorsAsWarnings != null)
@@ -178,7 +178,7 @@ namespace Obnevio.Workflow.Runtime.Scripting
                     {
                       //delay getting the Task DB so we can defer\skip it for TLA
                       taskDbModule = ServerApplication.GetSystem<TaskDatabaseSubsystem>();
-                      errorHandlerRetryAttempts = (int)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.TaskErrorHandlerRetries);
+                      errorHandlerRetryAttempts = (int)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.TaskErrorHandlingDepth);
                     }
 
                     if (taskDbModule.ErrorHandlersEnabled && enabledTaskHandlers == null)
@@ -396,7 +396,7 @@ namespace Obnevio.Workflow.Runtime.Scripting
 
       private void HandleWorkflowCompleted(object sender, WorkflowEventArgs e)
       {
-        if ((bool)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.TerminateScriptOnWorkflowAbort))
+        if ((bool)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.ScriptingAbortsOnTerminate))
         {
           executor.NotifyOfWorkflowCompleted(e);
         }

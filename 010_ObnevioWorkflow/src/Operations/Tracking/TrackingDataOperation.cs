@@ -69,7 +69,7 @@ namespace Obnevio.Workflow.Operations.Tracking
         public override Connection.WcfOperationResult Execute(Connection.WcfOperationContext context)
         {
             int maxMessageLength = (int)ServerApplication.GetOptions().GetServerOption(
-                ComponentModel.WorkflowServerOptionType.TrackingMessageMaxLength);
+                ComponentModel.WorkflowServerOptionType.WFSOTrackingSizeLimit);
 
             if (maxMessageLength < this.message.Length)
             {

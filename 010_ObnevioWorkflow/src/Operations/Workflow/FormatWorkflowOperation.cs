@@ -70,7 +70,7 @@ namespace Obnevio.Workflow.Operations.Workflow
             // If the workflow presented is for the business process designer (format = 1), then we need to check when the rules were last refreshed if at all
             if (formatOptions.FormatType == FormatWorkflowTypeData.HtmlBusinessProcessDesigner)
             {
-                string refreshDate = (string)ServerApplication.GetOptions().GetWorkflowOption(workflowId, WorkflowServerOptionType.BPStartingRulesRefreshed, true);
+                string refreshDate = (string)ServerApplication.GetOptions().GetWorkflowOption(workflowId, WorkflowServerOptionType.BusinessProcessRuleModified, true);
                 if (!string.IsNullOrEmpty(refreshDate))
                 {
                     DateTime.TryParse(refreshDate, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out ruleRefreshDate);

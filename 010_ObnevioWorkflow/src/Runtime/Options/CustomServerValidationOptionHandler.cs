@@ -25,7 +25,7 @@ namespace Obnevio.Workflow.Runtime.Options
         /// <param name="newValue">The new value of the option</param>
         public void NotifyOptionValueChanged(WorkflowServerOptionType optionType, object newValue)
         {
-            if (optionType == WorkflowServerOptionType.CustomServerValidationOption)
+            if (optionType == WorkflowServerOptionType.UseCustomServerCertificateValidation)
             {
                 // Anything other than a boolean true, including null or another type, turns
                 // AllowAll off.

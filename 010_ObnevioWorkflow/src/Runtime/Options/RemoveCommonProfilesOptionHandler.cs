@@ -15,7 +15,7 @@ namespace Obnevio.Workflow.Runtime.Options
         /// </summary>
         public void NotifyOptionValueChanged(WorkflowServerOptionType optionType, object newValue)
         {
-            if (optionType == WorkflowServerOptionType.RemoveCommonProfilesOption)
+            if (optionType == WorkflowServerOptionType.RemoveSystemProfiles)
             {
                 if (newValue is bool)
                 {

@@ -16,7 +16,7 @@ namespace Obnevio.Workflow.Runtime.Options
         /// </summary>
         public void NotifyOptionValueChanged(WorkflowServerOptionType optionType, object newValue)
         {
-            if (optionType == WorkflowServerOptionType.RemoveProfileLock)
+            if (optionType == WorkflowServerOptionType.RemoveProfileConnection)
             {
                 if (newValue is bool)
                 {

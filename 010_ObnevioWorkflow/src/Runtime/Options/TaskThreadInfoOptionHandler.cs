@@ -3,7 +3,7 @@ using Obnevio.Workflow.ComponentModel;
 namespace Obnevio.Workflow.Runtime.Options
 {
     /// <summary>
-    /// Will set the current server's main and worker thread id's based on the options saved in the database if the option type is <see cref="WorkflowServerOptionType.MainTaskThreadId"/>, <see cref="WorkflowServerOptionType.Worker1TaskThreadId"/> or <see cref="WorkflowServerOptionType.Worker2TaskThreadId"/>
+    /// Will set the current server's main and worker thread id's based on the options saved in the database if the option type is <see cref="WorkflowServerOptionType.TaskThreadSetupInfo_GeneralTasks"/>, <see cref="WorkflowServerOptionType.TaskThreadSetupInfo_ExternalTasks"/> or <see cref="WorkflowServerOptionType.TaskThreadSetupInfo_CustomTasks"/>
     /// </summary>
     internal class TaskThreadInfoOptionHandler : IOptionHandler
     {
@@ -11,9 +11,9 @@ namespace Obnevio.Workflow.Runtime.Options
         {
             switch (optionType)
             {
-                case WorkflowServerOptionType.MainTaskThreadId:
-                case WorkflowServerOptionType.Worker1TaskThreadId:
-                case WorkflowServerOptionType.Worker2TaskThreadId:
+                case WorkflowServerOptionType.TaskThreadSetupInfo_GeneralTasks:
+                case WorkflowServerOptionType.TaskThreadSetupInfo_ExternalTasks:
+                case WorkflowServerOptionType.TaskThreadSetupInfo_CustomTasks:
                     SetNewTaskThreadInfo(optionType, newValue);
                     break;
             }

@@ -11,13 +11,13 @@ namespace Obnevio.Workflow.Runtime.Options
         {
             // The bool check happens before the cast here. The URL scheme option below casts
             // without one and throws on a null or non-bool value.
-            if (optionType == WorkflowServerOptionType.WfTokenDoubleForwardSlashEscapeProcessing && (newValue is bool))
+            if (optionType == WorkflowServerOptionType.ProcessDoubleSlashEscapesInTokens && (newValue is bool))
             {
                 Activities.WorkflowTokenManager.PerformDoubleForwardSlashEscapeProcessing = (bool)newValue;
                 return;
             }
 
-            if (optionType == WorkflowServerOptionType.WfTokenUrlSchemeEscapeProtection)
+            if (optionType == WorkflowServerOptionType.ProcessUriSchemeProtectionInTokens)
             {
                 Activities.WorkflowTokenManager.PerformUrlSchemeEscapeProtection = (bool)newValue;
             }

@@ -11,7 +11,7 @@ namespace Obnevio.Workflow.Runtime.Options
     {
         public void NotifyOptionValueChanged(WorkflowServerOptionType optionType, object newValue)
         {
-            if (optionType == WorkflowServerOptionType.UseSSLOption)
+            if (optionType == WorkflowServerOptionType.UseSSL)
             {
                 if (newValue is bool)
                 {

@@ -17,7 +17,7 @@ namespace Obnevio.Workflow.Runtime.Options
         {
             try
             {
-                if (optionType == WorkflowServerOptionType.WebWorkflowUrl)
+                if (optionType == WorkflowServerOptionType.WebWorkflowUriBase)
                 {
                     RegistryKey registryKey = Registry.LocalMachine.CreateSubKey("Software\\Obnevio\\Workflow\\Server");
                     if (registryKey != null)

@@ -28,8 +28,8 @@ namespace Obnevio.Workflow.Runtime.Services
                 {
                     OptionsSystem id = ServerApplication.GetOptions();
                     int workflowId = this.Runtime.GetWorkflowId();
-                    trackingOptions = (WorkflowTrackingOptionTypes)id.GetWorkflowOption(workflowId, WorkflowServerOptionType.WorkflowTracking, true);
-                    trackingOptionsRefreshCooldown = TimeSpan.FromSeconds((int)id.GetWorkflowOption(workflowId, WorkflowServerOptionType.TrackingProfileRefreshWaitTime, true));
+                    trackingOptions = (WorkflowTrackingOptionTypes)id.GetWorkflowOption(workflowId, WorkflowServerOptionType.WorkflowTrackingOptions, true);
+                    trackingOptionsRefreshCooldown = TimeSpan.FromSeconds((int)id.GetWorkflowOption(workflowId, WorkflowServerOptionType.TrackingOptionRefreshFrequency, true));
                     lastTrackingOptionsRefresh = DateTime.UtcNow;
                     WfLog.Trace("Workflow {0}:{1} tracking options: {2}", this.Runtime.Name, workflowId, ((int)trackingOptions).ToString("X"));
                 }

@@ -66,7 +66,7 @@ namespace Obnevio.Workflow.Runtime.Services
                     try
                     {
                         // Check if the service is enabled for discovery
-                        if ((bool)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.DiscoveryOfServices))
+                        if ((bool)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.WfServerAdvertise))
                         {
                             // advertise the service using the WSDiscovery protocol
                             ServiceHostExtension.AdvertiseService(host);

@@ -117,13 +117,13 @@ namespace Obnevio.Workflow.Activities.BusinessProcess.Runtime.Common
 
                 bool resolve = (bool)serverOptions.GetWorkflowOption(
                     workflowId,
-                    WorkflowServerOptionType.BusinessProcessResolveEntries,
+                    WorkflowServerOptionType.ResolveAssociatedEntries,
                     true);
                 if (resolve)
                 {
                     bool resolveShortcuts = (bool)serverOptions.GetWorkflowOption(
                         workflowId,
-                        WorkflowServerOptionType.BusinessProcessResolveShortcuts,
+                        WorkflowServerOptionType.ResolveAssociatedEntryShortcuts,
                         true);
                     // Resolution replaces the list with entries that still exist, optionally
                     // following shortcuts to their targets; entries that cannot be opened are

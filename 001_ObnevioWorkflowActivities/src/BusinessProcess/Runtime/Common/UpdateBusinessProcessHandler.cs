@@ -286,7 +286,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess.Runtime.Common
                                 }
 
                                 //Update LF Process if this is the last step
-                                if (duration2 > TimeSpan.Zero && (bool)ServerApplication.GetOptions().GetWorkflowOption(options.WorkflowId, WorkflowServerOptionType.AverageEntityDefinitions, true))
+                                if (duration2 > TimeSpan.Zero && (bool)ServerApplication.GetOptions().GetWorkflowOption(options.WorkflowId, WorkflowServerOptionType.UpdateBusinessProcessAverageInObnevio, true))
                                 {
                                     // A failure here is logged and swallowed so that the instance
                                     // update and the commit still go ahead.

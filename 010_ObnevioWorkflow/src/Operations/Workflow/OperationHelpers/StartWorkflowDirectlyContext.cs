@@ -259,7 +259,7 @@ namespace Obnevio.Workflow.Operations.Workflow.OperationHelpers
 
             if (!IsBusinessProcess)
             {
-                int options_wf = (int) options.GetWorkflowOption(this.CreationDetails.WorkflowId, WorkflowServerOptionType.IsClientRuleActiveValue, true);
+                int options_wf = (int) options.GetWorkflowOption(this.CreationDetails.WorkflowId, WorkflowServerOptionType.BusinessProcessIsActive, true);
                 IsBusinessProcess = options_wf == 1;
             }
 
@@ -268,7 +268,7 @@ namespace Obnevio.Workflow.Operations.Workflow.OperationHelpers
             this.EnforceStartingRules = true;
             if (IsBusinessProcess)
             {
-                EnforceStartingRules = options.GetGlobalLocalWorkflowOptionFlag(this.CreationDetails.WorkflowId, WorkflowServerOptionType.EnforceClientRuleConditions);
+                EnforceStartingRules = options.GetGlobalLocalWorkflowOptionFlag(this.CreationDetails.WorkflowId, WorkflowServerOptionType.PerformStartingWorkflowChecks);
             }
 
             if (CreationDetails.Parameters.ContainsKey("$ESR"))
@@ -301,14 +301,14 @@ namespace Obnevio.Workflow.Operations.Workflow.OperationHelpers
             // starting process, we will save them into member variables so that they can be 
             // easily accessed later, and so that lookups into the database are not necessary.
 
-            this.MaxMinutesOfDriftTime = (int) options.GetServerOption(WorkflowServerOptionType.MaxMinutesOfDriftTime);
-            this.CheckWebAPIDriftTime = (bool) options.GetServerOption(WorkflowServerOptionType.CheckWebAPIDriftTime);
-            this.RequiresAuthenticatedUser = GetGlobalLocalOptionIsSet(options, WorkflowServerOptionType.LimitToAuthenticatedUsers);
-            this.UseLFAuthentication = GetGlobalLocalOptionIsSet(options, WorkflowServerOptionType.IsLFAuthenticatedWorkflow);
-            this.RequireLFAuthenticatedUser = GetGlobalLocalOptionIsSet(options, WorkflowServerOptionType.LimitToLFAuthenticatedUsers);
-            this.AllowWorkflowViewers = GetGlobalLocalOptionIsSet(options, WorkflowServerOptionType.AllowWorkflowViewers);
-            this.GlobalDemands = (string)options.GetServerOption(WorkflowServerOptionType.Demands);
-            this.LocalDemands = (string) options.GetWorkflowOption(this.CreationDetails.WorkflowId, WorkflowServerOptionType.Demands, true);
+            this.MaxMinutesOfDriftTime = (int) options.GetServerOption(WorkflowServerOptionType.DriftMinutesForReplay);
+            this.CheckWebAPIDriftTime = (bool) options.GetServerOption(WorkflowServerOptionType.ProtectAgainstReplayAttacks);
+            this.RequiresAuthenticatedUser = GetGlobalLocalOptionIsSet(options, WorkflowServerOptionType.StartWorkflowDirectlyDemandsAuthenticated);
+            this.UseLFAuthentication = GetGlobalLocalOptionIsSet(options, WorkflowServerOptionType.StartWorkflowDirectlyUsesLFAuthentication);
+            this.RequireLFAuthenticatedUser = GetGlobalLocalOptionIsSet(options, WorkflowServerOptionType.StartWorkflowDirectlyDemandsLFAuthenticated);
+            this.AllowWorkflowViewers = GetGlobalLocalOptionIsSet(options, WorkflowServerOptionType.AllowWorkflowViewersToStartDirectly);
+            this.GlobalDemands = (string)options.GetServerOption(WorkflowServerOptionType.StartWorkflowDirectlyDemands);
+            this.LocalDemands = (string) options.GetWorkflowOption(this.CreationDetails.WorkflowId, WorkflowServerOptionType.StartWorkflowDirectlyDemands, true);
             this.RecheckClientRuleMetadataFilter = GetGlobalLocalOptionIsSet(options, WorkflowServerOptionType.RecheckClientRuleMetadataFilter);
             this.RecheckClientRuleRequirementsFilter = GetGlobalLocalOptionIsSet(options, WorkflowServerOptionType.RecheckClientRuleRequirementsFilter);
             this.RecheckClientRuleSecurityFilter = GetGlobalLocalOptionIsSet(options, WorkflowServerOptionType.RecheckClientRuleSecurityFilter);
@@ -454,7 +454,7 @@ namespace Obnevio.Workflow.Operations.Workflow.OperationHelpers
             {
                 // Get the definition for the ConnectionProfile.
                 ConnectionProfile conProfile = new ConnectionProfile();
-                string profileDefinition = (string)Options.GetWorkflowOption(WorkflowId, WorkflowServerOptionType.ConnectionProfile, true);
+                string profileDefinition = (string)Options.GetWorkflowOption(WorkflowId, WorkflowServerOptionType.BusinessProcessProfile, true);
                 conProfile.FromXML(profileDefinition);
                 BusinessProcessConnectionProfile = conProfile;
             }

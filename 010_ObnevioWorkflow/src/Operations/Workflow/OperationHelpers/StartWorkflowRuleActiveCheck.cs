@@ -46,7 +46,7 @@ namespace Obnevio.Workflow.Operations.Workflow.OperationHelpers
             int workflowId = CreationContext.WorkflowId;
             // The cached option is read as an int with three states: -1 means not yet known, 1
             // means active, 0 means inactive.
-            int isClientRuleActive = (int) CreationContext.Options.GetWorkflowOption(workflowId, WorkflowServerOptionType.IsClientRuleActiveValue, true);
+            int isClientRuleActive = (int) CreationContext.Options.GetWorkflowOption(workflowId, WorkflowServerOptionType.BusinessProcessIsActive, true);
             
             // On a cache miss the first user starting rule decides the state, and the result is
             // written back so later starts skip the database.
@@ -61,7 +61,7 @@ namespace Obnevio.Workflow.Operations.Workflow.OperationHelpers
                     if (existingStartingRules.Count > 0) // if there are 0, then there are no client starting rules.
                     {
                         isClientRuleActive = existingStartingRules[0].IsActive ? 1 : 0;
-                        CreationContext.Options.SetWorkflowOption(workflowId, WorkflowServerOptionType.IsClientRuleActiveValue, existingStartingRules[0].IsActive);
+                        CreationContext.Options.SetWorkflowOption(workflowId, WorkflowServerOptionType.BusinessProcessIsActive, existingStartingRules[0].IsActive);
 
                         // Keeping the condition XML here lets LoadClientRuleXml return it without
                         // a second database query.

@@ -95,7 +95,7 @@ namespace Obnevio.Workflow.Runtime.Timers.Commands.TerminationEmail
 
 
             this.HtmlBody.AppendLine();
-            this.HtmlBody.AppendLine(string.Format("<p class=\"small\"><a href=\"{0}\">{1}</a></p>", ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.WebSiteRoot), HtmlEncode(CommonWorkflowStrings.GeneratedByObnevioWorkflow)));
+            this.HtmlBody.AppendLine(string.Format("<p class=\"small\"><a href=\"{0}\">{1}</a></p>", ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.WorkflowWebServicesUriBase), HtmlEncode(CommonWorkflowStrings.GeneratedByObnevioWorkflow)));
             this.TextBody.AppendLine(CommonWorkflowStrings.GeneratedByObnevioWorkflow);
 
             // Prefixes from the global setting and each workflow, with duplicates removed ignoring

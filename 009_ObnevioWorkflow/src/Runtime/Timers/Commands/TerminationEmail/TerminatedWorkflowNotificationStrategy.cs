@@ -80,7 +80,7 @@ namespace Obnevio.Workflow.Runtime.Timers.Commands.TerminationEmail
 
 			if (workflowReports != null)
 			{
-				string webSiteRoot = ((string)optionSystem.GetServerOption(WorkflowServerOptionType.WebSiteRoot));
+				string webSiteRoot = ((string)optionSystem.GetServerOption(WorkflowServerOptionType.WorkflowWebServicesUriBase));
 
 				if (!string.IsNullOrEmpty(webSiteRoot))
 				{
@@ -91,8 +91,8 @@ namespace Obnevio.Workflow.Runtime.Timers.Commands.TerminationEmail
 						webSiteRoot += "#/";
 				}
 
-				string prefix = (string)optionSystem.GetServerOption(WorkflowServerOptionType.TerminatedBusinessProcessEmailSubjectPrefix);
-				int maxInstances = (int)optionSystem.GetServerOption(WorkflowServerOptionType.TerminatedBusinessProcessMaxDisplayed);
+				string prefix = (string)optionSystem.GetServerOption(WorkflowServerOptionType.GlobalTerminationEmailPrefix);
+				int maxInstances = (int)optionSystem.GetServerOption(WorkflowServerOptionType.NumberOfInstancesPerTerminatedEmail_Global);
 
 				foreach (var report in workflowReports)
 				{
@@ -102,12 +102,12 @@ namespace Obnevio.Workflow.Runtime.Timers.Commands.TerminationEmail
 					if (string.IsNullOrEmpty(report.WorkflowName))
 						continue;
 
-					bool sendEmail = (bool)optionSystem.GetWorkflowOption(report.WorkflowID, WorkflowServerOptionType.TerminatedBusinessProcessEnableEmail, true);
+					bool sendEmail = (bool)optionSystem.GetWorkflowOption(report.WorkflowID, WorkflowServerOptionType.SendEmailOnTermination, true);
 					if (!sendEmail)
 						continue;
 
 					int max = maxInstances;
-					int workflowMax = (int)optionSystem.GetWorkflowOption(report.WorkflowID, WorkflowServerOptionType.TerminatedBusinessProcessMailMaxDisplayed, true);
+					int workflowMax = (int)optionSystem.GetWorkflowOption(report.WorkflowID, WorkflowServerOptionType.NumberOfInstancesPerTerminatedEmail, true);
 					// A per-workflow limit overrides the global one only when it is positive; zero
 					// or less keeps the global limit.
 					if (workflowMax > 0)
@@ -115,7 +115,7 @@ namespace Obnevio.Workflow.Runtime.Timers.Commands.TerminationEmail
 
 					report.SafeName = CodeIdentifier.MakeValid(report.WorkflowName);
 
-					report.Prefix = (string)optionSystem.GetWorkflowOption(report.WorkflowID, WorkflowServerOptionType.TerminatedBusinessProcessEmailPrefix, true);
+					report.Prefix = (string)optionSystem.GetWorkflowOption(report.WorkflowID, WorkflowServerOptionType.TerminatedEmailSubjectPrefix, true);
 
 					HashSet<string> mailTo = DefaultWorkflowCompletionHandler.GetPeopleToMailForWorkflow(optionSystem, report.WorkflowID);
 
