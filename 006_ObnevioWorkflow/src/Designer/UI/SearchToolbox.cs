@@ -374,7 +374,7 @@ namespace Obnevio.Workflow.Designer.UI {
             // Windows user. It is created in the store before the item is returned, so the item
             // always has a persisted FilterId.
             if (clipboardItem is UserSearchWorkflowToolboxItem) {
-                using (Obnevio.Workflow.Objects.WorkflowConnection connection = Obnevio.Workflow.Objects.WorkflowConnection.CreateDefaultConnection()) {
+                using (Obnevio.Workflow.WorkflowConnection connection = Obnevio.Workflow.WorkflowConnection.CreateDefaultConnection()) {
                     Obnevio.Workflow.Objects.SearchFilter filterCopy = connection.Database.Tracking.ConstructNewSearchFilter();
                     filterCopy.Options = ((UserSearchWorkflowToolboxItem)clipboardItem).Filter.Options.Clone();
                     filterCopy.IsPublic = false;

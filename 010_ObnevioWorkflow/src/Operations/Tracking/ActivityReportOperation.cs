@@ -114,7 +114,7 @@ namespace Obnevio.Workflow.Operations.Tracking
 
             // Clients older than Ver9000, or results under 1000 rows, get the list inline. Larger
             // results become a download, so 999 rows come back inline and 1000 as a download.
-            if (context.ClientVersion < WorkflowVersion.Ver9000 || allRunningActivities.Count < 1000)
+            if (context.ClientVersion < WcfClientVersion.LF10_0 || allRunningActivities.Count < 1000)
             {
                 return WcfOperationResult.Create(new RunningActivitiesResults(allRunningActivities));
             }

@@ -137,15 +137,15 @@ namespace Obnevio.Workflow.Runtime.Services
             WorkflowCreationDetails details = new WorkflowCreationDetails(instanceCreationData.WorkflowName, instanceCreationData.RuleName, parameters);
 
             details.WorkflowId = ServerApplication.Instance.GetWorkflowId(instanceCreationData.WorkflowName);
-            if (instanceCreationData.Entry != null)
+            if (instanceCreationData.StartingEntry != null)
             {
                 // Entry, initiator and form values are written after the caller's parameters. They
                 // replace any caller parameter with the same key.
-                details.Parameters["LfEntryPath"] = instanceCreationData.Entry.FullPath;
-                details.Parameters["LfEntryId"] = instanceCreationData.Entry.Id;
-                details.Parameters["LfEntryGuid"] = instanceCreationData.Entry.EntryGUID;
-                details.Parameters["LfServer"] = instanceCreationData.Entry.Server;
-                details.Parameters["LfRepository"] = instanceCreationData.Entry.Repository;
+                details.Parameters["LfEntryPath"] = instanceCreationData.StartingEntry.FullPath;
+                details.Parameters["LfEntryId"] = instanceCreationData.StartingEntry.EntryId;
+                details.Parameters["LfEntryGuid"] = instanceCreationData.StartingEntry.EntryGUID;
+                details.Parameters["LfServer"] = instanceCreationData.StartingEntry.Server;
+                details.Parameters["LfRepository"] = instanceCreationData.StartingEntry.Repository;
             }
             if (instanceCreationData.Initiator != null)
             {

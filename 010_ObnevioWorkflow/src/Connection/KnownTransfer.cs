@@ -1,0 +1,67 @@
+using System.Runtime.Serialization;
+
+namespace Obnevio.Workflow.Connection
+{
+    /// <summary>
+    /// The kinds of items a client downloads from the workflow server (<see cref="ItemData"/>).
+    /// </summary>
+    [DataContract]
+    public enum KnownTransfer
+    {
+        [EnumMember] Unknown = 0,
+        [EnumMember] SharePointTransferListData,
+        [EnumMember] SharePointTransferFieldData,
+        [EnumMember] FormProcessFields,
+        [EnumMember] FormListing,
+        [EnumMember] FetchCertificates,
+        [EnumMember] BusinessProcessInstance,
+        [EnumMember] BusinessProcessInstanceEvents,
+        [EnumMember] BusinessProcessInstanceSteps,
+        [EnumMember] BusinessProcessInstanceParticipants,
+        [EnumMember] Provider,
+        [EnumMember] TrusteeDirectoryProperty,
+        [EnumMember] TrusteeDirectoryUser,
+        [EnumMember] Attachment,
+        [EnumMember] ScriptReference,
+        [EnumMember] SubscriberConditions,
+        [EnumMember] SubscriberCondition,
+        [EnumMember] InstanceQueue,
+        [EnumMember] WorkflowUser,
+        [EnumMember] WorkflowUsers,
+        [EnumMember] ExternalObjectPermissions,
+        [EnumMember] RetrieveWorkflowInstanceData,
+        [EnumMember] BinaryPastWorkflowNames,
+        [EnumMember] RetrieveWorkflowInputParameters,
+        [EnumMember] RetrieveWorkflowOutputParameters,
+        [EnumMember] Filter,
+        [EnumMember] ObnevioSubscriber,
+        [EnumMember] ObnevioSubscriberLog,
+        [EnumMember] ObnevioSubscriberLink,
+        [EnumMember] MonitoredRepository,
+        [EnumMember] MonitoredRepositoryName,
+        [EnumMember] ObnevioSubscriberProfile,
+        [EnumMember] SubscriberUsageStats,
+        [EnumMember] SessionData,
+        [EnumMember] LoadedAssembliesInformation,
+        [EnumMember] WorkflowAssembliesInformation,
+        [EnumMember] PersistedInstanceData,
+        [EnumMember] ErrorLogData,
+        [EnumMember] ErrorLog,
+        [EnumMember] SessionCallTrace,
+        [EnumMember] CreationQueueAddressData,
+        [EnumMember] NotificationQueueAddressData,
+        [EnumMember] SubscriberTraceQueueAddressData,
+        [EnumMember] ServerInformation,
+        [EnumMember] WorkflowServerTimerData,
+        [EnumMember] RunningProcessInfo,
+        [EnumMember] FailedInstanceContexts,
+        [EnumMember] Workflow,
+        [EnumMember] Template,
+        [EnumMember] DefinitionXml,
+        [EnumMember] TemplateXml,
+        [EnumMember] Version,
+        [EnumMember] AuditConfiguration,
+        [EnumMember] LogFile,
+        [EnumMember] WorkflowParameters,
+    }
+}
