@@ -1,0 +1,176 @@
+// Stands in for the repository server's data: entries, pages, fields, templates, tags, volumes, trustees, activities.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Obnevio.RepositoryServer
+{
+    public enum EntryKind { Document = -2, Shortcut = -1, Folder = 0 }
+
+    /// <summary>Access rights on entries, as bits.</summary>
+    [Flags]
+    public enum Rights
+    {
+        None = 0, Browse = 1, Read = 2, WriteContent = 4, WriteMetadata = 8, Delete = 16, Annotate = 32,
+        SeeAnnotations = 64, CreateDocument = 128, CreateFolder = 256, ReadEntryAccess = 512, WriteEntryAccess = 1024,
+        WriteOwner = 2048, All = 4095
+    }
+
+    public sealed class Ace
+    {
+        public string TrusteeSid;
+        public string TrusteeName;
+        public Rights Allow, Deny;
+        public int Scope;
+    }
+
+    public sealed class Annotation
+    {
+        public int Id;
+        public int Type;
+        public int PageNumber;
+        public DateTime Created = DateTime.Now, Modified = DateTime.Now;
+        public string CreatorName, CreatorSid, Comment, Text;
+        public bool IsPrivate, Protected;
+        public readonly Dictionary<string, object> Properties = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+    }
+
+    public sealed class Page
+    {
+        public int Id;
+        public byte[] Image;
+        public string ImageExtension;
+        public int Width, Height, DpiX = 200, DpiY = 200;
+        public string Text;
+        public readonly List<Annotation> Annotations = new List<Annotation>();
+    }
+
+    public sealed class VersionRecord
+    {
+        public int Number;
+        public DateTime Created = DateTime.Now;
+        public string CreatorName, CreatorSid, Comment;
+        public string[] Labels = new string[0];
+    }
+
+    public sealed class Entry
+    {
+        public int Id;
+        public Guid Guid = Guid.NewGuid();
+        public string Name;
+        public int ParentId;
+        public EntryKind Kind;
+        public DateTime Created = DateTime.Now, Modified = DateTime.Now;
+        public string OwnerName, OwnerSid, CreatorName;
+        public int TemplateId;
+        /// <summary>Field values by field name; a multi-value field holds several.</summary>
+        public readonly Dictionary<string, List<object>> Fields = new Dictionary<string, List<object>>(StringComparer.OrdinalIgnoreCase);
+        /// <summary>Tag id to the notes kept with it.</summary>
+        public readonly Dictionary<int, string> Tags = new Dictionary<int, string>();
+        public int VolumeId;
+        public readonly List<Page> Pages = new List<Page>();
+        public byte[] ElectronicFile;
+        public string Extension = "", MimeType = "";
+        public int TargetId;
+        public int LockedBySession;
+        public readonly List<Ace> Acl = new List<Ace>();
+        public bool InheritsRights = true;
+        public bool IsRecord, IsRecordFolder;
+        public bool VersionControlled;
+        public int CheckedOutBySession;
+        public readonly List<VersionRecord> Versions = new List<VersionRecord>();
+        public string Comment;
+        public bool IsFolder => Kind == EntryKind.Folder;
+        public bool IsDocument => Kind == EntryKind.Document;
+        public bool IsShortcut => Kind == EntryKind.Shortcut;
+    }
+
+    public sealed class Field
+    {
+        public int Id;
+        public string Name;
+        /// <summary>The product's field type numbers: 1 string, 2 list, 3 number, 4 long, 5 short, 6 date, 7 date-time, 8 time, 9 blob.</summary>
+        public int Type = 1;
+        public int Size = 100;
+        public bool Required, MultiValued;
+        public string Default = "", Regex = "", RegexError = "", Format = "";
+        public readonly List<string> Choices = new List<string>();
+    }
+
+    public sealed class Template
+    {
+        public int Id;
+        public string Name, Description = "";
+        public readonly List<int> FieldIds = new List<int>();
+    }
+
+    public sealed class Tag
+    {
+        public int Id;
+        public string Name, Description = "";
+        public bool IsSecure;
+    }
+
+    public sealed class Volume
+    {
+        public int Id;
+        public string Name;
+        public Guid UniqueId = Guid.NewGuid();
+        public bool ReadOnly;
+    }
+
+    public sealed class LinkType
+    {
+        public int Id;
+        public string Description = "", SourceName = "", TargetName = "";
+    }
+
+    public sealed class Link
+    {
+        public int Id, TypeId, SourceId, TargetId;
+    }
+
+    public sealed class Stamp
+    {
+        public int Id;
+        public string Name;
+        public byte[] Image;
+        public string OwnerSid;
+    }
+
+    public sealed class Trustee
+    {
+        public string Name;
+        public string Sid;
+        public bool IsUser;
+        public bool IsAdministrator;
+        public string Password = "";
+        public bool Disabled, ReadOnly;
+        /// <summary>For a group, the names of its members; for a user, unused.</summary>
+        public readonly List<string> Members = new List<string>();
+        public readonly Dictionary<string, string> Attributes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        public readonly HashSet<int> Tags = new HashSet<int>();
+        public readonly HashSet<string> Privileges = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+    }
+
+    /// <summary>What happened in the repository: the activity journal that notifications and activity streams read.</summary>
+    public enum ActivityKind
+    {
+        CreateEntry, CopyEntry, MoveEntry, DeleteEntry, ReleaseEntry, RestoreEntry, SetFieldValue, AssignTemplate,
+        AssignTag, UnassignTag, WriteContent, WritePage, CreatePage, DeletePage, CreateAnnotation, DeleteAnnotation,
+        ModifyAnnotation, Versioning, ModifyOption, ModifyField, DeleteField
+    }
+
+    public sealed class Activity
+    {
+        public long Sequence;
+        public ActivityKind Kind;
+        public int EntryId, ParentId, DestinationParentId;
+        public Guid EntryGuid;
+        public EntryKind EntryKind;
+        public string Path, DestinationPath;
+        public string UserName, UserSid;
+        public int SessionId;
+        public DateTime Time = DateTime.Now;
+    }
+}

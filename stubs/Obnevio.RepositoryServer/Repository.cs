@@ -1,0 +1,535 @@
+// Stands in for one repository of the repository server: sessions, the entry tree and what hangs on it, rights,
+// the activity journal and notifications.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+
+namespace Obnevio.RepositoryServer
+{
+    public sealed class Session
+    {
+        static int lastId;
+        internal Session(Repository repository, Trustee user, string applicationName)
+        {
+            Repository = repository; User = user; ApplicationName = applicationName; Id = Interlocked.Increment(ref lastId);
+        }
+        public int Id { get; }
+        public Repository Repository { get; }
+        public Trustee User { get; }
+        public string ApplicationName { get; set; }
+        public bool IsTerminated { get; private set; }
+        public void Terminate() { IsTerminated = true; Repository.EndSession(this); }
+        internal void Check() { if (IsTerminated) throw new RepositoryError(ErrorCode.InvalidSession, "The session has ended."); }
+    }
+
+    public sealed class Repository
+    {
+        readonly Dictionary<int, Entry> entries = new Dictionary<int, Entry>();
+        readonly List<Session> sessions = new List<Session>();
+        readonly List<Activity> journal = new List<Activity>();
+        int nextEntryId = 1, nextId = 1;
+        long nextSequence = 1;
+
+        internal Repository(Server server, string name, string adminName, string adminPassword)
+        {
+            Server = server; Name = name;
+            Trustees.Add(new Trustee { Name = adminName, Sid = NewSid(), IsUser = true, IsAdministrator = true, Password = adminPassword ?? "" });
+            Trustees.Add(new Trustee { Name = "Everyone", Sid = "S-1-1-0", IsUser = false });
+            Volumes.Add(new Volume { Id = NextId(), Name = "DEFAULT" });
+            var root = new Entry { Id = nextEntryId++, Name = "", Kind = EntryKind.Folder, ParentId = 0, OwnerName = adminName, VolumeId = Volumes[0].Id };
+            entries.Add(root.Id, root);
+        }
+
+        public Server Server { get; }
+        public string Name { get; }
+        public Guid Guid { get; } = Guid.NewGuid();
+        public object Sync { get; } = new object();
+        public List<Field> Fields { get; } = new List<Field>();
+        public List<Template> Templates { get; } = new List<Template>();
+        public List<Tag> Tags { get; } = new List<Tag>();
+        public List<Volume> Volumes { get; } = new List<Volume>();
+        public List<Trustee> Trustees { get; } = new List<Trustee>();
+        public List<LinkType> LinkTypes { get; } = new List<LinkType>();
+        public List<Link> Links { get; } = new List<Link>();
+        public List<Stamp> Stamps { get; } = new List<Stamp>();
+        public Dictionary<string, string> Options { get; } = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        public Entry Root => entries[1];
+
+        public int NextId() { lock (Sync) return nextId++; }
+        static int sidCounter = 1000;
+        static string NewSid() => "S-1-5-21-1000-1000-1000-" + Interlocked.Increment(ref sidCounter);
+
+        // ---- sessions
+
+        public Session LogIn(string userName, string password, string applicationName)
+        {
+            lock (Sync)
+            {
+                Trustee user = Trustees.FirstOrDefault(t => t.IsUser && string.Equals(t.Name, userName, StringComparison.OrdinalIgnoreCase));
+                if (user == null || user.Disabled || user.Password != (password ?? ""))
+                    throw new RepositoryError(ErrorCode.BadAuth, "Invalid user name or password.");
+                var session = new Session(this, user, applicationName);
+                sessions.Add(session);
+                return session;
+            }
+        }
+
+        internal void EndSession(Session session)
+        {
+            lock (Sync)
+            {
+                sessions.Remove(session);
+                foreach (Entry e in entries.Values.Where(e => e.LockedBySession == session.Id)) e.LockedBySession = 0;
+            }
+        }
+
+        // ---- trustees
+
+        public Trustee AddUser(string name, string password)
+        {
+            lock (Sync)
+            {
+                if (FindTrustee(name) != null) throw new RepositoryError(ErrorCode.AlreadyExists, "Trustee already exists: " + name);
+                var t = new Trustee { Name = name, Sid = NewSid(), IsUser = true, Password = password ?? "" };
+                Trustees.Add(t);
+                return t;
+            }
+        }
+
+        public Trustee AddGroup(string name)
+        {
+            lock (Sync)
+            {
+                if (FindTrustee(name) != null) throw new RepositoryError(ErrorCode.AlreadyExists, "Trustee already exists: " + name);
+                var t = new Trustee { Name = name, Sid = NewSid(), IsUser = false };
+                Trustees.Add(t);
+                return t;
+            }
+        }
+
+        public Trustee FindTrustee(string nameOrSid)
+        {
+            lock (Sync)
+                return Trustees.FirstOrDefault(t => string.Equals(t.Name, nameOrSid, StringComparison.OrdinalIgnoreCase) || t.Sid == nameOrSid);
+        }
+
+        public Trustee GetTrustee(string nameOrSid) =>
+            FindTrustee(nameOrSid) ?? throw new RepositoryError(ErrorCode.TrusteeNotFound, "Trustee not found: " + nameOrSid);
+
+        public IEnumerable<Trustee> GroupsOf(Trustee user)
+        {
+            lock (Sync)
+                return Trustees.Where(g => !g.IsUser && (g.Sid == "S-1-1-0" || g.Members.Contains(user.Name, StringComparer.OrdinalIgnoreCase))).ToList();
+        }
+
+        // ---- entries
+
+        public Entry FindEntry(int id) { lock (Sync) return entries.TryGetValue(id, out Entry e) ? e : null; }
+
+        public Entry GetEntry(Session session, int id)
+        {
+            Entry e = FindEntry(id) ?? throw RepositoryError.NotFound("ID " + id);
+            Demand(session, e, Rights.Browse);
+            return e;
+        }
+
+        public Entry GetEntry(Session session, Guid guid)
+        {
+            Entry e;
+            lock (Sync) e = entries.Values.FirstOrDefault(x => x.Guid == guid);
+            if (e == null) throw RepositoryError.NotFound(guid.ToString());
+            Demand(session, e, Rights.Browse);
+            return e;
+        }
+
+        /// <summary>Finds an entry by its path of names from the root, separated by backslashes.</summary>
+        public Entry GetEntry(Session session, string path)
+        {
+            Entry e = FindPath(path) ?? throw RepositoryError.NotFound(path);
+            Demand(session, e, Rights.Browse);
+            return e;
+        }
+
+        public Entry FindPath(string path)
+        {
+            lock (Sync)
+            {
+                Entry current = Root;
+                foreach (string part in (path ?? "").Split(new[] { '\\', '/' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    current = Children(current).FirstOrDefault(c => string.Equals(c.Name, part, StringComparison.OrdinalIgnoreCase));
+                    if (current == null) return null;
+                }
+                return current;
+            }
+        }
+
+        public IList<Entry> Children(Entry folder)
+        {
+            lock (Sync) return entries.Values.Where(e => e.ParentId == folder.Id && e.Id != folder.Id).OrderBy(e => e.Name, StringComparer.OrdinalIgnoreCase).ToList();
+        }
+
+        public IList<Entry> Descendants(Entry folder)
+        {
+            var list = new List<Entry>();
+            foreach (Entry child in Children(folder))
+            {
+                list.Add(child);
+                if (child.IsFolder) list.AddRange(Descendants(child));
+            }
+            return list;
+        }
+
+        public string PathOf(Entry e)
+        {
+            lock (Sync)
+            {
+                if (e.Id == Root.Id) return "\\";
+                var names = new Stack<string>();
+                for (Entry x = e; x != null && x.Id != Root.Id; x = FindEntry(x.ParentId)) names.Push(x.Name);
+                return "\\" + string.Join("\\", names);
+            }
+        }
+
+        public string NameSuggestion(Entry folder, string name)
+        {
+            lock (Sync)
+            {
+                var taken = new HashSet<string>(Children(folder).Select(c => c.Name), StringComparer.OrdinalIgnoreCase);
+                if (!taken.Contains(name)) return name;
+                for (int i = 2; ; i++)
+                    if (!taken.Contains(name + " (" + i + ")")) return name + " (" + i + ")";
+            }
+        }
+
+        static void CheckName(string name)
+        {
+            if (string.IsNullOrWhiteSpace(name) || name.IndexOfAny(new[] { '\\', '/', '*', '?', '"', '<', '>', '|', ':' }) >= 0)
+                throw new RepositoryError(ErrorCode.InvalidName, "Invalid entry name: '" + name + "'.");
+        }
+
+        /// <summary>Creates a folder, document or shortcut under <paramref name="parent"/>.</summary>
+        public Entry Create(Session session, Entry parent, string name, EntryKind kind, bool autoRename, int volumeId = 0, int targetId = 0)
+        {
+            CheckName(name);
+            lock (Sync)
+            {
+                if (parent == null || !parent.IsFolder || FindEntry(parent.Id) == null) throw RepositoryError.NotFound("parent folder");
+                Demand(session, parent, kind == EntryKind.Folder ? Rights.CreateFolder : Rights.CreateDocument);
+                if (autoRename) name = NameSuggestion(parent, name);
+                else if (Children(parent).Any(c => string.Equals(c.Name, name, StringComparison.OrdinalIgnoreCase)))
+                    throw new RepositoryError(ErrorCode.AlreadyExists, "An entry named '" + name + "' already exists.");
+                var e = new Entry
+                {
+                    Id = nextEntryId++, Name = name, ParentId = parent.Id, Kind = kind, TargetId = targetId,
+                    OwnerName = session?.User.Name, OwnerSid = session?.User.Sid, CreatorName = session?.User.Name,
+                    VolumeId = volumeId != 0 ? volumeId : parent.VolumeId
+                };
+                entries.Add(e.Id, e);
+                Record(session, ActivityKind.CreateEntry, e);
+                return e;
+            }
+        }
+
+        public void Rename(Session session, Entry e, string name)
+        {
+            CheckName(name);
+            lock (Sync)
+            {
+                Demand(session, e, Rights.WriteMetadata);
+                if (Children(FindEntry(e.ParentId)).Any(c => c.Id != e.Id && string.Equals(c.Name, name, StringComparison.OrdinalIgnoreCase)))
+                    throw new RepositoryError(ErrorCode.AlreadyExists, "An entry named '" + name + "' already exists.");
+                e.Name = name; e.Modified = DateTime.Now;
+            }
+        }
+
+        /// <summary>Moves an entry into another folder, optionally under a new name.</summary>
+        public void Move(Session session, Entry e, Entry destination, string newName, bool autoRename)
+        {
+            lock (Sync)
+            {
+                if (destination == null || !destination.IsFolder || FindEntry(destination.Id) == null) throw RepositoryError.NotFound("destination folder");
+                if (e.Id == Root.Id) throw new RepositoryError(ErrorCode.InvalidOperation, "The root folder cannot be moved.");
+                for (Entry x = destination; x != null; x = x.Id == Root.Id ? null : FindEntry(x.ParentId))
+                    if (x.Id == e.Id) throw new RepositoryError(ErrorCode.InvalidOperation, "A folder cannot be moved into itself.");
+                Demand(session, e, Rights.Delete);
+                Demand(session, destination, e.IsFolder ? Rights.CreateFolder : Rights.CreateDocument);
+                CheckLock(session, e);
+                string name = string.IsNullOrEmpty(newName) ? e.Name : newName;
+                CheckName(name);
+                if (autoRename) name = NameSuggestion(destination, name);
+                else if (Children(destination).Any(c => c.Id != e.Id && string.Equals(c.Name, name, StringComparison.OrdinalIgnoreCase)))
+                    throw new RepositoryError(ErrorCode.AlreadyExists, "An entry named '" + name + "' already exists.");
+                string oldPath = PathOf(e);
+                int oldParent = e.ParentId;
+                e.ParentId = destination.Id; e.Name = name; e.Modified = DateTime.Now;
+                Activity a = Record(session, ActivityKind.MoveEntry, e);
+                a.ParentId = oldParent; a.DestinationParentId = destination.Id; a.Path = oldPath; a.DestinationPath = PathOf(e);
+            }
+        }
+
+        /// <summary>Copies an entry (with its contents, and a folder with its children) into a folder.</summary>
+        public Entry Copy(Session session, Entry source, Entry destination, string name, bool autoRename)
+        {
+            lock (Sync)
+            {
+                Demand(session, source, Rights.Read);
+                Entry copy = Create(session, destination, string.IsNullOrEmpty(name) ? source.Name : name, source.Kind, autoRename, source.VolumeId, source.TargetId);
+                copy.TemplateId = source.TemplateId;
+                foreach (var f in source.Fields) copy.Fields[f.Key] = new List<object>(f.Value);
+                foreach (var t in source.Tags) copy.Tags[t.Key] = t.Value;
+                copy.ElectronicFile = source.ElectronicFile == null ? null : (byte[])source.ElectronicFile.Clone();
+                copy.Extension = source.Extension; copy.MimeType = source.MimeType;
+                foreach (Page p in source.Pages)
+                    copy.Pages.Add(new Page { Id = NextId(), Image = p.Image, ImageExtension = p.ImageExtension, Width = p.Width, Height = p.Height, Text = p.Text });
+                if (source.IsFolder)
+                    foreach (Entry child in Children(source)) Copy(session, child, copy, child.Name, false);
+                Record(session, ActivityKind.CopyEntry, copy).ParentId = source.Id;
+                return copy;
+            }
+        }
+
+        /// <summary>Deletes an entry, a folder with all its children, and the shortcuts to them.</summary>
+        public void Delete(Session session, Entry e)
+        {
+            lock (Sync)
+            {
+                if (FindEntry(e.Id) == null) throw RepositoryError.NotFound("ID " + e.Id);
+                if (e.Id == Root.Id) throw new RepositoryError(ErrorCode.InvalidOperation, "The root folder cannot be deleted.");
+                Demand(session, e, Rights.Delete);
+                CheckLock(session, e);
+                var doomed = new List<Entry> { e };
+                if (e.IsFolder) doomed.AddRange(Descendants(e));
+                var ids = new HashSet<int>(doomed.Select(d => d.Id));
+                doomed.AddRange(entries.Values.Where(x => x.IsShortcut && ids.Contains(x.TargetId) && !ids.Contains(x.Id)));
+                string path = PathOf(e);
+                foreach (Entry d in doomed) entries.Remove(d.Id);
+                Links.RemoveAll(l => ids.Contains(l.SourceId) || ids.Contains(l.TargetId));
+                Activity a = Record(session, ActivityKind.DeleteEntry, e);
+                a.Path = path;
+            }
+        }
+
+        public void Lock(Session session, Entry e)
+        {
+            lock (Sync)
+            {
+                CheckLock(session, e);
+                e.LockedBySession = session?.Id ?? 0;
+            }
+        }
+
+        public void Unlock(Session session, Entry e)
+        {
+            lock (Sync) if (e.LockedBySession == (session?.Id ?? 0)) e.LockedBySession = 0;
+        }
+
+        void CheckLock(Session session, Entry e)
+        {
+            if (e.LockedBySession != 0 && e.LockedBySession != (session?.Id ?? 0))
+                throw new RepositoryError(ErrorCode.EntryLocked, "The entry is locked by another session.");
+        }
+
+        // ---- metadata
+
+        public Field GetField(string name) { lock (Sync) return Fields.FirstOrDefault(f => string.Equals(f.Name, name, StringComparison.OrdinalIgnoreCase)) ?? throw new RepositoryError(ErrorCode.FieldNotFound, "Field not found: " + name); }
+        public Field GetField(int id) { lock (Sync) return Fields.FirstOrDefault(f => f.Id == id) ?? throw new RepositoryError(ErrorCode.FieldNotFound, "Field not found: " + id); }
+        public Template GetTemplate(string name) { lock (Sync) return Templates.FirstOrDefault(t => string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase)) ?? throw new RepositoryError(ErrorCode.TemplateNotFound, "Template not found: " + name); }
+        public Template GetTemplate(int id) { lock (Sync) return Templates.FirstOrDefault(t => t.Id == id) ?? throw new RepositoryError(ErrorCode.TemplateNotFound, "Template not found: " + id); }
+        public Tag GetTag(string name) { lock (Sync) return Tags.FirstOrDefault(t => string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase)) ?? throw new RepositoryError(ErrorCode.EntryNotFound, "Tag not found: " + name); }
+        public Tag GetTag(int id) { lock (Sync) return Tags.FirstOrDefault(t => t.Id == id) ?? throw new RepositoryError(ErrorCode.EntryNotFound, "Tag not found: " + id); }
+        public Volume GetVolume(string name) { lock (Sync) return Volumes.FirstOrDefault(v => string.Equals(v.Name, name, StringComparison.OrdinalIgnoreCase)) ?? throw new RepositoryError(ErrorCode.VolumeNotFound, "Volume not found: " + name); }
+        public Volume GetVolume(int id) { lock (Sync) return Volumes.FirstOrDefault(v => v.Id == id) ?? throw new RepositoryError(ErrorCode.VolumeNotFound, "Volume not found: " + id); }
+
+        public Field AddField(string name, int type)
+        {
+            lock (Sync)
+            {
+                if (Fields.Any(f => string.Equals(f.Name, name, StringComparison.OrdinalIgnoreCase))) throw new RepositoryError(ErrorCode.AlreadyExists, "Field already exists: " + name);
+                var f = new Field { Id = NextId(), Name = name, Type = type };
+                Fields.Add(f);
+                return f;
+            }
+        }
+
+        public Template AddTemplate(string name, params string[] fieldNames)
+        {
+            lock (Sync)
+            {
+                if (Templates.Any(t => string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase))) throw new RepositoryError(ErrorCode.AlreadyExists, "Template already exists: " + name);
+                var t = new Template { Id = NextId(), Name = name };
+                t.FieldIds.AddRange(fieldNames.Select(n => GetField(n).Id));
+                Templates.Add(t);
+                return t;
+            }
+        }
+
+        public Tag AddTag(string name, bool secure)
+        {
+            lock (Sync)
+            {
+                var t = new Tag { Id = NextId(), Name = name, IsSecure = secure };
+                Tags.Add(t);
+                return t;
+            }
+        }
+
+        public Volume AddVolume(string name)
+        {
+            lock (Sync)
+            {
+                var v = new Volume { Id = NextId(), Name = name };
+                Volumes.Add(v);
+                return v;
+            }
+        }
+
+        /// <summary>Assigns a template (0: none); fields that the new template lacks are dropped.</summary>
+        public void SetTemplate(Session session, Entry e, int templateId)
+        {
+            lock (Sync)
+            {
+                Demand(session, e, Rights.WriteMetadata);
+                if (templateId != 0) GetTemplate(templateId);
+                e.TemplateId = templateId;
+                var keep = new HashSet<string>(templateId == 0 ? new string[0] : GetTemplate(templateId).FieldIds.Select(id => GetField(id).Name), StringComparer.OrdinalIgnoreCase);
+                foreach (string k in e.Fields.Keys.ToList())
+                    if (!keep.Contains(k)) e.Fields.Remove(k);
+                e.Modified = DateTime.Now;
+                Record(session, ActivityKind.AssignTemplate, e);
+            }
+        }
+
+        /// <summary>Sets the values of a field after checking them against the field's type and size.</summary>
+        public void SetField(Session session, Entry e, string fieldName, IEnumerable<object> values)
+        {
+            lock (Sync)
+            {
+                Demand(session, e, Rights.WriteMetadata);
+                Field f = GetField(fieldName);
+                var list = (values ?? new object[0]).Where(v => v != null && !(v is string s && s.Length == 0)).Select(v => Convert(f, v)).ToList();
+                if (list.Count > 1 && !f.MultiValued) throw new RepositoryError(ErrorCode.BadFieldValue, "Field '" + f.Name + "' holds one value.");
+                if (list.Count == 0) e.Fields.Remove(f.Name); else e.Fields[f.Name] = list;
+                e.Modified = DateTime.Now;
+                Record(session, ActivityKind.SetFieldValue, e);
+            }
+        }
+
+        static object Convert(Field f, object v)
+        {
+            try
+            {
+                var ci = System.Globalization.CultureInfo.InvariantCulture;
+                switch (f.Type)
+                {
+                    case 3: return System.Convert.ToDecimal(v, ci);
+                    case 4: return System.Convert.ToInt32(v, ci);
+                    case 5: return System.Convert.ToInt16(v, ci);
+                    case 6: case 7: case 8: return v is DateTime d ? d : DateTime.Parse(v.ToString(), ci);
+                    case 9: return v;
+                    default:
+                        string s = System.Convert.ToString(v, ci);
+                        if (f.Size > 0 && s.Length > f.Size) throw new RepositoryError(ErrorCode.BadFieldValue, "Value too long for field '" + f.Name + "'.");
+                        if (f.Type == 2 && f.Choices.Count > 0 && !f.Choices.Contains(s)) throw new RepositoryError(ErrorCode.BadFieldValue, "'" + s + "' is not in the list of field '" + f.Name + "'.");
+                        return s;
+                }
+            }
+            catch (FormatException)
+            {
+                throw new RepositoryError(ErrorCode.BadFieldValue, "Invalid value '" + v + "' for field '" + f.Name + "'.");
+            }
+            catch (OverflowException)
+            {
+                throw new RepositoryError(ErrorCode.BadFieldValue, "Invalid value '" + v + "' for field '" + f.Name + "'.");
+            }
+        }
+
+        // ---- security
+
+        /// <summary>The rights a session has on an entry: administrators have all; others the union of what the entry's and
+        /// its inherited entries' access entries allow their user and groups, less what they deny. With no access entries
+        /// on the path, everyone has all rights.</summary>
+        public Rights EffectiveRights(Session session, Entry e)
+        {
+            if (session == null || session.User.IsAdministrator) return Rights.All;
+            lock (Sync)
+            {
+                var sids = new HashSet<string>(GroupsOf(session.User).Select(g => g.Sid)) { session.User.Sid };
+                Rights allow = Rights.None, deny = Rights.None;
+                bool any = false;
+                for (Entry x = e; x != null; x = x.Id == Root.Id || !x.InheritsRights ? null : FindEntry(x.ParentId))
+                {
+                    foreach (Ace ace in x.Acl)
+                    {
+                        any = true;
+                        if (!sids.Contains(ace.TrusteeSid)) continue;
+                        allow |= ace.Allow; deny |= ace.Deny;
+                    }
+                }
+                return any ? allow & ~deny : Rights.All;
+            }
+        }
+
+        public void Demand(Session session, Entry e, Rights rights)
+        {
+            session?.Check();
+            if ((EffectiveRights(session, e) & rights) != rights)
+                throw new RepositoryError(ErrorCode.AccessDenied, "Access denied.");
+        }
+
+        public bool HasPrivilege(Session session, string privilege) =>
+            session.User.IsAdministrator || session.User.Privileges.Contains(privilege) || GroupsOf(session.User).Any(g => g.Privileges.Contains(privilege));
+
+        // ---- activities and notifications
+
+        public Activity Record(Session session, ActivityKind kind, Entry e)
+        {
+            lock (Sync)
+            {
+                var a = new Activity
+                {
+                    Sequence = nextSequence++, Kind = kind, EntryId = e.Id, EntryGuid = e.Guid, EntryKind = e.Kind, ParentId = e.ParentId,
+                    Path = PathOf(e), UserName = session?.User.Name, UserSid = session?.User.Sid, SessionId = session?.Id ?? 0
+                };
+                journal.Add(a);
+                Monitor.PulseAll(Sync);
+                return a;
+            }
+        }
+
+        public long LastSequence { get { lock (Sync) return nextSequence - 1; } }
+
+        /// <summary>The activities after <paramref name="sequence"/>, oldest first.</summary>
+        public IList<Activity> ActivitiesAfter(long sequence) { lock (Sync) return journal.Where(a => a.Sequence > sequence).ToList(); }
+
+        public IList<Activity> ActivitiesOf(int entryId) { lock (Sync) return journal.Where(a => a.EntryId == entryId).ToList(); }
+
+        /// <summary>Waits up to <paramref name="timeout"/> for the first activity after <paramref name="sequence"/> that <paramref name="match"/> accepts.</summary>
+        public Activity WaitForActivity(long sequence, Func<Activity, bool> match, TimeSpan timeout)
+        {
+            DateTime end = DateTime.UtcNow + timeout;
+            lock (Sync)
+            {
+                while (true)
+                {
+                    Activity a = journal.FirstOrDefault(x => x.Sequence > sequence && match(x));
+                    if (a != null) return a;
+                    TimeSpan left = end - DateTime.UtcNow;
+                    if (left <= TimeSpan.Zero || !Monitor.Wait(Sync, left)) return journal.FirstOrDefault(x => x.Sequence > sequence && match(x));
+                }
+            }
+        }
+
+        // ---- search
+
+        /// <summary>Runs a search command of the repository's search syntax (see <see cref="SearchCommand"/>).</summary>
+        public IList<Entry> Search(Session session, string command, bool includeShortcuts = true)
+        {
+            var predicate = SearchCommand.Parse(command, this);
+            lock (Sync)
+                return entries.Values.Where(e => e.Id != Root.Id && (includeShortcuts || !e.IsShortcut) && (EffectiveRights(session, e) & Rights.Browse) != 0 && predicate(e))
+                    .OrderBy(e => e.Id).ToList();
+        }
+    }
+}
