@@ -7,13 +7,15 @@ namespace Obnevio.RepositoryServer
 {
     public enum EntryKind { Document = -2, Shortcut = -1, Folder = 0 }
 
-    /// <summary>Access rights on entries, as bits.</summary>
+    /// <summary>Access rights on entries, as bits (the numbers of the client libraries' access rights).</summary>
     [Flags]
     public enum Rights
     {
-        None = 0, Browse = 1, Read = 2, WriteContent = 4, WriteMetadata = 8, Delete = 16, Annotate = 32,
-        SeeAnnotations = 64, CreateDocument = 128, CreateFolder = 256, ReadEntryAccess = 512, WriteEntryAccess = 1024,
-        WriteOwner = 2048, All = 4095
+        None = 0, Browse = 1, Read = 2, WriteContent = 4, AddPage = 8, Rename = 16, RemovePage = 32, Annotate = 128,
+        SeeAnnotations = 512, WriteMetadata = 2048, CreateFolder = 4096, CreateDocument = 8192, Delete = 65536,
+        ReadEntryAccess = 131072, WriteEntryAccess = 262144, WriteOwner = 524288,
+        All = Browse | Read | WriteContent | AddPage | Rename | RemovePage | Annotate | SeeAnnotations | WriteMetadata | CreateFolder
+            | CreateDocument | Delete | ReadEntryAccess | WriteEntryAccess | WriteOwner
     }
 
     public sealed class Ace

@@ -20,7 +20,7 @@ namespace Obnevio.RepositoryServer
         public string ApplicationName { get; set; }
         public bool IsTerminated { get; private set; }
         public void Terminate() { IsTerminated = true; Repository.EndSession(this); }
-        internal void Check() { if (IsTerminated) throw new RepositoryError(ErrorCode.InvalidSession, "The session has ended."); }
+        internal void Check() { if (IsTerminated) throw new RepositoryError(ErrorCodes.InvalidSession, "The session has ended."); }
     }
 
     public sealed class Repository
@@ -68,7 +68,7 @@ namespace Obnevio.RepositoryServer
             {
                 Trustee user = Trustees.FirstOrDefault(t => t.IsUser && string.Equals(t.Name, userName, StringComparison.OrdinalIgnoreCase));
                 if (user == null || user.Disabled || user.Password != (password ?? ""))
-                    throw new RepositoryError(ErrorCode.BadAuth, "Invalid user name or password.");
+                    throw new RepositoryError(ErrorCodes.BadAuth, "Invalid user name or password.");
                 var session = new Session(this, user, applicationName);
                 sessions.Add(session);
                 return session;
@@ -90,7 +90,7 @@ namespace Obnevio.RepositoryServer
         {
             lock (Sync)
             {
-                if (FindTrustee(name) != null) throw new RepositoryError(ErrorCode.AlreadyExists, "Trustee already exists: " + name);
+                if (FindTrustee(name) != null) throw new RepositoryError(ErrorCodes.AlreadyExists, "Trustee already exists: " + name);
                 var t = new Trustee { Name = name, Sid = NewSid(), IsUser = true, Password = password ?? "" };
                 Trustees.Add(t);
                 return t;
@@ -101,7 +101,7 @@ namespace Obnevio.RepositoryServer
         {
             lock (Sync)
             {
-                if (FindTrustee(name) != null) throw new RepositoryError(ErrorCode.AlreadyExists, "Trustee already exists: " + name);
+                if (FindTrustee(name) != null) throw new RepositoryError(ErrorCodes.AlreadyExists, "Trustee already exists: " + name);
                 var t = new Trustee { Name = name, Sid = NewSid(), IsUser = false };
                 Trustees.Add(t);
                 return t;
@@ -115,7 +115,7 @@ namespace Obnevio.RepositoryServer
         }
 
         public Trustee GetTrustee(string nameOrSid) =>
-            FindTrustee(nameOrSid) ?? throw new RepositoryError(ErrorCode.TrusteeNotFound, "Trustee not found: " + nameOrSid);
+            FindTrustee(nameOrSid) ?? throw new RepositoryError(ErrorCodes.TrusteeNotFound, "Trustee not found: " + nameOrSid);
 
         public IEnumerable<Trustee> GroupsOf(Trustee user)
         {
@@ -206,7 +206,7 @@ namespace Obnevio.RepositoryServer
         static void CheckName(string name)
         {
             if (string.IsNullOrWhiteSpace(name) || name.IndexOfAny(new[] { '\\', '/', '*', '?', '"', '<', '>', '|', ':' }) >= 0)
-                throw new RepositoryError(ErrorCode.InvalidName, "Invalid entry name: '" + name + "'.");
+                throw new RepositoryError(ErrorCodes.InvalidName, "Invalid entry name: '" + name + "'.");
         }
 
         /// <summary>Creates a folder, document or shortcut under <paramref name="parent"/>.</summary>
@@ -219,7 +219,7 @@ namespace Obnevio.RepositoryServer
                 Demand(session, parent, kind == EntryKind.Folder ? Rights.CreateFolder : Rights.CreateDocument);
                 if (autoRename) name = NameSuggestion(parent, name);
                 else if (Children(parent).Any(c => string.Equals(c.Name, name, StringComparison.OrdinalIgnoreCase)))
-                    throw new RepositoryError(ErrorCode.AlreadyExists, "An entry named '" + name + "' already exists.");
+                    throw new RepositoryError(ErrorCodes.AlreadyExists, "An entry named '" + name + "' already exists.");
                 var e = new Entry
                 {
                     Id = nextEntryId++, Name = name, ParentId = parent.Id, Kind = kind, TargetId = targetId,
@@ -239,7 +239,7 @@ namespace Obnevio.RepositoryServer
             {
                 Demand(session, e, Rights.WriteMetadata);
                 if (Children(FindEntry(e.ParentId)).Any(c => c.Id != e.Id && string.Equals(c.Name, name, StringComparison.OrdinalIgnoreCase)))
-                    throw new RepositoryError(ErrorCode.AlreadyExists, "An entry named '" + name + "' already exists.");
+                    throw new RepositoryError(ErrorCodes.AlreadyExists, "An entry named '" + name + "' already exists.");
                 e.Name = name; e.Modified = DateTime.Now;
             }
         }
@@ -250,9 +250,9 @@ namespace Obnevio.RepositoryServer
             lock (Sync)
             {
                 if (destination == null || !destination.IsFolder || FindEntry(destination.Id) == null) throw RepositoryError.NotFound("destination folder");
-                if (e.Id == Root.Id) throw new RepositoryError(ErrorCode.InvalidOperation, "The root folder cannot be moved.");
+                if (e.Id == Root.Id) throw new RepositoryError(ErrorCodes.InvalidOperation, "The root folder cannot be moved.");
                 for (Entry x = destination; x != null; x = x.Id == Root.Id ? null : FindEntry(x.ParentId))
-                    if (x.Id == e.Id) throw new RepositoryError(ErrorCode.InvalidOperation, "A folder cannot be moved into itself.");
+                    if (x.Id == e.Id) throw new RepositoryError(ErrorCodes.InvalidOperation, "A folder cannot be moved into itself.");
                 Demand(session, e, Rights.Delete);
                 Demand(session, destination, e.IsFolder ? Rights.CreateFolder : Rights.CreateDocument);
                 CheckLock(session, e);
@@ -260,7 +260,7 @@ namespace Obnevio.RepositoryServer
                 CheckName(name);
                 if (autoRename) name = NameSuggestion(destination, name);
                 else if (Children(destination).Any(c => c.Id != e.Id && string.Equals(c.Name, name, StringComparison.OrdinalIgnoreCase)))
-                    throw new RepositoryError(ErrorCode.AlreadyExists, "An entry named '" + name + "' already exists.");
+                    throw new RepositoryError(ErrorCodes.AlreadyExists, "An entry named '" + name + "' already exists.");
                 string oldPath = PathOf(e);
                 int oldParent = e.ParentId;
                 e.ParentId = destination.Id; e.Name = name; e.Modified = DateTime.Now;
@@ -296,7 +296,7 @@ namespace Obnevio.RepositoryServer
             lock (Sync)
             {
                 if (FindEntry(e.Id) == null) throw RepositoryError.NotFound("ID " + e.Id);
-                if (e.Id == Root.Id) throw new RepositoryError(ErrorCode.InvalidOperation, "The root folder cannot be deleted.");
+                if (e.Id == Root.Id) throw new RepositoryError(ErrorCodes.InvalidOperation, "The root folder cannot be deleted.");
                 Demand(session, e, Rights.Delete);
                 CheckLock(session, e);
                 var doomed = new List<Entry> { e };
@@ -328,25 +328,25 @@ namespace Obnevio.RepositoryServer
         void CheckLock(Session session, Entry e)
         {
             if (e.LockedBySession != 0 && e.LockedBySession != (session?.Id ?? 0))
-                throw new RepositoryError(ErrorCode.EntryLocked, "The entry is locked by another session.");
+                throw new RepositoryError(ErrorCodes.EntryLocked, "The entry is locked by another session.");
         }
 
         // ---- metadata
 
-        public Field GetField(string name) { lock (Sync) return Fields.FirstOrDefault(f => string.Equals(f.Name, name, StringComparison.OrdinalIgnoreCase)) ?? throw new RepositoryError(ErrorCode.FieldNotFound, "Field not found: " + name); }
-        public Field GetField(int id) { lock (Sync) return Fields.FirstOrDefault(f => f.Id == id) ?? throw new RepositoryError(ErrorCode.FieldNotFound, "Field not found: " + id); }
-        public Template GetTemplate(string name) { lock (Sync) return Templates.FirstOrDefault(t => string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase)) ?? throw new RepositoryError(ErrorCode.TemplateNotFound, "Template not found: " + name); }
-        public Template GetTemplate(int id) { lock (Sync) return Templates.FirstOrDefault(t => t.Id == id) ?? throw new RepositoryError(ErrorCode.TemplateNotFound, "Template not found: " + id); }
-        public Tag GetTag(string name) { lock (Sync) return Tags.FirstOrDefault(t => string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase)) ?? throw new RepositoryError(ErrorCode.EntryNotFound, "Tag not found: " + name); }
-        public Tag GetTag(int id) { lock (Sync) return Tags.FirstOrDefault(t => t.Id == id) ?? throw new RepositoryError(ErrorCode.EntryNotFound, "Tag not found: " + id); }
-        public Volume GetVolume(string name) { lock (Sync) return Volumes.FirstOrDefault(v => string.Equals(v.Name, name, StringComparison.OrdinalIgnoreCase)) ?? throw new RepositoryError(ErrorCode.VolumeNotFound, "Volume not found: " + name); }
-        public Volume GetVolume(int id) { lock (Sync) return Volumes.FirstOrDefault(v => v.Id == id) ?? throw new RepositoryError(ErrorCode.VolumeNotFound, "Volume not found: " + id); }
+        public Field GetField(string name) { lock (Sync) return Fields.FirstOrDefault(f => string.Equals(f.Name, name, StringComparison.OrdinalIgnoreCase)) ?? throw new RepositoryError(ErrorCodes.FieldNotFound, "Field not found: " + name); }
+        public Field GetField(int id) { lock (Sync) return Fields.FirstOrDefault(f => f.Id == id) ?? throw new RepositoryError(ErrorCodes.FieldNotFound, "Field not found: " + id); }
+        public Template GetTemplate(string name) { lock (Sync) return Templates.FirstOrDefault(t => string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase)) ?? throw new RepositoryError(ErrorCodes.TemplateNotFound, "Template not found: " + name); }
+        public Template GetTemplate(int id) { lock (Sync) return Templates.FirstOrDefault(t => t.Id == id) ?? throw new RepositoryError(ErrorCodes.TemplateNotFound, "Template not found: " + id); }
+        public Tag GetTag(string name) { lock (Sync) return Tags.FirstOrDefault(t => string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase)) ?? throw new RepositoryError(ErrorCodes.EntryNotFound, "Tag not found: " + name); }
+        public Tag GetTag(int id) { lock (Sync) return Tags.FirstOrDefault(t => t.Id == id) ?? throw new RepositoryError(ErrorCodes.EntryNotFound, "Tag not found: " + id); }
+        public Volume GetVolume(string name) { lock (Sync) return Volumes.FirstOrDefault(v => string.Equals(v.Name, name, StringComparison.OrdinalIgnoreCase)) ?? throw new RepositoryError(ErrorCodes.VolumeNotFound, "Volume not found: " + name); }
+        public Volume GetVolume(int id) { lock (Sync) return Volumes.FirstOrDefault(v => v.Id == id) ?? throw new RepositoryError(ErrorCodes.VolumeNotFound, "Volume not found: " + id); }
 
         public Field AddField(string name, int type)
         {
             lock (Sync)
             {
-                if (Fields.Any(f => string.Equals(f.Name, name, StringComparison.OrdinalIgnoreCase))) throw new RepositoryError(ErrorCode.AlreadyExists, "Field already exists: " + name);
+                if (Fields.Any(f => string.Equals(f.Name, name, StringComparison.OrdinalIgnoreCase))) throw new RepositoryError(ErrorCodes.AlreadyExists, "Field already exists: " + name);
                 var f = new Field { Id = NextId(), Name = name, Type = type };
                 Fields.Add(f);
                 return f;
@@ -357,7 +357,7 @@ namespace Obnevio.RepositoryServer
         {
             lock (Sync)
             {
-                if (Templates.Any(t => string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase))) throw new RepositoryError(ErrorCode.AlreadyExists, "Template already exists: " + name);
+                if (Templates.Any(t => string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase))) throw new RepositoryError(ErrorCodes.AlreadyExists, "Template already exists: " + name);
                 var t = new Template { Id = NextId(), Name = name };
                 t.FieldIds.AddRange(fieldNames.Select(n => GetField(n).Id));
                 Templates.Add(t);
@@ -409,7 +409,7 @@ namespace Obnevio.RepositoryServer
                 Demand(session, e, Rights.WriteMetadata);
                 Field f = GetField(fieldName);
                 var list = (values ?? new object[0]).Where(v => v != null && !(v is string s && s.Length == 0)).Select(v => Convert(f, v)).ToList();
-                if (list.Count > 1 && !f.MultiValued) throw new RepositoryError(ErrorCode.BadFieldValue, "Field '" + f.Name + "' holds one value.");
+                if (list.Count > 1 && !f.MultiValued) throw new RepositoryError(ErrorCodes.BadFieldValue, "Field '" + f.Name + "' holds one value.");
                 if (list.Count == 0) e.Fields.Remove(f.Name); else e.Fields[f.Name] = list;
                 e.Modified = DateTime.Now;
                 Record(session, ActivityKind.SetFieldValue, e);
@@ -430,18 +430,18 @@ namespace Obnevio.RepositoryServer
                     case 9: return v;
                     default:
                         string s = System.Convert.ToString(v, ci);
-                        if (f.Size > 0 && s.Length > f.Size) throw new RepositoryError(ErrorCode.BadFieldValue, "Value too long for field '" + f.Name + "'.");
-                        if (f.Type == 2 && f.Choices.Count > 0 && !f.Choices.Contains(s)) throw new RepositoryError(ErrorCode.BadFieldValue, "'" + s + "' is not in the list of field '" + f.Name + "'.");
+                        if (f.Size > 0 && s.Length > f.Size) throw new RepositoryError(ErrorCodes.BadFieldValue, "Value too long for field '" + f.Name + "'.");
+                        if (f.Type == 2 && f.Choices.Count > 0 && !f.Choices.Contains(s)) throw new RepositoryError(ErrorCodes.BadFieldValue, "'" + s + "' is not in the list of field '" + f.Name + "'.");
                         return s;
                 }
             }
             catch (FormatException)
             {
-                throw new RepositoryError(ErrorCode.BadFieldValue, "Invalid value '" + v + "' for field '" + f.Name + "'.");
+                throw new RepositoryError(ErrorCodes.BadFieldValue, "Invalid value '" + v + "' for field '" + f.Name + "'.");
             }
             catch (OverflowException)
             {
-                throw new RepositoryError(ErrorCode.BadFieldValue, "Invalid value '" + v + "' for field '" + f.Name + "'.");
+                throw new RepositoryError(ErrorCodes.BadFieldValue, "Invalid value '" + v + "' for field '" + f.Name + "'.");
             }
         }
 
@@ -475,7 +475,7 @@ namespace Obnevio.RepositoryServer
         {
             session?.Check();
             if ((EffectiveRights(session, e) & rights) != rights)
-                throw new RepositoryError(ErrorCode.AccessDenied, "Access denied.");
+                throw new RepositoryError(ErrorCodes.AccessDenied, "Access denied.");
         }
 
         public bool HasPrivilege(Session session, string privilege) =>

@@ -31,7 +31,7 @@ namespace Obnevio.RepositoryServer
             public Parser(string s, Repository repository) { this.s = s; this.repository = repository; }
             public bool AtEnd => i >= s.Length;
             public void SkipSpace() { while (i < s.Length && char.IsWhiteSpace(s[i])) i++; }
-            public RepositoryError Error() => new RepositoryError(ErrorCode.InvalidOperation, "Invalid search syntax at position " + i + ": " + s);
+            public RepositoryError Error() => new RepositoryError(ErrorCodes.InvalidOperation, "Invalid search syntax at position " + i + ": " + s);
 
             public Func<Entry, bool> Or()
             {
@@ -176,7 +176,7 @@ namespace Obnevio.RepositoryServer
                         }
                         Entry folder = repository.FindPath(value) ?? throw RepositoryError.NotFound(value);
                         return e => subfolders ? IsUnder(e, folder) : e.ParentId == folder.Id;
-                    default: throw new RepositoryError(ErrorCode.InvalidOperation, "Unknown search term LF:" + key);
+                    default: throw new RepositoryError(ErrorCodes.InvalidOperation, "Unknown search term LF:" + key);
                 }
             }
 

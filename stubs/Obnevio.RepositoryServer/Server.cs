@@ -10,7 +10,7 @@ using System.Net.NetworkInformation;
 namespace Obnevio.RepositoryServer
 {
     /// <summary>Error codes of the server, the numbers of the product's <c>CrErrorEnum</c>.</summary>
-    public static class ErrorCode
+    public static class ErrorCodes
     {
         public const int InvalidOperation = 9000, EntryNotFound = 9001, AlreadyExists = 9002, VolumeNotFound = 9006,
             BadAuth = 9010, TrusteeNotFound = 9012, AccessDenied = 9013, EntryLocked = 9014, TemplateNotFound = 9015,
@@ -18,13 +18,13 @@ namespace Obnevio.RepositoryServer
             PageNotFound = 9021, InvalidSession = 9037, ServerNotFound = 9044;
     }
 
-    /// <summary>An error reported by the server, with its code.</summary>
+    /// <summary>An error reported by the server, with its code; as a COM error its HRESULT is 0xC0040000 + code.</summary>
     [Serializable]
-    public class RepositoryError : Exception
+    public class RepositoryError : System.Runtime.InteropServices.COMException
     {
-        public RepositoryError(int code, string message) : base(message) { Code = code; }
+        public RepositoryError(int code, string message) : base(message, unchecked((int)0xC0040000) + code) { Code = code; }
         public int Code { get; }
-        internal static RepositoryError NotFound(string what) => new RepositoryError(ErrorCode.EntryNotFound, "Entry not found: " + what);
+        internal static RepositoryError NotFound(string what) => new RepositoryError(ErrorCodes.EntryNotFound, "Entry not found: " + what);
     }
 
     /// <summary>The repository server of this machine.</summary>
@@ -48,7 +48,7 @@ namespace Obnevio.RepositoryServer
         public static Server Open(string name)
         {
             if (!IsThisMachine(name))
-                throw new RepositoryError(ErrorCode.ServerNotFound, "Could not connect to the repository server '" + name + "'.");
+                throw new RepositoryError(ErrorCodes.ServerNotFound, "Could not connect to the repository server '" + name + "'.");
             return local;
         }
 
@@ -84,7 +84,7 @@ namespace Obnevio.RepositoryServer
                 if (name != null && repositories.TryGetValue(name, out Repository repository))
                     return repository;
             }
-            throw new RepositoryError(ErrorCode.RepositoryNotFound, "Repository not found: " + name);
+            throw new RepositoryError(ErrorCodes.RepositoryNotFound, "Repository not found: " + name);
         }
 
         /// <summary>Creates a repository with an administrator account (the set-up a repository administrator does).</summary>
@@ -93,7 +93,7 @@ namespace Obnevio.RepositoryServer
             lock (repositories)
             {
                 if (repositories.ContainsKey(name))
-                    throw new RepositoryError(ErrorCode.AlreadyExists, "Repository already exists: " + name);
+                    throw new RepositoryError(ErrorCodes.AlreadyExists, "Repository already exists: " + name);
                 var repository = new Repository(this, name, adminName, adminPassword);
                 repositories.Add(name, repository);
                 return repository;

@@ -1,0 +1,405 @@
+// Stands in for the trustee, stamp, certificate, signature, briefcase, business-process and journal objects of the
+// server-object library (LFSO80Lib..LFSO90Lib).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using System.Xml.Linq;
+using Obnevio.RepositoryServer;
+
+#if LFSO80
+namespace LFSO80Lib
+#elif LFSO81
+namespace LFSO81Lib
+#elif LFSO82
+namespace LFSO82Lib
+#elif LFSO83
+namespace LFSO83Lib
+#else
+namespace LFSO90Lib
+#endif
+{
+    /// <summary>A user, group or directory account known to the repository.</summary>
+    public class ILFSecurableTrustee : ILFObject
+    {
+        internal Trustee trustee;
+        internal ILFSecurableTrustee(Trustee t) { trustee = t; }
+        public string Name => trustee.Name;
+        public string SID => trustee.Sid;
+        public bool IsUser => trustee.IsUser;
+        public bool ReadOnlyAccess { get => trustee.ReadOnly; set => trustee.ReadOnly = value; }
+        public Trustee_Type TrusteeType => default(Trustee_Type);
+        public int AttributeCount => trustee.Attributes.Count;
+        public string get_AttributeName(int index) => trustee.Attributes.Keys.ElementAt(index - 1);
+        public string get_Attribute(string name) => trustee.Attributes.TryGetValue(name, out string v) ? v : throw new RepositoryError(ErrorCodes.FieldNotFound, "No attribute " + name);
+        public void set_Attribute(string name, string value) => trustee.Attributes[name] = value;
+        public bool get_HasAttribute(string name) => trustee.Attributes.ContainsKey(name);
+        public void RemoveAttribute(string name) => trustee.Attributes.Remove(name);
+        public int TagCount => trustee.Tags.Count;
+        public LFTag get_Tag(int index) => In(new LFTag(Repo.GetTag(trustee.Tags.ElementAt(index - 1))));
+        public void AddTag(object tag) => trustee.Tags.Add(((ILFTag)tag).tag.Id);
+        public void RemoveTag(object tag) => trustee.Tags.Remove(((ILFTag)tag).tag.Id);
+        public object GetGroupNames() => Repo.GroupsOf(trustee).Select(g => g.Name).ToArray();
+        public void Update() { }
+    }
+
+    public class ILFUser : ILFSecurableTrustee
+    {
+        internal ILFUser(Trustee t) : base(t) { }
+        public bool Disabled { get => trustee.Disabled; set => trustee.Disabled = value; }
+        public void set_AccountPassword(string oldPassword, string newPassword)
+        {
+            if ((trustee.Password ?? "") != (oldPassword ?? "") && !(session?.User.IsAdministrator ?? false))
+                throw new RepositoryError(ErrorCodes.BadAuth, "The old password is wrong.");
+            trustee.Password = newPassword ?? "";
+        }
+    }
+    public class LFUser : ILFUser { internal LFUser(Trustee t) : base(t) { } }
+
+    public class ILFGroup : ILFSecurableTrustee
+    {
+        internal ILFGroup(Trustee t) : base(t) { }
+        public int Count => trustee.Members.Count;
+        public ILFLinkedDomainAccountCollection LinkedDomainAccounts => In(new ILFLinkedDomainAccountCollection(trustee));
+        public ILFLinkedDomainAccountObjectCollection LinkedDomainAccountsEx => In(new ILFLinkedDomainAccountObjectCollection(trustee));
+    }
+    public class LFGroup : ILFGroup { internal LFGroup(Trustee t) : base(t) { } }
+    public class ILFDomainAccount : ILFSecurableTrustee { internal ILFDomainAccount(Trustee t) : base(t) { } }
+    public class ILFLDAPAccount : ILFSecurableTrustee { internal ILFLDAPAccount(Trustee t) : base(t) { } }
+
+    public class ILFLinkedDomainAccountCollection : ILFObject, IEnumerable
+    {
+        internal readonly Trustee group;
+        internal ILFLinkedDomainAccountCollection(Trustee group) { this.group = group; }
+        public int Count => group.Members.Count;
+        public string this[int index] => group.Members[index - 1];
+        public void Add(string name) => group.Members.Add(name);
+        public void Remove(string name) => group.Members.Remove(name);
+        public IEnumerator GetEnumerator() => group.Members.ToList().GetEnumerator();
+    }
+    public class ILFLinkedDomainAccountObjectCollection : ILFLinkedDomainAccountCollection { internal ILFLinkedDomainAccountObjectCollection(Trustee g) : base(g) { } }
+    public class ILFGroupNameCollection : ILFCollection { internal ILFGroupNameCollection(IEnumerable<object> names) : base(names) { } }
+
+    /// <summary>The directory accounts that the repository secures: none are linked to this repository.</summary>
+    public class ILFSecuredDomainAccountCollection : ILFCollection { }
+    public class ILFSecuredLDAPAccountCollection : ILFCollection { }
+
+    public class ILFCommonStamp : ILFObject
+    {
+        internal Stamp stamp = new Stamp();
+        public int ID => stamp.Id;
+        public string Name { get => stamp.Name; set => stamp.Name = value; }
+        public object Data { get => stamp.Image; set => stamp.Image = value as byte[]; }
+        public object Data1 { get => stamp.Image; set => stamp.Image = value as byte[]; }
+        public void Create(object database, bool personal = false)
+        {
+            session = session ?? ((ILFObject)database).session;
+            stamp.Id = Repo.NextId();
+            if (personal) stamp.OwnerSid = session.User.Sid;
+            Repo.Stamps.Add(stamp);
+        }
+        public void Update() { }
+    }
+    public class LFCommonStamp : ILFCommonStamp { }
+    public class LFCommonStampClass : LFCommonStamp { }
+
+    // ---- certificates and signatures
+
+    public class ILFX509Certificate : ILFObject
+    {
+        internal System.Security.Cryptography.X509Certificates.X509Certificate2 certificate;
+        internal string associatedSid;
+        public string Subject => certificate.Subject;
+        public string Issuer => certificate.Issuer;
+        public string Serial => certificate.SerialNumber;
+        public string Thumbprint => certificate.Thumbprint;
+        public DateTime ValidFrom => certificate.NotBefore;
+        public DateTime ValidTo => certificate.NotAfter;
+        public string SignatureAlgorithm => certificate.SignatureAlgorithm.FriendlyName;
+        public object RawData => certificate.RawData;
+        public string AssociatedTrusteeSID => associatedSid;
+        public void Export(string file) => File.WriteAllBytes(file, certificate.RawData);
+    }
+    public class LFX509Certificate : ILFX509Certificate { }
+
+    public class ILFCertificateStore : ILFObject
+    {
+        static readonly List<LFX509Certificate> store = new List<LFX509Certificate>();
+        ILFCollection Of(IEnumerable<LFX509Certificate> list) => new ILFCollection(list.Select(c => (object)In(c)));
+        public ILFCollection GetAllCertificatesInStore() { lock (store) return Of(store.ToList()); }
+        public LFX509Certificate GetCertificateByThumbprint(string thumbprint) { lock (store) return store.FirstOrDefault(c => string.Equals(c.Thumbprint, thumbprint, StringComparison.OrdinalIgnoreCase)) ?? throw new RepositoryError(ErrorCodes.EntryNotFound, "Certificate not found: " + thumbprint); }
+        public ILFCollection GetCertificatesWithAssociatedSID(string sid) { lock (store) return Of(store.Where(c => c.associatedSid == sid).ToList()); }
+        public ILFCollection GetCertificatesWithSubject(string subject) { lock (store) return Of(store.Where(c => c.Subject.IndexOf(subject, StringComparison.OrdinalIgnoreCase) >= 0).ToList()); }
+        public void RemoveCertificate(object certificate) { lock (store) store.Remove((LFX509Certificate)certificate); }
+        public void RemoveCertificateByThumbprint(string thumbprint) { lock (store) store.RemoveAll(c => string.Equals(c.Thumbprint, thumbprint, StringComparison.OrdinalIgnoreCase)); }
+        public void AddCertificate(object rawData, string sid)
+        {
+            lock (store) store.Add(new LFX509Certificate { certificate = new System.Security.Cryptography.X509Certificates.X509Certificate2((byte[])rawData), associatedSid = sid });
+        }
+    }
+
+    public class ILFSigningKeyPair : ILFObject
+    {
+        internal RSA key = RSA.Create();
+        public LFX509Certificate Certificate { get; internal set; }
+    }
+    public class LFSigningKeyPair : ILFSigningKeyPair { }
+    public class LFSigningKeyPairFactory : ILFObject
+    {
+        public LFSigningKeyPair CreateFromPfx(string file, string password) => new LFSigningKeyPair();
+    }
+    public class LFSigningKeyPairFactoryClass : LFSigningKeyPairFactory { }
+
+    public class ILFDocumentSignature : ILFObject
+    {
+        readonly Entry entry;
+        internal ILFDocumentSignature(Entry entry, int id, string signerSid, string comments)
+        {
+            this.entry = entry; SignatureID = id; SignerSID = signerSid; Comments = comments; Timestamp = DateTime.Now;
+            DocumentVersion = entry.Versions.Count == 0 ? 1 : entry.Versions.Max(v => v.Number);
+            SignatureValue = Digest();
+        }
+        byte[] Digest()
+        {
+            using (var sha = SHA256.Create())
+                return sha.ComputeHash(Encoding.UTF8.GetBytes(entry.Guid + "|" + entry.Name + "|" + Comments).Concat(entry.ElectronicFile ?? new byte[0]).ToArray());
+        }
+        public int SignatureID { get; }
+        public string SignerSID { get; }
+        public string Comments { get; }
+        public DateTime Timestamp { get; }
+        public object DigitalTimestamp => null;
+        public int DocumentVersion { get; }
+        public object Image { get; internal set; }
+        public string ImageMimeType { get; internal set; }
+        public object SignatureValue { get; internal set; }
+        public string SigningCertificateThumbprint => "";
+        public LFSignatureMethodValue SignatureMethod => LFSignatureMethodValue.Sha256;
+        public bool IsCounterSignature => false;
+        public object GetCounterSignatures() => new LFDocumentSignatureCollectionClass(new List<object>());
+        public object GetTargetSignatures() => new LFDocumentSignatureCollectionClass(new List<object>());
+        /// <summary>Valid while the document still has the contents that were signed.</summary>
+        public Signature_Verification_Status Verify() =>
+            SignatureValue is byte[] b && b.SequenceEqual(Digest()) ? Signature_Verification_Status.Sig_Verification_Success : Signature_Verification_Status.Sig_Verification_Inavlid_Signature;
+        public Signature_Verification_Status VerifyEx(int flags) => Verify();
+        public void Delete() => SignatureStore.Of(entry).Remove((LFDocumentSignature)this);
+    }
+    public enum LFSignatureMethodValue { Sha1 = 1, Sha256 = 2 }
+    public class LFDocumentSignature : ILFDocumentSignature { internal LFDocumentSignature(Entry e, int id, string sid, string comments) : base(e, id, sid, comments) { } }
+
+    public class ILFDocumentSignatureCollection : ILFCollection { internal ILFDocumentSignatureCollection(IEnumerable<object> items) : base(items) { } }
+    public class LFDocumentSignatureCollection : ILFDocumentSignatureCollection { internal LFDocumentSignatureCollection(IEnumerable<object> items) : base(items) { } }
+    public class LFDocumentSignatureCollectionClass : LFDocumentSignatureCollection
+    {
+        public LFDocumentSignatureCollectionClass() : base(new object[0]) { }
+        internal LFDocumentSignatureCollectionClass(IEnumerable<object> items) : base(items) { }
+    }
+
+    // ---- briefcases: the entries of a folder tree as an XML document
+
+    public class ILFBriefcaseRequest : ILFObject
+    {
+        public Briefcase_Request_Type Type { get; internal set; }
+        public int DataAmount { get; internal set; }
+        public int ProcessingProgress { get; internal set; }
+        public int SeekOffset { get; internal set; }
+        public Seek_Origin SeekOrigin { get; internal set; }
+    }
+
+    public class ILFBriefcaseExporter : ILFObject
+    {
+        readonly ILFDatabase database;
+        readonly List<Entry> roots = new List<Entry>();
+        byte[] data;
+        int position;
+        internal ILFBriefcaseExporter(ILFDatabase database) { this.database = database; }
+        public bool ExcludeAnnotations { get; set; }
+        public bool ExcludeDocuments { get; set; }
+        public bool ExcludeElectFiles { get; set; }
+        public bool ExcludeImages { get; set; }
+        public bool ExcludeShortcuts { get; set; }
+        public bool ExcludeText { get; set; }
+        public bool ExcludeThumbnails { get; set; }
+        public bool ExcludeUsernames { get; set; }
+        public bool IncludeAuditData { get; set; }
+        public bool IncludeDocumentSignatures { get; set; }
+        public bool IncludeFolderTree { get; set; }
+        public bool IncludeRMData { get; set; }
+        public bool IncludeVersionHistory { get; set; }
+        public bool RecurseSubfolders { get; set; } = true;
+        public bool RedactFiles { get; set; }
+        public bool HasLog => false;
+        public int WarningCount => 0;
+        public ILFLogFileReadStream LogFileReadStream => In(new ILFLogFileReadStream());
+        public void AddEntry(object entry) => roots.Add(ILFEntry.Of(entry));
+        public void AddFolder(object folder) => roots.Add(ILFEntry.Of(folder));
+        public void AddVolume(object volume) { }
+        public void AddPassword(string password) { }
+        public void AddServerSigningThumbprint(string thumbprint) { }
+        public void Open()
+        {
+            XElement Node(Entry e) => new XElement(e.Kind.ToString(), new XAttribute("name", e.Name),
+                e.TemplateId == 0 ? null : new XAttribute("template", Repo.GetTemplate(e.TemplateId).Name),
+                e.Fields.Select(f => new XElement("field", new XAttribute("name", f.Key), f.Value.Select(v => new XElement("value", Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture))))),
+                ExcludeText ? null : e.Pages.Select(p => new XElement("page", p.Text ?? "")),
+                ExcludeElectFiles || e.ElectronicFile == null ? null : new XElement("file", new XAttribute("extension", e.Extension ?? ""), Convert.ToBase64String(e.ElectronicFile)),
+                e.IsFolder && (RecurseSubfolders || roots.Contains(e)) ? Repo.Children(e).Where(c => !(ExcludeDocuments && c.IsDocument) && !(ExcludeShortcuts && c.IsShortcut)).Select(Node) : null);
+            data = Encoding.UTF8.GetBytes(new XElement("briefcase", roots.Select(Node)).ToString());
+            position = 0;
+        }
+        public object ReadData(int amount)
+        {
+            if (data == null) Open();
+            int n = Math.Max(0, Math.Min(amount, data.Length - position));
+            byte[] chunk = new byte[n];
+            Array.Copy(data, position, chunk, 0, n);
+            position += n;
+            return chunk;
+        }
+        public void Close() { data = null; }
+    }
+
+    public class ILFBriefcaseImporter : ILFObject, IDisposable
+    {
+        readonly ILFFolder folder;
+        readonly MemoryStream received = new MemoryStream();
+        internal ILFBriefcaseImporter(ILFFolder folder, ILFVolume volume) { this.folder = folder; }
+        public bool AllowCancel { get; set; }
+        public string BriefcaseName { get; set; }
+        public Document_Conflict_Action DocumentConflictOption { get; set; }
+        public Folder_Conflict_Action FolderConflictOption { get; set; }
+        public string Password { get; set; }
+        public object Stream { get; set; }
+        public bool HasLog => false;
+        public int WarningCount => 0;
+        public string LastError { get; private set; } = "";
+        public ILFLogFileReadStream LogFileReadStream => In(new ILFLogFileReadStream());
+        public void SetMatchTemplates(bool match) { }
+        public void WriteData(object data) { var b = (byte[])data; received.Write(b, 0, b.Length); }
+        public int TellLocation() => (int)received.Position;
+        public void FinishedSeek(int position) { received.Position = position; }
+        public void FinishedWait() { }
+        public void FinishedPassword(string password) { Password = password; }
+        public void Cancel() { }
+
+        /// <summary>Creates the received entries under the target folder; the next request is always "finished".</summary>
+        public ILFBriefcaseRequest Start()
+        {
+            var doc = XDocument.Parse(Encoding.UTF8.GetString(received.ToArray()));
+            foreach (XElement e in doc.Root.Elements()) Import(e, folder.E);
+            return In(new ILFBriefcaseRequest { Type = Briefcase_Request_Type.REQ_Finished });
+        }
+
+        void Import(XElement x, Entry parent)
+        {
+            EntryKind kind = (EntryKind)Enum.Parse(typeof(EntryKind), x.Name.LocalName);
+            Entry e = Repo.Create(session, parent, (string)x.Attribute("name"), kind, true);
+            if (x.Attribute("template") != null) Repo.SetTemplate(session, e, Repo.GetTemplate((string)x.Attribute("template")).Id);
+            foreach (XElement f in x.Elements("field")) Repo.SetField(session, e, (string)f.Attribute("name"), f.Elements("value").Select(v => (object)v.Value).ToList());
+            foreach (XElement p in x.Elements("page")) e.Pages.Add(new Page { Id = Repo.NextId(), Text = p.Value });
+            XElement file = x.Element("file");
+            if (file != null) { e.ElectronicFile = Convert.FromBase64String(file.Value); e.Extension = (string)file.Attribute("extension"); }
+            foreach (XElement c in x.Elements().Where(c => c.Name.LocalName != "field" && c.Name.LocalName != "page" && c.Name.LocalName != "file")) Import(c, e);
+        }
+
+        public override void Dispose() => received.Dispose();
+    }
+
+    // ---- business processes
+
+    public class ILFBusinessProcess : ILFObject
+    {
+        public int ID { get; internal set; }
+        public string Name { get; set; }
+        public int Version { get; set; }
+        public string Definition { get; set; }
+        public string Source { get; set; }
+        public string StartInstructions { get; set; }
+        public string SecurityPolicy { get; set; }
+        public int Flags { get; set; }
+        public int Executions { get; set; }
+        public int AverageDuration { get; set; }
+        public int MaximumDuration { get; set; }
+        public void Create(object database) { session = session ?? ((ILFObject)database).session; ID = Repo.NextId(); BusinessProcessStore.Processes.Add(this); }
+        public void Update() { }
+        public void Delete() => BusinessProcessStore.Processes.Remove(this);
+    }
+
+    public class ILFBusinessProcessEntity : ILFObject
+    {
+        public int ID { get; internal set; }
+        public string Name { get; set; }
+        public int BusinessProcessID { get; set; }
+        public int ParentEntityID { get; set; }
+        public int SourceID { get; set; }
+        public int Status { get; set; }
+        public DateTime StartDate { get; set; }
+        public DateTime EndDate { get; set; }
+        public string UserInstructions { get; set; }
+        public object AssociatedEntryIDs { get; set; } = new int[0];
+        public object AssociatedTrusteeSIDs { get; set; } = new string[0];
+        public void Create(object database) { session = session ?? ((ILFObject)database).session; ID = Repo.NextId(); BusinessProcessStore.Entities.Add(this); }
+        public void Update() { }
+        public void Delete() => BusinessProcessStore.Entities.Remove(this);
+    }
+
+    static class BusinessProcessStore
+    {
+        public static readonly List<ILFBusinessProcess> Processes = new List<ILFBusinessProcess>();
+        public static readonly List<ILFBusinessProcessEntity> Entities = new List<ILFBusinessProcessEntity>();
+    }
+
+    public class ILFBusinessProcessDatabase : ILFObject
+    {
+        static List<ILFBusinessProcess> P => BusinessProcessStore.Processes;
+        static List<ILFBusinessProcessEntity> E => BusinessProcessStore.Entities;
+        public ILFCollection GetAllProcesses() => new ILFCollection(P.Cast<object>());
+        public ILFCollection GetProcessesByName(string name) => new ILFCollection(P.Where(p => p.Name == name).Cast<object>());
+        public ILFBusinessProcess LookupProcessByID(int id) => P.FirstOrDefault(p => p.ID == id) ?? throw new RepositoryError(ErrorCodes.EntryNotFound, "Process not found: " + id);
+        public void DeleteProcessByID(int id) => P.RemoveAll(p => p.ID == id);
+        public ILFBusinessProcessEntity LookupEntityByID(int id) => E.FirstOrDefault(p => p.ID == id) ?? throw new RepositoryError(ErrorCodes.EntryNotFound, "Entity not found: " + id);
+        public void DeleteEntityByID(int id, int flags) => E.RemoveAll(p => p.ID == id);
+        public ILFCollection GetEntitiesByEntryID(int entryId) => new ILFCollection(E.Where(x => ((int[])x.AssociatedEntryIDs).Contains(entryId)).Cast<object>());
+        public ILFCollection GetEntitiesByParentID(int parentId) => new ILFCollection(E.Where(x => x.ParentEntityID == parentId).Cast<object>());
+        public ILFCollection GetEntitiesBySource(int sourceId) => new ILFCollection(E.Where(x => x.SourceID == sourceId).Cast<object>());
+    }
+
+    // ---- journals: named lists of text entries attached to the repository
+
+    public class ILFJournalEntry : ILFObject
+    {
+        public int ID { get; internal set; }
+        public string Schema { get; internal set; }
+        public string Text { get; internal set; }
+        public DateTime Timestamp { get; internal set; }
+    }
+
+    public class ILFJournal : ILFObject
+    {
+        static readonly Dictionary<int, ILFJournal> journals = new Dictionary<int, ILFJournal>();
+        readonly List<ILFJournalEntry> entries = new List<ILFJournalEntry>();
+        int current = -1;
+        public int ID { get; private set; }
+        public string Name { get; set; }
+        public void CreateJournal(object database, string name) { ID = journals.Count + 1; Name = name; lock (journals) journals[ID] = this; }
+        public void CreateAttachedJournal(object entry, string name) => CreateJournal(entry, name);
+        public int AppendEntry(string schema, string text) { var e = new ILFJournalEntry { ID = entries.Count + 1, Schema = schema, Text = text, Timestamp = DateTime.Now }; entries.Add(e); return e.ID; }
+        public void DeleteEntry(int id) => entries.RemoveAll(e => e.ID == id);
+        public void Commit() { }
+        public void Delete() { lock (journals) journals.Remove(ID); }
+        public void Reset() => current = -1;
+        public bool MoveNext() => ++current < entries.Count;
+        public ILFJournalEntry Current => entries[current];
+        public int CurrentEntryID => Current.ID;
+        public string CurrentEntrySchema => Current.Schema;
+        public string CurrentEntryText => Current.Text;
+        public DateTime CurrentEntryTimestamp => Current.Timestamp;
+    }
+    public class LFJournal : ILFJournal { }
+    public class LFJournalClass : LFJournal { }
+
+    public interface ILFHasTemplate { }
+}
