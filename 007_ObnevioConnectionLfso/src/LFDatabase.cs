@@ -87,7 +87,7 @@ namespace Obnevio.Connection.Lfso
 				ex.Data["StampName"] = stampName;
 				// A name-length error becomes WER error 657, which carries the stamp name. All
 				// other errors are rethrown unchanged.
-				if (LFSOException.IsCRException(ex, CrErrorEnum.crInvalidCommonStampNameLength))
+				if (LFSOException.IsCRException(ex, CrErrorEnum.LFCR_E_INVALID_NAME))
 					throw WER.NewException(657, stampName);
 				throw;
 			}
@@ -112,7 +112,7 @@ namespace Obnevio.Connection.Lfso
 				if (LFSOException.IsLFSOException(ex))
 				{
 					LFSOException lex = new LFSOException(ex);
-					if (lex.ErrorCode == (int)CrErrorEnum.crNotFound)
+					if (lex.ErrorCode == (int)CrErrorEnum.LFCR_E_ENTRY_NOT_FOUND)
 					{	// documented behavior: no exception if the entry is not found
 						return false;
 					}
@@ -155,7 +155,7 @@ namespace Obnevio.Connection.Lfso
 				if (LFSOException.IsLFSOException(ex))
 				{
 					LFSOException lex = new LFSOException(ex);
-					if (lex.ErrorCode == (int)CrErrorEnum.crNotFound)
+					if (lex.ErrorCode == (int)CrErrorEnum.LFCR_E_ENTRY_NOT_FOUND)
 					{	// documented behavior: no exception if the entry is not found
 						return false;
 					}
@@ -208,7 +208,7 @@ namespace Obnevio.Connection.Lfso
             {
                 // Lookup by SID treats both "SID not found" and "trustee not found" as a missing
                 // account. Lookup by name accepts only the first.
-                if (LFSOException.IsCRException(ex, CrErrorEnum.crSIDNotFound) || LFSOException.IsCRException(ex, CrErrorEnum.crTrusteeNotFound))
+                if (LFSOException.IsCRException(ex, CrErrorEnum.LFCR_E_INVALID_SID) || LFSOException.IsCRException(ex, CrErrorEnum.LFCR_E_TRUSTEE_NOT_FOUND))
                     return false;
                 // The SID is attached only when the exception is rethrown, not when it is mapped
                 // to false.
@@ -229,7 +229,7 @@ namespace Obnevio.Connection.Lfso
             }
             catch (Exception ex)
             {
-                if (LFSOException.IsCRException(ex, CrErrorEnum.crSIDNotFound))
+                if (LFSOException.IsCRException(ex, CrErrorEnum.LFCR_E_INVALID_SID))
                     return false;
                 ex.Data["AccountName"] = accountName;
                 throw;

@@ -34,7 +34,7 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
                 }
             }
 
-            throw new RepositoryAccessException(CrErrorEnum.RepositoryNotFound);
+            throw new RepositoryAccessException(CrErrorEnum.LFCR_E_REPOSITORY_NOT_FOUND);
         }
 
 
@@ -57,7 +57,7 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
                 }
             }
 
-            throw new RepositoryAccessException(CrErrorEnum.RepositoryNotFound);
+            throw new RepositoryAccessException(CrErrorEnum.LFCR_E_REPOSITORY_NOT_FOUND);
         }
 
         /// <summary>

@@ -199,7 +199,7 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
         /// <returns>The version of the Obnevio Server connection instance.</returns>
         public override LfsoVersion Version
         {
-            get { return LfsoVersion.LfsoV910; }
+            get { return LfsoVersion.RepositoryAccess91; }
         }
 
         /// <summary>

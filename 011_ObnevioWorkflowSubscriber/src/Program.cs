@@ -247,7 +247,7 @@ namespace Obnevio.Workflow.Subscriber
                         }
                         #endregion
 
-                        LfsoVersion version = LfsoVersion.v102;
+                        LfsoVersion version = LfsoVersion.RepositoryAccess102;
                         resourceData.Version = version;
 
                         Console.WriteLine("What version of LFSO would you like to use, hit enter to default to {0}? (8.0, 8.1, 8.2, 8.3, 9.0, RA, RA91, RA92, RA100): ", version);
@@ -256,40 +256,40 @@ namespace Obnevio.Workflow.Subscriber
                         {
                             if (string.Equals("RA102", result)) 
                             {
-                                resourceData.Version = LfsoVersion.v102; 
+                                resourceData.Version = LfsoVersion.RepositoryAccess102; 
                             }
                             else if (string.Equals("RA100", result))
                             {
-                                resourceData.Version = LfsoVersion.v100;
+                                resourceData.Version = LfsoVersion.RepositoryAccess100;
                             } else if (string.Equals("RA92", result))
                             {
-                                resourceData.Version = LfsoVersion.v92;
+                                resourceData.Version = LfsoVersion.RepositoryAccess92;
                             } else if (string.Equals("RA91", result)) 
                             {
-                                resourceData.Version = LfsoVersion.v91;
+                                resourceData.Version = LfsoVersion.RepositoryAccess91;
                             } else if (result == "8.1")
                             {
-                                resourceData.Version = LfsoVersion.v81;
+                                resourceData.Version = LfsoVersion.Lfso81;
                             }
                             else if (result == "8.2")
                             {
-                                resourceData.Version = LfsoVersion.v82;
+                                resourceData.Version = LfsoVersion.Lfso82;
                             }
                             else if (result == "8.3")
                             {
-                                resourceData.Version = LfsoVersion.v83;
+                                resourceData.Version = LfsoVersion.Lfso83;
                             }
                             else if (result == "9.0")
                             {
-                                resourceData.Version = LfsoVersion.v90;
+                                resourceData.Version = LfsoVersion.Lfso90;
                             }
                             else if (result == "RA")
                             {
-                                resourceData.Version = LfsoVersion.v82_1;
+                                resourceData.Version = LfsoVersion.RepositoryAccess;
                             }
                             else if (result == "8.0")
                             {
-                                resourceData.Version = LfsoVersion.v80;
+                                resourceData.Version = LfsoVersion.Lfso80;
                             }
 
                         }

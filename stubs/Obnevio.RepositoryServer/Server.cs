@@ -15,14 +15,17 @@ namespace Obnevio.RepositoryServer
         public const int InvalidOperation = 9000, EntryNotFound = 9001, AlreadyExists = 9002, VolumeNotFound = 9006,
             BadAuth = 9010, TrusteeNotFound = 9012, AccessDenied = 9013, EntryLocked = 9014, TemplateNotFound = 9015,
             FieldNotFound = 9016, BadFieldValue = 9017, RepositoryNotFound = 9018, InvalidName = 9019, OutOfRange = 9020,
-            PageNotFound = 9021, InvalidSession = 9037, ServerNotFound = 9044;
+            PageNotFound = 9021, InvalidSession = 9037;
+        /// <summary>A client-side code (HRESULT 0x80040000 + code): the server could not be reached.</summary>
+        public const int CouldNotConnect = 797;
     }
 
-    /// <summary>An error reported by the server, with its code; as a COM error its HRESULT is 0xC0040000 + code.</summary>
+    /// <summary>An error reported by the server, with its code; as a COM error its HRESULT is 0xC0040000 + code (server
+    /// codes, 9000 and up) or 0x80040000 + code (client codes).</summary>
     [Serializable]
     public class RepositoryError : System.Runtime.InteropServices.COMException
     {
-        public RepositoryError(int code, string message) : base(message, unchecked((int)0xC0040000) + code) { Code = code; }
+        public RepositoryError(int code, string message) : base(message, (code >= 9000 ? unchecked((int)0xC0040000) : unchecked((int)0x80040000)) + code) { Code = code; }
         public int Code { get; }
         internal static RepositoryError NotFound(string what) => new RepositoryError(ErrorCodes.EntryNotFound, "Entry not found: " + what);
     }
@@ -48,7 +51,7 @@ namespace Obnevio.RepositoryServer
         public static Server Open(string name)
         {
             if (!IsThisMachine(name))
-                throw new RepositoryError(ErrorCodes.ServerNotFound, "Could not connect to the repository server '" + name + "'.");
+                throw new RepositoryError(ErrorCodes.CouldNotConnect, "Could not connect to the repository server '" + name + "'.");
             return local;
         }
 

@@ -29,7 +29,7 @@ namespace Obnevio.Workflow.Activities.DeleteAllShortcuts
                 {
                     // Connections older than 10.4 cannot list shortcut ids, so deletion falls back
                     // to enumerating shortcut objects.
-                    bool supportsGetAllShortcutIds = this.Connection.Version >= LfsoVersion.v10_4;
+                    bool supportsGetAllShortcutIds = this.Connection.Version >= LfsoVersion.RepositoryAccess104;
 
                     if ( supportsGetAllShortcutIds )
                     {

@@ -185,7 +185,7 @@ namespace Obnevio.Workflow.DocumentProcessor
             ILFEntry entry = null;
 
             ConnectionInfo connectionInfo = connectionProfile.ToConnectionInfo();
-            connectionInfo.Version = LfsoVersion.Version900;
+            connectionInfo.Version = LfsoVersion.Lfso90;
             TraceMessage("Server = {0} Repository = {1} User = {2} InstanceId = {3}.", connectionInfo.Server, connectionInfo.Repository, connectionInfo.User, connectionInfo.InstanceId);
             LFConnection connection = LFConnection.OpenConnection(connectionInfo, connectionInfo.Version);
             try

@@ -155,7 +155,7 @@ namespace Obnevio.Workflow.DocumentProcessor
             ConnectionInfo connectionInfo = connectionProfile.ToConnectionInfo();
 
             // The connection version is pinned to Lf81, whatever the profile says.
-            connectionInfo.Version = LfsoVersion.Lf81;
+            connectionInfo.Version = LfsoVersion.Lfso81;
 
             TraceMessage("Server = {0} Repository = {1} User = {2} InstanceId = {3}.", connectionInfo.Server, connectionInfo.Repository, connectionInfo.User, connectionInfo.InstanceId);
             using (LFConnection connection = LFConnection.OpenConnection(connectionInfo, connectionInfo.Version))

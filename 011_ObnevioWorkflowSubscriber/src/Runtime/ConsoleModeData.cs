@@ -9,7 +9,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime
         {
             // These are the defaults used in console mode until they are overridden.
             WorkflowServer = "localhost";
-            Version = LfsoVersion.v1020;
+            Version = LfsoVersion.RepositoryAccess102;
         }
 
         public string WorkflowServer { get; set; }

@@ -284,7 +284,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime
                 bool useLFSO = (options.UseLFSOForConnections || Settings.Default.UseLFSO);
                 // When LFSO is used, version v900 is chosen. Otherwise v1020 is used, and console
                 // mode overrides either choice below.
-                context.LfsoVersion = useLFSO ? LfsoVersion.v900 : LfsoVersion.v1020;
+                context.LfsoVersion = useLFSO ? LfsoVersion.Lfso90 : LfsoVersion.RepositoryAccess102;
                 context.MessageQueueMap = MessageQueueMap.CreateMessageQueues(queueHost, profile.Repository, repositoryGuid);
 
                 // The null checks for options here cover only these fields. The later uses of

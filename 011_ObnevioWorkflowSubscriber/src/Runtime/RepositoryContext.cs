@@ -74,7 +74,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime
         /// </summary>
         private string repositoryGuid;
         private ConnectionProfile profile;
-        private LfsoVersion lfsoVersion = LfsoVersion.v10_2_0;
+        private LfsoVersion lfsoVersion = LfsoVersion.RepositoryAccess102;
         private MessageQueueMap messageQueueMap;
         private RegistryKey registryKey;
         private RegistryKey recoveryKey;

@@ -21,8 +21,8 @@ namespace Obnevio.Workflow.Activities.FindEntry.Runtime
         protected override void BeforeOpenConnection(ConnectionInfo connectionInformation)
         {
             // Tasks saved with the legacy version number 900 are upgraded to the current version.
-            if (connectionInformation.Version == LfsoVersion.LFSO9)             {
-                connectionInformation.Version = LfsoVersion.LFSO10_4;
+            if (connectionInformation.Version == LfsoVersion.Lfso90)             {
+                connectionInformation.Version = LfsoVersion.RepositoryAccess104;
             }
             base.BeforeOpenConnection(connectionInformation);
         }

@@ -325,25 +325,25 @@ namespace Obnevio.Workflow.Activities.Scripting.Runtime
             switch ( method )
             {
                 case ConnectionMethodRA.RepositoryAccess82:
-                    return CreateReflectedRAConnection( this.profile.Profile, LfsoVersion.Lfso821 );
+                    return CreateReflectedRAConnection( this.profile.Profile, LfsoVersion.RepositoryAccess );
                 case ConnectionMethodRA.RepositoryAccess83:
-                    return CreateReflectedRAConnection( this.profile.Profile, LfsoVersion.Lfso831 );
+                    return CreateReflectedRAConnection( this.profile.Profile, LfsoVersion.RepositoryAccess83 );
                 case ConnectionMethodRA.RepositoryAccess90:
-                    return CreateReflectedRAConnection( this.profile.Profile, LfsoVersion.Lfso901 );
+                    return CreateReflectedRAConnection( this.profile.Profile, LfsoVersion.RepositoryAccess90 );
                 case ConnectionMethodRA.RepositoryAccess91:
-                    return CreateReflectedRAConnection( this.profile.Profile, LfsoVersion.Lfso910 );
+                    return CreateReflectedRAConnection( this.profile.Profile, LfsoVersion.RepositoryAccess91 );
                 case ConnectionMethodRA.RepositoryAccess92:
-                    return CreateReflectedRAConnection( this.profile.Profile, LfsoVersion.Lfso920 );
+                    return CreateReflectedRAConnection( this.profile.Profile, LfsoVersion.RepositoryAccess92 );
                 case ConnectionMethodRA.RepositoryAccess100:
-                    return CreateReflectedRAConnection( this.profile.Profile, LfsoVersion.Lfso1000 );
+                    return CreateReflectedRAConnection( this.profile.Profile, LfsoVersion.RepositoryAccess100 );
                 case ConnectionMethodRA.RepositoryAccess102:
-                    return CreateReflectedRAConnection( this.profile.Profile, LfsoVersion.Lfso1020 );
+                    return CreateReflectedRAConnection( this.profile.Profile, LfsoVersion.RepositoryAccess102 );
                 // RepositoryAccess104, plain RepositoryAccess and any value not listed all map to
                 // the newest version, Lfso1040.
                 case ConnectionMethodRA.RepositoryAccess104:
                 case ConnectionMethodRA.RepositoryAccess:
                 default:
-                    return CreateReflectedRAConnection( this.profile.Profile, LfsoVersion.Lfso1040 );
+                    return CreateReflectedRAConnection( this.profile.Profile, LfsoVersion.RepositoryAccess104 );
             }
         }
 
@@ -357,23 +357,23 @@ namespace Obnevio.Workflow.Activities.Scripting.Runtime
             switch ( method )
             {
                 case ConnectionMethodRA.RepositoryAccess82:
-                    return CreateReflectedRAConnection( profile, LfsoVersion.Lfso821 );
+                    return CreateReflectedRAConnection( profile, LfsoVersion.RepositoryAccess );
                 case ConnectionMethodRA.RepositoryAccess83:
-                    return CreateReflectedRAConnection( profile, LfsoVersion.Lfso831 );
+                    return CreateReflectedRAConnection( profile, LfsoVersion.RepositoryAccess83 );
                 case ConnectionMethodRA.RepositoryAccess90:
-                    return CreateReflectedRAConnection( profile, LfsoVersion.Lfso901 );
+                    return CreateReflectedRAConnection( profile, LfsoVersion.RepositoryAccess90 );
                 case ConnectionMethodRA.RepositoryAccess91:
-                    return CreateReflectedRAConnection( profile, LfsoVersion.Lfso910 );
+                    return CreateReflectedRAConnection( profile, LfsoVersion.RepositoryAccess91 );
                 case ConnectionMethodRA.RepositoryAccess92:
-                    return CreateReflectedRAConnection( profile, LfsoVersion.Lfso920 );
+                    return CreateReflectedRAConnection( profile, LfsoVersion.RepositoryAccess92 );
                 case ConnectionMethodRA.RepositoryAccess100:
-                    return CreateReflectedRAConnection( profile, LfsoVersion.Lfso1000 );
+                    return CreateReflectedRAConnection( profile, LfsoVersion.RepositoryAccess100 );
                 case ConnectionMethodRA.RepositoryAccess102:
-                    return CreateReflectedRAConnection( profile, LfsoVersion.Lfso1020 );
+                    return CreateReflectedRAConnection( profile, LfsoVersion.RepositoryAccess102 );
                 case ConnectionMethodRA.RepositoryAccess104:
                 case ConnectionMethodRA.RepositoryAccess:
                 default:
-                    return CreateReflectedRAConnection( profile, LfsoVersion.Lfso1040 );
+                    return CreateReflectedRAConnection( profile, LfsoVersion.RepositoryAccess104 );
             }
         }
 
@@ -413,59 +413,59 @@ namespace Obnevio.Workflow.Activities.Scripting.Runtime
         public ConnectionWrapperRA ConnectRA83()
         {
             VerifyProfile();
-            return CreateReflectedRAConnection( this.profile.Profile, LfsoVersion.Lfso831 );
+            return CreateReflectedRAConnection( this.profile.Profile, LfsoVersion.RepositoryAccess83 );
         }
 
         public ConnectionWrapperRA ConnectRA83( string server, string repository, string user, string password )
         {
             ConnectionProfile profile = new ConnectionProfile( String.Empty, server, repository, user, password );
-            return CreateReflectedRAConnection( profile, LfsoVersion.Lfso831 );
+            return CreateReflectedRAConnection( profile, LfsoVersion.RepositoryAccess83 );
         }
 
         public ConnectionWrapperRA ConnectRA90()
         {
             VerifyProfile();
-            return CreateReflectedRAConnection( this.profile.Profile, LfsoVersion.Lfso901 );
+            return CreateReflectedRAConnection( this.profile.Profile, LfsoVersion.RepositoryAccess90 );
         }
 
         public ConnectionWrapperRA ConnectRA90( string server, string repository, string user, string password )
         {
             ConnectionProfile profile = new ConnectionProfile( String.Empty, server, repository, user, password );
-            return CreateReflectedRAConnection( profile, LfsoVersion.Lfso901 );
+            return CreateReflectedRAConnection( profile, LfsoVersion.RepositoryAccess90 );
         }
 
         private ConnectionWrapper CreateLFSO80Connection( ConnectionProfile profile )
         {
             ConnectionInfo info = profile.ToConnectionInfo();
-            info.Version = LfsoVersion.Lfso800;
+            info.Version = LfsoVersion.Lfso80;
             return CreateLFConnection( info );
         }
 
         private ConnectionWrapper CreateLFSO81Connection( ConnectionProfile profile )
         {
             ConnectionInfo info = profile.ToConnectionInfo();
-            info.Version = LfsoVersion.Lfso810;
+            info.Version = LfsoVersion.Lfso81;
             return CreateLFConnection( info );
         }
 
         private ConnectionWrapper CreateLFSO82Connection( ConnectionProfile profile )
         {
             ConnectionInfo info = profile.ToConnectionInfo();
-            info.Version = LfsoVersion.Lfso820;
+            info.Version = LfsoVersion.Lfso82;
             return CreateLFConnection( info );
         }
 
         private ConnectionWrapper CreateLFSO83Connection( ConnectionProfile profile )
         {
             ConnectionInfo info = profile.ToConnectionInfo();
-            info.Version = LfsoVersion.Lfso830;
+            info.Version = LfsoVersion.Lfso83;
             return CreateLFConnection( info );
         }
 
         private ConnectionWrapper CreateLFSO90Connection( ConnectionProfile profile )
         {
             ConnectionInfo info = profile.ToConnectionInfo();
-            info.Version = LfsoVersion.Lfso900;
+            info.Version = LfsoVersion.Lfso90;
             return CreateLFConnection( info );
         }
 
@@ -476,7 +476,7 @@ namespace Obnevio.Workflow.Activities.Scripting.Runtime
         private ConnectionWrapper CreateLFSORAConnection( ConnectionProfile profile )
         {
             ConnectionInfo info = profile.ToConnectionInfo();
-            info.Version = LfsoVersion.Lfso821;
+            info.Version = LfsoVersion.RepositoryAccess;
             return CreateLFConnection( info );
         }
 

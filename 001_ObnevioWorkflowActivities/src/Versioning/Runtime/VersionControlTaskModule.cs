@@ -14,9 +14,9 @@ namespace Obnevio.Workflow.Activities.Versioning.Runtime
         /// </summary>
         protected override void BeforeOpenConnection(ConnectionInfo connectionInformation)
         {
-            if (connectionInformation.Version == LfsoVersion.LFSO9_0)
+            if (connectionInformation.Version == LfsoVersion.Lfso90)
             {
-                connectionInformation.Version = LfsoVersion.LFSO10_4;
+                connectionInformation.Version = LfsoVersion.RepositoryAccess104;
             }
             base.BeforeOpenConnection(connectionInformation);
         }

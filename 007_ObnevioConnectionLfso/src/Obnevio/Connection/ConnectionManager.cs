@@ -136,7 +136,7 @@ namespace Obnevio.Connection
                 // tried again on the next access.
                 if (typeForRA == null)
                 {
-                    typeForRA = TypeGetter.GetType("Obnevio.Connection.Lfso.RepositoryAccess91.LFConnectionRA, Obnevio.Workflow.RA, Version=8.3.0.0, Culture=neutral, PublicKeyToken=d8428ff9263e6cda");
+                    typeForRA = TypeGetter.GetType("Obnevio.Connection.Lfso.RepositoryAccess91.LFConnectionRA, Obnevio.Workflow");
                 }
                 return typeForRA;
             }
@@ -739,6 +739,7 @@ namespace Obnevio.Connection
                     ex = new LFConnectionReflectedRA(connectionInfo.Version);
                     break;
                 case LfsoVersion.RepositoryAccess102:
+                case LfsoVersion.RepositoryAccess104:
                     // RepositoryAccess102 uses the type resolved by CurrentRAType, which is loaded
                     // by name once and cached.
                     ex = (LFConnection)Activator.CreateInstance(CurrentRAType);
@@ -853,7 +854,7 @@ namespace Obnevio.Connection
                     }
                     catch (Exception lfe)
                     {
-                        if (LFSOException.IsCRException(lfe, CrErrorEnum.crErrorLoginFailed))
+                        if (LFSOException.IsCRException(lfe, CrErrorEnum.LFCR_E_BAD_AUTH))
                         {
                             string errMsg = WER.FormatErrorMessage(WorkflowMessageID.MHGeneral_RedirectFailedToConnectWithUser, new object[] { connectionRedirect.Profile.ProfileName, connectionRedirect.ID, lfe.Message });
                             LFConnectionError error = new LFConnectionError() { Message = errMsg, RedirectId = connectionRedirect.ID, IsError = true};

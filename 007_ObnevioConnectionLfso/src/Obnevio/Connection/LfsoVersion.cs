@@ -59,6 +59,11 @@ namespace Obnevio.Connection
         RepositoryAccess102 = 1020,
 
         /// <summary>
+        /// RepositoryAccess104
+        /// </summary>
+        RepositoryAccess104 = 1040,
+
+        /// <summary>
         /// SDK version that the app was compiled against. This is the latest RA version in Obnevio 10.2
         /// </summary>
         LatestSDK = 1020,

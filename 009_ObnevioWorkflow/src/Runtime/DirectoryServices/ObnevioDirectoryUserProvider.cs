@@ -505,7 +505,7 @@ namespace Obnevio.Workflow.Runtime.DirectoryServices
             // system.
             if (disableApiV9 && profile != null)
             {
-                profile.Version = LfsoVersion.LFSystemVersion90;
+                profile.Version = LfsoVersion.Lfso90;
             }
 
             if (profile == null)
@@ -1021,7 +1021,7 @@ namespace Obnevio.Workflow.Runtime.DirectoryServices
                 // From 8.1 on, a numeric Id means a repository trustee, so attributes are read by
                 // account name. A non-numeric Id (a SID) reads them by SID. Older versions always
                 // query by name.
-                if ((int)connection.Version >= (int)LfsoVersion.LFSystemVersion81)
+                if ((int)connection.Version >= (int)LfsoVersion.Lfso81)
                 {
                     int trusteeId;
                     if(int.TryParse(result.Id, out trusteeId))
@@ -1072,7 +1072,7 @@ namespace Obnevio.Workflow.Runtime.DirectoryServices
             try
             {
                 string lfQlCommand = null;
-                if ((int)connection.Version >= (int)LfsoVersion.LFSystemVersion81)
+                if ((int)connection.Version >= (int)LfsoVersion.Lfso81)
                 {
                     int trusteeId;
                     if (int.TryParse(result.Id, out trusteeId))
@@ -1225,7 +1225,7 @@ namespace Obnevio.Workflow.Runtime.DirectoryServices
                         {
                             // From 10.4 on, a bare name is prefixed with the server process's own
                             // domain before lookup. For example "jo" becomes "DOMAIN\jo".
-                            if ((int)connection.Version >= (int)LfsoVersion.LFSystemVersion104)
+                            if ((int)connection.Version >= (int)LfsoVersion.RepositoryAccess104)
                             {
                                 searchString = string.Format(@"{0}\{1}", Environment.UserDomainName, searchString);
                             }
@@ -1382,7 +1382,7 @@ namespace Obnevio.Workflow.Runtime.DirectoryServices
             {
                 // From 10.4 on, the trustee is fetched through the API instead of an LFQL query.
                 // The returned result then has IsGroup false and no attributes.
-                if((int)connection.Version >= (int)LfsoVersion.LFSystemVersion104)
+                if((int)connection.Version >= (int)LfsoVersion.RepositoryAccess104)
                 {
                     return ProcessProxyQueryResult(connection.Repository.GetTrusteeByName(searchString));
                 }
@@ -1405,7 +1405,7 @@ namespace Obnevio.Workflow.Runtime.DirectoryServices
         {
             try
             {
-                if ((int)connection.Version >= (int)LfsoVersion.LFSystemVersion104)
+                if ((int)connection.Version >= (int)LfsoVersion.RepositoryAccess104)
                 {
                     return ProcessProxyQueryResult(connection.Repository.GetTrusteeBySID(userSID));
                 }

@@ -18,7 +18,7 @@ namespace Obnevio.Workflow.Runtime.Options
         {
             try
             {
-                ConnectionInfo.DefaultLFSOVersion = (Convert.ToBoolean(newValue) ? LfsoVersion.Lfso900 : LfsoVersion.Lfso1040);
+                ConnectionInfo.DefaultLFSOVersion = (Convert.ToBoolean(newValue) ? LfsoVersion.Lfso90 : LfsoVersion.RepositoryAccess104);
             }
             catch (Exception e)
             {
