@@ -3,14 +3,15 @@ using System.Runtime.Serialization;
 
 namespace Obnevio.Workflow.Web
 {
-    // Client side of the instance creation contract that WorkflowStarter posts to the server, in
-    // the contract namespace of InstanceCreationFlags.
+    // Client side of the instance creation contract that WorkflowStarter posts to the server's
+    // web management service; names and order on the wire are those of the server's
+    // Obnevio.Workflow.InstanceCreationData.
 
     /// <summary>
     /// A request to start a workflow: which workflow, for whom, on which entry, with which
     /// parameters.
     /// </summary>
-    [DataContract(Name = "InstanceCreationData", Namespace = Contract.Namespace)]
+    [DataContract(Name = "InstanceCreationData", Namespace = "")]
     internal class InstanceCreationData
     {
         [DataMember]
@@ -29,7 +30,7 @@ namespace Obnevio.Workflow.Web
         public InstanceParameterCollection ParameterCollection { get; set; }
     }
 
-    [DataContract(Name = "InstanceUserData", Namespace = Contract.Namespace)]
+    [DataContract(Name = "InstanceUserData", Namespace = "")]
     internal class InstanceUserData
     {
         [DataMember]
@@ -39,7 +40,7 @@ namespace Obnevio.Workflow.Web
         public string IntiatorSID { get; set; }
     }
 
-    [DataContract(Name = "InstanceEntryData", Namespace = Contract.Namespace)]
+    [DataContract(Name = "InstanceEntryData", Namespace = "")]
     internal class InstanceEntryData
     {
         [DataMember]
@@ -58,12 +59,12 @@ namespace Obnevio.Workflow.Web
         public string FullPath { get; set; }
     }
 
-    [CollectionDataContract(Name = "InstanceParameterCollection", Namespace = Contract.Namespace)]
+    [CollectionDataContract(Name = "InstanceParameterCollection", Namespace = "", ItemName = "Parameter")]
     internal class InstanceParameterCollection : List<InstanceParameterData>
     {
     }
 
-    [DataContract(Name = "InstanceParameterData", Namespace = Contract.Namespace)]
+    [DataContract(Name = "InstanceParameterData", Namespace = "")]
     internal class InstanceParameterData
     {
         [DataMember]
@@ -76,21 +77,26 @@ namespace Obnevio.Workflow.Web
     /// <summary>
     /// The server's answer: the outcome and, on success, the id of the new instance.
     /// </summary>
-    [DataContract(Name = "InstanceCreationResultData", Namespace = Contract.Namespace)]
+    [DataContract(Name = "InstanceCreationResultData", Namespace = "")]
     internal class InstanceCreationResultData
     {
-        [DataMember]
+        [DataMember(Name = "Fault")]
         public APIFault fault;
 
-        [DataMember]
+        [DataMember(Name = "InstanceId")]
         public string instanceId;
     }
 
-    [DataContract(Name = "APIFault", Namespace = Contract.Namespace)]
+    [DataContract(Name = "APIFault", Namespace = "")]
     internal class APIFault
     {
-        [DataMember]
-        public InstanceCreationReturnCodes Status { get; set; }
+        [DataMember(Name = "Status")]
+        private int status;
+
+        public InstanceCreationReturnCodes Status
+        {
+            get { return (InstanceCreationReturnCodes)this.status; }
+        }
 
         [DataMember]
         public int DetailCode { get; set; }
@@ -99,21 +105,15 @@ namespace Obnevio.Workflow.Web
         public string Detail { get; set; }
     }
 
-    [DataContract(Name = "InstanceCreationReturnCodes", Namespace = Contract.Namespace)]
+    /// <summary>
+    /// The outcome as the server reports it, an HTTP status code: 202 when the instance was
+    /// created; a code not listed here (401 when the caller may not start workflows) is unknown.
+    /// </summary>
     internal enum InstanceCreationReturnCodes
     {
-        [EnumMember]
-        Success,
-        [EnumMember]
-        PreconditionFailed,
-        [EnumMember]
-        ObnevioError,
-        [EnumMember]
-        SPError
-    }
-
-    internal static class Contract
-    {
-        public const string Namespace = "http://schemas.datacontract.org/2004/07/Obnevio.Workflow.ComponentModel.DataContracts.Creation";
+        Success = 202,
+        PreconditionFailed = 412,
+        ObnevioError = 500,
+        SPError = 502
     }
 }
