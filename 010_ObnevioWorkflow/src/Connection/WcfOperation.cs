@@ -180,7 +180,7 @@ namespace Obnevio.Workflow.Connection
         public sealed override WcfOperationResult Execute(WcfOperationContext context)
         {
             WcfOperationResult result = AuditedExecute(context);
-            System.Diagnostics.Trace.TraceInformation(string.Format("Audit: {0} {1} '{2}' (id {3}, version {4}) by {5}.", EventType, ObjectType, ObjectName, ObjectId, Version,
+            WfLog.Log(string.Format("Audit: {0} {1} '{2}' (id {3}, version {4}) by {5}.", EventType, ObjectType, ObjectName, ObjectId, Version,
                 context.Principal == null ? string.Empty : context.Principal.Identity.Name));
             return result;
         }

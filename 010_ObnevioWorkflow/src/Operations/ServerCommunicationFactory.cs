@@ -4,14 +4,14 @@ using Obnevio.Workflow.Connection;
 namespace Obnevio.Workflow.Operations
 {
     /// <summary>
-    /// The server's own factories beyond the default ones: those that <see cref="CustomCommunicationFactory"/>
-    /// lists, published together with the default ones.
+    /// The group of server factories beside the ones the default factory lists itself. Every
+    /// server factory of this product is already listed there, so the group is empty.
     /// </summary>
     internal sealed class ServerCommunicationFactory : AbstractCommunicationFactory
     {
         public override IEnumerable<CommunicationServiceFactory> CreateFactories()
         {
-            return new CustomCommunicationFactory().CreateFactories();
+            return new List<CommunicationServiceFactory>();
         }
     }
 }
