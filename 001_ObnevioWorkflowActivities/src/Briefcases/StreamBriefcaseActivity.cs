@@ -578,7 +578,7 @@ namespace Obnevio.Workflow.Activities.Briefcases
                     IEnumerable<string> entryErrors = ActivityBindingUtil.ValidateBindings(this, propertyName, ActivityBindingUtil.BindingTypeForValidationMessage.List);
                     collection.AddErrors(entryErrors);
                     IEnumerable<string> errors = this.EntriesToCopy.ValidateProfileId(this);
-                    collection.AddErrors(errors, ValidationMessageTypes.Warning);
+                    collection.AddErrors(errors, ValidationErrorLevel.Warning);
                     // Lists of more than 8 entries only raise a queueing performance warning; they
                     // still pass validation.
                     if (this.EntriesToCopy.Entries.Count > 8)

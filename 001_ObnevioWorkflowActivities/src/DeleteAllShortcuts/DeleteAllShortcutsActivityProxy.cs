@@ -19,7 +19,7 @@ namespace Obnevio.Workflow.Activities.DeleteAllShortcuts
     [Workflow.SRBitmap("DeleteAllShortcutsIcon")]
     [HelpTopic("Delete Shortcuts")]
     [DefaultProperty("EntryInformation")]
-    [Workflow.SRManagedToken("ShortcutCount", typeof(Int32), true, MetaTypes = Workflow.ComponentModel.TokenMetaTypes.Common)]
+    [Workflow.SRManagedToken("ShortcutCount", typeof(Int32), true, MetaTypes = Workflow.TokenMetaTypes.Common)]
     [Workflow.SRFormatSummary("DeleteShortcutsActivity_Summary", "EntryInformation")]
     public class DeleteAllShortcutsActivityProxy : SingleEntryActivityProxy
     {

@@ -878,12 +878,12 @@ namespace Obnevio.Workflow.Activities.CreateToken.UI
             // uxMultiValuedControl
             // 
             this.uxMultiValuedControl.Activity = null;
-            this.uxMultiValuedControl.AdditionalExcludeFilters = ((Obnevio.Project.Script.TokenMetaTypes)(((((Obnevio.Project.Script.TokenMetaTypes.MVTT_NotAttributeAllowed | Obnevio.Project.Script.TokenMetaTypes.MVTT_NotATemplateTable)
-                        | Obnevio.Project.Script.TokenMetaTypes.MVTT_NotSystemVariableAllowed)
-                        | Obnevio.Project.Script.TokenMetaTypes.MVTT_NotRecordArraySystemVariableAllowed)
-                        | Obnevio.Project.Script.TokenMetaTypes.MVTT_NotActivityMember)));
+            this.uxMultiValuedControl.AdditionalExcludeFilters = ((Obnevio.Workflow.TokenMetaTypes)(((((Obnevio.Workflow.TokenMetaTypes.MVTT_NotAttributeAllowed | Obnevio.Workflow.TokenMetaTypes.MVTT_NotATemplateTable)
+                        | Obnevio.Workflow.TokenMetaTypes.MVTT_NotSystemVariableAllowed)
+                        | Obnevio.Workflow.TokenMetaTypes.MVTT_NotRecordArraySystemVariableAllowed)
+                        | Obnevio.Workflow.TokenMetaTypes.MVTT_NotActivityMember)));
             this.uxMultiValuedControl.AllowReordering = true;
-            this.uxMultiValuedControl.AlwaysIncludeFilter = ((Obnevio.Project.Script.TokenMetaTypes)(0));
+            this.uxMultiValuedControl.AlwaysIncludeFilter = ((Obnevio.Workflow.TokenMetaTypes)(0));
             resources.ApplyResources(this.uxMultiValuedControl, "uxMultiValuedControl");
             this.uxMultiValuedControl.AutomaticallyAddNewRow = true;
             this.uxMultiValuedControl.AutoSizeHeight = false;

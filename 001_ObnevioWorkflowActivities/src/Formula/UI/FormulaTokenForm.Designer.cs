@@ -254,7 +254,7 @@ namespace Obnevio.Workflow.Activities.Formula.UI
             // uxTokenTags
             // 
             resources.ApplyResources( this.uxTokenTags, "uxTokenTags" );
-            this.uxTokenTags.MetaTypes = ( (Obnevio.RepositoryAccess.TokenMetaTypes)( 0 ) );
+            this.uxTokenTags.MetaTypes = ( (Obnevio.Workflow.TokenMetaTypes)( 0 ) );
             this.uxTokenTags.Name = "uxTokenTags";
             this.uxTokenTags.ReadOnly = false;
             this.uxTokenTags.RightToLeftLayout = false;

@@ -125,7 +125,7 @@ namespace Obnevio.Workflow.Activities.SetDocOwner.UI
         public override void RefreshContext()
         {
             IActivityProxyEx proxy = Context == null ? null : Context.Instance as IActivityProxyEx;
-            this.uxTrustee.SetProxyTokens(proxy, Obnevio.Workflow.ComponentModel.TokenMetaTypes.AnyOutput);
+            this.uxTrustee.SetProxyTokens(proxy, Obnevio.Workflow.TokenMetaTypes.AnyOutput);
             
             this.uxBinding.Context = proxy;
 

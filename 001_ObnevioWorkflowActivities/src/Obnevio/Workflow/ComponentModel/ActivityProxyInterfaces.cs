@@ -1,0 +1,194 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Globalization;
+using System.Workflow.ComponentModel.Compiler;
+
+namespace Obnevio.Workflow.ComponentModel
+{
+    /// <summary>A property of a design-time activity changed from OldValue to NewValue.</summary>
+    public class PropertyChangedEventArgs : EventArgs
+    {
+        public PropertyChangedEventArgs(string propertyName, object oldValue, object newValue)
+        {
+            this.PropertyName = propertyName;
+            this.OldValue = oldValue;
+            this.NewValue = newValue;
+        }
+
+        public string PropertyName { get; private set; }
+
+        public object OldValue { get; private set; }
+
+        public object NewValue { get; private set; }
+    }
+
+    /// <summary>
+    /// The design-time side of a workflow activity: its names, properties, bindings, tokens and
+    /// validation, and how it is written to the workflow file and published to the runtime.
+    /// </summary>
+    public interface IActivityProxyEx
+    {
+        event EventHandler<PropertyChangedEventArgs> PropertyChanged;
+
+        /// <summary>Same as SafeName.</summary>
+        string Name { get; }
+
+        /// <summary>The unique identifier of the activity in its workflow; tokens carry it.</summary>
+        string SafeName { get; set; }
+
+        string DisplayName { get; set; }
+
+        /// <summary>The safe names from the root down to this activity, joined by dots.</summary>
+        string QualifiedName { get; }
+
+        ActivityDescription Description { get; }
+
+        bool Enabled { get; set; }
+
+        bool IsAncestorDisabled { get; }
+
+        ICompositeActivityProxyEx Parent { get; set; }
+
+        ICompositeActivityProxyEx RootActivity { get; }
+
+        IWorkflow Workflow { get; }
+
+        bool IsValid { get; }
+
+        ValidationErrorCollection ValidationErrors { get; }
+
+        object GetProperty(string propertyName);
+
+        bool SetProperty(string propertyName, object value);
+
+        ReadOnlyCollection<string> GetPropertyNames();
+
+        ActivityBindingProxy GetBinding(string propertyName);
+
+        void SetBinding(string propertyName, ActivityBindingProxy binding);
+
+        bool IsBound(string propertyName);
+
+        IProxyTokenService GetTokenService();
+
+        IEnumerable<string> GetAllCustomTokenStringVersions(string propertyName);
+
+        void Initialize(IWorkflow workflow);
+
+        void Uninitialize(IWorkflow workflow);
+
+        void Publish(IWorkflowProxyPublisher publisher);
+
+        void SuspendValidation();
+
+        void ResumeValidation();
+
+        void RefreshPropertyValidationErrors(string propertyName);
+
+        string GetSummary(ActivitySummaryContext context);
+
+        IActivityProxyEx Clone();
+    }
+
+    /// <summary>A design-time activity that holds other activities.</summary>
+    public interface ICompositeActivityProxyEx : IActivityProxyEx
+    {
+        IList<IActivityProxyEx> Children { get; }
+
+        /// <summary>The activities that run when one of the children fails; created on first use.</summary>
+        ICompositeActivityProxyEx FaultHandlers { get; }
+
+        void AddChild(IActivityProxyEx child);
+
+        void InsertChild(int index, IActivityProxyEx child);
+
+        void RemoveChild(IActivityProxyEx child);
+
+        /// <summary>The activity of this tree with the safe name, or null.</summary>
+        IActivityProxyEx GetActivityByName(string safeName);
+
+        IActivityProxyEx GetActivityBySafeName(string safeName);
+    }
+
+    /// <summary>What is told to the objects that subscribe to a workflow's notifications.</summary>
+    public interface IWorkflowNotifyTarget
+    {
+        void OnActivityAdded(IWorkflow workflow, IActivityProxyEx activity);
+
+        void OnActivityMoved(IWorkflow workflow, IActivityProxyEx activity, ICompositeActivityProxyEx previousParent, int previousIndex);
+
+        void OnActivityRemoved(IWorkflow workflow, IActivityProxyEx activity, ICompositeActivityProxyEx previousParent, int previousIndex);
+
+        void OnActivityCopied(IWorkflow workflow, IActivityProxyEx source, IActivityProxyEx copy);
+
+        void OnActivityUpdated(IWorkflow workflow, IActivityProxyEx activity, string reason);
+    }
+
+    /// <summary>A workflow being designed: its root activity and the changes of its activities.</summary>
+    public interface IWorkflow
+    {
+        event EventHandler<PropertyChangedEventArgs> ActivityPropertyChanged;
+
+        event EventHandler<ChangedEventArgs<string>> ActivityDisplayNameChanged;
+
+        ICompositeActivityProxyEx RootActivity { get; }
+
+        string Name { get; }
+
+        string WorkflowName { get; set; }
+
+        bool Modified { get; set; }
+
+        void SubscribeToNotifications(IWorkflowNotifyTarget target);
+
+        void UnsubscribeFromNotifications(IWorkflowNotifyTarget target);
+
+        /// <summary>Tells the subscribers and the activities that an activity changed.</summary>
+        void NotifyActivityUpdated(IActivityProxyEx activity, string reason);
+
+        void NotifyPropertyChanged(IActivityProxyEx activity, PropertyChangedEventArgs e);
+
+        void NotifyDisplayNameChanged(IActivityProxyEx activity, ChangedEventArgs<string> e);
+
+        IList<IActivityProxyEx> GetAllActivities();
+    }
+
+    /// <summary>Turns design-time activities into the runtime workflow.</summary>
+    public interface IWorkflowProxyPublisher
+    {
+        /// <summary>Publishing context that composite activities push and pop around their children.</summary>
+        Stack<object> Context { get; }
+
+        /// <summary>Assigns a value to a property of the runtime activity published for the proxy.</summary>
+        void AssignToProperty(IActivityProxyEx proxy, string property, object value);
+
+        void SetDependencyProperty(IActivityProxyEx proxy, System.Workflow.ComponentModel.DependencyProperty property, object value);
+
+        /// <summary>Binds a property of the proxy's runtime activity to a property of another activity.</summary>
+        void AddBinding(IActivityProxyEx proxy, string property, Type bindingType, string sourceActivity, string sourceProperty);
+
+        void AddBinding(IActivityProxyEx proxy, string property, IActivityProxyEx source, string sourceProperty);
+
+        void AddToken(string name, string activityName, Type tokenType, string bindingPath);
+
+        /// <summary>An activity published alongside the proxy under the given name, created when asked.</summary>
+        IActivityProxyEx GetDynamicActivity(IActivityProxyEx owner, string name, bool create);
+    }
+
+    /// <summary>Gives the tokens of a workflow to its activities and editors at design time.</summary>
+    public interface IProxyTokenService
+    {
+        event EventHandler TokensChanged;
+
+        /// <summary>The tokens that the activity can use: those of the activities before it and its own.</summary>
+        TokenCollection RetrieveTokenDataFromContextActivity(IActivityProxyEx activity);
+
+        /// <summary>The tokens that the activity (and, if asked, its children) offers.</summary>
+        TokenCollection RetrieveActivityTokens(IActivityProxyEx activity, bool includeChildren);
+
+        TokenCollection RetrieveActivityTokens(IActivityProxyEx activity);
+
+        bool ActivityHasTokens(IActivityProxyEx activity);
+    }
+}

@@ -1,0 +1,308 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Reflection;
+using System.Workflow.ComponentModel.Compiler;
+using System.Xml;
+using Obnevio.Serialization;
+
+namespace Obnevio.Workflow.ComponentModel
+{
+    /// <summary>
+    /// Binds a property of one activity to a property (BoundProperty) of another activity
+    /// (BoundActivity, by safe name) so that at runtime it takes that activity's value.
+    /// </summary>
+    public class ActivityBindingProxy : ICloneable, IEquatable<ActivityBindingProxy>, ILfSerializable
+    {
+        private const string XmlElement = "Binding";
+        private IActivityProxyEx boundActivityProxy;
+        private string boundActivity;
+
+        public ActivityBindingProxy()
+        {
+        }
+
+        public ActivityBindingProxy(IActivityProxyEx boundActivity, string boundProperty)
+        {
+            this.BoundActivityProxy = boundActivity;
+            this.BoundProperty = boundProperty;
+        }
+
+        /// <summary>The property of the activity that holds the binding.</summary>
+        public string PropertyName { get; set; }
+
+        /// <summary>The safe name of the activity bound to.</summary>
+        public string BoundActivity
+        {
+            get { return this.boundActivityProxy != null ? this.boundActivityProxy.SafeName : this.boundActivity; }
+            set
+            {
+                this.boundActivity = value;
+                if (this.boundActivityProxy != null && this.boundActivityProxy.SafeName != value)
+                    this.boundActivityProxy = null;
+            }
+        }
+
+        /// <summary>Same as BoundActivity.</summary>
+        public string ActivityName
+        {
+            get { return this.BoundActivity; }
+            set { this.BoundActivity = value; }
+        }
+
+        /// <summary>The activity bound to, when it is known.</summary>
+        public IActivityProxyEx BoundActivityProxy
+        {
+            get { return this.boundActivityProxy; }
+            set
+            {
+                this.boundActivityProxy = value;
+                if (value != null)
+                    this.boundActivity = value.SafeName;
+            }
+        }
+
+        public string BoundProperty { get; set; }
+
+        /// <summary>The path of the bound value at runtime: Activity.Property.</summary>
+        public string BindingPath
+        {
+            get { return string.IsNullOrEmpty(this.BoundProperty) ? this.BoundActivity : this.BoundActivity + "." + this.BoundProperty; }
+        }
+
+        /// <summary>The type of the bound property of the bound activity, or object when it is not known.</summary>
+        public Type GetBoundPropertyType()
+        {
+            if (this.boundActivityProxy == null || string.IsNullOrEmpty(this.BoundProperty))
+                return typeof(object);
+            PropertyInfo property = this.boundActivityProxy.GetType().GetProperty(this.BoundProperty, BindingFlags.Instance | BindingFlags.Public);
+            return property == null ? typeof(object) : property.PropertyType;
+        }
+
+        /// <summary>The binding as shown to the user: (Activity::Property).</summary>
+        public string GetSummary()
+        {
+            string activity = this.boundActivityProxy != null ? this.boundActivityProxy.DisplayName : this.BoundActivity;
+            return string.Format("({0}::{1})", activity, this.BoundProperty);
+        }
+
+        public ActivityBindingProxy Clone()
+        {
+            ActivityBindingProxy copy = (ActivityBindingProxy)this.MemberwiseClone();
+            return copy;
+        }
+
+        object ICloneable.Clone()
+        {
+            return this.Clone();
+        }
+
+        public bool Equals(ActivityBindingProxy other)
+        {
+            return other != null && string.Equals(this.BoundActivity, other.BoundActivity, StringComparison.Ordinal)
+                && string.Equals(this.BoundProperty, other.BoundProperty, StringComparison.Ordinal);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return this.Equals(obj as ActivityBindingProxy);
+        }
+
+        public static bool Equals(ActivityBindingProxy a, ActivityBindingProxy b)
+        {
+            return a == null ? b == null : a.Equals(b);
+        }
+
+        public override int GetHashCode()
+        {
+            return (this.BoundActivity ?? string.Empty).GetHashCode() ^ (this.BoundProperty ?? string.Empty).GetHashCode();
+        }
+
+        public void ReadXml(XmlReader reader, Version version, IServiceProvider provider)
+        {
+            this.PropertyName = reader.GetAttribute("Property");
+            this.boundActivity = reader.GetAttribute("Activity");
+            this.BoundProperty = reader.GetAttribute("BoundProperty");
+            reader.Skip();
+        }
+
+        public void WriteXml(XmlWriter writer, IServiceProvider provider)
+        {
+            writer.WriteStartElement(XmlElement);
+            if (this.PropertyName != null)
+                writer.WriteAttributeString("Property", this.PropertyName);
+            if (this.BoundActivity != null)
+                writer.WriteAttributeString("Activity", this.BoundActivity);
+            if (this.BoundProperty != null)
+                writer.WriteAttributeString("BoundProperty", this.BoundProperty);
+            writer.WriteEndElement();
+        }
+
+        public override string ToString()
+        {
+            return this.GetSummary();
+        }
+    }
+
+    /// <summary>A list of bindings, for properties that take several values from other activities.</summary>
+    public class ActivityBindingProxyCollection : Collection<ActivityBindingProxy>, ICloneable, ILfSerializable
+    {
+        private const string XmlElement = "Bindings";
+
+        public ActivityBindingProxyCollection()
+        {
+        }
+
+        public ActivityBindingProxyCollection(IEnumerable<ActivityBindingProxy> bindings)
+        {
+            this.AddRange(bindings);
+        }
+
+        public void AddRange(IEnumerable<ActivityBindingProxy> bindings)
+        {
+            foreach (ActivityBindingProxy binding in bindings)
+                this.Add(binding);
+        }
+
+        public ActivityBindingProxy[] ToArray()
+        {
+            return new List<ActivityBindingProxy>(this).ToArray();
+        }
+
+        /// <summary>Whether the other collection holds equal bindings in the same order.</summary>
+        public bool HasSameContents(ActivityBindingProxyCollection other)
+        {
+            if (other == null || other.Count != this.Count)
+                return false;
+            for (int i = 0; i < this.Count; i++)
+                if (!ActivityBindingProxy.Equals(this[i], other[i]))
+                    return false;
+            return true;
+        }
+
+        public object Clone()
+        {
+            ActivityBindingProxyCollection copy = new ActivityBindingProxyCollection();
+            foreach (ActivityBindingProxy binding in this)
+                copy.Add(binding == null ? null : binding.Clone());
+            return copy;
+        }
+
+        public void ReadXml(XmlReader reader, Version version, IServiceProvider provider)
+        {
+            this.Clear();
+            if (reader.Name != XmlElement)
+                return;
+            bool empty = reader.IsEmptyElement;
+            reader.ReadStartElement();
+            if (empty)
+                return;
+            reader.MoveToContent();
+            while (reader.NodeType == XmlNodeType.Element)
+            {
+                ActivityBindingProxy binding = new ActivityBindingProxy();
+                binding.ReadXml(reader, version, provider);
+                this.Add(binding);
+                reader.MoveToContent();
+            }
+            reader.ReadEndElement();
+        }
+
+        public void WriteXml(XmlWriter writer, IServiceProvider provider)
+        {
+            writer.WriteStartElement(XmlElement);
+            foreach (ActivityBindingProxy binding in this)
+                binding.WriteXml(writer, provider);
+            writer.WriteEndElement();
+        }
+    }
+
+    /// <summary>How grave a validation message is.</summary>
+    public enum ValidationErrorLevel
+    {
+        Error,
+        Warning,
+        Blocking,
+        Required,
+        Recommendation,
+    }
+
+    /// <summary>Collects the validation messages of an activity's properties.</summary>
+    public interface IValidationErrorCollection
+    {
+        /// <summary>Adds an error, its text formatted with the arguments.</summary>
+        void AddError(string format, params object[] args);
+
+        void AddWarning(string format, params object[] args);
+
+        void AddErrors(IEnumerable<string> errors);
+
+        void AddErrors(IEnumerable<string> errors, ValidationErrorLevel level);
+    }
+
+    /// <summary>The validation messages found for one activity (and, while set, one of its properties).</summary>
+    public class ValidationErrorCollectionEx : IValidationErrorCollection
+    {
+        private readonly ActivityProxyEx activity;
+        private readonly List<ValidationError> errors = new List<ValidationError>();
+
+        public ValidationErrorCollectionEx(ActivityProxyEx activity, string propertyName)
+        {
+            this.activity = activity;
+            this.PropertyName = propertyName;
+        }
+
+        /// <summary>The property that the messages added now belong to.</summary>
+        public string PropertyName { get; set; }
+
+        public IList<ValidationError> Errors
+        {
+            get { return this.errors; }
+        }
+
+        private void Add(string text, bool warning)
+        {
+            string property = this.PropertyName;
+            if (this.activity != null && property != null)
+                property = this.activity.RemapPropertyName(property);
+            this.errors.Add(new ValidationError(text, 0, warning, property));
+        }
+
+        private static string Format(string format, object[] args)
+        {
+            if (args == null || args.Length == 0 || format == null)
+                return format;
+            try
+            {
+                return string.Format(System.Globalization.CultureInfo.CurrentCulture, format, args);
+            }
+            catch (FormatException)
+            {
+                return format;
+            }
+        }
+
+        public void AddError(string format, params object[] args)
+        {
+            this.Add(Format(format, args), args != null && args.Length == 1 && args[0] is ValidationErrorLevel && (ValidationErrorLevel)args[0] == ValidationErrorLevel.Warning);
+        }
+
+        public void AddWarning(string format, params object[] args)
+        {
+            this.Add(Format(format, args), true);
+        }
+
+        public void AddErrors(IEnumerable<string> errors)
+        {
+            this.AddErrors(errors, ValidationErrorLevel.Error);
+        }
+
+        public void AddErrors(IEnumerable<string> errors, ValidationErrorLevel level)
+        {
+            if (errors == null)
+                return;
+            foreach (string error in errors)
+                this.Add(error, level == ValidationErrorLevel.Warning || level == ValidationErrorLevel.Recommendation);
+        }
+    }
+}

@@ -1,0 +1,424 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Globalization;
+using System.Reflection;
+using System.Text;
+
+namespace Obnevio.Workflow.ComponentModel
+{
+    /// <summary>What a summary is made for: the activity, the property and its value, and options.</summary>
+    public class ActivitySummaryContext
+    {
+        public ActivitySummaryContext(IActivityProxyEx activity, string propertyName)
+            : this(activity, propertyName, activity == null || propertyName == null ? null : activity.GetProperty(propertyName), null)
+        {
+        }
+
+        public ActivitySummaryContext(IActivityProxyEx activity, string propertyName, object value)
+            : this(activity, propertyName, value, null)
+        {
+        }
+
+        public ActivitySummaryContext(IActivityProxyEx activity, string propertyName, object value, object options)
+        {
+            this.Activity = activity;
+            this.PropertyName = propertyName;
+            this.Value = value;
+            this.Options = options;
+        }
+
+        public IActivityProxyEx Activity { get; private set; }
+
+        /// <summary>Same as Activity.</summary>
+        public IActivityProxyEx Proxy
+        {
+            get { return this.Activity; }
+        }
+
+        public string PropertyName { get; private set; }
+
+        public object Value { get; private set; }
+
+        public object Options { get; private set; }
+    }
+
+    /// <summary>
+    /// The summary text of an activity, shown under it on the canvas, and its description. The
+    /// summary is made from the summary attributes of the activity's class and properties and is
+    /// made again by RefreshSummary.
+    /// </summary>
+    public class ActivityDescription
+    {
+        private readonly IActivityProxyEx activity;
+        private string text;
+        private string summary;
+
+        public ActivityDescription(IActivityProxyEx activity)
+        {
+            this.activity = activity;
+        }
+
+        public event EventHandler SummaryChanged;
+
+        public event EventHandler TextChanged;
+
+        /// <summary>The description that the user wrote.</summary>
+        public string Text
+        {
+            get { return this.text ?? string.Empty; }
+            set
+            {
+                if (string.Equals(this.text, value, StringComparison.Ordinal))
+                    return;
+                this.text = value;
+                this.TextChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        public string Summary
+        {
+            get { return this.summary ?? (this.summary = this.activity.GetSummary(new ActivitySummaryContext(this.activity, null, null, null)) ?? string.Empty); }
+        }
+
+        /// <summary>Makes the summary again and tells the listeners when it changed.</summary>
+        public void RefreshSummary()
+        {
+            string old = this.summary;
+            this.summary = null;
+            if (this.SummaryChanged != null && !string.Equals(old, this.Summary, StringComparison.Ordinal))
+                this.SummaryChanged(this, EventArgs.Empty);
+        }
+
+        public override string ToString()
+        {
+            return this.Text;
+        }
+    }
+
+    /// <summary>
+    /// Makes the summary text of an activity (on its class) or of one of its properties (on the
+    /// property).
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Property, AllowMultiple = false, Inherited = true)]
+    public abstract class SummaryGenerationAttribute : Attribute
+    {
+        public abstract string GetSummary(ActivitySummaryContext context);
+
+        /// <summary>The summary of the activity: that of the summary attribute on its class.</summary>
+        public static string GetActivitySummary(IActivityProxyEx activity)
+        {
+            SummaryGenerationAttribute attribute = (SummaryGenerationAttribute)Attribute.GetCustomAttribute(activity.GetType(), typeof(SummaryGenerationAttribute), true);
+            return attribute == null ? string.Empty : attribute.GetSummary(new ActivitySummaryContext(activity, null, null, null)) ?? string.Empty;
+        }
+
+        /// <summary>
+        /// The summary of one property: its summary attribute's, else its value as text (the
+        /// display name of an enumeration value); empty for a null value.
+        /// </summary>
+        public static string GetPropertySummary(IActivityProxyEx activity, string propertyName)
+        {
+            object value = activity.GetProperty(propertyName);
+            PropertyInfo property = activity.GetType().GetProperty(propertyName, BindingFlags.Instance | BindingFlags.Public);
+            SummaryGenerationAttribute attribute = property == null ? null : (SummaryGenerationAttribute)Attribute.GetCustomAttribute(property, typeof(SummaryGenerationAttribute), true);
+            if (attribute != null)
+                return attribute.GetSummary(new ActivitySummaryContext(activity, propertyName, value, null)) ?? string.Empty;
+            return FormatValue(value);
+        }
+
+        /// <summary>A value as summary text: enumeration values by their display names, lists item by item.</summary>
+        public static string FormatValue(object value)
+        {
+            if (value == null)
+                return string.Empty;
+            if (value is Enum)
+                return EnumDisplayName((Enum)value);
+            if (value is bool)
+                return (bool)value ? bool.TrueString : bool.FalseString;
+            if (!(value is string) && value is IEnumerable)
+            {
+                List<string> items = new List<string>();
+                foreach (object item in (IEnumerable)value)
+                    items.Add(FormatValue(item));
+                return string.Join(", ", items.ToArray());
+            }
+            return Convert.ToString(value, CultureInfo.CurrentCulture);
+        }
+
+        public static string EnumDisplayName(Enum value)
+        {
+            FieldInfo field = value.GetType().GetField(value.ToString());
+            if (field != null)
+            {
+                DisplayNameAttribute display = (DisplayNameAttribute)Attribute.GetCustomAttribute(field, typeof(DisplayNameAttribute));
+                if (display != null)
+                    return display.DisplayName;
+                DescriptionAttribute description = (DescriptionAttribute)Attribute.GetCustomAttribute(field, typeof(DescriptionAttribute));
+                if (description != null)
+                    return description.Description;
+            }
+            return value.ToString();
+        }
+    }
+
+    /// <summary>The summary of an activity made of the summaries of the named properties, one per line.</summary>
+    public class CombinedPropertiesSummaryAttribute : SummaryGenerationAttribute
+    {
+        public CombinedPropertiesSummaryAttribute(params string[] propertyNames)
+        {
+            this.PropertyNames = propertyNames ?? new string[0];
+        }
+
+        public string[] PropertyNames { get; private set; }
+
+        public override string GetSummary(ActivitySummaryContext context)
+        {
+            List<string> lines = new List<string>();
+            foreach (string property in this.PropertyNames)
+            {
+                string summary = GetPropertySummary(context.Activity, property);
+                if (!string.IsNullOrEmpty(summary))
+                    lines.Add(summary);
+            }
+            return string.Join(Environment.NewLine, lines.ToArray());
+        }
+    }
+
+    /// <summary>A summary that is always empty.</summary>
+    public class BlankSummaryAttribute : SummaryGenerationAttribute
+    {
+        public override string GetSummary(ActivitySummaryContext context)
+        {
+            return string.Empty;
+        }
+    }
+
+    /// <summary>The summary of a true, false or missing value.</summary>
+    public class BooleanSummaryAttribute : SummaryGenerationAttribute
+    {
+        public BooleanSummaryAttribute(string trueValue, string falseValue)
+            : this(trueValue, falseValue, string.Empty)
+        {
+        }
+
+        public BooleanSummaryAttribute(string trueValue, string falseValue, string nullValue)
+        {
+            this.TrueValue = trueValue;
+            this.FalseValue = falseValue;
+            this.NullValue = nullValue;
+        }
+
+        public virtual string TrueValue { get; protected set; }
+
+        public virtual string FalseValue { get; protected set; }
+
+        public virtual string NullValue { get; protected set; }
+
+        public override string GetSummary(ActivitySummaryContext context)
+        {
+            if (!(context.Value is bool))
+                return this.NullValue;
+            return (bool)context.Value ? this.TrueValue : this.FalseValue;
+        }
+    }
+
+    /// <summary>
+    /// The summary made by a format whose arguments are the values of the named properties (or,
+    /// with none named, the value itself); EmptyValueReplacement stands in for empty values.
+    /// </summary>
+    public class FormatSummaryAttribute : SummaryGenerationAttribute
+    {
+        public FormatSummaryAttribute(string format, params string[] propertyNames)
+        {
+            this.Format = format;
+            this.PropertyNames = propertyNames ?? new string[0];
+        }
+
+        public virtual string Format { get; protected set; }
+
+        public virtual string EmptyValueReplacement { get; set; }
+
+        public string[] PropertyNames { get; private set; }
+
+        public override string GetSummary(ActivitySummaryContext context)
+        {
+            List<object> args = new List<object>();
+            if (this.PropertyNames.Length == 0)
+            {
+                args.Add(FormatValue(context.Value));
+            }
+            else
+            {
+                foreach (string property in this.PropertyNames)
+                    args.Add(context.Activity == null ? string.Empty : GetPropertySummary(context.Activity, property));
+            }
+            for (int i = 0; i < args.Count; i++)
+                if (string.IsNullOrEmpty((string)args[i]) && this.EmptyValueReplacement != null)
+                    args[i] = this.EmptyValueReplacement;
+            return string.Format(CultureInfo.CurrentCulture, this.Format ?? "{0}", args.ToArray());
+        }
+    }
+
+    /// <summary>
+    /// The summary of a list, one item a line (bulleted when asked); a missing list is summarised
+    /// by NullValueSummaryAttributeType made with NullValueSummaryAttributeArgs.
+    /// </summary>
+    public class ListSummaryAttribute : SummaryGenerationAttribute
+    {
+        public ListSummaryAttribute()
+        {
+        }
+
+        public ListSummaryAttribute(string format)
+        {
+            this.Format = format;
+        }
+
+        public ListSummaryAttribute(string format, string itemFormat)
+        {
+            this.Format = format;
+            this.ItemFormat = itemFormat;
+        }
+
+        public virtual string Format { get; protected set; }
+
+        public virtual string ItemFormat { get; protected set; }
+
+        public bool UseBullets { get; set; }
+
+        public bool UseExtraLine { get; set; }
+
+        public Type NullValueSummaryAttributeType { get; set; }
+
+        public object[] NullValueSummaryAttributeArgs { get; set; }
+
+        public override string GetSummary(ActivitySummaryContext context)
+        {
+            IEnumerable list = context.Value as IEnumerable;
+            if (list == null || context.Value is string)
+            {
+                if (this.NullValueSummaryAttributeType == null)
+                    return FormatValue(context.Value);
+                SummaryGenerationAttribute nullSummary = (SummaryGenerationAttribute)Activator.CreateInstance(this.NullValueSummaryAttributeType, this.NullValueSummaryAttributeArgs ?? new object[0]);
+                return nullSummary.GetSummary(context);
+            }
+            StringBuilder summary = new StringBuilder();
+            foreach (object item in list)
+            {
+                string text = item is ActivityBindingProxy ? ((ActivityBindingProxy)item).GetSummary() : FormatValue(item);
+                if (this.ItemFormat != null)
+                    text = string.Format(CultureInfo.CurrentCulture, this.ItemFormat, text);
+                if (summary.Length > 0)
+                    summary.Append(Environment.NewLine);
+                if (this.UseBullets)
+                    summary.Append("\u2022 ");
+                summary.Append(text);
+            }
+            string result = this.Format == null ? summary.ToString() : string.Format(CultureInfo.CurrentCulture, this.Format, summary);
+            return this.UseExtraLine && result.Length > 0 ? Environment.NewLine + result : result;
+        }
+    }
+
+    /// <summary>The summary of an enumeration value, or nothing when the value is one of those to leave out.</summary>
+    public class EnumSummaryAttribute : SummaryGenerationAttribute
+    {
+        public EnumSummaryAttribute(Type enumType)
+            : this(enumType, new object[0])
+        {
+        }
+
+        public EnumSummaryAttribute(Type enumType, object[] hiddenValues)
+        {
+            this.EnumType = enumType;
+            this.HiddenValues = hiddenValues ?? new object[0];
+        }
+
+        public Type EnumType { get; private set; }
+
+        public object[] HiddenValues { get; private set; }
+
+        public string Format { get; set; }
+
+        public override string GetSummary(ActivitySummaryContext context)
+        {
+            Enum value = context.Value as Enum;
+            if (value == null || Array.IndexOf(this.HiddenValues, context.Value) >= 0)
+                return string.Empty;
+            string text = EnumDisplayName(value);
+            return this.Format == null ? text : string.Format(CultureInfo.CurrentCulture, this.Format, text);
+        }
+    }
+
+    /// <summary>The summary of a flags value: the display names of the flags set, after a prefix.</summary>
+    public class FlagsEnumSummaryAttribute : SummaryGenerationAttribute
+    {
+        public FlagsEnumSummaryAttribute(Type enumType)
+        {
+            this.EnumType = enumType;
+        }
+
+        public Type EnumType { get; private set; }
+
+        public string Format { get; set; }
+
+        public virtual string PrefixText { get; set; }
+
+        public bool UseLineBreaksToSeparateValues { get; set; }
+
+        public override string GetSummary(ActivitySummaryContext context)
+        {
+            if (!(context.Value is Enum))
+                return string.Empty;
+            long value = Convert.ToInt64(context.Value, CultureInfo.InvariantCulture);
+            List<string> names = new List<string>();
+            foreach (object flag in Enum.GetValues(this.EnumType))
+            {
+                long bits = Convert.ToInt64(flag, CultureInfo.InvariantCulture);
+                if (bits != 0 && (value & bits) == bits && (bits & (bits - 1)) == 0)
+                {
+                    string name = EnumDisplayName((Enum)flag);
+                    names.Add(this.Format == null ? name : string.Format(CultureInfo.CurrentCulture, this.Format, name));
+                }
+            }
+            if (names.Count == 0)
+                return string.Empty;
+            string separator = this.UseLineBreaksToSeparateValues ? Environment.NewLine : ", ";
+            string list = string.Join(separator, names.ToArray());
+            return string.IsNullOrEmpty(this.PrefixText) ? list : this.PrefixText + separator + list;
+        }
+    }
+
+    /// <summary>The summary that a method of the activity makes: string Method() or string Method(ActivitySummaryContext).</summary>
+    public class InvokeTargetSummaryAttribute : SummaryGenerationAttribute
+    {
+        public InvokeTargetSummaryAttribute(string methodName)
+            : this(methodName, false)
+        {
+        }
+
+        public InvokeTargetSummaryAttribute(string methodName, bool passContext)
+        {
+            this.MethodName = methodName;
+            this.PassContext = passContext;
+        }
+
+        public string MethodName { get; private set; }
+
+        public bool PassContext { get; private set; }
+
+        public override string GetSummary(ActivitySummaryContext context)
+        {
+            if (context.Activity == null)
+                return string.Empty;
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            MethodInfo method = this.PassContext
+                ? context.Activity.GetType().GetMethod(this.MethodName, flags, null, new[] { typeof(ActivitySummaryContext) }, null)
+                : null;
+            if (method != null)
+                return (string)method.Invoke(context.Activity, new object[] { context });
+            method = context.Activity.GetType().GetMethod(this.MethodName, flags, null, Type.EmptyTypes, null);
+            return method == null ? string.Empty : (string)method.Invoke(context.Activity, null);
+        }
+    }
+}

@@ -1,0 +1,395 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Globalization;
+using System.Text;
+
+namespace Obnevio.Workflow.ComponentModel
+{
+    /// <summary>How a token behaves: multi-valued, read only, a parameter and so on.</summary>
+    [Flags]
+    public enum TokenMetaFlags
+    {
+        None = 0,
+        NoFlags = 0,
+        ReadOnlyProperty = 1 << 0,
+        IsMultivalued = 1 << 1,
+        IsMultiValued = IsMultivalued,
+        IsMultivalue = IsMultivalued,
+        MultiValued = IsMultivalued,
+        Multivalued = IsMultivalued,
+        MultiValue = IsMultivalued,
+        MVTT_Multivalued = IsMultivalued,
+        Array = IsMultivalued,
+        ArrayType = IsMultivalued,
+        List = IsMultivalued,
+        OperatesWithMultiValue = 1 << 2,
+        InputParameter = 1 << 3,
+        OutputParameter = 1 << 4,
+        LocalVariable = 1 << 5,
+        BusinessProcess = 1 << 6,
+        Custom = 1 << 7,
+        UserGenerated = 1 << 8,
+        DisallowCustomMetaTypes = 1 << 9,
+        DurableToken = 1 << 10,
+        Genuine = 1 << 11,
+        InternalOnly = 1 << 12,
+        NoAlias = 1 << 13,
+        NoInitialValue = 1 << 14,
+        Settable = 1 << 15,
+        ShowInFindTokenControls = 1 << 16,
+        String = 1 << 17,
+        SupportsAsyncMacros = 1 << 18,
+    }
+
+    /// <summary>Which part of a token a rename changed.</summary>
+    public enum TokenRenamedPart
+    {
+        Name,
+        ActivityName,
+        ProxyName,
+        ChangeUnnamedOutputTokenType,
+    }
+
+    /// <summary>
+    /// A token that an activity offers to the steps after it: its activity, name, value type,
+    /// the expression that fills it, and its meta types and flags.
+    /// </summary>
+    public class Token : IEquatable<Token>
+    {
+        /// <summary>The meta types of a token that holds an object read from the repository.</summary>
+        public static readonly TokenMetaTypes ReadableObject = TokenMetaTypes.Object | TokenMetaTypes.ReadOnly;
+
+        private readonly List<string> customMetaTypes = new List<string>();
+
+        public Token(string activityName, string name, Type tokenType, string expression)
+            : this(activityName, name, tokenType, expression, false)
+        {
+        }
+
+        public Token(string activityName, string name, Type tokenType, string expression, bool isMultiValue)
+            : this(activityName, name, tokenType, expression, isMultiValue, TokenMetaTypes.None)
+        {
+        }
+
+        public Token(string activityName, string name, Type tokenType, string expression, bool isMultiValue, TokenMetaTypes metaTypes)
+            : this(activityName, name, tokenType, expression, isMultiValue, metaTypes, TokenMetaFlags.None)
+        {
+        }
+
+        public Token(string activityName, string name, Type tokenType, string expression, bool isMultiValue, TokenMetaTypes metaTypes, TokenMetaFlags metaFlags)
+        {
+            this.ActivityName = activityName;
+            this.Name = name;
+            this.TokenType = tokenType ?? typeof(object);
+            this.Expression = expression;
+            this.TypeFlags = metaTypes;
+            this.MetaFlags = metaFlags | (isMultiValue ? TokenMetaFlags.IsMultivalued : TokenMetaFlags.None);
+            this.TokenId = Guid.NewGuid();
+        }
+
+        public Token(Token copy)
+            : this(copy.ActivityName, copy.Name, copy.TokenType, copy.Expression, false, copy.TypeFlags, copy.MetaFlags)
+        {
+            this.TokenId = copy.TokenId;
+            this.customMetaTypes.AddRange(copy.customMetaTypes);
+        }
+
+        public string ActivityName { get; set; }
+
+        public string Name { get; set; }
+
+        /// <summary>Same as Name.</summary>
+        public string TokenName
+        {
+            get { return this.Name; }
+            set { this.Name = value; }
+        }
+
+        public Guid TokenId { get; set; }
+
+        public Type TokenType { get; set; }
+
+        public string Expression { get; set; }
+
+        public TokenMetaTypes TypeFlags { get; set; }
+
+        /// <summary>Same as TypeFlags.</summary>
+        public TokenMetaTypes MetaTypes
+        {
+            get { return this.TypeFlags; }
+            set { this.TypeFlags = value; }
+        }
+
+        public TokenMetaFlags MetaFlags { get; set; }
+
+        public bool IsMultiValue
+        {
+            get { return (this.MetaFlags & TokenMetaFlags.IsMultivalued) != 0; }
+        }
+
+        /// <summary>The activity-qualified name, "Activity_Name", as tokens are written in text.</summary>
+        public string FullName
+        {
+            get { return string.IsNullOrEmpty(this.ActivityName) ? this.Name : this.ActivityName + "_" + this.Name; }
+        }
+
+        /// <summary>The custom token prefix of a "Prefix.Value" name, or null.</summary>
+        public string CustomTokenName
+        {
+            get
+            {
+                int dot = this.Name == null ? -1 : this.Name.IndexOf('.');
+                return dot > 0 ? this.Name.Substring(0, dot) : null;
+            }
+        }
+
+        public bool IsCustomToken
+        {
+            get { return this.CustomTokenName != null; }
+        }
+
+        public IList<string> CustomMetaTypes
+        {
+            get { return this.customMetaTypes.AsReadOnly(); }
+        }
+
+        public bool HasMetaType(TokenMetaTypes type)
+        {
+            return type != TokenMetaTypes.None && (this.TypeFlags & type) == type;
+        }
+
+        public bool HasAnyMetaType(TokenMetaTypes types)
+        {
+            return (this.TypeFlags & types) != 0;
+        }
+
+        public bool HasMetaFlag(TokenMetaFlags flag)
+        {
+            return flag != TokenMetaFlags.None && (this.MetaFlags & flag) == flag;
+        }
+
+        /// <summary>Sets the meta types, replacing them or adding to them.</summary>
+        public void SetMetaTypes(TokenMetaTypes types, bool replace)
+        {
+            this.TypeFlags = replace ? types : this.TypeFlags | types;
+        }
+
+        public void AddCustomMetaType(string metaType)
+        {
+            if (!string.IsNullOrEmpty(metaType) && !this.HasCustomMetaType(metaType))
+                this.customMetaTypes.Add(metaType);
+        }
+
+        public bool HasCustomMetaType(string metaType)
+        {
+            return this.customMetaTypes.Exists(m => string.Equals(m, metaType, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>The standard meta type for a value type.</summary>
+        public static TokenMetaTypes ConvertToStandardMetaType(Type type)
+        {
+            if (type == null) return TokenMetaTypes.None;
+            if (type.IsArray) return ConvertToStandardMetaType(type.GetElementType()) | TokenMetaTypes.Array;
+            switch (Type.GetTypeCode(type))
+            {
+                case TypeCode.String:
+                case TypeCode.Char:
+                    return TokenMetaTypes.String;
+                case TypeCode.Boolean:
+                    return TokenMetaTypes.Boolean;
+                case TypeCode.DateTime:
+                    return TokenMetaTypes.DateTime;
+                case TypeCode.Byte:
+                case TypeCode.SByte:
+                case TypeCode.Int16:
+                case TypeCode.UInt16:
+                case TypeCode.Int32:
+                case TypeCode.UInt32:
+                    return TokenMetaTypes.Integer;
+                case TypeCode.Int64:
+                case TypeCode.UInt64:
+                    return TokenMetaTypes.LFInt64;
+                case TypeCode.Single:
+                case TypeCode.Double:
+                case TypeCode.Decimal:
+                    return TokenMetaTypes.Number;
+            }
+            if (type == typeof(TimeSpan)) return TokenMetaTypes.Timespan;
+            if (type == typeof(Guid)) return TokenMetaTypes.LFGuid;
+            return TokenMetaTypes.Object;
+        }
+
+        /// <summary>The token as written in text: %(Activity_Name).</summary>
+        public override string ToString()
+        {
+            return TokenParser.CreateToken(this.FullName);
+        }
+
+        public bool Equals(Token other)
+        {
+            return other != null
+                && string.Equals(this.ActivityName, other.ActivityName, StringComparison.OrdinalIgnoreCase)
+                && string.Equals(this.Name, other.Name, StringComparison.OrdinalIgnoreCase)
+                && this.TokenType == other.TokenType;
+        }
+
+        public override bool Equals(object obj)
+        {
+            return this.Equals(obj as Token);
+        }
+
+        public override int GetHashCode()
+        {
+            return StringComparer.OrdinalIgnoreCase.GetHashCode(this.FullName ?? string.Empty);
+        }
+    }
+
+    /// <summary>A list of tokens.</summary>
+    public class TokenCollection : List<Token>
+    {
+        public TokenCollection()
+        {
+        }
+
+        public TokenCollection(IEnumerable<Token> tokens)
+            : base(tokens)
+        {
+        }
+
+        /// <summary>The token with the full name (Activity_Name), or null.</summary>
+        public Token Find(string fullName)
+        {
+            return this.Find(t => string.Equals(t.FullName, fullName, StringComparison.OrdinalIgnoreCase));
+        }
+    }
+
+    /// <summary>A token renamed by a change of a property: its old and new names.</summary>
+    public class RenamedToken
+    {
+        public RenamedToken(string oldName, string newName)
+        {
+            this.OldName = oldName;
+            this.NewName = newName;
+        }
+
+        public string OldName { get; private set; }
+
+        public string NewName { get; private set; }
+    }
+
+    /// <summary>An activity that offers tokens of its own.</summary>
+    public interface IManageTokens
+    {
+        IEnumerable<Token> GetManagedTokens(CultureInfo cultureInfo);
+    }
+
+    /// <summary>An activity whose property changes can rename tokens that others use.</summary>
+    public interface ITokenRenamedSource
+    {
+        IEnumerable<RenamedToken> GetRenamedTokens(string propertyName, object oldValue, object newValue);
+    }
+
+    /// <summary>An activity that uses tokens in its properties and follows their renames.</summary>
+    public interface ITokenRenamedTarget
+    {
+        void OnTokenRenamed(string oldName, string newName, IActivityProxyEx source, TokenRenamedPart part, object data);
+    }
+
+    /// <summary>Token helpers of the activity proxies.</summary>
+    public static class ActivityTokenUtil
+    {
+        /// <summary>
+        /// Rewrites every token in the text whose name (or, for an activity rename, whose activity
+        /// prefix) is oldName so that it uses newName; true when anything changed.
+        /// </summary>
+        public static bool UpdateNameOfTokens(string text, string oldName, string newName, TokenRenamedPart part, object data, out string newText)
+        {
+            newText = text;
+            if (string.IsNullOrEmpty(text) || string.IsNullOrEmpty(oldName) || string.Equals(oldName, newName, StringComparison.Ordinal))
+                return false;
+            List<TokenParserMatch> matches = TokenParser.RetrieveTokens(text);
+            if (matches.Count == 0)
+                return false;
+            StringBuilder result = new StringBuilder();
+            int position = 0;
+            bool changed = false;
+            foreach (TokenParserMatch match in matches)
+            {
+                string name = match.TokenName;
+                string renamed = null;
+                if (part == TokenRenamedPart.ActivityName || part == TokenRenamedPart.ProxyName)
+                {
+                    if (name.StartsWith(oldName + "_", StringComparison.OrdinalIgnoreCase))
+                        renamed = newName + name.Substring(oldName.Length);
+                }
+                else if (string.Equals(name, oldName, StringComparison.OrdinalIgnoreCase))
+                {
+                    renamed = newName;
+                }
+                if (renamed == null)
+                    continue;
+                string token = match.DelimitedFullTokenName;
+                int nameAt = token.IndexOf(name, StringComparison.Ordinal);
+                result.Append(text, position, match.StartIndex - position);
+                result.Append(nameAt < 0 ? TokenParser.CreateToken(renamed) : token.Substring(0, nameAt) + renamed + token.Substring(nameAt + name.Length));
+                position = match.EndIndex + 1;
+                changed = true;
+            }
+            if (!changed)
+                return false;
+            result.Append(text, position, text.Length - position);
+            newText = result.ToString();
+            return true;
+        }
+
+        /// <summary>The names of the tokens that the other activities of the workflow already offer.</summary>
+        public static List<string> GetExistingTokenNames(IActivityProxyEx activity)
+        {
+            List<string> names = new List<string>();
+            foreach (Token token in GetExistingTokens(activity))
+                names.Add(token.Name);
+            return names;
+        }
+
+        /// <summary>The tokens managed by every activity of the workflow but the given one.</summary>
+        public static List<Token> GetExistingTokens(IActivityProxyEx activity)
+        {
+            List<Token> tokens = new List<Token>();
+            IActivityProxyEx root = activity == null ? null : activity.RootActivity ?? activity;
+            if (root == null)
+                return tokens;
+            foreach (IActivityProxyEx each in ActivityProxyEx.GetDescendants(root, true))
+            {
+                IManageTokens manager = each as IManageTokens;
+                if (each != activity && manager != null)
+                    tokens.AddRange(manager.GetManagedTokens(CultureInfo.CurrentUICulture));
+            }
+            return tokens;
+        }
+
+        /// <summary>Whether no other activity of the workflow offers a token of this name.</summary>
+        public static bool IsTokenUnique(IActivityProxyEx activity, string tokenName)
+        {
+            return !GetExistingTokenNames(activity).Exists(n => string.Equals(n, tokenName, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>The tokens renamed between two lists of names, paired by position.</summary>
+        public static IEnumerable<RenamedToken> GetRenamedTokens(IList<string> oldNames, IList<string> newNames)
+        {
+            List<RenamedToken> renamed = new List<RenamedToken>();
+            if (oldNames == null || newNames == null)
+                return renamed;
+            for (int i = 0; i < Math.Min(oldNames.Count, newNames.Count); i++)
+                if (!string.Equals(oldNames[i], newNames[i], StringComparison.Ordinal) && !string.IsNullOrEmpty(oldNames[i]))
+                    renamed.Add(new RenamedToken(oldNames[i], newNames[i]));
+            return renamed;
+        }
+
+        /// <summary>The token renamed when a single name changes, if it did.</summary>
+        public static IEnumerable<RenamedToken> GetRenamedTokens(string oldName, string newName)
+        {
+            return GetRenamedTokens(new[] { oldName }, new[] { newName });
+        }
+    }
+}
