@@ -337,7 +337,7 @@ namespace Obnevio.Workflow.Activities.CreateToken
                             }
                             else
                             {
-                                if (!ActivityTokenUtil.IsTokenUnique(String.Empty, token.TokenName, existingNames, ref str))
+                                if (!ActivityTokenUtil.IsTokenUnique(String.Empty, token.TokenName, existingNames, out str))
                                     collection.AddWarning(str);
 
                                 existingNames.Add(token.TokenName);

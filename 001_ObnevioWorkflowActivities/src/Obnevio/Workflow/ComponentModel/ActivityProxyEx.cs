@@ -461,8 +461,13 @@ namespace Obnevio.Workflow.ComponentModel
 
         public virtual IEnumerable<Token> GetManagedTokens(CultureInfo cultureInfo)
         {
-            IManageTokens manager = this as IManageTokens;
-            return manager == null ? new Token[0] : manager.GetManagedTokens(cultureInfo);
+            return new Token[0];
+        }
+
+        /// <summary>The full names of the tokens that the other activities of the workflow offer.</summary>
+        protected List<string> GetExistingTokenNames()
+        {
+            return ActivityTokenUtil.GetExistingTokenNames(this);
         }
 
         public virtual void PublishToken(IWorkflowProxyPublisher publisher, Token token)

@@ -306,3 +306,65 @@ namespace Obnevio.Workflow.ComponentModel
         }
     }
 }
+
+namespace Obnevio.Workflow.ComponentModel
+{
+    /// <summary>An activity that says which of its properties' bindings must be checked, and to what types.</summary>
+    public interface ISupportBindingValidation
+    {
+        string[] GetPropertiesWithBindingsToValidate();
+
+        ActivityBindingProxy[] GetBindings(string property);
+
+        Type[] GetBindingTypes(string property);
+    }
+
+    /// <summary>An object in an activity's options that stands for a token the activity offers.</summary>
+    public interface IProxyToken
+    {
+        string Name { get; }
+
+        /// <summary>Whether the token is named on its own rather than after the activity.</summary>
+        bool GlobalToken { get; }
+
+        TokenMetaTypes MetaTypes { get; }
+    }
+}
+
+namespace Obnevio.Workflow
+{
+    /// <summary>Marks a property that can be bound to a value of another activity.</summary>
+    [AttributeUsage(AttributeTargets.Property, AllowMultiple = false, Inherited = true)]
+    public sealed class BindingTargetAttribute : Attribute
+    {
+        public BindingTargetAttribute(bool isMember = false, bool normalTokens = false)
+        {
+            this.IsMember = isMember;
+            this.NormalTokens = normalTokens;
+        }
+
+        /// <summary>Whether the property can be bound.</summary>
+        public bool IsMember { get; private set; }
+
+        /// <summary>Whether plain tokens may stand in the property besides bindings.</summary>
+        public bool NormalTokens { get; private set; }
+    }
+
+    /// <summary>Marks a property whose value other activities can bind to.</summary>
+    [AttributeUsage(AttributeTargets.Property, AllowMultiple = false, Inherited = true)]
+    public sealed class BindingSourceAttribute : Attribute
+    {
+        public BindingSourceAttribute(bool isMember = false, bool normalTokens = false)
+        {
+            this.IsMember = isMember;
+            this.NormalTokens = normalTokens;
+        }
+
+        public bool IsMember { get; private set; }
+
+        public bool NormalTokens { get; private set; }
+
+        /// <summary>Only the activities inside this one may bind to the property.</summary>
+        public bool VisibleToChildrenOnly { get; set; }
+    }
+}

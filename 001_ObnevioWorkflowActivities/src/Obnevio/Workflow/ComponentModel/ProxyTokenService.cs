@@ -67,8 +67,7 @@ namespace Obnevio.Workflow.ComponentModel
 
         private static IEnumerable<Token> Managed(IActivityProxyEx activity)
         {
-            IManageTokens manager = activity as IManageTokens;
-            return manager == null ? new Token[0] : manager.GetManagedTokens(CultureInfo.CurrentUICulture);
+            return ActivityTokenUtil.GetDeclaredTokens(activity, CultureInfo.CurrentUICulture);
         }
     }
 }

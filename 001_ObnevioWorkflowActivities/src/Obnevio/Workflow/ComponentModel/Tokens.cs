@@ -343,53 +343,85 @@ namespace Obnevio.Workflow.ComponentModel
             return true;
         }
 
-        /// <summary>The names of the tokens that the other activities of the workflow already offer.</summary>
+        /// <summary>The tokens that the activity declares (token attributes on its class) and manages (IManageTokens).</summary>
+        public static List<Token> GetDeclaredTokens(IActivityProxyEx activity, CultureInfo cultureInfo)
+        {
+            List<Token> tokens = new List<Token>();
+            foreach (Obnevio.Workflow.Activities.TokenAttributeBase attribute in activity.GetType().GetCustomAttributes(typeof(Obnevio.Workflow.Activities.TokenAttributeBase), true))
+                tokens.Add(attribute.CreateToken(activity, cultureInfo));
+            IManageTokens manager = activity as IManageTokens;
+            if (manager != null)
+                tokens.AddRange(manager.GetManagedTokens(cultureInfo));
+            else if (activity is ActivityProxyEx)
+                tokens.AddRange(((ActivityProxyEx)activity).GetManagedTokens(cultureInfo));
+            return tokens;
+        }
+
+        /// <summary>The full names of the tokens that the other activities of the workflow offer.</summary>
         public static List<string> GetExistingTokenNames(IActivityProxyEx activity)
         {
             List<string> names = new List<string>();
             foreach (Token token in GetExistingTokens(activity))
-                names.Add(token.Name);
+                names.Add(token.FullName);
             return names;
         }
 
-        /// <summary>The tokens managed by every activity of the workflow but the given one.</summary>
+        /// <summary>The tokens offered by every activity of the workflow but the given one.</summary>
         public static List<Token> GetExistingTokens(IActivityProxyEx activity)
         {
             List<Token> tokens = new List<Token>();
-            IActivityProxyEx root = activity == null ? null : activity.RootActivity ?? activity;
+            IActivityProxyEx root = activity == null ? null : (IActivityProxyEx)activity.RootActivity ?? activity;
             if (root == null)
                 return tokens;
             foreach (IActivityProxyEx each in ActivityProxyEx.GetDescendants(root, true))
-            {
-                IManageTokens manager = each as IManageTokens;
-                if (each != activity && manager != null)
-                    tokens.AddRange(manager.GetManagedTokens(CultureInfo.CurrentUICulture));
-            }
+                if (each != activity)
+                    tokens.AddRange(GetDeclaredTokens(each, CultureInfo.CurrentUICulture));
             return tokens;
         }
 
-        /// <summary>Whether no other activity of the workflow offers a token of this name.</summary>
-        public static bool IsTokenUnique(IActivityProxyEx activity, string tokenName)
+        /// <summary>
+        /// Whether the token (named after the activity unless activityName is empty) is not among
+        /// the existing names; error tells why when it is.
+        /// </summary>
+        public static bool IsTokenUnique(string activityName, string tokenName, IEnumerable<string> existingNames, out string error)
         {
-            return !GetExistingTokenNames(activity).Exists(n => string.Equals(n, tokenName, StringComparison.OrdinalIgnoreCase));
+            string fullName = string.IsNullOrEmpty(activityName) ? tokenName : activityName + "_" + tokenName;
+            foreach (string name in existingNames)
+            {
+                if (string.Equals(name, fullName, StringComparison.OrdinalIgnoreCase) || string.Equals(name, tokenName, StringComparison.OrdinalIgnoreCase))
+                {
+                    error = string.Format(CultureInfo.CurrentCulture, "A token named '{0}' already exists in the workflow.", tokenName);
+                    return false;
+                }
+            }
+            error = null;
+            return true;
         }
 
-        /// <summary>The tokens renamed between two lists of names, paired by position.</summary>
-        public static IEnumerable<RenamedToken> GetRenamedTokens(IList<string> oldNames, IList<string> newNames)
+        /// <summary>
+        /// The tokens renamed between the old and new token lists of a property: items at the same
+        /// place whose names differ (lists of different lengths rename nothing).
+        /// </summary>
+        public static IEnumerable<RenamedToken> GetRenamedTokens<T>(IActivityProxyEx activity, IEnumerable<T> oldTokens, IEnumerable<T> newTokens) where T : IProxyToken
         {
             List<RenamedToken> renamed = new List<RenamedToken>();
-            if (oldNames == null || newNames == null)
+            if (oldTokens == null || newTokens == null)
                 return renamed;
-            for (int i = 0; i < Math.Min(oldNames.Count, newNames.Count); i++)
-                if (!string.Equals(oldNames[i], newNames[i], StringComparison.Ordinal) && !string.IsNullOrEmpty(oldNames[i]))
-                    renamed.Add(new RenamedToken(oldNames[i], newNames[i]));
+            List<T> olds = new List<T>(oldTokens), news = new List<T>(newTokens);
+            if (olds.Count != news.Count)
+                return renamed;
+            for (int i = 0; i < olds.Count; i++)
+            {
+                string oldName = Qualify(activity, olds[i]), newName = Qualify(activity, news[i]);
+                if (!string.IsNullOrEmpty(olds[i].Name) && !string.Equals(olds[i].Name, news[i].Name, StringComparison.Ordinal))
+                    renamed.Add(new RenamedToken(oldName, newName));
+            }
             return renamed;
         }
 
-        /// <summary>The token renamed when a single name changes, if it did.</summary>
-        public static IEnumerable<RenamedToken> GetRenamedTokens(string oldName, string newName)
+        private static string Qualify(IActivityProxyEx activity, IProxyToken token)
         {
-            return GetRenamedTokens(new[] { oldName }, new[] { newName });
+            return token.GlobalToken || activity == null ? token.Name : activity.SafeName + "_" + token.Name;
         }
     }
 }

@@ -1,0 +1,87 @@
+using System;
+using Obnevio.ComponentModel;
+using Obnevio.UI.EditPanel;
+using Obnevio.Workflow.ComponentModel;
+
+namespace Obnevio.Workflow.UI
+{
+    /// <summary>
+    /// An edit control for a property of a design-time activity. Load calls OnLoadValue and Save
+    /// calls OnSaveValue, except while loading, so that the controls' change events raised by
+    /// loading do not save back; a new value from outside loads again; a new context refreshes the
+    /// tokens the controls offer.
+    /// </summary>
+    public class ActivityEditPanelControl : EditPanelControlBase
+    {
+        private bool loading;
+        private bool saving;
+
+        /// <summary>The activity whose property is edited.</summary>
+        public IActivityProxyEx ContextActivity
+        {
+            get { return this.Context == null ? null : this.Context.Instance as IActivityProxyEx; }
+        }
+
+        protected bool IsLoading
+        {
+            get { return this.loading; }
+        }
+
+        public override void Load()
+        {
+            if (this.loading || this.PreventLoad)
+                return;
+            this.loading = true;
+            try
+            {
+                this.OnLoadValue();
+            }
+            finally
+            {
+                this.loading = false;
+            }
+        }
+
+        public override void Save()
+        {
+            if (this.loading || this.saving)
+                return;
+            this.saving = true;
+            try
+            {
+                this.OnSaveValue();
+            }
+            finally
+            {
+                this.saving = false;
+            }
+        }
+
+        protected virtual void OnLoadValue()
+        {
+        }
+
+        protected virtual void OnSaveValue()
+        {
+        }
+
+        /// <summary>Gives the token controls the tokens of the context activity.</summary>
+        protected virtual void UpdateControlTokens()
+        {
+        }
+
+        protected override void OnContextChanged()
+        {
+            base.OnContextChanged();
+            if (this.ContextActivity != null)
+                this.UpdateControlTokens();
+        }
+
+        protected override void OnValueChanged(PropertyValueChangedEventArgs e)
+        {
+            base.OnValueChanged(e);
+            if (!this.saving)
+                this.Load();
+        }
+    }
+}
