@@ -127,7 +127,7 @@ namespace Obnevio.Workflow.Activities.FindEntry.UI
                     Cursor.Current = Cursors.WaitCursor;
                     chooseFieldsDialog.HelpTopic = "Field Name";
                     ReadOnlyCollection<FieldDefinition> fields;
-                    Obnevio.Collections.ReadOnlyDictionary<string, ReadOnlyCollection<string>> templateFields;
+                    System.Collections.ObjectModel.ReadOnlyDictionary<string, ReadOnlyCollection<string>> templateFields;
                     chooseFieldsDialog.Initialize(ConnectionProfile, out fields, out templateFields);
                     Dictionary<FieldDefinition, List<int>> retrieveFields = new Dictionary<FieldDefinition, List<int>>();
                     // Value is cast and dereferenced with no null check; a null value throws here
@@ -187,7 +187,7 @@ namespace Obnevio.Workflow.Activities.FindEntry.UI
                     if (chooseFieldsDialog.ShowDialogRtl(this) == DialogResult.OK)
                     {
                         List<FieldNameInformation> newList = new List<FieldNameInformation>();
-                        Obnevio.Collections.ReadOnlyDictionary<string, int[]> retrieveFieldIndices = chooseFieldsDialog.RetrieveFieldIndices;
+                        System.Collections.ObjectModel.ReadOnlyDictionary<string, int[]> retrieveFieldIndices = chooseFieldsDialog.RetrieveFieldIndices;
                         foreach (FieldDefinition fieldToInclude in chooseFieldsDialog.FieldsToInclude)
                         {
                             int[] fieldIndices;

@@ -621,7 +621,7 @@ namespace Obnevio.Workflow.Activities.PDF.UI
         /// </summary>
         /// <param name="fieldsSelection">Fields selection</param>
         /// <param name="lastSelected">The field that should be scrol into view</param>
-        public void UpdateControlBasedOnFieldsSelection(ReadOnlyDictionary<string, bool> fieldsSelection, string lastSelected)
+        public void UpdateControlBasedOnFieldsSelection(System.Collections.ObjectModel.ReadOnlyDictionary<string, bool> fieldsSelection, string lastSelected)
         {
             foreach (DataGridViewRow row in DataGridView.Rows)
             {

@@ -112,7 +112,7 @@ namespace Obnevio.Workflow.Designer.UI
         /// custom name and tags. Known types missing from it start unchecked. requiredAssemblies
         /// lists the assemblies whose rows cannot be removed.
         /// </summary>
-        public void Initialize(ActivityToolbox toolbox, System.Collections.ObjectModel.ReadOnlyCollection<System.Reflection.AssemblyName> assemblies, ReadOnlyDictionary<string, ActivityTypeInfo> activityTypes, System.Collections.ObjectModel.ReadOnlyCollection<System.Reflection.AssemblyName> requiredAssemblies)
+        public void Initialize(ActivityToolbox toolbox, System.Collections.ObjectModel.ReadOnlyCollection<System.Reflection.AssemblyName> assemblies, System.Collections.ObjectModel.ReadOnlyDictionary<string, ActivityTypeInfo> activityTypes, System.Collections.ObjectModel.ReadOnlyCollection<System.Reflection.AssemblyName> requiredAssemblies)
         {
             // Reset
             assemblyToItemsMapping.Clear();

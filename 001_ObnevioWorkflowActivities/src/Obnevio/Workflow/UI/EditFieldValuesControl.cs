@@ -23,7 +23,7 @@ namespace Obnevio.Workflow.UI
     {
         private bool readOnly;
         private ReadOnlyCollection<FieldDefinition> fieldsCache;
-        private Obnevio.Collections.ReadOnlyDictionary<string, ReadOnlyCollection<string>> templatesCache;
+        private System.Collections.ObjectModel.ReadOnlyDictionary<string, ReadOnlyCollection<string>> templatesCache;
         private IActivityProxyEx activity;
         private bool doingFieldChange;
         private bool filterByTemplate;

@@ -1,0 +1,16 @@
+namespace Obnevio.Collections
+{
+    /// <summary>Two values kept together.</summary>
+    public class Pair<TFirst, TSecond>
+    {
+        public Pair(TFirst first, TSecond second)
+        {
+            this.First = first;
+            this.Second = second;
+        }
+
+        public TFirst First { get; set; }
+
+        public TSecond Second { get; set; }
+    }
+}
