@@ -27,33 +27,41 @@ namespace Obnevio
         public T NewValue { get; private set; }
     }
 
-    /// <summary>Asks the handlers for a value; a handler that gives one sets Value and Handled.</summary>
+    /// <summary>
+    /// Asks the handlers for a value; a handler that gives one sets Value and Handled. UserData
+    /// carries what the handlers need to know (for example the current value).
+    /// </summary>
     public class RequestEventArgs<T> : EventArgs
     {
         public RequestEventArgs()
         {
         }
 
-        public RequestEventArgs(T value)
+        public RequestEventArgs(T value, object userData)
         {
             this.Value = value;
+            this.UserData = userData;
         }
 
         public T Value { get; set; }
 
         public bool Handled { get; set; }
+
+        public object UserData { get; private set; }
     }
 
-    /// <summary>A request that also carries data for the handlers (for example the current value).</summary>
+    /// <summary>A request whose user data has a known type.</summary>
     public class RequestEventArgs<T, TUserData> : RequestEventArgs<T>
     {
         public RequestEventArgs(T value, TUserData userData)
-            : base(value)
+            : base(value, userData)
         {
-            this.UserData = userData;
         }
 
-        public TUserData UserData { get; private set; }
+        public new TUserData UserData
+        {
+            get { return (TUserData)base.UserData; }
+        }
     }
 
     /// <summary>A cancelable event about one value.</summary>

@@ -10,7 +10,6 @@ namespace Obnevio.Workflow.Activities.Email
   using Obnevio.ComponentModel;
   using Obnevio.Connection.Lfso;
   using Obnevio.Serialization;
-  using Obnevio.TokenParser.Tokens;
   using Obnevio.Workflow.Activities.Email.UI;
   using Obnevio.Workflow.Activities.DownloadEntry;
   using Obnevio.Workflow.ComponentModel;

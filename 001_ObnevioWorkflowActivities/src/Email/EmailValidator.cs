@@ -5,7 +5,6 @@ namespace Obnevio.Workflow.Activities.Email
   using System.Net.Mail;
 
   using Obnevio.Collections;
-  using Obnevio.TokenParser;
   using Obnevio.Workflow.ComponentModel;
   using Obnevio.Workflow.ComponentModel.AttachedProperties;
 

@@ -1,7 +1,6 @@
 using Obnevio.ComponentModel;
 using Obnevio.RepositoryAccess;
 using Obnevio.Serialization;
-using Obnevio.TokenParser;
 using Obnevio.UI;
 using Obnevio.Workflow;
 using Obnevio.Workflow.Activities.Sequence.UI;

@@ -7,7 +7,6 @@ using Obnevio.Project.Feedback;
 using Obnevio.Workflow.Objects;
 using Obnevio.Workflow.ComponentModel.Search;
 using Obnevio.Workflow.Designer.UI;
-using Obnevio.EventArgs;
 using Obnevio.Connection.Lfso;
 using System.ComponentModel;
 

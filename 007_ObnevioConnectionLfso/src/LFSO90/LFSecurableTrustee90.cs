@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Obnevio.Connection.Lfso;
 using LFSO90Lib;
-using Obnevio.ExceptionHandler;
 using Obnevio.Connection.Lfso.LFSO90;
 
 namespace Obnevio.Connection.Lfso.LFSO90
@@ -95,7 +94,7 @@ namespace Obnevio.Connection.Lfso.LFSO90
                 }
                 catch (Exception e)
                 {
-                    Obnevio.ExceptionHandler.DiagnosticException.IgnoreException(e);
+                    Obnevio.ExceptionHandler.DiagnosticException(e);
                 }
 
                 if (groupNames != null)

@@ -47,7 +47,7 @@ namespace Obnevio.Serialization
             if (boxed != null)
             {
                 writer.WriteAttributeString(TypeAttribute, type.AssemblyQualifiedName);
-                if (IsSimple(type))
+                if (XmlUtility.IsSimpleType(type))
                     writer.WriteString(XmlUtility.ToXmlString(boxed));
                 else
                     CreateSerializer(type).Serialize(writer, boxed);
@@ -76,8 +76,8 @@ namespace Obnevio.Serialization
                 return default(T);
             }
             Type type = Type.GetType(typeName, true);
-            if (IsSimple(type))
-                return (T)FromString(reader.ReadElementContentAsString(), type);
+            if (XmlUtility.IsSimpleType(type))
+                return (T)XmlUtility.FromXmlString(reader.ReadElementContentAsString(), type);
             bool isEmpty = reader.IsEmptyElement;
             reader.ReadStartElement();
             if (isEmpty)
@@ -92,28 +92,6 @@ namespace Obnevio.Serialization
         private static XmlSerializer CreateSerializer(Type type)
         {
             return new XmlSerializer(type);
-        }
-
-        private static bool IsSimple(Type type)
-        {
-            return type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal) || type == typeof(DateTime) || type == typeof(Guid) || type == typeof(TimeSpan);
-        }
-
-        private static object FromString(string text, Type type)
-        {
-            if (type.IsEnum)
-                return Enum.Parse(type, text);
-            if (type == typeof(string))
-                return text;
-            if (type == typeof(Guid))
-                return new Guid(text);
-            if (type == typeof(TimeSpan))
-                return TimeSpan.Parse(text, CultureInfo.InvariantCulture);
-            if (type == typeof(DateTime))
-                return DateTime.Parse(text, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
-            if (type == typeof(bool))
-                return XmlConvert.ToBoolean(text);
-            return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
         }
     }
 }

@@ -343,6 +343,12 @@ namespace Obnevio.Serialization
             return reader.IsStartElement(elementName) ? ReadElementContentAsBoolean(reader, defaultValue) : defaultValue;
         }
 
+        /// <summary>Reads the element when the reader is on one of that name; otherwise gives the default and does not move.</summary>
+        public static string ReadElementContentAsStringWithCheck(this XmlReader reader, string elementName, string defaultValue)
+        {
+            return reader.IsStartElement(elementName) ? reader.ReadElementContentAsString() : defaultValue;
+        }
+
         /// <summary>Empty content reads as null.</summary>
         public static bool? ReadElementContentAsNullableBool(this XmlReader reader)
         {
@@ -696,6 +702,32 @@ namespace Obnevio.Serialization
                 return value.ToString();
             IFormattable formattable = value as IFormattable;
             return formattable != null ? formattable.ToString(null, CultureInfo.InvariantCulture) : value.ToString();
+        }
+
+        /// <summary>True for the types written as one text by ToXmlString (nullable ones included).</summary>
+        internal static bool IsSimpleType(Type type)
+        {
+            type = Nullable.GetUnderlyingType(type) ?? type;
+            return type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal) || type == typeof(DateTime) || type == typeof(Guid) || type == typeof(TimeSpan);
+        }
+
+        /// <summary>Reads a simple value (as ToXmlString wrote it) as the given type; nullable types read their underlying type.</summary>
+        internal static object FromXmlString(string text, Type type)
+        {
+            type = Nullable.GetUnderlyingType(type) ?? type;
+            if (type.IsEnum)
+                return Enum.Parse(type, text);
+            if (type == typeof(string))
+                return text;
+            if (type == typeof(Guid))
+                return new Guid(text);
+            if (type == typeof(TimeSpan))
+                return TimeSpan.Parse(text, CultureInfo.InvariantCulture);
+            if (type == typeof(DateTime))
+                return DateTime.Parse(text, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
+            if (type == typeof(bool))
+                return XmlConvert.ToBoolean(text);
+            return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
         }
 
         private static bool? ParseBoolean(string text)

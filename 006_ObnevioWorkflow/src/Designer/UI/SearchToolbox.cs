@@ -1,5 +1,4 @@
 namespace Obnevio.Workflow.Designer.UI {
-    using Obnevio.EventArgs;
 
     using System;
     using System.ComponentModel;
