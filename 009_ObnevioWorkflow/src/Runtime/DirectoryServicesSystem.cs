@@ -172,7 +172,7 @@ namespace Obnevio.Workflow.Runtime
                         newProvider = activeDirectoryFactory.CreateNewProvider(userProviderOptionsData);
                         break;
                     }
-                case UserProviderType.Edirectory:
+                case UserProviderType.EDirectory:
                     {
                         newProvider = edirectoryFactory.CreateNewProvider(userProviderOptionsData);
                         break;
@@ -642,7 +642,7 @@ namespace Obnevio.Workflow.Runtime
             {
                 case UserProviderType.ActiveDirectory:
                     return activeDirectoryFactory.CreateExistingProvider(optionData);
-                case UserProviderType.Edirectory:
+                case UserProviderType.EDirectory:
                     return edirectoryFactory.CreateExistingProvider(optionData);
                 case UserProviderType.ObnevioUsers:
                     return obnevioFactory.CreateExistingProvider(optionData);

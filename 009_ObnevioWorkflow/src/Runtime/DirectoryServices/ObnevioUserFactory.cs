@@ -30,7 +30,7 @@ namespace Obnevio.Workflow.Runtime.DirectoryServices
             // The type is set after the options and defaults are in place. This overrides whatever
             // the constructor or options may have set, so every provider this factory returns is a
             // Directory provider.
-            provider.ProviderType = UserProviderType.Directory;
+            provider.ProviderType = UserProviderType.ObnevioUsers;
             return provider;
         }
 
@@ -47,7 +47,7 @@ namespace Obnevio.Workflow.Runtime.DirectoryServices
             // values the XML restored.
             provider.ReadXml(optionData.Value);
             provider.Id = optionData.Id;
-            provider.ProviderType = UserProviderType.Directory;
+            provider.ProviderType = UserProviderType.ObnevioUsers;
             return provider;
         }
 
