@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using Obnevio.Collections;
 using Obnevio.UI.EditPanel;
-using Obnevio.UI.RecordList;
+using static Obnevio.UI.RecordList;
 using Obnevio.Workflow;
 using Obnevio.Workflow.Activities.Arithmetic.Runtime;
 using Obnevio.Workflow.UI;

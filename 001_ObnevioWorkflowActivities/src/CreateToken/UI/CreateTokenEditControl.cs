@@ -4,7 +4,7 @@ namespace Obnevio.Workflow.Activities.CreateToken.UI
     using Obnevio.Project;
     using Obnevio.Repository.Api;
     using Obnevio.UI.EditPanel;
-    using Obnevio.UI.RecordList;
+    using static Obnevio.UI.RecordList;
     using Obnevio.Utilities.Extensions;
     using Obnevio.Workflow;
     using Obnevio.Workflow.ComponentModel;

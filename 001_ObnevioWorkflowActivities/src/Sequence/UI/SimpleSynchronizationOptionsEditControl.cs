@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Forms;
+using ToolTip = System.Windows.Forms.ToolTip;
 using System.ComponentModel;
 
 using Obnevio.UI;

@@ -1,7 +1,7 @@
 using Obnevio.Repository.Api.Engine;
 using Obnevio.Repository.Api.Engine.Access;
 using Obnevio.UI;
-using Obnevio.UI.RecordList;
+using static Obnevio.UI.RecordList;
 using Obnevio.Workflow.ComponentModel;
 using System;
 using System.Collections.Generic;

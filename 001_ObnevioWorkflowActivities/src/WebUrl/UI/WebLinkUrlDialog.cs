@@ -7,6 +7,7 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
+using ToolTip = System.Windows.Forms.ToolTip;
 using Obnevio.Connection;
 using Obnevio.Connection.Lfso;
 using Obnevio.Connection.Lfso.WebServices;

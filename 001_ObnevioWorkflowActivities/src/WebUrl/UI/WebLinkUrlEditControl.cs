@@ -1,6 +1,6 @@
 using Obnevio.Repository.Api.Engine;
 using Obnevio.UI;
-using Obnevio.UI.RecordList;
+using static Obnevio.UI.RecordList;
 using Obnevio.Workflow.ComponentModel;
 using System;
 using System.Collections.Generic;

@@ -2,7 +2,7 @@ using Obnevio.Collections;
 using Obnevio.Repository.Api.ComponentModel;
 using Obnevio.Repository.Api.Engine;
 using Obnevio.UI.EditPanel;
-using Obnevio.UI.RecordList;
+using static Obnevio.UI.RecordList;
 using Obnevio.Workflow.ComponentModel;
 using System;
 using System.Collections.Generic;

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
+using ToolTip = System.Windows.Forms.ToolTip;
 using Obnevio.Collections;
 using Obnevio.ComponentModel;
 using Obnevio.UI;

@@ -5,6 +5,7 @@ using System.Data;
 using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
+using ToolTip = System.Windows.Forms.ToolTip;
 using Obnevio.Collections;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Activities;

@@ -40,7 +40,7 @@ namespace Obnevio.Workflow.ComponentModel
                 return tokens;
             foreach (IActivityProxyEx each in ActivityProxyEx.GetDescendants(this.workflow.RootActivity, true))
             {
-                tokens.AddRange(Managed(each));
+                AddGroup(tokens, each);
                 if (each == activity)
                     break;
             }
@@ -51,7 +51,7 @@ namespace Obnevio.Workflow.ComponentModel
         {
             TokenCollection tokens = new TokenCollection();
             foreach (IActivityProxyEx each in includeChildren ? ActivityProxyEx.GetDescendants(activity, true) : new[] { activity })
-                tokens.AddRange(Managed(each));
+                AddGroup(tokens, each);
             return tokens;
         }
 
@@ -62,12 +62,83 @@ namespace Obnevio.Workflow.ComponentModel
 
         public bool ActivityHasTokens(IActivityProxyEx activity)
         {
-            return this.RetrieveActivityTokens(activity, false).Count > 0;
+            return this.RetrieveActivityTokens(activity, false).GetAllTokens().Count > 0;
+        }
+
+        private static void AddGroup(TokenCollection tokens, IActivityProxyEx activity)
+        {
+            TokenData group = new TokenData(activity);
+            group.ManagedTokens.UnionWith(Managed(activity));
+            if (group.HasTokens)
+                tokens.Add(group);
         }
 
         private static IEnumerable<Token> Managed(IActivityProxyEx activity)
         {
             return ActivityTokenUtil.GetDeclaredTokens(activity, CultureInfo.CurrentUICulture);
+        }
+    }
+}
+
+namespace Obnevio.Workflow.ComponentModel
+{
+    /// <summary>An event about a value that a handler may take care of (Handled).</summary>
+    public class HandledEventArgs<T> : System.ComponentModel.HandledEventArgs
+    {
+        public HandledEventArgs(T value)
+        {
+            this.Value = value;
+        }
+
+        public T Value { get; private set; }
+    }
+
+    /// <summary>
+    /// Builds the token list of a token control from tokens: MenuList holds one submenu per
+    /// activity (tokens without an activity stand on their own), AllTokens every token.
+    /// </summary>
+    public class TokenMenuBuilder
+    {
+        public TokenMenuBuilder()
+            : this(new List<Obnevio.UI.ControlWithTokens.TokenListMenuItem>())
+        {
+        }
+
+        public TokenMenuBuilder(List<Obnevio.UI.ControlWithTokens.TokenListMenuItem> menuList)
+        {
+            this.MenuList = menuList;
+            this.AllTokens = new List<Obnevio.UI.ControlWithTokens.TokenListMenuItem>();
+        }
+
+        public List<Obnevio.UI.ControlWithTokens.TokenListMenuItem> MenuList { get; private set; }
+
+        public List<Obnevio.UI.ControlWithTokens.TokenListMenuItem> AllTokens { get; private set; }
+
+        /// <summary>Adds a submenu per group of the collection (its tokens under its display name).</summary>
+        public void BuildList(TokenCollection tokens)
+        {
+            foreach (TokenData group in tokens)
+            {
+                var menu = new Obnevio.UI.ControlWithTokens.TokenListMenuItem(group.DisplayName, null);
+                foreach (Token token in group.GetAllTokens())
+                {
+                    var item = new Obnevio.UI.ControlWithTokens.TokenListMenuItem(token.Name, token.FullName, token.IsMultiValue, token.TypeFlags);
+                    menu.Children.Add(item);
+                    this.AllTokens.Add(item);
+                }
+                if (menu.Children.Count > 0)
+                    this.MenuList.Add(menu);
+            }
+        }
+
+        /// <summary>The token list of the tokens that the activity can use.</summary>
+        public static List<Obnevio.UI.ControlWithTokens.TokenListMenuItem> BuildTokenListMenu(IActivityProxyEx proxy)
+        {
+            TokenMenuBuilder builder = new TokenMenuBuilder();
+            IProxyTokenService service = proxy == null ? null : proxy.GetTokenService();
+            if (service != null)
+                builder.BuildList(service.RetrieveTokenDataFromContextActivity(proxy));
+            return builder.MenuList;
         }
     }
 }

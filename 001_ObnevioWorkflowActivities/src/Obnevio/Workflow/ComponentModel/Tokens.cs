@@ -245,22 +245,107 @@ namespace Obnevio.Workflow.ComponentModel
         }
     }
 
-    /// <summary>A list of tokens.</summary>
-    public class TokenCollection : List<Token>
+    /// <summary>
+    /// The tokens of one activity (or other source) as a token list shows them: those it manages
+    /// and those bound to its properties, under its display name.
+    /// </summary>
+    public class TokenData
     {
+        private readonly HashSet<Token> managedTokens = new HashSet<Token>();
+        private readonly HashSet<Token> boundTokens = new HashSet<Token>();
+
+        public TokenData(IActivityProxyEx owner)
+            : this(owner, owner == null ? string.Empty : owner.DisplayName)
+        {
+        }
+
+        public TokenData(IActivityProxyEx owner, string displayName)
+        {
+            this.Owner = owner;
+            this.DisplayName = displayName;
+        }
+
+        public IActivityProxyEx Owner { get; private set; }
+
+        public string DisplayName { get; set; }
+
+        public HashSet<Token> ManagedTokens
+        {
+            get { return this.managedTokens; }
+        }
+
+        public HashSet<Token> BoundTokens
+        {
+            get { return this.boundTokens; }
+        }
+
+        public bool HasTokens
+        {
+            get { return this.managedTokens.Count > 0 || this.boundTokens.Count > 0; }
+        }
+
+        public List<Token> GetAllTokens()
+        {
+            List<Token> tokens = new List<Token>(this.managedTokens);
+            foreach (Token token in this.boundTokens)
+                if (!this.managedTokens.Contains(token))
+                    tokens.Add(token);
+            return tokens;
+        }
+    }
+
+    /// <summary>
+    /// The tokens available somewhere, grouped by source (TokenData); other collections can be
+    /// added whole, and enumerating gives the groups of all of them.
+    /// </summary>
+    public class TokenCollection : IEnumerable<TokenData>
+    {
+        private readonly List<TokenData> groups = new List<TokenData>();
+        private readonly List<TokenCollection> collections = new List<TokenCollection>();
+
         public TokenCollection()
         {
         }
 
-        public TokenCollection(IEnumerable<Token> tokens)
-            : base(tokens)
+        public TokenCollection(IEnumerable<TokenData> groups)
         {
+            this.groups.AddRange(groups);
         }
 
-        /// <summary>The token with the full name (Activity_Name), or null.</summary>
-        public Token Find(string fullName)
+        public void Add(TokenData group)
         {
-            return this.Find(t => string.Equals(t.FullName, fullName, StringComparison.OrdinalIgnoreCase));
+            this.groups.Add(group);
+        }
+
+        public void Add(TokenCollection collection)
+        {
+            this.collections.Add(collection);
+        }
+
+        /// <summary>Every token of every group, once.</summary>
+        public List<Token> GetAllTokens()
+        {
+            List<Token> tokens = new List<Token>();
+            HashSet<Token> seen = new HashSet<Token>();
+            foreach (TokenData group in this)
+                foreach (Token token in group.GetAllTokens())
+                    if (seen.Add(token))
+                        tokens.Add(token);
+            return tokens;
+        }
+
+        public IEnumerator<TokenData> GetEnumerator()
+        {
+            foreach (TokenData group in this.groups)
+                yield return group;
+            foreach (TokenCollection collection in this.collections)
+                foreach (TokenData group in collection)
+                    yield return group;
+        }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+        {
+            return this.GetEnumerator();
         }
     }
 

@@ -3,7 +3,7 @@ using Obnevio.Repository.Api;
 using Obnevio.Repository.Api.ComponentModel;
 using Obnevio.Repository.Api.Engine;
 using Obnevio.UI.EditPanel;
-using Obnevio.UI.RecordList;
+using static Obnevio.UI.RecordList;
 using Obnevio.Workflow;
 using System;
 using System.Collections.Generic;
