@@ -14,7 +14,6 @@ using Obnevio.Workflow.Runtime;
 using Obnevio.Workflow.UI;
 using System;
 using System.Collections.Generic;
-using System.ComponentModel.Design;
 using System.Globalization;
 using System.Linq;
 using System.Workflow.ComponentModel.Design;
