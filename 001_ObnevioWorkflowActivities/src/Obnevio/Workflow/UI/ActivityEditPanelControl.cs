@@ -85,3 +85,33 @@ namespace Obnevio.Workflow.UI
         }
     }
 }
+
+namespace Obnevio.Workflow.UI
+{
+    /// <summary>How the properties of an edit panel container are headed.</summary>
+    public enum EditPanelHeaderStyle
+    {
+        BoldLabel,
+        Category,
+        Continuous,
+    }
+
+    /// <summary>The header style of an edit panel container's properties.</summary>
+    public class EditPanelHeaderAttribute : Attribute
+    {
+        public EditPanelHeaderAttribute(EditPanelHeaderStyle style)
+            : this(style, true)
+        {
+        }
+
+        public EditPanelHeaderAttribute(EditPanelHeaderStyle style, bool showDescriptions)
+        {
+            this.Style = style;
+            this.ShowDescriptions = showDescriptions;
+        }
+
+        public EditPanelHeaderStyle Style { get; private set; }
+
+        public bool ShowDescriptions { get; private set; }
+    }
+}
