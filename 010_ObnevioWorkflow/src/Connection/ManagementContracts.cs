@@ -40,6 +40,9 @@ namespace Obnevio.Workflow.Connection
     [DataContract]
     public class ConnectionOptions
     {
+        /// <summary>The application name the subscriber connects with.</summary>
+        public const string SubscriberApplicationName = "Obnevio Workflow Subscriber";
+
         [DataMember]
         public string ApplicationName { get; set; }
 

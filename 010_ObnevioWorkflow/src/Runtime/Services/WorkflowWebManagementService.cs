@@ -27,7 +27,7 @@ namespace Obnevio.Workflow.Runtime.Services
             get
             {
                 if (subsystem == null)
-                    subsystem = WorkflowManager.Instance.GetSubsystemManager().GetSubsystem<WcfSubsystem>();
+                    subsystem = (WcfSubsystem)WorkflowManager.Instance.GetSubsystemManager().GetSubsystem<WcfSubsystem>();
                 return subsystem;
             }
         }
