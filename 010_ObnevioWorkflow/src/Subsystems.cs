@@ -73,6 +73,8 @@ namespace Obnevio.Workflow
 
         int GetWorkflowId(string workflowName);
 
+        string GetWorkflowDisplayName(int workflowId);
+
         WorkflowRuntime GetWorkflowRuntime(int workflowId);
 
         WorkflowInstance GetWorkflowInstance(int workflowId, Guid instanceId);
