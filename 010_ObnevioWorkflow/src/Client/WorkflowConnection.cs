@@ -1,0 +1,226 @@
+using System;
+using System.Collections.Generic;
+using System.ServiceModel;
+using Obnevio.Workflow.Connection;
+
+namespace Obnevio.Workflow
+{
+    /// <summary>
+    /// A client's connection to a workflow server's management service: runs operations (sending
+    /// the uploads they wait for) and fetches downloads, and tells its application of errors and
+    /// completions.
+    /// </summary>
+    public class WorkflowConnection : IDisposable
+    {
+        private ChannelFactory<IManageWorkflow> managementFactory;
+        private ChannelFactory<IWorkflowServerApi> apiFactory;
+        private IManageWorkflow management;
+        private IWorkflowServerApi api;
+        private ConnectionResults connectionResults;
+
+        public WorkflowConnection(WorkflowApplication application, WorkflowServerRegistration server, string applicationName)
+        {
+            Application = application;
+            Server = server;
+            ApplicationName = applicationName ?? application.ApplicationName;
+            IsHealthy = true;
+        }
+
+        /// <summary>A connection of the default application to its registered server.</summary>
+        public static WorkflowConnection CreateDefaultConnection()
+        {
+            return WorkflowApplication.Default.Open();
+        }
+
+        /// <summary>A connection to the named server, under the given application name.</summary>
+        public static WorkflowConnection CreateConnection(string serverName, string applicationName)
+        {
+            var connection = new WorkflowConnection(WorkflowApplication.Default, new WorkflowServerRegistration(serverName), applicationName);
+            connection.Connect();
+            return connection;
+        }
+
+        public WorkflowApplication Application { get; private set; }
+
+        public WorkflowServerRegistration Server { get; private set; }
+
+        public string ApplicationName { get; private set; }
+
+        /// <summary>Identifies the server, for keys that must differ between servers.</summary>
+        public string ServerId
+        {
+            get { return Server.ServerName; }
+        }
+
+        /// <summary>Cleared when a call failed to reach the server, set again when one succeeds.</summary>
+        public bool IsHealthy { get; set; }
+
+        public bool IsConnected
+        {
+            get { return this.management != null && ((ICommunicationObject)this.management).State == CommunicationState.Opened; }
+        }
+
+        /// <summary>The version the server reported when the connection was made.</summary>
+        public Version ConnectionVersion
+        {
+            get
+            {
+                Version version;
+                return this.connectionResults != null && Version.TryParse(this.connectionResults.ServerVersion, out version) ? version : new Version(0, 0);
+            }
+        }
+
+        /// <summary>The answer of the server to the last connect.</summary>
+        public ConnectionResults ConnectionResults
+        {
+            get { return this.connectionResults; }
+        }
+
+        public void Connect()
+        {
+            if (IsConnected)
+            {
+                return;
+            }
+            try
+            {
+                var binding = new NetTcpBinding(SecurityMode.None) { MaxReceivedMessageSize = int.MaxValue };
+                binding.ReaderQuotas.MaxArrayLength = int.MaxValue;
+                binding.ReaderQuotas.MaxStringContentLength = int.MaxValue;
+                Uri address = Server.ManagementAddress;
+                this.managementFactory = new ChannelFactory<IManageWorkflow>(binding, new EndpointAddress(address));
+                this.apiFactory = new ChannelFactory<IWorkflowServerApi>(binding, new EndpointAddress(address + "/Api"));
+                this.management = this.managementFactory.CreateChannel();
+                this.api = this.apiFactory.CreateChannel();
+                this.connectionResults = this.management.Connect(new ConnectionOptions
+                {
+                    ApplicationName = ApplicationName,
+                    MachineName = Environment.MachineName,
+                    ClientVersion = WcfClientVersion.LF10_4,
+                });
+                Application.Attach(this);
+            }
+            catch (Exception ex)
+            {
+                CloseChannels();
+                IsHealthy = false;
+                if (!Application.RaiseConnectionError(this, ex))
+                {
+                    throw WFSOException.Wrap(ex);
+                }
+                return;
+            }
+            Application.RaiseConnectedToServer(this);
+        }
+
+        public void Disconnect()
+        {
+            if (IsConnected)
+            {
+                try
+                {
+                    this.management.Disconnect();
+                }
+                catch (CommunicationException)
+                {
+                }
+            }
+            CloseChannels();
+            Application.Detach(this);
+        }
+
+        public void Ping()
+        {
+            this.management.Ping();
+        }
+
+        /// <summary>
+        /// Runs an operation on the server. When the operation waits for uploads, the uploads
+        /// given here are sent one by one under the operation's id until it ran.
+        /// </summary>
+        public OperationResult ExecuteCommand(OperationCommand command, IDictionary<string, BinaryFileUpload> uploads = null)
+        {
+            try
+            {
+                OperationResult result = this.management.ExecuteCommand(command);
+                while (!result.Executed)
+                {
+                    MissingParameterData missing = result.PendingUploads[0];
+                    BinaryFileUpload upload;
+                    if (uploads == null || !uploads.TryGetValue(missing.ParameterName, out upload))
+                    {
+                        throw new InvalidOperationException(string.Format("The server waits for '{0}', which was not given.", missing.ParameterName));
+                    }
+                    var next = new OperationCommand(command.Operation)
+                    {
+                        OperationId = result.OperationId,
+                        Upload = new MissingParameterData { ParameterName = missing.ParameterName, UploadData = upload },
+                    };
+                    result = this.management.ExecuteCommand(next);
+                }
+                Application.RaiseOperationCompleted(this, command);
+                return result;
+            }
+            catch (Exception ex)
+            {
+                return Application.RaiseOperationError(this, ex, command);
+            }
+        }
+
+        /// <summary>Fetches a download from the server.</summary>
+        public TransferData Transfer(ItemData data)
+        {
+            try
+            {
+                TransferData result = this.api.TransferDataFromServer(data);
+                Application.RaiseTransferCompleted(this, data);
+                return result;
+            }
+            catch (Exception ex)
+            {
+                return Application.RaiseTransferError(this, ex, data);
+            }
+        }
+
+        /// <summary>Fetches a download and reads back the items in it.</summary>
+        public List<T> TransferItems<T>(ItemData data)
+        {
+            return ItemDownloadBase.ReadItems<T>(Transfer(data).Content);
+        }
+
+        public void Dispose()
+        {
+            Disconnect();
+        }
+
+        private void CloseChannels()
+        {
+            foreach (ICommunicationObject channel in new ICommunicationObject[] { (ICommunicationObject)this.management, (ICommunicationObject)this.api, this.managementFactory, this.apiFactory })
+            {
+                if (channel == null)
+                {
+                    continue;
+                }
+                try
+                {
+                    if (channel.State == CommunicationState.Faulted)
+                    {
+                        channel.Abort();
+                    }
+                    else
+                    {
+                        channel.Close();
+                    }
+                }
+                catch (Exception)
+                {
+                    channel.Abort();
+                }
+            }
+            this.management = null;
+            this.api = null;
+            this.managementFactory = null;
+            this.apiFactory = null;
+        }
+    }
+}
