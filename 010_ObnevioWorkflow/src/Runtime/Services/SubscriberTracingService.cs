@@ -7,9 +7,7 @@ using System.Workflow.ComponentModel.Serialization;
 using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.Activities.DataContracts;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.ComponentModel.DataContracts.Execution;
 using Obnevio.Workflow.Connection;
-using Obnevio.Workflow.Connection.S2SClient;
 using Obnevio.Workflow.Database;
 
 namespace Obnevio.Workflow.Runtime.Services

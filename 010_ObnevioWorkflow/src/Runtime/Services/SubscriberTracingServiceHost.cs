@@ -11,7 +11,6 @@ using Obnevio.Workflow.Activities.DataContracts;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Connection;
 using Obnevio.Workflow.Connection.Discovery;
-using Obnevio.Workflow.S2SFrontOffice;
 
 namespace Obnevio.Workflow.Runtime.Services
 {

@@ -3,22 +3,13 @@ using System.ServiceModel.Description;
 using System.Workflow.ComponentModel;
 using System.Workflow.ComponentModel.Serialization;
 using System.Workflow.Runtime;
-using AuthorizationFramework;
 using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.Activities.DataContracts;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.ComponentModel.Discovery.Contract;
 using Obnevio.Workflow.Connection;
-using Obnevio.Workflow.Connection.AssemblyTransfer;
-using Obnevio.Workflow.Connection.ClientService.AuthorizationHandler;
 using Obnevio.Workflow.Connection.Discovery;
-using Obnevio.Workflow.Connection.Events;
-using Obnevio.Workflow.Connection.S2SClient;
-using Obnevio.Workflow.Management;
-using Obnevio.Workflow.S2SFrontOffice;
 using Microsoft.IdentityModel.Claims;
 using Microsoft.IdentityModel.Configuration;
-using Microsoft.IdentityModel.SecurityTokenService;
 using Microsoft.IdentityModel.Tokens;
 
 namespace Obnevio.Workflow.Runtime.Services

@@ -18,14 +18,11 @@ using System.IdentityModel.Selectors;
 using System.IdentityModel.Tokens;
 using System.IdentityModel.Policy;
 using Microsoft.IdentityModel.Tokens;
-using AuthorizationFramework;
 using Microsoft.IdentityModel.Claims;
-using Microsoft.IdentityModel.SecurityTokenService;
 using System.ServiceModel.Security;
 using System.ServiceModel.Web;
 using System.Security.AccessControl;
 using Obnevio.Workflow.Connection;
-using Obnevio.Workflow.S2SFrontOffice;
 using Obnevio.Workflow.Connection.Discovery;
 using Obnevio.Workflow.ComponentModel.DataContracts.Creation;
 

@@ -4,7 +4,6 @@ using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.ComponentModel.DataContracts.Creation;
 using Obnevio.Workflow.Connection;
 using Obnevio.Workflow.Database;
-using Obnevio.Workflow.S2SFrontOffice;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
