@@ -66,3 +66,6 @@ create table wait_condition (condition_id bigserial primary key, instance_id uui
 create table wait_condition_entry (condition_id bigint not null, entry_id integer not null, repository text, type integer);
 create table group_routing (routing_id text not null, group_id text not null, trustee text, last_updated timestamp, primary key (routing_id, group_id));
 create table user_parameter (trustee_id uuid not null, provider_type integer not null, parameter_type integer not null, parameter_value text, primary key (trustee_id, provider_type, parameter_type));
+
+-- Server security: the trustees (users and groups, by SID) holding rights on the workflow server
+create table server_security (sid text primary key, name text, is_group boolean not null default false, permissions integer not null default 0);

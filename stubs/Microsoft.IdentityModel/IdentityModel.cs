@@ -1,6 +1,7 @@
 // Stands in for Windows Identity Foundation (Microsoft.IdentityModel): only what the workflow
 // server's service hosts call. No security token service is used here: a host keeps its own
-// credentials, and callers' principals pass through the configured claims authentication manager.
+// credentials, and callers' principals pass through the configured claims authentication manager;
+// a call without credentials from this machine runs as the host's account.
 using System;
 using System.Security.Principal;
 using System.ServiceModel;
@@ -116,10 +117,25 @@ namespace Microsoft.IdentityModel.Tokens
                 ServiceSecurityContext security = ServiceSecurityContext.Current;
                 IPrincipal caller = security != null && security.WindowsIdentity != null && !security.IsAnonymous
                     ? new WindowsPrincipal(security.WindowsIdentity)
-                    : previous;
+                    : IsLoopback(message) ? new WindowsPrincipal(WindowsIdentity.GetCurrent()) : previous;
                 Thread.CurrentPrincipal = this.configuration.ClaimsAuthenticationManager.Authenticate(
                     message.Headers.To == null ? null : message.Headers.To.ToString(), new ClaimsPrincipal(caller));
                 return previous;
+            }
+
+            /// <summary>
+            /// A call without credentials from this machine runs as the host's own account: on
+            /// this platform the transport carries no Windows identity.
+            /// </summary>
+            private static bool IsLoopback(Message message)
+            {
+                object property;
+                if (!message.Properties.TryGetValue(RemoteEndpointMessageProperty.Name, out property))
+                {
+                    return false;
+                }
+                System.Net.IPAddress address;
+                return System.Net.IPAddress.TryParse(((RemoteEndpointMessageProperty)property).Address, out address) && System.Net.IPAddress.IsLoopback(address);
             }
 
             public void AfterInvoke(object correlationState)
