@@ -54,6 +54,8 @@ namespace Obnevio.Workflow
     {
         /// <summary>The first subsystem that is a <typeparamref name="T"/>, or null.</summary>
         Subsystem GetSubsystem<T>();
+
+        System.Collections.Generic.IEnumerable<Subsystem> GetAllSubsystems();
     }
 
     /// <summary>
