@@ -7,8 +7,9 @@ using System.Xml.Linq;
 namespace Obnevio.Workflow.Connection.Discovery
 {
     /// <summary>
-    /// Makes a service host findable through WS-Discovery. The discovery endpoint is a TCP one
-    /// beside the host's own address, so probes are answered without multicast.
+    /// Makes a service host findable through WS-Discovery: the host takes the discovery behaviour
+    /// and its endpoints the metadata finders read. No announcement goes out on the network: the
+    /// server listens on this machine only, and clients use its configured address.
     /// </summary>
     public static class ServiceHostExtension
     {
@@ -17,14 +18,6 @@ namespace Obnevio.Workflow.Connection.Discovery
         public static void AdvertiseService(ServiceHost host)
         {
             host.Description.Behaviors.Add(new ServiceDiscoveryBehavior());
-            foreach (Uri baseAddress in host.BaseAddresses)
-            {
-                if (baseAddress.Scheme == Uri.UriSchemeNetTcp)
-                {
-                    host.AddServiceEndpoint(new DiscoveryEndpoint(new NetTcpBinding(SecurityMode.None), new EndpointAddress(new Uri(baseAddress, "Discovery"))));
-                    return;
-                }
-            }
         }
 
         /// <summary>Tells finders of the contract's endpoints which version of the contract they serve.</summary>
