@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using Obnevio.Base.Ex;
 using LFSO = Interop.LFSO90Lib;
 
 namespace Obnevio.Connection.Lfso

@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.ServiceProcess;
 using System.Timers;
-using Obnevio.Base;
 using Obnevio.Connection;
 using Obnevio.Connection.Lfso;
 using Obnevio.Workflow.Subscriber.Runtime;

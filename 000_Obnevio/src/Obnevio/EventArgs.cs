@@ -86,6 +86,9 @@ namespace Obnevio
         public string StringData { get; private set; }
     }
 
+    /// <summary>Handles an error being reported.</summary>
+    public delegate void ErrorHandler(object source, ErrorEventArgs args);
+
     /// <summary>An error being reported: its message, its id and whether the UI has shown it already.</summary>
     public class ErrorEventArgs : EventArgs
     {

@@ -1,4 +1,3 @@
-using Obnevio.Base;
 using Obnevio.ComponentModel;
 using Obnevio.Serialization;
 using Obnevio.Workflow;

@@ -1,4 +1,3 @@
-using Obnevio.Base;
 using Obnevio.Workflow;
 using Obnevio.ComponentModel;
 using Obnevio.Workflow.ComponentModel;

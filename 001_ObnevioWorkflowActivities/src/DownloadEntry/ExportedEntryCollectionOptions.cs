@@ -1,8 +1,6 @@
 using System;
 using System.Xml;
 using System.Security.Cryptography;
-using Obnevio.Base;
-using Obnevio.Base.Utility;
 using Obnevio.ComponentModel;
 using Obnevio.Serialization;
 

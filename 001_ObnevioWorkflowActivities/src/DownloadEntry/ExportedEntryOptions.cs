@@ -2,8 +2,6 @@ using System;
 using System.Xml;
 using System.IO;
 using System.Security.Cryptography;
-using Obnevio.Base;
-using Obnevio.Base.Utility;
 using Obnevio.ComponentModel;
 using Obnevio.Serialization;
 

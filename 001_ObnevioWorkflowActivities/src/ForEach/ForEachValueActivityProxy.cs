@@ -7,7 +7,6 @@ using System.Workflow.ComponentModel;
 using System.Globalization;
 
 using Obnevio.Serialization;
-using Obnevio.Util;
 using Obnevio.Repository.Api;
 using Obnevio.ComponentModel;
 using Obnevio.Text;

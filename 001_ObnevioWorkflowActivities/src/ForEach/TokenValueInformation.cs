@@ -7,7 +7,6 @@ using Obnevio.ComponentModel;
 using Obnevio.Drawing;
 using Obnevio.Serialization;
 using Obnevio.UI.EditPanel;
-using Obnevio.Util;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Design;
 

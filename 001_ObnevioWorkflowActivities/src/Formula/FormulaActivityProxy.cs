@@ -13,7 +13,6 @@ using System.Linq;
 using System.Reflection;
 
 using Obnevio.Serialization;
-using Obnevio.Util;
 using Obnevio.ComponentModel;
 using Obnevio.Workflow;
 using Obnevio.Workflow.ServerObjects;

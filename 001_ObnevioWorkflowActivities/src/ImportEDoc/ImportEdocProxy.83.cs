@@ -7,7 +7,6 @@ using System.Xml;
 using Obnevio.ComponentModel;
 using Obnevio.Project;
 using Obnevio.Serialization;
-using Obnevio.Util;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
 using Obnevio.Workflow.Activities.Proxies;

@@ -3,7 +3,6 @@ using System.Workflow.ComponentModel;
 using System.Drawing.Design;
 using System.ComponentModel;
 using System.Windows.Forms;
-using Obnevio.Base;
 
 using Obnevio.Workflow.Common.Internal;
 using Obnevio.Workflow.ComponentModel;

@@ -1,4 +1,3 @@
-using Obnevio.Base;
 using Obnevio.Collections;
 using Obnevio.ComponentModel;
 using Obnevio.ComponentModel.Design;

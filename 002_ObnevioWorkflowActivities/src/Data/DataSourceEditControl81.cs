@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Reflection;
 
-using Obnevio.Util;
 using Obnevio.UI;
 using Obnevio.Collections;
 using Obnevio.ComponentModel;

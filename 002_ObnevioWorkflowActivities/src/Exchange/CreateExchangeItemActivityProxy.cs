@@ -10,7 +10,6 @@ using Obnevio.ComponentModel;
 using Obnevio.Workflow;
 using Obnevio.Workflow.Activity;
 using Obnevio.Workflow.Activities.Exchange.UI;
-using Obnevio.Util;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
 using Obnevio.Workflow.ComponentModel.ActivityBindingUtil;

@@ -4,7 +4,6 @@ using System.Workflow.Runtime;
 using System.Workflow.Runtime.Configuration;
 using System.Workflow.Runtime.Hosting;
 
-using Obnevio.Util;
 using Obnevio.Workflow;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.DirectoryServices;

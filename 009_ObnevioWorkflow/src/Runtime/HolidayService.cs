@@ -6,7 +6,6 @@ using System.Workflow.Runtime;
 using System.Workflow.Runtime.Hosting;
 using System.Xml;
 
-using Obnevio.Util;
 using Obnevio.Workflow;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.DataContracts;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Obnevio.Util;
 using Obnevio.Workflow;
 using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.ComponentModel;

@@ -6,7 +6,6 @@ using System.Linq;
 
 using Obnevio.Connection;
 using Obnevio.Security;
-using Obnevio.Util;
 using Obnevio.Workflow.Activities;
 using LegacyIniMigration;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;

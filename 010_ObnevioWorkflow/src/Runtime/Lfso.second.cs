@@ -6,7 +6,6 @@ using System.Linq;
 using System.Threading;
 using System.ServiceProcess;
 using Obnevio.Workflow.Configuration;
-using Obnevio.Base;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.Interfaces;
 using Obnevio.Workflow.ComponentModel.DataContracts;

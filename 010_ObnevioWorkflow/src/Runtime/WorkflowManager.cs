@@ -6,7 +6,6 @@ using System.Threading;
 using System.Workflow.Runtime;
 
 using Obnevio.AssertUtility;
-using Obnevio.Base;
 using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.BusinessProcess;
 using Obnevio.Workflow.ComponentModel;

@@ -9,7 +9,6 @@ using System.Xml;
 using System.Reflection;
 using System.Drawing;
 
-using Obnevio.Util;
 using Obnevio.Collections;
 using Obnevio.RepositoryAccess;
 using Obnevio.Workflow;
@@ -604,7 +603,7 @@ namespace Obnevio.Workflow.Activities.Annotations.TextAnnotation
             return options;
         }
 
-        protected override void ProcessResults(ActivityExecutionContext executionContext, Obnevio.Util.TaskResults results)
+        protected override void ProcessResults(ActivityExecutionContext executionContext, TaskResults results)
         {
             AddAnnotationTaskResults annotationResult = results.GetFirstResult<AddAnnotationTaskResults>();
             // The annotation is set only when the task produced an annotation result. Otherwise

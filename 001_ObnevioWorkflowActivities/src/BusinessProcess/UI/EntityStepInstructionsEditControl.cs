@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Base.Utility;
 
 namespace Obnevio.Workflow.Activities.BusinessProcess.UI
 {

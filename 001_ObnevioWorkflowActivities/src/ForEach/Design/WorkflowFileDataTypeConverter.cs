@@ -4,7 +4,6 @@ using System.Drawing.Design;
 using System.Windows.Forms;
 using System.Workflow.ComponentModel;
 using System.Globalization;
-using Obnevio.Util;
 using Obnevio.Repository.Api;
 using Obnevio.Repository.Api.Engine;
 

@@ -3,7 +3,6 @@ using System.Xml;
 using Obnevio.Serialization;
 using Obnevio.Workflow.ComponentModel;
 using System.Resources;
-using Obnevio.Util;
 
 
 namespace Obnevio.Workflow.Activities.ImportEDoc.Runtime

@@ -272,7 +272,7 @@ namespace Obnevio.UI
 			{
                 // Text that contains tokens forces DropDown even when false is set, so token text
                 // that matches no item stays shown and editable.
-                if (value || Obnevio.TokenResolver.ContainsTokens(Text) )
+                if (value || Obnevio.TokenParser.HasTokens(Text) )
                     uxComboBox.DropDownStyle = ComboBoxStyle.DropDown;
                 else
                     uxComboBox.DropDownStyle = ComboBoxStyle.DropDownList;

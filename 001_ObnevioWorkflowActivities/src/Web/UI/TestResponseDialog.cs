@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using System.Text.RegularExpressions;
 using System.Collections.Generic;
 using Obnevio.UI;
-using Obnevio.Base.Localization;
 using Obnevio.Workflow;
 using Obnevio.Workflow.Activity;
 using Obnevio.Workflow.Activities.Web.Runtime;

@@ -5,7 +5,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using Obnevio.Util;
 using Obnevio.RepositoryAccess;
 using Obnevio.UI;
 using Obnevio.ComponentModel;

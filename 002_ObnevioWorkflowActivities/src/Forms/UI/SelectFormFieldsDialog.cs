@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using Obnevio.Util;
 using Obnevio.Collections;
 using Obnevio.UI;
 using Obnevio.Workflow.Objects.Forms;

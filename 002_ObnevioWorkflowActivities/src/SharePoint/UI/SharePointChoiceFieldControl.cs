@@ -11,7 +11,6 @@ using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.BusinessProcessModel;
 using Obnevio.Workflow.DataObjects;
 
-using Obnevio.Base;
 using Obnevio.CGVDAccess.Sharepoint.WebServices;
 using Obnevio.UI;
 using Obnevio.UI.MultivaluedControl;

@@ -1,5 +1,4 @@
 using System;
-using Obnevio.Base.Resources;
 
 namespace Obnevio.Connection
 {

@@ -7,7 +7,6 @@ using System.Drawing;
 
 using Obnevio;
 using Obnevio.Project;
-using Obnevio.Base;
 using Obnevio.UI;
 
 using Obnevio.Workflow;

@@ -146,7 +146,7 @@ namespace Obnevio.Workflow.UI.DataGridView
 
             // A lone entry that is not a choice is accepted only if the token resolver finds a
             // token in it.
-            if (displayingToken && !Obnevio.TokenResolver.ContainsTokens(valList[0]))
+            if (displayingToken && !Obnevio.TokenParser.HasTokens(valList[0]))
             {
                 this.ErrorText = Obnevio.Workflow.Resources.InvalidCellValue;
             }
