@@ -22,7 +22,7 @@ namespace Obnevio.Workflow.Tests.Serialization
 
         private static XmlReader Reader(string xml)
         {
-            XmlReader reader = XmlReader.Create(new StringReader(xml));
+            XmlReader reader = XmlReader.Create(new StringReader(xml), new XmlReaderSettings { ConformanceLevel = ConformanceLevel.Fragment });
             reader.MoveToContent();
             return reader;
         }
