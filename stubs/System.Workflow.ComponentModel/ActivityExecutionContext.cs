@@ -3,6 +3,10 @@
 // queued on the instance's scheduler (the runtime's WorkflowExecutor, through IWorkflowCoreRuntime).
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Runtime.CompilerServices;
+
+[assembly: InternalsVisibleTo("System.Workflow.Runtime")]
+[assembly: InternalsVisibleTo("System.Workflow.Activities")]
 
 namespace System.Workflow.ComponentModel
 {
