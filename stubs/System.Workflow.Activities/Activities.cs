@@ -18,7 +18,7 @@ namespace System.Workflow.Activities
         public SequenceActivity() { }
         public SequenceActivity(string name) : base(name) { }
 
-        protected internal override ActivityExecutionStatus Execute(ActivityExecutionContext executionContext)
+        protected override ActivityExecutionStatus Execute(ActivityExecutionContext executionContext)
         {
             if (executionContext == null) throw new ArgumentNullException(nameof(executionContext));
             return this.ExecuteNext(executionContext, 0);
@@ -52,7 +52,7 @@ namespace System.Workflow.Activities
         }
 
         /// <summary>Cancels the child that runs; stays canceling until it has closed.</summary>
-        protected internal override ActivityExecutionStatus Cancel(ActivityExecutionContext executionContext)
+        protected override ActivityExecutionStatus Cancel(ActivityExecutionContext executionContext)
         {
             foreach (Activity child in this.EnabledActivities)
             {
@@ -76,7 +76,7 @@ namespace System.Workflow.Activities
         public ParallelActivity() { }
         public ParallelActivity(string name) : base(name) { }
 
-        protected internal override ActivityExecutionStatus Execute(ActivityExecutionContext executionContext)
+        protected override ActivityExecutionStatus Execute(ActivityExecutionContext executionContext)
         {
             if (executionContext == null) throw new ArgumentNullException(nameof(executionContext));
             var children = this.EnabledActivities;
@@ -96,7 +96,7 @@ namespace System.Workflow.Activities
             ((ActivityExecutionContext)sender).CloseActivity();
         }
 
-        protected internal override ActivityExecutionStatus Cancel(ActivityExecutionContext executionContext)
+        protected override ActivityExecutionStatus Cancel(ActivityExecutionContext executionContext)
         {
             ActivityExecutionStatus status = ActivityExecutionStatus.Closed;
             foreach (Activity child in this.EnabledActivities)
@@ -114,7 +114,7 @@ namespace System.Workflow.Activities
         public IfElseActivity() { }
         public IfElseActivity(string name) : base(name) { }
 
-        protected internal override ActivityExecutionStatus Execute(ActivityExecutionContext executionContext)
+        protected override ActivityExecutionStatus Execute(ActivityExecutionContext executionContext)
         {
             if (executionContext == null) throw new ArgumentNullException(nameof(executionContext));
             if (this.EnabledActivities.Count == 0) return ActivityExecutionStatus.Closed;
@@ -130,7 +130,7 @@ namespace System.Workflow.Activities
             ((ActivityExecutionContext)sender).CloseActivity();
         }
 
-        protected internal override ActivityExecutionStatus Cancel(ActivityExecutionContext executionContext)
+        protected override ActivityExecutionStatus Cancel(ActivityExecutionContext executionContext)
         {
             foreach (Activity child in this.EnabledActivities)
             {

@@ -404,11 +404,8 @@ namespace System.Workflow.ComponentModel
             if (rootActivity == null) throw new ArgumentNullException(nameof(rootActivity));
             if (!(rootActivity is CompositeActivity) || rootActivity.parent != null)
                 throw new ArgumentException("Workflow changes need the root composite activity.", nameof(rootActivity));
-            this.OriginalRoot = rootActivity;
             this.TransientWorkflow = (CompositeActivity)rootActivity.Clone();
         }
-
-        internal Activity OriginalRoot { get; }
 
         public CompositeActivity TransientWorkflow { get; }
     }

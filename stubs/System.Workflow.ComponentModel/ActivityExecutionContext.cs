@@ -6,7 +6,6 @@ using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
 
 [assembly: InternalsVisibleTo("System.Workflow.Runtime")]
-[assembly: InternalsVisibleTo("System.Workflow.Activities")]
 
 namespace System.Workflow.ComponentModel
 {
@@ -192,8 +191,8 @@ namespace System.Workflow.ComponentModel
             copy.SetValue(Activity.ActivityContextGuidProperty, Guid.NewGuid());
             lock (composite.dynamicActivities) composite.dynamicActivities.Add(copy);
             IServiceProvider provider = composite.CoreRuntime;
-            copy.Initialize(provider);
             copy.OnActivityExecutionContextLoad(provider);
+            copy.Initialize(provider);
             return new ActivityExecutionContext(copy);
         }
 

@@ -91,6 +91,7 @@ namespace System.Workflow.Runtime
                 {
                     executor.Status = WorkflowStatus.Created;
                     InitializeProperties(root);
+                    root.OnActivityExecutionContextLoad(executor);
                     root.Initialize(executor);
                     runtime.Register(executor);
                     executor.OpenChannels();
@@ -99,6 +100,20 @@ namespace System.Workflow.Runtime
                 }
             }
             return executor;
+        }
+
+        /// <summary>Calls the action for the context activity and for the activities of all execution contexts below it.</summary>
+        private void ForEachContext(Activity context, Action<Activity> action)
+        {
+            action(context);
+            var pending = new Stack<Activity>();
+            pending.Push(context);
+            while (pending.Count > 0)
+                if (pending.Pop() is CompositeActivity composite)
+                {
+                    foreach (Activity child in composite.Activities) pending.Push(child);
+                    foreach (Activity copy in composite.dynamicActivities.ToArray()) this.ForEachContext(copy, action);
+                }
         }
 
         private static void InitializeProperties(Activity activity)
@@ -122,7 +137,7 @@ namespace System.Workflow.Runtime
             {
                 using (this.Enter())
                 {
-                    this.Root.OnActivityExecutionContextLoad(this);
+                    this.ForEachContext(this.Root, a => a.OnActivityExecutionContextLoad(this));
                     this.OpenChannels();
                     this.Track(TrackingWorkflowEvent.Loaded, null);
                     this.runtime.OnLoaded(this.Instance);
@@ -365,7 +380,7 @@ namespace System.Workflow.Runtime
 
         private void Unload()
         {
-            this.Root.OnActivityExecutionContextUnload(this);
+            this.ForEachContext(this.Root, a => a.OnActivityExecutionContextUnload(this));
             this.End();
             this.Track(TrackingWorkflowEvent.Unloaded, null);
             this.runtime.OnUnloaded(this.Instance);
