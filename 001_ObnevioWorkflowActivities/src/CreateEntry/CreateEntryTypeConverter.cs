@@ -1,5 +1,6 @@
 using Obnevio.ComponentModel;
 using System;
+using System.ComponentModel;
 
 namespace Obnevio.Workflow.Activities.CreateEntry
 {
@@ -17,6 +18,19 @@ namespace Obnevio.Workflow.Activities.CreateEntry
             {
                 return typeof(EntryCreateType);
             }
+        }
+
+        public override System.ComponentModel.TypeConverter.StandardValuesCollection GetStandardValues(ITypeDescriptorContext context)
+        {
+            return new StandardValuesCollection(new EntryCreateType[] { EntryCreateType.Folder, EntryCreateType.Document });
+        }
+
+        /// <summary>
+        /// Returning true makes the list exclusive, so the user cannot type a value outside it.
+        /// </summary>
+        public override bool GetStandardValuesExclusive(ITypeDescriptorContext context)
+        {
+            return true;
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 
 using Obnevio.ComponentModel;
 
@@ -12,6 +13,21 @@ namespace Obnevio.Workflow.Activities.MoveEntry
         protected override Type Type
         {
             get { return (typeof(MoveEntryAction)); }
+        }
+
+        public override TypeConverter.StandardValuesCollection GetStandardValues(System.ComponentModel.ITypeDescriptorContext context)
+        {
+            // A new action must also be added here before the designer will offer it.
+            MoveEntryAction[] items = new MoveEntryAction[] { MoveEntryAction.Move, MoveEntryAction.Copy, MoveEntryAction.CreateShortcut };
+            return new StandardValuesCollection(items);
+        }
+
+        /// <summary>
+        /// Returning true makes the list exclusive, so values outside it cannot be typed in.
+        /// </summary>
+        public override bool GetStandardValuesExclusive(ITypeDescriptorContext context)
+        {
+            return true;
         }
     }
 }

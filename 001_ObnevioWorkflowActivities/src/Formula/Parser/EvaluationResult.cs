@@ -175,26 +175,26 @@ namespace Obnevio.Workflow.Activities.Formula.Parser
         /// Item1 tells whether the conversion succeeded. A non-empty array converts through its
         /// first element, and always with both casts enabled, whatever flags the caller passed.
         /// </summary>
-        public Tuple<bool, decimal> ToDecimal(bool bStringCast = true, bool bArrayCast = true)
+        public Tuple<bool, decimal> ToDecimal(bool detectType = true, bool retainType = true)
         {
             if (Type == EvalType.DECIMAL) return Tuple.Create(true, dVal);
             decimal d;
-            if (bStringCast && Type == EvalType.STRING && decimal.TryParse(sVal, NumberStyles.Any, CultureInfo.CurrentCulture, out d))
+            if (detectType && Type == EvalType.STRING && decimal.TryParse(sVal, NumberStyles.Any, CultureInfo.CurrentCulture, out d))
                 return Tuple.Create(true, d);
-            if (bArrayCast && type == EvalType.ARRAY && ArrayVal.Count > 0)
+            if (retainType && type == EvalType.ARRAY && ArrayVal.Count > 0)
             {
                 return ArrayVal.First().ToDecimal(true, true);
             }
             return Tuple.Create(false, 0.0M);
         }
 
-        public Tuple<bool, DateTime> ToDateTime(bool bStringCast = true, bool bArrayCast = true)
+        public Tuple<bool, DateTime> ToDateTime(bool detectType = true, bool retainType = true)
         {
             if (Type == EvalType.DATE || Type == EvalType.DATETIME) return Tuple.Create(true, dateVal);
             DateTime dt;
             // Unlike ToDecimal, this parse uses the current culture with default styles.
-            if (bStringCast && Type == EvalType.STRING && DateTime.TryParse(sVal, out dt)) return Tuple.Create(true, dt);
-            if (bArrayCast && type == EvalType.ARRAY && arrayVal.Count > 0)
+            if (detectType && Type == EvalType.STRING && DateTime.TryParse(sVal, out dt)) return Tuple.Create(true, dt);
+            if (retainType && type == EvalType.ARRAY && arrayVal.Count > 0)
             {
                 return arrayVal.First().ToDateTime(true, true);
             }

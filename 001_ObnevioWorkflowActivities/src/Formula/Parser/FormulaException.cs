@@ -126,7 +126,7 @@ namespace Obnevio.Workflow.Activities.Formula.Parser
             {
                 // Assumes LogKey.Error holds a FormulaErrorCode. Any other value stored there
                 // through AddDataToError makes this cast throw.
-                return ((FormulaErrorCode)Data[LogKey.Error]).GetEnumDisplayName();
+                return AttributeHelper.GetEnumDisplayName((FormulaErrorCode)Data[LogKey.Error]);
             }
             return String.Empty;
         }

@@ -8,7 +8,6 @@ using Antlr4.Runtime.Misc;
 using Obnevio.Workflow.Activities.Formula.Holiday;
 using Obnevio.Workflow.Activities.Formula.Parser;
 using Obnevio.Workflow.Activities.Formula.TokenImp;
-using Obnevio.Workflow.Activities.Logging;
 using System.Text;
 using System.Xml;
 
