@@ -253,7 +253,7 @@ namespace Obnevio.Workflow.Activities.Annotations.UI {
         /// </summary>
         /// <param name="e"><see cref="PropertyValueChangedEventArgs"/>.</param>
         /// <exclude/>
-        protected override void OnValueChanged(PropertyValueChangedEventArgs e) {
+        protected override void OnValueChanged(Obnevio.ComponentModel.PropertyValueChangedEventArgs e) {
             base.OnValueChanged(e);
             // Any outside change to Value is shown again in the controls. Load guards against the
             // change events it causes.

@@ -112,7 +112,7 @@ namespace Obnevio.Workflow.Activities.RecordsManagement.UI
         }
 
         /// <inheritdoc />
-        protected override void OnValueChanged(PropertyValueChangedEventArgs e)
+        protected override void OnValueChanged(Obnevio.ComponentModel.PropertyValueChangedEventArgs e)
         {
             base.OnValueChanged(e);
             // Any change to Value from outside repopulates all controls from it.

@@ -52,6 +52,21 @@ namespace Obnevio.Workflow.ComponentModel
         [Browsable(false)]
         public bool PublishChildContainer { get; protected set; }
 
+        /// <summary>Whether the children always run when the activity runs (false for branches that may be skipped).</summary>
+        [Browsable(false)]
+        public virtual bool IsGuaranteedToRun
+        {
+            get { return true; }
+        }
+
+        /// <summary>Tells the parent and the workflow that IsGuaranteedToRun may have changed.</summary>
+        protected void OnIsGuaranteedToRunChanged()
+        {
+            this.OnPropertyChanged("IsGuaranteedToRun", !this.IsGuaranteedToRun, this.IsGuaranteedToRun);
+            if (this.Parent != null)
+                this.Parent.Description.RefreshSummary();
+        }
+
         public void AddChild(IActivityProxyEx child)
         {
             this.InsertChild(this.children.Count, child);

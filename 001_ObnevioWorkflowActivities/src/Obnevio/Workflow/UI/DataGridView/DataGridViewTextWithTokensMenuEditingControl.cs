@@ -1,5 +1,5 @@
 using System;
-using Obnevio.UI.ControlWithTokens;
+using static Obnevio.UI.ControlWithTokens;
 using Obnevio.UI;
 using System.Windows.Forms;
 using Obnevio.Workflow.ComponentModel;
