@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 using Obnevio.UI;
-using Obnevio.UI.MultivaluedControl;
+using static Obnevio.UI.MultivaluedControl;
 
 namespace Obnevio.Workflow.Activities.AssignTemplate.UI
 {

@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Obnevio.ComponentModel;
 using Obnevio.UI;
-using Obnevio.UI.MultivaluedControl;
+using static Obnevio.UI.MultivaluedControl;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.UI;
 using Size=System.Drawing.Size;

@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 using Obnevio.UI;
-using Obnevio.UI.MultivaluedControl;
+using static Obnevio.UI.MultivaluedControl;
 using Obnevio.Workflow.ComponentModel;
 
 namespace Obnevio.Workflow.Activities.AssignTemplate.UI

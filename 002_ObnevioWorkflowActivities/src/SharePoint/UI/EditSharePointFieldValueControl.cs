@@ -22,7 +22,7 @@ using Obnevio.Workflow.UI.Script.Editor;
 using Obnevio.ComponentModel;
 
 using Obnevio.UI;
-using Obnevio.UI.MultivaluedControl;
+using static Obnevio.UI.MultivaluedControl;
 using Token = Obnevio.Workflow.ComponentModel.Token;
 using TokenCollection = Obnevio.Workflow.ComponentModel.TokenCollection;
 

@@ -13,7 +13,7 @@ using Obnevio.Workflow.DataObjects;
 
 using Obnevio.CGVDAccess.Sharepoint.WebServices;
 using Obnevio.UI;
-using Obnevio.UI.MultivaluedControl;
+using static Obnevio.UI.MultivaluedControl;
 using Obnevio.Workflow;
 using TokenCollection = Obnevio.Workflow.ComponentModel.TokenCollection;
 

@@ -1,4 +1,4 @@
-using System.Windows.Forms; using Obnevio.UI.MultivaluedControl;
+using System.Windows.Forms; using static Obnevio.UI.MultivaluedControl;
 
 namespace Obnevio.Workflow.Activities.SharePoint.UI
 {
