@@ -700,3 +700,75 @@ namespace Obnevio.Workflow.UI
         public void Delete() { ((ISupportEditMenu)this.textBox).Delete(); }
     }
 }
+
+namespace Obnevio.Workflow.UI
+{
+    /// <summary>A token combo box with its token button: Value is the text, ValueChanged tells of each change.</summary>
+    public class TokenComboBoxWithMenu : ControlWithTokensMenu
+    {
+        private readonly TokenComboBoxControl comboBox = new TokenComboBoxControl();
+        private string prevValue = string.Empty;
+
+        public TokenComboBoxWithMenu()
+        {
+            this.comboBox.Margin = new Padding(0);
+            this.comboBox.TextChanged += this.HandleTextChanged;
+            this.comboBox.ResolveTokens += (s, e) => e.Tokens = this.AllTokens;
+            this.InputControl = this.comboBox;
+        }
+
+        public event EventHandler<ChangedEventArgs<string>> ValueChanged;
+
+        public TokenComboBoxControl ComboBox
+        {
+            get { return this.comboBox; }
+        }
+
+        public string Value
+        {
+            get { return this.comboBox.Text; }
+            set { this.comboBox.Text = value ?? string.Empty; }
+        }
+
+        public bool ReadOnly
+        {
+            get { return !this.comboBox.Enabled; }
+            set { this.comboBox.Enabled = !value; this.TokenButton.Enabled = !value; }
+        }
+
+        public AutoCompleteMode AutoCompleteMode
+        {
+            get { return this.comboBox.AutoCompleteMode; }
+            set { this.comboBox.AutoCompleteMode = value; }
+        }
+
+        public AutoCompleteSource AutoCompleteSource
+        {
+            get { return this.comboBox.AutoCompleteSource; }
+            set { this.comboBox.AutoCompleteSource = value; }
+        }
+
+        public AutoCompleteStringCollection AutoCompleteCustomSource
+        {
+            get { return this.comboBox.AutoCompleteCustomSource; }
+            set { this.comboBox.AutoCompleteCustomSource = value; }
+        }
+
+        public bool CacheTokensForTextBox { get; set; }
+
+        public bool SupportsGoToDefinition
+        {
+            get { return this.comboBox.SupportsGoToDefinition; }
+            set { this.comboBox.SupportsGoToDefinition = value; }
+        }
+
+        public bool SupportsTokenEditor { get; set; }
+
+        private void HandleTextChanged(object sender, EventArgs e)
+        {
+            string old = this.prevValue;
+            this.prevValue = this.comboBox.Text;
+            this.ValueChanged?.Invoke(this, new ChangedEventArgs<string>(old, this.prevValue));
+        }
+    }
+}
