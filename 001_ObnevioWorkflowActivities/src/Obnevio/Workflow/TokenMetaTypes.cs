@@ -281,3 +281,13 @@ namespace Obnevio.Workflow
         Action = Object,
     }
 }
+
+namespace Obnevio.Workflow
+{
+    /// <summary>Groups of token meta types that token controls offer together.</summary>
+    public static class TokenMetaTypeUtil
+    {
+        /// <summary>The meta types of the tokens that hold numbers.</summary>
+        public const TokenMetaTypes NumberMetaTypes = TokenMetaTypes.Number | TokenMetaTypes.Float | TokenMetaTypes.Integer | TokenMetaTypes.Int32 | TokenMetaTypes.LFInt64 | TokenMetaTypes.Numeric | TokenMetaTypes.NumberToken;
+    }
+}
