@@ -6,12 +6,12 @@ grammar Formula;
 formula       : expr EOF ;
 expr          : andOrExpr ;
 andOrExpr     : e+=boolExpr (op+=(AND | OR) e+=boolExpr)* ;
-boolExpr      : e+=addSub (op+=(GT | GTE | LT | LTE | EQ | NEQ) e+=addSub)* ;
-addSub        : e+=concatenation (op+=(ADD | SUB) e+=concatenation)* ;
-// Text is joined only where "&" stands; a single operand keeps its own type.
-concatenation : e+=multExpr (CONCAT e+=multExpr)+   # stringExpr
-              | multExpr                           # attribute
+boolExpr      : e+=concatenation (op+=(GT | GTE | LT | LTE | EQ | NEQ) e+=concatenation)* ;
+// Text is joined only where "&" stands, after the arithmetic on either side; a single operand keeps its own type.
+concatenation : e+=addSub (CONCAT e+=addSub)+       # stringExpr
+              | addSub                             # attribute
               ;
+addSub        : e+=multExpr (op+=(ADD | SUB) e+=multExpr)* ;
 multExpr      : e+=power (op+=(MULT | DIV | INTDIV | MODULO) e+=power)* ;
 power         : exponentExpr POW unaryExpr         # exponent
               | exponentExpr                       # field

@@ -174,7 +174,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
         }
 
         // Builds the bullet summary for Options; the type line is left out when it is
-        // InformationTask, and an empty message is shown as Unknown.
+        // PlainText, and an empty message is shown as Unknown.
         private class AddJournalOptionsSummaryAttribute : SummaryGenerationAttribute
         {
             public override string GetSummary(ActivitySummaryContext context)
@@ -183,7 +183,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
                 // would throw.
                 AddJournalEntryOptions options = (AddJournalEntryOptions)context.Value;
                 StringBuilder rtf = new StringBuilder();
-                if (options.JournalEntryType != JournalEntryType.InformationTask)
+                if (options.JournalEntryType != JournalEntryType.PlainText)
                 {
                     rtf.AppendBulletProperty(Summaries.AddJournalEntry_Options_Type, AttributeHelper.GetEnumDisplayName(options.JournalEntryType));
                 }

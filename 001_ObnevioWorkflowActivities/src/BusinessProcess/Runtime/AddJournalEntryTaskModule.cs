@@ -77,11 +77,11 @@ namespace Obnevio.Workflow.Activities.BusinessProcess.Runtime
         /// <param name="journalEntryType">Type of the journal entry.</param>
         private string GetSchema(JournalEntryType journalEntryType)
         {
-            // Any type other than Html gets the text/plain header, the same one BoldColorPlainText
+            // Any type other than Html gets the text/plain header, the same one PlainText
             // gets.
             switch (journalEntryType)
             {
-             case JournalEntryType.BoldColorPlainText:
+             case JournalEntryType.PlainText:
                 return string.Format(
                         "Content-Type: text/plain; X-Content-Source: {0}",
                         "Workflow 9.0"
