@@ -65,7 +65,7 @@ namespace Obnevio.Workflow.Configuration
         /// <summary>
         /// Gets or sets whether the <see cref="ISubsystem" /> is enabled. Can be null. Default is <see langword="true" />.
         /// </summary>
-        [ConfigurationProperty("enabled")]
+        [ConfigurationProperty("enabled", DefaultValue = true)]
         public bool Enabled
         {
             get { return (bool)base[this.enabled]; }

@@ -75,7 +75,7 @@ namespace Obnevio.Workflow.Configuration
         /// <summary>
         /// Gets or sets whether the <see cref="ITaskExecutor" /> is enabled. Can be null. Default is <see langword="true" />.
         /// </summary>
-        [ConfigurationProperty("enabled")]
+        [ConfigurationProperty("enabled", DefaultValue = true)]
         public bool Enabled
         {
             get { return (bool)base[this.enabled]; }
@@ -117,7 +117,7 @@ namespace Obnevio.Workflow.Configuration
         /// Gets or sets the maximum number of tasks of this type that can be executing at the same time. If this value
         /// is 0, this task executor is effectively ignored. Can be null. Default value is -1.
         /// </summary>
-        [ConfigurationProperty("instances")]
+        [ConfigurationProperty("instances", DefaultValue = -1)]
         public int MaxInstances
         {
             get { return (int)base[this.maxInstances]; }
@@ -130,7 +130,7 @@ namespace Obnevio.Workflow.Configuration
         /// If the value is 'Processor', then the number of processors available for scheduling are used in order to calculate the total
         /// number of task instances.  Can be null. Default value is 'CPU'.
         /// </summary>
-        [ConfigurationProperty("scale")]
+        [ConfigurationProperty("scale", DefaultValue = "CPU")]
         public string MaxInstancesScale
         {
             get { return (string)base[this.maxInstancesScale]; }
@@ -141,7 +141,7 @@ namespace Obnevio.Workflow.Configuration
         /// Gets or sets the priority of this task in relation to other task priorities. Can be null or 0, in which case this task will use the default
         /// priority of 5. Valid values range from 1 to 10, with 1 taking preference over 10 when executing tasks.
         /// </summary>
-        [ConfigurationProperty("priority")]
+        [ConfigurationProperty("priority", DefaultValue = 5)]
         public int Priority
         {
             get { return (int)base[this.priority]; }
@@ -152,7 +152,7 @@ namespace Obnevio.Workflow.Configuration
         /// Gets or sets the time to wait between retries, in minutes, when this type of task fails. Default value
         /// is 5.
         /// </summary>
-        [ConfigurationProperty("retryWait")]
+        [ConfigurationProperty("retryWait", DefaultValue = 5.0)]
         public double RetryWaitInMinutes
         {
             get { return (double)base[this.retryWaitTimeInMinutes]; }

@@ -74,7 +74,7 @@ namespace Obnevio.Workflow.Configuration
         /// <summary>
         /// Gets whether this Task Runtime should be created. Default value is <see langword="true" />.
         /// </summary>
-        [ConfigurationProperty("enabled")]
+        [ConfigurationProperty("enabled", DefaultValue = true)]
         public bool Enabled
         {
             // There is no setter, so Enabled can only come from the file.
@@ -84,7 +84,7 @@ namespace Obnevio.Workflow.Configuration
         /// <summary>
         /// Gets or sets the number of threads to initialize to create for the thread runtime. Default value is 1.
         /// </summary>
-        [ConfigurationProperty("threads")]
+        [ConfigurationProperty("threads", DefaultValue = 1)]
         public int Threads
         {
             // Any int is accepted; this class does not multiply by a processor count.
@@ -97,7 +97,7 @@ namespace Obnevio.Workflow.Configuration
         /// <see cref="Threads" /> are multiplied by the number of physical processors. When set to 'Processor', <see cref="Threads" />
         /// are multiplied by the number of processors available for scheduling. Default value is 'CPU'.
         /// </summary>
-        [ConfigurationProperty("scale")]
+        [ConfigurationProperty("scale", DefaultValue = "CPU")]
         public string ThreadScale
         {
             get { return (string)base[this.threadScale]; }
@@ -109,7 +109,7 @@ namespace Obnevio.Workflow.Configuration
         /// for this property are: PerTask, PerTaskType, GrowAndShrink, and FixedSize. If <see cref="TaskRuntimeType.TaskServer" /> is set for the <see cref="TaskRuntimeType" /> property, the value of this property
         /// is ignored.
         /// </summary>
-        [ConfigurationProperty("model")]
+        [ConfigurationProperty("model", DefaultValue = "GrowAndShrink")]
         public string ThreadModel
         {
             get { return (string)base[this.threadModel]; }
@@ -141,7 +141,7 @@ namespace Obnevio.Workflow.Configuration
         /// Gets or sets the duration in which a TaskRuntime thread can remain in an idle state before it is removed. This property
         /// is only applicable when GrowAndShrink or PerTask thread model is used. Default value is 15 seconds.
         /// </summary>
-        [ConfigurationProperty("idleTime")]
+        [ConfigurationProperty("idleTime", DefaultValue = 15)]
         public int IdleTime
         {
             // This is a plain int with no unit in the code; the documentation reads it as seconds.
