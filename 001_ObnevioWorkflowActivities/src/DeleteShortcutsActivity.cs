@@ -6,8 +6,6 @@ using Obnevio.Connection.Lfso;
 using Obnevio.Workflow.Activity;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ServerObjects;
-using Obnevio.Workflow.Proxy.Common;
-using Obnevio.Workflow.Activity.Common;
 
 
 

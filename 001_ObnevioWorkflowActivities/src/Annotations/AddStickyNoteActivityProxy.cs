@@ -18,7 +18,6 @@ using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ServerObjects;
 using Obnevio.Workflow.UI;
 using Resources = Obnevio.Workflow.Resources;
-using Obnevio.Workflow.Activities.Proxies.CodeGeneration;
 
 namespace Obnevio.Workflow.Activities.Annotations
 {

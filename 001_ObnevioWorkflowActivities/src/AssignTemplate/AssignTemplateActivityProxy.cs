@@ -23,7 +23,6 @@ using Obnevio.Workflow.Activities.AssignTemplate.UI;
 using Obnevio.Workflow.Activities.Common;
 using Obnevio.Workflow.Activities.Properties;
 using Obnevio.Workflow.Activities.Proxies;
-using Obnevio.Workflow.Client.Activities;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Services;
 using Obnevio.Workflow.UI;

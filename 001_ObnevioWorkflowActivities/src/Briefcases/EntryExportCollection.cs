@@ -3,9 +3,7 @@ using System.Xml;
 using System.Collections;
 using System.Collections.Generic;
 using Obnevio.Serialization;
-using Obnevio.Workflow.Activities.StreamBriefcase.Runtime;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.ComponentModel.Briefcases;
 
 namespace Obnevio.Workflow.Activities.Briefcases
 {

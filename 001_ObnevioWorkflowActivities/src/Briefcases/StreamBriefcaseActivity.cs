@@ -21,13 +21,11 @@ using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
 using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Serialization;
-using Obnevio.TokenParserUtilities;
 using RAX = Obnevio.RepositoryAccess;
 
 using System.Windows.Forms;
 using System.Xml;
 
-using Obnevio.Analytics;
 using Obnevio.Connection;
 using Obnevio.Workflow.Lfso;
 using Obnevio.Workflow.Utility;

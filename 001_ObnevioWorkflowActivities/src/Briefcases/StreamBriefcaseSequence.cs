@@ -16,7 +16,6 @@ namespace Obnevio.Workflow.Activities.Briefcases
 
 	using Obnevio.Workflow.Lfso;
 	using Obnevio.RepositoryAccess;
-	using Obnevio.Analytics;
 	using Obnevio.Connection;
 
 	public class StreamBriefcaseSequence : SequenceActivity

@@ -2,7 +2,6 @@ using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow;
 using System.ComponentModel.Design;
 using System.Workflow.ComponentModel;
-using Obnevio.Workflow.ComponentModel.Persistence;
 using System.Workflow.ComponentModel.Serialization;
 using System.Workflow.ComponentModel.Compiler;
 using System.Windows.Forms;

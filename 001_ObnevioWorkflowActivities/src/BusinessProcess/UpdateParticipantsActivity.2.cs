@@ -1,5 +1,4 @@
 using Obnevio.ComponentModel;
-using Obnevio.ComponentModel.PropertyEditing;
 using Obnevio.Serialization;
 using Obnevio.Workflow.Activities.BusinessProcess.Runtime;
 using Obnevio.Workflow.ComponentModel;

@@ -13,7 +13,6 @@ using Obnevio.Workflow.Common;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.BusinessProcess;
 using Obnevio.Workflow.CompositeActivities;
-using Obnevio.Workflow.LfEventLogging;
 using Obnevio.Workflow.UI;
 using Obnevio.Workflow.Activities.BusinessProcess.UI;
 

@@ -5,7 +5,6 @@ using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.Conditions;
 using Obnevio.Workflow.Conditions;
 using Obnevio.Workflow.Conditions.Proxies;
-using Obnevio.Workflow.I18N;
 using Obnevio.Workflow.Runtime;
 using System;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using Obnevio.Workflow.Activities.Condition.Runtime;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.Conditions;
 using Obnevio.Workflow.Conditions.Proxies;
-using Obnevio.Workflow.I18N.Util;
 using Obnevio.Workflow.Runtime;
 using System;
 using System.Collections.ObjectModel;

@@ -5,7 +5,6 @@ using Obnevio.Workflow.Activities.Condition.UI;
 using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.Common;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.ComponentModel.Activity;
 using Obnevio.Workflow.ComponentModel.Conditions;
 using Obnevio.Workflow.Runtime;
 using Obnevio.Workflow.UI;

@@ -6,7 +6,6 @@ using System.Xml;
 using System.Workflow.ComponentModel;
 
 using Obnevio.ComponentModel;
-using Obnevio.DocumentServicesTypes;
 using Obnevio.UI.Properties;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Activities.CreateLink;

@@ -9,7 +9,6 @@ using Obnevio.Workflow.ComponentModel;
 
 using Obnevio.Workflow.Activities.Properties;
 using Obnevio.UI.EditPanel;
-using Obnevio.Workflow.Activities.FieldsAndAccess;
 
 namespace Obnevio.Workflow.Activities.CreateLink
 {

@@ -5,7 +5,6 @@ using System.Xml;
 using Obnevio.DocumentServices;
 using Obnevio.Serialization;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.Runtime.ServerTask;
 
 namespace Obnevio.Workflow.Activities.CreateLink
 {

@@ -3,9 +3,6 @@ using System.Workflow.ComponentModel;
 using System.Collections.Generic;
 using Obnevio.ComponentModel;
 using Obnevio.Workflow.BusinessProcess;
-using Obnevio.Workflow.Activities.ObnevioScript;
-using Obnevio.Workflow.Activities.Script;
-using Obnevio.Workflow.Activities.CreateToken.Runtime;
 using Obnevio.Workflow.ComponentModel;
 
 namespace Obnevio.Workflow.Activities.CreateToken

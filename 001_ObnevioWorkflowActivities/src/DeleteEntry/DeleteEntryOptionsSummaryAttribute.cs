@@ -1,7 +1,6 @@
 using System.Text;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Activities.Proxies;
-using Obnevio.Workflow.ComponentModel.UI;
 
 namespace Obnevio.Workflow.Activities.DeleteEntry
 {

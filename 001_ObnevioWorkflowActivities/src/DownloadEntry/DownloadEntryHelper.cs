@@ -6,7 +6,6 @@ using System.Workflow.ComponentModel.Serialization;
 using System.Workflow.Activities;
 using Obnevio.RepositoryAccess;
 using Obnevio.Workflow.MetadataServiceProvider;
-using Obnevio.Workflow.Activities.UIUtilities;
 using Obnevio.Project;
 using Obnevio.Workflow;
 

@@ -6,7 +6,6 @@ using Obnevio.ComponentModel;
 using Obnevio.Workflow.Activities.Utils;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
-using Obnevio.Workflow.ComponentModel.Xaml;
 using Obnevio.Workflow.Conditions;
 using Obnevio.Workflow.Designers.Base;
 using Obnevio.Workflow.Modules.Lfso;

@@ -9,7 +9,6 @@ namespace Obnevio.Workflow.Activities.Email
     using System.Xml;
     using Obnevio.Serialization;
     using Obnevio.Workflow.ComponentModel.IO;
-    using Obnevio.Workflow.Tokens;
 
     using Path = Obnevio.Workflow.ComponentModel.IO.WFDirectory;
 

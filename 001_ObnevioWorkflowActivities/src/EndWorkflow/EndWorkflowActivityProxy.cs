@@ -8,8 +8,6 @@ using Obnevio.Workflow.UI;
 using Obnevio.ComponentModel;
 using Obnevio.Workflow.Activities.EndWorkflow.UI;
 using Obnevio.UI.EditPanel;
-using Obnevio.Workflow.UI.PropertyEditor;
-using Obnevio.Workflow.Workspace;
 
 namespace Obnevio.Workflow.Activities.EndWorkflow
 {

@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using Obnevio.ComponentModel;
 using Obnevio.Serialization;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.Utilities.Common;
 
 namespace Obnevio.Workflow.Activities.Files
 {

@@ -10,8 +10,6 @@ using Obnevio.Workflow.Activities.FindEntry.Runtime;
 using Obnevio.Workflow.Activities.FindEntry.UI;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.Data;
-using Obnevio.Workflow.Designer.Validation;
-using Obnevio.Workflow.Serialization;
 
 namespace Obnevio.Workflow.Activities.FindEntry
 {

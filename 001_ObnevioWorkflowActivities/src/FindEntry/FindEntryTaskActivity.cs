@@ -4,7 +4,6 @@ using Obnevio.Connection.Lfso;
 using Obnevio.RepositoryAccess;
 using Obnevio.Workflow.Activities.FindEntry.Runtime;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.Designer.Validation;
 
 namespace Obnevio.Workflow.Activities.FindEntry
 {

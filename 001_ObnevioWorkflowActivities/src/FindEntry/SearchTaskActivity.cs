@@ -12,8 +12,6 @@ using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.Activities.RetrieveFieldValue;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.IO;
-using Obnevio.Workflow.SecurityTokenServer;
-using Obnevio.Workflow.Runtime.Design;
 
 namespace Obnevio.Workflow.Activities.FindEntry
 {

@@ -7,7 +7,6 @@ using System.Workflow.Runtime;
 using Obnevio.Project;
 using Obnevio.Workflow;
 using Obnevio.Workflow.Configuration;
-using Obnevio.Workflow.ValueExpression;
 
 namespace Obnevio.Workflow.Activities.ForEach
 {

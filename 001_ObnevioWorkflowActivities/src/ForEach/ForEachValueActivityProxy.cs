@@ -9,7 +9,6 @@ using System.Globalization;
 using Obnevio.Serialization;
 using Obnevio.Repository.Api;
 using Obnevio.ComponentModel;
-using Obnevio.Text;
 using Obnevio.Drawing;
 
 using Obnevio.Workflow.ComponentModel;
@@ -19,8 +18,6 @@ using Obnevio.Workflow.Activities.ForEach.UI;
 using Obnevio.Workflow.Activities.ForEach.Design;
 using Obnevio.Workflow.UI;
 using Obnevio.Workflow.UI.Controls;
-using Obnevio.Workflow.Design.Controls;
-using Obnevio.Workflow.Design.Properties;
 
 using SR = Obnevio.Workflow.Resources;
 

@@ -5,7 +5,6 @@ using System.Workflow.Activities;
 using System.Workflow.ComponentModel;
 using Obnevio.Serialization;
 using Obnevio.Workflow.Activity;
-using Obnevio.Workflow.Activity.Utilities;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Common;
 using System.Workflow.Runtime;

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Runtime;
-using Obnevio.Workflow.BusinessProcesses;
 
 namespace Obnevio.Workflow.Activities.ImportEDoc
 {

@@ -11,7 +11,6 @@ using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
 using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.ComponentModel.IO;
-using Obnevio.Workflow.WFObjectsUI;
 using Obnevio.Workflow.UI;
 using Obnevio.UI.EditPanel;
 

@@ -3,7 +3,6 @@ using System.Workflow.ComponentModel;
 using Obnevio.Workflow.Objects;
 using Obnevio.Workflow.ComponentModel;
 using System.Workflow.Runtime;
-using Obnevio.Workflow.Activities.Event.Helpers;
 
 namespace Obnevio.Workflow.Activities.InvokeWorkflow
 {

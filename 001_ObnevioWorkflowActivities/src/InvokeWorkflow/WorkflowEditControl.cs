@@ -6,7 +6,6 @@ using Obnevio.Workflow.Actions;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Objects;
 using Obnevio.Workflow.UI;
-using Obnevio.Workflow.UI.Parameters;
 using System;
 using System.ComponentModel;
 using System.Drawing;

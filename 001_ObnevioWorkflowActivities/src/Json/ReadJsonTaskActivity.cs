@@ -1,5 +1,4 @@
 using Obnevio.ComponentModel;
-using Obnevio.Workflow.Activities.AppendTokenValues;
 using Obnevio.Workflow.Activities.Json.Runtime;
 using Obnevio.Workflow.Activities.PatternMatching;
 using Obnevio.Workflow.ComponentModel;

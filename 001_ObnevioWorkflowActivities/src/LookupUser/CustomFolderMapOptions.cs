@@ -6,7 +6,6 @@ using Obnevio.Workflow;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
 using Obnevio.Workflow.ComponentModel.IO;
-using Obnevio.Workflow.DesignerToCompilerSerialization;
 
 namespace Obnevio.Workflow.Activities.LookupUser
 {

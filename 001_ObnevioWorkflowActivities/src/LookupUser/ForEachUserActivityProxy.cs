@@ -11,7 +11,6 @@ using Obnevio.UI.EditPanel;
 using Obnevio.Workflow;
 using Obnevio.Workflow.Activities.ForEach;
 using Obnevio.Workflow.Activities.LookupUser.Runtime;
-using Obnevio.Workflow.Activities.Utility;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.UI;
 

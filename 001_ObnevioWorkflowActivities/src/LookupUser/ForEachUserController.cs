@@ -4,7 +4,6 @@ using System.Workflow.ComponentModel;
 using Obnevio.Serialization;
 using Obnevio.Workflow.Activities.ForEach;
 using Obnevio.Workflow.Activities.LookupUser.Runtime;
-using Obnevio.Workflow.Activities.Utility;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.IO;
 

@@ -3,7 +3,6 @@ using System.Xml;
 using System.Workflow.ComponentModel;
 using Obnevio.Serialization;
 using Obnevio.ComponentModel;
-using Obnevio.Workflow.DesignerToCompilerSerialization;
 
 namespace Obnevio.Workflow.Activities.LookupUser
 {

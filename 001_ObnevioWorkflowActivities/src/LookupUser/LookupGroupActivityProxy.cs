@@ -5,19 +5,12 @@ using System.ComponentModel;
 using System.Workflow.ComponentModel;
 using System.Xml;
 using Obnevio.ComponentModel;
-using Obnevio.Reflection;
 using Obnevio.RepositoryAccess;
 using Obnevio.Serialization;
-using Obnevio.Workflow.Activities.Common.ListEditor;
-using Obnevio.Workflow.Activities.Common.ParseTokens;
-using Obnevio.Workflow.Activities.Localization;
 using Obnevio.Workflow.Activities.LookupUser.Runtime;
 using Obnevio.Workflow.Activities.LookupUser.UI;
-using Obnevio.Workflow.Activities.Search.Runtime;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
-using Obnevio.Workflow.ComponentModel.Directories;
-using Obnevio.Workflow.ConditionActivities;
 using Obnevio.Workflow.UI;
 
 namespace Obnevio.Workflow.Activities.LookupUser

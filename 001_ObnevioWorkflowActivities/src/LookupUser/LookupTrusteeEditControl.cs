@@ -13,7 +13,6 @@ using Obnevio.Workflow.Objects;
 using Obnevio.Workflow.Objects.DirectoryServices;
 using Obnevio.Workflow.Actions;
 using Obnevio.Workflow.UI;
-using Obnevio.Workflow.UI.DirectoryServices;
 using Obnevio.UI;
 using Obnevio.UI.EditPanel;
 

@@ -1,6 +1,5 @@
 using Obnevio;
 using Obnevio.Connection.Lfso;
-using Obnevio.RecordsManagement;
 using Obnevio.RepositoryAccess;
 using Obnevio.RepositoryAccess.Query;
 using Obnevio.Workflow.ComponentModel;

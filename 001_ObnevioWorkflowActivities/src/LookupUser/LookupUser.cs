@@ -4,10 +4,7 @@ using System.Drawing.Design;
 using System.ComponentModel;
 using System.Windows.Forms;
 
-using Obnevio.Workflow.Common.Internal;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.Activities.LookupUser.ProjectUI;
-using Obnevio.Workflow.Activities.LookupUser.PropertiesUI;
 using Obnevio.Workflow.Activities.LookupUser.Runtime;
 using Obnevio.Workflow.BusinessProcess;
 using Obnevio.Workflow.Activities.LookupUser.UI;

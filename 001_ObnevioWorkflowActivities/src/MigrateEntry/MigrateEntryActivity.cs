@@ -1,12 +1,7 @@
 using Obnevio.Workflow;
-using Obnevio.Workflow.Activities.Api;
-using Obnevio.Workflow.Activities.SingleEntry;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.BPConnector.BPApi;
 using System.Workflow.ComponentModel;
 using System.Workflow.Runtime;
-using Obnevio.Workflow.Activities.DirectApi;
-using Obnevio.Server;
 
 namespace Obnevio.Workflow.Activities.MigrateEntry
 {

@@ -9,7 +9,6 @@ using Obnevio.Workflow.ComponentModel;
 using System.ComponentModel;
 using Obnevio.ComponentModel;
 using Obnevio.Workflow.Designer;
-using Obnevio.Workflow.BPConnector.BPApi;
 
 namespace Obnevio.Workflow.Activities.MigrateEntry
 {

@@ -6,7 +6,6 @@ using System.Workflow.ComponentModel;
 using Obnevio.ComponentModel;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Server;
-using Obnevio.Workflow.Server.ServerHosting;
 using Obnevio.Connection.Lfso;
 using Obnevio.RepositoryAccess.Lfso;
 

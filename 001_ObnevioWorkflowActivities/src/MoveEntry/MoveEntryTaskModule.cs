@@ -6,7 +6,6 @@ using Obnevio.Connection.Lfso;
 using Obnevio.ComponentModel;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Server;
-using Obnevio.Workflow.Server.ServerHosting;
 
 namespace Obnevio.Workflow.Activities.MoveEntry
 {

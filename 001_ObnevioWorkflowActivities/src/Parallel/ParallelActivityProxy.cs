@@ -1,7 +1,6 @@
 using Obnevio.ComponentModel;
 using Obnevio.Serialization;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.Utilities.Common;
 using Obnevio.Workflow;
 
 namespace Obnevio.Workflow.Activities.Parallel

@@ -8,8 +8,6 @@ using Obnevio.ComponentModel;
 using Obnevio.Workflow;
 using System.Xml;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.DynamicValue;
-using Obnevio.Workflow.Exceptions;
 using RegularExpressions = System.Text.RegularExpressions;
 
 namespace Obnevio.Workflow.Activities.PatternMatching

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using Obnevio.Workflow.ActivityInterfaces;
 using System.Reflection;
 using RegularExpressions = System.Text.RegularExpressions;
 

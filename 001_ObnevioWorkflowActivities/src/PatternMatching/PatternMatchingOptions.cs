@@ -12,7 +12,6 @@ using Obnevio.ComponentModel;
 using Obnevio.Serialization;
 using Obnevio.Workflow;
 using Obnevio.Workflow.Conditions;
-using Obnevio.Workflow.DynamicValue;
 using System.Xml;
 
 namespace Obnevio.Workflow.Activities.PatternMatching

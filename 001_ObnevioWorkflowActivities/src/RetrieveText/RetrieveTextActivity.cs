@@ -1,15 +1,10 @@
 using System.Workflow.ComponentModel;
 using System.Drawing.Design;
-using Obnevio.Workflow.Activities.Drawing.UI;
-using Obnevio.Workflow.Clients;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.Design;
-using Obnevio.Workflow.Activities.Proxies.Design;
 using System.ComponentModel.Design;
-using Obnevio.Workflow.ComponentModel.Design.Attributes;
 using Obnevio.Workflow.ComponentModel.IO;
 using Obnevio.Workflow.Security;
-using Obnevio.Workflow.Activities.PageRangeUtility;
 using System.Collections.Generic;
 
 namespace Obnevio.Workflow.Activities.RetrieveText

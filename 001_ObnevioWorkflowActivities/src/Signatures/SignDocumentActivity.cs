@@ -1,6 +1,5 @@
 using System;
 using Obnevio.Serialization;
-using Obnevio.Workflow.Activities.Extensions;
 using Obnevio.Workflow.ComponentModel;
 using System.Workflow.ComponentModel;
 using Activities_8._3.Src.Activities.Miscellaneous;

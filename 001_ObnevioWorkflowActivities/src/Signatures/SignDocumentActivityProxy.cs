@@ -7,7 +7,6 @@ using System.Xml;
 using Obnevio.Collections;
 using Obnevio.ComponentModel;
 using Obnevio.Workflow.Activities.Signatures;
-using Obnevio.Workflow.Activities.Signatures.Editors;
 using Obnevio.Workflow.Activities.Signatures.UI;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
 using Obnevio.Workflow.UI;

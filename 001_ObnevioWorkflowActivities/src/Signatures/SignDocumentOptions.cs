@@ -1,9 +1,7 @@
-using Obnevio.TotalAccess;
 using System;
 using Obnevio.ComponentModel;
 using Obnevio.Workflow.Objects;
 using Obnevio.Serialization;
-using Obnevio.Workflow.Reflection;
 using System.Xml;
 
 namespace Obnevio.Workflow.Activities.Signatures

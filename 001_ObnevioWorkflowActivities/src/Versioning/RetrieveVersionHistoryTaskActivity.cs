@@ -3,8 +3,6 @@ namespace Obnevio.Workflow.Activities.Versioning
     using System;
     using System.Workflow.ComponentModel;
     using Obnevio.Workflow.ComponentModel;
-    using Obnevio.Workflow.RepositoryAccess;
-    using Obnevio.Workflow.RepositoryAccess.Helpers;
 
     /// <summary>
     /// Retrieves the version history of an entry.

@@ -2,8 +2,6 @@ using System;
 using System.Workflow.ComponentModel;
 using Obnevio.RepositoryAccess;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.RepositoryAccess;
-using Obnevio.Workflow.RepositoryAccess.Helpers;
 
 namespace Obnevio.Workflow.Activities.Versioning
 {

@@ -3,7 +3,6 @@ using System;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
 using Obnevio.ComponentModel;
-using Obnevio.Tracing;
 
 namespace Obnevio.Workflow.Activities.Web
 {

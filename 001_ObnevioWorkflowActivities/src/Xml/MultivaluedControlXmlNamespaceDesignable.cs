@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using Obnevio.Workflow.UI.Design;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.UI.EditPanel;
 using System.ComponentModel.Design;

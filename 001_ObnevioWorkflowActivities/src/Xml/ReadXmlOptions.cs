@@ -1,4 +1,3 @@
-using Obnevio.Workflow.Designer.Serializer;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Obnevio.Connection;
 using Obnevio.Connection.Lfso;
 using LFSO = Obnevio.Connection.Lfso;
-using Obnevio.LungoTasks;
 using Obnevio.Workflow;
 using Obnevio.Workflow.ComponentModel;
 using System.Drawing;

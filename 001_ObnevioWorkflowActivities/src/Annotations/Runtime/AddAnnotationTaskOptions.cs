@@ -3,7 +3,6 @@ using System.Xml;
 
 using Obnevio.Connection;
 using Obnevio.Connection.Lfso;
-using Obnevio.LungoTasks.Validation;
 using Obnevio.Serialization;
 using Obnevio.Workflow;
 using Obnevio.Workflow.ComponentModel;

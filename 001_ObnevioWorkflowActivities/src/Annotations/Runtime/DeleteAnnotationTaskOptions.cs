@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 
-using Obnevio.LungoTasks.Validation;
 using Obnevio.Serialization;
 using Obnevio.Workflow;
 using Obnevio.Workflow.ComponentModel;

@@ -13,14 +13,12 @@ using Obnevio.Collections;
 using Obnevio.RepositoryAccess;
 using Obnevio.Workflow;
 using Obnevio.Workflow.Server;
-using Obnevio.Workflow.Project;
 using Obnevio.Workflow.Connection;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Runtime;
 using Obnevio.Workflow.Activities.Annotations.Runtime;
 using Obnevio.Serialization;
 using Obnevio.ComponentModel;
-using Obnevio.Workflow.Script;
 
 namespace Obnevio.Workflow.Activities.Annotations.TextAnnotation
 {

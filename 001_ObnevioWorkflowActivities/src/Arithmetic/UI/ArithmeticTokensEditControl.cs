@@ -6,7 +6,6 @@ using Obnevio.Collections;
 using Obnevio.UI.EditPanel;
 using static Obnevio.UI.RecordList;
 using Obnevio.Workflow;
-using Obnevio.Workflow.Activities.Arithmetic.Runtime;
 using Obnevio.Workflow.UI;
 
 namespace Obnevio.Workflow.Activities.Arithmetic.UI

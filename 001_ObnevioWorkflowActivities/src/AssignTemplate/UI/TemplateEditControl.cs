@@ -6,9 +6,7 @@ using Obnevio.Workflow.Activity;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Connection;
 using Obnevio.Connection.Lfso;
-using Obnevio.Workflow.Activities.AssignTemplate.Localization;
 using Obnevio.Workflow.UI;
-using Obnevio.LFUI_Shared;
 
 namespace Obnevio.Workflow.Activities.AssignTemplate.UI
 {

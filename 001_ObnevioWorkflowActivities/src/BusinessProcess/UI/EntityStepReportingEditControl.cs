@@ -1,7 +1,6 @@
 using Obnevio.Workflow.UI;
 using System;
 using System.Windows.Forms;
-using Obnevio.Workflow.UI.EditPanel;
 using System.Workflow.ComponentModel;
 using Obnevio.Workflow.Activity;
 using System.Resources;

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows.Forms;
 using Obnevio.Workflow.UI;
 using Obnevio.Workflow.Activity;
-using Obnevio.Workflow.UI.EditPanel;
 using System.Resources;
 using Obnevio.Collections;
 using System.ComponentModel;

@@ -1,5 +1,4 @@
 using Obnevio.UI;
-using Obnevio.Workflow.ActivityDesigners;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Project;
 using Obnevio.Workflow.UI;

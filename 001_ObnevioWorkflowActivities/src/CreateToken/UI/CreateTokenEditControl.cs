@@ -5,7 +5,6 @@ namespace Obnevio.Workflow.Activities.CreateToken.UI
     using Obnevio.Repository.Api;
     using Obnevio.UI.EditPanel;
     using static Obnevio.UI.RecordList;
-    using Obnevio.Utilities.Extensions;
     using Obnevio.Workflow;
     using Obnevio.Workflow.ComponentModel;
     using System;

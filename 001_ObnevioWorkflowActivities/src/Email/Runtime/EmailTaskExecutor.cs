@@ -9,7 +9,6 @@ namespace Obnevio.Workflow.Activities.Email.Runtime
     using Obnevio.Workflow.Runtime.Forms;
     using Obnevio.Workflow.Runtime.Systems;
     using Obnevio.Workflow.Runtime.Systems.Tasks;
-    using Obnevio.Workflow.Runtime.Systems.Tasks.Handlers;
     using System;
     using System.Collections.Generic;
     using System.IO;

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using Obnevio.Collections;
-using Obnevio.Project.DocumentProcessing;
 using Obnevio.UI;
 using Obnevio.Workflow.Activities.DownloadEntry;
 using Obnevio.Workflow.ComponentModel;

@@ -1,4 +1,3 @@
-using Obnevio.BusinessObjects.DirectoryServices;
 using Obnevio.Project;
 using Obnevio.Workflow.Actions;
 using Obnevio.Workflow.Notifications;

@@ -1,6 +1,5 @@
 using Obnevio.Connection;
 using Obnevio.Connection.Lfso;
-using Obnevio.Workflow.Activities.Managers;
 using Obnevio.Workflow.Activities.RetrieveFieldValue;
 using Obnevio.Workflow.Activities.RetrieveFieldValue.UI;
 using Obnevio.Workflow.ComponentModel;

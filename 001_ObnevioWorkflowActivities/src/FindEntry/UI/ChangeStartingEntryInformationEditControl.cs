@@ -1,6 +1,5 @@
 namespace Obnevio.Workflow.Activities.FindEntry.UI
 {
-    using Obnevio.Workflow.Activities.DotNetExpression.UI;
     using Obnevio.Workflow.Activities.FindEntry.Runtime;
     using Obnevio.Workflow.Design;
     using Obnevio.Project;

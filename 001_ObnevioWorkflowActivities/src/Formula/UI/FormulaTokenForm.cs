@@ -13,7 +13,6 @@ namespace Obnevio.Workflow.Activities.Formula.UI
     using Obnevio.UI;
     using Obnevio.Workflow.ComponentModel;
     using Obnevio.Workflow.UI;
-    using Obnevio.Workflow.UI.Helpers;
 
     using Parser;
     using System.Diagnostics.CodeAnalysis;

@@ -5,7 +5,6 @@ using Obnevio.Connection.Lfso;
 using Obnevio.Serialization;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.IO;
-using Obnevio.Workflow.ComponentModel.LfsoMethodExtensions;
 using Obnevio.Workflow.Runtime.Forms;
 
 

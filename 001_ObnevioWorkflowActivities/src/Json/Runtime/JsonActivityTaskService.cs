@@ -1,11 +1,9 @@
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow;
-using Obnevio.Workflow.Runtime.Work;
 using Obnevio.Workflow.Runtime.Systems.Delegator;
 using Obnevio.Workflow.Runtime.Systems;
 using Obnevio.Workflow.Runtime.Systems.Tasks;
 using Obnevio.Workflow.ComponentModel.IO;
-using Obnevio.Workflow.Runtime.Tasks;
 
 namespace Obnevio.Workflow.Activities.Json.Runtime
 {

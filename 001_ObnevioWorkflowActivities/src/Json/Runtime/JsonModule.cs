@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow;
-using Obnevio.Workflow.Runtime.Work;
 using Obnevio.Workflow.Activities.Json.Runtime;
 using Obnevio.Workflow.Runtime.Systems.Delegator;
 using Obnevio.Workflow.ComponentModel.IO;

@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using System.Xml;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.Activities.Models;
-using Obnevio.Workflow.Runtime.Tasks;
 using Obnevio.Serialization;
 using Obnevio.Workflow.Runtime.Systems.Tasks;
 using Obnevio.Workflow.Runtime.Systems.Delegator;

@@ -1,6 +1,5 @@
 using Obnevio.Collections;
 using Obnevio.UI;
-using Obnevio.UI.Controls;
 using Obnevio.Workflow;
 using Obnevio.Workflow.Activities.PatternMatching;
 using Obnevio.Workflow.ComponentModel;

@@ -12,7 +12,6 @@ using Obnevio.Workflow.Activities.Tracking.UI;
 using Obnevio.Workflow.Activities.UI;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.UI;
-using Obnevio.Workflow.UI.Options;
 
 namespace Obnevio.Workflow.Activities.LfAdmin.UI
 {

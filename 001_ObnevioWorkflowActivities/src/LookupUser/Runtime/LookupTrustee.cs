@@ -9,7 +9,6 @@ using System.Workflow.ComponentModel.Design;
 using System.ComponentModel.Design;
 using System.Xml;
 using Obnevio.Workflow;
-using Obnevio.Workflow.Context;
 using Obnevio.Serialization;
 using System;
 

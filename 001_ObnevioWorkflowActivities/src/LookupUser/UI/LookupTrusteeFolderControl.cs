@@ -9,12 +9,8 @@ using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
 using Obnevio.Workflow.Designer;
 using Obnevio.Workflow.Objects.DirectoryServices;
-using Obnevio.UI.ComponentModel;
 using Obnevio.UI.EditPanel;
-using Obnevio.UI.FormsApplication;
-using Obnevio.UI.Utilities;
 using Obnevio.Workflow.UI;
-using Obnevio.Workflow.Server.Task;
 
 
 namespace Obnevio.Workflow.Activities.LookupUser.UI

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using Obnevio;
 using Obnevio.ComponentModel;
 using Obnevio.UI.EditPanel;
-using Obnevio.Workflow.Common.RecordsManagement;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.UI;
 

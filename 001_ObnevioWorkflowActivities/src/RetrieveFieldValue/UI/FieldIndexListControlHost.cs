@@ -1,6 +1,5 @@
 using System.Workflow.ComponentModel.Design;
 using Obnevio.Workflow;
-using Obnevio.UI.WinForms;
 using Obnevio.UI.ControlHost;
 
 namespace Obnevio.Workflow.Activities.RetrieveFieldValue.UI

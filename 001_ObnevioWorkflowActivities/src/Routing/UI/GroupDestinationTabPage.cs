@@ -10,7 +10,6 @@ namespace Obnevio.Workflow.Activities.Routing.UI
     using Obnevio.Workflow.Activities.LookupUser.UI;
     using Obnevio.Workflow.Activities.UI;
     using Obnevio.Workflow.ComponentModel;
-    using Obnevio.Workflow.DesignTime;
     using Obnevio.Workflow.UI;
 
     /// <include file='OpenTaskPage.xml' path='OpenTaskPage/TabPanelTabPage[@name="Destination"]/Class/*'/>

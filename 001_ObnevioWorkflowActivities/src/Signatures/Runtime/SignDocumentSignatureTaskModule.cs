@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Security.Cryptography.X509Certificates;
-using Obnevio.BasicIO;
 using Obnevio.ComponentModel;
 using Obnevio.Connection.Lfso;
 using Obnevio.Project;

@@ -4,7 +4,6 @@ using Obnevio;
 using Obnevio.Connection.Lfso;
 using Obnevio.Serialization;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.ComponentModel.URM;
 
 #pragma warning disable 1591
 namespace Obnevio.Workflow.Activities.Signatures.Runtime

@@ -5,13 +5,10 @@ using System.Xml;
 using System.ServiceModel;
 
 using Obnevio;
-using Obnevio.BasicIO;
 using Obnevio.Common;
 using Obnevio.ComponentModel;
 using Obnevio.Connection.Lfso;
 using Obnevio.Project;
-using Obnevio.RecordsManagement;
-using Obnevio.ReportingServices;
 using Obnevio.RepositoryAccess;
 using Obnevio.RepositoryAccess.Query;
 using Obnevio.Serialization;
@@ -19,8 +16,6 @@ using Obnevio.Workflow;
 using Obnevio.Workflow.Server;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
-using Obnevio.Workflow.ComponentModel.EDoc;
-using Obnevio.Workflow.ComponentModel.TemplateFields;
 
 using System.Drawing;
 using System.Drawing.Drawing2D;

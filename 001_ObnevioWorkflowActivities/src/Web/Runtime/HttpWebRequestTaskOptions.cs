@@ -1,7 +1,6 @@
 namespace Obnevio.Workflow.Activities.Web.Runtime
 {
   using Obnevio.Serialization;
-  using Obnevio.Workflow.Activities.Web.Utility;
   using Obnevio.Workflow.Activities.Web.WebForm;
   using Obnevio.Workflow.ComponentModel;
   using Obnevio.Workflow.ComponentModel.Objects;

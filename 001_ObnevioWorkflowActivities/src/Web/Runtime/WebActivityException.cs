@@ -1,7 +1,6 @@
 namespace Obnevio.Workflow.Activities.Web.Runtime
 {
   using Obnevio.Workflow.Activity;
-  using Obnevio.Workflow.Activity.Utility;
   using System;
   using System.Runtime.Serialization;
 

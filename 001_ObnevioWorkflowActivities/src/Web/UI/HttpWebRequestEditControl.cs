@@ -4,7 +4,6 @@ namespace Obnevio.Workflow.Activities.Web.UI
     using System.Collections.Generic;
     using System.IO;
     using System.Windows.Forms;
-    using Obnevio.Archive;
     using Obnevio.Workflow.Activities.Web.Runtime;
     using Obnevio.Workflow.Runtime;
     using Obnevio.Workflow.UI;

@@ -5,7 +5,6 @@ using Obnevio.UI;
 using System.Drawing.Design;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Designers.Base;
-using Obnevio.Workflow.ParameterType;
 using Obnevio.Workflow.UI;
 
 namespace Obnevio.Workflow.Activities.Xml.UI

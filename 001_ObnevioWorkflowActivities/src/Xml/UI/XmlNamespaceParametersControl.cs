@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Drawing.Design;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Designers.Base;
-using Obnevio.Workflow.ParameterType;
 using Obnevio.Workflow.UI;
 using System.Linq;
 

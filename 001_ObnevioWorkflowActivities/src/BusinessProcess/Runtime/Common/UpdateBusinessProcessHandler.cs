@@ -1,6 +1,5 @@
 using System;
 using Obnevio.Connection.Lfso;
-using Obnevio.Project.Core;
 using Obnevio.Workflow;
 using Obnevio.Workflow.BusinessProcess;
 using Obnevio.Workflow.BusinessProcess.Messages;
@@ -8,9 +7,7 @@ using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.BusinessProcess;
 using Obnevio.Workflow.ComponentModel.DataContracts.BusinessProcesses;
 using Obnevio.Workflow.Database;
-using Obnevio.Workflow.Graph;
 using Obnevio.Workflow.Runtime.Caching;
-using Obnevio.Workflow.WorkflowService;
 
 namespace Obnevio.Workflow.Activities.BusinessProcess.Runtime.Common
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Obnevio.Connection;
 using Obnevio.Connection.Lfso;
-using Obnevio.SDKAccess;
 using Obnevio.Workflow.Activities.LookupUser.Runtime;
 using Obnevio.Workflow.BusinessProcess;
 using Obnevio.Workflow.BusinessProcess.Instructions;

@@ -8,7 +8,6 @@ using System.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
 using Obnevio.ComponentModel;
 using Obnevio.Workflow.Conditions;
-using Obnevio.Workflow.Activities.Conversion;
 using Obnevio.Workflow.Activities.Proxies;
 namespace Obnevio.Workflow.ComponentModel
 {

@@ -1,5 +1,4 @@
 using System;
-using Obnevio.UI.ControlWithTokens;
 using Obnevio.UI;
 using System.Windows.Forms;
 using Obnevio.Workflow.ComponentModel;
