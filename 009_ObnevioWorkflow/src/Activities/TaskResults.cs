@@ -140,6 +140,9 @@ namespace Obnevio.Workflow.Activities
 
         public bool DirectlyExecuted { get; set; }
 
+        /// <summary>Set once the activity has stopped listening for the task and closed.</summary>
+        internal bool CleanedUp { get; set; }
+
         public Exception CriticalError { get; set; }
 
         /// <summary>Whether the activity raises the critical error once the results are processed.</summary>

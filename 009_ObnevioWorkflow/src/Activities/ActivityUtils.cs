@@ -1,0 +1,124 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Workflow.ComponentModel;
+using System.Workflow.Runtime;
+using Obnevio.Workflow.ComponentModel;
+
+namespace Obnevio.Workflow.Activities
+{
+    /// <summary>
+    /// What the activities ask of the running workflow: its services, tokens, root, queues and
+    /// entries.
+    /// </summary>
+    public static partial class ActivityUtils
+    {
+        /// <summary>The tokens of the activity's workflow.</summary>
+        public static ITokenService GetTokenService(this ActivityExecutionContext context)
+        {
+            return WorkflowTokenManager.ForActivity(context.Activity);
+        }
+
+        /// <summary>The outermost activity of the activity's workflow.</summary>
+        public static Activity GetRootActivity(this Activity activity)
+        {
+            if (activity == null)
+                return null;
+            while (activity.Parent != null)
+                activity = activity.Parent;
+            return activity;
+        }
+
+        public static T GetService<T>(ActivityExecutionContext context)
+        {
+            return (T)context.GetService(typeof(T));
+        }
+
+        public static T GetTaskService<T>(ActivityExecutionContext context) where T : ITaskServiceBase
+        {
+            return GetService<T>(context);
+        }
+
+        /// <summary>The activity of the name in the activity's workflow.</summary>
+        public static Activity GetActivity(Activity activity, string qualifiedName)
+        {
+            return GetRootActivity(activity).GetActivityByName(qualifiedName);
+        }
+
+        /// <summary>
+        /// The id of the published workflow the activity runs in: the name of the root activity's
+        /// assembly; 0 for a workflow that was not published.
+        /// </summary>
+        public static int GetWorkflowId(Activity activity)
+        {
+            int workflowId;
+            return int.TryParse(GetRootActivity(activity).GetType().Assembly.GetName().Name, NumberStyles.Integer, CultureInfo.InvariantCulture, out workflowId) ? workflowId : 0;
+        }
+
+        /// <summary>The cultures tokens are named in: the current one, then the invariant one when asked for.</summary>
+        public static IEnumerable<CultureInfo> GetEachCultureInfo(ActivityExecutionContext context, bool includeInvariant)
+        {
+            yield return CultureInfo.CurrentUICulture;
+            if (includeInvariant && !CultureInfo.CurrentUICulture.Equals(CultureInfo.InvariantCulture))
+                yield return CultureInfo.InvariantCulture;
+        }
+
+        /// <summary>The folder part of a repository path.</summary>
+        public static string GetObnevioDirectoryName(string path)
+        {
+            return EntryInformation82.GetPath(path);
+        }
+
+        /// <summary>Throws when the entry is in another repository than the profile's.</summary>
+        public static void VerifyEntry(EntryInformation82 entry, string repository, ActivityExecutionContext context)
+        {
+            if (entry != null && !string.IsNullOrEmpty(entry.Repository) && !string.Equals(entry.Repository, repository, StringComparison.OrdinalIgnoreCase))
+                throw WER.NewInvalidOperationException(WFErr.EntryDoesNotMatchProfile, entry.Repository);
+        }
+
+        public static ObnevioTaskEntry ConvertEntryInformationToTaskEntry(EntryInformation82 entry)
+        {
+            return entry == null ? null : new ObnevioTaskEntry(entry);
+        }
+
+        public static EntryInformation82 ConvertTaskEntryToEntryInformation(ObnevioTaskEntry entry)
+        {
+            return entry == null ? null : entry.ToEntryInformation();
+        }
+
+        public static WorkflowQueue GetWorkflowQueue(ActivityExecutionContext context, IComparable queueName)
+        {
+            return GetWorkflowQueue(context, queueName, true);
+        }
+
+        /// <summary>The workflow queue of the name; a missing one is created when asked for, else null.</summary>
+        public static WorkflowQueue GetWorkflowQueue(ActivityExecutionContext context, IComparable queueName, bool create)
+        {
+            WorkflowQueuingService queuing = context.GetService<WorkflowQueuingService>();
+            if (queuing.Exists(queueName))
+                return queuing.GetWorkflowQueue(queueName);
+            return create ? queuing.CreateWorkflowQueue(queueName, true) : null;
+        }
+
+        public static void DeleteWorkflowQueue(ActivityExecutionContext context, IComparable queueName)
+        {
+            DeleteWorkflowQueue(context, queueName, null);
+        }
+
+        /// <summary>Deletes the queue, if it is there, after taking the listener off it.</summary>
+        public static void DeleteWorkflowQueue(ActivityExecutionContext context, IComparable queueName, IActivityEventListener<QueueEventArgs> listener)
+        {
+            WorkflowQueuingService queuing = context.GetService<WorkflowQueuingService>();
+            if (queueName == null || !queuing.Exists(queueName))
+                return;
+            if (listener != null)
+                queuing.GetWorkflowQueue(queueName).UnregisterForQueueItemAvailable(listener);
+            queuing.DeleteWorkflowQueue(queueName);
+        }
+
+        public static void DeleteAndUnregisterWorkflowQueue(ActivityExecutionContext context, IComparable queueName, IActivityEventListener<QueueEventArgs> listener)
+        {
+            DeleteWorkflowQueue(context, queueName, listener);
+        }
+    }
+}

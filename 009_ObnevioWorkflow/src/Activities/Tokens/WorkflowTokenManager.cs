@@ -1,0 +1,286 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Resources;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Workflow.ComponentModel;
+
+namespace Obnevio.Workflow.Activities
+{
+    /// <summary>
+    /// The values of a workflow's tokens by name (names compare without case). A running
+    /// workflow keeps its map on its root activity, so that it is saved with the instance.
+    /// </summary>
+    [Serializable]
+    public class TokenMap
+    {
+        private readonly Dictionary<string, object> tokenValues = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+
+        public Dictionary<string, object> TokenValues
+        {
+            get { return this.tokenValues; }
+        }
+
+        public bool ContainsToken(string tokenName)
+        {
+            return tokenName != null && this.tokenValues.ContainsKey(tokenName);
+        }
+    }
+
+    /// <summary>
+    /// Sets and resolves the tokens of a workflow. A manager bound to an activity
+    /// (<see cref="ForActivity"/>) works on the token map of the activity's workflow; one given
+    /// its own <see cref="TokenMap"/> works on that.
+    /// </summary>
+    public class WorkflowTokenManager : ITokenService
+    {
+        /// <summary>The token map of a workflow, on its root activity.</summary>
+        public static readonly DependencyProperty TokenMapProperty = DependencyProperty.RegisterAttached("TokenMap", typeof(TokenMap), typeof(WorkflowTokenManager));
+
+        private const string ValueSeparator = ", ";
+
+        private Activity contextActivity;
+
+        /// <summary>The map this manager works on when it is not bound to a workflow.</summary>
+        public TokenMap TokenMap { get; set; }
+
+        /// <summary>A manager for the tokens of the activity's workflow.</summary>
+        public static WorkflowTokenManager ForActivity(Activity activity)
+        {
+            return new WorkflowTokenManager { contextActivity = activity };
+        }
+
+        public void SetTokenValue(string tokenName, object value)
+        {
+            this.GetMap(this.contextActivity).TokenValues[tokenName] = value;
+        }
+
+        public void SetTokenValue(Activity activity, string tokenName, object value)
+        {
+            this.GetMap(activity).TokenValues[this.FormatActivityToken(activity, tokenName)] = value;
+        }
+
+        public void SetTokenValue(ResourceManager resources, string resourceKey, object value)
+        {
+            foreach (string name in LocalizedNames(resources, resourceKey))
+                this.SetTokenValue(name, value);
+        }
+
+        public void SetTokenValue(ResourceManager resources, Activity activity, string resourceKey, object value)
+        {
+            foreach (string name in LocalizedNames(resources, resourceKey))
+                this.SetTokenValue(activity, name, value);
+        }
+
+        public string FormatActivityToken(Activity activity, string tokenName)
+        {
+            return CommonWorkflowSR.Tokens.CreateActivityToken(activity.Name, tokenName, false);
+        }
+
+        /// <summary>
+        /// Puts the activity's token named by the resource, in the current and the invariant
+        /// language, into a map of custom tokens.
+        /// </summary>
+        public static void SetLocalizedTokensToCustomTokenMap(Activity activity, ResourceManager resources, string resourceKey, object value, IDictionary<string, object> customTokenMap)
+        {
+            foreach (string name in LocalizedNames(resources, resourceKey))
+                customTokenMap[CommonWorkflowSR.Tokens.CreateActivityToken(activity.Name, name, false)] = value;
+        }
+
+        public string ResolveTokens(string text)
+        {
+            return this.ResolveTokens(this.contextActivity, text);
+        }
+
+        public string ResolveTokens(Activity activity, string text)
+        {
+            return this.ResolveTokens(new ResolveTokenOptions(text, activity, false, ResolveTokenMethod.Default)).ResultText;
+        }
+
+        public string ResolveTokens(Activity activity, IDictionary<string, object> customTokens, string text, bool preferCustomTokens)
+        {
+            ResolveTokenOptions options = new ResolveTokenOptions(text, activity, false, ResolveTokenMethod.Default);
+            options.CustomTokens = customTokens;
+            options.PreferCustomTokens = preferCustomTokens;
+            return this.ResolveTokens(options).ResultText;
+        }
+
+        public ResolveTokenResults ResolveTokens(Activity activity, string text, ResolveTokenMethod method, bool keepMultipleValues)
+        {
+            return this.ResolveTokens(new ResolveTokenOptions(text, activity, keepMultipleValues, method));
+        }
+
+        /// <summary>
+        /// Replaces each token of the text with its value: the value at the token's index (1 for
+        /// the first) when it has one, the part its regular expression matches, formatted with its
+        /// format; the values of a multi-valued token joined with ", ". A token without a value
+        /// is replaced with nothing, unless the options keep it as written.
+        /// </summary>
+        public ResolveTokenResults ResolveTokens(ResolveTokenOptions options)
+        {
+            ResolveTokenResults results = new ResolveTokenResults();
+            string text = options.Text ?? string.Empty;
+            List<TokenParserMatch> matches = TokenParser.RetrieveTokens(text);
+            StringBuilder resolved = new StringBuilder();
+            int position = 0;
+            object singleValue = null;
+            bool singleFound = false;
+            foreach (TokenParserMatch match in matches)
+            {
+                resolved.Append(text, position, match.StartIndex - position);
+                position = match.EndIndex + 1;
+                object value;
+                if (!this.TryGetValue(options, match.TokenName, out value))
+                {
+                    results.UnmatchedTokens.Add(match.TokenName);
+                    bool blank = options.ReplaceWithBlanks && !options.TokensToNotReplaceWithBlank.Contains(match.TokenName);
+                    resolved.Append(blank ? string.Empty : match.DelimitedFullTokenName);
+                    continue;
+                }
+                value = this.Select(options, match, value);
+                singleValue = value;
+                singleFound = true;
+                resolved.Append(Format(options, match, value));
+            }
+            resolved.Append(text, position, text.Length - position);
+            results.ResultText = resolved.ToString();
+
+            if (matches.Count == 1 && matches[0].IsWholeString && singleFound)
+            {
+                results.ResultValue = singleValue;
+                IEnumerable many = singleValue as IEnumerable;
+                if (many != null && !(singleValue is string) && (options.KeepMultipleValues || options.HasSpecialOption(ResolveTokenOptions.SpecialOptions.ReturnSingleArrayElementAsArray)))
+                {
+                    foreach (object item in many)
+                        results.Values.Add(matches[0].FormatText != null ? Format(options, matches[0], item) : item);
+                }
+                else
+                {
+                    results.Values.Add(options.ResolveMethod == ResolveTokenMethod.Object ? singleValue : results.ResultText);
+                }
+            }
+            else
+            {
+                results.ResultValue = results.ResultText;
+                results.Values.Add(results.ResultText);
+            }
+            return results;
+        }
+
+        /// <summary>Tracks the value of each token of the workflow under the token's name.</summary>
+        public void TrackTokenManager(ActivityExecutionContext context)
+        {
+            foreach (KeyValuePair<string, object> token in new List<KeyValuePair<string, object>>(this.GetMap(context.Activity).TokenValues))
+                context.TrackData(token.Key, FormatValue(token.Value, null));
+        }
+
+        /// <summary>
+        /// Tracks the resolved text under the name; with throwIfMissing a token without a value
+        /// throws instead.
+        /// </summary>
+        public void TrackTokenValue(ActivityExecutionContext context, string trackName, string tokenText, bool throwIfMissing)
+        {
+            ResolveTokenResults results = this.ResolveTokens(context.Activity, tokenText, ResolveTokenMethod.Default, false);
+            if (throwIfMissing && results.UnmatchedTokens.Count > 0)
+                throw new KeyNotFoundException(string.Format(CultureInfo.CurrentCulture, "The token {0} has no value.", results.UnmatchedTokens[0]));
+            context.TrackData(trackName, results.ResultText);
+        }
+
+        private TokenMap GetMap(Activity activity)
+        {
+            if (this.TokenMap != null)
+                return this.TokenMap;
+            if (activity == null)
+                throw WER.NewArgumentNullException("activity");
+            Activity root = ActivityUtils.GetRootActivity(activity);
+            TokenMap map = (TokenMap)root.GetValue(TokenMapProperty);
+            if (map == null)
+            {
+                map = new TokenMap();
+                root.SetValue(TokenMapProperty, map);
+            }
+            return map;
+        }
+
+        private bool TryGetValue(ResolveTokenOptions options, string name, out object value)
+        {
+            object customValue = null;
+            bool custom = options.CustomTokens != null && options.CustomTokens.TryGetValue(name, out customValue);
+            if (custom && options.PreferCustomTokens)
+            {
+                value = customValue;
+                return true;
+            }
+            Activity activity = options.ContextActivity ?? this.contextActivity;
+            if ((this.TokenMap != null || activity != null) && this.GetMap(activity).TokenValues.TryGetValue(name, out value))
+                return true;
+            value = customValue;
+            return custom;
+        }
+
+        /// <summary>The value at the token's index, or the last value; then the part its regular expression matches.</summary>
+        private object Select(ResolveTokenOptions options, TokenParserMatch match, object value)
+        {
+            IList list = value as IList;
+            if (match.IsIndexed)
+            {
+                int index;
+                string indexText = this.ResolveTokens(new ResolveTokenOptions(match.IndexText, options.ContextActivity, false, ResolveTokenMethod.Default) { CustomTokens = options.CustomTokens }).ResultText;
+                if (!int.TryParse(indexText.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out index))
+                    value = null;
+                else if (list != null && !(value is string))
+                    value = index >= 1 && index <= list.Count ? list[index - 1] : null;
+                else if (index != 1)
+                    value = null;
+            }
+            else if (options.ResolveMethod == ResolveTokenMethod.LastValue && list != null && !(value is string))
+            {
+                value = list.Count > 0 ? list[list.Count - 1] : null;
+            }
+            if (!string.IsNullOrEmpty(match.RegExpText))
+            {
+                Match found = Regex.Match(FormatValue(value, null), match.RegExpText);
+                value = !found.Success ? string.Empty : found.Groups.Count > 1 ? found.Groups[1].Value : found.Value;
+            }
+            return value;
+        }
+
+        private static string Format(ResolveTokenOptions options, TokenParserMatch match, object value)
+        {
+            bool noFormat = options.ResolveMethod == ResolveTokenMethod.NoFormatting || options.ResolveMethod == ResolveTokenMethod.RawValue;
+            return FormatValue(value, noFormat ? null : match.FormatText);
+        }
+
+        private static string FormatValue(object value, string format)
+        {
+            if (value == null)
+                return string.Empty;
+            if (value is string)
+                return (string)value;
+            IFormattable formattable = value as IFormattable;
+            if (formattable != null)
+                return formattable.ToString(string.IsNullOrEmpty(format) ? null : format, CultureInfo.CurrentCulture);
+            IEnumerable many = value as IEnumerable;
+            if (many != null)
+            {
+                List<string> parts = new List<string>();
+                foreach (object item in many)
+                    parts.Add(FormatValue(item, format));
+                return string.Join(ValueSeparator, parts.ToArray());
+            }
+            return Convert.ToString(value, CultureInfo.CurrentCulture);
+        }
+
+        /// <summary>The token names of a resource: in the current and in the invariant language.</summary>
+        private static IEnumerable<string> LocalizedNames(ResourceManager resources, string resourceKey)
+        {
+            string invariant = resources.GetString(resourceKey, CultureInfo.InvariantCulture) ?? resourceKey;
+            string current = resources.GetString(resourceKey) ?? invariant;
+            yield return invariant;
+            if (!string.Equals(current, invariant, StringComparison.OrdinalIgnoreCase))
+                yield return current;
+        }
+    }
+}
