@@ -846,7 +846,7 @@ namespace Obnevio.Connection
                         connection.Login();
                         if (connection.ConnectionErrors.Count > 0)
                         {
-                            string tempErrMsg = WER.FormatErrorMessage(Obnevio.WorkflowMessageID.MHGeneral_RedirectInvalidServerRepoInUser, new object[] { connectionRedirect.Profile.ProfileName, connectionRedirect.ID });
+                            string tempErrMsg = WER.FormatErrorMessage(WFErr.ConnectionRedirectFailed, new object[] { connectionRedirect.Profile.ProfileName, connectionRedirect.ID });
                             LFConnectionError tempErr = new LFConnectionError() { Message = tempErrMsg, RedirectId = -1, IsError = false };
                             connection.ConnectionErrors.Add(tempErr);
                         }
@@ -856,7 +856,7 @@ namespace Obnevio.Connection
                     {
                         if (LFSOException.IsCRException(lfe, CrErrorEnum.LFCR_E_BAD_AUTH))
                         {
-                            string errMsg = WER.FormatErrorMessage(WorkflowMessageID.MHGeneral_RedirectFailedToConnectWithUser, new object[] { connectionRedirect.Profile.ProfileName, connectionRedirect.ID, lfe.Message });
+                            string errMsg = WER.FormatErrorMessage(WFErr.ConnectionRedirectFailed, new object[] { connectionRedirect.Profile.ProfileName, connectionRedirect.ID, lfe.Message });
                             LFConnectionError error = new LFConnectionError() { Message = errMsg, RedirectId = connectionRedirect.ID, IsError = true};
                             connection.ConnectionErrors.Add(error);
                             // Only a failed login moves on to the next redirect. Any other
@@ -951,7 +951,7 @@ namespace Obnevio.Connection
                                             catch (Exception e)
                                             {
                                                 int id = item.ConnectionEx != null ? item.ConnectionEx.Id : -1;
-                                                ExceptionHandler.DiagnosticException(Obnevio.Workflow.WER.NewException(MessageIDEnums.MHCommon_FailedToDestroyConnection, e, id));
+                                                ExceptionHandler.DiagnosticException(Obnevio.Workflow.WER.NewException(WFErr.CloseConnectionError, e, id));
                                             }
                                             // Set again after a failed close, so a connection that
                                             // failed to destroy is never reused or retried.

@@ -300,7 +300,7 @@ namespace Obnevio.Workflow.Activities.WebUrl.SearchUrl.UI
                 string websearchName = uxSearchNameTextbox.Value;
                 if (TokenParser.HasTokens(websearchName))
                 {
-                    TokenParserMatch[] matches = TokenParser.RetrieveTokens(websearchName);
+                    TokenParserMatch[] matches = TokenParser.RetrieveTokens(websearchName).ToArray();
                     usedTokens.AddRange(matches.Distinct().Select(x => x.TokenName));
                 }
             }
@@ -310,7 +310,7 @@ namespace Obnevio.Workflow.Activities.WebUrl.SearchUrl.UI
                 string websearchQuery = uxSearchQueryTextbox.Value;
                 if (TokenParser.HasTokens(websearchQuery))
                 {
-                    TokenParserMatch[] matches = TokenParser.RetrieveTokens(websearchQuery);
+                    TokenParserMatch[] matches = TokenParser.RetrieveTokens(websearchQuery).ToArray();
                     usedTokens.AddRange(matches.Distinct().Select(x => x.TokenName));
                 }
             }
@@ -321,7 +321,7 @@ namespace Obnevio.Workflow.Activities.WebUrl.SearchUrl.UI
             // for each name in usedTokens.
             if (TokenParser.HasTokens(baseUrl))
             {
-                TokenParserMatch[] matches = TokenParser.RetrieveTokens(baseUrl);
+                TokenParserMatch[] matches = TokenParser.RetrieveTokens(baseUrl).ToArray();
                 usedTokens.AddRange(matches.Distinct().Select(x => x.TokenName));
             }
 
