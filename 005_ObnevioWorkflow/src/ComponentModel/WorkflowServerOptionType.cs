@@ -3,7 +3,6 @@ namespace Obnevio.Workflow.ComponentModel
     #region Namespaces
 
     using Obnevio.Workflow;
-    using Obnevio.Workflow.Core;
 
     using System;
     using System.ComponentModel;
