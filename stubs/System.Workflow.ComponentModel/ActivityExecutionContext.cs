@@ -144,7 +144,7 @@ namespace System.Workflow.ComponentModel
                     else Fault(activity.parent, e);
                     return;
                 case ActivityExecutionStatus.Faulting:
-                    activity.SetValue(CurrentExceptionProperty, e);
+                    if (activity.GetValue(CurrentExceptionProperty) == null) activity.SetValue(CurrentExceptionProperty, e);
                     try { new ActivityExecutionContext(activity).CloseActivity(); }
                     catch (InvalidOperationException) { }
                     return;

@@ -248,7 +248,8 @@ namespace System.Workflow.Runtime
                             while (!this.terminateRequested && this.Status == WorkflowStatus.Running && this.work.Count > 0)
                             {
                                 this.idlePending = true;
-                                this.work.Dequeue()();
+                                try { this.work.Dequeue()(); }
+                                catch (Exception e) { this.Terminate(e); }
                                 if (this.persistRequested && !this.terminateRequested && !this.rootClosed)
                                 {
                                     this.persistRequested = false;
@@ -288,6 +289,7 @@ namespace System.Workflow.Runtime
                         }
                     }
                 }
+                catch (Exception e) { this.runtime.RaiseServicesExceptionNotHandled(e, this.InstanceId); }
                 finally { this.pumping = false; }
             }
         }
