@@ -401,7 +401,7 @@ namespace Obnevio.Connection.Lfso
 		public abstract LFCertificateStore GetCertificateStore();
 
         public abstract byte[] GetDocumentManifestById(int documentId);
-        public abstract byte[] GetDocumentManifestByIdAndSignatureList(int documentId, IEnumerable<Obnevio.Workflow.LFDocumentSignature> targetSignatures);
+        public abstract byte[] GetDocumentManifestByIdAndSignatureList(int documentId, IEnumerable<LFDocumentSignature> targetSignatures);
 
         public abstract LFTemplateField CreateNewTemplateField();
         public abstract LFCommonStamp CreateNewCommonStamp();
