@@ -4,7 +4,6 @@ using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.ComponentModel.DataContracts.Creation;
 using Obnevio.Workflow.Connection;
 using Obnevio.Workflow.Database;
-using Obnevio.Workflow.S2SFrontOffice;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -27,7 +26,7 @@ namespace Obnevio.Workflow.Runtime.Services
             get
             {
                 if (subsystem == null)
-                    subsystem = WorkflowManager.Instance.GetSubsystemManager().GetSubsystem<WcfSubsystem>();
+                    subsystem = (WcfSubsystem)WorkflowManager.Instance.GetSubsystemManager().GetSubsystem<WcfSubsystem>();
                 return subsystem;
             }
         }
