@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Principal;
 using Lf = Obnevio.RepositoryAccess;
-using Obnevio.Workflow.CommonWorkflowSR;
+using static Obnevio.Workflow.CommonWorkflowSR;
 
 namespace Obnevio.Connection.Lfso.RepositoryAccess91
 {

@@ -5,7 +5,7 @@ using Obnevio.UI;
 using Obnevio.Workflow;
 using Obnevio.Workflow.Activities.Sequence.UI;
 using Obnevio.Workflow.Activities.Proxies;
-using Obnevio.Workflow.CommonWorkflowSR;
+using static Obnevio.Workflow.CommonWorkflowSR;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Runtime.Synchronization;
 using System;

@@ -171,9 +171,17 @@ namespace Obnevio.Workflow.Connection
             }
         }
 
-        public DownloadStream OpenStream()
+        /// <summary>Opens the file for a writer that fills it itself.</summary>
+        public BinaryFileDownloadStream OpenStream()
         {
-            return new DownloadStream(new FileStream(path, FileMode.Create, FileAccess.Write));
+            return new BinaryFileDownloadStream(new FileStream(path, FileMode.Create, FileAccess.Write));
+        }
+
+        /// <summary>Opens the file for items written one after another.</summary>
+        public BinaryFileDownloadStream OpenItemStream()
+        {
+            IsSerializedItems = true;
+            return new BinaryFileDownloadStream(new FileStream(path, FileMode.Append, FileAccess.Write));
         }
 
         public override byte[] GetContent()
@@ -193,14 +201,24 @@ namespace Obnevio.Workflow.Connection
     /// <summary>
     /// The stream a <see cref="BinaryFileDownload"/> is written through.
     /// </summary>
-    public sealed class DownloadStream : IDisposable
+    public sealed class BinaryFileDownloadStream : IDisposable
     {
-        public DownloadStream(Stream innerStream)
+        private readonly BinaryFormatter formatter = new BinaryFormatter();
+
+        public BinaryFileDownloadStream(Stream innerStream)
         {
             InnerStream = innerStream;
         }
 
         public Stream InnerStream { get; private set; }
+
+        public int ItemsWritten { get; private set; }
+
+        public void WriteItem(object item)
+        {
+            this.formatter.Serialize(InnerStream, item);
+            ItemsWritten++;
+        }
 
         public void Dispose()
         {

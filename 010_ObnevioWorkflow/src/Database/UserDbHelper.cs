@@ -61,7 +61,7 @@ namespace Obnevio.Workflow.Database
                     {
                         users.Add(new WorkflowUserInformation
                         {
-                            Sid = CommandReader.GetReaderString(reader, 0),
+                            Sid = Binary(new SecurityIdentifier(CommandReader.GetReaderString(reader, 0))),
                             Name = CommandReader.GetReaderStringNull(reader, 1),
                             Permission = new WorkflowPermission
                             {
@@ -75,13 +75,20 @@ namespace Obnevio.Workflow.Database
             return users;
         }
 
+        private static byte[] Binary(SecurityIdentifier sid)
+        {
+            byte[] binary = new byte[sid.BinaryLength];
+            sid.GetBinaryForm(binary, 0);
+            return binary;
+        }
+
         private void Execute(string sql, WorkflowUserInformation user)
         {
             using (DbConnection connection = CreateSqlConnection())
             using (DbCommand command = connection.CreateCommand())
             {
                 command.CommandText = sql;
-                CommandBuilder.AddParameterValue(command, "sid", user.Sid);
+                CommandBuilder.AddParameterValue(command, "sid", new SecurityIdentifier(user.Sid, 0).Value);
                 CommandBuilder.AddParameterValue(command, "name", (object)user.Name ?? System.DBNull.Value);
                 CommandBuilder.AddParameterValue(command, "is_group", user.IsGroup());
                 CommandBuilder.AddParameterValue(command, "permissions", (int)user.Permission.Permissions);

@@ -8,7 +8,7 @@ using Obnevio.Connection;
 using Obnevio.Connection.Lfso;
 using Obnevio.Serialization;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.CommonWorkflowSR;
+using static Obnevio.Workflow.CommonWorkflowSR;
 using Obnevio.Workflow.Migration;
 using Obnevio.Workflow.Operations;
 

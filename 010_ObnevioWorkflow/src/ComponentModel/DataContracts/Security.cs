@@ -77,11 +77,16 @@ namespace Obnevio.Workflow.ComponentModel.DataContracts
 
         public WorkflowUserInformation(SecurityIdentifier sid, WorkflowPermission permission)
         {
-            Sid = sid == null ? null : sid.Value;
+            if (sid != null)
+            {
+                Sid = new byte[sid.BinaryLength];
+                sid.GetBinaryForm(Sid, 0);
+            }
             Permission = permission ?? new WorkflowPermission();
         }
 
-        [DataMember] public string Sid { get; set; }
+        /// <summary>The trustee's SID in binary form.</summary>
+        [DataMember] public byte[] Sid { get; set; }
         [DataMember] public string Name { get; set; }
         [DataMember] public WorkflowPermission Permission { get; set; }
 

@@ -5,7 +5,7 @@ using Obnevio.Workflow.ComponentModel.Objects;
 using System.Xml;
 using System.Globalization;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.CommonWorkflowSR;
+using static Obnevio.Workflow.CommonWorkflowSR;
 
 namespace Obnevio.Workflow.Operations.Report
 {

@@ -1,6 +1,6 @@
 using System;
 using Obnevio.Workflow.Connection;
-using Obnevio.Workflow.Connection.Table;
+using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Database.Tracking;
 using Obnevio.Workflow.Runtime;
 using Obnevio.Workflow.Runtime.Configuration.ObjectAccess;

@@ -1,6 +1,6 @@
 using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.Connection;
-using Obnevio.Workflow.Connection.Table;
+using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Database;
 using Obnevio.Workflow.Runtime;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Security.Principal;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.Connection;
-using Obnevio.Workflow.Connection.Table;
+using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Database;
 using Obnevio.Workflow.Runtime;
 

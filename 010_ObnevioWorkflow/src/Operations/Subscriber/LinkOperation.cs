@@ -1,4 +1,3 @@
-using Obnevio.Workflow.ComponentModel.Permissions;
 using Obnevio.Workflow.Connection;
 
 namespace Obnevio.Workflow.Operations.Subscriber

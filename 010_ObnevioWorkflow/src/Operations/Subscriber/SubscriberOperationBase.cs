@@ -1,6 +1,5 @@
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.DataContracts;
-using Obnevio.Workflow.ComponentModel.Permissions;
 using Obnevio.Workflow.Connection;
 using Obnevio.Workflow.Runtime;
 

@@ -1,5 +1,4 @@
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.ComponentModel.Permissions;
 using Obnevio.Workflow.Connection;
 using Obnevio.Workflow.Runtime;
 
