@@ -102,17 +102,17 @@ namespace Obnevio.Workflow
                 IProcess processExecutor = null;
                 switch (procType)
                 {
-                    case ExternalProcessorProcess.DocumentProcessor:
+                    case ExternalProcessorProcess.DownloadEntry:
                         {
                             processExecutor = new DownloadEntryExporter();
                             break;
                         }
-                    case ExternalProcessorProcess.Zip:
+                    case ExternalProcessorProcess.ZipFiles:
                         {
                             processExecutor = new ZipFileHandler();
                             break;
                         }
-                    case ExternalProcessorProcess.Pdf:
+                    case ExternalProcessorProcess.PDFFields:
                         {
                             processExecutor = new ProcessPDF();
                             break;

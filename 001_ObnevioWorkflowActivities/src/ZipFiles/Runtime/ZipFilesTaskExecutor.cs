@@ -16,7 +16,7 @@ namespace Obnevio.Workflow.Activities.ZipFiles.Runtime
 		{
 			get 
 			{ 
-				return ExternalProcessorProcess.Workflow; 
+				return ExternalProcessorProcess.ZipFiles; 
 			}
 		}
 

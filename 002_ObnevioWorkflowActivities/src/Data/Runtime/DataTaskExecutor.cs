@@ -27,7 +27,7 @@ namespace Obnevio.Workflow.Activities.Data.Runtime
         /// </summary>
         protected override ExternalProcessorProcess Process
         {
-            get { return ExternalProcessorProcess.DataProcessor; }
+            get { return ExternalProcessorProcess.Data; }
         }
 
         public override void NotifyWorkflowRuntimeAdded(WorkflowRuntime runtime)

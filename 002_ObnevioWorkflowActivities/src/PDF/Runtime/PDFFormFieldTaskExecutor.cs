@@ -37,7 +37,7 @@ namespace Obnevio.Workflow.Activities.PDF.Runtime
             {
                 // Used only when the task is handed to a separate process; the in-process path
                 // never contacts this service.
-                return ExternalProcessorProcess.WFSAPDFFormFieldService;
+                return ExternalProcessorProcess.PDFFields;
             }
         }
 
