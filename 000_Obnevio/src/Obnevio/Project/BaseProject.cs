@@ -22,7 +22,7 @@ namespace Obnevio.Project
         private static string activeCultureName;
 
         /// <summary>Raised for every error reported through ShowErrorMessage; a handler may show it its own way.</summary>
-        public static event EventHandler<ErrorEventArgs> ShowError;
+        public static event ErrorHandler ShowError;
 
         public static event StringEventHandler ApplicationStatusMessageChanged;
 
@@ -130,7 +130,7 @@ namespace Obnevio.Project
 
         private static void Report(string message, int errorId)
         {
-            EventHandler<ErrorEventArgs> handler = ShowError;
+            ErrorHandler handler = ShowError;
             if (handler != null)
                 handler(null, new ErrorEventArgs(message, errorId, false));
             else
