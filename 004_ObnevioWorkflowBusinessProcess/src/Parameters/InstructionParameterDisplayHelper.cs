@@ -1,10 +1,11 @@
 using System;
 using System.Runtime.InteropServices;
 using Obnevio.Workflow.BusinessProcess;
-using Resources = Obnevio.Workflow.Properties.Resources;
 
 namespace Obnevio.Workflow.BusinessProcess.Parameters
 {
+    using Resources = Obnevio.Workflow.Properties.Resources;
+
     /// <summary>
     /// A helper class that returns the display version of
     /// certain <see cref="InstructionParameter"/> properties.
