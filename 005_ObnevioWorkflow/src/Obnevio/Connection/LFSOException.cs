@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
+using Obnevio.RepositoryAccess;
 
 namespace Obnevio.Connection
 {

@@ -47,5 +47,14 @@ namespace Obnevio.Connection
         /// The specified SeqCount could not be found in the database.
         /// </summary>
         SequenceNumberNotFound = 1043,
+
+        /// <summary>
+        /// The names LFSOException and its callers give the codes above.
+        /// </summary>
+        LFSOEXCEPTIONNOHTTPCALL = NoResponse,
+        LFSOEXCEPTIONBADHTTPCALL = BadResponse,
+        LFSOEXCEPTION_OPERATIONTIMEDOUT = OperationTimedOut,
+        LFSOEXCEPTION_SERVERDISCONNECT = CouldNotConnect,
+        LfsoErrorIvalidAnnotation = AnnotationNotFound,
     }
 }
