@@ -69,3 +69,9 @@ create table user_parameter (trustee_id uuid not null, provider_type integer not
 
 -- Server security: the trustees (users and groups, by SID) holding rights on the workflow server
 create table server_security (sid text primary key, name text, is_group boolean not null default false, permissions integer not null default 0);
+
+-- Server options and the options of each workflow (by option name), and the external objects
+-- (attachments, web services, directories, certificates...) the options system keeps
+create table server_option (option_name text primary key, option_value text);
+create table workflow_option (workflow_id integer not null, option_name text not null, option_value text, primary key (workflow_id, option_name));
+create table external_object (object_id serial primary key, object_name text not null, object_type integer not null, description text, object_value text, object_options integer not null default 0);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
-using Obnevio.Workflow.Common;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 
 namespace Obnevio.Workflow.Database

@@ -2,7 +2,7 @@ using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.Connection;
 using Obnevio.Workflow.Database;
-using Obnevio.Workflow.Database.CommandBuilder;
+using static Obnevio.Workflow.Database.CommandBuilder;
 using Obnevio.Workflow.Task;
 using System;
 using System.Collections.Generic;

@@ -7,7 +7,6 @@ using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Runtime.Systems.Delegator;
 using Obnevio.Workflow.Runtime.Systems.Tasks;
 using Obnevio.Workflow.Runtime.Systems;
-using Obnevio.Workflow.Runtime.Handlers;
 using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.Configuration;
 using Obnevio.Workflow.Connection;

@@ -7,9 +7,7 @@ using System.Workflow.ComponentModel.Compiler;
 using Obnevio.Workflow.Runtime;
 using Obnevio.Workflow.Database;
 using System.Data.SqlTypes;
-using Obnevio.Workflow.Tracking;
 using Obnevio.Workflow.ComponentModel.DataContracts;
-using Obnevio.Workflow.Instances;
 using System.Workflow.ComponentModel;
 namespace Obnevio.Workflow.Runtime
 {

@@ -4,7 +4,6 @@ using Obnevio.Workflow;
 using Obnevio.Workflow.Database;
 using System.Data.Common;
 using Obnevio.Workflow.Utilities;
-using Obnevio.Workflow.Info;
 
 namespace Obnevio.Workflow.Runtime
 {

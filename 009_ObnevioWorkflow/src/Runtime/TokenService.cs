@@ -8,11 +8,8 @@ namespace Obnevio.Workflow.Runtime
     using System.Workflow.ComponentModel.Serialization;
 
     using Obnevio.Workflow.Activities;
-    using Obnevio.Workflow.Common;
     using Obnevio.Workflow.ComponentModel;
-    using Obnevio.Workflow.Activities.ApiSupport;
     using Obnevio.Workflow;
-    using Obnevio.Workflow.Activities.TokenParserActivities;
 
     /// <summary>
     /// The runtime service that manages workflow tokens.

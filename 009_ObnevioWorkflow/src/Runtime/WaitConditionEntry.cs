@@ -1,7 +1,6 @@
 using System;
 using System.Workflow.Activities;
 using Obnevio.Workflow.Activities;
-using Obnevio.Workflow.Common;
 
 namespace Obnevio.Workflow.Runtime
 {

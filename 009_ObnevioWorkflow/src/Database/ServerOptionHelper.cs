@@ -1,0 +1,144 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Common;
+using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.ComponentModel.DataContracts;
+using Obnevio.Workflow.Database;
+
+namespace Obnevio.Workflow.Runtime
+{
+    /// <summary>
+    /// Reads and writes the server options, the workflow options and the external objects in the
+    /// workflow database. Option values are stored as text under the option's row name.
+    /// </summary>
+    public class ServerOptionHelper : DbHelper
+    {
+        private const string ObjectColumns = "object_id, object_name, object_type, description, object_options";
+
+        public ServerOptionHelper()
+            : base(true)
+        {
+        }
+
+        /// <summary>The stored text of the server option, or null when it has none.</summary>
+        public string GetServerOptionValue(string rowName)
+        {
+            return (string)this.Scalar("select option_value from server_option where option_name = @name", "name", rowName);
+        }
+
+        public void SetServerOptionValue(string rowName, string value)
+        {
+            this.NonQuery("insert into server_option (option_name, option_value) values (@name, @value) on conflict (option_name) do update set option_value = excluded.option_value",
+                "name", rowName, "value", value);
+        }
+
+        /// <summary>The stored text of the workflow's option, or null when it has none.</summary>
+        public string GetWorkflowOptionValue(int workflowId, string rowName)
+        {
+            return (string)this.Scalar("select option_value from workflow_option where workflow_id = @workflow_id and option_name = @name", "workflow_id", workflowId, "name", rowName);
+        }
+
+        public void SetWorkflowOptionValue(int workflowId, string rowName, string value)
+        {
+            this.NonQuery("insert into workflow_option (workflow_id, option_name, option_value) values (@workflow_id, @name, @value) "
+                + "on conflict (workflow_id, option_name) do update set option_value = excluded.option_value",
+                "workflow_id", workflowId, "name", rowName, "value", value);
+        }
+
+        /// <summary>The external objects of the type, with their values when asked for.</summary>
+        public List<ExternalObjectData> GetAllUserOptionsInfo(WorkflowExternalObjectType type, bool loadValues)
+        {
+            return this.ReadObjects("select " + ObjectColumns + (loadValues ? ", object_value" : string.Empty) + " from external_object where object_type = @type order by object_id",
+                "type", (int)type);
+        }
+
+        /// <summary>The external object of the id, or null.</summary>
+        public ExternalObjectData GetExternalObject(int id, bool loadValue)
+        {
+            List<ExternalObjectData> found = this.ReadObjects("select " + ObjectColumns + (loadValue ? ", object_value" : string.Empty) + " from external_object where object_id = @id", "id", id);
+            return found.Count > 0 ? found[0] : null;
+        }
+
+        /// <summary>The external object of the name and type, or null.</summary>
+        public ExternalObjectData GetExternalObject(string name, WorkflowExternalObjectType type, bool loadValue)
+        {
+            List<ExternalObjectData> found = this.ReadObjects("select " + ObjectColumns + (loadValue ? ", object_value" : string.Empty)
+                + " from external_object where lower(object_name) = lower(@name) and object_type = @type order by object_id", "name", name, "type", (int)type);
+            return found.Count > 0 ? found[0] : null;
+        }
+
+        /// <summary>Adds the object (an id of 0 or less) or changes it; gives its id.</summary>
+        public int SetExternalObject(ExternalObjectData data, bool saveValue)
+        {
+            if (data.Id <= 0)
+            {
+                return Convert.ToInt32(this.Scalar("insert into external_object (object_name, object_type, description, object_value, object_options) values (@name, @type, @description, @value, @options) returning object_id",
+                    "name", data.Name, "type", (int)data.Type, "description", data.Description, "value", saveValue ? data.Value : null, "options", (int)data.Options));
+            }
+            this.NonQuery("update external_object set object_name = @name, object_type = @type, description = @description, object_options = @options"
+                + (saveValue ? ", object_value = @value" : string.Empty) + " where object_id = @id",
+                "name", data.Name, "type", (int)data.Type, "description", data.Description, "options", (int)data.Options, "value", data.Value, "id", data.Id);
+            return data.Id;
+        }
+
+        public void SetExternalObjectValue(int id, string value)
+        {
+            this.NonQuery("update external_object set object_value = @value where object_id = @id", "value", value, "id", id);
+        }
+
+        public void DeleteExternalObject(int id)
+        {
+            this.NonQuery("delete from external_object where object_id = @id", "id", id);
+        }
+
+        private List<ExternalObjectData> ReadObjects(string sql, params object[] parameters)
+        {
+            List<ExternalObjectData> objects = new List<ExternalObjectData>();
+            using (DbConnection connection = this.CreateSqlConnection())
+            using (DbCommand command = Command(connection, sql, parameters))
+            using (DbDataReader reader = CommandExecutor.ExecuteReader(command, true))
+            {
+                while (reader.Read())
+                {
+                    objects.Add(new ExternalObjectData
+                    {
+                        Id = CommandReader.GetReaderInt32(reader, 0),
+                        Name = CommandReader.GetReaderString(reader, 1),
+                        Type = (WorkflowExternalObjectType)CommandReader.GetReaderInt32(reader, 2),
+                        Description = CommandReader.GetReaderStringNull(reader, 3),
+                        Options = (WorkflowExternalObjectOptions)CommandReader.GetReaderInt32(reader, 4),
+                        Value = reader.FieldCount > 5 ? CommandReader.GetReaderStringNull(reader, 5) : null,
+                        IsValueLoaded = reader.FieldCount > 5
+                    });
+                }
+            }
+            return objects;
+        }
+
+        private object Scalar(string sql, params object[] parameters)
+        {
+            using (DbConnection connection = this.CreateSqlConnection())
+            using (DbCommand command = Command(connection, sql, parameters))
+            {
+                object value = CommandExecutor.ExecuteScalar(command, true);
+                return value is DBNull ? null : value;
+            }
+        }
+
+        private void NonQuery(string sql, params object[] parameters)
+        {
+            using (DbConnection connection = this.CreateSqlConnection())
+            using (DbCommand command = Command(connection, sql, parameters))
+                CommandExecutor.ExecuteNonQuery(command, true);
+        }
+
+        private static DbCommand Command(DbConnection connection, string sql, object[] parameters)
+        {
+            DbCommand command = connection.CreateCommand();
+            command.CommandText = sql;
+            for (int i = 0; i < parameters.Length; i += 2)
+                CommandBuilder.AddParameterValue(command, (string)parameters[i], parameters[i + 1]);
+            return command;
+        }
+    }
+}
