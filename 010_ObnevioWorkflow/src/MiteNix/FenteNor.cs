@@ -4,6 +4,7 @@ using System.Threading;
 using System.Diagnostics;
 using System.Reflection;
 
+using Obnevio.Workflow;
 using Obnevio.Workflow.Runtime;
 using Obnevio.Workflow.Runtime.Services;
 

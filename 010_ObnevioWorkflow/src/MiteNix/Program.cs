@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using Obnevio.UI;
 using Obnevio.Configuration;
 using Obnevio.Workflow.Components;
+using Obnevio.Workflow;
 using Obnevio.Workflow.Runtime;
 using Obnevio.Workflow.Runtime.Services;
 using Obnevio.Serialization;

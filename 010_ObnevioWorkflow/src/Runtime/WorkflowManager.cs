@@ -5,7 +5,6 @@ using System.ServiceProcess;
 using System.Threading;
 using System.Workflow.Runtime;
 
-using Obnevio.AssertUtility;
 using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.BusinessProcess;
 using Obnevio.Workflow.ComponentModel;

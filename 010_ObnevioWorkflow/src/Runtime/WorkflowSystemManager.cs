@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.ServiceProcess;
 using System.Workflow.Runtime;
 
-using Obnevio.AssertUtility;
 using Obnevio.Workflow.Configuration;
 using Obnevio.Workflow.Runtime.DistributedProcessing;
 using Obnevio.Workflow.Runtime.Systems;

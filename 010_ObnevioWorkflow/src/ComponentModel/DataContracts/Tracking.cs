@@ -24,15 +24,6 @@ namespace Obnevio.Workflow.ComponentModel.DataContracts
         [EnumMember] StopPending = 11,
     }
 
-    [DataContract]
-    public enum ActivityMessageType
-    {
-        [EnumMember] Unspecified = 0,
-        [EnumMember] Error = 1,
-        [EnumMember] Warning = 2,
-        [EnumMember] ReferenceId = 3,
-    }
-
     /// <summary>
     /// What a client asks a workflow to do, or one of its instances.
     /// </summary>
@@ -323,6 +314,21 @@ namespace Obnevio.Workflow.ComponentModel.DataContracts
         [DataMember] public WorkflowInstanceData InstanceData { get; set; }
         [DataMember] public List<ActivityDetail> ActivityDetails { get; set; }
         [DataMember] public List<DataItem> DataItems { get; set; }
+    }
+}
+
+namespace Obnevio.Workflow.ComponentModel
+{
+    /// <summary>
+    /// The kind of a message tracked for an activity.
+    /// </summary>
+    [DataContract]
+    public enum ActivityMessageType
+    {
+        [EnumMember] Unspecified = 0,
+        [EnumMember] Error = 1,
+        [EnumMember] Warning = 2,
+        [EnumMember] ReferenceId = 3,
     }
 }
 

@@ -82,7 +82,7 @@ namespace Obnevio.Workflow.Runtime.Services
                         }
 
                         // Initialize the Federated Configuration
-                        ServiceConfiguration config = new ServiceConfiguration();
+                        Microsoft.IdentityModel.Configuration.ServiceConfiguration config = new Microsoft.IdentityModel.Configuration.ServiceConfiguration();
                         Microsoft.IdentityModel.Tokens.FederatedServiceCredentials.ConfigureServiceHost(host, config);
 
                         ServerApplication.ManagementServiceUrl = DiscoverManagementServiceUrl(host);
