@@ -21,7 +21,7 @@ namespace Obnevio.Connection.Lfso
         /// <summary>
         /// Gets or sets the coordinate of the point.
         /// </summary>
-        Obnevio.DocumentServices.LFPoint Position { get; set; }
+        LFPoint Position { get; set; }
 
         /// <summary>
         /// Gets the number of revisions to the annotation.

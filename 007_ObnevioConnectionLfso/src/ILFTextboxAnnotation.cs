@@ -11,7 +11,7 @@ namespace Obnevio.Connection.Lfso
         /// <summary>
         /// The rectangular area encompassing the Textbox annotation object on the designated page.
         /// </summary>
-        Obnevio.DocumentServices.LFRectangle Rectangle { get; set; }
+        LFRectangle Rectangle { get; set; }
 
         /// <summary>
         /// Gets or sets the text to be displayed inside the annotation.

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using LFSO = Interop.LFSO90Lib;
+using LFSO = LFSO90Lib;
 
 namespace Obnevio.Connection.Lfso
 {

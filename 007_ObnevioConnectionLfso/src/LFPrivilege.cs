@@ -4,47 +4,6 @@ using Obnevio.RepositoryAccess;
 namespace Obnevio.Connection.Lfso
 {
   /// <summary>
-  /// Shared privilege list that is mapped onto each server library's own privilege type. The
-  /// members are numbered from 0 in declaration order, and ToRA depends on those numbers, so a new
-  /// member must go at its matching position rather than be inserted anywhere.
-  /// </summary>
-  public enum LFPrivilege
-  {
-    None,
-    Trustee,
-    Volume,
-    Property,
-    EntryAccess,
-    ReadAccess,
-    RecordManager,
-    Connection,
-    ViewAudit,
-    BypassPropertyPasswords,
-    ConfigureAudit,
-    ConfigureSettings,
-    ConfigureSearch,
-    SetPrivileges,
-    ViewActivityLog,
-    PurgeEntries,
-    BypassFilters,
-    ExternalTable,
-    BypassBrowse,
-    SeeAllUserAreas,
-    ModifyAllUserAreas,
-    Stamp,
-    FilterExpressions,
-    Tag,
-    CreateField,
-    EntryLink,
-    RepositoryProperties,
-    Certificates,
-    SetEntryComment,
-    DeleteRevision,
-    Discussions,
-    All
-  }
-
-  /// <summary>
   /// Per-library conversions. A null result means the target library has no such privilege, and
   /// callers must treat that as "not held".
   /// </summary>

@@ -1,4 +1,3 @@
-using LFSO;
 
 namespace Obnevio.Connection.Lfso
 {

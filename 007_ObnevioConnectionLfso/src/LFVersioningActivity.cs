@@ -1,5 +1,5 @@
 using System;
-using LFSO = Interop.LFSO90Lib;
+using LFSO = LFSO90Lib;
 
 namespace Obnevio.Connection.Lfso {
 	/// <summary>

@@ -380,12 +380,34 @@ namespace LFSO90Lib
     public class ILFJournal : ILFObject
     {
         static readonly Dictionary<int, ILFJournal> journals = new Dictionary<int, ILFJournal>();
-        readonly List<ILFJournalEntry> entries = new List<ILFJournalEntry>();
+        static readonly Dictionary<int, List<ILFJournalEntry>> store = new Dictionary<int, List<ILFJournalEntry>>();
+        List<ILFJournalEntry> entries { get { lock (store) { if (!store.TryGetValue(ID, out List<ILFJournalEntry> l)) store[ID] = l = new List<ILFJournalEntry>(); return l; } } }
         int current = -1;
         public int ID { get; private set; }
         public string Name { get; set; }
-        public void CreateJournal(object database, string name) { ID = journals.Count + 1; Name = name; lock (journals) journals[ID] = this; }
-        public void CreateAttachedJournal(object entry, string name) => CreateJournal(entry, name);
+        /// <summary>Opens the journal named <paramref name="name"/>, creating it when there is none; true when created.</summary>
+        public bool CreateJournal(object owner, string name)
+        {
+            lock (journals)
+            {
+                ILFJournal existing = journals.Values.FirstOrDefault(j => j.Name == name);
+                if (existing != null) { ID = existing.ID; Name = name; return false; }
+                ID = journals.Count + 1; Name = name; journals[ID] = this;
+                return true;
+            }
+        }
+        /// <summary>Attaches a journal to <paramref name="owner"/>; true when it had none yet.</summary>
+        public bool CreateAttachedJournal(object owner)
+        {
+            lock (attached)
+            {
+                if (attached.Contains(owner)) return false;
+                attached.Add(owner);
+                CreateJournal(owner, owner.ToString());
+                return true;
+            }
+        }
+        static readonly HashSet<object> attached = new HashSet<object>();
         public int AppendEntry(string schema, string text) { var e = new ILFJournalEntry { ID = entries.Count + 1, Schema = schema, Text = text, Timestamp = DateTime.Now }; entries.Add(e); return e.ID; }
         public void DeleteEntry(int id) => entries.RemoveAll(e => e.ID == id);
         public void Commit() { }

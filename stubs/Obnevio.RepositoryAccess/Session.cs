@@ -59,12 +59,42 @@ namespace Obnevio.RepositoryAccess
             e.Code == Core.ErrorCodes.CouldNotConnect ? new NoConnectionException(e.Message) : new ObnevioRepositoryException(e.Message, e.Code, e);
     }
 
+    /// <summary>Repository privileges, as bits; the numbers are those of the product's LFPrivilege, which the callers cast.</summary>
     [Flags]
     public enum Privileges
     {
-        None = 0, ManageTrustees = 1, Audit = 2, Search = 4, Volume = 8, Template = 16, BypassBrowse = 32, BypassFilters = 64,
-        Connection = 128, Certificates = 256, ConfigureAudit = 512, ConfigureSearch = 1024, ConfigureSettings = 2048,
-        Tags = 4096, Records = 8192, Stamps = 16384, Workflow = 32768
+        None = 0x00000000,
+        Trustee = 0x00000001,
+        Volume = 0x00000002,
+        Property = 0x00000004,
+        EntryAccess = 0x00000008,
+        ReadAccess = 0x00000010,
+        RecordManager = 0x00000020,
+        Connection = 0x00000040,
+        ViewAudit = 0x00000080,
+        BypassPropertyPasswords = 0x00000100,
+        ConfigureAudit = 0x00000200,
+        ConfigureSettings = 0x00000400,
+        ConfigureSearch = 0x00000800,
+        SetPrivileges = 0x00001000,
+        ViewActivityLog = 0x00002000,
+        PurgeEntries = 0x00004000,
+        BypassFilters = 0x00008000,
+        ExternalTable = 0x00010000,
+        BypassBrowse = 0x00020000,
+        SeeAllUserAreas = 0x00040000,
+        ModifyAllUserAreas = 0x00080000,
+        Stamp = 0x00100000,
+        FilterExpressions = 0x00200000,
+        Tag = 0x00400000,
+        CreateField = 0x00800000,
+        EntryLink = 0x01000000,
+        RepositoryProperties = 0x02000000,
+        Certificates = 0x04000000,
+        SetEntryComment = 0x08000000,
+        DeleteRevision = 0x10000000,
+        Discussions = 0x20000000,
+        All = 0x3FFFFFFF
     }
 
     /// <summary>The licence kind of a server; a server without a licence has none of them.</summary>
