@@ -183,7 +183,7 @@ namespace Obnevio.Workflow.Activities.InvokeWorkflow
         [SRDisplayName("InvokeWorkflowActivity_PassedEntry_Name")]
         [Sortable(60)]
         [BindingTarget(true)]
-        [EditControl(typeof(Obnevio.Workflow.UI.InvokeWorkflowEntryInformationEditControl), UseDefaultEditControl = false)]
+        [EditControl(typeof(Obnevio.Workflow.UI.EntryInformationEditControl), UseDefaultEditControl = false)]
         public override EntryInformation82 EntryInformation
         {
             get

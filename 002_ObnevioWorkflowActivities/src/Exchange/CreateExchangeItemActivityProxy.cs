@@ -12,7 +12,7 @@ using Obnevio.Workflow.Activity;
 using Obnevio.Workflow.Activities.Exchange.UI;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
-using Obnevio.Workflow.ComponentModel.ActivityBindingUtil;
+using static Obnevio.Workflow.ComponentModel.ActivityBindingUtil;
 using LFEXSH = Obnevio.Workflow.Resources;
 namespace Obnevio.Workflow.Activities.Exchange
 {

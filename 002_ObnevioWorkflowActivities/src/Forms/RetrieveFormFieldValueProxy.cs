@@ -6,7 +6,7 @@ using Obnevio.Workflow.Activities.Forms.Runtime;
 using Obnevio.Workflow.Activities.Forms.UI;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
-using Obnevio.Workflow.ComponentModel.ActivityBindingUtil;
+using static Obnevio.Workflow.ComponentModel.ActivityBindingUtil;
 using Obnevio.Workflow.ComponentModel.Data;
 using Obnevio.Workflow.ComponentModel.IO;
 using System;

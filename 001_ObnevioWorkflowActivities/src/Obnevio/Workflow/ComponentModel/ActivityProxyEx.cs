@@ -19,7 +19,7 @@ namespace Obnevio.Workflow.ComponentModel
     /// ValidationErrors; tells the workflow about every change (so that tokens follow renames);
     /// and reads and writes itself in the workflow file.
     /// </summary>
-    public abstract class ActivityProxyEx : IActivityProxyEx, ILfSerializable
+    public abstract class ActivityProxyEx : IActivityProxyEx, ILfSerializable, ISupportReachability
     {
         public const string DisplayNamePropertyName = "DisplayName";
         public const string DescriptionPropertyName = "Description";
@@ -181,6 +181,13 @@ namespace Obnevio.Workflow.ComponentModel
         #endregion
 
         #region Properties by name
+
+        /// <summary>How the activity runs the activities inside it; None for an activity that holds none.</summary>
+        [System.ComponentModel.Browsable(false)]
+        public virtual ChildrenExecutionStyle ExecutionStyle
+        {
+            get { return ChildrenExecutionStyle.None; }
+        }
 
         public virtual object GetProperty(string propertyName)
         {

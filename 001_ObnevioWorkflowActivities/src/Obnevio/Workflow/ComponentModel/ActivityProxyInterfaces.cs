@@ -191,4 +191,52 @@ namespace Obnevio.Workflow.ComponentModel
 
         bool ActivityHasTokens(IActivityProxyEx activity);
     }
+
+    /// <summary>An activity that names the context it is copied from (copied conditions keep it).</summary>
+    public interface ISpecifyCopyContext
+    {
+        string CopyContext { get; }
+    }
+
+    /// <summary>An activity that, as it is set now, may end the workflow.</summary>
+    public interface ICanEndWorkflowExecution
+    {
+        event EventHandler WillEndWorkflowExecutionChanged;
+
+        bool WillEndWorkflowExecution { get; }
+    }
+
+    /// <summary>An activity that tells how the activities inside it run (reached one after another, side by side, ...).</summary>
+    public interface ISupportReachability
+    {
+        ChildrenExecutionStyle ExecutionStyle { get; }
+    }
+
+    /// <summary>An activity whose values reach only the activities inside it, and (VisibleToSelf) itself.</summary>
+    public interface ISupportAdvancedReachability
+    {
+        bool VisibleToChildrenOnly { get; }
+
+        bool VisibleToSelf { get; }
+    }
+}
+
+namespace Obnevio.Workflow
+{
+    /// <summary>How a composite activity runs its children.</summary>
+    [Flags]
+    public enum ChildrenExecutionStyle
+    {
+        None = 0,
+        Sequential = 1,
+        Parallel = 2,
+        Conditional = 4,
+        Dynamically = 8,
+        XOR = 16,
+        OneAtATime = 32,
+        OneByOne = 64,
+        Ordered = 128,
+        KeepInBounds = 256,
+        ExecuteInOrderBetweenEachStep = 512,
+    }
 }

@@ -17,6 +17,12 @@ namespace Obnevio.Workflow.ComponentModel
         private readonly ChildList children;
         private CompositeActivityProxyEx faultHandlers;
 
+        [System.ComponentModel.Browsable(false)]
+        public override ChildrenExecutionStyle ExecutionStyle
+        {
+            get { return ChildrenExecutionStyle.Sequential; }
+        }
+
         public CompositeActivityProxyEx()
         {
             this.children = new ChildList(this);

@@ -6,7 +6,9 @@ namespace Obnevio.Workflow.ComponentModel
 {
     /// <summary>
     /// The design-time tokens of a workflow: an activity can use the tokens of the activities that
-    /// run before it (those earlier in the tree, its ancestors included) and its own.
+    /// run before it (those earlier in the tree, its ancestors included) and its own; the tokens of
+    /// an activity visible to its children only reach the activities inside it (and itself when
+    /// VisibleToSelf).
     /// </summary>
     public class ProxyTokenService : IProxyTokenService
     {
@@ -40,7 +42,9 @@ namespace Obnevio.Workflow.ComponentModel
                 return tokens;
             foreach (IActivityProxyEx each in ActivityProxyEx.GetDescendants(this.workflow.RootActivity, true))
             {
-                AddGroup(tokens, each);
+                ISupportAdvancedReachability reach = each as ISupportAdvancedReachability;
+                if (reach == null || !reach.VisibleToChildrenOnly || (each == activity ? reach.VisibleToSelf : IsInside(activity, each)))
+                    AddGroup(tokens, each);
                 if (each == activity)
                     break;
             }
@@ -63,6 +67,14 @@ namespace Obnevio.Workflow.ComponentModel
         public bool ActivityHasTokens(IActivityProxyEx activity)
         {
             return this.RetrieveActivityTokens(activity, false).GetAllTokens().Count > 0;
+        }
+
+        private static bool IsInside(IActivityProxyEx activity, IActivityProxyEx ancestor)
+        {
+            for (IActivityProxyEx parent = activity.Parent; parent != null; parent = parent.Parent)
+                if (parent == ancestor)
+                    return true;
+            return false;
         }
 
         private static void AddGroup(TokenCollection tokens, IActivityProxyEx activity)

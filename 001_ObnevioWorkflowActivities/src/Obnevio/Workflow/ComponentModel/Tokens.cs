@@ -369,6 +369,33 @@ namespace Obnevio.Workflow.ComponentModel
         IEnumerable<Token> GetManagedTokens(CultureInfo cultureInfo);
     }
 
+    /// <summary>Gives tokens that depend on the activity's settings, as the activity is now.</summary>
+    public interface IDynamicTokenProvider
+    {
+        List<Token> GetTokens(IActivityProxyEx activity, CultureInfo cultureInfo);
+    }
+
+    /// <summary>The property's tokens are given by an IDynamicTokenProvider of the type named.</summary>
+    [AttributeUsage(AttributeTargets.Property, AllowMultiple = true)]
+    public sealed class DynamicActivityTokenAttribute : Attribute
+    {
+        public DynamicActivityTokenAttribute(Type providerType)
+        {
+            this.ProviderType = providerType;
+        }
+
+        public Type ProviderType { get; private set; }
+
+        /// <summary>The activity itself may use the tokens (not only the activities after it).</summary>
+        public bool VisibleToSelf { get; set; }
+    }
+
+    /// <summary>An activity told when a token it uses now stands for another kind of value.</summary>
+    public interface ITokenRedefinedTarget
+    {
+        void OnTokenRedefined(RenamedToken token, IActivityProxyEx source);
+    }
+
     /// <summary>An activity whose property changes can rename tokens that others use.</summary>
     public interface ITokenRenamedSource
     {
@@ -439,6 +466,12 @@ namespace Obnevio.Workflow.ComponentModel
                 tokens.AddRange(manager.GetManagedTokens(cultureInfo));
             else if (activity is ActivityProxyEx)
                 tokens.AddRange(((ActivityProxyEx)activity).GetManagedTokens(cultureInfo));
+            IDynamicTokenProvider provider = activity as IDynamicTokenProvider;
+            if (provider != null)
+                tokens.AddRange(provider.GetTokens(activity, cultureInfo) ?? new List<Token>());
+            foreach (System.Reflection.PropertyInfo property in activity.GetType().GetProperties())
+                foreach (DynamicActivityTokenAttribute attribute in property.GetCustomAttributes(typeof(DynamicActivityTokenAttribute), true))
+                    tokens.AddRange(((IDynamicTokenProvider)Activator.CreateInstance(attribute.ProviderType)).GetTokens(activity, cultureInfo) ?? new List<Token>());
             return tokens;
         }
 

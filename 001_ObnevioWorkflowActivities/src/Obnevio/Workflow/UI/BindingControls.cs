@@ -119,33 +119,7 @@ namespace Obnevio.Workflow.UI
         /// <summary>The values of the activities before the context that can be bound to.</summary>
         public static List<ActivityBindingProxy> GetBindingSources(IActivityProxyEx context, Type[] allowedTypes)
         {
-            List<ActivityBindingProxy> found = new List<ActivityBindingProxy>();
-            if (context == null || context.RootActivity == null)
-                return found;
-            foreach (IActivityProxyEx activity in ActivityProxyEx.GetDescendants(context.RootActivity, true))
-            {
-                if (activity == context)
-                    break;
-                foreach (PropertyInfo property in activity.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public))
-                {
-                    BindingSourceAttribute source = (BindingSourceAttribute)Attribute.GetCustomAttribute(property, typeof(BindingSourceAttribute), true);
-                    if (source == null || !source.IsMember)
-                        continue;
-                    if (source.VisibleToChildrenOnly && !IsAncestor(activity, context))
-                        continue;
-                    if (allowedTypes.Length == 0 || Array.Exists(allowedTypes, t => t.IsAssignableFrom(property.PropertyType)))
-                        found.Add(new ActivityBindingProxy(activity, property.Name));
-                }
-            }
-            return found;
-        }
-
-        private static bool IsAncestor(IActivityProxyEx ancestor, IActivityProxyEx activity)
-        {
-            for (IActivityProxyEx parent = activity.Parent; parent != null; parent = parent.Parent)
-                if (parent == ancestor)
-                    return true;
-            return false;
+            return ActivityBindingUtil.GetBindingSources(context, allowedTypes);
         }
 
         private void Fill()
@@ -224,6 +198,11 @@ namespace Obnevio.Workflow.UI
             this.Height = this.binding.Height;
         }
 
+        protected BindingControl BindingControl
+        {
+            get { return this.binding; }
+        }
+
         /// <summary>The text of the label before the list of bindings.</summary>
         public string EntryLabelText
         {
@@ -234,17 +213,30 @@ namespace Obnevio.Workflow.UI
         protected override void OnContextChanged()
         {
             this.binding.Context = this.ContextActivity;
+            BindingPropertiesAttribute texts = this.Context == null ? null : (BindingPropertiesAttribute)this.Context.PropertyDescriptor.Attributes[typeof(BindingPropertiesAttribute)];
+            if (texts != null)
+            {
+                this.binding.LabelText = texts.PropertyName;
+                this.binding.Clearable = texts.Clearable;
+                this.binding.HelpTopic = texts.HelpTopic;
+                if (texts.NoBindingsText != null)
+                    this.binding.NoBindingsText = texts.NoBindingsText;
+            }
             base.OnContextChanged();
         }
 
         protected override void OnLoadValue()
         {
-            this.binding.Binding = this.Value as ActivityBindingProxy;
+            IActivityProxyEx proxy = this.ContextActivity;
+            this.binding.Binding = proxy == null ? null : proxy.GetBinding(this.Context.PropertyDescriptor.Name);
         }
 
+        /// <summary>The property only names the binding; the binding itself is kept by the activity.</summary>
         protected override void OnSaveValue()
         {
-            this.Value = this.binding.Binding;
+            IActivityProxyEx proxy = this.ContextActivity;
+            if (proxy != null)
+                proxy.SetBinding(this.Context.PropertyDescriptor.Name, this.binding.Binding);
         }
 
         protected override void OnReadOnlyChanged()
@@ -257,5 +249,109 @@ namespace Obnevio.Workflow.UI
         {
             return this.binding.GetHeight(proposedWidth);
         }
+    }
+}
+
+namespace Obnevio.Workflow.UI
+{
+    /// <summary>
+    /// Chooses the entry an activity works on: the starting entry or an entry another activity
+    /// gives. Made with a summary, it only shows that text (for an entry that cannot be chosen).
+    /// </summary>
+    public class EntryInformationEditControl : BindingEditControl
+    {
+        private readonly Label summary;
+
+        public EntryInformationEditControl()
+            : base(typeof(EntryInformation82))
+        {
+        }
+
+        public EntryInformationEditControl(string summary)
+            : this()
+        {
+            this.BindingControl.Visible = false;
+            this.summary = new Label();
+            this.summary.Dock = DockStyle.Top;
+            this.summary.AutoSize = true;
+            this.summary.Text = summary;
+            this.Controls.Add(this.summary);
+            this.Height = this.GetHeight(this.Width);
+        }
+
+        protected override void OnLoadValue()
+        {
+            if (this.summary == null)
+                base.OnLoadValue();
+        }
+
+        protected override void OnSaveValue()
+        {
+            if (this.summary == null)
+                base.OnSaveValue();
+        }
+
+        public override int GetHeight(int proposedWidth)
+        {
+            return this.summary == null ? base.GetHeight(proposedWidth) : this.summary.GetPreferredSize(new System.Drawing.Size(proposedWidth, 0)).Height;
+        }
+    }
+
+    /// <summary>The texts with which a binding property is shown and chosen.</summary>
+    [AttributeUsage(AttributeTargets.Property)]
+    public class BindingPropertiesAttribute : Attribute
+    {
+        public BindingPropertiesAttribute(string propertyName, string propertyNotSelectedText, string browseDialogTitle, string noBindingsText)
+        {
+            this.RawPropertyName = propertyName;
+            this.RawPropertyNotSelectedText = propertyNotSelectedText;
+            this.RawBrowseDialogTitle = browseDialogTitle;
+            this.RawNoBindingsText = noBindingsText;
+        }
+
+        protected string RawPropertyName { get; private set; }
+
+        protected string RawPropertyNotSelectedText { get; private set; }
+
+        protected string RawBrowseDialogTitle { get; private set; }
+
+        protected string RawNoBindingsText { get; private set; }
+
+        protected string RawBindingTargetPropertyNameOverride { get; set; }
+
+        /// <summary>The label of the property.</summary>
+        public virtual string PropertyName
+        {
+            get { return this.RawPropertyName; }
+        }
+
+        /// <summary>What is shown while nothing is bound.</summary>
+        public virtual string PropertyNotSelectedText
+        {
+            get { return this.RawPropertyNotSelectedText; }
+        }
+
+        public virtual string BrowseDialogTitle
+        {
+            get { return this.RawBrowseDialogTitle; }
+        }
+
+        /// <summary>What is shown when no activity offers a value to bind to.</summary>
+        public virtual string NoBindingsText
+        {
+            get { return this.RawNoBindingsText; }
+        }
+
+        /// <summary>The name under which the bound property is shown instead of its own.</summary>
+        public virtual string BindingTargetPropertyNameOverride
+        {
+            get { return this.RawBindingTargetPropertyNameOverride; }
+            set { this.RawBindingTargetPropertyNameOverride = value; }
+        }
+
+        /// <summary>The binding can be removed.</summary>
+        public bool Clearable { get; set; }
+
+        public string HelpTopic { get; set; }
     }
 }
