@@ -7,7 +7,6 @@ using System.Data.Common;
 using System.Globalization;
 using System.Text;
 using System.Xml.Serialization;
-using Obnevio.Workflow.Common;
 
 namespace Obnevio.Workflow.Database
 {

@@ -7,7 +7,6 @@ using Obnevio.Workflow.Operations.Subscriber;
 using Obnevio.Workflow.Operations.Tracking;
 using Obnevio.Workflow.Operations.Workflow;
 using Obnevio.Workflow.Runtime;
-using Obnevio.Workflow.Common;
 
 namespace Obnevio.Workflow.Operations
 {

@@ -16,7 +16,6 @@ using System.Workflow.Runtime.Hosting;
 using System.Workflow.Runtime;
 using System.Workflow.ComponentModel;
 using System.ComponentModel;
-using Obnevio.Workflow.Common;
 using Obnevio.Workflow.Common.ErrorHandling;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.Hosting;

@@ -1,5 +1,4 @@
 using System;
-using Obnevio.Workflow.Common;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Dispatcher;
 
