@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data;
 using System.Xml;
-using Aspose.BarCode.BarCodeRecognition;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using Obnevio.Serialization;

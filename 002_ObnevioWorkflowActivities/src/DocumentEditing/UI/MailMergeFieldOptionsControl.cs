@@ -9,8 +9,6 @@ using Obnevio.Workflow.ServerObjects;
 using Microsoft.Exchange.WebServices.Data;
 using ExchangeData = Microsoft.Exchange.WebServices.Data;
 using Aspose.Words;
-using Aspose.Words.Revisions;
-using Aspose.Words.Drawing;
 using Aspose.BarCode;
 using Obnevio.UI.ControlHost;
 using Obnevio.Collections;

@@ -1,5 +1,4 @@
 using Aspose.Words;
-using Aspose.Words.Markup;
 using Obnevio.UI;
 using Obnevio.Workflow.Activities.DocumentEditing;
 using Obnevio.Workflow.ComponentModel;

@@ -88,9 +88,9 @@ namespace Obnevio.Workflow.ComponentModel.PDF.Field
          internal void FillData( AcroFields acroFields, string fieldName )
             {
             AcroFields.Item item = acroFields.GetFieldItem( fieldName );
-            PdfDictionary dict = (PdfDictionary)item.values[0];
+            PdfDictionary dict = (PdfDictionary)item.Values[0];
 
-            PdfObject ro = dict.Get( PdfName.AS );
+            PdfObject ro = dict.Get( PdfName.As );
             if ( ro != null && ro.IsName() )
                {
                // Any appearance state other than /Off counts as checked. With no /AS name, the
@@ -121,7 +121,7 @@ namespace Obnevio.Workflow.ComponentModel.PDF.Field
          private string GetCheckedValue( PdfDictionary dict )
             {
             //Get the Dictionary of Appearances
-            dict = dict.GetAsDict( PdfName.AP );
+            dict = dict.GetAsDict( PdfName.Ap );
             if ( dict != null )
                {
                //Get the Dictionary of normal Appearance

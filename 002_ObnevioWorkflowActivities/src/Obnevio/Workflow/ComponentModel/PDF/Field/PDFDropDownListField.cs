@@ -32,7 +32,7 @@ namespace Obnevio.Workflow.ComponentModel.PDF.Field
 
          PdfDictionary dict = item.GetValue( 0 );
          // FF holds the field flags; a missing entry leaves the field not editable.
-         PdfNumber num = (PdfNumber)PdfReader.GetPdfObject( dict.Get( PdfName.FF ) );
+         PdfNumber num = (PdfNumber)PdfReader.GetPdfObject( dict.Get( PdfName.Ff ) );
 
          // Combo boxes with the edit flag set are editable.
          if ( num != null && ( num.IntValue & PdfFormField.FF_EDIT ) == PdfFormField.FF_EDIT )

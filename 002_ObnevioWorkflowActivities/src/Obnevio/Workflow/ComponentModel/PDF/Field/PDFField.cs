@@ -128,7 +128,7 @@ namespace Obnevio.Workflow.ComponentModel.PDF.Field
          //get the caption text
          PdfDictionary dict = item.GetValue( 0 );
          // Only the first widget's dictionary is read for the tooltip.
-         PdfObject pdfObj = dict.Get( PdfName.TU );
+         PdfObject pdfObj = dict.Get( PdfName.Tu );
 
          // Matches the first run of word characters, hyphens and whitespace. For "Name: First",
          // the caption becomes "Name".

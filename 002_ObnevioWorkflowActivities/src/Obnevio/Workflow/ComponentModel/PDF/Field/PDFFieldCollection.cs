@@ -63,7 +63,7 @@ namespace Obnevio.Workflow.ComponentModel.PDF.Field
                PdfReader pdfReader = new PdfReader( pdfFile, password );
                AcroFields form = pdfReader.AcroFields;
 
-               foreach ( DictionaryEntry entry in form.Fields )
+               foreach ( var entry in form.Fields )
                   {
                   string name = (string)entry.Key;
 

@@ -28,7 +28,7 @@ namespace Obnevio.Workflow.ComponentModel.PDF.Field
             // GetMerged(0) combines the first widget's dictionary with its parent field, so a flag
             // set on the field itself is seen here.
             PdfDictionary merged = item.GetMerged(0);
-            PdfName key = PdfName.FF;
+            PdfName key = PdfName.Ff;
             PdfNumber num = (PdfNumber)PdfReader.GetPdfObject(merged.Get(key));
             // Only bit 0x200000 of Ff is tested. Example: Ff 0x201000 sets multiselect, while
             // 0x001000 does not. A missing Ff entry leaves it false.

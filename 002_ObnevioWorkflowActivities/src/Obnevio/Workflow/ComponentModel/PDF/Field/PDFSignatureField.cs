@@ -17,7 +17,7 @@ namespace Obnevio.Workflow.ComponentModel.PDF.Field
         /// The root certificates are cached for the life of the process and filled on first use.
         /// Certificates added to the store later are not seen.
         /// </summary>
-        private static ArrayList AllCertificates;
+        private static System.Collections.Generic.List<Org.BouncyCastle.X509.X509Certificate> AllCertificates;
 
         #endregion
 
@@ -26,7 +26,7 @@ namespace Obnevio.Workflow.ComponentModel.PDF.Field
         /// <summary>
         /// Loads the root list only on first access.
         /// </summary>
-        private static ArrayList Certificates
+        private static System.Collections.Generic.List<Org.BouncyCastle.X509.X509Certificate> Certificates
         {
             get
             {
@@ -68,7 +68,7 @@ namespace Obnevio.Workflow.ComponentModel.PDF.Field
 
         /// <summary>
         /// Reads the local machine's trusted root store and converts each certificate to a
-        /// BouncyCastle certificate, the form PdfPKCS7.VerifyCertificates takes. Any earlier list
+        /// BouncyCastle certificate, the form PdfPkcs7.VerifyCertificates takes. Any earlier list
         /// is replaced.
         /// </summary>
         private static void ReadAllCertificates()
@@ -79,7 +79,7 @@ namespace Obnevio.Workflow.ComponentModel.PDF.Field
 
             X509CertificateParser certParser = new X509CertificateParser();
 
-            AllCertificates = new ArrayList();
+            AllCertificates = new System.Collections.Generic.List<Org.BouncyCastle.X509.X509Certificate>();
             foreach (X509Certificate2 cert in certs)
             {
                 Org.BouncyCastle.X509.X509Certificate bouncyCert = certParser.ReadCertificate(cert.GetRawCertData());
@@ -154,7 +154,7 @@ namespace Obnevio.Workflow.ComponentModel.PDF.Field
             /// </summary>
             internal void FillData(AcroFields acroFields, string fieldName)
             {
-                PdfPKCS7 pk = acroFields.VerifySignature(fieldName);
+                PdfPkcs7 pk = acroFields.VerifySignature(fieldName);
 
                 if (pk == null)
                 {
@@ -177,7 +177,7 @@ namespace Obnevio.Workflow.ComponentModel.PDF.Field
                     // The chain is checked against the machine's roots as of the signing date. A
                     // null result means the chain verified, and any returned failure marks the
                     // signature invalid.
-                    Object[] valid = PdfPKCS7.VerifyCertificates(certificates, PDFSignatureField.Certificates, null, signDateUtc);
+                    Object[] valid = PdfPkcs7.VerifyCertificates(certificates, PDFSignatureField.Certificates, null, signDateUtc);
                     this.isValid = valid == null;
                 }
 

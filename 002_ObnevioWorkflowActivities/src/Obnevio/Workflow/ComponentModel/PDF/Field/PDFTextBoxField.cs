@@ -26,7 +26,7 @@ namespace Obnevio.Workflow.ComponentModel.PDF.Field
             // GetMerged(0) combines the first widget with its parent field, so a flag set on the
             // field itself is found.
             PdfDictionary merged = item.GetMerged(0);
-            PdfName key = PdfName.FF;
+            PdfName key = PdfName.Ff;
             PdfNumber num = (PdfNumber)PdfReader.GetPdfObject(merged.Get(key));
             // Only bit 0x1000 of Ff is tested. Example: Ff 0x1002 sets multiline, while 0x0002
             // does not. A missing Ff entry leaves it false.
