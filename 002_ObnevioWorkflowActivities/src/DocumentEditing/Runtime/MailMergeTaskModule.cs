@@ -3,7 +3,7 @@ using Aspose.Words.MailMerging;
 using Aspose.Words.Saving;
 using Obnevio.Workflow;
 using Obnevio.Workflow.Activities.Email;
-using Obnevio.Workflow.CommonWorkflowSR;
+using static Obnevio.Workflow.CommonWorkflowSR;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.Data;
 using Obnevio.Workflow.ComponentModel.IO;

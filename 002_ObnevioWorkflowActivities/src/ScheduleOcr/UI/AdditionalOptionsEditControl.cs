@@ -6,7 +6,7 @@ using System.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.UI;
 using System.Drawing;
-using Obnevio.Workflow.Summaries;
+using static Obnevio.Workflow.Summaries;
 
 namespace Obnevio.Workflow.Activities.ScheduleOcr.UI
 {

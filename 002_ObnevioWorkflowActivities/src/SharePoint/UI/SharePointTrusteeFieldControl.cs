@@ -1,4 +1,4 @@
-using System; using System.ComponentModel; using System.Windows.Forms; using Obnevio.Collections; using Obnevio.UI; using Obnevio.UI.ControlWithTokens; using Obnevio.Workflow.UI; using Obnevio.UI.MultivaluedControl;
+using System; using System.ComponentModel; using System.Windows.Forms; using Obnevio.Collections; using Obnevio.UI; using static Obnevio.UI.ControlWithTokens; using Obnevio.Workflow.UI; using Obnevio.UI.MultivaluedControl;
 
 namespace Obnevio.Workflow.Activities.SharePoint.UI
 {

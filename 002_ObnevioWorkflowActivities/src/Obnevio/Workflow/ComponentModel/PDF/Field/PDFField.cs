@@ -1,5 +1,4 @@
 using Obnevio.Workflow.ComponentModel.PDF.Subject;
-using Obnevio.Workflow.ComponentModel.PDF.Provider;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

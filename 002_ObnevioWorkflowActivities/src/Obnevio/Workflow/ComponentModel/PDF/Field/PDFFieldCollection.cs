@@ -5,7 +5,6 @@ using System.IO;
 using System.Collections;
 
 using Obnevio.Workflow.ComponentModel.PDF.Subject;
-using Obnevio.Workflow.ComponentModel.PDF.Provider;
 using iTextSharp.text.pdf;
 
 namespace Obnevio.Workflow.ComponentModel.PDF.Field
