@@ -9,7 +9,7 @@ namespace Obnevio.Workflow {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "15.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    internal class Summaries {
+    internal partial class Summaries {
         
         private static global::System.Resources.ResourceManager resourceMan;
         

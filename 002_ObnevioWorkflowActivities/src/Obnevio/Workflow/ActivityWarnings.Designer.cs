@@ -6,46 +6,7 @@ namespace Obnevio.Workflow {
     // class via a tool like ResGen or Visual Studio.
     // To add or remove a member, edit your .ResX file then rerun ResGen
     // with the /str option, or rebuild your VS project.
-    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
-    [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-    [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    internal class ActivityWarnings {
-        
-        private static global::System.Resources.ResourceManager resourceMan;
-        
-        private static global::System.Globalization.CultureInfo resourceCulture;
-        
-        [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
-        internal ActivityWarnings() {
-        }
-        
-        /// <summary>
-        ///   Returns the cached ResourceManager instance used by this class.
-        /// </summary>
-        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        internal static global::System.Resources.ResourceManager ResourceManager {
-            get {
-                if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Obnevio.Workflow.ActivityWarnings", typeof(ActivityWarnings).Assembly);
-                    resourceMan = temp;
-                }
-                return resourceMan;
-            }
-        }
-        
-        /// <summary>
-        ///   Overrides the current thread's CurrentUICulture property for all
-        ///   resource lookups using this strongly typed resource class.
-        /// </summary>
-        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        internal static global::System.Globalization.CultureInfo Culture {
-            get {
-                return resourceCulture;
-            }
-            set {
-                resourceCulture = value;
-            }
-        }
+    internal partial class ActivityWarnings {
         
         /// <summary>
         ///   Looks up a localized string similar to Account.
@@ -138,51 +99,6 @@ namespace Obnevio.Workflow {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to A token of this name already exists..
-        /// </summary>
-        internal static string Token_NameConflict {
-            get {
-                return ResourceManager.GetString("Token_NameConflict", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to Token does not have a name..
-        /// </summary>
-        internal static string Token_NoName {
-            get {
-                return ResourceManager.GetString("Token_NoName", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to Token {0} does not exist in workflow.
-        /// </summary>
-        internal static string TokenDoesNotExist {
-            get {
-                return ResourceManager.GetString("TokenDoesNotExist", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///    Looks up a localized string similar to The query returned more than 1000 entries.This result has been truncated.
-        /// </summary>
-        internal static string TooManyEntries {
-            get {
-                return ResourceManager.GetString("TooManyEntries", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to User being used does not exist..
-        /// </summary>
-        internal static string Validation_DisabledUserBinding {
-            get {
-                return ResourceManager.GetString("Validation_DisabledUserBinding", resourceCulture);
-            }
-        }
-        
-        /// <summary>
         ///   Looks up a localized string similar to Document is not set. &apos;{0}&apos; property.
         /// </summary>
         internal static string Validation_DocumentNotSet {
@@ -260,15 +176,6 @@ namespace Obnevio.Workflow {
         internal static string Validation_SelectAProcess {
             get {
                 return ResourceManager.GetString("Validation_SelectAProcess", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to Specified token cannot be resolved.
-        /// </summary>
-        internal static string Validation_TokenCantBeResolved {
-            get {
-                return ResourceManager.GetString("Validation_TokenCantBeResolved", resourceCulture);
             }
         }
         

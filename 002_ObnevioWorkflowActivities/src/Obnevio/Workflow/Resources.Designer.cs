@@ -9,46 +9,8 @@ namespace Obnevio.Workflow {
     // class via a tool like ResGen or Visual Studio.
     // To add or remove a member, edit your .ResX file then rerun ResGen
     // with the /str option, or rebuild your VS project.
-    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
-    [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    internal class Resources {
-        
-        private static global::System.Resources.ResourceManager resourceMan;
-        
-        private static global::System.Globalization.CultureInfo resourceCulture;
-        
-        [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
-        internal Resources() {
-        }
-        
-        /// <summary>
-        ///   Returns the cached ResourceManager instance used by this class.
-        /// </summary>
-        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        internal static global::System.Resources.ResourceManager ResourceManager {
-            get {
-                if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Obnevio.Workflow.Resources", typeof(Resources).Assembly);
-                    resourceMan = temp;
-                }
-                return resourceMan;
-            }
-        }
-        
-        /// <summary>
-        ///   Overrides the current thread's CurrentUICulture property for all
-        ///   resource lookups using this strongly typed resource class.
-        /// </summary>
-        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        internal static global::System.Globalization.CultureInfo Culture {
-            get {
-                return resourceCulture;
-            }
-            set {
-                resourceCulture = value;
-            }
-        }
+    internal partial class Resources {
         
         /// <summary>
         ///   Looks up a localized string similar to New Criterion.
@@ -422,16 +384,6 @@ namespace Obnevio.Workflow {
         internal static string DataSourceName_Name {
             get {
                 return ResourceManager.GetString("DataSourceName_Name", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized resource of type System.Drawing.Icon.
-        /// </summary>
-        internal static System.Drawing.Icon DatePicker {
-            get {
-                object obj = ResourceManager.GetObject("DatePicker", resourceCulture);
-                return ((System.Drawing.Icon)(obj));
             }
         }
         
@@ -1572,15 +1524,6 @@ namespace Obnevio.Workflow {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Field name from token &apos;{0}&apos;..
-        /// </summary>
-        internal static string FieldNameFromEndTokenFormat {
-            get {
-                return ResourceManager.GetString("FieldNameFromEndTokenFormat", resourceCulture);
-            }
-        }
-        
-        /// <summary>
         ///   Looks up a localized string similar to Fields.
         /// </summary>
         internal static string FieldsAll {
@@ -2581,29 +2524,11 @@ namespace Obnevio.Workflow {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Manage Servers.
-        /// </summary>
-        internal static string ManageServers {
-            get {
-                return ResourceManager.GetString("ManageServers", resourceCulture);
-            }
-        }
-        
-        /// <summary>
         ///   Looks up a localized string similar to Manage SharePoint Servers.
         /// </summary>
         internal static string ManageSharePointServers {
             get {
                 return ResourceManager.GetString("ManageSharePointServers", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to Manage Trustee Directories.
-        /// </summary>
-        internal static string ManageTrusteeDirectories {
-            get {
-                return ResourceManager.GetString("ManageTrusteeDirectories", resourceCulture);
             }
         }
         
@@ -2685,15 +2610,6 @@ namespace Obnevio.Workflow {
         internal static string Metadata_DeleteSharePointListItemActivity {
             get {
                 return ResourceManager.GetString("Metadata_DeleteSharePointListItemActivity", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to Formula.
-        /// </summary>
-        internal static string Metadata_formula {
-            get {
-                return ResourceManager.GetString("Metadata_formula", resourceCulture);
             }
         }
         
@@ -2898,16 +2814,6 @@ namespace Obnevio.Workflow {
         /// <summary>
         ///   Looks up a localized resource of type System.Drawing.Icon.
         /// </summary>
-        internal static System.Drawing.Icon NextFindResult {
-            get {
-                object obj = ResourceManager.GetObject("NextFindResult", resourceCulture);
-                return ((System.Drawing.Icon)(obj));
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized resource of type System.Drawing.Icon.
-        /// </summary>
         internal static System.Drawing.Icon nextPage {
             get {
                 object obj = ResourceManager.GetObject("nextPage", resourceCulture);
@@ -2962,15 +2868,6 @@ namespace Obnevio.Workflow {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Not specified.
-        /// </summary>
-        internal static string Not_Specified {
-            get {
-                return ResourceManager.GetString("Not_Specified", resourceCulture);
-            }
-        }
-        
-        /// <summary>
         ///   Looks up a localized string similar to N/A.
         /// </summary>
         internal static string NotApplicable {
@@ -3003,33 +2900,6 @@ namespace Obnevio.Workflow {
         internal static string On {
             get {
                 return ResourceManager.GetString("On", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to Accuracy.
-        /// </summary>
-        internal static string OptimizationAccuracyDisplayName {
-            get {
-                return ResourceManager.GetString("OptimizationAccuracyDisplayName", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to Balanced.
-        /// </summary>
-        internal static string OptimizationBalancedDisplayName {
-            get {
-                return ResourceManager.GetString("OptimizationBalancedDisplayName", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to Speed.
-        /// </summary>
-        internal static string OptimizationSpeedDisplayName {
-            get {
-                return ResourceManager.GetString("OptimizationSpeedDisplayName", resourceCulture);
             }
         }
         
@@ -3093,15 +2963,6 @@ namespace Obnevio.Workflow {
         internal static string ParameterSummary {
             get {
                 return ResourceManager.GetString("ParameterSummary", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to &lt;Parent&gt;.
-        /// </summary>
-        internal static string ParentToken {
-            get {
-                return ResourceManager.GetString("ParentToken", resourceCulture);
             }
         }
         
@@ -3893,15 +3754,6 @@ namespace Obnevio.Workflow {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Previous metadata items.
-        /// </summary>
-        internal static string PreviousItems {
-            get {
-                return ResourceManager.GetString("PreviousItems", resourceCulture);
-            }
-        }
-        
-        /// <summary>
         ///   Looks up a localized resource of type System.Drawing.Icon.
         /// </summary>
         internal static System.Drawing.Icon previousPage {
@@ -4008,15 +3860,6 @@ namespace Obnevio.Workflow {
         internal static string RemovePdfField {
             get {
                 return ResourceManager.GetString("RemovePdfField", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to Result Information.
-        /// </summary>
-        internal static string ResultInfo_Name {
-            get {
-                return ResourceManager.GetString("ResultInfo_Name", resourceCulture);
             }
         }
         
@@ -4595,15 +4438,6 @@ namespace Obnevio.Workflow {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} ({1}).
-        /// </summary>
-        internal static string TokenFullNameFormat {
-            get {
-                return ResourceManager.GetString("TokenFullNameFormat", resourceCulture);
-            }
-        }
-        
-        /// <summary>
         ///   Looks up a localized string similar to All token names and tokences assigned to activities must be unique, regardless of case..
         /// </summary>
         internal static string TokenNameExisted {
@@ -4636,15 +4470,6 @@ namespace Obnevio.Workflow {
         internal static string Unable_SetAutoReply {
             get {
                 return ResourceManager.GetString("Unable_SetAutoReply", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to Modify Property &quot;{0}&quot;.
-        /// </summary>
-        internal static string UndoTransaction_PropertyChanged {
-            get {
-                return ResourceManager.GetString("UndoTransaction_PropertyChanged", resourceCulture);
             }
         }
         
@@ -5189,25 +5014,6 @@ namespace Obnevio.Workflow {
         internal static string Validation_Url {
             get {
                 return ResourceManager.GetString("Validation_Url", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to The Obnevio Rio server configured on this activity does not exist..
-        /// </summary>
-        internal static string Validation_Web_ServerNotFound {
-            get {
-                return ResourceManager.GetString("Validation_Web_ServerNotFound", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized resource of type System.Drawing.Bitmap.
-        /// </summary>
-        internal static System.Drawing.Bitmap ValidationErrorMini {
-            get {
-                object obj = ResourceManager.GetObject("ValidationErrorMini", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
             }
         }
         

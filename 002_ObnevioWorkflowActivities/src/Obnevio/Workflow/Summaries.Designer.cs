@@ -6,52 +6,7 @@ namespace Obnevio.Workflow {
     // class via a tool like ResGen or Visual Studio.
     // To add or remove a member, edit your .ResX file then rerun ResGen
     // with the /str option, or rebuild your VS project.
-    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
-    [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-    [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    internal class Summaries {
-        
-        private static global::System.Resources.ResourceManager resourceMan;
-        
-        private static global::System.Globalization.CultureInfo resourceCulture;
-        
-        [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
-        internal Summaries() {
-        }
-        
-        /// <summary>
-        ///   Returns the cached ResourceManager instance used by this class.
-        /// </summary>
-        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        internal static global::System.Resources.ResourceManager ResourceManager {
-            get {
-                if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Obnevio.Workflow.Summaries", typeof(Summaries).Assembly);
-                    resourceMan = temp;
-                }
-                return resourceMan;
-            }
-        }
-        
-        /// <summary>
-        ///   Overrides the current thread's CurrentUICulture property for all
-        ///   resource lookups using this strongly typed resource class.
-        /// </summary>
-        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        internal static global::System.Globalization.CultureInfo Culture {
-            get {
-                return resourceCulture;
-            }
-            set {
-                resourceCulture = value;
-            }
-        }
-        
-        internal static string AssignValueFormat {
-            get {
-                return ResourceManager.GetString("AssignValueFormat", resourceCulture);
-            }
-        }
+    internal partial class Summaries {
         
         internal static string AutoReplyState {
             get {
@@ -602,18 +557,6 @@ namespace Obnevio.Workflow {
         internal static string UpdateExchangeItem_Summary {
             get {
                 return ResourceManager.GetString("UpdateExchangeItem_Summary", resourceCulture);
-            }
-        }
-        
-        internal static string WebService_Summary {
-            get {
-                return ResourceManager.GetString("WebService_Summary", resourceCulture);
-            }
-        }
-        
-        internal static string WebService_Summary_None {
-            get {
-                return ResourceManager.GetString("WebService_Summary_None", resourceCulture);
             }
         }
         
