@@ -25,7 +25,7 @@ namespace Obnevio.Workflow.Tests.BusinessProcess
             {
                 server.Prefixes.Add(prefix);
                 server.Start();
-                Task<InstanceCreationData> received = Task.Run(() =>
+                Task<InstanceCreationData> received = System.Threading.Tasks.Task.Run(() =>
                 {
                     HttpListenerContext context = server.GetContext();
                     InstanceCreationData request = context.Request.InputStream.ReadObject<InstanceCreationData>(context.Request.ContentType);
