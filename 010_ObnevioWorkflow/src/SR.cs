@@ -6,69 +6,7 @@ using System.Reflection;
 using System.Security.Permissions;
 
 namespace Obnevio.Workflow {
-    [AttributeUsage(AttributeTargets.All)]
-    internal sealed class SRDisplayNameAttribute : DisplayNameAttribute {
-
-        private bool replaced;
-
-        /// <summary>
-        /// The argument is a resource key, not display text.
-        /// </summary>
-        public SRDisplayNameAttribute(string stringId) : base(stringId) {}
-
-        public override string DisplayName {
-            get {
-                // Resolved once and cached in DisplayNameValue; later reads skip the resource
-                // lookup. A missing key caches null.
-                if (!replaced) {
-                    DisplayNameValue = SR.GetString(base.DisplayName);
-                    replaced = true;
-                }
-                return base.DisplayName;
-            }
-        }
-    }
-
-
-    [AttributeUsage(AttributeTargets.All)]
-     internal sealed class SRDescriptionAttribute : DescriptionAttribute {
-
-        private bool replaced;
-
-        /// <summary>
-        /// The argument is a resource key, not description text.
-        /// </summary>
-        public SRDescriptionAttribute(string stringId) : base(stringId) {}
-    
-        public override string Description { 
-            get { 
-                // Resolved once and cached; a missing key leaves the description null.
-                if (!replaced) {
-                    DescriptionValue = SR.GetString(base.Description);
-                    replaced = true;
-                }
-                return base.Description; 
-            } 
-        }
-    }
-
-
-    [AttributeUsage(AttributeTargets.All)]
-    internal sealed class SRCategoryAttribute : CategoryAttribute {
-
-        public SRCategoryAttribute(string stringId) : base(stringId) {}
-
-        /// <summary>
-        /// CategoryAttribute calls this once and keeps the original key when the result is null.
-        /// </summary>
-        protected override string GetLocalizedString(string value) {
-            return SR.GetString(value);
-        }
-    }
-}
-
-namespace Obnevio.Workflow {
-    internal sealed class SR {
+    internal sealed partial class SR {
 
         // Class scoped
 
@@ -198,51 +136,5 @@ namespace Obnevio.Workflow {
         /// No separator is inserted, so {0} must end with one if it is a folder.
         /// </summary>
         internal const string SubscriberTraceFile = "{0}{1}_{2}.xml";
-
-        /// <summary>
-        /// Resolves to "Obnevio.Workflow.Resource", the same resource base name the Resource class
-        /// uses.
-        /// </summary>
-        private string resourceClass = typeof(SR).Namespace + ".Resource";
-
-        private ResourceManager resources;
-
-        private SR() {
-            resources = new ResourceManager(resourceClass, GetType().Assembly);
-        }
-
-        private static SR Instance {
-            get {
-                // Built on first access without locking, so concurrent first calls may each create
-                // an instance.
-                if (instance == null) {
-                    instance = new SR();
-                }
-                return instance;
-            }
-        }
-
-        public static ResourceManager Resources {
-            get { return Instance.resources; }
-        }
-
-        public static Object GetObject(string name)
-        {
-            if(Instance == null)
-            {
-                return null;
-            }
-            return Instance.resources.GetObject(name);
-        }
-
-        public static string GetString(string name) {
-            if (Instance == null) {
-                return null;
-            }
-            // Returns null when the key is not in the resources.
-            return Instance.resources.GetString(name);
-        }
-
-        private static SR instance;
     }
 }

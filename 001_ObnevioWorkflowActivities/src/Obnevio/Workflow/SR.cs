@@ -10,7 +10,7 @@ namespace Obnevio.Workflow
     /// A process-wide holder for one ResourceManager over this assembly's embedded resources, plus
     /// shared string constants used across the designer.
     /// </summary>
-    internal sealed class SR
+    internal sealed partial class SR
     {
         private static SR instance;
         /// <summary>
