@@ -13,7 +13,6 @@ namespace Obnevio.Workflow.Activities.LookupUser {
     using Activities.LookupUser.UI;
 
     using Obnevio.ComponentModel;
-    using Obnevio.ComponentModel.Design;
     using Obnevio.Serialization;
     using Obnevio.Workflow;
     using Obnevio.Workflow.ComponentModel;

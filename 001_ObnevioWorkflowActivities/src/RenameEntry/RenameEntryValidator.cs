@@ -1,6 +1,5 @@
 namespace Obnevio.Workflow.Activities.RenameEntry
 {
-	using Obnevio.ComponentModel.Design;
 	using Obnevio.Workflow;
 	using Obnevio.Workflow.ComponentModel;
 

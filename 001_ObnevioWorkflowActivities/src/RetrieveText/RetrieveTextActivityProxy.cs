@@ -8,7 +8,6 @@ namespace Obnevio.Workflow.Activities.RetrieveText
     using System.Xml;
 
     using Obnevio.ComponentModel;
-    using Obnevio.ComponentModel.Design;
     using Obnevio.UI.EditPanel;
     using Obnevio.Workflow;
     using Obnevio.Workflow.Activities.MovePage.UI;

@@ -1,6 +1,5 @@
 using Obnevio.Collections;
 using Obnevio.ComponentModel;
-using Obnevio.ComponentModel.Design;
 using Obnevio.Serialization;
 using Obnevio.Workflow;
 using Obnevio.Workflow.Activities;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Microsoft.Exchange.WebServices.Data;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.ComponentModel;
-using Obnevio.ComponentModel.Serialization;
 using Obnevio.Workflow.ComponentModel.Objects;
 using Obnevio.Workflow.Runtime;
 
