@@ -5,16 +5,8 @@ using Xunit;
 
 namespace Obnevio.Workflow.Tests.Configuration
 {
-    // Mono's System.Configuration, loaded while other tests load Npgsql, can crash the runtime:
-    // these tests run alone.
-    [CollectionDefinition("Configuration", DisableParallelization = true)]
-    public class ConfigurationCollection
-    {
-    }
-
     // The server starts the subsystems its configuration names and gives the task subsystem the
     // runtimes and executors of the section a subsystem's parameter names.
-    [Collection("Configuration")]
     public class SubsystemConfigurationTests
     {
         private const string Config =
