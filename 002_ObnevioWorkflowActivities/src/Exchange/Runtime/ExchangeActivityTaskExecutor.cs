@@ -581,7 +581,7 @@ namespace Obnevio.Workflow.Activities.Exchange.Runtime
         private void DeleteExchangeItem(DeleteExchangeItemTaskOptions options, ExchangeService service, TaskResult result)
         {
             Microsoft.Exchange.WebServices.Data.Item item = Microsoft.Exchange.WebServices.Data.Item.Bind(service, new Microsoft.Exchange.WebServices.Data.ItemId(options.ExchangeItemReference.ExchangeItemId));
-            item.Delete(options.ProxyOptions.AdvancedOptions.DeleteMethod);
+            item.Delete((DeleteMode)options.ProxyOptions.AdvancedOptions.DeleteMethod);
         }
 
         private string CreateExchangeContactItem(CreateExchangeItemOptions options, ExchangeService service, string itemId, TaskResult result)
@@ -863,11 +863,11 @@ namespace Obnevio.Workflow.Activities.Exchange.Runtime
 
                 if (targetFolderId != null)
                 {
-                    newAppointment.Save(targetFolderId, sendInvitationMode);
+                    newAppointment.Save(targetFolderId, (SendInvitationsMode)sendInvitationMode);
                 }
                 else
                 {
-                    newAppointment.Save(sendInvitationMode);
+                    newAppointment.Save((SendInvitationsMode)sendInvitationMode);
                 }
             }
             else
@@ -881,7 +881,7 @@ namespace Obnevio.Workflow.Activities.Exchange.Runtime
                 else
                 {
                     var sendInvitationModeForUpdate = item.GetFieldValueAsEnum<ExchangeAppointmentSendInvitationsModeForUpdate>(ExchangeItemField.SendInvitationsModeUpdate, true);
-                    newAppointment.Update(ConflictResolutionMode.AutoResolve, sendInvitationModeForUpdate);
+                    newAppointment.Update(ConflictResolutionMode.AutoResolve, (SendInvitationsOrCancellationsMode)sendInvitationModeForUpdate);
                 }
             }
 
@@ -950,7 +950,7 @@ namespace Obnevio.Workflow.Activities.Exchange.Runtime
 
             if (item.HasField(ExchangeItemField.Status))
             {
-                newTask.Status = item.GetFieldValueAsEnum<ExchangeTaskStatus>(ExchangeItemField.Status, true);
+                newTask.Status = (TaskStatus)item.GetFieldValueAsEnum<ExchangeTaskStatus>(ExchangeItemField.Status, true);
             }
 
             if (item.HasField(ExchangeItemField.PercentComplete))
@@ -1036,7 +1036,7 @@ namespace Obnevio.Workflow.Activities.Exchange.Runtime
 
             if (itemOptions.HasField(ExchangeItemField.Sensitivity))
             {
-                newItem.Sensitivity = itemOptions.GetFieldValueAsEnum<ExchangeItemSensitivity>(ExchangeItemField.Sensitivity, true);
+                newItem.Sensitivity = (Sensitivity)itemOptions.GetFieldValueAsEnum<ExchangeItemSensitivity>(ExchangeItemField.Sensitivity, true);
             }
 
             if (itemOptions.HasField(ExchangeItemField.InReplyTo))
@@ -1046,7 +1046,7 @@ namespace Obnevio.Workflow.Activities.Exchange.Runtime
 
             if (itemOptions.HasField(ExchangeItemField.Importance))
             {
-                newItem.Importance = itemOptions.GetFieldValueAsEnum<ExchangeItemImportance>(ExchangeItemField.Importance, true);
+                newItem.Importance = (Importance)itemOptions.GetFieldValueAsEnum<ExchangeItemImportance>(ExchangeItemField.Importance, true);
             }
 
             if (itemOptions.HasField(ExchangeItemField.BodyText))
@@ -1095,9 +1095,9 @@ namespace Obnevio.Workflow.Activities.Exchange.Runtime
             FolderId targetFolder = null;
             ExchangeItem item = options.ExchangeItem;
 
-            // With the Access method, the item is stored in the assigned mailbox's well-known
+            // With the SaveToFolder method, the item is stored in the assigned mailbox's well-known
             // folder; Folder.Bind fails here if that mailbox's folder cannot be reached.
-            if (item.HasField(ExchangeItemField.AssignTo) && options.AdvancedOptions.AssignToMethod == AssignMethod.Access)
+            if (item.HasField(ExchangeItemField.AssignTo) && options.AdvancedOptions.AssignToMethod == AssignMethod.SaveToFolder)
             {
                 Folder folder = Folder.Bind(service, new FolderId(baseFolder, new Mailbox(item.GetFieldValueOrNull(ExchangeItemField.AssignTo))));
                 targetFolder = folder.Id;
