@@ -162,7 +162,7 @@ namespace Obnevio.Workflow.Activities.PDF.Field
             // that order must match the placeholders in that resource string.
             switch(this.ErrorType)
             {
-                case PDFFieldResult.InvalidValue:
+                case PDFFieldResult.InvalidListValue:
                     return string.Format(Workflow.Resources.PDFFieldActivity_InvalidValueFormat, this.Value, this.Caption);
                 case PDFFieldResult.InvalidRegEx:
                     return string.Format(Workflow.Resources.PDFFieldActivity_InvalidRegExFormat, this.GroupName, this.Value);
