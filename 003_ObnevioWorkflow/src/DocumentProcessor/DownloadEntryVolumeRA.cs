@@ -11,9 +11,6 @@ using Obnevio.Connection.Lfso;
 using Obnevio.RepositoryAccess;
 using Obnevio.DocumentServices;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.LibraryApi;
-using Obnevio.Workflow.ServerProcess;
-using Obnevio.Workflow.Security;
 using Obnevio.Workflow.ComponentModel.IO;
 using Obnevio.Workflow.Activities.DownloadEntry;
 using Obnevio.Workflow.Zip;
@@ -167,7 +164,7 @@ namespace Obnevio.Workflow.DocumentProcessor
                         // One volume writer serves the whole export. The export methods add files
                         // through this field, so it must be created before either export path
                         // runs.
-                        volumeWriter = WFVolume.CreateWriter(options.VolumeFile, this.destinationDirectory, WFVolumePathType.Full);
+                        volumeWriter = WFVolume.CreateWriter(options.VolumeFile, this.destinationDirectory, WFVolumePathType.Windows);
 
                         //Retrieve root folder information
                         TraceMessage("Retrieving entry with id = {0}.", this.entryInfo.Id);
@@ -624,7 +621,7 @@ namespace Obnevio.Workflow.DocumentProcessor
                             lrs.CopyTo(outStream);
                         }
 
-                        volumeWriter.AddFile(cache, destFilePath, WFVolumePathType.Full, relativePath, name, fileExt);
+                        volumeWriter.AddFile(cache, destFilePath, WFVolumePathType.Windows, relativePath, name, fileExt);
                     }
                 }
             }
@@ -675,7 +672,7 @@ namespace Obnevio.Workflow.DocumentProcessor
                             docExporter.ExportPages(document, allTxtPages, fileStream);
                         }
 
-                        volumeWriter.AddFile(documentCache, destFilePath, WFVolumePathType.Full, relativePath, name, TxtExtension);
+                        volumeWriter.AddFile(documentCache, destFilePath, WFVolumePathType.Windows, relativePath, name, TxtExtension);
                     }
                     catch (System.Runtime.InteropServices.COMException ex)
                     {
@@ -789,7 +786,7 @@ namespace Obnevio.Workflow.DocumentProcessor
                         }
                     }
 
-                    volumeWriter.AddFile(documentCache, destFilePath, WFVolumePathType.Full, relativePath, name, extension);
+                    volumeWriter.AddFile(documentCache, destFilePath, WFVolumePathType.Windows, relativePath, name, extension);
                     return true;
                 }
             }
@@ -867,7 +864,7 @@ namespace Obnevio.Workflow.DocumentProcessor
                         docExporter.ExportPages(document, allImagePages, fileStream);
                     }
 
-                    volumeWriter.AddFile(documentCache, destFilePath, WFVolumePathType.Full, relativePath, name, extension);
+                    volumeWriter.AddFile(documentCache, destFilePath, WFVolumePathType.Windows, relativePath, name, extension);
                     return true;
                     
                 }
@@ -926,7 +923,7 @@ namespace Obnevio.Workflow.DocumentProcessor
                                 docExporter.ExportPage(document, i, fileStream);
                             }
 
-                            volumeWriter.AddFile(documentCache, destFilePath, WFVolumePathType.Full, relativePath, newEntryName, extension);
+                            volumeWriter.AddFile(documentCache, destFilePath, WFVolumePathType.Windows, relativePath, newEntryName, extension);
                             imageExists = true;
                         }
                     }
@@ -1245,7 +1242,7 @@ namespace Obnevio.Workflow.DocumentProcessor
             cache.Clear(filesToKeep);
 
             // create wfvolume file wrapper for zip file
-            volumeWriter.AddFile(cache, zipPath, WFVolumePathType.Full, path, name, ".zip");
+            volumeWriter.AddFile(cache, zipPath, WFVolumePathType.Windows, path, name, ".zip");
 
         }
 

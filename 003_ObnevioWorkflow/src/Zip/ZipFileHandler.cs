@@ -49,7 +49,7 @@ namespace Obnevio.Workflow.Zip
                 string fileNameToRemoveExtension = System.IO.Path.GetFileNameWithoutExtension(zipOptions.ZipFileName); // will remove ".zip", if present
                 string fullZipFileName = System.IO.Path.Combine(fullDirectory, zipOptions.ZipFileName);
 
-                using (WFVolumeWriter writer = WFVolume.CreateWriter(fileNameToRemoveExtension, zipOptions.OutputPath))
+                using (WFVolumeWriter writer = WFVolume.CreateWriter(fileNameToRemoveExtension, zipOptions.OutputPath, WFVolumePathType.Windows))
                 {
                     using (ZipFileBuilder builder = new ZipFileBuilder(fullZipFileName))
                     {
@@ -65,7 +65,7 @@ namespace Obnevio.Workflow.Zip
 
                     // The file is added after the builder is disposed, so the archive is complete
                     // and an empty one has already been deleted.
-                    writer.AddFile(null, fullZipFileName, WFVolumePathType.Attachment, string.Empty, fileNameToRemoveExtension, System.IO.Path.GetExtension(zipOptions.ZipFileName));
+                    writer.AddFile(null, fullZipFileName, WFVolumePathType.Windows, string.Empty, fileNameToRemoveExtension, System.IO.Path.GetExtension(zipOptions.ZipFileName));
                     
                 }
             }

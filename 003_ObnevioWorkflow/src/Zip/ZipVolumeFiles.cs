@@ -16,7 +16,7 @@ namespace Obnevio.Workflow.Zip
     public ZipVolumeFiles(string volumeFilePath)
     {
       // The reader is owned by this instance and released in Dispose.
-      this.reader = WFVolume.OpenReader(volumeFilePath, WFVolumePathType.RelativePath);
+      this.reader = WFVolume.OpenReader(volumeFilePath, WFVolumePathType.Windows);
     }
 
     /// <summary>
