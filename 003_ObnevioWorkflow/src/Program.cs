@@ -53,9 +53,7 @@ namespace Obnevio.Workflow
             {
                 try
                 {
-                    // Unlike the other log commands, the whole argument, with no prefix removed,
-                    // is used as the archive path.
-                    string archiveFullName = args[0];
+                    string archiveFullName = args[0].Substring(args[0].IndexOf(':') + 1);
                     WriteErrorLogToConsole(archiveFullName);
                 }
                 catch
@@ -236,17 +234,14 @@ namespace Obnevio.Workflow
         }
 
         /// <summary>
-        /// The entry is extracted under the archive's name with a .log extension, not the entry's
-        /// own name. An existing file is overwritten.
+        /// The entry is extracted under its own name. An existing file is overwritten.
         /// </summary>
         private static void Extract(string zipArchiveFullName, string zipEntryName, string destDirFullName)
         {
             using (ZipArchive errorLogArchive = ZipFile.OpenRead(zipArchiveFullName))
             {
                 ZipArchiveEntry entry = errorLogArchive.GetEntry(zipEntryName);
-                string name = System.IO.Path.GetFileName(zipArchiveFullName);
-                name = System.IO.Path.ChangeExtension(name, "log");
-                string destinationFileFullName = System.IO.Path.Combine(destDirFullName, name);
+                string destinationFileFullName = System.IO.Path.Combine(destDirFullName, entry.Name);
                 entry.ExtractToFile(destinationFileFullName, true);
             }
         }
