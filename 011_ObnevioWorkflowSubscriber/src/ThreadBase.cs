@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Management.Instrumentation;
 using System.Threading;
-using CommonWorkflowSR = Obnevio.Workflow.Subscriber.CommonSR;
+using CommonWorkflowSR = Obnevio.Workflow.CommonWorkflowSR;
 
 namespace Obnevio.Workflow.Subscriber
 {

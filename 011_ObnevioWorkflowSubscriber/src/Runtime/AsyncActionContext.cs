@@ -1,5 +1,4 @@
 using System;
-using Obnevio.Threading;
 using System.Threading;
 using System.Security;
 

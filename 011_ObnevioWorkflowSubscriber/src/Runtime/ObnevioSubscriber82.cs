@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
-using CommonWorkflowSR = Obnevio.Workflow.Subscriber.CommonSR;
+using CommonWorkflowSR = Obnevio.Workflow.CommonWorkflowSR;
 
 namespace Obnevio.Workflow.Subscriber.Runtime
 {

@@ -5,7 +5,7 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Xml;
-using CommonWorkflowSR = Obnevio.Workflow.Subscriber.CommonSR;
+using CommonWorkflowSR = Obnevio.Workflow.CommonWorkflowSR;
 using System.Linq;
 
 namespace Obnevio.Workflow.Subscriber.Runtime.Evaluators
