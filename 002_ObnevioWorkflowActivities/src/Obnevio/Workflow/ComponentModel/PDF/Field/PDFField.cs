@@ -1,5 +1,4 @@
 using Obnevio.Workflow.ComponentModel.PDF.Subject;
-using Obnevio.Workflow.ComponentModel.PDF.Provider;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -128,7 +127,7 @@ namespace Obnevio.Workflow.ComponentModel.PDF.Field
          //get the caption text
          PdfDictionary dict = item.GetValue( 0 );
          // Only the first widget's dictionary is read for the tooltip.
-         PdfObject pdfObj = dict.Get( PdfName.TU );
+         PdfObject pdfObj = dict.Get( PdfName.Tu );
 
          // Matches the first run of word characters, hyphens and whitespace. For "Name: First",
          // the caption becomes "Name".
