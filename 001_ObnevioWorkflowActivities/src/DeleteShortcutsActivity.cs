@@ -3,7 +3,6 @@ using System.Workflow.ComponentModel;
 using System.ServiceModel;
 using Obnevio.Connection;
 using Obnevio.Connection.Lfso;
-using Obnevio.Workflow.Activity;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ServerObjects;
 

@@ -3,7 +3,6 @@ using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow;
 using Obnevio.Workflow.Activities.DownloadEntry.Runtime;
 using Obnevio.Workflow.ComponentModel.IO;
-using Obnevio.Workflow.Activity.Base;
 using Obnevio.Connection;
 using System.Collections.Generic;
 

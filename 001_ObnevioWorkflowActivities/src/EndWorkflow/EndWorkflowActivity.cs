@@ -6,7 +6,6 @@ using System.Workflow.ComponentModel.Design;
 using System.Workflow.ComponentModel.Compiler;
 using System.Workflow.Runtime;
 using System.Xml.Serialization;
-using Obnevio.Workflow.Activity;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Runtime;
 

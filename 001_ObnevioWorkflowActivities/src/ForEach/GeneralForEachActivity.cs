@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Workflow.Activities;
 using System.Workflow.ComponentModel;
 using Obnevio.Serialization;
-using Obnevio.Workflow.Activity;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Common;
 using System.Workflow.Runtime;

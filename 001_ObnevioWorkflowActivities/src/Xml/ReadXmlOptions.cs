@@ -5,7 +5,6 @@ using System.Workflow.ComponentModel.Serialization;
 using System.Xml;
 
 using Obnevio.ComponentModel;
-using Obnevio.Workflow.Activity;
 
 namespace Obnevio.Workflow.Activities.Xml
 {

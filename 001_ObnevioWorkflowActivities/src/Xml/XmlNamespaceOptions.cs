@@ -1,4 +1,3 @@
-using Obnevio.Workflow.Activity;
 using System;
 using System.Linq;
 using System.Text;

@@ -2,7 +2,6 @@ using System;
 using System.Xml;
 
 using Obnevio.ComponentModel;
-using Obnevio.Workflow.Activity;
 using Obnevio.Workflow.Activities.PatternMatching;
 
 namespace Obnevio.Workflow.Activities.Xml

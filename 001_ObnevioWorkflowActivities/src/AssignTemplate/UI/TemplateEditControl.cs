@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using Obnevio.UI.EditPanel;
-using Obnevio.Workflow.Activity;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Connection;
 using Obnevio.Connection.Lfso;

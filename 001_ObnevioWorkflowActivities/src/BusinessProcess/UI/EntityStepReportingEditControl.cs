@@ -2,7 +2,6 @@ using Obnevio.Workflow.UI;
 using System;
 using System.Windows.Forms;
 using System.Workflow.ComponentModel;
-using Obnevio.Workflow.Activity;
 using System.Resources;
 using System.ComponentModel;
 

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Windows.Forms;
 using Obnevio.Workflow.UI;
-using Obnevio.Workflow.Activity;
 using System.Resources;
 using Obnevio.Collections;
 using System.ComponentModel;

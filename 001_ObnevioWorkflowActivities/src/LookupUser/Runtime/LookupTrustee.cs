@@ -4,7 +4,6 @@ using System.Workflow.ComponentModel.Compiler;
 using System.Workflow.ComponentModel.Serialization;
 using System.Workflow.Activities;
 using System.Workflow.Activities.Rules;
-using Obnevio.Workflow.Activity.Base;
 using System.Workflow.ComponentModel.Design;
 using System.ComponentModel.Design;
 using System.Xml;

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing.Design;
 using Obnevio.Workflow.UI;
-using Obnevio.Workflow.Activity;
 
 namespace Obnevio.Workflow
 {

@@ -6,7 +6,6 @@ using Newtonsoft.Json.Linq;
 using System.Globalization;
 using System.Collections.Generic;
 using System.Workflow.ComponentModel;
-using Obnevio.Workflow.Activity.Base;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.IO;
 using Obnevio.Workflow;

@@ -1,6 +1,5 @@
 namespace Obnevio.Workflow.Activities.Web.Runtime
 {
-  using Obnevio.Workflow.Activity;
   using System;
   using System.Runtime.Serialization;
 

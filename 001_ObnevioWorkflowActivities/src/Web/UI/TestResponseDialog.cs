@@ -8,7 +8,6 @@ using System.Text.RegularExpressions;
 using System.Collections.Generic;
 using Obnevio.UI;
 using Obnevio.Workflow;
-using Obnevio.Workflow.Activity;
 using Obnevio.Workflow.Activities.Web.Runtime;
 using Obnevio.Workflow.ComponentModel;
 

@@ -3,7 +3,6 @@ using Obnevio.Workflow.UI;
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
-using Obnevio.Workflow.Activity;
 
 namespace Obnevio.Workflow.Activities.WebUrl.UI
 {

@@ -172,7 +172,7 @@ namespace Obnevio.Workflow.Designer.UI {
                 this.ImageList["WorkflowItem"] = icon.ToBitmap();
             }
 
-            using (Icon icon = new Icon(Obnevio.Workflow.Activity.Base.CommonWorkflowIcons.BusinessProcessIcon, 16, 16)) {
+            using (Icon icon = new Icon(Obnevio.Workflow.CommonWorkflowIcons.BusinessProcessIcon, 16, 16)) {
                 this.ImageList["BusinessProcessItem"] = icon.ToBitmap();
             }
 

@@ -9,7 +9,6 @@ using Obnevio.Project;
 using Obnevio.Workflow.Designer.UI;
 using Obnevio.Workflow.Designer.Wfi;
 using Obnevio.Workflow.Lfso;
-using Obnevio.Workflow.Activity.Base;
 using Obnevio.Workflow.Common;
 using Obnevio.Workflow.BusinessProcess;
 using Obnevio.Workflow.BusinessProcess.UI;
