@@ -10,7 +10,7 @@ namespace Obnevio.Workflow
     /// the uploads they wait for) and fetches downloads, and tells its application of errors and
     /// completions.
     /// </summary>
-    public class WorkflowConnection : IDisposable
+    public partial class WorkflowConnection : IDisposable
     {
         private ChannelFactory<IManageWorkflow> managementFactory;
         private ChannelFactory<IWorkflowServerApi> apiFactory;

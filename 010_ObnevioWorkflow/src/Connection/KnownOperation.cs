@@ -92,5 +92,6 @@ namespace Obnevio.Workflow.Connection
         [EnumMember] MigrateWfx,
         [EnumMember] GenerateToolbox,
         [EnumMember] WorkflowReportOperation,
+        [EnumMember] RegisterProfile,
     }
 }

@@ -63,5 +63,8 @@ namespace Obnevio.Workflow.Connection
         [EnumMember] AuditConfiguration,
         [EnumMember] LogFile,
         [EnumMember] WorkflowParameters,
+        [EnumMember] SubscriberRules,
+        [EnumMember] PublishingStats,
+        [EnumMember] ServerOption,
     }
 }

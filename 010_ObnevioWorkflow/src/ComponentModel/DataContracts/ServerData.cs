@@ -69,6 +69,12 @@ namespace Obnevio.Workflow.ComponentModel.DataContracts
         [DataMember] public string WorkflowName { get; set; }
         [DataMember] public bool IsActive { get; set; }
         [DataMember] public string ConditionXml { get; set; }
+        /// <summary>The events the rule reacts to.</summary>
+        [DataMember] public CreationTriggers CreationTrigger { get; set; }
+        [DataMember] public bool TriggerOnEntry { get; set; }
+        [DataMember] public bool TriggerOnSourceFolder { get; set; }
+        [DataMember] public bool TriggerOnDestinationFolder { get; set; }
+        [DataMember] public bool TriggerOnCopiedEntrySource { get; set; }
     }
 
     /// <summary>
