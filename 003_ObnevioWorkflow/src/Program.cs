@@ -162,6 +162,12 @@ namespace Obnevio.Workflow
                 try
                 {
                     processExecutor.Execute(optionBinaryFile);
+                    // The exporter swallows a repository error on its retry list and only sets
+                    // ShouldRetry, so a normal return can ask for a retry too.
+                    if (processExecutor.ShouldRetry)
+                    {
+                        Environment.ExitCode = -2;
+                    }
                 }
                 catch (Exception e)
                 {
