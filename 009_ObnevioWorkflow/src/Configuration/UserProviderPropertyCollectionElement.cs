@@ -12,8 +12,8 @@ namespace Obnevio.Workflow.Configuration
     /// properties.
     /// </summary>
     [System.Serializable]
-    [ComponentModel.PrimitiveSerializable]
-    [ComponentModel.MemberwiseSerializable]
+    [Obnevio.ComponentModel.PrimitiveSerializable]
+    [Obnevio.ComponentModel.MemberwiseSerializable]
     public sealed class UserProviderPropertyCollectionElement : ElementCollection<UserProviderPropertyElement>, ILfSerializable
     {
         /// <summary>

@@ -9,5 +9,6 @@ namespace Obnevio.Workflow.ComponentModel.IO
         /// The error code for an unexpected exception occurred that doesn't fall into the expected category of errors.
         /// </summary>
         Unknown = 0,
+        Error,
     }
 }

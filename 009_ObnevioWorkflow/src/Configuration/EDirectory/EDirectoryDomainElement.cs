@@ -11,8 +11,8 @@ namespace Obnevio.Workflow.Configuration.EDirectory
     /// network login, search filter and property mapping.
     /// </summary>
     [System.Serializable]
-    [ComponentModel.PrimitiveSerializable]
-    [ComponentModel.MemberwiseSerializable]
+    [Obnevio.ComponentModel.PrimitiveSerializable]
+    [Obnevio.ComponentModel.MemberwiseSerializable]
     public sealed class EDirectoryDomainElement : ConfigurationElement, IObjectWithKey
     {
         private ConfigurationPropertyCollection properties;

@@ -8,8 +8,8 @@ namespace Obnevio.Workflow.Configuration.EDirectory
     /// Holds the LDAP search filter string for a domain.
     /// </summary>
     [System.Serializable]
-    [ComponentModel.PrimitiveSerializable]
-    [ComponentModel.MemberwiseSerializable]
+    [Obnevio.ComponentModel.PrimitiveSerializable]
+    [Obnevio.ComponentModel.MemberwiseSerializable]
     public sealed class EDirectoryFilterElement : ConfigurationElement
     {
         private ConfigurationProperty value;

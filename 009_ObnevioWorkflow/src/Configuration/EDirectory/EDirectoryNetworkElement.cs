@@ -12,8 +12,8 @@ namespace Obnevio.Workflow.Configuration.EDirectory
     /// types.
     /// </summary>
     [System.Serializable]
-    [ComponentModel.PrimitiveSerializable]
-    [ComponentModel.MemberwiseSerializable]
+    [Obnevio.ComponentModel.PrimitiveSerializable]
+    [Obnevio.ComponentModel.MemberwiseSerializable]
     public sealed class EDirectoryNetworkElement : ConfigurationElement
     {
         private ConfigurationPropertyCollection properties;

@@ -12,8 +12,8 @@ namespace Obnevio.Workflow.Configuration.ObnevioDirectory
     /// network login and the user property mapping.
     /// </summary>
     [System.Serializable]
-    [ComponentModel.PrimitiveSerializable]
-    [ComponentModel.MemberwiseSerializable]
+    [Obnevio.ComponentModel.PrimitiveSerializable]
+    [Obnevio.ComponentModel.MemberwiseSerializable]
     public sealed class ObnevioDirectoryDomainElement : ConfigurationElement, IObjectWithKey, ILfSerializable
     {
         /// <summary>

@@ -10,8 +10,8 @@ namespace Obnevio.Workflow.Configuration.ObnevioDirectory
     /// protection and session mode.
     /// </summary>
     [System.Serializable]
-    [ComponentModel.PrimitiveSerializable]
-    [ComponentModel.MemberwiseSerializable]
+    [Obnevio.ComponentModel.PrimitiveSerializable]
+    [Obnevio.ComponentModel.MemberwiseSerializable]
     public sealed class ObnevioDirectoryNetworkElement : ConfigurationElement, ILfSerializable
     {
         /// <summary>
