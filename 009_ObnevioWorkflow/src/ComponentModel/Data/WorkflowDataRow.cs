@@ -9,7 +9,7 @@ namespace Obnevio.Workflow.ComponentModel.Data;
 /// Represents a row of data in a <see cref="WorkflowDataTable"/>, similar to a <see cref="DataRow"/>.
 /// </summary>
 [Serializable]
-public class WorkflowDataRow : Dictionary<string, object>
+public partial class WorkflowDataRow : Dictionary<string, object>
 {
     /// <summary>
     /// The xml element name for this object.
