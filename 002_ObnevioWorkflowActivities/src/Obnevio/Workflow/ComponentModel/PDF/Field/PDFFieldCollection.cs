@@ -5,7 +5,6 @@ using System.IO;
 using System.Collections;
 
 using Obnevio.Workflow.ComponentModel.PDF.Subject;
-using Obnevio.Workflow.ComponentModel.PDF.Provider;
 using iTextSharp.text.pdf;
 
 namespace Obnevio.Workflow.ComponentModel.PDF.Field
@@ -63,7 +62,7 @@ namespace Obnevio.Workflow.ComponentModel.PDF.Field
                PdfReader pdfReader = new PdfReader( pdfFile, password );
                AcroFields form = pdfReader.AcroFields;
 
-               foreach ( DictionaryEntry entry in form.Fields )
+               foreach ( var entry in form.Fields )
                   {
                   string name = (string)entry.Key;
 
