@@ -1,0 +1,179 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using System.Xml;
+using Obnevio.Serialization;
+
+namespace Obnevio.Workflow.ComponentModel
+{
+    /// <summary>
+    /// A workflow open in the designer: its root activity, whether it changed since it was
+    /// loaded or saved, and the notifications of its activities' changes to the objects that
+    /// subscribe (token service, views).
+    /// </summary>
+    public class SequentialWorkflowCanvas : IWorkflow
+    {
+        private readonly List<IWorkflowNotifyTarget> targets = new List<IWorkflowNotifyTarget>();
+        private readonly ICompositeActivityProxyEx root;
+
+        public SequentialWorkflowCanvas(ICompositeActivityProxyEx root)
+        {
+            if (root == null)
+                throw new ArgumentNullException(nameof(root));
+            this.root = root;
+            root.Initialize(this);
+        }
+
+        public event EventHandler<PropertyChangedEventArgs> ActivityPropertyChanged;
+
+        public event EventHandler<ChangedEventArgs<string>> ActivityDisplayNameChanged;
+
+        public ICompositeActivityProxyEx RootActivity
+        {
+            get { return this.root; }
+        }
+
+        public string Name
+        {
+            get { return this.root.DisplayName; }
+        }
+
+        public string WorkflowName
+        {
+            get { return this.root.DisplayName; }
+            set { this.root.DisplayName = value; }
+        }
+
+        public bool Modified { get; set; }
+
+        public void SubscribeToNotifications(IWorkflowNotifyTarget target)
+        {
+            if (!this.targets.Contains(target))
+                this.targets.Add(target);
+        }
+
+        public void UnsubscribeFromNotifications(IWorkflowNotifyTarget target)
+        {
+            this.targets.Remove(target);
+        }
+
+        public void NotifyActivityUpdated(IActivityProxyEx activity, string reason)
+        {
+            foreach (IWorkflowNotifyTarget target in this.targets.ToArray())
+                target.OnActivityUpdated(this, activity, reason);
+        }
+
+        public void NotifyPropertyChanged(IActivityProxyEx activity, PropertyChangedEventArgs e)
+        {
+            this.ActivityPropertyChanged?.Invoke(activity, e);
+        }
+
+        public void NotifyDisplayNameChanged(IActivityProxyEx activity, ChangedEventArgs<string> e)
+        {
+            this.ActivityDisplayNameChanged?.Invoke(activity, e);
+        }
+
+        public IList<IActivityProxyEx> GetAllActivities()
+        {
+            return new List<IActivityProxyEx>(ActivityProxyEx.GetDescendants(this.root, true));
+        }
+    }
+
+    /// <summary>
+    /// Reads and writes workflow files (.wfx): the file holds the root activity's element, named
+    /// after its class, with the activities inside it.
+    /// </summary>
+    public sealed class WorkflowSerializer
+    {
+        private static readonly WorkflowSerializer instance = new WorkflowSerializer();
+
+        private WorkflowSerializer()
+        {
+        }
+
+        public static WorkflowSerializer Instance
+        {
+            get { return instance; }
+        }
+
+        /// <summary>
+        /// The workflow whose root the reader stands on (or before). A root element that names no
+        /// known workflow activity is recorded as a fatal error on an LfXmlTextReader (null is
+        /// returned) and thrown on any other reader.
+        /// </summary>
+        public IWorkflow ReadWorkflowFromXml(XmlReader reader)
+        {
+            reader.MoveToContent();
+            Type type = FindRootType(reader.LocalName);
+            if (type == null)
+            {
+                Exception error = new XmlException(string.Format("The workflow file's root {0} is not a known workflow activity.", reader.LocalName));
+                LfXmlTextReader lfReader = reader as LfXmlTextReader;
+                if (lfReader == null)
+                    throw error;
+                lfReader.Errors.Add(new SerializationError(error, true, lfReader.LineNumber, lfReader.LinePosition));
+                return null;
+            }
+            ActivityProxyEx root = (ActivityProxyEx)Activator.CreateInstance(type, true);
+            IXmlFileInformation information = reader as IXmlFileInformation;
+            root.ReadXml(reader, information != null ? information.Version : null, null);
+            return new SequentialWorkflowCanvas((ICompositeActivityProxyEx)root);
+        }
+
+        public IWorkflow LoadWorkflow(string fileName)
+        {
+            using (LfXmlTextReader reader = new LfXmlTextReader(fileName))
+            {
+                reader.WhitespaceHandling = WhitespaceHandling.None;
+                IWorkflow workflow = this.ReadWorkflowFromXml(reader);
+                StringBuilder report = new StringBuilder();
+                bool fatal = false;
+                foreach (SerializationError error in reader.Errors)
+                {
+                    error.GenerateErrorReport(report);
+                    fatal |= error.IsFatal ?? false;
+                }
+                if (fatal || workflow == null)
+                    throw new InvalidDataException(report.ToString());
+                return workflow;
+            }
+        }
+
+        /// <summary>Writes the workflow; recordEdit adds this machine and user to the root's version history first.</summary>
+        public void SaveWorkflow(IWorkflow workflow, XmlWriter writer, bool recordEdit)
+        {
+            ISupportCanvasMetadata metadata = workflow.RootActivity as ISupportCanvasMetadata;
+            if (recordEdit && metadata != null)
+                metadata.MetadataStore.VersionHistory.AddEdit();
+            ((ActivityProxyEx)workflow.RootActivity).WriteXml(writer, null);
+        }
+
+        public void SaveWorkflow(IWorkflow workflow, string fileName, bool recordEdit)
+        {
+            using (XmlWriter writer = XmlWriter.Create(fileName, new XmlWriterSettings { Indent = true }))
+            {
+                this.SaveWorkflow(workflow, writer, recordEdit);
+            }
+            workflow.Modified = false;
+        }
+
+        private static Type FindRootType(string name)
+        {
+            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type[] types;
+                try { types = assembly.GetTypes(); }
+                catch (ReflectionTypeLoadException e) { types = e.Types; }
+                foreach (Type type in types)
+                {
+                    if (type != null && type.Name == name && !type.IsAbstract
+                        && typeof(ActivityProxyEx).IsAssignableFrom(type) && typeof(ICompositeActivityProxyEx).IsAssignableFrom(type))
+                        return type;
+                }
+            }
+            return null;
+        }
+    }
+}

@@ -1,0 +1,62 @@
+using System.IO;
+using System.Xml;
+using Obnevio.Workflow.ComponentModel;
+using Xunit;
+
+namespace Obnevio.Workflow.Tests.Designer
+{
+    // A workflow file (.wfx) written by the designer and read back by the designer and the server.
+    public class WorkflowFileTests
+    {
+        [Fact]
+        public void AWorkflowSavedAndReopenedKeepsItsActivitiesAndMetadata()
+        {
+            var root = new SequentialWorkflowActivityProxy { DisplayName = "Order approval" };
+            root.Description.Text = "Routes orders";
+            var workflow = new SequentialWorkflowCanvas(root);
+            var step = new CompositeActivityProxyEx { DisplayName = "Review" };
+            root.AddChild(step);
+            root.MetadataStore.SetMetadataItem(CanvasMetadataItem.WorkflowId, 42);
+            Assert.True(workflow.Modified);
+
+            string file = Path.GetTempFileName();
+            try
+            {
+                WorkflowSerializer.Instance.SaveWorkflow(workflow, file, true);
+                Assert.False(workflow.Modified);
+
+                // The server takes name and description from the file without loading it.
+                using (XmlReader reader = XmlReader.Create(file))
+                {
+                    Assert.True(reader.ReadToFollowing("SequentialWorkflowActivityProxy"));
+                    Assert.True(reader.ReadToDescendant("Name"));
+                    Assert.Equal("Order approval", reader.ReadString());
+                    Assert.True(reader.ReadToFollowing("Description"));
+                    Assert.Equal("Routes orders", reader.ReadString());
+                }
+
+                IWorkflow reopened = WorkflowSerializer.Instance.LoadWorkflow(file);
+                var reopenedRoot = (SequentialWorkflowActivityProxy)reopened.RootActivity;
+                Assert.Equal("Order approval", reopened.WorkflowName);
+                Assert.Equal("Review", Assert.Single(reopenedRoot.Children).DisplayName);
+                Assert.Same(reopened, reopenedRoot.Children[0].Workflow);
+                Assert.Equal(42, reopenedRoot.MetadataStore.GetMetadataItem(CanvasMetadataItem.WorkflowId, 0));
+                Assert.Equal(System.Environment.MachineName, reopenedRoot.MetadataStore.VersionHistory.CurrentVersion.EditorMachine);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void AFileWhoseRootIsNoWorkflowActivityIsAFatalError()
+        {
+            using (var reader = new Obnevio.Serialization.LfXmlTextReader(new StringReader("<Invoice/>")))
+            {
+                Assert.Null(WorkflowSerializer.Instance.ReadWorkflowFromXml(reader));
+                Assert.True(Assert.Single(reader.Errors).IsFatal);
+            }
+        }
+    }
+}
