@@ -14,7 +14,7 @@ namespace Obnevio.Workflow.Activities.WebUrl {
     /// </summary>
     [Serializable]
     [PrimitiveSerializable]
-    [DesignerSerializerAttribute(typeof(Obnevio.Workflow.Designer.ObnevioMarkupSerializer),
+    [DesignerSerializerAttribute(typeof(ObnevioMarkupSerializer),
                                  typeof(WorkflowMarkupSerializer))]
     public class WebUrlActivityOptions: ICloneable {
         private List<UrlOptions> urls = new List<UrlOptions>();
