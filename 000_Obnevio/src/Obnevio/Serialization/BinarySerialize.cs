@@ -20,7 +20,7 @@ namespace Obnevio.Serialization
         }
 
         /// <summary>Reads back what SerializeToCompressedMemoryStream wrote, from the stream's current position.</summary>
-        public static T DeserializeCompressedMemoryStream<T>(Stream stream)
+        public static T DeserializeCompressedMemoryStream<T>(this Stream stream)
         {
             using (DeflateStream deflate = new DeflateStream(stream, CompressionMode.Decompress, true))
             {
