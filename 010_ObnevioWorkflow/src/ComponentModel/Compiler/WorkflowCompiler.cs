@@ -1,0 +1,265 @@
+using System;
+using System.CodeDom.Compiler;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Workflow.ComponentModel;
+using System.Workflow.ComponentModel.Serialization;
+using System.Xml;
+using Microsoft.CSharp;
+
+namespace Obnevio.Workflow.ComponentModel.Compiler
+{
+    /// <summary>
+    /// Turns a designer source (.wfx) into the workflow assembly that the server stores and the
+    /// runtime loads: the design-time activities are read, published into the runtime activities
+    /// they stand for, and the runtime tree is kept as workflow markup in one class, named after the
+    /// workflow id, deriving from the root activity's type. The class's constructor rebuilds the tree
+    /// from the markup (WorkflowMarkup.Load), so the assembly's first type is the workflow type.
+    /// </summary>
+    public static class WorkflowCompiler
+    {
+        public static CompileResult Compile(CompilerCommandLine commandLine)
+        {
+            CompileResult result = new CompileResult();
+            try
+            {
+                if (!string.IsNullOrEmpty(commandLine.CultureInfo))
+                    Thread.CurrentThread.CurrentUICulture = CultureInfo.GetCultureInfo(commandLine.CultureInfo);
+                List<string> references = LoadReferences(commandLine.ReferenceFile);
+
+                ActivityProxyEx root;
+                using (XmlReader reader = XmlReader.Create(commandLine.WfxFile, new XmlReaderSettings { IgnoreComments = true, IgnoreWhitespace = true, CheckCharacters = false }))
+                {
+                    reader.MoveToContent();
+                    root = (ActivityProxyEx)Activator.CreateInstance(FindProxyType(reader.LocalName), true);
+                    root.ReadXml(reader, null, null);
+                }
+                result.Name = root.DisplayName;
+                result.Description = root.Description.Text;
+                result.WorkflowId = int.Parse(commandLine.WorkflowId, CultureInfo.InvariantCulture);
+
+                Activity workflow = new ProxyPublisher().Publish(root);
+                StringBuilder markup = new StringBuilder();
+                using (XmlWriter writer = XmlWriter.Create(markup, new XmlWriterSettings { OmitXmlDeclaration = true }))
+                {
+                    new WorkflowMarkupSerializer().Serialize(writer, workflow);
+                }
+                CompileAssembly(result, commandLine, workflow.GetType(), markup.ToString(), references);
+            }
+            catch (Exception exception)
+            {
+                result.Exceptions.Add(exception);
+            }
+            result.Success = result.Exceptions.Count == 0;
+            return result;
+        }
+
+        private static List<string> LoadReferences(string referenceFile)
+        {
+            List<string> references = new List<string>();
+            if (string.IsNullOrEmpty(referenceFile) || new FileInfo(referenceFile).Length == 0)
+                return references;
+            using (XmlReader reader = XmlReader.Create(referenceFile))
+            {
+                foreach (string path in AssemblyList.Load(reader).Assemblies)
+                {
+                    if (File.Exists(path))
+                        references.Add(Assembly.LoadFrom(path).Location);
+                }
+            }
+            return references;
+        }
+
+        /// <summary>The design-time activity class that the workflow file's root element names.</summary>
+        private static Type FindProxyType(string name)
+        {
+            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type[] types;
+                try { types = assembly.GetTypes(); }
+                catch (ReflectionTypeLoadException e) { types = e.Types; }
+                foreach (Type type in types)
+                {
+                    if (type != null && type.Name == name && typeof(ActivityProxyEx).IsAssignableFrom(type) && !type.IsAbstract)
+                        return type;
+                }
+            }
+            throw new InvalidOperationException(string.Format(CultureInfo.InvariantCulture, "The workflow file's root activity {0} is not a known activity.", name));
+        }
+
+        private static void CompileAssembly(CompileResult result, CompilerCommandLine commandLine, Type rootType, string markup, List<string> references)
+        {
+            string className = "Workflow" + result.WorkflowId.ToString("D10", CultureInfo.InvariantCulture);
+            string source = string.Format(CultureInfo.InvariantCulture,
+                "[assembly: System.Reflection.AssemblyVersion(\"{0}\")]\n" +
+                "public sealed class {1} : global::{2}\n{{\n" +
+                "    public {1}() {{ global::{3}.Load(this, @\"{4}\"); }}\n}}\n",
+                commandLine.Version, className, rootType.FullName, typeof(WorkflowMarkup).FullName, markup.Replace("\"", "\"\""));
+
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            CompilerParameters parameters = new CompilerParameters
+            {
+                OutputAssembly = Path.Combine(folder, result.WorkflowId.ToString("D10", CultureInfo.InvariantCulture) + ".dll"),
+                GenerateInMemory = false
+            };
+            parameters.ReferencedAssemblies.Add("System.dll");
+            foreach (Assembly assembly in new[] { typeof(Activity).Assembly, typeof(WorkflowMarkup).Assembly, rootType.Assembly })
+            {
+                if (!parameters.ReferencedAssemblies.Contains(assembly.Location))
+                    parameters.ReferencedAssemblies.Add(assembly.Location);
+            }
+            foreach (string reference in references)
+            {
+                if (!parameters.ReferencedAssemblies.Contains(reference))
+                    parameters.ReferencedAssemblies.Add(reference);
+            }
+
+            using (CSharpCodeProvider provider = new CSharpCodeProvider())
+            {
+                CompilerResults compiled = provider.CompileAssemblyFromSource(parameters, source);
+                foreach (CompilerError error in compiled.Errors)
+                {
+                    Exception exception = new InvalidOperationException(error.ToString());
+                    if (error.IsWarning)
+                        result.Warnings.Add(exception);
+                    else
+                        result.Exceptions.Add(exception);
+                }
+            }
+            result.OutputFile = parameters.OutputAssembly;
+        }
+    }
+
+    /// <summary>
+    /// What a compiled workflow's constructor calls: the workflow markup is read into the workflow
+    /// being made, which stands for the markup's root activity.
+    /// </summary>
+    public static class WorkflowMarkup
+    {
+        public static void Load(Activity workflow, string markup)
+        {
+            using (XmlReader reader = XmlReader.Create(new StringReader(markup)))
+            {
+                new IntoSerializer(workflow).Deserialize(reader);
+            }
+        }
+
+        private sealed class IntoSerializer : WorkflowMarkupSerializer
+        {
+            private Activity target;
+
+            public IntoSerializer(Activity target)
+            {
+                this.target = target;
+            }
+
+            protected override object CreateInstance(WorkflowMarkupSerializationManager serializationManager, Type type)
+            {
+                Activity workflow = this.target;
+                this.target = null;
+                return workflow != null && type.IsInstanceOfType(workflow) ? workflow : base.CreateInstance(serializationManager, type);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Publishes design-time activities into the runtime activities their classes name
+    /// ([ProxyFor]): the runtime tree is made first, one activity per enabled design-time activity,
+    /// named by its safe name; then each design-time activity publishes its values into its own.
+    /// </summary>
+    internal sealed class ProxyPublisher : IWorkflowProxyPublisher
+    {
+        private readonly Dictionary<IActivityProxyEx, Activity> activities = new Dictionary<IActivityProxyEx, Activity>();
+        private readonly Stack<object> context = new Stack<object>();
+
+        public Stack<object> Context
+        {
+            get { return this.context; }
+        }
+
+        public Activity Publish(IActivityProxyEx rootProxy)
+        {
+            Activity workflow = this.Create(rootProxy);
+            rootProxy.Publish(this);
+            return workflow;
+        }
+
+        private Activity Create(IActivityProxyEx proxy)
+        {
+            ProxyForAttribute proxyFor = (ProxyForAttribute)Attribute.GetCustomAttribute(proxy.GetType(), typeof(ProxyForAttribute), true);
+            if (proxyFor == null)
+                throw new InvalidOperationException(string.Format(CultureInfo.InvariantCulture, "The activity {0} ({1}) names no runtime activity.", proxy.DisplayName, proxy.GetType().Name));
+            Activity activity = (Activity)Activator.CreateInstance(proxyFor.ActivityType);
+            activity.Name = proxy.SafeName;
+            this.activities[proxy] = activity;
+            ICompositeActivityProxyEx composite = proxy as ICompositeActivityProxyEx;
+            if (composite != null)
+            {
+                foreach (IActivityProxyEx child in composite.Children)
+                {
+                    if (child.Enabled)
+                        ((CompositeActivity)activity).Activities.Add(this.Create(child));
+                }
+            }
+            return activity;
+        }
+
+        private Activity ActivityOf(IActivityProxyEx proxy)
+        {
+            Activity activity;
+            if (!this.activities.TryGetValue(proxy, out activity))
+                throw new InvalidOperationException(string.Format(CultureInfo.InvariantCulture, "The activity {0} is not part of the published workflow.", proxy.DisplayName));
+            return activity;
+        }
+
+        public void AssignToProperty(IActivityProxyEx proxy, string property, object value)
+        {
+            Activity activity = this.ActivityOf(proxy);
+            DependencyProperty dependencyProperty = DependencyProperty.FromName(property, activity.GetType());
+            if (dependencyProperty != null)
+                activity.SetValue(dependencyProperty, value);
+            else
+                activity.GetType().GetProperty(property).SetValue(activity, value);
+        }
+
+        public void SetDependencyProperty(IActivityProxyEx proxy, DependencyProperty property, object value)
+        {
+            this.ActivityOf(proxy).SetValue(property, value);
+        }
+
+        public void AddBinding(IActivityProxyEx proxy, string property, Type bindingType, string sourceActivity, string sourceProperty)
+        {
+            Activity activity = this.ActivityOf(proxy);
+            activity.SetBinding(DependencyProperty.FromName(property, activity.GetType()), new ActivityBind(sourceActivity, sourceProperty));
+        }
+
+        public void AddBinding(IActivityProxyEx proxy, string property, IActivityProxyEx source, string sourceProperty)
+        {
+            this.AddBinding(proxy, property, null, source.SafeName, sourceProperty);
+        }
+
+        /// <summary>
+        /// The runtime sets and resolves token values itself (the workflow's token manager), so a
+        /// published token needs nothing in the runtime tree.
+        /// </summary>
+        public void AddToken(string name, string activityName, Type tokenType, string bindingPath)
+        {
+        }
+
+        /// <summary>An activity of the workflow published under the name, found among those published.</summary>
+        public IActivityProxyEx GetDynamicActivity(IActivityProxyEx owner, string name, bool create)
+        {
+            foreach (IActivityProxyEx proxy in this.activities.Keys)
+            {
+                if (proxy.SafeName == name)
+                    return proxy;
+            }
+            return null;
+        }
+    }
+}
