@@ -8,11 +8,10 @@ using System.ComponentModel;
 using Microsoft.Exchange.WebServices.Data;
 using Obnevio.ComponentModel;
 using Obnevio.Workflow;
-using Obnevio.Workflow.Activity;
 using Obnevio.Workflow.Activities.Exchange.UI;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
-using Obnevio.Workflow.ComponentModel.ActivityBindingUtil;
+using static Obnevio.Workflow.ComponentModel.ActivityBindingUtil;
 using LFEXSH = Obnevio.Workflow.Resources;
 namespace Obnevio.Workflow.Activities.Exchange
 {
