@@ -612,5 +612,13 @@ namespace Obnevio
         /// after this line without editing it.
         /// </summary>
         LFCR_E_IDX_STATUS_USED_BY_3RD_PARTY_APPLICATION = 9919,
+        // Names the callers use for the codes above.
+        InvalidVolumeID = LFCR_E_VOL_NOT_FOUND,
+        EngineS_AccessDenied = LFCR_E_ACCESS_DENIED,
+        CR_E_ENTITY_ID_NOT_FOUND = LFCR_E_BPENTITY_NOT_FOUND,
+        RelatedCopyRecordNotFound = LFCR_E_BPENTITY_NOT_FOUND,
+        IDS_SIGERR_SIGNATURE_NOT_FOUND = LFCR_E_SIGNATURE_NOT_FOUND,
+        cErrorInvalidArgument = LFCR_E_INVALID_ID,
+        e_cr_only_skactivity = LFCR_E_INVALID_OPERATION,
     }
 } // end Namespace
