@@ -1,0 +1,80 @@
+namespace Obnevio.Workflow.ComponentModel.AttachedProperties
+{
+    /// <summary>
+    /// The attached property collections of a workflow's root: each one read by its name, or made
+    /// and put on the root when asked to create it.
+    /// </summary>
+    public static class AttachedPropertyUtils
+    {
+        public static WorkflowConnectionProfileCollection GetProfiles(this IAttachedPropertyContainer container, bool create = false)
+        {
+            return Get<WorkflowConnectionProfileCollection>(container, create);
+        }
+
+        public static WorkflowAttachmentFileCollection GetAttachments(this IAttachedPropertyContainer container, bool create = false)
+        {
+            return Get<WorkflowAttachmentFileCollection>(container, create);
+        }
+
+        public static WorkflowWebServiceCollection GetWebServices(this IAttachedPropertyContainer container, bool create = false)
+        {
+            return Get<WorkflowWebServiceCollection>(container, create);
+        }
+
+        public static WorkflowTrusteeDirectoryCollection GetTrusteeDirectories(this IAttachedPropertyContainer container, bool create = false)
+        {
+            return Get<WorkflowTrusteeDirectoryCollection>(container, create);
+        }
+
+        public static WorkflowTrusteeReferenceCollection GetTrustees(this IAttachedPropertyContainer container, bool create = false)
+        {
+            return Get<WorkflowTrusteeReferenceCollection>(container, create);
+        }
+
+        public static WorkflowFolderMapCollection GetFolderMaps(this IAttachedPropertyContainer container, bool create = false)
+        {
+            return Get<WorkflowFolderMapCollection>(container, create);
+        }
+
+        public static WorkflowProcessRoleCollection GetProcessRoles(this IAttachedPropertyContainer container, bool create = false)
+        {
+            return Get<WorkflowProcessRoleCollection>(container, create);
+        }
+
+        public static WorkflowDataSourceCollection GetDataSources(this IAttachedPropertyContainer container, bool create = false)
+        {
+            return Get<WorkflowDataSourceCollection>(container, create);
+        }
+
+        public static X509CertificateReferenceCollection GetCertificates(this IAttachedPropertyContainer container, bool create = false)
+        {
+            return Get<X509CertificateReferenceCollection>(container, create);
+        }
+
+        public static EmailServerReferenceCollection GetEmailServers(this IAttachedPropertyContainer container, bool create = false)
+        {
+            return Get<EmailServerReferenceCollection>(container, create);
+        }
+
+        public static void SetEmailServers(this IAttachedPropertyContainer container, EmailServerReferenceCollection emailServers)
+        {
+            container.SetAttachedPropertyContainer(emailServers.Name, emailServers);
+        }
+
+        /// <summary>Null without a container; without the collection, null or (create) a new empty one put on the container.</summary>
+        private static T Get<T>(IAttachedPropertyContainer container, bool create)
+            where T : class, IAttachedPropertyCollection, new()
+        {
+            if (container == null)
+                return null;
+            T empty = new T();
+            T collection = container.GetAttachedPropertyContainer(empty.Name) as T;
+            if (collection == null && create)
+            {
+                collection = empty;
+                container.SetAttachedPropertyContainer(collection.Name, collection);
+            }
+            return collection;
+        }
+    }
+}
