@@ -7,10 +7,7 @@ using System.Workflow.Activities;
 using System.Workflow.Activities.Rules;
 using System.Workflow.Runtime.Hosting;
 using System.Drawing.Design;
-using Obnevio.Workflow.MetadataServiceProvider;
-using AttributeDef = Obnevio.Project.Script.RuntimeLibrary.Common.AttributeDef;
 using Obnevio.Workflow;
-using SecurityType = Obnevio.Workflow.MemberSecurityType;
 
 namespace Obnevio.Workflow.Activities.AssignTemplate
 {

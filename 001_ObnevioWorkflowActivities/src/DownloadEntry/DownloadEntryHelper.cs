@@ -5,7 +5,6 @@ using System.Workflow.ComponentModel.Design;
 using System.Workflow.ComponentModel.Serialization;
 using System.Workflow.Activities;
 using Obnevio.RepositoryAccess;
-using Obnevio.Workflow.MetadataServiceProvider;
 using Obnevio.Project;
 using Obnevio.Workflow;
 
