@@ -8,7 +8,6 @@ using System.ComponentModel;
 using Obnevio.Connection;
 using Obnevio.Project;
 using Obnevio.Workflow.Designer.Properties;
-using Obnevio.Workflow.EditObjects;
 using Obnevio.Workflow.Notifications;
 using Obnevio.Workflow.Actions;
 

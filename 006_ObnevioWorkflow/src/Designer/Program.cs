@@ -3,7 +3,6 @@ using System.Threading;
 using System.Windows.Forms;
 using Obnevio.Project;
 using Obnevio.Project.Feedback;
-using Obnevio.Project.Windows;
 using System.Diagnostics;
 using System.Reflection;
 using System.Collections.Generic;

@@ -101,6 +101,9 @@ namespace Obnevio.Project
 
         public Keys ShortcutKeys { get; set; }
 
+        /// <summary>A further key that runs the command without being shown beside it; None for none.</summary>
+        public Keys AlternateShortcutKeys { get; set; }
+
         public IList<string> Metadata
         {
             get { return this.metadata.AsReadOnly(); }
@@ -304,7 +307,7 @@ namespace Obnevio.Project
         /// <summary>Runs the command that the keys are assigned to; true when there is one.</summary>
         public bool ProcessKeys(Keys keys)
         {
-            Command command = this.commands.Find(c => c.ShortcutKeys == keys && keys != Keys.None);
+            Command command = this.commands.Find(c => (c.ShortcutKeys == keys || c.AlternateShortcutKeys == keys) && keys != Keys.None);
             if (command == null)
                 return false;
             command.Execute();

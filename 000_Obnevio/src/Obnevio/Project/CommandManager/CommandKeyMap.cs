@@ -8,13 +8,21 @@ namespace Obnevio.Project.CommandManager
     public class CommandKeyMap
     {
         private readonly Dictionary<string, Keys> keys = new Dictionary<string, Keys>(StringComparer.Ordinal);
+        private readonly Dictionary<string, Keys> alternateKeys = new Dictionary<string, Keys>(StringComparer.Ordinal);
 
         public void AssignKey(string commandId, Keys key)
         {
-            foreach (KeyValuePair<string, Keys> pair in new List<KeyValuePair<string, Keys>>(this.keys))
-                if (pair.Value == key)
-                    this.keys.Remove(pair.Key);
-            this.keys[commandId] = key;
+            this.AssignKey(commandId, key, true);
+        }
+
+        /// <summary>Assigns the key to the command, taking it from any other; a key that is not primary runs the command without being shown.</summary>
+        public void AssignKey(string commandId, Keys key, bool primary)
+        {
+            foreach (Dictionary<string, Keys> map in new[] { this.keys, this.alternateKeys })
+                foreach (KeyValuePair<string, Keys> pair in new List<KeyValuePair<string, Keys>>(map))
+                    if (pair.Value == key)
+                        map.Remove(pair.Key);
+            (primary ? this.keys : this.alternateKeys)[commandId] = key;
         }
 
         public Keys GetKey(string commandId)
@@ -27,7 +35,11 @@ namespace Obnevio.Project.CommandManager
         public void Apply(CommandCollection commands)
         {
             foreach (Command command in commands)
+            {
                 command.ShortcutKeys = this.GetKey(command.ID);
+                Keys alternate;
+                command.AlternateShortcutKeys = this.alternateKeys.TryGetValue(command.ID, out alternate) ? alternate : Keys.None;
+            }
         }
     }
 }

@@ -1,0 +1,10 @@
+using System.Drawing;
+
+namespace Obnevio.Workflow.UI
+{
+    /// <summary>The colors of the designer's property panels and the windows around them.</summary>
+    public static class PropertiesTheme
+    {
+        public static readonly Color OffWhiteBackground = Color.FromArgb(255, 250, 250, 250);
+    }
+}

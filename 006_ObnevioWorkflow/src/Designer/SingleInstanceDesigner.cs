@@ -1,0 +1,40 @@
+using System;
+using System.Threading;
+using System.Windows.Forms;
+using Obnevio.Workflow.UI;
+
+namespace Obnevio.Workflow.Designer
+{
+    /// <summary>
+    /// Runs the designer once per user: a second start while the designer runs ends at once.
+    /// Run sets up the designer's options and shows the main window until it closes.
+    /// </summary>
+    public sealed class SingleInstanceDesigner
+    {
+        private static readonly SingleInstanceDesigner instance = new SingleInstanceDesigner();
+
+        private SingleInstanceDesigner()
+        {
+        }
+
+        public static SingleInstanceDesigner Instance
+        {
+            get { return instance; }
+        }
+
+        public void Run()
+        {
+            bool first;
+            using (Mutex running = new Mutex(true, "Obnevio.Workflow.Designer." + Environment.UserName, out first))
+            {
+                if (!first)
+                    return;
+                WFSettings.Current = new WFSettings();
+                using (MainForm form = new MainForm())
+                {
+                    Application.Run(form);
+                }
+            }
+        }
+    }
+}

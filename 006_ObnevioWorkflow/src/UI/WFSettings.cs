@@ -1,0 +1,28 @@
+namespace Obnevio.Workflow.UI
+{
+    /// <summary>
+    /// The options of the designer that its windows and the activities' editors read. Current is
+    /// set by the designer when it starts; outside the designer it stays null.
+    /// </summary>
+    public class WFSettings
+    {
+        public WFSettings()
+        {
+            this.ConfirmDialogCancel = true;
+            this.AutomaticallyResolveEmails = true;
+            this.ShowCreateListItemDialogWarningAgain = true;
+        }
+
+        public static WFSettings Current { get; set; }
+
+        /// <summary>Whether flowchart workflows can be made and their commands have keys.</summary>
+        public bool EnableFlowcharts { get; set; }
+
+        /// <summary>Whether cancelling a dialog with changes asks first.</summary>
+        public bool ConfirmDialogCancel { get; set; }
+
+        public bool AutomaticallyResolveEmails { get; set; }
+
+        public bool ShowCreateListItemDialogWarningAgain { get; set; }
+    }
+}
