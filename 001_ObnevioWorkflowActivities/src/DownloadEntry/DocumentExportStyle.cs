@@ -11,7 +11,8 @@ namespace Obnevio.Workflow.Activities.DownloadEntry
     public enum DocumentExportStyle
     {
         Shortcut,
-        Copy
+        Copy,
+        ExportContents = Copy
     }
     #endregion
 }

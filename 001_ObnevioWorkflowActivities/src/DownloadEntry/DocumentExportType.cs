@@ -10,7 +10,9 @@ namespace Obnevio.Workflow.Activities.DownloadEntry
     public enum DocumentExportType
     {
         Obnevio,
-        Electronic
+        Electronic,
+        OnlyImportedDocuments = Obnevio,
+        OnlyElectronicDocuments = Electronic
     }
     #endregion
 }

@@ -5,7 +5,6 @@ using System.Workflow.ComponentModel.Design;
 using System.Workflow.ComponentModel.Serialization;
 using System.Workflow.Activities;
 using Obnevio.RepositoryAccess;
-using Obnevio.Workflow.MetadataServiceProvider;
 using Obnevio.Project;
 using Obnevio.Workflow;
 
@@ -20,7 +19,9 @@ namespace Obnevio.Workflow.Activities.DownloadEntry
     public enum FolderExportStyle
     {
         FolderShortcut,
-        CopyDocuments
+        CopyDocuments,
+        Shortcut = FolderShortcut,
+        Maintain = CopyDocuments
     }
     #endregion
 
@@ -34,7 +35,12 @@ namespace Obnevio.Workflow.Activities.DownloadEntry
         JPEG,
         TIFF_IV,
         TIFF_LZW,
-        PNG
+        PNG,
+        Pdf = PDF,
+        Jpeg = JPEG,
+        MultiPageTiff = TIFF_IV,
+        SinglePageTiff = TIFF_LZW,
+        Png = PNG
     }
     #endregion
 
@@ -49,7 +55,8 @@ namespace Obnevio.Workflow.Activities.DownloadEntry
         [SRDisplayName("Vertical_Position_Top")]
         Top,
         [SRDisplayName("Vertical_Position_Bottom")]
-        Bottom
+        Bottom,
+        Center = Middle
     }
     #endregion
 

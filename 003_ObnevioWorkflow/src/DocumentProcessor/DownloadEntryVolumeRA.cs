@@ -181,12 +181,12 @@ namespace Obnevio.Workflow.DocumentProcessor
                         {
                             // The volume records whether the root entry was a document or a
                             // folder.
-                            volumeWriter.AdditionalProperty = Connection.Lfso.LFEntryType.Document.ToString();
+                            volumeWriter.AdditionalProperty = Obnevio.Connection.Lfso.LFEntryType.Document.ToString();
                             ExportDocumentEntry((DocumentInfo)entryInfo);
                         }
                         else if ((entryInfo.EntryType == RepositoryAccess.EntryType.Project) || (entryInfo.EntryType == RepositoryAccess.EntryType.Folder))
                         {
-                            volumeWriter.AdditionalProperty = Connection.Lfso.LFEntryType.Folder.ToString();
+                            volumeWriter.AdditionalProperty = Obnevio.Connection.Lfso.LFEntryType.Folder.ToString();
                             ExportFolderEntry((FolderInfo)entryInfo);
                         }
                     }

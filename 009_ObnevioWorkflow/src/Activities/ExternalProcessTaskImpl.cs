@@ -1,10 +1,6 @@
-using Obnevio.DocumentServices;
-using Obnevio.Repository.Api.Exceptions;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.ComponentModel.IO;
-using Obnevio.Workflow.ComponentModel.Logging;
-using Obnevio.Workflow.Lfso;
 using Obnevio.Workflow.Runtime;
 using Obnevio.Workflow.Runtime.Systems.Tasks;
 using System;

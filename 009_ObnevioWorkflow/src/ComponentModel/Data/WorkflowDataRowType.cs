@@ -7,6 +7,12 @@ namespace Obnevio.Workflow.ComponentModel.Data
     {
         Attributes,
         Row,
-        Eof
+        Eof,
+        // Names the callers use for the members above.
+        Header = Row,
+        Data = Row,
+        DataRow = Row,
+        Datum = Row,
+        Record = Row
     }
 }

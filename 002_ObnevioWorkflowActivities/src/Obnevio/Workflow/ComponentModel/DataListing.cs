@@ -120,7 +120,7 @@ namespace Obnevio.Workflow.ComponentModel {
         /// <param name="schema">The schema.</param>
         /// <param name="attributes">The attributes.</param>
         /// <returns>The data listing created.</returns>
-        public static DataListing CreateWriter(string filename, string query, int recordsAffected, DataTable schema, Dictionary<string, string> attributes) {
+        public static DataListing CreateWriter(string filename, string query, int recordsAffected, DataTable schema, Dictionary<string, string> attributes = null) {
             // GetDirectoryName returns null for a root path or a bare file name. In those cases
             // Directory.Exists is false and CreateDirectory throws.
             string dir = Path.GetDirectoryName(filename);
