@@ -180,27 +180,27 @@ namespace Obnevio.Connection.Lfso
         /// Parse does no range check: any library value, including one newer than LFColumnType
         /// defines, is cast through unchanged.
         /// </summary>
-        internal static LFColumnType Parse(LFSO90Lib.Column_Type lfsoEnum)
+        internal static LFColumnType Parse(this LFSO90Lib.Column_Type lfsoEnum)
         {
             return (LFColumnType)lfsoEnum;
         }
 
-        internal static LFColumnType Parse(LFSO83Lib.Column_Type lfsoEnum)
+        internal static LFColumnType Parse(this LFSO83Lib.Column_Type lfsoEnum)
         {
             return (LFColumnType)lfsoEnum;
         }
 
-        internal static LFColumnType Parse(LFSO82Lib.Column_Type lfsoEnum)
+        internal static LFColumnType Parse(this LFSO82Lib.Column_Type lfsoEnum)
         {
             return (LFColumnType)lfsoEnum;
         }
 
-        internal static LFColumnType Parse(LFSO81Lib.Column_Type lfsoEnum)
+        internal static LFColumnType Parse(this LFSO81Lib.Column_Type lfsoEnum)
         {
             return (LFColumnType)lfsoEnum;
         }
 
-        internal static LFColumnType Parse(LFSO80Lib.Column_Type lfsoEnum)
+        internal static LFColumnType Parse(this LFSO80Lib.Column_Type lfsoEnum)
         {
             return (LFColumnType)lfsoEnum;
         }

@@ -189,6 +189,11 @@ namespace Obnevio.Connection.Lfso
         [ActivityType(ActivityTypeKind.Entry)]
         [SRDisplayName("ActivityType_Versioning")]
         [System.ComponentModel.Browsable(true)]
-        Versioning = 29
+        Versioning = 29,
+        /// <summary>
+        /// Represents that a comment was added to an entry.
+        /// </summary>
+        [System.ComponentModel.Browsable(false)]
+        AddComment = 30
     }
 }

@@ -260,7 +260,7 @@ namespace Obnevio.Connection.Lfso
 
 					// When options is null, the dialog shows entries of every kind and has no
 					// parent window or initial path.
-					f.ConfigureDialog(this, initialPath, null != options && options.FoldersOnly, LfFolderBrowserDialog.Paradigm.Browser);
+					f.ConfigureDialog(this, initialPath, null != options && options.FoldersOnly);
 
 					// Preset so that a cancel, or an entry that can no longer be found, still
 					// reports the initial path.
@@ -386,7 +386,7 @@ namespace Obnevio.Connection.Lfso
 		public abstract LFCollection<ILFSecurableTrustee> GetAllUsers();
 		public abstract ILFEntry CreateNewEntry(LFEntryType entryType);
 		public abstract LFEntryLink CreateEntryLink();
-		public abstract LFEntryListing GetSingleEntryListing(int entryId, LFEntryListingParams options);
+		public virtual LFEntryListing GetSingleEntryListing(int entryId, LFEntryListingParams options) { throw new NotSupportedException(); }
 		public abstract LFActivityStream GetActivities(long startSequenceNumber, long endSequenceNumber);
         public abstract LFActivityStream GetActivitiesByGUID(string entryGuid, bool ascending);
 		public abstract LFNotificationManager GetNotificationManager();
@@ -410,11 +410,11 @@ namespace Obnevio.Connection.Lfso
         public abstract LFBusinessProcessDatabase GetBusinessProcessDatabase();
         public abstract int GetNotificationPort();
 
-        public abstract LFAccountReference CreateAccountReference(string trusteeName);
-        public abstract LFEntryAccessRule CreateEntryAccessRule(LFAccountReference account, LFAccessRight entryRights,
-                                                                LFEntryAceScope scope, AccessControlType type);
-        public abstract LFEntryAccessRule CreateEntryAccessRule(NTAccount account, LFAccessRight entryRights,
-                                                                LFEntryAceScope scope, AccessControlType type);
+        public virtual LFAccountReference CreateAccountReference(string trusteeName) { throw new NotSupportedException(); }
+        public virtual LFEntryAccessRule CreateEntryAccessRule(LFAccountReference account, LFAccessRight entryRights,
+                                                                LFEntryAceScope scope, AccessControlType type) { throw new NotSupportedException(); }
+        public virtual LFEntryAccessRule CreateEntryAccessRule(NTAccount account, LFAccessRight entryRights,
+                                                                LFEntryAceScope scope, AccessControlType type) { throw new NotSupportedException(); }
         #endregion // Abstract methods
     }
 }

@@ -50,7 +50,7 @@ namespace Obnevio.Connection.Lfso
         /// <summary>
         /// Gets the subject name in subject alternative name field of the certificate of the user who signed this document version.
         /// </summary>
-        public abstract ICollection<string> SignerSubjects { get; }
+        public virtual ICollection<string> SignerSubjects { get { throw new NotSupportedException(); } }
 
         /// <summary>
         /// Gets the security identifier of the creator of the document version.

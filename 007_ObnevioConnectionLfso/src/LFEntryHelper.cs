@@ -1,7 +1,6 @@
 using Obnevio.Collections;
 using Obnevio.RepositoryAccess;
 using Obnevio.Workflow;
-using Obnevio.Workflow.Common;
 using System;
 using System.Collections.Generic;
 

@@ -16,6 +16,18 @@ namespace Obnevio.Connection.Lfso
         /// <summary>
         /// Sets Fuzzy Searching to compare the number of similar letters and numbers.
         /// </summary>
-        LetterNumber = 3
+        LetterNumber = 3,
+        /// <summary>
+        /// Sets Fuzzy Searching to the widest similarity the server allows.
+        /// </summary>
+        Maximum = 4,
+        /// <summary>
+        /// Sets Fuzzy Searching to compare how words sound (Soundex).
+        /// </summary>
+        Soundex = 5,
+        /// <summary>
+        /// Sets Fuzzy Searching to compare how words sound (Metaphone).
+        /// </summary>
+        Metaphone = 6
     }
 }

@@ -26,6 +26,6 @@ namespace Obnevio.Connection.Lfso
         /// <para>Throws a LFError for:<c>LFException.E_OUTOFRANGE</c> if the specified index is out of range.</para>
         /// </summary>
         /// <param name="index">Zero based index representing a user entry listing.</param>
-        public abstract ILFSecurableTrustee get_Item(int index);
+        public abstract ILFSecurableTrustee this[int index] { get; }
     }
 }

@@ -28,6 +28,10 @@ namespace Obnevio.Connection.Lfso
         /// <summary>
         /// Signature uses the DSA algorithm and the SHA-1 hash algorithm.
         /// </summary>
-        DsaSha1 = 3
+        DsaSha1 = 3,
+        /// <summary>
+        /// Signature made by the GdPicture signing component.
+        /// </summary>
+        lfsmGdPicture = 4
     }
 }

@@ -1,4 +1,4 @@
-using Obnevio.Workflow.Common;
+//TMPCOMMONusing Obnevio.Workflow.Common;
 using Ra = Obnevio.RepositoryAccess;
 
 namespace Obnevio.Connection.Lfso.RepositoryAccess91

@@ -1,6 +1,6 @@
 using Obnevio.RepositoryAccess;
-using Obnevio.Connection.Lfso.Utility;
-using Obnevio.Workflow.Lfso;
+//TMPCOMMONusing Obnevio.Connection.Lfso.Utility;
+//TMPCOMMONusing Obnevio.Workflow.Lfso;
 
 namespace Obnevio.Connection.Lfso.RepositoryAccess91
 {

@@ -1,7 +1,7 @@
 using Obnevio.RepositoryAccess;
 using Obnevio.RepositoryAccess.Common;
-using Obnevio.Connection.Lfso.Utility;
-using Obnevio.Workflow.Lfso;
+//TMPCOMMONusing Obnevio.Connection.Lfso.Utility;
+//TMPCOMMONusing Obnevio.Workflow.Lfso;
 using System.Drawing;
 using System.Drawing.Imaging;
 

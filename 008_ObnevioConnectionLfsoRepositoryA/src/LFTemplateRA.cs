@@ -1,4 +1,4 @@
-using Obnevio.Connection.DotNetD150;
+//TMPCOMMONusing Obnevio.Connection.DotNetD150;
 using Obnevio.RepositoryAccess;
 
 namespace Obnevio.Connection.Lfso.RepositoryAccess91

@@ -1,5 +1,5 @@
 using Obnevio.RepositoryAccess;
-using Obnevio.Connection.DotNetD150;
+//TMPCOMMONusing Obnevio.Connection.DotNetD150;
 
 namespace Obnevio.Connection.Lfso.RepositoryAccess91
 {

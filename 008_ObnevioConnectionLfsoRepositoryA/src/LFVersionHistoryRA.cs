@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Obnevio.Connection.DotNetD150;
+//TMPCOMMONusing Obnevio.Connection.DotNetD150;
 using Obnevio.RepositoryAccess;
 
 namespace Obnevio.Connection.Lfso.RepositoryAccess91

@@ -1,5 +1,5 @@
 using System;
-using Obnevio.Connection.DotNetD150;
+//TMPCOMMONusing Obnevio.Connection.DotNetD150;
 using Obnevio.RepositoryAccess.Activity;
 
 namespace Obnevio.Connection.Lfso.RepositoryAccess91

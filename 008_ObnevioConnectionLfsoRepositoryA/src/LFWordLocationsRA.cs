@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Obnevio.RepositoryAccess;
 using Obnevio.RepositoryAccess.Common;
-using Obnevio.Connection.DotNetD150;
+//TMPCOMMONusing Obnevio.Connection.DotNetD150;
 
 namespace Obnevio.Connection.Lfso.RepositoryAccess91
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Security.Cryptography.X509Certificates;
 using Obnevio.RepositoryAccess;
-using Obnevio.Connection.DotNetD150;
+//TMPCOMMONusing Obnevio.Connection.DotNetD150;
 
 namespace Obnevio.Connection.Lfso.RepositoryAccess91
 {

@@ -32,6 +32,7 @@ namespace LFSO90Lib
                 case ActivityKind.DeleteEntry: w = new ILFDeleteEntryActivity(); break;
                 case ActivityKind.ReleaseEntry: w = new ILFReleaseEntryActivity(); break;
                 case ActivityKind.RestoreEntry: w = new ILFRestoreEntryActivity(); break;
+                case ActivityKind.Versioning: w = new ILFVersioningActivity(); break;
                 default: w = new ILFActivity(); break;
             }
             w.activity = a; w.session = owner.session;
@@ -70,21 +71,28 @@ namespace LFSO90Lib
         public int SequenceNumber => (int)activity.Sequence;
         public string UserName => activity.UserName;
         public string SID => activity.UserSid;
-        internal object WrapEntry(int id) { Entry e = Repo.FindEntry(id); return e == null ? null : In(new ILFDatabase(null, Repo)).Wrap(e); }
+        internal ILFEntry WrapEntry(int id) { Entry e = Repo.FindEntry(id); return e == null ? null : In(new ILFDatabase(null, Repo)).Wrap(e); }
         public int EntryID => activity.EntryId;
         public string EntryGUID => activity.EntryGuid.ToString("B").ToUpperInvariant();
         public string EntryPath => activity.Path;
         public Entry_Type EntryType => (Entry_Type)(int)activity.EntryKind;
-        public object Entry => WrapEntry(activity.EntryId);
+        public ILFEntry Entry => WrapEntry(activity.EntryId);
     }
 
-    public class ILFCreateEntryActivity : ILFActivity { }
+    public class ILFCreateEntryActivity : ILFActivity { public bool IsLocked => Repo.FindEntry(activity.EntryId)?.LockedBySession > 0; }
     public class ILFReleaseEntryActivity : ILFActivity
     {
-        public object Activities => new ILFCollection();
+        /// <summary>The activities that the release covered, as flags: the server records none apart.</summary>
+        public uint Activities => 0;
+        public bool IsVersionControlled => Repo.FindEntry(activity.EntryId)?.VersionControlled ?? false;
         public bool get_HasActivity(Activity_Type type) => Type == type;
     }
     public class ILFRestoreEntryActivity : ILFActivity { }
+    public class ILFVersioningActivity : ILFActivity
+    {
+        public int Version => Repo.FindEntry(activity.EntryId)?.Versions.Count ?? 0;
+        public int VersioningAction => 0;
+    }
     public class ILFCreateDocumentSignatureActivity : ILFActivity { public int SignatureID => 0; }
     public class ILFCopyEntryActivity : ILFActivity
     {
@@ -119,14 +127,14 @@ namespace LFSO90Lib
         readonly Queue<Activity> pending;
         internal ILFActivityStream(IEnumerable<Activity> activities) { pending = new Queue<Activity>(activities); }
         public bool Eof => pending.Count == 0;
-        public object Next() => pending.Count == 0 ? null : ILFActivity.Wrap(this, pending.Dequeue());
+        public ILFActivity Next => pending.Count == 0 ? null : ILFActivity.Wrap(this, pending.Dequeue());
     }
 
     public class ILFNotification : ILFObject
     {
         internal Activity activity;
         public int SequenceNumber => (int)activity.Sequence;
-        public object Activity => ILFActivity.Wrap(this, activity);
+        public ILFActivity Activity => ILFActivity.Wrap(this, activity);
     }
     public class LFNotification : ILFNotification { }
 
@@ -179,8 +187,8 @@ namespace LFSO90Lib
 
     public class ILFSearchHit : ILFObject
     {
-        internal object entry;
-        public object Entry => entry;
+        internal ILFEntry entry;
+        public ILFEntry Entry => entry;
     }
 
     public class ILFSearch : ILFObject
@@ -220,8 +228,8 @@ namespace LFSO90Lib
         public int HitCount => hits?.Count ?? 0;
         public ILFCollection GetSearchHits() =>
             new ILFCollection((hits ?? new List<Entry>()).Select(e => (object)In(new ILFSearchHit { entry = database.Wrap(e) })));
-        public ILFEntryListing GetSearchResultListing(object listingParams, int rows) =>
-            In(new ILFEntryListing((hits ?? new List<Entry>()).Take(rows > 0 ? rows : int.MaxValue).ToList(), listingParams as ILFEntryListingParams));
+        public ILFSearchResultListing GetSearchResultListing(object listingParams, int rows) =>
+            In(new ILFSearchResultListing((hits ?? new List<Entry>()).Take(rows > 0 ? rows : int.MaxValue).ToList(), listingParams as ILFEntryListingParams, database));
         public override void Dispose() { hits = null; }
     }
 
@@ -272,7 +280,7 @@ namespace LFSO90Lib
         internal ILFQueryResult(List<Entry> rows, ILFDatabase database) { this.rows = rows; }
         public int ColumnCount => 2;
         public bool Next() => ++row < rows.Count;
-        public object GetColumnByIndex(int index)
+        public ILFQueryColumn GetColumnByIndex(int index)
         {
             Entry e = rows[row];
             return In(index <= 1 ? new ILFQueryColumn { Name = "id", value = e.Id } : new ILFQueryColumn { Name = "name", value = e.Name });
@@ -296,6 +304,9 @@ namespace LFSO90Lib
         public void SetTemplateFieldToSortBy(int index, string field, Sort_Direction direction) => sort[index - 1] = new KeyValuePair<object, Sort_Direction>(field, direction);
         public void set_ColumnTypeToSortBy(int index, Column_Type column, Sort_Direction direction) => SetColumnTypeToSortBy(index, column, direction);
         public void set_TemplateFieldToSortBy(int index, string field, Sort_Direction direction) => SetTemplateFieldToSortBy(index, field, direction);
+        /// <summary>The 8.0 form: one sort column, replacing any set before.</summary>
+        public void set_ColumnTypeToSortBy(Column_Type column, Sort_Direction direction) { sort.Clear(); AddColumnTypeToSortBy(column, direction); }
+        public void set_TemplateFieldToSortBy(string field, Sort_Direction direction) { sort.Clear(); AddTemplateFieldToSortBy(field, direction); }
         public void RemoveSortColumn(int index) => sort.RemoveAt(index - 1);
         public void ClearSortColumns() => sort.Clear();
 #if LFSO90
@@ -314,6 +325,14 @@ namespace LFSO90Lib
     public class LFSearchListingParamsClass : LFSearchListingParams { }
 
     /// <summary>Rows of entries (one-based) with standard columns and field values.</summary>
+    /// <summary>The listing of a search's hits; each row also gives its entry.</summary>
+    public class ILFSearchResultListing : ILFEntryListing
+    {
+        readonly ILFDatabase database;
+        internal ILFSearchResultListing(List<Entry> rows, ILFEntryListingParams listingParams, ILFDatabase database) : base(rows, listingParams) { this.database = database; }
+        public ILFEntry get_Entry(int row) => database.Wrap(Row(row));
+    }
+
     public class ILFEntryListing : ILFObject
     {
         readonly List<Entry> rows;
@@ -334,7 +353,7 @@ namespace LFSO90Lib
             this.rows = list.ToList();
         }
         public int RowCount => rows.Count;
-        Entry Row(int row) => row >= 1 && row <= rows.Count ? rows[row - 1] : throw new RepositoryError(ErrorCodes.OutOfRange, "Row out of range: " + row);
+        internal Entry Row(int row) => row >= 1 && row <= rows.Count ? rows[row - 1] : throw new RepositoryError(ErrorCodes.OutOfRange, "Row out of range: " + row);
 
         object Datum(Entry e, object column)
         {

@@ -78,7 +78,7 @@ namespace LFSO90Lib
         internal readonly Entry entry;
         internal readonly Page page;
         internal ILFPage(Entry entry, Page page) { this.entry = entry; this.page = page; }
-        public int PageID => page.Id;
+        public string PageID => page.Id.ToString();
         public int PageNum => entry.Pages.IndexOf(page) + 1;
         public bool IsLocked => entry.LockedBySession != 0;
         public void LockObject(Lock_Type type) => Repo.Lock(session, entry);
@@ -202,10 +202,11 @@ namespace LFSO90Lib
             position += n;
             return chunk;
         }
-        public int ReadToBuffer(ref byte[] buffer)
+        public int ReadToBuffer(ref object buffer)
         {
-            var chunk = (byte[])ReadData(buffer.Length);
-            Array.Copy(chunk, buffer, chunk.Length);
+            var target = (byte[])buffer;
+            var chunk = (byte[])ReadData(target.Length);
+            Array.Copy(chunk, target, chunk.Length);
             return chunk.Length;
         }
     }
@@ -222,7 +223,7 @@ namespace LFSO90Lib
         public Lock_Type LockType { get; set; }
         public void LockObject(Lock_Type type) => Repo.Lock(session, entry);
         public void UnlockObject() => Repo.Unlock(session, entry);
-        public void Open(int size = 0) { Repo.Demand(session, entry, Rights.WriteContent); buffer = new MemoryStream(Math.Max(0, size)); }
+        public void Open(long size = 0) { Repo.Demand(session, entry, Rights.WriteContent); buffer = new MemoryStream((int)Math.Max(0, size)); }
         public void Open() => Open(0);
         public void Write(object data)
         {
@@ -275,24 +276,25 @@ namespace LFSO90Lib
         public int DataLength => entry.ElectronicFile?.Length ?? 0;
         public void Export(string file) => File.WriteAllBytes(file, entry.ElectronicFile ?? new byte[0]);
         public object ReadData(int amount) => (entry.ElectronicFile ?? new byte[0]).Take(amount).ToArray();
-        public int ReadToBuffer(ref byte[] buffer) { byte[] d = entry.ElectronicFile ?? new byte[0]; int n = Math.Min(d.Length, buffer.Length); Array.Copy(d, buffer, n); return n; }
+        public int ReadToBuffer(ref object buffer) { var target = (byte[])buffer; byte[] d = entry.ElectronicFile ?? new byte[0]; int n = Math.Min(d.Length, target.Length); Array.Copy(d, target, n); return n; }
     }
 
     public class ILFWordLocations : ILFObject
     {
         readonly Page page;
         internal ILFWordLocations(Page page) { this.page = page; }
-        /// <summary>One location per word of the page text: its start, its length, and a place on the page's grid.</summary>
-        public object AllLocations
+        /// <summary>One rectangle per word of the page text, words laid out on one line of the page's grid.</summary>
+        public LFRectStruct[] AllLocations
         {
             get
             {
                 var words = System.Text.RegularExpressions.Regex.Matches(page.Text ?? "", @"\S+");
-                var result = new int[words.Count * 6];
+                var result = new LFRectStruct[words.Count];
+                int left = 0;
                 for (int i = 0; i < words.Count; i++)
                 {
-                    result[i * 6] = words[i].Index; result[i * 6 + 1] = words[i].Length;
-                    result[i * 6 + 2] = 10 * i; result[i * 6 + 3] = 0; result[i * 6 + 4] = 10 * i + 8 * words[i].Length; result[i * 6 + 5] = 12;
+                    result[i] = new LFRectStruct { Left = left, Top = 0, Right = left + 8 * words[i].Length, Bottom = 12 };
+                    left = result[i].Right + 8;
                 }
                 return result;
             }
@@ -390,12 +392,16 @@ namespace LFSO90Lib
         public LFRectangle Rectangle { get => In(new LFRectangle(annotation, "Rectangle")); }
         public int StampID { get => P<int>("StampID"); set => S("StampID", value); }
         public int Opacity { get => P("Opacity", 100); set => S("Opacity", value); }
+        public uint Color { get => P<uint>("Color"); set => S("Color", value); }
+        public Direction Direction { get => P<Direction>("Direction"); set => S("Direction", value); }
+        public object Data => Repo.Stamps.FirstOrDefault(st => st.Id == StampID)?.Image;
     }
     public class LFStampAnnotation : ILFStampAnnotation { }
 
     /// <summary>An annotation tied to a run of the page text (highlight, strikeout, underline, redaction).</summary>
-    public class ILFLinkedAnnotation : ILFAnnotation
+    public class ILFLinkedAnnotation : ILFAnnotation, IEnumerable
     {
+        public IEnumerator GetEnumerator() => Enumerable.Range(1, RectangleCount).Select(i => (object)get_Rectangle(i)).ToList().GetEnumerator();
         public int Start { get => P<int>("Start"); set => S("Start", value); }
         public int End { get => P<int>("End"); set => S("End", value); }
         public int RectangleCount => P<int>("RectangleCount");

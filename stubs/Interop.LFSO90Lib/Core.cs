@@ -30,6 +30,14 @@ namespace LFSO90Lib
         public virtual void Dispose() { }
     }
 
+    /// <summary>A property that takes an argument, as the library's indexed properties do.</summary>
+    public sealed class IndexedProperty<TIndex, TValue>
+    {
+        readonly Func<TIndex, TValue> get;
+        internal IndexedProperty(Func<TIndex, TValue> get) { this.get = get; }
+        public TValue this[TIndex index] => get(index);
+    }
+
     /// <summary>A one-based collection of server objects.</summary>
     public class ILFCollection : ILFObject, IEnumerable
     {
@@ -49,7 +57,7 @@ namespace LFSO90Lib
         public ILFServer GetServerByName(string name) => new LFServer(Server.Open(name), name, false);
         public ILFServer GetSSLServerByName(string name) => new LFServer(Server.Open(name), name, true);
         public ILFCollection GetAllServers(bool scanNetwork) => new ILFCollection(Server.All.Select(s => (object)new LFServer(s, s.Name, false)));
-        public ILFCollection GetAllDatabases(bool scanNetwork) => new ILFCollection(Server.All.SelectMany(s => s.Repositories.Select(r => (object)new LFDatabase(new LFServer(s, s.Name, false), r))));
+        public ILFCollection GetAllDatabases(bool scanNetwork = false) => new ILFCollection(Server.All.SelectMany(s => s.Repositories.Select(r => (object)new LFDatabase(new LFServer(s, s.Name, false), r))));
     }
     public class LFApplication : ILFApplication { }
     public class LFApplicationClass : LFApplication { }
@@ -92,8 +100,9 @@ namespace LFSO90Lib
         public LFLocale Locale => In(new LFLocale());
 
         /// <summary>Logs in to the repository with the user name and password set before.</summary>
-        public void Create(LFDatabase db)
+        public void Create(object database)
         {
+            var db = (ILFDatabase)database;
             Repository repository = db.repository;
             session = repository.LogIn(UserName, Password, ApplicationName);
             database = new LFDatabase(db.server, repository) { session = session };

@@ -38,9 +38,9 @@ namespace LFSO90Lib
             return w;
         }
 
-        public object GetEntryByID(int id) => Wrap(Repo.GetEntry(session, id));
-        public object GetEntryByGUID(string guid) => Wrap(Repo.GetEntry(session, new Guid(guid)));
-        public object GetEntryByPath(string path) => Wrap(Repo.GetEntry(session, path));
+        public ILFEntry GetEntryByID(int id) => Wrap(Repo.GetEntry(session, id));
+        public ILFEntry GetEntryByGUID(string guid) => Wrap(Repo.GetEntry(session, new Guid(guid)));
+        public ILFEntry GetEntryByPath(string path) => Wrap(Repo.GetEntry(session, path));
 
         public LFTemplate GetTemplateByID(int id) => In(new LFTemplate(Repo.GetTemplate(id)));
         public LFTemplate GetTemplateByName(string name) => In(new LFTemplate(Repo.GetTemplate(name)));
@@ -113,7 +113,7 @@ namespace LFSO90Lib
         public void AddEntryWriteActivity(Activity_Type activity) => Repo.Options[Key + ":" + activity] = "1";
         public void RemoveEntryWriteActivity(Activity_Type activity) => Repo.Options.Remove(Key + ":" + activity);
         public void ClearEntryWriteActivites() { foreach (string k in Repo.Options.Keys.Where(k => k.StartsWith(Key + ":")).ToList()) Repo.Options.Remove(k); }
-        public object GetLoggedEntryWriteActivites() =>
+        public ILFCollection GetLoggedEntryWriteActivites() =>
             new ILFCollection(Repo.Options.Keys.Where(k => k.StartsWith(Key + ":")).Select(k => (object)(Activity_Type)Enum.Parse(typeof(Activity_Type), k.Substring(Key.Length + 1))));
     }
 }

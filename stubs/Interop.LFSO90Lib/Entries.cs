@@ -18,10 +18,32 @@ namespace LFSO83Lib
 namespace LFSO90Lib
 #endif
 {
-    public class ILFEntry : ILFObject
+    /// <summary>An object with a template and field values: an entry.</summary>
+    public class ILFHasTemplate : ILFObject
     {
         internal Entry entry;
         internal Entry E => entry ?? throw new RepositoryError(ErrorCodes.InvalidOperation, "The entry has not been created yet.");
+#if LFSO80
+        /// <summary>The 8.0 library hands the template over untyped.</summary>
+        public object Template
+        {
+            get => E.TemplateId == 0 ? null : In(new LFTemplate(Repo.GetTemplate(E.TemplateId)));
+            set => Repo.SetTemplate(session, E, (value as ILFTemplate)?.template.Id ?? 0);
+        }
+#else
+        public LFTemplate Template
+        {
+            get => E.TemplateId == 0 ? null : In(new LFTemplate(Repo.GetTemplate(E.TemplateId)));
+            set => Repo.SetTemplate(session, E, value?.template.Id ?? 0);
+        }
+#endif
+        public LFFieldData FieldData => In(new LFFieldData(E));
+        public LFFieldData get_FieldDataEx(bool preload) => FieldData;
+        public IndexedProperty<bool, LFFieldData> FieldDataEx => new IndexedProperty<bool, LFFieldData>(get_FieldDataEx);
+    }
+
+    public class ILFEntry : ILFHasTemplate
+    {
         internal ILFEntry WrapEntry(Entry e)
         {
             if (e == null) return null;
@@ -29,7 +51,7 @@ namespace LFSO90Lib
             w.entry = e; w.session = session;
             return w;
         }
-        internal static Entry Of(object o) => (o as ILFEntry)?.E ?? throw new RepositoryError(ErrorCodes.EntryNotFound, "Entry not found.");
+        internal static Entry Of(object o) => (o as ILFHasTemplate)?.E ?? throw new RepositoryError(ErrorCodes.EntryNotFound, "Entry not found.");
 
         public int ID => E.Id;
         public string EntryGUID => E.Guid.ToString("B").ToUpperInvariant();
@@ -43,7 +65,7 @@ namespace LFSO90Lib
         public DateTime CreateDate => E.Created;
         public DateTime LastChanged => E.Modified;
         public string OwnerName => E.OwnerName;
-        public object Owner
+        public ILFSecurableTrustee Owner
         {
             get => E.OwnerSid == null ? null : In(new ILFDatabase(null, Repo)).WrapTrustee(Repo.FindTrustee(E.OwnerSid));
             set
@@ -58,14 +80,6 @@ namespace LFSO90Lib
         public LFAccessRights Rights => In(new LFAccessRights(E));
         public LFEffectiveRights EffectiveRights => In(new LFEffectiveRights(Repo.EffectiveRights(session, E)));
 
-        public LFTemplate Template
-        {
-            get => E.TemplateId == 0 ? null : In(new LFTemplate(Repo.GetTemplate(E.TemplateId)));
-            set => Repo.SetTemplate(session, E, value?.template.Id ?? 0);
-        }
-        public LFFieldData FieldData => In(new LFFieldData(E));
-        public LFFieldData get_FieldDataEx(bool preload) => FieldData;
-        public LFFieldData FieldDataEx => FieldData;
 
         public void LockObject(Lock_Type type) => Repo.Lock(session, E);
         public void UnlockObject() => Repo.Unlock(session, E);
@@ -81,6 +95,7 @@ namespace LFSO90Lib
         public void Move(object destinationFolder, bool autoRename) => Repo.Move(session, E, Of(destinationFolder), null, autoRename);
         public void Move(object destinationFolder, string newName, bool autoRename) => Repo.Move(session, E, Of(destinationFolder), newName, autoRename);
 
+        public IndexedProperty<Sort_Direction, ILFActivityStream> Activities => new IndexedProperty<Sort_Direction, ILFActivityStream>(get_Activities);
         public ILFActivityStream get_Activities(Sort_Direction direction)
         {
             IEnumerable<Activity> list = Repo.ActivitiesOf(E.Id);
@@ -145,11 +160,20 @@ namespace LFSO90Lib
             entry = Repo.Create(session, Of(parentFolder), name, EntryKind.Document, autoRename, (volume as ILFVolume)?.volume.Id ?? 0);
         }
 
-        public LFVolume Volume
+#if LFSO80
+        /// <summary>The 8.0 library hands the volume over untyped.</summary>
+        public object Volume
+        {
+            get => In(new LFVolume(Repo.GetVolume(E.VolumeId)));
+            set => E.VolumeId = ((ILFVolume)value).volume.Id;
+        }
+#else
+        public ILFVolume Volume
         {
             get => In(new LFVolume(Repo.GetVolume(E.VolumeId)));
             set => E.VolumeId = value.volume.Id;
         }
+#endif
         public LFDocumentPages Pages => In(new LFDocumentPages(E));
         public LFElectFile ElectFile => In(new LFElectFile(E));
         public ILFDocumentPageStats PageStats => In(new ILFDocumentPageStats(E));
@@ -168,16 +192,17 @@ namespace LFSO90Lib
             In(new LFDocumentSignatureCollectionClass(Repo.Options.TryGetValue("signatures:" + E.Id, out string _) ? Signatures() : new List<object>()));
         List<object> Signatures() => SignatureStore.Of(E).Cast<object>().ToList();
 
-        public LFDocumentSignature SignDocument(object keyPair, string comments, object image, string imageMimeType, Signature_Verification_Status status)
+        /// <summary>Signs the document as it is now, countersigning <paramref name="targets"/> if any.</summary>
+        public LFDocumentSignature SignDocument(string method, LFSigningKeyPair keyPair, LFDocumentSignatureCollection targets, object image, string imageMimeType, string comments, object hints) =>
+            AddSignature(method, null, targets, image, imageMimeType, comments);
+        /// <summary>Adds a signature over the caller's manifest instead of the document's contents.</summary>
+        public LFDocumentSignature AddRawSignature(string method, object manifest, LFSigningKeyPair keyPair, LFDocumentSignatureCollection targets, object image, string imageMimeType, string comments) =>
+            AddSignature(method, (Array)manifest, targets, image, imageMimeType, comments);
+        internal LFDocumentSignature AddSignature(string method, Array manifest, LFDocumentSignatureCollection targets, object image, string imageMimeType, string comments)
         {
-            var sig = In(new LFDocumentSignature(E, Repo.NextId(), session.User.Sid, comments) { Image = image, ImageMimeType = imageMimeType });
-            SignatureStore.Add(Repo, E, sig);
-            Repo.Record(session, ActivityKind.Versioning, E);
-            return sig;
-        }
-        public LFDocumentSignature AddRawSignature(object signature, object certificate, string comments, object image, string imageMimeType)
-        {
-            var sig = In(new LFDocumentSignature(E, Repo.NextId(), session.User.Sid, comments) { Image = image, ImageMimeType = imageMimeType, SignatureValue = signature });
+            var sig = In(new LFDocumentSignature(E, Repo.NextId(), session.User.Sid, comments) { Image = image, ImageMimeType = imageMimeType, SignatureMethod = method });
+            if (manifest != null) sig.SignatureValue = manifest;
+            if (targets != null) sig.Targets.AddRange(targets.items);
             SignatureStore.Add(Repo, E, sig);
             return sig;
         }
@@ -196,12 +221,12 @@ namespace LFSO90Lib
     public class ILFShortcut : ILFEntry
     {
         /// <summary>Creates this shortcut to <paramref name="target"/> under <paramref name="parentFolder"/>.</summary>
-        public void Create(object target, string name, object parentFolder, bool autoRename)
+        public void Create(string name, object parentFolder, object target, bool autoRename)
         {
             session = session ?? ((ILFObject)parentFolder).session;
             entry = Repo.Create(session, Of(parentFolder), name, EntryKind.Shortcut, autoRename, 0, Of(target).Id);
         }
-        public object EntryReferenced => WrapEntry(Repo.FindEntry(E.TargetId) ?? throw new RepositoryError(ErrorCodes.EntryNotFound, "The shortcut's target no longer exists."));
+        public ILFEntry EntryReferenced => WrapEntry(Repo.FindEntry(E.TargetId) ?? throw new RepositoryError(ErrorCodes.EntryNotFound, "The shortcut's target no longer exists."));
         public Entry_Type EntryReferencedType => (Entry_Type)(int)(Repo.FindEntry(E.TargetId)?.Kind ?? EntryKind.Document);
     }
     public class LFShortcut : ILFShortcut { }
@@ -232,13 +257,17 @@ namespace LFSO90Lib
         }
 
         public bool KeepOldValues { get; set; } = true;
+#if LFSO80
+        public object Template
+#else
         public LFTemplate Template
+#endif
         {
             get { Load(); return template == null ? null : In(new LFTemplate(template)); }
             set
             {
                 Load();
-                template = value?.template;
+                template = (value as ILFTemplate)?.template;
                 templateChanged = true;
                 var keep = template == null ? new List<string>() : template.FieldIds.Select(id => Repo.GetField(id).Name).ToList();
                 if (!KeepOldValues) { values.Clear(); order.Clear(); }
@@ -370,10 +399,11 @@ namespace LFSO90Lib
         public string RegexError { get => fld.RegexError; set => fld.RegexError = value; }
         public int Count => fld.Choices.Count;
         [System.Runtime.CompilerServices.IndexerName("Items")]
-        public string this[int index] => fld.Choices[index - 1];
+        public string this[int index] { get => fld.Choices[index - 1]; set => fld.Choices[index - 1] = value; }
         public void Append(string value) => fld.Choices.Add(value);
         public void ClearDropDownList() => fld.Choices.Clear();
         public void RemoveDropDownListEntry(string value) => fld.Choices.Remove(value);
+        public void RemoveDropDownListEntry(int index) => fld.Choices.RemoveAt(index - 1);
         public bool ValidateRegex(string value) => string.IsNullOrEmpty(fld.Regex) || System.Text.RegularExpressions.Regex.IsMatch(value ?? "", "^(?:" + fld.Regex + ")$");
 
         /// <summary>Adds the fld, as set up on this object, to the repository.</summary>
@@ -384,6 +414,15 @@ namespace LFSO90Lib
             f.Size = fld.Size; f.Required = fld.Required; f.MultiValued = fld.MultiValued; f.Default = fld.Default;
             f.Regex = fld.Regex; f.RegexError = fld.RegexError; f.Choices.AddRange(fld.Choices);
             fld = f;
+        }
+        /// <summary>Adds a field of this name and type; with <paramref name="autoRename"/> a taken name gets a number.</summary>
+        public void Create(object database, string name, Field_Type type, bool autoRename)
+        {
+            session = session ?? ((ILFObject)database).session;
+            string unique = name;
+            for (int i = 2; autoRename && Repo.Fields.Any(f => string.Equals(f.Name, unique, StringComparison.OrdinalIgnoreCase)); i++) unique = name + " (" + i + ")";
+            fld.Name = unique; fld.Type = (int)type;
+            Create(database);
         }
         public void Update() { }
         public void Delete()
@@ -403,9 +442,9 @@ namespace LFSO90Lib
         internal readonly Tag tag;
         internal ILFTag(Tag tag) { this.tag = tag; }
         public int ID => tag.Id;
-        public string Name => tag.Name;
-        public string Description => tag.Description;
-        public bool IsSecure => tag.IsSecure;
+        public string Name { get => tag.Name; set => tag.Name = value; }
+        public string Description { get => tag.Description; set => tag.Description = value; }
+        public bool IsSecure { get => tag.IsSecure; set => tag.IsSecure = value; }
     }
     public class LFTag : ILFTag { internal LFTag(Tag tag) : base(tag) { } }
 
@@ -482,7 +521,7 @@ namespace LFSO90Lib
     }
     public class LFAccessControlEntry : ILFAccessControlEntry { internal LFAccessControlEntry(Ace a) : base(a) { } }
 
-    public class ILFAccessRights : ILFObject
+    public class ILFAccessRights : ILFObject, IEnumerable
     {
         readonly Entry entry;
         internal ILFAccessRights(Entry e) { entry = e; }
@@ -491,15 +530,16 @@ namespace LFSO90Lib
         public int Count => entry.Acl.Count;
         [System.Runtime.CompilerServices.IndexerName("Items")]
         public LFAccessControlEntry this[int index] => In(new LFAccessControlEntry(entry.Acl[index - 1]));
-        public LFAccessControlEntry AddAccessControlEntryByName(string trusteeName)
+        public IEnumerator GetEnumerator() => entry.Acl.Select(a => (object)In(new LFAccessControlEntry(a))).ToList().GetEnumerator();
+        public LFAccessControlEntry AddAccessControlEntryByName(string trusteeName, EntryAce_Scope scope = default(EntryAce_Scope))
         {
             Trustee t = Repo.GetTrustee(trusteeName);
-            var ace = new Ace { TrusteeName = t.Name, TrusteeSid = t.Sid };
+            var ace = new Ace { TrusteeName = t.Name, TrusteeSid = t.Sid, Scope = (int)scope };
             entry.Acl.Add(ace);
             return In(new LFAccessControlEntry(ace));
         }
-        public LFAccessControlEntry RetrieveAccessControlEntryByName(string trusteeName) =>
-            In(new LFAccessControlEntry(entry.Acl.FirstOrDefault(a => string.Equals(a.TrusteeName, trusteeName, StringComparison.OrdinalIgnoreCase)) ?? throw new RepositoryError(ErrorCodes.TrusteeNotFound, "No access entry for " + trusteeName)));
+        public LFAccessControlEntry RetrieveAccessControlEntryByName(string trusteeName, EntryAce_Scope scope = default(EntryAce_Scope), object owner = null) =>
+            In(new LFAccessControlEntry(entry.Acl.FirstOrDefault(a => string.Equals(a.TrusteeName, trusteeName, StringComparison.OrdinalIgnoreCase) && (scope == default(EntryAce_Scope) || a.Scope == (int)scope)) ?? throw new RepositoryError(ErrorCodes.TrusteeNotFound, "No access entry for " + trusteeName)));
         public void RemoveAccessControlEntry(object ace) => entry.Acl.Remove(((ILFAccessControlEntry)ace).ace);
         public void Update()
         {
@@ -554,10 +594,11 @@ namespace LFSO90Lib
     {
         readonly Entry entry;
         internal ILFVersionData(Entry e) { entry = e; }
-        public int Version => entry.Versions.Count == 0 ? 1 : entry.Versions.Max(v => v.Number);
+        public int Version => entry == null || entry.Versions.Count == 0 ? 1 : entry.Versions.Max(v => v.Number);
         public bool IsLatestVersion => true;
     }
     public class LFVersionData : ILFVersionData { internal LFVersionData(Entry e) : base(e) { } }
+    public class LFVersionDataClass : LFVersionData { public LFVersionDataClass() : base(null) { } }
 
     public class ILFDocumentVersion : ILFObject
     {
@@ -568,7 +609,11 @@ namespace LFSO90Lib
         public string CreatorName => version.CreatorName;
         public string CreatorSID => version.CreatorSid;
         public string Comment { get => version.Comment; set => version.Comment = value; }
-        public object Labels { get => version.Labels; set => version.Labels = value as string[] ?? new string[0]; }
+        public ILFCollection Labels => new ILFCollection(version.Labels);
+        internal Entry entry;
+        /// <summary>Signs this version of the document.</summary>
+        public LFDocumentSignature SignDocumentVersion(string method, LFSigningKeyPair keyPair, LFDocumentSignatureCollection targets, object image, string imageMimeType, string comments, object hints) =>
+            In(new LFDocumentClass { entry = entry }).AddSignature(method, null, targets, image, imageMimeType, comments);
     }
     public class LFDocumentVersion : ILFDocumentVersion { internal LFDocumentVersion(VersionRecord v) : base(v) { } }
 
@@ -578,7 +623,10 @@ namespace LFSO90Lib
         internal ILFVersionHistory(Entry e) { entry = e; }
         public int Count => entry.Versions.Count;
         [System.Runtime.CompilerServices.IndexerName("Items")]
-        public LFDocumentVersion this[int index] => In(new LFDocumentVersion(entry.Versions[index - 1]));
+        public LFDocumentVersion this[int index] => In(new LFDocumentVersion(entry.Versions[index - 1]) { entry = entry });
+        public int LatestVersionNumber => entry.Versions.Count == 0 ? 0 : entry.Versions.Max(v => v.Number);
+        public ILFDocumentVersion get_VersionByNumber(int number) =>
+            In(new LFDocumentVersion(entry.Versions.FirstOrDefault(v => v.Number == number) ?? throw new RepositoryError(ErrorCodes.EntryNotFound, "No version " + number)) { entry = entry });
         public IEnumerator GetEnumerator() => entry.Versions.Select(v => (object)In(new LFDocumentVersion(v))).ToList().GetEnumerator();
     }
     public class LFVersionHistory : ILFVersionHistory { internal LFVersionHistory(Entry e) : base(e) { } }
@@ -592,6 +640,7 @@ namespace LFSO90Lib
         public bool IsCheckedOutByMe => entry.CheckedOutBySession != 0 && entry.CheckedOutBySession == session?.Id;
         public LFVersionHistory VersionHistory => In(new LFVersionHistory(entry));
         /// <summary>Starts keeping versions of the document: its present state becomes version 1.</summary>
+        public void PutUnderVersionControl() => PutUnderVersionControl(entry.Comment, null);
         public void PutUnderVersionControl(string comment, object labels)
         {
             if (entry.VersionControlled) throw new RepositoryError(ErrorCodes.InvalidOperation, "The document is already under version control.");

@@ -42,7 +42,7 @@ namespace LFSO90Lib
         public LFTag get_Tag(int index) => In(new LFTag(Repo.GetTag(trustee.Tags.ElementAt(index - 1))));
         public void AddTag(object tag) => trustee.Tags.Add(((ILFTag)tag).tag.Id);
         public void RemoveTag(object tag) => trustee.Tags.Remove(((ILFTag)tag).tag.Id);
-        public object GetGroupNames() => Repo.GroupsOf(trustee).Select(g => g.Name).ToArray();
+        public ILFGroupNameCollection GetGroupNames() => new ILFGroupNameCollection(Repo.GroupsOf(trustee).Select(g => (object)g.Name));
         public void Update() { }
     }
 
@@ -63,6 +63,8 @@ namespace LFSO90Lib
     {
         internal ILFGroup(Trustee t) : base(t) { }
         public int Count => trustee.Members.Count;
+        /// <summary>The member at a one-based position.</summary>
+        public ILFSecurableTrustee this[int index] => In(new ILFDatabase(null, Repo)).WrapTrustee(Repo.GetTrustee(trustee.Members[index - 1]));
         public ILFLinkedDomainAccountCollection LinkedDomainAccounts => In(new ILFLinkedDomainAccountCollection(trustee));
         public ILFLinkedDomainAccountObjectCollection LinkedDomainAccountsEx => In(new ILFLinkedDomainAccountObjectCollection(trustee));
     }
@@ -80,7 +82,12 @@ namespace LFSO90Lib
         public void Remove(string name) => group.Members.Remove(name);
         public IEnumerator GetEnumerator() => group.Members.ToList().GetEnumerator();
     }
-    public class ILFLinkedDomainAccountObjectCollection : ILFLinkedDomainAccountCollection { internal ILFLinkedDomainAccountObjectCollection(Trustee g) : base(g) { } }
+    /// <summary>The members as trustee objects.</summary>
+    public class ILFLinkedDomainAccountObjectCollection : ILFLinkedDomainAccountCollection
+    {
+        internal ILFLinkedDomainAccountObjectCollection(Trustee g) : base(g) { }
+        public new ILFSecurableTrustee this[int index] => In(new ILFDatabase(null, Repo)).WrapTrustee(Repo.GetTrustee(group.Members[index - 1]));
+    }
     public class ILFGroupNameCollection : ILFCollection { internal ILFGroupNameCollection(IEnumerable<object> names) : base(names) { } }
 
     /// <summary>The directory accounts that the repository secures: none are linked to this repository.</summary>
@@ -93,12 +100,13 @@ namespace LFSO90Lib
         public int ID => stamp.Id;
         public string Name { get => stamp.Name; set => stamp.Name = value; }
         public object Data { get => stamp.Image; set => stamp.Image = value as byte[]; }
-        public object Data1 { get => stamp.Image; set => stamp.Image = value as byte[]; }
-        public void Create(object database, bool personal = false)
+        public string Data1 { get => stamp.Properties; set => stamp.Properties = value; }
+        public void Create(object database, string name, bool isPublic)
         {
             session = session ?? ((ILFObject)database).session;
             stamp.Id = Repo.NextId();
-            if (personal) stamp.OwnerSid = session.User.Sid;
+            stamp.Name = name;
+            if (!isPublic) stamp.OwnerSid = session.User.Sid;
             Repo.Stamps.Add(stamp);
         }
         public void Update() { }
@@ -119,7 +127,7 @@ namespace LFSO90Lib
         public DateTime ValidFrom => certificate.NotBefore;
         public DateTime ValidTo => certificate.NotAfter;
         public string SignatureAlgorithm => certificate.SignatureAlgorithm.FriendlyName;
-        public object RawData => certificate.RawData;
+        public Array RawData => certificate.RawData;
         public string AssociatedTrusteeSID => associatedSid;
         public void Export(string file) => File.WriteAllBytes(file, certificate.RawData);
     }
@@ -131,7 +139,7 @@ namespace LFSO90Lib
         ILFCollection Of(IEnumerable<LFX509Certificate> list) => new ILFCollection(list.Select(c => (object)In(c)));
         public ILFCollection GetAllCertificatesInStore() { lock (store) return Of(store.ToList()); }
         public LFX509Certificate GetCertificateByThumbprint(string thumbprint) { lock (store) return store.FirstOrDefault(c => string.Equals(c.Thumbprint, thumbprint, StringComparison.OrdinalIgnoreCase)) ?? throw new RepositoryError(ErrorCodes.EntryNotFound, "Certificate not found: " + thumbprint); }
-        public ILFCollection GetCertificatesWithAssociatedSID(string sid) { lock (store) return Of(store.Where(c => c.associatedSid == sid).ToList()); }
+        public ILFCollection GetCertificatesWithAssociatedSID(string sid, bool recurseGroups = false) { lock (store) return Of(store.Where(c => c.associatedSid == sid).ToList()); }
         public ILFCollection GetCertificatesWithSubject(string subject) { lock (store) return Of(store.Where(c => c.Subject.IndexOf(subject, StringComparison.OrdinalIgnoreCase) >= 0).ToList()); }
         public void RemoveCertificate(object certificate) { lock (store) store.Remove((LFX509Certificate)certificate); }
         public void RemoveCertificateByThumbprint(string thumbprint) { lock (store) store.RemoveAll(c => string.Equals(c.Thumbprint, thumbprint, StringComparison.OrdinalIgnoreCase)); }
@@ -150,6 +158,15 @@ namespace LFSO90Lib
     public class LFSigningKeyPairFactory : ILFObject
     {
         public LFSigningKeyPair CreateFromPfx(string file, string password) => new LFSigningKeyPair();
+        /// <summary>A key pair of the certificate named by the "CertificateData" argument (name and value in turn).</summary>
+        public LFSigningKeyPair GetSigningKeyPair(string method, object[] args)
+        {
+            var pair = new LFSigningKeyPair();
+            for (int i = 0; i + 1 < args.Length; i += 2)
+                if ((string)args[i] == "CertificateData")
+                    pair.Certificate = new LFX509Certificate { certificate = new System.Security.Cryptography.X509Certificates.X509Certificate2((byte[])args[i + 1]) };
+            return pair;
+        }
     }
     public class LFSigningKeyPairFactoryClass : LFSigningKeyPairFactory { }
 
@@ -171,26 +188,37 @@ namespace LFSO90Lib
         public string SignerSID { get; }
         public string Comments { get; }
         public DateTime Timestamp { get; }
-        public object DigitalTimestamp => null;
+        public Array DigitalTimestamp => null;
         public int DocumentVersion { get; }
         public object Image { get; internal set; }
         public string ImageMimeType { get; internal set; }
-        public object SignatureValue { get; internal set; }
+        public Array SignatureValue { get; internal set; }
         public string SigningCertificateThumbprint => "";
-        public LFSignatureMethodValue SignatureMethod => LFSignatureMethodValue.Sha256;
-        public bool IsCounterSignature => false;
-        public object GetCounterSignatures() => new LFDocumentSignatureCollectionClass(new List<object>());
-        public object GetTargetSignatures() => new LFDocumentSignatureCollectionClass(new List<object>());
+        public string SignatureMethod { get; internal set; } = "RSA-SHA1";
+        public bool IsCounterSignature => Targets.Count > 0;
+        internal List<object> Targets = new List<object>();
+        public LFDocumentSignatureCollection GetCounterSignatures(Document_Signature_Property property) =>
+            new LFDocumentSignatureCollectionClass(SignatureStore.Of(entry).Where(s => s.Targets.Contains(this)).Cast<object>().ToList());
+        public LFDocumentSignatureCollection GetTargetSignatures(Document_Signature_Property property) => new LFDocumentSignatureCollectionClass(Targets);
         /// <summary>Valid while the document still has the contents that were signed.</summary>
-        public Signature_Verification_Status Verify() =>
+        public Signature_Verification_Status Verify(int flags = 0) =>
             SignatureValue is byte[] b && b.SequenceEqual(Digest()) ? Signature_Verification_Status.Sig_Verification_Success : Signature_Verification_Status.Sig_Verification_Inavlid_Signature;
-        public Signature_Verification_Status VerifyEx(int flags) => Verify();
-        public void Delete() => SignatureStore.Of(entry).Remove((LFDocumentSignature)this);
+        public Signature_Verification_Status VerifyEx(int flags, object hints) => Verify(flags);
+        /// <summary>Removes the signature; with <paramref name="invalidateCounterSignatures"/> the signatures that countersign it go too.</summary>
+        public void Delete(bool invalidateCounterSignatures)
+        {
+            List<LFDocumentSignature> all = SignatureStore.Of(entry);
+            if (invalidateCounterSignatures) all.RemoveAll(s => s.Targets.Contains(this));
+            all.Remove((LFDocumentSignature)this);
+        }
     }
-    public enum LFSignatureMethodValue { Sha1 = 1, Sha256 = 2 }
     public class LFDocumentSignature : ILFDocumentSignature { internal LFDocumentSignature(Entry e, int id, string sid, string comments) : base(e, id, sid, comments) { } }
 
-    public class ILFDocumentSignatureCollection : ILFCollection { internal ILFDocumentSignatureCollection(IEnumerable<object> items) : base(items) { } }
+    public class ILFDocumentSignatureCollection : ILFCollection
+    {
+        internal ILFDocumentSignatureCollection(IEnumerable<object> items) : base(items) { }
+        public void AddSignature(LFDocumentSignature signature) => Add(signature);
+    }
     public class LFDocumentSignatureCollection : ILFDocumentSignatureCollection { internal LFDocumentSignatureCollection(IEnumerable<object> items) : base(items) { } }
     public class LFDocumentSignatureCollectionClass : LFDocumentSignatureCollection
     {
@@ -272,26 +300,33 @@ namespace LFSO90Lib
         public Document_Conflict_Action DocumentConflictOption { get; set; }
         public Folder_Conflict_Action FolderConflictOption { get; set; }
         public string Password { get; set; }
-        public object Stream { get; set; }
+        public bool Stream { get; set; }
         public bool HasLog => false;
         public int WarningCount => 0;
-        public string LastError { get; private set; } = "";
+        public int LastError { get; private set; }
         public ILFLogFileReadStream LogFileReadStream => In(new ILFLogFileReadStream());
-        public void SetMatchTemplates(bool match) { }
-        public void WriteData(object data) { var b = (byte[])data; received.Write(b, 0, b.Length); }
-        public int TellLocation() => (int)received.Position;
-        public void FinishedSeek(int position) { received.Position = position; }
-        public void FinishedWait() { }
-        public void FinishedPassword(string password) { Password = password; }
-        public void Cancel() { }
+        const int Chunk = 65536;
+        ILFBriefcaseRequest Next(Briefcase_Request_Type type) => In(new ILFBriefcaseRequest { Type = type, DataAmount = Chunk });
 
-        /// <summary>Creates the received entries under the target folder; the next request is always "finished".</summary>
-        public ILFBriefcaseRequest Start()
+        /// <summary>Asks the caller for the briefcase's bytes, a chunk at a time.</summary>
+        public ILFBriefcaseRequest Start() => Next(Briefcase_Request_Type.REQ_Data);
+
+        /// <summary>Takes a chunk; a short one ends the briefcase, whose entries are then created under the target folder.</summary>
+        public ILFBriefcaseRequest WriteData(object data)
         {
+            var b = (byte[])data;
+            received.Write(b, 0, b.Length);
+            if (b.Length == Chunk) return Next(Briefcase_Request_Type.REQ_Data);
             var doc = XDocument.Parse(Encoding.UTF8.GetString(received.ToArray()));
             foreach (XElement e in doc.Root.Elements()) Import(e, folder.E);
-            return In(new ILFBriefcaseRequest { Type = Briefcase_Request_Type.REQ_Finished });
+            return Next(Briefcase_Request_Type.REQ_Finished);
         }
+        public ILFBriefcaseRequest SetMatchTemplates() => Next(Briefcase_Request_Type.REQ_Data);
+        public ILFBriefcaseRequest TellLocation(long position) => Next(Briefcase_Request_Type.REQ_Data);
+        public ILFBriefcaseRequest FinishedSeek() => Next(Briefcase_Request_Type.REQ_Data);
+        public ILFBriefcaseRequest FinishedWait() => Next(Briefcase_Request_Type.REQ_Data);
+        public ILFBriefcaseRequest FinishedPassword() => Next(Briefcase_Request_Type.REQ_Data);
+        public void Cancel() { }
 
         void Import(XElement x, Entry parent)
         {
@@ -320,9 +355,9 @@ namespace LFSO90Lib
         public string StartInstructions { get; set; }
         public string SecurityPolicy { get; set; }
         public int Flags { get; set; }
-        public int Executions { get; set; }
-        public int AverageDuration { get; set; }
-        public int MaximumDuration { get; set; }
+        public long Executions { get; set; }
+        public double AverageDuration { get; set; }
+        public double MaximumDuration { get; set; }
         public void Create(object database) { session = session ?? ((ILFObject)database).session; ID = Repo.NextId(); BusinessProcessStore.Processes.Add(this); }
         public void Update() { }
         public void Delete() => BusinessProcessStore.Processes.Remove(this);
@@ -333,11 +368,13 @@ namespace LFSO90Lib
         public int ID { get; internal set; }
         public string Name { get; set; }
         public int BusinessProcessID { get; set; }
-        public int ParentEntityID { get; set; }
-        public int SourceID { get; set; }
-        public int Status { get; set; }
+        /// <summary>The parent entity's id, or null for none.</summary>
+        public object ParentEntityID { get; set; }
+        public string SourceID { get; set; }
+        public string Status { get; set; }
         public DateTime StartDate { get; set; }
-        public DateTime EndDate { get; set; }
+        /// <summary>The end date, or null while the entity runs.</summary>
+        public object EndDate { get; set; }
         public string UserInstructions { get; set; }
         public object AssociatedEntryIDs { get; set; } = new int[0];
         public object AssociatedTrusteeSIDs { get; set; } = new string[0];
@@ -345,6 +382,11 @@ namespace LFSO90Lib
         public void Update() { }
         public void Delete() => BusinessProcessStore.Entities.Remove(this);
     }
+
+    public class LFBusinessProcess : ILFBusinessProcess { }
+    public class LFBusinessProcessClass : LFBusinessProcess { }
+    public class LFBusinessProcessEntity : ILFBusinessProcessEntity { }
+    public class LFBusinessProcessEntityClass : LFBusinessProcessEntity { }
 
     static class BusinessProcessStore
     {
@@ -360,11 +402,11 @@ namespace LFSO90Lib
         public ILFCollection GetProcessesByName(string name) => new ILFCollection(P.Where(p => p.Name == name).Cast<object>());
         public ILFBusinessProcess LookupProcessByID(int id) => P.FirstOrDefault(p => p.ID == id) ?? throw new RepositoryError(ErrorCodes.EntryNotFound, "Process not found: " + id);
         public void DeleteProcessByID(int id) => P.RemoveAll(p => p.ID == id);
-        public ILFBusinessProcessEntity LookupEntityByID(int id) => E.FirstOrDefault(p => p.ID == id) ?? throw new RepositoryError(ErrorCodes.EntryNotFound, "Entity not found: " + id);
-        public void DeleteEntityByID(int id, int flags) => E.RemoveAll(p => p.ID == id);
+        public ILFBusinessProcessEntity LookupEntityByID(long id) => E.FirstOrDefault(p => p.ID == id) ?? throw new RepositoryError(ErrorCodes.EntryNotFound, "Entity not found: " + id);
+        public void DeleteEntityByID(long id, int flags) => E.RemoveAll(p => p.ID == id);
         public ILFCollection GetEntitiesByEntryID(int entryId) => new ILFCollection(E.Where(x => ((int[])x.AssociatedEntryIDs).Contains(entryId)).Cast<object>());
-        public ILFCollection GetEntitiesByParentID(int parentId) => new ILFCollection(E.Where(x => x.ParentEntityID == parentId).Cast<object>());
-        public ILFCollection GetEntitiesBySource(int sourceId) => new ILFCollection(E.Where(x => x.SourceID == sourceId).Cast<object>());
+        public ILFCollection GetEntitiesByParentID(long parentId) => new ILFCollection(E.Where(x => x.ParentEntityID != null && Convert.ToInt64(x.ParentEntityID) == parentId).Cast<object>());
+        public ILFCollection GetEntitiesBySource(string sourceId) => new ILFCollection(E.Where(x => x.SourceID == sourceId).Cast<object>());
     }
 
     // ---- journals: named lists of text entries attached to the repository
@@ -409,7 +451,7 @@ namespace LFSO90Lib
         }
         static readonly HashSet<object> attached = new HashSet<object>();
         public int AppendEntry(string schema, string text) { var e = new ILFJournalEntry { ID = entries.Count + 1, Schema = schema, Text = text, Timestamp = DateTime.Now }; entries.Add(e); return e.ID; }
-        public void DeleteEntry(int id) => entries.RemoveAll(e => e.ID == id);
+        public void DeleteEntry(long id) => entries.RemoveAll(e => e.ID == id);
         public void Commit() { }
         public void Delete() { lock (journals) journals.Remove(ID); }
         public void Reset() => current = -1;
@@ -423,5 +465,4 @@ namespace LFSO90Lib
     public class LFJournal : ILFJournal { }
     public class LFJournalClass : LFJournal { }
 
-    public interface ILFHasTemplate { }
 }

@@ -81,7 +81,16 @@ namespace Obnevio.RepositoryAccess
         SubfoldersAndAllDescendants = 14,
         SubfoldersOnly = 15,
         ThisEntryOnly = 16,
-        ThisEntryWithAllDescendants = 17
+        ThisEntryWithAllDescendants = 17,
+        LF_SCOPE_ENTRY_ONLY = 18,
+        LF_SCOPE_ENTRY_OR_CHILDREN = 19,
+        LF_SCOPE_ENTRY_OR_CHILD_OR_DESCENDANT = 20,
+        LF_SCOPE_ENTRY_OR_DESCENDANT = 21,
+        LF_SCOPE_CHILDREN_AND_ENTRY = 22,
+        LF_SCOPE_CHILDREN_ONLY = 23,
+        LF_SCOPE_CHILDREN_OR_DOCUMENTS = 24,
+        LF_SCOPE_CHILD_OR_DESCENDANT = 25,
+        LF_SCOPE_TOTAL = 26
     }
 
     [System.Flags]
@@ -176,7 +185,9 @@ namespace Obnevio.RepositoryAccess
         String = 9,
         StringList = 10,
         Time = 11,
-        UserType = 12
+        UserType = 12,
+        List = StringList,
+        Number = Double
     }
 
     public enum FolderConflictStrategy
@@ -206,7 +217,8 @@ namespace Obnevio.RepositoryAccess
         None = 0,
         LFLT_READ = 1,
         LFLT_WRITECHECK = 2,
-        Read = 3
+        Read = 3,
+        Write = 4
     }
 
     public enum OcrState
@@ -324,7 +336,9 @@ namespace Obnevio.RepositoryAccess.Activity
         UploadSegment = 54,
         VolumeFullyBackedUp = 55,
         WriteEdoc = 56,
-        WritePage = 57
+        WritePage = 57,
+        WriteAltEdoc = 58,
+        Other = 59
     }
 
     [System.Flags]

@@ -98,7 +98,7 @@ namespace Obnevio.RepositoryAccess
     }
 
     /// <summary>The licence kind of a server; a server without a licence has none of them.</summary>
-    public enum LicenseRegime { None = 0, Gold = 1, Retail = 2, Trial = 3 }
+    public enum LicenseRegime { None = 0, Gold = 1, Retail = 2, Trial = 3, Avante = 4, Classic = 5, Rio = 6 }
 
     public enum SortDirection { Ascending, Descending }
 
@@ -118,6 +118,7 @@ namespace Obnevio.RepositoryAccess
     {
         internal readonly Core.Repository repository;
         internal Repository(string serverName, Core.Repository repository) : base(serverName, repository.Name) { this.repository = repository; }
+        public Repository(RepositoryRegistration registration) : this(registration.ServerName, Call.Run(() => Obnevio.RepositoryServer.Server.Open(registration.ServerName).GetRepository(registration.Name))) { }
         public Guid Uuid => repository.Guid;
         public static ReadOnlyCollection<string> GetAllExtensions(Session session) =>
             new ReadOnlyCollection<string>(session.Core.Repository.Options.Keys.Where(k => k.StartsWith("extension:")).Select(k => k.Substring(10)).ToList());
@@ -179,6 +180,9 @@ namespace Obnevio.RepositoryAccess
             new[] { Guid.NewGuid().ToString("N"), Convert.ToBase64String(Guid.NewGuid().ToByteArray()) };
     }
 
+    public class ServerCollection : List<Server> { internal ServerCollection(IEnumerable<Server> servers) : base(servers) { } }
+    public class RepositoryRegistrationCollection : List<RepositoryRegistration> { internal RepositoryRegistrationCollection(IEnumerable<RepositoryRegistration> registrations) : base(registrations) { } }
+
     /// <summary>The server that a session is connected to.</summary>
     public class Server : IDisposable
     {
@@ -186,6 +190,9 @@ namespace Obnevio.RepositoryAccess
         Core.Server server;
         public Server(Session session) { this.session = session; }
         public Server(string name) { server = Call.Run(() => Obnevio.RepositoryServer.Server.Open(name)); }
+        public Server(string name, int port, bool useSsl) : this(name) { IsConnectionSecure = useSsl; }
+        public string Name => S.Name;
+        public bool IsConnectionSecure { get; set; }
         Core.Server S => server ?? (server = session.Repo.Server);
         public void Refresh() { server = session?.Repo.Server ?? server; }
         public string Serial => S.Serial;
@@ -199,6 +206,12 @@ namespace Obnevio.RepositoryAccess
         /// <summary>The repositories of the servers this machine knows.</summary>
         public static ReadOnlyCollection<RepositoryRegistration> GetAllRepositories() =>
             new ReadOnlyCollection<RepositoryRegistration>(Obnevio.RepositoryServer.Server.All.SelectMany(s => s.Repositories.Select(r => new RepositoryRegistration(s.Name, r.Name))).ToList());
+
+        /// <summary>The servers this machine knows: only its own, whether or not the network is scanned.</summary>
+        public static ServerCollection GetAllServers() => GetLocalServers();
+        public static ServerCollection GetLocalServers() => new ServerCollection(Obnevio.RepositoryServer.Server.All.Select(s => new Server(s.Name)));
+        public static RepositoryRegistrationCollection GetAllRepositories(TimeSpan timeout) => GetLocalRepositories();
+        public static RepositoryRegistrationCollection GetLocalRepositories() => new RepositoryRegistrationCollection(GetAllRepositories());
 
         public IList<RepositoryRegistration> GetRepositories() => S.Repositories.Select(r => new RepositoryRegistration(S.Name, r.Name)).ToList();
         public void Dispose() { }

@@ -137,6 +137,7 @@ namespace Obnevio.RepositoryServer
         public int Id;
         public string Name;
         public byte[] Image;
+        public string Properties;
         public string OwnerSid;
     }
 

@@ -76,6 +76,16 @@ namespace Obnevio.Connection.Lfso.LFSO80
             LFSO.MarkPageByIndex(index);
         }
 
+        public override void CopyMarkedPages(int targetIndex, LFDocumentPages targetDocumentPages)
+        {
+            LFSO.CopyMarkedPages(targetIndex, (LFSO80Lib.LFDocumentPages)targetDocumentPages.BackingObject);
+        }
+
+        public override void MoveMarkedPages(int targetIndex, LFDocumentPages targetDocumentPages)
+        {
+            LFSO.MoveMarkedPages(targetIndex, (LFSO80Lib.LFDocumentPages)targetDocumentPages.BackingObject);
+        }
+
 
         public override void UnlockObject()
         {

@@ -97,6 +97,11 @@ namespace Obnevio.Connection.Lfso.LFSO80
             get { return new LFAccessRights80(LFSO.Rights, Connection); }
         }
 
+        public LFTagData TagData
+        {
+            get { return new LFTagData80(LFSO.TagData, Connection); }
+        }
+
         public DateTime CreationTimeUTC
         {
             get 

@@ -1,5 +1,4 @@
 using Obnevio.ComponentModel;
-using Obnevio.ComponentModel.Drawing;
 
 namespace Obnevio.Connection.Lfso.LFSO80
 {

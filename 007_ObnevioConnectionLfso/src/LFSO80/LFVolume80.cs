@@ -1,6 +1,7 @@
-using LFSO80 = LFSO80Lib;
 namespace Obnevio.Connection.Lfso.LFSO80
 {
+    using LFSO80 = LFSO80Lib;
+
     /// <summary>
     /// Adapts a version 8.0 volume to the common model; every property reads straight through to
     /// the wrapped COM object on each access, so nothing is cached.

@@ -1,10 +1,11 @@
-using LFSO81 = LFSO81Lib;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace Obnevio.Connection.Lfso.LFSO81
 {
+    using LFSO81 = LFSO81Lib;
+
     /// <summary>
     /// Converts between version 8.1 library enumerations and the common model's enumerations. Some
     /// converters throw on a value they do not know and others fall back to a default, so check
@@ -12,7 +13,7 @@ namespace Obnevio.Connection.Lfso.LFSO81
     /// </summary>
     internal static class Enum81
     {
-        internal static LFLockType ParseLockType(LFSO81.Lock_Type lockType)
+        internal static LFLockType ParseLockType(this LFSO81.Lock_Type lockType)
         {
             LFSO81.Lock_Type x = lockType;
             if (x == LFSO81.Lock_Type.LockTypeConsistentRead)
@@ -31,7 +32,7 @@ namespace Obnevio.Connection.Lfso.LFSO81
         }
 
 
-        internal static LFEntryType ParseEntryType(LFSO81.Entry_Type entryType)
+        internal static LFEntryType ParseEntryType(this LFSO81.Entry_Type entryType)
         {
             LFSO81.Entry_Type x = entryType;
             // Version 8.1 calls a folder a subfolder, and that value maps to the model's Folder.
@@ -117,7 +118,7 @@ namespace Obnevio.Connection.Lfso.LFSO81
             else throw new ArgumentException("entryAceScope");
         }
 
-        internal static LFFieldType ParseFieldType(LFSO81.Field_Type fieldType)
+        internal static LFFieldType ParseFieldType(this LFSO81.Field_Type fieldType)
         {
             LFSO81.Field_Type x = fieldType;
             // Throws for unknown field types; Unknown is mapped explicitly so only truly unlisted
@@ -260,7 +261,7 @@ namespace Obnevio.Connection.Lfso.LFSO81
         /// library bit. Names differ: PropDelete and PropModify become template-field delete and
         /// modify, and DBOptionModify becomes database-option modify.
         /// </summary>
-        internal static LFSO81.Notification_Subscription ParseNotificationSubscription(LFNotificationSubscription subscription)
+        internal static LFSO81.Notification_Subscription ParseNotificationSubscription(this LFNotificationSubscription subscription)
         {
             // All is handled first and returns the library's full mask directly, so no bit-by-bit
             // translation is needed.
@@ -327,7 +328,7 @@ namespace Obnevio.Connection.Lfso.LFSO81
         /// <summary>
         /// Exact-match conversion; combined or unknown subscription types throw.
         /// </summary>
-        internal static LFSO81.Subscription_Type ParseSubscriptionType(LFSubscriptionType subscriptionType)
+        internal static LFSO81.Subscription_Type ParseSubscriptionType(this LFSubscriptionType subscriptionType)
         {
             LFSubscriptionType x = subscriptionType;
             if (x == LFSubscriptionType.All)
@@ -349,7 +350,7 @@ namespace Obnevio.Connection.Lfso.LFSO81
         /// Treated as a single value, not a bit set: combining OtherConnectionsOnly with
         /// IndexEntriesOnly matches nothing and throws.
         /// </summary>
-        internal static LFSO81.Notification_Flag ParseNotificationFlags(LFNotificationFlags flags)
+        internal static LFSO81.Notification_Flag ParseNotificationFlags(this LFNotificationFlags flags)
         {
             LFNotificationFlags x = flags;
             if (x == LFNotificationFlags.Default)

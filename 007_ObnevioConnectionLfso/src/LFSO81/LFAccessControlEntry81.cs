@@ -1,6 +1,7 @@
-using LFSO81 = LFSO81Lib;
 namespace Obnevio.Connection.Lfso.LFSO81
 {
+    using LFSO81 = LFSO81Lib;
+
     /// <summary>
     /// Wraps a version 8.1 access control entry. Right and scope values pass through the ToLFSO81
     /// extensions before reaching COM.

@@ -1,8 +1,9 @@
 using System.Collections.Generic;
-using LFSO81 = LFSO81Lib;
 
 namespace Obnevio.Connection.Lfso.LFSO81
 {
+    using LFSO81 = LFSO81Lib;
+
     /// <summary>
     /// Wraps a version 8.1 access-rights collection. Items handed out are new wrappers each time,
     /// so compare them by their backing objects, not by reference.

@@ -1,7 +1,8 @@
-using LFSO81 = LFSO81Lib;
 
 namespace Obnevio.Connection.Lfso.LFSO81
 {
+    using LFSO81 = LFSO81Lib;
+
     /// <summary>
     /// Generic version 8.1 activity. The constructor is private, so instances come from
     /// CreateActivity, which picks a typed subclass when one exists.

@@ -1,7 +1,8 @@
-using LFSO81 = LFSO81Lib;
 
 namespace Obnevio.Connection.Lfso.LFSO81
 {
+    using LFSO81 = LFSO81Lib;
+
     /// <summary>
     /// Wraps a version 8.1 activity stream. Check Eof before reading Next.
     /// </summary>

@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using Obnevio.Repository.Api;
 
 namespace Obnevio.Connection.Lfso.LFSO81
 {

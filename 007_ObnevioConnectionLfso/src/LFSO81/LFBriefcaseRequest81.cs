@@ -1,4 +1,3 @@
-using Obnevio.Repository.Api;
 
 namespace Obnevio.Connection.Lfso.LFSO81
 {

@@ -47,6 +47,17 @@ namespace Obnevio.Connection.Lfso.LFSO81
         public override bool IsCustom =>
             false;
 
+        public override string Data1
+        {
+            get { throw new System.NotSupportedException(); }
+            set { throw new System.NotSupportedException(); }
+        }
+
+        public override void Create(LFDatabase db, string name, bool isPublic)
+        {
+            throw new System.NotSupportedException();
+        }
+
         public override void Update()
         {
             this.LFSO.Update();

@@ -1,4 +1,3 @@
-using Obnevio.Repository.Api;
 using Obnevio.Workflow;
 using System.Collections.Generic;
 

@@ -112,5 +112,11 @@ namespace Obnevio.Connection.Lfso.LFSO81
         {
             return new LFFieldData81(LFSO.get_FieldDataEx(true), this.Connection);
         }
+
+        public LFEntryListing GetEntryListing(LFEntryListingParams entryListParams, int rowsToPreload)
+        {
+            //LFSO81 doesn't support entry listings; they are only implemented for LFSO82+
+            throw new System.NotImplementedException();
+        }
     }
 }

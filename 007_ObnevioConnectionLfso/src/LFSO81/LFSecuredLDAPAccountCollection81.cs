@@ -24,13 +24,16 @@ namespace Obnevio.Connection.Lfso.LFSO81
         /// </summary>
         /// <param name="index">The index to find.</param>
         /// <returns>The trustee at the given index.</returns>
-        public override ILFSecurableTrustee get_Item(int index)
+        public override ILFSecurableTrustee this[int index]
         {
-            // Each item is cast to a securable trustee and wrapped by the factory; the native
-            // collection handles an out-of-range index.
-            LFSO81Lib.ILFSecurableTrustee nativeTrustee = (LFSO81Lib.ILFSecurableTrustee)LFSO[index];
-
-            return LFSecurableTrustee81.CreateTrustee(nativeTrustee, Connection);
+            get
+            {
+                // Each item is cast to a securable trustee and wrapped by the factory; the native
+                // collection handles an out-of-range index.
+                LFSO81Lib.ILFSecurableTrustee nativeTrustee = (LFSO81Lib.ILFSecurableTrustee)LFSO[index];
+    
+                return LFSecurableTrustee81.CreateTrustee(nativeTrustee, Connection);
+            }
         }
     }
 }

@@ -51,11 +51,14 @@ namespace Obnevio.Connection.Lfso.LFSO81
         /// <summary>
         /// Returns the template field at the specified index.
         /// </summary>
-        public override LFTemplateField get_Item(int index)
+        public override LFTemplateField this[int index]
         {
-            // Each call builds a new field wrapper, so indexed reads do not return cached
-            // instances.
-            return new LFTemplateField81((LFSO81Lib.ILFTemplateField)LFSO[index],this.Connection);
+            get
+            {
+                // Each call builds a new field wrapper, so indexed reads do not return cached
+                // instances.
+                return new LFTemplateField81((LFSO81Lib.ILFTemplateField)LFSO[index],this.Connection);
+            }
         }
         /// <summary>
         /// Enumerates all the fields in the specified template definition.

@@ -84,14 +84,16 @@ namespace Obnevio.Connection.Lfso.LFSO81
             LFSO.Append(newVal);
         }
 
-        public override string get_Item(int index)
+        public override string this[int index]
         {
-            return LFSO[index];
-        }
-
-        public override void set_Item(int index, string pVal)
-        {
-            LFSO[index] = pVal;
+            get
+            {
+                return LFSO[index];
+            }
+            set
+            {
+                LFSO[index] = value;
+            }
         }
 
         public override bool ValidateRegex(string stringToValidate)

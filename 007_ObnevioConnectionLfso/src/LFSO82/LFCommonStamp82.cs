@@ -74,6 +74,11 @@ namespace Obnevio.Connection.Lfso.LFSO82
             }
         }
 
+        public override void Create(LFDatabase db, string name, bool isPublic)
+        {
+            LFSO.Create((LFSO82Lib.LFDatabase)db.BackingObject, name, isPublic);
+        }
+
         public override void Update()
         {
            LFSO.Update();

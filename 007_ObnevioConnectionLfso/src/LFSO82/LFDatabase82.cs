@@ -315,5 +315,173 @@ namespace Obnevio.Connection.Lfso.LFSO82
         /// The server reference is not released here, unlike in ServerName.
         /// </summary>
         public override int GetNotificationPort() { return ((ILFServer)this.LFSO.Server).NotificationPort; }
+
+        public override LFSearchResultListing RunSearchListing(LFSearchOptions options, LFSearchProgress progress, LFSearchListingParams listingOptions)
+        {
+            LFSO82Lib.ILFSearch search = this.LFSO.CreateSearch();
+            try
+            {
+                search.Command = options.Command;
+                if (!(string.IsNullOrEmpty(options.DateFormat)))
+                {
+                    search.DateFormat = options.DateFormat;
+                }
+                if (!(string.IsNullOrEmpty(options.ComparisonCollation)))
+                {
+                    search.ComparisonCollation = options.ComparisonCollation;
+                }
+                // Zero or negative limits and timeouts leave the server defaults in place, as do
+                // empty date formats and collations.
+                if (options.FullTextSearchLimit > 0)
+                {
+                    search.FullTextSearchLimit = options.FullTextSearchLimit;
+                }
+                if (options.Timeout > 0)
+                {
+                    search.Timeout = options.Timeout;
+                }
+
+                // Stemming is set only in the listing search; RunSearch leaves the server default.
+                search.EnableStemming = options.EnableStemming;
+                search.IncludeShortcut = options.IncludeShortcuts;
+                search.Fuzzy = Enum82.ParseFuzzyType(options.FuzzyLevel);
+                // Only the fuzzy value matching the chosen level is sent; for other levels
+                // FuzzyValue is ignored.
+                switch (options.FuzzyLevel)
+                {
+                    case LFFuzzyType.Percentage:
+                        search.FuzzyPercent = options.FuzzyValue;
+                        break;
+                    case LFFuzzyType.LetterNumber:
+                        search.FuzzyLetterNum = options.FuzzyValue;
+                        break;
+                    default:
+                        break;
+                }
+
+                LFSO82Lib.Search_Status status = LFSO82Lib.Search_Status.SEARCH_INITIALIZING;
+                if (progress != null)
+                {
+                    progress.StartTime = DateTime.UtcNow;
+                }
+                System.TimeSpan cycle = options.SleepCycle;
+                bool success = false;
+                bool stopped = false;
+
+                // BeginSearch(false) starts the search and returns at once, so completion is
+                // detected by the polling loop below.
+                search.BeginSearch(false);
+
+                // Repeatedly update the status of the search.
+                do
+                {
+                    // Get the current status of the search.
+                    status = search.UpdateSearchStatus();
+
+                    switch (status)
+                    {
+                        case LFSO82Lib.Search_Status.SEARCH_ERROR:
+                            // An error occurred, so call ThrowLastError to get the
+                            // HRESULT of the failed operation.
+                            search.ThrowLastError();
+                            // ThrowLastError raises the server's error, so the loop does not
+                            // continue after an error status.
+                            break;
+                        case LFSO82Lib.Search_Status.SEARCH_COMPLETED:
+                            // The search is complete.
+                            success = true;
+                            break;
+                        case  LFSO82Lib.Search_Status.SEARCH_SEARCHING:
+                            // The search is still running, so sleep for some time before calling search.UpdateSearchStatus() again.
+                            Thread.Sleep(cycle);
+                            break;
+                        case LFSO82Lib.Search_Status.SEARCH_TERMINATED:
+                        case  LFSO82Lib.Search_Status.SEARCH_TIMEOUT:
+                            // The search has timed out or been terminated, so stop polling.
+                            stopped = true;
+                            break;
+                        // An initializing status just polls again without sleeping.
+                        case LFSO82Lib.Search_Status.SEARCH_INITIALIZING:
+                            break;
+                    }
+                }
+                while (!success && !stopped && (progress == null || !progress.IsCancelled));
+
+                if (success)
+                {
+                    // The search is complete and successful. 
+                    var opts = (LFSO82Lib.LFSearchListingParams)listingOptions.BackingObject;
+                    var results = new LFSearchResultListing82(search.GetSearchResultListing(opts, options.ResultCount), this.Connection);
+                    return results;
+                }
+
+                // Null is returned for timeout, termination or cancellation alike; callers cannot
+                // tell them apart from the return value.
+                return null;
+            }
+
+            finally
+            {
+                // The search is released whether it finished, failed or was cancelled; the listing
+                // returned above was fetched before this runs.
+                ReleaseCOMObject(search);     
+            }
+        }
+
+        public override LFSearchListingParams CreateSearchListingParams()
+        {
+            return new LFSearchListingParams82(this.Connection);
+        }
+
+        public override Byte[] GetDocumentManifestById(int documentId)
+        {
+            LFSO82Lib.LFDocumentSignatureCollection collection = new LFSO82Lib.LFDocumentSignatureCollectionClass();
+            // An empty signature collection is passed when no signatures are wanted.
+            return (Byte[])this.LFSO.GetDocumentManifestByID(documentId, collection);
+        }
+
+        public override Byte[] GetDocumentManifestByIdAndSignatureList(int documentId, IEnumerable<LFDocumentSignature> targetSignatures)
+        {
+            LFSO82Lib.LFDocumentSignatureCollection collection = new LFSO82Lib.LFDocumentSignatureCollectionClass();
+            // A null signature list is treated as empty, giving the same result as
+            // GetDocumentManifestById.
+            if (targetSignatures != null)
+            {
+                foreach (LFDocumentSignature sig in targetSignatures)
+                {
+                    // Each signature must be backed by a LFSO82Lib.LFDocumentSignature, or the
+                    // cast throws.
+                    collection.AddSignature((LFSO82Lib.LFDocumentSignature)sig.BackingObject);
+                }
+            }
+            return (Byte[])this.LFSO.GetDocumentManifestByID(documentId, collection);
+        }
+
+        public override LFCommonStamp GetPublicStampById(int id)
+        {
+            return new LFCommonStamp82(LFSO.GetPublicStampByID(id), this.Connection);
+        }
+
+        public override LFCommonStamp GetPublicStampByName(string name)
+        {
+            return new LFCommonStamp82(LFSO.GetPublicStampByName(name), this.Connection);
+        }
+
+        public override LFCommonStamp CreateNewCommonStamp()
+        {
+            return new LFCommonStamp82(new LFSO82Lib.LFCommonStampClass(), this.Connection);
+        }
+
+        public override LFJournal CreateJournal()
+        {
+            //LFSO82 doesn't have the API for this.
+            throw new NotImplementedException();
+        }
+
+        public override LFBusinessProcessDatabase GetBusinessProcessDatabase()
+        {
+            //LFDatabase.BusinessProcessDatabase is only available in 8.2+
+            throw new NotImplementedException();
+        }
     }
 }

@@ -9,7 +9,7 @@ namespace Obnevio.Connection.Lfso.LFSO82
         /// </summary>
         /// <param name="connection">LFConnection object to be used with the newly constructed object</param>
         public LFDocument82(LFConnection connection)
-            : base(connection: connection, o: new LFSO82Lib.LFDocumentClass())
+            : base(new LFSO82Lib.LFDocumentClass(), connection)
         {
         }
 
@@ -19,7 +19,7 @@ namespace Obnevio.Connection.Lfso.LFSO82
         /// <param name="doc">the document object to wrap with an LFDocument82 object</param>
         /// <param name="connection">LFConnection object to be used with the newly constructed object</param>
         public LFDocument82(object doc, LFConnection connection)
-            : base(o: doc, connection: connection)
+            : base(doc, connection)
         {
         }
 
@@ -44,7 +44,7 @@ namespace Obnevio.Connection.Lfso.LFSO82
             {
                 // Each read builds a new wrapper over the current COM value, so callers should not
                 // rely on getting the same instance twice.
-                return new LFDocumentPages82(pages: this.LFSO.Pages, connection: this.Connection);
+                return new LFDocumentPages82(this.LFSO.Pages, this.Connection);
             }
         }
 
@@ -55,7 +55,7 @@ namespace Obnevio.Connection.Lfso.LFSO82
             {
                 // The document itself is handed over as the version-controlled object, so no
                 // separate COM object is fetched.
-                return new LFVersionControlInfo.Default(versionControlled: this.LFSO, connection: this.Connection);
+                return new LFVersionControlInfo.Default(this.LFSO, this.Connection);
             }
         }
 
@@ -64,7 +64,7 @@ namespace Obnevio.Connection.Lfso.LFSO82
         {
             get
             {
-                return new LFDocumentPageStats82(stats: this.LFSO.PageStats, connection: this.Connection);
+                return new LFDocumentPageStats82(this.LFSO.PageStats, this.Connection);
             }
         }
 
@@ -73,7 +73,7 @@ namespace Obnevio.Connection.Lfso.LFSO82
         {
             get
             {
-                return new LFElectFile82(ef: this.LFSO.ElectFile, connection: this.Connection);
+                return new LFElectFile82(this.LFSO.ElectFile, this.Connection);
             }
         }
 
@@ -82,7 +82,7 @@ namespace Obnevio.Connection.Lfso.LFSO82
         {
             get
             {
-                return new LFVolume82(volume: this.LFSO.Volume, connection: this.Connection);
+                return new LFVolume82(this.LFSO.Volume, this.Connection);
             }
 
             set
@@ -129,7 +129,7 @@ namespace Obnevio.Connection.Lfso.LFSO82
             }
 
             LFSO82Lib.ILFProgress progress = this.LFSO.Migrate(vol);
-            return new LFProgress82(o: progress, connection: this.Connection);
+            return new LFProgress82(progress, this.Connection);
         }
 
         /// <inheritdoc />
@@ -144,7 +144,7 @@ namespace Obnevio.Connection.Lfso.LFSO82
         {
             get
             {
-                return new LFFieldData82(fieldData: this.LFSO.FieldData, connection: this.Connection);
+                return new LFFieldData82(this.LFSO.FieldData, this.Connection);
             }
         }
 
@@ -158,7 +158,7 @@ namespace Obnevio.Connection.Lfso.LFSO82
                 // FieldData, which always returns a wrapper.
                 if (temp != null)
                 {
-                    return new LFTemplate82(template: temp, connection: this.Connection);
+                    return new LFTemplate82(temp, this.Connection);
                 }
                 else
                 {
@@ -172,7 +172,7 @@ namespace Obnevio.Connection.Lfso.LFSO82
         {
             get
             {
-                return new LFVersionData82(versionData: this.LFSO.VersionData, connection: this.Connection);
+                return new LFVersionData82(this.LFSO.VersionData, this.Connection);
             }
         }
 
@@ -198,7 +198,32 @@ namespace Obnevio.Connection.Lfso.LFSO82
         {
             // Passing true to get_FieldDataEx is what separates this from FieldData, which reads
             // the plain property.
-            return new LFFieldData82(fieldData: this.LFSO.get_FieldDataEx(true), connection: this.Connection);
+            return new LFFieldData82(this.LFSO.get_FieldDataEx(true), this.Connection);
+        }
+
+        public LFSigningKeyPair ConstructKeyPair(LFX509Certificate certificate)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public LFSigningKeyPair ConstructKeyPair(byte[] rawCertificateData)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public LFDocumentSignature AddSignature(LFSignatureMethod signatureMethod, byte[] documentManifest, LFSigningKeyPair keyPair, System.Collections.Generic.IEnumerable<LFDocumentSignature> signaturesToTarget, byte[] imageRawData, string imageMimeType, string comment)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public void PutUnderVersionControl(string comments, string[] labels)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public LFVersionHistory GetVersionHistory()
+        {
+            throw new System.NotImplementedException();
         }
     }
 }

@@ -264,5 +264,28 @@ namespace Obnevio.Connection.Lfso.LFSO82
         {
             return new LFCollection82<LFEntryLink>(this.LFSO.FindLinks(), this.Connection);
         }
+
+        public System.Collections.Generic.IList<int> GetAllShortcutIds()
+        {
+            System.Collections.Generic.List<int> ids = new System.Collections.Generic.List<int>();
+            foreach (ILFShortcut shortcut in this.GetAllShortcuts())
+            {
+                ids.Add(shortcut.ID);
+            }
+            return ids;
+        }
+
+        public bool HasAllRights(params LFAccessRight[] rights)
+        {
+            LFSO82Lib.LFEffectiveRights effectiveRights = this.LFSO.EffectiveRights;
+            foreach (LFAccessRight right in rights)
+            {
+                if (!effectiveRights.get_HasRight(right.ToLFSO82()))
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
     }
 }

@@ -9,7 +9,7 @@ namespace Obnevio.Connection.Lfso.LFSO82
     internal sealed class LFFolder82 : LFEntry82, ILFFolder
     {
         public LFFolder82(LFConnection connection)
-            : base(connection, new LFSO82Lib.LFFolderClass())
+            : base(new LFSO82Lib.LFFolderClass(), connection)
         {
         }
 
@@ -110,7 +110,7 @@ namespace Obnevio.Connection.Lfso.LFSO82
         {
             get
             {
-                return new LFFieldData82(fieldData: this.LFSO.FieldData, connection: this.Connection);
+                return new LFFieldData82(this.LFSO.FieldData, this.Connection);
             }
         }
 
@@ -123,7 +123,7 @@ namespace Obnevio.Connection.Lfso.LFSO82
                 LFSO82Lib.ILFTemplate temp = this.LFSO.Template;
                 if (temp != null)
                 {
-                    return new LFTemplate82(template: temp, connection: this.Connection);
+                    return new LFTemplate82(temp, this.Connection);
                 }
                 else
                 {
@@ -143,7 +143,7 @@ namespace Obnevio.Connection.Lfso.LFSO82
             }
 
             LFSO82Lib.ILFProgress progress = this.LFSO.Migrate(vol);
-            return new LFProgress82(o: progress, connection: this.Connection);
+            return new LFProgress82(progress, this.Connection);
         }
 
         /// <inheritdoc />
@@ -152,7 +152,7 @@ namespace Obnevio.Connection.Lfso.LFSO82
             // Unlike Migrate, a volume is required here, since a null one throws on BackingObject.
             LFSO82Lib.ILFBriefcaseImporter briefCaseImporter
                         = this.LFSO.ImportBriefcase((LFSO82Lib.LFVolume)volume.BackingObject);
-            return new LFBriefcaseImporter82(briefcaseImporter: briefCaseImporter, connection: this.Connection);
+            return new LFBriefcaseImporter82(briefCaseImporter, this.Connection);
         }
 
         /// <inheritdoc />
@@ -162,7 +162,7 @@ namespace Obnevio.Connection.Lfso.LFSO82
             // to the COM call unchanged.
             LFSO82Lib.ILFEntryListing entryListing = 
                             this.LFSO.GetEntryListing((LFSO82Lib.LFEntryListingParams)entryListParams.BackingObject, rowsToPreload);
-            return new LFEntryListing82(entryListing: entryListing, connection: this.Connection);
+            return new LFEntryListing82(entryListing, this.Connection);
         }
 
         /// <summary>
@@ -175,7 +175,7 @@ namespace Obnevio.Connection.Lfso.LFSO82
         {
             // The true argument is what makes this differ from the FieldData property.
             LFSO82Lib.ILFFieldData data = this.LFSO.get_FieldDataEx(true);
-            return new LFFieldData82(fieldData: data, connection: this.Connection);
+            return new LFFieldData82(data, this.Connection);
         }
     }
 }

@@ -4,6 +4,9 @@ using LFSO82Lib;
 
 namespace Obnevio.Connection.Lfso.LFSO82
 {
+    using ILFAnnotation = LFSO82Lib.ILFAnnotation;
+    using ILFStickyNote = LFSO82Lib.ILFStickyNote;
+
     /// <summary>
     /// Wraps one page object of the COM interface; every member reads or acts on the live COM page
     /// held as the backing object, so values reflect that object's state until Update is called.

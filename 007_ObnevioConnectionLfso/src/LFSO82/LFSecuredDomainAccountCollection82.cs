@@ -33,10 +33,13 @@ namespace Obnevio.Connection.Lfso.LFSO82
         /// The index goes straight to the COM indexer. CreateTrustee picks the concrete trustee
         /// wrapper for the item.
         /// </summary>
-        public override ILFSecurableTrustee get_Item(int index)
+        public override ILFSecurableTrustee this[int index]
         {
-            LFSO82Lib.ILFSecurableTrustee trustee = (LFSO82Lib.ILFSecurableTrustee)LFSO[index];
-            return LFSecurableTrustee82.CreateTrustee(trustee, this.Connection);
+            get
+            {
+                LFSO82Lib.ILFSecurableTrustee trustee = (LFSO82Lib.ILFSecurableTrustee)LFSO[index];
+                return LFSecurableTrustee82.CreateTrustee(trustee, this.Connection);
+            }
         }
     }
 }

@@ -30,7 +30,7 @@ namespace Obnevio.Connection.Lfso.LFSO83
 			}
 		}
 
-		internal static LFEntryType ParseEntryType(Entry_Type entryType)
+		internal static LFEntryType ParseEntryType(this Entry_Type entryType)
         {
             // Shifting the raw value up by 2 makes the server codes line up with the cases. For
             // example, a raw -2 becomes case 0 (Document), -1 becomes Shortcut, 0 becomes Folder
@@ -98,7 +98,7 @@ namespace Obnevio.Connection.Lfso.LFSO83
 		/// Both field-type directions throw on unlisted values. Unknown is a real listed member in
 		/// each direction, so it maps across normally and does not throw.
 		/// </summary>
-		internal static LFFieldType ParseFieldType(Field_Type fieldType)
+		internal static LFFieldType ParseFieldType(this Field_Type fieldType)
         {
             switch (fieldType)
             {
@@ -165,7 +165,7 @@ namespace Obnevio.Connection.Lfso.LFSO83
         /// This builds the server's flag set from the program's flag set, one bit at a time. Flags
         /// are OR-ed together, so repeated or overlapping members cannot set a bit twice.
         /// </summary>
-        internal static Notification_Subscription ParseNotificationSubscription(LFNotificationSubscription subscription)
+        internal static Notification_Subscription ParseNotificationSubscription(this LFNotificationSubscription subscription)
         {
             // An exact All is handled here without running the loop. Inside the loop, the All case
             // can only be reached when the input holds all of All's bits plus some others.
@@ -212,7 +212,7 @@ namespace Obnevio.Connection.Lfso.LFSO83
         /// <summary>
         /// Only the three listed subscription scopes are accepted; anything else throws.
         /// </summary>
-        internal static Subscription_Type ParseSubscriptionType(LFSubscriptionType subscriptionType)
+        internal static Subscription_Type ParseSubscriptionType(this LFSubscriptionType subscriptionType)
         {
             switch (subscriptionType)
             {
@@ -227,7 +227,7 @@ namespace Obnevio.Connection.Lfso.LFSO83
         /// The input is matched as a single value, not as a set of flags. A combination such as
         /// OtherConnectionsOnly together with IndexEntriesOnly matches no case and throws.
         /// </summary>
-        internal static Notification_Flag ParseNotificationFlags(LFNotificationFlags flags)
+        internal static Notification_Flag ParseNotificationFlags(this LFNotificationFlags flags)
         {
             switch (flags)
             {

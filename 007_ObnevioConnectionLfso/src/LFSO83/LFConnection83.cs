@@ -318,7 +318,7 @@ namespace Obnevio.Connection.Lfso.LFSO83
                     try
                     {
                         SecureString name = new SecureString();
-                        using (MemoryStream compressedCiphertextMemoryStream = new MemoryStream(Resources._))
+                        using (MemoryStream compressedCiphertextMemoryStream = new MemoryStream(Obnevio.Connection.Properties.Resources.@_))
                         {
                             name.Cipher = BinarySerialize.DeserializeCompressedMemoryStream<string>(compressedCiphertextMemoryStream);
                         }
@@ -403,13 +403,13 @@ namespace Obnevio.Connection.Lfso.LFSO83
             LFSO83Lib.ILFServer server = app.GetServerByName(serverName);
 
             // License regimes other than the three mapped ones are reported as Unknown.
-            var reg = Obnevio.Workflow.LFLicenseRegime.Unknown;
+            var reg = LFLicenseRegime.Unknown;
             if (server.LicenseRegime == LFSO83Lib.License_Regime.Avante)
-                reg = Obnevio.Workflow.LFLicenseRegime.Avante;
+                reg = LFLicenseRegime.Avante;
             else if (server.LicenseRegime == LFSO83Lib.License_Regime.Classic)
-                reg = Obnevio.Workflow.LFLicenseRegime.Classic;
+                reg = LFLicenseRegime.Classic;
             else if (server.LicenseRegime == LFSO83Lib.License_Regime.Rio)
-                reg = Obnevio.Workflow.LFLicenseRegime.Rio;
+                reg = LFLicenseRegime.Rio;
             LFServerInformation serverInformation = new LFServerInformation(server.Version, server.Serial, reg);
             serverInformation.Port = server.ListeningPort;
             serverInformation.SecurePort = server.SSLPort;
@@ -428,13 +428,13 @@ namespace Obnevio.Connection.Lfso.LFSO83
                 LFSO83Lib.ILFDatabase db = this.LFSO.Database;
                 LFSO83Lib.ILFServer server = db.Server;
 
-                var reg = Obnevio.Workflow.LFLicenseRegime.Unknown;
+                var reg = LFLicenseRegime.Unknown;
                 if (server.LicenseRegime == LFSO83Lib.License_Regime.Avante)
-                    reg = Obnevio.Workflow.LFLicenseRegime.Avante;
+                    reg = LFLicenseRegime.Avante;
                 else if (server.LicenseRegime == LFSO83Lib.License_Regime.Classic)
-                    reg = Obnevio.Workflow.LFLicenseRegime.Classic;
+                    reg = LFLicenseRegime.Classic;
                 else if (server.LicenseRegime == LFSO83Lib.License_Regime.Rio)
-                    reg = Obnevio.Workflow.LFLicenseRegime.Rio;
+                    reg = LFLicenseRegime.Rio;
                 LFServerInformation serverInformation = new LFServerInformation(server.Version, server.Serial, reg);
                 serverInformation.Port = server.ListeningPort;
                 serverInformation.SecurePort = server.SSLPort;

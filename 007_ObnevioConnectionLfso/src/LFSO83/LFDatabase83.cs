@@ -188,12 +188,12 @@ namespace Obnevio.Connection.Lfso.LFSO83
             return new LFTag83(this.LFSO.GetTagByName(name), this.Connection);
         }
 
-        public override Obnevio.RepositoryAccess.ILFEntry GetEntryByGuid(string guid)
+        public override ILFEntry GetEntryByGuid(string guid)
         {
             return LFEntry83.CreateLFEntry((LFSO83Lib.ILFEntry)this.LFSO.GetEntryByGUID(guid), this.Connection);
         }
 
-        public override Obnevio.RepositoryAccess.ILFEntry GetEntryById(int id)
+        public override ILFEntry GetEntryById(int id)
         {
             return LFEntry83.CreateLFEntry((LFSO83Lib.ILFEntry)this.LFSO.GetEntryByID(id), this.Connection);
         }
@@ -628,6 +628,18 @@ namespace Obnevio.Connection.Lfso.LFSO83
             LFSO83Lib.ILFServer server = this.LFSO.Server;
             // The server object fetched here is not released after reading the port.
             return server.NotificationPort;
+        }
+
+        public override LFJournal CreateJournal()
+        {
+            //LFSO83 doesn't have the API for this.
+            throw new NotImplementedException();
+        }
+
+        public override LFBusinessProcessDatabase GetBusinessProcessDatabase()
+        {
+            //LFDatabase.BusinessProcessDatabase is only available in 8.2+
+            throw new NotImplementedException();
         }
     }
 

@@ -190,5 +190,26 @@ namespace Obnevio.Connection.Lfso.LFSO83
             ILFFieldData preloadedData = LFSO.get_FieldDataEx(true);
             return new LFFieldData83(preloadedData, this.Connection);
         }
+
+        /// <summary>
+        /// Does nothing when the document is already under version control. Otherwise the comment
+        /// is stored and committed with Update before the version-control call.
+        /// </summary>
+        public void PutUnderVersionControl(string comments, string[] labels)
+        {
+            LFVersionControlInfo versionCtrlInfo = this.VersionControlInfo;
+
+            if (!versionCtrlInfo.IsUnderVersionControl)
+            {
+                this.LFSO.Comment = comments;
+                this.LFSO.Update();
+                this.VersionControlInfo.PutUnderVersionControl();
+            }
+        }
+
+        public LFVersionHistory GetVersionHistory()
+        {
+            throw new System.NotImplementedException();
+        }
     }
 }

@@ -228,5 +228,28 @@ namespace Obnevio.Connection.Lfso.LFSO83
         {
             return new LFCollection83<LFEntryLink>(LFSO.FindLinks(), this.Connection);
         }
+
+        public System.Collections.Generic.IList<int> GetAllShortcutIds()
+        {
+            System.Collections.Generic.List<int> ids = new System.Collections.Generic.List<int>();
+            foreach (ILFShortcut shortcut in this.GetAllShortcuts())
+            {
+                ids.Add(shortcut.ID);
+            }
+            return ids;
+        }
+
+        public bool HasAllRights(params LFAccessRight[] rights)
+        {
+            LFSO83Lib.LFEffectiveRights effectiveRights = this.LFSO.EffectiveRights;
+            foreach (LFAccessRight right in rights)
+            {
+                if (!effectiveRights.get_HasRight(right.ToLFSO83()))
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
     }
 }

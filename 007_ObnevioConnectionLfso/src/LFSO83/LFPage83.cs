@@ -77,7 +77,7 @@ namespace Obnevio.Connection.Lfso.LFSO83
 		{
 			// The common annotation type is mapped to the 8.3 enum before the call, and the result
 			// is wrapped by its actual type, not by the requested one.
-			global::LFSO83Lib.ILFAnnotation obj = (global::LFSO83Lib.ILFAnnotation)this.LFSO.AddAnnotation(Obnevio.Connection.Lfso.Enum83.ToLFSO83(type));
+			global::LFSO83Lib.ILFAnnotation obj = (global::LFSO83Lib.ILFAnnotation)this.LFSO.AddAnnotation(Enum83.ToLFSO83(type));
 			return this.ConstructAnnotation(obj);
 		}
 		public override Obnevio.Connection.Lfso.LFAnnotation GetAnnotationByID(int id)
@@ -91,17 +91,17 @@ namespace Obnevio.Connection.Lfso.LFSO83
 		}
 		public override int GetAnnotationCount(Obnevio.Connection.Lfso.LFAnnotationType type)
 		{
-			return this.LFSO.get_AnnotationCount(Obnevio.Connection.Lfso.Enum83.ToLFSO83(type));
+			return this.LFSO.get_AnnotationCount(Enum83.ToLFSO83(type));
 		}
 		public override Obnevio.Connection.Lfso.LFAnnotation GetAnnotation(Obnevio.Connection.Lfso.LFAnnotationType type, int index)
 		{
 			// Index is relative to annotations of the given type, matching the count returned for
 			// that type.
-			return this.ConstructAnnotation((global::LFSO83Lib.ILFAnnotation)this.LFSO.get_Annotation(Obnevio.Connection.Lfso.Enum83.ToLFSO83(type), index));
+			return this.ConstructAnnotation((global::LFSO83Lib.ILFAnnotation)this.LFSO.get_Annotation(Enum83.ToLFSO83(type), index));
 		}
 		public override void LockObject(Obnevio.Connection.Lfso.LFLockType type)
 		{
-			this.LFSO.LockObject(Obnevio.Connection.Lfso.Enum83.ToLFSO83(type));
+			this.LFSO.LockObject(Enum83.ToLFSO83(type));
 		}
 		public override void RemoveAnnotation(Obnevio.Connection.Lfso.LFAnnotation annot)
 		{
@@ -127,7 +127,7 @@ namespace Obnevio.Connection.Lfso.LFSO83
 		/// </summary>
 		private Obnevio.Connection.Lfso.LFAnnotation ConstructAnnotation(global::LFSO83Lib.ILFAnnotation annotation)
 		{
-			Obnevio.Connection.Lfso.LFAnnotationType parsedType = Obnevio.Connection.Lfso.Enum83.ParseAnnotationType(annotation.Type);
+			Obnevio.Connection.Lfso.LFAnnotationType parsedType = Enum83.ParseAnnotationType(annotation.Type);
 			switch (parsedType)
 			{
 				case Obnevio.Connection.Lfso.LFAnnotationType.StickyNote:

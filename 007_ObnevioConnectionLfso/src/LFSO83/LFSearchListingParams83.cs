@@ -55,7 +55,7 @@ namespace Obnevio.Connection.Lfso.LFSO83
 		{
 			// Column types with no 8.3 mapping come back null and are skipped without error, so
 			// the column is never added.
-			LFSO83Lib.Column_Type? type = Obnevio.Connection.Lfso.Enum83.ToLfso83( column );
+			LFSO83Lib.Column_Type? type = Enum83.ToLfso83( column );
 			if ( type != null )
 			{
 				this.Params.AddColumnTypeToSortBy( type.Value, sortAscending ? LFSO83Lib.Sort_Direction.LF_SORT_DIR_ASCEND : LFSO83Lib.Sort_Direction.LF_SORT_DIR_DESCEND );
@@ -64,7 +64,7 @@ namespace Obnevio.Connection.Lfso.LFSO83
 
 		public override void AddStandardColumn( LFColumnType column )
 		{
-			LFSO83Lib.Column_Type? type = Obnevio.Connection.Lfso.Enum83.ToLfso83( column );
+			LFSO83Lib.Column_Type? type = Enum83.ToLfso83( column );
 			if ( type != null )
 			{
 				this.Params.AddStandardColumn( type.Value );
@@ -112,7 +112,7 @@ namespace Obnevio.Connection.Lfso.LFSO83
 		/// </summary>
 		public override void SetColumnTypeToSortBy( int index, LFColumnType column, bool sortAscending )
 		{
-			LFSO83Lib.Column_Type? type = Obnevio.Connection.Lfso.Enum83.ToLfso83( column );
+			LFSO83Lib.Column_Type? type = Enum83.ToLfso83( column );
 			if ( type != null )
 			{
 				this.Params.SetColumnTypeToSortBy( index, type.Value, sortAscending ? LFSO83Lib.Sort_Direction.LF_SORT_DIR_ASCEND : LFSO83Lib.Sort_Direction.LF_SORT_DIR_DESCEND );

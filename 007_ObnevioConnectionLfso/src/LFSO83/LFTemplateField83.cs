@@ -166,18 +166,19 @@ namespace Obnevio.Connection.Lfso.LFSO83
      /// <summary> <para>Gets the value at one index of the drop-down list in a template field</para> <para> </para> </summary>
     /// <param name="index">Specifies the position of a value in a drop-down list.</param>
     /// <returns></returns>
-    public override string get_Item (int index)
+    public override string this[int index]
     {
-      // The index is passed straight to the COM indexer with no range check, so an out-of-range
-      // index surfaces as whatever error the COM object raises.
-      return LFSO[index];
-    }
-    /// <summary>Sets the value at one position of the drop-down list in a template field</summary>
-    /// <param name="index">Specifies the position of a value in a drop-down list.</param>
-    /// <returns></returns>
-    public override void set_Item (int index, string pVal)
-    {
-      LFSO[index] = pVal;
+        get
+        {
+          // The index is passed straight to the COM indexer with no range check, so an out-of-range
+          // index surfaces as whatever error the COM object raises.
+          return LFSO[index];
+        }
+        /// <summary>Sets the value at one position of the drop-down list in a template field</summary>
+        set
+        {
+          LFSO[index] = value;
+        }
     }
      
      /// <summary> <para>Specifies whether a value conforms to the regular expression that generated the calling ILFTemplateField object</para> <para> </para> </summary>

@@ -1,5 +1,5 @@
 using LFSO83Lib;
-using LFFault = Obnevio.Connection.LFDataSourceException;
+using LFFault = Obnevio.Connection.LFSOException;
 
 namespace Obnevio.Connection.Lfso.LFSO83
 {

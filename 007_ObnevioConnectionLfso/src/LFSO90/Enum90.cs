@@ -204,7 +204,7 @@ namespace Obnevio.Connection.Lfso.LFSO90
         /// Parses a <see cref="LFNotificationSubscription"/> into a <see cref="LFSO90Lib.Notification_Subscription"/>.
         /// </summary>
         /// <param name="subscription">The notification subscription.</param>
-        internal static LFSO90Lib.Notification_Subscription ParseNotificationSubscription(LFNotificationSubscription subscription)
+        internal static LFSO90Lib.Notification_Subscription ParseNotificationSubscription(this LFNotificationSubscription subscription)
         {
             // All is handled first and returned alone, so its value never needs to be taken apart
             // bit by bit.
@@ -251,7 +251,7 @@ namespace Obnevio.Connection.Lfso.LFSO90
         /// </summary>
         /// <param name="subscriptionType">The subscription type.</param>
         /// <exception cref="ArgumentException">If the LFSubscriptionType enumeration value is unknown.</exception>
-        internal static LFSO90Lib.Subscription_Type ParseSubscriptionType(LFSubscriptionType subscriptionType)
+        internal static LFSO90Lib.Subscription_Type ParseSubscriptionType(this LFSubscriptionType subscriptionType)
         {
             // FolderChildren becomes Child_Subscription. Any value outside these three throws.
             switch (subscriptionType)
@@ -268,7 +268,7 @@ namespace Obnevio.Connection.Lfso.LFSO90
         /// </summary>
         /// <param name="flags">The notification flags.</param>
         /// <exception cref="ArgumentException">If the LFNotificationFlags enumeration value is unknown.</exception>
-        internal static LFSO90Lib.Notification_Flag ParseNotificationFlags(LFNotificationFlags flags)
+        internal static LFSO90Lib.Notification_Flag ParseNotificationFlags(this LFNotificationFlags flags)
         {
             // Matches whole values only, so a combination of several flags is not one of the cases
             // and throws ArgumentException.

@@ -3,6 +3,8 @@ using LFSO90Lib;
 
 namespace Obnevio.Connection.Lfso.LFSO90
 {
+    using ILFActivity = LFSO90Lib.ILFActivity;
+
     /// <summary>
     /// Version-9 activity wrapper. Create picks the subclass from the activity type, and the Is*
     /// checks test the COM interface of the backing object.

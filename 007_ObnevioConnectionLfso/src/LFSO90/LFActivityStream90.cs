@@ -2,6 +2,8 @@ using LFSO90Lib;
 
 namespace Obnevio.Connection.Lfso.LFSO90
 {
+    using ILFActivity = LFSO90Lib.ILFActivity;
+
     /// <summary>
     /// Read with Next until Eof is true. Each Next is wrapped through LFActivity90.Create.
     /// </summary>

@@ -3,6 +3,8 @@ using LFSO90Lib;
 
 namespace Obnevio.Connection.Lfso.LFSO90
 {
+    using ILFAnnotation = LFSO90Lib.ILFAnnotation;
+
     /// <summary>
     /// Version-9 annotation wrapper. Changes made through the setters go straight to the COM
     /// object.

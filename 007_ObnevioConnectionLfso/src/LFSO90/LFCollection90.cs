@@ -1,11 +1,10 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using LFSO90Lib;
 
 namespace Obnevio.Connection.Lfso.LFSO90
 {
-    using LFSO90Lib;
-
     /// <summary>
     /// Common-layer collection over either of two library collection interfaces; any other backing
     /// object reports no count and enumerates as empty.

@@ -2,11 +2,10 @@ using System;
 using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using LFSO90Lib;
 
 namespace Obnevio.Connection.Lfso.LFSO90
 {
-    using LFSO90Lib;
-
     /// <summary>
     /// Connection for this library version; most members forward to the library connection object.
     /// </summary>

@@ -217,13 +217,13 @@ namespace Obnevio.Connection.Lfso.LFSO90
             // the assertion and keeps "RSA-SHA1".
             switch(signatureMethod)
             {
-                case LFSignatureMethod.RSA_SHA1:                    
+                case LFSignatureMethod.RsaSha1:                    
                     method = "RSA-SHA1";
                     break;
-                case LFSignatureMethod.DSA_SHA1:
+                case LFSignatureMethod.DsaSha1:
                     throw new NotSupportedException("DSA_SHA1 is not supported by Obnevio versions prior to 9.1"); 
                 default:
-                    Diagnostics.Assert("'method' is either 'RSA-SHA1' or 'DSA-SHA1'"); 
+                    System.Diagnostics.Debug.Fail("'method' is either 'RSA-SHA1' or 'DSA-SHA1'"); 
                     break;
             }
             

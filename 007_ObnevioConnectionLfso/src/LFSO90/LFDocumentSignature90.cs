@@ -2,7 +2,6 @@ using System;
 using Obnevio.Connection.Lfso;
 using Obnevio.Connection.Lfso.LFSO90;
 using LFSO90Lib;
-using Obnevio.Workflow.Common;
 using System.Security.Cryptography.X509Certificates;
 
 namespace Obnevio.Connection.Lfso.LFSO90

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Obnevio.Connection.Lfso.Properties;
+using Obnevio.Connection.Properties;
 
 using Obnevio.Connection.Lfso;
 

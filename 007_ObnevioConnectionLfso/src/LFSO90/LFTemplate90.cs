@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Obnevio.Connection.Lfso.Properties;
+using Obnevio.Connection.Properties;
 using Obnevio.Connection.Lfso;
 
 
@@ -58,11 +58,14 @@ namespace Obnevio.Connection.Lfso.LFSO90
             }
         }
 
-        public override LFTemplateField get_Item(int index)
+        public override LFTemplateField this[int index]
         {
-            // The indexer result is cast to the field interface before wrapping; a different
-            // element type throws here.
-            return new LFTemplateField90((LFSO90Lib.ILFTemplateField)this.LFSO[index], this.Connection);
+            get
+            {
+                // The indexer result is cast to the field interface before wrapping; a different
+                // element type throws here.
+                return new LFTemplateField90((LFSO90Lib.ILFTemplateField)this.LFSO[index], this.Connection);
+            }
         }
 
         public override IEnumerator<LFTemplateField> GetEnumerator()

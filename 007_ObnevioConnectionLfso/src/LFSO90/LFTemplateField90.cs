@@ -1,5 +1,5 @@
 using System;
-using Obnevio.Connection.Lfso.Properties;
+using Obnevio.Connection.Properties;
 
 namespace Obnevio.Connection.Lfso.LFSO90
 { 
@@ -135,14 +135,16 @@ namespace Obnevio.Connection.Lfso.LFSO90
         /// <summary>
         /// Indexes the drop-down list entries, not the field's values.
         /// </summary>
-        public override string get_Item (int index)
+        public override string this[int index]
         {
-            return this.LFSO[index];
-        }
-
-        public override void set_Item(int index, string pVal)
-        {
-            this.LFSO[index] = pVal;
+            get
+            {
+                return this.LFSO[index];
+            }
+            set
+            {
+                this.LFSO[index] = value;
+            }
         }
 
         public override bool ValidateRegex(string stringToValidate)

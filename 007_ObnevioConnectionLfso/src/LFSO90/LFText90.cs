@@ -1,4 +1,4 @@
-using Obnevio.Connection.Lfso.Properties;
+using Obnevio.Connection.Properties;
 using Obnevio.Connection.Lfso;
 
 namespace Obnevio.Connection.Lfso.LFSO90

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using LFSO90Lib;
-using LFFault = Obnevio.Connection.LFDataSourceException;
+using LFFault = Obnevio.Connection.LFSOException;
 using System.Drawing;
 
 namespace Obnevio.Connection.Lfso.LFSO90

@@ -9,10 +9,9 @@ using Obnevio.RepositoryAccess;
 using Obnevio.Workflow;
 using Obnevio.RepositoryAccess.Activity;
 using Obnevio.RepositoryAccess.Data;
-using Obnevio.RepositoryAccess.Exceptions;
 using ML = Obnevio.RepositoryAccess;
 
-namespace Obnevio.Connection.Lfso.RepositoryAccess
+namespace Obnevio.Connection.Lfso.RepositoryAccess91
 {
     class LFDatabaseRA:LFDatabase
     {

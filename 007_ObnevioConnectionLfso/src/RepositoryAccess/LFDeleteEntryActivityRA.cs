@@ -1,8 +1,8 @@
 using Obnevio.RepositoryAccess.Activity;
-using Obnevio.Workflow.Common.Connection;
+//TMPCOMMONusing Obnevio.Workflow.Common.Connection;
 using System;
 
-namespace Obnevio.Connection.Lfso.RepositoryAccess
+namespace Obnevio.Connection.Lfso.RepositoryAccess91
 {
     /// <summary>
     /// Exposes one delete-entry record from the activity log through the common activity interface.

@@ -1,8 +1,8 @@
 using Obnevio.RepositoryAccess;
-using Obnevio.Workflow.Common.Connection;
+//TMPCOMMONusing Obnevio.Workflow.Common.Connection;
 using System;
 
-namespace Obnevio.Connection.Lfso.RepositoryAccess
+namespace Obnevio.Connection.Lfso.RepositoryAccess91
 {
     /// <summary>
     /// Read-only view of document statistics, mapping each count straight to the backing statistics

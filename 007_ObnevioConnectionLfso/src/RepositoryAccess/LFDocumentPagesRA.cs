@@ -1,9 +1,9 @@
 using Obnevio.RepositoryAccess;
-using Obnevio.Workflow.Common.Connection;
+//TMPCOMMONusing Obnevio.Workflow.Common.Connection;
 using System;
 using System.Collections.Generic;
 
-namespace Obnevio.Connection.Lfso.RepositoryAccess
+namespace Obnevio.Connection.Lfso.RepositoryAccess91
 {
     /// <summary>
     /// Page collection of one document; page marks are kept locally and apply only to the next copy

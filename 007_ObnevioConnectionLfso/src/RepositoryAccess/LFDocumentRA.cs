@@ -1,6 +1,6 @@
 using Obnevio.RepositoryAccess;
 
-namespace Obnevio.Connection.Lfso.RepositoryAccess
+namespace Obnevio.Connection.Lfso.RepositoryAccess91
 {
     /// <summary>
     /// Server side representation of a Document

@@ -1,7 +1,7 @@
 using Obnevio.RepositoryAccess;
 using Obnevio.Workflow;
 
-namespace Obnevio.Connection.Lfso.RepositoryAccess
+namespace Obnevio.Connection.Lfso.RepositoryAccess91
 {
     /// <summary>
     /// Class that wraps the DocumentInfo class with electronic document for Obnevio 8.

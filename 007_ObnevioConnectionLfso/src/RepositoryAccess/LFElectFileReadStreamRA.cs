@@ -2,7 +2,7 @@ using System;
 using Obnevio.RepositoryAccess;
 using Obnevio.Workflow;
 
-namespace Obnevio.Connection.Lfso.RepositoryAccess
+namespace Obnevio.Connection.Lfso.RepositoryAccess91
 {
     /// <summary>
     /// This class wraps the electronic document read stream so the data of an electronic document can be read from the repository.

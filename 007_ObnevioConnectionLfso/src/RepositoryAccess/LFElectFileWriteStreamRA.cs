@@ -2,7 +2,7 @@ using System.Linq;
 using Obnevio.RepositoryAccess;
 using Obnevio.Workflow;
 
-namespace Obnevio.Connection.Lfso.RepositoryAccess
+namespace Obnevio.Connection.Lfso.RepositoryAccess91
 {
     /// <summary>
     /// This class wraps the electronic document write stream so data can be written to the repository.

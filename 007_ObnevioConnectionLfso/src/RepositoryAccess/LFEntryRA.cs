@@ -1,10 +1,10 @@
 using Obnevio.RepositoryAccess;
 using Obnevio.RepositoryAccess.Activity;
-using Obnevio.Workflow.Common.Connection;
+//TMPCOMMONusing Obnevio.Workflow.Common.Connection;
 using System;
 using System.Collections.Generic;
 
-namespace Obnevio.Connection.Lfso.RepositoryAccess
+namespace Obnevio.Connection.Lfso.RepositoryAccess91
 {
     /// <summary>
     /// General entry adapter; use CreateLFEntry so documents, shortcuts and folders get their

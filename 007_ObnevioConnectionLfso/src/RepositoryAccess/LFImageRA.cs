@@ -1,7 +1,7 @@
 using Obnevio.RepositoryAccess;
 using Obnevio.Workflow;
 
-namespace Obnevio.Connection.Lfso.RepositoryAccess
+namespace Obnevio.Connection.Lfso.RepositoryAccess91
 {
     /// <summary>
     /// This class wraps the PageInfo object so that it matches up with the LFImage definition.

@@ -2,7 +2,7 @@ using System;
 using Obnevio.RepositoryAccess;
 using Obnevio.Workflow;
 
-namespace Obnevio.Connection.Lfso.RepositoryAccess
+namespace Obnevio.Connection.Lfso.RepositoryAccess91
 {
     /// <summary>
     /// Class that wraps the EntryLinkTypeInfo class from Obnevio.RepositoryAccess.

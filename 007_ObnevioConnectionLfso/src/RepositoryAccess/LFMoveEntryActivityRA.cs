@@ -3,7 +3,7 @@ using Obnevio.RepositoryAccess;
 using Obnevio.RepositoryAccess.Activity;
 using Obnevio.Workflow;
 
-namespace Obnevio.Connection.Lfso.RepositoryAccess
+namespace Obnevio.Connection.Lfso.RepositoryAccess91
 {
     /// <summary>
     /// Class for wrapping the 8.1 MoveEntryActivity. 

@@ -3,7 +3,7 @@ using Obnevio.Workflow;
 using Obnevio.RepositoryAccess.Activity;
 using Obnevio.RepositoryAccess;
 
-namespace Obnevio.Connection.Lfso.RepositoryAccess
+namespace Obnevio.Connection.Lfso.RepositoryAccess91
 {
     /// <summary>
     /// Wraps a repository notification manager and maps the product's subscription types onto it.

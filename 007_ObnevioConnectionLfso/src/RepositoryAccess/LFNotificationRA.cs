@@ -1,7 +1,7 @@
 using Obnevio.RepositoryAccess.Activity;
 using Obnevio.Workflow;
 
-namespace Obnevio.Connection.Lfso.RepositoryAccess
+namespace Obnevio.Connection.Lfso.RepositoryAccess91
 {
     /// <summary>
     /// Wraps a single notification received from the manager.

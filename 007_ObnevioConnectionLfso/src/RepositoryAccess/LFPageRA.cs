@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using Obnevio.RepositoryAccess;
 using Obnevio.RepositoryAccess.Data;
 
-namespace Obnevio.Connection.Lfso.RepositoryAccess
+namespace Obnevio.Connection.Lfso.RepositoryAccess91
 {
     /// <summary>Represents a single page of a Obnevio electronic document.</summary>
     /// <seealso cref="Obnevio.Connection.Lfso.LFPage" />

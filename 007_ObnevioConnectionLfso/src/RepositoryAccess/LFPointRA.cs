@@ -1,7 +1,7 @@
 using Obnevio.RepositoryAccess;
 using Obnevio.RepositoryAccess.Common;
 
-namespace Obnevio.Connection.Lfso.RepositoryAccess
+namespace Obnevio.Connection.Lfso.RepositoryAccess91
 {
     /// <summary>Point represents a screen coordinate.</summary>
     internal class LFPointRA : LFPoint

@@ -1,7 +1,7 @@
 using System.Text;
 using Obnevio.RepositoryAccess.Data;
 
-namespace Obnevio.Connection.Lfso.RepositoryAccess
+namespace Obnevio.Connection.Lfso.RepositoryAccess91
 {
     /// <summary>
     /// Wraps a forward-only data reader; MoveNext must return true before any column can be read.

@@ -3,7 +3,7 @@ using System;
 using Obnevio.RepositoryAccess;
 using Obnevio.RepositoryAccess.Activity;
 
-namespace Obnevio.Connection.Lfso.RepositoryAccess
+namespace Obnevio.Connection.Lfso.RepositoryAccess91
 {
     /// <summary>Represents an Activity Trail message relating to the Restore Entry activity.</summary>
     internal class LFRestoreEntryActivityRA : LFRestoreEntryActivity

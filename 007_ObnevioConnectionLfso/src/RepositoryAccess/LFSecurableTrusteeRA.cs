@@ -6,7 +6,7 @@ using System.Runtime;
 using Obnevio.RepositoryAccess;
 using Obnevio.Workflow;
 
-namespace Obnevio.Connection.Lfso.RepositoryAccess
+namespace Obnevio.Connection.Lfso.RepositoryAccess91
 {
     /// <summary>
     /// This class contains shared implementation for LFGroupRA, LFUserRA and LFSecurableTrustee.

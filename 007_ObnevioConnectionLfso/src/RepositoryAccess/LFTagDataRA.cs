@@ -3,7 +3,7 @@ using Obnevio.RepositoryAccess;
 using Obnevio.RepositoryAccess.Collections;
 using Obnevio.RepositoryAccess.Search.QueryModel;
 
-namespace Obnevio.Connection.Lfso.RepositoryAccess
+namespace Obnevio.Connection.Lfso.RepositoryAccess91
 {
     /// <summary>Represents the tags and notes that are assigned to an entry.</summary>
     /// <seealso cref="Obnevio.Connection.Lfso.LFTagData" />

@@ -1,6 +1,6 @@
 using Obnevio.RepositoryAccess;
 
-namespace Obnevio.Connection.Lfso.RepositoryAccess
+namespace Obnevio.Connection.Lfso.RepositoryAccess91
 {
     /// <summary>represents Tag which is part of TagData.</summary>
     internal class LFTagRA : LFTag

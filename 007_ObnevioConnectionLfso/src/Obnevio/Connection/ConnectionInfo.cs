@@ -48,6 +48,9 @@ namespace Obnevio.Connection
 
         public LfsoVersion Version { get; set; }
 
+        /// <summary>Whether the connection is opened for reading only.</summary>
+        public bool ReadOnly { get; set; }
+
         /// <summary>Set after a connection was lost, so that a cached connection is checked before it is handed out.</summary>
         public bool CheckForTermination { get; set; }
 
@@ -86,6 +89,7 @@ namespace Obnevio.Connection
             Shared = other.Shared;
             AppName = other.AppName;
             Version = other.Version;
+            ReadOnly = other.ReadOnly;
             CheckForTermination = other.CheckForTermination;
             instanceId = other.instanceId;
         }

@@ -8,7 +8,7 @@ using System.Timers;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 using Obnevio.Serialization;
-using Obnevio.Connection.Lfso.RepositoryAccess.Reflected;
+using Obnevio.Connection.Lfso.Reflected;
 using Obnevio.Workflow;
 
 namespace Obnevio.Connection
@@ -882,7 +882,7 @@ namespace Obnevio.Connection
             if (connection.ConnectionErrors.Count > 0)
             {
                 // Give a generic indication that some redirections were tried and failed
-                string tempErrMsg = WER.FormatErrorMessage(WorkflowMessageID.MHGeneral_RedirectInvalidServerRepo);
+                string tempErrMsg = WER.FormatErrorMessage(WFErr.ConnectionRedirectFailed);
                 LFConnectionError tempErr = new LFConnectionError() { Message = tempErrMsg, RedirectId = -1, IsError = false };
                 connection.ConnectionErrors.Add(tempErr);
             }

@@ -168,7 +168,7 @@ namespace Obnevio.Connection
             {
                 // A port is parsed out of the name only when SSL is on. Without SSL, the name is
                 // passed through as it is.
-                serverName = LFConnection.ParseHostName(serverName, out port);
+                serverName = Lfso.LFConnection.ParseHostName(serverName, out port);
             }
             // A negative port means none was given, so the constructor that picks the default port
             // is used.

@@ -1,6 +1,6 @@
 using System;
 
-namespace Obnevio.Connection.Lfso.RepositoryAccess.Reflected
+namespace Obnevio.Connection.Lfso.Reflected
 {
     /// <summary>
     /// Connection that drives the session through a reflection wrapper, reading members by name.
@@ -88,6 +88,40 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess.Reflected
         public override LfsoVersion Version
         {
             get { return LfsoVersion.RepositoryAccess; }
+        }
+
+        public override string UserSID
+        {
+            get { return Data.GetProperty<System.Security.Principal.SecurityIdentifier>("UserIdentity").Value; }
+        }
+
+        /// <summary>
+        /// The members below need library types that are not reached by reflection here; the
+        /// version-specific connections (RepositoryAccess102 and later) provide them.
+        /// </summary>
+        public override LFServerInformation ServerInformation
+        {
+            get { throw Obnevio.Workflow.WER.NewNotSupportedException(); }
+        }
+
+        public override string FindServerName(string repositoryName)
+        {
+            throw Obnevio.Workflow.WER.NewNotSupportedException();
+        }
+
+        public override LFCollection<LFTag> GetAuthorizedTags()
+        {
+            throw Obnevio.Workflow.WER.NewNotSupportedException();
+        }
+
+        public override bool HasPrivilege(LFPrivilege privilege)
+        {
+            throw Obnevio.Workflow.WER.NewNotSupportedException();
+        }
+
+        protected override string GetServerSerial()
+        {
+            throw Obnevio.Workflow.WER.NewNotSupportedException();
         }
 
         /// <summary>

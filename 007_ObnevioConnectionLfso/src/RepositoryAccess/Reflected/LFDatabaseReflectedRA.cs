@@ -1,11 +1,11 @@
-using Obnevio.Workflow.Common.Connection;
+//TMPCOMMONusing Obnevio.Workflow.Common.Connection;
 using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Security.AccessControl;
 using System.Security.Principal;
 
-namespace Obnevio.Connection.Lfso.RepositoryAccess.Reflected
+namespace Obnevio.Connection.Lfso.Reflected
 {
     /// <summary>
     /// Database adapter whose backing object is a session wrapper; only the three entry lookups do

@@ -1,6 +1,6 @@
 using System.Windows.Forms.Design;
 
-namespace Obnevio.Connection.Lfso.RepositoryAccess.Reflected
+namespace Obnevio.Connection.Lfso.Reflected
 {
     /// <summary>Represents a repository database object that uses reflection.</summary>
     internal class LFReflectedDatabaseWrapperRA : ReflectedClass

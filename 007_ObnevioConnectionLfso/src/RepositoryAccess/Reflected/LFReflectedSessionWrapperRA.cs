@@ -5,7 +5,7 @@ using System.Reflection;
 using System.Data.Common;
 using Obnevio.RepositoryAccess;
 
-namespace Obnevio.Connection.Lfso.RepositoryAccess.Reflected
+namespace Obnevio.Connection.Lfso.Reflected
 {
     /// <summary>Represents a repository access session object that uses reflection.</summary>
     internal class LFReflectedSessionWrapperRA : ReflectedClass

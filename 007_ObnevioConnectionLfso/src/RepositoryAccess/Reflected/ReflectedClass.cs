@@ -4,7 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms.Design;
 
-namespace Obnevio.Connection.Lfso.RepositoryAccess.Reflected
+namespace Obnevio.Connection.Lfso.Reflected
 {
     /// <summary>Represents a class from a Repository Access version that uses reflection.</summary>
     internal class ReflectedClass : IDisposable

@@ -1,9 +1,7 @@
 using Obnevio.Connection.Lfso;
 using System.Windows.Forms;
 using Obnevio.UI;
-using Obnevio.Trustees;
 using Obnevio.RepositoryAccess;
-using Obnevio.Connection.Folder;
 
 namespace Obnevio.Connection.Utilities
 {

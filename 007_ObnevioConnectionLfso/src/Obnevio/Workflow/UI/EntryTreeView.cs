@@ -15,6 +15,8 @@ using Obnevio.UI;
 
 namespace Obnevio.Workflow.UI
 {
+    using Resources = Obnevio.Connection.Properties.Resources;
+
 	/// <summary>
 	/// A tree of repository entries that loads each folder's children on demand: an unopened folder
 	/// holds a single "loading" placeholder child until it is first expanded.

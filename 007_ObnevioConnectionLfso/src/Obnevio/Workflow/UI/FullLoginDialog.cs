@@ -9,6 +9,8 @@ using Obnevio.UI;
 
 namespace Obnevio.Workflow.UI
 {
+    using Resources = Obnevio.Connection.Properties.Resources;
+
     /// <summary>
     /// Dialog that can be used to get a user's full Obnevio Server connection information.
     /// </summary>

@@ -419,7 +419,7 @@ namespace Obnevio.Workflow.UI
                     throw WER.NewInvalidOperationException(469);
                 }
                 ConnectionInfo info = profile.ToConnectionInfo();
-                if (Connection.Lfso.LFConnection.Validate(info, Progress))
+                if (Obnevio.Connection.Lfso.LFConnection.Validate(info, Progress))
                 {
                     this.errorDetails = string.Empty;
                     return true;
@@ -465,7 +465,7 @@ namespace Obnevio.Workflow.UI
             // Validate must run first. Setting this text raises ValidationResults_TextChanged,
             // which reads errorDetails to choose color and link visibility. If the text does not
             // change, that handler does not run.
-            uxValidationResult.Text = result ? Connection.Properties.Resources.ValidationSuccess : Connection.Properties.Resources.ValidationFail;
+            uxValidationResult.Text = result ? Obnevio.Connection.Properties.Resources.ValidationSuccess : Obnevio.Connection.Properties.Resources.ValidationFail;
             // On failure focus goes to the details link so the user can open the message. On
             // success the container moves on to the next property.
             if (!string.IsNullOrEmpty(this.errorDetails))

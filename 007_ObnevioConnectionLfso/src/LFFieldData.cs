@@ -1,0 +1,68 @@
+using System.Collections.Generic;
+using Obnevio.Workflow;
+
+namespace Obnevio.Connection.Lfso
+{
+    /// <summary>
+    /// The template and field values of an entry. Changes are kept until <see cref="Update"/> writes them.
+    /// Field groups and row numbers exist only in Repository Access; other libraries have no groups.
+    /// </summary>
+    public abstract class LFFieldData : LFObject
+    {
+        protected LFFieldData(object backingObject, LFConnection connection) : base(backingObject, connection) { }
+
+        public abstract LFCollection<LFErrorObject> BadFieldValues { get; }
+
+        public abstract int FieldCount { get; }
+
+        public abstract bool KeepOldValues { get; set; }
+
+        public virtual bool SupportsKeepOldValues { get { return true; } }
+
+        public abstract LFTemplate Template { get; set; }
+
+        public abstract void AppendValue(string field, object newVal);
+
+        public abstract void AppendValue(string field, string value);
+
+        public abstract object GetFieldValue(string field);
+
+        public abstract string GetFieldValueAsString(string field);
+
+        public abstract object GetFieldValueByIndex(int index);
+
+        public abstract string GetFieldName(int index);
+
+        public abstract LFFieldType GetFieldType(string field);
+
+        public abstract LFFieldType GetFieldTypeByIndex(int index);
+
+        public abstract void SetFieldValue(string field, object fieldValue);
+
+        public abstract void SetFieldValue(string field, string value);
+
+        public abstract void Update();
+
+        public abstract LFTemplateField GetFieldObjectByIndex(int index);
+
+        public abstract LFTemplateField GetFieldObjectByName(string fieldName);
+
+        public abstract void RemoveField(string field);
+
+        public abstract bool IsTemplateField(string fieldName);
+
+        public abstract bool IsIndependentField(string fieldName);
+
+        /// <summary>Whether the field holds several values; null where the library does not tell.</summary>
+        public virtual bool? IsMultiValue(string name) { return null; }
+
+        /// <summary>The field group of a field; -1 for none.</summary>
+        public virtual int GetFieldGroup(string name) { return -1; }
+
+        public virtual int GetFieldGroupByIndex(int index) { return -1; }
+
+        public virtual List<int> GetFieldRowNumbersByIndex(int index) { return new List<int>(); }
+
+        public virtual void SetFieldRows(string name, List<int> rows) { throw WER.NewNotSupportedException(); }
+    }
+}
