@@ -28,6 +28,14 @@ namespace Obnevio.Connection.Lfso
         /// <summary>
         /// Indicates a line of blocks and two dots.
         /// </summary>
-        LineDotDot = 4
+        LineDotDot = 4,
+        /// <summary>
+        /// The names that the repository access wrappers (008) give.
+        /// </summary>
+        Checkered = 5,
+        DiagonalStripes = 6,
+        HorizontalStripes = 7,
+        Solid = 8,
+        SolidThick = 9
     }
 }

@@ -6,7 +6,7 @@ namespace Obnevio.Connection.Lfso
     /// <summary>
     /// An enumeration of access rights which dictate what operations a user can perform.
     /// </summary>
-    public enum LFAccessRight
+    public enum LFAccessRight : long
     {
         /// <summary>
         /// A volume can be read.
@@ -149,6 +149,36 @@ namespace Obnevio.Connection.Lfso
         /// <summary>
         /// Object can be written
         /// </summary>
-        ObjectWrite = 524290
+        ObjectWrite = 524290,
+        /// <summary>
+        /// The names that the repository access wrappers (008) give.
+        /// </summary>
+        Activity = 0x100000000L,
+        Annotate = 0x200000000L,
+        Attach = 0x400000000L,
+        BrowseDirectoryAccess = 0x800000000L,
+        CreateDocFromTemplateAccess = 0x1000000000L,
+        CreateEntryAccess = 0x2000000000L,
+        Delete = 0x4000000000L,
+        KeywordListAccess = 0x8000000000L,
+        MailAccess = 0x10000000000L,
+        ModifyData = 0x20000000000L,
+        ModifyEntryPage = 0x40000000000L,
+        ModifyFieldValues = 0x80000000000L,
+        ModifyFolderContent = 0x100000000000L,
+        ModifyFormat = 0x200000000000L,
+        ModifyOtherVersions = 0x400000000000L,
+        ModifyTags = 0x800000000000L,
+        ModifyTemplate = 0x1000000000000L,
+        None = 0,
+        QueryAccess = 0x2000000000000L,
+        Read = 0x4000000000000L,
+        Redact = 0x8000000000000L,
+        RenameEntry = 0x10000000000000L,
+        SetCurrentVersion = 0x20000000000000L,
+        SharedSearchAccess = 0x40000000000000L,
+        View = 0x80000000000000L,
+        WebLinkAccess = 0x100000000000000L,
+        All = -1L
     }
 }

@@ -82,5 +82,16 @@ namespace Obnevio.Connection.Lfso
         /// from SourceEntryGuid and change which slot it reads.
         /// </summary>
         ParentGuid = 6,
+        /// <summary>
+        /// The names that the repository access wrappers (008) give.
+        /// </summary>
+        Action = VersioningAction,
+        DestinationId = EntryId,
+        DestinationPath = EntryPath,
+        DestinationUuid = EntryGuid,
+        EntryLocked = IsLocked,
+        EntryUuid = EntryGuid,
+        SourceEntryPath = SourcePath,
+        Version = VersionNumber
     }
 }

@@ -194,6 +194,38 @@ namespace Obnevio.Connection.Lfso
         /// Represents that a comment was added to an entry.
         /// </summary>
         [System.ComponentModel.Browsable(false)]
-        AddComment = 30
+        AddComment = 30,
+        /// <summary>
+        /// The names that the repository access wrappers (008) give.
+        /// </summary>
+        AddDocument = 31,
+        AddDocumentLink = 32,
+        AddFolder = 33,
+        AddVoiceAnnotation = 34,
+        ChangeDocumentTemplate = 35,
+        DocumentFieldVal = 36,
+        DocumentFieldValForm = 37,
+        DocumentFieldValFormTableEntry = 38,
+        ExportText = 39,
+        LoadAnnotations = 40,
+        LoadSegment = 41,
+        MoveDocumentFolderToRecycle = 42,
+        MoveDocumentFromRecycle = 43,
+        MoveDocumentToFolder = 44,
+        MoveDocumentToRecycle = 45,
+        MoveFolderAndDocToRecycle = 46,
+        MoveFolderFromRecycle = 47,
+        MoveFolderToFolder = 48,
+        MoveFolderToRecycle = 49,
+        None = 50,
+        RenameDocument = 51,
+        RenameDocumentFormTableEntry = 52,
+        RenameFolder = 53,
+        RenameVolume = 54,
+        SetDocumentFieldValueFormTableEntry = 55,
+        UpdateDocAnnotations = 56,
+        UpdateDocumentPages = 57,
+        UploadSegment = 58,
+        VolumeFullyBackedUp = 59
     }
 }

@@ -67,6 +67,22 @@ namespace Obnevio.Connection.Lfso
         /// <summary>
         /// Represents a polygon annotation.
         /// </summary>
-        Polygon = 15
+        Polygon = 15,
+        /// <summary>
+        /// The names that the repository access wrappers (008) give.
+        /// </summary>
+        Arrow = 16,
+        ChildDocumentHotspot = 17,
+        EllipseHighlight = 18,
+        Nail = 19,
+        Pencil = 20,
+        PreviousVersionHotspot = 21,
+        RectangleHighlight = 22,
+        RectangleHotspot = 23,
+        Redaction = 24,
+        RedactionLayer = 25,
+        Rubber = 26,
+        SelectionHotspot = 27,
+        Text = 28
     }
 }

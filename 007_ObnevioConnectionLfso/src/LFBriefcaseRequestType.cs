@@ -32,6 +32,26 @@ namespace Obnevio.Connection.Lfso
         /// <summary>
         /// Used to supply the encryption password to the server.
         /// </summary>
-        SetPassword
+        SetPassword,
+        /// <summary>
+        /// The names that the workflow's briefcase import gives these requests.
+        /// </summary>
+        LF_BRIEFCASE_REQUEST_TYPE_READ = Data,
+        LF_BRIEFCASE_REQUEST_TYPE_SEEK = Seek,
+        LF_BRIEFCASE_REQUEST_TYPE_TELL = TellPosition,
+        LF_BRIEFCASE_REQUEST_TYPE_MATCH_TEMPLATE = MatchTemplates,
+        LF_BRIEFCASE_REQUEST_TYPE_WAIT = Wait,
+        LF_BRIEFCASE_REQUEST_TYPE_DONE = Finished,
+        LF_BRIEFCASE_REQUEST_TYPE_SET_PASSWORD = SetPassword,
+        /// <summary>
+        /// The kinds of briefcase that the repository access library reports.
+        /// </summary>
+        Unknown = 0,
+        New = 20,
+        Import,
+        Publish,
+        PublishAll,
+        Synchronize,
+        Upload
     }
 }

@@ -290,7 +290,30 @@ namespace Obnevio.Connection.Lfso
 		CheckedOutByName2 = 112,
 		//ColCheckedOutBySID
 		[SRDisplayName("EntryColumn_CheckedOutBySID")]
-		CheckedOutBySid2 = 113
+		CheckedOutBySid2 = 113,
+        /// <summary>
+        /// The names that the repository access wrappers (008) give.
+        /// </summary>
+        CreateTime = 114,
+        CurrentStateDuration = 115,
+        CurrentStateStartDate = 116,
+        DispositionEligibilityDateTime = 117,
+        HasFullTextSearchOverlay = 118,
+        HasOverlay = 119,
+        ModifyDate = 120,
+        ModifyTime = 121,
+        OcrState = 122,
+        RetentionAction = 123,
+        RetentionMinimumDate = 124,
+        RetentionReviewDate = 125,
+        RetentionTime = 126,
+        RetentionType = 127,
+        RetentionYears = 128,
+        ThumbnailId = 129,
+        Timer1 = 130,
+        Timer2 = 131,
+        Timer3 = 132,
+        UserOrGroupRights = 133
     }
 
 }

@@ -21,6 +21,12 @@ namespace Obnevio.Connection.Lfso
         /// The create operation will create a new document with a new name if there is an existing document 
         /// with the same name.
         /// </summary>
-        NewName = 3
+        NewName = 3,
+        /// <summary>
+        /// The names that the repository access wrappers (008) give.
+        /// </summary>
+        Append = 4,
+        Cancel = 5,
+        Prompt = 6
     }
 }

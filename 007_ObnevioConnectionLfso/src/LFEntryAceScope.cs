@@ -44,6 +44,19 @@ namespace Obnevio.Connection.Lfso
         /// <summary>
         /// Immediate docs.
         /// </summary>
-        ImmediateDocs
+        ImmediateDocs,
+        /// <summary>
+        /// The names that the repository access wrappers (008) give.
+        /// </summary>
+        AllDescendants = 10,
+        ChildDocumentsAndAllDescendantFolders = 11,
+        ChildDocumentsAndSubfolders = 12,
+        ChildDocumentsOnly = 13,
+        CurrentEntry = 14,
+        CurrentEntryOnly = 15,
+        SubfoldersAndAllDescendantDocuments = 16,
+        SubfoldersAndAllDescendants = 17,
+        SubfoldersOnly = 18,
+        Unknown = 19
     }
 }

@@ -36,6 +36,15 @@ namespace Obnevio.Connection.Lfso
         /// <summary>
         /// All Shortcuts.
         /// </summary>
-        AllShortcuts
+        AllShortcuts,
+        /// <summary>
+        /// The names that the repository access wrappers (008) give.
+        /// </summary>
+        Abstracts = 8,
+        FolderAndDocuments = 9,
+        FolderAndShortcutFolders = 10,
+        ShortcutFolderAndDocuments = 11,
+        ShortcutFolders = 12,
+        Shortcuts = 13
     }
 }

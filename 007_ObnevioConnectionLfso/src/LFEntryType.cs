@@ -35,6 +35,13 @@ namespace Obnevio.Connection.Lfso
         /// this EntryType is not used.
         /// </summary>
         [SRDisplayName("EntryType_DocumentShortcut")]
-        DocumentShortcut = 3
+        DocumentShortcut = 3,
+        /// <summary>
+        /// The names that the repository access wrappers (008) give.
+        /// </summary>
+        None = 4,
+        NONE = None,
+        ShortcutFolder = 5,
+        TrusteeList = 6
     }
 }

@@ -46,7 +46,18 @@ namespace Obnevio.Connection.Lfso
         /// <summary>
         /// Indicates that the template field stores BLOB data.
         /// </summary>
-        Blob
+        Blob,
+        /// <summary>
+        /// The names that the repository access wrappers (008) give.
+        /// </summary>
+        Boolean = 10,
+        Dollars = 11,
+        Double = 12,
+        FPNumber = 13,
+        None = 14,
+        Sound = 15,
+        StringSingleLine = 16,
+        UserType = 17
     }
 
 }

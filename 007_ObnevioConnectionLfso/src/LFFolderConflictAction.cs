@@ -16,6 +16,11 @@ namespace Obnevio.Connection.Lfso
         /// <summary>
         /// The operation should fail if a conflict occurs.
         /// </summary>
-        Fail = 2
+        Fail = 2,
+        /// <summary>
+        /// The names that the repository access wrappers (008) give.
+        /// </summary>
+        Cancel = 3,
+        Prompt = 4
     }
 }

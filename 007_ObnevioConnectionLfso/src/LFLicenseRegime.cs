@@ -20,6 +20,12 @@ namespace Obnevio.Connection.Lfso
         /// <summary>
         /// License is unkown.
         /// </summary>
-        Unknown
+        Unknown,
+        /// <summary>
+        /// The names that the repository access wrappers (008) give.
+        /// </summary>
+        Commercial = 4,
+        Evaluation = 5,
+        Trial = 6
     }
 }

@@ -25,6 +25,11 @@ namespace Obnevio.Connection.Lfso
         /// Sets a non-root write lock onto an entry to prevent deletion of the entry, but with check ups to verify
         /// that the current user still owns the write lock. If the lock belongs to another user, the service will fail.
         /// </summary>
-        WriteWithCheck
+        WriteWithCheck,
+        /// <summary>
+        /// The names that the repository access wrappers (008) give.
+        /// </summary>
+        Read = 4,
+        Unlocked = 5
     }
 }

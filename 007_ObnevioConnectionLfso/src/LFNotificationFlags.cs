@@ -18,6 +18,12 @@ namespace Obnevio.Connection.Lfso
         /// <summary>
         /// Notifications are sent for Index events only. i.e., events will not appear on the Localaction log.
         /// </summary>
-        IndexEntriesOnly = 0x00000002
+        IndexEntriesOnly = 0x00000002,
+        /// <summary>
+        /// The names that the repository access wrappers (008) give.
+        /// </summary>
+        EmailInOneBatch = 0x4,
+        None = 0,
+        SendEmailAtOwnTime = 0x8
     }
 }

@@ -47,6 +47,18 @@ namespace Obnevio.Connection.Lfso
         /// <summary>
         /// Returns notifications for all repository events.
         /// </summary>
-        All = 0x00F8000F
+        All = 0x00F8000F,
+        /// <summary>
+        /// The names that the repository access wrappers (008) give.
+        /// </summary>
+        DocumentCheckedInToRepository = 0x00000010,
+        DocumentCheckedOut = 0x00000020,
+        DocumentCheckedOutForEdit = 0x00000040,
+        DocumentMovedFromRecycle = 0x00000080,
+        DocumentMovedToRecycle = 0x00000100,
+        EntryDeleted = 0x00000200,
+        FolderMovedFromRecycle = 0x00000400,
+        FolderMovedToRecycle = 0x00000800,
+        UndoCheckout = 0x00001000
     }
 }

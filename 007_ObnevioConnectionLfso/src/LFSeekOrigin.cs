@@ -16,6 +16,13 @@ namespace Obnevio.Connection.Lfso
         /// <summary>
         /// Begin seeking from the end of the file.
         /// </summary>
-        End = 2
+        End = 2,
+        /// <summary>
+        /// The other names that the callers give these origins.
+        /// </summary>
+        Start = Set,
+        LF_SEEK_ORIGIN_SET = Set,
+        LF_SEEK_ORIGIN_CUR = Current,
+        LF_SEEK_ORIGIN_END = End
     }
 }

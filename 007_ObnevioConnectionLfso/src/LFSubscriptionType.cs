@@ -19,6 +19,12 @@ namespace Obnevio.Connection.Lfso
         /// <summary>
         /// Single entry repository events.
         /// </summary>
-        Entry = 2
+        Entry = 2,
+        /// <summary>
+        /// The names that the repository access wrappers (008) give.
+        /// </summary>
+        ChildEntriesOnly = 3,
+        CurrentEntryAndDescendants = 4,
+        ThisEntryOnly = 5
     }
 }

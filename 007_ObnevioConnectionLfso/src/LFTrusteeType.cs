@@ -20,6 +20,13 @@ namespace Obnevio.Connection.Lfso
         /// <summary>
         /// Trustee is provided by the Obnevio Directory Server.
         /// </summary>
-        LFDS = 3
+        LFDS = 3,
+        /// <summary>
+        /// The names that the repository access wrappers (008) give.
+        /// </summary>
+        Group = 4,
+        Role = 5,
+        Unknown = 6,
+        User = 7
     }
 }

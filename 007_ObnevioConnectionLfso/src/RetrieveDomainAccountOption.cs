@@ -16,6 +16,11 @@ namespace Obnevio.Connection.Lfso
         /// <summary>
         /// Retrieve all user
         /// </summary>
-        AllUsers
+        AllUsers,
+        /// <summary>
+        /// The names that the repository access wrappers (008) give.
+        /// </summary>
+        Directly,
+        Recursively
     }
 }

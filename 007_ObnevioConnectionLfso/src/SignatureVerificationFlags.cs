@@ -24,7 +24,15 @@ namespace Obnevio.Connection.Lfso
         /// <summary>
         /// Verify the signature of the current version of the document.
         /// </summary>
-        VerifyCurrentRevision = 0x00000004
+        VerifyCurrentRevision = 0x00000004,
+        /// <summary>
+        /// The names that the repository access wrappers (008) give.
+        /// </summary>
+        Advanced = 0x8,
+        AutoConfirm = 0x10,
+        CheckRevocation = 0x20,
+        General = 0x40,
+        RequireSignatureConfirmation = 0x80
     }
 
     /// <summary>
@@ -47,7 +55,14 @@ namespace Obnevio.Connection.Lfso
         /// <summary>
         /// Digitial Signatures are not avilable on an unlicensed system.
         /// </summary>
-        Unknown = 3
+        Unknown = 3,
+        /// <summary>
+        /// The names that the repository access wrappers (008) give.
+        /// </summary>
+        DocumentAndSignatureBlobCorrupted = 4,
+        DocumentUnmodified = 5,
+        NoSignatureFound = 6,
+        SignatureBlobCorrupted = 7
     }
 
 }

@@ -28,7 +28,7 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
         /// Unlike most converters here, this one throws on an unlisted entry kind instead of
         /// choosing a fallback. Callers must be ready for ArgumentException.
         /// </summary>
-        internal static LFEntryType ParseEntryType(Obnevio.RepositoryAccess.EntryType entryType)
+        internal static LFEntryType ParseEntryType(this Obnevio.RepositoryAccess.EntryType entryType)
         {
             switch (entryType)
             {
@@ -286,7 +286,7 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
             }
         }
 
-        internal static Obnevio.RepositoryAccess.Activity.NotificationActivities ParseNotificationSubscription(LFNotificationSubscription subscription)
+        internal static Obnevio.RepositoryAccess.Activity.NotificationActivities ParseNotificationSubscription(this LFNotificationSubscription subscription)
         {
             var result = Factories.Activity.NotificationActivities.None;
             // All is returned whole here rather than rebuilt bit by bit, so the repository side
@@ -350,7 +350,7 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
         /// ArgumentException.
         /// </summary>
         internal static Obnevio.RepositoryAccess.Activity.NotificationSubscriptionScope ParseSubscriptionType(
-            LFSubscriptionType subscriptionType)
+            this LFSubscriptionType subscriptionType)
         {
             switch (subscriptionType)
             {
@@ -369,7 +369,7 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
         /// Each input must equal exactly one listed value. A combination such as EmailInOneBatch
         /// together with SendEmailAtOwnTime is not matched and throws.
         /// </summary>
-        internal static Obnevio.RepositoryAccess.Activity.NotificationSubscriptionOptions ParseNotificationFlags(LFNotificationFlags flags)
+        internal static Obnevio.RepositoryAccess.Activity.NotificationSubscriptionOptions ParseNotificationFlags(this LFNotificationFlags flags)
         {
             switch (flags)
             {
@@ -405,7 +405,7 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
         /// Domain trustees are reported as users, and so is any unlisted trustee kind. Only Unknown
         /// maps to Unknown.
         /// </summary>
-        internal static LFTrusteeType GetTrusteeType(Obnevio.RepositoryAccess.TrusteeType trusteeType)
+        internal static LFTrusteeType GetTrusteeType(this Obnevio.RepositoryAccess.TrusteeType trusteeType)
         {
             switch (trusteeType)
             {

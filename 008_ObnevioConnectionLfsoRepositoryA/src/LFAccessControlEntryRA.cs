@@ -55,5 +55,29 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
 		{
 			return !Info.EntryRights.HasFlag(EnumRA.Parse(right));
 		}
+
+        /// <summary>
+        /// The library's access rules cannot be changed once made; rules are added and removed
+        /// through the entry's access rule collection instead.
+        /// </summary>
+        public override void SetIsAllowed(LFAccessRight right, bool isAllowed)
+        {
+            throw new System.NotSupportedException();
+        }
+
+        public override void SetIsDenied(LFAccessRight right, bool isDenied)
+        {
+            throw new System.NotSupportedException();
+        }
+
+        public override void AllowAll(bool set)
+        {
+            throw new System.NotSupportedException();
+        }
+
+        public override void DenyAll(bool set)
+        {
+            throw new System.NotSupportedException();
+        }
     }
 }

@@ -378,6 +378,11 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
                 throw new NotSupportedException();
             }
 
+            public override LFBusinessProcessDatabase GetBusinessProcessDatabase()
+            {
+                throw new NotSupportedException();
+            }
+
             /// <summary>
             /// The journal is created with a null backing object.
             /// </summary>

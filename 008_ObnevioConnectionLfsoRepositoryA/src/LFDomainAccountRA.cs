@@ -1,4 +1,3 @@
-//TMPCOMMONusing Obnevio.Workflow.Common;
 using Ra = Obnevio.RepositoryAccess;
 
 namespace Obnevio.Connection.Lfso.RepositoryAccess91

@@ -1,6 +1,4 @@
 using Obnevio.RepositoryAccess;
-//TMPCOMMONusing Obnevio.Connection.Lfso.Utility;
-//TMPCOMMONusing Obnevio.Workflow.Lfso;
 
 namespace Obnevio.Connection.Lfso.RepositoryAccess91
 {

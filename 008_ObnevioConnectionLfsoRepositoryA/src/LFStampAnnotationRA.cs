@@ -1,7 +1,5 @@
 using Obnevio.RepositoryAccess;
 using Obnevio.RepositoryAccess.Common;
-//TMPCOMMONusing Obnevio.Connection.Lfso.Utility;
-//TMPCOMMONusing Obnevio.Workflow.Lfso;
 using System.Drawing;
 using System.Drawing.Imaging;
 

@@ -1,4 +1,3 @@
-//TMPCOMMONusing Obnevio.Connection.DotNetD150;
 using Obnevio.RepositoryAccess;
 
 namespace Obnevio.Connection.Lfso.RepositoryAccess91

@@ -1,5 +1,4 @@
 using System.IO;
-//TMPCOMMONusing Obnevio.Connection.DotNetD150;
 using Obnevio.RepositoryAccess;
 
 namespace Obnevio.Connection.Lfso.RepositoryAccess91

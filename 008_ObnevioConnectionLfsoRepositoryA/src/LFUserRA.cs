@@ -1,5 +1,4 @@
 using Obnevio.RepositoryAccess;
-//TMPCOMMONusing Obnevio.Connection.DotNetD150;
 
 namespace Obnevio.Connection.Lfso.RepositoryAccess91
 {

@@ -1,5 +1,4 @@
 using System;
-//TMPCOMMONusing Obnevio.Connection.DotNetD150;
 using Obnevio.RepositoryAccess.Activity;
 
 namespace Obnevio.Connection.Lfso.RepositoryAccess91
@@ -77,7 +76,7 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
 
         public override LFVersioningActivityType VersioningAction
         {
-            get { return CachedData == null ? Info.Action : CachedData.GetProperty<LFVersioningActivityType>(LFActivityProperty.Action); }
+            get { return CachedData == null ? (LFVersioningActivityType)Info.Action : CachedData.GetProperty<LFVersioningActivityType>(LFActivityProperty.Action); }
         }
 
         public override long SequenceNumber

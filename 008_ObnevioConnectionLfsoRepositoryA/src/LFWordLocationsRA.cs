@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Obnevio.RepositoryAccess;
 using Obnevio.RepositoryAccess.Common;
-//TMPCOMMONusing Obnevio.Connection.DotNetD150;
 
 namespace Obnevio.Connection.Lfso.RepositoryAccess91
 {

@@ -269,13 +269,7 @@ namespace LFSO90Lib
         public void AddServerSigningThumbprint(string thumbprint) { }
         public void Open()
         {
-            XElement Node(Entry e) => new XElement(e.Kind.ToString(), new XAttribute("name", e.Name),
-                e.TemplateId == 0 ? null : new XAttribute("template", Repo.GetTemplate(e.TemplateId).Name),
-                e.Fields.Select(f => new XElement("field", new XAttribute("name", f.Key), f.Value.Select(v => new XElement("value", Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture))))),
-                ExcludeText ? null : e.Pages.Select(p => new XElement("page", p.Text ?? "")),
-                ExcludeElectFiles || e.ElectronicFile == null ? null : new XElement("file", new XAttribute("extension", e.Extension ?? ""), Convert.ToBase64String(e.ElectronicFile)),
-                e.IsFolder && (RecurseSubfolders || roots.Contains(e)) ? Repo.Children(e).Where(c => !(ExcludeDocuments && c.IsDocument) && !(ExcludeShortcuts && c.IsShortcut)).Select(Node) : null);
-            data = Encoding.UTF8.GetBytes(new XElement("briefcase", roots.Select(Node)).ToString());
+            data = Briefcase.Write(Repo, roots, new BriefcaseOptions { ExcludeText = ExcludeText, ExcludeElectronicFiles = ExcludeElectFiles, ExcludeDocuments = ExcludeDocuments, ExcludeShortcuts = ExcludeShortcuts, RecurseSubfolders = RecurseSubfolders });
             position = 0;
         }
         public object ReadData(int amount)
@@ -317,8 +311,7 @@ namespace LFSO90Lib
             var b = (byte[])data;
             received.Write(b, 0, b.Length);
             if (b.Length == Chunk) return Next(Briefcase_Request_Type.REQ_Data);
-            var doc = XDocument.Parse(Encoding.UTF8.GetString(received.ToArray()));
-            foreach (XElement e in doc.Root.Elements()) Import(e, folder.E);
+            Briefcase.Read(session, received.ToArray(), folder.E);
             return Next(Briefcase_Request_Type.REQ_Finished);
         }
         public ILFBriefcaseRequest SetMatchTemplates() => Next(Briefcase_Request_Type.REQ_Data);
@@ -327,18 +320,6 @@ namespace LFSO90Lib
         public ILFBriefcaseRequest FinishedWait() => Next(Briefcase_Request_Type.REQ_Data);
         public ILFBriefcaseRequest FinishedPassword() => Next(Briefcase_Request_Type.REQ_Data);
         public void Cancel() { }
-
-        void Import(XElement x, Entry parent)
-        {
-            EntryKind kind = (EntryKind)Enum.Parse(typeof(EntryKind), x.Name.LocalName);
-            Entry e = Repo.Create(session, parent, (string)x.Attribute("name"), kind, true);
-            if (x.Attribute("template") != null) Repo.SetTemplate(session, e, Repo.GetTemplate((string)x.Attribute("template")).Id);
-            foreach (XElement f in x.Elements("field")) Repo.SetField(session, e, (string)f.Attribute("name"), f.Elements("value").Select(v => (object)v.Value).ToList());
-            foreach (XElement p in x.Elements("page")) e.Pages.Add(new Page { Id = Repo.NextId(), Text = p.Value });
-            XElement file = x.Element("file");
-            if (file != null) { e.ElectronicFile = Convert.FromBase64String(file.Value); e.Extension = (string)file.Attribute("extension"); }
-            foreach (XElement c in x.Elements().Where(c => c.Name.LocalName != "field" && c.Name.LocalName != "page" && c.Name.LocalName != "file")) Import(c, e);
-        }
 
         public override void Dispose() => received.Dispose();
     }

@@ -50,6 +50,9 @@ namespace Obnevio.RepositoryAccess
         internal Core.Repository Repo => session.Repo;
         internal Core.Session S => session.Core;
 
+        /// <summary>Creates this entry under <paramref name="parent"/>; each kind of entry says how.</summary>
+        public virtual void Create(FolderInfo parent, string name, EntryNameOption option) => throw new NotSupportedException();
+
         internal static EntryInfo Wrap(Session session, Core.Entry e)
         {
             if (e == null) return null;
@@ -84,18 +87,18 @@ namespace Obnevio.RepositoryAccess
         public void Dispose() { }
 
         public void RenameTo(string name, EntryNameOption option) =>
-            Call.Run(() => { if (option == EntryNameOption.AutoRename) name = Repo.NameSuggestion(Repo.FindEntry(E.ParentId), name); Repo.Rename(S, E, name); });
+            Call.Run(() => { if ((option & (EntryNameOption.AutoRename | EntryNameOption.Rename)) != 0) name = Repo.NameSuggestion(Repo.FindEntry(E.ParentId), name); Repo.Rename(S, E, name); });
 
         /// <summary>Moves the entry into the folder at <paramref name="destination"/> (a folder path), keeping its name.</summary>
         public void MoveTo(string destination, EntryNameOption option) =>
-            Call.Run(() => Repo.Move(S, E, Repo.GetEntry(S, destination), null, option == EntryNameOption.AutoRename));
+            Call.Run(() => Repo.Move(S, E, Repo.GetEntry(S, destination), null, (option & (EntryNameOption.AutoRename | EntryNameOption.Rename)) != 0));
 
         /// <summary>Copies the entry to <paramref name="path"/> (the folder path and the new name).</summary>
         public EntryInfo CopyTo(string path, EntryNameOption option) =>
             Call.Run(() =>
             {
                 string folder = path.Substring(0, Math.Max(0, path.TrimEnd('\\').LastIndexOf('\\')));
-                return Wrap(session, Repo.Copy(S, E, Repo.GetEntry(S, folder), EntryPath.ExtractName(path), option == EntryNameOption.AutoRename));
+                return Wrap(session, Repo.Copy(S, E, Repo.GetEntry(S, folder), EntryPath.ExtractName(path), (option & (EntryNameOption.AutoRename | EntryNameOption.Rename)) != 0));
             });
 
         public FolderInfo GetParentFolder() => E.Id == Repo.Root.Id ? null : (FolderInfo)Wrap(session, Repo.FindEntry(E.ParentId));
@@ -118,7 +121,7 @@ namespace Obnevio.RepositoryAccess
         public IList<BadFieldValue> GetBadFieldValues() => lastBadValues;
         internal List<BadFieldValue> lastBadValues = new List<BadFieldValue>();
 
-        public EntryTagCollection GetAssignedTags() => new EntryTagCollection(E.Tags.Select(t => new AssignedTag(t.Key, t.Value)));
+        public EntryTagCollection GetAssignedTags() => new EntryTagCollection(E.Tags.Select(t => new EntryTag(t.Key, t.Value)));
         public void AssignTag(TagInfo tag) => AssignTag(tag, "");
         public void AssignTag(TagInfo tag, string comment) =>
             Call.Run(() => { Repo.Demand(S, E, Core.Rights.WriteMetadata); E.Tags[tag.Id] = comment ?? ""; Repo.Record(S, Core.ActivityKind.AssignTag, E); });
@@ -148,10 +151,10 @@ namespace Obnevio.RepositoryAccess
         public FolderInfo(Session session) : base(session) { }
         public bool IsRecordFolder => E.IsRecordFolder;
         /// <summary>Creates this folder under <paramref name="parent"/>.</summary>
-        public void Create(FolderInfo parent, string name, EntryNameOption option) =>
-            entry = Call.Run(() => Repo.Create(S, parent.E, name, Core.EntryKind.Folder, option == EntryNameOption.AutoRename));
+        public override void Create(FolderInfo parent, string name, EntryNameOption option) =>
+            entry = Call.Run(() => Repo.Create(S, parent.E, name, Core.EntryKind.Folder, (option & (EntryNameOption.AutoRename | EntryNameOption.Rename)) != 0));
         public void Create(FolderInfo parent, string name, string volumeName, EntryNameOption option) =>
-            entry = Call.Run(() => Repo.Create(S, parent.E, name, Core.EntryKind.Folder, option == EntryNameOption.AutoRename, string.IsNullOrEmpty(volumeName) ? 0 : Repo.GetVolume(volumeName).Id));
+            entry = Call.Run(() => Repo.Create(S, parent.E, name, Core.EntryKind.Folder, (option & (EntryNameOption.AutoRename | EntryNameOption.Rename)) != 0, string.IsNullOrEmpty(volumeName) ? 0 : Repo.GetVolume(volumeName).Id));
         public string GetNameSuggestionForChild(string name) => Repo.NameSuggestion(E, name);
         public FolderStatistics GetStatistics() => GetStatistics(EntryDepth.ChildrenOnly);
         public FolderStatistics GetStatistics(EntryDepth depth)
@@ -172,10 +175,10 @@ namespace Obnevio.RepositoryAccess
     public class DocumentInfo : EntryInfo
     {
         public DocumentInfo(Session session) : base(session) { }
-        public void Create(FolderInfo parent, string name, EntryNameOption option) => Create(parent, name, null, option);
+        public override void Create(FolderInfo parent, string name, EntryNameOption option) => Create(parent, name, null, option);
         /// <summary>Creates this document under <paramref name="parent"/> in the volume named <paramref name="volumeName"/>.</summary>
         public void Create(FolderInfo parent, string name, string volumeName, EntryNameOption option) =>
-            entry = Call.Run(() => Repo.Create(S, parent.E, name, Core.EntryKind.Document, option == EntryNameOption.AutoRename, string.IsNullOrEmpty(volumeName) ? 0 : Repo.GetVolume(volumeName).Id));
+            entry = Call.Run(() => Repo.Create(S, parent.E, name, Core.EntryKind.Document, (option & (EntryNameOption.AutoRename | EntryNameOption.Rename)) != 0, string.IsNullOrEmpty(volumeName) ? 0 : Repo.GetVolume(volumeName).Id));
 
         public int PageCount => E.Pages.Count;
         public bool IsElectronicDocument => E.ElectronicFile != null;
@@ -183,16 +186,18 @@ namespace Obnevio.RepositoryAccess
         public string Extension { get => E.Extension; set => E.Extension = value; }
         public string MimeType { get => E.MimeType; set => E.MimeType = value; }
         public bool IsCheckedOut => E.CheckedOutBySession != 0;
-        public string CheckedOutBy => E.CheckedOutBySession == 0 ? null : E.OwnerName;
+        public SecurityIdentifier CheckedOutBy => E.CheckedOutBySession == 0 || E.OwnerSid == null ? null : new SecurityIdentifier(E.OwnerSid);
         public bool IsUnderVersionControl => E.VersionControlled;
         public int CurrentVersion => E.Versions.Count == 0 ? 0 : E.Versions.Max(v => v.Number);
         public VersionGroup TryGetVersionGroup() => E.VersionControlled ? new VersionGroup(this) : null;
-        public void PutUnderVersionControl() =>
+        public VersionHistory GetVersionHistory() => new VersionHistory(this);
+        public void PutUnderVersionControl() => PutUnderVersionControl(null, null);
+        public void PutUnderVersionControl(string comment, string[] labels) =>
             Call.Run(() =>
             {
                 if (E.VersionControlled) throw new Core.RepositoryError(Core.ErrorCodes.InvalidOperation, "The document is already under version control.");
                 E.VersionControlled = true;
-                E.Versions.Add(new Core.VersionRecord { Number = 1, CreatorName = S.User.Name, CreatorSid = S.User.Sid });
+                E.Versions.Add(new Core.VersionRecord { Number = 1, CreatorName = S.User.Name, CreatorSid = S.User.Sid, Comment = comment, Labels = labels ?? new string[0] });
                 Repo.Record(S, Core.ActivityKind.Versioning, E);
             });
 
@@ -262,7 +267,7 @@ namespace Obnevio.RepositoryAccess
         public EntryType TargetType => Repo.FindEntry(E.TargetId)?.IsFolder == true ? EntryType.Folder : EntryType.Document;
         /// <summary>Creates this shortcut to <paramref name="target"/> under <paramref name="parent"/>.</summary>
         public void Create(FolderInfo parent, string name, EntryInfo target, EntryNameOption option) =>
-            entry = Call.Run(() => Repo.Create(S, parent.E, name, Core.EntryKind.Shortcut, option == EntryNameOption.AutoRename, 0, target.E.Id));
+            entry = Call.Run(() => Repo.Create(S, parent.E, name, Core.EntryKind.Shortcut, (option & (EntryNameOption.AutoRename | EntryNameOption.Rename)) != 0, 0, target.E.Id));
     }
 
     /// <summary>Reads bytes given when it was made.</summary>
@@ -332,11 +337,12 @@ namespace Obnevio.RepositoryAccess
         }
         public bool IsIndependent(string name) => independent.Contains(name);
         public bool IsMultiValue(string name) => this[name] is object[];
-        public FieldType GetFieldType(string name, Session session) => FieldInfo.TypeOf(session.Repo.GetField(name).Type);
+        /// <summary>The type of a field of the collection; null for a field that the repository does not define.</summary>
+        public FieldType? GetFieldType(string name, Session session) => session.Repo.FindField(name) is Core.Field f ? FieldInfo.TypeOf(f.Type) : (FieldType?)null;
         public int GetFieldGroupId(string name) => -1;
         public int GetFieldGroupId(int index) => -1;
-        public int[] GetFieldRowNumbers(int index) => rows.TryGetValue(PositionToName(index), out int[] r) ? r : new int[0];
-        public void SetFieldRowNumbers(string name, int[] rowNumbers) => rows[name] = rowNumbers;
+        public List<int> GetFieldRowNumbers(int index) => rows.TryGetValue(PositionToName(index), out int[] r) ? r.ToList() : new List<int>();
+        public void SetFieldRowNumbers(string name, List<int> rowNumbers) => rows[name] = rowNumbers.ToArray();
         public IEnumerable<string> Keys => names;
 
         /// <summary>Writes the changed values; refused values are reported together.</summary>
@@ -372,16 +378,16 @@ namespace Obnevio.RepositoryAccess
         public string ObjectName { get; set; }
     }
 
-    public class AssignedTag
+    public class EntryTag
     {
-        internal AssignedTag(int tagId, string comment) { TagId = tagId; Comment = comment; }
+        internal EntryTag(int tagId, string comment) { TagId = tagId; Comment = comment; }
         public int TagId { get; }
         public string Comment { get; }
     }
 
-    public class EntryTagCollection : List<AssignedTag>
+    public class EntryTagCollection : List<EntryTag>
     {
-        internal EntryTagCollection(IEnumerable<AssignedTag> tags) : base(tags) { }
+        internal EntryTagCollection(IEnumerable<EntryTag> tags) : base(tags) { }
     }
 
     public class FolderStatistics
@@ -405,7 +411,11 @@ namespace Obnevio.RepositoryAccess
         readonly DocumentInfo document;
         internal VersionGroup(DocumentInfo document) { this.document = document; }
         public int MaxVersion => document.CurrentVersion;
-        public int GetVersionFromEntryId(int entryId) => entryId == document.Id ? MaxVersion : 0;
+        public int GetVersionFromEntryId(int entryId, out string volumeName)
+        {
+            volumeName = document.VolumeName;
+            return entryId == document.Id ? MaxVersion : 0;
+        }
     }
 
     public class PageInfo
@@ -415,8 +425,8 @@ namespace Obnevio.RepositoryAccess
         internal PageInfo(DocumentInfo document, Core.Page page) { this.document = document; this.page = page; }
         public int PageId => page.Id;
         public int PageNumber => document.E.Pages.IndexOf(page) + 1;
-        public long ImageDataSize => page.Image?.LongLength ?? 0;
-        public long TextDataSize => (page.Text ?? "").Length;
+        public int ImageDataSize => page.Image?.Length ?? 0;
+        public int TextDataSize => (page.Text ?? "").Length;
         public int ImageWidth => page.Width;
         public int ImageHeight => page.Height;
         public void Save() { document.E.Modified = DateTime.Now; }
@@ -454,6 +464,20 @@ namespace Obnevio.RepositoryAccess
                 document.Repo.Record(document.S, Core.ActivityKind.DeleteAnnotation, document.E);
             });
         internal Session Session => document.session;
+    }
+
+    public static class EntryLink
+    {
+        /// <summary>Links <paramref name="source"/> to <paramref name="target"/> with the link type <paramref name="typeId"/>.</summary>
+        public static EntryLinkInfo Create(EntryInfo source, EntryInfo target, int typeId, string description, Session session) =>
+            Call.Run(() =>
+            {
+                session.Repo.Demand(session.Core, source.E, Core.Rights.WriteMetadata);
+                var link = new Core.Link { Id = session.Repo.NextId(), SourceId = source.Id, TargetId = target.Id, TypeId = typeId };
+                lock (session.Repo.Sync) session.Repo.Links.Add(link);
+                return new EntryLinkInfo(link);
+            });
+        public static void Delete(EntryLinkInfo link, Session session) => Call.Run(() => { lock (session.Repo.Sync) session.Repo.Links.Remove(link.link); });
     }
 
     public class EntryLinkInfo
@@ -499,6 +523,8 @@ namespace Obnevio.RepositoryAccess
         public object GetDatum(int row, SystemColumn column) => column == SystemColumn.FullPath ? session.Repo.PathOf(Row(row)) : (object)(int)session.Repo.EffectiveRights(session.Core, Row(row));
         public object GetDatum(int row, string fieldName) => Row(row).Fields.TryGetValue(fieldName, out List<object> v) && v.Count > 0 ? v[0] : null;
         public string GetDatumAsString(int row, string fieldName) => Convert.ToString(GetDatum(row, fieldName));
+        public string GetDatumAsString(int row, SystemColumn column) => Convert.ToString(GetDatum(row, column));
+        public string GetDatumAsString(int row, int column) => GetDatumAsString(row, (SystemColumn)column);
         public void Dispose() { }
     }
 
@@ -518,18 +544,43 @@ namespace Obnevio.RepositoryAccess
         }
         static Core.Rights ToRights(EntryRights r) => r == EntryRights.All ? Core.Rights.All : (Core.Rights)(int)r & Core.Rights.All;
         public IdentityReference IdentityReference => new NTAccount(ace.TrusteeName);
+        /// <summary>The repository account the rule names, or null for a Windows account.</summary>
+        public AccountReference AccountReference => null;
         public EntryRights EntryRights => (EntryRights)(int)(ace.Allow != 0 ? ace.Allow : ace.Deny);
         public EntryAccessScope EntryAccessScope => (EntryAccessScope)ace.Scope;
         public System.Security.AccessControl.AccessControlType AccessControlType => ace.Allow != 0 ? System.Security.AccessControl.AccessControlType.Allow : System.Security.AccessControl.AccessControlType.Deny;
     }
 
-    public class EntrySecurity
+    public class AccessRuleCollection : List<EntryAccessRule> { internal AccessRuleCollection(IEnumerable<EntryAccessRule> rules) : base(rules) { } }
+
+    /// <summary>The access rules of a secured object.</summary>
+    public abstract class ObnevioObjectSecurity
+    {
+        public abstract AccessRuleCollection GetAccessRules(bool includeExplicit, bool includeInherited);
+    }
+
+    public class EntrySecurity : ObnevioObjectSecurity
     {
         readonly EntryInfo info;
         internal EntrySecurity(EntryInfo info) { this.info = info; }
-        public List<EntryAccessRule> GetAccessRules(bool includeExplicit, bool includeInherited) => info.E.Acl.Select(a => new EntryAccessRule(a)).ToList();
+        public override AccessRuleCollection GetAccessRules(bool includeExplicit, bool includeInherited) => new AccessRuleCollection(info.E.Acl.Select(a => new EntryAccessRule(a)));
+        public AccessRuleCollection GetAccessRules() => GetAccessRules(true, true);
         public void AddAccessRule(EntryAccessRule rule) => info.E.Acl.Add(rule.ace);
         public void RemoveAccessRuleSpecific(EntryAccessRule rule) => info.E.Acl.Remove(rule.ace);
+        /// <summary>Removes the rights of <paramref name="rule"/> from the trustee's rule of the same kind.</summary>
+        public void RemoveAccessRule(EntryAccessRule rule)
+        {
+            foreach (Core.Ace a in Same(rule)) { a.Allow &= ~rule.ace.Allow; a.Deny &= ~rule.ace.Deny; }
+            info.E.Acl.RemoveAll(a => a.Allow == 0 && a.Deny == 0);
+        }
+        /// <summary>Removes every rule of the trustee of the same kind.</summary>
+        public void RemoveAccessRuleAll(EntryAccessRule rule) { foreach (Core.Ace a in Same(rule).ToList()) info.E.Acl.Remove(a); }
+        /// <summary>Replaces every rule of the trustee with <paramref name="rule"/>.</summary>
+        public void ResetAccessRule(EntryAccessRule rule) { info.E.Acl.RemoveAll(a => a.TrusteeName == rule.ace.TrusteeName); info.E.Acl.Add(rule.ace); }
+        /// <summary>Replaces the trustee's rules of the same kind with <paramref name="rule"/>.</summary>
+        public void SetAccessRule(EntryAccessRule rule) { RemoveAccessRuleAll(rule); info.E.Acl.Add(rule.ace); }
+        IEnumerable<Core.Ace> Same(EntryAccessRule rule) =>
+            info.E.Acl.Where(a => a.TrusteeName == rule.ace.TrusteeName && (a.Allow != 0) == (rule.ace.Allow != 0));
         public bool AreAccessRulesProtected => !info.E.InheritsRights;
         public void SetAccessRuleProtection(bool isProtected, bool preserveInheritance) => info.E.InheritsRights = !isProtected;
         public void Save() => Call.Run(() => info.Repo.Demand(info.S, info.E, Core.Rights.WriteEntryAccess));

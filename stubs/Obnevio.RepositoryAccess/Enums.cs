@@ -34,6 +34,28 @@ namespace Obnevio.RepositoryAccess
         Underline = 24
     }
 
+    public enum TextDirection { RA_TD_LEFT_RIGHT = 0, RA_TD_TOP_BOTTOM = 1, RA_TD_RIGHT_LEFT = 2, RA_TD_BOTTOM_TOP = 3 }
+
+    public enum AnnotationAccessType { Default = 0, ReadOnly = 1, Hidden = 2 }
+
+    public enum LineStyle
+    {
+        Solid = 0,
+        HorizontalStripes = 1,
+        VertialStripes = 2,
+        DiagonalStripes = 3,
+        CheckeredBackground = 4
+    }
+
+    public enum VerificationStatus
+    {
+        NoSignatureFound = 0,
+        DocumentUnmodified = 1,
+        SignedDocumentCorrupted = 2,
+        DocumentAndSignatureBlobCorrupted = 3,
+        SignatureBlobCorrupted = 4
+    }
+
     public enum BorderStyle
     {
         Checkered = 0,
@@ -102,17 +124,18 @@ namespace Obnevio.RepositoryAccess
         Self = 8
     }
 
+    [System.Flags]
     public enum EntryNameOption
     {
         None = 0,
         AutoRename = 1,
         AutoRenameShortcut = 2,
-        FailIfExists = 3,
-        FailIfNameConflicts = 4,
-        OverwriteExisting = 5,
-        OverwriteOne = 6,
-        OverwriteShortcut = 7,
-        Rename = 8
+        FailIfExists = 4,
+        FailIfNameConflicts = 8,
+        OverwriteExisting = 16,
+        OverwriteOne = 32,
+        OverwriteShortcut = 64,
+        Rename = 128
     }
 
     [System.Flags]

@@ -26,13 +26,14 @@ namespace Obnevio.RepositoryAccess
         public static FieldInfo GetInfo(int id, Session session) => Call.Run(() => new FieldInfo(session, session.Repo.GetField(id)));
         public static ObnevioObjectReader<FieldInfo> EnumAll(Session session) => new ObnevioObjectReader<FieldInfo>(session.Repo.Fields.Select(f => new FieldInfo(session, f)));
         /// <summary>Adds the fld set up in <paramref name="info"/> to the repository.</summary>
-        public static void Create(FieldInfo info, bool autoRename, Session session) =>
+        public static FieldInfo Create(FieldInfo info, bool autoRename, Session session) =>
             Call.Run(() =>
             {
                 Core.Field f = session.Repo.AddField(autoRename ? Unique(session, info.fld.Name) : info.fld.Name, info.fld.Type);
                 f.Size = info.fld.Size; f.Required = info.fld.Required; f.MultiValued = info.fld.MultiValued;
                 f.Default = info.fld.Default; f.Regex = info.fld.Regex; f.RegexError = info.fld.RegexError; f.Choices.AddRange(info.fld.Choices);
                 info.fld = f; info.session = session;
+                return info;
             });
         static string Unique(Session session, string name)
         {
@@ -98,7 +99,7 @@ namespace Obnevio.RepositoryAccess
     }
 
     [Flags]
-    public enum FieldRights { None = 0, Read = 1, Write = 2 }
+    public enum FieldRights { None = 0, Read = 1, Write = 2, CreateValue = 4, EditValue = 8 }
 
     public static class Template
     {
@@ -156,7 +157,7 @@ namespace Obnevio.RepositoryAccess
         internal VolumeInfo(Core.Volume volume) { this.volume = volume; }
         public int Id => volume.Id;
         public string Name => volume.Name;
-        public Guid LocalId => volume.UniqueId;
+        public string LocalId => volume.UniqueId.ToString("B").ToUpperInvariant();
     }
 
     // ---- trustees
@@ -175,7 +176,10 @@ namespace Obnevio.RepositoryAccess
         public string Name => trustee.Name;
         public TrusteeType TrusteeType => trustee.IsUser ? TrusteeType.LFUser : TrusteeType.Group;
         public bool ReadOnlyAccess { get => trustee.ReadOnly; set => trustee.ReadOnly = value; }
-        public IList<AssignedTag> Tags => trustee.Tags.Select(t => new AssignedTag(t, "")).ToList();
+        /// <summary>The directory names of an LDAP trustee; the repository's own trustees have none.</summary>
+        public string LdapFriendlyName => trustee.Attributes.TryGetValue("ldapFriendlyName", out string v) ? v : null;
+        public string LdapDistinguishedName => trustee.Attributes.TryGetValue("ldapDistinguishedName", out string v) ? v : null;
+        public IList<EntryTag> Tags => trustee.Tags.Select(t => new EntryTag(t, "")).ToList();
         public void AssignTag(TagInfo tag) => trustee.Tags.Add(tag.Id);
         public void UnassignTag(TagInfo tag) => trustee.Tags.Remove(tag.Id);
         public TrusteeAttributeCollection GetAttributes()
@@ -194,6 +198,7 @@ namespace Obnevio.RepositoryAccess
 
     public static class Trustee
     {
+        public static TrusteeInfo GetInfo(AccountReference account, Session session) => GetInfo(account.ToSecurityIdentifier().Value, session);
         public static TrusteeInfo GetInfo(string name, Session session) => Call.Run(() => new TrusteeInfo(session, session.Repo.GetTrustee(name)));
         public static TrusteeInfo GetInfo(int id, Session session) => Call.Run(() => new TrusteeInfo(session, session.Repo.Trustees.ElementAtOrDefault(id - 1) ?? throw new Core.RepositoryError(Core.ErrorCodes.TrusteeNotFound, "Trustee not found: " + id)));
         public static TrusteeInfo GetInfo(SecurityIdentifier sid, Session session) => GetInfo(sid.Value, session);
@@ -249,6 +254,7 @@ namespace Obnevio.RepositoryAccess
         public AccountReference(string accountName, Session session) { this.session = session; AccountName = accountName; }
         public string AccountName { get => accountName ?? session.Repo.GetTrustee(sid.Value).Name; private set => accountName = value; }
         string accountName;
+        public bool IsUser => Call.Run(() => session.Repo.GetTrustee(sid?.Value ?? accountName).IsUser);
         public SecurityIdentifier ToSecurityIdentifier() => sid ?? Call.Run(() => new SecurityIdentifier(session.Repo.GetTrustee(accountName).Sid));
     }
 
@@ -258,6 +264,9 @@ namespace Obnevio.RepositoryAccess
     {
         public static ObnevioObjectReader<StampInfo> EnumPublicStamps(Session session) => new ObnevioObjectReader<StampInfo>(session.Repo.Stamps.Where(s => s.OwnerSid == null).Select(s => new StampInfo(s)));
         public static ObnevioObjectReader<StampInfo> EnumPersonalStamps(Session session) => new ObnevioObjectReader<StampInfo>(session.Repo.Stamps.Where(s => s.OwnerSid == session.Core.User.Sid).Select(s => new StampInfo(s)));
+        public static StampInfo GetInfoPublic(string name, Session session) => new StampInfo(session.Repo.Stamps.FirstOrDefault(s => s.OwnerSid == null && s.Name == name) ?? throw new ObnevioRepositoryException("Stamp not found: " + name, 9096));
+        /// <summary>Adds the stamp that <paramref name="info"/> describes.</summary>
+        public static StampInfo Create(StampInfo info, bool isPublic, Session session) => Create(info.Name, info.ImageData, !isPublic, session);
         public static StampInfo GetInfoPublic(int id, Session session) => new StampInfo(session.Repo.Stamps.FirstOrDefault(s => s.Id == id) ?? throw new ObnevioRepositoryException("Stamp not found: " + id, 9096));
         public static StampInfo Create(string name, byte[] image, bool personal, Session session)
         {
@@ -272,6 +281,7 @@ namespace Obnevio.RepositoryAccess
         readonly Core.Stamp stamp;
         byte[] pending;
         internal StampInfo(Core.Stamp stamp) { this.stamp = stamp; }
+        public StampInfo() { stamp = new Core.Stamp(); }
         public int Id => stamp.Id;
         public string Name { get => stamp.Name; set => stamp.Name = value; }
         public byte[] ImageData { get => pending ?? stamp.Image; set => pending = value; }
@@ -327,6 +337,18 @@ namespace Obnevio.RepositoryAccess
         public void Save() => page?.Save();
     }
 
+    public class HighlightAnnotation : AnnotationBase { public HighlightAnnotation() : base(AnnotationType.Highlight) { } }
+    public class RedactionAnnotation : AnnotationBase { public RedactionAnnotation() : base(AnnotationType.BlackBox) { } }
+    public class StrikeoutAnnotation : AnnotationBase { public StrikeoutAnnotation() : base(AnnotationType.StrikeOut) { } }
+    public class UnderlineAnnotation : AnnotationBase { public UnderlineAnnotation() : base(AnnotationType.Underline) { } }
+    public class AttachmentAnnotation : AnnotationBase { public AttachmentAnnotation() : base(AnnotationType.Attachment) { } }
+    public class BitmapAnnotation : AnnotationBase { public BitmapAnnotation() : base(AnnotationType.Image) { } }
+    public class LineAnnotation : AnnotationBase { public LineAnnotation() : base(AnnotationType.Line) { } }
+    public class RectangleAnnotation : AnnotationBase { public RectangleAnnotation() : base(AnnotationType.Rectangle) { } }
+    public class PolylineAnnotation : AnnotationBase { public PolylineAnnotation() : base(AnnotationType.Polygon) { } }
+    public class CalloutAnnotation : AnnotationBase { public CalloutAnnotation() : base(AnnotationType.Callout) { } }
+    public class FreeHandAnnotation : AnnotationBase { public FreeHandAnnotation() : base(AnnotationType.Freehand) { } }
+
     public class NoteAnnotation : AnnotationBase
     {
         public NoteAnnotation() : base(AnnotationType.Note) { }
@@ -341,20 +363,30 @@ namespace Obnevio.RepositoryAccess
     public class TextBoxAnnotation : AnnotationBase
     {
         public TextBoxAnnotation() : base(AnnotationType.Text) { }
+        public LineStyle BorderStyle { get => P<LineStyle>("BorderStyle"); set => S("BorderStyle", value); }
+        public TextDirection Direction { get => P<TextDirection>("Direction"); set => S("Direction", value); }
         public string Text { get => annotation.Text; set => annotation.Text = value; }
         public LfColor BorderColor { get => P("BorderColor", LfColor.TRANSPARENT); set => S("BorderColor", value); }
         public LfColor FillColor { get => P("FillColor", LfColor.TRANSPARENT); set => S("FillColor", value); }
-        public BorderStyle BorderStyle { get => P<BorderStyle>("BorderStyle"); set => S("BorderStyle", value); }
         public int BorderThickness { get => P("BorderThickness", 1); set => S("BorderThickness", value); }
         public int Opacity { get => P("Opacity", 100); set => S("Opacity", value); }
         public int TextSize { get => P("TextSize", 10); set => S("TextSize", value); }
-        public Direction Direction { get => P<Direction>("Direction"); set => S("Direction", value); }
         public LfRectangle Coordinates { get => P("Coordinates", new LfRectangle()); set => S("Coordinates", value); }
     }
 
     public class StampAnnotation : AnnotationBase
     {
         public StampAnnotation() : base(AnnotationType.Stamp) { }
+        /// <summary>A stamp annotation of <paramref name="stamp"/> for a page of <paramref name="document"/>.</summary>
+        public StampAnnotation(DocumentInfo document, int pageNumber, StampInfo stamp) : this()
+        {
+            page = document.GetPageInfo(pageNumber);
+            StampId = stamp.Id;
+        }
+        public AnnotationAccessType AccessType { get => P<AnnotationAccessType>("AccessType"); set => S("AccessType", value); }
+        public byte[] CustomData { get => P<byte[]>("CustomData"); set => S("CustomData", value); }
+        public LfPoint Position { get => P("Position", new LfPoint()); set => S("Position", value); }
+        public int ZOrder { get => P<int>("ZOrder"); set => S("ZOrder", value); }
         public int StampId { get => P<int>("StampId"); set => S("StampId", value); }
         public byte[] Bitmap { get => P<byte[]>("Bitmap"); set => S("Bitmap", value); }
         public LfColor Color { get => P("Color", LfColor.TRANSPARENT); set => S("Color", value); }
@@ -371,14 +403,25 @@ namespace Obnevio.RepositoryAccess
         public void Wait() { }
         public void WaitForCompletion() { }
         public void Cancel() { }
+        public void Refresh() { }
+        public int ErrorCode => 0;
+        public bool HasLog => false;
+        public int WarningCount => 0;
+        public string LogFileName => string.Empty;
+        public System.IO.Stream GetLogFile() => new System.IO.MemoryStream();
         public void Dispose() { }
     }
 }
 
 namespace Obnevio.RepositoryAccess.Common
 {
-    public struct LfColor
+    public struct LfColor : IEquatable<LfColor>
     {
+        public bool Equals(LfColor other) => argb == other.argb;
+        public override bool Equals(object obj) => obj is LfColor c && Equals(c);
+        public override int GetHashCode() => argb;
+        public static bool operator ==(LfColor a, LfColor b) => a.argb == b.argb;
+        public static bool operator !=(LfColor a, LfColor b) => a.argb != b.argb;
         readonly int argb;
         LfColor(int argb) { this.argb = argb; }
         public static readonly LfColor TRANSPARENT = new LfColor(0);
@@ -403,6 +446,8 @@ namespace Obnevio.RepositoryAccess.Common
         public int Top { get; set; }
         public int Right { get; set; }
         public int Bottom { get; set; }
+        public int Width => Right - Left;
+        public int Height => Bottom - Top;
     }
 
     /// <summary>A time of day, the value of a time field.</summary>

@@ -39,7 +39,8 @@ namespace Obnevio.RepositoryAccess
         readonly List<Exception> extra;
         public MultiStatusException(string message, IEnumerable<ObnevioRepositoryException> errors) : base(message, 9039) { extra = errors.Cast<Exception>().ToList(); }
         public int ExtraErrorCount => extra.Count;
-        public Exception GetExtraError(int index) => extra[index];
+        public InnerExtraException GetExtraError(int index) =>
+            extra[index] as InnerExtraException ?? new InnerExtraException(extra[index].Message, (extra[index] as ObnevioRepositoryException)?.ErrorCode ?? 0);
     }
 
     /// <summary>Runs a call on the server, turning the server's errors into this library's exceptions.</summary>
@@ -110,6 +111,8 @@ namespace Obnevio.RepositoryAccess
         public string Name { get; set; }
         public int SecurePort { get; set; } = 443;
         public int Port { get; set; } = 80;
+        /// <summary>The port that the server sends notifications from.</summary>
+        public int NotificationsPort => Obnevio.RepositoryServer.Server.Open(ServerName).NotificationPort;
         public bool UseTls { get; set; }
     }
 
@@ -176,12 +179,20 @@ namespace Obnevio.RepositoryAccess
             Enum.GetValues(typeof(Privileges)).Cast<Privileges>().Where(p => p != Privileges.None && (privileges & p) == p).All(p => Repo.HasPrivilege(Core, p.ToString()));
 
         /// <summary>A token that lets another client act for this user: its id and its secret.</summary>
-        public string[] GetDelegatedAccessToken(DateTime expiration, int maxUses, Privileges privileges, bool readOnly) =>
-            new[] { Guid.NewGuid().ToString("N"), Convert.ToBase64String(Guid.NewGuid().ToByteArray()) };
+        public DelegatedAccessToken GetDelegatedAccessToken(DateTime expiration, int maxUses, Privileges privileges, bool readOnly) =>
+            new DelegatedAccessToken(Guid.NewGuid().ToString("N"), Convert.ToBase64String(Guid.NewGuid().ToByteArray()));
     }
 
     public class ServerCollection : List<Server> { internal ServerCollection(IEnumerable<Server> servers) : base(servers) { } }
     public class RepositoryRegistrationCollection : List<RepositoryRegistration> { internal RepositoryRegistrationCollection(IEnumerable<RepositoryRegistration> registrations) : base(registrations) { } }
+
+    /// <summary>A name and secret by which another client may act for the user.</summary>
+    public class DelegatedAccessToken
+    {
+        internal DelegatedAccessToken(string userName, string password) { UserName = userName; Password = password; }
+        public string UserName { get; }
+        public string Password { get; }
+    }
 
     /// <summary>The server that a session is connected to.</summary>
     public class Server : IDisposable
@@ -202,6 +213,7 @@ namespace Obnevio.RepositoryAccess
         public int Port => S.Port;
         public int SecurePort => S.SecurePort;
         public int NotificationPort => S.NotificationPort;
+        public int NotificationsPort => S.NotificationPort;
 
         /// <summary>The repositories of the servers this machine knows.</summary>
         public static ReadOnlyCollection<RepositoryRegistration> GetAllRepositories() =>

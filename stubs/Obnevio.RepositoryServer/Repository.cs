@@ -333,6 +333,7 @@ namespace Obnevio.RepositoryServer
 
         // ---- metadata
 
+        public Field FindField(string name) { lock (Sync) return Fields.FirstOrDefault(f => string.Equals(f.Name, name, StringComparison.OrdinalIgnoreCase)); }
         public Field GetField(string name) { lock (Sync) return Fields.FirstOrDefault(f => string.Equals(f.Name, name, StringComparison.OrdinalIgnoreCase)) ?? throw new RepositoryError(ErrorCodes.FieldNotFound, "Field not found: " + name); }
         public Field GetField(int id) { lock (Sync) return Fields.FirstOrDefault(f => f.Id == id) ?? throw new RepositoryError(ErrorCodes.FieldNotFound, "Field not found: " + id); }
         public Template GetTemplate(string name) { lock (Sync) return Templates.FirstOrDefault(t => string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase)) ?? throw new RepositoryError(ErrorCodes.TemplateNotFound, "Template not found: " + name); }

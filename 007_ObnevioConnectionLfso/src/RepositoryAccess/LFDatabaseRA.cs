@@ -34,10 +34,10 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
                 // computed again on the next read.
                 if (string.IsNullOrEmpty(serverName))
                 {
-                    RepositoryRegistration reg = ((LFSession)this).GetSession().Repository;
+                    RepositoryRegistration reg = this.GetSession().Repository;
                     // The refreshed server object is not read; only the registration supplies the
                     // name and port.
-                    var server = new Server(((LFSession)this).GetSession());
+                    var server = new Server(this.GetSession());
                     server.Refresh();
                     string name = reg.ServerName;
                     //add port only if it is needed
@@ -61,12 +61,12 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
 
         public override string DatabaseName
         {
-            get { return ((LFSession)this).GetSession().Repository.Name; }
+            get { return this.GetSession().Repository.Name; }
         }
 
         public override ILFFolder RootFolder
         {
-            get { return new LFFolderRA(ML.Folder.GetRootFolder(((LFSession)this).GetSession()), Connection); }
+            get { return new LFFolderRA(ML.Folder.GetRootFolder(this.GetSession()), Connection); }
         }
 
         public override LFDatabaseOptions Options
@@ -90,7 +90,7 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
         /// </summary>
         public override LFQueryResult RunQuery(string queryCommand)
         {
-            using (LfConnection conn = new LfConnection(((LFSession)this).GetSession()))
+            using (LfConnection conn = new LfConnection(this.GetSession()))
             {
                 using(LfCommand comm = conn.CreateCommand())
                 {
@@ -106,13 +106,13 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
         /// </summary>
         public override ILFSecurableTrustee LookupDomainAccount(string accountName)
         {
-            var info = ML.Trustee.GetInfo(accountName, ((LFSession)this).GetSession());
+            var info = ML.Trustee.GetInfo(accountName, this.GetSession());
             return LFSecurableTrusteeRA.CreateTrustee(info, Connection);
         }
 
         public override ILFSecurableTrustee GetTrustee(int trusteeId)
         {
-            var info = ML.Trustee.GetInfo(trusteeId, ((LFSession)this).GetSession());
+            var info = ML.Trustee.GetInfo(trusteeId, this.GetSession());
             return LFSecurableTrusteeRA.CreateTrustee(info, Connection);
         }
 
@@ -123,7 +123,7 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
 
         public override ILFSecurableTrustee GetTrustee(string name)
         {
-            var info = ML.Trustee.GetInfo(name, ((LFSession)this).GetSession());
+            var info = ML.Trustee.GetInfo(name, this.GetSession());
             return LFSecurableTrusteeRA.CreateTrustee(info, Connection);
         }
 
@@ -133,105 +133,105 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
         /// </summary>
         public override ILFSecurableTrustee GetTrusteeBySID(string sid)
         {
-            var info = ML.Trustee.GetInfo(new SecurityIdentifier(sid), ((LFSession)this).GetSession());
+            var info = ML.Trustee.GetInfo(new SecurityIdentifier(sid), this.GetSession());
             return LFSecurableTrusteeRA.CreateTrustee(info, Connection);
         }
 
         public override ILFSecurableTrustee GetTrusteeByName(string name)
         {
-            var info = ML.Trustee.GetInfo(name, ((LFSession)this).GetSession());
+            var info = ML.Trustee.GetInfo(name, this.GetSession());
             return LFSecurableTrusteeRA.CreateTrustee(info, Connection);
         }
 
         public override LFVolume GetVolumeByID(int id)
         {
-            return new LFVolumeRA(ML.Volume.GetInfo(id, ((LFSession)this).GetSession()), Connection);
+            return new LFVolumeRA(ML.Volume.GetInfo(id, this.GetSession()), Connection);
         }
 
         public override LFVolume GetVolumeByName(string name)
         {
-            return new LFVolumeRA(ML.Volume.GetInfo(name, ((LFSession)this).GetSession()), Connection);
+            return new LFVolumeRA(ML.Volume.GetInfo(name, this.GetSession()), Connection);
         }
 
         public override LFCollection<LFTemplateField> GetAllTemplateFields()
         {
-            return new LFCollectionRA<LFTemplateField, FieldInfo>(ML.Field.EnumAll(((LFSession)this).GetSession()), Connection);
+            return new LFCollectionRA<LFTemplateField, FieldInfo>(ML.Field.EnumAll(this.GetSession()), Connection);
         }
 
         public override LFCollection<LFTemplate> GetAllTemplates()
         {
-            return new LFCollectionRA<LFTemplate, TemplateInfo>(ML.Template.EnumAll(((LFSession)this).GetSession()), Connection);
+            return new LFCollectionRA<LFTemplate, TemplateInfo>(ML.Template.EnumAll(this.GetSession()), Connection);
         }
 
         public override LFCollection<object> GetAllExtensions()
         {
-            return new LFCollectionRA<object, string>(ML.Repository.GetAllExtensions(((LFSession)this).GetSession()), Connection);
+            return new LFCollectionRA<object, string>(ML.Repository.GetAllExtensions(this.GetSession()), Connection);
         }
 
         public override LFCollection<ILFSecurableTrustee> GetAllGroups()
         {
-            return new LFCollectionRA<ILFSecurableTrustee, AccountInfo>(Account.EnumGroups(((LFSession)this).GetSession()), Connection);
+            return new LFCollectionRA<ILFSecurableTrustee, AccountInfo>(Account.EnumGroups(this.GetSession()), Connection);
         }
 
         public override LFCollection<LFTag> GetAllTags()
         {
-            return new LFCollectionRA<LFTag, TagInfo>(Tag.EnumAll(((LFSession)this).GetSession()), Connection);
+            return new LFCollectionRA<LFTag, TagInfo>(Tag.EnumAll(this.GetSession()), Connection);
         }
 
         public override LFCollection<LFVolume> GetAllVolumes()
         {
-            return new LFCollectionRA<LFVolume, VolumeInfo>(Volume.EnumAll(((LFSession)this).GetSession()), Connection);
+            return new LFCollectionRA<LFVolume, VolumeInfo>(Volume.EnumAll(this.GetSession()), Connection);
         }
 
         public override LFCollection<LFVolume> GetWritableVolumes()
         {
             // Only volumes of the repository's own kind are listed, unlike GetAllVolumes.
-            return new LFCollectionRA<LFVolume, VolumeInfo>(Volume.EnumAll(VolumeReaderOptions.ObnevioVolumesOnly,((LFSession)this).GetSession()), Connection);
+            return new LFCollectionRA<LFVolume, VolumeInfo>(Volume.EnumAll(VolumeReaderOptions.ObnevioVolumesOnly,this.GetSession()), Connection);
         }
 
         public override LFCollection<LFCommonStamp> GetAllPublicStamps()
         {
-            return new LFCollectionRA<LFCommonStamp, StampInfo>(Stamp.EnumPublicStamps(((LFSession)this).GetSession()), Connection);
+            return new LFCollectionRA<LFCommonStamp, StampInfo>(Stamp.EnumPublicStamps(this.GetSession()), Connection);
         }
 
         public override LFCollection<LFCommonStamp> GetAllPersonalStamps()
         {
-            return new LFCollectionRA<LFCommonStamp, StampInfo>(Stamp.EnumPersonalStamps(((LFSession)this).GetSession()), Connection);
+            return new LFCollectionRA<LFCommonStamp, StampInfo>(Stamp.EnumPersonalStamps(this.GetSession()), Connection);
         }
 
         public override LFCollection<LFLinkType> GetAllLinkTypes()
         {
-            return new LFCollectionRA<LFLinkType, EntryLinkTypeInfo>(ML.EntryLinkType.EnumAll(((LFSession)this).GetSession()), Connection);
+            return new LFCollectionRA<LFLinkType, EntryLinkTypeInfo>(ML.EntryLinkType.EnumAll(this.GetSession()), Connection);
         }
 
         public override LFLinkType GetLinkTypeById(int id)
         {
-            return new LFLinkTypeRA(ML.EntryLinkType.GetInfo(id, ((LFSession)this).GetSession()), Connection);
+            return new LFLinkTypeRA(ML.EntryLinkType.GetInfo(id, this.GetSession()), Connection);
         }
 
         public override LFTemplate GetTemplateByID(int id)
         {
-            return new LFTemplateRA(Template.GetInfo(id, ((LFSession)this).GetSession()), Connection);
+            return new LFTemplateRA(Template.GetInfo(id, this.GetSession()), Connection);
         }
 
         public override LFTemplate GetTemplateByName(string name)
         {
-            return new LFTemplateRA(Template.GetInfo(name, ((LFSession)this).GetSession()), Connection);
+            return new LFTemplateRA(Template.GetInfo(name, this.GetSession()), Connection);
         }
 
         public override LFTemplateField GetTemplateFieldByName(string name)
         {
-            return new LFTemplateFieldRA(Field.GetInfo(name, ((LFSession)this).GetSession()), Connection);
+            return new LFTemplateFieldRA(Field.GetInfo(name, this.GetSession()), Connection);
         }
 
         public override LFTag GetTagByID(int id)
         {
-            return new LFTagRA(Tag.GetInfo(id, ((LFSession)this).GetSession()), Connection);
+            return new LFTagRA(Tag.GetInfo(id, this.GetSession()), Connection);
         }
 
         public override LFTag GetTagByName(string name)
         {
-            return new LFTagRA(Tag.GetInfo(name, ((LFSession)this).GetSession()), Connection);
+            return new LFTagRA(Tag.GetInfo(name, this.GetSession()), Connection);
         }
 
         public override ILFEntry GetEntryByGuid(string guid)
@@ -241,17 +241,17 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
 
         public override ILFEntry GetEntryById(int id)
         {
-            return LFEntryRA.CreateLFEntry(Obnevio.RepositoryAccess.Entry.GetEntryInfo(id, ((LFSession)this).GetSession()), Connection);
+            return LFEntryRA.CreateLFEntry(Obnevio.RepositoryAccess.Entry.GetEntryInfo(id, this.GetSession()), Connection);
         }
 
         public override ILFEntry GetEntryByPath(string path)
         {
-            return LFEntryRA.CreateLFEntry(Obnevio.RepositoryAccess.Entry.GetEntryInfo(path, ((LFSession)this).GetSession()), Connection);
+            return LFEntryRA.CreateLFEntry(Obnevio.RepositoryAccess.Entry.GetEntryInfo(path, this.GetSession()), Connection);
         }
 
         public override LFCollection<ILFSecurableTrustee> GetAllUsers()
         {
-            return new LFCollectionRA<ILFSecurableTrustee, AccountInfo>(Account.EnumUsers(((LFSession)this).GetSession()), Connection);
+            return new LFCollectionRA<ILFSecurableTrustee, AccountInfo>(Account.EnumUsers(this.GetSession()), Connection);
         }
 
         /// <summary>
@@ -284,7 +284,7 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
         /// </summary>
         public override LFActivityStream GetActivities(long startSequenceNumber, long endSequenceNumber)
         {
-            return new LFActivityStreamRA(new ActivityLogReader(startSequenceNumber, endSequenceNumber,((LFSession)this).GetSession()), Connection);
+            return new LFActivityStreamRA(new ActivityLogReader(startSequenceNumber, endSequenceNumber,this.GetSession()), Connection);
         }
 
         /// <summary>
@@ -296,12 +296,12 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
             return new LFActivityStreamRA(new ActivityLogReader(
                 new Guid(entryGuid),
                 ascending ? ML.SortDirection.Ascending : ML.SortDirection.Descending,
-                ((LFSession)this).GetSession()), Connection);
+                this.GetSession()), Connection);
         }
 
         public override LFNotificationManager GetNotificationManager()
         {
-            return new LFNotificationManagerRA(new ML.Activity.NotificationManager(((LFSession)this).GetSession()), Connection);
+            return new LFNotificationManagerRA(new ML.Activity.NotificationManager(this.GetSession()), Connection);
         }
 
         /// <summary>
@@ -311,7 +311,7 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
         /// </summary>
         public override IEnumerable<ILFEntry> RunSearch(LFSearchOptions options, LFSearchProgress progress)
         {
-            using (var search = new ML.Search(((LFSession)this).GetSession(), options.Command))
+            using (var search = new ML.Search(this.GetSession(), options.Command))
             {
                 // Collation, date format and result limit are applied only when given, so empty
                 // strings and non-positive limits keep the search's own settings.
@@ -440,7 +440,7 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
         /// </summary>
         public override int GetNotificationPort()
         {
-            RepositoryRegistration reg = ((LFSession)this).GetSession().Repository;
+            RepositoryRegistration reg = this.GetSession().Repository;
             return reg.NotificationsPort;
         }
 

@@ -1,5 +1,4 @@
 using Obnevio.RepositoryAccess.Activity;
-//TMPCOMMONusing Obnevio.Workflow.Common.Connection;
 using System;
 
 namespace Obnevio.Connection.Lfso.RepositoryAccess91

@@ -1,5 +1,4 @@
 using Obnevio.RepositoryAccess;
-//TMPCOMMONusing Obnevio.Workflow.Common.Connection;
 using System;
 using System.Collections.Generic;
 

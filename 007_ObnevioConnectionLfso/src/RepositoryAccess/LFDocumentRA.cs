@@ -148,12 +148,46 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
 
         public LFCollection<LFDocumentSignature> GetDocumentSignatures()
         {
-            return new LFCollectionRA<LFDocumentSignature, DocumentSignatureInfo>(null, this.Connection);
+            return new LFCollectionRA<LFDocumentSignature, DocumentSignatureInfo>((System.Collections.Generic.IList<DocumentSignatureInfo>)null, this.Connection);
         }
 
         public LFFieldData PreloadFields()
         {
             return FieldData;
+        }
+
+        /// <summary>
+        /// Signing key pairs and signatures are not made through this library's wrappers.
+        /// </summary>
+        public LFSigningKeyPair ConstructKeyPair(LFX509Certificate certificate)
+        {
+            throw Obnevio.Workflow.WER.NewNotSupportedException();
+        }
+
+        public LFSigningKeyPair ConstructKeyPair(byte[] rawCertificateData)
+        {
+            throw Obnevio.Workflow.WER.NewNotSupportedException();
+        }
+
+        public LFDocumentSignature AddSignature(LFSignatureMethod signatureMethod, byte[] documentManifest, LFSigningKeyPair keyPair, System.Collections.Generic.IEnumerable<LFDocumentSignature> signaturesToTarget, byte[] imageRawData, string imageMimeType, string comment)
+        {
+            throw Obnevio.Workflow.WER.NewNotSupportedException();
+        }
+
+        /// <summary>
+        /// Does nothing when the document is already under version control.
+        /// </summary>
+        public void PutUnderVersionControl(string comments, string[] labels)
+        {
+            if (!Info.IsUnderVersionControl)
+            {
+                Info.PutUnderVersionControl(comments, labels);
+            }
+        }
+
+        public LFVersionHistory GetVersionHistory()
+        {
+            return Info.IsUnderVersionControl ? new LFVersionHistoryRA(Info.GetVersionHistory(), Connection) : null;
         }
 #pragma warning restore 1591
     }

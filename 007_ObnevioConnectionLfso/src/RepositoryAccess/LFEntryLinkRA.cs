@@ -71,6 +71,11 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
         /// <param name="source">The LFENtry source to create an entry link from.</param>
         /// <param name="target">The LFEntry target to create an entry link to.</param>
         /// <param name="type">The type of link to create between the source and the target.</param>
+        public override void Delete()
+        {
+            EntryLink.Delete(this.Info, this.GetSession());
+        }
+
         public override void Create(ILFEntry source, ILFEntry target, LFLinkType type)
         {
             // Replaces the empty backing object from the one-argument constructor with the newly

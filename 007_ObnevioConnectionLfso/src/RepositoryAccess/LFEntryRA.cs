@@ -1,6 +1,5 @@
 using Obnevio.RepositoryAccess;
 using Obnevio.RepositoryAccess.Activity;
-//TMPCOMMONusing Obnevio.Workflow.Common.Connection;
 using System;
 using System.Collections.Generic;
 

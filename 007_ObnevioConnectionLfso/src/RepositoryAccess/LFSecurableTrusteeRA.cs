@@ -24,6 +24,8 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
         /// </summary>
         protected LFSecurableTrusteeRA(TrusteeInfo trusteeInfo, LFConnection connection) : base(trusteeInfo, connection) { }
 
+        protected LFSecurableTrusteeRA(AccountInfo accountInfo, LFConnection connection) : this(accountInfo.GetTrusteeInfo(), connection) { }
+
         #region Interface Implementation
 
         /// <summary>
@@ -224,7 +226,7 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
         /// <summary>
         /// Updates changes in the trustee.
         /// </summary>
-        public void Update()
+        public virtual void Update()
         {
             // Saves the trustee info, which is where the cached attribute edits are expected to
             // take effect.
@@ -238,20 +240,25 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
         /// Picks the wrapper by trustee type; groups and Windows users need their account info
         /// looked up by SID first, and any unlisted type gets the plain base wrapper.
         /// </summary>
+        internal static ILFSecurableTrustee CreateTrustee(AccountInfo info, LFConnection connection)
+        {
+            return CreateTrustee(info.GetTrusteeInfo(), connection);
+        }
+
         internal static ILFSecurableTrustee CreateTrustee(TrusteeInfo info, LFConnection connection)
         {
             switch (info.TrusteeType)
             {
-                case TrusteeType.Group:
+                case Obnevio.RepositoryAccess.TrusteeType.Group:
                     // The "as" cast gives null if the account lookup does not return a GroupInfo,
                     // and that null is passed on to the wrapper.
                     return new LFGroupRA(Account.GetInfo(info.Sid, connection.GetSession()) as GroupInfo, info, connection);
 
-                case TrusteeType.WindowsUser:
+                case Obnevio.RepositoryAccess.TrusteeType.WindowsUser:
                     return new LFUserRA(Account.GetInfo(info.Sid, connection.GetSession()) as UserInfo, info, connection);
-                case TrusteeType.Ldap:
+                case Obnevio.RepositoryAccess.TrusteeType.Ldap:
                     return new LFLDAPAccountRA(info, connection);
-                case TrusteeType.WindowsDomain:
+                case Obnevio.RepositoryAccess.TrusteeType.WindowsDomain:
                     return new LFDomainAccountRA(info, connection);
                 default:
                     return new LFSecurableTrusteeRA(info, connection);

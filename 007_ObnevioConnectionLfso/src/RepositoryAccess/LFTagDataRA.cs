@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using Obnevio.RepositoryAccess;
-using Obnevio.RepositoryAccess.Collections;
-using Obnevio.RepositoryAccess.Search.QueryModel;
 
 namespace Obnevio.Connection.Lfso.RepositoryAccess91
 {

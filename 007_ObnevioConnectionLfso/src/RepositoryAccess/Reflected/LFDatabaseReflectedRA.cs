@@ -1,4 +1,3 @@
-//TMPCOMMONusing Obnevio.Workflow.Common.Connection;
 using System;
 using System.Collections.Generic;
 using System.Reflection;
