@@ -105,7 +105,7 @@ namespace LFSO90Lib
             var db = (ILFDatabase)database;
             Repository repository = db.repository;
             session = repository.LogIn(UserName, Password, ApplicationName);
-            database = new LFDatabase(db.server, repository) { session = session };
+            this.database = new LFDatabase(db.server, repository) { session = session };
         }
 
         public void Terminate()

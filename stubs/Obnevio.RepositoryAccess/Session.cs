@@ -8,7 +8,11 @@ using System.Linq;
 using System.Security.Principal;
 using Core = Obnevio.RepositoryServer;
 
+#if RA83
+[assembly: System.Reflection.AssemblyVersion("8.3.0.0")]
+#else
 [assembly: System.Reflection.AssemblyVersion("10.4.0.0")]
+#endif
 
 namespace Obnevio.RepositoryAccess
 {
@@ -57,7 +61,7 @@ namespace Obnevio.RepositoryAccess
             catch (Core.RepositoryError e) { throw Translate(e); }
         }
         internal static ObnevioRepositoryException Translate(Core.RepositoryError e) =>
-            e.Code == Core.ErrorCodes.CouldNotConnect ? new NoConnectionException(e.Message) : new ObnevioRepositoryException(e.Message, e.Code, e);
+            e.Code == Core.ErrorCodes.CouldNotConnect ? new NoConnectionException(e.Message) : new ObnevioRepositoryException(e.Message, e.Code);
     }
 
     /// <summary>Repository privileges, as bits; the numbers are those of the product's LFPrivilege, which the callers cast.</summary>
