@@ -87,7 +87,7 @@ namespace Obnevio.Connection.Lfso
                 {
                     if (server != null)
                     {
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(server);
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(server)) System.Runtime.InteropServices.Marshal.ReleaseComObject(server);
                         server = null;
                     }
 
@@ -132,7 +132,7 @@ namespace Obnevio.Connection.Lfso
                 // fallback.
                 if (server != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(server);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(server)) System.Runtime.InteropServices.Marshal.ReleaseComObject(server);
                 }
             }
         }

@@ -18,8 +18,6 @@ namespace Obnevio.DocumentServices
 
     public enum PdfEncryption { StandardRc4128 }
 
-    public enum WatermarkPosition { TopLeft, TopCenter, TopRight, CenterLeft, Center, CenterRight, BottomLeft, BottomCenter, BottomRight }
-
     /// <summary>A text stamped on exported pages.</summary>
     public class WatermarkSpecification
     {

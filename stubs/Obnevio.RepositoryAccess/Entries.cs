@@ -209,6 +209,9 @@ namespace Obnevio.RepositoryAccess
 
         public PageInfo GetPageInfo(int pageNumber) =>
             pageNumber >= 1 && pageNumber <= E.Pages.Count ? new PageInfo(this, E.Pages[pageNumber - 1]) : throw new ObnevioRepositoryException("Page not found: " + pageNumber, Core.ErrorCodes.PageNotFound);
+        /// <summary>The watermarks of the tags assigned to this document that carry one.</summary>
+        public System.Collections.ObjectModel.ReadOnlyCollection<TagWatermark> GetTagWatermarks() =>
+            Call.Run(() => E.Tags.Keys.Select(id => Repo.GetTag(id)).Where(t => t.WatermarkText.Length > 0).Select(t => new TagWatermark(t)).ToList().AsReadOnly());
         public IList<PageInfo> GetPageInfos() => E.Pages.Select(p => new PageInfo(this, p)).ToList();
         public PageInfo InsertPage(int pageNumber) =>
             Call.Run(() =>

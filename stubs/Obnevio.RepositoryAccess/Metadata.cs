@@ -142,6 +142,24 @@ namespace Obnevio.RepositoryAccess
     }
 
 
+    public enum WatermarkPosition { TopLeft, TopCenter, TopRight, CenterLeft, Center, CenterRight, BottomLeft, BottomCenter, BottomRight }
+
+    /// <summary>The watermark of a tag assigned to a document.</summary>
+    public class TagWatermark
+    {
+        internal TagWatermark(Core.Tag tag)
+        {
+            WatermarkText = tag.WatermarkText;
+            WatermarkPosition = (WatermarkPosition)tag.WatermarkPosition;
+            WatermarkTextSize = tag.WatermarkTextSize;
+            WatermarkRotation = tag.WatermarkRotation;
+        }
+        public string WatermarkText { get; }
+        public WatermarkPosition WatermarkPosition { get; }
+        public int WatermarkTextSize { get; }
+        public int WatermarkRotation { get; }
+    }
+
     public static class Volume
     {
         public static VolumeInfo GetInfo(int id, Session session) => Call.Run(() => new VolumeInfo(session.Repo.GetVolume(id)));

@@ -111,6 +111,9 @@ namespace Obnevio.RepositoryServer
         public int Id;
         public string Name, Description = "";
         public bool IsSecure;
+        /// <summary>The watermark that exports of documents with this tag carry (none when the text is empty); the position is a WatermarkPosition.</summary>
+        public string WatermarkText = "";
+        public int WatermarkPosition = 4, WatermarkTextSize = 50, WatermarkRotation;
     }
 
     public sealed class Volume

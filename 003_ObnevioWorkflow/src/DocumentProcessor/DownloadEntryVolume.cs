@@ -233,7 +233,7 @@ namespace Obnevio.Workflow.DocumentProcessor
                     // by ID is just dropped, so its lifetime is left to the runtime.
                     do
                     {
-                    } while (System.Runtime.InteropServices.Marshal.ReleaseComObject(entry) > 0);
+                    } while (System.Runtime.InteropServices.Marshal.IsComObject(entry) && System.Runtime.InteropServices.Marshal.ReleaseComObject(entry) > 0);
                 }
                 else
                 {

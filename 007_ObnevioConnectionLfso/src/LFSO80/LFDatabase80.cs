@@ -44,7 +44,7 @@ namespace Obnevio.Connection.Lfso.LFSO80
                     }
                     // Drops this wrapper's COM reference now instead of leaving it to the
                     // finalizer. The name has already been copied into a managed string.
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(server);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(server)) System.Runtime.InteropServices.Marshal.ReleaseComObject(server);
                     server = null;
                     return name;
                 }

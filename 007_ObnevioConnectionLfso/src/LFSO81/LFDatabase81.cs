@@ -43,7 +43,7 @@ namespace Obnevio.Connection.Lfso.LFSO81
                             name = string.Format("{0}:{1}", name, port);
                             break;
                     }
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(server);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(server)) System.Runtime.InteropServices.Marshal.ReleaseComObject(server);
                     return name;
                 }
                 return string.Empty;

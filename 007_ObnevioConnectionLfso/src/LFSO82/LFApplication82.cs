@@ -31,10 +31,10 @@ namespace Obnevio.Connection.Lfso.LFSO82
             {
                 LFSO82Lib.ILFServer server = (LFSO82Lib.ILFServer)allServers[i];
                 servers.Add(server.Name);
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(server);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(server)) System.Runtime.InteropServices.Marshal.ReleaseComObject(server);
             }
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(app);
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(allServers);
+            if (System.Runtime.InteropServices.Marshal.IsComObject(app)) System.Runtime.InteropServices.Marshal.ReleaseComObject(app);
+            if (System.Runtime.InteropServices.Marshal.IsComObject(allServers)) System.Runtime.InteropServices.Marshal.ReleaseComObject(allServers);
             servers.Sort();
             return servers;
         }
@@ -51,10 +51,10 @@ namespace Obnevio.Connection.Lfso.LFSO82
             {
                 LFSO82Lib.ILFDatabase repo = (LFSO82Lib.ILFDatabase)allRepositories[i];
                 repositories.Add(repo.Name);
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(repo);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(repo)) System.Runtime.InteropServices.Marshal.ReleaseComObject(repo);
             }
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(app);
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(allRepositories);
+            if (System.Runtime.InteropServices.Marshal.IsComObject(app)) System.Runtime.InteropServices.Marshal.ReleaseComObject(app);
+            if (System.Runtime.InteropServices.Marshal.IsComObject(allRepositories)) System.Runtime.InteropServices.Marshal.ReleaseComObject(allRepositories);
             repositories.Sort();
             return repositories;
         }
@@ -78,13 +78,13 @@ namespace Obnevio.Connection.Lfso.LFSO82
                     {
                         LFSO82Lib.ILFDatabase repo = (LFSO82Lib.ILFDatabase)serverRepositories[i];
                         repositories.Add(repo.Name);
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(repo);
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(repo)) System.Runtime.InteropServices.Marshal.ReleaseComObject(repo);
                         repo = null;
                     }
                 }
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(serverRepositories);
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(server);
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(lfApp);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(serverRepositories)) System.Runtime.InteropServices.Marshal.ReleaseComObject(serverRepositories);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(server)) System.Runtime.InteropServices.Marshal.ReleaseComObject(server);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(lfApp)) System.Runtime.InteropServices.Marshal.ReleaseComObject(lfApp);
             }
             catch (Exception ex)
             {

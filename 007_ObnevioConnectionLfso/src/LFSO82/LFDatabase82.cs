@@ -26,7 +26,7 @@ namespace Obnevio.Connection.Lfso.LFSO82
                     // "name:8080" while one on 5050 reads as just "name".
                     if (post != 80 && post != 5050)
                         serverName = String.Format("{0}:{1}", serverName, post);
-                    Marshal.ReleaseComObject(server);
+                    if (Marshal.IsComObject(server)) Marshal.ReleaseComObject(server);
                     server = null;
                     return serverName;
                 }

@@ -73,10 +73,10 @@ namespace Obnevio.Connection.Lfso.LFSO83
                 result.Add(server.Name);
                 // Each item is released right after its name is read so no COM references outlive
                 // the loop.
-                Marshal.ReleaseComObject(server);
+                if (Marshal.IsComObject(server)) Marshal.ReleaseComObject(server);
             }
-            Marshal.ReleaseComObject(app);
-            Marshal.ReleaseComObject(coll);
+            if (Marshal.IsComObject(app)) Marshal.ReleaseComObject(app);
+            if (Marshal.IsComObject(coll)) Marshal.ReleaseComObject(coll);
             result.Sort();
             return result;
         }
@@ -93,10 +93,10 @@ namespace Obnevio.Connection.Lfso.LFSO83
             {
                 LFSO83Lib.ILFDatabase db = (LFSO83Lib.ILFDatabase)coll[i];
                 result.Add(db.Name);
-                Marshal.ReleaseComObject(db);
+                if (Marshal.IsComObject(db)) Marshal.ReleaseComObject(db);
             }
-            Marshal.ReleaseComObject(app);
-            Marshal.ReleaseComObject(coll);
+            if (Marshal.IsComObject(app)) Marshal.ReleaseComObject(app);
+            if (Marshal.IsComObject(coll)) Marshal.ReleaseComObject(coll);
             result.Sort();
             return result;
         }
@@ -119,13 +119,13 @@ namespace Obnevio.Connection.Lfso.LFSO83
                     {
                         LFSO83Lib.ILFDatabase db = (LFSO83Lib.ILFDatabase)coll[i];
                         repositories.Add(db.Name);
-                        Marshal.ReleaseComObject(db);
+                        if (Marshal.IsComObject(db)) Marshal.ReleaseComObject(db);
                         db = null;
                     }
                 }
-                Marshal.ReleaseComObject(coll);
-                Marshal.ReleaseComObject(server);
-                Marshal.ReleaseComObject(app);
+                if (Marshal.IsComObject(coll)) Marshal.ReleaseComObject(coll);
+                if (Marshal.IsComObject(server)) Marshal.ReleaseComObject(server);
+                if (Marshal.IsComObject(app)) Marshal.ReleaseComObject(app);
             }
             catch (Exception ex)
             {

@@ -376,19 +376,19 @@ namespace Obnevio.Connection.Lfso.LFSO83
                 // application), whether the check succeeded or threw.
                 if (connection != null)
                 {
-                    Marshal.ReleaseComObject(connection);
+                    if (Marshal.IsComObject(connection)) Marshal.ReleaseComObject(connection);
                 }
                 if (repository != null)
                 {
-                    Marshal.ReleaseComObject(repository);
+                    if (Marshal.IsComObject(repository)) Marshal.ReleaseComObject(repository);
                 }
                 if (server != null)
                 {
-                    Marshal.ReleaseComObject(server);
+                    if (Marshal.IsComObject(server)) Marshal.ReleaseComObject(server);
                 }
                 if (app != null)
                 {
-                    Marshal.ReleaseComObject(app);
+                    if (Marshal.IsComObject(app)) Marshal.ReleaseComObject(app);
                 }
             }
         }

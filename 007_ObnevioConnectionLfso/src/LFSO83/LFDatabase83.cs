@@ -42,7 +42,7 @@ namespace Obnevio.Connection.Lfso.LFSO83
                     // The server object is released before returning so the runtime callable
                     // wrapper does not hold the COM reference; the name and port were already
                     // copied into locals.
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(server);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(server)) System.Runtime.InteropServices.Marshal.ReleaseComObject(server);
                     server = null;
                     return name;
                 }

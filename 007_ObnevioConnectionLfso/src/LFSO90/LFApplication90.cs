@@ -70,10 +70,10 @@ namespace Obnevio.Connection.Lfso.LFSO90
                 servers.Add(lfsoServer.Name);
                 // Each server is released as soon as its name is copied, so no COM references stay
                 // open after the loop.
-                Marshal.ReleaseComObject(lfsoServer);
+                if (Marshal.IsComObject(lfsoServer)) Marshal.ReleaseComObject(lfsoServer);
             }
-            Marshal.ReleaseComObject(lfsoApp);
-            Marshal.ReleaseComObject(serversCollection);
+            if (Marshal.IsComObject(lfsoApp)) Marshal.ReleaseComObject(lfsoApp);
+            if (Marshal.IsComObject(serversCollection)) Marshal.ReleaseComObject(serversCollection);
             // Sorted by name so callers get a stable order whatever order the server returns.
             servers.Sort();
             return servers;
@@ -88,10 +88,10 @@ namespace Obnevio.Connection.Lfso.LFSO90
             {
                 ILFDatabase lfsoDb = (ILFDatabase)databasesCollection[db];
                 repositories.Add(lfsoDb.Name);
-                Marshal.ReleaseComObject(lfsoDb);
+                if (Marshal.IsComObject(lfsoDb)) Marshal.ReleaseComObject(lfsoDb);
             }
-            Marshal.ReleaseComObject(lfsoApp);
-            Marshal.ReleaseComObject(databasesCollection);
+            if (Marshal.IsComObject(lfsoApp)) Marshal.ReleaseComObject(lfsoApp);
+            if (Marshal.IsComObject(databasesCollection)) Marshal.ReleaseComObject(databasesCollection);
             repositories.Sort();
             return repositories;
         }
@@ -114,13 +114,13 @@ namespace Obnevio.Connection.Lfso.LFSO90
                     {
                         ILFDatabase repository = repositories[i] as ILFDatabase;
                         repositoryNames.Add(repository.Name);
-                        Marshal.ReleaseComObject(repository);
+                        if (Marshal.IsComObject(repository)) Marshal.ReleaseComObject(repository);
                         repository = null;
                     }
                 }
-                Marshal.ReleaseComObject(repositories);
-                Marshal.ReleaseComObject(server);
-                Marshal.ReleaseComObject(app);
+                if (Marshal.IsComObject(repositories)) Marshal.ReleaseComObject(repositories);
+                if (Marshal.IsComObject(server)) Marshal.ReleaseComObject(server);
+                if (Marshal.IsComObject(app)) Marshal.ReleaseComObject(app);
             }
             catch (Exception e)
             {

@@ -251,13 +251,13 @@ namespace Obnevio.Connection.Lfso.LFSO90
 				// The COM objects are released in reverse order of creation, whether validation
 				// succeeded or failed.
 				if (conn != null)
-					Marshal.ReleaseComObject(conn);
+					if (Marshal.IsComObject(conn)) Marshal.ReleaseComObject(conn);
 				if (db != null)
-					Marshal.ReleaseComObject(db);
+					if (Marshal.IsComObject(db)) Marshal.ReleaseComObject(db);
 				if (server != null)
-					Marshal.ReleaseComObject(server);
+					if (Marshal.IsComObject(server)) Marshal.ReleaseComObject(server);
 				if (app != null)
-					Marshal.ReleaseComObject(app);
+					if (Marshal.IsComObject(app)) Marshal.ReleaseComObject(app);
 			}
 		}
 

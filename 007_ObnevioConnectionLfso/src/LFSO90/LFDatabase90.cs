@@ -73,7 +73,7 @@ namespace Obnevio.Connection.Lfso.LFSO90
 
                     // The server COM object is released as soon as its values are copied, because
                     // the name is cached and the object is not needed again.
-                    Marshal.ReleaseComObject(server);
+                    if (Marshal.IsComObject(server)) Marshal.ReleaseComObject(server);
                     server = null;
 
                     cachedServerName = serverName;

@@ -1,0 +1,65 @@
+using System;
+using System.Linq;
+using Obnevio.Connection;
+using Obnevio.Connection.Lfso;
+using Obnevio.RepositoryServer;
+using Xunit;
+
+namespace Obnevio.Workflow.Tests.Repository
+{
+    // The runtime reaches the repository through 007's LFConnection, opened from a connection profile
+    // whose server is this machine; once through the COM library wrappers (LFSO 9.0) and once through
+    // the .NET client wrappers (Repository Access, the type that CurrentRAType names).
+    public class LFConnectionTests
+    {
+        static LFConnection Open(LfsoVersion version)
+        {
+            string name = "Jobs" + (int)version;
+            if (!Server.Open("localhost").Repositories.Any(r => r.Name == name))
+            {
+                var repository = Server.Open("localhost").CreateRepository(name, "admin", "secret");
+                repository.AddField("Amount", 4);
+                repository.AddField("Customer", 1);
+                repository.AddTemplate("Invoice", "Amount", "Customer");
+            }
+            var profile = new ConnectionProfile("jobs", "localhost", name, "admin", "secret");
+            return LFConnection.OpenConnection(profile.ToConnectionInfo(), version);
+        }
+
+        [Theory]
+        [InlineData(LfsoVersion.Lfso90)]
+        [InlineData(LfsoVersion.RepositoryAccess102)]
+        public void FolderAndDocumentAreFiledFoundMovedAndDeleted(LfsoVersion version)
+        {
+            using (LFConnection connection = Open(version))
+            {
+                LFDatabase db = connection.Repository;
+                Assert.Equal("localhost", db.ServerName);
+                ILFFolder cases = LFEntryHelper.CreateFolder(db, db.RootFolder, "Cases", false, true, null);
+                ILFFolder done = LFEntryHelper.CreateFolder(db, db.RootFolder, "Done", false, true, null);
+
+                var doc = (ILFDocument)db.CreateNewEntry(LFEntryType.Document);
+                doc.Create("Invoice 7", cases, null, false);
+                LFFieldData fields = doc.FieldData;
+                fields.Template = db.GetTemplateByName("Invoice");
+                fields.SetFieldValue("Customer", "Acme");
+                fields.SetFieldValue("Amount", 1200);
+                fields.Update();
+
+                var options = new LFSearchOptions { Command = "{[Invoice]:[Customer]=\"Acme\"} & {LF:LOOKIN=\"\\Cases\"}" };
+                ILFEntry found = db.RunSearch(options, new LFSearchProgress()).Single();
+                Assert.Equal(doc.ID, found.ID);
+                Assert.Equal("1200", ((ILFDocument)found).FieldData.GetFieldValueAsString("Amount"));
+
+                found.Move(done, false);
+                Assert.Equal("\\Done\\Invoice 7", db.GetEntryById(doc.ID).FullPath);
+
+                found.Delete();
+                Assert.False(db.TryGetEntryById(doc.ID, out ILFEntry gone));
+                // A missing entry is the repository's "entry not found" (9001) whichever library reports it.
+                Exception missing = Record.Exception(() => db.GetEntryByPath("\\Done\\Invoice 7"));
+                Assert.Equal(9001, new LFSOException(missing).ErrorCode);
+            }
+        }
+    }
+}
