@@ -7,7 +7,7 @@ using Obnevio.Connection;
 using Obnevio.ComponentModel;
 using Obnevio.Workflow.Common;
 using Obnevio.Project;
-using WER =Obnevio.Project.WorkflowErrors;
+using WER = Obnevio.Workflow.WER;
 using Obnevio.UI;
 
 namespace Obnevio.Workflow.UI
