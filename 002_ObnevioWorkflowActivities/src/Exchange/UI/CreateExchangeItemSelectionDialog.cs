@@ -1,4 +1,3 @@
-using Obnevio.DocumentServices.Exchange;
 using Obnevio.UI;
 using Obnevio.Workflow.ComponentModel;
 using System;
