@@ -4,6 +4,7 @@ using System.Workflow.Activities;
 using System.Workflow.ComponentModel.Serialization;
 using System.Xml;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
+using Obnevio.Workflow.ComponentModel.BusinessProcess;
 using Xunit;
 
 namespace Obnevio.Workflow.Tests.Workflow
@@ -31,6 +32,8 @@ namespace Obnevio.Workflow.Tests.Workflow
             root.SetValue(WorkflowConnectionProfileCollection.ProfileCollectionProperty, profiles);
             root.SetValue(EmailServerReferenceCollection.EmailServerCollectionProperty, servers);
             root.SetValue(WorkflowAttachmentFileCollection.AttachmentCollectionProperty, new WorkflowAttachmentFileCollection());
+            WorkflowBusinessProcessOptions process = new WorkflowBusinessProcessOptions { Enabled = true, Flags = WorkflowBusinessProcessFlags.SetCompletedMilestone | WorkflowBusinessProcessFlags.LinkInstanceToEntry, ConnectionProfileId = first.InternalId, LfProcessId = 12, CompletedMilestone = "Done %(Entry)" };
+            root.SetValue(WorkflowBusinessProcessOptions.WorkflowBusinessProcessOptionsProperty, process);
 
             SequenceActivity read = RoundTrip(root);
 
@@ -43,6 +46,13 @@ namespace Obnevio.Workflow.Tests.Workflow
             Assert.True(server.IsDefault);
             Assert.Equal(9, server.Id);
             Assert.Empty((WorkflowAttachmentFileCollection)read.GetValue(WorkflowAttachmentFileCollection.AttachmentCollectionProperty));
+            WorkflowBusinessProcessOptions readProcess = (WorkflowBusinessProcessOptions)read.GetValue(WorkflowBusinessProcessOptions.WorkflowBusinessProcessOptionsProperty);
+            Assert.True(readProcess.Enabled);
+            Assert.Equal(process.Flags, readProcess.Flags);
+            Assert.Equal("Done %(Entry)", readProcess.CompletedMilestone);
+            Assert.Equal("", readProcess.StartingMilestone);
+            Assert.Equal(4, readProfiles.GetProfile(new System.Guid(readProcess.ConnectionProfileId)).Id);
+            Assert.Equal(12, readProcess.LfProcessId);
         }
     }
 }

@@ -170,7 +170,7 @@ namespace Obnevio.Workflow.ComponentModel.AttachedProperties
     /// element <see cref="Name"/> holding one element per property.
     /// </summary>
     [Serializable]
-    [TypeConverter(typeof(AttachedPropertyCollectionConverter))]
+    [TypeConverter(typeof(LfSerializableConverter))]
     public abstract class AttachedPropertyCollection<T> : IAttachedPropertyCollection<T>, ILfSerializable
         where T : IAttachedProperty, ILfSerializable, new()
     {
@@ -263,15 +263,16 @@ namespace Obnevio.Workflow.ComponentModel.AttachedProperties
     }
 
     /// <summary>
-    /// Lets workflow markup carry an attached property collection as its XML text.
+    /// Lets workflow markup carry an object that writes itself (an attached property collection,
+    /// the business-process options) as its XML text.
     /// </summary>
-    public class AttachedPropertyCollectionConverter : TypeConverter
+    public class LfSerializableConverter : TypeConverter
     {
-        private readonly Type collectionType;
+        private readonly Type type;
 
-        public AttachedPropertyCollectionConverter(Type collectionType)
+        public LfSerializableConverter(Type type)
         {
-            this.collectionType = collectionType;
+            this.type = type;
         }
 
         public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
@@ -302,13 +303,13 @@ namespace Obnevio.Workflow.ComponentModel.AttachedProperties
             string text = value as string;
             if (text == null)
                 return base.ConvertFrom(context, culture, value);
-            ILfSerializable collection = (ILfSerializable)Activator.CreateInstance(this.collectionType);
+            ILfSerializable read = (ILfSerializable)Activator.CreateInstance(this.type);
             using (XmlReader reader = XmlReader.Create(new StringReader(text), new XmlReaderSettings { IgnoreWhitespace = true }))
             {
                 reader.MoveToContent();
-                collection.ReadXml(reader, null, null);
+                read.ReadXml(reader, null, null);
             }
-            return collection;
+            return read;
         }
     }
 }
