@@ -4,17 +4,14 @@ using Obnevio.Workflow;
 using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.DataContracts;
-using Obnevio.Workflow.ComponentModel.Serialization;
 using Obnevio.Workflow.Database;
 using Obnevio.Workflow.Runtime.Systems;
-using Obnevio.Workflow.Activation;
 using System.Workflow.Runtime;
 using System.Workflow.Runtime.Hosting;
 using System.Workflow.ComponentModel;
 using System.Workflow.Activities;
 using System.Workflow.Runtime.Tracking;
 
-using Obnevio.Workflow.ComponentModel.DataContracts.Protocol;
 
 namespace Obnevio.Workflow.Runtime
 {

@@ -4,11 +4,9 @@ using System.Data.SqlTypes;
 using System.Linq;
 using System.Threading;
 using Obnevio.Workflow.Database;
-using Obnevio.Workflow.Instances;
 using Obnevio.Workflow.Runtime.Systems;
 using Obnevio.Workflow.Runtime.Systems.Diagnostics;
 using Obnevio.Workflow.ComponentModel.DataContracts;
-using Obnevio.Workflow.Tracking;
 namespace Obnevio.Workflow.Runtime
 {
     /// <summary>

@@ -7,11 +7,8 @@ using System.Workflow.ComponentModel;
 using System.Workflow.Runtime;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Connection;
-using Obnevio.Workflow.Connection.Converters;
-using Obnevio.Workflow.DatabasePlatform;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Serialization;
-using Obnevio.Workflow.ComponentModel.AuditTrail;
 
 namespace Obnevio.Workflow.Runtime
 {

@@ -11,20 +11,11 @@ using Obnevio.Workflow.Activities.Proxies;
 using System.IO;
 using System.Data.SqlClient;
 using System.Workflow.ComponentModel;
-using Obnevio.Workflow.ComponentModel.Queues;
 using Obnevio.Workflow.Common;
-using Obnevio.Workflow.ComponentModel.Queues.Model;
-using Obnevio.Workflow.ComponentModel.Queues.Arguments;
-using Obnevio.Workflow.ComponentModel.Queues.Results;
 using System.ServiceModel;
-using Obnevio.Workflow.Activity.Base;
-using Obnevio.Workflow.Runtime.Queues;
-using Obnevio.Workflow.Events;
 using System.Workflow.Runtime.Hosting;
 using System.Data.Common;
-using Obnevio.Workflow.DatabasePlatform;
 using Obnevio.Workflow.Connection;
-using Obnevio.Workflow.ComponentModel.Queues.Processing;
 
 namespace Obnevio.Workflow.Runtime
 {

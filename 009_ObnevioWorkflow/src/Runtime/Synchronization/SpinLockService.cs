@@ -1,6 +1,5 @@
 using System;
 using System.Threading;
-using Obnevio.Workflow.Runtime.Serialization;
 using System.Collections.Concurrent;
 using Obnevio.Workflow.Activities;
 

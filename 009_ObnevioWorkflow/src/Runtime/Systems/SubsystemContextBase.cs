@@ -12,9 +12,15 @@ namespace Obnevio.Workflow.Runtime.Systems
 
         public string Status { get; set; }
 
+        /// <summary>How far the current pass has come, of <see cref="TotalProgress"/>.</summary>
+        public int Progress { get; set; }
+
+        public int TotalProgress { get; set; }
+
         public bool IsCanceled
         {
             get { return this.canceled; }
+            set { this.canceled = value; }
         }
 
         public void Cancel()

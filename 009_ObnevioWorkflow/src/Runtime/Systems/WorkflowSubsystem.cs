@@ -52,6 +52,7 @@ namespace Obnevio.Workflow.Runtime
             this.Context = this.CreateContext(workflowRuntimeHost, new TOptions());
             this.InitializePerformanceItem(new SubsystemPerformance(this.GetType().Name, this.Context.PerformanceItems));
             this.stopEvent.Reset();
+            this.Context.Running = true;
             this.thread = new Thread(this.Run) { IsBackground = true };
             this.InitializeThread(this.thread);
             this.thread.Start();
@@ -61,6 +62,7 @@ namespace Obnevio.Workflow.Runtime
         {
             if (this.thread == null)
                 return;
+            this.Context.Running = false;
             this.Context.Cancel();
             this.stopEvent.Set();
             this.thread.Join();
@@ -124,6 +126,9 @@ namespace Obnevio.Workflow.Runtime.Systems
         public IWorkflowRuntimeHost Host { get; private set; }
 
         public TOptions Options { get; private set; }
+
+        /// <summary>Whether the subsystem's work thread runs (from its start until it is stopped).</summary>
+        public bool Running { get; set; }
 
         public System.Collections.Generic.Dictionary<string, SubsystemPerformanceItem> PerformanceItems
         {
