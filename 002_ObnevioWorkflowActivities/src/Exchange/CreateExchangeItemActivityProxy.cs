@@ -8,7 +8,7 @@ using System.ComponentModel;
 using Microsoft.Exchange.WebServices.Data;
 using Obnevio.ComponentModel;
 using Obnevio.Workflow;
-using Obnevio.Workflow.Activity;
+ 
 using Obnevio.Workflow.Activities.Exchange.UI;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;

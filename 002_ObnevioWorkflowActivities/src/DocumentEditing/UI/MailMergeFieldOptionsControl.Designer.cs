@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Workflow.ComponentModel;
-using Obnevio.Workflow.Activity.Base;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Server;
 using Obnevio.Workflow.Server.Core;

@@ -1,6 +1,5 @@
 using System;
 using System.Workflow.ComponentModel;
-using Obnevio.Workflow.Activity.Base;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Server;
 using Obnevio.Workflow.Server.Core;

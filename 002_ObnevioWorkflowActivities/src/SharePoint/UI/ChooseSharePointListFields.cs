@@ -6,7 +6,6 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Obnevio.UI;
-using Obnevio.Workflow.Activity.Base;
 using Obnevio.Workflow.Activities.SharePoint;
 using Obnevio.Workflow.Designer.Base.Values;
 using Obnevio.Workflow.Objects;

@@ -10,7 +10,7 @@ using Obnevio.WalkthroughLibrary;
 using Obnevio.Workflow;
 using Obnevio.Workflow.Shared;
 using Obnevio.Workflow.DataObjects;
-using Obnevio.Workflow.Activity;
+ 
 using Obnevio.Workflow.Server;
 using Obnevio.Workflow.Security;
 using Obnevio.Workflow.Shared.Data;
