@@ -34,6 +34,28 @@ namespace Obnevio.RepositoryAccess
         Underline = 24
     }
 
+    public enum TextDirection { RA_TD_LEFT_RIGHT = 0, RA_TD_TOP_BOTTOM = 1, RA_TD_RIGHT_LEFT = 2, RA_TD_BOTTOM_TOP = 3 }
+
+    public enum AnnotationAccessType { Default = 0, ReadOnly = 1, Hidden = 2 }
+
+    public enum LineStyle
+    {
+        Solid = 0,
+        HorizontalStripes = 1,
+        VertialStripes = 2,
+        DiagonalStripes = 3,
+        CheckeredBackground = 4
+    }
+
+    public enum VerificationStatus
+    {
+        NoSignatureFound = 0,
+        DocumentUnmodified = 1,
+        SignedDocumentCorrupted = 2,
+        DocumentAndSignatureBlobCorrupted = 3,
+        SignatureBlobCorrupted = 4
+    }
+
     public enum BorderStyle
     {
         Checkered = 0,
@@ -81,7 +103,16 @@ namespace Obnevio.RepositoryAccess
         SubfoldersAndAllDescendants = 14,
         SubfoldersOnly = 15,
         ThisEntryOnly = 16,
-        ThisEntryWithAllDescendants = 17
+        ThisEntryWithAllDescendants = 17,
+        LF_SCOPE_ENTRY_ONLY = 18,
+        LF_SCOPE_ENTRY_OR_CHILDREN = 19,
+        LF_SCOPE_ENTRY_OR_CHILD_OR_DESCENDANT = 20,
+        LF_SCOPE_ENTRY_OR_DESCENDANT = 21,
+        LF_SCOPE_CHILDREN_AND_ENTRY = 22,
+        LF_SCOPE_CHILDREN_ONLY = 23,
+        LF_SCOPE_CHILDREN_OR_DOCUMENTS = 24,
+        LF_SCOPE_CHILD_OR_DESCENDANT = 25,
+        LF_SCOPE_TOTAL = 26
     }
 
     [System.Flags]
@@ -93,17 +124,18 @@ namespace Obnevio.RepositoryAccess
         Self = 8
     }
 
+    [System.Flags]
     public enum EntryNameOption
     {
         None = 0,
         AutoRename = 1,
         AutoRenameShortcut = 2,
-        FailIfExists = 3,
-        FailIfNameConflicts = 4,
-        OverwriteExisting = 5,
-        OverwriteOne = 6,
-        OverwriteShortcut = 7,
-        Rename = 8
+        FailIfExists = 4,
+        FailIfNameConflicts = 8,
+        OverwriteExisting = 16,
+        OverwriteOne = 32,
+        OverwriteShortcut = 64,
+        Rename = 128
     }
 
     [System.Flags]
@@ -176,7 +208,9 @@ namespace Obnevio.RepositoryAccess
         String = 9,
         StringList = 10,
         Time = 11,
-        UserType = 12
+        UserType = 12,
+        List = StringList,
+        Number = Double
     }
 
     public enum FolderConflictStrategy
@@ -206,7 +240,8 @@ namespace Obnevio.RepositoryAccess
         None = 0,
         LFLT_READ = 1,
         LFLT_WRITECHECK = 2,
-        Read = 3
+        Read = 3,
+        Write = 4
     }
 
     public enum OcrState
@@ -324,7 +359,9 @@ namespace Obnevio.RepositoryAccess.Activity
         UploadSegment = 54,
         VolumeFullyBackedUp = 55,
         WriteEdoc = 56,
-        WritePage = 57
+        WritePage = 57,
+        WriteAltEdoc = 58,
+        Other = 59
     }
 
     [System.Flags]
