@@ -92,6 +92,11 @@ namespace Obnevio
             return GetDisplayName((object)type, defaultName);
         }
 
+        public static string GetDisplayName<T>(T value)
+        {
+            return GetDisplayName((object)value);
+        }
+
         /// <summary>The display name of an enum value, a member or an object's type; its ToString when there is none.</summary>
         public static string GetDisplayName(object value)
         {

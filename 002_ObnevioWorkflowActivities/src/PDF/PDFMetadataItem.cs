@@ -10,11 +10,7 @@ using Obnevio.Serialization;
 using Obnevio.Workflow.Activities.PDF.Field;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.PDF.Field;
-using Obnevio.Workflow.ComponentModel.Serialization;
-using Obnevio.Workflow.Designer.Base;
 using Obnevio.Workflow.Runtime;
-using Obnevio.Workflow.ServerObjects;
-using O2S.Components.PDFRender4NET;
 
 namespace Obnevio.Workflow.Activities.PDF
 {

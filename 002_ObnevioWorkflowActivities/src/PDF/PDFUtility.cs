@@ -8,7 +8,6 @@ using iTextSharp.text.pdf;
 using Obnevio.Serialization;
 using Obnevio.Workflow.Activities.PDF.Field;
 using Obnevio.Workflow.ComponentModel.PDF.Field;
-using O2S.Components.PDFRender4NET;
 using Rectangle = System.Drawing.Rectangle;
 
 namespace Obnevio.Workflow.Activities.PDF

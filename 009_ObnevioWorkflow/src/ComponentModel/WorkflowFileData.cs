@@ -93,7 +93,7 @@ namespace Obnevio.Workflow.ComponentModel
     /// Activities publish files in the numbered slots (<see cref="GetFileDataPropertyName(int)"/>).
     /// </summary>
     [Serializable]
-    public class WorkflowFileData : ICloneable
+    public class WorkflowFileData : ICloneable, ILfSerializable
     {
         public const string XmlElementName = "WorkflowFileData";
         public const string PropertyNameFormat = "WorkflowFileData{0}";
@@ -154,9 +154,14 @@ namespace Obnevio.Workflow.ComponentModel
             this.Flags = value ? this.Flags | flag : this.Flags & ~flag;
         }
 
-        public object Clone()
+        public WorkflowFileData Clone()
         {
-            return this.MemberwiseClone();
+            return (WorkflowFileData)this.MemberwiseClone();
+        }
+
+        object ICloneable.Clone()
+        {
+            return this.Clone();
         }
 
         /// <summary>The name of the numbered file slot.</summary>
@@ -182,6 +187,11 @@ namespace Obnevio.Workflow.ComponentModel
         }
 
         /// <summary>Reads the element the reader is on, if it is this one, and moves past it.</summary>
+        public void ReadXml(XmlReader reader, Version version, IServiceProvider provider)
+        {
+            this.ReadXml(reader, provider);
+        }
+
         public void ReadXml(XmlReader reader, IServiceProvider provider)
         {
             if (reader.Name != XmlElementName)

@@ -9,7 +9,6 @@ using Obnevio.Workflow.Activities.PDF.Field;
 using Obnevio.Serialization;
 using System.Xml;
 using System.Xml.Schema;
-using Obnevio.Workflow.ComponentModel.Validation;
 using Obnevio.Connection;
 
 
