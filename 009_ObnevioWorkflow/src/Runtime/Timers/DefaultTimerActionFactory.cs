@@ -19,7 +19,7 @@ namespace Obnevio.Workflow.Runtime.Timers
         {
             List<TimerAction> actions = new List<TimerAction>();
     
-            if (timer.TimerFlags.HasFlag(Obnevio.Workflow.ComponentModel.DataContracts.WorkflowServerTimerFlags.Active))
+            if (timer.TimerFlags.HasFlag(Obnevio.Workflow.ComponentModel.DataContracts.WorkflowServerTimerFlags.Enabled))
             {
                 switch (timer.TimerType)
                 {
@@ -59,7 +59,7 @@ namespace Obnevio.Workflow.Runtime.Timers
             // command constructor, so the command must be built first.
             var action = new TimerAction(new SegmentsTimer(cleanupCommand.Options.Segments), cleanupCommand)
             {
-                IsActive = timer.TimerFlags.HasFlag(Workflow.ComponentModel.DataContracts.WorkflowServerTimerFlags.Active)
+                IsActive = timer.TimerFlags.HasFlag(Workflow.ComponentModel.DataContracts.WorkflowServerTimerFlags.Enabled)
             };
             return action;
         }
@@ -69,7 +69,7 @@ namespace Obnevio.Workflow.Runtime.Timers
             TerminatedWorkflowNotificationCommand emailCommand = new TerminatedWorkflowNotificationCommand(timer);
             var timerAction = new TimerAction(new SegmentsTimer(emailCommand.Options.Segments), emailCommand)
             {
-                IsActive = timer.TimerFlags.HasFlag(Workflow.ComponentModel.DataContracts.WorkflowServerTimerFlags.Active)
+                IsActive = timer.TimerFlags.HasFlag(Workflow.ComponentModel.DataContracts.WorkflowServerTimerFlags.Enabled)
             };
             return timerAction;
         }
@@ -83,7 +83,7 @@ namespace Obnevio.Workflow.Runtime.Timers
             WorkflowNotificationCommand command = new BPWorkflowNotificationCommand(timer);
             var timerAction = new TimerAction(new SegmentsTimer(command.Options.Segments), command)
             {
-                IsActive = timer.TimerFlags.HasFlag(Workflow.ComponentModel.DataContracts.WorkflowServerTimerFlags.Active)
+                IsActive = timer.TimerFlags.HasFlag(Workflow.ComponentModel.DataContracts.WorkflowServerTimerFlags.Enabled)
             };
             return timerAction;
         }

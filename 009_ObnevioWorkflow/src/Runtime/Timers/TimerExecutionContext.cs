@@ -32,7 +32,7 @@ namespace Obnevio.Workflow.Runtime.Timers
             set;
         }
 
-        public Task Task
+        public System.Threading.Tasks.Task Task
         {
             get;
             set;

@@ -45,7 +45,7 @@ namespace Obnevio.Workflow.Runtime.Timers
         /// </summary>
         protected virtual bool IsHoliday(DateTime now)
         {
-            if (TimerData.TimerFlags.HasFlag(WorkflowServerTimerFlags.ExecuteOnHolidayEnabled))
+            if (TimerData.TimerFlags.HasFlag(WorkflowServerTimerFlags.SkipHolidays))
             {
                 List<DayOfWeek> workdays = new List<DayOfWeek>();
                 List<Holiday> holidays = new List<Holiday>();
