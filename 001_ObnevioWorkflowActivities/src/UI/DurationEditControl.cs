@@ -423,7 +423,7 @@ namespace Obnevio.Workflow.Activities.UI
         /// Handles a change of the value and reloads the controls.
         /// </summary>
         /// <param name="e">Contains data necessary information about the event that was fired</param>
-        protected override void OnValueChanged(PropertyValueChangedEventArgs e)
+        protected override void OnValueChanged(Obnevio.ComponentModel.PropertyValueChangedEventArgs e)
         {
             base.OnValueChanged(e);
             this.Load();

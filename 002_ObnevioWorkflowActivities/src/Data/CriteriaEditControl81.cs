@@ -536,7 +536,7 @@ namespace Obnevio.Workflow.Activities.Data
         /// <summary>
         /// Called when the value of the <see cref="EditPanelControlBase.Value"/> property has changed.
         /// </summary>
-        protected override void OnValueChanged(PropertyValueChangedEventArgs e)
+        protected override void OnValueChanged(Obnevio.ComponentModel.PropertyValueChangedEventArgs e)
         {
             base.OnValueChanged(e);
 

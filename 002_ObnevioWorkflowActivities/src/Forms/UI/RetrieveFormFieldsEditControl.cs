@@ -242,7 +242,7 @@ namespace Obnevio.Workflow.Activities.Forms.UI
         /// Occurs when the value changes.
         /// </summary>
         /// <param name="e">The property value changed event arguments for the value.</param>
-        protected override void OnValueChanged(PropertyValueChangedEventArgs e)
+        protected override void OnValueChanged(Obnevio.ComponentModel.PropertyValueChangedEventArgs e)
         {
             base.OnValueChanged(e);
             this.Load();

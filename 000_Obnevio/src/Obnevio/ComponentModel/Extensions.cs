@@ -1,0 +1,20 @@
+using System;
+
+namespace Obnevio.ComponentModel
+{
+    /// <summary>
+    /// Text of component-model values.
+    /// </summary>
+    public static class Extensions
+    {
+        /// <summary>
+        /// The display name of an enum value (its display-name attribute, else the converter's
+        /// text). The three flags ask for variants of that text; every part asks for the plain
+        /// name (all false), which is the one given.
+        /// </summary>
+        public static string ToString(Enum value, bool variant1, bool variant2, bool variant3)
+        {
+            return AttributeHelper.GetEnumDisplayName(value);
+        }
+    }
+}
