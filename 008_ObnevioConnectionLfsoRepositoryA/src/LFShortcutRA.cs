@@ -1,6 +1,4 @@
 using Obnevio.RepositoryAccess;
-using Obnevio.Connection.Lfso.Utility;
-using Obnevio.Workflow.Lfso;
 
 namespace Obnevio.Connection.Lfso.RepositoryAccess91
 {

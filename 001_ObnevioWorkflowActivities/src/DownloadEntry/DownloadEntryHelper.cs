@@ -19,7 +19,9 @@ namespace Obnevio.Workflow.Activities.DownloadEntry
     public enum FolderExportStyle
     {
         FolderShortcut,
-        CopyDocuments
+        CopyDocuments,
+        Shortcut = FolderShortcut,
+        Maintain = CopyDocuments
     }
     #endregion
 
@@ -33,7 +35,12 @@ namespace Obnevio.Workflow.Activities.DownloadEntry
         JPEG,
         TIFF_IV,
         TIFF_LZW,
-        PNG
+        PNG,
+        Pdf = PDF,
+        Jpeg = JPEG,
+        MultiPageTiff = TIFF_IV,
+        SinglePageTiff = TIFF_LZW,
+        Png = PNG
     }
     #endregion
 
@@ -48,7 +55,8 @@ namespace Obnevio.Workflow.Activities.DownloadEntry
         [SRDisplayName("Vertical_Position_Top")]
         Top,
         [SRDisplayName("Vertical_Position_Bottom")]
-        Bottom
+        Bottom,
+        Center = Middle
     }
     #endregion
 
