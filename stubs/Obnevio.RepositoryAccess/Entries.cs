@@ -181,6 +181,8 @@ namespace Obnevio.RepositoryAccess
             entry = Call.Run(() => Repo.Create(S, parent.E, name, Core.EntryKind.Document, (option & (EntryNameOption.AutoRename | EntryNameOption.Rename)) != 0, string.IsNullOrEmpty(volumeName) ? 0 : Repo.GetVolume(volumeName).Id));
 
         public int PageCount => E.Pages.Count;
+        /// <summary>Every page of the document, 1 to <see cref="PageCount"/>.</summary>
+        public PageSet AllPages { get { var all = new PageSet(); for (int p = 1; p <= E.Pages.Count; p++) all.AddPage(p); return all; } }
         public bool IsElectronicDocument => E.ElectronicFile != null;
         public long ElecDocumentSize => E.ElectronicFile?.LongLength ?? 0;
         public string Extension { get => E.Extension; set => E.Extension = value; }
@@ -523,7 +525,7 @@ namespace Obnevio.RepositoryAccess
         Core.Entry Row(int row) => row >= 1 && row <= rows.Count ? rows[row - 1] : throw new ObnevioRepositoryException("Row out of range: " + row, Core.ErrorCodes.OutOfRange);
         public EntryInfo GetEntryInfo(int row) => EntryInfo.Wrap(session, Row(row));
         public int GetEntryId(int row) => Row(row).Id;
-        public object GetDatum(int row, SystemColumn column) => column == SystemColumn.FullPath ? session.Repo.PathOf(Row(row)) : (object)(int)session.Repo.EffectiveRights(session.Core, Row(row));
+        public object GetDatum(int row, SystemColumn column) => column == SystemColumn.FullPath ? session.Repo.PathOf(Row(row)) : column == SystemColumn.ID ? Row(row).Id : (object)(int)session.Repo.EffectiveRights(session.Core, Row(row));
         public object GetDatum(int row, string fieldName) => Row(row).Fields.TryGetValue(fieldName, out List<object> v) && v.Count > 0 ? v[0] : null;
         public string GetDatumAsString(int row, string fieldName) => Convert.ToString(GetDatum(row, fieldName));
         public string GetDatumAsString(int row, SystemColumn column) => Convert.ToString(GetDatum(row, column));

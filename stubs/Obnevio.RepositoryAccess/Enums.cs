@@ -271,7 +271,8 @@ namespace Obnevio.RepositoryAccess
     public enum SystemColumn
     {
         FullPath = 0,
-        UserOrGroupRights = 1
+        UserOrGroupRights = 1,
+        ID = 2
     }
 
     public enum TrusteeType
