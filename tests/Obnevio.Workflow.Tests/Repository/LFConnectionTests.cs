@@ -37,6 +37,8 @@ namespace Obnevio.Workflow.Tests.Repository
                 Assert.Equal("localhost", db.ServerName);
                 ILFFolder cases = LFEntryHelper.CreateFolder(db, db.RootFolder, "Cases", false, true, null);
                 ILFFolder done = LFEntryHelper.CreateFolder(db, db.RootFolder, "Done", false, true, null);
+                // A folder that already stands at the path is the one returned, not a renamed copy.
+                Assert.Equal(cases.ID, LFEntryHelper.CreateFolder(db, db.RootFolder, "Cases", true, true, null).ID);
 
                 var doc = (ILFDocument)db.CreateNewEntry(LFEntryType.Document);
                 doc.Create("Invoice 7", cases, null, false);
