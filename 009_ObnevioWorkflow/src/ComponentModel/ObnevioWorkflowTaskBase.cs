@@ -4,10 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Workflow.ComponentModel;
 using System.Threading.Tasks;
-using Obnevio.Workflow.Lfso;
 using Obnevio.Workflow.Runtime;
-using Obnevio.Repository.Api.Exceptions.Lfs;
-using Obnevio.Workflow.ComponentModel.Logging;
 using Obnevio.Workflow.ComponentModel;
 
 namespace Obnevio.Workflow.ComponentModel

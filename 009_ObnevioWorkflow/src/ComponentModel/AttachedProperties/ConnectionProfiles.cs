@@ -1,0 +1,46 @@
+using System;
+using System.Workflow.ComponentModel;
+using Obnevio.Connection;
+using Obnevio.Workflow.ComponentModel.AttachedProperties;
+using Obnevio.Workflow.Runtime;
+
+namespace Obnevio.Workflow.ComponentModel.AttachedProperties
+{
+    public partial class WorkflowConnectionProfile
+    {
+        public ConnectionProfile GetProfile(OptionsSystem options)
+        {
+            return this.GetProfile(options, null);
+        }
+
+        /// <summary>
+        /// The connection profile the workflow server keeps under this name (through the server's
+        /// options when none are given), with the user of the token when one is given; null when
+        /// the server has none.
+        /// </summary>
+        public ConnectionProfile GetProfile(OptionsSystem options, string userTokenXml)
+        {
+            options = options ?? ServerApplication.GetOptions();
+            string xml = options == null ? null : options.GetExternalObjectXml(this.Name, WorkflowExternalObjectType.ConnectionProfile, true);
+            if (string.IsNullOrEmpty(xml))
+                return null;
+            ConnectionProfile profile = new ConnectionProfile();
+            profile.FromXML(xml);
+            return userTokenXml == null ? profile : ConnectionProfile.FromProfileAndUserToken(profile, userTokenXml);
+        }
+    }
+}
+
+namespace Obnevio.Workflow.Activities
+{
+    public static partial class ActivityUtils
+    {
+        /// <summary>The workflow's connection profile of the id, or null.</summary>
+        public static ConnectionProfile GetConnectionProfile(this ActivityExecutionContext context, Guid profileId)
+        {
+            WorkflowConnectionProfileCollection profiles = (WorkflowConnectionProfileCollection)GetAttachedPropertyContainer(context, WorkflowConnectionProfileCollection.ProfileCollectionProperty);
+            WorkflowConnectionProfile profile = profiles == null ? null : profiles.GetProfile(profileId);
+            return profile == null ? null : profile.GetProfile(null);
+        }
+    }
+}
