@@ -1,5 +1,4 @@
 using Obnevio.Workflow.Activities.Forms;
-using Obnevio.Workflow.Activities.Forms.Schema;
 using Obnevio.Workflow.Activities.Forms.UI;
 using Obnevio.Workflow.ActivityServices;
 using Obnevio.Workflow.Common;

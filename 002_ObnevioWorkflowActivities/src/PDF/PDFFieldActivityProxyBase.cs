@@ -8,8 +8,6 @@ using System.Xml;
 using System.Collections.ObjectModel;
 using System.Workflow.Activities;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.Activities.ActivityDesigners;
-using Obnevio.Workflow.Activities.Properties;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
 using Obnevio.Workflow.Activities.Files;
 using Obnevio.Workflow.ComponentModel.Design;
@@ -18,7 +16,6 @@ using Obnevio.Workflow.Activities.PDF.Field;
 using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.Activities.PDF.UI;
 using Obnevio.ComponentModel;
-using Obnevio.Workflow.Activities.PDF.Common;
 using Obnevio.Workflow.UI;
 using static Obnevio.Workflow.Resources;
 

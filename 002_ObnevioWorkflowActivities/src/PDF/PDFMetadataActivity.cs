@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Workflow.ComponentModel;
-using Obnevio.Workflow.Activities.PDF.Properties;
 using Obnevio.Workflow.Activities.PDF.Runtime;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.IO;

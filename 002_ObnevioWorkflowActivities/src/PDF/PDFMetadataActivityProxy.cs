@@ -1,6 +1,5 @@
 using Obnevio.Collections;
 using Obnevio.ComponentModel;
-using Obnevio.Workflow.Activities.PDF.Properties;
 using Obnevio.Workflow.Activities.PDF.UI;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;

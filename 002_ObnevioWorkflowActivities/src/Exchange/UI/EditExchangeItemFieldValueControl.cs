@@ -15,8 +15,6 @@ using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.UI.ActivityDesigners;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
 using Obnevio.Workflow.Activities.Exchange.UI;
-using Obnevio.Workflow.Activities.Exchange.Enums;
-using Obnevio.Workflow.Activities.Exchange.Structs;
 using IValueControl = Obnevio.UI.MultivaluedControl.IValueControl;
 
 namespace Obnevio.Workflow.Activities.Exchange.UI

@@ -8,9 +8,7 @@ using Obnevio.Workflow.UI;
 using Obnevio.Workflow.UI.FieldControls;
 using Obnevio.ComponentModel;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.Activities.Exchange.Enums;
 using Obnevio.Workflow.Activities.Exchange.UI;
-using Obnevio.Workflow.Activities.Exchange.Structs;
 
 namespace Obnevio.Workflow.Activities.Exchange.UI
 {

@@ -1,5 +1,3 @@
-using Obnevio.Workflow.Activities.Forms.Common;
-using Obnevio.Workflow.Activities.Forms.RepositoryAccess;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.UI;
 using System;

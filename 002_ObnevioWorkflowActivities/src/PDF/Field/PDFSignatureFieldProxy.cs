@@ -12,7 +12,6 @@ namespace Obnevio.Workflow.Activities.PDF.Field
     using Obnevio.Workflow.ComponentModel;
     using Obnevio.Workflow.ComponentModel.Data;
     using Obnevio.Workflow.ComponentModel.PDF.Field;
-    using Obnevio.Workflow.Origins;
 
     /// <summary>
     /// Proxy field model for PDF signature fields

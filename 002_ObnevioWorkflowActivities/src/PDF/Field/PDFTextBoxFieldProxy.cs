@@ -10,7 +10,6 @@ namespace Obnevio.Workflow.Activities.PDF.Field
     using Obnevio.Workflow;
     using Obnevio.Workflow.ComponentModel;
     using Obnevio.Workflow.ComponentModel.PDF.Field;
-    using Obnevio.Workflow.Origins;
 
     /// <summary>
     /// Proxy field model for PDF text box fields

@@ -17,7 +17,6 @@ using Obnevio.Workflow.Connection;
 using Obnevio.Workflow.Activities.PDF.Field;
 using Obnevio.Workflow.ComponentModel.PDF;
 using iTextSharp.text.pdf;
-using Obnevio.Workflow.Activities.PDF.BaseAction;
 using O2S.Components.PDFRender4NET.Exceptions;
 using Obnevio.ComponentModel;
 using System.Drawing;

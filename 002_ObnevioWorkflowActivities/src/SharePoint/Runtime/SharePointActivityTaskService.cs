@@ -2,7 +2,6 @@ using Obnevio.Workflow.Activities.SharePoint.Runtime;
 using Obnevio.Workflow.Runtime.Systems.Tasks;
 using Obnevio.Workflow.Runtime;
 using Obnevio.Workflow.Services;
-using Obnevio.Workflow.Activities.Services;
 using Obnevio.Workflow.Services.ComponentModel;
 using Obnevio.Workflow.Common;
 
