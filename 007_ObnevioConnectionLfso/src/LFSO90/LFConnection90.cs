@@ -2,11 +2,10 @@ using System;
 using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using LFSO90Lib;
 
 namespace Obnevio.Connection.Lfso.LFSO90
 {
-    using LFSO90Lib;
-
     /// <summary>
     /// Connection for this library version; most members forward to the library connection object.
     /// </summary>
@@ -252,13 +251,13 @@ namespace Obnevio.Connection.Lfso.LFSO90
 				// The COM objects are released in reverse order of creation, whether validation
 				// succeeded or failed.
 				if (conn != null)
-					Marshal.ReleaseComObject(conn);
+					if (Marshal.IsComObject(conn)) Marshal.ReleaseComObject(conn);
 				if (db != null)
-					Marshal.ReleaseComObject(db);
+					if (Marshal.IsComObject(db)) Marshal.ReleaseComObject(db);
 				if (server != null)
-					Marshal.ReleaseComObject(server);
+					if (Marshal.IsComObject(server)) Marshal.ReleaseComObject(server);
 				if (app != null)
-					Marshal.ReleaseComObject(app);
+					if (Marshal.IsComObject(app)) Marshal.ReleaseComObject(app);
 			}
 		}
 
