@@ -8,7 +8,7 @@ namespace Obnevio.Workflow.Activities
     /// Declares on an activity's design-time class a token that the activity offers. The name is a
     /// resource key when a derived attribute localizes it (LocalizeString).
     /// </summary>
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
+    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Property, AllowMultiple = true, Inherited = true)]
     public abstract class TokenAttributeBase : Attribute
     {
         protected TokenAttributeBase(string tokenName)

@@ -470,8 +470,21 @@ namespace Obnevio.Workflow.ComponentModel
             if (provider != null)
                 tokens.AddRange(provider.GetTokens(activity, cultureInfo) ?? new List<Token>());
             foreach (System.Reflection.PropertyInfo property in activity.GetType().GetProperties())
+            {
                 foreach (DynamicActivityTokenAttribute attribute in property.GetCustomAttributes(typeof(DynamicActivityTokenAttribute), true))
                     tokens.AddRange(((IDynamicTokenProvider)Activator.CreateInstance(attribute.ProviderType)).GetTokens(activity, cultureInfo) ?? new List<Token>());
+                // A token declared on a property reads that property unless it names another path.
+                foreach (Obnevio.Workflow.Activities.TokenAttributeBase attribute in property.GetCustomAttributes(typeof(Obnevio.Workflow.Activities.TokenAttributeBase), true))
+                {
+                    Obnevio.Workflow.Activities.PropertyTokenAttribute propertyToken = attribute as Obnevio.Workflow.Activities.PropertyTokenAttribute;
+                    if (propertyToken != null)
+                    {
+                        propertyToken.BindingPath = propertyToken.BindingPath ?? property.Name;
+                        propertyToken.Type = propertyToken.Type ?? property.PropertyType;
+                    }
+                    tokens.Add(attribute.CreateToken(activity, cultureInfo));
+                }
+            }
             return tokens;
         }
 
