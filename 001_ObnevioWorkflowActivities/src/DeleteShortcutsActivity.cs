@@ -4,7 +4,6 @@ using System.ServiceModel;
 using Obnevio.Connection;
 using Obnevio.Connection.Lfso;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.ServerObjects;
 
 
 

@@ -1,6 +1,5 @@
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Connection.Lfso;
-using Obnevio.Workflow.ServerObjects;
 using Obnevio.Workflow.Activities.Delay;
 using Obnevio.Workflow.Activities.Escalation;
 using Obnevio.Workflow.Activities.Deadline;

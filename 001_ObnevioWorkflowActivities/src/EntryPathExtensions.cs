@@ -2,7 +2,6 @@ using System;
 using Obnevio.Connection.Lfso;
 using Obnevio.Workflow.ComponentModel;
 using System.Collections.Generic;
-using Obnevio.Workflow.ServerObjects;
 
 namespace Obnevio.Workflow.Activities
 {

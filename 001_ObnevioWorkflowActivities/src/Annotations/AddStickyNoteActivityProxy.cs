@@ -15,7 +15,6 @@ using Obnevio.Workflow.Activities.Annotations.UI;
 using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.BusinessProcess;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.ServerObjects;
 using Obnevio.Workflow.UI;
 using Resources = Obnevio.Workflow.Resources;
 

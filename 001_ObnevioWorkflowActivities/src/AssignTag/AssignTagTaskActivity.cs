@@ -1,6 +1,5 @@
 using Obnevio.Workflow.ComponentModel;
 using System.Workflow.ComponentModel;
-using Obnevio.Workflow.Server;
 using Obnevio.Connection.Lfso;
 
 namespace Obnevio.Workflow.Activities.AssignTag

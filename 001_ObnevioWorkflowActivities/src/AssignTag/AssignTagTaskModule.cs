@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Obnevio.Connection.Lfso;
 using Obnevio.Serialization;
-using Obnevio.Workflow.Server;
 using Obnevio.Workflow.Conditions;
 using Obnevio.Connection;
 

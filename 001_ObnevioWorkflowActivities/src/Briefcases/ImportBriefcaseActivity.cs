@@ -1,7 +1,6 @@
 using System.Workflow.ComponentModel;
 using Obnevio.Workflow.Activities.Briefcases.Runtime;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.Server;
 using EntryInformation = Obnevio.Workflow.ComponentModel.EntryInformation82;
 
 namespace Obnevio.Workflow.Activities.Briefcases

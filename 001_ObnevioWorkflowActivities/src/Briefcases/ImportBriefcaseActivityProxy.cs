@@ -9,7 +9,6 @@ using Obnevio.UI.Properties;
 using Obnevio.Workflow;
 using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.Server;
 using Obnevio.Workflow.UI;
 
 namespace Obnevio.Workflow.Activities.Briefcases

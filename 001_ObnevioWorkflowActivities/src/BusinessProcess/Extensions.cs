@@ -1,7 +1,6 @@
 using System;
 using Obnevio.Connection.Lfso;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.Server;
 
 
 namespace Obnevio.Workflow.Activities.BusinessProcess

@@ -3,8 +3,6 @@ namespace Obnevio.Workflow.Activities.CreateLink
     using Obnevio.Connection.Lfso;
     using Obnevio.Workflow.ComponentModel;
     using Obnevio.Workflow.ComponentModel.IO;
-    using Obnevio.Workflow.Server;
-    using Obnevio.Workflow.ServerObjects;
     using Newtonsoft.Json;
     using System;
     using System.Collections.Generic;

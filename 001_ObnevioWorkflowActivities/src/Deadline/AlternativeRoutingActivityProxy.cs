@@ -9,8 +9,6 @@ using Obnevio.Workflow;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Runtime;
 using Obnevio.Workflow.UI;
-using Obnevio.Workflow.ServerObjects;
-using Obnevio.Workflow.ServerObjectsUI;
 
 namespace Obnevio.Workflow.Activities.Deadline
 {

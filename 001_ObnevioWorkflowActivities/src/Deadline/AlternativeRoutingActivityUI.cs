@@ -4,8 +4,6 @@ using System.Windows.Forms;
 
 using Obnevio.RepositoryAccess;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.ServerObjects;
-using Obnevio.Workflow.ServerObjectsUI;
 using Obnevio.Workflow.UI;
 using Obnevio.UI;
 

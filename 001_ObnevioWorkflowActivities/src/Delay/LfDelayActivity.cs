@@ -16,8 +16,6 @@ using System.Windows.Forms;
 using System.Resources;
 using Obnevio.ComponentModel;
 using Obnevio.Workflow.UI;
-using Obnevio.Workflow.ServerObjects;
-using Obnevio.Workflow.ServerObjectsUI;
 using Obnevio.Workflow.BusinessProcess;
 
 namespace Obnevio.Workflow.Activities.Delay

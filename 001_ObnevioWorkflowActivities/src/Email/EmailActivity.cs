@@ -11,8 +11,6 @@ using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
 using Obnevio.Workflow.ComponentModel.IO;
 using Obnevio.Workflow.Modules.Lfso;
-using Obnevio.Workflow.Server;
-using Obnevio.Workflow.ServerObjects;
 using Obnevio.Workflow.Utils;
 
 namespace Obnevio.Workflow.Activities.Email

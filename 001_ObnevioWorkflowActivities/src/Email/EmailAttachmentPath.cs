@@ -4,7 +4,6 @@ using Obnevio.ComponentModel;
 using Obnevio.Connection.Lfso;
 using Obnevio.Serialization;
 using Obnevio.Workflow.Modules.Lfso;
-using Obnevio.Workflow.ServerObjects;
 using Obnevio.Workflow.Utils;
 
 namespace Obnevio.Workflow.Activities.Email

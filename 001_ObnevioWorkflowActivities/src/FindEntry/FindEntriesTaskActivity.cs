@@ -7,7 +7,6 @@ using Obnevio.Workflow.Common;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.IO;
 using Obnevio.Workflow.Runtime;
-using Obnevio.Workflow.Server;
 
 namespace Obnevio.Workflow.Activities.FindEntry
 {

@@ -15,7 +15,6 @@ using System.Reflection;
 using Obnevio.Serialization;
 using Obnevio.ComponentModel;
 using Obnevio.Workflow;
-using Obnevio.Workflow.ServerObjects;
 using Obnevio.Workflow.BusinessProcess;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Activities.Formula.Parser;

@@ -5,7 +5,6 @@ using System.Workflow.ComponentModel;
 
 using Obnevio.ComponentModel;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.Server;
 using Obnevio.Connection.Lfso;
 using Obnevio.RepositoryAccess.Lfso;
 

@@ -5,7 +5,6 @@ using Obnevio.Connection;
 using Obnevio.Connection.Lfso;
 using Obnevio.ComponentModel;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.Server;
 
 namespace Obnevio.Workflow.Activities.MoveEntry
 {

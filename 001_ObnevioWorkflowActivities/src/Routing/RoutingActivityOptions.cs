@@ -12,7 +12,6 @@ using Obnevio.Workflow.Activities.Routing.UI;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.Design;
 using Obnevio.Workflow.Connection;
-using Obnevio.Workflow.Server;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

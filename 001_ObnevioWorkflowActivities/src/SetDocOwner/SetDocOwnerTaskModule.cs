@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Obnevio.Workflow.Server;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Connection.Lfso;
 

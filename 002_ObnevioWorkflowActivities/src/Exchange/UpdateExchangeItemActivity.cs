@@ -2,7 +2,6 @@ namespace Obnevio.Workflow.Activities.Exchange
 {
     using Obnevio.Workflow;
     using Obnevio.Workflow.Runtime;
-    using Obnevio.Workflow.ServerObjects;
     using System;
     using System.Collections.Generic;
     using System.Linq;

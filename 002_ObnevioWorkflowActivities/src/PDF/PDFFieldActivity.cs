@@ -11,7 +11,6 @@ using Obnevio.Workflow.Activities.PDF.Runtime;
 using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.IO;
-using Obnevio.Workflow.ServerObjects;
 
 namespace Obnevio.Workflow.Activities.PDF
 {

@@ -13,7 +13,6 @@ using Obnevio.Workflow.ComponentModel.PDF.Field;
 using Obnevio.Workflow.ComponentModel.Serialization;
 using Obnevio.Workflow.Designer.Base;
 using Obnevio.Workflow.Runtime;
-using Obnevio.Workflow.ServerObjects;
 using O2S.Components.PDFRender4NET;
 
 namespace Obnevio.Workflow.Activities.PDF

@@ -21,7 +21,6 @@ using Obnevio.Project;
 using Obnevio.Project.Data;
 using Obnevio.Workflow.Activities.ScheduleOcr;
 using Obnevio.Workflow.Activities.ScheduleOcr.Runtime;
-using Obnevio.Workflow.ServerObjectsUI;
 using Obnevio.Workflow.Activities.PDF;
 using Obnevio.Workflow.PDF;
 using Obnevio.Workflow.Activities.PDF.UI;

@@ -3,7 +3,6 @@ namespace Obnevio.Workflow.ComponentModel
     using Obnevio.Workflow.Common;
     using Obnevio.Workflow.ComponentModel.DataContracts;
     using Obnevio.Workflow.Database;
-    using Obnevio.Workflow.ServerObjects;
     using System;
     using System.Collections.Generic;
 

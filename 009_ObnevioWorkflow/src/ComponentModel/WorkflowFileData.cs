@@ -173,7 +173,7 @@ namespace Obnevio.Workflow.ComponentModel
             return string.Format(PropertyNameFormat, index);
         }
 
-        public void WriteXml(XmlWriter writer, IServiceProvider provider)
+        public virtual void WriteXml(XmlWriter writer, IServiceProvider provider)
         {
             writer.WriteStartElement(XmlElementName);
             XmlUtility.WriteAttributeString(writer, "Flags", (long)this.Flags);
@@ -182,7 +182,7 @@ namespace Obnevio.Workflow.ComponentModel
         }
 
         /// <summary>Reads the element the reader is on, if it is this one, and moves past it.</summary>
-        public void ReadXml(XmlReader reader, IServiceProvider provider)
+        public virtual void ReadXml(XmlReader reader, IServiceProvider provider)
         {
             if (reader.Name != XmlElementName)
                 return;

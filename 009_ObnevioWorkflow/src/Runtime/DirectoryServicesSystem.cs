@@ -6,7 +6,6 @@ using Obnevio.Workflow.Database;
 using Obnevio.Workflow.Runtime.Administration;
 using Obnevio.Workflow.Runtime.DirectoryServices;
 using Obnevio.Workflow.Runtime.Systems;
-using Obnevio.Workflow.ServerObjects;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

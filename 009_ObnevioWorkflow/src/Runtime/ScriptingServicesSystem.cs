@@ -18,7 +18,6 @@ namespace Obnevio.Workflow.Runtime
     using Obnevio.Workflow.Database;
     using Obnevio.Workflow.Runtime.Scripting;
     using Obnevio.Workflow.Runtime.Systems;
-    using Obnevio.Workflow.ServerObjects;
 
     #region class ScriptingServicesSystem
 

@@ -5,7 +5,6 @@ using Obnevio.Workflow.Runtime;
 using Obnevio.Workflow.WfCom.BusinessProcess;
 using System.DirectoryServices;
 using Obnevio.Workflow.Common;
-using Obnevio.Workflow.ServerObjects;
 using System.ComponentModel;
 using Obnevio.Workflow.Runtime.Systems;
 using Obnevio.Workflow.Database;

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using Obnevio.Connection.Lfso;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Runtime;
-using Obnevio.Workflow.ServerObjects;
 
 namespace Obnevio.Workflow.Activities.Annotations.Runtime
 {

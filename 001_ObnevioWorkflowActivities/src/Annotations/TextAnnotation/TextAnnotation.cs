@@ -12,7 +12,6 @@ using System.Drawing;
 using Obnevio.Collections;
 using Obnevio.RepositoryAccess;
 using Obnevio.Workflow;
-using Obnevio.Workflow.Server;
 using Obnevio.Workflow.Connection;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Runtime;

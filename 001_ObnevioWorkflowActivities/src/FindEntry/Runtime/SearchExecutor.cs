@@ -8,8 +8,6 @@ using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Connection;
 using Obnevio.Workflow.Runtime;
 using Obnevio.Workflow.Runtime.Systems.Tasks;
-using Obnevio.Workflow.Server;
-using Obnevio.Workflow.ServerObjects;
 
 namespace Obnevio.Workflow.Activities.FindEntry.Runtime
 {

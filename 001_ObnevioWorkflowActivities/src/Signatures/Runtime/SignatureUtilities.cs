@@ -13,7 +13,6 @@ using Obnevio.RepositoryAccess;
 using Obnevio.RepositoryAccess.Query;
 using Obnevio.Serialization;
 using Obnevio.Workflow;
-using Obnevio.Workflow.Server;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Obnevio.Workflow.Server;
 using Obnevio.Workflow.UI;
 
 namespace Obnevio.Workflow.Activities.Web.WebForm

@@ -1,17 +1,12 @@
 using System;
 using System.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.Server;
-using Obnevio.Workflow.Server.Core;
-using Obnevio.Workflow.Server.Mail;
-using Obnevio.Workflow.ServerObjects;
 using Microsoft.Exchange.WebServices.Data;
 using ExchangeData = Microsoft.Exchange.WebServices.Data;
 using Aspose.Words;
 using Aspose.BarCode;
 using Obnevio.UI.ControlHost;
 using Obnevio.Collections;
-using Obnevio.Workflow.ServerObjectsUI;
 
 namespace Obnevio.Workflow.Activities.DocumentEditing.UI
 {

@@ -15,7 +15,6 @@ using System.ComponentModel;
 using Obnevio.Workflow.UI;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Designer.UI;
-using Obnevio.Workflow.ServerObjectsUI;
 using Obnevio.Workflow;
 using Lfsm = Obnevio.Workflow.ServerMethods;
 using LfsoWs = Obnevio.Workflow.Lfso;

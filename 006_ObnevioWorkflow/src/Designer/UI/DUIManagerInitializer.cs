@@ -12,7 +12,6 @@ using Obnevio.Project.TabbedUI;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Common;
 using Obnevio.Workflow.Project;
-using Obnevio.Workflow.ServerObjects;
 using Obnevio.Workflow.UI;
 using Obnevio.Project.Script;
 

@@ -12,7 +12,6 @@ using Obnevio.Workflow.Lfso;
 using Obnevio.Workflow.Common;
 using Obnevio.Workflow.BusinessProcess;
 using Obnevio.Workflow.BusinessProcess.UI;
-using Obnevio.Workflow.ServerObjects;
 using Obnevio.Workflow.Connection;
 using Obnevio.Project.TabbedUI;
 

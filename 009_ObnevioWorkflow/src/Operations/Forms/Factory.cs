@@ -3,7 +3,6 @@ using Obnevio.Serialization;
 using Obnevio.Workflow.ComponentModel.Objects;
 using Obnevio.Workflow.Connection;
 using Obnevio.Workflow.Runtime.Forms;
-using Obnevio.Workflow.ServerObjects;
 
 namespace Obnevio.Workflow.Operations.Forms
 {

@@ -9,7 +9,6 @@ using Obnevio.Workflow.ComponentModel.Objects;
 using Obnevio.Workflow.Connection;
 using Obnevio.Workflow.Runtime;
 using Obnevio.Workflow.Runtime.Forms;
-using Obnevio.Workflow.ServerObjects;
 
 namespace Obnevio.Workflow.Operations.Forms
 {

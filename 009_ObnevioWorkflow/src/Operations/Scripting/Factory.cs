@@ -9,7 +9,6 @@ using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.Connection;
 using Obnevio.Workflow.Runtime;
-using Obnevio.Workflow.ServerObjects;
 
 namespace Obnevio.Workflow.Operations.Scripting
 {

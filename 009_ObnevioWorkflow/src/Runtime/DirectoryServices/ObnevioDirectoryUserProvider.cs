@@ -13,7 +13,6 @@ using Obnevio.Workflow;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.ComponentModel.DirectoryServices;
-using Obnevio.Workflow.Server;
 
 namespace Obnevio.Workflow.Runtime.DirectoryServices
 {

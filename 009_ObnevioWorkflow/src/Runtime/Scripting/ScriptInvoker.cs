@@ -1,7 +1,6 @@
 using Obnevio.Connection;
 using Obnevio.Workflow.ComponentModel.AppDomains;
 using Obnevio.Workflow.ComponentModel.DataContracts;
-using Obnevio.Workflow.ServerObjects;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -5,7 +5,6 @@ using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.Lfso;
 using Obnevio.Workflow.Runtime.Scripting.Commands;
 using Obnevio.Workflow.Runtime.Systems.Tasks;
-using Obnevio.Workflow.ServerObjects;
 using System;
 using System.Collections;
 using System.Collections.Concurrent;

@@ -6,7 +6,6 @@ using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.Lfso;
 using Obnevio.Workflow.Runtime.Systems.Delegator;
 using Obnevio.Workflow.Runtime.Systems.Tasks;
-using Obnevio.Workflow.ServerObjects;
 using System;
 using System.IO;
 using System.Runtime.Remoting;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 
-namespace Obnevio.Workflow.ComponentModel.DataContracts
+namespace Obnevio.Workflow.ComponentModel
 {
     /// <summary>
     /// The status of a workflow instance or activity as the tracking tables record it.
@@ -23,7 +23,10 @@ namespace Obnevio.Workflow.ComponentModel.DataContracts
         [EnumMember] Created = 10,
         [EnumMember] StopPending = 11,
     }
+}
 
+namespace Obnevio.Workflow.ComponentModel.DataContracts
+{
     /// <summary>
     /// What a client asks a workflow to do, or one of its instances.
     /// </summary>

@@ -4,7 +4,6 @@ using System.Workflow.Runtime.Tracking;
 using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Database;
-using Obnevio.Workflow.Server;
 using System.Workflow.ComponentModel;
 using Obnevio.Connection;
 using System.IdentityModel.Tokens;

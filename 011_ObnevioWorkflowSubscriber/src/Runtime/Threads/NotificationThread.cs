@@ -9,7 +9,6 @@ using Obnevio.Connection.Lfso;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Connection;
 using Obnevio.Workflow.Runtime.Activities;
-using Obnevio.Workflow.Server;
 
 namespace Obnevio.Workflow.Subscriber.Runtime.Threads
 {

@@ -9,7 +9,6 @@ using Obnevio.Workflow.Database;
 using System.Net.Mail;
 using Obnevio.Workflow.ComponentModel.Objects;
 using Obnevio.Project.TaskScheduler;
-using Obnevio.Workflow.ServerObjects;
 
 namespace Obnevio.Workflow.Runtime.Timers.Commands
 {
