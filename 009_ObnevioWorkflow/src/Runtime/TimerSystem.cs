@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using Obnevio.Workflow.Runtime;
-using Obnevio.Workflow.WfCom.BusinessProcess;
 using System.DirectoryServices;
 using Obnevio.Workflow.Common;
 using System.ComponentModel;
