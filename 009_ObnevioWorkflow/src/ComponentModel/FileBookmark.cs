@@ -12,7 +12,7 @@ namespace Obnevio.Workflow.ComponentModel
     /// length and where it came from (id, name, type, path and parent of the source).
     /// </summary>
     [Serializable]
-    public class FileBookmark : WorkflowFileData, ILfSerializable, IEquatable<FileBookmark>
+    public class FileBookmark : WorkflowFileData, IEquatable<FileBookmark>
     {
         public new const string XmlElementName = "FileBookmark";
 
@@ -83,11 +83,6 @@ namespace Obnevio.Workflow.ComponentModel
             this.SourcePath = XmlUtility.GetAttributeAsString(reader, "SourcePath", string.Empty);
             this.SourceParent = XmlUtility.GetAttributeAsString(reader, "SourceParent", string.Empty);
             this.WorkflowPath = reader.ReadElementContentAsString();
-        }
-
-        public void ReadXml(XmlReader reader, Version version, IServiceProvider provider)
-        {
-            this.ReadXml(reader, provider);
         }
 
         public bool Equals(FileBookmark other)
