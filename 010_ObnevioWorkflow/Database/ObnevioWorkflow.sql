@@ -75,3 +75,7 @@ create table server_security (sid text primary key, name text, is_group boolean 
 create table server_option (option_name text primary key, option_value text);
 create table workflow_option (workflow_id integer not null, option_name text not null, option_value text, primary key (workflow_id, option_name));
 create table external_object (object_id serial primary key, object_name text not null, object_type integer not null, description text, object_value text, object_options integer not null default 0);
+
+-- Subscribers registered with the server and the repository connections (profiles) each one watches
+create table subscriber (subscriber_id serial primary key, subscriber_name text not null unique);
+create table subscriber_link (subscriber_id integer not null references subscriber on delete cascade, connection_id integer not null, primary key (subscriber_id, connection_id));

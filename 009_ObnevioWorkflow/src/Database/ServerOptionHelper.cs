@@ -115,6 +115,49 @@ namespace Obnevio.Workflow.Runtime
             return objects;
         }
 
+        /// <summary>Registers the subscriber; false when it already was.</summary>
+        public bool AddSubscriber(string name)
+        {
+            return this.Scalar("insert into subscriber (subscriber_name) values (@name) on conflict (subscriber_name) do nothing returning subscriber_id", "name", name) != null;
+        }
+
+        /// <summary>Removes the subscriber and its links.</summary>
+        public void DeleteSubscriber(string name)
+        {
+            this.NonQuery("delete from subscriber where subscriber_name = @name", "name", name);
+        }
+
+        /// <summary>Links the subscriber, registering it first when it is not yet, to the connection.</summary>
+        public void AddSubscriberLink(string name, int connectionId)
+        {
+            this.AddSubscriber(name);
+            this.NonQuery("insert into subscriber_link (subscriber_id, connection_id) select subscriber_id, @connection from subscriber where subscriber_name = @name on conflict do nothing",
+                "connection", connectionId, "name", name);
+        }
+
+        public void DeleteSubscriberLink(string name, int connectionId)
+        {
+            this.NonQuery("delete from subscriber_link where connection_id = @connection and subscriber_id in (select subscriber_id from subscriber where subscriber_name = @name)",
+                "connection", connectionId, "name", name);
+        }
+
+        /// <summary>The links of the subscribers to the connection, or to any connection when it is null.</summary>
+        public List<ObnevioSubscriberLinkData> GetSubscriberLinks(int? connectionId)
+        {
+            List<ObnevioSubscriberLinkData> links = new List<ObnevioSubscriberLinkData>();
+            using (DbConnection connection = this.CreateSqlConnection())
+            using (DbCommand command = Command(connection, "select s.subscriber_name, l.connection_id from subscriber_link l join subscriber s on s.subscriber_id = l.subscriber_id "
+                + "where cast(@connection as integer) is null or l.connection_id = cast(@connection as integer) order by 1, 2", new object[] { "connection", connectionId }))
+            using (DbDataReader reader = CommandExecutor.ExecuteReader(command, true))
+            {
+                while (reader.Read())
+                {
+                    links.Add(new ObnevioSubscriberLinkData { Name = CommandReader.GetReaderString(reader, 0), ConnectionId = CommandReader.GetReaderInt32(reader, 1) });
+                }
+            }
+            return links;
+        }
+
         private object Scalar(string sql, params object[] parameters)
         {
             using (DbConnection connection = this.CreateSqlConnection())

@@ -7,32 +7,20 @@ using System.Threading;
 using System.ServiceProcess;
 using Obnevio.Workflow.Configuration;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.ComponentModel.Interfaces;
 using Obnevio.Workflow.ComponentModel.DataContracts;
-using Obnevio.Workflow.ComponentModel.DataContracts.Tasks;
-using Obnevio.Workflow.ComponentModel.DataContracts.Definition;
 using Obnevio.Workflow.ComponentModel.DataContracts.Diagnostics;
-using Obnevio.Workflow.ComponentModel.DataContracts.Processes;
 using Obnevio.Workflow.Common;
-using Obnevio.Workflow.Defaults;
 using Obnevio.Workflow.Runtime.Systems;
 using Obnevio.Workflow.ComponentModel.IO;
-using Obnevio.Workflow.BusinessProcess.Operations;
 using Obnevio.Workflow.Database;
 using Obnevio.Workflow.BusinessProcess;
 using Obnevio.Workflow.Designer;
-using Obnevio.Workflow.Server;
-using Obnevio.Workflow.Server.FileServers;
-using Obnevio.Workflow.Server.FileServers.Process;
 using Obnevio.Workflow.Connection;
-using Microsoft.Practices.EnterpriseLibrary.Data;
-using Obnevio.Workflow.Lfso;
 using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
 using System.Xml;
 using System.Diagnostics;
-using Obnevio.Workflow.Database.SearchTracking;
 
 namespace Obnevio.Workflow.Runtime
 {

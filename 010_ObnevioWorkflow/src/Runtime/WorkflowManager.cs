@@ -8,7 +8,6 @@ using System.Workflow.Runtime;
 using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.BusinessProcess;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.ComponentModel.DataAccess;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 
 namespace Obnevio.Workflow.Runtime

@@ -6,7 +6,6 @@ using System.ServiceProcess;
 using System.Workflow.Runtime;
 
 using Obnevio.Workflow.Configuration;
-using Obnevio.Workflow.Runtime.DistributedProcessing;
 using Obnevio.Workflow.Runtime.Systems;
 
 namespace Obnevio.Workflow.Runtime

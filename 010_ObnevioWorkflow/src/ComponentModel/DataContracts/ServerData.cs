@@ -113,6 +113,16 @@ namespace Obnevio.Workflow.ComponentModel.DataContracts
         [DataMember] public string NodeId { get; set; }
     }
 
+    /// <summary>
+    /// A subscriber registered with the server.
+    /// </summary>
+    [DataContract]
+    [Serializable]
+    public class ObnevioSubscriberData
+    {
+        [DataMember] public string Name { get; set; }
+    }
+
     [DataContract]
     [Serializable]
     public class ObnevioSubscriberLinkData

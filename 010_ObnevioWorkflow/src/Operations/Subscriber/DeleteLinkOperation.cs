@@ -12,7 +12,7 @@ namespace Obnevio.Workflow.Operations.Subscriber
         {
             get
             {
-                return KnownOperation.DeleteLink;
+                return KnownOperation.LinkSubscriberDelete;
             }
         }
 

@@ -5,9 +5,7 @@ using Obnevio.Workflow.Common.ErrorHandling;
 using System.Workflow.Runtime;
 using Obnevio.Workflow.BusinessProcess;
 using System.Threading;
-using Obnevio.Workflow.ComponentModel.Configuration;
-using Obnevio.Workflow.ComponentModel.Instance;
-using Queue = Obnevio.Workflow.Runtime.Services.QueueName;
+using Queue = Obnevio.Workflow.Runtime.QueueName;
 
 namespace Obnevio.Workflow.Runtime.Services
 {

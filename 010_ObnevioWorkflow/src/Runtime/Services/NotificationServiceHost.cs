@@ -18,11 +18,7 @@ using System.Workflow.ComponentModel;
 using System.ComponentModel;
 using Obnevio.Workflow.Common.ErrorHandling;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.ComponentModel.Hosting;
-using Obnevio.Workflow.ComponentModel.Configuration;
-using Obnevio.Workflow.Runtime.Controls;
 using Obnevio.Workflow.BusinessProcess;
-using Obnevio.Workflow.ComponentModel.Instance;
 using System.Resources;
 using System.Collections;
 
