@@ -98,7 +98,12 @@ namespace Obnevio.Workflow.Database
             }
         }
 
-        public virtual void Dispose()
+        public void Dispose()
+        {
+            this.Dispose(true);
+        }
+
+        protected virtual void Dispose(bool disposing)
         {
         }
     }
