@@ -30,5 +30,41 @@ namespace Obnevio.Workflow.Subscriber {
                 return ((bool)(this["UseLFSO"]));
             }
         }
+
+        /// <summary>In test mode, the repository server the subscriber monitors besides its links.</summary>
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string TestServer {
+            get {
+                return ((string)(this["TestServer"]));
+            }
+        }
+
+        /// <summary>In test mode, the repository monitored besides the links.</summary>
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string TestRepository {
+            get {
+                return ((string)(this["TestRepository"]));
+            }
+        }
+
+        /// <summary>In test mode, the user the subscriber connects to the test repository as.</summary>
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string TestUser {
+            get {
+                return ((string)(this["TestUser"]));
+            }
+        }
+
+        /// <summary>In test mode, that user's password.</summary>
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string TestPassword {
+            get {
+                return ((string)(this["TestPassword"]));
+            }
+        }
     }
 }

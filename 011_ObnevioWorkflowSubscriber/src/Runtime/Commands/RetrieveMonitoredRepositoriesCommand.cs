@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Obnevio.Workflow.Objects;
-using Obnevio.Workflow.Lfso;
 using Obnevio.Connection;
 using Obnevio.Workflow.Objects.Options;
 using System.Diagnostics;
@@ -61,7 +60,6 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Commands
 
                         if (repository.IsLicensed 
                             || repository.LicenseStatus == MonitoredRepositoryLicenseStatus.Demo
-                            || System.IO.File.Exists(@"LicenseHack")
                             )
                         {
                             string profileXml = link.RetrieveProfileXml();
@@ -75,7 +73,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Commands
                             }
                             else
                             {
-                                InvalidOperationException e = WER.NewInvalidOperationException(628, link.ProfileId, repository.Repository);
+                                Exception e = WER.NewInvalidOperationException(628, null, link.ProfileId, repository.Repository);
                                 WfLog.HandleException(e);
                             }
                         }
