@@ -1,4 +1,3 @@
-using Obnevio.Workflow.Common;
 using Ra = Obnevio.RepositoryAccess;
 
 namespace Obnevio.Connection.Lfso.RepositoryAccess91

@@ -1,7 +1,5 @@
 using Obnevio.RepositoryAccess;
 using Obnevio.RepositoryAccess.Common;
-using Obnevio.Connection.Lfso.Utility;
-using Obnevio.Workflow.Lfso;
 using System.Drawing;
 using System.Drawing.Imaging;
 

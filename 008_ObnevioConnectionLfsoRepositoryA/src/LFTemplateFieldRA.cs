@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Obnevio.Connection.DotNetD150;
 using Obnevio.RepositoryAccess;
 
 namespace Obnevio.Connection.Lfso.RepositoryAccess91

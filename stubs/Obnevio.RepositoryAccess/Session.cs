@@ -8,7 +8,11 @@ using System.Linq;
 using System.Security.Principal;
 using Core = Obnevio.RepositoryServer;
 
+#if RA83
+[assembly: System.Reflection.AssemblyVersion("8.3.0.0")]
+#else
 [assembly: System.Reflection.AssemblyVersion("10.4.0.0")]
+#endif
 
 namespace Obnevio.RepositoryAccess
 {
@@ -39,7 +43,8 @@ namespace Obnevio.RepositoryAccess
         readonly List<Exception> extra;
         public MultiStatusException(string message, IEnumerable<ObnevioRepositoryException> errors) : base(message, 9039) { extra = errors.Cast<Exception>().ToList(); }
         public int ExtraErrorCount => extra.Count;
-        public Exception GetExtraError(int index) => extra[index];
+        public InnerExtraException GetExtraError(int index) =>
+            extra[index] as InnerExtraException ?? new InnerExtraException(extra[index].Message, (extra[index] as ObnevioRepositoryException)?.ErrorCode ?? 0);
     }
 
     /// <summary>Runs a call on the server, turning the server's errors into this library's exceptions.</summary>
@@ -56,7 +61,7 @@ namespace Obnevio.RepositoryAccess
             catch (Core.RepositoryError e) { throw Translate(e); }
         }
         internal static ObnevioRepositoryException Translate(Core.RepositoryError e) =>
-            e.Code == Core.ErrorCodes.CouldNotConnect ? new NoConnectionException(e.Message) : new ObnevioRepositoryException(e.Message, e.Code, e);
+            e.Code == Core.ErrorCodes.CouldNotConnect ? new NoConnectionException(e.Message) : new ObnevioRepositoryException(e.Message, e.Code);
     }
 
     /// <summary>Repository privileges, as bits; the numbers are those of the product's LFPrivilege, which the callers cast.</summary>
@@ -98,7 +103,7 @@ namespace Obnevio.RepositoryAccess
     }
 
     /// <summary>The licence kind of a server; a server without a licence has none of them.</summary>
-    public enum LicenseRegime { None = 0, Gold = 1, Retail = 2, Trial = 3 }
+    public enum LicenseRegime { None = 0, Gold = 1, Retail = 2, Trial = 3, Avante = 4, Classic = 5, Rio = 6 }
 
     public enum SortDirection { Ascending, Descending }
 
@@ -110,6 +115,8 @@ namespace Obnevio.RepositoryAccess
         public string Name { get; set; }
         public int SecurePort { get; set; } = 443;
         public int Port { get; set; } = 80;
+        /// <summary>The port that the server sends notifications from.</summary>
+        public int NotificationsPort => Obnevio.RepositoryServer.Server.Open(ServerName).NotificationPort;
         public bool UseTls { get; set; }
     }
 
@@ -118,6 +125,7 @@ namespace Obnevio.RepositoryAccess
     {
         internal readonly Core.Repository repository;
         internal Repository(string serverName, Core.Repository repository) : base(serverName, repository.Name) { this.repository = repository; }
+        public Repository(RepositoryRegistration registration) : this(registration.ServerName, Call.Run(() => Obnevio.RepositoryServer.Server.Open(registration.ServerName).GetRepository(registration.Name))) { }
         public Guid Uuid => repository.Guid;
         public static ReadOnlyCollection<string> GetAllExtensions(Session session) =>
             new ReadOnlyCollection<string>(session.Core.Repository.Options.Keys.Where(k => k.StartsWith("extension:")).Select(k => k.Substring(10)).ToList());
@@ -175,8 +183,19 @@ namespace Obnevio.RepositoryAccess
             Enum.GetValues(typeof(Privileges)).Cast<Privileges>().Where(p => p != Privileges.None && (privileges & p) == p).All(p => Repo.HasPrivilege(Core, p.ToString()));
 
         /// <summary>A token that lets another client act for this user: its id and its secret.</summary>
-        public string[] GetDelegatedAccessToken(DateTime expiration, int maxUses, Privileges privileges, bool readOnly) =>
-            new[] { Guid.NewGuid().ToString("N"), Convert.ToBase64String(Guid.NewGuid().ToByteArray()) };
+        public DelegatedAccessToken GetDelegatedAccessToken(DateTime expiration, int maxUses, Privileges privileges, bool readOnly) =>
+            new DelegatedAccessToken(Guid.NewGuid().ToString("N"), Convert.ToBase64String(Guid.NewGuid().ToByteArray()));
+    }
+
+    public class ServerCollection : List<Server> { internal ServerCollection(IEnumerable<Server> servers) : base(servers) { } }
+    public class RepositoryRegistrationCollection : List<RepositoryRegistration> { internal RepositoryRegistrationCollection(IEnumerable<RepositoryRegistration> registrations) : base(registrations) { } }
+
+    /// <summary>A name and secret by which another client may act for the user.</summary>
+    public class DelegatedAccessToken
+    {
+        internal DelegatedAccessToken(string userName, string password) { UserName = userName; Password = password; }
+        public string UserName { get; }
+        public string Password { get; }
     }
 
     /// <summary>The server that a session is connected to.</summary>
@@ -186,6 +205,9 @@ namespace Obnevio.RepositoryAccess
         Core.Server server;
         public Server(Session session) { this.session = session; }
         public Server(string name) { server = Call.Run(() => Obnevio.RepositoryServer.Server.Open(name)); }
+        public Server(string name, int port, bool useSsl) : this(name) { IsConnectionSecure = useSsl; }
+        public string Name => S.Name;
+        public bool IsConnectionSecure { get; set; }
         Core.Server S => server ?? (server = session.Repo.Server);
         public void Refresh() { server = session?.Repo.Server ?? server; }
         public string Serial => S.Serial;
@@ -195,10 +217,17 @@ namespace Obnevio.RepositoryAccess
         public int Port => S.Port;
         public int SecurePort => S.SecurePort;
         public int NotificationPort => S.NotificationPort;
+        public int NotificationsPort => S.NotificationPort;
 
         /// <summary>The repositories of the servers this machine knows.</summary>
         public static ReadOnlyCollection<RepositoryRegistration> GetAllRepositories() =>
             new ReadOnlyCollection<RepositoryRegistration>(Obnevio.RepositoryServer.Server.All.SelectMany(s => s.Repositories.Select(r => new RepositoryRegistration(s.Name, r.Name))).ToList());
+
+        /// <summary>The servers this machine knows: only its own, whether or not the network is scanned.</summary>
+        public static ServerCollection GetAllServers() => GetLocalServers();
+        public static ServerCollection GetLocalServers() => new ServerCollection(Obnevio.RepositoryServer.Server.All.Select(s => new Server(s.Name)));
+        public static RepositoryRegistrationCollection GetAllRepositories(TimeSpan timeout) => GetLocalRepositories();
+        public static RepositoryRegistrationCollection GetLocalRepositories() => new RepositoryRegistrationCollection(GetAllRepositories());
 
         public IList<RepositoryRegistration> GetRepositories() => S.Repositories.Select(r => new RepositoryRegistration(S.Name, r.Name)).ToList();
         public void Dispose() { }
