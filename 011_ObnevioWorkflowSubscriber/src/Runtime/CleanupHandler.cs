@@ -30,7 +30,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime
                     if (DateTime.UtcNow - oldestItem > TimeSpan.FromSeconds(30))
                     {
                         RepositoryContext disposeItem = disposalQueue.Pop();
-                        disposeItem.Dispose();
+                        ((IDisposable)disposeItem).Dispose();
                     }
                 }
                 catch { }

@@ -47,7 +47,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime
             else if (DateTime.UtcNow - lastMonitoredRepositoryUpdate > lastMonitoredRepositoryCooldown)
             {
                 pendingMonitoredRepositoriesCommand = new RetrieveMonitoredRepositoriesCommand();
-                pendingMonitoredRepositoriesCommand.BeginExecute();
+                pendingMonitoredRepositoriesCommand.BeginExecute(null);
             }
 
             // periodically clear the user name cache

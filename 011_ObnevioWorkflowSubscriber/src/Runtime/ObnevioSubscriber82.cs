@@ -10,12 +10,9 @@ namespace Obnevio.Workflow.Subscriber.Runtime
     using Obnevio.Workflow.Configuration;
     using Obnevio.Workflow.ComponentModel.DataContracts;
     using Obnevio.Workflow.Objects;
-    using Obnevio.Workflow.Objects.Flags;
     using Obnevio.Workflow.Objects.Options;
     using Obnevio.Workflow.Objects.Subscriber;
     using Obnevio.Workflow.Runtime;
-    using Obnevio.Workflow.Runtime.Objects;
-    using Obnevio.Workflow.Runtime.Search;
     using Obnevio.Connection;
 
     internal class ObnevioSubscriber82 : ThreadBase

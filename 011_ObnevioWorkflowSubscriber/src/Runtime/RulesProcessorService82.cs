@@ -3,7 +3,6 @@ using System.Messaging;
 using Obnevio.ComponentModel;
 using Obnevio.Connection;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.Server;
 
 namespace Obnevio.Workflow.Subscriber.Runtime
 {

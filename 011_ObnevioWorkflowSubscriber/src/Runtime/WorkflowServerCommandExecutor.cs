@@ -79,7 +79,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime
                     {
                         if (command != null)
                         {
-                            command.Run(workflowConnection, workflowSubscriber);
+                            ((Threads.WorkflowManagerCommand)command).Run(workflowConnection, workflowSubscriber);
 
                             if (command.Result != null)
                             {

@@ -6,6 +6,7 @@ using Obnevio.Connection;
 using Obnevio.Connection.Lfso;
 using Obnevio.Workflow.Objects;
 using Obnevio.Workflow.Objects.Diagnostics;
+using Obnevio.Workflow.Runtime;
 
 namespace Obnevio.Workflow.Subscriber.Runtime.Evaluators
 {

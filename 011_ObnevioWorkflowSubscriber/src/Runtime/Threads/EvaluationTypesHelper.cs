@@ -8,6 +8,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Threads
     [Flags]
     public enum EvaluationTypes
     {
+        None = 0x00,
         StartingRules = 0x01,
         WaitConditions = 0x02,
         ParentConditions = 0x04

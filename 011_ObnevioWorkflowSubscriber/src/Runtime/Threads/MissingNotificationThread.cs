@@ -1,7 +1,5 @@
 using Obnevio.Connection.Lfso;
-using Obnevio.Workflow.Subscriber.Common;
 using Obnevio.Workflow.Subscriber.Runtime.Evaluators;
-using Obnevio.Workflow.Subscriber.Runtime.Notifiers;
 using System;
 using System.Diagnostics;
 using System.Messaging;
@@ -204,7 +202,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Threads
             try
             {
                 notification.SetFlag(MissingNotificationFlags.Retry, false);
-                using (var connection = Connection.Lfso.LFConnection.OpenConnection(context.Profile.ToConnectionInfo(), context.LfsoVersion))
+                using (var connection = Obnevio.Connection.Lfso.LFConnection.OpenConnection(context.Profile.ToConnectionInfo(), context.LfsoVersion))
                 {
                     var activities = connection.Repository.GetActivities(notification.SequenceNumber, notification.SequenceNumber);
                     LFActivity activity = activities.Next;
@@ -216,9 +214,9 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Threads
             }
             catch (COMException error)
             {
-                if (Connection.LFSOException.IsLFSOException(error))
+                if (Obnevio.Connection.LFSOException.IsLFSOException(error))
                 {
-                    var obnevioError = new Connection.LFSOException(error);
+                    var obnevioError = new Obnevio.Connection.LFSOException(error);
                     if (ConditionEvaluatorBase.ShouldRetryLater(obnevioError))
                     {
                         NotifyOfObnevioConnectionException(obnevioError);

@@ -8,8 +8,6 @@ using Obnevio.ComponentModel;
 using Obnevio.Connection.Lfso;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Connection;
-using Obnevio.Workflow.Runtime.Activities;
-using Obnevio.Workflow.Server;
 
 namespace Obnevio.Workflow.Subscriber.Runtime.Threads
 {

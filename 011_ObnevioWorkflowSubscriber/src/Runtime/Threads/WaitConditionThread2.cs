@@ -83,7 +83,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Threads
 
         public long LastSequenceNumber { get; set; }
 
-        protected override void DoWork(Connection.ConnectionInfo connectionInfo, EvaluationItem workItem)
+        protected override void DoWork(Obnevio.Connection.ConnectionInfo connectionInfo, EvaluationItem workItem)
         {
             // Saves the raw message body under this worker's key so BeforeWorkLoop can send it
             // again after a crash; cleared in the finally.

@@ -55,6 +55,7 @@ namespace Obnevio.Workflow.Runtime
                 }
                 return this.userName;
             }
+            set { this.userName = value; }
         }
 
         public string UserSid
@@ -129,6 +130,12 @@ namespace Obnevio.Workflow.Runtime
             {
                 Connection.Repository.TryGetEntryById(id, out this.entry);
             }
+        }
+
+        /// <summary>Forgets the user names looked up for activities' users, so that renamed users show their new names.</summary>
+        public static void ClearTrusteeNameCache()
+        {
+            LFActivity.ClearCachedNames();
         }
 
         public void Dispose()

@@ -33,6 +33,11 @@ namespace Obnevio.Workflow.Objects.Subscriber
             return conditions;
         }
     }
+}
+
+namespace Obnevio.Workflow.Objects
+{
+    using Obnevio.Workflow.Objects.Subscriber;
 
     /// <summary>
     /// A condition that a waiting instance holds on an entry; the subscriber evaluates it on the
