@@ -12,8 +12,6 @@ using System.Xml;
 using Obnevio.Collections;
 using Obnevio.ComponentModel;
 using Obnevio.RepositoryAccess;
-using Obnevio.RepositoryAccess.Extensions;
-using Obnevio.RepositoryAccess.Shared;
 using Obnevio.Serialization;
 using Obnevio.UI.EditPanel;
 using Obnevio.UI.Properties;

@@ -2,7 +2,6 @@ using System;
 using System.Workflow.ComponentModel;
  
 using Obnevio.RepositoryAccess;
-using Obnevio.RepositoryAccess.ComponentModel;
 using Obnevio.Workflow;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Objects;

@@ -1,7 +1,6 @@
 using Obnevio;
 using Obnevio.Connection.Lfso;
 using Obnevio.RepositoryAccess;
-using Obnevio.RepositoryAccess.Query;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
 

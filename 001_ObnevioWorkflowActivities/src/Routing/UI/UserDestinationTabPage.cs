@@ -1,6 +1,5 @@
 namespace Obnevio.Workflow.Activities.Routing.UI
 {
-    using Obnevio.RepositoryAccess.BusinessObjects;
     using Obnevio.UI;
     using Obnevio.Workflow.Activities.LookupUser;
     using Obnevio.Workflow.Activities.LookupUser.UI;

@@ -7,7 +7,6 @@ using Obnevio.UI;
 using Obnevio.ComponentModel;
 using Obnevio.Workflow.UI;
 using Obnevio.RepositoryAccess;
-using Obnevio.RepositoryAccess.UI;
 
 namespace Obnevio.Workflow.Activities.Sequence.UI
 {

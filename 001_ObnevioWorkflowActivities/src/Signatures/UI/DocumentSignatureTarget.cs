@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using Obnevio.ComponentModel;
-using Obnevio.RepositoryAccess.EntryDataQueryModel;
 using Obnevio.UI;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.UI;

@@ -3,11 +3,6 @@ using System.Collections.Generic;
 
 using Obnevio.Connection.Lfso;
 using Obnevio.RepositoryAccess;
-using Obnevio.RepositoryAccess.EntryOperations;
-using Obnevio.RepositoryAccess.ListDatabases;
-using Obnevio.RepositoryAccess.ListJobs;
-using Obnevio.RepositoryAccess.Search;
-using Obnevio.RepositoryAccess.ServerJobs;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Runtime;
 

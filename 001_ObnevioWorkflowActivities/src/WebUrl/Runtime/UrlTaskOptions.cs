@@ -3,7 +3,6 @@ using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Runtime;
 using System;
 using System.Xml;
-using Obnevio.RepositoryAccess.EntryOperations;
 using Obnevio.Workflow.Activities.WebUrl.Runtime;
 
 namespace Obnevio.Workflow.Activities.WebUrl.Runtime {
