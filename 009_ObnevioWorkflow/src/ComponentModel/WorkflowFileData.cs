@@ -178,7 +178,7 @@ namespace Obnevio.Workflow.ComponentModel
             return string.Format(PropertyNameFormat, index);
         }
 
-        public void WriteXml(XmlWriter writer, IServiceProvider provider)
+        public virtual void WriteXml(XmlWriter writer, IServiceProvider provider)
         {
             writer.WriteStartElement(XmlElementName);
             XmlUtility.WriteAttributeString(writer, "Flags", (long)this.Flags);
@@ -192,7 +192,7 @@ namespace Obnevio.Workflow.ComponentModel
             this.ReadXml(reader, provider);
         }
 
-        public void ReadXml(XmlReader reader, IServiceProvider provider)
+        public virtual void ReadXml(XmlReader reader, IServiceProvider provider)
         {
             if (reader.Name != XmlElementName)
                 return;
