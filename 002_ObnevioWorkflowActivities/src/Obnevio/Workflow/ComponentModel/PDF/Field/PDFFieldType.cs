@@ -6,12 +6,18 @@ namespace Obnevio.Workflow.ComponentModel.PDF.Field
     public enum PDFFieldType
     {
         Unknown,
+        [Obnevio.ComponentModel.EnumDesigner("Obnevio.Workflow.Activities.PDF.Field.PDFTextBoxFieldProxy")]
         TextBox,
+        [Obnevio.ComponentModel.EnumDesigner("Obnevio.Workflow.Activities.PDF.Field.PDFCheckBoxFieldProxy")]
         CheckBox,
+        [Obnevio.ComponentModel.EnumDesigner("Obnevio.Workflow.Activities.PDF.Field.PDFRadioButtonsFieldProxy")]
         RadioButton,
+        [Obnevio.ComponentModel.EnumDesigner("Obnevio.Workflow.Activities.PDF.Field.PDFDropDownListFieldProxy")]
         DropDownList,
+        [Obnevio.ComponentModel.EnumDesigner("Obnevio.Workflow.Activities.PDF.Field.PDFListBoxFieldProxy")]
         ListBox,
         PushButton,
+        [Obnevio.ComponentModel.EnumDesigner("Obnevio.Workflow.Activities.PDF.Field.PDFSignatureFieldProxy")]
         Signature
     }
 }
