@@ -8,7 +8,6 @@ using Obnevio.ComponentModel;
 using Obnevio.Connection.Lfso;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Connection;
-using Obnevio.Workflow.Runtime.Activities;
 
 namespace Obnevio.Workflow.Subscriber.Runtime.Threads
 {
