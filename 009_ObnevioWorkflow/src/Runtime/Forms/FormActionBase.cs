@@ -8,7 +8,6 @@ using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.Objects;
 using System.ComponentModel;
 using System.Diagnostics;
-using Obnevio.Workflow.Lfso;
 
 namespace Obnevio.Workflow.Runtime.Forms
 {
