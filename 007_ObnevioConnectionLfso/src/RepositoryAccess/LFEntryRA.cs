@@ -164,13 +164,15 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
         }
 
         /// <summary>
-        /// The base is disposed before the backing entry, while Info still reads the backing
-        /// object.
+        /// The base is disposed before the backing entry; the entry is taken first, since the base
+        /// clears the backing object.
         /// </summary>
         protected override void Dispose(bool disposing)
         {
+            EntryInfo info = Info;
             base.Dispose(disposing);
-            Info.Dispose();
+            if (info != null)
+                info.Dispose();
         }
 
         /// <summary>
