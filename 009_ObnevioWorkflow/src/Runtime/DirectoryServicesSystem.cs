@@ -3,7 +3,6 @@ using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.ComponentModel.DirectoryServices;
 using Obnevio.Workflow.Database;
-using Obnevio.Workflow.Runtime.Administration;
 using Obnevio.Workflow.Runtime.DirectoryServices;
 using Obnevio.Workflow.Runtime.Systems;
 using System;
