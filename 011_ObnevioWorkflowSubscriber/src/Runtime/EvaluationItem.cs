@@ -315,7 +315,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime
                             // nonessential but nice to have
                             if (reader.Name == "EntryType" || reader.Name == "Type")
                             {
-                                entryType = XmlUtility.ReadElementContentAsEnum<LFEntryType>(reader, "EntryType", LFEntryType.LFETError);
+                                entryType = XmlUtility.ReadElementContentAsEnum<LFEntryType>(reader, "EntryType", LFEntryType.None);
                             }
 
                             reader.ReadEndElement(); // end of Event

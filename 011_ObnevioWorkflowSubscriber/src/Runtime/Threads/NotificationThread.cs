@@ -306,7 +306,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Threads
                 }
             }
 
-            manager.SubscribeNotification(LFSubscriptionType.lfAllChanges,
+            manager.SubscribeNotification(LFSubscriptionType.All,
                 default(ILFEntry),
                 LFNotificationSubscription.AllActivity |
                 LFNotificationSubscription.AllLocks |
@@ -314,7 +314,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Threads
                 LFNotificationSubscription.UserConnect |
                 LFNotificationSubscription.AutomationEvents |
                 LFNotificationSubscription.ProcessLifecycleEvents,
-                LFNotificationFlags.lfNoNotificationFlags);
+                LFNotificationFlags.None);
 
             return manager;
         }
@@ -583,7 +583,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Threads
 
                     // Folders and shortcuts are also queued by their own id, so conditions
                     // watching the entry itself as a parent are evaluated.
-                    if (copyEvent.EntryType == LFEntryType.lfFolder || copyEvent.EntryType == LFEntryType.lfShortcut)
+                    if (copyEvent.EntryType == LFEntryType.Folder || copyEvent.EntryType == LFEntryType.Shortcut)
                     {
                         parentIds.Add(copyEvent.DestEntryID);
                     }
@@ -618,7 +618,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Threads
                         parentPaths.Add(copyEvent.SourceParentPath);
                     }
 
-                    if (copyEvent.EntryType == LFEntryType.lfFolder || copyEvent.EntryType == LFEntryType.lfShortcut)
+                    if (copyEvent.EntryType == LFEntryType.Folder || copyEvent.EntryType == LFEntryType.Shortcut)
                     {
                         parentIds.Add(copyEvent.EntryID);
                     }
@@ -643,7 +643,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Threads
                 {
                     parentPaths.Add(EntryInformation82.GetPath(releaseEvent.EntryPath));
 
-                    if (releaseEvent.EntryType == LFEntryType.lfFolder || releaseEvent.EntryType == LFEntryType.lfShortcut)
+                    if (releaseEvent.EntryType == LFEntryType.Folder || releaseEvent.EntryType == LFEntryType.Shortcut)
                     {
                         parentIds.Add(releaseEvent.EntryID);
                     }
@@ -679,7 +679,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Threads
                             tracker.RecordEvent(CreationTriggers.AnnotationCreated);
                             var annotationEvent = (ILFEntryActivity)activity;
                             startId = annotationEvent.EntryId;
-                            type = LFEntryType.lfTypeUnknown;
+                            type = LFEntryType.None;
 
                             if (options.QueueParentConditionItems)
                             {
@@ -711,7 +711,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Threads
                             }
                             tracker.RecordEvent(CreationTriggers.MetadataChanged);
                             startId = versionEvent.EntryId;
-                            type = LFEntryType.lfTypeUnknown;
+                            type = LFEntryType.None;
                             break;
                         }
                     case LFActivityType.UserConnected:
