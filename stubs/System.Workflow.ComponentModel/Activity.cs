@@ -339,6 +339,21 @@ namespace System.Workflow.ComponentModel
 
         public Activity this[string key] => new List<Activity>(this).Find(a => a.QualifiedName == key);
 
+        /// <summary>Removes the children that match; gives how many.</summary>
+        public int RemoveAll(Predicate<Activity> match)
+        {
+            int removed = 0;
+            for (int i = this.Count - 1; i >= 0; i--)
+            {
+                if (match(this[i]))
+                {
+                    this.RemoveAt(i);
+                    removed++;
+                }
+            }
+            return removed;
+        }
+
         protected override void InsertItem(int index, Activity item)
         {
             if (item == null) throw new ArgumentNullException(nameof(item));

@@ -374,7 +374,7 @@ namespace Obnevio.Workflow.Runtime
 
             // An instance that is executing a task is never unloaded, whatever the configured
             // option says.
-            if (Systems.Tasks.TaskDatabaseRuntime.IsInstanceExecuting(WorkflowEnvironment.WorkflowInstanceId))
+            if (Systems.Tasks.TaskRuntime.IsInstanceExecuting(WorkflowEnvironment.WorkflowInstanceId))
                 return false; // for agents, we currently do not want to unload the instance.
 
             return result;

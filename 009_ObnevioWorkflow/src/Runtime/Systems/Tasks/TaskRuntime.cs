@@ -37,10 +37,13 @@ namespace Obnevio.Workflow.Runtime.Systems.Tasks
         private readonly List<WorkItem> queue = new List<WorkItem>();
         private readonly List<Thread> workers = new List<Thread>();
         private bool stopping;
+        private static readonly List<TaskRuntime> live = new List<TaskRuntime>();
 
         public TaskRuntime(string name, int threads)
         {
             this.Name = name;
+            lock (live)
+                live.Add(this);
             for (int i = 0; i < Math.Max(1, threads); i++)
             {
                 Thread worker = new Thread(this.Work) { IsBackground = true, Name = name + " task " + i };
@@ -141,8 +144,30 @@ namespace Obnevio.Workflow.Runtime.Systems.Tasks
                 context.OnDataReceived(requestId, data);
         }
 
+        /// <summary>Whether a task of the instance runs in any task runtime now.</summary>
+        public static bool IsInstanceExecuting(Guid instanceId)
+        {
+            lock (live)
+            {
+                foreach (TaskRuntime runtime in live)
+                {
+                    lock (runtime.running)
+                    {
+                        foreach (TaskExecutorContext context in runtime.running.Values)
+                        {
+                            if (context.InstanceId == instanceId)
+                                return true;
+                        }
+                    }
+                }
+            }
+            return false;
+        }
+
         public void Dispose()
         {
+            lock (live)
+                live.Remove(this);
             lock (this.queue)
             {
                 this.stopping = true;
