@@ -32,6 +32,23 @@ namespace Obnevio.RepositoryAccess
             return info != null;
         }
         public static FieldValueCollection GetFieldValues(int id, Session session) => GetEntryInfo(id, session).GetFieldValues();
+        public static EntryGeography GetGeographyData(int id, Session session) =>
+            Call.Run(() => { Core.Entry e = session.Repo.GetEntry(session.Core, id); return new EntryGeography { GeoObject = e.GeoObject, Text = e.GeoText }; });
+        public static void SetGeographyData(int id, EntryGeography geography, Session session) =>
+            Call.Run(() =>
+            {
+                Core.Entry e = session.Repo.GetEntry(session.Core, id);
+                session.Repo.Demand(session.Core, e, Core.Rights.WriteMetadata);
+                e.GeoObject = geography.GeoObject ?? new byte[0];
+                e.GeoText = geography.Text ?? "";
+            });
+    }
+
+    /// <summary>The location stored with an entry.</summary>
+    public class EntryGeography
+    {
+        public byte[] GeoObject { get; set; }
+        public string Text { get; set; }
     }
 
     public static class Folder

@@ -82,6 +82,9 @@ namespace Obnevio.RepositoryServer
         public int CheckedOutBySession;
         public readonly List<VersionRecord> Versions = new List<VersionRecord>();
         public string Comment;
+        /// <summary>The entry's location (EWKB; empty for none) and the text that describes it.</summary>
+        public byte[] GeoObject = new byte[0];
+        public string GeoText = "";
         public bool IsFolder => Kind == EntryKind.Folder;
         public bool IsDocument => Kind == EntryKind.Document;
         public bool IsShortcut => Kind == EntryKind.Shortcut;
