@@ -151,8 +151,9 @@ namespace Obnevio.Workflow.DocumentProcessor
             EntryInfo entryInfo = null;
             ConnectionInfo connectionInfo = connectionProfile.ToConnectionInfo();
 
-            // The connection version is pinned to Lf81, whatever the profile says.
-            connectionInfo.Version = LfsoVersion.Lfso81;
+            // The connection version is pinned to the Repository Access SDK, whatever the profile
+            // says, since the export works on its Session.
+            connectionInfo.Version = LfsoVersion.LatestSDK;
 
             TraceMessage("Server = {0} Repository = {1} User = {2} InstanceId = {3}.", connectionInfo.Server, connectionInfo.Repository, connectionInfo.User, connectionInfo.InstanceId);
             using (LFConnection connection = LFConnection.OpenConnection(connectionInfo, connectionInfo.Version))
