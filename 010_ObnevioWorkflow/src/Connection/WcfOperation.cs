@@ -154,6 +154,23 @@ namespace Obnevio.Workflow.Connection
     }
 
     /// <summary>
+    /// Names the kind of object and the event an audited operation records.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Class, Inherited = false)]
+    public sealed class OperationAuditAttribute : Attribute
+    {
+        public OperationAuditAttribute(AuditObjectType objectType, AuditEventType eventType)
+        {
+            this.ObjectType = objectType;
+            this.EventType = eventType;
+        }
+
+        public AuditObjectType ObjectType { get; private set; }
+
+        public AuditEventType EventType { get; private set; }
+    }
+
+    /// <summary>
     /// An operation on a workflow or template whose changes are written to the server log as audit
     /// events.
     /// </summary>
@@ -179,6 +196,16 @@ namespace Obnevio.Workflow.Connection
 
         public sealed override WcfOperationResult Execute(WcfOperationContext context)
         {
+            // The operation's OperationAudit attribute names what is audited unless the operation set it.
+            OperationAuditAttribute audit = (OperationAuditAttribute)Attribute.GetCustomAttribute(GetType(), typeof(OperationAuditAttribute));
+            if (audit != null && EventType == AuditEventType.Unknown)
+            {
+                EventType = audit.EventType;
+            }
+            if (audit != null && ObjectType == AuditObjectType.Unknown)
+            {
+                ObjectType = audit.ObjectType;
+            }
             WcfOperationResult result = AuditedExecute(context);
             WfLog.Log(string.Format("Audit: {0} {1} '{2}' (id {3}, version {4}) by {5}.", EventType, ObjectType, ObjectName, ObjectId, Version,
                 context.Principal == null ? string.Empty : context.Principal.Identity.Name));

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Data.Common;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.DataContracts;
-using Obnevio.Workflow.Repository;
-using Obnevio.Workflow.Repository.Sql;
 using Obnevio.Workflow.Runtime;
 using System.ServiceModel.Channels;
 using System.Workflow.Runtime;

@@ -38,7 +38,7 @@ namespace Obnevio.Workflow.Operations
 
         public static void CheckPermissionToViewWorkflow(int workflowId, WcfOperationContext context)
         {
-            if (!IsAuthorizedToViewWorkflow(workflowId, Thread.CurrentPrincipal, GetPrincipalFromOperationContext(context)))
+            if (!IsAuthorizedToViewWorkflow(workflowId, context))
             {
                 throw new UnauthorizedAccessException(string.Format("'{0}' may not view workflow {1}.", NameOf(Thread.CurrentPrincipal), workflowId));
             }
@@ -58,6 +58,11 @@ namespace Obnevio.Workflow.Operations
         public static bool IsAuthorizedToEditWorkflow(int workflowId)
         {
             return IsAuthorized(WorkflowServerActionTypes.ManageItems, workflowId, Thread.CurrentPrincipal);
+        }
+
+        public static bool IsAuthorizedToViewWorkflow(int workflowId, WcfOperationContext context)
+        {
+            return IsAuthorizedToViewWorkflow(workflowId, Thread.CurrentPrincipal, GetPrincipalFromOperationContext(context));
         }
 
         public static bool IsAuthorizedToViewWorkflow(int workflowId, ItemData data)

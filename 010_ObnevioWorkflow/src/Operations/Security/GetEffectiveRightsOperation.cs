@@ -1,7 +1,6 @@
 using System;
 using Obnevio.Workflow.Connection;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.Database.Tracking;
 using Obnevio.Workflow.Runtime;
 using Obnevio.Workflow.Runtime.Configuration.ObjectAccess;
 using Obnevio.Workflow.Database;

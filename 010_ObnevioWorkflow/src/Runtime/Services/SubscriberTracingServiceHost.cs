@@ -10,6 +10,7 @@ using System.Workflow.ComponentModel;
 using Obnevio.Workflow.Activities.DataContracts;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Connection;
+using Obnevio.Workflow.Common.ErrorHandling;
 using Obnevio.Workflow.Connection.Discovery;
 
 namespace Obnevio.Workflow.Runtime.Services
