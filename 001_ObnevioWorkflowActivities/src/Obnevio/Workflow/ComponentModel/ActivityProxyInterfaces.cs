@@ -154,6 +154,15 @@ namespace Obnevio.Workflow.ComponentModel
         IList<IActivityProxyEx> GetAllActivities();
     }
 
+    /// <summary>A view of a workflow (its canvas or tree) in the designer.</summary>
+    public interface IWorkflowUI
+    {
+        IWorkflow Workflow { get; }
+
+        /// <summary>Whether the view only shows the workflow (a published or running one) and refuses changes.</summary>
+        bool ReadOnly { get; }
+    }
+
     /// <summary>Turns design-time activities into the runtime workflow.</summary>
     public interface IWorkflowProxyPublisher
     {
