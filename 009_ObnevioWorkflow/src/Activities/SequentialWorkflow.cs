@@ -1,0 +1,57 @@
+using System;
+using System.Workflow.Activities;
+using System.Workflow.ComponentModel;
+using Obnevio.Workflow.ComponentModel;
+
+namespace Obnevio.Workflow.Activities
+{
+    /// <summary>
+    /// The root activity of a published workflow: runs its activities in order and keeps what
+    /// the instance was started with (parameters, initiator, starting entry, the workflow's name,
+    /// version and starting rule) and the workflow's user-defined parameters.
+    /// </summary>
+    public class SequentialWorkflow : SequenceActivity
+    {
+        public static readonly DependencyProperty StartingEntryProperty =
+            DependencyProperty.Register("StartingEntry", typeof(EntryInformation82), typeof(SequentialWorkflow));
+
+        public static readonly DependencyProperty UserDefinedParametersProperty =
+            DependencyProperty.Register("UserDefinedParameters", typeof(object), typeof(SequentialWorkflow));
+
+        public WorkflowParameters WorkflowParameters
+        {
+            get { return (WorkflowParameters)this.GetValue(WorkflowParameters.WorkflowParametersProperty); }
+            set { this.SetValue(WorkflowParameters.WorkflowParametersProperty, value); }
+        }
+
+        public Initiator Initiator
+        {
+            get { return (Initiator)this.GetValue(Initiator.InitiatorProperty); }
+            set { this.SetValue(Initiator.InitiatorProperty, value); }
+        }
+
+        public EntryInformation82 StartingEntry
+        {
+            get { return (EntryInformation82)this.GetValue(StartingEntryProperty); }
+            set { this.SetValue(StartingEntryProperty, value); }
+        }
+
+        public string WorkflowName { get; set; }
+
+        public int WorkflowVersion { get; set; }
+
+        public string RuleName { get; set; }
+
+        /// <summary>
+        /// Makes the entry the starting entry of the workflow whose activity runs in the context
+        /// (of the root given, when one is); gives the starting entry it replaces.
+        /// </summary>
+        public static EntryInformation82 UpdateStartingEntry(ActivityExecutionContext executionContext, EntryInformation82 entry, ITokenService tokenService, Activity rootActivity)
+        {
+            Activity root = rootActivity ?? ActivityUtils.GetRootActivity(executionContext.Activity);
+            EntryInformation82 previous = (EntryInformation82)root.GetValue(StartingEntryProperty);
+            root.SetValue(StartingEntryProperty, entry);
+            return previous;
+        }
+    }
+}

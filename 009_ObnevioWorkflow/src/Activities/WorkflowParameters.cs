@@ -1,0 +1,71 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Workflow.ComponentModel;
+using Obnevio.Workflow.ComponentModel;
+
+namespace Obnevio.Workflow.Activities
+{
+    /// <summary>
+    /// The parameters a workflow instance was started with, as the root activity keeps them; and
+    /// what the runtime takes out of them for the root's own properties (the initiator, the
+    /// starting entry and the workflow's name, version and starting rule).
+    /// </summary>
+    [Serializable]
+    public class WorkflowParameters
+    {
+        public static readonly DependencyProperty WorkflowParametersProperty =
+            DependencyProperty.RegisterAttached("WorkflowParameters", typeof(WorkflowParameters), typeof(WorkflowParameters));
+
+        public WorkflowParameters(Dictionary<string, object> parameters)
+        {
+            this.Parameters = new Dictionary<string, object>(parameters);
+        }
+
+        public Dictionary<string, object> Parameters { get; private set; }
+
+        /// <summary>The initiator the parameters name (LfUser, LfUserSID, LfUserEmail), set as the root's Initiator.</summary>
+        public static Initiator SetInitiator(IDictionary<string, object> parameters, IDictionary<string, object> rootParameters)
+        {
+            Initiator initiator = new Initiator(Text(parameters, "LfUser"), Text(parameters, "LfUserSID")) { Email = Text(parameters, "LfUserEmail") };
+            rootParameters["Initiator"] = initiator;
+            return initiator;
+        }
+
+        /// <summary>The starting entry the parameters name (LfEntryPath, LfEntryId, LfEntryGuid, LfRepository, LfServer), set as the root's StartingEntry.</summary>
+        public static EntryInformation82 SetStartingEntry(IDictionary<string, object> parameters, IDictionary<string, object> rootParameters)
+        {
+            EntryInformation82 entry = new EntryInformation82
+            {
+                FullPath = Text(parameters, "LfEntryPath"),
+                Repository = Text(parameters, "LfRepository"),
+                Server = Text(parameters, "LfServer")
+            };
+            int id;
+            if (int.TryParse(Text(parameters, "LfEntryId"), NumberStyles.Integer, CultureInfo.InvariantCulture, out id))
+                entry.Id = id;
+            Guid guid;
+            if (Guid.TryParse(Text(parameters, "LfEntryGuid"), out guid))
+                entry.Guid = guid;
+            rootParameters["StartingEntry"] = entry;
+            return entry;
+        }
+
+        /// <summary>The workflow's name (its display name when the parameters name none), version and starting rule, set as the root's.</summary>
+        public static void SetWorkflowInformation(IDictionary<string, object> parameters, IDictionary<string, object> rootParameters)
+        {
+            string name = Text(parameters, "WorkflowName");
+            rootParameters["WorkflowName"] = string.IsNullOrEmpty(name) ? Text(parameters, "DisplayName") : name;
+            object version;
+            if (parameters.TryGetValue("WorkflowVersion", out version) && version != null)
+                rootParameters["WorkflowVersion"] = Convert.ToInt32(version, CultureInfo.InvariantCulture);
+            rootParameters["RuleName"] = Text(parameters, "RuleName");
+        }
+
+        private static string Text(IDictionary<string, object> parameters, string key)
+        {
+            object value;
+            return parameters.TryGetValue(key, out value) && value != null ? Convert.ToString(value, CultureInfo.InvariantCulture) : null;
+        }
+    }
+}
