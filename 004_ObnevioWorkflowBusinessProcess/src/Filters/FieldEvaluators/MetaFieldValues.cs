@@ -389,6 +389,11 @@ namespace Obnevio.Workflow.BusinessProcess.Filters.FieldEvaluators
         }    
     }
 
+}
+
+// The culture conversions are used by the activities of every part, under Obnevio.Workflow.
+namespace Obnevio.Workflow
+{
     [System.Runtime.InteropServices.ComVisible(false)]
     public class InvariantCultureDateTime
     {
@@ -629,6 +634,10 @@ namespace Obnevio.Workflow.BusinessProcess.Filters.FieldEvaluators
         }
     }
 
+}
+
+namespace Obnevio.Workflow.BusinessProcess.Filters.FieldEvaluators
+{
     [System.Runtime.InteropServices.ComVisible(false)]
     public class NumericFieldEvaluator : FieldEvaluator
     {
