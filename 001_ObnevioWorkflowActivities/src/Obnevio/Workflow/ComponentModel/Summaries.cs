@@ -320,30 +320,31 @@ namespace Obnevio.Workflow.ComponentModel
         }
     }
 
-    /// <summary>The summary of an enumeration value, or nothing when the value is one of those to leave out.</summary>
+    /// <summary>The summary of an enumeration value, or nothing when the value is not one of the choices summarized.</summary>
     public class EnumSummaryAttribute : SummaryGenerationAttribute
     {
         public EnumSummaryAttribute(Type enumType)
-            : this(enumType, new object[0])
+            : this(enumType, null)
         {
         }
 
-        public EnumSummaryAttribute(Type enumType, object[] hiddenValues)
+        /// <summary>Only the choices are summarized; any other value (a default, say) gives no summary.</summary>
+        public EnumSummaryAttribute(Type enumType, object[] choices)
         {
             this.EnumType = enumType;
-            this.HiddenValues = hiddenValues ?? new object[0];
+            this.Choices = choices;
         }
 
         public Type EnumType { get; private set; }
 
-        public object[] HiddenValues { get; private set; }
+        public object[] Choices { get; private set; }
 
         public string Format { get; set; }
 
         public override string GetSummary(ActivitySummaryContext context)
         {
             Enum value = context.Value as Enum;
-            if (value == null || Array.IndexOf(this.HiddenValues, context.Value) >= 0)
+            if (value == null || (this.Choices != null && Array.IndexOf(this.Choices, context.Value) < 0))
                 return string.Empty;
             string text = EnumDisplayName(value);
             return this.Format == null ? text : string.Format(CultureInfo.CurrentCulture, this.Format, text);
