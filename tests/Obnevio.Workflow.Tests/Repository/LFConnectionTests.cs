@@ -63,5 +63,24 @@ namespace Obnevio.Workflow.Tests.Repository
                 Assert.Equal(9001, new LFSOException(missing).ErrorCode);
             }
         }
+
+        // TryGetEntryById answers false only for an entry that does not exist; an entry the user
+        // may not see is an error that reaches the caller.
+        [Fact]
+        public void TryGetEntryByIdHidesOnlyMissingEntries()
+        {
+            var repository = Server.Open("localhost").CreateRepository("Rights", "admin", "secret");
+            Trustee clerk = repository.AddUser("clerk", "pw");
+            Entry secret = repository.Create(null, repository.Root, "Secret", EntryKind.Folder, false);
+            secret.Acl.Add(new Ace { TrusteeSid = clerk.Sid, Deny = Rights.Browse });
+
+            var profile = new ConnectionProfile("clerk", "localhost", "Rights", "clerk", "pw");
+            using (LFConnection connection = LFConnection.OpenConnection(profile.ToConnectionInfo(), LfsoVersion.Lfso90))
+            {
+                Assert.False(connection.Repository.TryGetEntryById(secret.Id + 1000, out ILFEntry missing));
+                Exception denied = Record.Exception(() => connection.Repository.TryGetEntryById(secret.Id, out ILFEntry hidden));
+                Assert.Equal(ErrorCodes.AccessDenied, new LFSOException(denied).ErrorCode);
+            }
+        }
     }
 }
