@@ -239,6 +239,13 @@ namespace System.Workflow.ComponentModel.Serialization
                 return obj;
             }
             reader.Read();
+            if (reader.MoveToContent() == XmlNodeType.Text)
+            {
+                // Text content: the value as its type's serializer wrote it to a string.
+                object value = serializer.DeserializeFromString(manager, type, reader.ReadContentAsString());
+                reader.ReadEndElement();
+                return value;
+            }
             while (reader.MoveToContent() == XmlNodeType.Element)
             {
                 if (reader.LocalName.StartsWith(elementName + ".", StringComparison.Ordinal))
