@@ -16,6 +16,7 @@ namespace Obnevio.ComponentModel
     public interface IPropertySelector
     {
         void SelectProperty(string propertyName);
+        void SelectNextProperty();
     }
 
     /// <summary>
