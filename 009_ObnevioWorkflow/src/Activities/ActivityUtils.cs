@@ -55,6 +55,32 @@ namespace Obnevio.Workflow.Activities
             return int.TryParse(GetRootActivity(activity).GetType().Assembly.GetName().Name, NumberStyles.Integer, CultureInfo.InvariantCulture, out workflowId) ? workflowId : 0;
         }
 
+        /// <summary>
+        /// Registers the workflow queue with the server's instance queues (null when the runtime
+        /// has none); a queue whose record goes when the instance ends is kept on the root activity.
+        /// </summary>
+        public static InstanceQueueToken RegisterInstanceQueue(ActivityExecutionContext context, Guid queueName, string activityName, string queueType,
+                                                               string queueData, DateTime? expirationTime, ActivityQueueServiceFlags flags)
+        {
+            IInstanceQueueService service = GetService<IInstanceQueueService>(context);
+            if (service == null)
+                return null;
+            Activity root = GetRootActivity(context.Activity);
+            InstanceQueueToken token = service.RegisterInstanceQueue(GetWorkflowId(context.Activity), WorkflowEnvironment.WorkflowInstanceId,
+                queueName, activityName, queueType, queueData, expirationTime, flags);
+            if ((flags & ActivityQueueServiceFlags.RemoveEntryWhenInstanceCompleted) != 0)
+            {
+                InstanceQueueTokenCollection tokens = (InstanceQueueTokenCollection)root.GetValue(InstanceQueueTokenCollection.InstanceQueueTokenCollectionProperty);
+                if (tokens == null)
+                {
+                    tokens = new InstanceQueueTokenCollection();
+                    root.SetValue(InstanceQueueTokenCollection.InstanceQueueTokenCollectionProperty, tokens);
+                }
+                tokens.Add(token);
+            }
+            return token;
+        }
+
         /// <summary>The cultures tokens are named in: the current one, then the invariant one when asked for.</summary>
         public static IEnumerable<CultureInfo> GetEachCultureInfo(ActivityExecutionContext context, bool includeInvariant)
         {
