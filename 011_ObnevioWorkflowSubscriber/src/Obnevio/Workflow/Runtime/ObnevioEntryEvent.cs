@@ -22,6 +22,7 @@ namespace Obnevio.Workflow.Runtime
             Activity = activity;
             Connection = connection;
             PropertyCache = new PropertyBag();
+            CacheHelper.SetEntryEvent(this, PropertyCache);
         }
 
         public ObnevioEntryEvent(ILFEntry entry, LFConnection connection, ConnectionProfile profile, PropertyBag cache)
@@ -30,6 +31,7 @@ namespace Obnevio.Workflow.Runtime
             this.entryLoaded = entry != null;
             Connection = connection;
             PropertyCache = cache;
+            CacheHelper.SetEntryEvent(this, PropertyCache);
         }
 
         /// <summary>The repository activity of the event; null for an event made from an entry alone.</summary>

@@ -1,0 +1,63 @@
+using System;
+using System.Xml;
+using Obnevio.Workflow.BusinessProcess.Filters;
+using Obnevio.Workflow.Runtime;
+
+namespace Obnevio.Workflow.ComponentModel
+{
+    /// <summary>
+    /// The root of a starting rule's or an activity's entry condition: the composite of the
+    /// business-process filters, evaluated against the entry of a repository event.
+    /// </summary>
+    public class CompositeConditionEx : CompositeEntryCondition, IConditionEvaluator, ICloneable
+    {
+        public bool Evaluate(object context, ObnevioEntryEvent entryEvent, ConditionTraceContext trace)
+        {
+            EntryFilterData data = new EntryFilterData();
+            data.User = entryEvent.UserName;
+            data.EntryFullPath = entryEvent.FullPath;
+            if (entryEvent.Entry != null)
+            {
+                EntryTypeChoices type;
+                Enum.TryParse(entryEvent.Entry.EntryType.ToString(), out type);
+                data.EntryType = type;
+            }
+            foreach (EntryConditionBase condition in EntryConditions)
+                trace.CurrentItem.Add(string.Format("{0} {1} '{2}': {3}", condition.ConditionType, condition.Operator, condition.Value, condition.EvaluteAgainst(data, true)));
+            bool result = EvaluteAgainst(data, true);
+            trace.CurrentItem.Text = string.Format("{0} {1}: {2}", Conjunction ? "All of" : "Any of", entryEvent.FullPath, result);
+            return result;
+        }
+
+        public object Clone()
+        {
+            return ConditionSerializer.CreateCondition(ConditionSerializer.SaveCondition(this));
+        }
+    }
+
+    /// <summary>Reads and writes a <see cref="CompositeConditionEx"/> as its "Composite" element.</summary>
+    public static class ConditionSerializer
+    {
+        public static CompositeConditionEx CreateCondition(string xml)
+        {
+            CompositeConditionEx condition = new CompositeConditionEx();
+            if (!string.IsNullOrEmpty(xml))
+            {
+                XmlDocument document = new XmlDocument();
+                document.LoadXml(xml);
+                condition.LoadXml(document.DocumentElement, null);
+            }
+            return condition;
+        }
+
+        public static string SaveCondition(CompositeConditionEx condition)
+        {
+            XmlDocument document = new XmlDocument();
+            XmlElement holder = document.CreateElement("Conditions");
+            document.AppendChild(holder);
+            if (condition != null)
+                condition.SaveXml(holder, null);
+            return holder.InnerXml;
+        }
+    }
+}

@@ -1,0 +1,127 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using System.Xml;
+using Obnevio.Collections;
+using Obnevio.Connection.Lfso;
+using Obnevio.Serialization;
+using Obnevio.Workflow.ComponentModel;
+
+namespace Obnevio.Workflow.Runtime
+{
+    /// <summary>A condition the subscriber keeps waiting on until a change of its entry satisfies it.</summary>
+    public interface IObnevioWaitCondition
+    {
+        object InitialState { get; set; }
+
+        bool Evaluate(LFConnection connection, object initialState, PropertyBag cache);
+    }
+
+    public interface IConditionEvaluator
+    {
+        bool Evaluate(object context, ObnevioEntryEvent entryEvent, ConditionTraceContext trace);
+    }
+
+    /// <summary>
+    /// The wait condition of an activity as stored with the subscriber ("WaitCondition" element):
+    /// evaluated against the entry event whose property cache it is given.
+    /// </summary>
+    public class WorkflowActivityCondition : IObnevioWaitCondition, ILfSerializable
+    {
+        public CompositeConditionEx Condition { get; set; }
+
+        public bool IsNegated { get; set; }
+
+        public object InitialState { get; set; }
+
+        public bool Evaluate(LFConnection connection, object initialState, PropertyBag cache)
+        {
+            ObnevioEntryEvent entryEvent = CacheHelper.GetEntryEvent(cache);
+            ConditionTraceContext trace = CacheHelper.GetTraceContext(cache) ?? new ConditionTraceContext();
+            bool result = Condition != null && entryEvent != null && Condition.Evaluate(initialState, entryEvent, trace);
+            return result != IsNegated;
+        }
+
+        public void ReadXml(XmlReader reader, Version version, IServiceProvider provider)
+        {
+            IsNegated = XmlConvert.ToBoolean(reader.ReadElementContentAsString("IsNegated", string.Empty));
+            Condition = ConditionSerializer.CreateCondition(reader.ReadElementContentAsString("Condition", string.Empty));
+        }
+
+        public void WriteXml(XmlWriter writer, IServiceProvider provider)
+        {
+            writer.WriteElementString("IsNegated", XmlConvert.ToString(IsNegated));
+            writer.WriteElementString("Condition", ConditionSerializer.SaveCondition(Condition));
+        }
+    }
+
+    /// <summary>What an evaluation keeps in the entry event's property cache.</summary>
+    public static class CacheHelper
+    {
+        private const string TraceContextKey = "$ConditionTraceContext";
+        private const string FolderEventKey = "$FolderEvent";
+        private const string EntryEventKey = "$EntryEvent";
+
+        public static void SetTraceContext(ConditionTraceContext context, PropertyBag cache)
+        {
+            cache[TraceContextKey] = context;
+        }
+
+        public static ConditionTraceContext GetTraceContext(PropertyBag cache)
+        {
+            object context;
+            return cache.TryGetValue(TraceContextKey, out context) ? (ConditionTraceContext)context : null;
+        }
+
+        public static void SetFolderEventFlag(PropertyBag cache, bool isFolderEvent)
+        {
+            cache[FolderEventKey] = isFolderEvent;
+        }
+
+        public static void SetEntryEvent(ObnevioEntryEvent entryEvent, PropertyBag cache)
+        {
+            cache[EntryEventKey] = entryEvent;
+        }
+
+        public static ObnevioEntryEvent GetEntryEvent(PropertyBag cache)
+        {
+            object entryEvent;
+            return cache.TryGetValue(EntryEventKey, out entryEvent) ? (ObnevioEntryEvent)entryEvent : null;
+        }
+    }
+
+    /// <summary>Collects what an evaluation did, one line per condition, for the trace logs.</summary>
+    public class ConditionTraceContext
+    {
+        private readonly ConditionTraceItem root = new ConditionTraceItem();
+
+        public ConditionTraceItem CurrentItem
+        {
+            get { return root; }
+        }
+    }
+
+    public class ConditionTraceItem
+    {
+        private readonly List<ConditionTraceItem> items = new List<ConditionTraceItem>();
+
+        public string Text { get; set; }
+
+        public ConditionTraceItem Add(string text)
+        {
+            ConditionTraceItem item = new ConditionTraceItem { Text = text };
+            items.Add(item);
+            return item;
+        }
+
+        public string GenerateTraceLog(int indent)
+        {
+            StringBuilder log = new StringBuilder();
+            if (Text != null)
+                log.Append(' ', indent * 2).AppendLine(Text);
+            foreach (ConditionTraceItem item in items)
+                log.Append(item.GenerateTraceLog(Text != null ? indent + 1 : indent));
+            return log.ToString();
+        }
+    }
+}
