@@ -9,7 +9,6 @@ using Obnevio.ComponentModel;
 using Obnevio.Workflow.Activities.LfAdmin.UI;
 using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.ComponentModel.Design;
 
 namespace Obnevio.Workflow.Activities.LfAdmin
 {

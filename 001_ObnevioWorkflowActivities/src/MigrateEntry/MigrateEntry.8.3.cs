@@ -8,7 +8,6 @@ using Obnevio.Serialization;
 using Obnevio.ComponentModel;
 using Obnevio.Workflow;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.Designer.Base;
 using Obnevio.Connection.Lfso;
 
 namespace Obnevio.Workflow.Activities.MigrateEntry

@@ -6,7 +6,6 @@ using System.Workflow.ComponentModel;
 using Obnevio.ComponentModel;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Connection.Lfso;
-using Obnevio.RepositoryAccess.Lfso;
 
 namespace Obnevio.Workflow.Activities.MoveEntry
 {

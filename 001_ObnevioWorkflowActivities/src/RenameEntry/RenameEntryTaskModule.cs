@@ -2,13 +2,6 @@ namespace Obnevio.Workflow.Activities.RenameEntry
 {
     using Obnevio.Connection;
     using Obnevio.Connection.Lfso;
-    using Obnevio.Connection.Lfso82;
-    using Obnevio.Connection.Lfso83;
-    using Obnevio.Connection.Lfso90;
-    using Obnevio.Connection.LfsoFactory90;
-    using Obnevio.Repository.Api;
-    using Obnevio.Repository.Api.Engine;
-    using Obnevio.Repository.Api.Import80;
     using Obnevio.Serialization;
     using Obnevio.Workflow;
     using Obnevio.Workflow.ComponentModel;

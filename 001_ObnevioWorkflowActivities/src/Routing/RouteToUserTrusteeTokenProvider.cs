@@ -1,5 +1,4 @@
 using System;
-using Obnevio.Support.UI;
 using System.Collections.Generic;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;

@@ -17,7 +17,6 @@ using Obnevio.Workflow;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
 using Obnevio.Workflow.ComponentModel.Conditions;
-using Obnevio.Workflow.ComponentModel.Design;
 using Obnevio.Workflow.UI;
 using Obnevio.Workflow.Activities.Condition;
 using Obnevio.Workflow.Activities.Proxies;

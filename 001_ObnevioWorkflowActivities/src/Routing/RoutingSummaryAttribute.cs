@@ -1,7 +1,6 @@
 using System.Text;
 using System.Workflow.ComponentModel.Design;
 
-using Obnevio.Support.UI;
 using Obnevio.Workflow.Activities.MoveEntry;
 using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.ComponentModel;

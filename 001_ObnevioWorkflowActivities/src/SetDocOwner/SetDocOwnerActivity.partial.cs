@@ -12,7 +12,6 @@ using Obnevio.Workflow.Activities.LookupUser.Runtime;
 using Obnevio.Workflow.UI;
 using Obnevio.Serialization;
 using System.Diagnostics;
-using Obnevio.Workflow.ComponentModel.Design;
 using Obnevio.Workflow.Activities.SetDocOwner.UI;
 using Obnevio.Workflow.Common;
 

@@ -8,7 +8,6 @@ using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.UI;
 using Obnevio.Workflow.Activities.LookupUser.Runtime;
 using System.ComponentModel;
-using Obnevio.Workflow.ComponentModel.Design;
 using Obnevio.Workflow.Activities.SetDocOwner.UI;
 using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.Common;

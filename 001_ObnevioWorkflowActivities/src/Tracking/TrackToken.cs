@@ -11,7 +11,6 @@ using Obnevio.ComponentModel;
 using Obnevio.Serialization;
 using Obnevio.Workflow;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.Designer.Base;
 using Obnevio.Workflow.Activities.Tracking.UI;
 using Obnevio.Collections;
 

@@ -10,7 +10,6 @@ using Obnevio.Serialization;
 using Obnevio.ComponentModel;
 using Obnevio.Workflow;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.Designer.Base;
 using Obnevio.Workflow.Activities.Tracking.UI;
 using Obnevio.Collections;
 

@@ -9,7 +9,6 @@ using Obnevio.Workflow;
 using Obnevio.UI;
 using Obnevio.UI.EditPanel;
 using Obnevio.Workflow.UI;
-using Obnevio.Support.UI;
 using Obnevio.Workflow.Activities.Routing;
 using Obnevio.Connection;
 using Obnevio.Workflow.ComponentModel;

@@ -5,12 +5,10 @@ using System.Xml;
 using System.ServiceModel;
 
 using Obnevio;
-using Obnevio.Common;
 using Obnevio.ComponentModel;
 using Obnevio.Connection.Lfso;
 using Obnevio.Project;
 using Obnevio.RepositoryAccess;
-using Obnevio.RepositoryAccess.Query;
 using Obnevio.Serialization;
 using Obnevio.Workflow;
 using Obnevio.Workflow.ComponentModel;

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using Obnevio.Collections;
 using Obnevio.Workflow;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.Designer.Base;
 
 namespace Obnevio.Workflow.Activities.Tracking.UI
 {

@@ -10,7 +10,6 @@ using System.Windows.Forms;
 using ToolTip = System.Windows.Forms.ToolTip;
 using Obnevio.Connection;
 using Obnevio.Connection.Lfso;
-using Obnevio.Connection.Lfso.WebServices;
 using Obnevio.UI;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using Obnevio.UI;
 using System.Drawing.Design;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.Designers.Base;
 using Obnevio.Workflow.UI;
 
 namespace Obnevio.Workflow.Activities.Xml.UI

@@ -4,7 +4,6 @@ using Obnevio.UI;
 using System.Collections.Generic;
 using System.Drawing.Design;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.Designers.Base;
 using Obnevio.Workflow.UI;
 using System.Linq;
 

@@ -1,6 +1,5 @@
 using Obnevio.Connection;
 using Obnevio.RepositoryAccess;
-using Obnevio.TypeLibraries.LFSO80;
 using Obnevio.UI;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
