@@ -13,6 +13,7 @@ namespace Obnevio.Workflow.ComponentModel
     /// element of this class's name, so that the server finds name and description without
     /// loading the workflow.
     /// </summary>
+    [ProxyFor(typeof(Obnevio.Workflow.Activities.SequentialWorkflow))]
     public class SequentialWorkflowActivityProxy : CompositeActivityProxyEx, ISupportCanvasMetadata
     {
         private const string XmlElement = "SequentialWorkflowActivityProxy";
