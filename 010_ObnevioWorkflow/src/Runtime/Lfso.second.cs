@@ -16,6 +16,7 @@ using Obnevio.Workflow.Database;
 using Obnevio.Workflow.BusinessProcess;
 using Obnevio.Workflow.Designer;
 using Obnevio.Workflow.Connection;
+using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;

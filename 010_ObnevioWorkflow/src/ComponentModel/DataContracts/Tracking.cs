@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 
@@ -287,6 +288,24 @@ namespace Obnevio.Workflow.ComponentModel.DataContracts
     }
 
     /// <summary>
+    /// What a page of a tracking query's rows tells besides its rows.
+    /// </summary>
+    [Flags]
+    [DataContract]
+    public enum TrackingQueryFlags
+    {
+        [EnumMember] None = 0,
+        /// <summary>The first row holds the column names.</summary>
+        [EnumMember] HasMetaTag = 1,
+        /// <summary>No row was left to read.</summary>
+        [EnumMember] EndOfResults = 2,
+        /// <summary>The page holds the last rows of the query.</summary>
+        [EnumMember] CompleteResult = 4,
+        /// <summary>The query failed or is not (or no longer) open.</summary>
+        [EnumMember] QueryErrorOrNotFound = 8,
+    }
+
+    /// <summary>
     /// The rows of one page of a tracking query.
     /// </summary>
     [DataContract]
@@ -296,12 +315,12 @@ namespace Obnevio.Workflow.ComponentModel.DataContracts
         public TrackingQueryResults(Guid queryId)
         {
             QueryId = queryId;
-            Data = new List<object[]>();
+            Data = new List<ArrayList>();
         }
 
         [DataMember] public Guid QueryId { get; set; }
-        [DataMember] public int Flags { get; set; }
-        [DataMember] public List<object[]> Data { get; set; }
+        [DataMember] public TrackingQueryFlags Flags { get; set; }
+        [DataMember] public List<ArrayList> Data { get; set; }
     }
 
     [DataContract]

@@ -11,7 +11,7 @@ namespace Obnevio.Workflow.Runtime.Services
     /// </summary>
     public class SearchTrackingService : TrackingService, ISearchTrackingService
     {
-        private WorkflowTrackingOptionTypes trackingOptions = WorkflowTrackingOptionTypes.defaultValue;
+        private WorkflowTrackingOptionTypes trackingOptions = WorkflowTrackingOptionTypes.None;
         private DateTime lastTrackingOptionsRefresh = DateTime.MinValue;
         private TimeSpan trackingOptionsRefreshCooldown = TimeSpan.FromMinutes(1);
         private static TrackingProfile theProfile = null;
