@@ -266,7 +266,9 @@ namespace Obnevio.Workflow.Activities
             SetResult(process, result, context);
             // A process that could not be started, or that exited with RetryExitCode, asks for a
             // retry. A null process therefore never reaches the ExitCode read.
-            if (process == null || process.ExitCode == RetryExitCode)
+            // The exit code is compared as the low byte that Unix keeps of it (-2 arrives as 254);
+            // on Windows that is the code itself.
+            if (process == null || (sbyte)process.ExitCode == RetryExitCode)
                 result.Retry = true;
         }
 
