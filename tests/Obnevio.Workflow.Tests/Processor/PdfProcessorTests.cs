@@ -14,12 +14,19 @@ using Obnevio.Workflow.Activities.PDF.Runtime;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.PDF.Field;
 using Obnevio.Workflow.Pdf;
+using Org.BouncyCastle.Asn1.X509;
+using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.Crypto.Generators;
+using Org.BouncyCastle.Crypto.Operators;
+using Org.BouncyCastle.Math;
+using Org.BouncyCastle.Security;
+using Org.BouncyCastle.X509;
 using Xunit;
 
 namespace Obnevio.Workflow.Tests.Processor
 {
     // The external processor's PDF run (003 ProcessPDF over 002's InProcessPDFExecutor) from an option file
-    // written by 002's own PDFFormFieldTaskOptions, on a document of the repository stand-in.
+    // written by 002's own PDFFormFieldTaskOptions, on documents of the repository stand-in.
     public class PdfProcessorTests
     {
         [Fact]
@@ -38,24 +45,8 @@ namespace Obnevio.Workflow.Tests.Processor
                 document.Close();
             }
 
-            Server.Open("localhost").CreateRepository("PdfJobs", "admin", "secret");
             var profile = new ConnectionProfile("pdf", "localhost", "PdfJobs", "admin", "secret");
-            int entryId;
-            using (LFConnection connection = LFConnection.OpenConnection(profile.ToConnectionInfo(), LfsoVersion.Lfso90))
-            {
-                LFDatabase db = connection.Repository;
-                var doc = (ILFDocument)db.CreateNewEntry(LFEntryType.Document);
-                doc.Create("Order", db.RootFolder, null, false);
-                using (LFElectFile electFile = doc.ElectFile)
-                {
-                    using (LFElectFileWriteStream stream = electFile.WriteStream)
-                        stream.Import(pdf);
-                    electFile.Extension = "pdf";
-                    electFile.Mimetype = "application/pdf";
-                    electFile.Update();
-                }
-                entryId = doc.ID;
-            }
+            int entryId = AddDocument(profile, pdf);
 
             var options = new PDFFormFieldTaskOptions
             {
@@ -77,6 +68,89 @@ namespace Obnevio.Workflow.Tests.Processor
             result.Load(options.ResultPath);
             Assert.True(result.Fields.IsMatched);
             Assert.Equal("Acme", result.Fields.Single().FieldData);
+            Directory.Delete(dir, true);
+        }
+
+        static int AddDocument(ConnectionProfile profile, string pdf)
+        {
+            if (!Server.Open("localhost").Repositories.Any(r => r.Name == profile.Repository))
+                Server.Open("localhost").CreateRepository(profile.Repository, "admin", "secret");
+            using (LFConnection connection = LFConnection.OpenConnection(profile.ToConnectionInfo(), LfsoVersion.Lfso90))
+            {
+                LFDatabase db = connection.Repository;
+                var doc = (ILFDocument)db.CreateNewEntry(LFEntryType.Document);
+                doc.Create(Path.GetFileNameWithoutExtension(pdf), db.RootFolder, null, true);
+                using (LFElectFile electFile = doc.ElectFile)
+                {
+                    using (LFElectFileWriteStream stream = electFile.WriteStream)
+                        stream.Import(pdf);
+                    electFile.Extension = "pdf";
+                    electFile.Mimetype = "application/pdf";
+                    electFile.Update();
+                }
+                return doc.ID;
+            }
+        }
+
+        [Fact]
+        public void SignatureVerificationRunListsTheSignaturesOfTheEntrysPdf()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "pdfsig-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string plain = Path.Combine(dir, "plain.pdf"), signed = Path.Combine(dir, "signed.pdf");
+            using (FileStream output = File.Create(plain))
+            {
+                Document document = new Document();
+                PdfWriter.GetInstance(document, output);
+                document.Open();
+                document.Add(new Paragraph("Contract"));
+                document.Close();
+            }
+            var keyGenerator = new RsaKeyPairGenerator();
+            keyGenerator.Init(new KeyGenerationParameters(new SecureRandom(), 2048));
+            AsymmetricCipherKeyPair keys = keyGenerator.GenerateKeyPair();
+            var certificateGenerator = new X509V3CertificateGenerator();
+            certificateGenerator.SetSerialNumber(BigInteger.One);
+            certificateGenerator.SetIssuerDN(new X509Name("CN=Signer"));
+            certificateGenerator.SetSubjectDN(new X509Name("CN=Signer"));
+            certificateGenerator.SetNotBefore(DateTime.UtcNow.AddDays(-1));
+            certificateGenerator.SetNotAfter(DateTime.UtcNow.AddDays(1));
+            certificateGenerator.SetPublicKey(keys.Public);
+            X509Certificate certificate = certificateGenerator.Generate(new Asn1SignatureFactory("SHA256WITHRSA", keys.Private));
+            using (FileStream output = File.Create(signed))
+            {
+                PdfStamper stamper = PdfStamper.CreateSignature(new PdfReader(plain), output, '\0');
+                PdfSignatureAppearance appearance = stamper.SignatureAppearance;
+                appearance.SetCrypto(keys.Private, new[] { certificate }, null, PdfSignatureAppearance.SelfSigned);
+                appearance.Reason = "Approved";
+                appearance.SetVisibleSignature(new Rectangle(100, 100, 200, 150), 1, "Approval");
+                stamper.Close();
+            }
+
+            var profile = new ConnectionProfile("pdf", "localhost", "PdfJobs", "admin", "secret");
+            var options = new PDFFormFieldTaskOptions
+            {
+                TaskType = PDFFormFieldTaskType.SignatureVerification,
+                ConnectionProfile = profile,
+                EntryInformation = new EntryInformation82 { Id = AddDocument(profile, signed) },
+                PDFFields = new PDFFieldProxyCollection(),
+                PDFGroups = new List<PDFFieldGroup>(),
+                ResultPath = Path.Combine(dir, "signatures.xml"),
+                TargetPDFDestination = string.Empty
+            };
+            string optionFile = Path.Combine(dir, "run.PDFFields");
+            using (XmlWriter writer = XmlWriter.Create(optionFile))
+                options.WriteXml(writer, null);
+
+            new ProcessPDF().Execute(optionFile);
+
+            using (PDFSignatureListing listing = PDFSignatureListing.CreateForRead(options.ResultPath, options.ResultPath))
+            {
+                PDFSignatureValue signature = listing.GetNextSignature();
+                Assert.Equal("Approved", signature.SignReason);
+                Assert.False(signature.IsModified);
+                Assert.Null(listing.GetNextSignature());
+            }
             Directory.Delete(dir, true);
         }
     }

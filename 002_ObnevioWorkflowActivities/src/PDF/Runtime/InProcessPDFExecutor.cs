@@ -14,7 +14,8 @@ namespace Obnevio.Workflow.Activities.PDF.Runtime
 {
     /// <summary>
     /// Runs a PDF task in the calling process (the engine, or the external processor's ProcessPDF):
-    /// reads or writes the form fields of an entry's electronic PDF (PDFFormFieldTaskOptions), or reads
+    /// reads or writes the form fields of an entry's electronic PDF or lists its signatures
+    /// (PDFFormFieldTaskOptions), or reads
     /// the document information of a PDF file (PDFMetadataTaskOptions), and writes the results the
     /// activity reads back to the options' ResultPath.
     /// </summary>
@@ -77,6 +78,9 @@ namespace Obnevio.Workflow.Activities.PDF.Runtime
                         case PDFFormFieldTaskType.FieldWriter:
                             WriteFields(source, result, document);
                             break;
+                        case PDFFormFieldTaskType.SignatureVerification:
+                            WriteSignatures(source);
+                            return;
                         default:
                             throw new NotSupportedException(string.Format("The PDF task {0} is not run by this executor.", this.Options.TaskType));
                     }
@@ -186,6 +190,32 @@ namespace Obnevio.Workflow.Activities.PDF.Runtime
                     document.UnlockObject();
                     File.Delete(target);
                 }
+            }
+        }
+
+        /// <summary>
+        /// Lists the document's signatures into the signature listing at ResultPath: when and by whom
+        /// each was signed, why, whether it verifies and whether the document changed after it.
+        /// </summary>
+        private void WriteSignatures(string source)
+        {
+            PdfReader reader = new PdfReader(source, this.Options.PasswordBytes);
+            try
+            {
+                AcroFields fields = reader.AcroFields;
+                using (PDFSignatureListing listing = PDFSignatureListing.CreateForWrite(this.Options.ResultPath, null))
+                {
+                    foreach (string name in fields.GetSignatureNames())
+                    {
+                        PdfPkcs7 signature = fields.VerifySignature(name);
+                        listing.AddSignature(new PDFSignatureValue(signature.SignDate, signature.SignName, signature.Reason,
+                            signature.Verify(), !fields.SignatureCoversWholeDocument(name)));
+                    }
+                }
+            }
+            finally
+            {
+                reader.Close();
             }
         }
 
