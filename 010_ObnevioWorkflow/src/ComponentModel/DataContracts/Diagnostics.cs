@@ -97,6 +97,12 @@ namespace Obnevio.Workflow.ComponentModel.DataContracts.Diagnostics
     [Serializable]
     public class SubscriberStatData
     {
+        public SubscriberStatData()
+        {
+            NotificationStats = new Dictionary<string, NotificationStatData>();
+            EvaluatorStats = new Dictionary<string, List<SubscriberEvaluatorStatData>>();
+        }
+
         [DataMember] public string SubscriberName { get; set; }
         [DataMember] public DateTime StartTime { get; set; }
         [DataMember] public DateTime UpdateTime { get; set; }
