@@ -5,7 +5,7 @@ using Obnevio.Workflow.Runtime;
 using Obnevio.Workflow.Runtime.Services;
 using Xunit;
 
-namespace Obnevio.Workflow.Tests.Server
+namespace Obnevio.Workflow.Tests.WorkflowServer
 {
     // The subscriber traces its events to the server's tracing service; the server keeps, per subscriber and
     // repository, the last event it was told of, and the subscriber's own stats win over it.
