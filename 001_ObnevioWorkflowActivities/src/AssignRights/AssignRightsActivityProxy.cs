@@ -6,7 +6,6 @@ using System.ComponentModel;
 using System.Xml;
 using Obnevio.ComponentModel;
 using Obnevio.UI.Properties;
-using Obnevio.Workflow.ComponentModel.Design;
 using Obnevio.Workflow.Activities.AssignRights;
 using Obnevio.Workflow.UI;
 

@@ -1,7 +1,5 @@
 using CommonUtil.Abstract;
-using Obnevio.Connection.Auth;
 using Obnevio.Connection.Lfso;
-using Obnevio.Workflow.ComponentModel.Design;
 using System;
 using System.Collections.Generic;
 

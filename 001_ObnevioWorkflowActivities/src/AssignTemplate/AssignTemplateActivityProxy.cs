@@ -19,12 +19,9 @@ using Obnevio.Workflow;
 using Obnevio.Workflow.Activities.AssignTemplate;
 using Obnevio.Workflow.Activities.AssignTemplate.UI;
 using Obnevio.Workflow.Activities.Common;
-using Obnevio.Workflow.Activities.Properties;
 using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.Services;
 using Obnevio.Workflow.UI;
-using Obnevio.Workflow.Utility;
 
 namespace Obnevio.Workflow.Activities.AssignTemplate
 {

@@ -7,7 +7,6 @@ using Obnevio.Collections;
 using Obnevio.ComponentModel;
 using Obnevio.Serialization;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.Extensions;
 
 namespace Obnevio.Workflow.Activities.AssignTemplate
 {

@@ -8,10 +8,7 @@ using Obnevio.RepositoryAccess;
 using Obnevio.Serialization;
 using Obnevio.Workflow;
 using Obnevio.Workflow.Activities.Common;
-using Obnevio.Workflow.Activities.Properties;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.Extensions;
-using Obnevio.Workflow.Services;
 using Resources = Obnevio.Workflow.Resources;
 
 namespace Obnevio.Workflow.Activities.AssignTemplate

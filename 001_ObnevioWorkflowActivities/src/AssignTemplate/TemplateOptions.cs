@@ -7,9 +7,7 @@ using Obnevio.ComponentModel;
 using Obnevio.RepositoryAccess;
 using Obnevio.Serialization;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.Extensions;
 using Obnevio.Workflow.Properties;
-using Obnevio.Workflow.Services;
 
 namespace Obnevio.Workflow.Activities.AssignTemplate
 {

@@ -27,8 +27,6 @@ using System.Windows.Forms;
 using System.Xml;
 
 using Obnevio.Connection;
-using Obnevio.Workflow.Lfso;
-using Obnevio.Workflow.Utility;
 
 namespace Obnevio.Workflow.Activities.Briefcases
 {

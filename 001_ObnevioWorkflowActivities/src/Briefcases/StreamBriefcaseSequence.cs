@@ -7,14 +7,12 @@ using System.Workflow.ComponentModel.Serialization;
 using RAX = Obnevio.RepositoryAccess;
 using Obnevio.Workflow;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.Utility;
 
 namespace Obnevio.Workflow.Activities.Briefcases
 {
 	using System.Drawing.Design;
 	using System.Diagnostics.CodeAnalysis;
 
-	using Obnevio.Workflow.Lfso;
 	using Obnevio.RepositoryAccess;
 	using Obnevio.Connection;
 

@@ -4,10 +4,8 @@ using Obnevio.Serialization;
 using Obnevio.Workflow;
 using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.Activities.BusinessProcess.Runtime;
-using Obnevio.Workflow.Attributes;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.BusinessProcess;
-using Obnevio.Workflow.CompositeActivities;
 using Obnevio.Workflow.UI;
 
 namespace Obnevio.Workflow.Activities.BusinessProcess

@@ -8,11 +8,9 @@ using System.Workflow.ComponentModel;
 using System.Xml;
 using Obnevio.Workflow;
 using Obnevio.Workflow.Activities.BusinessProcess;
-using Obnevio.Workflow.Attributes;
 using Obnevio.Workflow.Common;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.BusinessProcess;
-using Obnevio.Workflow.CompositeActivities;
 using Obnevio.Workflow.UI;
 using Obnevio.Workflow.Activities.BusinessProcess.UI;
 

@@ -7,7 +7,6 @@ using Obnevio.Workflow.Activities.CreateLink.UI;
 using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.ComponentModel;
 
-using Obnevio.Workflow.Activities.Properties;
 using Obnevio.UI.EditPanel;
 
 namespace Obnevio.Workflow.Activities.CreateLink

@@ -1,5 +1,4 @@
 using System.Linq;
-using Obnevio.Workflow.Activities.Runtime;
 using Obnevio.Workflow.ComponentModel;
 using System.Workflow.ComponentModel;
 

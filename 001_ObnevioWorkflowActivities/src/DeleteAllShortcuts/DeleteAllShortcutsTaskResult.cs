@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Xml;
-using Obnevio.Workflow.Activities.Runtime;
 using Obnevio.Serialization;
 
 namespace Obnevio.Workflow.Activities.DeleteAllShortcuts

@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Workflow.ComponentModel;
 using System.Xml;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.ComponentModel.Serialization;
 using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow;
 using Obnevio.Workflow.Activities.DownloadEntry;

@@ -6,12 +6,9 @@ using System.IO;
 using Obnevio.Connection.Lfso;
 using Obnevio.Workflow;
 using Obnevio.Workflow.Activities.Email.Runtime;
-using Obnevio.Workflow.Activities.Utils;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
 using Obnevio.Workflow.ComponentModel.IO;
-using Obnevio.Workflow.Modules.Lfso;
-using Obnevio.Workflow.Utils;
 
 namespace Obnevio.Workflow.Activities.Email
 {

@@ -3,13 +3,10 @@ using System.Collections.Generic;
 using System.Net.Mail;
 using System.Xml;
 using Obnevio.ComponentModel;
-using Obnevio.Workflow.Activities.Utils;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
 using Obnevio.Workflow.Conditions;
 using Obnevio.Workflow.Designers.Base;
-using Obnevio.Workflow.Modules.Lfso;
-using Obnevio.Workflow.Utils;
 
 namespace Obnevio.Workflow.Activities.Email
 {

@@ -5,11 +5,9 @@ using System.Workflow.ComponentModel.Serialization;
 using System.Xml;
 using Obnevio.ComponentModel;
 using Obnevio.Serialization;
-using Obnevio.Workflow.Activities.Utils;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.IO;
 using Obnevio.Workflow.Conditions;
-using Obnevio.Workflow.Utils;
 
 namespace Obnevio.Workflow.Activities.Email
 {

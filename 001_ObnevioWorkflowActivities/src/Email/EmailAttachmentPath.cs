@@ -3,8 +3,6 @@ using System.Xml;
 using Obnevio.ComponentModel;
 using Obnevio.Connection.Lfso;
 using Obnevio.Serialization;
-using Obnevio.Workflow.Modules.Lfso;
-using Obnevio.Workflow.Utils;
 
 namespace Obnevio.Workflow.Activities.Email
 {

@@ -1,6 +1,4 @@
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.ComponentModel.Design;
-using Obnevio.Workflow.Publishing;
 using System.ComponentModel;
 using System.Workflow.Activities;
 

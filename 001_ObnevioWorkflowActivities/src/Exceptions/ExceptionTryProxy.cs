@@ -1,5 +1,4 @@
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.ComponentModel.Design;
 using System.ComponentModel;
 using System.Workflow.Activities;
 

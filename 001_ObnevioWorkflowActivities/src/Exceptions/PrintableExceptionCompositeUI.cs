@@ -1,6 +1,5 @@
 using Obnevio.UI.Printing;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.ComponentModel.Design;
 using Obnevio.Workflow.UI;
 using Obnevio.Workflow.UI.Adornments;
 using System.Drawing;

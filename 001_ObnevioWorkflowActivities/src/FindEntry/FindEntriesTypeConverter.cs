@@ -1,6 +1,5 @@
 using System;
 using Obnevio.Workflow;
-using Obnevio.Workflow.Attributes;
 using Obnevio.ComponentModel;
 
 namespace Obnevio.Workflow.Activities.FindEntry

@@ -7,8 +7,6 @@ using System.Xml;
 using System.Xml.Serialization;
 using System.Globalization;
 using Obnevio.Serialization;
-using Obnevio.Repository.Api;
-using Obnevio.Repository.Api.Engine;
 using Obnevio.ComponentModel;
 using Obnevio.Connection;
 using Obnevio.Drawing;
@@ -16,7 +14,6 @@ using Obnevio.UI.EditPanel;
 using Obnevio.Workflow.Activities.ForEach.UI;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
-using Obnevio.Workflow.Design;
 using Obnevio.Workflow.UI;
 
 using SR = Obnevio.Workflow.Resources;

@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Xml;
 using Obnevio.ComponentModel;
-using Obnevio.Repository.Api;
 using Obnevio.Serialization;
 using Obnevio.Workflow;
 using Obnevio.Workflow.Activities.FindEntry;

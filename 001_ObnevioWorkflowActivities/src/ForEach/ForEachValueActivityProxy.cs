@@ -7,12 +7,10 @@ using System.Workflow.ComponentModel;
 using System.Globalization;
 
 using Obnevio.Serialization;
-using Obnevio.Repository.Api;
 using Obnevio.ComponentModel;
 using Obnevio.Drawing;
 
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.Design;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
 using Obnevio.Workflow.Activities.ForEach.UI;
 using Obnevio.Workflow.Activities.ForEach.Design;

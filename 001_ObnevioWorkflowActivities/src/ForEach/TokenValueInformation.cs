@@ -8,7 +8,6 @@ using Obnevio.Drawing;
 using Obnevio.Serialization;
 using Obnevio.UI.EditPanel;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.Design;
 
 using SR = Obnevio.Workflow.Resources;
 

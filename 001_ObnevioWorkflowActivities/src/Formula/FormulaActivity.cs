@@ -10,7 +10,6 @@ namespace Obnevio.Workflow.Activities.Formula
     using System.Workflow.Runtime;
     using System.Diagnostics.CodeAnalysis;
     using Obnevio.Workflow.ComponentModel;
-    using Obnevio.Repository.Api;
     using Obnevio.Workflow.Common;
     using Obnevio.Workflow.Activities.Formula.Parser;
     using Obnevio.Workflow.Activities.Formula.Holiday;

@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 using Obnevio.Serialization;
-using Obnevio.Workflow.ComponentModel.Serialization;
 using Obnevio.Workflow.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using Obnevio.ComponentModel;

@@ -1,7 +1,6 @@
 using System;
 using System.Workflow.ComponentModel;
 using System.ServiceModel;
-using Obnevio.Workflow.Activities.Runtime;
 
 namespace Obnevio.Workflow.Activities.InvokeWorkflow
 {

@@ -3,7 +3,6 @@ using Obnevio.UI.EditPanel;
 using Obnevio.ComponentModel;
 using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.Lfso;
 using Obnevio.Workflow.UI;
 using System;
 using System.ComponentModel;

@@ -3,7 +3,6 @@ using Obnevio.UI.EditPanel;
 using Obnevio.ComponentModel;
 using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.Lfso;
 using System;
 using System.ComponentModel;
 using System.Drawing;

@@ -2,7 +2,6 @@ namespace Obnevio.Workflow.Activities.CreateToken.UI
 {
     using Obnevio.Collections;
     using Obnevio.Project;
-    using Obnevio.Repository.Api;
     using Obnevio.UI.EditPanel;
     using static Obnevio.UI.RecordList;
     using Obnevio.Workflow;

@@ -1,7 +1,6 @@
 namespace Obnevio.Workflow.Activities.FindEntry.UI
 {
     using Obnevio.Workflow.Activities.FindEntry.Runtime;
-    using Obnevio.Workflow.Design;
     using Obnevio.Project;
     using Obnevio.Workflow.UI;
     using System.ComponentModel;

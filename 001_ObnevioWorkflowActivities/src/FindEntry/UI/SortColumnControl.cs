@@ -3,7 +3,6 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using Obnevio.Common;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Activities;
 using Obnevio.Collections;

@@ -4,12 +4,9 @@ using System.Drawing.Design;
 using System.Windows.Forms;
 using System.Workflow.ComponentModel;
 using System.Globalization;
-using Obnevio.Repository.Api;
-using Obnevio.Repository.Api.Engine;
 
 using SR = Obnevio.Workflow.Resources;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.Design;
 
 namespace Obnevio.Workflow.Activities.ForEach.Design
 {

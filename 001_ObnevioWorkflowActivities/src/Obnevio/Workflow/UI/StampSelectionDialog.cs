@@ -9,7 +9,6 @@ using Obnevio.Connection.Lfso;
 using Obnevio.Project;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Connection;
-using Obnevio.Repository;
 using Obnevio.UI;
 
 namespace Obnevio.Workflow.UI
