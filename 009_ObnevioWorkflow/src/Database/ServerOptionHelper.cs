@@ -158,6 +158,23 @@ namespace Obnevio.Workflow.Runtime
             return links;
         }
 
+        /// <summary>The registered subscribers, all of them or those of the id or the name given.</summary>
+        public List<ObnevioSubscriberData> GetSubscribers(int? id, string name)
+        {
+            List<ObnevioSubscriberData> subscribers = new List<ObnevioSubscriberData>();
+            using (DbConnection connection = this.CreateSqlConnection())
+            using (DbCommand command = Command(connection, "select subscriber_name from subscriber where (cast(@id as integer) is null or subscriber_id = cast(@id as integer)) "
+                + "and (cast(@name as text) is null or lower(subscriber_name) = lower(cast(@name as text))) order by 1", new object[] { "id", id, "name", name }))
+            using (DbDataReader reader = CommandExecutor.ExecuteReader(command, true))
+            {
+                while (reader.Read())
+                {
+                    subscribers.Add(new ObnevioSubscriberData { Name = CommandReader.GetReaderString(reader, 0) });
+                }
+            }
+            return subscribers;
+        }
+
         private object Scalar(string sql, params object[] parameters)
         {
             using (DbConnection connection = this.CreateSqlConnection())
