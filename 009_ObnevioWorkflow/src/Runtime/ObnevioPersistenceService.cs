@@ -521,7 +521,7 @@ namespace Obnevio.Workflow.Runtime
         /// Gets all the workflow instances for a given workflowId
         /// </summary>
         /// <param name="workflowId">Workflow to retrieve instances of.</param>
-        public static IEnumerable<Guid> GetAllInstances(int workflowId)
+        public static IList<Guid> GetAllInstances(int workflowId)
         {
             // non-auto-select w/ serialize
             try
@@ -529,7 +529,7 @@ namespace Obnevio.Workflow.Runtime
                 // Uses the helper with false as its constructor argument, unlike the other static
                 // calls here, which use the default constructor.
                 using (PersistenceDBHelper dbHelper = new PersistenceDBHelper(false))
-                    return dbHelper.YieldAllInstanceIds(workflowId);
+                    return new List<Guid>(dbHelper.YieldAllInstanceIds(workflowId));
             }
             catch (Exception ex)
             {

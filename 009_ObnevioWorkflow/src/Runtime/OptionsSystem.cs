@@ -15,6 +15,10 @@ namespace Obnevio.Workflow.Runtime
         object GetWorkflowOption(int workflowId, WorkflowServerOptionType optionType, bool returnDefault);
 
         bool GetGlobalLocalWorkflowOptionFlag(int workflowId, WorkflowServerOptionType optionType);
+
+        T GetServerOption<T>(WorkflowServerOptionType optionType);
+
+        T GetWorkflowOption<T>(int workflowId, WorkflowServerOptionType optionType);
     }
 
     /// <summary>
@@ -84,6 +88,17 @@ namespace Obnevio.Workflow.Runtime
             WorkflowServerOptionAttribute attribute = GetAttribute(optionType);
             using (ServerOptionHelper helper = new ServerOptionHelper())
                 helper.SetWorkflowOptionValue(workflowId, RowName(attribute, optionType), attribute != null ? attribute.ConvertToString(value) : System.Convert.ToString(value));
+        }
+
+        public T GetServerOption<T>(WorkflowServerOptionType optionType)
+        {
+            return (T)this.GetServerOption(optionType);
+        }
+
+        /// <summary>The workflow's own value of the option, else its default.</summary>
+        public T GetWorkflowOption<T>(int workflowId, WorkflowServerOptionType optionType)
+        {
+            return (T)this.GetWorkflowOption(workflowId, optionType, true);
         }
 
         /// <summary>True when the flag is set for the server or for the workflow.</summary>
