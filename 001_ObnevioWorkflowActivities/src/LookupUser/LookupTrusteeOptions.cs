@@ -1,5 +1,6 @@
 namespace Obnevio.Workflow.Activities.LookupUser {
     using System.Xml;
+    using Obnevio.ComponentModel;
     using Obnevio.Serialization;
     using IServiceProvider = System.IServiceProvider;
     using System;

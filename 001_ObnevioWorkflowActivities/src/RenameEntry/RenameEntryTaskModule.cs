@@ -5,7 +5,6 @@ namespace Obnevio.Workflow.Activities.RenameEntry
     using Obnevio.Serialization;
     using Obnevio.Workflow;
     using Obnevio.Workflow.ComponentModel;
-    using Services;
     using System;
     using System.Collections.Generic;
     using System.Linq;

@@ -186,7 +186,7 @@ namespace Obnevio.Workflow.Activities.Signatures
                 bool setSignatureIds = TargetProperties.TargetSignatureIds == null || TargetProperties.TargetSignatureIds.Length == 0 || string.IsNullOrEmpty(TargetProperties.TargetSignatureIds[0]);
                 // With no IDs and no signing level, nothing says which signatures to delete, so an
                 // error is added.
-                if (setSignatureIds && TargetProperties.SigningLevel == DocumentSigningLevel.None)
+                if (setSignatureIds && TargetProperties.SigningLevel == DocumentSigningLevel.DocumentOnly)
                 {
                     collection.AddError(Obnevio.Workflow.ActivityWarnings.SignaturesToDeleteNotSet, 1);
                 };

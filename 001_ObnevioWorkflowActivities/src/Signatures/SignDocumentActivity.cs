@@ -2,7 +2,6 @@ using System;
 using Obnevio.Serialization;
 using Obnevio.Workflow.ComponentModel;
 using System.Workflow.ComponentModel;
-using Activities_8._3.Src.Activities.Miscellaneous;
 
 namespace Obnevio.Workflow.Activities.Signatures
 {

@@ -18,27 +18,6 @@ namespace Obnevio.Workflow.Activities.Signatures
     }
 
     /// <summary>
-    /// Any is zero, so it reads as no level bit set rather than as a level of its own.
-    /// </summary>
-    [Flags]
-    public enum DocumentSigningLevel
-    {
-        /// <summary>
-        /// Any level of signature
-        /// </summary>
-        Any,
-        /// <summary>
-        /// A level 1 signature
-        /// </summary>
-        Sign = 1,
-        /// <summary>
-        /// A level 2 signature
-        /// </summary>
-        SignAndSeal = 2,
-
-    }
-
-    /// <summary>
     /// Each flag is its own bit so settings can be combined; All must be widened when a new flag is
     /// added.
     /// </summary>

@@ -14,7 +14,7 @@ namespace Obnevio.Workflow.Activities.Signatures.Runtime
     /// </summary>
     [Serializable]
     [PrimitiveSerializable]
-    public class DeleteSignaturesTaskOptions : IObnevioTaskOptions, ITaskOptionsSerialize
+    public class DeleteSignaturesTaskOptions : IObnevioTaskOptions, ITaskOptionsSerialize, ICloneable
     {
         private DeleteSignatureOptions proxyOptions = new DeleteSignatureOptions();
         private ObnevioTaskProfile taskProfile = new ObnevioTaskProfile();

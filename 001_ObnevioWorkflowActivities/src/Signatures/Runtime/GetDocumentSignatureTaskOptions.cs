@@ -12,7 +12,7 @@ namespace Obnevio.Workflow.Activities.Signatures.Runtime
     /// </summary>
     [Serializable]
     [PrimitiveSerializable]
-    public class GetDocumentSignatureTaskOptions : IObnevioTaskOptions, ITaskOptionsSerialize
+    public class GetDocumentSignatureTaskOptions : IObnevioTaskOptions, ITaskOptionsSerialize, ICloneable
     {
 
         #region data members

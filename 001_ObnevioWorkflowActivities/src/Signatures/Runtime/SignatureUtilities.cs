@@ -81,7 +81,7 @@ namespace Obnevio.Workflow.Activities.Signatures.Runtime
 
             // With no signing level and no explicit ids nothing is collected, so the caller gets
             // an empty list.
-            if (signingLevel == Obnevio.Workflow.Activities.Signatures.DocumentSigningLevel.None && targetSignatureIds.Count == 0)
+            if (signingLevel == Obnevio.Workflow.Activities.Signatures.DocumentSigningLevel.DocumentOnly && targetSignatureIds.Count == 0)
             {
                 // No selections, default to nothing
             }
@@ -169,7 +169,7 @@ namespace Obnevio.Workflow.Activities.Signatures.Runtime
                 }
             }
 
-            if (signingLevel == Obnevio.Workflow.Activities.Signatures.DocumentSigningLevel.None && targetSignatureIds.Count == 0)
+            if (signingLevel == Obnevio.Workflow.Activities.Signatures.DocumentSigningLevel.DocumentOnly && targetSignatureIds.Count == 0)
             {
                 // No selections, default to nothing
             }
