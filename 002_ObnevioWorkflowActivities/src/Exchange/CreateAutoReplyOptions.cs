@@ -8,6 +8,7 @@ using System.Xml;
 using System.Xml.Serialization;
 using Obnevio;
 using Obnevio.Serialization;
+using Obnevio.ComponentModel;
 using Microsoft.Exchange.WebServices.Data;
 
 namespace Obnevio.Workflow.Activities.Exchange
