@@ -226,6 +226,10 @@ namespace Obnevio.Connection.Lfso
         UpdateDocAnnotations = 56,
         UpdateDocumentPages = 57,
         UploadSegment = 58,
-        VolumeFullyBackedUp = 59
+        VolumeFullyBackedUp = 59,
+        ExportContent = 60,
+        SoftCheckin = 61,
+        UserConnected = 62,
+        UserDisconnected = 63
     }
 }

@@ -59,6 +59,12 @@ namespace Obnevio.Connection.Lfso
         EntryDeleted = 0x00000200,
         FolderMovedFromRecycle = 0x00000400,
         FolderMovedToRecycle = 0x00000800,
-        UndoCheckout = 0x00001000
+        UndoCheckout = 0x00001000,
+        AllActivity = All,
+        AllLocks = 0x01000000,
+        AllPublicationActivity = 0x02000000,
+        UserConnect = 0x04000000,
+        AutomationEvents = 0x08000000,
+        ProcessLifecycleEvents = 0x10000000
     }
 }

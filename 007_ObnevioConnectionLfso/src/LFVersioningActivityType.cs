@@ -21,6 +21,7 @@ namespace Obnevio.Connection.Lfso
         /// of the entry is downloaded for editing, the name of the user that performed the activity is recorded, and the current state of the entry will be preserved in
         /// the next next checked-in revision.  
         /// </summary>
-        CheckOut = 2
+        CheckOut = 2,
+        LabelVersion = 3
     }
 }

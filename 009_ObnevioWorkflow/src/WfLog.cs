@@ -32,6 +32,11 @@ namespace Obnevio.Workflow
             Write("Log", message, ConsoleMode);
         }
 
+        public static void Log(string message, bool isError)
+        {
+            Write(isError ? "Error" : "Log", message, ConsoleMode || isError);
+        }
+
         public static void Trace(string format, params object[] args)
         {
             Write("Trace", Format(format, args), ConsoleMode && ConsoleTrace);

@@ -79,7 +79,8 @@ namespace Obnevio.Workflow.Subscriber
 
                     bool runinConsoleMode = Obnevio.Workflow.Subscriber.Settings.Default.TestMode ? true : consoleMode;
 
-                    if (runinConsoleMode && !Environment.UserInteractive)
+                    // Mono answers UserInteractive false in every session; on Unix a service runs under mono-service instead.
+                    if (runinConsoleMode && !Environment.UserInteractive && Environment.OSVersion.Platform != PlatformID.Unix)
                     {
                         runinConsoleMode = false;
                         WfLog.Log("Console mode has been overriden due to the uesr session not being interactive.");

@@ -194,7 +194,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Evaluators
                 {
                     // A delete event skips EnsureEntryLoaded, because the entry no longer exists
                     // to load.
-                    if (entryEvent.Activity.Type == Obnevio.Connection.Lfso.LFActivityType.EntryDelete)
+                    if (entryEvent.Activity.Type == Obnevio.Connection.Lfso.LFActivityType.DeleteEntry)
                     {
                         // Nothing else to do for delete events
                     }

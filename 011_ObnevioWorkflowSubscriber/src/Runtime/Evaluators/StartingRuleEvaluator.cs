@@ -184,7 +184,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Evaluators
 
                 if ((trigger & CreationTriggers.AddEntry) == CreationTriggers.AddEntry)
                 {
-                    activityType = LFActivityType.AddEntry;
+                    activityType = LFActivityType.CreateEntry;
                 }
                 // A renamed move is traced as Unlock, which keeps the trace in line with the
                 // ProcessCompleted trigger that EvaluateRules gives a rename.
@@ -193,12 +193,12 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Evaluators
                     LFMoveEntryActivity moveEntryActivity = (LFMoveEntryActivity)activity;
 
                     if (moveEntryActivity.EntryWasRenamed)
-                        activityType = LFActivityType.Unlock;
+                        activityType = LFActivityType.ReleaseEntry;
                 }
                 else if (activityType == LFActivityType.MoveEntry
                     && trigger == CreationTriggers.ProcessCompleted)
                 {
-                    activityType = LFActivityType.Unlock;
+                    activityType = LFActivityType.ReleaseEntry;
                 }
 
                 EntryEventInformation entryEventInformation = new EntryEventInformation(entryEvent.EntryId, entryEvent.EntryName, entryEvent.Connection.Repository.DatabaseName, entryEvent.Connection.ServerName, entryEvent.SequenceNumber, activityType.ToString(), entryEvent.UserName);
@@ -259,11 +259,11 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Evaluators
             {
                 switch (entryEvent.Activity.Type)
                 {
-                    case LFActivityType.Unlock:
+                    case LFActivityType.ReleaseEntry:
                         LFReleaseEntryActivity releaseEntryActivity = (LFReleaseEntryActivity)entryEvent.Activity;
                         // A release that includes an AddEntry is treated as a new entry. Any other
                         // release is treated as ProcessCompleted.
-                        if (releaseEntryActivity.HasActivity(LFActivityType.AddEntry))
+                        if (releaseEntryActivity.HasActivity(LFActivityType.CreateEntry))
                         {
                             trigger = CreationTriggers.AddEntry;
                         }
@@ -301,7 +301,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Evaluators
                     case LFActivityType.SoftCheckin:
                         trigger = CreationTriggers.SoftCheckinEntry;
                         break;
-                    case LFActivityType.AddEntry:
+                    case LFActivityType.CreateEntry:
                         trigger = CreationTriggers.AddEntry;
                         break;
                     default:

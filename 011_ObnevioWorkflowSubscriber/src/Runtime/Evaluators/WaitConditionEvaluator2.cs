@@ -93,7 +93,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Evaluators
                     LFReleaseEntryActivity releaseActivity = (LFReleaseEntryActivity)activity;
                     // A release that includes a check-in counts as DocumentCheckedIn, which on its
                     // own does not lead to evaluation unless AllTriggersAreChange is set.
-                    if (releaseActivity.HasActivity(LFActivityType.CheckInVersion))
+                    if (releaseActivity.HasActivity(LFActivityType.Versioning))
                     {
                         triggers = CreationTriggers.DocumentCheckedIn;
                     }
@@ -124,11 +124,11 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Evaluators
                 {
                     triggers = CreationTriggers.DocumentDeleted;
                 }
-                else if (activity.Type == LFActivityType.AddAnnotation || activity.Type == LFActivityType.EditAnnotation)
+                else if (activity.Type == LFActivityType.CreateAnnotation || activity.Type == LFActivityType.ModifyAnnotation)
                 {
                     triggers = CreationTriggers.DocumentAnnotationModified;
                 }
-                else if (activity.Type == LFActivityType.AddTag)
+                else if (activity.Type == LFActivityType.AssignTag)
                 {
                     triggers = CreationTriggers.DocumentTagApplied;
                 }

@@ -674,7 +674,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Threads
             {
                 switch (activity.Type)
                 {
-                    case LFActivityType.AnnotationCreated:
+                    case LFActivityType.CreateAnnotation:
                         {
                             tracker.RecordEvent(CreationTriggers.AnnotationCreated);
                             var annotationEvent = (ILFEntryActivity)activity;
@@ -687,11 +687,11 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Threads
                             }
                             break;
                         }
-                    case LFActivityType.FieldValueChange:
+                    case LFActivityType.SetTemplateFieldValue:
                         {
                             return;
                         }
-                    case LFActivityType.VersionEntry:
+                    case LFActivityType.Versioning:
                         {
                             var versionEvent = (LFVersioningActivity)activity;
 

@@ -82,7 +82,7 @@ namespace Obnevio.Workflow.Objects
         /// Asks the server, through its creation queue, to start the rule's workflow on the entry
         /// for the initiator.
         /// </summary>
-        public void TriggerStartingRule(StartingEntry startingEntry, Initiator initiator, WorkflowCreationOptions options)
+        public void TriggerStartingRule(StartingEntry startingEntry, Obnevio.Workflow.ComponentModel.Initiator initiator, WorkflowCreationOptions options)
         {
             var parameters = new Dictionary<string, object>();
             if (options != null)
@@ -98,7 +98,8 @@ namespace Obnevio.Workflow.Objects
             }
             if (initiator != null)
             {
-                initiator.AddTo(parameters);
+                parameters["LfUser"] = initiator.Name;
+                parameters["LfUserSID"] = initiator.SID;
             }
             var details = new WorkflowCreationDetails(WorkflowId, Name, parameters)
             {

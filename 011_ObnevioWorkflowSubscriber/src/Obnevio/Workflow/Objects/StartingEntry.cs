@@ -40,29 +40,6 @@ namespace Obnevio.Workflow.Objects
     }
 
     /// <summary>
-    /// The user a new workflow instance starts for.
-    /// </summary>
-    [Serializable]
-    public class Initiator
-    {
-        public Initiator(string name, string sid)
-        {
-            Name = name;
-            SID = sid;
-        }
-
-        public string Name { get; private set; }
-
-        public string SID { get; private set; }
-
-        internal void AddTo(IDictionary<string, object> parameters)
-        {
-            parameters["LfUser"] = Name;
-            parameters["LfUserSID"] = SID;
-        }
-    }
-
-    /// <summary>
     /// How a new workflow instance is started: the parameters it gets beside its starting entry
     /// and initiator.
     /// </summary>
