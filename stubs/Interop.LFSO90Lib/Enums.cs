@@ -196,12 +196,12 @@ namespace LFSO90Lib
         Activity_Type_Versioning = 29,
         LFSO_ACTIVITY_TYPE_VERSIONING = 29,
         ACT_VERSIONING = 29,
-        ACT_COPY = 30,
-        ACT_CREATE = 31,
-        ACT_DELETE = 32,
-        ACT_MOVE = 33,
-        ACT_RELEASE = 34,
-        ACT_RESTORE = 35
+        ACT_COPY = 3,
+        ACT_CREATE = 1,
+        ACT_DELETE = 2,
+        ACT_MOVE = 4,
+        ACT_RELEASE = 23,
+        ACT_RESTORE = 24
     }
 
     public enum Annotation_Type
