@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.Data.SqlTypes;
+using System.Security.Principal;
 
 namespace Obnevio.Workflow.Database
 {
@@ -42,7 +43,7 @@ namespace Obnevio.Workflow.Database
 
         /// <summary>
         /// Adds an input parameter. Null becomes DBNull, SQL types their CLR value, enums their
-        /// number, and unsigned numbers the next larger signed type.
+        /// number, unsigned numbers the next larger signed type, and SIDs their binary form.
         /// </summary>
         public static DbParameter AddParameterValue(DbCommand command, string name, object value, OracleProxyType proxyType)
         {
@@ -126,6 +127,13 @@ namespace Obnevio.Workflow.Database
                 return Convert.ToInt16(value);
             if (value is char)
                 return value.ToString();
+            SecurityIdentifier sid = value as SecurityIdentifier;
+            if (sid != null)
+            {
+                byte[] binary = new byte[sid.BinaryLength];
+                sid.GetBinaryForm(binary, 0);
+                return binary;
+            }
             return value;
         }
 

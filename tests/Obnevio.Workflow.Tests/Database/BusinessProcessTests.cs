@@ -1,0 +1,54 @@
+using System;
+using System.Linq;
+using Obnevio.Workflow.Database;
+using Obnevio.Workflow.Runtime.Caching;
+using Xunit;
+
+namespace Obnevio.Workflow.Tests.Database
+{
+    // A business process step is opened with its participant in one transaction, closed in another, and read back.
+    public class BusinessProcessTests
+    {
+        [Fact]
+        public void StepIsOpenedAndClosedWithItsParticipant()
+        {
+            TypeKernel.DefaultKernel.RegisterSingleton<IServerCache, PrimaryServerCache>();
+            RuntimeTypeKernelInitializer.InitializeKernel(TypeKernel.DefaultKernel);
+            var helper = new BusinessProcessDBHelper();
+            long instanceId = DateTime.UtcNow.Ticks;
+            using (BusinessProcessTransaction tx = helper.StartTransactionForStepUpdate(0))
+            {
+                helper.InsertBusinessProcessInstance(tx, instanceId, "Order 17", "Open", 7, 0, null, TimeSpan.Zero);
+                tx.Commit();
+            }
+            int roleId = helper.InsertBusinessProcessRole(7, "Approver", 0);
+            int trusteeId = helper.InsertBusinessProcessTrustee("S-1-5-21-1-2-3-" + (instanceId % 100000), "alice", "Alice", "alice@example.com", false);
+
+            long stepId;
+            using (BusinessProcessTransaction tx = helper.StartTransactionForStepCreation(instanceId, "Approve", "approve-report", null, "Check the order", null, 0))
+            {
+                stepId = tx.StepId;
+                helper.InsertBusinessProcessParticipant(tx, roleId, trusteeId, null, 0);
+                tx.Commit();
+            }
+            using (BusinessProcessTransaction tx = helper.StartTransactionForStepUpdate(stepId))
+            {
+                helper.CloseBusinessProcessStep(tx, tx.TimeStampUTC, TimeSpan.FromMinutes(3), 1, "Approved", null);
+                helper.CloseBusinessProcessStepParticipants(tx);
+                tx.Commit();
+            }
+
+            Assert.Equal("Order 17", helper.GetInstance(instanceId, true).InstanceName);
+            var step = helper.GetInstanceSteps(instanceId, true).Single();
+            Assert.Equal(stepId, step.Id);
+            Assert.Equal("Check the order", step.Instructions);
+            Assert.Equal(180000L, step.Duration);
+            Assert.Equal("Approved", step.Resolution);
+            Assert.NotNull(step.EndDate);
+            var participant = helper.GetInstanceParticipants(instanceId, true).Single();
+            Assert.NotNull(participant.EndTime);
+            Assert.Equal("alice", participant.TrusteeData.AccountName);
+            Assert.Equal("Approver", participant.RoleData.RoleName);
+        }
+    }
+}
