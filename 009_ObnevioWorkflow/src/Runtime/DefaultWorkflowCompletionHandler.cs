@@ -558,9 +558,9 @@ namespace Obnevio.Workflow.Runtime
 
                     transaction.Accessor.UpdateBusinessProcess(transaction,
                         endDate: Context.TimeStamp,
-                        lastMilestone: statusValue,
-                        entityName: instance.InstanceName,
-                        assignedTasks: 0,
+                        status: statusValue,
+                        name: instance.InstanceName,
+                        flags: 0,
                         dueDate: instance.DueDate,
                         averageDuration: newAverage);
                     transaction.Accessor.InsertBusinessProcessEvent(transaction, "STATUS", instance.Status, statusValue, null);

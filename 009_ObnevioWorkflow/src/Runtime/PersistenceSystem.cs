@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data.SqlTypes;
 using System.Linq;
 using System.Threading;
+using Obnevio.Workflow.BusinessProcess;
 using Obnevio.Workflow.Database;
 using Obnevio.Workflow.Runtime.Systems;
 using Obnevio.Workflow.Runtime.Systems.Diagnostics;
@@ -420,8 +421,8 @@ namespace Obnevio.Workflow.Runtime
                 {
                     data = db.RetrievePendingCompletionData(DateTime.UtcNow);
                     OptionsSystem options = ServerApplication.GetOptions();
-                    int timeBetweenRetriesInSeconds = (int)options.GetServerOption((Obnevio.Workflow.ComponentModel.WorkflowServerOptionType)ServerOptionType.CompletionHandlerRetryInterval);
-                    TimeSpan maxTimeInCompletionHandler = TimeSpan.FromMinutes((int)options.GetServerOption((Obnevio.Workflow.ComponentModel.WorkflowServerOptionType)ServerOptionType.CompletionHandlerMaxLifetime));
+                    int timeBetweenRetriesInSeconds = (int)options.GetServerOption(Obnevio.Workflow.ComponentModel.WorkflowServerOptionType.WorkflowCompletionRetryTimeInSeconds);
+                    TimeSpan maxTimeInCompletionHandler = TimeSpan.FromMinutes((int)options.GetServerOption(Obnevio.Workflow.ComponentModel.WorkflowServerOptionType.WorkflowCompletionMaxRetryWindowInMinutes));
                     if(data != null)
                     {
                         foreach(InstanceCompletionData processData in data)
@@ -444,7 +445,7 @@ namespace Obnevio.Workflow.Runtime
                                     WorkflowCompletionHandlerContext handlerContext = WorkflowCompletionHandlerContext.CreateContextForRetry(contextState);
 
                                     //DefaultCompletionHandler method 
-                                    WorkflowCompletionHandler currentHandlerContext = DefaultWorkflowCompletionHandler.Create(handlerContext, null);
+                                    DefaultWorkflowCompletionHandler currentHandlerContext = DefaultWorkflowCompletionHandler.Create(handlerContext, null);
                                     currentHandlerContext.Execute();
                                     completionFailed = handlerContext.CompletionFailed;
                                     reason = handlerContext.FailReason;
@@ -452,7 +453,7 @@ namespace Obnevio.Workflow.Runtime
                                     if(completionFailed)
                                     {
                                         handlerData = handlerContext.SaveToBinary();
-                                        completedSteps = handlerContext.CompletedSteps;
+                                        completedSteps = (long)handlerContext.CompletedSteps;
                                     }
                                 }
                             }

@@ -10,7 +10,7 @@ namespace Obnevio.Workflow.Runtime.Caching
     /// </summary>
     public interface IEntityStepStatsCacheHandler : ICacheHandler
     {
-        TimeSpan GetStepAverage(string reportingId, BusinessProcessTransaction transaction);
+        TimeSpan GetStepAverage(string reportingId, BusinessProcessTransaction transaction = null);
 
         TimeSpan? GetStepAverageNullable(string reportingId, BusinessProcessTransaction transaction);
 
