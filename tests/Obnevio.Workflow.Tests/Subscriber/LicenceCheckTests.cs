@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.ServiceModel;
 using Obnevio.Connection;
 using Obnevio.Workflow.ComponentModel.DataContracts;
@@ -43,31 +44,48 @@ namespace Obnevio.Workflow.Tests.Subscriber
             }
         }
 
+        // Runs server and subscriber side in a domain of their own: Mono's net.tcp channels leave a
+        // completed TransactionScope on the threads they used, which must not be those of the other tests.
+        public class IsolatedRun : MarshalByRefObject
+        {
+            public string[] MonitoredRepositories()
+            {
+                var registration = new WorkflowServerRegistration("localhost:18732");
+                var host = new ServiceHost(new WorkflowServer());
+                var binding = new NetTcpBinding(SecurityMode.None) { MaxReceivedMessageSize = int.MaxValue };
+                host.AddServiceEndpoint(typeof(IManageWorkflow), binding, registration.ManagementAddress);
+                host.AddServiceEndpoint(typeof(IWorkflowServerApi), binding, registration.ManagementAddress + "/Api");
+                host.Open();
+                try
+                {
+                    var command = new RetrieveMonitoredRepositoriesCommand();
+                    using (var connection = new WorkflowConnection(WorkflowApplication.Default, registration, ConnectionOptions.SubscriberApplicationName))
+                    {
+                        connection.Connect();
+                        command.Run(connection, null);
+                    }
+                    return command.Profiles.Select(p => p.Key + "=" + p.Value.Repository).Concat(command.Options.Keys).ToArray();
+                }
+                finally
+                {
+                    host.Close();
+                }
+            }
+        }
+
         [Fact]
         public void UnlicensedRepositoryIsNotMonitored()
         {
-            var host = new ServiceHost(new WorkflowServer());
-            var binding = new NetTcpBinding(SecurityMode.None) { MaxReceivedMessageSize = int.MaxValue };
-            var registration = new WorkflowServerRegistration("localhost:18732");
-            host.AddServiceEndpoint(typeof(IManageWorkflow), binding, registration.ManagementAddress);
-            host.AddServiceEndpoint(typeof(IWorkflowServerApi), binding, registration.ManagementAddress + "/Api");
-            host.Open();
+            AppDomain domain = AppDomain.CreateDomain("Subscriber", null, AppDomain.CurrentDomain.SetupInformation);
             try
             {
-                using (var connection = new WorkflowConnection(WorkflowApplication.Default, registration, ConnectionOptions.SubscriberApplicationName))
-                {
-                    connection.Connect();
-                    var command = new RetrieveMonitoredRepositoriesCommand();
-                    command.Run(connection, null);
-
-                    Assert.Equal(new[] { "guid-2" }, command.Profiles.Keys);
-                    Assert.Equal("Repo2", command.Profiles["guid-2"].Repository);
-                    Assert.False(command.Options.ContainsKey("guid-1"));
-                }
+                var run = (IsolatedRun)domain.CreateInstanceAndUnwrap(typeof(IsolatedRun).Assembly.FullName, typeof(IsolatedRun).FullName);
+                // The profile and options of the licensed repository only.
+                Assert.Equal(new[] { "guid-2=Repo2", "guid-2" }, run.MonitoredRepositories());
             }
             finally
             {
-                host.Close();
+                AppDomain.Unload(domain);
             }
         }
     }
