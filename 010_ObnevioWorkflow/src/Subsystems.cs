@@ -86,5 +86,7 @@ namespace Obnevio.Workflow
         WorkflowInstance CreateWorkflow(WorkflowCreationDetails creationDetails);
 
         void NotifyWorkflowInstanceFinished(int workflowId, Guid instanceId);
+
+        void StartWorkflowRuntime(int workflowRuntimeId);
     }
 }

@@ -14,6 +14,7 @@ namespace Obnevio.Workflow.Activities.Web
     {
         public static readonly DependencyProperty InputCookiesProperty = DependencyProperty.RegisterAttached("InputCookies", typeof(CookieJar), typeof(CookieJar));
         public static readonly DependencyProperty OutputCookiesProperty = DependencyProperty.RegisterAttached("OutputCookies", typeof(CookieJar), typeof(CookieJar));
+        public static readonly DependencyProperty WorkflowCookiesProperty = DependencyProperty.RegisterAttached("WorkflowCookies", typeof(CookieJar), typeof(CookieJar));
 
         private List<CookiePlate> plates = new List<CookiePlate>();
 
@@ -40,10 +41,15 @@ namespace Obnevio.Workflow.Activities.Web
         /// <summary>Tracks each cookie of the jar as "name=value" under its plate's URL.</summary>
         public void TrackCookies(ActivityExecutionContext executionContext)
         {
+            TrackCookies(executionContext.TrackData);
+        }
+
+        public void TrackCookies(Action<string, object> track)
+        {
             foreach (CookiePlate plate in plates)
             {
                 foreach (Cookie cookie in plate.Cookies)
-                    executionContext.TrackData(plate.URL, cookie.Name + "=" + cookie.Value);
+                    track(plate.URL, cookie.Name + "=" + cookie.Value);
             }
         }
 

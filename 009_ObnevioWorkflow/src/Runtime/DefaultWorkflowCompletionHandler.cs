@@ -4,6 +4,7 @@ using Obnevio.Collections;
 using Obnevio.Connection;
 using Obnevio.Connection.Lfso;
 using Obnevio.Workflow.Activities;
+using Obnevio.Workflow.Activities.Web;
 using Obnevio.Workflow.BusinessProcess;
 using Obnevio.Workflow.BusinessProcess.Instructions;
 using Obnevio.Workflow.BusinessProcess.Messages;
@@ -681,7 +682,7 @@ namespace Obnevio.Workflow.Runtime
                     WorkflowBusinessProcessOptions options = Context.GetWorkflowProperty<WorkflowBusinessProcessOptions>(WorkflowBusinessProcessOptions.WorkflowBusinessProcessOptionsProperty);
                     if (options != null)
                     {
-                        removeFolders = options.Flags.HasFlag(WorkflowBusinessProcessFlags.DeleteFolderOnEnd_Legacy);
+                        removeFolders = options.Flags.HasFlag(WorkflowBusinessProcessFlags.DeleteFolderOnEnd);
                         if (Context.Status == WorkflowStatus.Completed)
                         {
                             processStatus = options.Flags.HasFlag(WorkflowBusinessProcessFlags.UpdateStatusOnCompleted);

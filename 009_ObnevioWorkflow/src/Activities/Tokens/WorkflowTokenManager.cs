@@ -52,6 +52,12 @@ namespace Obnevio.Workflow.Activities
             return new WorkflowTokenManager { contextActivity = activity };
         }
 
+        /// <summary>Binds the manager to the tokens of the workflow of the root activity.</summary>
+        public void SetRootActivity(Activity rootActivity)
+        {
+            this.contextActivity = rootActivity;
+        }
+
         public void SetTokenValue(string tokenName, object value)
         {
             this.GetMap(this.contextActivity).TokenValues[tokenName] = value;
@@ -172,8 +178,13 @@ namespace Obnevio.Workflow.Activities
         /// <summary>Tracks the value of each token of the workflow under the token's name.</summary>
         public void TrackTokenManager(ActivityExecutionContext context)
         {
-            foreach (KeyValuePair<string, object> token in new List<KeyValuePair<string, object>>(this.GetMap(context.Activity).TokenValues))
-                context.TrackData(token.Key, FormatValue(token.Value, null));
+            this.TrackTokenManager(context.Activity, context.TrackData);
+        }
+
+        public void TrackTokenManager(Activity activity, Action<string, object> track)
+        {
+            foreach (KeyValuePair<string, object> token in new List<KeyValuePair<string, object>>(this.GetMap(activity).TokenValues))
+                track(token.Key, FormatValue(token.Value, null));
         }
 
         /// <summary>
