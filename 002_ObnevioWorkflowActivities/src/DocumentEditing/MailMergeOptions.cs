@@ -1,4 +1,5 @@
 using Obnevio.ComponentModel;
+using Obnevio.Workflow.BusinessProcess;
 using Obnevio.Serialization;
 using Obnevio.Workflow.ComponentModel;
 using System;

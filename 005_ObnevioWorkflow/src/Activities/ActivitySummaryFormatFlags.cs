@@ -32,5 +32,15 @@ namespace Obnevio.Workflow.Activities
         /// Indent attribute values.
         /// </summary>
         Indent = 8,
+
+        /// <summary>
+        /// Show the value in italics.
+        /// </summary>
+        Italize = 16,
+
+        /// <summary>
+        /// Separate the value from the one before it with a comma.
+        /// </summary>
+        AddCommaIfRequired = 32,
     }
 }

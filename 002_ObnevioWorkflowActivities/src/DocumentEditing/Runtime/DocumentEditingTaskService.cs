@@ -1,6 +1,5 @@
 using Obnevio.Workflow.Runtime.Systems.Tasks;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.Logger;
 using Obnevio.Workflow.Runtime.Systems.Delegator;
 
 namespace Obnevio.Workflow.Activities.DocumentEditing.Runtime

@@ -196,7 +196,7 @@ namespace Obnevio.Workflow.Activities.DocumentEditing.Runtime
       {
         actualFilename = "Document";
       }
-      actualFilename = Files.CleanFileName(actualFilename);
+      actualFilename = CommonWorkflowSR.Files.CleanFileName(actualFilename);
 
       var htmlFilename = actualFilename + ".html";
       var htmlFilePath = Path.Combine(options.FileDirectory, htmlFilename);
@@ -270,7 +270,7 @@ namespace Obnevio.Workflow.Activities.DocumentEditing.Runtime
       }
       filename += extension;
       // Cleaning runs after the extension is appended, so the extension is cleaned as well.
-      filename = Files.CleanFileName(filename);
+      filename = CommonWorkflowSR.Files.CleanFileName(filename);
       if (!overwriteInputDocument && options.SaveOptions.Format == SaveDocumentFormat.PDF) {
         filename = Path.ChangeExtension(filename, ".pdf");
         saveOptions = SaveOptions.CreateSaveOptions(SaveFormat.Pdf);
@@ -526,7 +526,7 @@ namespace Obnevio.Workflow.Activities.DocumentEditing.Runtime
             // case-insensitively.
             builder.MoveToField(args.Field, true);
             Dictionary<string, string> options = MapUtils.SplitToOptionsMap(item.FieldOptions.OptionValue, StringComparer.OrdinalIgnoreCase, ';', '=');
-            using (Image image = BarcodeUtil.CreateBarcode(item.FieldOptions.BarcodeType, Convert.ToString(args.FieldValue), module.warnings, options))
+            using (Image image = BarcodeUtil.CreateBarcode(item.FieldOptions.BarcodeType, System.Convert.ToString(args.FieldValue), module.warnings, options))
             {
               builder.InsertImage(image);
               args.Text = string.Empty;
@@ -553,7 +553,7 @@ namespace Obnevio.Workflow.Activities.DocumentEditing.Runtime
 
               try
               {
-                args.ImageStream = new MemoryStream(Convert.FromBase64String(imageContent));
+                args.ImageStream = new MemoryStream(System.Convert.FromBase64String(imageContent));
               }
               catch (Exception e)
               {
@@ -574,7 +574,7 @@ namespace Obnevio.Workflow.Activities.DocumentEditing.Runtime
         {
           return (bool)actualValue;
         }
-        string value = Convert.ToString(actualValue);
+        string value = System.Convert.ToString(actualValue);
         bool valueAsBoolean;
         if (bool.TryParse(value, out valueAsBoolean))
         {
