@@ -141,14 +141,14 @@ namespace Obnevio.Workflow.Activities.MigrateEntry
         // types are ignored.
         switch( linkType )
         {
-          case LFEntryType.LF_ELECTRONIC_DOCUMENT:
+          case LFEntryType.Document:
             MigrateDocument( (ILFDocument)entryRef, volume );
             break;
-          case LFEntryType.LF_SHORTCUT:
+          case LFEntryType.Shortcut:
             MigrateShortcut( (ILFShortcut)entryRef, volume );
             break;
-          case LFEntryType.LF_FOLDER:
-          case LFEntryType.LF_GROUP:
+          case LFEntryType.Folder:
+          case LFEntryType.Series:
             MigrateFolder( (ILFFolder)entryRef, volume );
             break;
         }

@@ -5,7 +5,6 @@ namespace Obnevio.Workflow.Activities.Versioning
     using System.Collections.ObjectModel;
     using System.ComponentModel;
     using System.Xml;
-    using Obnevio.Common;
     using Obnevio.ComponentModel;
     using Obnevio.Workflow.Activities.Proxies;
     using Obnevio.Workflow.Activities.Versioning.UI;

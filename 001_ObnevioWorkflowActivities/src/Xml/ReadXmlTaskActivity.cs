@@ -183,7 +183,7 @@ namespace Obnevio.Workflow.Activities.Xml
                 // Track taskResult warnings
                 foreach (object warnings in taskResult.Warnings)
                 {
-                    TrackWarning(warnings);
+                    if (warnings is Exception) TrackWarning((Exception)warnings); else TrackWarning(Convert.ToString(warnings));
                 }
             }
         }

@@ -27,5 +27,13 @@ namespace Obnevio.Workflow.Activities.Xml
         public XmlNamespaceCollection(IEnumerable<XmlNamespace> range)
             : base(range)
         { }
+
+        /// <summary>
+        /// Creates a copy of the collection that holds copies of its namespaces.
+        /// </summary>
+        public XmlNamespaceCollection Clone()
+        {
+            return new XmlNamespaceCollection(ConvertAll(item => item.Clone()));
+        }
     }
 }

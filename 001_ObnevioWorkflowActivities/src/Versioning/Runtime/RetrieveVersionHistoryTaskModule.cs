@@ -23,7 +23,7 @@ namespace Obnevio.Workflow.Activities.Versioning.Runtime
             {
                 // A folder gives a warning and no result at all. A failure while reading the
                 // history still gives a result.
-                if (entry.EntryType != LFEntryType.DOCUMENT)
+                if (entry.EntryType != LFEntryType.Document)
                 {
                     Warnings.Add(WER.NewInvalidOperationException(WER.TaskMsg.ObjectIdRepresentsAFolder,
                         Options.Entry.FullPath));

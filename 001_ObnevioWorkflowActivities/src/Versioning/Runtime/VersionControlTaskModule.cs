@@ -25,7 +25,7 @@ namespace Obnevio.Workflow.Activities.Versioning.Runtime
         {
             using (var entry = GetEntryById(Options.Entry.Id, true))
             {
-                if (entry.EntryType != LFEntryType.DOCUMENT)
+                if (entry.EntryType != LFEntryType.Document)
                 {
                     Warnings.Add(WER.NewInvalidOperationException(WER.TaskMsg.ObjectIdRepresentsAFolder,
                         Options.Entry.FullPath));
@@ -48,7 +48,7 @@ namespace Obnevio.Workflow.Activities.Versioning.Runtime
 
                 // An exclusive lock is taken around the call. If PutUnderVersionControl throws,
                 // UnlockObject is skipped, and only disposing the entry remains.
-                doc.LockObject(LFLockType.Exclusive);
+                doc.LockObject(LFLockType.Write);
                 doc.PutUnderVersionControl(comment, splitLabels);
                 doc.UnlockObject();
             }

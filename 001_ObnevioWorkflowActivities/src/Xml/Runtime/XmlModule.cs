@@ -47,7 +47,7 @@ namespace Obnevio.Workflow.Activities.Xml.Runtime
             if (!XmlParsingManager.ValidateParsingXml(inputXml, out string validationError))
             {
                 var isValidJson = Activities.Json.JsonParsingManager.ValidateParsingJson(inputXml);
-                if (isValidJson.Item1 != Json.ParsingResult.Pass)
+                if (isValidJson.Item1 != Json.ParsingResult.Error)
                 {
                     task.AddWarning(ActivityWarnings.TryJSON);
                 }
