@@ -1,6 +1,4 @@
 using Obnevio.Workflow.Migration;
-using Obnevio.Workflow.Activity.Base;
-using Obnevio.Projects;
 
 namespace Obnevio.Workflow
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Obnevio.Workflow.Activity;
 using System.Configuration;
 
 using Version9Configuration = Obnevio.Workflow.Configuration;

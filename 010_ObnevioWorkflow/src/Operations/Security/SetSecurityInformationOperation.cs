@@ -64,7 +64,7 @@ namespace Obnevio.Workflow.Operations.Security
                         if (principalName == userInfo.Name)
                         {
                             WfLog.Trace("User {0} is not an administrator, so they cannot grant administrator rights to themselves.", principalName);
-                            Exception ex = WER.NewMiteNixException(WFT.UserNotAdmin, principalName);
+                            Exception ex = WER.NewMiteNixException(WFErr.AccessIsDenied_ManageAdminRightsSelf, principalName);
                             WfLog.HandleException(ex);
                             throw ex;
                         }
@@ -76,7 +76,7 @@ namespace Obnevio.Workflow.Operations.Security
                             if (userInfo.Name == group.Name)
                             {
                                 WfLog.Trace("User {0} is not an administrator, so they cannot grant administrator rights to the group {1} they are a member of.", principalName, userInfo.Name);
-                                Exception ex = WER.NewMiteNixException(WFT.UserNotAdminCannotSetAdminSelfGroup, principalName);
+                                Exception ex = WER.NewMiteNixException(WFErr.AccessIsDenied_ManageAdminRightsGroup, principalName);
                                 WfLog.HandleException(ex);
                                 throw ex;
                             }
