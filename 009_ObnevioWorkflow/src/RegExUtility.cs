@@ -10,6 +10,11 @@ namespace Obnevio.Workflow
     /// </summary>
     public static class RegExUtility
     {
+        public static bool IsMatch(string input, string pattern, bool caseSensitive)
+        {
+            return Regex.IsMatch(input, pattern, caseSensitive ? RegexOptions.None : RegexOptions.IgnoreCase);
+        }
+
         public static string Extract(string input, string pattern, bool firstMatchOnly)
         {
             return Extract(input, new Regex(pattern), firstMatchOnly, false);

@@ -11,7 +11,6 @@ using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.Objects;
 using System.Text.RegularExpressions;
 using System.Reflection;
-using Obnevio.Workflow.Lfso;
 using Obnevio.Workflow.Activities;
 
 namespace Obnevio.Workflow.Runtime.InstanceCallback
