@@ -72,7 +72,7 @@ namespace Obnevio.Workflow.Activities.RetrieveFieldValue
         public static void ConvertFieldValue(object value, LFFieldType type, List<string> fieldValuesList)
         {
             // Handles binary data
-            if (type == LFFieldType.Long || type == LFFieldType.LongInteger)
+            if (type == LFFieldType.Blob)
             {
                 return;
             }

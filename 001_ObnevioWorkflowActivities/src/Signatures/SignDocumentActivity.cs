@@ -80,7 +80,7 @@ namespace Obnevio.Workflow.Activities.Signatures
                         {
                             // Finding the attachment but not its stored object counts as an error,
                             // while a missing id or property just leaves out the image.
-                            string xml = options.GetExternalObjectXml(attachmentProperty.Name, ComponentModel.WorkflowExternalObjectType.FileWriteAccess, true);
+                            string xml = options.GetExternalObjectXml(attachmentProperty.Name, ComponentModel.WorkflowExternalObjectType.Attachment, true);
                             if (string.IsNullOrEmpty(xml))
                             {
                                 throw WER.NewFileNotFoundException(attachmentProperty.Name);

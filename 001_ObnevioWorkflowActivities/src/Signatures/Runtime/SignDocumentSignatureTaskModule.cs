@@ -31,7 +31,7 @@ namespace Obnevio.Workflow.Activities.Signatures.Runtime
             // the results.
             using (ILFEntry entry = GetEntryById(Options.Entry.Id, true))
             {
-                if (entry.EntryType != LFEntryType.lfetDocument)
+                if (entry.EntryType != LFEntryType.Document)
                 {
                     AddWarning(Obnevio.Workflow.WER.NewInvalidOperationException(
                         WER.Id.UnexpectedEntryTypeWarning, entry.FullPath));

@@ -337,7 +337,7 @@ namespace Obnevio.Workflow.Activities.Signatures.Runtime
                         // Strip DPI information from the image to display in the UI
                         img.Save(stream, ImageFormat.Png);
                         // The stream is rewound so that callers read the image from its start.
-                        stream.Seek(0, SeekOrigin.Begin);
+                        stream.Seek(0, System.IO.SeekOrigin.Begin);
                         return stream;
                     }
                 }
