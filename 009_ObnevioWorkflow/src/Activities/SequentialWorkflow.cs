@@ -10,13 +10,19 @@ namespace Obnevio.Workflow.Activities
     /// the instance was started with (parameters, initiator, starting entry, the workflow's name,
     /// version and starting rule) and the workflow's user-defined parameters.
     /// </summary>
-    public class SequentialWorkflow : SequenceActivity
+    public class SequentialWorkflow : SequenceActivity, IWorkflowUserParameters
     {
         public static readonly DependencyProperty StartingEntryProperty =
             DependencyProperty.Register("StartingEntry", typeof(EntryInformation82), typeof(SequentialWorkflow));
 
         public static readonly DependencyProperty UserDefinedParametersProperty =
-            DependencyProperty.Register("UserDefinedParameters", typeof(object), typeof(SequentialWorkflow));
+            DependencyProperty.Register("UserDefinedParameters", typeof(WorkflowUserParameters), typeof(SequentialWorkflow));
+
+        public WorkflowUserParameters UserDefinedParameters
+        {
+            get { return (WorkflowUserParameters)this.GetValue(UserDefinedParametersProperty); }
+            set { this.SetValue(UserDefinedParametersProperty, value); }
+        }
 
         public WorkflowParameters WorkflowParameters
         {

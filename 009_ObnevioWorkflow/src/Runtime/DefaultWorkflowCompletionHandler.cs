@@ -207,7 +207,7 @@ namespace Obnevio.Workflow.Runtime
                             if (item.IsMultivalued)
                             {
                                 var retVal = tokenManager.ResolveTokens(rootActivity, outVal, ResolveTokenMethod.Resolved,
-                                    includeUnresolved: true);
+                                    keepMultipleValues: true);
                                 retVal.AddResultValuesToList(resultValues);
                             }
                             else

@@ -176,7 +176,7 @@ namespace Obnevio.Workflow.Activities
         }
 
         /// <summary>Adds the values to the list; with skipEmpty, empty values are left out.</summary>
-        public void AddResultValuesToList(List<object> list, bool skipEmpty)
+        public void AddResultValuesToList(List<object> list, bool skipEmpty = true)
         {
             foreach (object value in this.values)
             {

@@ -175,6 +175,12 @@ namespace Obnevio.Workflow.Activities
             return results;
         }
 
+        /// <summary>Resolves the options' text into the results given, so that one results object serves several texts.</summary>
+        public void ResolveToText(ResolveTokenOptions options, ResolveTokenResults results)
+        {
+            results.ResultText = this.ResolveTokens(options).ResultText;
+        }
+
         /// <summary>Tracks the value of each token of the workflow under the token's name.</summary>
         public void TrackTokenManager(ActivityExecutionContext context)
         {

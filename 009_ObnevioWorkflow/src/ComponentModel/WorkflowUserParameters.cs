@@ -1,0 +1,85 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Xml;
+
+namespace Obnevio.Workflow.ComponentModel
+{
+    public enum ParameterStyle
+    {
+        In,
+        Out,
+        InOut
+    }
+
+    /// <summary>A workflow (root activity) that declares parameters of its own.</summary>
+    public interface IWorkflowUserParameters
+    {
+        WorkflowUserParameters UserDefinedParameters { get; }
+    }
+
+    /// <summary>A parameter of a workflow: a token and its values (token expressions).</summary>
+    [Serializable]
+    public class WorkflowUserParameter
+    {
+        public string TokenName { get; set; }
+
+        public List<string> Value { get; set; } = new List<string>();
+
+        public bool IsMultivalued { get; set; }
+
+        public ParameterStyle Style { get; set; }
+    }
+
+    [Serializable]
+    public class WorkflowUserParameters : List<WorkflowUserParameter>
+    {
+        public enum PopulateStyle
+        {
+            /// <summary>The parameters of the style asked for, and those both in and out.</summary>
+            ParameterOrGlobal
+        }
+
+        /// <summary>Adds the parameters of the style to the map under their token names; a later one replaces an earlier one of the same name.</summary>
+        public void PopulateParameterMap(IDictionary<string, WorkflowUserParameter> map, ParameterStyle style, PopulateStyle populateStyle)
+        {
+            foreach (WorkflowUserParameter parameter in this)
+            {
+                if (parameter.Style == style || (populateStyle == PopulateStyle.ParameterOrGlobal && parameter.Style == ParameterStyle.InOut))
+                    map[parameter.TokenName] = parameter;
+            }
+        }
+
+        /// <summary>
+        /// The parameters with their values as &lt;Parameters&gt;&lt;Parameter Name="" Type="Multivalued|Single"&gt;&lt;Value/&gt;...:
+        /// one Value element per value (an array gives one each).
+        /// </summary>
+        public static string CreateXmlDocument(IDictionary<string, WorkflowUserParameter> map, IDictionary<string, object> values)
+        {
+            using (var text = new StringWriter())
+            {
+                using (XmlWriter writer = XmlWriter.Create(text, new XmlWriterSettings { OmitXmlDeclaration = true }))
+                {
+                    writer.WriteStartElement("Parameters");
+                    foreach (WorkflowUserParameter parameter in map.Values)
+                    {
+                        writer.WriteStartElement("Parameter");
+                        writer.WriteAttributeString("Name", parameter.TokenName);
+                        writer.WriteAttributeString("Type", parameter.IsMultivalued ? "Multivalued" : "Single");
+                        object value;
+                        if (values.TryGetValue(parameter.TokenName, out value))
+                        {
+                            IEnumerable items = value is string ? null : value as IEnumerable;
+                            foreach (object item in items ?? new[] { value })
+                                writer.WriteElementString("Value", Convert.ToString(item, System.Globalization.CultureInfo.InvariantCulture));
+                        }
+                        writer.WriteEndElement();
+                    }
+                    writer.WriteEndElement();
+                }
+                return text.ToString();
+            }
+        }
+    }
+}
