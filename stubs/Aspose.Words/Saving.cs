@@ -92,13 +92,16 @@ namespace Aspose.Words
 
         private static SaveOutputParameters Package(Document document, Stream stream, WordprocessingDocumentType type, string contentType)
         {
-            using (var copy = (WordprocessingDocument)document.Package.Clone(stream, true))
+            // The package is written through a readable copy: the caller's stream may be write-only.
+            var buffer = new MemoryStream();
+            using (var copy = (WordprocessingDocument)document.Package.Clone(buffer, true))
             {
                 if (copy.DocumentType != type)
                 {
                     copy.ChangeDocumentType(type);
                 }
             }
+            buffer.WriteTo(stream);
             return new SaveOutputParameters(contentType);
         }
 
