@@ -95,7 +95,7 @@ namespace Obnevio.Workflow.Activities.SharePoint
             DeleteSharePointListItemTaskOptions taskOptions = CreateTaskOptions(executionContext, tokenService);
 
             // retrieve server info by server name
-            string webServiceXml = ServerApplication.GetOptions().GetExternalObjectXml(taskOptions.ListItem.ServerName, WorkflowExternalObjectType.WebService, true);
+            string webServiceXml = ServerApplication.GetOptions().GetExternalObjectXml(taskOptions.ListItem.ServerName, WorkflowExternalObjectType.ServiceReference, true);
             // The server name must resolve to a configured web service, or the step throws.
             if (string.IsNullOrWhiteSpace(webServiceXml))
             {

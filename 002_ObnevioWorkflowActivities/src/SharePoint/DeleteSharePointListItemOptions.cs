@@ -1,5 +1,4 @@
 using Obnevio.ComponentModel;
-using Obnevio.Drawing;
 using Obnevio.Serialization;
 using Obnevio.Workflow;
 using Obnevio.Workflow.ComponentModel;

@@ -1,8 +1,6 @@
 using Obnevio.Workflow.Activities.SharePoint.Runtime;
 using Obnevio.Workflow.Runtime.Systems.Tasks;
 using Obnevio.Workflow.Runtime;
-using Obnevio.Workflow.Services;
-using Obnevio.Workflow.Services.ComponentModel;
 using Obnevio.Workflow.Common;
 
 namespace Obnevio.Workflow.Activities.SharePoint.Runtime
