@@ -14,7 +14,12 @@ namespace Obnevio.Workflow.Activities
             startInfo.UseShellExecute = false;
             Process process = Process.Start(startInfo);
             if (process != null)
+            {
                 WfLog.TraceVerbose("Started process {0} ({1} {2}) for {3}", process.Id, startInfo.FileName, startInfo.Arguments, description);
+                Runtime.ExternalProcessSystem processes = ServerApplication.GetSystem<Runtime.ExternalProcessSystem>();
+                if (processes != null)
+                    processes.AddProcess(process, startInfo, description);
+            }
             return process;
         }
     }

@@ -58,13 +58,17 @@ namespace Obnevio.Workflow.Connection
     }
 
     /// <summary>
-    /// What an operation returns: a value for the client, or the default success.
+    /// What an operation returns: a value for the client, an error, or the default success.
     /// </summary>
     public sealed class WcfOperationResult
     {
         internal const string ValueName = "Value";
 
         private static readonly WcfOperationResult defaultSuccess = new WcfOperationResult(null);
+
+        public WcfOperationResult()
+        {
+        }
 
         private WcfOperationResult(object value)
         {
@@ -77,6 +81,9 @@ namespace Obnevio.Workflow.Connection
         }
 
         public object Value { get; private set; }
+
+        /// <summary>The error an operation answers with instead of throwing it (the client receives it as a fault).</summary>
+        public Exception Error { get; set; }
 
         public static WcfOperationResult Create(object value)
         {

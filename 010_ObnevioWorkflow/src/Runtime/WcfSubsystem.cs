@@ -218,6 +218,10 @@ namespace Obnevio.Workflow
 
             result.Executed = true;
             var operationResult = (WcfOperationResult)workResult.Results[0];
+            if (operationResult.Error != null)
+            {
+                throw new FaultException(operationResult.Error.Message);
+            }
             result.Results = new ParameterSet();
             result.Results[WcfOperationResult.ValueName] = operationResult.Value;
             if (context.PendingDownload != null)
