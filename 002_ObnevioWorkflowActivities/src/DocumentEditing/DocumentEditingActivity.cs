@@ -177,7 +177,7 @@ namespace Obnevio.Workflow.Activities.DocumentEditing
             // native is handled as an attachment.
             if (filePath.HasFlag(WorkflowFileFlags.IsAttachment))
             {
-                finalPath = WorkflowFileDataExtensions.GetAttachmentPath(context, filePath.WorkflowPath);
+                finalPath = WorkflowFileUtil.GetAttachmentPath(context, filePath.WorkflowPath);
                 sourceFile = new WFFileInfo(finalPath);
                 sourceFile = sourceFile.CopyTo(myDirectory, true);
                 finalPath = sourceFile.FullName;
