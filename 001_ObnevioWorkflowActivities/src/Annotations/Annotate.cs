@@ -162,7 +162,7 @@ namespace Obnevio.Workflow.Activities.Annotations
         }
 
         protected override bool OnBeforeExecuteTask(
-            System.Workflow.ComponentModel.ActivityExecutionContext executionContext)
+            IObnevioTaskOptions options)
         {
             // Did the validator do it's job?
             if (Annotation == null)
