@@ -17,6 +17,7 @@ using Obnevio.Workflow.BusinessProcess;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.UI;
 using Resources = Obnevio.Workflow.Resources;
+using Obnevio.ComponentModel;
 
 namespace Obnevio.Workflow.Activities.Annotations
 {

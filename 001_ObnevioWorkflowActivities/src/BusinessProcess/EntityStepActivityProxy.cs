@@ -11,6 +11,7 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
 using System.Xml;
+using Obnevio.ComponentModel;
 
 namespace Obnevio.Workflow.Activities.BusinessProcess
 {

@@ -13,6 +13,7 @@ using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.BusinessProcess;
 using Obnevio.Workflow.UI;
 using Obnevio.Workflow.Activities.BusinessProcess.UI;
+using Obnevio.ComponentModel;
 
 namespace Obnevio.Workflow.Activities.BusinessProcess
 {

@@ -5,6 +5,7 @@ using Obnevio.Serialization;
 using Obnevio.Workflow;
 using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.ComponentModel;
+using Obnevio.ComponentModel;
 
 namespace Obnevio.Workflow.Activities.CreateLink
 {

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Obnevio.Serialization;
 using System.Xml;
 using Obnevio.Workflow.ComponentModel;
+using Obnevio.ComponentModel;
 
 namespace Obnevio.Workflow.Activities.CreateToken
 {

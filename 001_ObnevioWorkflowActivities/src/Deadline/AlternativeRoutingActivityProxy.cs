@@ -9,6 +9,7 @@ using Obnevio.Workflow;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Runtime;
 using Obnevio.Workflow.UI;
+using Obnevio.ComponentModel;
 
 namespace Obnevio.Workflow.Activities.Deadline
 {

@@ -17,6 +17,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Workflow.ComponentModel.Design;
+using Obnevio.ComponentModel;
 
 namespace Obnevio.Workflow.Activities.FindEntry
 {

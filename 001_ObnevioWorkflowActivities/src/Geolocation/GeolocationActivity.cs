@@ -113,7 +113,7 @@ namespace Obnevio.Workflow.Activities.Geolocation
             string tokenizedGeoText = tokenService.ResolveTokens(this, geoSettings.GeoText);
             geoSettings.GeoText = tokenizedGeoText;
 
-            if (geoSettings.Action == GeolocationOptions.GeolocationActionType.SetLocation)
+            if (geoSettings.Action == ActivityAction.Assign)
             {
                 if (geoSettings.InputMode == InputMode.Point)
                 {

@@ -173,7 +173,7 @@ namespace Obnevio.Workflow.Activities.Geolocation
             base.ValidateProperty(propertyName, collection);
             if (propertyName == GeolocationActivityProxy.GeoOptionsPropertyName)
             {
-                if (this.GeoOptions.Action == GeolocationOptions.GeolocationActionType.SetLocation)
+                if (this.GeoOptions.Action == ActivityAction.Assign)
                 {
                     // The check is for the empty string exactly; a null Custom or a null
                     // coordinate does not trigger the blank error.

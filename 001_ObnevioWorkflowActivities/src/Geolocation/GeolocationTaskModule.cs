@@ -40,7 +40,7 @@ namespace Obnevio.Workflow.Activities.Geolocation
 
                         Obnevio.RepositoryAccess.EntryGeography geoEntry = Obnevio.RepositoryAccess.Entry.GetGeographyData(Options.Entry.Id, lfE80Session);
 
-                        if (Options.Options.GeoOptions.Action == Obnevio.Workflow.Activities.Geolocation.GeolocationOptions.GeolocationActionType.SetLocation)
+                        if (Options.Options.GeoOptions.Action == ActivityAction.Assign)
                         {
                             GeographyOptions geo = Options.Options.GeoOptions;
                             string geoData = geo.GeoData;

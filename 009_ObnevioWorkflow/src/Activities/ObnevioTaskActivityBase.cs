@@ -82,7 +82,7 @@ namespace Obnevio.Workflow.Activities
             return new ObnevioTaskProfile { ProfileId = profileId, Profile = context.GetConnectionProfile(profileId) };
         }
 
-        protected static ObnevioTaskEntry ConvertEntryInformationToTaskEntry(EntryInformation82 entry)
+        protected ObnevioTaskEntry ConvertEntryInformationToTaskEntry(EntryInformation82 entry)
         {
             return ActivityUtils.ConvertEntryInformationToTaskEntry(entry);
         }
