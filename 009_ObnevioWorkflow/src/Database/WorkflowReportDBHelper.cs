@@ -7,6 +7,7 @@ using System.Xml;
 using Obnevio.Workflow.Common;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.Objects;
+using Obnevio.Workflow.Runtime.Timers.Commands;
 using Obnevio.Workflow.Runtime.Timers.Commands.TerminationEmail;
 using WfLog = Obnevio.Workflow.WfLog;
 
