@@ -147,7 +147,7 @@ namespace Obnevio.Workflow.Activities.Json
             }
             if (taskResult != null)
             {
-                foreach (var warning in taskResult.Warnings)
+                foreach (string warning in taskResult.Warnings)
                 {
                     TrackWarning(warning);
                 }

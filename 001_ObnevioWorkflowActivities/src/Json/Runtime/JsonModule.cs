@@ -49,7 +49,7 @@ namespace Obnevio.Workflow.Activities.Json.Runtime
             // Invalid JSON does not fail the task. It adds a warning, which suggests XML if the
             // text parses as XML, and gives one empty result per rule so callers still get one
             // named entry for every rule.
-            if (validationResult.Item1 == ParsingResult.Fail)
+            if (validationResult.Item1 == ParsingResult.Error)
             {
                 string tempResultString;
                 taskResult.AddWarning(XmlParsingManager.ValidateParsingXml(inputJsonContents, out tempResultString) ? ActivityWarnings.TryXml : string.Format(ActivityWarnings.Validation_ReadJson_JsonFieldInvalid, (string)validationResult.Item2));

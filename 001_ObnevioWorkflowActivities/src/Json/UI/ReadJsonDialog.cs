@@ -419,7 +419,7 @@ namespace Obnevio.Workflow.Activities.Json.UI
                 else
                 {
                     var result = JsonParsingManager.ValidateJObjectParsingJExpression(uxJPathExpression.Text, null);
-                    if (result.Item1 == ParsingResult.Failed)
+                    if (result.Item1 == ParsingResult.Error)
                     {
                         JPathError = string.Format(ActivityWarnings.ReadJson_Invalid_JPathExpression, result.Item2);
                     }
