@@ -159,6 +159,10 @@ namespace Obnevio.Connection.Lfso
         /// </summary>
         Discussions = 0x20000000,
         /// <summary>
+        /// Grants the privilege to search trustees by name (as directory user providers do).
+        /// </summary>
+        SearchTrusteeName = 0x40000000,
+        /// <summary>
         /// Contains all the privilege bits set.
         /// </summary>
         All = 0x3FFFFFFF

@@ -21,6 +21,10 @@ namespace Obnevio.Connection.Lfso
         /// The names that the repository access wrappers (008) give.
         /// </summary>
         Directly,
-        Recursively
+        Recursively,
+        /// <summary>
+        /// The users that the group's domain accounts manage (direct users).
+        /// </summary>
+        ManagedUsers
     }
 }

@@ -99,6 +99,7 @@ namespace Obnevio.RepositoryAccess
         SetEntryComment = 0x08000000,
         DeleteRevision = 0x10000000,
         Discussions = 0x20000000,
+        SearchTrusteeName = 0x40000000,
         All = 0x3FFFFFFF
     }
 

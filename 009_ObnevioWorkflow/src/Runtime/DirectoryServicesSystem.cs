@@ -207,7 +207,7 @@ namespace Obnevio.Workflow.Runtime
             ExternalObjectData externalObjectData = new ExternalObjectData();
             externalObjectData.Name = userProviderOptionsData.Name;
             externalObjectData.Value = providerXml.ToString();
-            externalObjectData.Type = WorkflowExternalObjectType.UserProviders;
+            externalObjectData.Type = WorkflowExternalObjectType.TrusteeDirectory;
 
             OptionsSystem options = Obnevio.Workflow.ServerApplication.GetOptions();
             // The stored object's ID becomes the provider's ID. Later lookups by ID and every
@@ -564,7 +564,7 @@ namespace Obnevio.Workflow.Runtime
                     // A local list that shadows the field. It is filled completely before being
                     // swapped in, so readers never see a half-loaded set.
                     List<WorkflowUserProvider> providers = new List<WorkflowUserProvider>();
-                    if (LoadProviders(optionSystem, WorkflowExternalObjectType.UserProviders, providers, throwErrors))
+                    if (LoadProviders(optionSystem, WorkflowExternalObjectType.TrusteeDirectory, providers, throwErrors))
                     {
                         using (new WriteLock(providerLock))
                         {
@@ -593,7 +593,7 @@ namespace Obnevio.Workflow.Runtime
                         // The listing does not carry the XML, so it is fetched again by name. Note
                         // that the type is fixed to UserProviders whatever providerType was
                         // passed.
-                        optionData.Value = optionSystem.GetExternalObjectXml(optionData.Name, WorkflowExternalObjectType.UserProviders);
+                        optionData.Value = optionSystem.GetExternalObjectXml(optionData.Name, WorkflowExternalObjectType.TrusteeDirectory);
                         WorkflowUserProvider newProvider = CreateProvider(optionData);
                         if (newProvider != null)
                             providers.Add(newProvider);

@@ -132,6 +132,33 @@ namespace Obnevio.Workflow.Runtime
         }
 
         /// <summary>
+        /// The connection of the first subscriber-linked profile whose repository has the identity (a GUID in any
+        /// of its text forms); null when no linked profile reaches that repository.
+        /// </summary>
+        public ConnectionInfo GetSystemProfileByRepositoryGuid(string repositoryGuid)
+        {
+            System.Guid guid;
+            if (!System.Guid.TryParse(repositoryGuid, out guid))
+            {
+                return null;
+            }
+            HashSet<int> connections = new HashSet<int>();
+            foreach (ObnevioSubscriberLinkData link in GetAllSubscriberLinks())
+            {
+                if (connections.Add(link.ConnectionId))
+                {
+                    ConnectionProfile profile = new ConnectionProfile();
+                    profile.FromXML(ServerApplication.GetOptions().GetExternalObjectXml(link.ConnectionId, true));
+                    if (LFConnection.RetrieveRepositoryGuid(profile.Server, profile.Repository) == guid)
+                    {
+                        return profile.ToConnectionInfo();
+                    }
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
         /// Reads the repository's identity by logging on with the connection's profile; its licence is
         /// the server's (a server without a verified licence monitors no repository).
         /// </summary>

@@ -30,7 +30,7 @@ namespace Obnevio.Workflow.Operations.DirectoryServices
     public override WcfOperationResult Execute(WcfOperationContext context)
     {
       Runtime.DirectoryServicesSystem system = ServerApplication.GetSystem<Runtime.DirectoryServicesSystem>();
-      ComponentModel.DirectoryServices.WorkflowUserProviderProxy proxy = system.AddProvider(providerData);
+      ComponentModel.DirectoryServices.WorkflowUserProvider proxy = system.AddProvider(providerData);
       return WcfOperationResult.Create(proxy.Id);
     }
   }

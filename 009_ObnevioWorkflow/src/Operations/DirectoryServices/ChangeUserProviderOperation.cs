@@ -31,7 +31,7 @@ namespace Obnevio.Workflow.Operations.DirectoryServices
     public override WcfOperationResult Execute(WcfOperationContext context)
     {
       Runtime.DirectoryServicesSystem system = ServerApplication.GetSystem<Runtime.DirectoryServicesSystem>();
-      ComponentModel.DirectoryServices.WorkflowUserProviderProxy proxy = system.ChangeProvider(providerData);
+      ComponentModel.DirectoryServices.WorkflowUserProvider proxy = system.ChangeProvider(providerData);
       return WcfOperationResult.Create(proxy.Id);
     }
   }

@@ -102,9 +102,9 @@ namespace Obnevio.Workflow.Operations.DirectoryServices
       }
       BinaryFileDownload download;
       if (trusteeResultData != null)
-        download = new BinaryFileDownload((Object) trusteeResultData.ToArray());
+        download = new BinaryFileDownload((System.Collections.IEnumerable) trusteeResultData.ToArray());
       else
-        download = new BinaryFileDownload((Object) trusteeData.ToArray());
+        download = new BinaryFileDownload((System.Collections.IEnumerable) trusteeData.ToArray());
       context.PendingDownload = (ItemDownloadBase) download;
       return WcfOperationResult.Create(download.TransferId);
     }

@@ -473,7 +473,7 @@ namespace Obnevio.Workflow.Runtime.DirectoryServices
             // runs.
             if (!connection.HasPrivilege(LFPrivilege.SearchTrusteeName))
             {
-                throw WER.NewInvalidOperationException(WorkflowServerResultCode.DirectoryServiceAccessFailure, connection.UserName, provider.ProviderDisplayName);
+                throw WER.NewInvalidOperationException(WFErr.UserProviderLacksSufficientRights, connection.UserName, provider.ProviderDisplayName);
             }
         }
 
