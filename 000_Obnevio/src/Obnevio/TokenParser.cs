@@ -67,6 +67,13 @@ namespace Obnevio
             return addDelimiter ? token : token.Substring(StartDelimiter.Length, token.Length - StartDelimiter.Length - 1);
         }
 
+        /// <summary>The token for the name, its token delimiters in the name escaped or not.</summary>
+        public static string CreateToken(string tokenName, bool addDelimiter, bool escapeTokenDelimiter)
+        {
+            string token = CreateToken(tokenName, null, null, null, null, false, null, escapeTokenDelimiter, null, true);
+            return addDelimiter ? token : token.Substring(StartDelimiter.Length, token.Length - StartDelimiter.Length - 1);
+        }
+
         public static string CreateToken(string tokenName, string regExp, string index, string format, bool addDelimiter)
         {
             string token = CreateToken(tokenName, regExp, index, format, null, false, null, true, null, true);

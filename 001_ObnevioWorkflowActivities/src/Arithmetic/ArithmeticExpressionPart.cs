@@ -306,7 +306,7 @@ namespace Obnevio.Workflow.Activities.Arithmetic
                     options.ResolveMethod = ResolveTokenMethod.ResolveTokensInGlobalArray;
 
                     // Resolve the tokens inside this argument
-                    Obnevio.ResolveTokenResults results = tokenService.ResolveTokens(options);
+                    ResolveTokenResults results = tokenService.ResolveTokens(options);
                     System.Collections.Generic.List<object> objects = new System.Collections.Generic.List<object>();
                     results.AddResultValuesToList(objects, true);
 

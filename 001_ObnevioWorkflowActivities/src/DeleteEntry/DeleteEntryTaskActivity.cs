@@ -2,7 +2,6 @@ using System;
 using Obnevio.Workflow.Activities;
 using System.Workflow.ComponentModel;
 using Obnevio.Connection.Lfso;
-using Obnevio.Connection.BusinessProcess;
 using Obnevio.Workflow.ComponentModel;
 
 namespace Obnevio.Workflow.Activities.DeleteEntry

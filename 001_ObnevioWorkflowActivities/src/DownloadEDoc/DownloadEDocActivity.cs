@@ -1,6 +1,5 @@
 using System;
 using System.Workflow.ComponentModel;
-using Obnevio.Connection.BusinessProcess;
 using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.ComponentModel;

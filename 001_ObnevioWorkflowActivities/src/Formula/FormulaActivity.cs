@@ -1,7 +1,6 @@
 namespace Obnevio.Workflow.Activities.Formula
 {
     using System;
-    using System.Windows;
     using System.Workflow.Activities.Rules;
     using System.Workflow.ComponentModel;
     using System.Workflow.ComponentModel.Design;
