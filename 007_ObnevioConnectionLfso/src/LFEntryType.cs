@@ -42,6 +42,8 @@ namespace Obnevio.Connection.Lfso
         None = 4,
         NONE = None,
         ShortcutFolder = 5,
-        TrusteeList = 6
+        TrusteeList = 6,
+        Search = 7,
+        Taglist = 8
     }
 }

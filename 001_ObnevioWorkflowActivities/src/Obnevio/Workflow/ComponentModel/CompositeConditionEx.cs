@@ -22,10 +22,16 @@ namespace Obnevio.Workflow.ComponentModel
                 Enum.TryParse(entryEvent.Entry.EntryType.ToString(), out type);
                 data.EntryType = type;
             }
+            return Evaluate(data, trace);
+        }
+
+        /// <summary>Evaluates the filters against the entry's data, one trace line per filter.</summary>
+        public bool Evaluate(EntryFilterData data, ConditionTraceContext trace)
+        {
             foreach (EntryConditionBase condition in EntryConditions)
                 trace.CurrentItem.Add(string.Format("{0} {1} '{2}': {3}", condition.ConditionType, condition.Operator, condition.Value, condition.EvaluteAgainst(data, true)));
             bool result = EvaluteAgainst(data, true);
-            trace.CurrentItem.Text = string.Format("{0} {1}: {2}", Conjunction ? "All of" : "Any of", entryEvent.FullPath, result);
+            trace.CurrentItem.Text = string.Format("{0} {1}: {2}", Conjunction ? "All of" : "Any of", data.EntryFullPath, result);
             return result;
         }
 

@@ -5,6 +5,9 @@ using System.Xml;
 using Obnevio.Collections;
 using Obnevio.Connection.Lfso;
 using Obnevio.Serialization;
+using Obnevio.Workflow.Activities;
+using Obnevio.Workflow.BusinessProcess.Filters;
+using System.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel;
 
 namespace Obnevio.Workflow.Runtime
@@ -15,6 +18,9 @@ namespace Obnevio.Workflow.Runtime
         object InitialState { get; set; }
 
         bool Evaluate(LFConnection connection, object initialState, PropertyBag cache);
+
+        /// <summary>Sets up what the condition waits on in its initial state; false when it has nothing to wait on beyond evaluation.</summary>
+        bool ProcessWaitConditions(LFConnection connection, object initialState, PropertyBag state);
     }
 
     public interface IConditionEvaluator
@@ -28,7 +34,13 @@ namespace Obnevio.Workflow.Runtime
     /// </summary>
     public class WorkflowActivityCondition : IObnevioWaitCondition, ILfSerializable
     {
+        /// <summary>The condition of a conditional activity (branch, loop, wait).</summary>
+        public static readonly DependencyProperty ConditionProperty = DependencyProperty.RegisterAttached("Condition", typeof(WorkflowActivityCondition), typeof(WorkflowActivityCondition));
+
         public CompositeConditionEx Condition { get; set; }
+
+        /// <summary>The workflow's connection profile the condition's entry is read with.</summary>
+        public Guid ProfileId { get; set; }
 
         public bool IsNegated { get; set; }
 
@@ -40,6 +52,42 @@ namespace Obnevio.Workflow.Runtime
             ConditionTraceContext trace = CacheHelper.GetTraceContext(cache) ?? new ConditionTraceContext();
             bool result = Condition != null && entryEvent != null && Condition.Evaluate(initialState, entryEvent, trace);
             return result != IsNegated;
+        }
+
+        public bool ProcessWaitConditions(LFConnection connection, object initialState, PropertyBag state)
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// The condition as a task evaluates it without the workflow: the tokens in its values resolved, with the
+        /// activity's entry (else the workflow's starting entry) and the profile to read it with.
+        /// </summary>
+        public CompositeActivityCondition CloneForTaskEvaluation(ActivityExecutionContext context, IConditionBindResolver resolver)
+        {
+            Activity activity = context.Activity;
+            CompositeConditionEx condition = Condition != null ? (CompositeConditionEx)Condition.Clone() : new CompositeConditionEx();
+            ResolveTokens(condition, ActivityUtils.GetTokenService(context), activity);
+            EntryInformation82 entry = (EntryInformation82)activity.GetValue(EntryInformation82.EntryInformationProperty)
+                ?? (EntryInformation82)ActivityUtils.GetRootActivity(activity).GetValue(EntryInformation82.EntryInformationProperty);
+            return new CompositeActivityCondition
+            {
+                Condition = condition,
+                IsNegated = IsNegated,
+                Entry = ActivityUtils.ConvertEntryInformationToTaskEntry(entry),
+                Profile = new ObnevioTaskProfile { ProfileId = ProfileId, Profile = context.GetConnectionProfile(ProfileId) }
+            };
+        }
+
+        private static void ResolveTokens(CompositeEntryCondition composite, ITokenService tokenService, Activity activity)
+        {
+            foreach (EntryConditionBase condition in composite.EntryConditions)
+            {
+                if (condition is CompositeEntryCondition)
+                    ResolveTokens((CompositeEntryCondition)condition, tokenService, activity);
+                else if (condition.Value is string && tokenService != null)
+                    condition.Value = tokenService.ResolveTokens(activity, (string)condition.Value);
+            }
         }
 
         public void ReadXml(XmlReader reader, Version version, IServiceProvider provider)
@@ -58,6 +106,7 @@ namespace Obnevio.Workflow.Runtime
     /// <summary>What an evaluation keeps in the entry event's property cache.</summary>
     public static class CacheHelper
     {
+        private const string EntryKey = "$Entry";
         private const string TraceContextKey = "$ConditionTraceContext";
         private const string FolderEventKey = "$FolderEvent";
         private const string EntryEventKey = "$EntryEvent";
@@ -76,6 +125,18 @@ namespace Obnevio.Workflow.Runtime
         public static void SetFolderEventFlag(PropertyBag cache, bool isFolderEvent)
         {
             cache[FolderEventKey] = isFolderEvent;
+        }
+
+        /// <summary>The entry a wait condition's task evaluates.</summary>
+        public static void SetEntry(ILFEntry entry, PropertyBag cache)
+        {
+            cache[EntryKey] = entry;
+        }
+
+        public static ILFEntry GetEntry(PropertyBag cache)
+        {
+            object entry;
+            return cache.TryGetValue(EntryKey, out entry) ? (ILFEntry)entry : null;
         }
 
         public static void SetEntryEvent(ObnevioEntryEvent entryEvent, PropertyBag cache)
