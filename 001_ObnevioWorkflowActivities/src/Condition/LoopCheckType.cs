@@ -20,7 +20,11 @@ namespace Obnevio.Workflow.Activities.Condition
         /// Checks condition statement after running the activity.
         /// </summary>
         [SRDisplayName("LoopCheckType_After")]
-        CheckAfter
+        CheckAfter,
+
+        Before = CheckBefore,
+        Prior = CheckBefore,
+        Subsequent = CheckAfter
     }
     #endregion
 }

@@ -1,8 +1,6 @@
 using Obnevio.DocumentServices;
 using Obnevio.Workflow.Activities.Condition.Runtime;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.ComponentModel.Conditions;
-using Obnevio.Workflow.Conditions.Proxies;
 using Obnevio.Workflow.Runtime;
 using System;
 using System.Collections.ObjectModel;
@@ -13,7 +11,7 @@ namespace Obnevio.Workflow.Activities.Condition
     /// <summary>
     /// Implements the runtime for the While Loop.
     /// </summary>
-    public class WhileLoopActivity : CompositeTaskActivityBase<Runtime.IConditionService, ConditionalTaskOptions>, IActivityEventListener<ActivityExecutionStatusChangedEventArgs>
+    public class WhileLoopActivity : CompositeTaskActivityBase<IConditionService, ConditionalTaskOptions>, IActivityEventListener<ActivityExecutionStatusChangedEventArgs>
     {
         #region Constants
         public const string ConditionPropertyName = "Condition";

@@ -42,5 +42,10 @@ namespace Obnevio.Workflow.Activities
         /// Separate the value from the one before it with a comma.
         /// </summary>
         AddCommaIfRequired = 32,
+
+        /// <summary>
+        /// The property and its value may stand on one line.
+        /// </summary>
+        AllowCollapsedToOneLine = 64,
     }
 }
