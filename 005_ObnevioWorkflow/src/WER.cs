@@ -38,6 +38,43 @@ namespace Obnevio.Workflow
 
         #endregion internal enums
 
+        #region codes under the names their callers give them
+
+        /// <summary>
+        /// WFErr codes as 010's WorkflowManager names them.
+        /// </summary>
+        public const int Unknown_WorkflowNameNotInDatabase = WFErr.WorkflowDoesNotExist;
+        public const int Runtime_InvalidMethodBeforeReady = WFErr.AttemptedToStartWorkflowRuntimePrematurely;
+
+        /// <summary>
+        /// Codes of the task modules' messages.
+        /// </summary>
+        public static class TaskMsg
+        {
+            public const int ObjectIdRepresentsAFolder = WFErr.SourceEntryIsNotDocument;
+        }
+
+        /// <summary>
+        /// Codes of the activities' errors.
+        /// </summary>
+        public static class Error
+        {
+            public const int ExchangeItemNotSpecified = WFErr.ExchangeItemNotSpecified;
+            public const int ExchangeItemReferenceNotSpecified = WFErr.ExchangeItemNotSpecified;
+            public const int ServiceNotRegistered = WFErr.ServiceMissing;
+            public const int WebServiceNotFound = WFErr.ServerNotFound;
+        }
+
+        /// <summary>
+        /// Codes of the proxies' validation warnings.
+        /// </summary>
+        public static class Warning
+        {
+            public const int WhileLoopActivityIterationLimit = WFErr.InvalidMaxIterations;
+        }
+
+        #endregion codes under the names their callers give them
+
         #region private constro
 
         /// <summary>
@@ -96,7 +133,7 @@ namespace Obnevio.Workflow
         ///<param name="args">The replaceable text</param>
         ///<returns>the formatted error message</returns>
         ///<exclude/>
-        public static string GetErrorMessage(int errorCode, object[] args)
+        public static string GetErrorMessage(int errorCode, params object[] args)
         {
 
             string message = WorkflowErrors.DefaultError;

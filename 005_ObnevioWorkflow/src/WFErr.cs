@@ -2175,6 +2175,14 @@ namespace Obnevio.Workflow
         /// 771: You do not have sufficient rights to manage admin rights for this group.
         /// </summary>
         public const int AccessIsDenied_ManageAdminRightsGroup = 771;
+        /// <summary>
+        /// 772: No Exchange item is specified.
+        /// </summary>
+        public const int ExchangeItemNotSpecified = 772;
+        /// <summary>
+        /// 773: The maximum number of iterations '{0}' is neither a token nor a whole number.
+        /// </summary>
+        public const int InvalidMaxIterations = 773;
 
     }
 }
