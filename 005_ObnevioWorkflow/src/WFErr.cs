@@ -2183,6 +2183,10 @@ namespace Obnevio.Workflow
         /// 773: The maximum number of iterations '{0}' is neither a token nor a whole number.
         /// </summary>
         public const int InvalidMaxIterations = 773;
+        /// <summary>
+        /// 774: The timer did not run because today is a holiday.
+        /// </summary>
+        public const int TimerHoliday = 774;
 
     }
 }

@@ -157,7 +157,7 @@ namespace Obnevio.Workflow.Runtime
                 var replaceTimerTypeWithUnknown = true;
                 switch (timer.TimerType)
                 {
-                    case WorkflowServerTimerType.WorkflowNotification:
+                    case WorkflowServerTimerType.DefaultProcessNotification:
                         // A type is shown only to clients at or above the version that introduced
                         // it; older clients get Unknown.
                         replaceTimerTypeWithUnknown
@@ -169,7 +169,7 @@ namespace Obnevio.Workflow.Runtime
                             = clientVersionFilter < WcfClientVersion.LF10_2; // WcfClientVersion.LF10_2 = 9020
                         break;
 
-                    case WorkflowServerTimerType.TerminatedWorkflowNotification:
+                    case WorkflowServerTimerType.TerminationEmails:
                         replaceTimerTypeWithUnknown
                             = clientVersionFilter < WcfClientVersion.LF10_4; // WcfClientVersion.LF10_4 = 9100
                         break;
@@ -377,13 +377,13 @@ namespace Obnevio.Workflow.Runtime
                     {
                         switch (type)
                         {
-                            case WorkflowServerTimerType.WorkflowNotification:
+                            case WorkflowServerTimerType.DefaultProcessNotification:
                                 data = CreateNotificationTimer(options);
                                 break;
                             case WorkflowServerTimerType.PrimaryDatabaseCleanup:
                                 data = CreatePrimaryDatabaseCleanupTimer(options);
                                 break;
-                            case WorkflowServerTimerType.TerminatedWorkflowNotification:
+                            case WorkflowServerTimerType.TerminationEmails:
                                 data = CreateTerminatedWorkflowTimer(options);
                                 break;
                         }
@@ -415,7 +415,7 @@ namespace Obnevio.Workflow.Runtime
             data.TimerId = 1; // TimerData.NOTIFICATIONTIMER_ID
             data.TimerFlags = WorkflowServerTimerFlags.LegacyMixedModeOn;
             data.TimerName = "$CR_WorkflowNotificationTimer";
-            data.TimerType = WorkflowServerTimerType.WorkflowNotification;
+            data.TimerType = WorkflowServerTimerType.DefaultProcessNotification;
 
             TimerSegmentCollection collection = new TimerSegmentCollection();
             TimerSegment segment = new TimerSegment();
@@ -483,7 +483,7 @@ namespace Obnevio.Workflow.Runtime
             data.TimerId = 3; // TimerData.TERMINATED_WORKFLOW_TIMER_ID
             data.TimerFlags = WorkflowServerTimerFlags.Enabled;
             data.TimerName = "$CR_TerminatedWorkflowNotificationTimer";
-            data.TimerType = WorkflowServerTimerType.TerminatedWorkflowNotification;
+            data.TimerType = WorkflowServerTimerType.TerminationEmails;
 
             TimerSegmentCollection collection = new TimerSegmentCollection();
             TimerSegment segment = new TimerSegment();

@@ -17,5 +17,7 @@ namespace Obnevio.Workflow.ComponentModel.DataContracts
         Enabled = 0x0001,
         [EnumMember]
         SkipHolidays = 0x0002,
+        [EnumMember]
+        LegacyMixedModeOn = 0x0004,
     }
 }

@@ -25,7 +25,7 @@ namespace Obnevio.Workflow.Runtime.Timers
                 {
                     // lookup the timer type
                     // create a timer for those action types
-                    case Workflow.ComponentModel.DataContracts.WorkflowServerTimerType.WorkflowNotification:
+                    case Workflow.ComponentModel.DataContracts.WorkflowServerTimerType.DefaultProcessNotification:
                         // get timer options for this aciton and create the timer
                         TimerAction notificationAction = CreateNotificationAction(timer);
                         if (notificationAction != null)
@@ -40,7 +40,7 @@ namespace Obnevio.Workflow.Runtime.Timers
                             actions.Add(dbcleanupAction);
                         }
                         break;
-                    case Workflow.ComponentModel.DataContracts.WorkflowServerTimerType.EmailTerminatedWorkflows:
+                    case Workflow.ComponentModel.DataContracts.WorkflowServerTimerType.TerminationEmails:
                         TimerAction emailTerminated = CreateTerminatedWorkflowEmailAction(timer);
                         if (emailTerminated != null)
                         {

@@ -110,7 +110,7 @@ namespace Obnevio.Workflow.Runtime.Timers.Commands
             if (IsHoliday(eventTime.ToLocalTime()))
             {
                 context.DoNotUpdateEndTime = true;
-                context.MessageLog.AppendLine(WER.FormatTrackingMessage(WFTrackingMessage.TimerHoliday));
+                context.MessageLog.AppendLine(WER.FormatTrackingMessage(WFErr.TimerHoliday));
                 return;
             }
 
@@ -135,7 +135,7 @@ namespace Obnevio.Workflow.Runtime.Timers.Commands
 
                 if (!strategy.InitializeEmailServer(this.EmailServerName))
                 {
-                    throw WER.NewInvalidOperationException(WFSR.ValidMailServerNotFound);
+                    throw WER.NewInvalidOperationException(WFErr.EmailServerNotFound, this.EmailServerName);
                 }
 
                 // Sends run concurrently; shared warning state below is written under syncLock.
