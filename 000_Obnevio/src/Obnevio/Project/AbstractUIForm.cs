@@ -13,13 +13,16 @@ namespace Obnevio.Project
     /// keys in AssignCommandKeys (applied to the registered commands when the window loads), and
     /// set the look of their parts through IAbstractUIFormTheme.
     /// </summary>
-    public class AbstractUIForm : Form, IAbstractUIFormTheme
+    public partial class AbstractUIForm : Form, IAbstractUIFormTheme
     {
         private readonly Dictionary<string, object> themeValues = new Dictionary<string, object>(StringComparer.Ordinal);
 
         public AbstractUIForm()
         {
             this.PreInitializeComponent();
+            this.DocumentTabs.Name = "Documents";
+            this.items.ItemAdded += this.OnItemAdded;
+            this.items.ItemRemoved += this.OnItemRemoved;
         }
 
         protected virtual void PreInitializeComponent()

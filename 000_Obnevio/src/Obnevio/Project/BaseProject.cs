@@ -17,6 +17,8 @@ namespace Obnevio.Project
     {
         private static readonly CommandCollection commandManager = new CommandCollection();
         private static readonly LayoutManager layoutManager = new LayoutManager();
+        private static readonly MenuSystem menuSystem = new MenuSystem();
+        private static readonly ToolbarSystem toolbarSystem = new ToolbarSystem();
         private static string name;
         private static string defaultStatusMessage = string.Empty;
         private static string activeCultureName;
@@ -34,6 +36,16 @@ namespace Obnevio.Project
         public static LayoutManager LayoutManager
         {
             get { return layoutManager; }
+        }
+
+        public static MenuSystem MenuSystem
+        {
+            get { return menuSystem; }
+        }
+
+        public static ToolbarSystem ToolbarSystem
+        {
+            get { return toolbarSystem; }
         }
 
         /// <summary>The application's name, as shown in captions: the product name unless set.</summary>

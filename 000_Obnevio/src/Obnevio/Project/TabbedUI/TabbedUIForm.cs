@@ -10,29 +10,14 @@ namespace Obnevio.Project.TabbedUI
     /// </summary>
     public class TabbedUIForm : AbstractUIForm
     {
-        private readonly TabControl documents = new TabControl();
-
-        public TabbedUIForm()
-        {
-            this.documents.Dock = DockStyle.Fill;
-            this.documents.Name = "Documents";
-            this.Controls.Add(this.documents);
-        }
-
-        /// <summary>The tabs of the open documents.</summary>
-        public TabControl Documents
-        {
-            get { return this.documents; }
-        }
-
         protected override void OnThemeChanged(AbstractUIFormThemeComponent component, string name, object value)
         {
             if (component == AbstractUIFormThemeComponent.Root && name == "TabbedMdiRootContainerBackgroundFill")
-                this.documents.BackColor = (Color)value;
+                this.DocumentTabs.BackColor = (Color)value;
             else if (component == AbstractUIFormThemeComponent.Primary && name == "TabStripTabSelectedFont")
-                this.documents.Font = (Font)value;
+                this.DocumentTabs.Font = (Font)value;
             else if (component == AbstractUIFormThemeComponent.Primary && name == "TabStripTabSelectedForeColor")
-                this.documents.ForeColor = (Color)value;
+                this.DocumentTabs.ForeColor = (Color)value;
             base.OnThemeChanged(component, name, value);
         }
     }
