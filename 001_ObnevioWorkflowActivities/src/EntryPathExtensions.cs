@@ -48,7 +48,7 @@ namespace Obnevio.Workflow.Activities
                     }
 
                     // Projects count as folders here as well.
-                    if (entry.EntryType == LFEntryType.seFolderType || entry.EntryType == LFEntryType.seProjectType)
+                    if (entry.EntryType == LFEntryType.Folder || entry.EntryType == LFEntryType.Series)
                     {
                         return entry as ILFFolder;
                     }

@@ -24,6 +24,7 @@ namespace Obnevio.Connection.Lfso
         /// For the file servers this is treated the same as FirstPage. For other servers, whichever page is returned first 
         /// by the engine depending on which indexes are available will be enumerated first.  
         /// </summary>
-        AnyPage = 3
+        AnyPage = 3,
+        Unknown = UnkownPage, BeforePage = FirstPage, AfterPage = LastPage, AtPage = AnyPage
     }
 }

@@ -38,14 +38,14 @@ namespace Obnevio.Workflow.Activities.MovePage
                 {
                     if (!this.Database.TryGetEntryById(srcEntryId, out srcEntry))
                     {
-                        throw WER.NewInvalidOperationException(WER.MovePageActivity_SourceEntryNotFoundFormat);
+                        throw WER.NewInvalidOperationException(WFErr.MovePageSourceEntryNotFound);
                     }
                 }
                 else
                 {
                     if (!this.Database.TryGetEntryByPath(this.Options.SourceEntry.FullPath, out srcEntry))
                     {
-                        throw WER.NewInvalidOperationException(WER.MovePageActivity_SourceEntryNotFoundFormat);
+                        throw WER.NewInvalidOperationException(WFErr.MovePageSourceEntryNotFound);
                     }
 
                     srcEntryId = srcEntry.ID;
@@ -69,14 +69,14 @@ namespace Obnevio.Workflow.Activities.MovePage
                     {
                         if (!this.Database.TryGetEntryById(tgtEntryId, out tgtEntry))
                         {
-                            throw WER.NewInvalidOperationException(WER.MovePageActivity_TargetEntryNotFoundFormat);
+                            throw WER.NewInvalidOperationException(WFErr.MovePageTargetEntryNotFound);
                         }
                     }
                     else
                     {
                         if (!this.Database.TryGetEntryByPath(this.Options.TargetEntry.FullPath, out tgtEntry))
                         {
-                            throw WER.NewInvalidOperationException(WER.MovePageActivity_TargetEntryNotFoundFormat);
+                            throw WER.NewInvalidOperationException(WFErr.MovePageTargetEntryNotFound);
                         }
                         else
                         {
@@ -104,7 +104,7 @@ namespace Obnevio.Workflow.Activities.MovePage
                     }
                     else if (srcEntry is ILFFolder) 
                     {
-                        AddWarning(WER.FormatErrorMessage(WER.MovePageActivity_SourceDocPageChangedToFolderFormat, srcEntry.Name));
+                        AddWarning(WER.FormatErrorMessage(WFErr.SourceEntryIsNotDocument, srcEntry.Name));
                     }
                 }
                 else
@@ -121,12 +121,12 @@ namespace Obnevio.Workflow.Activities.MovePage
                     {
                         if (srcEntry is ILFFolder)
                         {
-                            AddWarning(WER.FormatErrorMessage(WER.MovePageActivity_SourceDocPageChangedToFolderFormat, srcEntry.Name));
+                            AddWarning(WER.FormatErrorMessage(WFErr.SourceEntryIsNotDocument, srcEntry.Name));
                         }
 
                         if (tgtEntry is ILFFolder)
                         {
-                            AddWarning(WER.FormatErrorMessage(WER.MovePageActivity_TargetDocPageChangedToFolderFormat, tgtEntry.Name));
+                            AddWarning(WER.FormatErrorMessage(WFErr.TargetEntryIsNotDocument, tgtEntry.Name));
                         }
                     }
                 }   
