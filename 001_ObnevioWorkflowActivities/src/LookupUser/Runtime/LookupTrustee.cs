@@ -121,7 +121,7 @@ namespace Obnevio.Workflow.Activities.LookupUser.Runtime
 
         #region ActivityProperties
 
-        [SRPropertyToken(SRProperties.WorkflowUser_IdToken, MetaTypes = TokenMetaTypes.PLTObnevioUserId | TokenMetaTypes.ObnevioUser | TokenMetaTypes.ImportLegacyParameter)]
+        [SRPropertyToken("WorkflowUser_IdToken", MetaTypes = TokenMetaTypes.PLTObnevioUserId | TokenMetaTypes.ObnevioUser | TokenMetaTypes.ImportLegacyParameter)]
         public string Id
         {
             // Null is reported as string.Empty, so token consumers never see null.
@@ -146,7 +146,7 @@ namespace Obnevio.Workflow.Activities.LookupUser.Runtime
         /// When no display name is set, the account name is returned. That can be null if the
         /// account name was assigned null.
         /// </summary>
-        [SRPropertyToken(SRProperties.WorkflowUser_DisplayNameToken, MetaTypes = TokenMetaTypes.PLTObnevioFullName | TokenMetaTypes.ObnevioUser | TokenMetaTypes.ImportLegacyParameter)]
+        [SRPropertyToken("WorkflowUser_DisplayNameToken", MetaTypes = TokenMetaTypes.PLTObnevioFullName | TokenMetaTypes.ObnevioUser | TokenMetaTypes.ImportLegacyParameter)]
         public string DisplayName
         {
             get
@@ -166,7 +166,7 @@ namespace Obnevio.Workflow.Activities.LookupUser.Runtime
             }
         }
 
-        [SRPropertyToken(SRProperties.WorkflowUser_AccountToken, MetaTypes = TokenMetaTypes.PLTObnevioAccount | TokenMetaTypes.ObnevioUser | TokenMetaTypes.ImportLegacyParameter)]
+        [SRPropertyToken("WorkflowUser_AccountToken", MetaTypes = TokenMetaTypes.PLTObnevioAccount | TokenMetaTypes.ObnevioUser | TokenMetaTypes.ImportLegacyParameter)]
         public string AccountName
         {
             get
@@ -186,7 +186,7 @@ namespace Obnevio.Workflow.Activities.LookupUser.Runtime
             }
         }
 
-        [SRPropertyToken(SRProperties.WorkflowUser_EmailToken, MetaTypes = TokenMetaTypes.PLTObnevioEmail | TokenMetaTypes.ObnevioUser | TokenMetaTypes.ImportLegacyParameter)]
+        [SRPropertyToken("WorkflowUser_EmailToken", MetaTypes = TokenMetaTypes.PLTObnevioEmail | TokenMetaTypes.ObnevioUser | TokenMetaTypes.ImportLegacyParameter)]
         public string Email
         {
             get
@@ -206,7 +206,7 @@ namespace Obnevio.Workflow.Activities.LookupUser.Runtime
             }
         }
 
-        [SRPropertyToken(SRProperties.WorkflowUser_IsGroupToken, MetaTypes = TokenMetaTypes.PLTObnevioIsGroup | TokenMetaTypes.ObnevioUser | TokenMetaTypes.ImportLegacyParameter)]
+        [SRPropertyToken("WorkflowUser_IsGroupToken", MetaTypes = TokenMetaTypes.PLTObnevioIsGroup | TokenMetaTypes.ObnevioUser | TokenMetaTypes.ImportLegacyParameter)]
         public bool IsGroup
         {
             get
@@ -223,7 +223,7 @@ namespace Obnevio.Workflow.Activities.LookupUser.Runtime
         /// Returned as stored. Unlike the other string properties, a null here is not replaced with
         /// string.Empty.
         /// </summary>
-        [SRPropertyToken(SRProperties.WorkflowUser_QualifiedNameToken, MetaTypes = TokenMetaTypes.PLTObnevioFullyQualifiedName | TokenMetaTypes.ObnevioUser | TokenMetaTypes.ImportLegacyParameter)]
+        [SRPropertyToken("WorkflowUser_QualifiedNameToken", MetaTypes = TokenMetaTypes.PLTObnevioFullyQualifiedName | TokenMetaTypes.ObnevioUser | TokenMetaTypes.ImportLegacyParameter)]
         public string QualifiedName
         {
             get
@@ -240,7 +240,7 @@ namespace Obnevio.Workflow.Activities.LookupUser.Runtime
         /// User's working folder. 
         /// If value is null or empty, this will return default folder value.
         /// </summary>
-        [SRPropertyToken(SRProperties.WorkflowUser_WorkingFolderToken, MetaTypes = TokenMetaTypes.PLTObnevioWorkingFolder | TokenMetaTypes.ObnevioUser | TokenMetaTypes.ImportLegacyParameter)]
+        [SRPropertyToken("WorkflowUser_WorkingFolderToken", MetaTypes = TokenMetaTypes.PLTObnevioWorkingFolder | TokenMetaTypes.ObnevioUser | TokenMetaTypes.ImportLegacyParameter)]
         [PropertyToken("Folder", MetaTypes = TokenMetaTypes.Public | TokenMetaTypes.Internal | TokenMetaTypes.Parameter | TokenMetaTypes.Immediate | TokenMetaTypes.ImportLegacyParameter)]
         public string WorkingFolder
         {
@@ -264,7 +264,7 @@ namespace Obnevio.Workflow.Activities.LookupUser.Runtime
             }
         }
 
-        [SRPropertyToken(SRProperties.WorkflowUser_DefaultFolderToken, MetaTypes = TokenMetaTypes.PLTObnevioDefaultFolder | TokenMetaTypes.ObnevioUser | TokenMetaTypes.ImportLegacyParameter)]
+        [SRPropertyToken("WorkflowUser_DefaultFolderToken", MetaTypes = TokenMetaTypes.PLTObnevioDefaultFolder | TokenMetaTypes.ObnevioUser | TokenMetaTypes.ImportLegacyParameter)]
         public string DefaultFolder
         {
             get
@@ -288,7 +288,7 @@ namespace Obnevio.Workflow.Activities.LookupUser.Runtime
         /// Multi-valued token. It can be null, which is also what ReadEmails returns for an empty
         /// list.
         /// </summary>
-        [SRPropertyToken(SRProperties.WorkflowUser_ManagersEmailToken,
+        [SRPropertyToken("WorkflowUser_ManagersEmailToken",
             MultiValued = true,
             MetaTypes = TokenMetaTypes.PLTObnevioManagerEmail | TokenMetaTypes.ObnevioUser)]
         public string[] ManagersEmail
