@@ -424,7 +424,7 @@ namespace Obnevio.Workflow.Activities.Data
         dataSourceId = -1;
       }
 
-      string dataSourceInfoXml = WorkflowObjectsUtil.RetrieveExternalObjectXml(WorkflowExternalObjectType.DataSourceWorkflowObjectXml, dataSourceId, dataSourceName);
+      string dataSourceInfoXml = WorkflowObjectsUtil.RetrieveExternalObjectXml(WorkflowExternalObjectType.DataSource, dataSourceId, dataSourceName);
 
       // An empty or missing XML result yields null, which ExecuteTask reports as a missing data
       // source.

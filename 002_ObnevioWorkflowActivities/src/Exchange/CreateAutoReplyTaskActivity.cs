@@ -28,7 +28,7 @@ namespace Obnevio.Workflow.Activities.Exchange
     [ActivityDescription(typeof(ActivityResources), "CreateAutoReplyTaskActivityDescription")]
     [ActivityTokenProperty(typeof(ActivityResources), "CreateAutoReplyTaskActivityDescriptionProperties")]
     [UseTaskService(typeof(IExchangeActivityTaskService))]
-    [UsesExternalObject(WorkflowExternalObjectType.WebService)]
+    [UsesExternalObject(WorkflowExternalObjectType.ServiceReference)]
     [SummaryGeneration(typeof(CreateAutoReplyOptionsSummary))]
     [Browsable(false)]
     public class CreateAutoReplyTaskActivity : TaskActivityBase
@@ -51,7 +51,7 @@ namespace Obnevio.Workflow.Activities.Exchange
         [ActivityDescription(typeof(ActivityResources), "ProxyServerDescription")]
         [Editor(typeof(ExternalObjectPickerTypeEditor), typeof(UITypeEditor))]
         [ActivityUserOptions(true, typeof(ExternalObjectPickerTypeEditor))]
-        [ReferencedExternalObject(WorkflowExternalObjectType.WebService)]
+        [ReferencedExternalObject(WorkflowExternalObjectType.ServiceReference)]
         [XmlElement(typeof(XmlActivityControlSerializer))]
         public virtual string ServerName { get { return (string)GetValue(ServerNameProperty); } set { SetValue(ServerNameProperty, value); } }
 
@@ -101,7 +101,7 @@ namespace Obnevio.Workflow.Activities.Exchange
 
             // The server name identifies a web service external object. An empty or whitespace
             // result means no such object is configured.
-            string webServiceXml = ServerApplication.GetOptions().GetExternalObjectXml(taskOptions.ServerName, WorkflowExternalObjectType.WebService, true);
+            string webServiceXml = ServerApplication.GetOptions().GetExternalObjectXml(taskOptions.ServerName, WorkflowExternalObjectType.ServiceReference, true);
             if (string.IsNullOrWhiteSpace(webServiceXml))
                 throw WER.NewInvalidOperationException(Common.Resources.CannotFindWebService, taskOptions.ServerName);
 

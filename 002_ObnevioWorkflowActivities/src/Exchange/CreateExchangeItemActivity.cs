@@ -5,7 +5,6 @@ using Obnevio.Serialization;
 using Obnevio.Workflow.Activities.Exchange.Runtime;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.Objects;
-using Obnevio.Workflow.ApplicationServices;
 
 namespace Obnevio.Workflow.Activities.Exchange
 {
@@ -77,7 +76,7 @@ namespace Obnevio.Workflow.Activities.Exchange
             // continues without creating an item.
             if (taskService == null || tokenService == null)
             {
-                this.TrackWarning(WER.NewInvalidOperationException(Errors.UnsupportedService, taskService == null ? "IExchangeActivityTaskService" : "ITokenService"));
+                this.TrackWarning(WER.NewInvalidOperationException(WFErr.FailedToFindService, taskService == null ? "IExchangeActivityTaskService" : "ITokenService"));
                 Unsubscribe(executionContext, this);
                 return ActivityExecutionStatus.Closed;
             }
@@ -87,12 +86,12 @@ namespace Obnevio.Workflow.Activities.Exchange
             // name goes on and throws below.
             if (createTaskOptions.ServerName == null)
             {
-                this.TrackError(WER.NewInvalidOperationException(Errors.LoadExtObjError, this.ServerName));
+                this.TrackError(WER.NewInvalidOperationException(WFErr.ExchangeServerNotFound, this.ServerName));
                 return ActivityExecutionStatus.Closed;
             }
-            string webServiceXml = ServerApplication.GetOptions().GetExternalObjectXml(createTaskOptions.ServerName, WorkflowExternalObjectType.WebService, true);
+            string webServiceXml = ServerApplication.GetOptions().GetExternalObjectXml(createTaskOptions.ServerName, WorkflowExternalObjectType.ServiceReference, true);
             if (string.IsNullOrWhiteSpace(webServiceXml))
-                throw WER.NewInvalidOperationException(Errors.LoadExtObjError, createTaskOptions.ServerName);
+                throw WER.NewInvalidOperationException(WFErr.ExchangeServerNotFound, createTaskOptions.ServerName);
             WebServiceProperties webServiceProperties = new WebServiceProperties();
             webServiceProperties.LoadXml(webServiceXml, "WebService", null, null, true);
 

@@ -11,6 +11,7 @@ namespace Obnevio.Workflow.Activities.Exchange
     using Obnevio.Workflow.Common;
     using Obnevio.Workflow.Activities.Exchange.UI;
     using Obnevio.Workflow.Activities.Common;
+    using Obnevio.Workflow.ComponentModel;
     using Obnevio.Workflow.ComponentModel.Objects;
 
     /// <summary>
@@ -71,7 +72,7 @@ namespace Obnevio.Workflow.Activities.Exchange
             // anything.
             if (service == null || (tokenService == null))
             {
-                TrackWarning(WER.NewInvalidOperationException(WER.Error.ServiceNotRegistered, new object[] { (service == null) ? "IExchangeActivityTaskService" : "ITokenService" }));
+                TrackWarning(WER.NewInvalidOperationException(WFErr.FailedToFindService, new object[] { (service == null) ? "IExchangeActivityTaskService" : "ITokenService" }));
                 Unsubscribe(executionContext, this);
                 return System.Workflow.ComponentModel.ActivityExecutionStatus.Closed;
             }
@@ -79,20 +80,20 @@ namespace Obnevio.Workflow.Activities.Exchange
             // A null reference or a blank item id stops the step before any server lookup.
             if (this.ExchangeItemReference == null || string.IsNullOrWhiteSpace(this.ExchangeItemReference.ExchangeItemId))
             {
-                throw new Exception(WER.FormatErrorMessage(WER.Error.ExchangeItemReferenceNotSpecified));
+                throw new Exception(WER.FormatErrorMessage(WFErr.ExchangeItemCouldNotBeFound));
             }
             DeleteExchangeItemTaskOptions options = CreateTaskOptions(executionContext, tokenService);
 
             // The server configuration is looked up by the server name in the item reference. An
             // empty result means no such server is configured.
-            string xml = ServerApplication.GetOptions().GetExternalObjectXml(this.ExchangeItemReference.ServerName, WorkflowExternalObjectType.ExchangeItemServer);
+            string xml = ServerApplication.GetOptions().GetExternalObjectXml(this.ExchangeItemReference.ServerName, WorkflowExternalObjectType.ServiceReference);
             if (string.IsNullOrWhiteSpace(xml))
             {
-                throw WER.NewInvalidOperationException(WER.Error.WebServiceNotFound, new object[] { this.ExchangeItemReference.ServerName });
+                throw WER.NewInvalidOperationException(WFErr.ExchangeServerNotFound, new object[] { this.ExchangeItemReference.ServerName });
             }
 
             WebServiceProperties ws = new WebServiceProperties();
-            ws.LoadXml(xml);
+            ws.LoadXml(xml, WebServiceProperties.XmlElementName);
 
             ExecuteTaskOptions executeTaskOptions = CreateExecuteOptions(executionContext);
             // The server's RunActivitiesAsTasks setting decides whether the delete may run

@@ -434,7 +434,7 @@ namespace Obnevio.Workflow.Activities.Exchange
                 // throwIfProblem false it returns default.
                 if (throwIfProblem)
                 {
-                    throw WER.NewInvalidOperationException(WerCode.ExchangeItem_FieldNotEnum,
+                    throw WER.NewInvalidOperationException(WFErr.NotAListField,
                         fieldData == null ? new ExchangeItemFieldData(field).GetDisplayName() : fieldData.GetDisplayName());
                 }
 
@@ -460,7 +460,7 @@ namespace Obnevio.Workflow.Activities.Exchange
 
             if (throwIfProblem)
             {
-                throw WER.NewInvalidOperationException(WerCode.ExchangeItem_FieldNotEnum, fieldData.GetDisplayName());
+                throw WER.NewInvalidOperationException(WFErr.NotAListField, fieldData.GetDisplayName());
             }
 
             return default(T);
@@ -822,9 +822,9 @@ namespace Obnevio.Workflow.Activities.Exchange
             summary.Append(String.Format("{0}:", Resources.ExchangeItem_Fields));
             foreach (ExchangeItemFieldData fieldData in item.GetFieldsInUse())
             {
-                // ShowEmpty keeps fields with no value in the summary, so every field in use is
+                // IncludeEvenWhenBlank keeps fields with no value in the summary, so every field in use is
                 // listed.
-                summary.AppendPropertySummary(fieldData.GetDisplayName(), fieldData.GetDisplayValueAsJoinedString(), ActivitySummaryFormatFlags.ShowEmpty);
+                summary.AppendPropertySummary(fieldData.GetDisplayName(), fieldData.GetDisplayValueAsJoinedString(), ActivitySummaryFormatFlags.IncludeEvenWhenBlank);
             }
 
             return summary.ToString();

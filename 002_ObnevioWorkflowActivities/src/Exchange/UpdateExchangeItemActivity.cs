@@ -9,6 +9,7 @@ namespace Obnevio.Workflow.Activities.Exchange
     using System.Workflow.ComponentModel;
     using Obnevio.Workflow.Activities.Exchange.Runtime;
     using Obnevio.Serialization;
+    using Obnevio.Workflow.ComponentModel;
     using Obnevio.Workflow.ComponentModel.Objects;
 
     /// <summary>
@@ -77,7 +78,7 @@ namespace Obnevio.Workflow.Activities.Exchange
             // even if the token service is missing too.
             if (service == null || (tokenService == null))
             {
-                TrackWarning(WER.NewInvalidOperationException(WER.Error.ServiceNotRegistered, new object[] { (service == null) ? "IExchangeActivityTaskService" : "ITokenService" }));
+                TrackWarning(WER.NewInvalidOperationException(WFErr.FailedToFindService, new object[] { (service == null) ? "IExchangeActivityTaskService" : "ITokenService" }));
                 Unsubscribe(executionContext, this);
                 return System.Workflow.ComponentModel.ActivityExecutionStatus.Closed;
             }
@@ -86,7 +87,7 @@ namespace Obnevio.Workflow.Activities.Exchange
             // any token resolving or server lookup.
             if (this.ExchangeItemReference == null || string.IsNullOrWhiteSpace(this.ExchangeItemReference.ExchangeItemId))
             {
-                throw new Exception(WER.FormatErrorMessage(WER.Error.ExchangeItemReferenceNotSpecified));
+                throw new Exception(WER.FormatErrorMessage(WFErr.ExchangeItemCouldNotBeFound));
             }
             // Field values are resolved against the current token values here, before dispatch, so
             // a pending task carries final text rather than token names.
@@ -94,14 +95,14 @@ namespace Obnevio.Workflow.Activities.Exchange
 
             // The server configuration is looked up by the server name stored in the item
             // reference. An empty or whitespace result means no such server is configured.
-            string xml = ServerApplication.GetOptions().GetExternalObjectXml(this.ExchangeItemReference.ServerName, WorkflowExternalObjectType.ExchangeItemServer);
+            string xml = ServerApplication.GetOptions().GetExternalObjectXml(this.ExchangeItemReference.ServerName, WorkflowExternalObjectType.ServiceReference);
             if (string.IsNullOrWhiteSpace(xml))
             {
-                throw WER.NewInvalidOperationException(WER.Error.WebServiceNotFound, new object[] { this.ExchangeItemReference.ServerName });
+                throw WER.NewInvalidOperationException(WFErr.ExchangeServerNotFound, new object[] { this.ExchangeItemReference.ServerName });
             }
 
             WebServiceProperties ws = new WebServiceProperties();
-            ws.LoadXml(xml);
+            ws.LoadXml(xml, WebServiceProperties.XmlElementName);
 
             ExecuteTaskOptions executeTaskOptions = CreateExecuteOptions(executionContext);
             executeTaskOptions.NeverExecuteDirectly = ws.RunActivitiesAsTasks;
@@ -185,8 +186,8 @@ namespace Obnevio.Workflow.Activities.Exchange
                 options.Text = values[i];
                 options.ResolveMethod = ResolveTokenMethod.InvariantTranslatedString;
                 ResolveTokenResults results = tokenService.ResolveTokens(options);
-                // addFirstUserValue: true is passed for every input value.
-                results.AddResultValuesToList(resolvedValues, addFirstUserValue: true);
+                // true is passed for every input value.
+                results.AddResultValuesToList(resolvedValues, true);
             }
             return resolvedValues.OfType<string>().ToList();
         }

@@ -189,7 +189,7 @@ namespace Obnevio.Workflow.Activities.Forms
             String wsName = wsap.Name;
             taskOptions.ServerName = wsName;
 
-            String wsXmlDefinitionForUser = Obnevio.Workflow.ServerApplication.GetOptions().GetExternalObjectXml(wsap.Name, WorkflowExternalObjectType.ObnevioApiWebService, true);
+            String wsXmlDefinitionForUser = Obnevio.Workflow.ServerApplication.GetOptions().GetExternalObjectXml(wsap.Name, WorkflowExternalObjectType.ServiceReference, true);
             // A missing or blank definition for the service is treated as a hard failure, unlike
             // the warn-and-skip cases above.
             if (string.IsNullOrWhiteSpace(wsXmlDefinitionForUser))

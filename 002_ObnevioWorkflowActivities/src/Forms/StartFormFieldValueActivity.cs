@@ -339,7 +339,7 @@ namespace Obnevio.Workflow.Activities.Forms
 			WorkflowWebService webService = (WorkflowWebService)attachedProperties.GetProperty(this.Options.WebServiceId);
 			options.ServerName = webService.Name;
 
-			string xml = ServerApplication.GetOptions().GetExternalObjectXml(webService.Name, WorkflowExternalObjectType.WorkflowWebServices);
+			string xml = ServerApplication.GetOptions().GetExternalObjectXml(webService.Name, WorkflowExternalObjectType.ServiceReference);
 			// A web service with no stored server options is a hard error, and the exception
 			// escapes the activity. Every other failure in this method is only tracked.
 			if (string.IsNullOrWhiteSpace(xml))

@@ -107,7 +107,7 @@ namespace Obnevio.Workflow.Activities.PDF
 				return CreateTask( executionContext, service );
 			}
 
-			TrackWarning( WER.NewInvalidOperationException( Errors.NoServiceRegistered, "IPDFFormFieldService" ) );
+			TrackWarning( WER.NewInvalidOperationException( WFErr.FailedToFindService, "IPDFFormFieldService" ) );
 			return ActivityExecutionStatus.Closed;
 		}
 

@@ -118,7 +118,7 @@ namespace Obnevio.Workflow.Activities.SharePoint
                 return ActivityExecutionStatus.Closed;
             }
 
-            string connection = ServerApplication.GetOptions().GetExternalObjectXml(taskOptions.ServerName, WorkflowExternalObjectType.Sharepoint, true);
+            string connection = ServerApplication.GetOptions().GetExternalObjectXml(taskOptions.ServerName, WorkflowExternalObjectType.ServiceReference, true);
             if (String.IsNullOrWhiteSpace(connection))
                 throw WER.NewInvalidOperationException(NoExternalConnectionErrorCode, taskOptions.ServerName);
 

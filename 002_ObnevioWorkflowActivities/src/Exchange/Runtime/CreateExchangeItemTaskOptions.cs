@@ -3,9 +3,7 @@ using Obnevio.Workflow.ComponentModel;
 using System.Xml;
 using System.Drawing.Design;
 using Obnevio.Serialization;
-using Obnevio.Workflow.ComponentModel.Design.UITypeEditors;
 using Obnevio.Workflow.ComponentModel.Objects;
-using Obnevio.EwsClient;
 
 namespace Obnevio.Workflow.Activities.Exchange.Runtime
 {

@@ -6,7 +6,6 @@ using Obnevio.Serialization;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.IO;
 using Obnevio.Workflow.Runtime;
-using Obnevio.Workflow.Runtime.Events;
 using Obnevio.Workflow.Runtime.Systems;
 using Obnevio.Workflow.Runtime.Systems.Delegator;
 using Obnevio.Workflow.ComponentModel.Objects;
@@ -17,6 +16,8 @@ using Obnevio.Workflow.UI.FieldControls;
 
 namespace Obnevio.Workflow.Activities.Exchange.Runtime
 {
+    using StringList = Microsoft.Exchange.WebServices.Data.StringList;
+
     public class ExchangeActivityTaskExecutor : TaskExecutorBase<ITaskOptionsSerialize>
     {
         #region Constants
@@ -510,7 +511,7 @@ namespace Obnevio.Workflow.Activities.Exchange.Runtime
                 // before it stay in the output. E.g. 600 KB plus 500 KB stops on the second file.
                 if(totalSize > MaxAttachmentSizeAllowed)
                 {
-                    result.AddWarning(WER.NewException(ActivityErrorCodes.Exchange_AttachmentTooLarge));
+                    result.AddWarning(WER.NewException(WFErr.MaximumAttachmentSize));
                     break;
                 }
 
@@ -1061,10 +1062,10 @@ namespace Obnevio.Workflow.Activities.Exchange.Runtime
             WebServiceProperties properties = webService;
             if (webService == null)
             {
-                string xml =  ServerApplication.GetOptions().GetExternalObjectXml(serverName, WorkflowExternalObjectType.WebService, true);
+                string xml =  ServerApplication.GetOptions().GetExternalObjectXml(serverName, WorkflowExternalObjectType.ServiceReference, true);
                 if (string.IsNullOrWhiteSpace(xml))
                 {
-                    throw WER.NewInvalidOperationException(ActivityErrorCodes.Exchange_InvalidWebServiceName, serverName);
+                    throw WER.NewInvalidOperationException(WFErr.ExchangeServerNotFound, serverName);
                 }
 
                 properties = new WebServiceProperties();

@@ -76,7 +76,7 @@ namespace Obnevio.Workflow.Activities.Forms.Runtime
             if (serverProperties == null)
             {
                 serverProperties = new WebServiceProperties();
-                String serverXml = ServerApplication.GetOptions().GetExternalObjectXml(options.ServerName, WorkflowExternalObjectType.Forms, true);
+                String serverXml = ServerApplication.GetOptions().GetExternalObjectXml(options.ServerName, WorkflowExternalObjectType.ServiceReference, true);
                 if (string.IsNullOrWhiteSpace(serverXml))
                 {
                     throw WER.NewInvalidOperationException(662, options.ServerName);
@@ -125,7 +125,7 @@ namespace Obnevio.Workflow.Activities.Forms.Runtime
             if (serverProperties == null)
             {
                 serverProperties = new WebServiceProperties();
-                String serverXml = ServerApplication.GetOptions().GetExternalObjectXml(options.ServerName, WorkflowExternalObjectType.Forms, true);
+                String serverXml = ServerApplication.GetOptions().GetExternalObjectXml(options.ServerName, WorkflowExternalObjectType.ServiceReference, true);
                 if (string.IsNullOrWhiteSpace(serverXml))
                 {
                     throw WER.NewInvalidOperationException(662, options.ServerName);

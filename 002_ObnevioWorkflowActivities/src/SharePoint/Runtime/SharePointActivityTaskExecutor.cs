@@ -119,7 +119,7 @@ namespace Obnevio.Workflow.Activities.SharePoint.Runtime
             if (options.WebService == null)
             {
                 webServiceProperties = new WebServiceProperties();
-                string webServicePropertiesXml = ServerApplication.GetOptions().GetExternalObjectXml(options.ListItem.ServerName, WorkflowExternalObjectType.SharePointServer, true);
+                string webServicePropertiesXml = ServerApplication.GetOptions().GetExternalObjectXml(options.ListItem.ServerName, WorkflowExternalObjectType.ServiceReference, true);
 
                 if (string.IsNullOrWhiteSpace(webServicePropertiesXml))
                 {
@@ -745,7 +745,7 @@ namespace Obnevio.Workflow.Activities.SharePoint.Runtime
             if (options.WebService == null)
             {
                 webServiceProperties = new WebServiceProperties();
-                string webServicePropertiesXml = ServerApplication.GetOptions().GetExternalObjectXml(options.ServerName, WorkflowExternalObjectType.SharePointServer, true);
+                string webServicePropertiesXml = ServerApplication.GetOptions().GetExternalObjectXml(options.ServerName, WorkflowExternalObjectType.ServiceReference, true);
 
                 if (string.IsNullOrWhiteSpace(webServicePropertiesXml))
                 {

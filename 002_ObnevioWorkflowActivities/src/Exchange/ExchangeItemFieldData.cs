@@ -1,0 +1,144 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml;
+using Obnevio.Collections;
+using Obnevio.ComponentModel;
+using Obnevio.Serialization;
+
+namespace Obnevio.Workflow.Activities.Exchange
+{
+    /// <summary>
+    /// One field of an Exchange item and its values (text, as the designer entered them, tokens
+    /// included). The field's type, flags and choices come from the ExchangeItemFieldInfo on its
+    /// ExchangeItemField member; an Address field holds its value as XML.
+    /// </summary>
+    [Serializable]
+    [MemberwiseSerializable]
+    [PrimitiveSerializable]
+    public class ExchangeItemFieldData : ILfSerializable, ICloneable, IEquatable<ExchangeItemFieldData>
+    {
+        private const string XmlElementName = "Field";
+        private const string XmlElementValue = "Value";
+
+        public ExchangeItemFieldData()
+            : this(ExchangeItemField.Unknown)
+        {
+        }
+
+        public ExchangeItemFieldData(ExchangeItemField field, params string[] values)
+        {
+            FieldName = field;
+            Values = values ?? new string[0];
+        }
+
+        public ExchangeItemField FieldName { get; set; }
+
+        public string[] Values { get; set; }
+
+        private ExchangeItemFieldInfoAttribute Info
+        {
+            get { return AttributeHelper.GetEnumValueAttribute<ExchangeItemFieldInfoAttribute>(FieldName); }
+        }
+
+        public ExchangeItemFieldType FieldType
+        {
+            get { return Info == null ? ExchangeItemFieldType.Unknown : Info.FieldType; }
+        }
+
+        /// <summary>An address is kept as the XML of its parts.</summary>
+        public bool IsXMLData
+        {
+            get { return FieldType == ExchangeItemFieldType.Address; }
+        }
+
+        public string GetDisplayName()
+        {
+            string name = AttributeHelper.GetDisplayName(FieldName);
+            return string.IsNullOrEmpty(name) ? FieldName.ToString() : name;
+        }
+
+        /// <summary>
+        /// The choices of the field (value and text): the members of its enum, or the time zones of
+        /// this machine for a time zone field; empty for other fields.
+        /// </summary>
+        public List<Display<string>> GetChoices()
+        {
+            if (FieldType == ExchangeItemFieldType.TimeZone)
+                return TimeZoneInfo.GetSystemTimeZones().Select(zone => new Display<string>(zone.Id, zone.DisplayName)).ToList();
+            return (Info == null ? null : Info.ChoiceValues) ?? new List<Display<string>>();
+        }
+
+        /// <summary>The value of the choice whose text or value is the given text; null when none is.</summary>
+        public string TryGetValueFromChoices(string text)
+        {
+            Display<string> choice = GetChoices().FirstOrDefault(c => string.Equals(c.DisplayValue, text, StringComparison.OrdinalIgnoreCase)
+                                                                    || string.Equals(c.Value, text, StringComparison.OrdinalIgnoreCase));
+            return choice == null ? null : choice.Value;
+        }
+
+        /// <summary>The values as shown: a choice by its text, joined by "; ".</summary>
+        public string GetDisplayValueAsJoinedString()
+        {
+            List<Display<string>> choices = GetChoices();
+            return string.Join("; ", Values.Select(value =>
+            {
+                Display<string> choice = choices.FirstOrDefault(c => c.Value == value);
+                return choice == null ? value : choice.DisplayValue;
+            }));
+        }
+
+        public void ReadXml(XmlReader reader, Version version, IServiceProvider provider)
+        {
+            reader.MoveToContent();
+            FieldName = (ExchangeItemField)Enum.Parse(typeof(ExchangeItemField), reader.GetAttribute("Name"));
+            List<string> values = new List<string>();
+            if (reader.IsEmptyElement)
+            {
+                reader.Read();
+            }
+            else
+            {
+                reader.ReadStartElement(XmlElementName);
+                while (reader.MoveToContent() == XmlNodeType.Element && reader.Name == XmlElementValue)
+                    values.Add(reader.ReadElementContentAsString());
+                reader.ReadEndElement();
+            }
+            Values = values.ToArray();
+        }
+
+        public void WriteXml(XmlWriter writer, IServiceProvider provider)
+        {
+            writer.WriteStartElement(XmlElementName);
+            writer.WriteAttributeString("Name", FieldName.ToString());
+            foreach (string value in Values)
+                writer.WriteElementString(XmlElementValue, value ?? string.Empty);
+            writer.WriteEndElement();
+        }
+
+        public ExchangeItemFieldData Clone()
+        {
+            return new ExchangeItemFieldData(FieldName, (string[])Values.Clone());
+        }
+
+        object ICloneable.Clone()
+        {
+            return Clone();
+        }
+
+        public bool Equals(ExchangeItemFieldData other)
+        {
+            return other != null && other.FieldName == FieldName && other.Values.SequenceEqual(Values);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return Equals(obj as ExchangeItemFieldData);
+        }
+
+        public override int GetHashCode()
+        {
+            return FieldName.GetHashCode();
+        }
+    }
+}

@@ -1,0 +1,67 @@
+using System;
+using System.IO;
+using Microsoft.Exchange.WebServices.Data;
+using Obnevio.Workflow.Activities;
+using Obnevio.Workflow.Activities.Exchange;
+using Obnevio.Workflow.Activities.Exchange.Runtime;
+using Obnevio.Workflow.ComponentModel.Objects;
+using Obnevio.Workflow.Runtime.Systems.Tasks;
+using Xunit;
+using EwsTask = Microsoft.Exchange.WebServices.Data.Task;
+
+namespace Obnevio.Workflow.Tests.Exchange
+{
+    // The Exchange item activities' task: the item's fields as the designer keeps them (text, a choice by its
+    // shown name), saved by the Exchange task executor through the mail store that stands in for the server.
+    public class ExchangeItemTests : IDisposable
+    {
+        private readonly string store = Path.Combine(Path.GetTempPath(), "ews-test-" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose()
+        {
+            if (Directory.Exists(store))
+                Directory.Delete(store, true);
+        }
+
+        private TaskResult Create(ExchangeItem item)
+        {
+            CreateExchangeItemTaskOptions options = new CreateExchangeItemTaskOptions { ServerName = "Mail" };
+            options.ProxyOptions.ExchangeItem = item;
+            options.SetWebService(new WebServiceProperties { ServiceURL = new Uri(store).AbsoluteUri, UserName = @"CORP\anna" });
+            return (TaskResult)new ExchangeActivityTaskExecutor().Execute(options, new TaskExecutorContext());
+        }
+
+        [Fact]
+        public void CreatesATaskInTheMailboxOfTheUser()
+        {
+            ExchangeTaskItem item = new ExchangeTaskItem();
+            item.SetField(ExchangeItemField.Subject, new[] { "Review contract" });
+            item.SetField(ExchangeItemField.Status, new[] { "In progress" });
+            item.SetField(ExchangeItemField.DueDate, new[] { "2027-01-15" });
+
+            TaskResult result = Create(item);
+
+            Assert.Empty(result.Warnings);
+            ExchangeItemReference reference = ((CreateExchangeItemTaskResult)result.Results[0]).Reference;
+            Assert.Equal("Mail", reference.ServerName);
+            ExchangeService service = new ExchangeService { Url = new Uri(store), Credentials = new WebCredentials("anna", "") };
+            EwsTask saved = EwsTask.Bind(service, new ItemId(reference.ExchangeItemId));
+            Assert.Equal("Review contract", saved.Subject);
+            Assert.Equal(TaskStatus.InProgress, saved.Status);
+            Assert.Equal(new DateTime(2027, 1, 15), saved.DueDate);
+        }
+
+        [Fact]
+        public void AnAppointmentWithoutItsStartIsNotCreated()
+        {
+            ExchangeAppointmentItem item = new ExchangeAppointmentItem();
+            item.SetField(ExchangeItemField.Subject, new[] { "Kick-off" });
+            item.SetField(ExchangeItemField.EndDate, new[] { "2027-01-15 10:00" });
+
+            TaskResult result = Create(item);
+
+            Assert.Contains("Start", Assert.IsType<Exception>(Assert.Single(result.Warnings)).Message);
+            Assert.False(result.HasResult);
+        }
+    }
+}
