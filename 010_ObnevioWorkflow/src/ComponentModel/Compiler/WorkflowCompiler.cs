@@ -108,7 +108,10 @@ namespace Obnevio.Workflow.ComponentModel.Compiler
                 GenerateInMemory = false
             };
             parameters.ReferencedAssemblies.Add("System.dll");
-            foreach (Assembly assembly in new[] { typeof(Activity).Assembly, typeof(WorkflowMarkup).Assembly, rootType.Assembly })
+            // The root type's base types (SequentialWorkflow : SequenceActivity : ...) are needed too.
+            for (Type type = rootType; type != null; type = type.BaseType)
+                references.Add(type.Assembly.Location);
+            foreach (Assembly assembly in new[] { typeof(Activity).Assembly, typeof(WorkflowMarkup).Assembly })
             {
                 if (!parameters.ReferencedAssemblies.Contains(assembly.Location))
                     parameters.ReferencedAssemblies.Add(assembly.Location);

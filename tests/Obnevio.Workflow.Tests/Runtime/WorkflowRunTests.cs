@@ -1,0 +1,38 @@
+using System;
+using System.Workflow.ComponentModel;
+using System.Workflow.Runtime;
+using Obnevio.Workflow.Activities;
+using Obnevio.Workflow.Activities.PatternMatching;
+using Obnevio.Workflow.Activities.Xml;
+using Xunit;
+
+namespace Obnevio.Workflow.Tests.Runtime
+{
+    // A published workflow of first-commit activities runs to completion through RuntimeHost on the engine stand-in.
+    public class WorkflowRunTests
+    {
+        private static SequentialWorkflow ReadOrder()
+        {
+            ReadXmlOptions options = new ReadXmlOptions { InputXml = "<order><item>Pen</item><item>Ink</item></order>" };
+            options.ParsingOptionsList.Add(new XmlParsingOptions { Name = "Items", XPathExpression = "/order/item", MatchType = PatternMatchingMatchType.AllMatchesMV, GenerateToken = true });
+            options.ParsingOptionsList.Add(new XmlParsingOptions { Name = "First", XPathExpression = "/order/item", MatchType = PatternMatchingMatchType.FirstMatch, GenerateToken = true });
+            SequentialWorkflow workflow = new SequentialWorkflow { Name = "Workflow" };
+            workflow.Activities.Add(new ReadXmlTaskActivity { Name = "ReadOrder", Options = options });
+            return workflow;
+        }
+
+        [Fact]
+        public void PublishedWorkflowRunsToCompletionAndSetsItsTokens()
+        {
+            using (Server server = new Server())
+            {
+                int workflowId = server.Publish("Order" + DateTime.UtcNow.Ticks, ReadOrder());
+                WorkflowCompletedEventArgs completed = Assert.IsType<WorkflowCompletedEventArgs>(server.Run(workflowId));
+                Activity root = completed.WorkflowDefinition;
+                ITokenService tokens = WorkflowTokenManager.ForActivity(root);
+                Assert.Equal("Pen, Ink", tokens.ResolveTokens(root, "%(ReadOrder_Items)"));
+                Assert.Equal("Pen", tokens.ResolveTokens(root, "%(ReadOrder_First)"));
+            }
+        }
+    }
+}
