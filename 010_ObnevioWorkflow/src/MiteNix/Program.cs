@@ -6,7 +6,6 @@ using System.Windows.Forms;
 
 using Obnevio.UI;
 using Obnevio.Configuration;
-using Obnevio.Workflow.Components;
 using Obnevio.Workflow;
 using Obnevio.Workflow.Runtime;
 using Obnevio.Workflow.Runtime.Services;

@@ -308,6 +308,11 @@ namespace Obnevio.Connection
             }
         }
 
+        /// <summary>The server options of the same names (set by the workflow server's option handlers; the designer asks before publishing over a newer workflow when NotifyPublishOldWorkflow is true).</summary>
+        public static bool? NotifyPublishOldWorkflow { get; set; }
+        public static bool RemoveSystemProfiles { get; set; }
+        public static bool? RemoveProfileConnection { get; set; }
+
         /// <summary>
         /// Gets or sets whether a stack trace should be collected with all AddReferences and RemoveReferences of items in the connection cache.
         /// Turning this on degrades performance and memory usage.  It is useful for debugging.

@@ -341,4 +341,13 @@ namespace Obnevio.Workflow.ComponentModel.DataContracts
             }
         }
     }
+
+    /// <summary>A workflow definition that a definition search found.</summary>
+    [DataContract]
+    [Serializable]
+    public class WorkflowCategoryData
+    {
+        [DataMember] public int Id { get; set; }
+        [DataMember] public string Name { get; set; }
+    }
 }
