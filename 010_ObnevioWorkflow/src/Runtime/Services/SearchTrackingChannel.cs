@@ -492,11 +492,11 @@ namespace Obnevio.Workflow.Runtime.Services
             switch (userRecord.UserDataKey)
             {
                 case "{12}":
-                    if (this.trackingService.WorkflowTrackingOptions.HasFlag(WorkflowTrackingOptionTypes.ActivityClones))
+                    if (this.trackingService.WorkflowTrackingOptions.HasFlag(WorkflowTrackingOptionTypes.StartingEntries))
                         ProcessEntryEvent(userRecord, true);
                     break;
                 case "{11}":
-                    if (this.trackingService.WorkflowTrackingOptions.HasFlag(WorkflowTrackingOptionTypes.ActivityEntries))
+                    if (this.trackingService.WorkflowTrackingOptions.HasFlag(WorkflowTrackingOptionTypes.AllOtherEntries))
                         ProcessEntryEvent(userRecord, false);
                     break;
                 case "{10}":
@@ -514,7 +514,7 @@ namespace Obnevio.Workflow.Runtime.Services
                     // The "{22}" branch reaches ProcessWorkflowWarningEvent only to store the
                     // message; that method maps "{22}" to ActivityMessageType.Unspecified and
                     // skips the error log, so only "{20}" reaches WfLog.HandleActivityError.
-                    if (this.trackingService.WorkflowTrackingOptions.HasFlag(WorkflowTrackingOptionTypes.ActivityInformations))
+                    if (this.trackingService.WorkflowTrackingOptions.HasFlag(WorkflowTrackingOptionTypes.ActivityMessages))
                         ProcessWorkflowWarningEvent(userRecord);
                     break;
                 // Work time reported as a TimeSpan or as a tick count is added to a running total
@@ -760,7 +760,7 @@ namespace Obnevio.Workflow.Runtime.Services
                 // is not that pair; the strings are stored as given without conversion.
                 case "{30}":
                 case "{33}":
-                    trackRecord = this.trackingService.WorkflowTrackingOptions.HasFlag(WorkflowTrackingOptionTypes.Activities);
+                    trackRecord = this.trackingService.WorkflowTrackingOptions.HasFlag(WorkflowTrackingOptionTypes.ActivityTasks);
                     Obnevio.Collections.Pair<string, string> result = userRecord.UserData as Obnevio.Collections.Pair<string, string>;
                     if (result == null)
                         return;
@@ -770,10 +770,10 @@ namespace Obnevio.Workflow.Runtime.Services
                     break;
                 case "{31}":
                 case "{32}":
-                    trackRecord = this.trackingService.WorkflowTrackingOptions.HasFlag(WorkflowTrackingOptionTypes.AbortedOrSuspendedConditions);
+                    trackRecord = this.trackingService.WorkflowTrackingOptions.HasFlag(WorkflowTrackingOptionTypes.Conditions);
                     break;
                 default:
-                    trackRecord = this.trackingService.WorkflowTrackingOptions.HasFlag(WorkflowTrackingOptionTypes.Variables);
+                    trackRecord = this.trackingService.WorkflowTrackingOptions.HasFlag(WorkflowTrackingOptionTypes.Tokens);
                     break;
             }
 
