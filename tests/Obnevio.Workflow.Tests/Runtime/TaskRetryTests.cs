@@ -1,0 +1,76 @@
+using System;
+using System.Collections.Generic;
+using System.Workflow.ComponentModel;
+using System.Workflow.Runtime;
+using System.Xml;
+using Obnevio.Workflow.Activities;
+using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.Runtime;
+using Xunit;
+
+namespace Obnevio.Workflow.Tests.Runtime
+{
+    public class FlakyModule : ObnevioTaskModuleBase
+    {
+        public static int Runs, FailedRuns, MaxRetryAttempts;
+
+        protected override void OnExecute(IObnevioTaskOptions options, List<object> results)
+        {
+            if (++Runs <= FailedRuns)
+                throw new TimeoutException("Run " + Runs + " timed out.");
+            results.Add("done");
+        }
+
+        public override void ModifyTaskRetryOptions(TaskRetryOptions options)
+        {
+            options.Retry = true;
+            options.MaxRetryAttempts = MaxRetryAttempts;
+            options.RetryTime = TimeSpan.FromMilliseconds(100);
+        }
+    }
+
+    public class FlakyOptions : IObnevioTaskOptions
+    {
+        public ObnevioTaskProfile Profile => null;
+        public string ElementName => "Flaky";
+        public Type GetModule() => typeof(FlakyModule);
+        public void WriteXml(XmlWriter writer, IServiceProvider provider) { }
+        public void ReadXml(XmlReader reader, Version version, IServiceProvider provider) { }
+    }
+
+    public class FlakyTaskActivity : ProfileTaskObnevioActivityBase
+    {
+        protected override IObnevioTaskOptions GetTaskOptions(ActivityExecutionContext context) => new FlakyOptions();
+    }
+
+    // A task whose module fails is run again by the task runtime as the module's TaskRetryOptions say, and its
+    // result reaches the waiting activity; once the retries are used up the error ends the workflow.
+    public class TaskRetryTests
+    {
+        private static WorkflowEventArgs Run(Server server, int failedRuns, int maxRetryAttempts)
+        {
+            FlakyModule.Runs = 0;
+            FlakyModule.FailedRuns = failedRuns;
+            FlakyModule.MaxRetryAttempts = maxRetryAttempts;
+            SequentialWorkflow workflow = new SequentialWorkflow { Name = "Workflow" };
+            workflow.Activities.Add(new FlakyTaskActivity { Name = "Flaky" });
+            return server.Run(server.Publish("Flaky" + DateTime.UtcNow.Ticks, workflow));
+        }
+
+        [Fact]
+        public void FailedTaskIsRetriedAsItsRetryOptionsSay()
+        {
+            TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
+            tasks.Create("workflowTasks");
+            using (Server server = new Server(tasks))
+            {
+                Assert.IsType<WorkflowCompletedEventArgs>(Run(server, 2, 2));
+                Assert.Equal(3, FlakyModule.Runs);
+
+                WorkflowTerminatedEventArgs terminated = Assert.IsType<WorkflowTerminatedEventArgs>(Run(server, 5, 1));
+                Assert.Equal(2, FlakyModule.Runs);
+                Assert.Contains("Run 2 timed out.", terminated.Exception.Message);
+            }
+        }
+    }
+}
