@@ -34,6 +34,12 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
             {
                 case Factories.EntryType.None:
                     return LFEntryType.None;
+                case Factories.EntryType.Document:
+                    return LFEntryType.Document;
+                case Factories.EntryType.Shortcut:
+                    return LFEntryType.Shortcut;
+                case Factories.EntryType.Series:
+                    return LFEntryType.Series;
                 case Factories.EntryType.TrusteeList:
                     return LFEntryType.TrusteeList;
                 case Factories.EntryType.Folder:

@@ -127,9 +127,8 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
 
         public void CreateCopyOf(ILFEntry sourceEntry, string name, ILFFolder parentFolder, bool autoRename)
         {
-            // The copy is built from this entry, not from sourceEntry, at parentFolder's path
-            // joined with name.
-            Info.CopyTo(EntryPath.Make(parentFolder.FullPath, name), autoRename ? EntryNameOption.AutoRename : EntryNameOption.None);
+            // The copy of sourceEntry, at parentFolder's path joined with name, becomes this entry.
+            BackingObject = ((EntryInfo)((LFObject)sourceEntry).BackingObject).CopyTo(EntryPath.Make(parentFolder.FullPath, name), autoRename ? EntryNameOption.AutoRename : EntryNameOption.None);
         }
 
         public void Move(ILFFolder destinationFolder, bool autoRename)
