@@ -15,8 +15,18 @@ namespace Obnevio.Workflow
     {
         private static readonly List<IDesignerNotificationProcessor> processors = new List<IDesignerNotificationProcessor>();
         private readonly SynchronizationContext context = SynchronizationContext.Current;
+        private readonly Guid commandId = Guid.NewGuid();
 
         protected abstract DesignerNotification Execute();
+
+        /// <summary>The job's id, as ProcessAction returns it.</summary>
+        public Guid CommandId
+        {
+            get { return this.commandId; }
+        }
+
+        /// <summary>Called with the job and its notification once the job has ended.</summary>
+        public Action<DesignerAction, DesignerNotification> FinishedCallback { get; set; }
 
         public DesignerNotification Invoke()
         {
@@ -30,6 +40,8 @@ namespace Obnevio.Workflow
                 notification = DesignerNotification.ReportError(ex);
             }
             Dispatch(notification);
+            if (this.FinishedCallback != null)
+                this.FinishedCallback(this, notification);
             return notification;
         }
 
@@ -39,6 +51,22 @@ namespace Obnevio.Workflow
                 this.context.Post(state => this.Invoke(), null);
             else
                 ThreadPool.QueueUserWorkItem(state => this.Invoke());
+        }
+
+        /// <summary>Queues the job to the thread pool, or as BeginInvoke() does.</summary>
+        public void BeginInvoke(bool onThreadPool)
+        {
+            if (onThreadPool)
+                ThreadPool.QueueUserWorkItem(state => this.Invoke());
+            else
+                this.BeginInvoke();
+        }
+
+        /// <summary>Queues the job as BeginInvoke(bool) does; finished is called once it has ended.</summary>
+        public void BeginInvoke(Action<DesignerAction, DesignerNotification> finished, bool onThreadPool)
+        {
+            this.FinishedCallback = finished;
+            this.BeginInvoke(onThreadPool);
         }
 
         /// <summary>Registers an object that receives the notifications of all jobs.</summary>

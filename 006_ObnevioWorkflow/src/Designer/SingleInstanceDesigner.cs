@@ -1,13 +1,14 @@
 using System;
 using System.Threading;
 using System.Windows.Forms;
+using Obnevio.Workflow.Designer.UI;
 using Obnevio.Workflow.UI;
 
 namespace Obnevio.Workflow.Designer
 {
     /// <summary>
     /// Runs the designer once per user: a second start while the designer runs ends at once.
-    /// Run sets up the designer's options and shows the main window until it closes.
+    /// Run sets up the designer's options and its main window and shows it until it closes.
     /// </summary>
     public sealed class SingleInstanceDesigner
     {
@@ -32,6 +33,7 @@ namespace Obnevio.Workflow.Designer
                 WFSettings.Current = new WFSettings();
                 using (MainForm form = new MainForm())
                 {
+                    DUIManager.Instance.Initialize(form);
                     Application.Run(form);
                 }
             }

@@ -11,7 +11,6 @@ using Obnevio.Project;
 using Obnevio.Project.TabbedUI;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Common;
-using Obnevio.Workflow.Project;
 using Obnevio.Workflow.UI;
 using Obnevio.Project.Script;
 

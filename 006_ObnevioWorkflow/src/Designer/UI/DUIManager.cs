@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Windows.Forms;
+using Obnevio.Project;
+using Obnevio.UI;
+using Obnevio.Workflow.UI;
+
+namespace Obnevio.Workflow.Designer.UI
+{
+    /// <summary>
+    /// The running designer's user interface: its main window with the menus, toolbar, status bar
+    /// and tool windows, the commands, the jobs' status and the messages shown to the user.
+    /// </summary>
+    public sealed class DUIManager : DUIManagerBase
+    {
+        private static DUIManager instance;
+        private readonly DUIStatusManager statusManager = new DUIStatusManager();
+        private readonly List<string> recentFiles = new List<string>();
+
+        private DUIManager()
+        {
+            this.DesignMode = true;
+        }
+
+        public static new DUIManager Instance
+        {
+            get { return instance ?? (instance = new DUIManager()); }
+        }
+
+        /// <summary>Whether the designer opened to design workflows (else to search instances).</summary>
+        public bool DesignMode { get; set; }
+
+        public DUIStatusManager StatusManager
+        {
+            get { return this.statusManager; }
+        }
+
+        /// <summary>The queue that runs the designer's jobs on the window's thread.</summary>
+        public DUIManagerBase Processor
+        {
+            get { return this; }
+        }
+
+        /// <summary>The files opened last, the newest first.</summary>
+        public List<string> RecentFiles
+        {
+            get { return this.recentFiles; }
+        }
+
+        /// <summary>The culture the designer shows.</summary>
+        public CultureInfo CultureInfo
+        {
+            get { return CultureInfo.GetCultureInfo(BaseProject.ActiveCultureName); }
+        }
+
+        /// <summary>The designer's version, written into the files it exports.</summary>
+        public Version Version
+        {
+            get { return typeof(DUIManager).Assembly.GetName().Version; }
+        }
+
+        public LayoutManager LayoutManager
+        {
+            get { return BaseProject.LayoutManager; }
+        }
+
+        /// <summary>Sets the main window up: the window the designer's parts go into.</summary>
+        public void Initialize(MainForm form)
+        {
+            this.Form = form;
+            form.Text = BaseProject.Name;
+        }
+
+        public DialogResult ShowMessageBox(string text, MessageBoxButtons buttons, MessageBoxIcon icon)
+        {
+            return RtlMessageBox.Show(this.Form, text, this.Form.Text, buttons, icon);
+        }
+
+        public void ShowErrorBox(string text)
+        {
+            this.ShowMessageBox(text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+        }
+    }
+}
