@@ -468,6 +468,11 @@ namespace Obnevio.Workflow
         }
         
         ///<exclude/>
+        public static Exception NewInvalidOperationException(string message, params object[] args)
+        {
+            return new InvalidOperationException(args != null && args.Length > 0 ? string.Format(message, args) : message);
+        }
+
         public static Exception NewException(int errorCode)
         {
             return  new Exception(FormatErrorMessage((int)ErrorType.Generic, errorCode));

@@ -3127,6 +3127,36 @@ namespace Obnevio.Workflow {
                 return ResourceManager.GetString("XmlWriteError", resourceCulture);
             }
         }
+        public static string NoScriptEntryPointFound {
+            get {
+                return ResourceManager.GetString("NoScriptEntryPointFound", resourceCulture);
+            }
+        }
+        
+        public static string ScriptCallbackInstanceRequired {
+            get {
+                return ResourceManager.GetString("ScriptCallbackInstanceRequired", resourceCulture);
+            }
+        }
+        
+        public static string ScriptSystemExecutionFailed {
+            get {
+                return ResourceManager.GetString("ScriptSystemExecutionFailed", resourceCulture);
+            }
+        }
+        
+        public static string ServerComponentRequired {
+            get {
+                return ResourceManager.GetString("ServerComponentRequired", resourceCulture);
+            }
+        }
+        
+        public static string TooManyScriptEntryPointsFound {
+            get {
+                return ResourceManager.GetString("TooManyScriptEntryPointsFound", resourceCulture);
+            }
+        }
+        
     }
 }
 

@@ -26,6 +26,11 @@ namespace Obnevio.Workflow.Database
                 Text(command, "select search_id from search_instance where instance_id = @instance_id");
             }
 
+            public static void BuildGetInstanceVersionCommand(DbCommand command)
+            {
+                Text(command, "select version from search_instance where instance_id = @instance_id");
+            }
+
             public static void BuildGetWorkflowIdFromInstanceIdCommand(DbCommand command)
             {
                 Text(command, "select workflow_id, search_id from search_instance where instance_id = @instance_id");

@@ -57,6 +57,11 @@ namespace Obnevio.Workflow.Database
                 Text(command, "update workflow_code set vb_script_assembly = @assembly where workflow_id = @workflow_id and version = @version");
             }
 
+            public static void BuildGetScriptAssemblyCommand(DbCommand command, bool visualBasic)
+            {
+                Text(command, "select " + (visualBasic ? "vb" : "cs") + "_script_assembly from workflow_code where workflow_id = @workflow_id and version = @version");
+            }
+
             public static void BuildGetWorkflowAssemblyCommand(DbCommand command)
             {
                 Text(command, "select assembly from workflow_code where workflow_id = @workflow_id and version = @version");

@@ -208,7 +208,7 @@ namespace Obnevio.Workflow.Runtime
         {
             using (ServerOptionHelper serverOptionHelper = new ServerOptionHelper())
             {
-                foreach (ExternalObjectData data in serverOptionHelper.GetAllUserOptionsInfo(WorkflowExternalObjectType.ScriptingAssembly, true))
+                foreach (ExternalObjectData data in serverOptionHelper.GetAllUserOptionsInfo(WorkflowExternalObjectType.ScriptReference, true))
                 {
                     ScriptReferenceInformation info = new ScriptReferenceInformation();
                     info.SetOptionData(data);
@@ -697,7 +697,7 @@ namespace Obnevio.Workflow.Runtime
         /// <returns></returns>
         private IEnumerable<ExternalObjectData> GetAllUserReferences()
         {
-            return options.GetAllExternalObjects(WorkflowExternalObjectType.ScriptingAssembly, true);
+            return options.GetAllExternalObjects(WorkflowExternalObjectType.ScriptReference, true);
         }
 
         /// <summary>

@@ -77,7 +77,7 @@ namespace Obnevio.Workflow.Operations.Scripting
         Id = -1,
         Name = assemblyName.FullName,
         IsValueLoaded = true,
-        Type = WorkflowExternalObjectType.Assembly,
+        Type = WorkflowExternalObjectType.ScriptReference,
         Value = referenceInformation.SaveValue()
       };
       return WcfOperationResult.Create((Object) result);

@@ -15,7 +15,7 @@ namespace Obnevio.Workflow.Runtime.Scripting
 		/// <param name="taskToken">Task Token to be sent to the IScriptService for identification of
 		/// this script instance.</param>
 
-		public static void ProcessQueue (ActivityExecutionContext context, WorkflowQueue queue, string taskToken)
+		public static void ProcessQueue (ActivityExecutionContext context, WorkflowQueue queue, Guid taskToken)
 		{
 			IScriptService service = ActivityUtils.GetService<IScriptService>(context);
 			while (queue.Count >0)

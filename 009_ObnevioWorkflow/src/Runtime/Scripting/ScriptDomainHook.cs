@@ -1,4 +1,3 @@
-using Obnevio.Workflow.Serialization;
 using System;
 using System.Collections.Generic;
 using System.Reflection;

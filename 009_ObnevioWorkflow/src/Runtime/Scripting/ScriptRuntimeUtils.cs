@@ -2,7 +2,6 @@ using Obnevio.Workflow;
 using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.ComponentModel.AppDomains;
 using Obnevio.Workflow.ComponentModel.DataContracts;
-using Obnevio.Workflow.Lfso;
 using Obnevio.Workflow.Runtime.Scripting.Commands;
 using Obnevio.Workflow.Runtime.Systems.Tasks;
 using System;
