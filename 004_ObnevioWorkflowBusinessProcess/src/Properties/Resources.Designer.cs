@@ -46,5 +46,45 @@ namespace Obnevio.Workflow.Properties
         {
             get { return ResourceManager.GetString("Choice_DropDown", Culture); }
         }
+
+        /// <summary>
+        ///   Looks up a localized string similar to History entry.
+        /// </summary>
+        internal static string HistoryEntry
+        {
+            get { return ResourceManager.GetString("HistoryEntry", Culture); }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Starting history entry.
+        /// </summary>
+        internal static string StartingHistoryEntry
+        {
+            get { return ResourceManager.GetString("StartingHistoryEntry", Culture); }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Activity error.
+        /// </summary>
+        internal static string ActivityError
+        {
+            get { return ResourceManager.GetString("ActivityError", Culture); }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Activity warning.
+        /// </summary>
+        internal static string ActivityWarning
+        {
+            get { return ResourceManager.GetString("ActivityWarning", Culture); }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Activity information.
+        /// </summary>
+        internal static string ActivityInformation
+        {
+            get { return ResourceManager.GetString("ActivityInformation", Culture); }
+        }
     }
 }

@@ -200,6 +200,19 @@ namespace Obnevio.Workflow.ComponentModel.DataContracts
         [DataMember] public string WorkflowViewUrl { get; set; }
         [DataMember] public string BPViewUrl { get; set; }
         [DataMember] public string FullscreenBPViewUrl { get; set; }
+        [DataMember] public string StartingEntryRepository { get; set; }
+        [DataMember] public string StartingEntryServer { get; set; }
+        [DataMember] public int StartingEntryId { get; set; }
+        [DataMember] public string StartingEntryName { get; set; }
+        [DataMember] public string StartingEntryPath { get; set; }
+        [DataMember] public Guid StartingEntryGuid { get; set; }
+        [DataMember] public long IdleMilliseconds { get; set; }
+        [DataMember] public bool HasErrorMessages { get; set; }
+        [DataMember] public bool HasWarningMessages { get; set; }
+        [DataMember] public bool HasInformationMessages { get; set; }
+        /// <summary>The business process instance's name and status, when the workflow is a business process.</summary>
+        [DataMember] public string InstanceName { get; set; }
+        [DataMember] public string ProcessStatus { get; set; }
 
         public bool HasFlag(long flag)
         {
@@ -367,7 +380,7 @@ namespace Obnevio.Workflow.ComponentModel.DataContracts.BusinessProcesses
         [DataMember] public string Status { get; set; }
         [DataMember] public SearchFilterDateData InstanceDueDate { get; set; }
         [DataMember] public bool? IsInstanceOverdue { get; set; }
-        [DataMember] public string ActiveStep { get; set; }
+        [DataMember] public bool? ActiveStep { get; set; }
         [DataMember] public bool? IsStepOverdue { get; set; }
         [DataMember] public string StepName { get; set; }
         [DataMember] public string StepResolution { get; set; }

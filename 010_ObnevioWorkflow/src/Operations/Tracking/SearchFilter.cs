@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.Runtime;
-using Obnevio.Workflow.Runtime.Automation;
 using Obnevio.Workflow.BusinessProcess;
 using System.Security.Principal;
 using System.Threading;

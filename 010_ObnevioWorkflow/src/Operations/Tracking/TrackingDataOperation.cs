@@ -2,7 +2,6 @@ using System;
 using System.Workflow.ComponentModel.Design;
 using Obnevio.Workflow.Connection;
 using Obnevio.Workflow.Runtime;
-using Obnevio.Workflow.Runtime.Automation;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 
 namespace Obnevio.Workflow.Operations.Tracking

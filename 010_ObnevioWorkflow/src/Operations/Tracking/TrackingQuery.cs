@@ -1,6 +1,5 @@
 using System;
 using Obnevio.Workflow.Connection;
-using Obnevio.Workflow.Runtime.Automation;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 
 namespace Obnevio.Workflow.Operations.Tracking
