@@ -72,7 +72,7 @@ namespace Obnevio.Workflow.Activities.Exchange
             // anything.
             if (service == null || (tokenService == null))
             {
-                TrackWarning(WER.NewInvalidOperationException(WFErr.FailedToFindService, new object[] { (service == null) ? "IExchangeActivityTaskService" : "ITokenService" }));
+                TrackWarning(WER.NewInvalidOperationException(WER.Error.ServiceNotRegistered, new object[] { (service == null) ? "IExchangeActivityTaskService" : "ITokenService" }));
                 Unsubscribe(executionContext, this);
                 return System.Workflow.ComponentModel.ActivityExecutionStatus.Closed;
             }
@@ -80,7 +80,7 @@ namespace Obnevio.Workflow.Activities.Exchange
             // A null reference or a blank item id stops the step before any server lookup.
             if (this.ExchangeItemReference == null || string.IsNullOrWhiteSpace(this.ExchangeItemReference.ExchangeItemId))
             {
-                throw new Exception(WER.FormatErrorMessage(WFErr.ExchangeItemCouldNotBeFound));
+                throw new Exception(WER.FormatErrorMessage(WER.Error.ExchangeItemReferenceNotSpecified));
             }
             DeleteExchangeItemTaskOptions options = CreateTaskOptions(executionContext, tokenService);
 
@@ -89,7 +89,7 @@ namespace Obnevio.Workflow.Activities.Exchange
             string xml = ServerApplication.GetOptions().GetExternalObjectXml(this.ExchangeItemReference.ServerName, WorkflowExternalObjectType.ServiceReference);
             if (string.IsNullOrWhiteSpace(xml))
             {
-                throw WER.NewInvalidOperationException(WFErr.ExchangeServerNotFound, new object[] { this.ExchangeItemReference.ServerName });
+                throw WER.NewInvalidOperationException(WER.Error.WebServiceNotFound, new object[] { this.ExchangeItemReference.ServerName });
             }
 
             WebServiceProperties ws = new WebServiceProperties();

@@ -78,7 +78,7 @@ namespace Obnevio.Workflow.Activities.Exchange
             // even if the token service is missing too.
             if (service == null || (tokenService == null))
             {
-                TrackWarning(WER.NewInvalidOperationException(WFErr.FailedToFindService, new object[] { (service == null) ? "IExchangeActivityTaskService" : "ITokenService" }));
+                TrackWarning(WER.NewInvalidOperationException(WER.Error.ServiceNotRegistered, new object[] { (service == null) ? "IExchangeActivityTaskService" : "ITokenService" }));
                 Unsubscribe(executionContext, this);
                 return System.Workflow.ComponentModel.ActivityExecutionStatus.Closed;
             }
@@ -87,7 +87,7 @@ namespace Obnevio.Workflow.Activities.Exchange
             // any token resolving or server lookup.
             if (this.ExchangeItemReference == null || string.IsNullOrWhiteSpace(this.ExchangeItemReference.ExchangeItemId))
             {
-                throw new Exception(WER.FormatErrorMessage(WFErr.ExchangeItemCouldNotBeFound));
+                throw new Exception(WER.FormatErrorMessage(WER.Error.ExchangeItemReferenceNotSpecified));
             }
             // Field values are resolved against the current token values here, before dispatch, so
             // a pending task carries final text rather than token names.
@@ -98,7 +98,7 @@ namespace Obnevio.Workflow.Activities.Exchange
             string xml = ServerApplication.GetOptions().GetExternalObjectXml(this.ExchangeItemReference.ServerName, WorkflowExternalObjectType.ServiceReference);
             if (string.IsNullOrWhiteSpace(xml))
             {
-                throw WER.NewInvalidOperationException(WFErr.ExchangeServerNotFound, new object[] { this.ExchangeItemReference.ServerName });
+                throw WER.NewInvalidOperationException(WER.Error.WebServiceNotFound, new object[] { this.ExchangeItemReference.ServerName });
             }
 
             WebServiceProperties ws = new WebServiceProperties();
