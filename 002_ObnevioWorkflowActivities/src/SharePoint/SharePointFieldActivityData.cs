@@ -261,7 +261,7 @@ namespace Obnevio.Workflow.Activities.SharePoint
                                 if (DateTime.TryParse(data, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out tempDate))
                                 {
                                     tempDate = tempDate.ToLocalTime();
-                                    localData.Add(tempDate.GetShortDateTimeString());
+                                    localData.Add(CommonWorkflowSR.Convert.GetShortDateTimeString(tempDate));
                                 }
                                 else
                                 {

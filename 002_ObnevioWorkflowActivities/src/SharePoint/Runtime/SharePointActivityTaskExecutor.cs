@@ -582,7 +582,7 @@ namespace Obnevio.Workflow.Activities.SharePoint.Runtime
                         // CreateSharePointListItemTaskResult as its first element, which the
                         // document library path sets just before calling here with
                         // updateRecentlyCreatedItem.
-                        recentlyCreatedItemResult = (CreateSharePointListItemTaskResult)((object[])result.GetResult())[0];
+                        recentlyCreatedItemResult = (CreateSharePointListItemTaskResult)result.Results[0];
 
                         if (!string.IsNullOrWhiteSpace(options.ProxyOptions.DefaultViewUrl))
                         {
@@ -708,9 +708,9 @@ namespace Obnevio.Workflow.Activities.SharePoint.Runtime
                     reference.ListItemId = operationResult == null ? "-1" : operationResult.GetAttribute("ows_ID");
 
                     CreateSharePointListItemTaskResult currentResult = null;
-                    if (result != null && result.HasResult && ((object[])result.GetResult()).Length > 0 && ((object[])result.GetResult())[0] is CreateSharePointListItemTaskResult)
+                    if (result != null && result.HasResult && result.Results.Length > 0 && result.Results[0] is CreateSharePointListItemTaskResult)
                     {
-                        currentResult = (CreateSharePointListItemTaskResult)((object[])result.GetResult())[0];
+                        currentResult = (CreateSharePointListItemTaskResult)result.Results[0];
                     }
 
                     reference.List = options.ProxyOptions.ListName;
