@@ -14,6 +14,17 @@ namespace Obnevio.Workflow.Tests.Runtime
     {
         public static int Runs, FailedRuns, MaxRetryAttempts;
 
+        /// <summary>A workflow of one task that fails its first runs and asks for the retries given.</summary>
+        public static SequentialWorkflow Workflow(int failedRuns, int maxRetryAttempts)
+        {
+            Runs = 0;
+            FailedRuns = failedRuns;
+            MaxRetryAttempts = maxRetryAttempts;
+            SequentialWorkflow workflow = new SequentialWorkflow { Name = "Workflow" };
+            workflow.Activities.Add(new FlakyTaskActivity { Name = "Flaky" });
+            return workflow;
+        }
+
         protected override void OnExecute(IObnevioTaskOptions options, List<object> results)
         {
             if (++Runs <= FailedRuns)
@@ -25,7 +36,7 @@ namespace Obnevio.Workflow.Tests.Runtime
         {
             options.Retry = true;
             options.MaxRetryAttempts = MaxRetryAttempts;
-            options.RetryTime = TimeSpan.FromMilliseconds(100);
+            options.RetryTime = TimeSpan.FromMilliseconds(500);
         }
     }
 
@@ -47,15 +58,8 @@ namespace Obnevio.Workflow.Tests.Runtime
     // result reaches the waiting activity; once the retries are used up the error ends the workflow.
     public class TaskRetryTests
     {
-        private static WorkflowEventArgs Run(Server server, int failedRuns, int maxRetryAttempts)
-        {
-            FlakyModule.Runs = 0;
-            FlakyModule.FailedRuns = failedRuns;
-            FlakyModule.MaxRetryAttempts = maxRetryAttempts;
-            SequentialWorkflow workflow = new SequentialWorkflow { Name = "Workflow" };
-            workflow.Activities.Add(new FlakyTaskActivity { Name = "Flaky" });
-            return server.Run(server.Publish("Flaky" + DateTime.UtcNow.Ticks, workflow));
-        }
+        private static WorkflowEventArgs Run(Server server, int failedRuns, int maxRetryAttempts) =>
+            server.Run(server.Publish("Flaky" + DateTime.UtcNow.Ticks, FlakyModule.Workflow(failedRuns, maxRetryAttempts)));
 
         [Fact]
         public void FailedTaskIsRetriedAsItsRetryOptionsSay()
