@@ -2,6 +2,7 @@ using System;
 using System.Workflow.ComponentModel;
 using System.Workflow.Runtime;
 using Obnevio.Workflow.Activities;
+using Obnevio.Workflow.Activities.Formula;
 using Obnevio.Workflow.Activities.PatternMatching;
 using Obnevio.Workflow.Activities.Xml;
 using Xunit;
@@ -16,8 +17,13 @@ namespace Obnevio.Workflow.Tests.Runtime
             ReadXmlOptions options = new ReadXmlOptions { InputXml = "<order><item>Pen</item><item>Ink</item></order>" };
             options.ParsingOptionsList.Add(new XmlParsingOptions { Name = "Items", XPathExpression = "/order/item", MatchType = PatternMatchingMatchType.AllMatchesMV, GenerateToken = true });
             options.ParsingOptionsList.Add(new XmlParsingOptions { Name = "First", XPathExpression = "/order/item", MatchType = PatternMatchingMatchType.FirstMatch, GenerateToken = true });
+            options.ParsingOptionsList.Add(new XmlParsingOptions { Name = "Count", XPathExpression = "count(/order/item)", MatchType = PatternMatchingMatchType.FirstMatch, GenerateToken = true });
+            FormulaActivityOptions formula = new FormulaActivityOptions();
+            formula.FormulaTokenProxies.Add(new FormulaTokenProxy { TokenName = "Total", Expression = "%(ReadOrder_Count) * 3 & \" \" & UPPER(%(ReadOrder_First))" });
+            formula.FormulaTokenTypes.Add(new FormulaTokenType("%(ReadOrder_Count)", TokenMetaTypes.Number));
             SequentialWorkflow workflow = new SequentialWorkflow { Name = "Workflow" };
             workflow.Activities.Add(new ReadXmlTaskActivity { Name = "ReadOrder", Options = options });
+            workflow.Activities.Add(new FormulaActivity { Name = "Price", Options = formula });
             return workflow;
         }
 
@@ -32,6 +38,7 @@ namespace Obnevio.Workflow.Tests.Runtime
                 ITokenService tokens = WorkflowTokenManager.ForActivity(root);
                 Assert.Equal("Pen, Ink", tokens.ResolveTokens(root, "%(ReadOrder_Items)"));
                 Assert.Equal("Pen", tokens.ResolveTokens(root, "%(ReadOrder_First)"));
+                Assert.Equal("6 PEN", tokens.ResolveTokens(root, "%(Price_Total)"));
             }
         }
     }
