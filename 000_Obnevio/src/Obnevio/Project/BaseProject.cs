@@ -135,6 +135,11 @@ namespace Obnevio.Project
             Report(message, 0);
         }
 
+        public static void ShowErrorMessage(string message, Exception exception)
+        {
+            ShowErrorMessage(message, exception, true);
+        }
+
         public static void ShowErrorMessage(string message, Exception exception, bool showDetails)
         {
             ShowErrorMessage(new ApplicationException(message, exception), showDetails);

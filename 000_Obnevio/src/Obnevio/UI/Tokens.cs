@@ -140,7 +140,7 @@ namespace Obnevio.UI
         public bool SupportsTokenEditor { get; set; }
 
         /// <summary>The kind of field the text is the value of (a form field type), 0 for plain text.</summary>
-        public int FieldType { get; set; }
+        public Obnevio.ComponentModel.FieldType FieldType { get; set; }
 
         /// <summary>The longest value the field takes; 0 for no limit.</summary>
         public int FieldSize
@@ -184,12 +184,16 @@ namespace Obnevio.UI
             this.SupportsTokenEditor = enabled;
         }
 
-        /// <summary>Turns off the token editor, go-to-definition and the context menu.</summary>
-        public void DisableFeatures()
+        /// <summary>Turns off (or back on) the token editor, go-to-definition and the context menu.</summary>
+        public bool DisableFeatures
         {
-            this.SupportsTokenEditor = false;
-            this.SupportsGoToDefinition = false;
-            this.UseInternalContextMenu = false;
+            get { return !this.SupportsTokenEditor && !this.SupportsGoToDefinition && !this.UseInternalContextMenu; }
+            set
+            {
+                this.SupportsTokenEditor = !value;
+                this.SupportsGoToDefinition = !value;
+                this.UseInternalContextMenu = !value;
+            }
         }
 
         /// <summary>The tokens the box offers, resolved through ResolveTokens (cached when CacheTokens is set).</summary>

@@ -26,6 +26,12 @@ namespace Obnevio.Workflow.UI
         public TokenCollection Tokens { get; private set; }
     }
 
+    /// <summary>A form or control whose token controls ask their owner, through ShowTokenEditor, for the token editor.</summary>
+    public interface ITokenEditorHost
+    {
+        event EventHandler<ShowTokenEditorArgs> ShowTokenEditor;
+    }
+
     /// <summary>Asks for the token editor of a token control.</summary>
     public class ShowTokenEditorArgs : HandledEventArgs
     {
@@ -108,6 +114,17 @@ namespace Obnevio.Workflow.UI
         {
             get { return this.tokenButton.Visible; }
             set { this.tokenButton.Visible = value; }
+        }
+
+        /// <summary>Whether the input and the token button refuse changes.</summary>
+        public virtual bool ReadOnly
+        {
+            get { return this.inputControl != null && !this.inputControl.Enabled; }
+            set
+            {
+                if (this.inputControl != null) this.inputControl.Enabled = !value;
+                this.tokenButton.Enabled = !value;
+            }
         }
 
         /// <summary>Whether the tokens of the activity's children are listed too.</summary>
@@ -431,7 +448,7 @@ namespace Obnevio.Workflow.UI
             set { this.textBox.Text = value ?? string.Empty; }
         }
 
-        public bool ReadOnly
+        public override bool ReadOnly
         {
             get { return this.textBox.ReadOnly; }
             set { this.textBox.ReadOnly = value; this.TokenButton.Enabled = !value; }
@@ -595,7 +612,7 @@ namespace Obnevio.Workflow.UI
         /// <summary>An empty box becomes Minimum when it is left.</summary>
         public bool ReplaceBlankWithMinimum { get; set; }
 
-        public bool ReadOnly
+        public override bool ReadOnly
         {
             get { return this.textBox.ReadOnly; }
             set { this.textBox.ReadOnly = value; this.spin.Enabled = !value; this.TokenButton.Enabled = !value; }
@@ -730,7 +747,7 @@ namespace Obnevio.Workflow.UI
             set { this.comboBox.Text = value ?? string.Empty; }
         }
 
-        public bool ReadOnly
+        public override bool ReadOnly
         {
             get { return !this.comboBox.Enabled; }
             set { this.comboBox.Enabled = !value; this.TokenButton.Enabled = !value; }
