@@ -46,12 +46,6 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
                     return LFEntryType.Folder;
                 case Factories.EntryType.ShortcutFolder:
                     return LFEntryType.ShortcutFolder;
-                case Factories.EntryType.Document:
-                    return LFEntryType.Document;
-                case Factories.EntryType.Shortcut:
-                    return LFEntryType.Shortcut;
-                case Factories.EntryType.Series:
-                    return LFEntryType.Series;
                 default:
                     // The exception message is the parameter name only, with no offending value.
                     throw new ArgumentException("entryType");
