@@ -73,6 +73,73 @@ namespace Obnevio.Workflow
             public const int WhileLoopActivityIterationLimit = WFErr.InvalidMaxIterations;
         }
 
+        /// <summary>
+        /// Codes of the SharePoint activities' errors.
+        /// </summary>
+        public enum ErrorCode
+        {
+            UnableToRetrieveWebServiceForExternalObject = WFErr.ServerNotFound,
+            SharePointActivity_ServerNotFound = WFErr.SharePointServerNotFound,
+            SharePointListItemCouldNotBeCreated = WFErr.SharePointListItemCouldNotBeCreated,
+            SharePointUnknownError = WFErr.InvalidResponseReceivedFromSharePointServer,
+            SharePointListItemCouldNotBeDeleted = WFErr.SharePointListItemCouldNotBeDeleted,
+            DatabaseCommandTextCouldNotBeTranslatedToSP = WFErr.SharePointListItemWasNotCreated,
+        }
+
+        /// <summary>
+        /// Codes of the distributed-processing server lookups.
+        /// </summary>
+        public static class ServerResourcesID
+        {
+            public const int ExternalObject_DPSServerNotFound = WFErr.Dps_ServerNotFound;
+            public const int ExternalObject_DPSDefaultServerNotFound = WFErr.Dps_DefaultNotFound;
+        }
+
+        /// <summary>
+        /// Codes of the server's publishing and template errors.
+        /// </summary>
+        public static class Keys
+        {
+            public const int CompilerDidNotFindResultAssembly = WFErr.CompilerDidNotFindResultAssembly;
+            public const int WorkflowSourceNotValid = WFErr.XmlReadError;
+            public const int WorkflowRequiresName = WFErr.ErrorSavingCanvas_NameBad;
+            public const int WorkflowTemplateUnique = WFErr.DuplicateName;
+        }
+
+        /// <summary>
+        /// Codes of the designer's publishing errors.
+        /// </summary>
+        public static class WerResources
+        {
+            public const int ID411_PUBLISH_FAILED_WITH_EX = WFErr.PublishingError;
+            public const int ID696_INVALIDOPERATION_INVALID_BP_CONNECTIONPROFILE = WFErr.NoBPProfileSpecified;
+        }
+
+        /// <summary>
+        /// Codes of the activities' messages about services, entries, certificates and steps.
+        /// </summary>
+        public static class Messages
+        {
+            public const int NotAvailableOnServer = WFErr.ServiceMissing;
+        }
+
+        public static class Workflow
+        {
+            public const int GenericError_CrtFormat_ServiceNotFound = WFErr.ServiceMissing;
+        }
+
+        public static class Id
+        {
+            public const int UnexpectedEntryTypeWarning = WFErr.SourceEntryIsNotDocument;
+            public const int CannotExportCertificateNotSetting = WFErr.CertificateDoesNotHavePrivateKey;
+            public const int CannotFindCertificateInStore = WFErr.CertificateWasNotFoundInStore;
+        }
+
+        public static class StringId
+        {
+            public const int NoSteps = WFErr.StepReferenceWasEmptyAndCouldNotBeClosed;
+        }
+
         #endregion codes under the names their callers give them
 
         #region private constro

@@ -2187,6 +2187,10 @@ namespace Obnevio.Workflow
         /// 774: The timer did not run because today is a holiday.
         /// </summary>
         public const int TimerHoliday = 774;
+        /// <summary>
+        /// 775: The compiler did not produce the script assembly {0} of workflow {1}.
+        /// </summary>
+        public const int CompilerDidNotFindResultAssembly = 775;
 
     }
 }

@@ -94,6 +94,18 @@ namespace Obnevio.Workflow.ComponentModel
         /// </summary>
         [EnumMember]
         DistributedProcessingServer = 28,
+        /// <summary>
+        /// Kinds of what a workflow refers to that are not stored as server objects (the publisher
+        /// links none of them to the workflow).
+        /// </summary>
+        [EnumMember]
+        Condition = 29,
+        [EnumMember]
+        Data = 30,
+        [EnumMember]
+        Metadata = 31,
+        [EnumMember]
+        Field = 32,
 
         /// <summary>
         /// Identifies a custom external object type used by a trusted component.
