@@ -48,7 +48,7 @@ namespace Obnevio.Workflow.Activities.AssignRights
             //
             // Entries other than folders and documents only apply to the entry itself.
             //
-            if (sourceEntry.EntryType != LFEntryType.lfEntryTypeFolder && sourceEntry.EntryType != LFEntryType.lfEntryTypeFile)
+            if (sourceEntry.EntryType != LFEntryType.Folder && sourceEntry.EntryType != LFEntryType.Document)
             {
                 // Any scope the user picked is overridden here, so child scopes only ever reach
                 // folders and documents.
@@ -78,8 +78,8 @@ namespace Obnevio.Workflow.Activities.AssignRights
                 {
                     var entryType = sourceEntry.EntryType;
                     // Despite the name, this is true for documents as well as folders.
-                    var sourceIsFolder = entryType == LFEntryType.lfEntryTypeFile ||
-                                         entryType == LFEntryType.lfEntryTypeFolder;
+                    var sourceIsFolder = entryType == LFEntryType.Document ||
+                                         entryType == LFEntryType.Folder;
 
                     // Removal looks up the entry by scope: Total for folders and documents,
                     // EntryOnly for anything else.

@@ -63,7 +63,7 @@ namespace Obnevio.Workflow.Activities.AssignTag
             {
                 if (lockedObject)
                 {
-                    sourceEntry.LockObject(LFLockType.Pessimistic);
+                    sourceEntry.LockObject(LFLockType.Write);
                     ownLock = true;
                 }
 

@@ -66,7 +66,7 @@ namespace Obnevio.Workflow.Activities.AssignTemplate
                 // Only lock if necessary
                 if (!entry.IsLocked)
                 {
-                    entry.LockObject(LFLockType.FullLock);
+                    entry.LockObject(LFLockType.Write);
                     // locked is true only when this call took the lock, so the finally block never
                     // releases a lock held by someone else.
                     locked = true;

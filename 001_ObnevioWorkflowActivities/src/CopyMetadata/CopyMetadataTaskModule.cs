@@ -27,7 +27,7 @@ namespace Obnevio.Workflow.Activities.CopyMetadata
                             // so the finally block releases only its own lock.
                             if (!targetEntry.IsLocked)
                             {
-                                targetEntry.LockObject(LFLockType.Shared);
+                                targetEntry.LockObject(LFLockType.Read);
                                 entryLocked = true;
                             }
                             if ((options & CopyMetadataCopyOptions.Template) == CopyMetadataCopyOptions.Template || (options & CopyMetadataCopyOptions.FieldData) == CopyMetadataCopyOptions.FieldData)

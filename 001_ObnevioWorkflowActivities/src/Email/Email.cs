@@ -417,7 +417,7 @@ namespace Obnevio.Workflow.Activities.Email
           string type = string.Empty;
           if (exportedEntry.TypeOfAttachment == AttachmentType.ObnevioAttachment)
           {
-            if (exportedEntry.Type == LFEntryType.LF_ENTRY_DOCUMENT)
+            if (exportedEntry.Type == LFEntryType.Document)
             {
               // Any document export style other than Copy is shown as a shortcut; folders follow
               // the same rule with CopyDocuments.
@@ -430,7 +430,7 @@ namespace Obnevio.Workflow.Activities.Email
                 type = CommonWorkflowStrings.ObnevioDocumentShortcut;
               }
             }
-            else if (exportedEntry.Type == LFEntryType.LF_ENTRY_FOLDER)
+            else if (exportedEntry.Type == LFEntryType.Folder)
             {
               if (exportedEntry.Options.FolderExportOption == FolderExportStyle.CopyDocuments)
               {

@@ -241,7 +241,7 @@ namespace Obnevio.Workflow.Activities.Email
 
             options.Priority = email.Priority;
 			options.DeliveryReceipts = email.DeliveryReceipts;
-			options.BodyFormat = email.TextOnlyBodyFormat ? EmailBodyFormat.PlainText : EmailBodyFormat.Html;
+			options.BodyFormat = email.TextOnlyBodyFormat ? EmailBodyFormat.Text : EmailBodyFormat.Html;
 			// Only the HTML body flag is set; any other flag value is overwritten by this
 			// assignment.
 			if (options.BodyFormat == EmailBodyFormat.Html)

@@ -16,7 +16,7 @@ namespace Obnevio.Workflow.Activities.Email
 		private string fullWorkflowPath;
 		private string attachmentName;
 		private string filePropertyName;
-		private LFEntryType expectedType = LFEntryType.INVALID;
+		private LFEntryType expectedType = LFEntryType.None;
 
 		/// <summary>
 		/// Initializes a new instance of the <see cref="EmailAttachmentPath"/> class.

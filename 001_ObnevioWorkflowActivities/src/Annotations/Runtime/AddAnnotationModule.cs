@@ -97,7 +97,7 @@ namespace Obnevio.Workflow.Activities.Annotations.Runtime
         /// </summary>
         private AnnotationInformation AddAnnotation(LFSO.LFPage page)
         {
-            page.LockObject(LFSO.LFLockType.lfLockWrite);
+            page.LockObject(LFSO.LFLockType.Write);
             try
             {
                 switch (Options.AnnotationType)

@@ -30,7 +30,7 @@ namespace Obnevio.Workflow.Activities.Annotations.Runtime
                         {
                             // An exclusive write lock on the whole document is held during the
                             // removal, and the finally releases it.
-                            doc.LockObject(LFSO.LFLockType.lfLockExclusiveWrite);
+                            doc.LockObject(LFSO.LFLockType.Write);
                             try
                             {
                                 using (LFSO.LFDocumentPages pages = doc.Pages)

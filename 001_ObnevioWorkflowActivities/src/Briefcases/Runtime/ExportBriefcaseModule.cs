@@ -97,12 +97,12 @@ namespace Obnevio.Workflow.Activities.Briefcases.Runtime
                     // and is reported as not found.
                     if (repository.TryGetEntryById(entry.Id, out ilfEntry) && !this.Cancelled)
                     {
-                        if (ilfEntry.EntryType == LFEntryType.LF_ENTRY_TYPE_DOCUMENT)
+                        if (ilfEntry.EntryType == LFEntryType.Document)
                         {
                             exporter.AddEntry(ilfEntry);
                             hasEntryToExport = true;
                         }
-                        else if (ilfEntry.EntryType == LFEntryType.LF_ENTRY_TYPE_FOLDER || ilfEntry.EntryType == LFEntryType.LF_ENTRY_TYPE_ROOT_FOLDER)
+                        else if (ilfEntry.EntryType == LFEntryType.Folder || ilfEntry.EntryType == LFEntryType.Folder)
                         {
                             exporter.AddFolder(ilfEntry as ILFFolder);
                             hasEntryToExport = true;

@@ -777,7 +777,7 @@ namespace Obnevio.Workflow.Activities.Email.UI
               {
                 // typeOfAttachment is AttachmentType.DocumentFolderExport || 
                 //                     AttachmentType.FolderFolderExport
-                this.ImageKey = (this.attachment.Type == LFEntryType.LFEntryTypeDocument ? this.attachment.Options.DocumentExportOption.ToString()
+                this.ImageKey = (this.attachment.Type == LFEntryType.Document ? this.attachment.Options.DocumentExportOption.ToString()
                                                                                          : this.attachment.Options.FolderExportOption.ToString());
               }
               this.SelectedImageKey = this.ImageKey;

@@ -23,8 +23,8 @@ namespace Obnevio.Workflow.Activities.Email.Runtime.Formatters
                 return;
             }
 
-            // Only Auto and Text bodies are converted; any other format is left as is.
-            if (format == EmailBodyFormat.Auto || format == EmailBodyFormat.Text)
+            // Only Unknown (automatic) and Text bodies are converted; any other format is left as is.
+            if (format == EmailBodyFormat.Unknown || format == EmailBodyFormat.Text)
             {
                 var bodyContent = new StringBuilder(message.Body);
                 // CRLF is replaced first so a Windows line break becomes one br and not two.
