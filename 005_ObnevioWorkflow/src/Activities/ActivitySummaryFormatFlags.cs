@@ -47,5 +47,10 @@ namespace Obnevio.Workflow.Activities
         /// The property and its value may stand on one line.
         /// </summary>
         AllowCollapsedToOneLine = 64,
+
+        /// <summary>
+        /// The text asks to be translated (the summary texts come translated already).
+        /// </summary>
+        Translate = 128,
     }
 }

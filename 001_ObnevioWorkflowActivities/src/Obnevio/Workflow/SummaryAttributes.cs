@@ -23,6 +23,28 @@ namespace Obnevio.Workflow
         {
         }
 
+        public SRBooleanSummaryAttribute(string format)
+            : base(format)
+        {
+        }
+
+        public sealed override string Format
+        {
+            get
+            {
+                // In format-only mode the format itself is a resource key.
+                if (FormatOnly)
+                {
+                    CheckReplacement();
+                }
+                return base.Format;
+            }
+            set
+            {
+                base.Format = value;
+            }
+        }
+
         public sealed override string TrueValue
         {
             get
@@ -77,6 +99,10 @@ namespace Obnevio.Workflow
                 base.TrueValue = SummaryResources.GetString(base.TrueValue);
                 base.FalseValue = SummaryResources.GetString(base.FalseValue);
                 base.NullValue = SummaryResources.GetString(base.NullValue);
+                if (FormatOnly)
+                {
+                    base.Format = SummaryResources.GetString(base.Format);
+                }
                 replaced = true;
             }
         }

@@ -339,7 +339,7 @@ namespace Obnevio.Workflow.ComponentModel
                             if (DateTime.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out converted))
                             {
                                 converted = converted.ToLocalTime();
-                                localData.Add(converted.GetShortDateTimeString());
+                                localData.Add(CommonWorkflowSR.Convert.GetShortDateTimeString(converted));
                             }
                             else
                             {

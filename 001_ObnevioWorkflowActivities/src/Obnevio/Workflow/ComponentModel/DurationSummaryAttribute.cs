@@ -54,7 +54,7 @@ namespace Obnevio.Workflow.ComponentModel
                     CurrentCultureDateTime specifiedDateTime = new CurrentCultureDateTime(specifiedDateTimeString, true, true);
                     if (specifiedDateTime.ConversionSuccessful)
                     {
-                        specifiedDateTimeString = specifiedDateTime.LocalTime.GetShortDateTimeStringWithSeconds();
+                        specifiedDateTimeString = CommonWorkflowSR.Convert.GetShortDateTimeStringWithSeconds(specifiedDateTime.LocalTime);
                     }
 
 
@@ -72,7 +72,7 @@ namespace Obnevio.Workflow.ComponentModel
                 {
                     // The weekend and holiday note applies only to durations, never to a specific
                     // date and time.
-                    builder.AppendDurationProperty(DurationText, durationInfo.Days, durationInfo.Hours, durationInfo.Minutes);
+                    builder.AppendDurationProperty(DurationText, durationInfo.Days, durationInfo.Hours, durationInfo.Minutes, null);
                     if (durationInfo.ExcludeWeekendsAndHolidays)
                     {
                         builder.AppendBulletLine(Obnevio.Workflow.Summaries.ExcludeWeekendsAndHolidays, false);

@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Reflection;
 using System.Text;
+using Obnevio.Workflow.ComponentModel.AttachedProperties;
 
 namespace Obnevio.Workflow.ComponentModel
 {
@@ -215,11 +216,24 @@ namespace Obnevio.Workflow.ComponentModel
 
         public virtual string NullValue { get; protected set; }
 
+        /// <summary>Format-only: the summary is the format of the value.</summary>
+        public BooleanSummaryAttribute(string format)
+        {
+            this.Format = format;
+            this.FormatOnly = true;
+        }
+
+        /// <summary>The format of the chosen text (of the value itself when <see cref="FormatOnly"/>).</summary>
+        public virtual string Format { get; set; }
+
+        public bool FormatOnly { get; private set; }
+
         public override string GetSummary(ActivitySummaryContext context)
         {
-            if (!(context.Value is bool))
-                return this.NullValue;
-            return (bool)context.Value ? this.TrueValue : this.FalseValue;
+            if (this.FormatOnly)
+                return string.Format(CultureInfo.CurrentCulture, this.Format ?? "{0}", FormatValue(context.Value));
+            string text = !(context.Value is bool) ? this.NullValue : (bool)context.Value ? this.TrueValue : this.FalseValue;
+            return string.IsNullOrEmpty(text) || this.Format == null ? text : string.Format(CultureInfo.CurrentCulture, this.Format, text);
         }
     }
 
@@ -330,23 +344,33 @@ namespace Obnevio.Workflow.ComponentModel
 
         /// <summary>Only the choices are summarized; any other value (a default, say) gives no summary.</summary>
         public EnumSummaryAttribute(Type enumType, object[] choices)
+            : this(enumType, choices, null)
+        {
+        }
+
+        /// <summary>Each choice summarized by the text at its index.</summary>
+        public EnumSummaryAttribute(Type enumType, object[] choices, string[] summaries)
         {
             this.EnumType = enumType;
             this.Choices = choices;
+            this.Summaries = summaries;
         }
 
         public Type EnumType { get; private set; }
 
         public object[] Choices { get; private set; }
 
-        public string Format { get; set; }
+        public virtual string[] Summaries { get; protected set; }
+
+        public virtual string Format { get; set; }
 
         public override string GetSummary(ActivitySummaryContext context)
         {
             Enum value = context.Value as Enum;
-            if (value == null || (this.Choices != null && Array.IndexOf(this.Choices, context.Value) < 0))
+            int index = this.Choices == null ? -1 : Array.IndexOf(this.Choices, context.Value);
+            if (value == null || (this.Choices != null && index < 0))
                 return string.Empty;
-            string text = EnumDisplayName(value);
+            string text = this.Summaries != null && index >= 0 && index < this.Summaries.Length ? this.Summaries[index] : EnumDisplayName(value);
             return this.Format == null ? text : string.Format(CultureInfo.CurrentCulture, this.Format, text);
         }
     }
@@ -355,13 +379,30 @@ namespace Obnevio.Workflow.ComponentModel
     public class FlagsEnumSummaryAttribute : SummaryGenerationAttribute
     {
         public FlagsEnumSummaryAttribute(Type enumType)
+            : this(enumType, null, null)
+        {
+        }
+
+        public FlagsEnumSummaryAttribute(Type enumType, object[] choices)
+            : this(enumType, choices, null)
+        {
+        }
+
+        /// <summary>Only the choices are summarized, each by the text at its index when summaries are given.</summary>
+        public FlagsEnumSummaryAttribute(Type enumType, object[] choices, string[] summaries)
         {
             this.EnumType = enumType;
+            this.Choices = choices;
+            this.Summaries = summaries;
         }
 
         public Type EnumType { get; private set; }
 
-        public string Format { get; set; }
+        public object[] Choices { get; private set; }
+
+        public virtual string[] Summaries { get; protected set; }
+
+        public virtual string Format { get; set; }
 
         public virtual string PrefixText { get; set; }
 
@@ -373,12 +414,13 @@ namespace Obnevio.Workflow.ComponentModel
                 return string.Empty;
             long value = Convert.ToInt64(context.Value, CultureInfo.InvariantCulture);
             List<string> names = new List<string>();
-            foreach (object flag in Enum.GetValues(this.EnumType))
+            foreach (object flag in (IEnumerable)this.Choices ?? Enum.GetValues(this.EnumType))
             {
                 long bits = Convert.ToInt64(flag, CultureInfo.InvariantCulture);
-                if (bits != 0 && (value & bits) == bits && (bits & (bits - 1)) == 0)
+                int index = this.Choices == null ? -1 : Array.IndexOf(this.Choices, flag);
+                if (bits != 0 && (value & bits) == bits && (this.Choices != null || (bits & (bits - 1)) == 0))
                 {
-                    string name = EnumDisplayName((Enum)flag);
+                    string name = this.Summaries != null && index >= 0 && index < this.Summaries.Length ? this.Summaries[index] : EnumDisplayName((Enum)flag);
                     names.Add(this.Format == null ? name : string.Format(CultureInfo.CurrentCulture, this.Format, name));
                 }
             }
@@ -387,6 +429,51 @@ namespace Obnevio.Workflow.ComponentModel
             string separator = this.UseLineBreaksToSeparateValues ? Environment.NewLine : ", ";
             string list = string.Join(separator, names.ToArray());
             return string.IsNullOrEmpty(this.PrefixText) ? list : this.PrefixText + separator + list;
+        }
+    }
+
+    /// <summary>The summary of a connection profile id: the format of the name the workflow knows the profile by.</summary>
+    public class ProfileSummaryAttribute : SummaryGenerationAttribute
+    {
+        public ProfileSummaryAttribute(string format)
+        {
+            this.Format = format;
+        }
+
+        public virtual string Format { get; protected set; }
+
+        public override string GetSummary(ActivitySummaryContext context)
+        {
+            if (!(context.Value is Guid) || (Guid)context.Value == Guid.Empty)
+                return string.Empty;
+            IAttachedPropertyContainer root = context.Activity == null ? null : context.Activity.RootActivity as IAttachedPropertyContainer;
+            WorkflowConnectionProfileCollection profiles = root == null ? null : root.GetAttachedPropertyContainer(new WorkflowConnectionProfileCollection().Name) as WorkflowConnectionProfileCollection;
+            WorkflowConnectionProfile profile = profiles == null ? null : profiles.GetProfile((Guid)context.Value);
+            return string.Format(CultureInfo.CurrentCulture, this.Format ?? "{0}", profile != null ? profile.Name : context.Value.ToString());
+        }
+    }
+
+    /// <summary>The summary of another summary attribute (made of the type and arguments), through a format.</summary>
+    public class ModifyExistingAttributeSummaryAttribute : SummaryGenerationAttribute
+    {
+        public ModifyExistingAttributeSummaryAttribute(string format, Type attributeType, params object[] constructorArguments)
+        {
+            this.Format = format;
+            this.AttributeType = attributeType;
+            this.ConstructorArguments = constructorArguments ?? new object[0];
+        }
+
+        public virtual string Format { get; protected set; }
+
+        public Type AttributeType { get; private set; }
+
+        public virtual object[] ConstructorArguments { get; protected set; }
+
+        public override string GetSummary(ActivitySummaryContext context)
+        {
+            SummaryGenerationAttribute existing = (SummaryGenerationAttribute)Activator.CreateInstance(this.AttributeType, this.ConstructorArguments);
+            string summary = existing.GetSummary(context);
+            return string.IsNullOrEmpty(summary) || this.Format == null ? summary : string.Format(CultureInfo.CurrentCulture, this.Format, summary);
         }
     }
 
