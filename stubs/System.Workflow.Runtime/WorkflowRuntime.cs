@@ -96,7 +96,10 @@ namespace System.Workflow.Runtime
         public void EnqueueItemOnIdle(IComparable queueName, object item, IPendingWork pendingWork, object workItem) =>
             this.Call(e => e.Enqueue(queueName, item, pendingWork, workItem, true));
 
-        /// <summary>Runs the call on the loaded instance; an instance that unloaded meanwhile is loaded again once.</summary>
+        /// <summary>
+        /// Runs the call on the loaded instance; an instance that unloaded meanwhile is loaded again (a few times: one
+        /// just loaded with nothing to do idles, and may unload again, before the call gets to it).
+        /// </summary>
         private void Call(Action<WorkflowExecutor> call)
         {
             for (int attempt = 0; ; attempt++)
@@ -104,7 +107,7 @@ namespace System.Workflow.Runtime
                 WorkflowExecutor executor = this.WorkflowRuntime.GetExecutor(this.InstanceId);
                 lock (executor.Sync)
                 {
-                    if (!executor.Finished || attempt > 0)
+                    if (!executor.Finished || attempt > 9)
                     {
                         call(executor);
                         return;
