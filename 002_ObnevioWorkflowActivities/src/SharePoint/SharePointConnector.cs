@@ -43,6 +43,12 @@ namespace Obnevio.Workflow.Activities.SharePoint
             return Connect(new UserGroup(), properties, "UserGroup.asmx");
         }
 
+        /// <summary>Whether the activities write values of this column type.</summary>
+        public static bool IsSupportedColumnType(SharePointColumnType type)
+        {
+            return new SharePointFieldActivityData { FieldType = type }.IsSupportedType;
+        }
+
         public static string GetListsKey(WebServiceProperties properties)
         {
             return ("lists:" + properties.ServiceURL + ":" + properties.UserName).ToLowerInvariant();
