@@ -76,6 +76,9 @@ create table server_option (option_name text primary key, option_value text);
 create table workflow_option (workflow_id integer not null, option_name text not null, option_value text, primary key (workflow_id, option_name));
 create table external_object (object_id serial primary key, object_name text not null, object_type integer not null, description text, object_value text, object_options integer not null default 0);
 
+-- Custom activity assemblies the server loads at start (name and the file's path on the server)
+create table custom_activity (assembly_name text primary key, assembly_path text not null);
+
 -- Subscribers registered with the server and the repository connections (profiles) each one watches
 create table subscriber (subscriber_id serial primary key, subscriber_name text not null unique);
 create table subscriber_link (subscriber_id integer not null references subscriber on delete cascade, connection_id integer not null, primary key (subscriber_id, connection_id));

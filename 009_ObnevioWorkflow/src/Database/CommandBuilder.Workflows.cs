@@ -57,6 +57,11 @@ namespace Obnevio.Workflow.Database
                 Text(command, "update workflow_code set vb_script_assembly = @assembly where workflow_id = @workflow_id and version = @version");
             }
 
+            public static void BuildGetCustomActivityAssembliesCommand(DbCommand command)
+            {
+                Text(command, "select assembly_name, assembly_path from custom_activity order by assembly_name");
+            }
+
             public static void BuildGetScriptAssemblyCommand(DbCommand command, bool visualBasic)
             {
                 Text(command, "select " + (visualBasic ? "vb" : "cs") + "_script_assembly from workflow_code where workflow_id = @workflow_id and version = @version");

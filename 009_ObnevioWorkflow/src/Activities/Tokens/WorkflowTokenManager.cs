@@ -41,6 +41,11 @@ namespace Obnevio.Workflow.Activities
 
         private const string ValueSeparator = ", ";
 
+        /// <summary>The server options ProcessDoubleSlashEscapesInTokens and ProcessUriSchemeProtectionInTokens (both on by default), set by the server's token option handler.</summary>
+        public static bool PerformDoubleForwardSlashEscapeProcessing { get; set; } = true;
+
+        public static bool PerformUrlSchemeEscapeProtection { get; set; } = true;
+
         private Activity contextActivity;
 
         /// <summary>The map this manager works on when it is not bound to a workflow.</summary>
