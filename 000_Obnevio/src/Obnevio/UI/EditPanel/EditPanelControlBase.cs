@@ -105,7 +105,12 @@ namespace Obnevio.UI.EditPanel
         public EditPanelControlBase()
         {
             prevWidth = Width;
+            this.IsValid = true;
         }
+
+        /// <summary>Whether what the control holds is a value the property can take.</summary>
+        [DefaultValue(true)]
+        public bool IsValid { get; set; }
 
         public event EventHandler<PropertyValueChangedEventArgs> ValueChanged;
 
