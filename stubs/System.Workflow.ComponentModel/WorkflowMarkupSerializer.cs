@@ -213,7 +213,7 @@ namespace System.Workflow.ComponentModel.Serialization
         {
             Type type = ResolveType(reader.NamespaceURI, reader.LocalName);
             WorkflowMarkupSerializer serializer = For(type, this);
-            if (!reader.HasAttributes && (type.IsPrimitive || type.IsEnum || type == typeof(string) || TypeDescriptor.GetConverter(type).CanConvertFrom(typeof(string)) && !typeof(Activity).IsAssignableFrom(type)))
+            if (!HasPropertyAttributes(reader) && (type.IsPrimitive || type.IsEnum || type == typeof(string) || TypeDescriptor.GetConverter(type).CanConvertFrom(typeof(string)) && !typeof(Activity).IsAssignableFrom(type)))
                 return serializer.DeserializeFromString(manager, type, reader.ReadElementContentAsString());
             object obj = serializer.CreateInstance(manager, type);
             string elementName = reader.LocalName;
@@ -275,6 +275,18 @@ namespace System.Workflow.ComponentModel.Serialization
             }
             reader.ReadEndElement();
             return obj;
+        }
+
+        /// <summary>Whether the element has attributes other than namespace declarations (a string in a list declares its namespace).</summary>
+        private static bool HasPropertyAttributes(XmlReader reader)
+        {
+            bool found = false;
+            if (reader.MoveToFirstAttribute())
+            {
+                do found = reader.Prefix != "xmlns" && reader.LocalName != "xmlns"; while (!found && reader.MoveToNextAttribute());
+                reader.MoveToElement();
+            }
+            return found;
         }
 
         private void SetProperty(WorkflowMarkupSerializationManager manager, WorkflowMarkupSerializer serializer, object obj, string name, string text)

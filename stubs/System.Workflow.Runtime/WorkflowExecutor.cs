@@ -404,6 +404,8 @@ namespace System.Workflow.Runtime
         private void FinishCompleted()
         {
             this.Status = WorkflowStatus.Completed;
+            // Tracking hears of the end before the final save, whose completion handler reads the ended instance's tracking.
+            this.Track(TrackingWorkflowEvent.Completed, null);
             if (!this.Persist(true)) return;
             var outputs = new Dictionary<string, object>();
             foreach (PropertyInfo p in this.Root.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public))
@@ -412,7 +414,6 @@ namespace System.Workflow.Runtime
                 try { outputs[p.Name] = p.GetValue(this.Root); }
                 catch (TargetInvocationException) { }
             }
-            this.Track(TrackingWorkflowEvent.Completed, null);
             this.CloseChannels();
             this.End();
             this.runtime.OnCompleted(new WorkflowCompletedEventArgs(this.Instance, this.Root, outputs));
@@ -428,8 +429,8 @@ namespace System.Workflow.Runtime
                 Activity context = this.Root;
                 this.Track(TrackingWorkflowEvent.Exception, new TrackingWorkflowExceptionEventArgs(reason, this.Root.QualifiedName, this.faultOrigin, ContextGuidOf(context), Guid.Empty));
             }
-            if (!this.Persist(true)) return;
             this.Track(TrackingWorkflowEvent.Terminated, new TrackingWorkflowTerminatedEventArgs(reason));
+            if (!this.Persist(true)) return;
             this.CloseChannels();
             this.End();
             this.runtime.OnTerminated(this.Instance, reason);

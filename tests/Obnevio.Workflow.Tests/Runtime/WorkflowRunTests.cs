@@ -1,10 +1,13 @@
 using System;
+using System.Data.Common;
 using System.Workflow.ComponentModel;
 using System.Workflow.Runtime;
 using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.Activities.Formula;
 using Obnevio.Workflow.Activities.PatternMatching;
 using Obnevio.Workflow.Activities.Xml;
+using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.Database;
 using Xunit;
 
 namespace Obnevio.Workflow.Tests.Runtime
@@ -21,7 +24,8 @@ namespace Obnevio.Workflow.Tests.Runtime
             FormulaActivityOptions formula = new FormulaActivityOptions();
             formula.FormulaTokenProxies.Add(new FormulaTokenProxy { TokenName = "Total", Expression = "%(ReadOrder_Count) * 3 & \" \" & UPPER(%(ReadOrder_First))" });
             formula.FormulaTokenTypes.Add(new FormulaTokenType("%(ReadOrder_Count)", TokenMetaTypes.Number));
-            SequentialWorkflow workflow = new SequentialWorkflow { Name = "Workflow" };
+            SequentialWorkflow workflow = new SequentialWorkflow { Name = "Workflow", UserDefinedParameters = new WorkflowUserParameters() };
+            workflow.UserDefinedParameters.Add(new WorkflowUserParameter { TokenName = "Items", Value = { "%(ReadOrder_Items)" }, IsMultivalued = true, Style = ParameterStyle.Out });
             workflow.Activities.Add(new ReadXmlTaskActivity { Name = "ReadOrder", Options = options });
             workflow.Activities.Add(new FormulaActivity { Name = "Price", Options = formula });
             return workflow;
@@ -39,6 +43,16 @@ namespace Obnevio.Workflow.Tests.Runtime
                 Assert.Equal("Pen, Ink", tokens.ResolveTokens(root, "%(ReadOrder_Items)"));
                 Assert.Equal("Pen", tokens.ResolveTokens(root, "%(ReadOrder_First)"));
                 Assert.Equal("6 PEN", tokens.ResolveTokens(root, "%(Price_Total)"));
+
+                // The output parameters the completion handler resolved from the tokens, in the ended instance's tracking.
+                using (DbHelper helper = new DbHelper())
+                using (DbConnection connection = helper.CreateSqlConnection())
+                using (DbCommand command = connection.CreateCommand())
+                {
+                    command.CommandText = "select p.parameters from search_parameters_log p join search_instance_log i using (search_id) where i.instance_id = @instance_id and p.direction = 1";
+                    CommandBuilder.AddParameterValue(command, "instance_id", completed.WorkflowInstance.InstanceId);
+                    Assert.Equal("<Parameters><Parameter Name=\"Items\" Type=\"Multivalued\"><Value>Pen</Value><Value>Ink</Value></Parameter></Parameters>", CommandExecutor.ExecuteScalar(command, true));
+                }
             }
         }
     }
