@@ -4,8 +4,7 @@ namespace Obnevio.Connection.Lfso
     /// An object that journals can be attached to: entries and business-process entities. The journal is attached to
     /// the object's backing object.
     /// </summary>
-    public interface ISupportJournals
+    public interface ISupportJournals : IBackingObject
     {
-        object BackingObject { get; }
     }
 }

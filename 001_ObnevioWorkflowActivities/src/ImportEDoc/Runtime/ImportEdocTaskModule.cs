@@ -29,17 +29,17 @@ namespace Obnevio.Workflow.Activities.ImportEDoc.Runtime
 
             using (ILFEntry entry = this.GetEntryById(this.Options.Entry.Id, true))
             {
-                if (entry.EntryType != LFEntryType.LFDocument)
+                if (entry.EntryType != LFEntryType.Document)
                 {
                     // The warning always names the folder entry type, whatever the actual
                     // non-document type is.
-                    this.Warnings.Add(string.Format(Obnevio.Workflow.WorkflowErrors.EntryTypeNotSupported, AttributeHelper.GetEnumDisplayName(LFEntryType.LFFolder), "Attach Electronic Document"));
+                    this.Warnings.Add(string.Format(Obnevio.Workflow.WorkflowErrors.EntryTypeNotSupported, AttributeHelper.GetEnumDisplayName(LFEntryType.Folder), "Attach Electronic Document"));
                     return;
                 }
 
                 ILFDocument lfDocument = (ILFDocument)entry;
                 // Lock the document so nothing else has it checked out while we're uploading
-                lfDocument.LockObject(LFLockType.lfShared);
+                lfDocument.LockObject(LFLockType.Read);
                 try
                 {
                     using (LFElectFile electronicFile = lfDocument.ElectFile)

@@ -515,7 +515,7 @@ namespace Obnevio.Workflow.Activities.Scripting.Runtime
         {
             if ( this.profile == null )
             {
-                throw WER.NewInvalidOperationException( WER.BusinessRuleHasNoProfile );
+                throw WER.NewInvalidOperationException( WFErr.NoProfileSpecified );
             }
         }
     }

@@ -72,7 +72,7 @@ namespace WorkflowActivity.Scripting
                 if (this.obnevioApi.StartingEntryId <= 0)
                 {
                     throw Obnevio.Workflow.WER.NewInvalidOperationException(
-                        Obnevio.Workflow.WorkflowResourceEnum.CANNOT_SET_ON_ENTRYBASED_WORKFLOW);
+                        Obnevio.Workflow.WFErr.NoEntrySpecified);
                 }
 
                 if (this.startingEntry == null)
@@ -103,7 +103,7 @@ namespace WorkflowActivity.Scripting
                 if (this.obnevioApi.BoundEntryId <= 0)
                 {
                     throw Obnevio.Workflow.WER.NewInvalidOperationException(
-                        Obnevio.Workflow.WorkflowResourceEnum.CANNOT_SET_ON_ENTRYBASED_WORKFLOW);
+                        Obnevio.Workflow.WFErr.NoEntrySpecified);
                 }
 
                 if (this.boundEntry == null)
