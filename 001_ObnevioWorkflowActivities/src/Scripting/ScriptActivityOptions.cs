@@ -3,7 +3,6 @@ using Obnevio.Serialization;
 using System.Xml;
 using Obnevio.Workflow.Activities.Proxies;
 
-using Obnevio.Project.Script;
 using Obnevio.Workflow.Activities.Scripting;
 using Obnevio.Workflow.Runtime.Scripting;
 using Obnevio.ComponentModel;
