@@ -12,8 +12,8 @@ namespace Obnevio.Workflow.Activities
     /// </summary>
     public class SequentialWorkflow : SequenceActivity, IWorkflowUserParameters
     {
-        public static readonly DependencyProperty StartingEntryProperty =
-            DependencyProperty.Register("StartingEntry", typeof(EntryInformation82), typeof(SequentialWorkflow));
+        /// <summary>The root's entry, where the activities look for the starting entry.</summary>
+        public static readonly DependencyProperty StartingEntryProperty = EntryInformation82.EntryInformationProperty;
 
         public static readonly DependencyProperty UserDefinedParametersProperty =
             DependencyProperty.Register("UserDefinedParameters", typeof(WorkflowUserParameters), typeof(SequentialWorkflow));

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
+using System.Workflow.Runtime;
 using Obnevio.Connection;
 using Obnevio.Connection.Lfso;
 using Obnevio.RepositoryServer;
@@ -9,14 +11,60 @@ using Obnevio.Workflow.Activities.MoveEntry;
 using Obnevio.Workflow.Activities.Versioning;
 using Obnevio.Workflow.Activities.Versioning.Runtime;
 using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.ComponentModel.AttachedProperties;
+using Obnevio.Workflow.ComponentModel.DataContracts;
+using Obnevio.Workflow.Runtime;
 using Xunit;
 
 namespace Obnevio.Workflow.Tests.Activities
 {
-    // 001's entry operations as their task modules run them against the repository stand-in: move and
-    // shortcut into folders made on the way, version control and the version history read back.
+    // 001's entry operations against the repository stand-in: version control in a published workflow, move,
+    // shortcut and copy into folders made on the way (or required to exist), through their task modules.
     public class EntryOperationTests
     {
+        // The version control activity in a published workflow, run by the task runtime on the workflow's
+        // starting entry with the connection profile the server keeps; the history is read back by its module.
+        [Fact]
+        public void VersionControlRunsInAWorkflowOnTheStartingEntry()
+        {
+            ConnectionProfile profile = Repository(out int documentId, out int folderId);
+            TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
+            tasks.Create("workflowTasks");
+            using (Runtime.Server server = new Runtime.Server(tasks))
+            {
+                string name = "Entries" + DateTime.UtcNow.Ticks;
+                ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = name, Type = WorkflowExternalObjectType.ConnectionProfile, Value = profile.ToXML() }, true);
+                WorkflowConnectionProfile link = new WorkflowConnectionProfile { Id = 1, Name = name };
+                SequentialWorkflow workflow = new SequentialWorkflow { Name = "Workflow" };
+                workflow.SetValue(WorkflowConnectionProfileCollection.ProfileCollectionProperty, new WorkflowConnectionProfileCollection { link });
+                workflow.Activities.Add(new VersionControlActivity { Name = "Version", ProfileId = link.ProfileId, Options = new VersionControlOptions { Comment = "approved", Labels = "final;;Q3" } });
+                int workflowId = server.Publish(name, workflow);
+
+                WorkflowEventArgs finished = null;
+                using (ManualResetEvent done = new ManualResetEvent(false))
+                {
+                    WorkflowRuntime runtime = server.GetWorkflowRuntime(workflowId);
+                    runtime.WorkflowCompleted += (s, e) => { finished = e; done.Set(); };
+                    runtime.WorkflowTerminated += (s, e) => { finished = e; done.Set(); };
+                    server.CreateWorkflow(new WorkflowCreationDetails(workflowId, "Test rule", new Dictionary<string, object>
+                    {
+                        { "LfEntryId", documentId.ToString() }, { "LfEntryPath", "\\Inbox\\Invoice 7" }, { "LfRepository", profile.Repository }, { "LfServer", "localhost" },
+                    }));
+                    Assert.True(done.WaitOne(TimeSpan.FromSeconds(30)));
+                }
+                Assert.IsType<WorkflowCompletedEventArgs>(finished);
+            }
+
+            RetrieveVersionHistoryTaskResult history = (RetrieveVersionHistoryTaskResult)Version<RetrieveVersionHistoryTaskModule>(profile, documentId, (p, e) => new RetrieveVersionHistoryTaskOptions
+            {
+                Profile = p, Entry = e, Options = new RetrieveVersionHistoryOptions { WhichColumnsToShow = (int)(DocumentVersionColumns.Comments | DocumentVersionColumns.Labels) },
+            }, out List<object> warnings).Single();
+            Assert.Empty(warnings);
+            Assert.Equal(new[] { "approved" }, history.ResultsByColumn.Values.First());
+            Assert.Contains("final", history.Summary.Plaintext);
+            Assert.Contains("Q3", history.Summary.Plaintext);
+        }
+
         private static ConnectionProfile Repository(out int documentId, out int folderId)
         {
             string name = "Entries" + Guid.NewGuid().ToString("N");
@@ -53,7 +101,7 @@ namespace Obnevio.Workflow.Tests.Activities
         }
 
         [Fact]
-        public void DocumentIsMovedShortcutAndVersioned()
+        public void DocumentIsMovedAndShortcut()
         {
             ConnectionProfile profile = Repository(out int documentId, out int folderId);
 
@@ -65,22 +113,8 @@ namespace Obnevio.Workflow.Tests.Activities
             Assert.False(shortcut.CreatedNew);
             Assert.Equal("\\Cases\\Invoice 7", shortcut.OutputEntry.FullPath);
 
-            Version<VersionControlTaskModule>(profile, documentId, (p, e) => new VersionControlTaskOptions
-            {
-                Profile = p, Entry = e, ActivityOptions = new VersionControlOptions { Comment = "approved", Labels = "final;;Q3" },
-            }, out List<object> warnings);
-            Assert.Empty(warnings);
-            RetrieveVersionHistoryTaskResult history = (RetrieveVersionHistoryTaskResult)Version<RetrieveVersionHistoryTaskModule>(profile, documentId, (p, e) => new RetrieveVersionHistoryTaskOptions
-            {
-                Profile = p, Entry = e, Options = new RetrieveVersionHistoryOptions { WhichColumnsToShow = (int)(DocumentVersionColumns.Comments | DocumentVersionColumns.Labels) },
-            }, out warnings).Single();
-            Assert.Empty(warnings);
-            Assert.Equal(new[] { "approved" }, history.ResultsByColumn.Values.First());
-            Assert.Contains("approved", history.Summary.Plaintext);
-            Assert.Contains("final", history.Summary.Plaintext);
-
             // A folder is not versioned: the task warns and does nothing.
-            Version<VersionControlTaskModule>(profile, folderId, (p, e) => new VersionControlTaskOptions { Profile = p, Entry = e }, out warnings);
+            Version<VersionControlTaskModule>(profile, folderId, (p, e) => new VersionControlTaskOptions { Profile = p, Entry = e }, out List<object> warnings);
             Assert.Contains("entry " + folderId, Assert.Single(warnings).ToString());
         }
 
