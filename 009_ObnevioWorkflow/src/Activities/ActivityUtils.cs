@@ -56,6 +56,19 @@ namespace Obnevio.Workflow.Activities
         }
 
         /// <summary>
+        /// Whether the activity's workflow runs with debugging: the instance's debugging
+        /// information says so, or the workflow's option does (when a server's options are at hand).
+        /// </summary>
+        public static bool IsDebuggingEnabled(ActivityExecutionContext context)
+        {
+            var debugInfo = GetRootActivity(context.Activity).GetValue(Obnevio.Workflow.Runtime.WorkflowDebuggingInformation.WorkflowDebuggingProperty) as Obnevio.Workflow.Runtime.WorkflowDebuggingInformation;
+            if (debugInfo != null && debugInfo.Enabled)
+                return true;
+            var options = ServerApplication.GetOptions();
+            return options != null && options.GetWorkflowOption<bool>(GetWorkflowId(context.Activity), WorkflowServerOptionType.WorkflowDebuggingEnabled);
+        }
+
+        /// <summary>
         /// Registers the workflow queue with the server's instance queues (null when the runtime
         /// has none); a queue whose record goes when the instance ends is kept on the root activity.
         /// </summary>

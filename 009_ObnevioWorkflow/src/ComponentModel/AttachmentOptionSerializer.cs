@@ -44,6 +44,12 @@ namespace Obnevio.Workflow.ComponentModel
                 this.Version = XmlConvert.ToInt32(value);
         }
 
+        /// <summary>The serializer's call form; the version and provider are not needed.</summary>
+        public void LoadXml(string xml, string elementName, System.Version version, System.IServiceProvider provider, bool throwException)
+        {
+            LoadXml(xml, elementName);
+        }
+
         public string SaveXml()
         {
             using (StringWriter text = new StringWriter())

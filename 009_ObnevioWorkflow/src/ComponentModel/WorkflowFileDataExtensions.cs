@@ -6,6 +6,7 @@ namespace Obnevio.Workflow.ComponentModel
     using System.Collections.Generic;
     using System.IO;
     using System.Workflow.ComponentModel;
+    using System.Workflow.Runtime;
 
     using Obnevio.Serialization;
     using Obnevio.Workflow;
@@ -245,7 +246,7 @@ namespace Obnevio.Workflow.ComponentModel
                         // The lookup is by name first. If that finds nothing, it falls back to the
                         // external object id and records message 655 as tracking data, naming the
                         // object that was actually found.
-                        xml = options.GetExternalObjectXml(wfFile.Name, WorkflowExternalObjectType.OS_List, true);
+                        xml = options.GetExternalObjectXml(wfFile.Name, WorkflowExternalObjectType.Attachment, true);
                         if (String.IsNullOrWhiteSpace(xml))
                         {
                             ExternalObjectData externalData = options.GetExternalObject(wfFile.Id, true, true);
