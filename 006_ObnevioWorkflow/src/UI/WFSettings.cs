@@ -21,6 +21,9 @@ namespace Obnevio.Workflow.UI
         /// <summary>Whether cancelling a dialog with changes asks first.</summary>
         public bool ConfirmDialogCancel { get; set; }
 
+        /// <summary>Whether the toolbox sorts the activities into their categories (else one category holds them all).</summary>
+        public bool AllowMultipleToolboxCategories { get; set; }
+
         public bool AutomaticallyResolveEmails { get; set; }
 
         public bool ShowCreateListItemDialogWarningAgain { get; set; }

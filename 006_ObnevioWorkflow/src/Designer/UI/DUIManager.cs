@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Windows.Forms;
 using Obnevio.Project;
 using Obnevio.UI;
+using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.UI;
 
 namespace Obnevio.Workflow.Designer.UI
@@ -60,6 +61,9 @@ namespace Obnevio.Workflow.Designer.UI
             get { return typeof(DUIManager).Assembly.GetName().Version; }
         }
 
+        /// <summary>The toolbox of the activities a workflow is made of.</summary>
+        public ActivityToolbox Toolbox { get; private set; }
+
         public LayoutManager LayoutManager
         {
             get { return BaseProject.LayoutManager; }
@@ -70,6 +74,13 @@ namespace Obnevio.Workflow.Designer.UI
         {
             this.Form = form;
             form.Text = BaseProject.Name;
+
+            this.Toolbox = new ActivityToolbox { Name = "ActivityToolbox", Title = Resources.Command_Toolbox };
+            foreach (ActivityTypeInfo info in ActivityTypeInfo.GetActivityTypes(typeof(IActivityProxyEx).Assembly))
+                this.Toolbox.RegisterActivityTypeInfo(info);
+            this.Toolbox.RestoreDefault(false);
+            form.DockTo(this.Toolbox, null, form.RightToLeft == RightToLeft.Yes ? DockLocation.Right : DockLocation.Left);
+            form.Activate(this.Toolbox);
         }
 
         public DialogResult ShowMessageBox(string text, MessageBoxButtons buttons, MessageBoxIcon icon)

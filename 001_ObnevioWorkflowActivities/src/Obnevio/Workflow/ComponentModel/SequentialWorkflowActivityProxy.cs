@@ -14,6 +14,7 @@ namespace Obnevio.Workflow.ComponentModel
     /// loading the workflow.
     /// </summary>
     [ProxyFor(typeof(Obnevio.Workflow.Activities.SequentialWorkflow))]
+    [Obnevio.ComponentModel.DesignerVisible(false)]
     public class SequentialWorkflowActivityProxy : CompositeActivityProxyEx, ISupportCanvasMetadata
     {
         private const string XmlElement = "SequentialWorkflowActivityProxy";

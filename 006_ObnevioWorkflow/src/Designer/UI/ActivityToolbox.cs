@@ -1,0 +1,172 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Reflection;
+using Obnevio.ComponentModel;
+using Obnevio.UI.Toolbox2;
+using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.Designer.ComponentModel;
+using Obnevio.Workflow.UI;
+
+namespace Obnevio.Workflow.Designer.UI
+{
+    /// <summary>
+    /// An activity type as the toolbox offers it: a designer proxy (ProxyFor) with the name,
+    /// description and categories its attributes give; DesignerVisible(false) hides it.
+    /// </summary>
+    public class ActivityTypeInfo
+    {
+        public ActivityTypeInfo(Type type)
+        {
+            this.Type = type;
+            AttributeCollection attributes = TypeDescriptor.GetAttributes(type);
+            DisplayNameAttribute name = (DisplayNameAttribute)attributes[typeof(DisplayNameAttribute)];
+            this.DisplayName = name == null || string.IsNullOrEmpty(name.DisplayName) ? type.Name : name.DisplayName;
+            this.Description = ((DescriptionAttribute)attributes[typeof(DescriptionAttribute)]).Description;
+            DesignerVisibleAttribute visible = (DesignerVisibleAttribute)attributes[typeof(DesignerVisibleAttribute)];
+            this.IsVisible = visible == null || visible.Visible;
+            List<string> categories = new List<string>();
+            foreach (CategoryAttribute category in type.GetCustomAttributes(typeof(CategoryAttribute), true))
+                categories.Add(category.Category);
+            this.Categories = categories;
+        }
+
+        public Type Type { get; private set; }
+
+        public string DisplayName { get; private set; }
+
+        public string Description { get; private set; }
+
+        public bool IsVisible { get; private set; }
+
+        public IEnumerable<string> Categories { get; private set; }
+
+        /// <summary>What the toolbox item carries: the proxy type's name.</summary>
+        public string DataKey
+        {
+            get { return this.Type.AssemblyQualifiedName; }
+        }
+
+        public string ImageKey
+        {
+            get { return this.Type.FullName; }
+        }
+
+        /// <summary>The activity types of the assembly: its public, creatable designer proxies.</summary>
+        public static IEnumerable<ActivityTypeInfo> GetActivityTypes(Assembly assembly)
+        {
+            foreach (Type type in assembly.GetExportedTypes())
+                if (!type.IsAbstract && typeof(IActivityProxyEx).IsAssignableFrom(type)
+                    && type.IsDefined(typeof(ProxyForAttribute), false) && type.GetConstructor(Type.EmptyTypes) != null)
+                    yield return new ActivityTypeInfo(type);
+        }
+    }
+
+    /// <summary>
+    /// The designer's toolbox of activities: the frequently used ones first, then the activity
+    /// types registered with it, in one category of all activities or, when the options allow
+    /// several, in the categories the types name.
+    /// </summary>
+    public class ActivityToolbox : Toolbox, IActivityToolbox
+    {
+        private readonly Dictionary<string, ActivityTypeInfo> activityTypes = new Dictionary<string, ActivityTypeInfo>();
+        private ActivityToolboxFrequentlyUsedCategory frequentlyUsedCategory;
+
+        /// <summary>The categories start collapsed and open one at a time.</summary>
+        public bool AutoCollapseMode { get; set; }
+
+        /// <summary>All activities stand in one category (the options allow no others).</summary>
+        public bool UseOneMasterCategory
+        {
+            get { return !WFSettings.Current.AllowMultipleToolboxCategories; }
+        }
+
+        /// <summary>Set while RestoreDefault fills the toolbox.</summary>
+        public bool RestoringDefaultLayout { get; private set; }
+
+        /// <summary>The text the shown activities must contain; empty shows them all.</summary>
+        public string FilterText { get; set; }
+
+        public bool IsFilterApplied
+        {
+            get { return !string.IsNullOrEmpty(this.FilterText); }
+        }
+
+        public ActivityToolboxFrequentlyUsedCategory FrequentlyUsedCategory
+        {
+            get
+            {
+                if (this.frequentlyUsedCategory == null)
+                    this.frequentlyUsedCategory = new ActivityToolboxFrequentlyUsedCategory(this);
+                return this.frequentlyUsedCategory;
+            }
+        }
+
+        public void RegisterActivityTypeInfo(ActivityTypeInfo info)
+        {
+            this.activityTypes[info.DataKey] = info;
+        }
+
+        /// <summary>An item of the categories other than the frequently used one that carries the key.</summary>
+        public IToolboxItem GetItemRepresentingDataKey(string dataKey)
+        {
+            foreach (IToolboxCategory category in this.Categories)
+                if (category != this.frequentlyUsedCategory)
+                    foreach (IToolboxItem item in category.Items)
+                        if (item.DataKey == dataKey)
+                            return item;
+            return null;
+        }
+
+        /// <summary>
+        /// Puts the toolbox back to its default: the frequently used category (emptied unless
+        /// keepFrequentlyUsed) and every visible registered activity type.
+        /// </summary>
+        public void RestoreDefault(bool keepFrequentlyUsed)
+        {
+            this.SuspendLayoutUpdates();
+            this.RestoringDefaultLayout = true;
+            try
+            {
+                foreach (IToolboxCategory category in new List<IToolboxCategory>(this.Categories))
+                    if (category != this.frequentlyUsedCategory || !keepFrequentlyUsed)
+                        this.RemoveCategory(category);
+                if (!keepFrequentlyUsed)
+                    this.frequentlyUsedCategory = null;
+                if (!this.Categories.Contains(this.FrequentlyUsedCategory))
+                    this.AddCategory(this.FrequentlyUsedCategory);
+                List<ActivityTypeInfo> types = new List<ActivityTypeInfo>(this.activityTypes.Values);
+                types.Sort((x, y) => string.Compare(x.DisplayName, y.DisplayName, StringComparison.CurrentCulture));
+                foreach (ActivityTypeInfo info in types)
+                {
+                    if (!info.IsVisible)
+                        continue;
+                    List<string> categories = new List<string>(info.Categories);
+                    if (this.UseOneMasterCategory || categories.Count == 0)
+                        categories = new List<string> { Resources.Toolbox_AllActivities };
+                    foreach (string name in categories)
+                    {
+                        IToolboxCategory category = null;
+                        foreach (IToolboxCategory existing in this.Categories)
+                            if (existing != this.frequentlyUsedCategory && existing.Name == name)
+                                category = existing;
+                        if (category == null)
+                            this.AddCategory(category = new ActivityToolboxCategory(this, name, string.Empty, !this.AutoCollapseMode));
+                        ((ToolboxCategory)category).AddItem(this.CreateItem(info.DisplayName, info.DataKey, info.Description, name, info.ImageKey), -1);
+                    }
+                }
+            }
+            finally
+            {
+                this.RestoringDefaultLayout = false;
+                this.FrequentlyUsedCategory.UpdateItems();
+                this.ResumeLayoutUpdates(true);
+            }
+        }
+
+        protected override IToolboxItem CreateItem(string name, string dataKey, string description, string category, string imageKey)
+        {
+            return new ActivityToolboxItem(this, name, dataKey, description, category, imageKey);
+        }
+    }
+}
