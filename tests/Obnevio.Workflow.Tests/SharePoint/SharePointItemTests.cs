@@ -1,0 +1,69 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using Obnevio.Workflow.Activities;
+using Obnevio.Workflow.Activities.SharePoint;
+using Obnevio.Workflow.Activities.SharePoint.Runtime;
+using Obnevio.Workflow.Activities.SharePoint.Server;
+using Obnevio.Workflow.ComponentModel.Objects;
+using Obnevio.Workflow.Runtime.Systems.Tasks;
+using Xunit;
+
+namespace Obnevio.Workflow.Tests.SharePoint
+{
+    // The SharePoint list item activities' tasks: an item made in a folder of a list, its values as SharePoint
+    // takes them, then deleted, by the SharePoint task executor through the site folder that stands in for the server.
+    public class SharePointItemTests : IDisposable
+    {
+        private readonly string site = Path.Combine(Path.GetTempPath(), "sharepoint-test-" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose()
+        {
+            if (Directory.Exists(site))
+                Directory.Delete(site, true);
+        }
+
+        private static SharePointFieldActivityData Field(string name, SharePointColumnType type, string value)
+        {
+            SharePointFieldActivityData field = new SharePointFieldActivityData { Name = name, FieldType = type };
+            field.Data = new[] { value };
+            return field;
+        }
+
+        [Fact]
+        public void CreatesAnItemInAFolderOfTheListAndDeletesIt()
+        {
+            WebServiceProperties web = new WebServiceProperties { ServiceURL = new Uri(site).AbsoluteUri };
+            Lists lists = new Lists { Url = web.ServiceURL + "/_vti_bin/Lists.asmx" };
+            lists.AddList("Tasks", string.Empty, 100);
+            CreateSharePointListItemTaskOptions create = new CreateSharePointListItemTaskOptions { ServerName = "Intranet" };
+            create.ProxyOptions.ListName = "Tasks";
+            create.ProxyOptions.Folder = @"2027\Q1";
+            create.ProxyOptions.FieldData.Add(Field("Title", SharePointColumnType.Text, "Review contract"));
+            create.ProxyOptions.FieldData.Add(Field("Done", SharePointColumnType.Boolean, "Yes"));
+            create.SetWebService(web);
+
+            TaskResult created = (TaskResult)new SharePointActivityTaskExecutor().Execute(create, new TaskExecutorContext());
+
+            Assert.Empty(created.Warnings);
+            SharePointListItemReference item = ((CreateSharePointListItemTaskResult)created.Results[0]).Reference;
+            XmlElement row = Rows(lists).Single(r => r.GetAttribute("ows_ID") == item.ListItemId);
+            Assert.Equal("Review contract", row.GetAttribute("ows_Title"));
+            Assert.Equal("TRUE", row.GetAttribute("ows_Done"));
+            Assert.Equal("Tasks/2027/Q1", row.GetAttribute("ows_FileDirRef"));
+
+            DeleteSharePointListItemTaskOptions delete = new DeleteSharePointListItemTaskOptions { ListItem = item };
+            delete.SetWebService(web);
+            TaskResult deleted = (TaskResult)new SharePointActivityTaskExecutor().Execute(delete, new TaskExecutorContext());
+
+            Assert.True(((DeleteSharePointListItemTaskResult)deleted.Results[0]).DeletedItem);
+            Assert.DoesNotContain(Rows(lists), r => r.GetAttribute("ows_ID") == item.ListItemId);
+        }
+
+        private static XmlElement[] Rows(Lists lists)
+        {
+            return lists.GetListItems("Tasks", string.Empty, null, null, string.Empty, null, null).SelectNodes("//*[local-name()='row']").Cast<XmlElement>().ToArray();
+        }
+    }
+}
