@@ -107,15 +107,15 @@ namespace Obnevio.Workflow.Runtime
             return (bool)this.GetServerOption(optionType) || (bool)this.GetWorkflowOption(workflowId, optionType, true);
         }
 
-        public List<ExternalObjectData> GetAllExternalObjects(WorkflowExternalObjectType type)
+        public ExternalObjectData[] GetAllExternalObjects(WorkflowExternalObjectType type)
         {
             return this.GetAllExternalObjects(type, false);
         }
 
-        public List<ExternalObjectData> GetAllExternalObjects(WorkflowExternalObjectType type, bool loadValues)
+        public ExternalObjectData[] GetAllExternalObjects(WorkflowExternalObjectType type, bool loadValues)
         {
             using (ServerOptionHelper helper = new ServerOptionHelper())
-                return helper.GetAllUserOptionsInfo(type, loadValues);
+                return helper.GetAllUserOptionsInfo(type, loadValues).ToArray();
         }
 
         /// <summary>The external object of the id, or null; throwIfMissing makes a missing one an error.</summary>

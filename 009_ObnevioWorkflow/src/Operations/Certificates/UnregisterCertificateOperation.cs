@@ -29,8 +29,8 @@ namespace Obnevio.Workflow.Operations.Certificates
 
         public override WcfOperationResult Execute(WcfOperationContext context)
         {
-            WorkflowOptions options = ServerApplication.GetOptions();
-            ExternalObjectData[] allExternalObjects = options.GetAllExternalObjects(WorkflowExternalObjectType.Certificate, true);
+            OptionsSystem options = ServerApplication.GetOptions();
+            ExternalObjectData[] allExternalObjects = options.GetAllExternalObjects(WorkflowExternalObjectType.X509Certificate, true);
             foreach (ExternalObjectData externalObjectData in allExternalObjects)
             {
                 CertificateProperties certificateProperties = new CertificateProperties();

@@ -107,7 +107,7 @@ namespace Obnevio.Workflow.Operations.DirectoryServices
                 WorkflowUserProperty workflowUserProperty = provider.FindProperty(propertyName);
                 if (workflowUserProperty == null)
                 {
-                    throw WER.NewInvalidOperationException(WorkflowComponentModelResult.UserManagerProviderPropertyNotExists, provider.Name, propertyName);
+                    throw WER.NewInvalidOperationException(WorkflowComponentModelResult.UserManagerProviderPropertyNotExists, propertyName, provider.Name);
                 }
 
                 provider.FindUserWithProperty(workflowUserProperty, value, out user);
