@@ -350,4 +350,43 @@ namespace Obnevio.Workflow.ComponentModel.DataContracts
         [DataMember] public int Id { get; set; }
         [DataMember] public string Name { get; set; }
     }
+
+    /// <summary>A definition search's answer: the definitions the caller may view, and how long the search took.</summary>
+    [DataContract]
+    [Serializable]
+    public class FSEWorkflowDefintionSearchResults
+    {
+        [DataMember] public TimeSpan SearchTime { get; set; }
+        [DataMember] public int ResultCount { get; set; }
+        [DataMember] public int StartIndex { get; set; }
+        [DataMember] public WorkflowCategoryData[] Results { get; set; }
+    }
+
+    /// <summary>The answer to a publish: the workflow's id and the publishing warnings.</summary>
+    [DataContract]
+    [Serializable]
+    public class WorkflowPublishResults
+    {
+        public WorkflowPublishResults(int workflowId, List<string> warnings)
+        {
+            WorkflowId = workflowId;
+            Warnings = warnings;
+        }
+
+        [DataMember] public int WorkflowId { get; set; }
+        [DataMember] public List<string> Warnings { get; set; }
+    }
+
+    /// <summary>The running activities an activity report found.</summary>
+    [DataContract]
+    [Serializable]
+    public class RunningActivitiesResults
+    {
+        public RunningActivitiesResults(List<RunningActivityFullData> activities)
+        {
+            Activities = activities;
+        }
+
+        [DataMember] public List<RunningActivityFullData> Activities { get; set; }
+    }
 }
