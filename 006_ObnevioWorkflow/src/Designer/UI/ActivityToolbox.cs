@@ -97,7 +97,10 @@ namespace Obnevio.Workflow.Designer.UI
             get
             {
                 if (this.frequentlyUsedCategory == null)
+                {
                     this.frequentlyUsedCategory = new ActivityToolboxFrequentlyUsedCategory(this);
+                    this.frequentlyUsedCategory.CreateToolboxItem += this.CreateFrequentlyUsedItem;
+                }
                 return this.frequentlyUsedCategory;
             }
         }
@@ -162,6 +165,16 @@ namespace Obnevio.Workflow.Designer.UI
                 this.FrequentlyUsedCategory.UpdateItems();
                 this.ResumeLayoutUpdates(true);
             }
+        }
+
+        /// <summary>The frequently used category shows a copy of the item that carries the key.</summary>
+        private void CreateFrequentlyUsedItem(object sender, ActivityToolboxFrequentlyUsedCategory.CreateToolboxItemEventArgs e)
+        {
+            IToolboxItem source = this.GetItemRepresentingDataKey(e.DataKey);
+            if (source == null)
+                return;
+            e.Value = this.CreateItem(source.Name, source.DataKey, source.Description, this.frequentlyUsedCategory.Name, source.ImageKey);
+            e.Handled = true;
         }
 
         protected override IToolboxItem CreateItem(string name, string dataKey, string description, string category, string imageKey)

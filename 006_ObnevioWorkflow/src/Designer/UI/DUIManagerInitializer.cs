@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Forms;
 using System.IO;
 using System.Xml;
@@ -12,7 +13,6 @@ using Obnevio.Project.TabbedUI;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Common;
 using Obnevio.Workflow.UI;
-using Obnevio.Project.Script;
 
 namespace Obnevio.Workflow.Designer.UI
 {

@@ -1,4 +1,4 @@
-namespace Obnevio.Workflow.UI.Canvas
+namespace Obnevio.Workflow.UI
 {
     /// <summary>The base of the workflow canvases: the zoom levels they offer.</summary>
     public abstract class CanvasUIBase
