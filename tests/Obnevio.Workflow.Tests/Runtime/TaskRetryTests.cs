@@ -13,11 +13,13 @@ namespace Obnevio.Workflow.Tests.Runtime
     public class FlakyModule : ObnevioTaskModuleBase
     {
         public static int Runs, FailedRuns, MaxRetryAttempts;
+        public static readonly List<DateTime> RunTimes = new List<DateTime>();
 
         /// <summary>A workflow of one task that fails its first runs and asks for the retries given.</summary>
         public static SequentialWorkflow Workflow(int failedRuns, int maxRetryAttempts)
         {
             Runs = 0;
+            RunTimes.Clear();
             FailedRuns = failedRuns;
             MaxRetryAttempts = maxRetryAttempts;
             SequentialWorkflow workflow = new SequentialWorkflow { Name = "Workflow" };
@@ -27,6 +29,7 @@ namespace Obnevio.Workflow.Tests.Runtime
 
         protected override void OnExecute(IObnevioTaskOptions options, List<object> results)
         {
+            RunTimes.Add(DateTime.UtcNow);
             if (++Runs <= FailedRuns)
                 throw new TimeoutException("Run " + Runs + " timed out.");
             results.Add("done");
@@ -70,6 +73,7 @@ namespace Obnevio.Workflow.Tests.Runtime
             {
                 Assert.IsType<WorkflowCompletedEventArgs>(Run(server, 2, 2));
                 Assert.Equal(3, FlakyModule.Runs);
+                Assert.True(FlakyModule.RunTimes[2] - FlakyModule.RunTimes[0] >= TimeSpan.FromMilliseconds(1000), "The retries waited the RetryTime.");
 
                 WorkflowTerminatedEventArgs terminated = Assert.IsType<WorkflowTerminatedEventArgs>(Run(server, 5, 1));
                 Assert.Equal(2, FlakyModule.Runs);
