@@ -6,7 +6,6 @@ namespace Obnevio.Workflow.Activities.Email
   using Obnevio.Workflow.Activities.DownloadEntry;
   using Obnevio.Workflow.ComponentModel;
   using Obnevio.Workflow.ComponentModel.AttachedProperties;
-  using Obnevio.Workflow.Summaries;
 
   /// <summary>
   /// Extends <see cref="ExportedEntryCollectionOptionsSummaryAttribute"/> to add an additional

@@ -13,7 +13,6 @@ namespace Obnevio.Workflow.Activities.Email
   using Obnevio.Workflow.Activities.Email.UI;
   using Obnevio.Workflow.Activities.DownloadEntry;
   using Obnevio.Workflow.ComponentModel;
-  using Obnevio.Workflow.Summaries;
 
   /// <summary>
   /// Properties listed in the combined summary appear in the designer summary in this order.

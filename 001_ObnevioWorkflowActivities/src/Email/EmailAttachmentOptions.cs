@@ -7,7 +7,6 @@ using Obnevio.ComponentModel;
 using Obnevio.Serialization;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.IO;
-using Obnevio.Workflow.Conditions;
 
 namespace Obnevio.Workflow.Activities.Email
 {

@@ -29,6 +29,9 @@ namespace Obnevio.Workflow.Activities.Email.Runtime
         /// </summary>
         public static event EventHandler<SendingMailEventArgs> SendingEmail;
 
+        /// <summary>The result of an e-mail sent, or not sent on purpose.</summary>
+        private const string SuccessResult = "Sent";
+
         /// <summary>
         /// Add the task service to the workflow runtime.
         /// </summary>
@@ -257,7 +260,7 @@ namespace Obnevio.Workflow.Activities.Email.Runtime
             // Otherwise null is returned and Execute reports CouldNotConnectEmailServer.
             ExternalObjectData externalObjectData = optionsSystem.GetExternalObject(
                 taskOptions.EmailServerName,
-                WorkflowExternalObjectType.Email,
+                WorkflowExternalObjectType.EmailServer,
                 true);
 
             if (externalObjectData == null)
@@ -268,7 +271,7 @@ namespace Obnevio.Workflow.Activities.Email.Runtime
                     externalObjectData = optionsSystem.GetExternalObject(externalId, true, false);
                     if (externalObjectData != null)
                     {
-                        if (externalObjectData.Type != WorkflowExternalObjectType.Email)
+                        if (externalObjectData.Type != WorkflowExternalObjectType.EmailServer)
                         {
                             externalObjectData = null;
                         }

@@ -1,0 +1,11 @@
+namespace Obnevio.Workflow
+{
+    /// <summary>Error codes as the activities name them: each is the <see cref="WFErr"/> code of the same error, whose text WER gives.</summary>
+    public static class WEC
+    {
+        public const int CouldNotConnectEmailServer = WFErr.EmailServerNotFound;
+        public const int EmailServerIsDisabled = WFErr.EmailServerDisabled;
+        public const int EmailFromAddressMissing = WFErr.EmailAddressNotSpecified;
+        public const int EmailAttachmentNotFound = WFErr.UnknownAttachmentNotFound;
+    }
+}
