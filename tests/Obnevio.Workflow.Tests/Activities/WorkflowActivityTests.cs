@@ -1,6 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using System.Workflow.Activities;
 using System.Workflow.ComponentModel;
@@ -11,12 +15,16 @@ using EntryKind = Obnevio.RepositoryServer.EntryKind;
 using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.Activities.Condition;
 using Obnevio.Workflow.Activities.DeleteEntry;
+using Obnevio.Workflow.Activities.Email;
+using Obnevio.Workflow.Activities.Email.Runtime;
 using Obnevio.Workflow.Activities.Formula;
 using Obnevio.Workflow.BusinessProcess.Filters;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
 using Obnevio.Workflow.ComponentModel.DataContracts;
+using Obnevio.Workflow.ComponentModel.Objects;
 using Obnevio.Workflow.Runtime;
+using Obnevio.Workflow.Runtime.Systems.Tasks;
 using Xunit;
 
 namespace Obnevio.Workflow.Tests.Activities
@@ -134,6 +142,80 @@ namespace Obnevio.Workflow.Tests.Activities
             }
             Assert.Null(repository.FindEntry(invoice.Id));
             Assert.Null(TokenProbe.Seen);
+        }
+
+        // Takes one message over SMTP on this machine and keeps what the client sent.
+        private static string ReceiveOneMessage(TcpListener listener)
+        {
+            using (TcpClient client = listener.AcceptTcpClient())
+            using (NetworkStream stream = client.GetStream())
+            using (StreamReader reader = new StreamReader(stream, Encoding.ASCII))
+            using (StreamWriter writer = new StreamWriter(stream, Encoding.ASCII) { AutoFlush = true, NewLine = "\r\n" })
+            {
+                StringBuilder received = new StringBuilder();
+                writer.WriteLine("220 localhost");
+                for (string line = reader.ReadLine(); line != null; line = reader.ReadLine())
+                {
+                    received.AppendLine(line);
+                    string verb = line.Split(' ')[0].ToUpperInvariant();
+                    if (verb == "DATA")
+                    {
+                        writer.WriteLine("354 go on");
+                        for (string data = reader.ReadLine(); data != "."; data = reader.ReadLine())
+                            received.AppendLine(data);
+                        writer.WriteLine("250 queued");
+                    }
+                    else if (verb == "QUIT")
+                    {
+                        writer.WriteLine("221 bye");
+                        break;
+                    }
+                    else
+                        writer.WriteLine("250 ok");
+                }
+                return received.ToString();
+            }
+        }
+
+        [Fact]
+        public void EmailTaskSendsThroughTheNamedServerOverSmtp()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var mailServer = new EmailServerProperties { Host = "127.0.0.1", Port = ((IPEndPoint)listener.LocalEndpoint).Port, SendTimeout = 10000, FromAddress = "workflow@example.com" };
+            StringBuilder xml = new StringBuilder();
+            using (var writer = System.Xml.XmlWriter.Create(xml))
+                mailServer.WriteXml(writer, null);
+            string serverName = "Mail" + DateTime.UtcNow.Ticks;
+            var options = new EmailTaskOptions { EmailServerName = serverName, Subject = "Invoice 7", Body = "Paid\nin full", BodyFormat = EmailBodyFormat.Text };
+            options.ToAddresses.Add("clerk@example.com");
+
+            using (new Runtime.Server())
+            using (TaskRuntime tasks = new TaskRuntime("mail", 1))
+            {
+                ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = serverName, Type = WorkflowExternalObjectType.EmailServer, Value = xml.ToString() });
+                var received = System.Threading.Tasks.Task.Run(() => ReceiveOneMessage(listener));
+                tasks.AddExecutor("Email", new EmailTaskExecutor(), 0, TimeSpan.Zero);
+                ExecuteTaskResult result = tasks.Execute(new TaskRequest { TaskType = "Email", ExecuteOptions = new ExecuteTaskOptions(), TaskOptions = options });
+
+                Assert.Null(((TaskResult)result.DirectExecuteResults).CriticalError);
+                string message = received.Result;
+                Assert.Contains("RCPT TO:<clerk@example.com>", message);
+                Assert.Contains("Subject: Invoice 7", message);
+                Assert.Contains("Content-Type: text/plain", message);
+                Assert.Contains(Convert.ToBase64String(Encoding.UTF8.GetBytes("Paid\nin full")), message);
+            }
+            listener.Stop();
+
+            // A server that the workflow server does not know is a critical error, not a send.
+            options.EmailServerName = "Unknown" + serverName;
+            using (new Runtime.Server())
+            using (TaskRuntime tasks = new TaskRuntime("mail", 1))
+            {
+                tasks.AddExecutor("Email", new EmailTaskExecutor(), 0, TimeSpan.Zero);
+                ExecuteTaskResult result = tasks.Execute(new TaskRequest { TaskType = "Email", ExecuteOptions = new ExecuteTaskOptions(), TaskOptions = options });
+                Assert.Equal(WFErr.EmailServerNotFound, Assert.IsType<ObnevioException>(((TaskResult)result.DirectExecuteResults).CriticalError).ErrorCode);
+            }
         }
     }
 }
