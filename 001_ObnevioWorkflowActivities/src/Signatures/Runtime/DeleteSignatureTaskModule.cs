@@ -16,9 +16,9 @@ namespace Obnevio.Workflow.Activities.Signatures.Runtime
         protected override void OnExecute(List<object> results)
         {
             // Throws when the entry is missing, so the type check below always has an entry.
-            using (ILFEntry entry = GetEntryById(Options.Entry.Id, throwErrorIfNotExists: true))
+            using (ILFEntry entry = GetEntryById(Options.Entry.Id, true))
             {
-                if (EntryType.Document != entry.EntryType)
+                if (LFEntryType.Document != entry.EntryType)
                 {
                     AddWarning(WER.NewInvalidOperationException(287, entry.FullPath));
                     return;

@@ -34,7 +34,7 @@ namespace Obnevio.Workflow.Activities.Signatures.Runtime
                 if (entry.EntryType != LFEntryType.Document)
                 {
                     AddWarning(Obnevio.Workflow.WER.NewInvalidOperationException(
-                        WER.Id.UnexpectedEntryTypeWarning, entry.FullPath));
+                        WFErr.SourceEntryIsNotDocument, entry.FullPath));
                     return;
                 }
 
@@ -49,7 +49,7 @@ namespace Obnevio.Workflow.Activities.Signatures.Runtime
                 byte[] signatureImage = GetTargetImage(Options.SignatureImage, out signatureImageMimeType);
                 List<LFDocumentSignature> targetedSignatures = new List<LFDocumentSignature>();
 
-                ILFDocument document = entry;
+                ILFDocument document = (ILFDocument)entry;
 
                 HashSet<int> targetSignatureIds = new HashSet<int>(Options.TargetSignatureIds);
 
@@ -163,14 +163,14 @@ namespace Obnevio.Workflow.Activities.Signatures.Runtime
                     else
                     {
                         throw Obnevio.Workflow.WER.NewInvalidOperationException(
-                            WER.Id.CannotExportCertificateNotSetting,
+                            WFErr.CertificateDoesNotHavePrivateKey,
                             Options.CertificateThumbprint);
                     }
                 }
                 else
                 {
                     throw Obnevio.Workflow.WER.NewInvalidOperationException(
-                        WER.Id.CannotFindCertificateInStore,
+                        WFErr.CertificateWasNotFoundInStore,
                         Options.CertificateThumbprint, Options.CertificateStore);
                 }
             }
