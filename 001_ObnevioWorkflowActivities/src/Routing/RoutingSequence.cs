@@ -191,9 +191,9 @@ namespace Obnevio.Workflow.Activities.Routing
                 !IsBindingSet(RoutingSequence.EntryInformationProperty))
             {
                 SequentialWorkflow sequentialWorkflow = ActivityUtils.GetRootActivity(this) as SequentialWorkflow;
-                if (sequentialWorkflow != null && sequentialWorkflow.EntryInformation != null)
+                if (sequentialWorkflow != null && sequentialWorkflow.StartingEntry != null)
                 {
-                    userEntry = sequentialWorkflow.EntryInformation;
+                    userEntry = sequentialWorkflow.StartingEntry;
                     // Sets the value through the property so child activities bound to
                     // EntryInformation see the workflow entry.
                     EntryInformation = userEntry;
