@@ -377,16 +377,17 @@ namespace Obnevio.Workflow.ComponentModel.DataContracts
         [DataMember] public List<string> Warnings { get; set; }
     }
 
-    /// <summary>The running activities an activity report found.</summary>
-    [DataContract]
+    /// <summary>The running activities an activity report found (a download writes them one by one).</summary>
+    [CollectionDataContract]
     [Serializable]
-    public class RunningActivitiesResults
+    public class RunningActivitiesResults : List<RunningActivityFullData>
     {
-        public RunningActivitiesResults(List<RunningActivityFullData> activities)
+        public RunningActivitiesResults()
         {
-            Activities = activities;
         }
 
-        [DataMember] public List<RunningActivityFullData> Activities { get; set; }
+        public RunningActivitiesResults(IEnumerable<RunningActivityFullData> activities) : base(activities)
+        {
+        }
     }
 }

@@ -2,6 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
+using System.IO;
+using System.Text;
+using System.Xml;
 
 namespace Obnevio.Workflow.ComponentModel
 {
@@ -93,7 +96,7 @@ namespace Obnevio.Workflow.ComponentModel.DataContracts
         [DataMember] public Guid? FilterId { get; set; }
         [DataMember] public Guid? SearchId { get; set; }
         [DataMember] public string WorkflowName { get; set; }
-        [DataMember] public int WorkflowVersion { get; set; }
+        [DataMember] public int? WorkflowVersion { get; set; }
         [DataMember] public string WorkflowRule { get; set; }
         [DataMember] public string WorkflowUser { get; set; }
         [DataMember] public string ActivityName { get; set; }
@@ -126,6 +129,25 @@ namespace Obnevio.Workflow.ComponentModel.DataContracts
         [DataMember] public string UserDataValue { get; set; }
         [DataMember] public int PageSize { get; set; }
         [DataMember] public BusinessProcesses.BusinessProcessSearchData BusinessProcess { get; set; }
+
+        /// <summary>The options as XML text (their data contract), as a saved filter stores them.</summary>
+        public string SaveXml()
+        {
+            StringBuilder text = new StringBuilder();
+            using (XmlWriter writer = XmlWriter.Create(text))
+            {
+                new DataContractSerializer(typeof(FilterOptions)).WriteObject(writer, this);
+            }
+            return text.ToString();
+        }
+
+        public static FilterOptions LoadXml(string xml)
+        {
+            using (XmlReader reader = XmlReader.Create(new StringReader(xml)))
+            {
+                return (FilterOptions)new DataContractSerializer(typeof(FilterOptions)).ReadObject(reader);
+            }
+        }
     }
 
     /// <summary>
@@ -152,10 +174,17 @@ namespace Obnevio.Workflow.ComponentModel.DataContracts
     {
         [DataMember] public Guid FilterId { get; set; }
         [DataMember] public string Name { get; set; }
-        [DataMember] public int AuthorId { get; set; }
+        /// <summary>The author's account SID (string form), as saved filters are keyed.</summary>
+        [DataMember] public string AuthorId { get; set; }
         [DataMember] public string AuthorName { get; set; }
         [DataMember] public bool PublicFilter { get; set; }
         [DataMember] public FilterOptions Options { get; set; }
+
+        /// <summary>A saved filter as stored: its options are the XML text FilterOptions.SaveXml wrote.</summary>
+        public static Filter CreateFilter(string name, string authorName, string authorId, bool isPublic, Guid filterId, string filterOptions)
+        {
+            return new Filter { Name = name, AuthorName = authorName, AuthorId = authorId, PublicFilter = isPublic, FilterId = filterId, Options = FilterOptions.LoadXml(filterOptions) };
+        }
     }
 
     [DataContract]
@@ -164,6 +193,11 @@ namespace Obnevio.Workflow.ComponentModel.DataContracts
     {
         [DataMember] public Guid FilterId { get; set; }
         [DataMember] public string FilterName { get; set; }
+
+        public static FilterInfo Create(string filterName, Guid filterId)
+        {
+            return new FilterInfo { FilterName = filterName, FilterId = filterId };
+        }
     }
 
     /// <summary>
@@ -233,25 +267,6 @@ namespace Obnevio.Workflow.ComponentModel.DataContracts
         [DataMember] public string WorkflowRuleName { get; set; }
     }
 
-    /// <summary>
-    /// The activities and messages tracked for one instance.
-    /// </summary>
-    [DataContract]
-    [Serializable]
-    public class WorkflowDetails
-    {
-        public WorkflowDetails(int workflowId, List<ActivityDetail> activityDetails, List<DataItem> dataItems)
-        {
-            WorkflowId = workflowId;
-            ActivityDetails = activityDetails;
-            DataItems = dataItems;
-        }
-
-        [DataMember] public int WorkflowId { get; set; }
-        [DataMember] public List<ActivityDetail> ActivityDetails { get; set; }
-        [DataMember] public List<DataItem> DataItems { get; set; }
-    }
-
     [DataContract]
     [Serializable]
     public class ActivityDetail
@@ -288,7 +303,8 @@ namespace Obnevio.Workflow.ComponentModel.DataContracts
     [Serializable]
     public class RunningActivityFullData
     {
-        [DataMember] public long Id { get; set; }
+        /// <summary>The workflow's id.</summary>
+        [DataMember] public int Id { get; set; }
         [DataMember] public string Name { get; set; }
         [DataMember] public int Version { get; set; }
         [DataMember] public int Count { get; set; }
@@ -390,5 +406,29 @@ namespace Obnevio.Workflow.ComponentModel.DataContracts.BusinessProcesses
         [DataMember] public SearchFilterDateData StepDueDate { get; set; }
         [DataMember] public string ParticipantName { get; set; }
         [DataMember] public string ParticipantRole { get; set; }
+    }
+}
+
+namespace Obnevio.Workflow.Runtime
+{
+    using Obnevio.Workflow.ComponentModel.DataContracts;
+
+    /// <summary>
+    /// The activities and messages tracked for one instance.
+    /// </summary>
+    [DataContract]
+    [Serializable]
+    public class WorkflowDetails
+    {
+        public WorkflowDetails(int workflowId, List<ActivityDetail> activityDetails, List<DataItem> dataItems)
+        {
+            WorkflowId = workflowId;
+            ActivityDetails = activityDetails;
+            DataItems = dataItems;
+        }
+
+        [DataMember] public int WorkflowId { get; set; }
+        [DataMember] public List<ActivityDetail> ActivityDetails { get; set; }
+        [DataMember] public List<DataItem> DataItems { get; set; }
     }
 }

@@ -36,7 +36,7 @@ namespace Obnevio.Workflow.Operations.Tracking
             using (SearchQuery searchQuery = new SearchQuery())
             {
                 // Only activity details are loaded; data items are skipped.
-                WorkflowDetails wd = searchQuery.TryRetrieveWorkflowDetails(this.instanceId, logErrorsAsWarnings: true, getDataItems: false);
+                WorkflowDetails wd = searchQuery.TryRetrieveWorkflowDetails(this.instanceId, retrieveActivityDetails: true, retrieveMessages: false);
                 // An unknown instance and a caller who may not view it both give the same default
                 // success with no download, so the two cannot be told apart.
                 if (wd != null)
