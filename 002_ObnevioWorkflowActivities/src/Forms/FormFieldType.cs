@@ -36,6 +36,8 @@ namespace Obnevio.Workflow.Activities.Forms
         Signature,
         [Obnevio.Workflow.CommonWorkflowDisplayName("Time")]
         Time,
+        [Obnevio.Workflow.CommonWorkflowDisplayName("RichText")]
+        RichText,
         /// <summary>
         /// Unknown takes int.MaxValue so it stays above every type, including ones added later.
         /// </summary>

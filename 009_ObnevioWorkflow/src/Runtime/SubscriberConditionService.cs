@@ -118,7 +118,7 @@ namespace Obnevio.Workflow.Runtime
         {
             using (SubscriberConditionHelper helper = new SubscriberConditionHelper())
             {
-                helper.AddEntryToCondition(conditionId, primaryEntry, repository, (int)WaitConditionEntryType.ConditionSource);
+                helper.AddEntryToCondition(conditionId, primaryEntry, repository, (int)WaitConditionEntryType.Primary);
 
                 if (referencedEntry.HasValue)
                 {
@@ -156,7 +156,7 @@ namespace Obnevio.Workflow.Runtime
                 // less means there is no parent entry.
                 if (cid > 0)
                 {
-                    helper.AddEntryToCondition(cid, entryId, repository, (int)WaitConditionEntryType.ConditionSource);
+                    helper.AddEntryToCondition(cid, entryId, repository, (int)WaitConditionEntryType.Primary);
                     if (conditionHint > 0)
                     {
                         helper.AddEntryToCondition(cid, conditionHint, repository, (int)WaitConditionEntryType.Parent);

@@ -1,3 +1,4 @@
+using FormSchemaFieldType = Obnevio.Workflow.Activities.Forms.FormFieldType;
 using Obnevio.Serialization;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.ComponentModel.Objects;
@@ -91,10 +92,10 @@ namespace Obnevio.Workflow.Runtime.Forms
                                     // extract the type
                                     ExtractType(data, fieldElement.GetAttribute("Type"));
 
-                                    // End markers and unsupported types are all mapped to EndField
+                                    // End markers and unsupported types are all mapped to Unknown
                                     // and dropped. Their attribute ids have still been removed
                                     // from the unused set by ExtractAttribute above.
-                                    if (data.FieldType != (int)FormSchemaFieldType.EndField)
+                                    if (data.FieldType != (int)FormSchemaFieldType.Unknown)
                                     {
                                         data.MemberPath = fieldElement.GetAttribute("MemberPath");
                                         data.FieldId = fieldElement.GetAttribute("FieldID");
@@ -348,17 +349,17 @@ namespace Obnevio.Workflow.Runtime.Forms
         {
             if (fieldType.EndsWith("-end"))
             {
-                field.FieldType = (int)FormSchemaFieldType.EndField;
+                field.FieldType = (int)FormSchemaFieldType.Unknown;
                 return;
             }
 
             if ((field.Flags & ObnevioFormAttributeData.COMPLEX_IDENTIFIER) == ObnevioFormAttributeData.COMPLEX_IDENTIFIER)
             {
-                field.FieldType = (int)FormSchemaFieldType.Custom;
+                field.FieldType = (int)FormSchemaFieldType.Complex;
                 return;
             }
 
-            // Only names listed here are mapped. Any unknown type name falls to EndField and is
+            // Only names listed here are mapped. Any unknown type name falls to Unknown and is
             // dropped by the caller.
             field.FieldType = (int)FormSchemaFieldType.Text;
             switch (fieldType)
@@ -380,7 +381,7 @@ namespace Obnevio.Workflow.Runtime.Forms
                     field.FieldType = (int)FormSchemaFieldType.Select;
                     break;
                 case "checkbox":
-                    field.FieldType = (int)FormSchemaFieldType.CheckBox;
+                    field.FieldType = (int)FormSchemaFieldType.Checkbox;
                     break;
                 case "address":
                     field.FieldType = (int)FormSchemaFieldType.Address;
@@ -415,10 +416,10 @@ namespace Obnevio.Workflow.Runtime.Forms
                 case "custom":
                 case "pagebreak":
                 case "section":
-                    field.FieldType = (int)FormSchemaFieldType.EndField;
+                    field.FieldType = (int)FormSchemaFieldType.Unknown;
                     break;
                 default:
-                    field.FieldType = (int)FormSchemaFieldType.EndField;
+                    field.FieldType = (int)FormSchemaFieldType.Unknown;
                     break;
             }
         }

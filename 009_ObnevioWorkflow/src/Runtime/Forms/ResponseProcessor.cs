@@ -208,7 +208,7 @@ namespace Obnevio.Workflow.Runtime.Forms
             }
 
             // A missing Content-Length converts to 0, which writes an empty file.
-            long length = Convert.ToInt64(contentHeaderParameters[LfHttpHeader.CONTENT_LENGTH]);
+            long length = System.Convert.ToInt64(contentHeaderParameters[LfHttpHeader.CONTENT_LENGTH]);
             ReadAndStoreDataForMultipart(stream, length, fileData, contentHeaderParameters);
         }
 
