@@ -3,15 +3,12 @@ using Obnevio.Connection.Lfso;
 using Obnevio.DocumentServices;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
-using Obnevio.Workflow.Lfso;
 using Obnevio.Workflow.Runtime;
 using System.ComponentModel;
 using System.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.IO;
-using Obnevio.Workflow.ComponentModel.Logging;
 
 
-using Obnevio.Workflow.Runtime.AdHoc;
 
 namespace Obnevio.Workflow.Activities
 {

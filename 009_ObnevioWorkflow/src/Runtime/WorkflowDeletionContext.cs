@@ -1,7 +1,6 @@
 using Obnevio.Workflow.Connection;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.DataContracts;
-using Obnevio.Workflow.DatabasePlatform;
 using System;
 using System.Data.Common;
 using System.Workflow.ComponentModel;
