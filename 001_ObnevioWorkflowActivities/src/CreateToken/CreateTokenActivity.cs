@@ -164,9 +164,9 @@ namespace Obnevio.Workflow.Activities.CreateToken
                 {
                     foreach ( WorkflowUserParameter parameter in parameters )
                     {
-                        // Only multi-valued parameters in the Result style match, compared by name
+                        // Only multi-valued output (Out) parameters match, compared by name
                         // ignoring case.
-                        if (parameter.IsMultivalued && parameter.Style == ParameterStyle.Result && String.Equals(parameter.TokenName, tokenName, StringComparison.OrdinalIgnoreCase)) 
+                        if (parameter.IsMultivalued && parameter.Style == ParameterStyle.Out && String.Equals(parameter.TokenName, tokenName, StringComparison.OrdinalIgnoreCase)) 
                         { 
                             return true;
                         }
