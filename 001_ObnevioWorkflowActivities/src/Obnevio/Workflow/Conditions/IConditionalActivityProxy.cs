@@ -1,0 +1,10 @@
+using Obnevio.Workflow.ComponentModel;
+
+namespace Obnevio.Workflow.Conditions
+{
+    /// <summary>An activity proxy whose condition the designer edits.</summary>
+    public interface IConditionalActivityProxy
+    {
+        CompositeConditionEx Condition { get; }
+    }
+}
