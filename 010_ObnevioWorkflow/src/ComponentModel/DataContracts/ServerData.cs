@@ -390,4 +390,16 @@ namespace Obnevio.Workflow.ComponentModel.DataContracts
         {
         }
     }
+
+    /// <summary>A trustee directory (user provider) as the directory list download gives it.</summary>
+    [DataContract]
+    [Serializable]
+    public class TrusteeDirectoryNameData
+    {
+        [DataMember] public string QualifiedName { get; set; }
+        [DataMember] public string DisplayName { get; set; }
+        [DataMember] public string Context { get; set; }
+        [DataMember] public UserProviderType Type { get; set; }
+        [DataMember] public int DirectoryId { get; set; }
+    }
 }
