@@ -27,9 +27,21 @@ namespace Obnevio.UI
             return e.Tokens;
         }
 
+        /// <summary>The editable text of the box: the box itself, whose TextChanged follows what is typed and picked.</summary>
+        public Control TextBox
+        {
+            get { return this; }
+        }
+
         protected override void OnTextChanged(EventArgs e)
         {
             base.OnTextChanged(e);
+            this.ReparseTokens();
+        }
+
+        /// <summary>Validates the tokens of the text again.</summary>
+        public void ReparseTokens()
+        {
             this.InvalidTokens.Clear();
             foreach (TokenParserMatch token in TokenParser.RetrieveTokens(this.Text))
             {

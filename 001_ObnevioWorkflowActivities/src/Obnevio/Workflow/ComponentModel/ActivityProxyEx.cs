@@ -75,7 +75,7 @@ namespace Obnevio.Workflow.ComponentModel
                         if (target != null)
                             target.OnTokenRenamed(old, value, this, TokenRenamedPart.ActivityName, null);
                         ActivityProxyEx each = activity as ActivityProxyEx;
-                        if (each != null)
+                        if (each != null && each.SubscribeToAnyActivitySafeNameChanged)
                             each.OnAnyActivitySafeNameChanged(this, new ChangedEventArgs<string>(old, value));
                     }
                     this.workflow.NotifyActivityUpdated(this, SafeNamePropertyName);
@@ -302,7 +302,16 @@ namespace Obnevio.Workflow.ComponentModel
         {
         }
 
-        /// <summary>Called on every activity of the workflow when one of them changes a property.</summary>
+        /// <summary>Whether OnAnyActivityPropertyChanged is called for this activity.</summary>
+        protected bool SubscribeToAnyActivityPropertyChanged { get; set; }
+
+        /// <summary>Whether OnAnyActivityDisplayNameChanged is called for this activity.</summary>
+        protected bool SubscribeToAnyActivityDisplayNameChanged { get; set; }
+
+        /// <summary>Whether OnAnyActivitySafeNameChanged is called for this activity.</summary>
+        protected bool SubscribeToAnyActivitySafeNameChanged { get; set; }
+
+        /// <summary>Called on every subscribed activity of the workflow when one of them changes a property.</summary>
         protected virtual void OnAnyActivityPropertyChanged(IActivityProxyEx activity, PropertyChangedEventArgs e)
         {
         }
@@ -318,14 +327,14 @@ namespace Obnevio.Workflow.ComponentModel
         internal static void RaiseAnyActivityPropertyChanged(IActivityProxyEx target, IActivityProxyEx activity, PropertyChangedEventArgs e)
         {
             ActivityProxyEx proxy = target as ActivityProxyEx;
-            if (proxy != null)
+            if (proxy != null && proxy.SubscribeToAnyActivityPropertyChanged)
                 proxy.OnAnyActivityPropertyChanged(activity, e);
         }
 
         internal static void RaiseAnyActivityDisplayNameChanged(IActivityProxyEx target, IActivityProxyEx activity, ChangedEventArgs<string> e)
         {
             ActivityProxyEx proxy = target as ActivityProxyEx;
-            if (proxy != null)
+            if (proxy != null && proxy.SubscribeToAnyActivityDisplayNameChanged)
                 proxy.OnAnyActivityDisplayNameChanged(activity, e);
         }
 
@@ -381,7 +390,12 @@ namespace Obnevio.Workflow.ComponentModel
 
         public virtual void SetBinding(string propertyName, ActivityBindingProxy binding)
         {
-            ActivityBindingProxy old = this.GetBinding(propertyName);
+            this.SetBinding(propertyName, binding, false);
+        }
+
+        /// <summary>Sets the binding; when silent, the workflow is neither marked modified nor told.</summary>
+        public void SetBinding(string propertyName, ActivityBindingProxy binding, bool silent)
+        {
             if (binding == null)
             {
                 this.bindings.Remove(propertyName);
@@ -391,6 +405,8 @@ namespace Obnevio.Workflow.ComponentModel
                 binding.PropertyName = propertyName;
                 this.bindings[propertyName] = binding;
             }
+            if (silent)
+                return;
             IWorkflow wf = this.Workflow;
             if (wf != null)
             {

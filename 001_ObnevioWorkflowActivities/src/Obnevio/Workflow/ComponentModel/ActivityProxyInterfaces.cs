@@ -68,6 +68,9 @@ namespace Obnevio.Workflow.ComponentModel
 
         void SetBinding(string propertyName, ActivityBindingProxy binding);
 
+        /// <summary>Publishes a binding of another activity's property to a property of this activity.</summary>
+        void PublishBinding(IWorkflowProxyPublisher publisher, ActivityBindingProxy binding, Type bindingType, string proxy, string property);
+
         bool IsBound(string propertyName);
 
         IProxyTokenService GetTokenService();
