@@ -1,31 +1,56 @@
+using System;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Obnevio.UI.Properties;
-using Obnevio.Workflow.Activities.Delay;
-using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.UI;
+using Obnevio.Workflow.Activities.DeleteEntry;
 using Xunit;
 
 namespace Obnevio.Workflow.Tests.UI
 {
     // The properties pane shows an activity's properties in the edit controls its attributes name;
-    // what is typed in a control goes to the activity.
-    public class EditControlTests
+    // what is entered in a control goes to the activity.
+    public class EditControlTests : IClassFixture<EditControlTests.Display>
     {
         [Fact]
-        public void DaysTypedInTheDelayEditControlReachTheActivity()
+        public void PurgeCheckedInTheDeleteEntryEditControlReachesTheActivity()
         {
-            DelayActivityProxy delay = new DelayActivityProxy();
+            DeleteEntryActivityProxy delete = new DeleteEntryActivityProxy();
             using (PropertyEditPanelContainer pane = new PropertyEditPanelContainer())
             {
-                pane.SelectedObject = delay;
-                Control control = (Control)pane.GetProperty("Duration").EditControl;
-                TokenSpinControlWithMenu days = (TokenSpinControlWithMenu)control.Controls.Find("uxDays", true).Single();
+                pane.SelectedObject = delete;
+                Control control = (Control)pane.GetProperty("Options").EditControl;
+                CheckBox purge = (CheckBox)control.Controls.Find("uxPurgeCheckbox", true).Single();
 
-                days.Value = "3";
+                purge.Checked = true;
 
-                Assert.Equal("3", delay.Duration.Days);
-                Assert.False(delay.Duration.UseSpecificDateTime);
+                Assert.True(delete.Options.PurgeEntry);
+                Assert.False(delete.Options.EmptyFoldersOnly);
+            }
+        }
+
+        // Windows Forms under Mono needs an X display: without one, a virtual one (Xvfb) is started.
+        public sealed class Display : IDisposable
+        {
+            private readonly Process xvfb;
+
+            public Display()
+            {
+                if (!string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY")) || Environment.OSVersion.Platform != PlatformID.Unix)
+                    return;
+                int number = 90 + Process.GetCurrentProcess().Id % 100;
+                this.xvfb = Process.Start(new ProcessStartInfo("Xvfb", ":" + number + " -nolisten tcp") { UseShellExecute = false });
+                for (int i = 0; i < 50 && !File.Exists("/tmp/.X11-unix/X" + number); i++)
+                    Thread.Sleep(100);
+                Environment.SetEnvironmentVariable("DISPLAY", ":" + number);
+            }
+
+            public void Dispose()
+            {
+                if (this.xvfb != null && !this.xvfb.HasExited)
+                    this.xvfb.Kill();
             }
         }
     }
