@@ -22,10 +22,10 @@ namespace Obnevio.Workflow.Tests.Activities
     // shortcut and copy into folders made on the way (or required to exist), through their task modules.
     public class EntryOperationTests
     {
-        // The version control activity in a published workflow, run by the task runtime on the workflow's
+        // Version control and a shortcut in a published workflow, run by the task runtime on the workflow's
         // starting entry with the connection profile the server keeps; the history is read back by its module.
         [Fact]
-        public void VersionControlRunsInAWorkflowOnTheStartingEntry()
+        public void VersionControlAndShortcutRunInAWorkflowOnTheStartingEntry()
         {
             ConnectionProfile profile = Repository(out int documentId, out int folderId);
             TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
@@ -38,6 +38,8 @@ namespace Obnevio.Workflow.Tests.Activities
                 SequentialWorkflow workflow = new SequentialWorkflow { Name = "Workflow" };
                 workflow.SetValue(WorkflowConnectionProfileCollection.ProfileCollectionProperty, new WorkflowConnectionProfileCollection { link });
                 workflow.Activities.Add(new VersionControlActivity { Name = "Version", ProfileId = link.ProfileId, Options = new VersionControlOptions { Comment = "approved", Labels = "final;;Q3" } });
+                MoveEntryOptions shortcut = new MoveEntryOptions { Action = MoveEntryAction.CreateShortcut, Destination = new EntryPath("\\Cases", EntryPathValidation.CreateIt) };
+                workflow.Activities.Add(new MoveEntryTaskActivity { Name = "Shortcut", ProfileId = link.ProfileId, Options = shortcut });
                 int workflowId = server.Publish(name, workflow);
 
                 WorkflowEventArgs finished = null;
@@ -55,6 +57,8 @@ namespace Obnevio.Workflow.Tests.Activities
                 Assert.IsType<WorkflowCompletedEventArgs>(finished);
             }
 
+            using (LFConnection connection = LFConnection.OpenConnection(profile.ToConnectionInfo(), LfsoVersion.Lfso90))
+                Assert.True(connection.Repository.GetEntryByPath("\\Cases\\Invoice 7").IsShortcut);
             RetrieveVersionHistoryTaskResult history = (RetrieveVersionHistoryTaskResult)Version<RetrieveVersionHistoryTaskModule>(profile, documentId, (p, e) => new RetrieveVersionHistoryTaskOptions
             {
                 Profile = p, Entry = e, Options = new RetrieveVersionHistoryOptions { WhichColumnsToShow = (int)(DocumentVersionColumns.Comments | DocumentVersionColumns.Labels) },
@@ -101,33 +105,25 @@ namespace Obnevio.Workflow.Tests.Activities
         }
 
         [Fact]
-        public void DocumentIsMovedAndShortcut()
-        {
-            ConnectionProfile profile = Repository(out int documentId, out int folderId);
-
-            MoveEntryTaskResult moved = Move(profile, documentId, MoveEntryAction.Move, "\\Cases\\2026", EntryPathValidation.CreateIt);
-            Assert.True(moved.CreatedNew);
-            Assert.Equal("\\Cases\\2026\\Invoice 7", moved.OutputEntry.FullPath);
-            Assert.Equal("\\Cases\\2026", moved.ParentEntry.FullPath);
-            MoveEntryTaskResult shortcut = Move(profile, documentId, MoveEntryAction.CreateShortcut, "\\Cases", EntryPathValidation.Abort);
-            Assert.False(shortcut.CreatedNew);
-            Assert.Equal("\\Cases\\Invoice 7", shortcut.OutputEntry.FullPath);
-
-            // A folder is not versioned: the task warns and does nothing.
-            Version<VersionControlTaskModule>(profile, folderId, (p, e) => new VersionControlTaskOptions { Profile = p, Entry = e }, out List<object> warnings);
-            Assert.Contains("entry " + folderId, Assert.Single(warnings).ToString());
-        }
-
-        [Fact]
-        public void AbortingDestinationMustBeAnExistingFolder()
+        public void DestinationFoldersAreMadeOnTheWayOrMustExist()
         {
             ConnectionProfile profile = Repository(out int documentId, out int folderId);
             Assert.Throws<FailedToValidateFolderStructureException>(() => Move(profile, documentId, MoveEntryAction.Copy, "\\Missing", EntryPathValidation.Abort));
             // A document standing at the path is no folder either.
             Assert.Throws<FailedToValidateFolderStructureException>(() => Move(profile, folderId, MoveEntryAction.Copy, "\\Inbox\\Invoice 7", EntryPathValidation.Abort));
             MoveEntryTaskResult copied = Move(profile, documentId, MoveEntryAction.Copy, "\\", EntryPathValidation.Abort);
+            Assert.False(copied.CreatedNew);
             Assert.NotEqual(documentId, copied.OutputEntry.Id);
             Assert.Equal("\\Invoice 7", copied.OutputEntry.FullPath);
+
+            MoveEntryTaskResult moved = Move(profile, documentId, MoveEntryAction.Move, "\\Cases\\2026", EntryPathValidation.CreateIt);
+            Assert.True(moved.CreatedNew);
+            Assert.Equal("\\Cases\\2026\\Invoice 7", moved.OutputEntry.FullPath);
+            Assert.Equal("\\Cases\\2026", moved.ParentEntry.FullPath);
+
+            // A folder is not versioned: the task warns and does nothing.
+            Version<VersionControlTaskModule>(profile, folderId, (p, e) => new VersionControlTaskOptions { Profile = p, Entry = e }, out List<object> warnings);
+            Assert.Contains("entry " + folderId, Assert.Single(warnings).ToString());
         }
     }
 }
