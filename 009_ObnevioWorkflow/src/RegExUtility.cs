@@ -20,6 +20,11 @@ namespace Obnevio.Workflow
             return Extract(input, new Regex(pattern), firstMatchOnly, false);
         }
 
+        public static string ExtractAll(string input, string pattern)
+        {
+            return Extract(input, pattern, false);
+        }
+
         public static string Extract(string input, Regex regex, bool firstMatchOnly, bool wholeMatch)
         {
             if (input == null)
