@@ -13,7 +13,6 @@ namespace Obnevio.Workflow.Activities.Email
   using Obnevio.Workflow.Activities.Email.UI;
   using Obnevio.Workflow.Activities.DownloadEntry;
   using Obnevio.Workflow.ComponentModel;
-  using Obnevio.Workflow.Summaries;
 
   /// <summary>
   /// Properties listed in the combined summary appear in the designer summary in this order.
@@ -417,7 +416,7 @@ namespace Obnevio.Workflow.Activities.Email
           string type = string.Empty;
           if (exportedEntry.TypeOfAttachment == AttachmentType.ObnevioAttachment)
           {
-            if (exportedEntry.Type == LFEntryType.LF_ENTRY_DOCUMENT)
+            if (exportedEntry.Type == LFEntryType.Document)
             {
               // Any document export style other than Copy is shown as a shortcut; folders follow
               // the same rule with CopyDocuments.
@@ -430,7 +429,7 @@ namespace Obnevio.Workflow.Activities.Email
                 type = CommonWorkflowStrings.ObnevioDocumentShortcut;
               }
             }
-            else if (exportedEntry.Type == LFEntryType.LF_ENTRY_FOLDER)
+            else if (exportedEntry.Type == LFEntryType.Folder)
             {
               if (exportedEntry.Options.FolderExportOption == FolderExportStyle.CopyDocuments)
               {
