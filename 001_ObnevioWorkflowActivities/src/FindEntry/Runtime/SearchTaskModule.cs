@@ -71,15 +71,15 @@ namespace Obnevio.Workflow.Activities.FindEntry.Runtime
 
                 if (Options.QueryParams.FuzzySearch)
                 {
-                    searchOptions.FuzzyLevel = Options.QueryParams.UsePercentageOfWord ? Connection.Lfso.LFFuzzyType.PercentOfWord : Connection.Lfso.LFFuzzyType.Letters;
+                    searchOptions.FuzzyLevel = Options.QueryParams.UsePercentageOfWord ? Obnevio.Connection.Lfso.LFFuzzyType.PercentOfWord : Obnevio.Connection.Lfso.LFFuzzyType.Letters;
                     // The fuzzy value depends on the chosen type. With PercentOfWord a value of 80
                     // means a percentage of the word; with Letters, 2 means two letters.
-                    searchOptions.FuzzyValue = (searchOptions.FuzzyLevel == Connection.Lfso.LFFuzzyType.PercentOfWord) ? Options.QueryParams.FuzzySearchPercentageOfWord
+                    searchOptions.FuzzyValue = (searchOptions.FuzzyLevel == Obnevio.Connection.Lfso.LFFuzzyType.PercentOfWord) ? Options.QueryParams.FuzzySearchPercentageOfWord
                                                 : Options.QueryParams.FuzzySearchNumberOfLetters;
                 }
                 else
                 {
-                    searchOptions.FuzzyLevel = Connection.Lfso.LFFuzzyType.None;
+                    searchOptions.FuzzyLevel = Obnevio.Connection.Lfso.LFFuzzyType.None;
                 }
 
                 // Any other sensitivity value leaves ComparisonCollation at its default.
@@ -135,7 +135,7 @@ namespace Obnevio.Workflow.Activities.FindEntry.Runtime
         /// once in the set.
         /// </summary>
         private HashSet<string>
-            ConfigureFields(Connection.Lfso.LFSearchListingParams parameters, WorkflowDataColumnCollection dataColumnCollection)
+            ConfigureFields(Obnevio.Connection.Lfso.LFSearchListingParams parameters, WorkflowDataColumnCollection dataColumnCollection)
         {
             HashSet<string> tokenNames = new HashSet<string>();
             if (Options.FieldOptions != null && Options.FieldOptions.Count > 0)
@@ -169,22 +169,22 @@ namespace Obnevio.Workflow.Activities.FindEntry.Runtime
         /// column type. Only the user-chosen extra columns are returned and described in the
         /// listing schema.
         /// </summary>
-        private List<Obnevio.Connection.Lfso.LFColumnType> ConfigureColumns(Connection.Lfso.LFSearchListingParams parameters, out WorkflowDataColumnCollection dataColumnCollection)
+        private List<Obnevio.Connection.Lfso.LFColumnType> ConfigureColumns(Obnevio.Connection.Lfso.LFSearchListingParams parameters, out WorkflowDataColumnCollection dataColumnCollection)
         {
             dataColumnCollection = new WorkflowDataColumnCollection();
-            List<Connection.Lfso.LFColumnType> columns = new List<Connection.Lfso.LFColumnType>();
+            List<Obnevio.Connection.Lfso.LFColumnType> columns = new List<Obnevio.Connection.Lfso.LFColumnType>();
 
-            parameters.AddStandardColumn(Connection.Lfso.LFColumnType.entryId);
-            parameters.AddStandardColumn(Connection.Lfso.LFColumnType.entryName);
+            parameters.AddStandardColumn(Obnevio.Connection.Lfso.LFColumnType.entryId);
+            parameters.AddStandardColumn(Obnevio.Connection.Lfso.LFColumnType.entryName);
             if (Options.QueryParams == null || !Options.QueryParams.ExcludePathColumn)
             {
-                parameters.AddStandardColumn(Connection.Lfso.LFColumnType.fullPath);
+                parameters.AddStandardColumn(Obnevio.Connection.Lfso.LFColumnType.fullPath);
             }
-            parameters.AddStandardColumn(Connection.Lfso.LFColumnType.guid);
-            parameters.AddStandardColumn(Connection.Lfso.LFColumnType.entryType);
+            parameters.AddStandardColumn(Obnevio.Connection.Lfso.LFColumnType.guid);
+            parameters.AddStandardColumn(Obnevio.Connection.Lfso.LFColumnType.entryType);
             if (Options.ResolveShortcuts)
             {
-                parameters.AddStandardColumn(Connection.Lfso.LFColumnType.targetId);
+                parameters.AddStandardColumn(Obnevio.Connection.Lfso.LFColumnType.targetId);
             }
 
             if (Options.ColumnOptions != null && Options.ColumnOptions.Count > 0)
@@ -193,7 +193,7 @@ namespace Obnevio.Workflow.Activities.FindEntry.Runtime
                 {
                     // Configured column values are stored as ints and cast straight to the column
                     // enum, with no range check.
-                    Connection.Lfso.LFColumnType columType = (Connection.Lfso.LFColumnType)i;
+                    Obnevio.Connection.Lfso.LFColumnType columType = (Obnevio.Connection.Lfso.LFColumnType)i;
                     parameters.AddStandardColumn(columType);
                     dataColumnCollection.Add(EntryListingColumnsUtil.CreateDataColumn(columType));
                     columns.Add(columType);
@@ -207,24 +207,24 @@ namespace Obnevio.Workflow.Activities.FindEntry.Runtime
         /// version but has no targetId and no schema output, because the target itself is not
         /// resolved again.
         /// </summary>
-        private List<Obnevio.Connection.Lfso.LFColumnType> ConfigureColumns(Connection.Lfso.LFEntryListingParams parameters)
+        private List<Obnevio.Connection.Lfso.LFColumnType> ConfigureColumns(Obnevio.Connection.Lfso.LFEntryListingParams parameters)
         {
-            List<Connection.Lfso.LFColumnType> columns = new List<Connection.Lfso.LFColumnType>();
+            List<Obnevio.Connection.Lfso.LFColumnType> columns = new List<Obnevio.Connection.Lfso.LFColumnType>();
 
-            parameters.AddStandardColumn(Connection.Lfso.LFColumnType.entryId);
-            parameters.AddStandardColumn(Connection.Lfso.LFColumnType.entryName);
+            parameters.AddStandardColumn(Obnevio.Connection.Lfso.LFColumnType.entryId);
+            parameters.AddStandardColumn(Obnevio.Connection.Lfso.LFColumnType.entryName);
             if (Options.QueryParams == null || !Options.QueryParams.ExcludePathColumn)
             {
-                parameters.AddStandardColumn(Connection.Lfso.LFColumnType.fullPath);
+                parameters.AddStandardColumn(Obnevio.Connection.Lfso.LFColumnType.fullPath);
             }
-            parameters.AddStandardColumn(Connection.Lfso.LFColumnType.guid);
-            parameters.AddStandardColumn(Connection.Lfso.LFColumnType.entryType);
+            parameters.AddStandardColumn(Obnevio.Connection.Lfso.LFColumnType.guid);
+            parameters.AddStandardColumn(Obnevio.Connection.Lfso.LFColumnType.entryType);
 
             if (Options.ColumnOptions != null && Options.ColumnOptions.Count > 0)
             {
                 foreach (int i in Options.ColumnOptions.Columns)
                 {
-                    Connection.Lfso.LFColumnType columType = (Connection.Lfso.LFColumnType)i;
+                    Obnevio.Connection.Lfso.LFColumnType columType = (Obnevio.Connection.Lfso.LFColumnType)i;
                     parameters.AddStandardColumn(columType);
                     columns.Add(columType);
                 }
@@ -232,7 +232,7 @@ namespace Obnevio.Workflow.Activities.FindEntry.Runtime
             return columns;
         }
 
-        private List<String> ConfigureFields(Connection.Lfso.LFEntryListingParams parameters)
+        private List<String> ConfigureFields(Obnevio.Connection.Lfso.LFEntryListingParams parameters)
         {
             List<String> tokenNames = new List<String>();
             if (Options.FieldOptions != null && Options.FieldOptions.Count > 0)
@@ -257,11 +257,11 @@ namespace Obnevio.Workflow.Activities.FindEntry.Runtime
         /// <param name="result"> The result of the search </param>
         /// <param name="searchOptions"> The search options </param>
         /// <param name="listing"> The entry listing to add the entries to </param>
-        private void RunSearch(SearchTaskResult result, Connection.Lfso.LFSearchOptions searchOptions, EntryListing listing, Connection.Lfso.LFSearchListingParams parameters, 
-            IList<Connection.Lfso.LFColumnType> additionalColumns, HashSet<string> fieldNames)
+        private void RunSearch(SearchTaskResult result, Obnevio.Connection.Lfso.LFSearchOptions searchOptions, EntryListing listing, Obnevio.Connection.Lfso.LFSearchListingParams parameters, 
+            IList<Obnevio.Connection.Lfso.LFColumnType> additionalColumns, HashSet<string> fieldNames)
         {
             searchOptions.SetDateFormatToLocalFormat();
-            using (Connection.Lfso.LFSearchResultListing searchResults = Database.RunSearchListing(searchOptions, this.progress, parameters))
+            using (Obnevio.Connection.Lfso.LFSearchResultListing searchResults = Database.RunSearchListing(searchOptions, this.progress, parameters))
             {
                 // Result rows are 1-based, so this loop runs from 1 up to and including RowCount.
                 for (int i = 1; i <= searchResults.RowCount; i++)
@@ -285,7 +285,7 @@ namespace Obnevio.Workflow.Activities.FindEntry.Runtime
         /// <param name="result"> The result of the search </param>
         /// <param name="listing"> The entry listing to add the entries to </param>
         /// <param name="searchResults"> Result of the search </param>
-        private bool ProcessResult(SearchTaskResult result, EntryListing listing, Connection.Lfso.LFSearchResultListing searchResults, int i, IList<Connection.Lfso.LFColumnType> additionalColumns, HashSet<string> fieldNames)
+        private bool ProcessResult(SearchTaskResult result, EntryListing listing, Obnevio.Connection.Lfso.LFSearchResultListing searchResults, int i, IList<Obnevio.Connection.Lfso.LFColumnType> additionalColumns, HashSet<string> fieldNames)
         {
             // These start at defaults so the catch block can attach whatever was read before a
             // failure.
@@ -296,7 +296,7 @@ namespace Obnevio.Workflow.Activities.FindEntry.Runtime
             try
             {
                 EntryInformation82 firstEntry = null;
-                var value = searchResults.GetDatumByColType(i, Connection.Lfso.LFColumnType.entryId);
+                var value = searchResults.GetDatumByColType(i, Obnevio.Connection.Lfso.LFColumnType.entryId);
                 try
                 {
                     entryId = Convert.ToInt32(value);
@@ -309,32 +309,32 @@ namespace Obnevio.Workflow.Activities.FindEntry.Runtime
                     // catch.
                     return false;
                 }
-                entryName = searchResults.GetDatumByColTypeAsString(i, Connection.Lfso.LFColumnType.entryName);
-                fullPath = searchResults.GetDatumByColTypeAsString(i, Connection.Lfso.LFColumnType.fullPath);
-                guid = searchResults.GetDatumByColTypeAsString(i, Connection.Lfso.LFColumnType.guid);
-                var type = Connection.Lfso.LFEntryType.None;
+                entryName = searchResults.GetDatumByColTypeAsString(i, Obnevio.Connection.Lfso.LFColumnType.entryName);
+                fullPath = searchResults.GetDatumByColTypeAsString(i, Obnevio.Connection.Lfso.LFColumnType.fullPath);
+                guid = searchResults.GetDatumByColTypeAsString(i, Obnevio.Connection.Lfso.LFColumnType.guid);
+                var type = Obnevio.Connection.Lfso.LFEntryType.None;
                 try
                 {
-                    value = searchResults.GetDatumByColType(i, Connection.Lfso.LFColumnType.entryType);
+                    value = searchResults.GetDatumByColType(i, Obnevio.Connection.Lfso.LFColumnType.entryType);
                     // A null entryType leaves the type as None, so the row is written as an
                     // ordinary entry.
-                    if (value != null) type = (Connection.Lfso.LFEntryType)value;
+                    if (value != null) type = (Obnevio.Connection.Lfso.LFEntryType)value;
                 }
                 catch (InvalidCastException)
                 {
                     this.AddWarning(String.Format("The entryType could not be parsed: {0}", value));
                 }
                 //Resolve shortcut if shortcut columns are added.
-                if (type == Connection.Lfso.LFEntryType.Shortcut && Options.ResolveShortcuts)
+                if (type == Obnevio.Connection.Lfso.LFEntryType.Shortcut && Options.ResolveShortcuts)
                 {
                     // targetId is present only when ResolveShortcuts is set; ConfigureColumns
                     // makes sure of this.
-                    int targetId = (int)searchResults.GetDatumByColType(i, Connection.Lfso.LFColumnType.targetId);
-                    Connection.Lfso.LFEntryListingParams parameters = Database.CreateEntryListingParams();
+                    int targetId = (int)searchResults.GetDatumByColType(i, Obnevio.Connection.Lfso.LFColumnType.targetId);
+                    Obnevio.Connection.Lfso.LFEntryListingParams parameters = Database.CreateEntryListingParams();
                     this.ConfigureColumns(parameters);
                     this.ConfigureFields(parameters);
                     FindEntriesTaskModule.ConfigureSoringOrder(parameters, Options.SortOptions.SortPriorityList);
-                    using (Connection.Lfso.LFEntryListing singleEntryListing = Database.GetSingleEntryListing(targetId, parameters))
+                    using (Obnevio.Connection.Lfso.LFEntryListing singleEntryListing = Database.GetSingleEntryListing(targetId, parameters))
                     {
                         // The single-entry listing holds one row, so it is read at row 1.
                         firstEntry = listing.AddEntry(singleEntryListing, 1, additionalColumns, fieldNames);
@@ -375,11 +375,11 @@ namespace Obnevio.Workflow.Activities.FindEntry.Runtime
             return true;
         }
 
-        private void SetAdditionalColumnData(SearchTaskResult result, int row, Connection.Lfso.LFEntryListing listing, IList<Connection.Lfso.LFColumnType> additionalColumns, HashSet<string> fieldNames)
+        private void SetAdditionalColumnData(SearchTaskResult result, int row, Obnevio.Connection.Lfso.LFEntryListing listing, IList<Obnevio.Connection.Lfso.LFColumnType> additionalColumns, HashSet<string> fieldNames)
         {
             if (additionalColumns != null)
             {
-                foreach (Connection.Lfso.LFColumnType column in additionalColumns)
+                foreach (Obnevio.Connection.Lfso.LFColumnType column in additionalColumns)
                 {
                     object objValue = listing.GetDatumByColType(row, column);
                     // Null or DBNull values are replaced with the column's default, so every
