@@ -7,7 +7,6 @@ using System.Linq;
 using Obnevio.Connection;
 using Obnevio.Security;
 using Obnevio.Workflow.Activities;
-using LegacyIniMigration;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
 
 namespace Obnevio.Workflow.Runtime
