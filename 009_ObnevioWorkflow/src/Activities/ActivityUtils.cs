@@ -29,20 +29,6 @@ namespace Obnevio.Workflow.Activities
             return activity;
         }
 
-        /// <summary>
-        /// The subscription (routing step, timer event) the activity runs under: that of the nearest
-        /// enclosing activity that holds one, else Guid.Empty.
-        /// </summary>
-        public static Guid GetFirstSubscription(Activity activity)
-        {
-            for (; activity != null; activity = activity.Parent)
-            {
-                if (activity is ISubscription subscription)
-                    return subscription.SubscriptionId;
-            }
-            return Guid.Empty;
-        }
-
         public static T GetService<T>(ActivityExecutionContext context)
         {
             return (T)context.GetService(typeof(T));
