@@ -86,7 +86,7 @@ namespace Obnevio.Workflow.Activities.PDF
     {
       ITokenService tokenService = ActivityUtils.GetTokenService(executionContext);
       EntryInformation82 entryInformation = GetEntryInformation(executionContext);
-      ConnectionProfile connectionProfile = ActivityUtils.GetConnectionProfile(executionContext);
+      ConnectionProfile connectionProfile = ActivityUtils.GetConnectionProfile(executionContext, this.ProfileId);
 
       // The entry is checked against the profile's repository before any task options are built or
       // sent to the service.

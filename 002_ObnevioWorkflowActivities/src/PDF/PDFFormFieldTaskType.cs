@@ -8,6 +8,7 @@ namespace Obnevio.Workflow.Activities.PDF
         FieldReader,
         FieldWriter,
         SignatureVerification,
-        Importer
+        Importer,
+        Universal
     }
 }
