@@ -1,0 +1,57 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using Obnevio.UI.Properties;
+using Obnevio.Workflow.Activities.DeleteEntry;
+using Xunit;
+
+namespace Obnevio.Workflow.Tests.UI
+{
+    // The properties pane shows an activity's properties in the edit controls its attributes name;
+    // what is entered in a control goes to the activity.
+    public class EditControlTests : IClassFixture<EditControlTests.Display>
+    {
+        [Fact]
+        public void PurgeCheckedInTheDeleteEntryEditControlReachesTheActivity()
+        {
+            DeleteEntryActivityProxy delete = new DeleteEntryActivityProxy();
+            using (PropertyEditPanelContainer pane = new PropertyEditPanelContainer())
+            {
+                pane.SelectedObject = delete;
+                Control control = (Control)pane.GetProperty("Options").EditControl;
+                CheckBox purge = (CheckBox)control.Controls.Find("uxPurgeCheckbox", true).Single();
+
+                purge.Checked = true;
+
+                Assert.True(delete.Options.PurgeEntry);
+                Assert.False(delete.Options.EmptyFoldersOnly);
+            }
+        }
+
+        // Windows Forms under Mono needs an X display: without one, a virtual one (Xvfb) is started.
+        public sealed class Display : IDisposable
+        {
+            private readonly Process xvfb;
+
+            public Display()
+            {
+                if (!string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY")) || Environment.OSVersion.Platform != PlatformID.Unix)
+                    return;
+                int number = 90 + Process.GetCurrentProcess().Id % 100;
+                this.xvfb = Process.Start(new ProcessStartInfo("Xvfb", ":" + number + " -nolisten tcp") { UseShellExecute = false });
+                for (int i = 0; i < 50 && !File.Exists("/tmp/.X11-unix/X" + number); i++)
+                    Thread.Sleep(100);
+                Environment.SetEnvironmentVariable("DISPLAY", ":" + number);
+            }
+
+            public void Dispose()
+            {
+                if (this.xvfb != null && !this.xvfb.HasExited)
+                    this.xvfb.Kill();
+            }
+        }
+    }
+}
