@@ -402,4 +402,18 @@ namespace Obnevio.Workflow.ComponentModel.DataContracts
         [DataMember] public UserProviderType Type { get; set; }
         [DataMember] public int DirectoryId { get; set; }
     }
+
+    /// <summary>
+    /// How a starting rule starts its workflow (starting_rule.rule_type): a user's direct start,
+    /// an evented activity (a business process's start), or a schedule (ScheduledTask is the
+    /// schedule's other name).
+    /// </summary>
+    [DataContract]
+    public enum WorkflowStartType
+    {
+        [EnumMember] User = 1,
+        [EnumMember] EventedActivity = 2,
+        [EnumMember] Scheduled = 3,
+        [EnumMember] ScheduledTask = Scheduled,
+    }
 }
