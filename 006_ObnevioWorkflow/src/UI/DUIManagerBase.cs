@@ -30,10 +30,10 @@ namespace Obnevio.Workflow.UI
         /// <summary>The designer's main window, which the dialogs are shown over.</summary>
         public AbstractUIForm Form { get; protected set; }
 
-        /// <summary>How many files the recent files list holds.</summary>
+        /// <summary>How many files the recent files list holds: the most the designer's options let it show.</summary>
         public int RecentFilesMax
         {
-            get { return 8; }
+            get { return 20; }
         }
 
         /// <summary>
