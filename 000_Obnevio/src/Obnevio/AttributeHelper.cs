@@ -53,7 +53,7 @@ namespace Obnevio
         }
 
         /// <summary>The display name of an enum value; values without one give the enum converter's text.</summary>
-        public static string GetEnumDisplayName(Enum value)
+        public static string GetEnumDisplayName(this Enum value)
         {
             return value == null ? string.Empty : GetDisplayName(value.GetType(), (object)value);
         }
