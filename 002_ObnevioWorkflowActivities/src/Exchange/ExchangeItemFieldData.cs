@@ -36,6 +36,13 @@ namespace Obnevio.Workflow.Activities.Exchange
 
         public string[] Values { get; set; }
 
+        /// <summary>The values as they are kept (no culture conversion is made for Exchange fields).</summary>
+        public string[] InvariantData
+        {
+            get { return Values; }
+            set { Values = value; }
+        }
+
         private ExchangeItemFieldInfoAttribute Info
         {
             get { return AttributeHelper.GetEnumValueAttribute<ExchangeItemFieldInfoAttribute>(FieldName); }
