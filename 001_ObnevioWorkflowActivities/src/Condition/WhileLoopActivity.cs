@@ -157,7 +157,7 @@ namespace Obnevio.Workflow.Activities.Condition
                     // server-wide limit is tracked as a warning.
                     if (Options.MaxIterationsEnabled)
                     {
-                        this.TrackInformation(WER.NewException(WorkflowAdapterEnum.MaxIterationsReached, maximumIterations));
+                        this.TrackInformation(WER.NewException(WorkflowAdapterEnum.MaxIterationsReached, maximumIterations).Message);
                     }
                     else
                     {

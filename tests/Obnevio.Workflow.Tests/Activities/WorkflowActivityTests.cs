@@ -120,8 +120,34 @@ namespace Obnevio.Workflow.Tests.Activities
             }
         }
 
+        public class Counter : Activity
+        {
+            public static int Runs;
+
+            protected override ActivityExecutionStatus Execute(ActivityExecutionContext context)
+            {
+                Runs++;
+                return ActivityExecutionStatus.Closed;
+            }
+        }
+
+        // The loop's condition holds every time; its own limit of 3 passes ends it.
+        public class Loop : Cleanup
+        {
+            public Loop()
+            {
+                this.Activities.Clear();
+                CompositeConditionEx condition = new CompositeConditionEx { Conjunction = true };
+                condition.EntryConditions.Add(new EntryNameCondition { Operator = EntryConditionOperator.StartsWith, Value = "Inv" });
+                WhileLoopActivity loop = new WhileLoopActivity { Name = "Loop", Condition = new WorkflowActivityCondition { Condition = condition, ProfileId = ProfileId } };
+                loop.Options = new WhileLoopOptions { LoopWhileTrue = true, MaxIterationsEnabled = true, MaxIterations = "3" };
+                loop.Activities.Add(new Counter { Name = "Count" });
+                this.Activities.Add(loop);
+            }
+        }
+
         [Fact]
-        public void BranchWhoseConditionHoldsDeletesTheEntry()
+        public void ConditionsChooseTheBranchAndEndTheLoop()
         {
             var repository = RepoServer.Open("localhost").CreateRepository(ProfileName, "admin", "secret");
             var inbox = repository.Create(null, repository.Root, "Inbox", EntryKind.Folder, false);
@@ -137,6 +163,14 @@ namespace Obnevio.Workflow.Tests.Activities
                 server.NotifyRuntimeStarted(runtime);
                 TokenProbe.Seen = null;
                 EntryInformation82 start = new EntryInformation82("\\Inbox\\Invoice 7", invoice.Id, repository.Name, "localhost", Guid.NewGuid());
+
+                Counter.Runs = 0;
+                using (WorkflowRuntime loopRuntime = new WorkflowRuntime())
+                {
+                    server.NotifyRuntimeStarted(loopRuntime);
+                    Assert.Null(Run(loopRuntime, typeof(Loop), new Dictionary<string, object> { { "StartingEntry", start } }));
+                }
+                Assert.Equal(3, Counter.Runs);
 
                 Assert.Null(Run(runtime, typeof(Cleanup), new Dictionary<string, object> { { "StartingEntry", start } }));
             }
