@@ -6,6 +6,7 @@ using System.Windows.Forms;
 
 using Obnevio.UI;
 using Obnevio.Configuration;
+using Obnevio;
 using Obnevio.Workflow;
 using Obnevio.Workflow.Runtime;
 using Obnevio.Workflow.Runtime.Services;
