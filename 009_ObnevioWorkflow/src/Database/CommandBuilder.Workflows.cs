@@ -195,6 +195,27 @@ namespace Obnevio.Workflow.Database
                 Text(command, "select rule_id, rule_name, rule_type, action_id from starting_rule where action_id = @workflow_id order by rule_id");
             }
 
+            /// <summary>
+            /// The rules of one start type (of one workflow): id, name, workflow id and name, whether
+            /// active, and the rule's XML when the conditions are asked for.
+            /// </summary>
+            public static void BuildGetStartingRulesByTypeCommand(DbCommand command, bool forWorkflow, bool enabledOnly, bool includeConditions)
+            {
+                Text(command, "select SR.rule_id, SR.rule_name, SR.action_id, W.name, SR.is_active, " + (includeConditions ? "SR.rule_xml" : "null")
+                    + " from starting_rule SR left join workflow W on W.workflow_id = SR.action_id where SR.rule_type = @rule_type"
+                    + (forWorkflow ? " and SR.action_id = @workflow_id" : string.Empty) + (enabledOnly ? " and SR.is_active" : string.Empty) + " order by SR.rule_id");
+            }
+
+            public static void BuildGetStartingRuleXmlCommand(DbCommand command)
+            {
+                Text(command, "select rule_xml from starting_rule where rule_id = @rule_id");
+            }
+
+            public static void BuildDisableStartingRuleCommand(DbCommand command)
+            {
+                Text(command, "update starting_rule set is_active = false where rule_id = @rule_id");
+            }
+
             public static void BuildDeleteStaringRuleByWorkflowIdCommand(DbCommand command)
             {
                 Text(command, "delete from starting_rule where action_id = @action_id");
