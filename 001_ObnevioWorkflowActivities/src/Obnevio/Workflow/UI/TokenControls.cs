@@ -81,7 +81,8 @@ namespace Obnevio.Workflow.UI
         /// <summary>Raised before the token list opens; Cancel keeps it closed.</summary>
         public event CancelEventHandler ShowingMenu;
 
-        public event EventHandler BeforeShowTokenDialog;
+        /// <summary>Raised before the token dialog shows; a handler that shows its own sets Cancel.</summary>
+        public event CancelEventHandler BeforeShowTokenDialog;
 
         public event EventHandler AfterShowTokenDialog;
 
@@ -176,6 +177,12 @@ namespace Obnevio.Workflow.UI
             this.includeTypes = includeTypes;
             this.excludeTypes = excludeTypes;
             this.RefreshTokens();
+        }
+
+        /// <summary>Offers the tokens of the activity that have one of the meta types.</summary>
+        public void SetProxyTokens(IActivityProxyEx activity, TokenMetaTypes includeTypes)
+        {
+            this.SetProxyTokens(activity, includeTypes, TokenMetaTypes.None);
         }
 
         public void SetProxyTokens(IActivityProxyEx activity, Func<Token, object, bool> filter, object filterState)
@@ -333,7 +340,10 @@ namespace Obnevio.Workflow.UI
                 custom.ManagedTokens.UnionWith(customTokens);
                 available.Add(custom);
             }
-            this.BeforeShowTokenDialog?.Invoke(this, EventArgs.Empty);
+            CancelEventArgs before = new CancelEventArgs();
+            this.BeforeShowTokenDialog?.Invoke(this, before);
+            if (before.Cancel)
+                return;
             string token = ShowTokenDialog(this, this.proxy, available);
             this.AfterShowTokenDialog?.Invoke(this, EventArgs.Empty);
             if (!string.IsNullOrEmpty(token))
