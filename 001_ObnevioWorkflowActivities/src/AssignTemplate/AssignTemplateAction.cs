@@ -18,6 +18,7 @@ namespace Obnevio.Workflow.Activities.AssignTemplate
     {
         None = 0,
         AssignByName = 1,
-        Remove = 2
+        Remove = 2,
+        Apply = 3
     }
 }

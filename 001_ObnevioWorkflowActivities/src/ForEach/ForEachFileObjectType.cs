@@ -25,6 +25,8 @@ namespace Obnevio.Workflow.Activities.ForEach
         WorkflowDirectory = 5,
         [Browsable(false)]
         WorkflowDirectoryOrFile = 6,
+        FolderCollection = 8,
+
         /// <summary>
         /// Unknown is 7, after all the real kinds.
         /// </summary>

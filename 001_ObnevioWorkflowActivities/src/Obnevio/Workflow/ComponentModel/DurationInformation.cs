@@ -31,7 +31,7 @@ namespace Obnevio.Workflow.ComponentModel
             SpecifiedDateTime = specifiedDateTime;
         }
 
-        public bool UseSpecificDateTime { get; private set; }
+        public bool UseSpecificDateTime { get; set; }
 
         public string Days { get; private set; }
 
