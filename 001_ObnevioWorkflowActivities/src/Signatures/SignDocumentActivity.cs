@@ -114,7 +114,7 @@ namespace Obnevio.Workflow.Activities.Signatures
                 certReference = certCollection.GetProperty(taskOptions.ProxyOptions.InternalCertificateId);
                 if (certReference != null)
                 {
-                    certificateXml = options.GetExternalObjectXml(certReference.Name, ComponentModel.WorkflowExternalObjectType.Certificate, true);
+                    certificateXml = options.GetExternalObjectXml(certReference.Name, ComponentModel.WorkflowExternalObjectType.X509Certificate, true);
                     if (!string.IsNullOrWhiteSpace(certificateXml))
                     {
                         ComponentModel.Objects.CertificateProperties certificate = new ComponentModel.Objects.CertificateProperties();

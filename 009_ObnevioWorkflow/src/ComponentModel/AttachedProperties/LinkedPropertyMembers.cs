@@ -72,4 +72,10 @@ namespace Obnevio.Workflow.ComponentModel.AttachedProperties
             this.InternalDirectoryId = reader.GetAttribute("InternalDirectoryId");
         }
     }
+
+    public partial class X509CertificateReference
+    {
+        /// <summary>The thumbprint of the certificate the reference names, where known.</summary>
+        public string Thumbprint { get; set; }
+    }
 }
