@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using Obnevio.Workflow;
 
 namespace Obnevio.Connection.Lfso
@@ -55,6 +57,26 @@ namespace Obnevio.Connection.Lfso
 
         /// <summary>Whether the field holds several values; null where the library does not tell.</summary>
         public virtual bool? IsMultiValue(string name) { return null; }
+
+        /// <summary>
+        /// Each field's name (ignoring case) with its values: a multi-value field's one by one, a
+        /// single value as one, a blank field none.
+        /// </summary>
+        public Dictionary<string, List<object>> BuildExpandedFieldNameMap()
+        {
+            Dictionary<string, List<object>> map = new Dictionary<string, List<object>>(StringComparer.OrdinalIgnoreCase);
+            for (int index = 1; index <= FieldCount; index++)
+            {
+                object value = GetFieldValueByIndex(index);
+                List<object> values = new List<object>();
+                if (value is System.Collections.IEnumerable && !(value is string) && !(value is byte[]))
+                    values.AddRange(((System.Collections.IEnumerable)value).Cast<object>());
+                else if (value != null && !(value is DBNull))
+                    values.Add(value);
+                map[GetFieldName(index)] = values;
+            }
+            return map;
+        }
 
         /// <summary>The field group of a field; -1 for none.</summary>
         public virtual int GetFieldGroup(string name) { return -1; }

@@ -9,7 +9,6 @@ using Obnevio.ComponentModel;
 using Obnevio.Serialization;
 using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Project.Script;
 
 namespace Obnevio.Workflow.Activities.RetrieveFieldValue
 {
