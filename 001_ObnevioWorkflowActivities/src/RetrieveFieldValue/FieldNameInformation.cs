@@ -47,8 +47,8 @@ namespace Obnevio.Workflow.Activities.RetrieveFieldValue
 
         public string Field
         {
-            get { return field; }
-            set { field = value; }
+            get { return this.field; }
+            set { this.field = value; }
         }
         public int? Index
         {

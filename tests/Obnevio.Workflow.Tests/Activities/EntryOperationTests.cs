@@ -4,10 +4,12 @@ using System.Linq;
 using System.Threading;
 using System.Workflow.Runtime;
 using Obnevio.Connection;
+using Obnevio.ComponentModel;
 using Obnevio.Connection.Lfso;
 using Obnevio.RepositoryServer;
 using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.Activities.MoveEntry;
+using Obnevio.Workflow.Activities.RetrieveFieldValue;
 using Obnevio.Workflow.Activities.Versioning;
 using Obnevio.Workflow.Activities.Versioning.Runtime;
 using Obnevio.Workflow.ComponentModel;
@@ -22,10 +24,10 @@ namespace Obnevio.Workflow.Tests.Activities
     // shortcut and copy into folders made on the way (or required to exist), through their task modules.
     public class EntryOperationTests
     {
-        // Version control and a shortcut in a published workflow, run by the task runtime on the workflow's
+        // A field read into a token, version control and a shortcut in a published workflow, run by the task runtime on the workflow's
         // starting entry with the connection profile the server keeps; the history is read back by its module.
         [Fact]
-        public void VersionControlAndShortcutRunInAWorkflowOnTheStartingEntry()
+        public void FieldVersionAndShortcutRunInAWorkflowOnTheStartingEntry()
         {
             ConnectionProfile profile = Repository(out int documentId, out int folderId);
             TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
@@ -37,7 +39,10 @@ namespace Obnevio.Workflow.Tests.Activities
                 WorkflowConnectionProfile link = new WorkflowConnectionProfile { Id = 1, Name = name };
                 SequentialWorkflow workflow = new SequentialWorkflow { Name = "Workflow" };
                 workflow.SetValue(WorkflowConnectionProfileCollection.ProfileCollectionProperty, new WorkflowConnectionProfileCollection { link });
-                workflow.Activities.Add(new VersionControlActivity { Name = "Version", ProfileId = link.ProfileId, Options = new VersionControlOptions { Comment = "approved", Labels = "final;;Q3" } });
+                RetrieveFieldValueOptions customer = new RetrieveFieldValueOptions();
+                customer.FieldNames.Add(new FieldNameInformation("Customer", null, FieldType.String));
+                workflow.Activities.Add(new RetrieveFieldValueTaskActivity { Name = "Fields", ProfileId = link.ProfileId, Options = customer });
+                workflow.Activities.Add(new VersionControlActivity { Name = "Version", ProfileId = link.ProfileId, Options = new VersionControlOptions { Comment = "approved for %(Fields_Customer)", Labels = "final;;Q3" } });
                 MoveEntryOptions shortcut = new MoveEntryOptions { Action = MoveEntryAction.CreateShortcut, Destination = new EntryPath("\\Cases", EntryPathValidation.CreateIt) };
                 workflow.Activities.Add(new MoveEntryTaskActivity { Name = "Shortcut", ProfileId = link.ProfileId, Options = shortcut });
                 int workflowId = server.Publish(name, workflow);
@@ -64,7 +69,7 @@ namespace Obnevio.Workflow.Tests.Activities
                 Profile = p, Entry = e, Options = new RetrieveVersionHistoryOptions { WhichColumnsToShow = (int)(DocumentVersionColumns.Comments | DocumentVersionColumns.Labels) },
             }, out List<object> warnings).Single();
             Assert.Empty(warnings);
-            Assert.Equal(new[] { "approved" }, history.ResultsByColumn.Values.First());
+            Assert.Equal(new[] { "approved for Acme" }, history.ResultsByColumn.Values.First());
             Assert.Contains("final", history.Summary.Plaintext);
             Assert.Contains("Q3", history.Summary.Plaintext);
         }
@@ -72,7 +77,9 @@ namespace Obnevio.Workflow.Tests.Activities
         private static ConnectionProfile Repository(out int documentId, out int folderId)
         {
             string name = "Entries" + Guid.NewGuid().ToString("N");
-            Server.Open("localhost").CreateRepository(name, "admin", "secret");
+            var repository = Server.Open("localhost").CreateRepository(name, "admin", "secret");
+            repository.AddField("Customer", 1);
+            repository.AddTemplate("Invoice", "Customer");
             ConnectionProfile profile = new ConnectionProfile("entries", "localhost", name, "admin", "secret");
             using (LFConnection connection = LFConnection.OpenConnection(profile.ToConnectionInfo(), LfsoVersion.Lfso90))
             {
@@ -81,6 +88,10 @@ namespace Obnevio.Workflow.Tests.Activities
                 ILFDocument doc = (ILFDocument)db.CreateNewEntry(LFEntryType.Document);
                 doc.Create("Invoice 7", db.GetEntryById(folderId) as ILFFolder, null, false);
                 documentId = doc.ID;
+                LFFieldData fields = doc.FieldData;
+                fields.Template = db.GetTemplateByName("Invoice");
+                fields.SetFieldValue("Customer", "Acme");
+                fields.Update();
             }
             return profile;
         }
