@@ -17,7 +17,7 @@ namespace Obnevio.Workflow.Activities.Forms
     /// </summary>
     [Serializable]
     [PrimitiveSerializable]
-    [Designer.DesignerSerializer(typeof(ObnevioMarkupSerializer), typeof(System.Workflow.ComponentModel.Serialization.WorkflowMarkupSerializer))]
+    [System.ComponentModel.Design.Serialization.DesignerSerializer(typeof(ObnevioMarkupSerializer), typeof(System.Workflow.ComponentModel.Serialization.WorkflowMarkupSerializer))]
     public class SetBPVariablesOptions : ICloneable, ILfSerializable, IEquatable<SetBPVariablesOptions>
     {
         public const string XmlElementName = "SetBPVariablesOptions";

@@ -13,7 +13,8 @@ using Xunit;
 namespace Obnevio.Workflow.Tests.SharePoint
 {
     // The SharePoint list item activities' tasks: an item made in a folder of a list, its values as SharePoint
-    // takes them, then deleted, by the SharePoint task executor through the site folder that stands in for the server.
+    // takes them (yes as TRUE, a percentage of 50 as 0.5), then deleted, by the SharePoint task executor through
+    // the site folder that stands in for the server.
     public class SharePointItemTests : IDisposable
     {
         private readonly string site = Path.Combine(Path.GetTempPath(), "sharepoint-test-" + Guid.NewGuid().ToString("N"));
@@ -42,6 +43,9 @@ namespace Obnevio.Workflow.Tests.SharePoint
             create.ProxyOptions.Folder = @"2027\Q1";
             create.ProxyOptions.FieldData.Add(Field("Title", SharePointColumnType.Text, "Review contract"));
             create.ProxyOptions.FieldData.Add(Field("Done", SharePointColumnType.Boolean, "Yes"));
+            SharePointFieldActivityData progress = Field("Progress", SharePointColumnType.Number, "50");
+            progress.SetFlag(SharePointFieldValueFlags.Percentage, true);
+            create.ProxyOptions.FieldData.Add(progress);
             create.SetWebService(web);
 
             TaskResult created = (TaskResult)new SharePointActivityTaskExecutor().Execute(create, new TaskExecutorContext());
@@ -51,6 +55,7 @@ namespace Obnevio.Workflow.Tests.SharePoint
             XmlElement row = Rows(lists).Single(r => r.GetAttribute("ows_ID") == item.ListItemId);
             Assert.Equal("Review contract", row.GetAttribute("ows_Title"));
             Assert.Equal("TRUE", row.GetAttribute("ows_Done"));
+            Assert.Equal("0.5", row.GetAttribute("ows_Progress"));
             Assert.Equal("Tasks/2027/Q1", row.GetAttribute("ows_FileDirRef"));
 
             DeleteSharePointListItemTaskOptions delete = new DeleteSharePointListItemTaskOptions { ListItem = item };
