@@ -97,6 +97,9 @@ namespace Obnevio.UI
 
         public event EventHandler ItemRemoved;
 
+        /// <summary>Raised when the user moved a row up or down.</summary>
+        public event EventHandler ItemsReordered;
+
         public virtual bool ReadOnly
         {
             get { return this.readOnly; }
@@ -288,6 +291,7 @@ namespace Obnevio.UI
                 return;
             this.Controls.SetChildIndex(item, target);
             this.PerformLayout();
+            this.ItemsReordered?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>A value control that follows the list's ReadOnly.</summary>
