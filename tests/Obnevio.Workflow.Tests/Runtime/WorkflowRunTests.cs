@@ -3,6 +3,7 @@ using System.Data.Common;
 using System.Workflow.ComponentModel;
 using System.Workflow.Runtime;
 using Obnevio.Workflow.Activities;
+using Obnevio.Workflow.Activities.CreateToken;
 using Obnevio.Workflow.Activities.Formula;
 using Obnevio.Workflow.Activities.PatternMatching;
 using Obnevio.Workflow.Activities.Xml;
@@ -12,12 +13,15 @@ using Xunit;
 
 namespace Obnevio.Workflow.Tests.Runtime
 {
-    // A published workflow of first-commit activities runs to completion through RuntimeHost on the engine stand-in.
+    // A published workflow of first-commit activities (a token made, XML read into tokens by match type, a formula over
+    // them) runs to completion through RuntimeHost on the engine stand-in; its tokens and output parameter are read back.
     public class WorkflowRunTests
     {
         private static SequentialWorkflow ReadOrder()
         {
-            ReadXmlOptions options = new ReadXmlOptions { InputXml = "<order><item>Pen</item><item>Ink</item></order>" };
+            CreateTokenOptions order = new CreateTokenOptions();
+            order.CreateTokens.Add(new CreateTokenInformation("Order", new[] { "<order><item>Pen</item><item>Ink</item></order>" }, false, Guid.NewGuid()));
+            ReadXmlOptions options = new ReadXmlOptions { InputXml = "%(Order)" };
             options.ParsingOptionsList.Add(new XmlParsingOptions { Name = "Items", XPathExpression = "/order/item", MatchType = PatternMatchingMatchType.AllMatchesMV, GenerateToken = true });
             options.ParsingOptionsList.Add(new XmlParsingOptions { Name = "First", XPathExpression = "/order/item", MatchType = PatternMatchingMatchType.FirstMatch, GenerateToken = true });
             options.ParsingOptionsList.Add(new XmlParsingOptions { Name = "Count", XPathExpression = "count(/order/item)", MatchType = PatternMatchingMatchType.FirstMatch, GenerateToken = true });
@@ -26,6 +30,7 @@ namespace Obnevio.Workflow.Tests.Runtime
             formula.FormulaTokenTypes.Add(new FormulaTokenType("%(ReadOrder_Count)", TokenMetaTypes.Number));
             SequentialWorkflow workflow = new SequentialWorkflow { Name = "Workflow", UserDefinedParameters = new WorkflowUserParameters() };
             workflow.UserDefinedParameters.Add(new WorkflowUserParameter { TokenName = "Items", Value = { "%(ReadOrder_Items)" }, IsMultivalued = true, Style = ParameterStyle.Out });
+            workflow.Activities.Add(new CreateTokenActivity { Name = "NewOrder", Options = order });
             workflow.Activities.Add(new ReadXmlTaskActivity { Name = "ReadOrder", Options = options });
             workflow.Activities.Add(new FormulaActivity { Name = "Price", Options = formula });
             return workflow;
