@@ -19,7 +19,7 @@ namespace Obnevio.Workflow.Operations.Workflow
         /// <param name="migrationContext">The migration context</param>
         protected void SetupCustomActivityMigrationDefinitions(MigrationContext migrationContext)
         {
-            foreach (ExternalObjectData customMigratorEo in ServerApplication.GetOptions().GetAllExternalObjects(WorkflowExternalObjectType.CustomActivityMigrationDefinition, true))
+            foreach (ExternalObjectData customMigratorEo in ServerApplication.GetOptions().GetAllExternalObjects(WorkflowExternalObjectType.ActivityMigrationDefinition, true))
             {
                 var migratorData = new ActivityMigrationDefinitionData();
                 migratorData.LoadXml(customMigratorEo.Value, "ActivityMigrationDefinition");
