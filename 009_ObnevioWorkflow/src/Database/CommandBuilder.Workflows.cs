@@ -40,6 +40,20 @@ namespace Obnevio.Workflow.Database
             /// <summary>
             /// Stores a version's code and assembly and makes it the workflow's current version.
             /// </summary>
+            /// <summary>The workflow of the name, made when there is none; gives its id.</summary>
+            public static void BuildAddWorkflowCommand(DbCommand command)
+            {
+                Text(command, "insert into workflow (name, description) values (@workflow_name, @description) "
+                    + "on conflict (name) do update set description = excluded.description returning workflow_id");
+            }
+
+            /// <summary>The name the tracking reports show for the workflow.</summary>
+            public static void BuildIndexWorkflowNameCommand(DbCommand command)
+            {
+                Text(command, "insert into index_workflow_name (workflow_id, workflow_name) values (@workflow_id, @workflow_name) "
+                    + "on conflict (workflow_id) do update set workflow_name = excluded.workflow_name");
+            }
+
             public static void BuildCodeStorageCommand(DbCommand command)
             {
                 Text(command, "with stored as (insert into workflow_code (workflow_id, version, code, assembly, last_update) values (@workflow_id, @version, @code, @assembly, @last_update) "

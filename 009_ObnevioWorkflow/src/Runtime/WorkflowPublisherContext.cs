@@ -54,6 +54,15 @@ namespace Obnevio.Workflow.Runtime
             this.PublisherData = new WorkflowPublisherData();
         }
 
+        /// <summary>
+        /// A publish of a designer source file, as the server's publishing calls give it; every
+        /// published workflow is listed, so displayWorkflow changes nothing here.
+        /// </summary>
+        public WorkflowPublisherContext(string source, bool displayWorkflow, CultureInfo culture, bool generateNewWorkflow)
+            : this(source, true, culture, generateNewWorkflow, false)
+        {
+        }
+
         #region Public Resources
 
         public ConnectionProfile BusinessProcessProfile { get; set; }
