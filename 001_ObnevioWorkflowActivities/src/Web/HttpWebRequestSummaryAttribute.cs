@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using Obnevio.ComponentModel;
 using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.ComponentModel.AttachedProperties;
 using Obnevio.Workflow.BusinessProcess;
 
 namespace Obnevio.Workflow.Activities.Web

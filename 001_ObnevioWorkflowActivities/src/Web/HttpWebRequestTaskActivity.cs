@@ -135,7 +135,7 @@ namespace Obnevio.Workflow.Activities.Web
             // The service definition is fetched by name as XML; an empty or whitespace-only
             // definition stops the activity with an exception instead of sending a request with no
             // target.
-            string webServiceObjectXml = ServerApplication.GetOptions().GetExternalObjectXml(webService.Name, WorkflowExternalObjectType.WebService, true);
+            string webServiceObjectXml = ServerApplication.GetOptions().GetExternalObjectXml(webService.Name, WorkflowExternalObjectType.ServiceReference, true);
             if (string.IsNullOrWhiteSpace(webServiceObjectXml))
             {
                 throw WER.NewInvalidOperationException(662, new object[] { webService.Name });

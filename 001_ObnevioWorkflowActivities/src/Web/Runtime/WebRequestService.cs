@@ -533,10 +533,10 @@ namespace Obnevio.Workflow.Activities.Web.Runtime
             if (serverProperties == null)
             {
                 serverProperties = new WebServiceProperties();
-                string serializedServices = ServerApplication.GetOptions().GetExternalObjectXml(serverName, WorkflowExternalObjectType.WebService, true);
+                string serializedServices = ServerApplication.GetOptions().GetExternalObjectXml(serverName, WorkflowExternalObjectType.ServiceReference, true);
                 if (string.IsNullOrWhiteSpace(serializedServices))
                 {
-                    throw WER.NewInvalidOperationException(WorkflowError.HttpWebRequestTaskFailure_noServerProperty, serverName);
+                    throw WER.NewInvalidOperationException(WER.Error.WebServiceNotFound, serverName);
                 }
 
                 serverProperties.LoadXml(serializedServices, "WebService", null, null, true);
@@ -554,7 +554,7 @@ namespace Obnevio.Workflow.Activities.Web.Runtime
 
         private Stream OpenWrite(string filePath)
         {
-            return this.isTest ? File.OpenWrite(filePath) : WorkflowIO.OpenWrite(filePath);
+            return this.isTest ? File.OpenWrite(filePath) : WorkflowIO.Open(filePath, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None);
         }
 
         private Dictionary<string, string> PreprocessHeaders(HttpHeaderCollection headerCollection)

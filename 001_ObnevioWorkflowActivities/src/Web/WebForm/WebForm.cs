@@ -195,7 +195,7 @@ namespace Obnevio.Workflow.Activities.Web.WebForm
             foreach (FormField field in this.FormFields)
             {
                 sb.Append(field.CreateHeaders(
-                    contentType: contentType, contentDisposition: contentType, contentTransferEncoding: "binary", boundary: boundary));
+                    defaultFilename: contentType, defaultContentType: contentType, defaultEncoding: "binary", boundary: boundary));
                 sb.Append(field.Value);
                 sb.Append(Environment.NewLine);
             }
