@@ -135,6 +135,13 @@ namespace Obnevio.Workflow.Connection
             SerializeItems(items);
         }
 
+        /// <summary>A download of one item (e.g. a search's results object).</summary>
+        public BinaryFileDownload(object item) : this()
+        {
+            IsSerializedItems = true;
+            SerializeItem(item);
+        }
+
         /// <summary>True when the file holds items written one after another.</summary>
         public bool IsSerializedItems { get; set; }
 
