@@ -47,6 +47,35 @@ namespace Obnevio.Workflow
         public const int Runtime_InvalidMethodBeforeReady = WFErr.AttemptedToStartWorkflowRuntimePrematurely;
 
         /// <summary>
+        /// Codes of the field value validation (FieldValidation).
+        /// </summary>
+        public const int StringListingItemInvalid = WFErr.NotInList;
+        public const int InvalidMaskFieldValue = WFErr.ErrorValidatingMaskCustom;
+        public const int InvalidMaskWithCustomErrorMessageFieldValue = WFErr.ErrorValidatingMask;
+        public const int StringTooLongValue = WFErr.FieldTooLong;
+        public const int LongIntegerOutOfRange = WFErr.LongOutOfRange;
+        public const int ShortIntegerOutOfRange = WFErr.ShortOutOfRange;
+        public const int DecimalFormatTooComplex = WFErr.InvalidNumber;
+        public const int DecimalFormatOutOfRange = WFErr.NumberPercisionExceeded;
+        public const int InvalidDateAssignment = WFErr.InvalidDate;
+        public const int DateOutOfRangeGregorian = WFErr.DateOutOfRange;
+        public const int DateOutOfRangeHijri = WFErr.DateOutOfRangeHijri;
+        public const int DateOutOfRangeUmmAlQura = WFErr.DateOutOfRangeUmAlQura;
+
+        /// <summary>
+        /// Codes of the activities' bindings, documents and publishing.
+        /// </summary>
+        public const int InputError_Parameter_Required = WFErr.StepReferenceWasEmptyAndCouldNotBeClosed;
+        public const int EntryPropertyIsNotSet = WFErr.ActivityBoundEntryNotFound;
+        public const int SpecifiedEntryBindingReturnedUnsupportedType = WFErr.BoundPropertyTypeNotSupported;
+        public const int NotRecognizableAsPdf = WFErr.PDF_NotPDF;
+        public const int InvalidFileTypeForThisPropertyEditor = WFErr.AttachmentDoesNotHaveAPDFExtension;
+        public const int DocumentToDownloadForTemplateFileNotFound = WFErr.ErrorDownloadingPDFFile;
+        public const int ParentFolderHasNoDefaultVolume = WFErr.ParentFolderHasNoDefaultVolume;
+        public const int CannotPublishActivity = WFErr.CannotPublishActivity;
+        public const int PdfIsStaticXfaForm_WithoutCleanError = WFErr.PdfIsStaticXfaForm;
+
+        /// <summary>
         /// Codes of the task modules' messages.
         /// </summary>
         public static class TaskMsg

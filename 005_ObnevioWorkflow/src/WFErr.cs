@@ -2191,6 +2191,18 @@ namespace Obnevio.Workflow
         /// 775: The compiler did not produce the script assembly {0} of workflow {1}.
         /// </summary>
         public const int CompilerDidNotFindResultAssembly = 775;
+        /// <summary>
+        /// 776: The folder {0} has no default volume to import into.
+        /// </summary>
+        public const int ParentFolderHasNoDefaultVolume = 776;
+        /// <summary>
+        /// 777: The activity {0} cannot be published.
+        /// </summary>
+        public const int CannotPublishActivity = 777;
+        /// <summary>
+        /// 778: The PDF is a static XFA form; its fields cannot be read without removing the form.
+        /// </summary>
+        public const int PdfIsStaticXfaForm = 778;
 
     }
 }

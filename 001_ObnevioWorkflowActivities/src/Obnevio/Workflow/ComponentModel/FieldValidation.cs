@@ -206,8 +206,8 @@ namespace Obnevio.Workflow.ComponentModel
             // returns true.
             if (field.FieldType == FieldType.Alpha || field.FieldType == FieldType.StringListing)
             {
-                LFFieldType ft = LFFieldType.Alpha;
-                if (field.FieldType == FieldType.StringListing) ft = LFFieldType.StringListing;
+                LFFieldType ft = LFFieldType.String;
+                if (field.FieldType == FieldType.StringListing) ft = LFFieldType.List;
                 result = LFTemplateField.ValidateMaskedField(
                     ft,
                     field.FieldSize,
