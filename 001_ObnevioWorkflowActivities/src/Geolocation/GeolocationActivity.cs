@@ -211,7 +211,7 @@ namespace Obnevio.Workflow.Activities.Geolocation
 
         protected override void ProcessResults(ActivityExecutionContext executionContext, TaskResults results)
         {
-            IList<object> successWithResults = results.SuccessWithResults;
+            IList<object> successWithResults = results.ResultObjects;
         }
     }
 }

@@ -8,6 +8,7 @@ using Obnevio.ComponentModel;
 using Obnevio.Connection.Lfso;
 using Obnevio.RepositoryServer;
 using Obnevio.Workflow.Activities;
+using Obnevio.Workflow.Activities.Geolocation;
 using Obnevio.Workflow.Activities.MoveEntry;
 using Obnevio.Workflow.Activities.RetrieveFieldValue;
 using Obnevio.Workflow.Activities.Versioning;
@@ -24,10 +25,10 @@ namespace Obnevio.Workflow.Tests.Activities
     // shortcut and copy into folders made on the way (or required to exist), through their task modules.
     public class EntryOperationTests
     {
-        // A field read into a token, version control and a shortcut in a published workflow, run by the task runtime on the workflow's
+        // A field read into a token, version control, a shortcut and a location in a published workflow, run by the task runtime on the workflow's
         // starting entry with the connection profile the server keeps; the history is read back by its module.
         [Fact]
-        public void FieldVersionAndShortcutRunInAWorkflowOnTheStartingEntry()
+        public void FieldVersionShortcutAndPlaceRunInAWorkflowOnTheStartingEntry()
         {
             ConnectionProfile profile = Repository(out int documentId, out int folderId);
             TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
@@ -45,6 +46,8 @@ namespace Obnevio.Workflow.Tests.Activities
                 workflow.Activities.Add(new VersionControlActivity { Name = "Version", ProfileId = link.ProfileId, Options = new VersionControlOptions { Comment = "approved for %(Fields_Customer)", Labels = "final;;Q3" } });
                 MoveEntryOptions shortcut = new MoveEntryOptions { Action = MoveEntryAction.CreateShortcut, Destination = new EntryPath("\\Cases", EntryPathValidation.CreateIt) };
                 workflow.Activities.Add(new MoveEntryTaskActivity { Name = "Shortcut", ProfileId = link.ProfileId, Options = shortcut });
+                GeographyOptions place = new GeographyOptions { Action = ActivityAction.Assign, InputMode = InputMode.Point, PointLongitude = "13.5", PointLatitude = "52.25", GeoText = "Berlin" };
+                workflow.Activities.Add(new GeolocationActivity { Name = "Place", ProfileId = link.ProfileId, Options = new GeolocationOptions(place) });
                 int workflowId = server.Publish(name, workflow);
 
                 WorkflowEventArgs finished = null;
@@ -64,6 +67,11 @@ namespace Obnevio.Workflow.Tests.Activities
 
             using (LFConnection connection = LFConnection.OpenConnection(profile.ToConnectionInfo(), LfsoVersion.Lfso90))
                 Assert.True(connection.Repository.GetEntryByPath("\\Cases\\Invoice 7").IsShortcut);
+            // The point is stored as extended well-known binary: little-endian point with SRID 4326, longitude, latitude.
+            var stored = Server.Open("localhost").Repositories.Single(r => r.Name == profile.Repository).FindEntry(documentId);
+            Assert.Equal("Berlin", stored.GeoText);
+            Assert.Equal(new byte[] { 1, 1, 0, 0, 0x20, 0xE6, 0x10, 0, 0 }, stored.GeoObject.Take(9));
+            Assert.Equal(new[] { 13.5, 52.25 }, new[] { BitConverter.ToDouble(stored.GeoObject, 9), BitConverter.ToDouble(stored.GeoObject, 17) });
             RetrieveVersionHistoryTaskResult history = (RetrieveVersionHistoryTaskResult)Version<RetrieveVersionHistoryTaskModule>(profile, documentId, (p, e) => new RetrieveVersionHistoryTaskOptions
             {
                 Profile = p, Entry = e, Options = new RetrieveVersionHistoryOptions { WhichColumnsToShow = (int)(DocumentVersionColumns.Comments | DocumentVersionColumns.Labels) },
