@@ -27,6 +27,17 @@ namespace Obnevio.Workflow.Database
         }
 
         /// <summary>
+        /// A helper on the database of that connection string name of the configuration; the
+        /// workflow database when the configuration has no such name (the tracking tables live there).
+        /// </summary>
+        public DbHelper(string databaseName)
+        {
+            this.databaseName = databaseName;
+        }
+
+        private readonly string databaseName;
+
+        /// <summary>
         /// True when this helper's commands are the server's own rather than a user's request.
         /// </summary>
         public bool ForSystemCalls { get; private set; }
@@ -64,7 +75,8 @@ namespace Obnevio.Workflow.Database
         /// </summary>
         public DbConnection CreateSqlConnection()
         {
-            return new NpgsqlConnection(ConnectionString);
+            ConnectionStringSettings named = databaseName == null ? null : ConfigurationManager.ConnectionStrings[databaseName];
+            return new NpgsqlConnection(named != null ? named.ConnectionString : ConnectionString);
         }
 
         /// <summary>
