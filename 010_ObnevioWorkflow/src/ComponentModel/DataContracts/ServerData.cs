@@ -416,4 +416,14 @@ namespace Obnevio.Workflow.ComponentModel.DataContracts
         [EnumMember] Scheduled = 3,
         [EnumMember] ScheduledTask = Scheduled,
     }
+
+    /// <summary>One named value the server hands a client (an instance's input or output parameter: its name, value and "Single"/"Multivalued" type).</summary>
+    [DataContract]
+    [Serializable]
+    public class ServerDataItem
+    {
+        [DataMember] public string Key { get; set; }
+        [DataMember] public object Value { get; set; }
+        [DataMember] public string Type { get; set; }
+    }
 }
