@@ -19,7 +19,7 @@ namespace Obnevio.Workflow.ComponentModel
     /// ValidationErrors; tells the workflow about every change (so that tokens follow renames);
     /// and reads and writes itself in the workflow file.
     /// </summary>
-    public abstract class ActivityProxyEx : IActivityProxyEx, ILfSerializable, ISupportReachability
+    public abstract class ActivityProxyEx : IActivityProxyEx, ILfSerializable, ISupportReachability, INameValidationService
     {
         public const string DisplayNamePropertyName = "DisplayName";
         public const string DescriptionPropertyName = "Description";
@@ -360,6 +360,11 @@ namespace Obnevio.Workflow.ComponentModel
             if (safe.Length == 0 || char.IsDigit(safe[0]))
                 safe.Insert(0, '_');
             return safe.ToString();
+        }
+
+        public string GetSafeName(string name)
+        {
+            return MakeSafeName(name);
         }
 
         /// <summary>The safe name, numbered when another activity of the workflow has it already.</summary>
