@@ -53,6 +53,11 @@ namespace Obnevio.Workflow.Activities.Exchange
             get { return Info == null ? ExchangeItemFieldType.Unknown : Info.FieldType; }
         }
 
+        public bool IsRequired
+        {
+            get { return Info != null && Info.IsRequired; }
+        }
+
         /// <summary>An address is kept as the XML of its parts.</summary>
         public bool IsXMLData
         {
