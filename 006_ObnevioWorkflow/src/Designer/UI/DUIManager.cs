@@ -18,6 +18,7 @@ namespace Obnevio.Workflow.Designer.UI
         private static DUIManager instance;
         private readonly DUIStatusManager statusManager = new DUIStatusManager();
         private readonly List<string> recentFiles = new List<string>();
+        private ErrorPopupForm errorPopup;
 
         private DUIManager()
         {
@@ -64,6 +65,9 @@ namespace Obnevio.Workflow.Designer.UI
         /// <summary>The toolbox of the activities a workflow is made of.</summary>
         public ActivityToolbox Toolbox { get; private set; }
 
+        /// <summary>The error log window: every error reported while the designer runs.</summary>
+        public ErrorLogView ErrorLog { get; private set; }
+
         public LayoutManager LayoutManager
         {
             get { return BaseProject.LayoutManager; }
@@ -81,6 +85,13 @@ namespace Obnevio.Workflow.Designer.UI
             this.Toolbox.RestoreDefault(false);
             form.DockTo(this.Toolbox, null, form.RightToLeft == RightToLeft.Yes ? DockLocation.Right : DockLocation.Left);
             form.Activate(this.Toolbox);
+
+            // The error log docks at the bottom, closed until an error is looked up; the popup
+            // tells of each error as it is reported.
+            this.ErrorLog = new ErrorLogView();
+            form.DockTo(this.ErrorLog, null, DockLocation.Bottom);
+            form.CloseWindow(this.ErrorLog);
+            this.errorPopup = new ErrorPopupForm();
         }
 
         public DialogResult ShowMessageBox(string text, MessageBoxButtons buttons, MessageBoxIcon icon)
