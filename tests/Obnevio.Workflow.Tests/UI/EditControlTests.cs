@@ -31,26 +31,30 @@ namespace Obnevio.Workflow.Tests.UI
             }
         }
 
-        // Windows Forms under Mono needs an X display: without one, a virtual one (Xvfb) is started.
-        public sealed class Display : IDisposable
+        // Windows Forms under Mono needs an X display: without one, a virtual one (Xvfb) is started,
+        // once for the test run (Mono keeps its X connection for the whole process, so every class
+        // using this fixture shares it); it ends with the tests' domain.
+        public sealed class Display
         {
-            private readonly Process xvfb;
+            private static readonly object started = new object();
 
             public Display()
             {
-                if (!string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY")) || Environment.OSVersion.Platform != PlatformID.Unix)
-                    return;
-                int number = 90 + Process.GetCurrentProcess().Id % 100;
-                this.xvfb = Process.Start(new ProcessStartInfo("Xvfb", ":" + number + " -nolisten tcp") { UseShellExecute = false });
-                for (int i = 0; i < 50 && !File.Exists("/tmp/.X11-unix/X" + number); i++)
-                    Thread.Sleep(100);
-                Environment.SetEnvironmentVariable("DISPLAY", ":" + number);
-            }
-
-            public void Dispose()
-            {
-                if (this.xvfb != null && !this.xvfb.HasExited)
-                    this.xvfb.Kill();
+                lock (started)
+                {
+                    if (!string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY")) || Environment.OSVersion.Platform != PlatformID.Unix)
+                        return;
+                    int number = 90 + Process.GetCurrentProcess().Id % 100;
+                    while (File.Exists("/tmp/.X" + number + "-lock"))
+                        number++;
+                    Process xvfb = Process.Start(new ProcessStartInfo("Xvfb", ":" + number + " -nolisten tcp") { UseShellExecute = false });
+                    EventHandler stop = (sender, e) => { if (!xvfb.HasExited) xvfb.Kill(); };
+                    AppDomain.CurrentDomain.DomainUnload += stop;
+                    AppDomain.CurrentDomain.ProcessExit += stop;
+                    for (int i = 0; i < 50 && !File.Exists("/tmp/.X11-unix/X" + number); i++)
+                        Thread.Sleep(100);
+                    Environment.SetEnvironmentVariable("DISPLAY", ":" + number);
+                }
             }
         }
     }
