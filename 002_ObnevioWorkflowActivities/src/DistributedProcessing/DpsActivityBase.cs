@@ -3,9 +3,7 @@ using System.Workflow.Runtime;
 using Obnevio.Workflow.Activities.DistributedProcessing.Runtime;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
-using Obnevio.Workflow.ComponentModel.Misc;
 using Obnevio.Workflow.ComponentModel.Objects;
-using Obnevio.Workflow.DistributedProcessing.UI;
 using Obnevio.Workflow;
 using Obnevio.Workflow.Objects;
 
@@ -50,13 +48,13 @@ namespace Obnevio.Workflow.Activities.DistributedProcessing
             // subscriptions and closes instead of failing the workflow.
             if (taskService == null)
             {
-                TrackWarning(WER.NewInvalidOperationException((int)WorkflowErrorCode.MissingService, "IDpsTaskService"));
+                TrackWarning(WER.NewInvalidOperationException((int)WFErr.ServiceMissing, "IDpsTaskService"));
                 Unsubscribe(executionContext, this);
                 return ActivityExecutionStatus.Closed;
             }
 
             // Get TaskServiceToken for task execution
-            ITaskServiceToken tokenService = ActivityUtils.GetTokenService(executionContext);
+            ITokenService tokenService = ActivityUtils.GetTokenService(executionContext);
 
             // Order matters: the options are created, the profile is set, and only then may the
             // subclass edit them, so its edits see the profile.
