@@ -115,15 +115,21 @@ namespace Obnevio.Workflow.Activities
             return TaskActivityCore.CreateExecuteOptions(this, this.TaskToken, this.IsLongRunning);
         }
 
+        /// <summary>The queue of the task token (as an event activity, System.Workflow.Activities.IEventActivity, names it).</summary>
+        public IComparable QueueName
+        {
+            get { return this.TaskToken; }
+        }
+
         /// <summary>Listens on the task token's queue, giving the activity a token first if it has none.</summary>
-        protected void Subscribe(ActivityExecutionContext context, IActivityEventListener<QueueEventArgs> listener)
+        public virtual void Subscribe(ActivityExecutionContext context, IActivityEventListener<QueueEventArgs> listener)
         {
             if (this.TaskToken == Guid.Empty)
                 this.TaskToken = Guid.NewGuid();
             TaskActivityCore.Subscribe(context, this.TaskToken, listener);
         }
 
-        protected void Unsubscribe(ActivityExecutionContext context, IActivityEventListener<QueueEventArgs> listener)
+        public virtual void Unsubscribe(ActivityExecutionContext context, IActivityEventListener<QueueEventArgs> listener)
         {
             ActivityUtils.DeleteWorkflowQueue(context, this.TaskToken, listener);
         }
