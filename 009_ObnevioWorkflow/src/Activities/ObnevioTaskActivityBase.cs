@@ -113,6 +113,12 @@ namespace Obnevio.Workflow.Activities
                 throw WER.NewInvalidOperationException(WFErr.NoEntrySpecified);
             return entry;
         }
+
+        /// <summary>The workflow's starting entry; null when it has none.</summary>
+        protected EntryInformation82 GetStartingEntry(ActivityExecutionContext context)
+        {
+            return (EntryInformation82)ActivityUtils.GetRootActivity(context.Activity).GetValue(EntryInformation82.EntryInformationProperty);
+        }
     }
 
     /// <summary>
