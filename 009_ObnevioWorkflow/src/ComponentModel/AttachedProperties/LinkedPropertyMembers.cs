@@ -73,6 +73,27 @@ namespace Obnevio.Workflow.ComponentModel.AttachedProperties
         }
     }
 
+    public partial class WorkflowWebService
+    {
+        /// <summary>The base URL of the web service the reference names, as the server keeps it.</summary>
+        public string ServiceURL { get; set; }
+
+        /// <summary>The user the service is signed in as; empty for the default sign-in.</summary>
+        public string User { get; set; }
+
+        protected override void WriteAttributes(XmlWriter writer)
+        {
+            writer.WriteAttributeString("ServiceURL", this.ServiceURL ?? string.Empty);
+            writer.WriteAttributeString("User", this.User ?? string.Empty);
+        }
+
+        protected override void ReadAttributes(XmlReader reader)
+        {
+            this.ServiceURL = reader.GetAttribute("ServiceURL");
+            this.User = reader.GetAttribute("User");
+        }
+    }
+
     public partial class X509CertificateReference
     {
         /// <summary>The thumbprint of the certificate the reference names, where known.</summary>
