@@ -141,7 +141,7 @@ namespace Obnevio.Workflow
         }
 
         /// <summary>The error the job ended with, or null.</summary>
-        public Exception Error { get; private set; }
+        public Exception Error { get; protected set; }
 
         /// <summary>Whether the error has been dealt with (shown, or meant to pass silently).</summary>
         public bool Handled { get; set; }

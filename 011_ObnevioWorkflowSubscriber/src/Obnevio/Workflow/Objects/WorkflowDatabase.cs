@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.Connection;
 
 namespace Obnevio.Workflow.Objects
@@ -24,6 +25,21 @@ namespace Obnevio.Workflow.Objects
                 List<DateTime> times = Connection.TransferItems<DateTime>(new ItemData(KnownTransfer.PublishingStats));
                 return times.Count == 0 ? null : new PublishingStats(times[0]);
             }
+        }
+
+        /// <summary>The workflows published on the server that the connection's user may see.</summary>
+        public List<PublishedWorkflow> GetPublishedWorkflows()
+        {
+            return Connection.TransferItems<WorkflowInformation>(new ItemData(KnownTransfer.Workflow))
+                .ConvertAll(information => new PublishedWorkflow(information));
+        }
+
+        /// <summary>The searches the user saved on the server (by account name).</summary>
+        public List<SearchFilter> GetUserSearchFilters(string userName)
+        {
+            ItemData data = new ItemData(KnownTransfer.Filter);
+            data.SetParameter("UserName", userName);
+            return Connection.TransferItems<FilterInfo>(data).ConvertAll(information => new SearchFilter(information));
         }
     }
 
