@@ -152,7 +152,7 @@ namespace Obnevio.UI
         /// <summary>The pattern the value must match (tokens aside); null for any value.</summary>
         public string RegEx { get; set; }
 
-        public object TokenResolver { get; set; }
+        public Obnevio.Workflow.ComponentModel.TokenResolver TokenResolver { get; set; }
 
         /// <summary>The value held by the field: the text.</summary>
         public string FieldValue
