@@ -5,7 +5,6 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Workflow.Runtime;
 using Obnevio.Connection;
-using Obnevio.Project.IO;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.ComponentModel.IO;
