@@ -2,7 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Xml;
+using System.Xml.Linq;
+using Obnevio.Workflow.ComponentModel.DataContracts;
 
 namespace Obnevio.Workflow.ComponentModel
 {
@@ -55,6 +58,25 @@ namespace Obnevio.Workflow.ComponentModel
         /// The parameters with their values as &lt;Parameters&gt;&lt;Parameter Name="" Type="Multivalued|Single"&gt;&lt;Value/&gt;...:
         /// one Value element per value (an array gives one each).
         /// </summary>
+        /// <summary>
+        /// Reads a document of CreateXmlDocument back: one item per parameter, its value the text
+        /// of its Value (Single) or the list of them (Multivalued).
+        /// </summary>
+        public static void ParseXmlDocumentForDownload(string parametersXml, List<ServerDataItem> items)
+        {
+            foreach (XElement parameter in XElement.Parse(parametersXml).Elements("Parameter"))
+            {
+                string type = (string)parameter.Attribute("Type");
+                List<string> values = parameter.Elements("Value").Select(value => value.Value).ToList();
+                items.Add(new ServerDataItem
+                {
+                    Key = (string)parameter.Attribute("Name"),
+                    Type = type,
+                    Value = type == "Multivalued" ? (object)values : values.FirstOrDefault(),
+                });
+            }
+        }
+
         public static string CreateXmlDocument(IDictionary<string, WorkflowUserParameter> map, IDictionary<string, object> values)
         {
             using (var text = new StringWriter())
