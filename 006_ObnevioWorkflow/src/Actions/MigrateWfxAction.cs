@@ -10,6 +10,8 @@ using Obnevio.Workflow.Objects.Migration;
 
 namespace Obnevio.Workflow.Actions
 {
+    using Resources = Obnevio.Workflow.Designer.Resources;
+
     /// <summary>
     /// Migrates a wfx file to a workflow instance file (.wfi) or vice versa.
     /// </summary>

@@ -1,0 +1,33 @@
+using System;
+using System.IO;
+
+namespace Obnevio.Workflow.Objects
+{
+    /// <summary>
+    /// Content downloaded from the workflow server (a workflow's XML, an attachment): read as a
+    /// stream or written out to a file.
+    /// </summary>
+    public class StreamWrapper : IDisposable
+    {
+        public StreamWrapper(Stream stream)
+        {
+            this.Stream = stream;
+        }
+
+        public Stream Stream { get; private set; }
+
+        /// <summary>Writes the content (from where the stream stands) to the file, replacing it.</summary>
+        public void StreamToFile(string path)
+        {
+            using (FileStream file = File.Create(path))
+            {
+                this.Stream.CopyTo(file);
+            }
+        }
+
+        public void Dispose()
+        {
+            this.Stream.Dispose();
+        }
+    }
+}
