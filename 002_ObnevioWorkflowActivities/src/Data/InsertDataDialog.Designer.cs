@@ -21,7 +21,7 @@ namespace Obnevio.Workflow.Activities.Data
         private Forms.DataGridViewCheckBoxColumn uxIncludeColumn;
         private Forms.DataGridViewTextBoxColumn uxColumn;
 
-        private Obnevio.UI.DataGridViewColumnWithTokens uxValue;
+        private Obnevio.Workflow.UI.DataGridView.DataGridViewTextWithTokensMenuColumn uxValue;
 
         public InsertDataDialog(Obnevio.Project.Data.Criteria criteria, Obnevio.Workflow.ComponentModel.IActivityProxyEx proxy)
         {
@@ -132,7 +132,7 @@ namespace Obnevio.Workflow.Activities.Data
             this.uxCriteria = new Obnevio.UI.DataGridViewEx();
             this.uxIncludeColumn = new Forms.DataGridViewCheckBoxColumn();
             this.uxColumn = new Forms.DataGridViewTextBoxColumn();
-            this.uxValue = new Obnevio.UI.DataGridViewColumnWithTokens();
+            this.uxValue = new Obnevio.Workflow.UI.DataGridView.DataGridViewTextWithTokensMenuColumn();
             this.uxHelp = new Forms.Button();
             ((auto::ISupportInitialize)(this.uxCriteria)).BeginInit();
             SuspendLayout();

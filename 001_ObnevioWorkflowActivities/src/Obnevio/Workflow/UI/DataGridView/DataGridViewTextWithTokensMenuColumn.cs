@@ -18,8 +18,12 @@ namespace Obnevio.Workflow.UI.DataGridView
         /// <summary>Raised for each token of the edited text, with this cell as the sender.</summary>
         public event EventHandler<TokenTextBoxBase.ValidateTokenEventArgs> ValidateToken;
 
+        /// <summary>Changes the token menu of the editor while this cell is edited.</summary>
+        public Action<TokenMenuBuilder> TokenMenuModifier { get; set; }
+
         protected override void OnAttachingEditor(ControlWithTokensMenu control)
         {
+            control.TokenMenuModifier = this.TokenMenuModifier;
             DataGridViewTextWithTokensMenuEditingControl editor = control as DataGridViewTextWithTokensMenuEditingControl;
             if (editor != null)
                 editor.ValidateToken += this.HandleValidateToken;
