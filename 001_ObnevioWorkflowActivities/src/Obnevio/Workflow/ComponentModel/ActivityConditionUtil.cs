@@ -5,6 +5,11 @@ using Obnevio.Workflow.BusinessProcess.Filters;
 
 namespace Obnevio.Workflow.ComponentModel
 {
+    /// <summary>A node of a condition tree as the designer shows it: a condition or a group of them.</summary>
+    public interface IConditionNode
+    {
+    }
+
     /// <summary>What the designer does with an activity's condition.</summary>
     public static class ActivityConditionUtil
     {
