@@ -152,12 +152,17 @@ namespace Obnevio.UI
             {
                 var args = new DelayLoadEventArgs(UserDelayLoadData);
                 DelayLoadData(this, args);
+                if (args.Cancel) return;
                 BeginUpdate();
                 try
                 {
                     Items.Clear();
                     foreach (object o in args.Items) Items.Add(o);
-                    if (selected != null)
+                    if (args.SelectedItemWasSet)
+                    {
+                        SelectedIndex = Items.IndexOf(args.SelectedItem);
+                    }
+                    else if (selected != null)
                     {
                         SelectedIndex = Items.IndexOf(selected);
                     }
@@ -301,6 +306,20 @@ namespace Obnevio.UI
             public IList<object> Items { get { return items; } }
 
             public void Add(object item) { items.Add(item); }
+
+            private object selectedItem;
+
+            /// <summary>The item to select once loaded (instead of keeping the earlier selection).</summary>
+            public object SelectedItem
+            {
+                get { return selectedItem; }
+                set { selectedItem = value; SelectedItemWasSet = true; }
+            }
+
+            public bool SelectedItemWasSet { get; private set; }
+
+            /// <summary>Set by a handler that loads nothing: the list stays as it is and not loaded.</summary>
+            public bool Cancel { get; set; }
         }
 
         /// <summary>The item selected before and after a change.</summary>

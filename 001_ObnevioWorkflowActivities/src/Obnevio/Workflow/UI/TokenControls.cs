@@ -352,7 +352,65 @@ namespace Obnevio.Workflow.UI
 
         protected virtual void OnShowTokenDialog(HandledEventArgs e)
         {
+            this.FireOnShowTokenDialogEvent(e);
+        }
+
+        protected void FireOnShowTokenDialogEvent(HandledEventArgs e)
+        {
             this.ShowTokenDialogEvent?.Invoke(this, e);
+        }
+
+        /// <summary>Lets the CustomizeTokens handlers add to or remove from the tokens in place.</summary>
+        protected void OnCustomizeTokens(TokenCollection tokens)
+        {
+            this.CustomizeTokens?.Invoke(this, new RequestEventArgs<TokenCollection>(tokens, this));
+        }
+
+        protected void OnAfterShowTokenDialog(object sender, EventArgs e)
+        {
+            this.AfterShowTokenDialog?.Invoke(sender, e);
+        }
+
+        /// <summary>The token service of the activity whose tokens are offered; null without one.</summary>
+        protected IProxyTokenService TokenDesignerService
+        {
+            get { return this.proxy == null ? null : this.proxy.GetTokenService(); }
+        }
+
+        /// <summary>Whether a derived control's own token dialog offers the activity's own tokens too.</summary>
+        public bool AlsoLoadActivityTokens { get; set; }
+
+        public TokenResolver TokenResolver { get; set; }
+
+        /// <summary>
+        /// Shows the token dialog with the tokens (and the custom tokens) that pass the filter;
+        /// returns the token chosen, or null.
+        /// </summary>
+        public static string ShowTokenDialog(ControlWithTokens control, IActivityProxyEx proxy, TokenCollection tokens, IEnumerable<Token> customTokens, EventHandler<RequestEventArgs<Token, TokenParserMatch>> unhandledTokenHandler, TokenResolver resolver, Func<Token, object, bool> filter, object filterState)
+        {
+            TokenCollection shown = new TokenCollection();
+            foreach (TokenData group in tokens ?? new TokenCollection())
+            {
+                TokenData accepted = new TokenData(group.Owner, group.DisplayName);
+                foreach (Token token in group.GetAllTokens())
+                    if (filter == null || filter(token, filterState))
+                        accepted.ManagedTokens.Add(token);
+                if (accepted.HasTokens)
+                    shown.Add(accepted);
+            }
+            if (customTokens != null)
+            {
+                TokenData custom = new TokenData(proxy);
+                custom.ManagedTokens.UnionWith(customTokens);
+                shown.Add(custom);
+            }
+            return ShowTokenDialog(control, proxy, shown);
+        }
+
+        /// <summary>The token dialog for a value that is one token: returns the token chosen, or the value when none is.</summary>
+        public static string ShowTokenDialog(ControlWithTokens control, IActivityProxyEx proxy, string value, TokenCollection tokens, IEnumerable<Token> customTokens, EventHandler<RequestEventArgs<Token, TokenParserMatch>> unhandledTokenHandler, TokenResolver resolver, Func<Token, object, bool> filter, object filterState)
+        {
+            return ShowTokenDialog(control, proxy, tokens, customTokens, unhandledTokenHandler, resolver, filter, filterState) ?? value;
         }
 
         /// <summary>Shows the token dialog over the control; returns the token chosen, or null.</summary>
