@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Workflow.Activities;
 using System.Workflow.ComponentModel;
 using System.Workflow.Runtime;
-using Obnevio.Workflow.Activities.Exceptions;
 
 namespace Obnevio.Workflow.Activities.ForEach
 {
