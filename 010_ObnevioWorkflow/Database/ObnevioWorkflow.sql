@@ -70,6 +70,9 @@ create table user_parameter (trustee_id uuid not null, provider_type integer not
 -- Server security: the trustees (users and groups, by SID) holding rights on the workflow server
 create table server_security (sid text primary key, name text, is_group boolean not null default false, permissions integer not null default 0);
 
+-- Audit events of the server's workflow and template operations (who did what to which object, when, UTC)
+create table audit_event (event_id bigserial primary key, event_time timestamp not null, user_name text, event_type integer not null, object_id integer not null, object_name text, object_type integer not null, object_version integer not null);
+
 -- Server options and the options of each workflow (by option name), and the external objects
 -- (attachments, web services, directories, certificates...) the options system keeps
 create table server_option (option_name text primary key, option_value text);

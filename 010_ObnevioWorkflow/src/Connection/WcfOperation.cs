@@ -178,8 +178,8 @@ namespace Obnevio.Workflow.Connection
     }
 
     /// <summary>
-    /// An operation on a workflow or template whose changes are written to the server log as audit
-    /// events.
+    /// An operation on a workflow or template whose changes are written to the server log and to
+    /// the audit events (AuditHelper).
     /// </summary>
     public abstract class AuditedOperation : WcfOperationBase
     {
@@ -214,8 +214,9 @@ namespace Obnevio.Workflow.Connection
                 ObjectType = audit.ObjectType;
             }
             WcfOperationResult result = AuditedExecute(context);
-            WfLog.Log(string.Format("Audit: {0} {1} '{2}' (id {3}, version {4}) by {5}.", EventType, ObjectType, ObjectName, ObjectId, Version,
-                context.Principal == null ? string.Empty : context.Principal.Identity.Name));
+            string user = context.Principal == null ? string.Empty : context.Principal.Identity.Name;
+            WfLog.Log(string.Format("Audit: {0} {1} '{2}' (id {3}, version {4}) by {5}.", EventType, ObjectType, ObjectName, ObjectId, Version, user));
+            AuditHelper.AuditEvent(user, EventType, ObjectId, ObjectName, ObjectType, Version, null);
             return result;
         }
     }
