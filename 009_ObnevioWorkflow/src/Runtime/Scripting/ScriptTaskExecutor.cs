@@ -3,7 +3,6 @@ using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AppDomains;
 using Obnevio.Workflow.ComponentModel.DataContracts;
-using Obnevio.Workflow.Lfso;
 using Obnevio.Workflow.Runtime.Systems.Delegator;
 using Obnevio.Workflow.Runtime.Systems.Tasks;
 using System;
