@@ -69,6 +69,7 @@ create table user_parameter (trustee_id uuid not null, provider_type integer not
 
 -- Server security: the trustees (users and groups, by SID) holding rights on the workflow server
 create table server_security (sid text primary key, name text, is_group boolean not null default false, permissions integer not null default 0);
+create table server_security_object (sid text not null, object_id integer not null, primary key (sid, object_id));
 
 -- Audit events of the server's workflow and template operations (who did what to which object, when, UTC)
 create table audit_event (event_id bigserial primary key, event_time timestamp not null, user_name text, event_type integer not null, object_id integer not null, object_name text, object_type integer not null, object_version integer not null);

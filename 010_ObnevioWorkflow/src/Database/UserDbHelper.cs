@@ -44,6 +44,63 @@ namespace Obnevio.Workflow.Database
             Execute("delete from server_security where sid = @sid", user);
         }
 
+        /// <summary>The trustee's rights with the external objects whose access list holds it (server_security_object).</summary>
+        public WorkflowPermission GetUserEORights(SecurityIdentifier sid)
+        {
+            WorkflowUserInformation user = GetUser(sid);
+            WorkflowPermission permission = user == null ? new WorkflowPermission() : user.Permission;
+            permission.ACLObjects = new List<int>();
+            using (DbConnection connection = CreateSqlConnection())
+            using (DbCommand command = connection.CreateCommand())
+            {
+                command.CommandText = "select object_id from server_security_object where sid = @sid order by object_id";
+                CommandBuilder.AddParameterValue(command, "sid", sid.Value);
+                using (DbDataReader reader = CommandExecutor.ExecuteReader(command, ForSystemCalls))
+                {
+                    while (reader.Read())
+                    {
+                        permission.ACLObjects.Add(CommandReader.GetReaderInt32(reader, 0));
+                    }
+                }
+            }
+            return permission;
+        }
+
+        /// <summary>Sets the trustee, then replaces its external objects with those of its permission.</summary>
+        public void SetUserEORights(WorkflowUserInformation user)
+        {
+            SetUser(user);
+            string sid = new SecurityIdentifier(user.Sid, 0).Value;
+            using (DbConnection connection = CreateSqlConnection())
+            {
+                connection.Open();
+                using (DbTransaction transaction = connection.BeginTransaction())
+                {
+                    ExecuteObject(transaction, "delete from server_security_object where sid = @sid", sid, null);
+                    foreach (int objectId in user.Permission.ACLObjects ?? new List<int>())
+                    {
+                        ExecuteObject(transaction, "insert into server_security_object (sid, object_id) values (@sid, @object_id)", sid, objectId);
+                    }
+                    transaction.Commit();
+                }
+            }
+        }
+
+        private void ExecuteObject(DbTransaction transaction, string sql, string sid, int? objectId)
+        {
+            using (DbCommand command = transaction.Connection.CreateCommand())
+            {
+                command.Transaction = transaction;
+                command.CommandText = sql;
+                CommandBuilder.AddParameterValue(command, "sid", sid);
+                if (objectId.HasValue)
+                {
+                    CommandBuilder.AddParameterValue(command, "object_id", objectId.Value);
+                }
+                CommandExecutor.ExecuteNonQuery(command, ForSystemCalls);
+            }
+        }
+
         private List<WorkflowUserInformation> Read(string sql, string sid)
         {
             var users = new List<WorkflowUserInformation>();

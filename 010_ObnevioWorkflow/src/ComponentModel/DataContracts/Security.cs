@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Runtime.Serialization;
 using System.Security.Principal;
 
@@ -60,6 +61,8 @@ namespace Obnevio.Workflow.ComponentModel.DataContracts
     {
         [DataMember] public WorkflowServerPermissionTypes Permissions { get; set; }
         [DataMember] public bool IsGroup { get; set; }
+        /// <summary>The external objects (their ids) whose access list holds the trustee.</summary>
+        [DataMember] public List<int> ACLObjects { get; set; }
     }
 
     /// <summary>
