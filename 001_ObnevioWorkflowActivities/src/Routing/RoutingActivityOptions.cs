@@ -10,6 +10,7 @@ using Obnevio.Workflow.Activities.MoveEntry;
 using Obnevio.Workflow.Activities.Routing;
 using Obnevio.Workflow.Activities.Routing.UI;
 using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.ComponentModel.Design;
 using Obnevio.Workflow.Connection;
 using System;
 using System.Collections.Generic;

@@ -15,6 +15,7 @@ using Obnevio.Collections;
 using Obnevio.UI.Properties;
 using Obnevio.Workflow;
 using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.ComponentModel.Design;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
 using Obnevio.Workflow.ComponentModel.Conditions;
 using Obnevio.Workflow.UI;
