@@ -44,6 +44,12 @@ namespace Obnevio.Workflow.Connection
 
         public IPrincipal Principal { get; set; }
 
+        /// <summary>The caller's name; null when the operation has no caller identity.</summary>
+        public string UserName
+        {
+            get { return Principal == null || Principal.Identity == null ? null : Principal.Identity.Name; }
+        }
+
         public WcfOperationBase Operation { get; set; }
 
         public WcfClientVersion ClientVersion { get; set; }
@@ -148,6 +154,8 @@ namespace Obnevio.Workflow.Connection
         [EnumMember] Unknown = 0,
         [EnumMember] Workflow,
         [EnumMember] Template,
+        [EnumMember] StartingRule,
+        [EnumMember] Schedule,
     }
 
     [DataContract]

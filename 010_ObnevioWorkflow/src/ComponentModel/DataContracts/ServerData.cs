@@ -63,6 +63,12 @@ namespace Obnevio.Workflow.ComponentModel.DataContracts
     [Serializable]
     public class WorkflowStartingRuleInfo
     {
+        /// <summary>What an audit event on a rule of this start type records it as: a schedule, or a starting rule.</summary>
+        public static Obnevio.Workflow.Connection.AuditObjectType GetAuditType(WorkflowStartType type)
+        {
+            return type == WorkflowStartType.Scheduled ? Obnevio.Workflow.Connection.AuditObjectType.Schedule : Obnevio.Workflow.Connection.AuditObjectType.StartingRule;
+        }
+
         [DataMember] public int RuleId { get; set; }
         [DataMember] public string Name { get; set; }
         [DataMember] public int WorkflowId { get; set; }
