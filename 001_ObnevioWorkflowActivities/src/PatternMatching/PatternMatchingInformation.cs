@@ -251,7 +251,7 @@ namespace Obnevio.Workflow.Activities.PatternMatching
 				// An absent Id attribute yields the default passed here. The check below replaces
 				// that default with a fresh Guid, so a loaded pattern always carries a non-empty
 				// TokenId.
-				this.tokenId = XmlUtility.GetAttributeAsGuid(reader, XmlAttributeId, new Guid?(Guid.Empty));
+				this.tokenId = XmlUtility.GetAttributeAsGuid(reader, XmlAttributeId, Guid.Empty);
 				if (this.tokenId == Guid.Empty)
 				{
 					this.tokenId = Guid.NewGuid();
