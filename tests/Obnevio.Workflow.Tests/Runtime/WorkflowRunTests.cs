@@ -33,6 +33,9 @@ namespace Obnevio.Workflow.Tests.Runtime
             workflow.Activities.Add(new CreateTokenActivity { Name = "NewOrder", Options = order });
             workflow.Activities.Add(new ReadXmlTaskActivity { Name = "ReadOrder", Options = options });
             workflow.Activities.Add(new FormulaActivity { Name = "Price", Options = formula });
+            PatternMatchingOptions patterns = new PatternMatchingOptions();
+            patterns.Patterns.Add(new PatternMatchingInformation("Inks", "%(ReadOrder_Items)", "(i\\w+)", false, PatternMatchingMatchType.FirstMatch, Guid.NewGuid()));
+            workflow.Activities.Add(new PatternMatchingActivity { Name = "Match", Options = patterns });
             return workflow;
         }
 
@@ -48,6 +51,7 @@ namespace Obnevio.Workflow.Tests.Runtime
                 Assert.Equal("Pen, Ink", tokens.ResolveTokens(root, "%(ReadOrder_Items)"));
                 Assert.Equal("Pen", tokens.ResolveTokens(root, "%(ReadOrder_First)"));
                 Assert.Equal("6 PEN", tokens.ResolveTokens(root, "%(Price_Total)"));
+                Assert.Equal("Ink", tokens.ResolveTokens(root, "%(Match_Inks)"));
 
                 // The output parameters the completion handler resolved from the tokens, in the ended instance's tracking.
                 using (DbHelper helper = new DbHelper())
