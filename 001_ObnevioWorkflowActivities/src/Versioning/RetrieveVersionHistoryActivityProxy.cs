@@ -6,6 +6,7 @@ namespace Obnevio.Workflow.Activities.Versioning
     using System.ComponentModel;
     using System.Xml;
     using Obnevio.ComponentModel;
+    using Obnevio.Serialization;
     using Obnevio.Workflow.Activities.Proxies;
     using Obnevio.Workflow.Activities.Versioning.UI;
     using Obnevio.Workflow.ComponentModel;

@@ -506,7 +506,7 @@ namespace Obnevio.Workflow
     {
         private bool replaced;
 
-        public SREntryInformationSummaryAttribute(string formatID, bool prefixStartingEntryWithThe)
+        public SREntryInformationSummaryAttribute(string formatID, bool prefixStartingEntryWithThe = true)
             : base(formatID, prefixStartingEntryWithThe)
         { }
 

@@ -19,7 +19,7 @@ namespace Obnevio.Workflow.ComponentModel
     /// ValidationErrors; tells the workflow about every change (so that tokens follow renames);
     /// and reads and writes itself in the workflow file.
     /// </summary>
-    public abstract class ActivityProxyEx : IActivityProxyEx, ILfSerializable, ISupportReachability, INameValidationService
+    public abstract class ActivityProxyEx : IActivityProxyEx, ILfSerializable, ISupportReachability, INameValidationService, IServiceProvider
     {
         public const string DisplayNamePropertyName = "DisplayName";
         public const string DescriptionPropertyName = "Description";
@@ -260,19 +260,25 @@ namespace Obnevio.Workflow.ComponentModel
         }
 
         /// <summary>
-        /// Tells the editors that a property changed without going through its setter: marks the
-        /// workflow modified, has the editor show the new value, and validates the property again,
+        /// Tells the editors that a property changed without going through its setter: has the
+        /// properties pane show the property's binding and value again, and refreshes the summary,
         /// as asked.
         /// </summary>
-        protected void NotifyPropertyRefresh(string property, bool modified, bool refreshValue, bool validate)
+        protected void NotifyPropertyRefresh(string property, bool refreshSummary = false, bool refreshBindings = true, bool refreshUI = true)
         {
             IWorkflow wf = this.Workflow;
-            if (wf != null && modified)
-                wf.Modified = true;
-            if (validate)
-                this.RefreshPropertyValidationErrors(property);
-            if (wf != null && refreshValue)
+            if (wf != null && refreshBindings)
+                wf.NotifyActivityUpdated(this, "BindingChanged: " + property);
+            if (wf != null && refreshUI)
                 wf.NotifyActivityUpdated(this, property);
+            if (refreshSummary)
+                this.description.RefreshSummary();
+        }
+
+        /// <summary>Serves the proxy itself (as any type it is) to the options that it reads and writes.</summary>
+        public object GetService(Type serviceType)
+        {
+            return serviceType.IsInstanceOfType(this) ? this : null;
         }
 
         /// <summary>Refreshes the summary of the workflow's root activity, which may show this one.</summary>
