@@ -1,7 +1,8 @@
 // Stands in for Windows Workflow Foundation 3 (System.Workflow.ComponentModel.Serialization): workflow markup
 // (XAML-like XML). An element names a type (clr-namespace:NS;Assembly=Name, or the workflow namespace for
 // the types of these assemblies); values that convert to text are attributes, other values are property
-// elements (Type.Property), child activities and list items are content; "{ActivityBind Name,Path=P}" binds.
+// elements (Type.Property), child activities and list or array items are content, a dictionary's values carry
+// their key in x:Key; "{ActivityBind Name,Path=P}" binds.
 // A type whose [DesignerSerializer] names a subclass of this serializer is written and read by that subclass.
 using System.Collections;
 using System.Collections.Generic;
@@ -72,7 +73,7 @@ namespace System.Workflow.ComponentModel.Serialization
         private bool HasStoredValue(DependencyObject d, DependencyProperty dp)
         {
             foreach (var pair in d.Values)
-                if (pair.Key == dp) return pair.Value != null && !dp.DefaultMetadata.IsNonSerialized;
+                if (pair.Key == dp) return pair.Value != null;
             return false;
         }
 
@@ -167,11 +168,12 @@ namespace System.Workflow.ComponentModel.Serialization
             throw new XmlException("Type '" + name + "' of namespace '" + ns + "' was not found.");
         }
 
-        private void WriteObject(WorkflowMarkupSerializationManager manager, XmlWriter writer, object obj)
+        private void WriteObject(WorkflowMarkupSerializationManager manager, XmlWriter writer, object obj, string key = null)
         {
             Type type = obj.GetType();
             WorkflowMarkupSerializer serializer = For(type, this);
             writer.WriteStartElement(type.Name, NamespaceOf(type));
+            if (key != null) writer.WriteAttributeString("Key", XamlNs, key);
             if (serializer.CanSerializeToString(manager, obj) && !(obj is ActivityBind))
             {
                 writer.WriteString(serializer.SerializeToString(manager, obj));
@@ -198,8 +200,10 @@ namespace System.Workflow.ComponentModel.Serialization
             foreach (var pair in complex)
             {
                 writer.WriteStartElement(type.Name + "." + pair.Key, NamespaceOf(type));
-                if (IsList(pair.Value.GetType()))
-                    foreach (object item in (IList)pair.Value) this.WriteObject(manager, writer, item);
+                if (pair.Value is IDictionary map)
+                    foreach (DictionaryEntry entry in map) this.WriteObject(manager, writer, entry.Value, serializer.SerializeToString(manager, entry.Key));
+                else if (pair.Value is IList items)
+                    foreach (object item in items) this.WriteObject(manager, writer, item);
                 else this.WriteObject(manager, writer, pair.Value);
                 writer.WriteEndElement();
             }
@@ -221,7 +225,7 @@ namespace System.Workflow.ComponentModel.Serialization
             {
                 do
                 {
-                    if (reader.Prefix == "xmlns" || reader.LocalName == "xmlns") continue;
+                    if (reader.Prefix == "xmlns" || reader.LocalName == "xmlns" || reader.NamespaceURI == XamlNs && reader.LocalName == "Key") continue;
                     if (reader.NamespaceURI == XamlNs && reader.LocalName == "Name") ((Activity)obj).Name = reader.Value;
                     else if (reader.LocalName.Contains("."))
                     {
@@ -253,23 +257,34 @@ namespace System.Workflow.ComponentModel.Serialization
                     PropertyInfo p = type.GetProperty(reader.LocalName.Substring(elementName.Length + 1));
                     bool empty = reader.IsEmptyElement;
                     reader.Read();
-                    IList list = null;
-                    if (IsList(p.PropertyType))
+                    IList list = p.PropertyType.IsArray ? new ArrayList() : null;
+                    IDictionary map = null;
+                    if (IsList(p.PropertyType) || typeof(IDictionary).IsAssignableFrom(p.PropertyType))
                     {
-                        list = (IList)p.GetValue(obj);
-                        if (list == null)
+                        object collection = p.GetValue(obj);
+                        if (collection == null)
                         {
-                            list = (IList)Activator.CreateInstance(p.PropertyType);
-                            p.SetValue(obj, list);
+                            collection = Activator.CreateInstance(p.PropertyType);
+                            p.SetValue(obj, collection);
                         }
+                        list = collection as IList;
+                        map = collection as IDictionary;
                     }
                     while (!empty && reader.MoveToContent() == XmlNodeType.Element)
                     {
+                        string key = reader.GetAttribute("Key", XamlNs);
                         object value = this.ReadObject(manager, reader);
-                        if (list != null) list.Add(value);
+                        if (map != null) map[serializer.DeserializeFromString(manager, map.GetType().GetProperty("Item").GetIndexParameters()[0].ParameterType, key)] = value;
+                        else if (list != null) list.Add(value);
                         else this.AssignProperty(obj, p, value);
                     }
                     if (!empty) reader.ReadEndElement();
+                    if (p.PropertyType.IsArray)
+                    {
+                        Array array = Array.CreateInstance(p.PropertyType.GetElementType(), list.Count);
+                        list.CopyTo(array, 0);
+                        this.AssignProperty(obj, p, array);
+                    }
                 }
                 else serializer.AddChild(manager, obj, this.ReadObject(manager, reader));
             }
@@ -277,13 +292,13 @@ namespace System.Workflow.ComponentModel.Serialization
             return obj;
         }
 
-        /// <summary>Whether the element has attributes other than namespace declarations (a string in a list declares its namespace).</summary>
+        /// <summary>Whether the element has attributes other than namespace declarations and x:Key (a string in a list declares its namespace).</summary>
         private static bool HasPropertyAttributes(XmlReader reader)
         {
             bool found = false;
             if (reader.MoveToFirstAttribute())
             {
-                do found = reader.Prefix != "xmlns" && reader.LocalName != "xmlns"; while (!found && reader.MoveToNextAttribute());
+                do found = reader.Prefix != "xmlns" && reader.LocalName != "xmlns" && !(reader.NamespaceURI == XamlNs && reader.LocalName == "Key"); while (!found && reader.MoveToNextAttribute());
                 reader.MoveToElement();
             }
             return found;

@@ -1,10 +1,16 @@
 using System;
 using System.IO;
+using System.Workflow.ComponentModel;
+using System.Workflow.Runtime;
 using Microsoft.Exchange.WebServices.Data;
 using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.Activities.Exchange;
 using Obnevio.Workflow.Activities.Exchange.Runtime;
+using Obnevio.Serialization;
+using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.ComponentModel.Objects;
+using Obnevio.Workflow.Runtime;
 using Obnevio.Workflow.Runtime.Systems.Tasks;
 using Xunit;
 using EwsTask = Microsoft.Exchange.WebServices.Data.Task;
@@ -49,6 +55,31 @@ namespace Obnevio.Workflow.Tests.Exchange
             Assert.Equal("Review contract", saved.Subject);
             Assert.Equal(TaskStatus.InProgress, saved.Status);
             Assert.Equal(new DateTime(2027, 1, 15), saved.DueDate);
+        }
+
+        // The step's publish-time settings (server name, the item's fields) reach the run through the published markup.
+        [Fact]
+        public void PublishedWorkflowCreatesTheItemOfItsOptions()
+        {
+            string serverName = "Mail" + DateTime.UtcNow.Ticks;
+            ExchangeTaskItem item = new ExchangeTaskItem();
+            item.SetField(ExchangeItemField.Subject, new[] { "Sign lease" });
+            item.SetField(ExchangeItemField.DueDate, new[] { "2027-02-01" });
+            SequentialWorkflow workflow = new SequentialWorkflow { Name = "Workflow" };
+            workflow.Activities.Add(new CreateExchangeItemActivity { Name = "Lease", ServerName = serverName, Options = new CreateExchangeItemOptions { ExchangeItem = item } });
+            TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
+            tasks.Create("workflowTasks");
+            using (Runtime.Server server = new Runtime.Server(tasks))
+            {
+                string web = new WebServiceProperties { ServiceURL = new Uri(store).AbsoluteUri, UserName = @"CORP\anna" }.SaveXml();
+                ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = serverName, Type = WorkflowExternalObjectType.ServiceReference, Value = web });
+                var completed = Assert.IsType<WorkflowCompletedEventArgs>(server.Run(server.Publish("Lease" + DateTime.UtcNow.Ticks, workflow)));
+                ExchangeItemReference reference = ((CreateExchangeItemActivity)((CompositeActivity)completed.WorkflowDefinition).Activities[0]).ExchangeItemReference;
+                Assert.Equal(serverName, reference.ServerName);
+                EwsTask saved = EwsTask.Bind(new ExchangeService { Url = new Uri(store), Credentials = new WebCredentials("anna", "") }, new ItemId(reference.ExchangeItemId));
+                Assert.Equal("Sign lease", saved.Subject);
+                Assert.Equal(new DateTime(2027, 2, 1), saved.DueDate);
+            }
         }
 
         [Fact]
