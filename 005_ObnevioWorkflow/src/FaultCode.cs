@@ -64,6 +64,11 @@ namespace Obnevio.Workflow
         /// <summary>
         /// If the workflow is running, it can't be deleted or moved, so we throw this exception.
         /// </summary>
-        WorkflowStillRunning = 16
+        WorkflowStillRunning = 16,
+
+        /// <summary>
+        /// The request cannot be carried out as the caller sent it; sending it again will fail again.
+        /// </summary>
+        Sender
     }
 }

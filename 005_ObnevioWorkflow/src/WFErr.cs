@@ -2203,6 +2203,22 @@ namespace Obnevio.Workflow
         /// 778: The PDF is a static XFA form; its fields cannot be read without removing the form.
         /// </summary>
         public const int PdfIsStaticXfaForm = 778;
+        /// <summary>
+        /// 779: The workflow {0} has running instances and cannot be deleted.
+        /// </summary>
+        public const int SystemError_DBDeleteHasRunningInstance = 779;
+        /// <summary>
+        /// 780: Version {1} is the only version of the workflow {0} and cannot be deleted.
+        /// </summary>
+        public const int SystemError_UnableToDeleteLastVersion = 780;
+        /// <summary>
+        /// 781: Version {1} is the latest version of the business process workflow {0} and cannot be deleted.
+        /// </summary>
+        public const int SystemError_UnableToDeleteMaxVersion = 781;
+        /// <summary>
+        /// 782: The business process {0} in repository {1} belongs to {2} and was not marked as removed.
+        /// </summary>
+        public const int WorkflowDeleted_BusinessProcessFound = 782;
 
     }
 }
