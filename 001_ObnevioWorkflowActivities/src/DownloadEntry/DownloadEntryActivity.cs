@@ -75,7 +75,7 @@ namespace Obnevio.Workflow.Activities.DownloadEntry
             // absolute and stored at the end.
             string outputPath = options.OutputPath;
             var entry = GetEntryInformation(executionContext);
-            var connectionProfile = ActivityUtils.GetConnectionProfile(executionContext);
+            var connectionProfile = ActivityUtils.GetConnectionProfile(executionContext, this.ProfileId);
 
             // The map stays null when there is no entry, so the entry name and ID tokens are added
             // only when an entry exists.
