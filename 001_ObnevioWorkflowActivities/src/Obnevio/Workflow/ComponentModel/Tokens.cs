@@ -413,14 +413,15 @@ namespace Obnevio.Workflow.ComponentModel
     {
         /// <summary>
         /// Rewrites every token in the text whose name (or, for an activity rename, whose activity
-        /// prefix) is oldName so that it uses newName; true when anything changed.
+        /// prefix) is oldName so that it uses newName; true when anything changed. The text's tokens,
+        /// when given, spare parsing it again.
         /// </summary>
-        public static bool UpdateNameOfTokens(string text, string oldName, string newName, TokenRenamedPart part, object data, out string newText)
+        public static bool UpdateNameOfTokens(string text, string oldName, string newName, TokenRenamedPart part, object data, out string newText, List<TokenParserMatch> tokenMatches = null)
         {
             newText = text;
             if (string.IsNullOrEmpty(text) || string.IsNullOrEmpty(oldName) || string.Equals(oldName, newName, StringComparison.Ordinal))
                 return false;
-            List<TokenParserMatch> matches = TokenParser.RetrieveTokens(text);
+            List<TokenParserMatch> matches = tokenMatches ?? TokenParser.RetrieveTokens(text);
             if (matches.Count == 0)
                 return false;
             StringBuilder result = new StringBuilder();
