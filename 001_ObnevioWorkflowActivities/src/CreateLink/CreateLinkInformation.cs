@@ -6,6 +6,7 @@ using Obnevio.Workflow;
 using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.ComponentModel;
+using Obnevio.Collections;
 
 namespace Obnevio.Workflow.Activities.CreateLink
 {
