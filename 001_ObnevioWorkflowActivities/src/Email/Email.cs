@@ -414,7 +414,7 @@ namespace Obnevio.Workflow.Activities.Email
         foreach (ExportedEntryProxy exportedEntry in this.attachments.ExportedEntries)
         {
           string type = string.Empty;
-          if (exportedEntry.TypeOfAttachment == AttachmentType.ObnevioAttachment)
+          if (exportedEntry.TypeOfAttachment == AttachmentType.Entry)
           {
             if (exportedEntry.Type == LFEntryType.Document)
             {

@@ -136,7 +136,7 @@ namespace Obnevio.Workflow.Activities.Email
 			// throwing, so the workflow carries on past it.
 			if (service == null)
 			{
-				TrackError(WER.NewInvalidOperationException(ActivityErrors.NoService, "IEmailService"));
+				TrackError(WER.NewInvalidOperationException(WFErr.ServiceMissing, "IEmailService"));
 				Unsubscribe(executionContext, this);
                 return System.Workflow.ComponentModel.ActivityExecutionStatus.Closed;
 			}

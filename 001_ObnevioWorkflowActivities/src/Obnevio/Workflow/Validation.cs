@@ -199,6 +199,10 @@ namespace Obnevio.Workflow
         }
     }
 
+}
+
+namespace Obnevio.Workflow.ComponentModel
+{
     /// <summary>A validator that checks the tokens written into the activity's settings.</summary>
     public class TokenValidatorBase : LFValidatorBase
     {
@@ -249,6 +253,10 @@ namespace Obnevio.Workflow
         }
     }
 
+}
+
+namespace Obnevio.Workflow
+{
     /// <summary>Runs the validators of every enabled activity of a workflow, the results going to the form.</summary>
     public static class WorkflowValidator
     {
