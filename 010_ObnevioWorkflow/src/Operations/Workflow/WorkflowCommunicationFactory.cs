@@ -6,6 +6,7 @@ using Obnevio.Workflow.Connection;
 using Obnevio.Workflow.Operations.Report;
 using Obnevio.Workflow.Runtime;
 using Obnevio.Workflow.Utilities;
+using Parameter = Obnevio.Workflow.ComponentModel.Parser.Parameter;
 using System;
 using System.Collections;
 using System.Collections.Generic;
