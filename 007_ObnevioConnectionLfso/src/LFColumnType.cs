@@ -313,7 +313,15 @@ namespace Obnevio.Connection.Lfso
         Timer1 = 130,
         Timer2 = 131,
         Timer3 = 132,
-        UserOrGroupRights = 133
+        UserOrGroupRights = 133,
+        /// <summary>The names that 010's client-rule check gives.</summary>
+        FullPath = 134,
+        DefaultName = 135,
+        TemplateName2 = 136,
+        EntryType2 = 137,
+        SourceRepoType = 138,
+        PostProcessingUserRights = 139,
+        AccessRights = 140
     }
 
 }

@@ -44,6 +44,10 @@ namespace Obnevio.Connection.Lfso
         ShortcutFolder = 5,
         TrusteeList = 6,
         Search = 7,
-        Taglist = 8
+        Taglist = 8,
+        /// <summary>The names that 010's client-rule check gives.</summary>
+        Unknown = 9,
+        Element = 10,
+        Remote = 11
     }
 }

@@ -18,5 +18,8 @@ namespace Obnevio.Workflow.BusinessProcess.Filters
         DocumentShortcut = 1 << 3,
         FolderShortcut = 1 << 4,
         Series = 1 << 5,
+        Unknown = 1 << 6,
+        Remote = 1 << 7,
+        Element = 1 << 8,
     }
 }
