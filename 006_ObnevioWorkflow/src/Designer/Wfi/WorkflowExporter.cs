@@ -9,7 +9,7 @@ namespace Obnevio.Workflow.Designer.Wfi
 {
     /// <summary>
     /// Writes published workflows into a workflow export file (.wfi): an XML document whose
-    /// ExportedWorkflows element names the designer version that wrote it and holds, for each
+    /// ExportedWorkflows element names the version of the designer that wrote it (the import reads it as the file format version) and holds, for each
     /// workflow, its name, description and version and its definition as the server keeps it.
     /// </summary>
     public static class WorkflowExporter
@@ -19,7 +19,7 @@ namespace Obnevio.Workflow.Designer.Wfi
             using (XmlWriter writer = XmlWriter.Create(path, new XmlWriterSettings { Indent = true }))
             {
                 writer.WriteStartElement("ExportedWorkflows");
-                writer.WriteAttributeString("DesignerVersion", designerVersion.ToString());
+                writer.WriteAttributeString("Version", designerVersion.ToString());
                 foreach (PublishedWorkflow workflow in workflows)
                 {
                     var data = new ItemData(KnownTransfer.DefinitionXml);
