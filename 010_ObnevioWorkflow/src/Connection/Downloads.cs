@@ -142,6 +142,21 @@ namespace Obnevio.Workflow.Connection
             SerializeItem(item);
         }
 
+        /// <summary>A download of a text (an XML document) as its UTF-8 bytes.</summary>
+        public BinaryFileDownload(string text) : this()
+        {
+            File.WriteAllText(path, text);
+        }
+
+        /// <summary>A download of the stream's bytes; the one caller (copyContent true) closes the stream after, so they are copied now.</summary>
+        public BinaryFileDownload(Stream stream, bool copyContent) : this()
+        {
+            using (var file = new FileStream(path, FileMode.Create, FileAccess.Write))
+            {
+                stream.CopyTo(file);
+            }
+        }
+
         /// <summary>True when the file holds items written one after another.</summary>
         public bool IsSerializedItems { get; set; }
 

@@ -201,8 +201,8 @@ namespace Obnevio.Workflow.Operations.Workflow
                     ClientStartingRuleDocument doc = new ClientStartingRuleDocument();
                     doc.LoadXml(rule.ConditionXml);
 
-                    BusinessProcess.StartingInstructionsDocument instructionsDoc =
-                        new BusinessProcess.StartingInstructionsDocument();
+                    Obnevio.Workflow.BusinessProcess.StartingInstructionsDocument instructionsDoc =
+                        new Obnevio.Workflow.BusinessProcess.StartingInstructionsDocument();
                     instructionsDoc.LoadXml(doc.StartingInstructionsDocument);
                     return instructionsDoc.Instructions;
                 }
