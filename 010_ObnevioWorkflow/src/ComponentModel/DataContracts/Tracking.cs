@@ -220,7 +220,7 @@ namespace Obnevio.Workflow.ComponentModel.DataContracts
     public class WorkflowInstanceData
     {
         [DataMember] public Guid InstanceId { get; set; }
-        [DataMember] public Guid ParentInstanceId { get; set; }
+        [DataMember] public Guid? ParentInstanceId { get; set; }
         [DataMember] public long TrackingId { get; set; }
         [DataMember] public int WorkflowId { get; set; }
         [DataMember] public string WorkflowName { get; set; }

@@ -154,7 +154,7 @@ namespace Obnevio.Workflow.ComponentModel
 
         void NotifyDisplayNameChanged(IActivityProxyEx activity, ChangedEventArgs<string> e);
 
-        IList<IActivityProxyEx> GetAllActivities();
+        ReadOnlyCollection<IActivityProxyEx> GetAllActivities();
     }
 
     /// <summary>A view of a workflow (its canvas or tree) in the designer.</summary>

@@ -75,9 +75,9 @@ namespace Obnevio.Workflow.ComponentModel
             this.ActivityDisplayNameChanged?.Invoke(activity, e);
         }
 
-        public IList<IActivityProxyEx> GetAllActivities()
+        public System.Collections.ObjectModel.ReadOnlyCollection<IActivityProxyEx> GetAllActivities()
         {
-            return new List<IActivityProxyEx>(ActivityProxyEx.GetDescendants(this.root, true));
+            return new List<IActivityProxyEx>(ActivityProxyEx.GetDescendants(this.root, true)).AsReadOnly();
         }
     }
 
