@@ -193,10 +193,22 @@ namespace System.Workflow.ComponentModel.Serialization
                 }
                 else complex.Add(new KeyValuePair<string, object>(p.Name, value));
             }
+            var attached = new List<KeyValuePair<DependencyProperty, object>>();
             if (obj is DependencyObject attachedOwner)
                 foreach (var pair in attachedOwner.Values)
-                    if (pair.Key.IsAttached && pair.Value != null && !pair.Key.DefaultMetadata.IsNonSerialized && pair.Key != Activity.ActivityContextGuidProperty && serializer.CanSerializeToString(manager, pair.Value))
-                        writer.WriteAttributeString(pair.Key.OwnerType.Name + "." + pair.Key.Name, NamespaceOf(pair.Key.OwnerType), serializer.SerializeToString(manager, pair.Value));
+                    if (pair.Key.IsAttached && pair.Value != null && !pair.Key.DefaultMetadata.IsNonSerialized && pair.Key != Activity.ActivityContextGuidProperty)
+                    {
+                        if (serializer.CanSerializeToString(manager, pair.Value))
+                            writer.WriteAttributeString(pair.Key.OwnerType.Name + "." + pair.Key.Name, NamespaceOf(pair.Key.OwnerType), serializer.SerializeToString(manager, pair.Value));
+                        else attached.Add(pair);
+                    }
+            // An attached value that is no text is a property element of its owner type (Owner.Property).
+            foreach (var pair in attached)
+            {
+                writer.WriteStartElement(pair.Key.OwnerType.Name + "." + pair.Key.Name, NamespaceOf(pair.Key.OwnerType));
+                this.WriteObject(manager, writer, pair.Value);
+                writer.WriteEndElement();
+            }
             foreach (var pair in complex)
             {
                 writer.WriteStartElement(type.Name + "." + pair.Key, NamespaceOf(type));
@@ -285,6 +297,15 @@ namespace System.Workflow.ComponentModel.Serialization
                         list.CopyTo(array, 0);
                         this.AssignProperty(obj, p, array);
                     }
+                }
+                else if (reader.LocalName.Contains("."))
+                {
+                    string[] parts = reader.LocalName.Split('.');
+                    DependencyProperty dp = DependencyProperty.FromName(parts[1], ResolveType(reader.NamespaceURI, parts[0]));
+                    reader.Read();
+                    reader.MoveToContent();
+                    ((DependencyObject)obj).SetValue(dp, this.ReadObject(manager, reader));
+                    reader.ReadEndElement();
                 }
                 else serializer.AddChild(manager, obj, this.ReadObject(manager, reader));
             }

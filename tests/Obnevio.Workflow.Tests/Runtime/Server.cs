@@ -78,7 +78,7 @@ namespace Obnevio.Workflow.Tests.Runtime
         }
 
         /// <summary>Creates an instance as the creation service does and waits until it has finished.</summary>
-        public WorkflowEventArgs Run(int workflowId)
+        public WorkflowEventArgs Run(int workflowId, Dictionary<string, object> parameters = null)
         {
             WorkflowEventArgs finished = null;
             using (ManualResetEvent done = new ManualResetEvent(false))
@@ -87,7 +87,7 @@ namespace Obnevio.Workflow.Tests.Runtime
                 WorkflowRuntime runtime = this.GetWorkflowRuntime(workflowId);
                 runtime.WorkflowCompleted += (s, e) => onEnd(s, e);
                 runtime.WorkflowTerminated += (s, e) => onEnd(s, e);
-                this.CreateWorkflow(new WorkflowCreationDetails(workflowId, "Test rule", new Dictionary<string, object>()));
+                this.CreateWorkflow(new WorkflowCreationDetails(workflowId, "Test rule", parameters));
                 Assert.True(done.WaitOne(TimeSpan.FromSeconds(30)));
             }
             return finished;
