@@ -18,11 +18,12 @@ using Obnevio.Workflow.UI;
 
 using Cursor = System.Windows.Forms.Cursor;
 
-using Resources = Obnevio.Workflow.Designer.Resources;
 
 
 namespace Obnevio.Workflow.Actions
 {
+    using Resources = Obnevio.Workflow.Designer.Resources;
+
     /// <summary>
     /// Exports published workflows to .wfi files, either all in one file or one file per workflow
     /// in a chosen folder.

@@ -61,6 +61,12 @@ namespace Obnevio.Workflow.UI
             DesignerAction.AddNotificationProcessor(processor);
         }
 
+        /// <summary>Passes a notification to the registered objects at once, on this thread.</summary>
+        public void NotifyCommandProcessors(DesignerNotification notification)
+        {
+            new QueueNotificationAction(notification).Invoke();
+        }
+
         public DialogResult ShowDialog(Form dialog)
         {
             return dialog.ShowDialogRtl(this.Form);

@@ -11,6 +11,8 @@ namespace Obnevio.Workflow.UI
             this.ConfirmDialogCancel = true;
             this.AutomaticallyResolveEmails = true;
             this.ShowCreateListItemDialogWarningAgain = true;
+            this.ShowInfoTipsOnStartup = true;
+            this.CurrentInfoTipNumber = -1;
         }
 
         public static WFSettings Current { get; set; }
@@ -27,5 +29,13 @@ namespace Obnevio.Workflow.UI
         public bool AutomaticallyResolveEmails { get; set; }
 
         public bool ShowCreateListItemDialogWarningAgain { get; set; }
+
+        /// <summary>Whether exporting several workflows writes one .wfi file each (else one file holds them all).</summary>
+        public bool ExportIndividualWorkflows { get; set; }
+
+        public bool ShowInfoTipsOnStartup { get; set; }
+
+        /// <summary>The info tip last shown; -1 before the first.</summary>
+        public int CurrentInfoTipNumber { get; set; }
     }
 }

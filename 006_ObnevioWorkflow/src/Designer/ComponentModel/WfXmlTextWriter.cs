@@ -1,4 +1,5 @@
 using Obnevio.ComponentModel;
+using Obnevio.Serialization;
 using Obnevio.Workflow.Designer.UI;
 using System.IO;
 using System.Text;

@@ -8,10 +8,8 @@ using Obnevio.UI.Wizard;
 using Obnevio.Project;
 using Obnevio.Workflow.Designer.UI;
 using Obnevio.Workflow.Designer.Wfi;
-using Obnevio.Workflow.Lfso;
 using Obnevio.Workflow.Common;
 using Obnevio.Workflow.BusinessProcess;
-using Obnevio.Workflow.BusinessProcess.UI;
 using Obnevio.Workflow.Connection;
 using Obnevio.Project.TabbedUI;
 

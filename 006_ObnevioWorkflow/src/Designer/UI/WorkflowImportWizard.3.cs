@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.ServiceModel;
 using Obnevio.Workflow.BusinessProcess;
 using Obnevio.Workflow.Objects;
-using Obnevio.Workflow.WFI;
 using IO = System.IO;
 
 
