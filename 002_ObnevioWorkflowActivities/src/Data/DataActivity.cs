@@ -1,6 +1,6 @@
 namespace Obnevio.Workflow.Activities.Data
 {
-  using System; using System.Collections.Generic; using System.Globalization; using System.Workflow.ComponentModel; using System.Workflow.ComponentModel.Compiler; using System.Workflow.ComponentModel.Serialization; using System.Workflow.ComponentModel.Design; using System.Drawing; using System.Drawing.Design; using System.Workflow.Runtime; using System.Workflow.Runtime.Hosting; using Obnevio.Workflow.ComponentModel; using Obnevio.Workflow; using Obnevio.Workflow.ComponentModel.IO; using Obnevio.Workflow.ComponentModel.Data; using System.Drawing.Drawing2D; using Obnevio.Workflow.ComponentModel.AttachedProperties; using Obnevio.Project; using Obnevio.Workflow.Activities.Data.Runtime; using System.Xml; using System.Xml.XPath; using System.Runtime.Serialization; using System.IO; using Obnevio.Serialization; using Obnevio.Project.Data; using System.Xml.Serialization; using Obnevio.Workflow.Activities.Common; using Obnevio.Workflow.Lfso; using Resources = Obnevio.Workflow.Resources;
+  using System; using System.Collections.Generic; using System.Globalization; using System.Workflow.ComponentModel; using System.Workflow.ComponentModel.Compiler; using System.Workflow.ComponentModel.Serialization; using System.Workflow.ComponentModel.Design; using System.Drawing; using System.Drawing.Design; using System.Workflow.Runtime; using System.Workflow.Runtime.Hosting; using Obnevio.Workflow.ComponentModel; using Obnevio.Workflow; using Obnevio.Workflow.ComponentModel.IO; using Obnevio.Workflow.ComponentModel.Data; using System.Drawing.Drawing2D; using Obnevio.Workflow.ComponentModel.AttachedProperties; using Obnevio.Project; using Obnevio.Workflow.Activities.Data.Runtime; using System.Xml; using System.Xml.XPath; using System.Runtime.Serialization; using System.IO; using Obnevio.Serialization; using Obnevio.Project.Data; using System.Xml.Serialization; using Obnevio.Workflow.Activities.Common; using Resources = Obnevio.Workflow.Resources;
   /// <summary>
   /// Provides access to data that is external to Workflow. For example, you could use this activity to verify if a record exists in your database.
   /// </summary>
@@ -204,7 +204,7 @@ namespace Obnevio.Workflow.Activities.Data
       // closes instead of faulting the workflow.
       if (taskService == null || tokenService == null)
       {
-        TrackWarning(WER.NewInvalidOperationException((uint)CommonWFErrorCode.QueueThreadServiceNotFound, "IDataService"));
+        TrackWarning(WER.NewInvalidOperationException((int)CommonWFErrorCode.QueueThreadServiceNotFound, "IDataService"));
         // Unsubscribing here keeps the closed activity from receiving task events it never queued.
         this.Unsubscribe(executionContext, this);
         return ActivityExecutionStatus.Closed;
@@ -215,7 +215,7 @@ namespace Obnevio.Workflow.Activities.Data
       // uses the cached name because no live source exists.
       if (taskOptions.SourceInfo == null)
       {
-        TrackError(WER.NewException((uint)DataActivityErrors.MissingDataSource, DataSource.DataSourceName));
+        TrackError(WER.NewException((int)DataActivityErrors.MissingDataSource, DataSource.DataSourceName));
         return ActivityExecutionStatus.Closed;
       }
       // The result file is recorded before queuing so ProcessResults can find it whether the task
@@ -341,7 +341,7 @@ namespace Obnevio.Workflow.Activities.Data
         // the run.
         if (taskOptions.ResultSetSize.Rows == ResultSetSizeType.RowCount && (!int.TryParse(taskOptions.ResultSetSize.CountWithTokens, out resultRows) || resultRows <= 0))
         {
-          executionContext.TrackData("{21}", WER.FormatErrorMessage((uint)EWSResource.Common_Error_InvalidPositiveNonzeroNumberOfInt32, taskOptions.ResultSetSize.CountWithTokens, CommonWorkflowStrings.Rows));
+          executionContext.TrackData("{21}", WER.FormatErrorMessage((int)EWSResource.Common_Error_InvalidPositiveNonzeroNumberOfInt32, taskOptions.ResultSetSize.CountWithTokens, CommonWorkflowStrings.Rows));
           taskOptions.ResultSetSize.Rows = ResultSetSizeType.ServerDefault;
         }
       }
@@ -358,7 +358,7 @@ namespace Obnevio.Workflow.Activities.Data
           // value falls back to the database default with a tracked message.
           if (!int.TryParse(taskOptions.QueryOptions.ActivityTimeoutInSeconds, out queryTimeout) || queryTimeout <= 0)
           {
-            executionContext.TrackData("{21}", WER.FormatErrorMessage((uint)EWSResource.Common_Error_InvalidPositiveNonzeroNumberOfInt32, taskOptions.QueryOptions.ActivityTimeoutInSeconds, CommonWorkflowStrings.Timeout));
+            executionContext.TrackData("{21}", WER.FormatErrorMessage((int)EWSResource.Common_Error_InvalidPositiveNonzeroNumberOfInt32, taskOptions.QueryOptions.ActivityTimeoutInSeconds, CommonWorkflowStrings.Timeout));
             taskOptions.QueryOptions.TimeoutOption = QueryTimeoutOption.DBMSDefault;
           }
         }
@@ -550,7 +550,7 @@ namespace Obnevio.Workflow.Activities.Data
                     // Can't process streams
                     if (columnSize.Value > columnSizeLimit)
                     {
-                      string warning = WER.FormatErrorMessage((uint)DataActivityErrors.ColumnLargerThanLimit, columnSize.Key, CommonWorkflowSR.Convert.GetSizeString(columnSize.Value));
+                      string warning = WER.FormatErrorMessage((int)DataActivityErrors.ColumnLargerThanLimit, columnSize.Key, CommonWorkflowSR.Convert.GetSizeString(columnSize.Value));
                       TrackWarning(warning);
                     }
                   }

@@ -679,7 +679,7 @@ namespace Obnevio.Workflow.Activities.PDF
             // replaced with copies below.
             PDFFormFieldOptions returnValue = (PDFFormFieldOptions)this.MemberwiseClone();
             returnValue.pdfFields = this.pdfFields.Clone();
-            returnValue.groups = PDFGroups.Clone();
+            returnValue.groups = CloneGroups();
             returnValue.flattenFields = this.flattenFields;
 
             // make sure to deep copy classes

@@ -1,14 +1,21 @@
 using System;
 using System.IO;
+using System.Workflow.ComponentModel;
+using System.Workflow.Runtime;
 using System.Xml;
 using Npgsql;
+using Obnevio.Serialization;
 using Obnevio.Project.Data;
+using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.Activities.Common;
 using Obnevio.Workflow.Activities.Data;
 using Obnevio.Workflow.Activities.Data.Runtime;
 using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.ComponentModel.AttachedProperties;
 using Obnevio.Workflow.ComponentModel.Data;
+using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.Database;
+using Obnevio.Workflow.Runtime;
 using Xunit;
 
 namespace Obnevio.Workflow.Tests.Data
@@ -74,6 +81,31 @@ namespace Obnevio.Workflow.Tests.Data
             {
                 Assert.Equal("a", Convert.ToString(listing.GetNextRow()["name"]));
                 Assert.Equal(WorkflowDataRowType.Eof, listing.GetNextRow().RowType);
+            }
+        }
+
+        // A published workflow's insert step adds a row (its identity as a token) and its lookup step reads the row back
+        // into tokens, the data source named by the workflow server's external object.
+        [Fact]
+        public void PublishedWorkflowInsertsAndLooksUpThroughTheDataSource()
+        {
+            string source = "Db" + DateTime.UtcNow.Ticks;
+            Criteria insert = Criteria(new Criterion(new Column("name", typeof(string))) { Value = "Ada", Flags = CriterionFlags.Activate });
+            insert.IsCreateIdentityTokenEnabled = true;
+            SequentialWorkflow workflow = new SequentialWorkflow { Name = "Workflow" };
+            workflow.SetValue(WorkflowDataSourceCollection.WorkflowDataSourceCollectionProperty, new WorkflowDataSourceCollection());
+            workflow.Activities.Add(new DataActivity { Name = "Add", DataSource = new DataSourceData(source, "0", DataQueryType.Insert), Criteria = insert.SaveXml() });
+            workflow.Activities.Add(new DataActivity { Name = "Find", DataSource = new DataSourceData(source, "0", DataQueryType.Lookup), ResultSetSize = new ResultSetSize { Rows = ResultSetSizeType.FirstRowOnly }, Criteria = Criteria(new Criterion(new Column("id", typeof(int))) { Value = "%(Add_Identity)" }).SaveXml() });
+            TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
+            tasks.Create("workflowTasks");
+            using (Runtime.Server server = new Runtime.Server(tasks))
+            {
+                string info = new SourceInformation { Provider = "Npgsql", ConnectionString = DbHelper.DefaultConnectionString }.SaveXml();
+                ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = source, Type = WorkflowExternalObjectType.DataSource, Value = info });
+                Activity root = Assert.IsType<WorkflowCompletedEventArgs>(server.Run(server.Publish("Data" + DateTime.UtcNow.Ticks, workflow))).WorkflowDefinition;
+                ITokenService tokens = WorkflowTokenManager.ForActivity(root);
+                Assert.Equal(Convert.ToString(Run("SELECT id FROM \"" + table + "\" WHERE name = 'Ada'")), tokens.ResolveTokens(root, "%(Add_Identity)"));
+                Assert.Equal("Ada", tokens.ResolveTokens(root, "%(Find_name)"));
             }
         }
 
