@@ -321,7 +321,21 @@ namespace Obnevio.Connection.Lfso
         EntryType2 = 137,
         SourceRepoType = 138,
         PostProcessingUserRights = 139,
-        AccessRights = 140
+        AccessRights = 140,
+        /// <summary>The names that 009's entry listing columns give.</summary>
+        ShortcutTarget, ApplicationStamp, Envelope, AccessList, DocumentAdmin, EntryCreatorApplicationStamp,
+        DocumentAvailability, Timestamp, EmailFileLetter, File, FixedLength, Origin, IsRemote, SignatureName,
+        SignatureReason, UserFieldE, EmailSubject, Barcode, DocumentAdmin2, Replica, EntryInfo, Owner, Template,
+        AccessRightsMask, CreationDate, ModificationDate, Type, Comments, DocComment, EntryPath, TemplateID,
+        CreatorOwnerID, CreatorOwnerName, CurrentPageCount, ContinuousState, VolumeID, PageSizeType, ParentPath,
+        Diary, Enabled, EntryOwnerRenamingFlag, EndPageCount, EmailBcc, EmailCc, EmailReceiver, EmailSender,
+        ReturnAddress, FileLetter, DocumentFormat, ID, ModifierOwnerID, MIMEType, ModifierOwnerName,
+        LastModifiedByUsername, OwnerUserFullName, OwnerCompanyName, CreationTime, ModificationTime, CRFTime,
+        SignatureTime, SignatureDate, IsImage, IsInherited, IsMultimedia, IsOriginNativeImage, Title, NamingMethod,
+        SerialNumber, LastAccessTime, DeletionTime, NextEntryID, Reserved, RenditionStatus, TemplateDocument,
+        Revision, UserName, CreationDateT, PrintingRights, CRFLengthFlag, CRFType, Shortcut, ACLInheritanceFlag,
+        OwnerType, IsReadOnly, IsLocked, IsArchived, UserFullName, BarcodeImage, MD5Digest, OCRTextObject,
+        PostscriptImageForPrint, Thumbnail, ElectronicFileSize, Keywords, ModificationDateT
     }
 
 }

@@ -83,6 +83,9 @@ create table external_object (object_id serial primary key, object_name text not
 -- Custom activity assemblies the server loads at start (name and the file's path on the server)
 create table custom_activity (assembly_name text primary key, assembly_path text not null);
 
+-- Task error handlers: task errors (by the text their message holds) that the server retries
+create table task_error_handler (handler_id serial primary key, error_text text not null);
+
 -- Subscribers registered with the server and the repository connections (profiles) each one watches
 create table subscriber (subscriber_id serial primary key, subscriber_name text not null unique);
 create table subscriber_link (subscriber_id integer not null references subscriber on delete cascade, connection_id integer not null, primary key (subscriber_id, connection_id));

@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Data.Common;
+using System.Globalization;
 using System.Workflow.Runtime;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Configuration;
+using Obnevio.Workflow.Database;
 using Obnevio.Workflow.Runtime.Systems.Tasks;
 
 namespace Obnevio.Workflow.Runtime
@@ -86,6 +89,37 @@ namespace Obnevio.Workflow.Runtime
             }
         }
 
+        /// <summary>Whether the server retries the task errors its error handlers name (server option).</summary>
+        public bool ErrorHandlersEnabled
+        {
+            get { return (bool)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.TaskErrorHandlingSystemEnabled); }
+        }
+
+        /// <summary>The task error handlers kept in the workflow database (task_error_handler).</summary>
+        public IEnumerable<TaskErrorHandlerData> GetAllErrorHandlers()
+        {
+            List<TaskErrorHandlerData> handlers = new List<TaskErrorHandlerData>();
+            using (DbHelper helper = new DbHelper())
+            using (DbConnection connection = helper.CreateSqlConnection())
+            using (DbCommand command = connection.CreateCommand())
+            {
+                command.CommandText = "select error_text from task_error_handler";
+                using (DbDataReader reader = CommandExecutor.ExecuteReader(command, true))
+                    while (reader.Read())
+                        handlers.Add(new TaskErrorHandlerData { ErrorText = reader.GetString(0) });
+            }
+            return handlers;
+        }
+
+        /// <summary>Whether the error, or an inner error of it down to the depth, is one the handler names: its message holds the handler's text.</summary>
+        public bool CompareErrors(TaskErrorHandlerData handler, Exception error, int depth)
+        {
+            for (int level = 0; error != null && level <= depth; level++, error = error.InnerException)
+                if (CultureInfo.InvariantCulture.CompareInfo.IndexOf(error.Message, handler.ErrorText, CompareOptions.IgnoreCase) >= 0)
+                    return true;
+            return false;
+        }
+
         public override void Stop()
         {
             foreach (TaskRuntime taskRuntime in this.runtimes)
@@ -95,5 +129,11 @@ namespace Obnevio.Workflow.Runtime
             this.runtimes.Clear();
             base.Stop();
         }
+    }
+
+    /// <summary>A task error the server retries (task error handling): the text its message holds.</summary>
+    public sealed class TaskErrorHandlerData
+    {
+        public string ErrorText { get; set; }
     }
 }
