@@ -1,4 +1,3 @@
-using Obnevio.Workflow.Objects.Forms;
 using System;
 using System.Runtime.Serialization.Json;
 using System.Xml;

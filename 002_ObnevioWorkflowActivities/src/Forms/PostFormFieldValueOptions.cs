@@ -4,7 +4,6 @@ using Obnevio.Workflow.Activities.Forms;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
 using Obnevio.Workflow.Objects;
-using Obnevio.Workflow.Objects.ListOptionItems;
 using System;
 using System.ComponentModel.Design.Serialization;
 using System.Xml;

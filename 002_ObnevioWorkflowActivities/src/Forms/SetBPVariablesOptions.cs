@@ -5,7 +5,6 @@ using System.Xml.Serialization;
 
 using Obnevio.ComponentModel;
 using Obnevio.Serialization;
-using Obnevio.Workflow.Activities.Forms.UI;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
 

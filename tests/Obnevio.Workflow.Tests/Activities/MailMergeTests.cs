@@ -1,11 +1,15 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Workflow.ComponentModel;
+using System.Workflow.Runtime;
 using DocumentFormat.OpenXml.Packaging;
+using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.Activities.DocumentEditing;
 using Obnevio.Workflow.Activities.DocumentEditing.Runtime;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.IO;
+using Obnevio.Workflow.Runtime;
 using Xunit;
 using W = DocumentFormat.OpenXml.Wordprocessing;
 
@@ -19,11 +23,12 @@ namespace Obnevio.Workflow.Tests.Activities
         public void Dispose()
         {
             Directory.Delete(directory, true);
-            new WFDirectoryInfo(directory).Delete(true);
+            using (WindowsFileRef copies = new WFDirectoryInfo(directory).GetWindowsFileReference())
+                if (Directory.Exists(copies.WindowsPath))
+                    Directory.Delete(copies.WindowsPath, true);
         }
 
-        [Fact]
-        public void MergesFieldsReplacesTextAndSavesUnderTheNewName()
+        private string Template()
         {
             Directory.CreateDirectory(directory);
             string template = Path.Combine(directory, "Letter.docx");
@@ -34,6 +39,13 @@ namespace Obnevio.Workflow.Tests.Activities
                     new W.SimpleField(new W.Run(new W.Text("«Name»"))) { Instruction = " MERGEFIELD Name " },
                     new W.Run(new W.Text(" from CITY") { Space = DocumentFormat.OpenXml.SpaceProcessingModeValues.Preserve }))));
             }
+            return template;
+        }
+
+        [Fact]
+        public void MergesFieldsReplacesTextAndSavesUnderTheNewName()
+        {
+            string template = Template();
             ManipulationOptions manipulations = new ManipulationOptions();
             manipulations.FindReplaceOptions.Add(new FindReplaceItemOption { OldValue = "CITY", NewValue = "Berlin", Order = 0 });
             MailMergeOptions merge = new MailMergeOptions { Order = 1 };
@@ -50,10 +62,42 @@ namespace Obnevio.Workflow.Tests.Activities
             ManipulateWordDocumentTaskResults results = new MailMergeTaskModule().Execute(options);
 
             Assert.Equal(Path.Combine(directory, "Offer.docx"), results.FileBookmark.WorkflowPath);
-            using (WordprocessingDocument merged = WordprocessingDocument.Open(WFFile.OpenRead(results.FileBookmark.WorkflowPath), false))
+            AssertMerged(results.FileBookmark.WorkflowPath, "Dear Alice from Berlin");
+        }
+
+        // A published workflow's Word document step merges a document of this machine through the document editing task
+        // executor and keeps the merged copy as its result file.
+        [Fact]
+        public void PublishedWorkflowMergesTheDocumentOfItsOptions()
+        {
+            ManipulationOptions manipulations = new ManipulationOptions();
+            MailMergeOptions merge = new MailMergeOptions();
+            merge.SimpleMergeItems.Add(new SimpleMergeItem { FieldName = "Name", FieldValue = "Bob" });
+            manipulations.MailMergeOptions.Add(merge);
+            SequentialWorkflow workflow = new SequentialWorkflow { Name = "Workflow" };
+            workflow.Activities.Add(new ManipulateWordDocumentActivity { Name = "Letter", Options = new ManipulateWordDocumentActivityOptions
+            {
+                FilePath = new WorkflowFileData(Template(), WorkflowFileFlags.IsNative),
+                Manipulations = manipulations,
+                SaveOptions = new SaveDocumentOptions { RenameFile = true, FileName = "Offer" },
+            } });
+            TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
+            tasks.Create("workflowTasks");
+            using (Runtime.Server server = new Runtime.Server(tasks))
+            {
+                Activity root = Assert.IsType<WorkflowCompletedEventArgs>(server.Run(server.Publish("Letter" + DateTime.UtcNow.Ticks, workflow))).WorkflowDefinition;
+                WorkflowFileData result = ((ManipulateWordDocumentActivity)((CompositeActivity)root).Activities[0]).ResultFile;
+                Assert.EndsWith("Offer.docx", result.WorkflowPath);
+                AssertMerged(result.WorkflowPath, "Dear Bob from CITY");
+            }
+        }
+
+        private static void AssertMerged(string file, string text)
+        {
+            using (WordprocessingDocument merged = WordprocessingDocument.Open(WFFile.OpenRead(file), false))
             {
                 W.Body body = merged.MainDocumentPart.Document.Body;
-                Assert.Equal("Dear Alice from Berlin", string.Concat(body.Descendants<W.Text>().Select(t => t.Text)));
+                Assert.Equal(text, string.Concat(body.Descendants<W.Text>().Select(t => t.Text)));
                 Assert.Empty(body.Descendants<W.SimpleField>());
             }
         }

@@ -1,12 +1,18 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Workflow.ComponentModel;
+using System.Workflow.Runtime;
 using System.Xml;
+using Obnevio.Serialization;
 using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.Activities.SharePoint;
 using Obnevio.Workflow.Activities.SharePoint.Runtime;
 using Obnevio.Workflow.Activities.SharePoint.Server;
+using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.ComponentModel.Objects;
+using Obnevio.Workflow.Runtime;
 using Obnevio.Workflow.Runtime.Systems.Tasks;
 using Xunit;
 
@@ -63,6 +69,32 @@ namespace Obnevio.Workflow.Tests.SharePoint
             TaskResult deleted = (TaskResult)new SharePointActivityTaskExecutor().Execute(delete, new TaskExecutorContext());
 
             Assert.True(((DeleteSharePointListItemTaskResult)deleted.Results[0]).DeletedItem);
+            Assert.DoesNotContain(Rows(lists), r => r.GetAttribute("ows_ID") == item.ListItemId);
+        }
+
+        // A published workflow's delete step removes the item of its reference, the server named by a web service setting.
+        [Fact]
+        public void PublishedWorkflowDeletesTheItemOfItsReference()
+        {
+            string serverName = "Intranet" + DateTime.UtcNow.Ticks;
+            WebServiceProperties web = new WebServiceProperties { ServiceURL = new Uri(site).AbsoluteUri };
+            Lists lists = new Lists { Url = web.ServiceURL + "/_vti_bin/Lists.asmx" };
+            lists.AddList("Tasks", string.Empty, 100);
+            CreateSharePointListItemTaskOptions create = new CreateSharePointListItemTaskOptions { ServerName = serverName };
+            create.ProxyOptions.ListName = "Tasks";
+            create.ProxyOptions.FieldData.Add(Field("Title", SharePointColumnType.Text, "Old"));
+            create.SetWebService(web);
+            TaskResult created = (TaskResult)new SharePointActivityTaskExecutor().Execute(create, new TaskExecutorContext());
+            SharePointListItemReference item = ((CreateSharePointListItemTaskResult)created.Results[0]).Reference;
+            SequentialWorkflow workflow = new SequentialWorkflow { Name = "Workflow" };
+            workflow.Activities.Add(new DeleteSharePointListItemActivity { Name = "Remove", Options = new DeleteSharePointListItemOptions(), ListItem = item });
+            TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
+            tasks.Create("workflowTasks");
+            using (Runtime.Server server = new Runtime.Server(tasks))
+            {
+                ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = serverName, Type = WorkflowExternalObjectType.ServiceReference, Value = web.SaveXml() });
+                Assert.IsType<WorkflowCompletedEventArgs>(server.Run(server.Publish("Remove" + DateTime.UtcNow.Ticks, workflow)));
+            }
             Assert.DoesNotContain(Rows(lists), r => r.GetAttribute("ows_ID") == item.ListItemId);
         }
 
