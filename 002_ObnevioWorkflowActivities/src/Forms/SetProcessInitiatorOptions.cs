@@ -4,13 +4,9 @@ using System.Text;
 using System.Xml;
 using System.Workflow.ComponentModel.Design;
 using System.Workflow.ComponentModel.Serialization;
-using Obnevio.Activities.Forms;
-using Obnevio.ActivitiesBase.Forms;
 using Obnevio.ComponentModel;
 using Obnevio.Serialization;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.ComponentModel.Serialization;
-using Obnevio.Workflow.ComponentModel.UI;
 
 namespace Obnevio.Workflow.Activities.Forms
 {

@@ -52,5 +52,10 @@ namespace Obnevio.Workflow.Activities
         /// The text asks to be translated (the summary texts come translated already).
         /// </summary>
         Translate = 128,
+
+        /// <summary>
+        /// The value in its short form (the summaries give it as it is).
+        /// </summary>
+        Short = 256,
     }
 }
