@@ -8,23 +8,23 @@ namespace Obnevio.UI
     /// <summary>Drawing helpers of the canvas: lines at a zoom scale, arrow heads, diamonds, focus rectangles, colours.</summary>
     public static class DrawingUtil
     {
-        public static int ScaleValue(float scale, int value)
+        public static int ScaleValue(decimal scale, int value)
         {
             return (int)Math.Round(value * scale);
         }
 
-        private static Point Scale(float scale, Point origin, int x, int y)
+        private static Point Scale(decimal scale, Point origin, int x, int y)
         {
             return new Point(origin.X + ScaleValue(scale, x), origin.Y + ScaleValue(scale, y));
         }
 
         /// <summary>Draws the line between two points given at scale 1, scaled and moved to the origin.</summary>
-        public static void DrawLineScaled(Graphics g, float scale, Point origin, Pen pen, int x1, int y1, int x2, int y2)
+        public static void DrawLineScaled(Graphics g, decimal scale, Point origin, Pen pen, int x1, int y1, int x2, int y2)
         {
             g.DrawLine(pen, Scale(scale, origin, x1, y1), Scale(scale, origin, x2, y2));
         }
 
-        public static void DrawLinesScaled(Graphics g, float scale, Point origin, Pen pen, Point[] points)
+        public static void DrawLinesScaled(Graphics g, decimal scale, Point origin, Pen pen, Point[] points)
         {
             if (points == null || points.Length < 2)
                 return;
@@ -106,10 +106,9 @@ namespace Obnevio.UI
         }
 
         /// <summary>The brush if it is a solid brush of the colour, else a new one (the caller disposes the old).</summary>
-        public static Brush CheckBrush(Brush brush, Color color)
+        public static SolidBrush CheckBrush(SolidBrush brush, Color color)
         {
-            SolidBrush solid = brush as SolidBrush;
-            return solid != null && solid.Color.ToArgb() == color.ToArgb() ? brush : new SolidBrush(color);
+            return brush != null && brush.Color.ToArgb() == color.ToArgb() ? brush : new SolidBrush(color);
         }
     }
 }

@@ -1,14 +1,386 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using Obnevio.ComponentModel;
+using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.UI.Adornments;
+
 namespace Obnevio.Workflow.UI
 {
-    /// <summary>The base of the workflow canvases: the zoom levels they offer.</summary>
-    public abstract class CanvasUIBase
+    /// <summary>
+    /// The shape of a workflow's root on a canvas, and the canvas itself: zoom level, compact
+    /// layout, the selection, the shapes of all activities (made again as the workflow changes),
+    /// and the mouse and key handling of the control showing it.
+    /// </summary>
+    public class CanvasUIBase : CompositeActivityUI, IWorkflowUI, ICanvasUI, ISupportCompactLayout, IWorkflowNotifyTarget, IServiceProvider
     {
         private static readonly decimal[] zoomLevels = { 2m, 1m, 0.75m, 0.5m, 0.25m };
+        private readonly SelectionManager selectionManager;
+        private decimal zoomLevel = 1m;
+        private bool useCompactLayout, rightToLeft;
+        private int? maxDescriptionWidth;
+        private IContainerUI container;
+        private CanvasMouseEventManager mouseEventManager;
+        private CanvasCommandManager commandManager;
+
+        public CanvasUIBase(IWorkflow workflow)
+            : base(workflow.RootActivity)
+        {
+            this.Workflow = workflow;
+            this.selectionManager = new SelectionManager(this);
+            this.ShowActivityDescriptionsByDefault = true;
+            this.ShowActivitySummariesByDefault = true;
+            workflow.SubscribeToNotifications(this);
+        }
 
         /// <summary>The zoom levels, largest first (one Zoom_Percent text each).</summary>
         public static decimal[] ZoomLevels
         {
             get { return (decimal[])zoomLevels.Clone(); }
+        }
+
+        public IWorkflow Workflow { get; private set; }
+
+        public bool ReadOnly { get; set; }
+
+        public ISelectionManager SelectionManager
+        {
+            get { return this.selectionManager; }
+        }
+
+        public IActivityUI RootActivityUI
+        {
+            get { return this; }
+        }
+
+        /// <summary>Where property selections of this canvas go (the properties pane); none here.</summary>
+        public virtual IPropertySelector PropertySelector
+        {
+            get { return null; }
+        }
+
+        public override IContainerUI Container
+        {
+            get { return this.container; }
+        }
+
+        IContainerUI IWorkflowUI.Container
+        {
+            get { return this.container; }
+        }
+
+        public override decimal ZoomLevel
+        {
+            get { return this.zoomLevel; }
+        }
+
+        decimal ICanvasUI.ZoomLevel
+        {
+            get { return this.zoomLevel; }
+            set { this.SetZoomLevel(value); }
+        }
+
+        public override bool UseCompactLayout
+        {
+            get { return this.useCompactLayout; }
+        }
+
+        bool ICanvasUI.UseCompactLayout
+        {
+            get { return this.useCompactLayout; }
+            set { this.SetCompactLayout(value); }
+        }
+
+        bool ISupportCompactLayout.UseCompactLayout
+        {
+            get { return this.useCompactLayout; }
+            set { this.SetCompactLayout(value); }
+        }
+
+        public override bool RightToLeft
+        {
+            get { return this.rightToLeft; }
+        }
+
+        public override int? MaxDescriptionWidth
+        {
+            get { return this.maxDescriptionWidth; }
+        }
+
+        int? ICanvasUI.MaxDescriptionWidth
+        {
+            get { return this.maxDescriptionWidth; }
+            set
+            {
+                this.maxDescriptionWidth = value;
+                this.PerformLayout();
+            }
+        }
+
+        public bool ShowActivityDescriptionsByDefault { get; set; }
+
+        public bool ShowActivitySummariesByDefault { get; set; }
+
+        internal CanvasMouseEventManager MouseEventManager
+        {
+            get { return this.mouseEventManager ?? (this.mouseEventManager = this.CreateMouseEventHandler()); }
+        }
+
+        internal CanvasCommandManager CommandManager
+        {
+            get { return this.commandManager ?? (this.commandManager = this.CreateCommandManager()); }
+        }
+
+        /// <summary>Shows the canvas in the container (null takes it out).</summary>
+        internal void SetContainer(IContainerUI container, bool rightToLeft)
+        {
+            this.container = container;
+            if (this.rightToLeft != rightToLeft)
+            {
+                this.rightToLeft = rightToLeft;
+                this.NotifyViewChanged(this.zoomLevel, this.zoomLevel, true);
+            }
+        }
+
+        private void SetZoomLevel(decimal value)
+        {
+            if (value == this.zoomLevel)
+                return;
+            decimal old = this.zoomLevel;
+            this.zoomLevel = value;
+            this.NotifyViewChanged(old, value, false);
+            this.PerformLayout();
+        }
+
+        private void SetCompactLayout(bool value)
+        {
+            if (value == this.useCompactLayout)
+                return;
+            this.useCompactLayout = value;
+            this.NotifyViewChanged(this.zoomLevel, this.zoomLevel, false);
+            this.PerformLayout();
+        }
+
+        /// <summary>The shape under the mouse.</summary>
+        public IActivityUI HotActivity { get; internal set; }
+
+        public override void UpdateLayout()
+        {
+            this.UpdateLayout(false);
+        }
+
+        /// <summary>Lays the canvas out, filling at least the container's visible area (less the vertical bar when it is assumed).</summary>
+        protected virtual void UpdateLayout(bool useVScrollBar)
+        {
+            Size minimum = this.Container == null ? Size.Empty : this.Container.MinimumCanvasSize;
+            this.LayoutComposite(minimum.Width - (useVScrollBar ? this.Container.VerticalScrollBar.Width : 0), minimum.Height);
+        }
+
+        protected virtual CanvasMouseEventManager CreateMouseEventHandler()
+        {
+            return new CanvasMouseEventManager(this);
+        }
+
+        protected virtual CanvasCommandManager CreateCommandManager()
+        {
+            return new CanvasCommandManager(this);
+        }
+
+        public IActivityUI GetActivityUI(IActivityProxyEx activity)
+        {
+            return this.GetAllActivities().FirstOrDefault(ui => ui.Activity == activity);
+        }
+
+        public IList<IActivityUI> GetAllActivities()
+        {
+            List<IActivityUI> all = new List<IActivityUI>();
+            Stack<ActivityUI> pending = new Stack<ActivityUI>();
+            pending.Push(this);
+            while (pending.Count > 0)
+            {
+                ActivityUI ui = pending.Pop();
+                all.Add(ui);
+                CompositeActivityUI composite = ui as CompositeActivityUI;
+                if (composite != null)
+                    for (int i = composite.ChildUIs.Count - 1; i >= 0; i--)
+                        pending.Push(composite.ChildUIs[i]);
+            }
+            return all;
+        }
+
+        public override object GetService(Type serviceType)
+        {
+            if (serviceType.IsInstanceOfType(this))
+                return this;
+            return null;
+        }
+
+        public override void Dispose()
+        {
+            this.Workflow.UnsubscribeFromNotifications(this);
+            base.Dispose();
+        }
+
+        /// <summary>The shapes of the parent's children are made again and the canvas laid out.</summary>
+        private void OnChildrenChanged(ICompositeActivityProxyEx parent)
+        {
+            CompositeActivityUI ui = (parent == null ? null : this.GetActivityUI(parent)) as CompositeActivityUI;
+            if (ui == null)
+                return;
+            ui.CreateChildren();
+            this.selectionManager.Prune();
+            this.PerformLayout();
+        }
+
+        void IWorkflowNotifyTarget.OnActivityAdded(IWorkflow workflow, IActivityProxyEx activity)
+        {
+            this.OnChildrenChanged(activity.Parent);
+        }
+
+        void IWorkflowNotifyTarget.OnActivityMoved(IWorkflow workflow, IActivityProxyEx activity, ICompositeActivityProxyEx previousParent, int previousIndex)
+        {
+            this.OnChildrenChanged(previousParent);
+            if (activity.Parent != previousParent)
+                this.OnChildrenChanged(activity.Parent);
+        }
+
+        void IWorkflowNotifyTarget.OnActivityRemoved(IWorkflow workflow, IActivityProxyEx activity, ICompositeActivityProxyEx previousParent, int previousIndex)
+        {
+            this.OnChildrenChanged(previousParent);
+        }
+
+        void IWorkflowNotifyTarget.OnActivityCopied(IWorkflow workflow, IActivityProxyEx source, IActivityProxyEx copy)
+        {
+        }
+
+        void IWorkflowNotifyTarget.OnActivityUpdated(IWorkflow workflow, IActivityProxyEx activity, string reason)
+        {
+            this.PerformLayout();
+        }
+    }
+
+    /// <summary>The selected shapes of a canvas, the focused one first.</summary>
+    public class SelectionManager : ISelectionManager
+    {
+        private readonly CanvasUIBase canvas;
+        private readonly List<IActivityUI> selected = new List<IActivityUI>();
+
+        public SelectionManager(CanvasUIBase canvas)
+        {
+            this.canvas = canvas;
+        }
+
+        public event EventHandler SelectionFocusChanged;
+
+        public IActivityUI SelectionFocus
+        {
+            get { return this.selected.Count > 0 ? this.selected[0] : null; }
+        }
+
+        public IList<IActivityUI> SelectedActivities
+        {
+            get { return this.selected.AsReadOnly(); }
+        }
+
+        public void SelectActivity(IActivityProxyEx activity, bool clear)
+        {
+            this.Select(this.canvas.GetActivityUI(activity), clear);
+        }
+
+        /// <summary>Makes the shape the focus (clear: the only selected one; else added, or taken out when it was selected).</summary>
+        public void Select(IActivityUI ui, bool clear)
+        {
+            IActivityUI focus = this.SelectionFocus;
+            if (clear)
+                this.selected.Clear();
+            if (ui != null)
+            {
+                if (!clear && this.selected.Remove(ui))
+                {
+                    this.Changed(focus);
+                    return;
+                }
+                this.selected.Insert(0, ui);
+            }
+            this.Changed(focus);
+        }
+
+        /// <summary>Drops the shapes no longer on the canvas.</summary>
+        internal void Prune()
+        {
+            IActivityUI focus = this.SelectionFocus;
+            IList<IActivityUI> all = this.canvas.GetAllActivities();
+            this.selected.RemoveAll(ui => !all.Contains(ui));
+            this.Changed(focus);
+        }
+
+        private void Changed(IActivityUI oldFocus)
+        {
+            this.canvas.Invalidate();
+            if (oldFocus != this.SelectionFocus)
+                this.SelectionFocusChanged?.Invoke(this, EventArgs.Empty);
+        }
+    }
+
+    /// <summary>What a canvas does with the mouse: a click selects the shape under it (with Ctrl, adds or removes it) or works an adornment.</summary>
+    public class CanvasMouseEventManager
+    {
+        public CanvasMouseEventManager(CanvasUIBase canvas)
+        {
+            this.Canvas = canvas;
+        }
+
+        public CanvasUIBase Canvas { get; private set; }
+
+        public virtual bool OnMouseDown(Point location, MouseButtons button)
+        {
+            foreach (IActivityUI ui in this.Canvas.GetAllActivities())
+                foreach (IActivityUIAdornment adornment in ((ActivityUI)ui).Adornments)
+                    if (adornment.Visible && adornment.Bounds.Contains(location) && adornment.OnClick())
+                        return true;
+            IActivityUI hit = this.Canvas.GetActivityAtPoint(location);
+            ((SelectionManager)this.Canvas.SelectionManager).Select(hit, (Control.ModifierKeys & Keys.Control) == 0);
+            return hit != null;
+        }
+
+        /// <summary>The shape under the mouse becomes the hot one.</summary>
+        public virtual void OnMouseMove(Point location)
+        {
+            IActivityUI hot = this.Canvas.GetActivityAtPoint(location);
+            if (hot == this.Canvas.HotActivity)
+                return;
+            this.Canvas.HotActivity = hot;
+            this.Canvas.Invalidate();
+        }
+
+        public virtual bool OnMouseDoubleClick(Point location, MouseButtons button)
+        {
+            return false;
+        }
+    }
+
+    /// <summary>What a canvas does with keys: the arrows move the selection to the previous or next activity.</summary>
+    public class CanvasCommandManager
+    {
+        public CanvasCommandManager(CanvasUIBase canvas)
+        {
+            this.Canvas = canvas;
+        }
+
+        public CanvasUIBase Canvas { get; private set; }
+
+        public virtual bool HandleDialogKeyPress(Keys key)
+        {
+            if (key != Keys.Up && key != Keys.Down)
+                return false;
+            IList<IActivityUI> all = this.Canvas.GetAllActivities();
+            int index = all.IndexOf(this.Canvas.SelectionManager.SelectionFocus) + (key == Keys.Down ? 1 : -1);
+            if (index < 0 || index >= all.Count)
+                return false;
+            ((SelectionManager)this.Canvas.SelectionManager).Select(all[index], true);
+            return true;
         }
     }
 }

@@ -1,18 +1,62 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Drawing;
 using System.Windows.Forms;
 using System.Xml;
 using Obnevio.Workflow.ComponentModel;
 
 namespace Obnevio.Workflow.ComponentModel
 {
-    /// <summary>The shape of an activity on a workflow view.</summary>
+    /// <summary>The shape of an activity on a workflow view: where it stands (canvas coordinates) and how it is laid out.</summary>
     public interface IActivityUI
     {
         IActivityProxyEx Activity { get; }
 
+        /// <summary>Whether the activity is enabled (and none of its ancestors disabled).</summary>
         bool Enabled { get; }
+
+        ICompositeActivityUI Parent { get; }
+
+        int Left { get; }
+
+        int Top { get; }
+
+        int Width { get; }
+
+        int Height { get; }
+
+        Rectangle Bounds { get; }
+
+        decimal ZoomLevel { get; }
+
+        bool IsAncestorDisabled { get; }
+
+        bool IsSelected { get; }
+
+        bool IsSelectionFocus { get; }
+
+        /// <summary>The parts of the shape (Image, Name, Description, Contents, ...) relative to its top left corner.</summary>
+        Dictionary<string, Rectangle> ComponentBounds { get; }
+
+        /// <summary>Spaces of the layout by name, at the current zoom level.</summary>
+        Dictionary<string, int> LayoutConstants { get; }
+
+        bool IsPointWithinBounds(Point point);
+    }
+
+    /// <summary>The shape of an activity that holds other activities.</summary>
+    public interface ICompositeActivityUI : IActivityUI
+    {
+        ReadOnlyCollection<IActivityUI> Children { get; }
+    }
+
+    /// <summary>A shape drawn for a printer of the given resolution.</summary>
+    public interface IPrintableActivityUI
+    {
+        float DpiX { get; set; }
+
+        float DpiY { get; set; }
     }
 
     /// <summary>The activities selected on a workflow view and the one that has the focus.</summary>
@@ -33,9 +77,41 @@ namespace Obnevio.Workflow.ComponentModel
     {
         decimal ZoomLevel { get; set; }
 
-        int MaxDescriptionWidth { get; set; }
+        /// <summary>The width descriptions wrap at; null for the default.</summary>
+        int? MaxDescriptionWidth { get; set; }
 
         bool UseCompactLayout { get; set; }
+
+        bool ShowActivityDescriptionsByDefault { get; set; }
+
+        bool ShowActivitySummariesByDefault { get; set; }
+    }
+
+    /// <summary>A workflow open in the designer: a document tab showing it, the file it came from and whether it was published.</summary>
+    public interface IWorkflowUIDocument : Obnevio.UI.IBackendItem
+    {
+        IWorkflow Workflow { get; }
+
+        IWorkflowUI WorkflowUI { get; }
+
+        Obnevio.Workflow.UI.IWorkflowUIControl WorkflowUIControl { get; }
+
+        /// <summary>The workflow's name.</summary>
+        string Name { get; }
+
+        /// <summary>The file the workflow is saved in; null until saved.</summary>
+        string FilePath { get; set; }
+
+        /// <summary>The last automatic save of the workflow; null when none.</summary>
+        string AutoSaveFilePath { get; set; }
+
+        /// <summary>Whether the workflow was opened from an automatic save after a crash.</summary>
+        bool Recovered { get; set; }
+
+        bool HasBeenPublished { get; set; }
+
+        /// <summary>Whether the workflow changed since it was opened or saved.</summary>
+        bool Modified { get; set; }
     }
 
     /// <summary>The designer's activity toolbox as the views see it.</summary>

@@ -164,6 +164,25 @@ namespace Obnevio.Workflow.ComponentModel
 
         /// <summary>Whether the view only shows the workflow (a published or running one) and refuses changes.</summary>
         bool ReadOnly { get; }
+
+        ISelectionManager SelectionManager { get; }
+
+        /// <summary>The shape of the root activity.</summary>
+        IActivityUI RootActivityUI { get; }
+
+        /// <summary>The control showing the view.</summary>
+        Obnevio.Workflow.UI.IContainerUI Container { get; }
+
+        /// <summary>The shape of the activity on this view, or null.</summary>
+        IActivityUI GetActivityUI(IActivityProxyEx activity);
+
+        /// <summary>The shapes of all activities, the root first.</summary>
+        IList<IActivityUI> GetAllActivities();
+
+        /// <summary>Stops laying out (and, with drawing, redrawing) until ResumeLayout.</summary>
+        void SuspendLayout(bool suspendDrawing);
+
+        void ResumeLayout(bool resumeDrawing, bool performLayout);
     }
 
     /// <summary>Turns design-time activities into the runtime workflow.</summary>

@@ -1,0 +1,369 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using Obnevio.UI;
+using Obnevio.Workflow.ComponentModel;
+
+namespace Obnevio.Workflow.UI
+{
+    /// <summary>The control a canvas is drawn in, as the canvas sees it: its size, scroll bars and redrawing.</summary>
+    public interface IContainerUI
+    {
+        /// <summary>The smallest size the canvas takes: the visible area.</summary>
+        Size MinimumCanvasSize { get; }
+
+        CanvasScrollBar VerticalScrollBar { get; }
+
+        CanvasScrollBar HorizontalScrollBar { get; }
+
+        bool DrawBorder { get; }
+
+        /// <summary>How far the view is scrolled right (0 when the bar is hidden).</summary>
+        int EffectiveHorizontalScrollBarValue { get; }
+
+        int EffectiveVerticalScrollBarValue { get; }
+
+        /// <summary>The width the vertical bar takes (0 when hidden).</summary>
+        int EffectiveVerticalScrollBarWidth { get; }
+
+        /// <summary>Whether dragging moves the view instead of selecting.</summary>
+        bool PanMode { get; set; }
+
+        bool IsHorizontalScrollBarNeeded(int canvasWidth, bool useVScrollBar);
+
+        /// <summary>Redraws the canvas rectangle (canvas coordinates).</summary>
+        void Invalidate(Rectangle rectangle);
+
+        void SuspendDrawing();
+
+        void ResumeDrawing();
+
+        /// <summary>The canvas was laid out: scroll bars follow its size.</summary>
+        void OnCanvasLayoutChanged();
+    }
+
+    /// <summary>A scroll bar of the canvas control.</summary>
+    public class CanvasScrollBar
+    {
+        private readonly ScrollBar bar;
+
+        public CanvasScrollBar(ScrollBar bar)
+        {
+            this.bar = bar;
+        }
+
+        public int Width
+        {
+            get { return this.bar.Width; }
+        }
+
+        public int Height
+        {
+            get { return this.bar.Height; }
+        }
+
+        public bool IsVisible
+        {
+            get { return this.bar.Visible; }
+        }
+
+        public int Value
+        {
+            get { return this.bar.Value; }
+            set { this.bar.Value = Math.Max(0, Math.Min(value, this.MaximumScrollValue)); }
+        }
+
+        /// <summary>The largest value the bar can take (its range less the visible part).</summary>
+        public int MaximumScrollValue
+        {
+            get { return Math.Max(0, this.bar.Maximum - this.bar.LargeChange + 1); }
+        }
+    }
+
+    /// <summary>
+    /// The control showing a workflow canvas: draws it scrolled, passes the mouse and keys to
+    /// it, and in pan mode moves the view with the mouse.
+    /// </summary>
+    public class WorkflowUIControl : UserControl, IWorkflowUIControl, IContainerUI
+    {
+        private readonly VScrollBar vertical = new VScrollBar { Dock = DockStyle.Right, Visible = false };
+        private readonly HScrollBar horizontal = new HScrollBar { Dock = DockStyle.Bottom, Visible = false };
+        private readonly CanvasScrollBar verticalBar, horizontalBar;
+        private CanvasUIBase canvas;
+        private int drawingSuspended;
+        private Point? panStart;
+
+        public WorkflowUIControl(CanvasUIBase canvas)
+        {
+            this.DoubleBuffered = true;
+            this.BackColor = SystemColors.Window;
+            this.verticalBar = new CanvasScrollBar(this.vertical);
+            this.horizontalBar = new CanvasScrollBar(this.horizontal);
+            this.vertical.Scroll += (s, e) => this.Invalidate();
+            this.horizontal.Scroll += (s, e) => this.Invalidate();
+            this.Controls.Add(this.vertical);
+            this.Controls.Add(this.horizontal);
+            this.WorkflowUI = canvas;
+        }
+
+        public event EventHandler<ChangedEventArgs<IWorkflowUI>> WorkflowUIChanged;
+
+        public IWorkflowUI WorkflowUI
+        {
+            get { return this.canvas; }
+            set
+            {
+                CanvasUIBase old = this.canvas;
+                if (old == value)
+                    return;
+                if (old != null)
+                    old.SetContainer(null, false);
+                this.canvas = (CanvasUIBase)value;
+                if (this.canvas != null)
+                {
+                    this.canvas.SetContainer(this, this.RightToLeft == System.Windows.Forms.RightToLeft.Yes);
+                    this.canvas.PerformLayout();
+                }
+                this.WorkflowUIChanged?.Invoke(this, new ChangedEventArgs<IWorkflowUI>(old, value));
+            }
+        }
+
+        public IWorkflow Workflow
+        {
+            get { return this.canvas == null ? null : this.canvas.Workflow; }
+        }
+
+        public bool PanMode { get; set; }
+
+        public Size MinimumCanvasSize
+        {
+            get { return this.ClientSize; }
+        }
+
+        public CanvasScrollBar VerticalScrollBar
+        {
+            get { return this.verticalBar; }
+        }
+
+        public CanvasScrollBar HorizontalScrollBar
+        {
+            get { return this.horizontalBar; }
+        }
+
+        public bool DrawBorder
+        {
+            get { return this.BorderStyle != BorderStyle.None; }
+        }
+
+        public int EffectiveHorizontalScrollBarValue
+        {
+            get { return this.horizontal.Visible ? this.horizontal.Value : 0; }
+        }
+
+        public int EffectiveVerticalScrollBarValue
+        {
+            get { return this.vertical.Visible ? this.vertical.Value : 0; }
+        }
+
+        public int EffectiveVerticalScrollBarWidth
+        {
+            get { return this.vertical.Visible ? this.vertical.Width : 0; }
+        }
+
+        private Point ScrollOffset
+        {
+            get { return new Point(this.EffectiveHorizontalScrollBarValue, this.EffectiveVerticalScrollBarValue); }
+        }
+
+        public bool IsHorizontalScrollBarNeeded(int canvasWidth, bool useVScrollBar)
+        {
+            return canvasWidth > this.ClientSize.Width - (useVScrollBar ? this.vertical.Width : 0);
+        }
+
+        public void Invalidate(Rectangle rectangle)
+        {
+            if (this.drawingSuspended > 0)
+                return;
+            rectangle.Offset(-this.EffectiveHorizontalScrollBarValue, -this.EffectiveVerticalScrollBarValue);
+            rectangle.Inflate(2, 2);
+            base.Invalidate(rectangle);
+        }
+
+        public void SuspendDrawing()
+        {
+            this.drawingSuspended++;
+        }
+
+        public void ResumeDrawing()
+        {
+            if (this.drawingSuspended > 0 && --this.drawingSuspended == 0)
+                this.Invalidate();
+        }
+
+        public void OnCanvasLayoutChanged()
+        {
+            if (this.canvas == null)
+                return;
+            Size client = this.ClientSize;
+            bool needV = this.canvas.Height > client.Height;
+            bool needH = this.IsHorizontalScrollBarNeeded(this.canvas.Width, needV);
+            needV |= needH && this.canvas.Height > client.Height - this.horizontal.Height;
+            SetBar(this.vertical, needV, this.canvas.Height, client.Height - (needH ? this.horizontal.Height : 0));
+            SetBar(this.horizontal, needH, this.canvas.Width, client.Width - (needV ? this.vertical.Width : 0));
+            this.Invalidate();
+        }
+
+        private static void SetBar(ScrollBar bar, bool visible, int total, int visiblePart)
+        {
+            bar.Visible = visible;
+            if (!visible)
+            {
+                bar.Value = 0;
+                return;
+            }
+            bar.Maximum = Math.Max(0, total - 1);
+            bar.LargeChange = Math.Max(1, visiblePart);
+            bar.SmallChange = 16;
+            bar.Value = Math.Min(bar.Value, Math.Max(0, bar.Maximum - bar.LargeChange + 1));
+        }
+
+        protected override void OnResize(EventArgs e)
+        {
+            base.OnResize(e);
+            if (this.canvas != null)
+                this.canvas.PerformLayout();
+        }
+
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            base.OnPaint(e);
+            if (this.canvas == null || this.drawingSuspended > 0)
+                return;
+            e.Graphics.TranslateTransform(-this.EffectiveHorizontalScrollBarValue, -this.EffectiveVerticalScrollBarValue);
+            this.canvas.Draw(e.Graphics);
+        }
+
+        private Point ToCanvas(Point location)
+        {
+            return new Point(location.X + this.ScrollOffset.X, location.Y + this.ScrollOffset.Y);
+        }
+
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            base.OnMouseDown(e);
+            this.Focus();
+            if (this.canvas == null)
+                return;
+            if (this.PanMode)
+                this.panStart = e.Location;
+            else
+                this.canvas.MouseEventManager.OnMouseDown(this.ToCanvas(e.Location), e.Button);
+        }
+
+        protected override void OnMouseMove(MouseEventArgs e)
+        {
+            base.OnMouseMove(e);
+            if (this.panStart == null)
+            {
+                if (this.canvas != null)
+                    this.canvas.MouseEventManager.OnMouseMove(this.ToCanvas(e.Location));
+                return;
+            }
+            if (this.vertical.Visible)
+                this.verticalBar.Value = this.vertical.Value + this.panStart.Value.Y - e.Y;
+            if (this.horizontal.Visible)
+                this.horizontalBar.Value = this.horizontal.Value + this.panStart.Value.X - e.X;
+            this.panStart = e.Location;
+            this.Invalidate();
+        }
+
+        protected override void OnMouseUp(MouseEventArgs e)
+        {
+            base.OnMouseUp(e);
+            this.panStart = null;
+        }
+
+        protected override void OnMouseDoubleClick(MouseEventArgs e)
+        {
+            base.OnMouseDoubleClick(e);
+            if (this.canvas != null && !this.PanMode)
+                this.canvas.MouseEventManager.OnMouseDoubleClick(this.ToCanvas(e.Location), e.Button);
+        }
+
+        protected override bool ProcessDialogKey(Keys keyData)
+        {
+            if (this.canvas != null && this.canvas.CommandManager.HandleDialogKeyPress(keyData))
+                return true;
+            return base.ProcessDialogKey(keyData);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && this.canvas != null)
+                this.canvas.SetContainer(null, false);
+            base.Dispose(disposing);
+        }
+    }
+
+    /// <summary>The document tab of a workflow: its canvas control, titled with the workflow's name (a star while modified).</summary>
+    public class WorkflowUIDocument : BackendUserControl, IWorkflowUIDocument
+    {
+        private readonly WorkflowUIControl control;
+
+        public WorkflowUIDocument(CanvasUIBase canvas)
+        {
+            this.IsTabbedDocument = true;
+            this.Key = Guid.NewGuid().ToString();
+            this.control = new WorkflowUIControl(canvas) { Dock = DockStyle.Fill };
+            this.Controls.Add(this.control);
+            canvas.Workflow.ActivityPropertyChanged += (s, e) => this.Modified = true;
+            canvas.Workflow.ActivityDisplayNameChanged += (s, e) => this.Modified = true;
+            this.UpdateTitle();
+        }
+
+        public IWorkflow Workflow
+        {
+            get { return this.control.Workflow; }
+        }
+
+        public IWorkflowUI WorkflowUI
+        {
+            get { return this.control.WorkflowUI; }
+        }
+
+        public IWorkflowUIControl WorkflowUIControl
+        {
+            get { return this.control; }
+        }
+
+        public new string Name
+        {
+            get { return this.Workflow.WorkflowName; }
+        }
+
+        public string FilePath { get; set; }
+
+        public string AutoSaveFilePath { get; set; }
+
+        public bool Recovered { get; set; }
+
+        public bool HasBeenPublished { get; set; }
+
+        public bool Modified
+        {
+            get { return this.Workflow.Modified; }
+            set
+            {
+                this.Workflow.Modified = value;
+                this.UpdateTitle();
+            }
+        }
+
+        private void UpdateTitle()
+        {
+            string title = this.Name + (this.Modified ? " *" : string.Empty);
+            if (title != this.Title)
+                this.Title = title;
+        }
+    }
+}
