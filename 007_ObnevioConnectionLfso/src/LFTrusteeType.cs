@@ -27,6 +27,7 @@ namespace Obnevio.Connection.Lfso
         Group = 4,
         Role = 5,
         Unknown = 6,
-        User = 7
+        User = 7,
+        Alias = 8
     }
 }

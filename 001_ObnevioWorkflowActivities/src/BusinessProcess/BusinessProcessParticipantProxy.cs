@@ -125,9 +125,9 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
                     if (this.Method == ParticipantLookupMethod.FromActivity)
                     {
                         // With FromActivity the binding must be set, or this throws.
-                        return this.ParticipantProxy.GetSummary(true);
+                        return this.ParticipantProxy.GetSummary();
                     }
-                    else if (this.Method == ParticipantLookupMethod.ServerObject)
+                    else if (this.Method == ParticipantLookupMethod.ByName)
                     {
                         return this.CustomTrusteeName;
                     }

@@ -708,7 +708,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
             data.EndDate = DateTime.UtcNow;
 
             EntityStepTaskOptions taskOptions = new EntityStepTaskOptions();
-            taskOptions.Phase = canceled ? (int)EntityStepPhase.PostCancel : (int)EntityStepPhase.PostTask;
+            taskOptions.Phase = canceled ? EntityStepTaskOptions.Phase_Canceling : EntityStepTaskOptions.Phase_Completion;
             taskOptions.Profile = GetProfile(context);
             SetEntityValues(taskOptions, context);
             taskOptions.StepId = data.StepId;

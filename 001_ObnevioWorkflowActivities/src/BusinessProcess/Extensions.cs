@@ -39,7 +39,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
         /// Filtering <c>source</c> by removing defined illegal tag patterns.
         /// </summary>
         /// <param name="source">A sting for filtering.</param>
-        public static string FilterHTML(string source)
+        public static string FilterHTML(this string source)
         {
             // Null or empty text is returned as is.
             if (string.IsNullOrEmpty(source)
@@ -64,7 +64,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
         /// Processing <c>source</c> by replacing NewLine Syntax with &lt;Br&gt;.
         /// </summary>
         /// <param name="source">A string for processing.</param>
-        public static string ProcessNewLines(string source)
+        public static string ProcessNewLines(this string source)
         {
             // Text that is only whitespace, even only line breaks, is returned unchanged.
             if (string.IsNullOrWhiteSpace(source))

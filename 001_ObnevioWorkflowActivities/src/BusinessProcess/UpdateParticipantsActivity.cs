@@ -54,7 +54,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
             RuntimeData = new EntityStepRuntimeData();
             Workflow.Activities.ITokenService tokenService = Workflow.Activities.ActivityUtils.GetTokenService(context);
             EntityStepTaskOptions taskOptions = new EntityStepTaskOptions();
-            taskOptions.Phase = Workflow.Activities.BusinessProcess.Runtime.BusinessProcessPhase.Active;
+            taskOptions.Phase = EntityStepTaskOptions.Phase_UpdatingParticipants;
             taskOptions.Profile = GetProfile(context);
 
             System.Workflow.ComponentModel.Activity projectWorkflow = ActivityUtils.GetRootActivity(context.Activity);

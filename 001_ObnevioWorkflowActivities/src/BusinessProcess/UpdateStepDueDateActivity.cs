@@ -59,7 +59,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
             ITokenService tokenService = ActivityUtils.GetTokenService(context);
 
             EntityStepTaskOptions task = new EntityStepTaskOptions();
-            task.Phase = (int)EntityPhase.SetDueDate;
+            task.Phase = EntityStepTaskOptions.Phase_UpdatingDueDate;
             task.Profile = GetProfile(context);
 
             Activity outerMostActivity = ActivityUtils.GetRootActivity(context.Activity);

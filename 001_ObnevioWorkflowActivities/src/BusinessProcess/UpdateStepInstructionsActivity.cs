@@ -56,7 +56,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
             ITokenService tokenService = ActivityUtils.GetTokenService(context);
 
             EntityStepTaskOptions task = new EntityStepTaskOptions();
-            task.Phase = (int)EntityPhase.ChangeInstructions;
+            task.Phase = EntityStepTaskOptions.Phase_UpdatingInstructions;
             task.Profile = GetProfile(context);
 
             Activity outerMostActivity = ActivityUtils.GetRootActivity(context.Activity);

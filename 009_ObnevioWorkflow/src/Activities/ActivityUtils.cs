@@ -49,7 +49,7 @@ namespace Obnevio.Workflow.Activities
         /// The id of the published workflow the activity runs in: the name of the root activity's
         /// assembly; 0 for a workflow that was not published.
         /// </summary>
-        public static int GetWorkflowId(Activity activity)
+        public static int GetWorkflowId(this Activity activity)
         {
             int workflowId;
             return int.TryParse(GetRootActivity(activity).GetType().Assembly.GetName().Name, NumberStyles.Integer, CultureInfo.InvariantCulture, out workflowId) ? workflowId : 0;

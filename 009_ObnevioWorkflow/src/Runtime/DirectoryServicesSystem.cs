@@ -659,7 +659,7 @@ namespace Obnevio.Workflow.Runtime
         /// <param name="accountName">The account name.</param>
         /// <param name="type">The type of provider to look in to find the user.</param>
         /// <returns>The user account.</returns>
-        internal WorkflowUser RetrieveUserFromAccountName(string accountName, UserProviderType type, Func<WorkflowUserProvider, WorkflowUser, Object, Boolean> matchesFilter, Object filterState)
+        internal WorkflowUser RetrieveUserFromAccountName(string accountName, UserProviderType type, Func<WorkflowUserProvider, WorkflowUser, Object, Boolean> matchesFilter = null, Object filterState = null)
         {
             // Does not call InitializeProviderCaches, so before the first load it searches an
             // empty list and returns null.

@@ -236,6 +236,25 @@ namespace Obnevio.Workflow
         {
         }
 
+        private readonly bool fromResources;
+
+        /// <summary>
+        /// Ctor: the text under <paramref name="id"/> in the resources of <paramref name="resourceType"/>, else <paramref name="category"/>.
+        /// </summary>
+        public SRCategoryAttribute(string category, string id, Type resourceType)
+            : base(new ResourceManager(resourceType).GetString(id) ?? category)
+        {
+            fromResources = true;
+        }
+
+        /// <summary>
+        /// Ctor: the text under <paramref name="id"/> in the resources of <paramref name="resourceType"/>, else the id.
+        /// </summary>
+        public SRCategoryAttribute(string id, Type resourceType)
+            : this(id, id, resourceType)
+        {
+        }
+
         /// <summary>
         /// Overriden. See <see cref="CategoryAttribute"/>.
         /// </summary>
@@ -243,7 +262,7 @@ namespace Obnevio.Workflow
         {
             // CategoryAttribute keeps the original category text when this returns null, so an
             // unknown key shows the key itself.
-            return SR.GetString(value);
+            return fromResources ? null : SR.GetString(value);
         }
     }
 
@@ -338,6 +357,23 @@ namespace Obnevio.Workflow
             : base(stringId)
         {
         }
+
+        /// <summary>
+        /// Ctor: the text under <paramref name="id"/> in the resources of <paramref name="resourceType"/>, else <paramref name="displayName"/>.
+        /// </summary>
+        public SRDisplayNameAttribute(string displayName, string id, Type resourceType)
+            : base(new ResourceManager(resourceType).GetString(id) ?? displayName)
+        {
+            replaced = true;
+        }
+
+        /// <summary>
+        /// Ctor: the text under <paramref name="id"/> in the resources of <paramref name="resourceType"/>, else the id.
+        /// </summary>
+        public SRDisplayNameAttribute(string id, Type resourceType)
+            : this(id, id, resourceType)
+        {
+        }
         /// <summary>
         /// Overriden.
         /// </summary>
@@ -365,6 +401,23 @@ namespace Obnevio.Workflow
         /// </summary>
         public SRDescriptionAttribute(string stringId)
             : base(stringId)
+        {
+        }
+
+        /// <summary>
+        /// Ctor: the text under <paramref name="id"/> in the resources of <paramref name="resourceType"/>, else <paramref name="description"/>.
+        /// </summary>
+        public SRDescriptionAttribute(string description, string id, Type resourceType)
+            : base(new ResourceManager(resourceType).GetString(id) ?? description)
+        {
+            replaced = true;
+        }
+
+        /// <summary>
+        /// Ctor: the text under <paramref name="id"/> in the resources of <paramref name="resourceType"/>, else the id.
+        /// </summary>
+        public SRDescriptionAttribute(string id, Type resourceType)
+            : this(id, id, resourceType)
         {
         }
 

@@ -180,7 +180,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess.Runtime.Common
             {
                 HashSet<int> existingAssociations = new HashSet<int>();
                 List<int> newEntryIds = new List<int>();
-                if (method == UpdateEntityOptionsBase.AssociateMethod.Add
+                if (method == UpdateEntityOptionsBase.AssociateMethod.Append
                     || method == UpdateEntityOptionsBase.AssociateMethod.Remove)
                 {
                     // Add and Remove start from the entity's current ids, dropping duplicates and,
@@ -196,7 +196,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess.Runtime.Common
                         }
                     }
                 }
-                if (method == UpdateEntityOptionsBase.AssociateMethod.Add
+                if (method == UpdateEntityOptionsBase.AssociateMethod.Append
                     || method == UpdateEntityOptionsBase.AssociateMethod.Replace)
                 {
                     // New entries follow the existing ones; ids already present are skipped, so
@@ -264,7 +264,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess.Runtime.Common
                     {
                         var message = string.Format(
                             "{0} Id = {1}; Path = {2}",
-                            WER.FormatErrorMessage(ErrorMessage.ErrorOpeningWorkflowInstance_MissingEntry),
+                            WER.FormatErrorMessage(WFErr.EntryNotFound),
                             entryInformation.Id,
                             entryInformation.FullPath);
                         Module.Warnings.Add(message);

@@ -61,7 +61,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess.Runtime.Common
                                         Module.Warnings.Add(WER.FormatTrackingMessage(705, options.EntityId));
                                     }
                                     //Update the entry IDs on the business process entity.
-                                    SetAssociatedEntryIds(tx, entries, options.AssociateEntryMethod, options.WarnOnEmpty, tx.InternalId, processEntity: false, options.WorkflowId);
+                                    SetAssociatedEntryIds(tx, entries, options.AssociateEntryMethod, options.WarnOnEmpty, tx.InternalId, creatingInstance: false, options.WorkflowId);
                                     entity.Update();
                                 }
                                 finally
@@ -74,7 +74,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess.Runtime.Common
                     else
                     {
                         //Update the entry IDs for only the business process database.
-                        SetAssociatedEntryIds(tx, entries, options.AssociateEntryMethod, options.WarnOnEmpty, tx.InternalId, processEntity: false, options.WorkflowId);
+                        SetAssociatedEntryIds(tx, entries, options.AssociateEntryMethod, options.WarnOnEmpty, tx.InternalId, creatingInstance: false, options.WorkflowId);
                     }
                     tx.Commit();
                 }

@@ -184,7 +184,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess.Runtime.Common
 
                 var participantId = transaction.Accessor.InsertBusinessProcessParticipant(
                     transaction, newParticipant.DatabaseRoleId, sid,
-                    delegateeId, BusinessProcessParticipantDataFlags.None
+                    delegateeId, (int)BusinessProcessParticipantDataFlags.None
                     );
                 trusteeList.Add(new StepParticipant()
                 {

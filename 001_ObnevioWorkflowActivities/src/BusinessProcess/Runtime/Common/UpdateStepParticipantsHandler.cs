@@ -135,7 +135,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess.Runtime.Common
                 if (trustee == null)
                 {
                     Module.Warnings.Add(WER.FormatTrackingMessage(
-                        TrackingMessage.EntityStepAssignParticipants_NoLongerValidUserName,
+                        WFErr.ParticipantCouldNotBeFoundFromValue,
                         participant.Trustee.AccountName));
                 }
                 else
