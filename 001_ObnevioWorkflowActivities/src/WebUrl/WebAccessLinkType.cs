@@ -24,6 +24,7 @@ namespace Obnevio.Workflow.Activities.WebUrl
 		[SRDisplayName("WebAccessLinkType_SearchQuery")]
 		SearchQuery,
 		[SRDisplayName("WebAccessLinkType_SearchName")]
-		SearchName
+		SearchName,
+		BaseUrl
 	}
 }

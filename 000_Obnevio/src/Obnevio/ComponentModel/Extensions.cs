@@ -12,7 +12,7 @@ namespace Obnevio.ComponentModel
         /// text). The three flags ask for variants of that text; every part asks for the plain
         /// name (all false), which is the one given.
         /// </summary>
-        public static string ToString(Enum value, bool variant1, bool variant2, bool variant3)
+        public static string ToString(this Enum value, bool variant1, bool variant2, bool variant3)
         {
             return AttributeHelper.GetEnumDisplayName(value);
         }
