@@ -198,6 +198,8 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
                     return LFFieldType.Sound;
                 case Factories.FieldType.Dollars:
                     return LFFieldType.Dollars;
+                case Factories.FieldType.StringList:
+                    return LFFieldType.List;
                 default:
                     return LFFieldType.None;
             }
@@ -854,6 +856,8 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
                     return Factories.FieldType.UserType;
                 case LFFieldType.Boolean:
                     return Factories.FieldType.Boolean;
+                case LFFieldType.List:
+                    return Factories.FieldType.StringList;
                 case LFFieldType.None:
                 default:
                     return Factories.FieldType.String;

@@ -83,7 +83,7 @@ namespace Obnevio.Workflow.Activities.LfAdmin
                         this.newValues.Add(reader.ReadElementContentAsString());
                     }
                     // Consumes the NewValues end tag after the last value.
-                    XmlUtility.ReadEmptyElement(reader, null);
+                    reader.ReadEndElement();
                 }
 
                 reader.ReadEndElement(); // </AddListFieldValueOptions>

@@ -4,7 +4,6 @@ using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.Design;
 using System.ComponentModel.Design;
 using Obnevio.Workflow.ComponentModel.IO;
-using Obnevio.Workflow.Security;
 using System.Collections.Generic;
 
 namespace Obnevio.Workflow.Activities.RetrieveText

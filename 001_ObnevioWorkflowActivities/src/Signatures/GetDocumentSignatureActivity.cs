@@ -579,7 +579,7 @@ namespace Obnevio.Workflow.Activities.Signatures
         /// <param name="filename">The filename to open for writing.</param>
         /// <param name="attributes">A dictionary of attributes to set on the file; null to register no attributes</param>
         /// <returns>A disposable object providing write access to the file</returns>
-        public static SignatureListing CreateForWrite(string filename, Dictionary<string, string> attributes)
+        public static SignatureListing CreateForWrite(string filename, Dictionary<string, string> attributes = null)
         {
             string directory = Path.GetDirectoryName(filename);
             // The parent folder is created if needed, because the writer expects it to exist.

@@ -52,5 +52,20 @@ namespace Obnevio.Workflow.Activities
         /// The text asks to be translated (the summary texts come translated already).
         /// </summary>
         Translate = 128,
+
+        /// <summary>
+        /// Show the value in quotes.
+        /// </summary>
+        QuoteValue = 256,
+
+        /// <summary>
+        /// Show the value as it is, without quotes.
+        /// </summary>
+        NoQuotes = 512,
+
+        /// <summary>
+        /// No special formatting.
+        /// </summary>
+        None = Default,
     }
 }

@@ -234,6 +234,9 @@ namespace Obnevio.Workflow.Activities {
 
         // Reached only with IncludeEvenWhenBlank, so the label is shown with an empty value.
         summaryLine = summaryLine ?? string.Empty;
+        if (flags.HasFlag(ActivitySummaryFormatFlags.QuoteValue)) {
+          summaryLine = "\"" + summaryLine + "\"";
+        }
         summaryBuilder.AppendFormat(format, propertyName, summaryLine);
       }
     }

@@ -9,10 +9,12 @@ using Obnevio.Connection.Lfso;
 using Obnevio.RepositoryServer;
 using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.Activities.Geolocation;
+using Obnevio.Workflow.Activities.LfAdmin;
 using Obnevio.Workflow.Activities.MoveEntry;
 using Obnevio.Workflow.Activities.RetrieveFieldValue;
 using Obnevio.Workflow.Activities.Versioning;
 using Obnevio.Workflow.Activities.Versioning.Runtime;
+using Obnevio.Workflow.Activities.WebUrl;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
 using Obnevio.Workflow.ComponentModel.DataContracts;
@@ -43,7 +45,11 @@ namespace Obnevio.Workflow.Tests.Activities
                 RetrieveFieldValueOptions customer = new RetrieveFieldValueOptions();
                 customer.FieldNames.Add(new FieldNameInformation("Customer", null, FieldType.String));
                 workflow.Activities.Add(new RetrieveFieldValueTaskActivity { Name = "Fields", ProfileId = link.ProfileId, Options = customer });
-                workflow.Activities.Add(new VersionControlActivity { Name = "Version", ProfileId = link.ProfileId, Options = new VersionControlOptions { Comment = "approved for %(Fields_Customer)", Labels = "final;;Q3" } });
+                WebUrlActivity links = new WebUrlActivity { Name = "Links", ProfileId = link.ProfileId, Options = new WebUrlActivityOptions() };
+                links.Options.Urls.Add(new UrlOptions { TokenName = "Page", PropertyName = EntryInformation82.GetEntryPropertyName(0), ProfileId = link.ProfileId, BaseUrl = "http://localhost/WebAccess", LinkType = WebAccessLinkType.ViewEntry });
+                workflow.Activities.Add(links);
+                workflow.Activities.Add(new AddListFieldValueTaskActivity { Name = "Regions", ProfileId = link.ProfileId, Options = new AddListFieldValueOptions { FieldName = "Region", NewValues = { "South", "North" } } });
+                workflow.Activities.Add(new VersionControlActivity { Name = "Version", ProfileId = link.ProfileId, Options = new VersionControlOptions { Comment = "approved for %(Fields_Customer) at %(Links_Page)", Labels = "final;;Q3" } });
                 MoveEntryOptions shortcut = new MoveEntryOptions { Action = MoveEntryAction.CreateShortcut, Destination = new EntryPath("\\Cases", EntryPathValidation.CreateIt) };
                 workflow.Activities.Add(new MoveEntryTaskActivity { Name = "Shortcut", ProfileId = link.ProfileId, Options = shortcut });
                 GeographyOptions place = new GeographyOptions { Action = ActivityAction.Assign, InputMode = InputMode.Point, PointLongitude = "13.5", PointLatitude = "52.25", GeoText = "Berlin" };
@@ -77,7 +83,9 @@ namespace Obnevio.Workflow.Tests.Activities
                 Profile = p, Entry = e, Options = new RetrieveVersionHistoryOptions { WhichColumnsToShow = (int)(DocumentVersionColumns.Comments | DocumentVersionColumns.Labels) },
             }, out List<object> warnings).Single();
             Assert.Empty(warnings);
-            Assert.Equal(new[] { "approved for Acme" }, history.ResultsByColumn.Values.First());
+            Assert.Equal(new[] { "approved for Acme at http://localhost/WebAccess/index.aspx?db=" + profile.Repository + "#id=" + documentId + ";view=metadata" }, history.ResultsByColumn.Values.First());
+            // The list field gains the new choice once; the one it had stays.
+            Assert.Equal(new[] { "North", "South" }, Server.Open("localhost").Repositories.Single(r => r.Name == profile.Repository).Fields.Single(f => f.Name == "Region").Choices);
             Assert.Contains("final", history.Summary.Plaintext);
             Assert.Contains("Q3", history.Summary.Plaintext);
         }
@@ -87,6 +95,7 @@ namespace Obnevio.Workflow.Tests.Activities
             string name = "Entries" + Guid.NewGuid().ToString("N");
             var repository = Server.Open("localhost").CreateRepository(name, "admin", "secret");
             repository.AddField("Customer", 1);
+            repository.AddField("Region", 2).Choices.Add("North");
             repository.AddTemplate("Invoice", "Customer");
             ConnectionProfile profile = new ConnectionProfile("entries", "localhost", name, "admin", "secret");
             using (LFConnection connection = LFConnection.OpenConnection(profile.ToConnectionInfo(), LfsoVersion.Lfso90))

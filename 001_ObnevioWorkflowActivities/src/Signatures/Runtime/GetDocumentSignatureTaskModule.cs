@@ -26,9 +26,9 @@ namespace Obnevio.Workflow.Activities.Signatures.Runtime
 
             WFFileInfo signatureListingFile = new WFFileInfo(taskResult.FileName);
             using (WindowsFileRef fileReference=signatureListingFile.GetWindowsFileReference())
-            using (ILFEntry entry = GetEntryById(Options.Entry.Id, throwErrorIfNotExists: true))
+            using (ILFEntry entry = GetEntryById(Options.Entry.Id, true))
             {
-                if (EntryType.Document != entry.EntryType)
+                if (LFEntryType.Document != entry.EntryType)
                 {
                     AddWarning(WER.NewInvalidOperationException(287, entry.FullPath));
                     return;
@@ -44,17 +44,17 @@ namespace Obnevio.Workflow.Activities.Signatures.Runtime
                     if (vControlInfo.IsUnderVersionControl)
                     {
                         latestVersion = vControlInfo.LatestVersionNumber;
-                        verificationFlags |= SignatureVerificationFlags.SV_CheckLatestVersion;
+                        verificationFlags |= SignatureVerificationFlags.VerifyCurrentRevision;
                     }
                 }
 
                 if (options.HasFlag(SignatureRetrievalOptions.IgnoreKeyValidity))
                 {
-                    verificationFlags |= SignatureVerificationFlags.SV_IgnoreKeyValidity;
+                    verificationFlags |= SignatureVerificationFlags.IgnoreKeyValidity;
                 }
                 if (options.HasFlag(SignatureRetrievalOptions.CheckRecursive))
                 {
-                    verificationFlags |= SignatureVerificationFlags.SV_CheckRecursive;
+                    verificationFlags |= SignatureVerificationFlags.CheckRecursive;
                 }
 
                 //for checking to see if a counter signature is a counter signature
@@ -91,11 +91,11 @@ namespace Obnevio.Workflow.Activities.Signatures.Runtime
                                         // Verification failures are written as IsValid false and
                                         // reported as warnings; they do not stop the listing.
                                         SignatureVerificationStatus verificationStatus = signature.VerifyEx(verificationFlags, certStore);
-                                        if (verificationStatus == SignatureVerificationStatus.SVS_INVALID)
+                                        if (verificationStatus == SignatureVerificationStatus.InvalidSignature)
                                         {
                                             signatureInformation.IsValid = false;
                                         }
-                                        if (verificationStatus == SignatureVerificationStatus.SVS_MODIFIED)
+                                        if (verificationStatus == SignatureVerificationStatus.DocumentAndSignatureBlobCorrupted)
                                         {
                                             signatureInformation.IsModified = true;
                                         }
