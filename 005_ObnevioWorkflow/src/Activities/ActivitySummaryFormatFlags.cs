@@ -54,14 +54,19 @@ namespace Obnevio.Workflow.Activities
         Translate = 128,
 
         /// <summary>
+        /// The value in its short form (the summaries give it as it is).
+        /// </summary>
+        Short = 256,
+
+        /// <summary>
         /// Show the value in quotes.
         /// </summary>
-        QuoteValue = 256,
+        QuoteValue = 512,
 
         /// <summary>
         /// Show the value as it is, without quotes.
         /// </summary>
-        NoQuotes = 512,
+        NoQuotes = 1024,
 
         /// <summary>
         /// No special formatting.
