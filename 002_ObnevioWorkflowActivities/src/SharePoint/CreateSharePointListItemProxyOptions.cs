@@ -4,7 +4,6 @@ using System.Xml;
 using Obnevio.ComponentModel;
 using Obnevio.Serialization;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.Integrations;
 
 namespace Obnevio.Workflow.Activities.SharePoint
 {

@@ -9,7 +9,6 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Xml;
 using Obnevio.Workflow.Activities.SharePoint;
-using Obnevio.Workflow.Objects.SharePoint;
 using Obnevio.Workflow.Activities;
 
 namespace Obnevio.Workflow.Activities.SharePoint

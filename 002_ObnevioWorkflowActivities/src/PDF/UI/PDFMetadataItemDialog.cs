@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using Obnevio.Workflow.Utility.General;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.UI;
 
