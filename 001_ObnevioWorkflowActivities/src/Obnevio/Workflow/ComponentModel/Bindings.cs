@@ -64,6 +64,14 @@ namespace Obnevio.Workflow.ComponentModel
 
         public string BoundProperty { get; set; }
 
+        /// <summary>The activity bound to, looked up by its name in the workflow of the given activity when it is not known yet.</summary>
+        public IActivityProxyEx GetBoundActivity(IActivityProxyEx contextProxy)
+        {
+            if (this.boundActivityProxy == null && contextProxy != null && contextProxy.RootActivity != null && !string.IsNullOrEmpty(this.boundActivity))
+                this.BoundActivityProxy = contextProxy.RootActivity.GetActivityByName(this.boundActivity);
+            return this.boundActivityProxy;
+        }
+
         /// <summary>The path of the bound value at runtime: Activity.Property.</summary>
         public string BindingPath
         {

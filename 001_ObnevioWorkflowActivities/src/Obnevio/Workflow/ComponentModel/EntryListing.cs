@@ -400,10 +400,10 @@ namespace Obnevio.Workflow.ComponentModel
 
         public EntryInformation82 AddEntry(LFEntryListing listing, int row, IEnumerable<LFColumnType> additionalColumnsToAdd, HashSet<string> fieldsNameToAdd = null)
         {
-            int entryId = (int)listing.GetDatumByColType(row, LFColumnType.enumEntryId);
-            string entryGuid = listing.GetDatumByColTypeAsString(row, LFColumnType.enumEntryGuid);
-            string entryParentPath = listing.GetDatumByColTypeAsString(row, LFColumnType.enumEntryParentPath);
-            string entryName = listing.GetDatumByColTypeAsString(row, LFColumnType.enumEntryName);
+            int entryId = (int)listing.GetDatumByColType(row, LFColumnType.Id);
+            string entryGuid = listing.GetDatumByColTypeAsString(row, LFColumnType.Uuid);
+            string entryParentPath = listing.GetDatumByColTypeAsString(row, LFColumnType.Path);
+            string entryName = listing.GetDatumByColTypeAsString(row, LFColumnType.Name);
             // The separator is added only when the parent path lacks one; for example, parent
             // "\\A\\" and name "B" give "\\A\\B", and parent "\\A" gives the same result.
             string entryFullPath = entryParentPath;
@@ -415,7 +415,7 @@ namespace Obnevio.Workflow.ComponentModel
             {
                 entryFullPath = String.Format("{0}\\{1}", entryParentPath, entryName);
             }
-            LFEntryType entryType = (LFEntryType)listing.GetDatumByColType(row, LFColumnType.enumEntryType);
+            LFEntryType entryType = (LFEntryType)listing.GetDatumByColType(row, LFColumnType.EntryType);
             if (this.writer != null)
             {
                 List<Object> rowValues = new List<object>()

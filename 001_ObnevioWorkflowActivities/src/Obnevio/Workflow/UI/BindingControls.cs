@@ -57,8 +57,8 @@ namespace Obnevio.Workflow.UI
         /// <summary>The binding can be cleared (an empty choice is offered).</summary>
         public bool Clearable { get; set; }
 
-        /// <summary>Asks before a binding already set is changed.</summary>
-        public bool WarningPromptForBindingChange { get; set; }
+        /// <summary>The question asked before a binding already set is changed; null asks nothing.</summary>
+        public string WarningPromptForBindingChange { get; set; }
 
         public string HelpTopic { get; set; }
 
@@ -318,6 +318,15 @@ namespace Obnevio.Workflow.UI
         protected string RawNoBindingsText { get; private set; }
 
         protected string RawBindingTargetPropertyNameOverride { get; set; }
+
+        protected string RawWarningPromptForBindingChange { get; set; }
+
+        /// <summary>The question asked before a binding already set is changed; null asks nothing.</summary>
+        public virtual string WarningPromptForBindingChange
+        {
+            get { return this.RawWarningPromptForBindingChange; }
+            set { this.RawWarningPromptForBindingChange = value; }
+        }
 
         /// <summary>The label of the property.</summary>
         public virtual string PropertyName

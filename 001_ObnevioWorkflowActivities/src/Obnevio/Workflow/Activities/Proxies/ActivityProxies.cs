@@ -15,6 +15,17 @@ namespace Obnevio.Workflow.ComponentModel
     {
         ConnectionProfile ConnectionProfile { get; }
     }
+
+    /// <summary>An object (activity, condition) that names the workflow's connection profile it works through by id.</summary>
+    public interface IConnectionProfileId
+    {
+        Guid ProfileId { get; set; }
+    }
+
+    /// <summary>An activity that works through one of the workflow's connection profiles: the profile and its id.</summary>
+    public interface IWorkflowProfile : IConnectionProfile, IConnectionProfileId
+    {
+    }
 }
 
 namespace Obnevio.Workflow.Activities.Proxies
@@ -28,7 +39,7 @@ namespace Obnevio.Workflow.Activities.Proxies
     /// A design-time activity that works in the repository through one of the workflow's
     /// connection profiles, named by its id (ProfileId); the profiles are kept on the root.
     /// </summary>
-    public abstract class ProfileActivityProxy : ActivityProxyBase, IConnectionProfile, IAttachedPropertyActivity<WorkflowConnectionProfile>
+    public abstract class ProfileActivityProxy : ActivityProxyBase, IWorkflowProfile, IAttachedPropertyActivity<WorkflowConnectionProfile>
     {
         public const string ProfileIdPropertyName = "ProfileId";
         private Guid profileId;
