@@ -71,21 +71,15 @@ namespace Obnevio.Workflow.Runtime.Services
                             ServiceHostExtension.AdvertiseMachineInfo(host, typeof(IManageWorkflow));
                         }
 
-                        ServiceAuthenticationBehavior behavior = host.Description.Behaviors.Find<ServiceAuthenticationBehavior>();
-                        if (behavior == null)
-                        {
-                            behavior = new ServiceAuthenticationBehavior()
-                            {
-                                ServiceAuthenticationManager = new WorkflowManagementServiceHost.TestAuthManage2r()
-                            };
-                            host.Description.Behaviors.Add(behavior);
-                        }
-
                         // Initialize the Federated Configuration
                         Microsoft.IdentityModel.Configuration.ServiceConfiguration config = new Microsoft.IdentityModel.Configuration.ServiceConfiguration();
                         Microsoft.IdentityModel.Tokens.FederatedServiceCredentials.ConfigureServiceHost(host, config);
 
                         ServerApplication.ManagementServiceUrl = DiscoverManagementServiceUrl(host);
+
+                        // Last and in its own method: Mono's System.ServiceModel has no
+                        // ServiceAuthenticationBehavior, so there only this step fails (logged above).
+                        AddAuthenticationBehavior(host);
                     }
                     catch (Exception ex)
                     {
@@ -102,6 +96,19 @@ namespace Obnevio.Workflow.Runtime.Services
             catch (Exception ex)
             {
                 WfLog.HandleException(ex, WorkflowLogLevel.Communication);
+            }
+        }
+
+        private static void AddAuthenticationBehavior(ServiceHost host)
+        {
+            ServiceAuthenticationBehavior behavior = host.Description.Behaviors.Find<ServiceAuthenticationBehavior>();
+            if (behavior == null)
+            {
+                behavior = new ServiceAuthenticationBehavior()
+                {
+                    ServiceAuthenticationManager = new WorkflowManagementServiceHost.TestAuthManage2r()
+                };
+                host.Description.Behaviors.Add(behavior);
             }
         }
 
