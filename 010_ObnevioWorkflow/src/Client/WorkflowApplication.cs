@@ -247,7 +247,7 @@ namespace Obnevio.Workflow
             get
             {
                 string host = ServerName.Contains(":") ? ServerName : ServerName + ":" + DefaultPort;
-                return new Uri(string.Format("net.tcp://{0}/Workflow/WorkflowManagementService", host));
+                return new Uri(string.Format("http://{0}/Workflow/WorkflowManagementService", host));
             }
         }
 

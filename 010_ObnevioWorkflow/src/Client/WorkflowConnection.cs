@@ -84,12 +84,14 @@ namespace Obnevio.Workflow
             }
             try
             {
-                var binding = new NetTcpBinding(SecurityMode.None) { MaxReceivedMessageSize = int.MaxValue };
+                // Plain HTTP (MiteNix.exe.config "local"): Mono's net.tcp serves one session per endpoint at a
+                // time; the Api at .../Workflow/Api (Mono routes a request to the first endpoint its path starts with).
+                var binding = new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue };
                 binding.ReaderQuotas.MaxArrayLength = int.MaxValue;
                 binding.ReaderQuotas.MaxStringContentLength = int.MaxValue;
                 Uri address = Server.ManagementAddress;
                 this.managementFactory = new ChannelFactory<IManageWorkflow>(binding, new EndpointAddress(address));
-                this.apiFactory = new ChannelFactory<IWorkflowServerApi>(binding, new EndpointAddress(address + "/Api"));
+                this.apiFactory = new ChannelFactory<IWorkflowServerApi>(binding, new EndpointAddress(new Uri(address, "Api")));
                 this.management = this.managementFactory.CreateChannel();
                 this.api = this.apiFactory.CreateChannel();
                 this.connectionResults = this.management.Connect(new ConnectionOptions

@@ -20,13 +20,20 @@ namespace Obnevio.Workflow.Objects.Subscriber
             {
                 throw new InvalidOperationException(string.Format("The workflow server gave no address for its {0} queue.", typeof(T).Name));
             }
+            // The server names a queue "<machine>/<path>" (its hosts' Address); its queued services
+            // answer over HTTP on the management port.
+            Uri uri;
+            if (!Uri.TryCreate(address, UriKind.Absolute, out uri))
+            {
+                uri = new Uri("http://" + address.Insert(address.IndexOf('/'), ":" + WorkflowServerRegistration.DefaultPort));
+            }
             ChannelFactory<T> factory;
             lock (Factories)
             {
                 ChannelFactory existing;
                 if (!Factories.TryGetValue(typeof(T).FullName + "|" + address, out existing) || existing.State != CommunicationState.Opened && existing.State != CommunicationState.Created)
                 {
-                    existing = new ChannelFactory<T>(BindingFor(new Uri(address)), new EndpointAddress(address));
+                    existing = new ChannelFactory<T>(BindingFor(uri), new EndpointAddress(uri));
                     Factories[typeof(T).FullName + "|" + address] = existing;
                 }
                 factory = (ChannelFactory<T>)existing;
