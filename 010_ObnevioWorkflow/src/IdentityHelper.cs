@@ -14,12 +14,29 @@ namespace Obnevio.Workflow
         public static string GetSecurityIdentifierForIdentity(IIdentity identity, out bool isGroup)
         {
             isGroup = false;
-            WindowsIdentity windows = identity as WindowsIdentity;
-            if (windows != null && windows.User != null)
+            SecurityIdentifier sid = UserSid(identity);
+            if (sid != null)
             {
-                return windows.User.Value;
+                return sid.Value;
             }
             return ((SecurityIdentifier)new NTAccount(identity.Name).Translate(typeof(SecurityIdentifier))).Value;
+        }
+
+        /// <summary>
+        /// A Windows identity's own SID; null for other identities and under Mono, whose Windows
+        /// identities carry no SID (it throws NotImplementedException).
+        /// </summary>
+        public static SecurityIdentifier UserSid(IIdentity identity)
+        {
+            WindowsIdentity windows = identity as WindowsIdentity;
+            try
+            {
+                return windows == null ? null : windows.User;
+            }
+            catch (System.NotImplementedException)
+            {
+                return null;
+            }
         }
     }
 }

@@ -156,10 +156,10 @@ namespace Obnevio.Workflow.Operations
             using (var helper = new UserDbHelper())
             {
                 WorkflowServerPermissionTypes permissions = WorkflowServerPermissionTypes.None;
-                WindowsIdentity windows = principal.Identity as WindowsIdentity;
-                if (windows != null && windows.User != null)
+                SecurityIdentifier sid = IdentityHelper.UserSid(principal.Identity);
+                if (sid != null)
                 {
-                    WorkflowUserInformation user = helper.GetUser(windows.User);
+                    WorkflowUserInformation user = helper.GetUser(sid);
                     if (user != null)
                     {
                         permissions |= user.Permission.Permissions;
@@ -175,8 +175,8 @@ namespace Obnevio.Workflow.Operations
 
         private static string KeyOf(IPrincipal principal)
         {
-            WindowsIdentity windows = principal.Identity as WindowsIdentity;
-            return windows != null && windows.User != null ? windows.User.Value : principal.Identity.Name;
+            SecurityIdentifier sid = IdentityHelper.UserSid(principal.Identity);
+            return sid != null ? sid.Value : principal.Identity.Name;
         }
 
         private static string NameOf(IPrincipal principal)

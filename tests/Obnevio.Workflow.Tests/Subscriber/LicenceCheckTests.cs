@@ -52,9 +52,9 @@ namespace Obnevio.Workflow.Tests.Subscriber
             {
                 var registration = new WorkflowServerRegistration("localhost:18732");
                 var host = new ServiceHost(new WorkflowServer());
-                var binding = new NetTcpBinding(SecurityMode.None) { MaxReceivedMessageSize = int.MaxValue };
-                host.AddServiceEndpoint(typeof(IManageWorkflow), binding, registration.ManagementAddress);
-                host.AddServiceEndpoint(typeof(IWorkflowServerApi), binding, registration.ManagementAddress + "/Api");
+                // One binding per endpoint: of two endpoints sharing an HTTP binding, Mono serves only the first.
+                host.AddServiceEndpoint(typeof(IManageWorkflow), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, registration.ManagementAddress);
+                host.AddServiceEndpoint(typeof(IWorkflowServerApi), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, new Uri(registration.ManagementAddress, "Api"));
                 host.Open();
                 try
                 {
