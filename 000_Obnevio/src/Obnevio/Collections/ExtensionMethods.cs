@@ -70,6 +70,11 @@ namespace Obnevio.Collections
         }
 
         /// <summary>True when every value is null or empty (also for no values).</summary>
+        public static bool Contains(this IEnumerable<string> values, string value, StringComparison comparison)
+        {
+            return values.Any(item => string.Equals(item, value, comparison));
+        }
+
         public static bool OnlyHasEmptyValues(this IEnumerable<string> values)
         {
             return values.All(string.IsNullOrEmpty);
