@@ -4,14 +4,14 @@ using Obnevio.Workflow.Connection;
 namespace Obnevio.Workflow.Operations
 {
     /// <summary>
-    /// The group of server factories beside the ones the default factory lists itself. Every
-    /// server factory of this product is already listed there, so the group is empty.
+    /// The group of server factories beside the ones the default factory lists itself: the
+    /// downloads of the clients' own (subscriber, designer) that no listed factory serves.
     /// </summary>
     internal sealed class ServerCommunicationFactory : AbstractCommunicationFactory
     {
         public override IEnumerable<CommunicationServiceFactory> CreateFactories()
         {
-            return new List<CommunicationServiceFactory>();
+            return new List<CommunicationServiceFactory> { new Subscriber.ClientDownloadFactory() };
         }
     }
 }

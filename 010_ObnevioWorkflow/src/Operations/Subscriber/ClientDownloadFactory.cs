@@ -1,0 +1,56 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Common;
+using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.ComponentModel.DataContracts;
+using Obnevio.Workflow.Connection;
+using Obnevio.Workflow.Database;
+
+namespace Obnevio.Workflow.Operations.Subscriber
+{
+    /// <summary>
+    /// The downloads the subscriber and the designer ask for beside the other factories' ones: a
+    /// server option's value (by its id), the subscribers' starting rules (those reacting to
+    /// repository events, active, with their conditions; a name limits them to that workflow) and
+    /// when the rules last changed (the latest publish).
+    /// </summary>
+    internal sealed class ClientDownloadFactory : CommunicationServiceFactory
+    {
+        public override bool CanCreateDownload(KnownTransfer transferType)
+        {
+            return transferType == KnownTransfer.ServerOption || transferType == KnownTransfer.SubscriberRules || transferType == KnownTransfer.PublishingStats;
+        }
+
+        public override ItemDownloadBase CreateDownload(ItemData data)
+        {
+            switch (data.ItemType)
+            {
+                case KnownTransfer.ServerOption:
+                    int? id = data.GetIdParameter<int>();
+                    if (!id.HasValue)
+                    {
+                        throw WER.NewArgumentNullException("Id");
+                    }
+                    return new MemoryDownload<bool>(Convert.ToBoolean(ServerApplication.GetOptions().GetServerOption((WorkflowServerOptionType)id.Value)));
+
+                case KnownTransfer.SubscriberRules:
+                    string name = data.GetNameParameter();
+                    List<WorkflowStartingRuleInfo> rules = StartingRuleHelper.Instance.GetAllStartingRules(WorkflowStartType.EventedActivity, true, true);
+                    return new MemoryDownload<WorkflowStartingRuleInfo>(name == null ? rules : rules.FindAll(r => string.Equals(r.WorkflowName, name, StringComparison.OrdinalIgnoreCase)));
+
+                case KnownTransfer.PublishingStats:
+                    using (DbHelper helper = new DbHelper())
+                    using (DbConnection connection = helper.CreateSqlConnection())
+                    {
+                        DbCommand command = connection.CreateCommand();
+                        command.CommandText = "select max(last_update) from workflow_code";
+                        object last = CommandExecutor.ExecuteScalar(command, true);
+                        return last is DateTime ? new MemoryDownload<DateTime>((DateTime)last) : new MemoryDownload<DateTime>();
+                    }
+
+                default:
+                    return base.CreateDownload(data);
+            }
+        }
+    }
+}
