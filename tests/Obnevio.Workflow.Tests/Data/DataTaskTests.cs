@@ -109,6 +109,29 @@ namespace Obnevio.Workflow.Tests.Data
             }
         }
 
+        // A step whose data source the server does not know tracks the error that names it and runs no statement.
+        [Fact]
+        public void AStepWithoutItsDataSourceTracksTheErrorAndInsertsNothing()
+        {
+            string step = "Add" + DateTime.UtcNow.Ticks;
+            SequentialWorkflow workflow = new SequentialWorkflow { Name = "Workflow" };
+            workflow.SetValue(WorkflowDataSourceCollection.WorkflowDataSourceCollectionProperty, new WorkflowDataSourceCollection());
+            workflow.Activities.Add(new DataActivity { Name = step, DataSource = new DataSourceData("Nowhere", "0", DataQueryType.Insert),
+                Criteria = Criteria(new Criterion(new Column("name", typeof(string))) { Value = "Ada", Flags = CriterionFlags.Activate }).SaveXml() });
+            TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
+            tasks.Create("workflowTasks");
+            using (Runtime.Server server = new Runtime.Server(tasks))
+                Assert.IsType<WorkflowCompletedEventArgs>(server.Run(server.Publish("Data" + DateTime.UtcNow.Ticks, workflow)));
+            using (NpgsqlConnection connection = new NpgsqlConnection(DbHelper.DefaultConnectionString))
+            using (NpgsqlCommand command = new NpgsqlCommand("SELECT m.message FROM search_activity_messages a JOIN search_message m ON m.message_id = a.message_id WHERE a.activity_name = @step", connection))
+            {
+                connection.Open();
+                command.Parameters.AddWithValue("step", step);
+                Assert.Contains("Could not find the specified data source: Nowhere", Convert.ToString(command.ExecuteScalar()));
+            }
+            Assert.Equal(0L, Run("SELECT count(*) FROM \"" + table + "\""));
+        }
+
         private DataListing Execute(DataQueryType command, Criteria criteria, ResultSetSizeType rows, string count = null)
         {
             DataTaskOptions options = Options(command, criteria, new ResultSetSize { Rows = rows, CountWithTokens = count });
