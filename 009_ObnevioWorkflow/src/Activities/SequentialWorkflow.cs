@@ -48,6 +48,17 @@ namespace Obnevio.Workflow.Activities
 
         public string RuleName { get; set; }
 
+        /// <summary>What the server knows of the instance, kept where the activities read it; its workflow id is this workflow's.</summary>
+        public ObnevioWorkflowInformation WorkflowInformation
+        {
+            get { return (ObnevioWorkflowInformation)this.GetValue(ObnevioWorkflowInformation.WorkflowInformationProperty); }
+            set
+            {
+                value.WorkflowId = this.GetWorkflowId();
+                this.SetValue(ObnevioWorkflowInformation.WorkflowInformationProperty, value);
+            }
+        }
+
         /// <summary>
         /// Makes the entry the starting entry of the workflow whose activity runs in the context
         /// (of the root given, when one is); gives the starting entry it replaces.

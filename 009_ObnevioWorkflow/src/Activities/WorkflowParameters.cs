@@ -51,15 +51,20 @@ namespace Obnevio.Workflow.Activities
             return entry;
         }
 
-        /// <summary>The workflow's name (its display name when the parameters name none), version and starting rule, set as the root's.</summary>
+        /// <summary>
+        /// The workflow's name (its display name when the parameters name none), version and starting rule, set as the
+        /// root's, and with the starting user as the root's <see cref="ObnevioWorkflowInformation"/>.
+        /// </summary>
         public static void SetWorkflowInformation(IDictionary<string, object> parameters, IDictionary<string, object> rootParameters)
         {
             string name = Text(parameters, "WorkflowName");
             rootParameters["WorkflowName"] = string.IsNullOrEmpty(name) ? Text(parameters, "DisplayName") : name;
+            ObnevioWorkflowInformation information = new ObnevioWorkflowInformation { DisplayName = Text(parameters, "DisplayName"), RuleName = Text(parameters, "RuleName"), User = Text(parameters, "User") };
             object version;
             if (parameters.TryGetValue("WorkflowVersion", out version) && version != null)
-                rootParameters["WorkflowVersion"] = Convert.ToInt32(version, CultureInfo.InvariantCulture);
-            rootParameters["RuleName"] = Text(parameters, "RuleName");
+                rootParameters["WorkflowVersion"] = information.Version = Convert.ToInt32(version, CultureInfo.InvariantCulture);
+            rootParameters["RuleName"] = information.RuleName;
+            rootParameters["WorkflowInformation"] = information;
         }
 
         private static string Text(IDictionary<string, object> parameters, string key)
