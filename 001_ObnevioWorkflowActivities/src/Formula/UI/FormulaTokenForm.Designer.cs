@@ -4,7 +4,6 @@ namespace Obnevio.Workflow.Activities.Formula.UI
 
     using Obnevio.UI;
     using Obnevio.Workflow.UI;
-    using Obnevio.Workflow.UI.Controls;
 
     using System.Windows.Forms;
 

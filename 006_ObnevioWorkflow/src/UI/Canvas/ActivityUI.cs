@@ -51,7 +51,7 @@ namespace Obnevio.Workflow.UI
         private readonly List<IActivityUIAdornment> adornments = new List<IActivityUIAdornment>();
         private Rectangle bounds;
         private int layoutSuspended;
-        private bool initialized;
+        private bool initialized, readOnly;
 
         public ActivityUI(IActivityProxyEx activity)
         {
@@ -122,6 +122,13 @@ namespace Obnevio.Workflow.UI
         public Rectangle Bounds
         {
             get { return this.bounds; }
+        }
+
+        /// <summary>Whether the shape (or the view it stands on) refuses changes.</summary>
+        public bool ReadOnly
+        {
+            get { return this.readOnly || (this.Parent != null && this.Parent.ReadOnly); }
+            set { this.readOnly = value; }
         }
 
         public Padding Padding { get; set; }

@@ -43,8 +43,6 @@ namespace Obnevio.Workflow.UI
 
         public IWorkflow Workflow { get; private set; }
 
-        public bool ReadOnly { get; set; }
-
         public ISelectionManager SelectionManager
         {
             get { return this.selectionManager; }
@@ -163,6 +161,11 @@ namespace Obnevio.Workflow.UI
             this.PerformLayout();
         }
 
+        /// <summary>Where something is dragged over the canvas, and the drop zone it would land in; null when nothing is.</summary>
+        internal Point? DragLocation { get; private set; }
+
+        internal IDropZone DragZone { get; private set; }
+
         /// <summary>The shape under the mouse.</summary>
         public IActivityUI HotActivity { get; internal set; }
 
@@ -186,6 +189,56 @@ namespace Obnevio.Workflow.UI
         protected virtual CanvasCommandManager CreateCommandManager()
         {
             return new CanvasCommandManager(this);
+        }
+
+        /// <summary>Follows a drag at the point (null: the drag ended): the nearest drop zone within reach snaps.</summary>
+        internal IDropZone TrackDrag(Point? location)
+        {
+            this.DragLocation = location;
+            this.DragZone = null;
+            if (location != null && !this.ReadOnly)
+            {
+                int reach = 2 * this.LayoutConstants["ImageSize"], best = int.MaxValue;
+                foreach (IDropZone zone in this.GetAllDropZones())
+                {
+                    Rectangle r = zone.Bounds;
+                    int dx = Math.Max(0, Math.Max(r.Left - location.Value.X, location.Value.X - r.Right));
+                    int dy = Math.Max(0, Math.Max(r.Top - location.Value.Y, location.Value.Y - r.Bottom));
+                    if (dx + dy <= reach && dx + dy < best)
+                    {
+                        best = dx + dy;
+                        this.DragZone = zone;
+                    }
+                }
+            }
+            this.Invalidate();
+            return this.DragZone;
+        }
+
+        public override void Draw(Graphics g)
+        {
+            base.Draw(g);
+            if (this.DragLocation == null)
+                return;
+            foreach (CompositeActivityUI composite in this.GetAllActivities().OfType<CompositeActivityUI>())
+                if (composite.IsExpanded && !composite.IsAncestorCollapsed)
+                    this.DrawDropZones(g, composite);
+            this.DrawCursorShadow(g);
+        }
+
+        /// <summary>Draws the drop zones of the shape while something is dragged.</summary>
+        protected virtual void DrawDropZones(Graphics g, ICompositeActivityUI activity)
+        {
+            foreach (IDropZone zone in ((CompositeActivityUI)activity).DropZones)
+                zone.DrawActive(g, zone == this.DragZone);
+        }
+
+        /// <summary>Draws the outline of what is dragged at the mouse.</summary>
+        protected virtual void DrawCursorShadow(Graphics g)
+        {
+            int size = this.LayoutConstants["ImageSize"];
+            using (Pen pen = new Pen(SystemColors.ControlDark) { DashStyle = System.Drawing.Drawing2D.DashStyle.Dash })
+                g.DrawRectangle(pen, this.DragLocation.Value.X - size / 2, this.DragLocation.Value.Y - size / 2, size, size);
         }
 
         public IActivityUI GetActivityUI(IActivityProxyEx activity)

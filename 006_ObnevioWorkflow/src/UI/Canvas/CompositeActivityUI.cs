@@ -6,6 +6,7 @@ using System.Drawing.Drawing2D;
 using System.Linq;
 using System.Windows.Forms;
 using Obnevio.UI;
+using Obnevio.UI.Printing;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.UI.Adornments;
 using Obnevio.Workflow.UI.DropZones;
@@ -126,6 +127,13 @@ namespace Obnevio.Workflow.UI
                 ui.Parent = this;
                 this.children.Add(ui);
             }
+        }
+
+        /// <summary>No padding below: the lines run on to the next shape.</summary>
+        protected override void UpdatePadding()
+        {
+            base.UpdatePadding();
+            this.Padding = new Padding(this.Padding.Left, this.Padding.Top, this.Padding.Right, 0);
         }
 
         protected virtual IActivityUI CreateActivityUI(IActivityProxyEx child)
@@ -457,6 +465,83 @@ namespace Obnevio.Workflow.UI
                 int arrow = (int)(6 * this.ZoomLevel);
                 DrawingUtil.DrawArrowHead(g, ConnectingLineBrush, path[3], this.RightToLeft ? ArrowDirection.Left : ArrowDirection.Right, arrow, arrow);
             }
+        }
+    }
+
+    /// <summary>A composite drawn for a printer: fonts, measures and text at its resolution (page units of a hundredth of an inch), printable children, no marks of the screen.</summary>
+    public class PrintableCompositeActivityUI : CompositeActivityUI, IPrintableActivityUI
+    {
+        private float dpiX = -1, dpiY = -1;
+
+        public PrintableCompositeActivityUI(ICompositeActivityProxyEx activity)
+            : base(activity)
+        {
+        }
+
+        public float DpiX
+        {
+            get { return this.dpiX; }
+            set
+            {
+                this.dpiX = value;
+                foreach (IPrintableActivityUI child in this.Children.OfType<IPrintableActivityUI>())
+                    child.DpiX = value;
+            }
+        }
+
+        public float DpiY
+        {
+            get { return this.dpiY; }
+            set
+            {
+                this.dpiY = value;
+                foreach (IPrintableActivityUI child in this.Children.OfType<IPrintableActivityUI>())
+                    child.DpiY = value;
+            }
+        }
+
+        protected override Font NameFont
+        {
+            get { return ActivityUIFactory.GetFont(base.NameFont, 1m, this.dpiY); }
+        }
+
+        protected override Font DescriptionFont
+        {
+            get { return ActivityUIFactory.GetFont(base.DescriptionFont, 1m, this.dpiY); }
+        }
+
+        public override void UpdateLayout()
+        {
+            if (this.dpiX > 0 && this.dpiY > 0)
+                base.UpdateLayout();
+        }
+
+        protected override IActivityUI CreateActivityUI(IActivityProxyEx child)
+        {
+            return ActivityUIFactory.CreatePrintableActivityUI(child, this.dpiX, this.dpiY);
+        }
+
+        protected override Size MeasureText(string text, Size proposedSize, TextFormatFlags flags, bool useDescriptionFont)
+        {
+            Size pixels = TextRenderer.MeasureText(text, useDescriptionFont ? this.DescriptionFont : this.NameFont, LfPrintManager.ConvertToPixels(proposedSize, this.dpiX, this.dpiY), flags);
+            return LfPrintManager.ConvertToInches(pixels, this.dpiX, this.dpiY);
+        }
+
+        protected override void DrawText(Graphics g, string text, Rectangle bounds, Color foreColor, TextFormatFlags flags, bool useDescriptionFont)
+        {
+            TextRenderer.DrawText(g, text, useDescriptionFont ? this.DescriptionFont : this.NameFont, LfPrintManager.ConvertToPixels(bounds, this.dpiX, this.dpiY), foreColor, Color.White, flags | TextFormatFlags.PreserveGraphicsClipping);
+        }
+
+        protected override void DrawAdornments(Graphics g)
+        {
+        }
+
+        protected override void DrawHotIndicator(Graphics g)
+        {
+        }
+
+        protected override void DrawSelectionIndicator(Graphics g)
+        {
         }
     }
 }

@@ -31,6 +31,8 @@ namespace Obnevio.Workflow.UI
 
         bool IsHorizontalScrollBarNeeded(int canvasWidth, bool useVScrollBar);
 
+        bool IsVerticalScrollBarNeeded(int canvasHeight, bool useHScrollBar);
+
         /// <summary>Redraws the canvas rectangle (canvas coordinates).</summary>
         void Invalidate(Rectangle rectangle);
 
@@ -96,6 +98,7 @@ namespace Obnevio.Workflow.UI
         public WorkflowUIControl(CanvasUIBase canvas)
         {
             this.DoubleBuffered = true;
+            this.AllowDrop = true;
             this.BackColor = SystemColors.Window;
             this.verticalBar = new CanvasScrollBar(this.vertical);
             this.horizontalBar = new CanvasScrollBar(this.horizontal);
@@ -180,6 +183,11 @@ namespace Obnevio.Workflow.UI
             return canvasWidth > this.ClientSize.Width - (useVScrollBar ? this.vertical.Width : 0);
         }
 
+        public bool IsVerticalScrollBarNeeded(int canvasHeight, bool useHScrollBar)
+        {
+            return canvasHeight > this.ClientSize.Height - (useHScrollBar ? this.horizontal.Height : 0);
+        }
+
         public void Invalidate(Rectangle rectangle)
         {
             if (this.drawingSuspended > 0)
@@ -205,9 +213,9 @@ namespace Obnevio.Workflow.UI
             if (this.canvas == null)
                 return;
             Size client = this.ClientSize;
-            bool needV = this.canvas.Height > client.Height;
+            bool needV = this.IsVerticalScrollBarNeeded(this.canvas.Height, false);
             bool needH = this.IsHorizontalScrollBarNeeded(this.canvas.Width, needV);
-            needV |= needH && this.canvas.Height > client.Height - this.horizontal.Height;
+            needV |= this.IsVerticalScrollBarNeeded(this.canvas.Height, needH);
             SetBar(this.vertical, needV, this.canvas.Height, client.Height - (needH ? this.horizontal.Height : 0));
             SetBar(this.horizontal, needH, this.canvas.Width, client.Width - (needV ? this.vertical.Width : 0));
             this.Invalidate();
@@ -288,6 +296,46 @@ namespace Obnevio.Workflow.UI
             base.OnMouseDoubleClick(e);
             if (this.canvas != null && !this.PanMode)
                 this.canvas.MouseEventManager.OnMouseDoubleClick(this.ToCanvas(e.Location), e.Button);
+        }
+
+        /// <summary>The activity type of a toolbox item dragged here (its proxy type's name), or null.</summary>
+        private static Type GetDraggedActivityType(IDataObject data)
+        {
+            string name = data.GetData(typeof(string)) as string;
+            Type type = name == null ? null : Type.GetType(name, false);
+            return type != null && typeof(IActivityProxyEx).IsAssignableFrom(type) && !type.IsAbstract ? type : null;
+        }
+
+        protected override void OnDragOver(DragEventArgs e)
+        {
+            base.OnDragOver(e);
+            if (this.canvas == null || GetDraggedActivityType(e.Data) == null)
+                return;
+            IDropZone zone = this.canvas.TrackDrag(this.ToCanvas(this.PointToClient(new Point(e.X, e.Y))));
+            e.Effect = zone != null ? DragDropEffects.Copy : DragDropEffects.None;
+        }
+
+        protected override void OnDragLeave(EventArgs e)
+        {
+            base.OnDragLeave(e);
+            if (this.canvas != null)
+                this.canvas.TrackDrag(null);
+        }
+
+        /// <summary>A toolbox item dropped on a drop zone: a new activity of its type is inserted there and selected.</summary>
+        protected override void OnDragDrop(DragEventArgs e)
+        {
+            base.OnDragDrop(e);
+            if (this.canvas == null)
+                return;
+            IDropZone zone = this.canvas.DragZone;
+            this.canvas.TrackDrag(null);
+            Type type = GetDraggedActivityType(e.Data);
+            if (zone == null || type == null)
+                return;
+            IActivityProxyEx activity = (IActivityProxyEx)Activator.CreateInstance(type);
+            ((ICompositeActivityProxyEx)zone.Target.Activity).InsertChild(zone.Index, activity);
+            this.canvas.SelectionManager.SelectActivity(activity, true);
         }
 
         protected override bool ProcessDialogKey(Keys keyData)

@@ -32,6 +32,8 @@ namespace Obnevio.Workflow.ComponentModel
 
         bool IsAncestorDisabled { get; }
 
+        bool ReadOnly { get; set; }
+
         bool IsSelected { get; }
 
         bool IsSelectionFocus { get; }
@@ -52,7 +54,7 @@ namespace Obnevio.Workflow.ComponentModel
     }
 
     /// <summary>A shape drawn for a printer of the given resolution.</summary>
-    public interface IPrintableActivityUI
+    public interface IPrintableActivityUI : IActivityUI
     {
         float DpiX { get; set; }
 

@@ -150,6 +150,11 @@ namespace Obnevio.Workflow.ComponentModel
         /// <summary>Tells the subscribers and the activities that an activity changed.</summary>
         void NotifyActivityUpdated(IActivityProxyEx activity, string reason);
 
+        /// <summary>Tells the subscribers that an activity came into the workflow, or left it.</summary>
+        void NotifyActivityAdded(IActivityProxyEx activity);
+
+        void NotifyActivityRemoved(IActivityProxyEx activity, ICompositeActivityProxyEx previousParent, int previousIndex);
+
         void NotifyPropertyChanged(IActivityProxyEx activity, PropertyChangedEventArgs e);
 
         void NotifyDisplayNameChanged(IActivityProxyEx activity, ChangedEventArgs<string> e);

@@ -236,6 +236,7 @@ namespace Obnevio.Workflow.ComponentModel
                 {
                     item.Initialize(wf);
                     wf.Modified = true;
+                    wf.NotifyActivityAdded(item);
                 }
                 this.owner.OnChildAdded(item);
                 item.PropertyChanged += this.HandleChildPropertyChanged;
@@ -255,6 +256,7 @@ namespace Obnevio.Workflow.ComponentModel
                 {
                     item.Uninitialize(wf);
                     wf.Modified = true;
+                    wf.NotifyActivityRemoved(item, this.owner, index);
                 }
                 if (!this.silent)
                     this.owner.OnChildRemoved(item);

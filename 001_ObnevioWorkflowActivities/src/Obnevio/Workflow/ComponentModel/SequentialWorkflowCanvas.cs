@@ -65,6 +65,18 @@ namespace Obnevio.Workflow.ComponentModel
                 target.OnActivityUpdated(this, activity, reason);
         }
 
+        public void NotifyActivityAdded(IActivityProxyEx activity)
+        {
+            foreach (IWorkflowNotifyTarget target in this.targets.ToArray())
+                target.OnActivityAdded(this, activity);
+        }
+
+        public void NotifyActivityRemoved(IActivityProxyEx activity, ICompositeActivityProxyEx previousParent, int previousIndex)
+        {
+            foreach (IWorkflowNotifyTarget target in this.targets.ToArray())
+                target.OnActivityRemoved(this, activity, previousParent, previousIndex);
+        }
+
         public void NotifyPropertyChanged(IActivityProxyEx activity, PropertyChangedEventArgs e)
         {
             this.ActivityPropertyChanged?.Invoke(activity, e);

@@ -1,6 +1,5 @@
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.UI;
-using Obnevio.Workflow.UI.Controls;
 using System;
 using System.Drawing;
 using System.Windows.Forms;
