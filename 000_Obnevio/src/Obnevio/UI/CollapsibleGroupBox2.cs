@@ -52,6 +52,19 @@ namespace Obnevio.UI
             get { return this.expandedHeight; }
         }
 
+        /// <summary>The height that shows the title and all the content open.</summary>
+        public int ExpandedPreferredHeight
+        {
+            get
+            {
+                int bottom = this.title.Bottom;
+                foreach (Control c in this.Controls)
+                    if (c != this.title)
+                        bottom = Math.Max(bottom, c.Bottom + c.Margin.Bottom);
+                return bottom + this.Padding.Bottom;
+            }
+        }
+
         public bool Expanded
         {
             get { return this.expanded; }

@@ -318,4 +318,9 @@ namespace Obnevio.UI.Wizard
                 TextRenderer.DrawText(e.Graphics, this.PageText, this.Font, new Rectangle(this.Padding.Left, this.Padding.Top, this.Width - this.Padding.Horizontal, this.Height - this.Padding.Vertical), this.ForeColor, TextFormatFlags.WordBreak);
         }
     }
+
+    /// <summary>An info page (its image at the side) holding the page's own controls instead of a text.</summary>
+    public class InfoContainer : InfoPage
+    {
+    }
 }
