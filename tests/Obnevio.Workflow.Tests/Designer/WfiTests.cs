@@ -91,21 +91,16 @@ namespace Obnevio.Workflow.Tests.Designer
         [Fact]
         public void ExportedWorkflowIsImportedBackUnderANewName()
         {
+            // The server and client run in a domain of their own (net.tcp leaves transaction state on
+            // its threads), which stays loaded: unloading it under Mono's closing listener threads aborts the run.
             AppDomain domain = AppDomain.CreateDomain("Designer", null, AppDomain.CurrentDomain.SetupInformation);
-            try
+            var run = (IsolatedRun)domain.CreateInstanceAndUnwrap(typeof(IsolatedRun).Assembly.FullName, typeof(IsolatedRun).FullName);
+            Assert.Equal(new[]
             {
-                var run = (IsolatedRun)domain.CreateInstanceAndUnwrap(typeof(IsolatedRun).Assembly.FullName, typeof(IsolatedRun).FullName);
-                Assert.Equal(new[]
-                {
-                    "Conflict 7", "True", "Completed",
-                    "Orders 2 id= <SequentialWorkflowActivityProxy><Name>Orders 2</Name><Description>Sorts orders</Description></SequentialWorkflowActivityProxy>",
-                    "Orders 2",
-                }, run.ExportAndImport());
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
-            }
+                "Conflict 7", "True", "Completed",
+                "Orders 2 id= <SequentialWorkflowActivityProxy><Name>Orders 2</Name><Description>Sorts orders</Description></SequentialWorkflowActivityProxy>",
+                "Orders 2",
+            }, run.ExportAndImport());
         }
     }
 }

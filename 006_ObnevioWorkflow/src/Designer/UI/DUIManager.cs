@@ -94,6 +94,35 @@ namespace Obnevio.Workflow.Designer.UI
             this.errorPopup = new ErrorPopupForm();
         }
 
+        /// <summary>Opens a workflow file in a document of its own.</summary>
+        public IWorkflowUIDocument OpenCanvas(string file, bool addToRecentFiles)
+        {
+            IWorkflowUIDocument document = this.OpenCanvas(WorkflowSerializer.Instance.LoadWorkflow(file));
+            document.FilePath = file;
+            if (addToRecentFiles)
+            {
+                this.recentFiles.Remove(file);
+                this.recentFiles.Insert(0, file);
+                if (this.recentFiles.Count > this.RecentFilesMax)
+                    this.recentFiles.RemoveAt(this.RecentFilesMax);
+            }
+            return document;
+        }
+
+        /// <summary>Opens a workflow (of the IWorkflow type given, made on the root activity) in a document of its own.</summary>
+        public IWorkflowUIDocument OpenCanvas(Type canvasType, ICompositeActivityProxyEx root)
+        {
+            return this.OpenCanvas((IWorkflow)Activator.CreateInstance(canvasType, root));
+        }
+
+        private IWorkflowUIDocument OpenCanvas(IWorkflow workflow)
+        {
+            // The sequential workflow view (SequentialWorkflowCanvasUI) is left out; the base canvas draws the workflow.
+            var document = new WorkflowUIDocument(new CanvasUIBase(workflow));
+            this.Form.Items.Add(document);
+            return document;
+        }
+
         public DialogResult ShowMessageBox(string text, MessageBoxButtons buttons, MessageBoxIcon icon)
         {
             return RtlMessageBox.Show(this.Form, text, this.Form.Text, buttons, icon);

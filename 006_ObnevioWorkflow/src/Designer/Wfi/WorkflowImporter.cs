@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Xml;
+using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.Connection;
 using Obnevio.Workflow.Objects;
@@ -49,10 +51,14 @@ namespace Obnevio.Workflow.Designer.Wfi
         public List<PublishedWorkflow> Results { get; private set; }
         public List<Exception> PublishingErrors { get; private set; }
 
-        /// <summary>The workflows to open in the designer instead of publishing.</summary>
-        public IEnumerable<ImportWorkflowName> WorkflowsToPreview
+        /// <summary>The root activities of the workflows to open in the designer instead of publishing.</summary>
+        public IEnumerable<ICompositeActivityProxyEx> WorkflowsToPreview
         {
-            get { return workflows.Where(workflow => workflow.IsEnabled && workflow.PublishAction == ImportAction.Activate); }
+            get
+            {
+                return workflows.Where(workflow => workflow.IsEnabled && workflow.PublishAction == ImportAction.Activate)
+                    .Select(workflow => WorkflowSerializer.Instance.ReadWorkflowFromXml(XmlReader.Create(new StringReader(workflow.Definition))).RootActivity);
+            }
         }
 
         public List<ImportLinkedObject> LinkedObjectsRequiringAttention

@@ -12,11 +12,14 @@ namespace Obnevio.Workflow.Objects
         {
             Subscribers = new SubscriberSettings(connection);
             ObnevioProfiles = new ObnevioProfileSettings(connection);
+            Directories = new TrusteeDirectorySettings(connection);
         }
 
         public SubscriberSettings Subscribers { get; private set; }
 
         public ObnevioProfileSettings ObnevioProfiles { get; private set; }
+
+        public TrusteeDirectorySettings Directories { get; private set; }
     }
 
     /// <summary>The subscribers the server knows and the repositories they are linked to.</summary>

@@ -1,0 +1,39 @@
+using System.IO;
+using Obnevio.Workflow.Connection;
+using Obnevio.Workflow.Objects;
+
+namespace Obnevio.Workflow.Actions
+{
+    /// <summary>Opens a published workflow in the designer: its definition, downloaded from the server.</summary>
+    public class OpenWorkflowAction : DesignerAction
+    {
+        private readonly PublishedWorkflow workflow;
+
+        public OpenWorkflowAction(PublishedWorkflow workflow)
+        {
+            this.workflow = workflow;
+        }
+
+        /// <summary>
+        /// Writes the definition into the temporary folder and opens that file (which keeps it off the
+        /// recent files).
+        /// </summary>
+        public static void OpenWorkflowInCanvas(PublishedWorkflow workflow)
+        {
+            string path = Path.Combine(Path.GetTempPath(), CommonWorkflowSR.Files.CleanFileName(workflow.Name) + CommonWorkflowSR.Files.WfxFileExtension);
+            using (WorkflowConnection connection = WorkflowConnection.CreateDefaultConnection())
+            {
+                var data = new ItemData(KnownTransfer.DefinitionXml);
+                data.SetParameter(ParameterSet.IdParameter, workflow.Id);
+                File.WriteAllBytes(path, connection.Transfer(data).Content);
+            }
+            new OpenWorkflowFileAction(path).Invoke();
+        }
+
+        protected override DesignerNotification Execute()
+        {
+            OpenWorkflowInCanvas(this.workflow);
+            return DesignerNotification.Empty;
+        }
+    }
+}
