@@ -56,9 +56,8 @@ namespace Obnevio.Workflow.Tests.Designer
                 var server = new WorkflowServer();
                 var registration = new WorkflowServerRegistration("localhost:18733");
                 var host = new ServiceHost(server);
-                var binding = new NetTcpBinding(SecurityMode.None) { MaxReceivedMessageSize = int.MaxValue };
-                host.AddServiceEndpoint(typeof(IManageWorkflow), binding, registration.ManagementAddress);
-                host.AddServiceEndpoint(typeof(IWorkflowServerApi), binding, registration.ManagementAddress + "/Api");
+                host.AddServiceEndpoint(typeof(IManageWorkflow), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, registration.ManagementAddress);
+                host.AddServiceEndpoint(typeof(IWorkflowServerApi), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, new Uri(registration.ManagementAddress, "Api"));
                 host.Open();
                 string file = Path.GetTempFileName();
                 try
@@ -91,8 +90,8 @@ namespace Obnevio.Workflow.Tests.Designer
         [Fact]
         public void ExportedWorkflowIsImportedBackUnderANewName()
         {
-            // The server and client run in a domain of their own (net.tcp leaves transaction state on
-            // its threads), which stays loaded: unloading it under Mono's closing listener threads aborts the run.
+            // The server and client run in a domain of their own, as in LicenceCheckTests, which stays
+            // loaded: unloading it under Mono's closing listener threads aborted the run.
             AppDomain domain = AppDomain.CreateDomain("Designer", null, AppDomain.CurrentDomain.SetupInformation);
             var run = (IsolatedRun)domain.CreateInstanceAndUnwrap(typeof(IsolatedRun).Assembly.FullName, typeof(IsolatedRun).FullName);
             Assert.Equal(new[]

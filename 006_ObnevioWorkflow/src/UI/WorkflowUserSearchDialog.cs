@@ -1,0 +1,127 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using Obnevio.Connection;
+using Obnevio.UI;
+using Obnevio.Workflow.Objects.DirectoryServices;
+
+namespace Obnevio.Workflow.UI
+{
+    /// <summary>
+    /// Searches a trustee directory of the workflow server for users and groups: the text typed is
+    /// looked up by display name ("*" for any text) and the user picks one of the results. A
+    /// repository directory is searched through one of the connection profiles given to the dialog.
+    /// </summary>
+    public class WorkflowUserSearchDialog : Form
+    {
+        private readonly TextBox uxSearchValue = new TextBox { Dock = DockStyle.Fill };
+        private readonly Button uxSearch = new Button { Text = CommonWorkflowStrings.Search, Dock = DockStyle.Right };
+        private readonly ComboBox uxProfiles = new ComboBox { Dock = DockStyle.Top, DropDownStyle = ComboBoxStyle.DropDownList };
+        private readonly TextBox uxFolderPath = new TextBox { Dock = DockStyle.Fill };
+        private readonly Button uxBrowse = new Button { Text = CommonWorkflowStrings.BrowseDDD, Dock = DockStyle.Right };
+        private readonly LfListView uxResults = new LfListView { Dock = DockStyle.Fill, View = View.List, MultiSelect = false, FullRowSelect = true };
+        private bool singleProfileMode = true;
+
+        public WorkflowUserSearchDialog()
+        {
+            Width = 420;
+            Height = 360;
+            StartPosition = FormStartPosition.CenterParent;
+            var search = new Panel { Dock = DockStyle.Top, Height = 24 };
+            search.Controls.Add(uxSearchValue);
+            search.Controls.Add(uxSearch);
+            var folder = new Panel { Dock = DockStyle.Top, Height = 24 };
+            folder.Controls.Add(uxFolderPath);
+            folder.Controls.Add(uxBrowse);
+            var buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 32, FlowDirection = FlowDirection.RightToLeft };
+            var cancel = new Button { Text = CommonWorkflowStrings.Cancel, DialogResult = DialogResult.Cancel };
+            var ok = new Button { Text = CommonWorkflowStrings.OK, DialogResult = DialogResult.OK };
+            buttons.Controls.Add(cancel);
+            buttons.Controls.Add(ok);
+            Controls.Add(uxResults);
+            Controls.Add(search);
+            Controls.Add(folder);
+            Controls.Add(uxProfiles);
+            Controls.Add(buttons);
+            AcceptButton = ok;
+            CancelButton = cancel;
+            uxSearch.Click += (s, e) => RunSearch();
+            uxBrowse.Click += (s, e) => FolderBrowse?.Invoke(this, EventArgs.Empty);
+            uxProfiles.Visible = false;
+        }
+
+        /// <summary>Raised when the user asks to pick a folder (the browse button); the handler sets <see cref="FolderPath"/>.</summary>
+        public event EventHandler FolderBrowse;
+
+        public TrusteeDirectory SelectedProvider { get; set; }
+
+        /// <summary>The user or group picked; null when none is.</summary>
+        public TrusteeSearchResult SelectedUser
+        {
+            get { return uxResults.SelectedItems.Count == 0 ? null : (TrusteeSearchResult)uxResults.SelectedItems[0].Tag; }
+        }
+
+        /// <summary>Whether the directory is searched with the one profile given (else the user picks among them).</summary>
+        public bool SingleProfileMode
+        {
+            get { return singleProfileMode; }
+            set { singleProfileMode = value; uxProfiles.Visible = !value && uxProfiles.Items.Count > 0; }
+        }
+
+        public ConnectionProfile SelectedProfile
+        {
+            get { return uxProfiles.SelectedItem as ConnectionProfile; }
+        }
+
+        public string FolderPath
+        {
+            get { return uxFolderPath.Text; }
+            set { uxFolderPath.Text = value; }
+        }
+
+        /// <summary>Gives the dialog the connection profiles a directory can be searched with.</summary>
+        public static void ProcessProfilesForSingleDirectoryConfiguration(WorkflowUserSearchDialog dialog, TrusteeDirectory directory, List<ConnectionProfile> profiles, ConnectionProfile selectedProfile)
+        {
+            dialog.uxProfiles.Items.Clear();
+            dialog.uxProfiles.Items.AddRange(profiles.Cast<object>().ToArray());
+            if (selectedProfile != null || profiles.Count > 0)
+                dialog.uxProfiles.SelectedItem = selectedProfile ?? profiles[0];
+            dialog.SelectedProvider = directory;
+            dialog.SingleProfileMode = dialog.SingleProfileMode;
+        }
+
+        /// <summary>Lets the user pick a folder of this machine as the dialog's folder.</summary>
+        public static void DefaultFolderBrowserHandler(object sender, EventArgs e)
+        {
+            var dialog = (WorkflowUserSearchDialog)sender;
+            using (var browser = new FolderBrowserDialog { SelectedPath = dialog.FolderPath })
+            {
+                if (browser.ShowDialog(dialog) == DialogResult.OK)
+                    dialog.FolderPath = browser.SelectedPath;
+            }
+        }
+
+        protected override void OnShown(EventArgs e)
+        {
+            base.OnShown(e);
+            Text = SelectedProvider == null ? string.Empty : SelectedProvider.DisplayName;
+        }
+
+        private void RunSearch()
+        {
+            uxResults.Items.Clear();
+            if (SelectedProvider == null)
+                return;
+            try
+            {
+                foreach (TrusteeSearchResult found in SelectedProvider.Search(null, string.IsNullOrEmpty(uxSearchValue.Text) ? "*" : uxSearchValue.Text, null))
+                    uxResults.Items.Add(new ListViewItem(found.ToString()) { Tag = found });
+            }
+            catch (Exception ex)
+            {
+                ShortErrorDialog.ShowDialog(ex, this);
+            }
+        }
+    }
+}
