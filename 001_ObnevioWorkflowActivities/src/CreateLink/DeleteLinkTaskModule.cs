@@ -49,13 +49,13 @@ namespace Obnevio.Workflow.Activities.CreateLink
 
             foreach (var si in this.Options.Sources)
             {
-                var sourceEntry = this.GetEntryById(si.Id, checkIsOk: false);
+                var sourceEntry = this.GetEntryById(si.Id, resolveShortcut: false);
                 sourceIds.Add(sourceEntry);
             }
 
             foreach (var st in this.Options.Targets)
             {
-                var targetEntry = this.GetEntryById(st.Id, checkIsOk: false);
+                var targetEntry = this.GetEntryById(st.Id, resolveShortcut: false);
                 targetIds.Add(targetEntry);
             }
 

@@ -20,6 +20,18 @@ namespace Obnevio.Workflow.ComponentModel
         public const string PropertyNameFormat = "EntryInformation{0}";
         private const int SlotCount = 8;
 
+        /// <summary>An entry read from a row of an entry listing, keeping the row with its other columns.</summary>
+        [Serializable]
+        public class ExtendedEntryInformation82 : EntryInformation82
+        {
+            public ExtendedEntryInformation82(Data.WorkflowDataRow row)
+            {
+                this.Row = row;
+            }
+
+            public Data.WorkflowDataRow Row { get; private set; }
+        }
+
         public static readonly DependencyProperty EntryInformationProperty = DependencyProperty.RegisterAttached("EntryInformation", typeof(EntryInformation82), typeof(EntryInformation82));
 
         public static readonly DependencyProperty TargetEntryProperty = DependencyProperty.RegisterAttached("TargetEntry", typeof(EntryInformation82), typeof(EntryInformation82));

@@ -121,6 +121,12 @@ namespace Obnevio.Workflow
 
         public ValidationForm Form { get; private set; }
 
+        /// <summary>The connection profile the activity works through, when it has one.</summary>
+        public IConnectionProfile ConnectionProfile
+        {
+            get { return this.Proxy as IConnectionProfile; }
+        }
+
         /// <summary>Results of lookups, shared by all activities of one validation run.</summary>
         public Dictionary<string, object> Cache { get; private set; }
     }

@@ -87,6 +87,13 @@ namespace Obnevio.Workflow.Activities
         WithinExpression
     }
 
+    /// <summary>A special text form in which a token value can be written.</summary>
+    public enum SpecialTextFormat
+    {
+        None,
+        SpreadsheetReportHTML
+    }
+
     /// <summary>
     /// What to resolve and how.
     /// </summary>
@@ -138,6 +145,12 @@ namespace Obnevio.Workflow.Activities
         public List<string> TokensToNotReplaceWithBlank { get; set; }
 
         public SpecialOptions Flags { get; set; }
+
+        /// <summary>Whether each token value is HTML-encoded as it goes into the text.</summary>
+        public bool HtmlEncodeTokenValues { get; set; }
+
+        /// <summary>The form a value is written in when it offers one (no value of the product does yet).</summary>
+        public SpecialTextFormat ReplaceWithSpecialFormatWhenAvailable { get; set; }
 
         public void SetSpecialOption(SpecialOptions option, bool value)
         {

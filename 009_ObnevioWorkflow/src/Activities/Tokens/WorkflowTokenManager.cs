@@ -153,7 +153,8 @@ namespace Obnevio.Workflow.Activities
                 value = this.Select(options, match, value);
                 singleValue = value;
                 singleFound = true;
-                resolved.Append(Format(options, match, value));
+                string formatted = Format(options, match, value);
+                resolved.Append(options.HtmlEncodeTokenValues ? System.Net.WebUtility.HtmlEncode(formatted) : formatted);
             }
             resolved.Append(text, position, text.Length - position);
             results.ResultText = resolved.ToString();

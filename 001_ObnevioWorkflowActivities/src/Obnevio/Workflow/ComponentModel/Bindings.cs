@@ -90,8 +90,14 @@ namespace Obnevio.Workflow.ComponentModel
         /// <summary>The binding as shown to the user: (Activity::Property).</summary>
         public string GetSummary()
         {
+            return this.GetSummary(true);
+        }
+
+        /// <summary>The binding as shown to the user, in parentheses or (within a sentence) without them.</summary>
+        public string GetSummary(bool inParentheses)
+        {
             string activity = this.boundActivityProxy != null ? this.boundActivityProxy.DisplayName : this.BoundActivity;
-            return string.Format("({0}::{1})", activity, this.BoundProperty);
+            return string.Format(inParentheses ? "({0}::{1})" : "{0}::{1}", activity, this.BoundProperty);
         }
 
         public ActivityBindingProxy Clone()

@@ -83,6 +83,17 @@ namespace Obnevio.Workflow.Activities.Proxies
             }
         }
 
+        /// <summary>The id of the profile the bound activity works through, else of the workflow's default profile; Guid.Empty when there is none.</summary>
+        protected Guid GetProfileId(ActivityBindingProxy binding)
+        {
+            IWorkflowProfile bound = binding == null ? null : binding.GetBoundActivity(this) as IWorkflowProfile;
+            if (bound != null)
+                return bound.ProfileId;
+            IAttachedPropertyContainer root = this.RootActivity as IAttachedPropertyContainer;
+            WorkflowConnectionProfileCollection profiles = root == null ? null : root.GetProfiles();
+            return profiles == null || profiles.DefaultProfile == null ? Guid.Empty : profiles.DefaultProfile.ProfileId;
+        }
+
         string IAttachedPropertyActivity<WorkflowConnectionProfile>.AttachedPropertyId
         {
             get { return this.profileId == Guid.Empty ? null : this.profileId.ToString(); }

@@ -1,0 +1,60 @@
+using System;
+using System.Collections.Generic;
+using Obnevio.Collections;
+using Obnevio.Connection;
+using Obnevio.Connection.Lfso;
+using Obnevio.Workflow.ComponentModel;
+
+namespace Obnevio.Workflow
+{
+    /// <summary>
+    /// The repository lookups of the validators, each made once per validation run and profile: the
+    /// object found, or the <see cref="MetadataValidationError"/> that tells why it was not.
+    /// </summary>
+    public static class ValidationCacheHelper
+    {
+        /// <summary>The link type with the given source and target names; with anyAllowed, the name "Any" needs none.</summary>
+        public static object GetLink(string displayName, Pair<string, string> names, IConnectionProfile profile, IActivityProxyEx proxy, Dictionary<string, object> cache, bool anyAllowed)
+        {
+            if (anyAllowed && string.Equals(names.First, CommonWorkflowStrings.Any, StringComparison.OrdinalIgnoreCase))
+                return null;
+            return Lookup("Link", names.First + "\n" + names.Second, profile, proxy, cache, database =>
+            {
+                LFLinkType linkType;
+                return database.TryGetLinkType(names.First, names.Second, out linkType) ? (object)linkType : WER.FormatErrorMessage(WFErr.LinkTypeNotExist, displayName);
+            });
+        }
+
+        /// <summary>The template field of the given name.</summary>
+        public static object GetField(string name, IConnectionProfile profile, IActivityProxyEx proxy, Dictionary<string, object> cache)
+        {
+            return Lookup("Field", name, profile, proxy, cache, database => (object)database.GetTemplateFieldByName(name) ?? WER.FormatErrorMessage(WFErr.FieldNotFound, name));
+        }
+
+        /// <summary>Runs the lookup on a connection of the profile unless the run has made it already; a text it gives, or an exception, becomes the error.</summary>
+        private static object Lookup(string kind, string name, IConnectionProfile profile, IActivityProxyEx proxy, Dictionary<string, object> cache, Func<LFDatabase, object> find)
+        {
+            ConnectionProfile connectionProfile = profile == null ? null : profile.ConnectionProfile;
+            if (connectionProfile == null)
+                return null;
+            string key = kind + "\n" + connectionProfile.ProfileName + "\n" + name;
+            object result;
+            if (!cache.TryGetValue(key, out result))
+            {
+                try
+                {
+                    ConnectionInfo info = connectionProfile.ToConnectionInfo();
+                    using (LFConnection connection = LFConnection.OpenConnection(info, info.Version))
+                        result = find(connection.Repository);
+                }
+                catch (Exception ex)
+                {
+                    result = ex.Message;
+                }
+                cache[key] = result;
+            }
+            string message = result as string;
+            return message == null ? result : new MetadataValidationError(message, proxy);
+        }
+    }
+}
