@@ -57,5 +57,20 @@ namespace Obnevio.Workflow.Activities
         /// The value in its short form (the summaries give it as it is).
         /// </summary>
         Short = 256,
+
+        /// <summary>
+        /// Show the value in quotes.
+        /// </summary>
+        QuoteValue = 512,
+
+        /// <summary>
+        /// Show the value as it is, without quotes.
+        /// </summary>
+        NoQuotes = 1024,
+
+        /// <summary>
+        /// No special formatting.
+        /// </summary>
+        None = Default,
     }
 }
