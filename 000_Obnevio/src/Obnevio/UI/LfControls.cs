@@ -186,6 +186,23 @@ namespace Obnevio.UI
             this.DoubleBuffered = true;
         }
 
+        /// <summary>Whether the items' check marks and labels are kept from being changed.</summary>
+        public bool ReadOnly { get; set; }
+
+        protected override void OnItemCheck(ItemCheckEventArgs ice)
+        {
+            if (ReadOnly)
+                ice.NewValue = ice.CurrentValue;
+            base.OnItemCheck(ice);
+        }
+
+        protected override void OnBeforeLabelEdit(LabelEditEventArgs e)
+        {
+            if (ReadOnly)
+                e.CancelEdit = true;
+            base.OnBeforeLabelEdit(e);
+        }
+
         protected override void OnRightToLeftChanged(EventArgs e)
         {
             base.OnRightToLeftChanged(e);

@@ -92,6 +92,9 @@ namespace Obnevio.Workflow.Designer.UI
             form.DockTo(this.ErrorLog, null, DockLocation.Bottom);
             form.CloseWindow(this.ErrorLog);
             this.errorPopup = new ErrorPopupForm();
+
+            // Once the window shows, the designer connects to the workflow server it used last (asking for one the first time).
+            form.Shown += (sender, e) => new SelectWorkflowServerAction(true).BeginInvoke();
         }
 
         /// <summary>Opens a workflow file in a document of its own.</summary>
