@@ -130,7 +130,8 @@ namespace Obnevio.Workflow.Runtime.Services
             if (serviceHost != null && serviceHost.State != CommunicationState.Closed)
             {
                 WfLog.Trace("Communication services shutting down. ");
-                close = serviceHost.BeginClose(null, null);
+                // Closed on a task: Mono's ServiceHostBase.BeginClose throws (it never makes its close delegate).
+                close = System.Threading.Tasks.Task.Run(() => serviceHost.Close());
             }
         }
 
@@ -141,7 +142,7 @@ namespace Obnevio.Workflow.Runtime.Services
             {
                 Stopwatch sw = new Stopwatch();
                 sw.Start();
-                serviceHost.EndClose(close);
+                ((System.Threading.Tasks.Task)close).Wait();
                 WfLog.Trace("Communication services shut down. {0}", CommonWorkflowSR.Convert.ConvertTimeSpanToShortString(sw.Elapsed, 2, false));
             }
         }
