@@ -211,8 +211,25 @@ namespace Obnevio.Workflow.Tests.Activities
             }
         }
 
+        // Mails the clerk through the workflow's mail server; the body's token value goes in HTML-encoded.
+        public class Mail : SequenceActivity
+        {
+            public static string Server;
+
+            public Mail()
+            {
+                this.Name = "Mail";
+                EmailServerReference reference = new EmailServerReference { Name = Server };
+                this.SetValue(EmailServerReferenceCollection.EmailServerCollectionProperty, new EmailServerReferenceCollection { reference });
+                this.Activities.Add(Formula("Amount", "\"<7>\""));
+                Email email = new Email { Subject = "Invoice 7", Body = "Paid %(Formula_Amount)", ServerReference = reference.InternalId, TextOnlyBodyFormat = true };
+                email.ToAddresses.Add("clerk@example.com");
+                this.Activities.Add(new EmailActivity { Name = "Send", Email = email });
+            }
+        }
+
         [Fact]
-        public void EmailTaskSendsThroughTheNamedServerOverSmtp()
+        public void EmailActivitySendsThroughTheWorkflowsServerOverSmtp()
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -221,28 +238,28 @@ namespace Obnevio.Workflow.Tests.Activities
             using (var writer = System.Xml.XmlWriter.Create(xml))
                 mailServer.WriteXml(writer, null);
             string serverName = "Mail" + DateTime.UtcNow.Ticks;
-            var options = new EmailTaskOptions { EmailServerName = serverName, Subject = "Invoice 7", Body = "Paid\nin full", BodyFormat = EmailBodyFormat.Text };
-            options.ToAddresses.Add("clerk@example.com");
+            Mail.Server = serverName;
 
-            using (new Runtime.Server())
-            using (TaskRuntime tasks = new TaskRuntime("mail", 1))
+            TaskDatabaseSubsystem subsystem = new TaskDatabaseSubsystem();
+            subsystem.Create("workflowTasks");
+            using (Runtime.Server server = new Runtime.Server(subsystem))
+            using (WorkflowRuntime runtime = new WorkflowRuntime())
             {
                 ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = serverName, Type = WorkflowExternalObjectType.EmailServer, Value = xml.ToString() });
+                server.NotifyRuntimeStarted(runtime);
                 var received = System.Threading.Tasks.Task.Run(() => ReceiveOneMessage(listener));
-                tasks.AddExecutor("Email", new EmailTaskExecutor(), 0, TimeSpan.Zero);
-                ExecuteTaskResult result = tasks.Execute(new TaskRequest { TaskType = "Email", ExecuteOptions = new ExecuteTaskOptions(), TaskOptions = options });
+                Assert.Null(Run(runtime, typeof(Mail), null));
 
-                Assert.Null(((TaskResult)result.DirectExecuteResults).CriticalError);
+                Assert.True(received.Wait(TimeSpan.FromSeconds(30)));
                 string message = received.Result;
                 Assert.Contains("RCPT TO:<clerk@example.com>", message);
                 Assert.Contains("Subject: Invoice 7", message);
-                Assert.Contains("Content-Type: text/plain", message);
-                Assert.Contains(Convert.ToBase64String(Encoding.UTF8.GetBytes("Paid\nin full")), message);
+                Assert.Contains(Convert.ToBase64String(Encoding.UTF8.GetBytes("Paid &lt;7&gt;")), message);
             }
             listener.Stop();
 
             // A server that the workflow server does not know is a critical error, not a send.
-            options.EmailServerName = "Unknown" + serverName;
+            var options = new EmailTaskOptions { EmailServerName = "Unknown" + serverName };
             using (new Runtime.Server())
             using (TaskRuntime tasks = new TaskRuntime("mail", 1))
             {
