@@ -9,7 +9,6 @@ using System.Globalization;
 using Obnevio.Serialization;
 using Obnevio.ComponentModel;
 using Obnevio.Connection;
-using Obnevio.Drawing;
 using Obnevio.UI.EditPanel;
 using Obnevio.Workflow.Activities.ForEach.UI;
 using Obnevio.Workflow.ComponentModel;

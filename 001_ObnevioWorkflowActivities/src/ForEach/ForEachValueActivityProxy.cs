@@ -8,7 +8,6 @@ using System.Globalization;
 
 using Obnevio.Serialization;
 using Obnevio.ComponentModel;
-using Obnevio.Drawing;
 
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;

@@ -4,7 +4,6 @@ using System.Drawing.Design;
 using System.Xml;
 
 using Obnevio.ComponentModel;
-using Obnevio.Drawing;
 using Obnevio.Serialization;
 using Obnevio.UI.EditPanel;
 using Obnevio.Workflow.ComponentModel;

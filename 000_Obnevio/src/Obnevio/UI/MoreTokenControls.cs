@@ -39,6 +39,20 @@ namespace Obnevio.UI
             this.ReparseTokens();
         }
 
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            base.OnKeyDown(e);
+            if (e.KeyCode == Keys.Enter)
+                this.OnEnterKeyPressed(e);
+        }
+
+        /// <summary>Enter was pressed: an open list closes on the chosen item.</summary>
+        protected virtual void OnEnterKeyPressed(KeyEventArgs e)
+        {
+            if (this.DroppedDown)
+                this.DroppedDown = false;
+        }
+
         /// <summary>Validates the tokens of the text again.</summary>
         public void ReparseTokens()
         {
