@@ -66,5 +66,6 @@ namespace Obnevio.Workflow.Connection
         [EnumMember] SubscriberRules,
         [EnumMember] PublishingStats,
         [EnumMember] ServerOption,
+        [EnumMember] WebService,
     }
 }

@@ -18,7 +18,8 @@ namespace Obnevio.Workflow.Operations.Subscriber
     {
         public override bool CanCreateDownload(KnownTransfer transferType)
         {
-            return transferType == KnownTransfer.ServerOption || transferType == KnownTransfer.SubscriberRules || transferType == KnownTransfer.PublishingStats;
+            return transferType == KnownTransfer.ServerOption || transferType == KnownTransfer.SubscriberRules || transferType == KnownTransfer.PublishingStats
+                || transferType == KnownTransfer.WebService;
         }
 
         public override ItemDownloadBase CreateDownload(ItemData data)
@@ -47,6 +48,10 @@ namespace Obnevio.Workflow.Operations.Subscriber
                         object last = CommandExecutor.ExecuteScalar(command, true);
                         return last is DateTime ? new MemoryDownload<DateTime>((DateTime)last) : new MemoryDownload<DateTime>();
                     }
+
+                case KnownTransfer.WebService:
+                    ExternalObjectData service = ServerApplication.GetOptions().GetExternalObject(data.GetNameParameter(), WorkflowExternalObjectType.ServiceReference, false);
+                    return service == null ? new MemoryDownload<string>() : new MemoryDownload<string>(service.Name);
 
                 default:
                     return base.CreateDownload(data);

@@ -13,6 +13,7 @@ namespace Obnevio.Workflow.Objects
             Subscribers = new SubscriberSettings(connection);
             ObnevioProfiles = new ObnevioProfileSettings(connection);
             Directories = new TrusteeDirectorySettings(connection);
+            WebServices = new WebServiceSettings(connection);
         }
 
         public SubscriberSettings Subscribers { get; private set; }
@@ -20,6 +21,8 @@ namespace Obnevio.Workflow.Objects
         public ObnevioProfileSettings ObnevioProfiles { get; private set; }
 
         public TrusteeDirectorySettings Directories { get; private set; }
+
+        public WebServiceSettings WebServices { get; private set; }
     }
 
     /// <summary>The subscribers the server knows and the repositories they are linked to.</summary>
