@@ -317,7 +317,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
         public IEnumerable<Token> GetManagedTokens(CultureInfo cultureInfo)
         {
             List<Token> list = new List<Token>();
-            list.Add(new Workflow.ComponentModel.Token(SafeName, Workflow.Resources.ResourceManager.GetString("TimeStamp", cultureInfo), typeof(DateTime)));
+            list.Add(new Workflow.ComponentModel.Token(SafeName, Obnevio.Workflow.Resources.ResourceManager.GetString("TimeStamp", cultureInfo), typeof(DateTime), null));
             return list;
         }
 

@@ -553,7 +553,7 @@ namespace Obnevio.Workflow.ComponentModel
         }
 
         /// <summary>Validates every property again.</summary>
-        public void RefreshValidationErrors()
+        public void RefreshOtherValidationErrors()
         {
             if (this.validationSuspended > 0)
                 return;

@@ -42,6 +42,9 @@ namespace Obnevio.Workflow.ComponentModel.BusinessProcess
     public interface ISupportBusinessProcessOptions
     {
         WorkflowBusinessProcessOptions Options { get; }
+
+        /// <summary>The name of the root's property that holds <see cref="Options"/>.</summary>
+        string OptionsPropertyName { get; }
     }
 
     /// <summary>
