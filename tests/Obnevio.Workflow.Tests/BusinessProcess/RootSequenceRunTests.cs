@@ -18,13 +18,13 @@ using Xunit;
 
 namespace Obnevio.Workflow.Tests.BusinessProcess
 {
-    // A published business process (a root sequence with no steps) runs through RuntimeHost: its create task records the
-    // instance, already closed, under the resolved custom name with the completed milestone and the workflow's id, and
-    // sets the process tokens.
+    // A published business process (a root sequence with one update step) runs through RuntimeHost: its create task records
+    // the instance under the resolved custom name with the starting milestone and the workflow's id and sets the process
+    // tokens, the step's task sets the status, and the sequence's close task ends the instance.
     public class RootSequenceRunTests
     {
         [Fact]
-        public void RootSequenceRecordsTheClosedProcessInstance()
+        public void RootSequenceRecordsItsProcessInstance()
         {
             Guid profileId = Guid.NewGuid();
             string profileName = "Process" + DateTime.UtcNow.Ticks;
@@ -33,13 +33,15 @@ namespace Obnevio.Workflow.Tests.BusinessProcess
             workflow.SetValue(WorkflowConnectionProfileCollection.ProfileCollectionProperty, new WorkflowConnectionProfileCollection { new WorkflowConnectionProfile { Name = profileName, ProfileId = profileId } });
             workflow.SetValue(WorkflowBusinessProcessOptions.WorkflowBusinessProcessOptionsProperty, new WorkflowBusinessProcessOptions
             {
-                Enabled = true, ConnectionProfileId = profileId.ToString(), CustomInstanceName = "Order/%(Order)", CompletedMilestone = "Done",
-                Flags = WorkflowBusinessProcessFlags.CustomInstanceName | WorkflowBusinessProcessFlags.SetCompletedMilestone,
+                Enabled = true, ConnectionProfileId = profileId.ToString(), CustomInstanceName = "Order/%(Order)", StartingMilestone = "Open",
+                Flags = WorkflowBusinessProcessFlags.CustomInstanceName | WorkflowBusinessProcessFlags.SetStartingMilestone,
             });
             CreateTokenOptions order = new CreateTokenOptions();
             order.CreateTokens.Add(new CreateTokenInformation("Order", new[] { "17" }, false, Guid.NewGuid()));
             workflow.Activities.Add(new CreateTokenActivity { Name = "NewOrder", Options = order });
-            workflow.Activities.Add(new BusinessProcessRootSequence { Name = "Process" });
+            BusinessProcessRootSequence process = new BusinessProcessRootSequence { Name = "Process" };
+            process.Activities.Add(new UpdateEntityActivity { Name = "Approve", ProfileId = profileId, Options = new UpdateEntityActivityOptions { SetStatus = true, Status = "Approved %(Order)" } });
+            workflow.Activities.Add(process);
             TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
             tasks.Create("workflowTasks");
             using (Server server = new Server(tasks))
@@ -49,7 +51,7 @@ namespace Obnevio.Workflow.Tests.BusinessProcess
                 int workflowId = server.Publish(profileName, workflow);
                 WorkflowCompletedEventArgs completed = Assert.IsType<WorkflowCompletedEventArgs>(server.Run(workflowId));
                 Activity root = completed.WorkflowDefinition;
-                Assert.Equal("Order-17|Done", WorkflowTokenManager.ForActivity(root).ResolveTokens(root, "%(StartingInstanceName)|%(StartingStatus)"));
+                Assert.Equal("Order-17|Open", WorkflowTokenManager.ForActivity(root).ResolveTokens(root, "%(StartingInstanceName)|%(StartingStatus)"));
 
                 long searchId;
                 using (DbHelper helper = new DbHelper())
@@ -62,7 +64,7 @@ namespace Obnevio.Workflow.Tests.BusinessProcess
                 }
                 var instance = new BusinessProcessDBHelper().GetInstance(searchId, true);
                 Assert.Equal("Order-17", instance.InstanceName);
-                Assert.Equal("Done", instance.Status);
+                Assert.Equal("Approved 17", instance.Status);
                 Assert.Equal(workflowId, instance.WorkflowId);
                 Assert.NotNull(instance.EndDate);
             }
