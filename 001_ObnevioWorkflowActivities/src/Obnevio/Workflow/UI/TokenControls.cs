@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Drawing;
@@ -570,9 +571,26 @@ namespace Obnevio.Workflow.UI
 
         public string NoTokensAvailableMessage { get; set; }
 
-        public List<TokenParserMatch> GetParsedTokens()
+        /// <summary>The tokens of the text, each with the meta types of the offered token of that name (none when the box does not offer it).</summary>
+        public List<Tuple<TokenParserMatch, TokenMetaTypes>> GetParsedTokens()
         {
-            return this.textBox.GetParsedTokens();
+            List<Tuple<TokenParserMatch, TokenMetaTypes>> parsed = new List<Tuple<TokenParserMatch, TokenMetaTypes>>();
+            foreach (TokenParserMatch token in this.textBox.GetParsedTokens())
+                parsed.Add(Tuple.Create(token, FindMetaTypes(this.AllTokens, token.TokenName)));
+            return parsed;
+        }
+
+        private static TokenMetaTypes FindMetaTypes(IEnumerable<TokenListMenuItem> items, string tokenName)
+        {
+            foreach (TokenListMenuItem item in items ?? Enumerable.Empty<TokenListMenuItem>())
+            {
+                if (string.Equals(item.Value as string, tokenName, StringComparison.OrdinalIgnoreCase))
+                    return item.MetaTypes;
+                TokenMetaTypes child = FindMetaTypes(item.Children, tokenName);
+                if (child != default(TokenMetaTypes))
+                    return child;
+            }
+            return default(TokenMetaTypes);
         }
 
         public void SelectAll()
