@@ -143,6 +143,9 @@ namespace Obnevio.Workflow.UI
 
         public object TokenFilterUserState { get; set; }
 
+        /// <summary>Whether the token dialog offers only the tokens TokenFilter accepts (else all the others the control offers).</summary>
+        public bool TokenFilterAppliesToTokenDialog { get; set; } = true;
+
         /// <summary>The activity whose tokens are offered.</summary>
         [Browsable(false)]
         public IActivityProxyEx Proxy
@@ -226,42 +229,43 @@ namespace Obnevio.Workflow.UI
             this.AllTokens = builder.AllTokens.AsReadOnly();
         }
 
-        private TokenCollection CollectTokens()
+        private TokenCollection CollectTokens(bool forTokenDialog = false)
         {
+            bool useFilter = !forTokenDialog || this.TokenFilterAppliesToTokenDialog;
             TokenCollection collected = new TokenCollection();
             IProxyTokenService service = this.proxy == null ? null : this.proxy.GetTokenService();
             if (service != null)
             {
-                this.AddAccepted(collected, service.RetrieveTokenDataFromContextActivity(this.proxy));
+                this.AddAccepted(collected, service.RetrieveTokenDataFromContextActivity(this.proxy), useFilter);
                 if (this.LoadChildrentActivityTokens)
                     foreach (IActivityProxyEx child in ActivityProxyEx.GetDescendants(this.proxy, false))
-                        this.AddAccepted(collected, service.RetrieveActivityTokens(child));
+                        this.AddAccepted(collected, service.RetrieveActivityTokens(child), useFilter);
             }
             RequestEventArgs<TokenCollection> e = new RequestEventArgs<TokenCollection>(collected, this);
             this.CustomizeTokens?.Invoke(this, e);
             return e.Value ?? collected;
         }
 
-        private void AddAccepted(TokenCollection target, TokenCollection source)
+        private void AddAccepted(TokenCollection target, TokenCollection source, bool useFilter)
         {
             foreach (TokenData group in source)
             {
                 TokenData accepted = new TokenData(group.Owner, group.DisplayName);
                 foreach (Token token in group.GetAllTokens())
-                    if (this.Accepts(token))
+                    if (this.Accepts(token, useFilter))
                         accepted.ManagedTokens.Add(token);
                 if (accepted.HasTokens)
                     target.Add(accepted);
             }
         }
 
-        private bool Accepts(Token token)
+        private bool Accepts(Token token, bool useFilter)
         {
             if (this.includeTypes != TokenMetaTypes.None && token.TypeFlags != TokenMetaTypes.None && !token.HasAnyMetaType(this.includeTypes))
                 return false;
             if (this.excludeTypes != TokenMetaTypes.None && token.HasAnyMetaType(this.excludeTypes))
                 return false;
-            return this.TokenFilter == null || this.TokenFilter(token, this.TokenFilterUserState);
+            return !useFilter || this.TokenFilter == null || this.TokenFilter(token, this.TokenFilterUserState);
         }
 
         /// <summary>Puts the token text into the input; derived controls with other inputs override this.</summary>
@@ -334,7 +338,7 @@ namespace Obnevio.Workflow.UI
             this.OnShowTokenDialog(e);
             if (e.Handled)
                 return;
-            TokenCollection available = this.CollectTokens();
+            TokenCollection available = this.CollectTokens(true);
             if (customTokens != null)
             {
                 TokenData custom = new TokenData(this.proxy);
