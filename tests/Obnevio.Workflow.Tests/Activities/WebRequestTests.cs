@@ -59,18 +59,7 @@ namespace Obnevio.Workflow.Tests.Activities
                     workflow.SetValue(WorkflowWebServiceCollection.WorkflowWebServiceCollectionProperty, new WorkflowWebServiceCollection { link });
                     workflow.Activities.Add(Request("Ping", link, "ping"));
                     workflow.Activities.Add(Request("Echo", link, "echo?said=%(Ping_WebRequestContentToken)"));
-                    int workflowId = server.Publish(name, workflow);
-
-                    WorkflowEventArgs finished = null;
-                    using (ManualResetEvent done = new ManualResetEvent(false))
-                    {
-                        WorkflowRuntime runtime = server.GetWorkflowRuntime(workflowId);
-                        runtime.WorkflowCompleted += (s, e) => { finished = e; done.Set(); };
-                        runtime.WorkflowTerminated += (s, e) => { finished = e; done.Set(); };
-                        server.CreateWorkflow(new WorkflowCreationDetails(workflowId, "Test rule", new Dictionary<string, object>()));
-                        Assert.True(done.WaitOne(TimeSpan.FromSeconds(30)));
-                    }
-                    Assert.IsType<WorkflowCompletedEventArgs>(finished);
+                    Assert.IsType<WorkflowCompletedEventArgs>(server.Run(server.Publish(name, workflow)));
                 }
             }
             Assert.Equal(new[] { "GET /ping", "GET /echo?said=pong" }, requests);
