@@ -31,6 +31,12 @@ namespace Obnevio.Workflow
             return Lookup("Field", name, profile, proxy, cache, database => (object)database.GetTemplateFieldByName(name) ?? WER.FormatErrorMessage(WFErr.FieldNotFound, name));
         }
 
+        /// <summary>The tag of the given name.</summary>
+        public static object GetTag(string name, IConnectionProfile profile, IActivityProxyEx proxy, Dictionary<string, object> cache)
+        {
+            return Lookup("Tag", name, profile, proxy, cache, database => database.GetTagByName(name));
+        }
+
         /// <summary>Runs the lookup on a connection of the profile unless the run has made it already; a text it gives, or an exception, becomes the error.</summary>
         private static object Lookup(string kind, string name, IConnectionProfile profile, IActivityProxyEx proxy, Dictionary<string, object> cache, Func<LFDatabase, object> find)
         {
