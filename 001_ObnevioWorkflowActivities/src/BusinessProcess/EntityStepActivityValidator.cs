@@ -58,7 +58,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
 
             foreach (BusinessProcessParticipantProxy participant in options.Participants)
             {
-                if (participant.Method == ParticipantMethodProxy.CustomTrustee)
+                if (participant.Method == ParticipantLookupMethod.ByName)
                 {
                     string displayName = string.Format("{0} - {1}", Resources.EntityStepActivity_Participants, participant.RoleName);
                     this.ValidateTokenString(context, participant.CustomTrusteeName, displayName);

@@ -30,7 +30,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
             // Only participants set to a custom user carry free text that needs token validation.
             foreach (BusinessProcessParticipantProxy participant in options.UpdatesToParticipants)
             {
-                if(participant.Method == BusinessProcessParticipantMethod.CustomUser)
+                if(participant.Method == ParticipantLookupMethod.ByName)
                 {
                     string errorMessage = String.Format("{0} - {1}", Resources.UpdateParticipantsActivity_UpdatesToParticipants, participant.RoleName);
                     ValidateTokenString(context, participant.CustomTrusteeName, errorMessage);
