@@ -13,7 +13,8 @@ namespace Obnevio.Workflow.ComponentModel
     {
         In,
         Out,
-        InOut
+        InOut,
+        Output = Out
     }
 
     /// <summary>A workflow (root activity) that declares parameters of its own.</summary>
@@ -26,6 +27,21 @@ namespace Obnevio.Workflow.ComponentModel
     [Serializable]
     public class WorkflowUserParameter
     {
+        public WorkflowUserParameter()
+        {
+        }
+
+        public WorkflowUserParameter(string tokenName, string[] value, bool isMultivalued, TokenMetaTypes tokenTags, bool isOutput)
+        {
+            this.TokenName = tokenName;
+            this.Value.AddRange(value);
+            this.IsMultivalued = isMultivalued;
+            this.TokenTags = tokenTags;
+            this.Style = isOutput ? ParameterStyle.Out : ParameterStyle.In;
+        }
+
+        public TokenMetaTypes TokenTags { get; set; }
+
         public string TokenName { get; set; }
 
         public List<string> Value { get; set; } = new List<string>();

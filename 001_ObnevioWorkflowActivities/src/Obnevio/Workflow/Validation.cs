@@ -182,6 +182,9 @@ namespace Obnevio.Workflow
         /// <summary>The validator of the activity, or null when it names none.</summary>
         public static LFValidatorBase Create(IActivityProxyEx proxy)
         {
+            LFActivityValidatorAttribute named = TypeDescriptor.GetAttributes(proxy).OfType<LFActivityValidatorAttribute>().FirstOrDefault();
+            if (named != null)
+                return (LFValidatorBase)Activator.CreateInstance(named.ValidatorType);
             foreach (DesignerAttribute attribute in TypeDescriptor.GetAttributes(proxy).OfType<DesignerAttribute>())
             {
                 Type baseType = Type.GetType(attribute.DesignerBaseTypeName);
@@ -205,6 +208,21 @@ namespace Obnevio.Workflow
         }
     }
 
+}
+
+namespace Obnevio.Workflow
+{
+    /// <summary>Names the validator of an activity proxy, as Designer(validator, typeof(LFValidatorBase)) does.</summary>
+    [AttributeUsage(AttributeTargets.Class)]
+    public class LFActivityValidatorAttribute : Attribute
+    {
+        public LFActivityValidatorAttribute(Type validatorType)
+        {
+            this.ValidatorType = validatorType;
+        }
+
+        public Type ValidatorType { get; private set; }
+    }
 }
 
 namespace Obnevio.Workflow.ComponentModel

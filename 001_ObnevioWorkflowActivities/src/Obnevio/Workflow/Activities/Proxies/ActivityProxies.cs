@@ -26,15 +26,15 @@ namespace Obnevio.Workflow.ComponentModel
     public interface IWorkflowProfile : IConnectionProfile, IConnectionProfileId
     {
     }
-}
 
-namespace Obnevio.Workflow.Activities.Proxies
-{
     /// <summary>The base of the design-time activities of the parts.</summary>
     public abstract class ActivityProxyBase : ActivityProxyEx
     {
     }
+}
 
+namespace Obnevio.Workflow.Activities.Proxies
+{
     /// <summary>
     /// A design-time activity that works in the repository through one of the workflow's
     /// connection profiles, named by its id (ProfileId); the profiles are kept on the root.
