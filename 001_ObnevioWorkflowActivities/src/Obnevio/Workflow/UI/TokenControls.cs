@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Drawing;
@@ -142,6 +143,9 @@ namespace Obnevio.Workflow.UI
 
         public object TokenFilterUserState { get; set; }
 
+        /// <summary>Whether the token dialog offers only the tokens TokenFilter accepts (else all the others the control offers).</summary>
+        public bool TokenFilterAppliesToTokenDialog { get; set; } = true;
+
         /// <summary>The activity whose tokens are offered.</summary>
         [Browsable(false)]
         public IActivityProxyEx Proxy
@@ -225,42 +229,43 @@ namespace Obnevio.Workflow.UI
             this.AllTokens = builder.AllTokens.AsReadOnly();
         }
 
-        private TokenCollection CollectTokens()
+        private TokenCollection CollectTokens(bool forTokenDialog = false)
         {
+            bool useFilter = !forTokenDialog || this.TokenFilterAppliesToTokenDialog;
             TokenCollection collected = new TokenCollection();
             IProxyTokenService service = this.proxy == null ? null : this.proxy.GetTokenService();
             if (service != null)
             {
-                this.AddAccepted(collected, service.RetrieveTokenDataFromContextActivity(this.proxy));
+                this.AddAccepted(collected, service.RetrieveTokenDataFromContextActivity(this.proxy), useFilter);
                 if (this.LoadChildrentActivityTokens)
                     foreach (IActivityProxyEx child in ActivityProxyEx.GetDescendants(this.proxy, false))
-                        this.AddAccepted(collected, service.RetrieveActivityTokens(child));
+                        this.AddAccepted(collected, service.RetrieveActivityTokens(child), useFilter);
             }
             RequestEventArgs<TokenCollection> e = new RequestEventArgs<TokenCollection>(collected, this);
             this.CustomizeTokens?.Invoke(this, e);
             return e.Value ?? collected;
         }
 
-        private void AddAccepted(TokenCollection target, TokenCollection source)
+        private void AddAccepted(TokenCollection target, TokenCollection source, bool useFilter)
         {
             foreach (TokenData group in source)
             {
                 TokenData accepted = new TokenData(group.Owner, group.DisplayName);
                 foreach (Token token in group.GetAllTokens())
-                    if (this.Accepts(token))
+                    if (this.Accepts(token, useFilter))
                         accepted.ManagedTokens.Add(token);
                 if (accepted.HasTokens)
                     target.Add(accepted);
             }
         }
 
-        private bool Accepts(Token token)
+        private bool Accepts(Token token, bool useFilter)
         {
             if (this.includeTypes != TokenMetaTypes.None && token.TypeFlags != TokenMetaTypes.None && !token.HasAnyMetaType(this.includeTypes))
                 return false;
             if (this.excludeTypes != TokenMetaTypes.None && token.HasAnyMetaType(this.excludeTypes))
                 return false;
-            return this.TokenFilter == null || this.TokenFilter(token, this.TokenFilterUserState);
+            return !useFilter || this.TokenFilter == null || this.TokenFilter(token, this.TokenFilterUserState);
         }
 
         /// <summary>Puts the token text into the input; derived controls with other inputs override this.</summary>
@@ -333,7 +338,7 @@ namespace Obnevio.Workflow.UI
             this.OnShowTokenDialog(e);
             if (e.Handled)
                 return;
-            TokenCollection available = this.CollectTokens();
+            TokenCollection available = this.CollectTokens(true);
             if (customTokens != null)
             {
                 TokenData custom = new TokenData(this.proxy);
@@ -570,9 +575,26 @@ namespace Obnevio.Workflow.UI
 
         public string NoTokensAvailableMessage { get; set; }
 
-        public List<TokenParserMatch> GetParsedTokens()
+        /// <summary>The tokens of the text, each with the meta types of the offered token of that name (none when the box does not offer it).</summary>
+        public List<Tuple<TokenParserMatch, TokenMetaTypes>> GetParsedTokens()
         {
-            return this.textBox.GetParsedTokens();
+            List<Tuple<TokenParserMatch, TokenMetaTypes>> parsed = new List<Tuple<TokenParserMatch, TokenMetaTypes>>();
+            foreach (TokenParserMatch token in this.textBox.GetParsedTokens())
+                parsed.Add(Tuple.Create(token, FindMetaTypes(this.AllTokens, token.TokenName)));
+            return parsed;
+        }
+
+        private static TokenMetaTypes FindMetaTypes(IEnumerable<TokenListMenuItem> items, string tokenName)
+        {
+            foreach (TokenListMenuItem item in items ?? Enumerable.Empty<TokenListMenuItem>())
+            {
+                if (string.Equals(item.Value as string, tokenName, StringComparison.OrdinalIgnoreCase))
+                    return item.MetaTypes;
+                TokenMetaTypes child = FindMetaTypes(item.Children, tokenName);
+                if (child != default(TokenMetaTypes))
+                    return child;
+            }
+            return default(TokenMetaTypes);
         }
 
         public void SelectAll()
