@@ -145,17 +145,17 @@ namespace Obnevio.Workflow.Activities.LookupUser
             return output.AsReadOnly();
         }
 
-        protected override void WriteCustomXmlElements(System.Xml.XmlWriter writer)
+        protected override void WriteProperties(System.Xml.XmlWriter writer)
         {
-            base.WriteCustomXmlElements(writer);
-            // Written after the base elements. ReadCustomXmlElements checks this element only
+            base.WriteProperties(writer);
+            // Written after the base elements. ReadProperties checks this element only
             // after the base reader has run.
             XmlUtility.WriteElementString(writer, RetrieveGroupMembersProperty, retrieveGroupMembers);
         }
 
-        protected override void ReadCustomXmlElements(XmlReader reader)
+        protected override void ReadProperties(XmlReader reader)
         {
-            base.ReadCustomXmlElements(reader);
+            base.ReadProperties(reader);
             if (reader.Name == RetrieveGroupMembersProperty)
             {
                 // The current value serves as the fallback when the content cannot be read.

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using Obnevio.ComponentModel;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Activities.LookupUser.Runtime;
 

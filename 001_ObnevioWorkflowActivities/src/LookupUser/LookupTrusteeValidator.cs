@@ -62,7 +62,7 @@ namespace Obnevio.Workflow.Activities.LookupUser
                 }
             }
 
-            IAttachedPropertyContainer container = context.Proxy.RootActivity;
+            IAttachedPropertyContainer container = context.Proxy.RootActivity as IAttachedPropertyContainer;
             string directoryQualifiedName = null;
             string trusteeQualifiedName = null;
 

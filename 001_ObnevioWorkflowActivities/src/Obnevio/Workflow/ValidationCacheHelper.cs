@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Obnevio.Collections;
 using Obnevio.Connection;
 using Obnevio.Connection.Lfso;
 using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.Objects.DirectoryServices;
 
 namespace Obnevio.Workflow
 {
@@ -35,6 +37,42 @@ namespace Obnevio.Workflow
         public static object GetTag(string name, IConnectionProfile profile, IActivityProxyEx proxy, Dictionary<string, object> cache)
         {
             return Lookup("Tag", name, profile, proxy, cache, database => database.GetTagByName(name));
+        }
+
+        /// <summary>
+        /// The trustee directory of the given qualified name on the default workflow server and, when
+        /// a user or group is named, its trustee of that qualified name (searched by display name).
+        /// </summary>
+        public static object GetTrustee(string trusteeQualifiedName, string directoryQualifiedName, string displayName, bool group, bool user, string directoryDisplayName, IActivityProxyEx proxy, Dictionary<string, object> cache)
+        {
+            if (directoryQualifiedName == null)
+                return null;
+            string key = "Trustee\n" + directoryQualifiedName + "\n" + trusteeQualifiedName;
+            object result;
+            if (!cache.TryGetValue(key, out result))
+            {
+                try
+                {
+                    using (WorkflowConnection connection = WorkflowConnection.CreateDefaultConnection())
+                    {
+                        TrusteeDirectory directory = connection.Settings.Directories.GetAllAuthorizedItems().FirstOrDefault(d => string.Equals(d.Properties.BackingObject.QualifiedName, directoryQualifiedName, StringComparison.OrdinalIgnoreCase));
+                        if (directory == null)
+                            result = WER.FormatErrorMessage(WFErr.TrusteeDirectoryNotFound, directoryDisplayName);
+                        else if (trusteeQualifiedName != null && (user || group))
+                            result = (object)directory.Search(null, displayName, null).FirstOrDefault(t => string.Equals(t.QualifiedName, trusteeQualifiedName, StringComparison.OrdinalIgnoreCase))
+                                ?? WER.FormatErrorMessage(WFErr.Migration_CouldNotFindTrustee, displayName);
+                        else
+                            result = directory;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    result = ex.Message;
+                }
+                cache[key] = result;
+            }
+            string message = result as string;
+            return message == null ? result : new MetadataValidationError(message, proxy);
         }
 
         /// <summary>Runs the lookup on a connection of the profile unless the run has made it already; a text it gives, or an exception, becomes the error.</summary>

@@ -193,6 +193,11 @@ namespace Obnevio.Workflow.ComponentModel.AttachedProperties
             return this.items.Find(item => string.Equals(item.InternalId, internalId, StringComparison.OrdinalIgnoreCase));
         }
 
+        public T Find(string internalId)
+        {
+            return this.GetProperty(internalId);
+        }
+
         IAttachedProperty IAttachedPropertyCollection.GetProperty(string internalId)
         {
             return this.GetProperty(internalId);
@@ -218,7 +223,7 @@ namespace Obnevio.Workflow.ComponentModel.AttachedProperties
             return this.items.RemoveAll(item => string.Equals(item.InternalId, internalId, StringComparison.OrdinalIgnoreCase)) > 0;
         }
 
-        public bool Contains(string internalId)
+        public bool ContainsProperty(string internalId)
         {
             return this.GetProperty(internalId) != null;
         }

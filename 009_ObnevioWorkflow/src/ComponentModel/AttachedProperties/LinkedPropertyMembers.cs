@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using Obnevio.Serialization;
@@ -62,14 +63,85 @@ namespace Obnevio.Workflow.ComponentModel.AttachedProperties
         /// <summary>The internal id of the trustee directory the trustee is in.</summary>
         public string InternalDirectoryId { get; set; }
 
+        /// <summary>The trustee's qualified name in its directory.</summary>
+        public string QualifiedName { get; set; }
+
         protected override void WriteAttributes(XmlWriter writer)
         {
             writer.WriteAttributeString("InternalDirectoryId", this.InternalDirectoryId ?? string.Empty);
+            writer.WriteAttributeString("QualifiedName", this.QualifiedName ?? string.Empty);
         }
 
         protected override void ReadAttributes(XmlReader reader)
         {
             this.InternalDirectoryId = reader.GetAttribute("InternalDirectoryId");
+            this.QualifiedName = reader.GetAttribute("QualifiedName");
+        }
+    }
+
+    public partial class WorkflowTrusteeDirectory
+    {
+        public WorkflowTrusteeDirectory()
+        {
+            this.Properties = new WorkflowTrusteePropertyReferenceCollection();
+        }
+
+        /// <summary>The directory's qualified name on the server (what its users' qualified names start with).</summary>
+        public string QualifiedName { get; set; }
+
+        /// <summary>The kind of directory, as the name of its type.</summary>
+        public string DirectoryType { get; set; }
+
+        /// <summary>The user properties of the directory that the workflow can look users up by.</summary>
+        public WorkflowTrusteePropertyReferenceCollection Properties { get; private set; }
+
+        protected override void WriteAttributes(XmlWriter writer)
+        {
+            writer.WriteAttributeString("QualifiedName", this.QualifiedName ?? string.Empty);
+            writer.WriteAttributeString("DirectoryType", this.DirectoryType ?? string.Empty);
+            foreach (WorkflowTrusteePropertyReference property in this.Properties)
+            {
+                writer.WriteStartElement("Property");
+                writer.WriteAttributeString("Name", property.PropertyName);
+                writer.WriteAttributeString("Display", property.PropertyDisplayName);
+                writer.WriteAttributeString("Additional", XmlConvert.ToString(property.IsAdditionalProperty));
+                writer.WriteEndElement();
+            }
+        }
+
+        protected override void ReadAttributes(XmlReader reader)
+        {
+            this.QualifiedName = reader.GetAttribute("QualifiedName");
+            this.DirectoryType = reader.GetAttribute("DirectoryType");
+            this.Properties.Clear();
+            using (XmlReader properties = reader.ReadSubtree())
+            {
+                properties.Read();
+                while (properties.ReadToFollowing("Property"))
+                    this.Properties.Add(new WorkflowTrusteePropertyReference { PropertyName = properties.GetAttribute("Name"), PropertyDisplayName = properties.GetAttribute("Display"), IsAdditionalProperty = properties.GetAttributeAsBoolean("Additional", false) });
+            }
+        }
+    }
+
+    /// <summary>A user property of a trustee directory, as the workflow names it.</summary>
+    [Serializable]
+    public class WorkflowTrusteePropertyReference
+    {
+        public string PropertyName { get; set; }
+
+        public string PropertyDisplayName { get; set; }
+
+        /// <summary>Whether the directory adds the property beside its standard ones (name, account, email...).</summary>
+        public bool IsAdditionalProperty { get; set; }
+    }
+
+    [Serializable]
+    public class WorkflowTrusteePropertyReferenceCollection : List<WorkflowTrusteePropertyReference>
+    {
+        /// <summary>The property of that name, or null.</summary>
+        public WorkflowTrusteePropertyReference Find(string propertyName)
+        {
+            return this.Find(property => string.Equals(property.PropertyName, propertyName, StringComparison.OrdinalIgnoreCase));
         }
     }
 
