@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Reflection;
 using Obnevio.ComponentModel;
 using Obnevio.UI.Toolbox2;
@@ -103,6 +104,12 @@ namespace Obnevio.Workflow.Designer.UI
                 }
                 return this.frequentlyUsedCategory;
             }
+        }
+
+        /// <summary>The registered activity types whose name holds the text (case ignored).</summary>
+        public IEnumerable<ActivityTypeInfo> GetFilteredActivityList(string filterText)
+        {
+            return this.activityTypes.Values.Where(info => info.DisplayName.IndexOf(filterText, StringComparison.OrdinalIgnoreCase) >= 0);
         }
 
         public void RegisterActivityTypeInfo(ActivityTypeInfo info)

@@ -204,7 +204,7 @@ namespace Obnevio.Workflow.Designer.UI
             {
                 List<ActivityProxySearcher> searchers = new List<ActivityProxySearcher>();
                 searchableItems.Add( workflow, searchers );
-                IActivityProxyEx[] proxies = workflow.Workflow.GetAllActivities();
+                IList<IActivityProxyEx> proxies = workflow.Workflow.GetAllActivities();
                 foreach( var proxy in proxies )
                 {
                     // Filtering compares the full type name of each proxy with the types the

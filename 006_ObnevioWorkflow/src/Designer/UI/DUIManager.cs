@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Windows.Forms;
 using Obnevio.Project;
 using Obnevio.UI;
@@ -68,6 +69,27 @@ namespace Obnevio.Workflow.Designer.UI
         /// <summary>The error log window: every error reported while the designer runs.</summary>
         public ErrorLogView ErrorLog { get; private set; }
 
+        /// <summary>The window that finds activities in the open workflows.</summary>
+        public DUIFindReplace FindReplace { get; private set; }
+
+        /// <summary>The toolbox window with its filter.</summary>
+        public ActivityToolbox ToolboxContainer
+        {
+            get { return this.Toolbox; }
+        }
+
+        /// <summary>The workflow document shown in front, or null.</summary>
+        public IWorkflowUIDocument CurrentDocument
+        {
+            get { return this.Form.SelectedDocument as IWorkflowUIDocument; }
+        }
+
+        /// <summary>The open workflow documents.</summary>
+        public List<IWorkflowUIDocument> WorkflowDocuments
+        {
+            get { return this.Form.Items.OfType<IWorkflowUIDocument>().ToList(); }
+        }
+
         public LayoutManager LayoutManager
         {
             get { return BaseProject.LayoutManager; }
@@ -92,6 +114,9 @@ namespace Obnevio.Workflow.Designer.UI
             form.DockTo(this.ErrorLog, null, DockLocation.Bottom);
             form.CloseWindow(this.ErrorLog);
             this.errorPopup = new ErrorPopupForm();
+            this.FindReplace = new DUIFindReplace();
+            form.DockTo(this.FindReplace, null, DockLocation.Bottom);
+            form.CloseWindow(this.FindReplace);
 
             // Once the window shows, the designer connects to the workflow server it used last (asking for one the first time).
             form.Shown += (sender, e) => new SelectWorkflowServerAction(true).BeginInvoke();

@@ -99,6 +99,9 @@ namespace Obnevio.Workflow.ComponentModel
     {
         IList<IActivityProxyEx> Children { get; }
 
+        /// <summary>Tells this activity from every other (a new one each time one is created).</summary>
+        string Key { get; }
+
         /// <summary>The activities that run when one of the children fails; created on first use.</summary>
         ICompositeActivityProxyEx FaultHandlers { get; }
 

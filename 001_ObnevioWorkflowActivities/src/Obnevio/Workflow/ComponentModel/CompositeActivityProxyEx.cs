@@ -30,6 +30,9 @@ namespace Obnevio.Workflow.ComponentModel
         }
 
         [Browsable(false)]
+        public string Key { get; } = Guid.NewGuid().ToString();
+
+        [Browsable(false)]
         public IList<IActivityProxyEx> Children
         {
             get { return this.children; }
