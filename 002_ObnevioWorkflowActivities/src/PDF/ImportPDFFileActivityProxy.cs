@@ -8,7 +8,6 @@ using Obnevio.Workflow.Activities.DownloadEntry;
 using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.Activities.PDF.UI;
 using ComponentModel = Obnevio.Workflow.ComponentModel;
-using PropertyDescriptor = Obnevio.Workflow.ComponentModel.PropertyDescriptor;
 using UI = Obnevio.Workflow.Activities.PDF.UI;
 using Obnevio.UI.EditPanel;
 

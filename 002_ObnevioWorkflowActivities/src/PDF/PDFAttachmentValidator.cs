@@ -4,7 +4,6 @@ using Obnevio.Workflow.Objects;
 using System;
 using System.IO;
 using Obnevio.Workflow.ComponentModel.Design;
-using Obnevio.Workflow.Evaluators;
 using Obnevio.Workflow.Activities.PDF.Field;
 
 namespace Obnevio.Workflow.Activities.PDF

@@ -11,7 +11,6 @@ using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.Activities.PDF.UI;
 using Obnevio.Workflow.UI;
 using ComponentModel = Obnevio.Workflow.ComponentModel;
-using PropertyDescriptor = Obnevio.Workflow.ComponentModel.PropertyDescriptor;
 using static Obnevio.Workflow.Resources;
 using UI = Obnevio.Workflow.Activities.PDF.UI;
 using Obnevio.UI.EditPanel;
