@@ -93,7 +93,7 @@ namespace Obnevio.Workflow.UI
         private readonly CanvasScrollBar verticalBar, horizontalBar;
         private CanvasUIBase canvas;
         private int drawingSuspended;
-        private Point? panStart;
+        private Point? panStart, dragStart;
 
         public WorkflowUIControl(CanvasUIBase canvas)
         {
@@ -265,12 +265,24 @@ namespace Obnevio.Workflow.UI
             if (this.PanMode)
                 this.panStart = e.Location;
             else
-                this.canvas.MouseEventManager.OnMouseDown(this.ToCanvas(e.Location), e.Button);
+            {
+                Point location = this.ToCanvas(e.Location);
+                this.canvas.MouseEventManager.OnMouseDown(location, e.Button);
+                if (e.Button == MouseButtons.Left && this.canvas.GetActivityAtPoint(location) == this.canvas)
+                    this.dragStart = e.Location;
+            }
         }
 
         protected override void OnMouseMove(MouseEventArgs e)
         {
             base.OnMouseMove(e);
+            if (this.dragStart != null && e.Button == MouseButtons.Left
+                && (Math.Abs(e.X - this.dragStart.Value.X) > SystemInformation.DragSize.Width || Math.Abs(e.Y - this.dragStart.Value.Y) > SystemInformation.DragSize.Height))
+            {
+                this.dragStart = null;
+                CanvasDragDropManager.StartDrag(this, this.canvas);
+                return;
+            }
             if (this.panStart == null)
             {
                 if (this.canvas != null)
@@ -288,7 +300,7 @@ namespace Obnevio.Workflow.UI
         protected override void OnMouseUp(MouseEventArgs e)
         {
             base.OnMouseUp(e);
-            this.panStart = null;
+            this.panStart = this.dragStart = null;
         }
 
         protected override void OnMouseDoubleClick(MouseEventArgs e)
@@ -309,8 +321,13 @@ namespace Obnevio.Workflow.UI
         protected override void OnDragOver(DragEventArgs e)
         {
             base.OnDragOver(e);
-            if (this.canvas == null || GetDraggedActivityType(e.Data) == null)
+            if (this.canvas == null)
                 return;
+            if (GetDraggedActivityType(e.Data) == null)
+            {
+                e.Effect = CanvasDragDropManager.OnDragOver(this.canvas, e.Data);
+                return;
+            }
             IDropZone zone = this.canvas.TrackDrag(this.ToCanvas(this.PointToClient(new Point(e.X, e.Y))));
             e.Effect = zone != null ? DragDropEffects.Copy : DragDropEffects.None;
         }
@@ -331,6 +348,8 @@ namespace Obnevio.Workflow.UI
             IDropZone zone = this.canvas.DragZone;
             this.canvas.TrackDrag(null);
             Type type = GetDraggedActivityType(e.Data);
+            if (type == null)
+                CanvasDragDropManager.OnDragDrop(this.canvas, e.Data);
             if (zone == null || type == null)
                 return;
             IActivityProxyEx activity = (IActivityProxyEx)Activator.CreateInstance(type);
@@ -412,6 +431,92 @@ namespace Obnevio.Workflow.UI
             string title = this.Name + (this.Modified ? " *" : string.Empty);
             if (title != this.Title)
                 this.Title = title;
+        }
+    }
+
+    /// <summary>
+    /// Dragging a whole workflow out of its canvas (from the canvas where no activity stands) and
+    /// dropping other things than toolbox items on a canvas: what happens is up to the handlers
+    /// (the designer saves the workflow to a file for the drag, opens dropped workflow files).
+    /// </summary>
+    public static class CanvasDragDropManager
+    {
+        public static event EventHandler<CanvasDragStartEventArgs> HandleCanvasDragStart;
+
+        public static event EventHandler<CanvasDragOverEventArgs> HandleCanvasDragOver;
+
+        public static event EventHandler<CanvasDragDropEventArgs> HandleCanvasDragDrop;
+
+        /// <summary>Starts the drag a handler fills in (none: no drag); its callback hears how the drag ended.</summary>
+        internal static void StartDrag(Control control, IWorkflowUI canvas)
+        {
+            CanvasDragStartEventArgs e = new CanvasDragStartEventArgs(canvas);
+            HandleCanvasDragStart?.Invoke(control, e);
+            if (e.Cancel)
+                return;
+            DragDropEffects result = control.DoDragDrop(e.Data, e.AllowedEffect);
+            e.Callback?.Invoke(e.Data, result);
+        }
+
+        internal static DragDropEffects OnDragOver(IWorkflowUI canvas, IDataObject data)
+        {
+            CanvasDragOverEventArgs e = new CanvasDragOverEventArgs(canvas, data);
+            HandleCanvasDragOver?.Invoke(canvas, e);
+            return e.Effect;
+        }
+
+        internal static void OnDragDrop(IWorkflowUI canvas, IDataObject data)
+        {
+            HandleCanvasDragDrop?.Invoke(canvas, new CanvasDragDropEventArgs(canvas, data));
+        }
+
+        /// <summary>A drag of the canvas starts: a handler fills Data, AllowedEffect and Callback and clears Cancel.</summary>
+        public class CanvasDragStartEventArgs : System.ComponentModel.CancelEventArgs
+        {
+            public CanvasDragStartEventArgs(IWorkflowUI canvas)
+                : base(true)
+            {
+                this.Canvas = canvas;
+                this.Data = new DataObject();
+                this.AllowedEffect = DragDropEffects.None;
+            }
+
+            public IWorkflowUI Canvas { get; private set; }
+
+            public DataObject Data { get; private set; }
+
+            public DragDropEffects AllowedEffect { get; set; }
+
+            public Action<IDataObject, DragDropEffects> Callback { get; set; }
+        }
+
+        public class CanvasDragOverEventArgs : EventArgs
+        {
+            public CanvasDragOverEventArgs(IWorkflowUI canvas, IDataObject data)
+            {
+                this.Canvas = canvas;
+                this.Data = data;
+                this.Effect = DragDropEffects.None;
+            }
+
+            public IWorkflowUI Canvas { get; private set; }
+
+            public IDataObject Data { get; private set; }
+
+            public DragDropEffects Effect { get; set; }
+        }
+
+        public class CanvasDragDropEventArgs : EventArgs
+        {
+            public CanvasDragDropEventArgs(IWorkflowUI canvas, IDataObject data)
+            {
+                this.Canvas = canvas;
+                this.Data = data;
+            }
+
+            public IWorkflowUI Canvas { get; private set; }
+
+            public IDataObject Data { get; private set; }
         }
     }
 }

@@ -143,6 +143,9 @@ namespace Obnevio.Workflow.ComponentModel
 
         bool Modified { get; set; }
 
+        /// <summary>The extension of the workflow's files (.wfx).</summary>
+        string FileExtension { get; }
+
         void SubscribeToNotifications(IWorkflowNotifyTarget target);
 
         void UnsubscribeFromNotifications(IWorkflowNotifyTarget target);

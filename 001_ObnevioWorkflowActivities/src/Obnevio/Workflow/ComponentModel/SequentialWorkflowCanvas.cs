@@ -48,6 +48,11 @@ namespace Obnevio.Workflow.ComponentModel
 
         public bool Modified { get; set; }
 
+        public string FileExtension
+        {
+            get { return CommonWorkflowSR.Files.WfxFileExtension; }
+        }
+
         public void SubscribeToNotifications(IWorkflowNotifyTarget target)
         {
             if (!this.targets.Contains(target))
@@ -160,6 +165,11 @@ namespace Obnevio.Workflow.ComponentModel
             if (recordEdit && metadata != null)
                 metadata.MetadataStore.VersionHistory.AddEdit();
             ((ActivityProxyEx)workflow.RootActivity).WriteXml(writer, null);
+        }
+
+        public void SaveWorkflow(IWorkflowUI workflowUI, string fileName, bool recordEdit)
+        {
+            this.SaveWorkflow(workflowUI.Workflow, fileName, recordEdit);
         }
 
         public void SaveWorkflow(IWorkflow workflow, string fileName, bool recordEdit)
