@@ -241,9 +241,25 @@ namespace Obnevio.Workflow.ComponentModel
         Recommendation,
     }
 
+    /// <summary>The kind of a message added with its text alone.</summary>
+    public enum ErrorType
+    {
+        Warning,
+    }
+
+    /// <summary>How much a warning matters.</summary>
+    public enum WarningLevel
+    {
+        Low,
+    }
+
     /// <summary>Collects the validation messages of an activity's properties.</summary>
     public interface IValidationErrorCollection
     {
+        void AddError(string text, ErrorType type);
+
+        void AddWarning(string format, WarningLevel level, params object[] args);
+
         /// <summary>Adds an error, its text formatted with the arguments.</summary>
         void AddError(string format, params object[] args);
 
@@ -302,6 +318,16 @@ namespace Obnevio.Workflow.ComponentModel
         }
 
         public void AddWarning(string format, params object[] args)
+        {
+            this.Add(Format(format, args), true);
+        }
+
+        public void AddError(string text, ErrorType type)
+        {
+            this.Add(text, type == ErrorType.Warning);
+        }
+
+        public void AddWarning(string format, WarningLevel level, params object[] args)
         {
             this.Add(Format(format, args), true);
         }
