@@ -14,6 +14,8 @@ using RepoServer = Obnevio.RepositoryServer.Server;
 using EntryKind = Obnevio.RepositoryServer.EntryKind;
 using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.Activities.Condition;
+using Obnevio.Workflow.Activities.CreateLink;
+using Obnevio.Workflow.Activities.CreateLink.Runtime;
 using Obnevio.Workflow.Activities.DeleteEntry;
 using Obnevio.Workflow.Activities.Email;
 using Obnevio.Workflow.Activities.Email.Runtime;
@@ -149,7 +151,7 @@ namespace Obnevio.Workflow.Tests.Activities
         [Fact]
         public void ConditionsChooseTheBranchAndEndTheLoop()
         {
-            var repository = RepoServer.Open("localhost").CreateRepository(ProfileName, "admin", "secret");
+            var repository = Repository();
             var inbox = repository.Create(null, repository.Root, "Inbox", EntryKind.Folder, false);
             var invoice = repository.Create(null, inbox, "Invoice 7", EntryKind.Document, false);
             ConnectionProfile profile = new ConnectionProfile(ProfileName, "localhost", repository.Name, "admin", "secret");
@@ -176,6 +178,53 @@ namespace Obnevio.Workflow.Tests.Activities
             }
             Assert.Null(repository.FindEntry(invoice.Id));
             Assert.Null(TokenProbe.Seen);
+        }
+
+        // The repository of the workflows' profile, one for all the tests of the class (a profile name stands for one repository).
+        private static Obnevio.RepositoryServer.Repository Repository()
+        {
+            RepoServer server = RepoServer.Open("localhost");
+            return server.Repositories.FirstOrDefault(r => r.Name == ProfileName) ?? server.CreateRepository(ProfileName, "admin", "secret");
+        }
+
+        // Links the starting entry (source) to the entry in the link activity's first entry slot (target).
+        public class Linking : Cleanup
+        {
+            public static EntryInformation82 Target;
+
+            public Linking()
+            {
+                this.Activities.Clear();
+                CreateLinkActivityOptions options = new CreateLinkActivityOptions { SourceName = "Invoice", TargetName = "Receipt" };
+                options.Targets.Add(new MultipleEntryTarget { TargetType = MultipleEntryTargetType.Entry, PropertyName = EntryInformation82.GetEntryPropertyName(0) });
+                CreateLinkTaskActivity link = new CreateLinkTaskActivity { Name = "Link", ProfileId = ProfileId, Options = options };
+                link.SetValue(EntryInformation82.GetEntryProperty(0), Target);
+                this.Activities.Add(link);
+            }
+        }
+
+        [Fact]
+        public void CreateLinkLinksTheStartingEntryToTheBoundEntry()
+        {
+            var repository = Repository();
+            var invoice = repository.Create(null, repository.Root, "Invoice 8", EntryKind.Document, false);
+            var receipt = repository.Create(null, repository.Root, "Receipt 8", EntryKind.Document, false);
+            repository.LinkTypes.Add(new Obnevio.RepositoryServer.LinkType { Id = repository.NextId(), SourceName = "Invoice", TargetName = "Receipt" });
+            ConnectionProfile profile = new ConnectionProfile(ProfileName, "localhost", repository.Name, "admin", "secret");
+            Linking.Target = new EntryInformation82("\\Receipt 8", receipt.Id, repository.Name, "localhost", Guid.NewGuid());
+
+            TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
+            tasks.Create("workflowTasks");
+            using (Runtime.Server server = new Runtime.Server(tasks))
+            using (WorkflowRuntime runtime = new WorkflowRuntime())
+            {
+                ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = ProfileName, Type = WorkflowExternalObjectType.ConnectionProfile, Value = profile.ToXML() });
+                server.NotifyRuntimeStarted(runtime);
+                EntryInformation82 start = new EntryInformation82("\\Invoice 8", invoice.Id, repository.Name, "localhost", Guid.NewGuid());
+                Assert.Null(Run(runtime, typeof(Linking), new Dictionary<string, object> { { "StartingEntry", start } }));
+            }
+            var created = Assert.Single(repository.Links);
+            Assert.Equal(new[] { invoice.Id, receipt.Id }, new[] { created.SourceId, created.TargetId });
         }
 
         // Takes one message over SMTP on this machine and keeps what the client sent.
