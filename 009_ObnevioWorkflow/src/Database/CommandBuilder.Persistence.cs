@@ -30,7 +30,7 @@ namespace Obnevio.Workflow.Database
 
             public static void BuildPersistInstanceStateCommand(DbCommand command)
             {
-                Text(command, "insert into instance_state (instance_id, state, status, unlocked, blocked, owner_id, next_timer, last_owned_time, workflow_type, version, must_update, modified) values (@instance_id, @state, @status, @unlocked, @blocked, @owner_id, @next_timer, @last_owned_time, @workflow_type, @version, @must_update, " + UTCDateFunction + ") "
+                Text(command, "with finished as (delete from instance_state where instance_id = @instance_id and @status in (1, 3)) insert into instance_state (instance_id, state, status, unlocked, blocked, owner_id, next_timer, last_owned_time, workflow_type, version, must_update, modified) select @instance_id, @state, @status, @unlocked, @blocked, @owner_id, @next_timer, @last_owned_time, @workflow_type, @version, @must_update, " + UTCDateFunction + " where @status not in (1, 3) "
                     + "on conflict (instance_id) do update set state = excluded.state, status = excluded.status, unlocked = excluded.unlocked, blocked = excluded.blocked, owner_id = excluded.owner_id, next_timer = excluded.next_timer, last_owned_time = excluded.last_owned_time, workflow_type = excluded.workflow_type, version = excluded.version, must_update = excluded.must_update, modified = excluded.modified");
             }
 

@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.ServiceModel;
+using System.Text;
+using System.Threading;
+using Microsoft.IdentityModel.Tokens;
+using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.ComponentModel.DataContracts;
+using Obnevio.Workflow.Connection;
+using Obnevio.Workflow.Operations;
+using Obnevio.Workflow.Runtime;
+using Obnevio.Workflow.Runtime.Services;
+using Obnevio.Workflow.Tests.Runtime;
+using Xunit;
+
+namespace Obnevio.Workflow.Tests.WorkflowServer
+{
+    // A workflow published through the management service, started by the creation service (the licence refuses
+    // a direct start), runs to completion and the server's tracking download finds its instance.
+    public class PublishRunTrackTests
+    {
+        // Serves each call as WorkflowManagementService does: through the WCF subsystem.
+        [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple, IncludeExceptionDetailInFaults = true)]
+        class ManagementService : IManageWorkflow, IWorkflowServerApi
+        {
+            internal WcfSubsystem Wcf;
+            public ConnectionResults Connect(ConnectionOptions options) => Wcf.Connect(options);
+            public void Disconnect() => Wcf.Disconnect();
+            public void Ping() => Wcf.Ping();
+            public OperationResult ExecuteCommand(OperationCommand data) => Wcf.ExecuteOperation(data);
+            public TransferData TransferDataFromServer(ItemData data) => Wcf.TransferDataFromServer(data);
+        }
+
+        public class IsolatedRun : MarshalByRefObject
+        {
+            public void PublishRunAndTrack()
+            {
+                var wcf = new WcfSubsystem(new DefaultCommunicationFactory(), new CustomCommunicationFactory());
+                wcf.Create("wcfOperations");
+                using (var server = new Server(wcf))
+                {
+                    var registration = new WorkflowServerRegistration("localhost:18733");
+                    var host = new ServiceHost(new ManagementService { Wcf = wcf });
+                    host.AddServiceEndpoint(typeof(IManageWorkflow), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, registration.ManagementAddress);
+                    host.AddServiceEndpoint(typeof(IWorkflowServerApi), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, new Uri(registration.ManagementAddress, "Api"));
+                    FederatedServiceCredentials.ConfigureServiceHost(host, new Microsoft.IdentityModel.Configuration.ServiceConfiguration());
+                    host.Open();
+                    try
+                    {
+                        using (var connection = new WorkflowConnection(WorkflowApplication.Default, registration, "Publish test"))
+                        {
+                            connection.Connect();
+                            string name = "Published" + Guid.NewGuid().ToString("N");
+                            var publish = new OperationCommand(KnownOperation.PublishDefinition);
+                            publish.SetParameter(ParameterSet.NameParameter, name);
+                            var source = new BinaryFileUpload { FileName = "published.wfx", Content = Encoding.UTF8.GetBytes("<SequentialWorkflowActivityProxy><Name>" + name + "</Name></SequentialWorkflowActivityProxy>") };
+                            int workflowId = ((WorkflowPublishResults)connection.ExecuteCommand(publish, new Dictionary<string, BinaryFileUpload> { { "Source", source } }).Results[WcfOperationResult.ValueName]).WorkflowId;
+
+                            Guid instanceId = Guid.Empty;
+                            using (var completed = new ManualResetEvent(false))
+                            {
+                                server.GetWorkflowRuntime(workflowId).WorkflowCompleted += (s, e) => { instanceId = e.WorkflowInstance.InstanceId; completed.Set(); };
+                                new CreationService().CreateWorkflow(new InstanceCreationData { WorkflowName = name, RuleName = "Test rule" });
+                                Assert.True(completed.WaitOne(TimeSpan.FromSeconds(30)));
+                            }
+
+                            var query = new ItemData(KnownTransfer.RetrieveWorkflowInstanceData);
+                            query.SetParameter(ParameterSet.IdParameter, instanceId);
+                            WorkflowInstanceData found = connection.TransferItems<WorkflowInstanceData>(query)[0];
+                            Assert.Equal(workflowId, found.WorkflowId);
+                            Assert.Equal(WorkflowStatusProxy.Completed, found.InstanceStatus);
+                        }
+                    }
+                    finally
+                    {
+                        host.Close();
+                    }
+                }
+            }
+        }
+
+        [Fact]
+        public void PublishedWorkflowRunsAndIsFoundInTracking()
+        {
+            AppDomainSetup setup = AppDomain.CurrentDomain.SetupInformation;
+            setup.ShadowCopyFiles = "false";
+            AppDomain domain = AppDomain.CreateDomain("Server", null, setup);
+            try
+            {
+                // The server starts its workflow compiler from beside its entry assembly: a run of the processor
+                // (which answers an empty log request and ends) makes that this folder, where the compiler is.
+                domain.ExecuteAssembly(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Obnevio.Workflow.Activities.83.Processor.exe"), new[] { "GetErrorLog:" });
+                ((IsolatedRun)domain.CreateInstanceAndUnwrap(typeof(IsolatedRun).Assembly.FullName, typeof(IsolatedRun).FullName)).PublishRunAndTrack();
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+    }
+}
