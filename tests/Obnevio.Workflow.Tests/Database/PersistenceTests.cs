@@ -4,8 +4,7 @@ using Xunit;
 
 namespace Obnevio.Workflow.Tests.Database
 {
-    // The runtime keeps an idle instance's state in the workflow database and loads it back for its owner;
-    // a completed or terminated instance keeps none.
+    // The runtime keeps an idle instance's state in the workflow database and loads it back for its owner.
     public class PersistenceTests
     {
         [Fact]
@@ -26,18 +25,6 @@ namespace Obnevio.Workflow.Tests.Database
             Assert.Equal(12, helper.RetrieveInstanceWorkflowVersion(item.InstanceId, out mustUpdate));
             Assert.False(mustUpdate);
             Assert.Equal(-1, helper.RetrieveInstanceWorkflowVersion(Guid.NewGuid(), out mustUpdate));
-        }
-
-        [Fact]
-        public void FinishedInstanceLeavesNoState()
-        {
-            var helper = new PersistenceDBHelper(true);
-            var item = new PersistWorkItem { InstanceId = Guid.NewGuid(), SerializedActivity = new byte[] { 1 }, ActivityVersion = "Workflow0000000007, Version=1.0.12.0", Unlocked = true };
-            helper.InsertInstanceState(item, 7);
-            item.Status = (int)System.Workflow.Runtime.WorkflowStatus.Completed;
-            item.SerializedActivity = new byte[0];
-            helper.InsertInstanceState(item, 7);
-            Assert.Throws<WorkflowNotPersistedException>(() => helper.RetrieveInstanceState(item.InstanceId, 7));
         }
 
         [Fact]

@@ -9,7 +9,7 @@ using Xunit;
 namespace Obnevio.Workflow.Tests.Runtime
 {
     // A run through RuntimeHost leaves its rows in the workflow database: the state of the instance while it
-    // waits for its task, its row once it has ended, and its tracking (instance, status, activities).
+    // waits for its task (none once it has ended), and its tracking (instance, status, activities).
     public class PersistenceTrackingTests
     {
         [Fact]
@@ -26,10 +26,7 @@ namespace Obnevio.Workflow.Tests.Runtime
                 Guid instanceId = server.Run(workflowId).WorkflowInstance.InstanceId;
 
                 Assert.NotEmpty(saved);
-                PersistedInstanceData row = Assert.Single(new PersistenceDBHelper(true).GetAllInstanceData(workflowId));
-                Assert.Equal(instanceId.ToString(), row.InstanceId);
-                Assert.True(row.Unlocked);
-                Assert.Equal(1, row.Version);
+                Assert.Empty(new PersistenceDBHelper(true).GetAllInstanceData(workflowId));
 
                 using (DbHelper helper = new DbHelper())
                 using (DbConnection connection = helper.CreateSqlConnection())
