@@ -84,6 +84,15 @@ namespace Obnevio.Workflow.Designer.UI
             get { return this.Form.SelectedDocument as IWorkflowUIDocument; }
         }
 
+        /// <summary>The view control of the workflow document shown in front, or null.</summary>
+        public IWorkflowUIControl SelectedWorkflowUIControl
+        {
+            get { return this.CurrentDocument?.WorkflowUIControl; }
+        }
+
+        /// <summary>The overview of the workflow shown in front, under the toolbox.</summary>
+        public MinimapControl MinimapContainer { get; private set; }
+
         /// <summary>The open workflow documents.</summary>
         public List<IWorkflowUIDocument> WorkflowDocuments
         {
@@ -107,6 +116,10 @@ namespace Obnevio.Workflow.Designer.UI
             this.Toolbox.RestoreDefault(false);
             form.DockTo(this.Toolbox, null, form.RightToLeft == RightToLeft.Yes ? DockLocation.Right : DockLocation.Left);
             form.Activate(this.Toolbox);
+            this.MinimapContainer = new MinimapControl { Key = "Minimap", Title = Resources.Command_Minimap };
+            form.DockTo(this.MinimapContainer, this.Toolbox, DockLocation.Bottom);
+            form.Activate(this.MinimapContainer);
+            form.SelectedDocumentChanged += (sender, e) => this.MinimapContainer.Target = this.SelectedWorkflowUIControl as WorkflowUIControl;
 
             // The error log docks at the bottom, closed until an error is looked up; the popup
             // tells of each error as it is reported.
