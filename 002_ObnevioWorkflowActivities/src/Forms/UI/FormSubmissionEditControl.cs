@@ -3,7 +3,7 @@ using Obnevio.Workflow.UI;
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
-using static Obnevio.Workflow.ComponentModel.AttachedProperties;
+using Obnevio.Workflow.ComponentModel.AttachedProperties;
 
 namespace Obnevio.Workflow.Activities.Forms.UI
 {
