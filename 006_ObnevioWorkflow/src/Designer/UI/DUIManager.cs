@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Windows.Forms;
 using Obnevio.Project;
 using Obnevio.UI;
@@ -68,6 +69,36 @@ namespace Obnevio.Workflow.Designer.UI
         /// <summary>The error log window: every error reported while the designer runs.</summary>
         public ErrorLogView ErrorLog { get; private set; }
 
+        /// <summary>The window that finds activities in the open workflows.</summary>
+        public DUIFindReplace FindReplace { get; private set; }
+
+        /// <summary>The toolbox window with its filter.</summary>
+        public ActivityToolbox ToolboxContainer
+        {
+            get { return this.Toolbox; }
+        }
+
+        /// <summary>The workflow document shown in front, or null.</summary>
+        public IWorkflowUIDocument CurrentDocument
+        {
+            get { return this.Form.SelectedDocument as IWorkflowUIDocument; }
+        }
+
+        /// <summary>The view control of the workflow document shown in front, or null.</summary>
+        public IWorkflowUIControl SelectedWorkflowUIControl
+        {
+            get { return this.CurrentDocument?.WorkflowUIControl; }
+        }
+
+        /// <summary>The overview of the workflow shown in front, under the toolbox.</summary>
+        public MinimapControl MinimapContainer { get; private set; }
+
+        /// <summary>The open workflow documents.</summary>
+        public List<IWorkflowUIDocument> WorkflowDocuments
+        {
+            get { return this.Form.Items.OfType<IWorkflowUIDocument>().ToList(); }
+        }
+
         public LayoutManager LayoutManager
         {
             get { return BaseProject.LayoutManager; }
@@ -85,6 +116,10 @@ namespace Obnevio.Workflow.Designer.UI
             this.Toolbox.RestoreDefault(false);
             form.DockTo(this.Toolbox, null, form.RightToLeft == RightToLeft.Yes ? DockLocation.Right : DockLocation.Left);
             form.Activate(this.Toolbox);
+            this.MinimapContainer = new MinimapControl { Key = "Minimap", Title = Resources.Command_Minimap };
+            form.DockTo(this.MinimapContainer, this.Toolbox, DockLocation.Bottom);
+            form.Activate(this.MinimapContainer);
+            form.SelectedDocumentChanged += (sender, e) => this.MinimapContainer.Target = this.SelectedWorkflowUIControl as WorkflowUIControl;
 
             // The error log docks at the bottom, closed until an error is looked up; the popup
             // tells of each error as it is reported.
@@ -92,6 +127,9 @@ namespace Obnevio.Workflow.Designer.UI
             form.DockTo(this.ErrorLog, null, DockLocation.Bottom);
             form.CloseWindow(this.ErrorLog);
             this.errorPopup = new ErrorPopupForm();
+            this.FindReplace = new DUIFindReplace();
+            form.DockTo(this.FindReplace, null, DockLocation.Bottom);
+            form.CloseWindow(this.FindReplace);
 
             // Once the window shows, the designer connects to the workflow server it used last (asking for one the first time).
             form.Shown += (sender, e) => new SelectWorkflowServerAction(true).BeginInvoke();

@@ -99,6 +99,9 @@ namespace Obnevio.Workflow.ComponentModel
     {
         IList<IActivityProxyEx> Children { get; }
 
+        /// <summary>Tells this activity from every other (a new one each time one is created).</summary>
+        string Key { get; }
+
         /// <summary>The activities that run when one of the children fails; created on first use.</summary>
         ICompositeActivityProxyEx FaultHandlers { get; }
 
@@ -142,6 +145,9 @@ namespace Obnevio.Workflow.ComponentModel
         string WorkflowName { get; set; }
 
         bool Modified { get; set; }
+
+        /// <summary>The extension of the workflow's files (.wfx).</summary>
+        string FileExtension { get; }
 
         void SubscribeToNotifications(IWorkflowNotifyTarget target);
 
