@@ -17,6 +17,13 @@ namespace Obnevio.UI
 
         public bool SupportsGoToDefinition { get; set; }
 
+        /// <summary>None draws the box flat (as inside a grid cell); the others, in the standard style.</summary>
+        public BorderStyle BorderStyle
+        {
+            get { return this.FlatStyle == FlatStyle.Flat ? BorderStyle.None : BorderStyle.Fixed3D; }
+            set { this.FlatStyle = value == BorderStyle.None ? FlatStyle.Flat : FlatStyle.Standard; }
+        }
+
         /// <summary>The tokens of the text that ValidateToken found invalid at the last change of the text.</summary>
         public List<TokenParserMatch> InvalidTokens { get; } = new List<TokenParserMatch>();
 

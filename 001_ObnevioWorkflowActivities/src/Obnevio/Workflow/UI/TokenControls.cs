@@ -89,6 +89,16 @@ namespace Obnevio.Workflow.UI
 
         /// <summary>The control the tokens go into; placed first in the panel.</summary>
         [Browsable(false)]
+        /// <summary>Selects all the text of the input (a text box or an editable combo box).</summary>
+        public void SelectAll()
+        {
+            TextBoxBase box = this.inputControl as TextBoxBase;
+            if (box != null)
+                box.SelectAll();
+            else
+                (this.inputControl as ComboBox)?.SelectAll();
+        }
+
         public Control InputControl
         {
             get { return this.inputControl; }
@@ -597,11 +607,6 @@ namespace Obnevio.Workflow.UI
             return default(TokenMetaTypes);
         }
 
-        public void SelectAll()
-        {
-            this.textBox.SelectAll();
-        }
-
         protected override void OnGotFocus(EventArgs e)
         {
             base.OnGotFocus(e);
@@ -724,11 +729,6 @@ namespace Obnevio.Workflow.UI
         {
             get { return this.textBox.CacheTokens; }
             set { this.textBox.CacheTokens = value; }
-        }
-
-        public void SelectAll()
-        {
-            this.textBox.SelectAll();
         }
 
         private string Format(decimal value)
