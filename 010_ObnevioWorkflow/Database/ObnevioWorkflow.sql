@@ -2,7 +2,7 @@
 -- Times are UTC timestamps without time zone.
 
 -- Published workflows and templates
-create table workflow (workflow_id serial primary key, name text not null unique, description text, current_ver integer not null default 0);
+create table workflow (workflow_id serial primary key, name text not null unique, standard_name text unique, description text, current_ver integer not null default 0);
 create table workflow_code (workflow_id integer not null, version integer not null, code text, assembly bytea, cs_script_assembly bytea, vb_script_assembly bytea, last_update timestamp not null, primary key (workflow_id, version));
 create table workflow_link (workflow_id integer not null, workflow_version integer not null, object_id text, object_type integer, object_uuid uuid);
 create table workflow_template (template_id serial primary key, name text not null unique, description text);

@@ -55,8 +55,8 @@ namespace Obnevio.Workflow
         public WorkflowCreationDetails(string workflowName, string ruleName, Dictionary<string, object> parameters)
         {
             WorkflowName = workflowName;
-            RuleName = ruleName;
             Parameters = parameters ?? new Dictionary<string, object>();
+            RuleName = ruleName;
         }
 
         public WorkflowCreationDetails(int workflowId, string ruleName, Dictionary<string, object> parameters)
@@ -71,8 +71,13 @@ namespace Obnevio.Workflow
         [DataMember]
         public string WorkflowName { get; set; }
 
+        /// <summary>The starting rule, kept in the parameters, where the runtime and tracking read it.</summary>
         [DataMember]
-        public string RuleName { get; set; }
+        public string RuleName
+        {
+            get { return Parameters != null && Parameters.TryGetValue("RuleName", out object name) ? name as string : null; }
+            set { Parameters["RuleName"] = value; }
+        }
 
         [DataMember]
         public Dictionary<string, object> Parameters { get; set; }

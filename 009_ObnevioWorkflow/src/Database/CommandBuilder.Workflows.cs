@@ -24,7 +24,7 @@ namespace Obnevio.Workflow.Database
 
             public static void BuildGetWorkflowIdFromNameCommand(DbCommand command)
             {
-                Text(command, "select workflow_id from workflow where lower(name) = lower(@workflow_name)");
+                Text(command, "select workflow_id from workflow where standard_name = @workflow_name");
             }
 
             public static void BuildGetWorkflowNameFromIdCommand(DbCommand command)
@@ -43,7 +43,7 @@ namespace Obnevio.Workflow.Database
             /// <summary>The workflow of the name, made when there is none; gives its id.</summary>
             public static void BuildAddWorkflowCommand(DbCommand command)
             {
-                Text(command, "insert into workflow (name, description) values (@workflow_name, @description) "
+                Text(command, "insert into workflow (name, standard_name, description) values (@workflow_name, @standard_name, @description) "
                     + "on conflict (name) do update set description = excluded.description returning workflow_id");
             }
 

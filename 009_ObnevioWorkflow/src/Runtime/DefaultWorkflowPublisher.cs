@@ -67,7 +67,7 @@ namespace Obnevio.Workflow.Runtime
             context.Transaction = context.Connection.BeginTransaction();
             if (context.IsNewWorkflow || context.WorkflowId <= 0)
             {
-                context.WorkflowId = Convert.ToInt32(Execute(CommandBuilder.PublishedWorkflows.BuildAddWorkflowCommand, true, "workflow_name", name, "description", description));
+                context.WorkflowId = Convert.ToInt32(Execute(CommandBuilder.PublishedWorkflows.BuildAddWorkflowCommand, true, "workflow_name", name, "standard_name", Obnevio.Workflow.Utilities.WorkflowUtil.StandardizeWorkflowName(name), "description", description));
             }
             context.WorkflowVersion = Convert.ToInt32(Execute(CommandBuilder.PublishedWorkflows.BuildGetLatestWorkflowVersionNumberCommand, true, "workflow_id", context.WorkflowId)) + 1;
             context.AssemblyVersion = string.Format("{0}.0.0.0", context.WorkflowVersion);

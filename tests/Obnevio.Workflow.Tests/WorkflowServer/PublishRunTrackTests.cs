@@ -40,7 +40,7 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                 wcf.Create("wcfOperations");
                 using (var server = new Server(wcf))
                 {
-                    var registration = new WorkflowServerRegistration("localhost:18733");
+                    var registration = new WorkflowServerRegistration("localhost:18734");
                     var host = new ServiceHost(new ManagementService { Wcf = wcf });
                     host.AddServiceEndpoint(typeof(IManageWorkflow), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, registration.ManagementAddress);
                     host.AddServiceEndpoint(typeof(IWorkflowServerApi), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, new Uri(registration.ManagementAddress, "Api"));
@@ -51,7 +51,7 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                         using (var connection = new WorkflowConnection(WorkflowApplication.Default, registration, "Publish test"))
                         {
                             connection.Connect();
-                            string name = "Published" + Guid.NewGuid().ToString("N");
+                            string name = "Published " + Guid.NewGuid().ToString("N");
                             var publish = new OperationCommand(KnownOperation.PublishDefinition);
                             publish.SetParameter(ParameterSet.NameParameter, name);
                             var source = new BinaryFileUpload { FileName = "published.wfx", Content = Encoding.UTF8.GetBytes("<SequentialWorkflowActivityProxy><Name>" + name + "</Name></SequentialWorkflowActivityProxy>") };
