@@ -76,17 +76,11 @@ namespace Obnevio.Workflow.Tests.Subscriber
         [Fact]
         public void UnlicensedRepositoryIsNotMonitored()
         {
+            // The domain stays loaded: unloading it under Mono's closing WCF listener threads crashes the run now and then.
             AppDomain domain = AppDomain.CreateDomain("Subscriber", null, AppDomain.CurrentDomain.SetupInformation);
-            try
-            {
-                var run = (IsolatedRun)domain.CreateInstanceAndUnwrap(typeof(IsolatedRun).Assembly.FullName, typeof(IsolatedRun).FullName);
-                // The profile and options of the licensed repository only.
-                Assert.Equal(new[] { "guid-2=Repo2", "guid-2" }, run.MonitoredRepositories());
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
-            }
+            var run = (IsolatedRun)domain.CreateInstanceAndUnwrap(typeof(IsolatedRun).Assembly.FullName, typeof(IsolatedRun).FullName);
+            // The profile and options of the licensed repository only.
+            Assert.Equal(new[] { "guid-2=Repo2", "guid-2" }, run.MonitoredRepositories());
         }
     }
 }

@@ -85,18 +85,12 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
         {
             AppDomainSetup setup = AppDomain.CurrentDomain.SetupInformation;
             setup.ShadowCopyFiles = "false";
+            // The domain stays loaded: unloading it under Mono's closing WCF listener threads crashes the run now and then.
             AppDomain domain = AppDomain.CreateDomain("Server", null, setup);
-            try
-            {
-                // The server starts its workflow compiler from beside its entry assembly: a run of the processor
-                // (which answers an empty log request and ends) makes that this folder, where the compiler is.
-                domain.ExecuteAssembly(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Obnevio.Workflow.Activities.83.Processor.exe"), new[] { "GetErrorLog:" });
-                ((IsolatedRun)domain.CreateInstanceAndUnwrap(typeof(IsolatedRun).Assembly.FullName, typeof(IsolatedRun).FullName)).PublishRunAndTrack();
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
-            }
+            // The server starts its workflow compiler from beside its entry assembly: a run of the processor
+            // (which answers an empty log request and ends) makes that this folder, where the compiler is.
+            domain.ExecuteAssembly(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Obnevio.Workflow.Activities.83.Processor.exe"), new[] { "GetErrorLog:" });
+            ((IsolatedRun)domain.CreateInstanceAndUnwrap(typeof(IsolatedRun).Assembly.FullName, typeof(IsolatedRun).FullName)).PublishRunAndTrack();
         }
     }
 }
