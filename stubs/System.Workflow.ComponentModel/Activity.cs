@@ -331,6 +331,12 @@ namespace System.Workflow.ComponentModel
 
     /// <summary>Children of a composite activity; adding sets the child's parent.</summary>
     [Serializable]
+    /// <summary>Holds the activities that handle a fault of FaultType (the engine stand-in runs no fault handlers).</summary>
+    public sealed class FaultHandlerActivity : CompositeActivity
+    {
+        public Type FaultType { get; set; }
+    }
+
     public sealed class ActivityCollection : Collection<Activity>
     {
         private readonly CompositeActivity owner;

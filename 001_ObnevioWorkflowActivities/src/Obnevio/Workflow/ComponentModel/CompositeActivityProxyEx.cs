@@ -16,6 +16,8 @@ namespace Obnevio.Workflow.ComponentModel
         private const string XmlChildren = "Children";
         private readonly ChildList children;
         private CompositeActivityProxyEx faultHandlers;
+        private readonly List<Type> allowedChildTypes = new List<Type>();
+        private readonly List<Type> allowedParentTypes = new List<Type>();
 
         [System.ComponentModel.Browsable(false)]
         public override ChildrenExecutionStyle ExecutionStyle
@@ -33,6 +35,12 @@ namespace Obnevio.Workflow.ComponentModel
         public IList<IActivityProxyEx> Children
         {
             get { return this.children; }
+        }
+
+        [Browsable(false)]
+        public ReadOnlyCollection<IActivityProxyEx> EnabledChildren
+        {
+            get { return new List<IActivityProxyEx>(this.children).FindAll(c => c.Enabled).AsReadOnly(); }
         }
 
         [Browsable(false)]
@@ -58,6 +66,26 @@ namespace Obnevio.Workflow.ComponentModel
         [Browsable(false)]
         public bool PublishChildContainer { get; protected set; }
 
+        /// <summary>Whether the parent refuses to have this activity removed.</summary>
+        [Browsable(false)]
+        public bool IsRequiredByParent { get; protected set; }
+
+        /// <summary>The kind of child added when a new child is asked for.</summary>
+        [Browsable(false)]
+        public Type DefaultChildType { get; protected set; }
+
+        /// <summary>Once any is named, only these types may be inserted as children.</summary>
+        protected void AddAllowedChildType(Type childType)
+        {
+            this.allowedChildTypes.Add(childType);
+        }
+
+        /// <summary>Once any is named, this activity may be inserted only under these types.</summary>
+        protected void AddAllowedParentType(Type parentType)
+        {
+            this.allowedParentTypes.Add(parentType);
+        }
+
         /// <summary>Whether the children always run when the activity runs (false for branches that may be skipped).</summary>
         [Browsable(false)]
         public virtual bool IsGuaranteedToRun
@@ -75,11 +103,16 @@ namespace Obnevio.Workflow.ComponentModel
 
         public void AddChild(IActivityProxyEx child)
         {
-            this.InsertChild(this.children.Count, child);
+            this.children.Add(child);
         }
 
+        /// <summary>Inserts a child as the user places it: the allowed child and parent types are kept.</summary>
         public void InsertChild(int index, IActivityProxyEx child)
         {
+            CompositeActivityProxyEx composite = child as CompositeActivityProxyEx;
+            if ((this.allowedChildTypes.Count > 0 && !this.allowedChildTypes.Contains(child.GetType()))
+                || (composite != null && composite.allowedParentTypes.Count > 0 && !composite.allowedParentTypes.Contains(this.GetType())))
+                throw new InvalidOperationException(string.Format("{0} cannot hold {1}.", this.DisplayName, child.DisplayName));
             this.children.Insert(index, child);
         }
 
@@ -248,6 +281,8 @@ namespace Obnevio.Workflow.ComponentModel
                 IActivityProxyEx item = this[index];
                 if (!this.silent && this.Count <= this.owner.MinimumChildCount)
                     throw new InvalidOperationException(string.Format("{0} needs at least {1} activities.", this.owner.DisplayName, this.owner.MinimumChildCount));
+                if (!this.silent && item is CompositeActivityProxyEx required && required.IsRequiredByParent)
+                    throw new InvalidOperationException(string.Format("{0} cannot be removed from {1}.", item.DisplayName, this.owner.DisplayName));
                 base.RemoveItem(index);
                 item.PropertyChanged -= this.HandleChildPropertyChanged;
                 IWorkflow wf = this.owner.Workflow;
