@@ -329,14 +329,14 @@ namespace System.Workflow.ComponentModel
         protected internal virtual void OnWorkflowChangesCompleted(ActivityExecutionContext rootContext) { }
     }
 
-    /// <summary>Children of a composite activity; adding sets the child's parent.</summary>
-    [Serializable]
     /// <summary>Holds the activities that handle a fault of FaultType (the engine stand-in runs no fault handlers).</summary>
     public sealed class FaultHandlerActivity : CompositeActivity
     {
         public Type FaultType { get; set; }
     }
 
+    /// <summary>Children of a composite activity; adding sets the child's parent.</summary>
+    [Serializable]
     public sealed class ActivityCollection : Collection<Activity>
     {
         private readonly CompositeActivity owner;

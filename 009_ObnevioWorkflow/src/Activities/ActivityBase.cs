@@ -58,10 +58,15 @@ namespace Obnevio.Workflow.Activities
         /// <summary>Puts the activity, its instance and its workflow into the error's data.</summary>
         protected void WriteDiagnosticDataToException(Exception error, ActivityExecutionContext context)
         {
-            error.Data["ActivityName"] = this.QualifiedName;
-            error.Data["ActivityType"] = this.GetType().FullName;
+            WriteStandardDiagnosticData(error, this, context);
+        }
+
+        public static void WriteStandardDiagnosticData(Exception error, Activity activity, ActivityExecutionContext context)
+        {
+            error.Data["ActivityName"] = activity.QualifiedName;
+            error.Data["ActivityType"] = activity.GetType().FullName;
             error.Data["InstanceId"] = WorkflowEnvironment.WorkflowInstanceId;
-            error.Data["WorkflowId"] = ActivityUtils.GetWorkflowId(this);
+            error.Data["WorkflowId"] = ActivityUtils.GetWorkflowId(activity);
         }
     }
 

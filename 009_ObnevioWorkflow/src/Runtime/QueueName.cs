@@ -21,6 +21,12 @@ namespace Obnevio.Workflow.Runtime
             this.name = name;
         }
 
+        /// <summary>The name of another queue (e.g. an event activity's QueueName).</summary>
+        public QueueName(IComparable name)
+            : this(name.ToString())
+        {
+        }
+
         public static QueueName NewQueueName()
         {
             return new QueueName(Guid.NewGuid());

@@ -166,8 +166,14 @@ namespace Obnevio.Workflow.UI.Adornments
         bool OnClick();
     }
 
+    /// <summary>What the adornments share: whether they show.</summary>
+    public abstract class AdornmentBase
+    {
+        public bool Visible { get; set; }
+    }
+
     /// <summary>A red mark beside an activity that has validation errors; clicking it selects the activity.</summary>
-    public class ValidationAdornment : IActivityUIAdornment
+    public class ValidationAdornment : AdornmentBase, IActivityUIAdornment
     {
         public ValidationAdornment(ActivityUI owner)
         {
@@ -176,8 +182,6 @@ namespace Obnevio.Workflow.UI.Adornments
         }
 
         public ActivityUI Owner { get; private set; }
-
-        public bool Visible { get; set; }
 
         public Rectangle Bounds { get; set; }
 
@@ -205,7 +209,7 @@ namespace Obnevio.Workflow.UI.Adornments
     }
 
     /// <summary>The box at the right of a composite's name that shows (-) or hides (+) its children.</summary>
-    public class ExpandCollapseAdornment : IActivityUIAdornment
+    public class ExpandCollapseAdornment : AdornmentBase, IActivityUIAdornment
     {
         private readonly CompositeActivityUI owner;
 
@@ -214,8 +218,6 @@ namespace Obnevio.Workflow.UI.Adornments
             this.owner = owner;
             this.Visible = true;
         }
-
-        public bool Visible { get; set; }
 
         public Rectangle Bounds { get; set; }
 

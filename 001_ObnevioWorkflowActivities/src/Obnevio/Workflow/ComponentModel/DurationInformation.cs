@@ -33,13 +33,13 @@ namespace Obnevio.Workflow.ComponentModel
 
         public bool UseSpecificDateTime { get; set; }
 
-        public string Days { get; private set; }
+        public string Days { get; set; }
 
-        public string Hours { get; private set; }
+        public string Hours { get; set; }
 
-        public string Minutes { get; private set; }
+        public string Minutes { get; set; }
 
-        public bool ExcludeWeekendsAndHolidays { get; private set; }
+        public bool ExcludeWeekendsAndHolidays { get; set; }
 
         /// <summary>Stored in invariant form when it is a date; otherwise as typed (e.g. a token).</summary>
         public string SpecifiedDateTime { get; private set; }
