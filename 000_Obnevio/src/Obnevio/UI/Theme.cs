@@ -1,5 +1,8 @@
+using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
+using Obnevio.UI.Properties;
 
 namespace Obnevio.UI
 {
@@ -13,6 +16,33 @@ namespace Obnevio.UI
         public static bool UseSafeWindowsColors
         {
             get { return SystemInformation.HighContrast; }
+        }
+
+        private static readonly Dictionary<string, object> themes = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase)
+        {
+            { "Properties", new SystemPropertiesTheme() },
+        };
+
+        /// <summary>The theme of the named part of the application (a properties pane: "Properties"), or null.</summary>
+        public static object GetTheme(string name)
+        {
+            object theme;
+            themes.TryGetValue(name, out theme);
+            return theme;
+        }
+
+        /// <summary>The properties pane in the system's window colours.</summary>
+        private sealed class SystemPropertiesTheme : IPropertyEditPanelTheme
+        {
+            public Color PanelBackColor { get { return SystemColors.Window; } }
+
+            public Color PanelForeColor { get { return SystemColors.WindowText; } }
+
+            public Color TitleBackColor { get { return SystemColors.Control; } }
+
+            public Color TitleForeColor { get { return SystemColors.ControlText; } }
+
+            public Color SelectedTitleBackColor { get { return SystemColors.Highlight; } }
         }
     }
 

@@ -267,6 +267,8 @@ namespace Obnevio.Workflow.UI
         {
             if (serviceType.IsInstanceOfType(this))
                 return this;
+            if (serviceType.IsInstanceOfType(this.Workflow))
+                return this.Workflow;
             return null;
         }
 

@@ -138,6 +138,11 @@ namespace Obnevio.Workflow.UI
 
         public bool PanMode { get; set; }
 
+        public bool ReadOnly
+        {
+            get { return this.canvas != null && this.canvas.ReadOnly; }
+        }
+
         public Size MinimumCanvasSize
         {
             get { return this.ClientSize; }

@@ -47,6 +47,12 @@ namespace Obnevio.Workflow.ComponentModel
         bool IsPointWithinBounds(Point point);
     }
 
+    /// <summary>A shape that names the category of properties to show when it gets the selection focus.</summary>
+    public interface IActivityUI902 : IActivityUI
+    {
+        string SelectedPropertyCategory { get; }
+    }
+
     /// <summary>The shape of an activity that holds other activities.</summary>
     public interface ICompositeActivityUI : IActivityUI
     {
@@ -141,11 +147,36 @@ namespace Obnevio.Workflow.UI
 
         bool ContainsFocus { get; }
 
+        /// <summary>Whether the view only shows its workflow and refuses changes.</summary>
+        bool ReadOnly { get; }
+
         bool Focus();
 
         void SuspendDrawing();
 
         void ResumeDrawing();
+    }
+
+    /// <summary>A view (its root shape) offering action links, shown under the properties pane.</summary>
+    public interface ISupportActionLinks
+    {
+        event EventHandler<EventArgs<string>> LinkTextChanged;
+
+        event EventHandler<EventArgs<string>> EnableLinkChanged;
+
+        event EventHandler<EventArgs<string>> ShowLinkChanged;
+
+        IList<string> Links { get; }
+
+        string GetLinkText(string link);
+
+        Image GetLinkImage(string link);
+
+        bool ShouldEnableLink(string link);
+
+        bool ShouldShowLink(string link);
+
+        void HandleLinkClicked(string link);
     }
 
     /// <summary>An undo manager that undoes or redoes several transactions at once, the latest first.</summary>

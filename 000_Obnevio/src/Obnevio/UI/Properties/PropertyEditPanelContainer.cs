@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Drawing;
 using System.Reflection;
@@ -287,7 +288,7 @@ namespace Obnevio.UI.Properties
         }
 
         /// <summary>The categories of the selected object's properties, in their order.</summary>
-        public List<string> Categories
+        public ReadOnlyCollection<string> Categories
         {
             get
             {
@@ -295,7 +296,7 @@ namespace Obnevio.UI.Properties
                 foreach (PropertyEditPanel panel in this.panels)
                     if (!categories.Contains(panel.Category))
                         categories.Add(panel.Category);
-                return categories;
+                return categories.AsReadOnly();
             }
         }
 
@@ -333,7 +334,7 @@ namespace Obnevio.UI.Properties
         /// <summary>Moves to the next category (after the last, the first).</summary>
         public void ToggleCategory()
         {
-            List<string> categories = this.Categories;
+            ReadOnlyCollection<string> categories = this.Categories;
             if (categories.Count == 0)
                 return;
             int index = categories.IndexOf(this.activeCategory);
@@ -442,8 +443,11 @@ namespace Obnevio.UI.Properties
             this.UpdateDependencies();
         }
 
-        public void UpdatePropertyValues()
+        /// <summary>Shows every property's current value again; with rearrange, lays the panels out anew first (after a header style change).</summary>
+        public void UpdatePropertyValues(bool rearrange)
         {
+            if (rearrange)
+                this.ArrangePanels();
             foreach (PropertyEditPanel panel in this.panels)
                 this.UpdatePropertyValue(panel.PropertyInfo.Name);
         }
@@ -512,7 +516,7 @@ namespace Obnevio.UI.Properties
                     panel.Enter += (s, e) => this.SelectedProperty = (PropertyEditPanel)s;
                     this.panels.Add(panel);
                 }
-                List<string> categories = this.Categories;
+                ReadOnlyCollection<string> categories = this.Categories;
                 string wanted = this.StaticallyCacheSelectedCategory ? cachedCategory : this.activeCategory;
                 this.activeCategory = categories.Contains(wanted) ? wanted : categories.Count > 0 ? categories[0] : null;
             }

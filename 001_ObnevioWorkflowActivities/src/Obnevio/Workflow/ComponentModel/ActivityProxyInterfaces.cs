@@ -168,8 +168,8 @@ namespace Obnevio.Workflow.ComponentModel
         ReadOnlyCollection<IActivityProxyEx> GetAllActivities();
     }
 
-    /// <summary>A view of a workflow (its canvas or tree) in the designer.</summary>
-    public interface IWorkflowUI
+    /// <summary>A view of a workflow (its canvas or tree) in the designer; as a service provider it gives itself and its workflow.</summary>
+    public interface IWorkflowUI : IServiceProvider
     {
         IWorkflow Workflow { get; }
 
