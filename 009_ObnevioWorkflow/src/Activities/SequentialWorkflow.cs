@@ -59,6 +59,14 @@ namespace Obnevio.Workflow.Activities
             }
         }
 
+        /// <summary>Tracks what the instance was started with ("{10}": its rule, user and version), the tracking's root row.</summary>
+        protected override ActivityExecutionStatus Execute(ActivityExecutionContext executionContext)
+        {
+            if (this.WorkflowInformation != null)
+                this.TrackData("{10}", this.WorkflowInformation);
+            return base.Execute(executionContext);
+        }
+
         /// <summary>
         /// Makes the entry the starting entry of the workflow whose activity runs in the context
         /// (of the root given, when one is); gives the starting entry it replaces.

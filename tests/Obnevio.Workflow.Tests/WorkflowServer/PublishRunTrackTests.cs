@@ -70,6 +70,7 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                             WorkflowInstanceData found = connection.TransferItems<WorkflowInstanceData>(query)[0];
                             Assert.Equal(workflowId, found.WorkflowId);
                             Assert.Equal(WorkflowStatusProxy.Completed, found.InstanceStatus);
+                            Assert.Equal("Test rule", found.WorkflowRuleName);
                         }
                     }
                     finally

@@ -96,8 +96,9 @@ namespace Obnevio.Workflow.ComponentModel.Compiler
             string className = "Workflow" + result.WorkflowId.ToString("D10", CultureInfo.InvariantCulture);
             string source = string.Format(CultureInfo.InvariantCulture,
                 "[assembly: System.Reflection.AssemblyVersion(\"{0}\")]\n" +
+                "namespace Obnevio.Workflow.DynamicallyGenerated\n{{\n" +
                 "public sealed class {1} : global::{2}\n{{\n" +
-                "    public {1}() {{ global::{3}.Load(this, @\"{4}\"); }}\n}}\n",
+                "    public {1}() {{ global::{3}.Load(this, @\"{4}\"); }}\n}}\n}}\n",
                 commandLine.Version, className, rootType.FullName, typeof(WorkflowMarkup).FullName, markup.Replace("\"", "\"\""));
 
             string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
