@@ -30,7 +30,7 @@ namespace Obnevio.Workflow.Activities.ImportEDoc
     [CombinedPropertiesSummary(new string[] { "ProfileId",
                                ImportEdocProxy.FilePathProperty,
                                ImportEdocProxy.WarnIfEdocExistsProperty })]
-    public class ImportEdocProxy : SingleEntryActivityProxy, IAttachedPropertyActivity<WorkflowAttachmentFile>
+    public class ImportEdocProxy : SingleEntryActivityProxy, IAttachedPropertyActivity<WorkflowAttachmentFile>, ISupportBindingValidation
     {
         // Key passed to GetProperty and SetProperty and to OnPropertyChanged; Publish uses it to
         // hand the whole options object to the runtime activity.

@@ -5,6 +5,7 @@ using Obnevio.Collections;
 using Obnevio.Connection;
 using Obnevio.Connection.Lfso;
 using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.Connection;
 using Obnevio.Workflow.Objects.DirectoryServices;
 
 namespace Obnevio.Workflow
@@ -47,23 +48,41 @@ namespace Obnevio.Workflow
         {
             if (directoryQualifiedName == null)
                 return null;
-            string key = "Trustee\n" + directoryQualifiedName + "\n" + trusteeQualifiedName;
+            return ServerLookup("Trustee\n" + directoryQualifiedName + "\n" + trusteeQualifiedName, proxy, cache, connection =>
+            {
+                TrusteeDirectory directory = connection.Settings.Directories.GetAllAuthorizedItems().FirstOrDefault(d => string.Equals(d.Properties.BackingObject.QualifiedName, directoryQualifiedName, StringComparison.OrdinalIgnoreCase));
+                if (directory == null)
+                    return WER.FormatErrorMessage(WFErr.TrusteeDirectoryNotFound, directoryDisplayName);
+                if (trusteeQualifiedName == null || !(user || group))
+                    return directory;
+                return (object)directory.Search(null, displayName, null).FirstOrDefault(t => string.Equals(t.QualifiedName, trusteeQualifiedName, StringComparison.OrdinalIgnoreCase))
+                    ?? WER.FormatErrorMessage(WFErr.Migration_CouldNotFindTrustee, displayName);
+            });
+        }
+
+        /// <summary>The attachment of the given server id, as the default workflow server gives it; none is looked up before it is stored there.</summary>
+        public static object GetAttachment(string name, int id, IActivityProxyEx proxy, Dictionary<string, object> cache)
+        {
+            if (id < 0)
+                return null;
+            return ServerLookup("Attachment\n" + id, proxy, cache, connection =>
+            {
+                ItemData item = new ItemData(KnownTransfer.Attachment);
+                item.SetParameter(ParameterSet.IdParameter, id);
+                return (object)connection.Transfer(item) ?? WER.FormatErrorMessage(WFErr.AttachmentNotFound, name);
+            });
+        }
+
+        /// <summary>Runs the lookup on a connection to the default workflow server unless the run has made it already; a text it gives, or an exception, becomes the error.</summary>
+        private static object ServerLookup(string key, IActivityProxyEx proxy, Dictionary<string, object> cache, Func<WorkflowConnection, object> find)
+        {
             object result;
             if (!cache.TryGetValue(key, out result))
             {
                 try
                 {
                     using (WorkflowConnection connection = WorkflowConnection.CreateDefaultConnection())
-                    {
-                        TrusteeDirectory directory = connection.Settings.Directories.GetAllAuthorizedItems().FirstOrDefault(d => string.Equals(d.Properties.BackingObject.QualifiedName, directoryQualifiedName, StringComparison.OrdinalIgnoreCase));
-                        if (directory == null)
-                            result = WER.FormatErrorMessage(WFErr.TrusteeDirectoryNotFound, directoryDisplayName);
-                        else if (trusteeQualifiedName != null && (user || group))
-                            result = (object)directory.Search(null, displayName, null).FirstOrDefault(t => string.Equals(t.QualifiedName, trusteeQualifiedName, StringComparison.OrdinalIgnoreCase))
-                                ?? WER.FormatErrorMessage(WFErr.Migration_CouldNotFindTrustee, displayName);
-                        else
-                            result = directory;
-                    }
+                        result = find(connection);
                 }
                 catch (Exception ex)
                 {
