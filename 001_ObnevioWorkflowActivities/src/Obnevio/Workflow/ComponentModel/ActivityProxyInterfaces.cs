@@ -149,6 +149,9 @@ namespace Obnevio.Workflow.ComponentModel
         /// <summary>The extension of the workflow's files (.wfx).</summary>
         string FileExtension { get; }
 
+        /// <summary>The undo and redo history of the workflow's changes.</summary>
+        IUndo<UndoOperation> UndoManager { get; }
+
         void SubscribeToNotifications(IWorkflowNotifyTarget target);
 
         void UnsubscribeFromNotifications(IWorkflowNotifyTarget target);

@@ -53,6 +53,8 @@ namespace Obnevio.Workflow.ComponentModel
             get { return CommonWorkflowSR.Files.WfxFileExtension; }
         }
 
+        public IUndo<UndoOperation> UndoManager { get; } = new WorkflowUndoManager();
+
         public void SubscribeToNotifications(IWorkflowNotifyTarget target)
         {
             if (!this.targets.Contains(target))
