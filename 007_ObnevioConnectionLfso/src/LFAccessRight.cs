@@ -154,12 +154,12 @@ namespace Obnevio.Connection.Lfso
         /// The names that the repository access wrappers (008) give.
         /// </summary>
         Activity = 0x100000000L,
-        Annotate = 0x200000000L,
+        Annotate = EntryAnnotate,
         Attach = 0x400000000L,
         BrowseDirectoryAccess = 0x800000000L,
         CreateDocFromTemplateAccess = 0x1000000000L,
         CreateEntryAccess = 0x2000000000L,
-        Delete = 0x4000000000L,
+        Delete = AccessDelete,
         KeywordListAccess = 0x8000000000L,
         MailAccess = 0x10000000000L,
         ModifyData = 0x20000000000L,
@@ -179,6 +179,14 @@ namespace Obnevio.Connection.Lfso
         SharedSearchAccess = 0x40000000000000L,
         View = 0x80000000000000L,
         WebLinkAccess = 0x100000000000000L,
-        All = -1L
+        All = -1L,
+        /// <summary>
+        /// The names that the assign-rights activity (001) gives the entry rights.
+        /// </summary>
+        Browse = EntryBrowse, ReadContents = EntryRead, ModifyContents = EntryWriteContent, AddPage = EntryAddPage,
+        Rename = EntryRename, RemovePage = EntryRemovePage, Freeze = EntryFreeze, SeeThroughRedaction = EntrySeeThroughRedactions,
+        SeeAnnotation = EntrySeeAnnotations, SetReviewDate = EntrySetReviewDate, WriteMetadata = EntryWriteProp,
+        CreateFolder = EntryCreateFolder, CreateDoc = EntryCreateDoc, SetEventDate = EntrySetEventDate, Close = EntryClose,
+        ReadAcl = AccessReadAcl, WriteAcl = AccessWriteAcl, WriteOwner = AccessWriteOwner
     }
 }

@@ -57,6 +57,13 @@ namespace Obnevio.Connection.Lfso
         SubfoldersAndAllDescendantDocuments = 16,
         SubfoldersAndAllDescendants = 17,
         SubfoldersOnly = 18,
-        Unknown = 19
+        Unknown = 19,
+        /// <summary>
+        /// The names that the assign-rights activity (001) gives.
+        /// </summary>
+        lfEntryAceScopeEntryOnly = EntryOnly, lfEntryAceScopeFolders = Folders, lfEntryAceScopeTotal = Total,
+        lfEntryAceScopeNotEntry = NotEntry, lfEntryAceScopeFoldersOnly = FoldersOnly, lfEntryAceScopeDocsOnly = DocsOnly,
+        lfEntryAceScopeImmediate = Immediate, lfEntryAceScopeImmediateChildren = ImmediateChildren,
+        lfEntryAceScopeImmediateDocuments = ImmediateDocs, ImmediateDocuments = ImmediateDocs
     }
 }

@@ -1,4 +1,3 @@
-using CommonUtil.Abstract;
 using Obnevio.Connection.Lfso;
 using System;
 using System.Collections.Generic;

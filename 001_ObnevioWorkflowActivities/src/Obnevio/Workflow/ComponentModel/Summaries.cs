@@ -98,6 +98,23 @@ namespace Obnevio.Workflow.ComponentModel
         }
     }
 
+    public static class SummaryGenerationUtil
+    {
+        /// <summary>
+        /// The summary of one property: its summary attribute's, else its value as text (the
+        /// display name of an enumeration value); empty for a null value.
+        /// </summary>
+        public static string GetSummary(IActivityProxyEx activity, string propertyName)
+        {
+            object value = activity.GetProperty(propertyName);
+            PropertyInfo property = activity.GetType().GetProperty(propertyName, BindingFlags.Instance | BindingFlags.Public);
+            SummaryGenerationAttribute attribute = property == null ? null : (SummaryGenerationAttribute)Attribute.GetCustomAttribute(property, typeof(SummaryGenerationAttribute), true);
+            if (attribute != null)
+                return attribute.GetSummary(new ActivitySummaryContext(activity, propertyName, value, null)) ?? string.Empty;
+            return SummaryGenerationAttribute.FormatValue(value);
+        }
+    }
+
     /// <summary>
     /// Makes the summary text of an activity (on its class) or of one of its properties (on the
     /// property).
@@ -112,20 +129,6 @@ namespace Obnevio.Workflow.ComponentModel
         {
             SummaryGenerationAttribute attribute = (SummaryGenerationAttribute)Attribute.GetCustomAttribute(activity.GetType(), typeof(SummaryGenerationAttribute), true);
             return attribute == null ? string.Empty : attribute.GetSummary(new ActivitySummaryContext(activity, null, null, null)) ?? string.Empty;
-        }
-
-        /// <summary>
-        /// The summary of one property: its summary attribute's, else its value as text (the
-        /// display name of an enumeration value); empty for a null value.
-        /// </summary>
-        public static string GetPropertySummary(IActivityProxyEx activity, string propertyName)
-        {
-            object value = activity.GetProperty(propertyName);
-            PropertyInfo property = activity.GetType().GetProperty(propertyName, BindingFlags.Instance | BindingFlags.Public);
-            SummaryGenerationAttribute attribute = property == null ? null : (SummaryGenerationAttribute)Attribute.GetCustomAttribute(property, typeof(SummaryGenerationAttribute), true);
-            if (attribute != null)
-                return attribute.GetSummary(new ActivitySummaryContext(activity, propertyName, value, null)) ?? string.Empty;
-            return FormatValue(value);
         }
 
         /// <summary>A value as summary text: enumeration values by their display names, lists item by item.</summary>
@@ -178,7 +181,7 @@ namespace Obnevio.Workflow.ComponentModel
             List<string> lines = new List<string>();
             foreach (string property in this.PropertyNames)
             {
-                string summary = GetPropertySummary(context.Activity, property);
+                string summary = SummaryGenerationUtil.GetSummary(context.Activity, property);
                 if (!string.IsNullOrEmpty(summary))
                     lines.Add(summary);
             }
@@ -265,7 +268,7 @@ namespace Obnevio.Workflow.ComponentModel
             else
             {
                 foreach (string property in this.PropertyNames)
-                    args.Add(context.Activity == null ? string.Empty : GetPropertySummary(context.Activity, property));
+                    args.Add(context.Activity == null ? string.Empty : SummaryGenerationUtil.GetSummary(context.Activity, property));
             }
             for (int i = 0; i < args.Count; i++)
                 if (string.IsNullOrEmpty((string)args[i]) && this.EmptyValueReplacement != null)
