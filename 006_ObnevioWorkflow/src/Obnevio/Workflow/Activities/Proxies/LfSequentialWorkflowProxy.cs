@@ -1,11 +1,79 @@
+using System;
+using System.Collections.Generic;
+using System.Xml;
+using Obnevio.Serialization;
 using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.ComponentModel.AttachedProperties;
 
 namespace Obnevio.Workflow.Activities.Proxies
 {
-    /// <summary>The root of the workflows made in the designer.</summary>
+    /// <summary>
+    /// The root of the workflows made in the designer. It holds the workflow's attached property
+    /// collections (profiles, attachments, ...) by name and keeps them in the workflow file after
+    /// its own properties, one element per collection.
+    /// </summary>
     [Obnevio.ComponentModel.DesignerVisible(false)]
-    public class LfSequentialWorkflowProxyBase : SequentialWorkflowActivityProxy
+    public class LfSequentialWorkflowProxyBase : SequentialWorkflowActivityProxy, IAttachedPropertyContainer
     {
+        private static readonly Type[] CollectionTypes =
+        {
+            typeof(WorkflowConnectionProfileCollection), typeof(WorkflowWebServiceCollection), typeof(WorkflowAttachmentFileCollection),
+            typeof(X509CertificateReferenceCollection), typeof(WorkflowTrusteeDirectoryCollection), typeof(WorkflowTrusteeReferenceCollection),
+            typeof(WorkflowFolderMapCollection), typeof(WorkflowProcessRoleCollection), typeof(WorkflowDataSourceCollection),
+            typeof(EmailServerReferenceCollection), typeof(DistributedProcessingServerReferenceCollection),
+        };
+
+        private Dictionary<string, IAttachedPropertyCollection> collections = new Dictionary<string, IAttachedPropertyCollection>();
+
+        public WorkflowConnectionProfileCollection ProfileCollection
+        {
+            get { return this.GetProfiles(); }
+        }
+
+        public IAttachedPropertyCollection GetAttachedPropertyContainer(string name)
+        {
+            IAttachedPropertyCollection collection;
+            return this.collections.TryGetValue(name, out collection) ? collection : null;
+        }
+
+        public void SetAttachedPropertyContainer(string name, IAttachedPropertyCollection collection)
+        {
+            this.collections[name] = collection;
+        }
+
+        public override IActivityProxyEx Clone()
+        {
+            LfSequentialWorkflowProxyBase copy = (LfSequentialWorkflowProxyBase)base.Clone();
+            copy.collections = new Dictionary<string, IAttachedPropertyCollection>(this.collections);
+            return copy;
+        }
+
+        protected override void ReadProperties(XmlReader reader)
+        {
+            base.ReadProperties(reader);
+            while (reader.MoveToContent() == XmlNodeType.Element)
+            {
+                IAttachedPropertyCollection collection = null;
+                foreach (Type type in CollectionTypes)
+                {
+                    collection = (IAttachedPropertyCollection)Activator.CreateInstance(type);
+                    if (collection.Name == reader.Name)
+                        break;
+                    collection = null;
+                }
+                if (collection == null)
+                    break;
+                ((ILfSerializable)collection).ReadXml(reader, null, null);
+                this.collections[collection.Name] = collection;
+            }
+        }
+
+        protected override void WriteProperties(XmlWriter writer)
+        {
+            base.WriteProperties(writer);
+            foreach (IAttachedPropertyCollection collection in this.collections.Values)
+                ((ILfSerializable)collection).WriteXml(writer, null);
+        }
     }
 
     /// <summary>The root the designer gives a new workflow; files keep it as their root element.</summary>
