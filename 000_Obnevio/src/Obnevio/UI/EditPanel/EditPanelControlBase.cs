@@ -112,6 +112,19 @@ namespace Obnevio.UI.EditPanel
         [DefaultValue(true)]
         public bool IsValid { get; set; }
 
+        /// <summary>The services, converter and editor of the edited property, and the message shown when its value is not valid.</summary>
+        [DefaultValue(null)]
+        public IServiceProvider Provider { get; set; }
+
+        [DefaultValue(null)]
+        public TypeConverter TypeConverter { get; set; }
+
+        [DefaultValue(null)]
+        public System.Drawing.Design.UITypeEditor UITypeEditor { get; set; }
+
+        [DefaultValue(null)]
+        public string ValidationMessage { get; set; }
+
         public event EventHandler<PropertyValueChangedEventArgs> ValueChanged;
 
         /// <summary>Asks the host to move to the property after this one.</summary>
