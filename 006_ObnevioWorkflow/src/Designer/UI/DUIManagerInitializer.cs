@@ -836,7 +836,7 @@ namespace Obnevio.Workflow.Designer.UI
             zoomItem.Menu = new LfMenu();
             // Zoom levels are listed in reverse order of ZoomLevels. Each ID is the level times
             // 100 with the fraction dropped, so 1.5 becomes "View.Zoom.150".
-            foreach (decimal zoomLevel in CanvasUIBase.ZoomLevels.Reverse())
+            foreach (decimal zoomLevel in Enumerable.Reverse(CanvasUIBase.ZoomLevels))
             {
                 int zoomLevelInt = (int)(zoomLevel * 100);
                 zoomItem.Menu.Items.Add( string.Concat("View.Zoom.", zoomLevelInt));
