@@ -187,6 +187,6 @@ namespace Obnevio.Connection.Lfso
         Rename = EntryRename, RemovePage = EntryRemovePage, Freeze = EntryFreeze, SeeThroughRedaction = EntrySeeThroughRedactions,
         SeeAnnotation = EntrySeeAnnotations, SetReviewDate = EntrySetReviewDate, WriteMetadata = EntryWriteProp,
         CreateFolder = EntryCreateFolder, CreateDoc = EntryCreateDoc, SetEventDate = EntrySetEventDate, Close = EntryClose,
-        ReadAcl = AccessReadAcl, WriteAcl = AccessWriteAcl, WriteOwner = AccessWriteOwner
+        ReadAcl = AccessReadAcl, WriteAcl = AccessWriteAcl, WriteOwner = AccessWriteOwner, Edit = ModifyData
     }
 }

@@ -64,6 +64,6 @@ namespace Obnevio.Connection.Lfso
         lfEntryAceScopeEntryOnly = EntryOnly, lfEntryAceScopeFolders = Folders, lfEntryAceScopeTotal = Total,
         lfEntryAceScopeNotEntry = NotEntry, lfEntryAceScopeFoldersOnly = FoldersOnly, lfEntryAceScopeDocsOnly = DocsOnly,
         lfEntryAceScopeImmediate = Immediate, lfEntryAceScopeImmediateChildren = ImmediateChildren,
-        lfEntryAceScopeImmediateDocuments = ImmediateDocs, ImmediateDocuments = ImmediateDocs
+        lfEntryAceScopeImmediateDocuments = ImmediateDocs, ImmediateDocuments = ImmediateDocs, Default = None
     }
 }
