@@ -5,6 +5,7 @@ using Obnevio.Collections;
 using Obnevio.Connection;
 using Obnevio.Connection.Lfso;
 using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.Objects;
 using Obnevio.Workflow.Objects.DirectoryServices;
 
 namespace Obnevio.Workflow
@@ -75,21 +76,76 @@ namespace Obnevio.Workflow
             return message == null ? result : new MetadataValidationError(message, proxy);
         }
 
-        /// <summary>Runs the lookup on a connection of the profile unless the run has made it already; a text it gives, or an exception, becomes the error.</summary>
+        /// <summary>The attachment of that id on the default workflow server (downloaded once per run).</summary>
+        public static object GetAttachment(string name, int id, IActivityProxyEx proxy, Dictionary<string, object> cache)
+        {
+            return Cached("Attachment\n" + id, proxy, cache, () =>
+            {
+                using (WorkflowConnection connection = WorkflowConnection.CreateDefaultConnection())
+                    return new Attachment(connection, name, id);
+            });
+        }
+
+        /// <summary>
+        /// What opening the attachment as a PDF gave (write access, or the error), as stored under that
+        /// password or for every password; null when it was not tried yet.
+        /// </summary>
+        public static object GetPDFResult(string name, int id, string passwordCipher, IActivityProxyEx proxy, Dictionary<string, object> cache)
+        {
+            object result;
+            if (!cache.TryGetValue(PDFKey(id, passwordCipher), out result) && !cache.TryGetValue(PDFKey(id), out result))
+                return null;
+            string message = result as string;
+            return message == null ? result : new MetadataValidationError(message, proxy);
+        }
+
+        /// <summary>Stores the result under that password; an exception becomes the error returned.</summary>
+        public static MetadataValidationError SetPDFResult(string name, int id, IActivityProxyEx proxy, object result, string passwordCipher, Dictionary<string, object> cache)
+        {
+            return SetPDFResult(PDFKey(id, passwordCipher), proxy, result, cache);
+        }
+
+        /// <summary>Stores the result for every password; an exception becomes the error returned.</summary>
+        public static MetadataValidationError SetPDFResult(string name, int id, IActivityProxyEx proxy, object result, Dictionary<string, object> cache)
+        {
+            return SetPDFResult(PDFKey(id), proxy, result, cache);
+        }
+
+        private static MetadataValidationError SetPDFResult(string key, IActivityProxyEx proxy, object result, Dictionary<string, object> cache)
+        {
+            Exception error = result as Exception;
+            cache[key] = error == null ? result : error.Message;
+            return error == null ? null : new MetadataValidationError(error.Message, proxy);
+        }
+
+        private static string PDFKey(int id, string passwordCipher = null)
+        {
+            return "PDF\n" + id + (passwordCipher == null ? string.Empty : "\n" + passwordCipher);
+        }
+
+        /// <summary>Runs the lookup on a connection of the profile.</summary>
         private static object Lookup(string kind, string name, IConnectionProfile profile, IActivityProxyEx proxy, Dictionary<string, object> cache, Func<LFDatabase, object> find)
         {
             ConnectionProfile connectionProfile = profile == null ? null : profile.ConnectionProfile;
             if (connectionProfile == null)
                 return null;
-            string key = kind + "\n" + connectionProfile.ProfileName + "\n" + name;
+            return Cached(kind + "\n" + connectionProfile.ProfileName + "\n" + name, proxy, cache, () =>
+            {
+                ConnectionInfo info = connectionProfile.ToConnectionInfo();
+                using (LFConnection connection = LFConnection.OpenConnection(info, info.Version))
+                    return find(connection.Repository);
+            });
+        }
+
+        /// <summary>Makes the lookup unless the run has made it already; a text it gives, or an exception, becomes the error.</summary>
+        private static object Cached(string key, IActivityProxyEx proxy, Dictionary<string, object> cache, Func<object> find)
+        {
             object result;
             if (!cache.TryGetValue(key, out result))
             {
                 try
                 {
-                    ConnectionInfo info = connectionProfile.ToConnectionInfo();
-                    using (LFConnection connection = LFConnection.OpenConnection(info, info.Version))
-                        result = find(connection.Repository);
+                    result = find();
                 }
                 catch (Exception ex)
                 {

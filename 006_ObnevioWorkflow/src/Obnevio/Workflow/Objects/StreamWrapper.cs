@@ -25,6 +25,12 @@ namespace Obnevio.Workflow.Objects
             }
         }
 
+        /// <summary>Copies the content (from where the stream stands) into the target.</summary>
+        public void StreamToStream(Stream target)
+        {
+            this.Stream.CopyTo(target);
+        }
+
         public void Dispose()
         {
             this.Stream.Dispose();
