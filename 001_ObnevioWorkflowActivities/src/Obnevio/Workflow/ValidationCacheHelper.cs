@@ -5,6 +5,7 @@ using Obnevio.Collections;
 using Obnevio.Connection;
 using Obnevio.Connection.Lfso;
 using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.Connection;
 using Obnevio.Workflow.Objects;
 using Obnevio.Workflow.Objects.DirectoryServices;
 
@@ -48,41 +49,29 @@ namespace Obnevio.Workflow
         {
             if (directoryQualifiedName == null)
                 return null;
-            string key = "Trustee\n" + directoryQualifiedName + "\n" + trusteeQualifiedName;
-            object result;
-            if (!cache.TryGetValue(key, out result))
+            return ServerLookup("Trustee\n" + directoryQualifiedName + "\n" + trusteeQualifiedName, proxy, cache, connection =>
             {
-                try
-                {
-                    using (WorkflowConnection connection = WorkflowConnection.CreateDefaultConnection())
-                    {
-                        TrusteeDirectory directory = connection.Settings.Directories.GetAllAuthorizedItems().FirstOrDefault(d => string.Equals(d.Properties.BackingObject.QualifiedName, directoryQualifiedName, StringComparison.OrdinalIgnoreCase));
-                        if (directory == null)
-                            result = WER.FormatErrorMessage(WFErr.TrusteeDirectoryNotFound, directoryDisplayName);
-                        else if (trusteeQualifiedName != null && (user || group))
-                            result = (object)directory.Search(null, displayName, null).FirstOrDefault(t => string.Equals(t.QualifiedName, trusteeQualifiedName, StringComparison.OrdinalIgnoreCase))
-                                ?? WER.FormatErrorMessage(WFErr.Migration_CouldNotFindTrustee, displayName);
-                        else
-                            result = directory;
-                    }
-                }
-                catch (Exception ex)
-                {
-                    result = ex.Message;
-                }
-                cache[key] = result;
-            }
-            string message = result as string;
-            return message == null ? result : new MetadataValidationError(message, proxy);
+                TrusteeDirectory directory = connection.Settings.Directories.GetAllAuthorizedItems().FirstOrDefault(d => string.Equals(d.Properties.BackingObject.QualifiedName, directoryQualifiedName, StringComparison.OrdinalIgnoreCase));
+                if (directory == null)
+                    return WER.FormatErrorMessage(WFErr.TrusteeDirectoryNotFound, directoryDisplayName);
+                if (trusteeQualifiedName == null || !(user || group))
+                    return directory;
+                return (object)directory.Search(null, displayName, null).FirstOrDefault(t => string.Equals(t.QualifiedName, trusteeQualifiedName, StringComparison.OrdinalIgnoreCase))
+                    ?? WER.FormatErrorMessage(WFErr.Migration_CouldNotFindTrustee, displayName);
+            });
         }
 
-        /// <summary>The attachment of that id on the default workflow server (downloaded once per run).</summary>
+        /// <summary>The attachment of the given server id, as the default workflow server gives it; none is looked up before it is stored there.</summary>
         public static object GetAttachment(string name, int id, IActivityProxyEx proxy, Dictionary<string, object> cache)
         {
-            return Cached("Attachment\n" + id, proxy, cache, () =>
+            if (id < 0)
+                return null;
+            return ServerLookup("Attachment\n" + id, proxy, cache, connection =>
             {
-                using (WorkflowConnection connection = WorkflowConnection.CreateDefaultConnection())
-                    return new Attachment(connection, name, id);
+                ItemData item = new ItemData(KnownTransfer.Attachment);
+                item.SetParameter(ParameterSet.IdParameter, id);
+                TransferData file = connection.Transfer(item);
+                return file == null ? (object)WER.FormatErrorMessage(WFErr.AttachmentNotFound, name) : new Attachment(name, id, file);
             });
         }
 
@@ -123,29 +112,42 @@ namespace Obnevio.Workflow
             return "PDF\n" + id + (passwordCipher == null ? string.Empty : "\n" + passwordCipher);
         }
 
-        /// <summary>Runs the lookup on a connection of the profile.</summary>
-        private static object Lookup(string kind, string name, IConnectionProfile profile, IActivityProxyEx proxy, Dictionary<string, object> cache, Func<LFDatabase, object> find)
-        {
-            ConnectionProfile connectionProfile = profile == null ? null : profile.ConnectionProfile;
-            if (connectionProfile == null)
-                return null;
-            return Cached(kind + "\n" + connectionProfile.ProfileName + "\n" + name, proxy, cache, () =>
-            {
-                ConnectionInfo info = connectionProfile.ToConnectionInfo();
-                using (LFConnection connection = LFConnection.OpenConnection(info, info.Version))
-                    return find(connection.Repository);
-            });
-        }
-
-        /// <summary>Makes the lookup unless the run has made it already; a text it gives, or an exception, becomes the error.</summary>
-        private static object Cached(string key, IActivityProxyEx proxy, Dictionary<string, object> cache, Func<object> find)
+        /// <summary>Runs the lookup on a connection to the default workflow server unless the run has made it already; a text it gives, or an exception, becomes the error.</summary>
+        private static object ServerLookup(string key, IActivityProxyEx proxy, Dictionary<string, object> cache, Func<WorkflowConnection, object> find)
         {
             object result;
             if (!cache.TryGetValue(key, out result))
             {
                 try
                 {
-                    result = find();
+                    using (WorkflowConnection connection = WorkflowConnection.CreateDefaultConnection())
+                        result = find(connection);
+                }
+                catch (Exception ex)
+                {
+                    result = ex.Message;
+                }
+                cache[key] = result;
+            }
+            string message = result as string;
+            return message == null ? result : new MetadataValidationError(message, proxy);
+        }
+
+        /// <summary>Runs the lookup on a connection of the profile unless the run has made it already; a text it gives, or an exception, becomes the error.</summary>
+        private static object Lookup(string kind, string name, IConnectionProfile profile, IActivityProxyEx proxy, Dictionary<string, object> cache, Func<LFDatabase, object> find)
+        {
+            ConnectionProfile connectionProfile = profile == null ? null : profile.ConnectionProfile;
+            if (connectionProfile == null)
+                return null;
+            string key = kind + "\n" + connectionProfile.ProfileName + "\n" + name;
+            object result;
+            if (!cache.TryGetValue(key, out result))
+            {
+                try
+                {
+                    ConnectionInfo info = connectionProfile.ToConnectionInfo();
+                    using (LFConnection connection = LFConnection.OpenConnection(info, info.Version))
+                        result = find(connection.Repository);
                 }
                 catch (Exception ex)
                 {

@@ -4,20 +4,18 @@ using Obnevio.Workflow.Connection;
 namespace Obnevio.Workflow.Objects
 {
     /// <summary>
-    /// A file attached to workflows on the workflow server (its external object of that id), downloaded
-    /// once when the object is made.
+    /// A file attached to workflows on the workflow server (its external object of that id), as the
+    /// server's download of it (<see cref="KnownTransfer.Attachment"/>) gave it.
     /// </summary>
     public class Attachment
     {
         private readonly TransferData file;
 
-        public Attachment(WorkflowConnection connection, string name, int id)
+        public Attachment(string name, int id, TransferData file)
         {
             this.Name = name;
             this.Id = id;
-            var data = new ItemData(KnownTransfer.Attachment);
-            data.SetParameter(ParameterSet.IdParameter, id);
-            this.file = connection.Transfer(data);
+            this.file = file;
         }
 
         public string Name { get; private set; }
