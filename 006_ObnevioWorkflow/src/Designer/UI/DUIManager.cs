@@ -90,8 +90,14 @@ namespace Obnevio.Workflow.Designer.UI
             get { return this.CurrentDocument?.WorkflowUIControl; }
         }
 
+        /// <summary>Raised when another view control comes to the front (the old and the new one).</summary>
+        public event EventHandler<ChangedEventArgs<IWorkflowUIControl>> SelectedWorkflowUIControlChanged;
+
         /// <summary>The overview of the workflow shown in front, under the toolbox.</summary>
         public MinimapControl MinimapContainer { get; private set; }
+
+        /// <summary>The properties of the activities selected in the workflow shown in front.</summary>
+        public DUIPropertiesViewer PropertiesViewer { get; private set; }
 
         /// <summary>The open workflow documents.</summary>
         public List<IWorkflowUIDocument> WorkflowDocuments
@@ -119,7 +125,18 @@ namespace Obnevio.Workflow.Designer.UI
             this.MinimapContainer = new MinimapControl { Key = "Minimap", Title = Resources.Command_Minimap };
             form.DockTo(this.MinimapContainer, this.Toolbox, DockLocation.Bottom);
             form.Activate(this.MinimapContainer);
-            form.SelectedDocumentChanged += (sender, e) => this.MinimapContainer.Target = this.SelectedWorkflowUIControl as WorkflowUIControl;
+            IWorkflowUIControl selected = null;
+            form.SelectedDocumentChanged += (sender, e) =>
+            {
+                this.MinimapContainer.Target = this.SelectedWorkflowUIControl as WorkflowUIControl;
+                IWorkflowUIControl old = selected;
+                selected = this.SelectedWorkflowUIControl;
+                if (old != selected)
+                    this.SelectedWorkflowUIControlChanged?.Invoke(this, new ChangedEventArgs<IWorkflowUIControl>(old, selected));
+            };
+            this.PropertiesViewer = new DUIPropertiesViewer { Title = Resources.Command_Properties };
+            form.DockTo(this.PropertiesViewer, null, form.RightToLeft == RightToLeft.Yes ? DockLocation.Left : DockLocation.Right);
+            form.Activate(this.PropertiesViewer);
 
             // The error log docks at the bottom, closed until an error is looked up; the popup
             // tells of each error as it is reported.
