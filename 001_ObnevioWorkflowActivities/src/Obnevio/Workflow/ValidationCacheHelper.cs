@@ -6,6 +6,7 @@ using Obnevio.Connection;
 using Obnevio.Connection.Lfso;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Connection;
+using Obnevio.Workflow.Objects;
 using Obnevio.Workflow.Objects.DirectoryServices;
 
 namespace Obnevio.Workflow
@@ -69,8 +70,46 @@ namespace Obnevio.Workflow
             {
                 ItemData item = new ItemData(KnownTransfer.Attachment);
                 item.SetParameter(ParameterSet.IdParameter, id);
-                return (object)connection.Transfer(item) ?? WER.FormatErrorMessage(WFErr.AttachmentNotFound, name);
+                TransferData file = connection.Transfer(item);
+                return file == null ? (object)WER.FormatErrorMessage(WFErr.AttachmentNotFound, name) : new Attachment(name, id, file);
             });
+        }
+
+        /// <summary>
+        /// What opening the attachment as a PDF gave (write access, or the error), as stored under that
+        /// password or for every password; null when it was not tried yet.
+        /// </summary>
+        public static object GetPDFResult(string name, int id, string passwordCipher, IActivityProxyEx proxy, Dictionary<string, object> cache)
+        {
+            object result;
+            if (!cache.TryGetValue(PDFKey(id, passwordCipher), out result) && !cache.TryGetValue(PDFKey(id), out result))
+                return null;
+            string message = result as string;
+            return message == null ? result : new MetadataValidationError(message, proxy);
+        }
+
+        /// <summary>Stores the result under that password; an exception becomes the error returned.</summary>
+        public static MetadataValidationError SetPDFResult(string name, int id, IActivityProxyEx proxy, object result, string passwordCipher, Dictionary<string, object> cache)
+        {
+            return SetPDFResult(PDFKey(id, passwordCipher), proxy, result, cache);
+        }
+
+        /// <summary>Stores the result for every password; an exception becomes the error returned.</summary>
+        public static MetadataValidationError SetPDFResult(string name, int id, IActivityProxyEx proxy, object result, Dictionary<string, object> cache)
+        {
+            return SetPDFResult(PDFKey(id), proxy, result, cache);
+        }
+
+        private static MetadataValidationError SetPDFResult(string key, IActivityProxyEx proxy, object result, Dictionary<string, object> cache)
+        {
+            Exception error = result as Exception;
+            cache[key] = error == null ? result : error.Message;
+            return error == null ? null : new MetadataValidationError(error.Message, proxy);
+        }
+
+        private static string PDFKey(int id, string passwordCipher = null)
+        {
+            return "PDF\n" + id + (passwordCipher == null ? string.Empty : "\n" + passwordCipher);
         }
 
         /// <summary>Runs the lookup on a connection to the default workflow server unless the run has made it already; a text it gives, or an exception, becomes the error.</summary>
