@@ -12,7 +12,8 @@ namespace Obnevio.Workflow.Activities.DownloadEntry
     {
         Shortcut,
         Copy,
-        ExportContents = Copy
+        ExportContents = Copy,
+        ExportAllPages = Copy
     }
     #endregion
 }

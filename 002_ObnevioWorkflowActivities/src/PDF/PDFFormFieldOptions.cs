@@ -733,7 +733,7 @@ namespace Obnevio.Workflow.Activities.PDF
         /// <param name="reader">The reader.</param>
         /// <param name="version">The version.</param>
         /// <param name="provider">The provider.</param>
-        public void ReadXml(XmlReader reader, Version version, IServiceProvider provider)
+        public void ReadXml(XmlReader reader, Version version = null, IServiceProvider provider = null)
         {
             // Nothing is read unless the reader is on the FieldOptions element; in that case the
             // reader is not moved.
@@ -807,7 +807,7 @@ namespace Obnevio.Workflow.Activities.PDF
         /// </summary>
         /// <param name="writer">The writer.</param>
         /// <param name="provider">The provider.</param>
-        public void WriteXml(XmlWriter writer, IServiceProvider provider)
+        public void WriteXml(XmlWriter writer, IServiceProvider provider = null)
         {
             writer.WriteStartElement(XmlElementName);
 
