@@ -101,7 +101,6 @@ namespace Obnevio.UI.EditPanel
         private bool writingProperty;
         private int prevWidth;
         private IEditPanelTheme theme;
-        private IServiceProvider provider;
 
         public EditPanelControlBase()
         {
@@ -169,22 +168,6 @@ namespace Obnevio.UI.EditPanel
                 this.OnContextChanged();
             }
         }
-
-        /// <summary>The services of the host; unless set, those of the context.</summary>
-        [Browsable(false)]
-        public IServiceProvider Provider
-        {
-            get { return this.provider ?? this.context; }
-            set { this.provider = value; }
-        }
-
-        [Browsable(false)]
-        public TypeConverter TypeConverter { get; set; }
-
-        [Browsable(false)]
-        public System.Drawing.Design.UITypeEditor UITypeEditor { get; set; }
-
-        public string ValidationMessage { get; set; }
 
         [DefaultValue(false)]
         public virtual bool ReadOnly
