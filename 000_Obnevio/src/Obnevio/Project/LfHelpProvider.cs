@@ -56,6 +56,11 @@ namespace Obnevio.Project
             return topics.ContainsKey(control);
         }
 
+        public static void ShowHelp(Control parent, HelpNavigator navigator, string keyword)
+        {
+            ShowHelp(parent, navigator, keyword, true, HelpEventSource.NormalHelp);
+        }
+
         public static void ShowHelp(Control parent, HelpNavigator navigator, string keyword, bool useDefaultFile, HelpEventSource source)
         {
             ShowHelp(parent, navigator, keyword, useDefaultFile, source, null);

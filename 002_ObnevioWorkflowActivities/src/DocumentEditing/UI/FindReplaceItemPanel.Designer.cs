@@ -100,7 +100,7 @@ namespace Obnevio.Workflow.Activities.DocumentEditing.UI
             this.uxFindWhat.TokenMenuModifier = null;
             this.uxFindWhat.ValidationError = "";
             this.uxFindWhat.ValidationErrors = null;
-            this.uxFindWhat.ValueChanged += new System.EventHandler(this.uxFindWhat_ValueChanged);
+            this.uxFindWhat.ValueChanged += new System.EventHandler<Obnevio.ChangedEventArgs<string>>(this.uxFindWhat_ValueChanged);
             // 
             // uxReplaceWith
             // 
@@ -119,7 +119,7 @@ namespace Obnevio.Workflow.Activities.DocumentEditing.UI
             this.uxReplaceWith.TokenMenuModifier = null;
             this.uxReplaceWith.ValidationError = "";
             this.uxReplaceWith.ValidationErrors = null;
-            this.uxReplaceWith.ValueChanged += new System.EventHandler(this.uxReplaceWith_ValueChanged);
+            this.uxReplaceWith.ValueChanged += new System.EventHandler<Obnevio.ChangedEventArgs<string>>(this.uxReplaceWith_ValueChanged);
             // 
             // uxMatchCase
             // 

@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
+using DataGridViewHitTestInfo = System.Windows.Forms.DataGridView.HitTestInfo;
 
 namespace Obnevio.Workflow.Activities.DocumentEditing.UI
 {
