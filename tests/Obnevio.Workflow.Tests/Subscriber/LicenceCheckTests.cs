@@ -44,8 +44,9 @@ namespace Obnevio.Workflow.Tests.Subscriber
             }
         }
 
-        // Runs server and subscriber side in a domain of their own: Mono's net.tcp channels leave a
-        // completed TransactionScope on the threads they used, which must not be those of the other tests.
+        // Runs server and subscriber side in a domain of their own, apart from the other tests' WCF hosts and
+        // statics. (It was first for Mono's net.tcp channels, which left a completed TransactionScope on their
+        // threads; the test now runs over HTTP.)
         public class IsolatedRun : MarshalByRefObject
         {
             public string[] MonitoredRepositories()
