@@ -99,6 +99,22 @@ namespace Obnevio.Workflow.Designer.UI
         /// <summary>The properties of the activities selected in the workflow shown in front.</summary>
         public DUIPropertiesViewer PropertiesViewer { get; private set; }
 
+        /// <summary>The designer's toolbar (DUIManagerInitializer.ConstructToolbar).</summary>
+        public ToolStrip ToolStrip { get; set; }
+
+        /// <summary>The tool window that takes the focus first (the toolbox in design mode, else the search toolbox).</summary>
+        public IBackendItem InitiallySelectedWindow { get; set; }
+
+        // The instance search windows and the rule manager: null until their windows are built
+        // (SearchContainer, SearchToolbox, DUIRunningActivitiesResults are left out; no file holds the rule manager).
+        public IBackendItem SearchControl { get; private set; }
+
+        public IBackendItem SearchToolbox { get; private set; }
+
+        public IBackendItem SearchResults { get; private set; }
+
+        public IBackendItem RuleManager { get; private set; }
+
         /// <summary>The open workflow documents.</summary>
         public List<IWorkflowUIDocument> WorkflowDocuments
         {
