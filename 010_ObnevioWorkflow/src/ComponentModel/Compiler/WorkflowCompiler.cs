@@ -238,7 +238,24 @@ namespace Obnevio.Workflow.ComponentModel.Compiler
 
         public void AddBinding(IActivityProxyEx proxy, string property, Type bindingType, string sourceActivity, string sourceProperty)
         {
-            Activity activity = this.ActivityOf(proxy);
+            this.AddBinding(this.ActivityOf(proxy), property, sourceActivity, sourceProperty);
+        }
+
+        public void AddBinding(string proxy, string property, Type bindingType, string sourceActivity, string sourceProperty)
+        {
+            Activity activity = null;
+            foreach (Activity each in this.activities.Values)
+            {
+                if (each.Name == proxy)
+                    activity = each;
+            }
+            if (activity == null)
+                throw new InvalidOperationException(string.Format(CultureInfo.InvariantCulture, "The activity {0} is not part of the published workflow.", proxy));
+            this.AddBinding(activity, property, sourceActivity, sourceProperty);
+        }
+
+        private void AddBinding(Activity activity, string property, string sourceActivity, string sourceProperty)
+        {
             activity.SetBinding(DependencyProperty.FromName(property, activity.GetType()), new ActivityBind(sourceActivity, sourceProperty));
         }
 
@@ -255,7 +272,10 @@ namespace Obnevio.Workflow.ComponentModel.Compiler
         {
         }
 
-        /// <summary>An activity of the workflow published under the name, found among those published.</summary>
+        /// <summary>
+        /// An activity of the workflow published under the name, found among those published; asked to
+        /// create, one named so that its owner publishes later (ActivityPublisher names its steps as given).
+        /// </summary>
         public IActivityProxyEx GetDynamicActivity(IActivityProxyEx owner, string name, bool create)
         {
             foreach (IActivityProxyEx proxy in this.activities.Keys)
@@ -263,7 +283,16 @@ namespace Obnevio.Workflow.ComponentModel.Compiler
                 if (proxy.SafeName == name)
                     return proxy;
             }
-            return null;
+            if (!create)
+                return null;
+            SequentialWorkflowActivityProxy named = new SequentialWorkflowActivityProxy();
+            named.InitializeDynamicActivity(owner.RootActivity, name);
+            return named;
+        }
+
+        public void AddDynamicActivity(IActivityProxyEx owner, IActivityProxyEx activity)
+        {
+            ((CompositeActivity)this.ActivityOf(owner)).Activities.Add(this.Create(activity));
         }
     }
 }

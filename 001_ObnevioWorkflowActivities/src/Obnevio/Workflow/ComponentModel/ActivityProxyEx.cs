@@ -304,6 +304,13 @@ namespace Obnevio.Workflow.ComponentModel
                 this.workflow = null;
         }
 
+        /// <summary>Makes this a step that another activity publishes: named as given, below the root but none of its children.</summary>
+        public void InitializeDynamicActivity(ICompositeActivityProxyEx root, string name)
+        {
+            this.DisplayName = name;
+            this.Parent = root;
+        }
+
         protected virtual void OnParentChanged(ICompositeActivityProxyEx previousParent, ICompositeActivityProxyEx newParent)
         {
         }
@@ -463,14 +470,21 @@ namespace Obnevio.Workflow.ComponentModel
             return binding.GetBoundPropertyType();
         }
 
+        /// <summary>The bound activity publishes the binding, so that it can point it at a step it publishes.</summary>
         protected virtual void OnPublishBinding(IWorkflowProxyPublisher publisher, string property, ActivityBindingProxy binding)
         {
-            this.PublishBinding(publisher, binding, this.GetBindingPropertyType(publisher, property, binding), binding.BoundActivity, binding.BoundProperty);
+            Type bindingType = this.GetBindingPropertyType(publisher, property, binding);
+            IActivityProxyEx source = binding.GetBoundActivity(this);
+            if (source != null)
+                source.PublishBinding(publisher, binding, bindingType, this.SafeName, property);
+            else
+                publisher.AddBinding(this.SafeName, property, bindingType, binding.BoundActivity, binding.BoundProperty);
         }
 
+        /// <summary>Binds the property of the activity named proxy to the bound property of this activity.</summary>
         public virtual void PublishBinding(IWorkflowProxyPublisher publisher, ActivityBindingProxy binding, Type bindingType, string proxy, string property)
         {
-            publisher.AddBinding(this, binding.PropertyName, bindingType, proxy, property);
+            publisher.AddBinding(proxy, property, bindingType, this.SafeName, binding.BoundProperty);
         }
 
         #endregion

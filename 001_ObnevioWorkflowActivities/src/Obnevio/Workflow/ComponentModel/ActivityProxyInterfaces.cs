@@ -81,6 +81,9 @@ namespace Obnevio.Workflow.ComponentModel
 
         void Uninitialize(IWorkflow workflow);
 
+        /// <summary>Makes this a step that another activity publishes, named as given, below the root.</summary>
+        void InitializeDynamicActivity(ICompositeActivityProxyEx root, string name);
+
         void Publish(IWorkflowProxyPublisher publisher);
 
         void SuspendValidation();
@@ -213,12 +216,18 @@ namespace Obnevio.Workflow.ComponentModel
         /// <summary>Binds a property of the proxy's runtime activity to a property of another activity.</summary>
         void AddBinding(IActivityProxyEx proxy, string property, Type bindingType, string sourceActivity, string sourceProperty);
 
+        /// <summary>Binds a property of the runtime activity named proxy to a property of another activity.</summary>
+        void AddBinding(string proxy, string property, Type bindingType, string sourceActivity, string sourceProperty);
+
         void AddBinding(IActivityProxyEx proxy, string property, IActivityProxyEx source, string sourceProperty);
 
         void AddToken(string name, string activityName, Type tokenType, string bindingPath);
 
         /// <summary>An activity published alongside the proxy under the given name, created when asked.</summary>
         IActivityProxyEx GetDynamicActivity(IActivityProxyEx owner, string name, bool create);
+
+        /// <summary>Publishes the activity (ActivityPublisher's step) as the last child of the owner's runtime activity.</summary>
+        void AddDynamicActivity(IActivityProxyEx owner, IActivityProxyEx activity);
     }
 
     /// <summary>Gives the tokens of a workflow to its activities and editors at design time.</summary>
