@@ -18,6 +18,8 @@ using Obnevio.Workflow.Runtime;
 using Obnevio.Workflow.Activities.Annotations.Runtime;
 using Obnevio.Serialization;
 using Obnevio.ComponentModel;
+using Obnevio.Workflow.Activities.Proxies;
+using Obnevio.Workflow.UI;
 
 namespace Obnevio.Workflow.Activities.Annotations.TextAnnotation
 {

@@ -6,6 +6,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.UI.EditPanel;
+using Obnevio.UI;
 
 namespace Obnevio.Workflow.Activities.Annotations.TextAnnotation.UI
 {
