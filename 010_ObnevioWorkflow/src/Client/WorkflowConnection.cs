@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ServiceModel;
+using System.Threading;
 using Obnevio.Workflow.Connection;
 
 namespace Obnevio.Workflow
@@ -94,12 +95,12 @@ namespace Obnevio.Workflow
                 this.apiFactory = new ChannelFactory<IWorkflowServerApi>(binding, new EndpointAddress(new Uri(address, "Api")));
                 this.management = this.managementFactory.CreateChannel();
                 this.api = this.apiFactory.CreateChannel();
-                this.connectionResults = this.management.Connect(new ConnectionOptions
+                this.connectionResults = Call(() => this.management.Connect(new ConnectionOptions
                 {
                     ApplicationName = ApplicationName,
                     MachineName = Environment.MachineName,
                     ClientVersion = WcfClientVersion.LF10_4,
-                });
+                }));
                 Application.Attach(this);
             }
             catch (Exception ex)
@@ -121,7 +122,7 @@ namespace Obnevio.Workflow
             {
                 try
                 {
-                    this.management.Disconnect();
+                    Call(() => this.management.Disconnect());
                 }
                 catch (CommunicationException)
                 {
@@ -133,7 +134,7 @@ namespace Obnevio.Workflow
 
         public void Ping()
         {
-            this.management.Ping();
+            Call(() => this.management.Ping());
         }
 
         /// <summary>
@@ -144,7 +145,7 @@ namespace Obnevio.Workflow
         {
             try
             {
-                OperationResult result = this.management.ExecuteCommand(command);
+                OperationResult result = Call(() => this.management.ExecuteCommand(command));
                 while (!result.Executed)
                 {
                     MissingParameterData missing = result.PendingUploads[0];
@@ -158,7 +159,7 @@ namespace Obnevio.Workflow
                         OperationId = result.OperationId,
                         Upload = new MissingParameterData { ParameterName = missing.ParameterName, UploadData = upload },
                     };
-                    result = this.management.ExecuteCommand(next);
+                    result = Call(() => this.management.ExecuteCommand(next));
                 }
                 Application.RaiseOperationCompleted(this, command);
                 return result;
@@ -174,7 +175,7 @@ namespace Obnevio.Workflow
         {
             try
             {
-                TransferData result = this.api.TransferDataFromServer(data);
+                TransferData result = Call(() => this.api.TransferDataFromServer(data));
                 Application.RaiseTransferCompleted(this, data);
                 return result;
             }
@@ -188,6 +189,29 @@ namespace Obnevio.Workflow
         public List<T> TransferItems<T>(ItemData data)
         {
             return ItemDownloadBase.ReadItems<T>(Transfer(data).Content);
+        }
+
+        // Mono's HTTP client resumes its waits on the calling thread's synchronization context: on a
+        // window's thread (the designer's), which blocks here for the answer, the answer never comes.
+        private static T Call<T>(Func<T> call)
+        {
+            T result = default(T);
+            Call(() => { result = call(); });
+            return result;
+        }
+
+        private static void Call(Action call)
+        {
+            SynchronizationContext context = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(null);
+            try
+            {
+                call();
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(context);
+            }
         }
 
         public void Dispose()

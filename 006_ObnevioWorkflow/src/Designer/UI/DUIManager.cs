@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using System.Xml;
+using Obnevio.Serialization;
 using Obnevio.Project;
 using Obnevio.UI;
 using Obnevio.Workflow.ComponentModel;
@@ -189,6 +192,23 @@ namespace Obnevio.Workflow.Designer.UI
             return this.OpenCanvas((IWorkflow)Activator.CreateInstance(canvasType, root));
         }
 
+        /// <summary>
+        /// Opens a workflow downloaded from the server (its workflow file read from the reader) in a
+        /// document of its own; with ChangeTitle it stands as a new workflow, not yet saved.
+        /// </summary>
+        public IWorkflowUIDocument OpenDownloadedWorkflow(TextReader reader, OpenDownloadedWorkflowFlags flags)
+        {
+            IWorkflow workflow;
+            using (LfXmlTextReader xml = new LfXmlTextReader(reader) { WhitespaceHandling = WhitespaceHandling.None })
+                workflow = WorkflowSerializer.Instance.ReadWorkflowFromXml(xml);
+            if (workflow == null)
+                throw WER.NewInvalidOperationException(WFErr.FailedToOpenDownloadedWorkflow_NoName);
+            IWorkflowUIDocument document = this.OpenCanvas(workflow);
+            if ((flags & OpenDownloadedWorkflowFlags.ChangeTitle) != 0)
+                document.Modified = true;
+            return document;
+        }
+
         private IWorkflowUIDocument OpenCanvas(IWorkflow workflow)
         {
             // The sequential workflow view (SequentialWorkflowCanvasUI) is left out; the base canvas draws the workflow.
@@ -206,5 +226,13 @@ namespace Obnevio.Workflow.Designer.UI
         {
             this.ShowMessageBox(text, MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
+    }
+
+    /// <summary>How DUIManager.OpenDownloadedWorkflow opens a downloaded workflow.</summary>
+    [Flags]
+    public enum OpenDownloadedWorkflowFlags
+    {
+        /// <summary>The workflow stands as a new one, not yet saved (a workflow made from a template).</summary>
+        ChangeTitle = 1,
     }
 }

@@ -11,29 +11,29 @@ namespace Obnevio.Workflow.Objects
     {
         public StreamWrapper(Stream stream)
         {
-            this.Stream = stream;
+            this.InnerStream = stream;
         }
 
-        public Stream Stream { get; private set; }
+        public Stream InnerStream { get; private set; }
 
         /// <summary>Writes the content (from where the stream stands) to the file, replacing it.</summary>
         public void StreamToFile(string path)
         {
             using (FileStream file = File.Create(path))
             {
-                this.Stream.CopyTo(file);
+                this.InnerStream.CopyTo(file);
             }
         }
 
         /// <summary>Copies the content (from where the stream stands) into the target.</summary>
         public void StreamToStream(Stream target)
         {
-            this.Stream.CopyTo(target);
+            this.InnerStream.CopyTo(target);
         }
 
         public void Dispose()
         {
-            this.Stream.Dispose();
+            this.InnerStream.Dispose();
         }
     }
 }

@@ -34,6 +34,13 @@ namespace Obnevio.Workflow.Objects
                 .ConvertAll(information => new PublishedWorkflow(information));
         }
 
+        /// <summary>The workflow templates kept on the server.</summary>
+        public List<TemplateWorkflow> GetTemplateWorkflows()
+        {
+            return Connection.TransferItems<WorkflowInformation>(new ItemData(KnownTransfer.Template))
+                .ConvertAll(information => new TemplateWorkflow(Connection, information));
+        }
+
         /// <summary>The searches the user saved on the server (by account name).</summary>
         public List<SearchFilter> GetUserSearchFilters(string userName)
         {
