@@ -226,7 +226,7 @@ namespace Obnevio.Project
         public event EventHandler TextChanged;
 
         /// <summary>The text typed into the command's box.</summary>
-        public string Value
+        public string SelectedText
         {
             get { return this.value; }
             set

@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
+using Obnevio.Collections;
 
 namespace Obnevio.UI.Toolbox2
 {
@@ -19,6 +20,9 @@ namespace Obnevio.UI.Toolbox2
         bool CanMoveUp { get; }
         bool CanMoveDown { get; }
         bool CanPaste { get; }
+
+        /// <summary>Lets the user type a new name over the member.</summary>
+        void BeginEdit();
     }
 
     /// <summary>An entry of a toolbox category; DataKey is what a drag from it carries.</summary>
@@ -82,6 +86,11 @@ namespace Obnevio.UI.Toolbox2
         private int suspended;
         private Point dragStart;
         private IToolboxItem toolTipItem;
+        private IToolboxItem draggedItem;
+        private Pair<IToolboxCategory, int> dropIndex;
+        private int dropIndicatorY = -1;
+        private TextBox nameEditor;
+        private IToolboxMember editedMember;
 
         public Toolbox()
         {
@@ -89,6 +98,7 @@ namespace Obnevio.UI.Toolbox2
             this.DoubleBuffered = true;
             this.AutoScroll = true;
             this.BackColor = SystemColors.Window;
+            this.AllowDrop = true;
             this.EmptyCategoryFlags = TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter | TextFormatFlags.WordBreak;
         }
 
@@ -107,6 +117,19 @@ namespace Obnevio.UI.Toolbox2
         }
 
         public IToolboxMember SelectedMember { get; set; }
+
+        /// <summary>The client y of the line showing where a dragged item would be dropped; -1 for none.</summary>
+        public int DropIndicatorY
+        {
+            get { return this.dropIndicatorY; }
+            set
+            {
+                if (this.dropIndicatorY == value)
+                    return;
+                this.dropIndicatorY = value;
+                this.Invalidate();
+            }
+        }
 
         /// <summary>How a category's empty message is laid out.</summary>
         public TextFormatFlags EmptyCategoryFlags { get; set; }
@@ -214,6 +237,12 @@ namespace Obnevio.UI.Toolbox2
                 foreach (ToolboxItem item in category.Items.OfType<ToolboxItem>())
                     item.Draw(e.Graphics, this);
             }
+            if (this.dropIndicatorY >= 0)
+            {
+                e.Graphics.ResetTransform();
+                using (Pen pen = new Pen(this.ForeColor, 2))
+                    e.Graphics.DrawLine(pen, 0, this.dropIndicatorY, this.ClientSize.Width, this.dropIndicatorY);
+            }
         }
 
         /// <summary>The category or item under the point of the client area.</summary>
@@ -257,7 +286,17 @@ namespace Obnevio.UI.Toolbox2
             if (e.Button == MouseButtons.Left && item != null && item == this.SelectedMember
                 && (Math.Abs(e.X - this.dragStart.X) > SystemInformation.DragSize.Width || Math.Abs(e.Y - this.dragStart.Y) > SystemInformation.DragSize.Height))
             {
-                this.DoDragDrop(item.DataKey, DragDropEffects.Copy);
+                this.draggedItem = item;
+                try
+                {
+                    this.DoDragDrop(item.DataKey, DragDropEffects.Copy | DragDropEffects.Move);
+                }
+                finally
+                {
+                    this.draggedItem = null;
+                    this.dropIndex = null;
+                    this.DropIndicatorY = -1;
+                }
                 return;
             }
             if (item == this.toolTipItem)
@@ -281,6 +320,127 @@ namespace Obnevio.UI.Toolbox2
             ToolboxItem item = this.SelectedMember as ToolboxItem;
             if (e.KeyCode == Keys.Enter && item != null)
                 item.Activate();
+        }
+
+        /// <summary>Where an item dropped at the client point goes: its category and the index there; null off the categories.</summary>
+        protected Pair<IToolboxCategory, int> GetDropIndex(Point point)
+        {
+            point.Offset(-this.AutoScrollPosition.X, -this.AutoScrollPosition.Y);
+            foreach (IToolboxCategory category in this.categories.Where(c => c.Visible))
+            {
+                if (category.Bounds.Contains(point))
+                    return new Pair<IToolboxCategory, int>(category, category.IsExpanded ? 0 : category.Items.Count);
+                if (!category.IsExpanded)
+                    continue;
+                if (category is ToolboxCategory && ((ToolboxCategory)category).EmptyBounds.Contains(point))
+                    return new Pair<IToolboxCategory, int>(category, 0);
+                for (int i = 0; i < category.Items.Count; i++)
+                {
+                    Rectangle bounds = category.Items[i].Bounds;
+                    if (bounds.Contains(point))
+                        return new Pair<IToolboxCategory, int>(category, point.Y < bounds.Top + bounds.Height / 2 ? i : i + 1);
+                }
+            }
+            return null;
+        }
+
+        /// <summary>Draws the drop line where the item would go (before the item at the index, else under the category's last row); false where it may not be dropped.</summary>
+        protected virtual bool UpdateDropIndicatorY(Pair<IToolboxCategory, int> index, IToolboxItem item)
+        {
+            IToolboxCategory category = index.First;
+            int y;
+            if (!category.IsExpanded || category.Items.Count == 0)
+                y = category.Bounds.Bottom;
+            else if (index.Second < category.Items.Count)
+                y = category.Items[index.Second].Bounds.Top;
+            else
+                y = category.Items[category.Items.Count - 1].Bounds.Bottom;
+            this.DropIndicatorY = y + this.AutoScrollPosition.Y;
+            return true;
+        }
+
+        protected override void OnDragOver(DragEventArgs e)
+        {
+            base.OnDragOver(e);
+            this.dropIndex = this.draggedItem == null ? null : this.GetDropIndex(this.PointToClient(new Point(e.X, e.Y)));
+            if (this.dropIndex != null && this.UpdateDropIndicatorY(this.dropIndex, this.draggedItem))
+            {
+                e.Effect = DragDropEffects.Move;
+                return;
+            }
+            this.dropIndex = null;
+            this.DropIndicatorY = -1;
+            e.Effect = DragDropEffects.None;
+        }
+
+        protected override void OnDragLeave(EventArgs e)
+        {
+            base.OnDragLeave(e);
+            this.dropIndex = null;
+            this.DropIndicatorY = -1;
+        }
+
+        /// <summary>Moves the dragged item to where the drop line stands.</summary>
+        protected override void OnDragDrop(DragEventArgs e)
+        {
+            base.OnDragDrop(e);
+            IToolboxItem item = this.draggedItem;
+            ToolboxCategory target = this.dropIndex == null ? null : this.dropIndex.First as ToolboxCategory;
+            ToolboxCategory source = this.categories.OfType<ToolboxCategory>().FirstOrDefault(c => c.Items.Contains(item));
+            if (item == null || target == null || source == null)
+                return;
+            int index = this.dropIndex.Second;
+            if (source == target && source.Items.IndexOf(item) < index)
+                index--;
+            source.Delete(item, false);
+            target.AddItem(item, index);
+            this.SelectedMember = item;
+        }
+
+        /// <summary>Shows a box over the member to type its new name: Enter (or leaving the box) keeps it, where a category accepts it; Escape drops it.</summary>
+        public void BeginEdit(IToolboxMember member)
+        {
+            if (member == null || !member.CanRename)
+                return;
+            this.EndEdit(false);
+            this.editedMember = member;
+            Rectangle bounds = member.Bounds;
+            bounds.Offset(this.AutoScrollPosition);
+            TextBox box = new TextBox { Bounds = bounds, Text = member.Name };
+            box.KeyDown += (s, e) =>
+            {
+                if (e.KeyCode == Keys.Enter || e.KeyCode == Keys.Escape)
+                {
+                    e.SuppressKeyPress = true;
+                    this.EndEdit(e.KeyCode == Keys.Enter);
+                }
+            };
+            box.LostFocus += (s, e) => this.EndEdit(true);
+            this.nameEditor = box;
+            this.Controls.Add(box);
+            box.SelectAll();
+            box.Focus();
+        }
+
+        private void EndEdit(bool keep)
+        {
+            TextBox box = this.nameEditor;
+            IToolboxMember member = this.editedMember;
+            if (box == null)
+                return;
+            this.nameEditor = null;
+            this.editedMember = null;
+            string name = box.Text, error = null;
+            this.Controls.Remove(box);
+            box.Dispose();
+            if (!keep || name == member.Name)
+                return;
+            ToolboxCategory category = member as ToolboxCategory;
+            if (category != null && !category.ValidateName(name, out error))
+                RtlMessageBox.Show(this, error, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            else
+                member.Name = name;
+            this.Invalidate();
         }
 
         /// <summary>Shows the context menu of the member at the point; the toolbox has none of its own.</summary>
@@ -391,6 +551,11 @@ namespace Obnevio.UI.Toolbox2
         public virtual bool CanPaste { get { return true; } }
 
         public virtual bool CanSort { get { return this.items.Count > 1; } }
+
+        public void BeginEdit()
+        {
+            this.toolbox.BeginEdit(this);
+        }
 
         /// <summary>Whether the name may be given to the category: not empty, and no other category has it.</summary>
         public virtual bool ValidateName(string newName, out string validationError)
@@ -585,6 +750,11 @@ namespace Obnevio.UI.Toolbox2
         }
 
         /// <summary>Runs the item (double click, Enter).</summary>
+        public void BeginEdit()
+        {
+            this.toolbox.BeginEdit(this);
+        }
+
         public virtual void Activate()
         {
             this.toolbox.RaiseItemActivated(this);

@@ -180,7 +180,7 @@ namespace Obnevio.Workflow.ComponentModel
         IWorkflow Workflow { get; }
 
         /// <summary>Whether the view only shows the workflow (a published or running one) and refuses changes.</summary>
-        bool ReadOnly { get; }
+        bool ReadOnly { get; set; }
 
         ISelectionManager SelectionManager { get; }
 
