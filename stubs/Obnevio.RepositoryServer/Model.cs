@@ -18,6 +18,7 @@ namespace Obnevio.RepositoryServer
             | CreateDocument | Delete | ReadEntryAccess | WriteEntryAccess | WriteOwner
     }
 
+    [Serializable]
     public sealed class Ace
     {
         public string TrusteeSid;
@@ -26,6 +27,7 @@ namespace Obnevio.RepositoryServer
         public int Scope;
     }
 
+    [Serializable]
     public sealed class Annotation
     {
         public int Id;
@@ -37,6 +39,7 @@ namespace Obnevio.RepositoryServer
         public readonly Dictionary<string, object> Properties = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
     }
 
+    [Serializable]
     public sealed class Page
     {
         public int Id;
@@ -47,6 +50,7 @@ namespace Obnevio.RepositoryServer
         public readonly List<Annotation> Annotations = new List<Annotation>();
     }
 
+    [Serializable]
     public sealed class VersionRecord
     {
         public int Number;
@@ -55,6 +59,7 @@ namespace Obnevio.RepositoryServer
         public string[] Labels = new string[0];
     }
 
+    [Serializable]
     public sealed class Entry
     {
         public int Id;
@@ -90,6 +95,7 @@ namespace Obnevio.RepositoryServer
         public bool IsShortcut => Kind == EntryKind.Shortcut;
     }
 
+    [Serializable]
     public sealed class Field
     {
         public int Id;
@@ -102,6 +108,7 @@ namespace Obnevio.RepositoryServer
         public readonly List<string> Choices = new List<string>();
     }
 
+    [Serializable]
     public sealed class Template
     {
         public int Id;
@@ -109,6 +116,7 @@ namespace Obnevio.RepositoryServer
         public readonly List<int> FieldIds = new List<int>();
     }
 
+    [Serializable]
     public sealed class Tag
     {
         public int Id;
@@ -119,6 +127,7 @@ namespace Obnevio.RepositoryServer
         public int WatermarkPosition = 4, WatermarkTextSize = 50, WatermarkRotation;
     }
 
+    [Serializable]
     public sealed class Volume
     {
         public int Id;
@@ -127,17 +136,20 @@ namespace Obnevio.RepositoryServer
         public bool ReadOnly;
     }
 
+    [Serializable]
     public sealed class LinkType
     {
         public int Id;
         public string Description = "", SourceName = "", TargetName = "";
     }
 
+    [Serializable]
     public sealed class Link
     {
         public int Id, TypeId, SourceId, TargetId;
     }
 
+    [Serializable]
     public sealed class Stamp
     {
         public int Id;
@@ -147,6 +159,7 @@ namespace Obnevio.RepositoryServer
         public string OwnerSid;
     }
 
+    [Serializable]
     public sealed class Trustee
     {
         public string Name;
@@ -170,6 +183,7 @@ namespace Obnevio.RepositoryServer
         ModifyAnnotation, Versioning, ModifyOption, ModifyField, DeleteField
     }
 
+    [Serializable]
     public sealed class Activity
     {
         public long Sequence;

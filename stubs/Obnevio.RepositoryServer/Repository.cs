@@ -23,10 +23,11 @@ namespace Obnevio.RepositoryServer
         internal void Check() { if (IsTerminated) throw new RepositoryError(ErrorCodes.InvalidSession, "The session has ended."); }
     }
 
+    [Serializable]
     public sealed class Repository
     {
         readonly Dictionary<int, Entry> entries = new Dictionary<int, Entry>();
-        readonly List<Session> sessions = new List<Session>();
+        [NonSerialized] List<Session> sessions = new List<Session>();
         readonly List<Activity> journal = new List<Activity>();
         int nextEntryId = 1, nextId = 1;
         long nextSequence = 1;
@@ -41,7 +42,7 @@ namespace Obnevio.RepositoryServer
             entries.Add(root.Id, root);
         }
 
-        public Server Server { get; }
+        [field: NonSerialized] public Server Server { get; internal set; }
         public string Name { get; }
         public Guid Guid { get; } = Guid.NewGuid();
         public object Sync { get; } = new object();
@@ -57,8 +58,15 @@ namespace Obnevio.RepositoryServer
         public Entry Root => entries[1];
 
         public int NextId() { lock (Sync) return nextId++; }
-        static int sidCounter = 1000;
-        static string NewSid() => "S-1-5-21-1000-1000-1000-" + Interlocked.Increment(ref sidCounter);
+        string NewSid() => "S-1-5-21-1000-1000-1000-" + (1000 + NextId());
+
+        /// <summary>Read from the server's folder: no session of another process is open here.</summary>
+        [System.Runtime.Serialization.OnDeserialized]
+        void Deserialized(System.Runtime.Serialization.StreamingContext context)
+        {
+            sessions = new List<Session>();
+            foreach (Entry e in entries.Values) e.LockedBySession = 0;
+        }
 
         // ---- sessions
 
@@ -82,6 +90,7 @@ namespace Obnevio.RepositoryServer
                 sessions.Remove(session);
                 foreach (Entry e in entries.Values.Where(e => e.LockedBySession == session.Id)) e.LockedBySession = 0;
             }
+            Server.Save(this);
         }
 
         // ---- trustees

@@ -1,11 +1,14 @@
 // Stands in for the repository server that the client libraries (LFSO80Lib..LFSO90Lib, Obnevio.RepositoryAccess,
-// Obnevio.DocumentServices) reach over the network: the server of this machine, holding its repositories in memory.
+// Obnevio.DocumentServices) reach over the network: the server of this machine, holding its repositories in memory;
+// with OBNEVIO_REPOSITORY_ROOT set, also in that folder, so that the processes of this machine share them.
 // A server name is accepted only when it names this machine (localhost, a loopback or local address, the host name).
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.NetworkInformation;
+using System.Runtime.Serialization.Formatters.Binary;
 
 namespace Obnevio.RepositoryServer
 {
@@ -35,6 +38,9 @@ namespace Obnevio.RepositoryServer
     {
         static readonly Server local = new Server();
         readonly Dictionary<string, Repository> repositories = new Dictionary<string, Repository>(StringComparer.OrdinalIgnoreCase);
+        /// <summary>The folder that keeps the repositories, a file each (unset: memory only): a repository is read from it at
+        /// its first use in a process and written back when it is created and when one of its sessions ends.</summary>
+        static readonly string root = Environment.GetEnvironmentVariable("OBNEVIO_REPOSITORY_ROOT");
 
         Server() { Name = Environment.MachineName; Serial = "UNLICENSED"; }
 
@@ -78,16 +84,52 @@ namespace Obnevio.RepositoryServer
             }
         }
 
-        public IEnumerable<Repository> Repositories { get { lock (repositories) return repositories.Values.ToList(); } }
+        public IEnumerable<Repository> Repositories
+        {
+            get
+            {
+                lock (repositories)
+                {
+                    if (root != null && Directory.Exists(root))
+                        foreach (string file in Directory.GetFiles(root, "*.repository")) Load(Path.GetFileNameWithoutExtension(file));
+                    return repositories.Values.ToList();
+                }
+            }
+        }
 
         public Repository GetRepository(string name)
         {
             lock (repositories)
             {
-                if (name != null && repositories.TryGetValue(name, out Repository repository))
+                Repository repository = name == null ? null : Load(name);
+                if (repository != null)
                     return repository;
             }
             throw new RepositoryError(ErrorCodes.RepositoryNotFound, "Repository not found: " + name);
+        }
+
+        static string FileOf(string name) => Path.Combine(root, name + ".repository");
+
+        Repository Load(string name)
+        {
+            if (repositories.TryGetValue(name, out Repository repository)) return repository;
+            if (root == null || name.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0 || !File.Exists(FileOf(name))) return null;
+            using (Stream stream = File.OpenRead(FileOf(name)))
+                repository = (Repository)new BinaryFormatter().Deserialize(stream);
+            repository.Server = this;
+            repositories.Add(name, repository);
+            return repository;
+        }
+
+        internal static void Save(Repository repository)
+        {
+            if (root == null) return;
+            Directory.CreateDirectory(root);
+            string file = FileOf(repository.Name), temporary = file + "." + Guid.NewGuid().ToString("N");
+            lock (repository.Sync)
+                using (Stream stream = File.Create(temporary))
+                    new BinaryFormatter().Serialize(stream, repository);
+            if (File.Exists(file)) File.Replace(temporary, file, null); else File.Move(temporary, file);
         }
 
         /// <summary>Creates a repository with an administrator account (the set-up a repository administrator does).</summary>
@@ -95,10 +137,11 @@ namespace Obnevio.RepositoryServer
         {
             lock (repositories)
             {
-                if (repositories.ContainsKey(name))
+                if (Load(name) != null)
                     throw new RepositoryError(ErrorCodes.AlreadyExists, "Repository already exists: " + name);
                 var repository = new Repository(this, name, adminName, adminPassword);
                 repositories.Add(name, repository);
+                Save(repository);
                 return repository;
             }
         }
@@ -106,7 +149,11 @@ namespace Obnevio.RepositoryServer
         /// <summary>Removes a repository and everything in it.</summary>
         public void DeleteRepository(string name)
         {
-            lock (repositories) repositories.Remove(name);
+            lock (repositories)
+            {
+                repositories.Remove(name);
+                if (root != null) File.Delete(FileOf(name));
+            }
         }
     }
 }

@@ -195,6 +195,11 @@ namespace Obnevio.Workflow.Configuration
         }
 
         /// <summary>
+        /// Gets the configuration the section was read from, to save it (Mono's ConfigurationElement lacks this member).
+        /// </summary>
+        public new System.Configuration.Configuration CurrentConfiguration { get; private set; }
+
+        /// <summary>
         /// Reads in Subscriber configuration information from the service's application configuration file. If
         /// the configuration file does not exist or does not have a Subscriber configuration section, an instance of
         /// SubscriberConfigurationSection will be returned with all properties set to their defaults.
@@ -226,6 +231,7 @@ namespace Obnevio.Workflow.Configuration
                 configuration.Sections.Add("subscriberConfig", section);
             }
 
+            section.CurrentConfiguration = configuration;
             return section;
         }
 

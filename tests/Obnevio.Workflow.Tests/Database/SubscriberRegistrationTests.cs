@@ -1,6 +1,10 @@
 using System;
 using System.Linq;
+using System.Security.Principal;
+using System.Threading;
 using Obnevio.Workflow.ComponentModel.DataContracts;
+using Obnevio.Workflow.Connection;
+using Obnevio.Workflow.Operations.Subscriber;
 using Obnevio.Workflow.Runtime;
 using Xunit;
 
@@ -33,6 +37,54 @@ namespace Obnevio.Workflow.Tests.Database
             Assert.Empty(system.GetRegisteredSubscriber(name));
             Assert.True(system.AddRegisteredSubscriber(name));
             system.DeleteRegisteredSubscriber(name);
+        }
+
+        // The subscriber's console registers a system profile with the server (KnownOperation.RegisterProfile) and links
+        // itself to it: registered again, the profile is replaced under its id; the server reaches its repository with
+        // the credentials it keeps and answers it monitored, and unlicensed (the server has no licence).
+        [Fact]
+        public void RegisteredProfileIsMonitoredAsTheServerLicenceAllows()
+        {
+            string repository = "Monitored" + Guid.NewGuid().ToString("N"), name = "Subscriber-" + repository;
+            Guid guid = Obnevio.RepositoryServer.Server.Open("localhost").CreateRepository(repository, "admin", "secret").Guid;
+            IPrincipal caller = Thread.CurrentPrincipal;
+            Thread.CurrentPrincipal = new GenericPrincipal(new GenericIdentity(WindowsIdentity.GetCurrent().Name), new string[0]); // the server's own account
+            var system = new ObnevioManagementSystem();
+            int id = 0;
+            try
+            {
+                using (new Obnevio.Workflow.Tests.Runtime.Server(new LicenseSystem()))
+                {
+                    id = RegisterProfile(repository, "wrong");
+                    Assert.Equal(id, RegisterProfile(repository, "secret"));
+                    system.AddRegisteredSubscriber(name);
+                    system.LinkSubscriberToRepository(name, id);
+
+                    MonitoredRepositoryData monitored = system.GetMonitoredRepository(name, id).Single();
+                    Assert.Equal(guid, Guid.Parse(monitored.UniqueRepositoryId));
+                    Assert.False(monitored.IsLicensed);
+                    Assert.Equal(0, monitored.LicenseStatus);
+                }
+            }
+            finally
+            {
+                Thread.CurrentPrincipal = caller;
+                system.DeleteRegisteredSubscriber(name);
+                new OptionsSystem().DeleteExternalObject(id);
+            }
+        }
+
+        private static int RegisterProfile(string repository, string password)
+        {
+            var command = new OperationCommand(KnownOperation.RegisterProfile);
+            command.SetParameter("Server", "localhost");
+            command.SetParameter("Repository", repository);
+            command.SetParameter("User", "admin");
+            command.SetParameter("Password", password);
+            var context = new WcfOperationContext(command, Thread.CurrentPrincipal);
+            var operation = new RegisterProfileOperation();
+            operation.Initialize(context);
+            return (int)operation.Execute(context).Value;
         }
     }
 }

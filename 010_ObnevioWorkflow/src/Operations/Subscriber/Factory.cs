@@ -30,6 +30,7 @@ namespace Obnevio.Workflow.Operations.Subscriber
                 case KnownOperation.LinkSubscriber:
                 case KnownOperation.LinkSubscriberDelete:
                 case KnownOperation.UpdateStats:
+                case KnownOperation.RegisterProfile:
                     return true;
 
                 default:
@@ -60,6 +61,9 @@ namespace Obnevio.Workflow.Operations.Subscriber
 
                 case KnownOperation.UpdateStats:
                     return new UpdateStatsOperation();
+
+                case KnownOperation.RegisterProfile:
+                    return new RegisterProfileOperation();
 
                 default:
                     return base.CreateOperation(data);

@@ -24,7 +24,7 @@ namespace Obnevio.Workflow.Objects.Options
             this.connection = connection;
         }
 
-        /// <summary>Stores the profile on the server; the server checks that it connects.</summary>
+        /// <summary>Stores the profile on the server; answers it with the id the server keeps it under.</summary>
         public ObnevioProfile RegisterProfile()
         {
             var command = new OperationCommand(KnownOperation.RegisterProfile);
