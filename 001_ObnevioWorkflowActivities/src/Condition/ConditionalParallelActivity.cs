@@ -193,7 +193,7 @@ namespace Obnevio.Workflow.Activities.Condition
     [System.ComponentModel.DefaultProperty("ProfileId")]
     [SRBitmapAttribute("parallelConditional")]
     [Obnevio.ComponentModel.HelpTopic("Conditional Parallel")]
-    [ComponentModel.ActivityUIAttribute(typeof(UI.HorizontalCompositeActivityUI))]
+    [ComponentModel.ActivityUIAttribute(typeof(Obnevio.Workflow.UI.HorizontalCompositeActivityUI))]
     [ComponentModel.CombinedPropertiesSummary("ProfileId")]
     public class ConditionalParallelActivityProxy : ProfileCompositeActivityProxy
     {
@@ -213,7 +213,7 @@ namespace Obnevio.Workflow.Activities.Condition
         {
             get
             {
-                return Workflow.ComponentModel.ChildrenExecutionStyle.Parallel;
+                return Obnevio.Workflow.ComponentModel.ChildrenExecutionStyle.Parallel;
             }
         }
 

@@ -15,11 +15,11 @@ namespace Obnevio.Workflow.Activities.Condition
     [DesignerVisibleAttribute(true)]
     [SRBitmapAttribute("branchParallelConditional")]
     [HelpTopic("Branch Configuration Conditional Parallel Activity")]
-    [Designer(typeof(ComponentModel.NonEmptyCompositeConditionValidator), typeof(Workflow.LFValidatorBase))]
+    [Designer(typeof(NonEmptyCompositeConditionValidator), typeof(Workflow.LFValidatorBase))]
     [CommonWorkflowCategoryAttribute("CategoryAdvanced")]
-    [ComponentModel.ActivityUIAttribute(typeof(UI.ConditionalSequenceActivityUI))]
+    [ComponentModel.ActivityUIAttribute(typeof(Obnevio.Workflow.UI.ConditionalSequenceActivityUI))]
     [ComponentModel.CombinedPropertiesSummary("Condition")]
-    public class ConditionalParallelBranchProxy : ComponentModel.ConditionBranchProxyBase, IHasInstructions
+    public class ConditionalParallelBranchProxy : ConditionBranchProxyBase, IHasInstructions
     {
         /// <summary>
         /// A branch may only be placed inside a conditional parallel activity.

@@ -12,6 +12,7 @@ using Obnevio.Workflow.ComponentModel.Conditions;
 using Obnevio.Workflow.Designer;
 using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.Runtime;
+using Obnevio.Workflow.UI;
 
 using Obnevio.ComponentModel;
 
@@ -157,7 +158,7 @@ namespace Obnevio.Workflow.Activities.Condition
             // validation reports it as empty instead.
             if (condition != null && condition.Count > 0)
             {
-                publisher.SetDependencyProperty(this, WorkflowActivityCondition.ConditionProperty, condition);
+                publisher.SetDependencyProperty(this, WorkflowActivityCondition.ConditionProperty, new WorkflowActivityCondition { Condition = condition, ProfileId = condition.ProfileId });
             }
         }
 

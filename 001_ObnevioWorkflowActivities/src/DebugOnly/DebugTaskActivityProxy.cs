@@ -3,7 +3,6 @@ using Obnevio.Serialization;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.Conditions;
 using Obnevio.Workflow.Activities.Proxies;
-using Obnevio.Workflow.ComponentModel.Conditions.Expressions;
 using Obnevio.Connection;
 
 namespace Obnevio.Workflow.Activities.DebugOnly

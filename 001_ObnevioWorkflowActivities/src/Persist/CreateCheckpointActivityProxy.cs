@@ -1,7 +1,6 @@
 using Obnevio.Serialization;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.ComponentModel;
-using Obnevio.Workflow.ComponentModel.Conditions.Expressions;
 using Obnevio.Workflow.Objects.DirectoryServices;
 using Obnevio.Connection;
 using Obnevio.Workflow.ComponentModel.Conditions;

@@ -266,7 +266,7 @@ namespace Obnevio.Workflow.ComponentModel
     }
 }
 
-namespace Obnevio.Workflow
+namespace Obnevio.Workflow.ComponentModel
 {
     /// <summary>How a composite activity runs its children.</summary>
     [Flags]

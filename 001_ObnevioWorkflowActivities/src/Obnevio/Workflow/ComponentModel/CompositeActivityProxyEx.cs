@@ -96,6 +96,13 @@ namespace Obnevio.Workflow.ComponentModel
             get { return true; }
         }
 
+        /// <summary>Whether one of the enabled children is sure to run when the activity runs (false for branches that may all be skipped).</summary>
+        [Browsable(false)]
+        public virtual bool AtLeastOneChildWillRun
+        {
+            get { return this.EnabledChildren.Count > 0; }
+        }
+
         /// <summary>Tells the parent and the workflow that IsGuaranteedToRun may have changed.</summary>
         protected void OnIsGuaranteedToRunChanged()
         {

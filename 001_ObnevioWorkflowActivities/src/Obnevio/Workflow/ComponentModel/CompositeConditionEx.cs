@@ -11,6 +11,31 @@ namespace Obnevio.Workflow.ComponentModel
     /// </summary>
     public class CompositeConditionEx : CompositeEntryCondition, IConditionEvaluator, ICloneable
     {
+        /// <summary>The workflow's connection profile that the entry is read with (the activity's, given before publishing).</summary>
+        public Guid ProfileId { get; set; }
+
+        /// <summary>How many conditions it holds, a group counting as one.</summary>
+        public int Count
+        {
+            get { return EntryConditions.Count; }
+        }
+
+        /// <summary>Reads the conditions from the activity's "Condition" element of the workflow file.</summary>
+        public void ReadXml(XmlReader reader)
+        {
+            CompositeConditionEx read = ConditionSerializer.CreateCondition(reader.ReadInnerXml());
+            Conjunction = read.Conjunction;
+            Negated = read.Negated;
+            EntryConditions = read.EntryConditions;
+        }
+
+        public void WriteXml(XmlWriter writer)
+        {
+            writer.WriteStartElement("Condition");
+            writer.WriteRaw(ConditionSerializer.SaveCondition(this));
+            writer.WriteEndElement();
+        }
+
         public bool Evaluate(object context, ObnevioEntryEvent entryEvent, ConditionTraceContext trace)
         {
             EntryFilterData data = new EntryFilterData();

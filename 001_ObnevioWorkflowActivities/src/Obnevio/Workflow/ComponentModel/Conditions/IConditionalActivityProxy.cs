@@ -1,6 +1,6 @@
 using Obnevio.Workflow.ComponentModel;
 
-namespace Obnevio.Workflow.Conditions
+namespace Obnevio.Workflow.ComponentModel.Conditions
 {
     /// <summary>An activity proxy whose condition the designer edits.</summary>
     public interface IConditionalActivityProxy
