@@ -1,0 +1,68 @@
+using System;
+using System.Collections.Generic;
+using System.Workflow.ComponentModel;
+using System.Workflow.Runtime;
+using Obnevio.Connection;
+using EntryKind = Obnevio.RepositoryServer.EntryKind;
+using Obnevio.Workflow.Activities.Condition;
+using Obnevio.Workflow.BusinessProcess.Filters;
+using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.ComponentModel.AttachedProperties;
+using Obnevio.Workflow.ComponentModel.Compiler;
+using Obnevio.Workflow.ComponentModel.Conditions;
+using Obnevio.Workflow.ComponentModel.DataContracts;
+using Obnevio.Workflow.Conditions.Proxies;
+using Obnevio.Workflow.Database;
+using Obnevio.Workflow.Runtime;
+using Xunit;
+
+namespace Obnevio.Workflow.Tests.Runtime
+{
+    // Conditions made in the designer (a conditional sequence's condition from its own factory) are published by the
+    // workflow compiler's publisher and decide at runtime, on the starting entry, which sequence runs its activities.
+    public class ConditionPublishTests
+    {
+        private static readonly Guid ProfileId = Guid.NewGuid();
+
+        // A conditional sequence that runs its (unconditional) inner sequence when the entry's name starts with the prefix.
+        private static ConditionalSequenceActivityProxy Sequence(string name, string namePrefix)
+        {
+            ConditionalSequenceActivityProxy sequence = new ConditionalSequenceActivityProxy { DisplayName = name, ProfileId = ProfileId };
+            IConditionExFactory factory = sequence;
+            CompositeConditionEx condition = factory.CreateRootCondition();
+            ConditionEx byName = factory.CreateCondition(typeof(EntryNameConditionProxy), factory.CreateBlankCondition());
+            byName.Operator = EntryConditionOperator.StartsWith;
+            byName.Value = namePrefix;
+            condition.EntryConditions.Add(byName);
+            sequence.Condition = condition;
+            sequence.AddChild(new ConditionalSequenceActivityProxy { DisplayName = name + "Inner" });
+            return sequence;
+        }
+
+        [Fact]
+        public void DesignedConditionDecidesWhichSequenceRuns()
+        {
+            string profileName = "Cond" + DateTime.UtcNow.Ticks;
+            var repository = Obnevio.RepositoryServer.Server.Open("localhost").CreateRepository(profileName, "admin", "secret");
+            var entry = repository.Create(null, repository.Root, "Pen order", EntryKind.Document, false);
+            SequentialWorkflowActivityProxy designed = new SequentialWorkflowActivityProxy { DisplayName = "Orders" };
+            designed.AddChild(Sequence("Rush", "Rush"));
+            designed.AddChild(Sequence("Pens", "Pen"));
+            Activity workflow = new ProxyPublisher().Publish(designed);
+            workflow.SetValue(WorkflowConnectionProfileCollection.ProfileCollectionProperty, new WorkflowConnectionProfileCollection { new WorkflowConnectionProfile { Name = profileName, ProfileId = ProfileId } });
+
+            TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
+            tasks.Create("workflowTasks");
+            using (Server server = new Server(tasks))
+            {
+                ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = profileName, Type = WorkflowExternalObjectType.ConnectionProfile,
+                    Value = new ConnectionProfile(profileName, "localhost", profileName, "admin", "secret").ToXML() });
+                int workflowId = server.Publish(profileName, workflow);
+                WorkflowCompletedEventArgs completed = Assert.IsType<WorkflowCompletedEventArgs>(server.Run(workflowId, new Dictionary<string, object> { { "LfEntryId", entry.Id } }));
+                CompositeActivity root = (CompositeActivity)completed.WorkflowDefinition;
+                Assert.Equal(ActivityExecutionStatus.Initialized, root.GetActivityByName("RushInner").ExecutionStatus);
+                Assert.Equal(ActivityExecutionStatus.Closed, root.GetActivityByName("PensInner").ExecutionStatus);
+            }
+        }
+    }
+}
