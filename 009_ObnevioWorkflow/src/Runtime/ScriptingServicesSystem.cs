@@ -407,12 +407,15 @@ namespace Obnevio.Workflow.Runtime
             }
 
             AppDomainSetup setup = new AppDomainSetup();
+            // The creator's application base, which .NET gives a new domain by itself and Mono does not (it takes the
+            // default domain's).
+            setup.ApplicationBase = AppDomain.CurrentDomain.SetupInformation.ApplicationBase;
             setup.LoaderOptimization = (LoaderOptimization)this.options.GetServerOption(WorkflowServerOptionType.ScriptingLoaderOptimization);
 
             String setupConfig = GetScriptDomainConfigurationFile(assemblyFile);
             if (!String.IsNullOrEmpty(setupConfig))
             {
-                setup.ConfigurationFile = setupConfig;
+                setup.ConfigurationFile = Path.GetFullPath(setupConfig);
             }
 
             return setup;

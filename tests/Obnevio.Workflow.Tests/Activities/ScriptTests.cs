@@ -1,0 +1,58 @@
+using System;
+using System.CodeDom.Compiler;
+using System.Data.Common;
+using System.IO;
+using System.Workflow.Runtime;
+using Microsoft.CSharp;
+using Obnevio.Workflow.Activities;
+using Obnevio.Workflow.Activities.Scripting;
+using Obnevio.Workflow.Database;
+using Obnevio.Workflow.Runtime;
+using Obnevio.Workflow.Runtime.Scripting;
+using Xunit;
+
+namespace Obnevio.Workflow.Tests.Activities
+{
+    // The token probe as a top-level type, which the published workflow's markup can name.
+    public class ScriptTokenProbe : WorkflowActivityTests.TokenProbe
+    {
+    }
+
+    // 001's script step through the task runtime: the workflow version's compiled script assembly runs in a script
+    // domain, and the token the script sets is read by the next step.
+    public class ScriptTests
+    {
+        [Fact]
+        public void ScriptSetsATokenTheNextStepReads()
+        {
+            string source = "namespace WorkflowActivity.Scripting.Script1 { public class Script1 : WorkflowActivity.Scripting.ScriptClass90 { "
+                + "protected override void Execute() { SetToken(\"Said\", \"hello \" + ActivityName); } } }";
+            CompilerParameters parameters = new CompilerParameters(new[] { "System.dll", typeof(ScriptTaskActivity).Assembly.Location }) { OutputAssembly = Path.GetTempFileName() + ".dll" };
+            CompilerResults compiled = new CSharpCodeProvider().CompileAssemblyFromSource(parameters, source);
+            Assert.Empty(compiled.Errors);
+
+            TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
+            tasks.Create("workflowTasks");
+            using (Runtime.Server server = new Runtime.Server(tasks, new ScriptingServicesSystem()))
+            {
+                SequentialWorkflow workflow = new SequentialWorkflow { Name = "Workflow" };
+                workflow.Activities.Add(new ScriptTaskActivity { Name = "Script1", Options = new ScriptActivityOptions() });
+                workflow.Activities.Add(new ScriptTokenProbe { Name = "Probe", Text = "%(Script1_Said)" });
+                int workflowId = server.Publish("Script" + DateTime.UtcNow.Ticks, workflow);
+                using (DbHelper helper = new DbHelper())
+                using (DbConnection connection = helper.CreateSqlConnection())
+                {
+                    DbCommand store = connection.CreateCommand();
+                    CommandBuilder.PublishedWorkflows.BuildUpdateCSharpScriptAssembly(store);
+                    CommandBuilder.AddParameterValue(store, "assembly", File.ReadAllBytes(parameters.OutputAssembly));
+                    CommandBuilder.AddParameterValue(store, "workflow_id", workflowId);
+                    CommandBuilder.AddParameterValue(store, "version", 1);
+                    CommandExecutor.ExecuteNonQuery(store, true);
+                }
+                WorkflowActivityTests.TokenProbe.Seen = null;
+                Assert.IsType<WorkflowCompletedEventArgs>(server.Run(workflowId));
+            }
+            Assert.Equal("hello Script1", WorkflowActivityTests.TokenProbe.Seen);
+        }
+    }
+}
