@@ -44,13 +44,12 @@ namespace Obnevio.Workflow.Activities.CreateDateTime
         /// </summary>
         public ComponentTime()
         {
-            // A default DateTime is midnight, so this gives "12", "00" and "00", shown with the
-            // twelve-hour style.
+            // A default DateTime is midnight, so this gives "12", "00" and "00", shown as AM.
             DateTime time = new DateTime();
             hours = time.ToString("hh");
             minutes = time.ToString("mm");
             seconds = time.ToString("ss");
-            hourStyle = HourStyle.TwelveHourClock;
+            hourStyle = HourStyle.Am;
         }
 
         /// <summary>
@@ -131,17 +130,15 @@ namespace Obnevio.Workflow.Activities.CreateDateTime
             int parseMinute;
             int parseSecond;
             // Numeric parts are rebuilt as today's time and shown as a long time string, unless
-            // the hour style uses custom text. For example, TwentyFourHourClock with 3:15:00
-            // becomes 15:15:00, and TwelveHourClock with 12 becomes 0.
-            if (int.TryParse(Hours, out parseHour) && int.TryParse(Minutes, out parseMinute) && int.TryParse(Seconds, out parseSecond) && HourStyle != HourStyle.SpecifyHourStyleText)
+            // the hour style uses custom text. For example, Pm with 3:15:00 becomes 15:15:00,
+            // and Am with 12 becomes 0.
+            if (int.TryParse(Hours, out parseHour) && int.TryParse(Minutes, out parseMinute) && int.TryParse(Seconds, out parseSecond) && HourStyle != HourStyle.Token)
             {
-                // TwentyFourHourClock is treated as the afternoon half here and in the fallback
-                // branch below, which shows the PM designator.
-                if (HourStyle == HourStyle.TwentyFourHourClock && parseHour < 12)
+                if (HourStyle == HourStyle.Pm && parseHour < 12)
                 {
                     parseHour += 12;
                 }
-                else if (HourStyle == HourStyle.TwelveHourClock && parseHour >= 12)
+                else if (HourStyle == HourStyle.Am && parseHour >= 12)
                 {
                     parseHour -= 12;
                 }
@@ -182,7 +179,7 @@ namespace Obnevio.Workflow.Activities.CreateDateTime
 
                 // In the fallback, each hour style adds its own designator: AM, PM or the custom
                 // text.
-                if(HourStyle == HourStyle.TwelveHourClock)
+                if(HourStyle == HourStyle.Am)
                 {
                     if (verticalLayout)
                     {
@@ -195,7 +192,7 @@ namespace Obnevio.Workflow.Activities.CreateDateTime
 
                     summaryBuilder.Append(currentFormat.AMDesignator);
                 }
-                else if (HourStyle == HourStyle.TwentyFourHourClock)
+                else if (HourStyle == HourStyle.Pm)
                 {
                     if (verticalLayout)
                     {
@@ -208,7 +205,7 @@ namespace Obnevio.Workflow.Activities.CreateDateTime
 
                     summaryBuilder.Append(currentFormat.PMDesignator);
                 }
-                else if (HourStyle == HourStyle.SpecifyHourStyleText)
+                else if (HourStyle == HourStyle.Token)
                 {
                     if (verticalLayout)
                     {
@@ -271,11 +268,11 @@ namespace Obnevio.Workflow.Activities.CreateDateTime
             {
                 // This check reads the copy's style, but the next branch reads this instance's
                 // style, and only hours above 12 are reduced, so 12 stays 12.
-                if (result.HourStyle == HourStyle.TwentyFourHourClock && parseHour < 12)
+                if (result.HourStyle == HourStyle.Pm && parseHour < 12)
                 {
                     parseHour += 12;
                 }
-                else if (HourStyle == HourStyle.TwelveHourClock && parseHour > 12)
+                else if (HourStyle == HourStyle.Am && parseHour > 12)
                 {
                     parseHour -= 12;
                 }

@@ -5,7 +5,6 @@ using System.Resources;
 using System.Workflow.ComponentModel;
 using System.Workflow.ComponentModel.Design;
 using System.ComponentModel.Design;
-using Obnevio.Workflow.Activities.CreateDateTime.UI;
 
 namespace Obnevio.Workflow.Activities.CreateDateTime
 {

@@ -56,7 +56,7 @@ namespace Obnevio.Workflow.Activities.CreateDateTime
                     int secondsInt = int.Parse(seconds);
 
                     HourStyle hourStyle = compTime.HourStyle;
-                    if (compTime.HourStyle == HourStyle.Designator)
+                    if (compTime.HourStyle == HourStyle.Token)
                     {
                         designator = tokenService.ResolveTokens(activity, customTokens, compTime.HourStyleText, true);
                         DateTimeFormatInfo format = CultureInfo.CurrentUICulture.DateTimeFormat;
@@ -72,7 +72,7 @@ namespace Obnevio.Workflow.Activities.CreateDateTime
                         }
                         else
                         {
-                            hourStyle = HourStyle.Twentyfour;
+                            hourStyle = HourStyle.TwentyFour;
                         }
                     }
 

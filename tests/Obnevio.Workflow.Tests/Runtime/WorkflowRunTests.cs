@@ -8,6 +8,7 @@ using Obnevio.Connection;
 using EntryKind = Obnevio.RepositoryServer.EntryKind;
 using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.Activities.Condition;
+using Obnevio.Workflow.Activities.CreateDateTime;
 using Obnevio.Workflow.Activities.CreateToken;
 using Obnevio.Workflow.Activities.Formula;
 using Obnevio.Workflow.Activities.PatternMatching;
@@ -62,6 +63,10 @@ namespace Obnevio.Workflow.Tests.Runtime
             PatternMatchingOptions patterns = new PatternMatchingOptions();
             patterns.Patterns.Add(new PatternMatchingInformation("Inks", "%(ReadOrder_Items)", "(i\\w+)", false, PatternMatchingMatchType.FirstMatch, Guid.NewGuid()));
             workflow.Activities.Add(new PatternMatchingActivity { Name = "Match", Options = patterns });
+            // A time by its parts: 3:15 PM is read on the 24-hour clock.
+            CreateDateTimeActivityOptions due = new CreateDateTimeActivityOptions();
+            due.DateTimes.Add(new CreateDateTimeToken("At", null, new ComponentTime("3", "15", "00", Obnevio.ComponentModel.HourStyle.Pm, string.Empty), null));
+            workflow.Activities.Add(new CreateDateTimeActivity { Name = "Due", Options = due });
             // The condition task evaluates the branches in order on the entry read from the repository stand-in;
             // a condition's value may be a token of the run.
             RoutingDecisionActivity route = new RoutingDecisionActivity { Name = "Route" };
@@ -94,6 +99,7 @@ namespace Obnevio.Workflow.Tests.Runtime
                 Assert.Equal("6 PEN", tokens.ResolveTokens(root, "%(Price_Total)"));
                 Assert.Equal("Ink", tokens.ResolveTokens(root, "%(Match_Inks)"));
                 Assert.Equal("|Pens", tokens.ResolveTokens(root, "%(RushLane_Lane)|%(PensLane_Lane)"));
+                Assert.Equal(DateTime.Today.AddHours(15).AddMinutes(15).ToLongTimeString(), tokens.ResolveTokens(root, "%(Due_At)"));
 
                 // The output parameters the completion handler resolved from the tokens, in the ended instance's tracking.
                 using (DbHelper helper = new DbHelper())
