@@ -147,4 +147,12 @@ namespace Obnevio.UI
             get { return this; }
         }
     }
+
+    /// <summary>A view whose content can be fetched again.</summary>
+    public interface IRefreshView
+    {
+        bool CanRefresh { get; }
+
+        void Refresh();
+    }
 }

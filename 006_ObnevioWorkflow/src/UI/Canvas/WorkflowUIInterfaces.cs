@@ -191,14 +191,6 @@ namespace Obnevio.Workflow.UI
         void Redo(int times);
     }
 
-    /// <summary>A view whose content can be fetched again.</summary>
-    public interface IRefreshView
-    {
-        bool CanRefresh { get; }
-
-        void Refresh();
-    }
-
     /// <summary>A view that can show its activities in the compact layout.</summary>
     public interface ISupportCompactLayout
     {
@@ -231,12 +223,15 @@ namespace Obnevio.Workflow.UI
     }
 }
 
-namespace Obnevio.Workflow.UI.Canvas.Printing
+namespace Obnevio.ComponentModel
 {
     /// <summary>A view that can be printed.</summary>
     public interface ISupportPrinting
     {
         bool CanPrint { get; }
+
+        /// <summary>The page settings the view is printed with; null until set.</summary>
+        System.Drawing.Printing.PageSettings PageSettings { get; set; }
 
         void ShowPrintDialog();
 
