@@ -5,6 +5,7 @@ using System.Xml;
 
 using Obnevio.Collections;
 using Obnevio.Project.Data;
+using Obnevio.ComponentModel;
 using Obnevio.Workflow.ComponentModel;
 
 namespace Obnevio.Workflow.Activities.Data
@@ -40,7 +41,7 @@ namespace Obnevio.Workflow.Activities.Data
         [CriteriaSummary()]
         [SRDisplayName("UpdateDataActivity_Criteria_Name")]
         [SRInstructions("UpdateDataActivity_Criteria_Inst")]
-        [Sortable(SortPosition.Thirteenth)]
+        [Sortable(13)]
         public override Criteria Criteria 
         {
             get
@@ -72,7 +73,7 @@ namespace Obnevio.Workflow.Activities.Data
         /// <summary>
         /// Gets or sets the columns to update.
         /// </summary>
-        [Sortable(SortPosition.Fourteenth)]
+        [Sortable(14)]
         [SRDisplayName("UpdateDataActivity_UpdateColumns_Name")]
         [Obnevio.UI.Properties.PropertyDependency("Criteria",
             Obnevio.UI.Properties.PropertyDependencyRequirement.NotEmpty)]

@@ -57,7 +57,7 @@ namespace Obnevio.Workflow.Activities.Exchange
         [SRDisplayName("UpdateExchangeItem_Item_Name")]
         [EditControl(typeof(BindingEditControl), new object[] { typeof(ExchangeItemReference) }, false)]
         [BindingTarget(true), Sortable(11)]
-        [SRPropertyToken(IsParentToken = true, UseParentTokenName = false)]
+        [SRPropertyToken(null, IsParentToken = true, UseParentTokenName = false)]
         public ExchangeItemReference ExchangeItemReference
         {
             get

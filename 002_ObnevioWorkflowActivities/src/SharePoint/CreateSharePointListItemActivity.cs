@@ -4,7 +4,6 @@ using System.Workflow.ComponentModel;
 
 using Obnevio.Serialization;
 using System.Workflow.ComponentModel.Serialization;
-using Obnevio.Workflow.ComponentModel.PropertyEditor;
 using System.ComponentModel;
 using System.Xml;
 using System.Drawing.Design;
@@ -17,7 +16,6 @@ using Obnevio.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Activities.SharePoint.Runtime;
-using Obnevio.Workflow.Services;
 using Resources = Obnevio.Workflow.Resources;
 using System.Linq;
 
@@ -337,7 +335,7 @@ namespace Obnevio.Workflow.Activities.SharePoint
         /// <summary>
         /// Gets or sets the WebService for this activity.
         /// </summary>
-        [Sortable(ActivitySortOrder.WebService)]
+        [Sortable(11)]
         [EditControl(typeof(SharePointServerEditControl), false)]
         [SRDisplayName("SharePoint_WebService_Name")]
         public virtual string WebServiceId

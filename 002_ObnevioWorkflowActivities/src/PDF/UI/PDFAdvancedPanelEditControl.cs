@@ -5,7 +5,6 @@ using System;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows.Forms;
-using WinForms.Util;
 
 namespace Obnevio.Workflow.Activities.PDF.UI
 {

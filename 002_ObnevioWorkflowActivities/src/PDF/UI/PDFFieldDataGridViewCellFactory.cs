@@ -10,7 +10,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Drawing;
 using System.Windows.Forms;
 using Obnevio.UI;
-using WinForms.Util;
 
 namespace Obnevio.Workflow.Activities.PDF.UI
 {

@@ -268,7 +268,11 @@ namespace Obnevio.Workflow.ComponentModel
             else
             {
                 foreach (string property in this.PropertyNames)
-                    args.Add(context.Activity == null ? string.Empty : SummaryGenerationUtil.GetSummary(context.Activity, property));
+                {
+                    // A list item's summary (ListSummaryAttribute.ValueSummaryAttributeType) names the item's own properties.
+                    PropertyInfo itemProperty = context.Value == null ? null : context.Value.GetType().GetProperty(property);
+                    args.Add(itemProperty != null ? FormatValue(itemProperty.GetValue(context.Value, null)) : context.Activity == null ? string.Empty : SummaryGenerationUtil.GetSummary(context.Activity, property));
+                }
             }
             for (int i = 0; i < args.Count; i++)
                 if (string.IsNullOrEmpty((string)args[i]) && this.EmptyValueReplacement != null)
@@ -310,6 +314,17 @@ namespace Obnevio.Workflow.ComponentModel
 
         public object[] NullValueSummaryAttributeArgs { get; set; }
 
+        /// <summary>Each item is summarised by an attribute of this type made with ValueSummaryAttributeArgs, over the item.</summary>
+        public Type ValueSummaryAttributeType { get; set; }
+
+        public object[] ValueSummaryAttributeArgs { get; set; }
+
+        /// <summary>Whether the item is left out of the summary.</summary>
+        protected virtual bool Filter(ActivitySummaryContext context, object value)
+        {
+            return false;
+        }
+
         public override string GetSummary(ActivitySummaryContext context)
         {
             IEnumerable list = context.Value as IEnumerable;
@@ -321,9 +336,12 @@ namespace Obnevio.Workflow.ComponentModel
                 return nullSummary.GetSummary(context);
             }
             StringBuilder summary = new StringBuilder();
+            SummaryGenerationAttribute valueSummary = this.ValueSummaryAttributeType == null ? null : (SummaryGenerationAttribute)Activator.CreateInstance(this.ValueSummaryAttributeType, this.ValueSummaryAttributeArgs ?? new object[0]);
             foreach (object item in list)
             {
-                string text = item is ActivityBindingProxy ? ((ActivityBindingProxy)item).GetSummary() : FormatValue(item);
+                if (this.Filter(context, item))
+                    continue;
+                string text = item is ActivityBindingProxy ? ((ActivityBindingProxy)item).GetSummary() : valueSummary != null ? valueSummary.GetSummary(new ActivitySummaryContext(context.Activity, context.PropertyName, item, context.Options)) : FormatValue(item);
                 if (this.ItemFormat != null)
                     text = string.Format(CultureInfo.CurrentCulture, this.ItemFormat, text);
                 if (summary.Length > 0)
