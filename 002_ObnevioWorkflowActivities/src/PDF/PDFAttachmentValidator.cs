@@ -137,7 +137,7 @@ namespace Obnevio.Workflow.Activities.PDF
                             }
                             else
                             {
-                                return reader.IsOpenedWithFieldWriteAccess;
+                                return reader.IsOpenedWithFullPermissions;
                             }
                         }
                     }

@@ -386,7 +386,7 @@ namespace Obnevio.Workflow.Activities.PDF.UI
                     // ask for the owner password.
                     if (checkWriteRights)
                     {
-                        if (!reader.IsOpenedWithFieldWriteAccess)
+                        if (!reader.IsOpenedWithFullPermissions)
                         {
                             Exception ex = new InvalidPasswordException(Obnevio.Workflow.Resources.PDF_OwnerPasswordRequired);
                             ex.Data["IsOwnerPassword"] = true;
