@@ -288,7 +288,7 @@ namespace Obnevio.Workflow.Activities.Email
 				foreach (ExportedEntryProxy attachment in Email.Attachments.ExportedEntries)
 				{
 					//if its a file attachment
-					if (attachment.TypeOfAttachment == TypeOfAttachment.File)
+					if (attachment.TypeOfAttachment == AttachmentType.File)
 					{
 						//set up the download entry section
 						EmailAttachmentPath path = PublishAttachment(publisher, attachment, exportPath, count++);

@@ -170,7 +170,7 @@ public class AdditionalColumnData : Obnevio.Serialization.ILfSerializable
         {
             return "S";
         }
-        else if (value is Obnevio.ComponentModel.Geography)
+        else if (value is Obnevio.Workflow.Activities.Geolocation.GeographyData)
         {
             return "S";
         }

@@ -9,7 +9,7 @@ namespace Obnevio.Workflow.ComponentModel
     /// repository and server it is in.
     /// </summary>
     [Serializable]
-    public class ObnevioTaskEntry
+    public class ObnevioTaskEntry : ILfSerializable
     {
         public const string XmlElementName = "ObnevioTaskEntry";
 

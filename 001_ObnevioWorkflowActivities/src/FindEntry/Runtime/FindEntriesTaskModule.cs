@@ -278,14 +278,14 @@ namespace Obnevio.Workflow.Activities.FindEntry.Runtime
         }
 
         /// <summary>
-        /// Picks the folder to list: the parent for the Parent option, the containing folder for a
+        /// Picks the folder to list: the parent for the Siblings option, the containing folder for a
         /// document, or the folder or volume itself; any other entry type yields no listing.
         /// </summary>
         private LFEntryListing SearchChildListing(ILFEntry entry, FindEntriesReturnOptions returnOption, String keyValue, LFEntryListingParams childListingOptions, out bool rootFolderCase)
         {
             LFEntryListing childListing = null;
             rootFolderCase = false;
-            if (returnOption == FindEntriesReturnOptions.Parent)     
+            if (returnOption == FindEntriesReturnOptions.Siblings)     
             {
                 ILFFolder parentF = entry.ParentFolder;
                 if (parentF != null)
