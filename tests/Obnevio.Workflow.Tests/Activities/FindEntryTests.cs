@@ -1,0 +1,58 @@
+using System;
+using System.Workflow.ComponentModel;
+using System.Workflow.Runtime;
+using Obnevio.Connection;
+using Obnevio.Connection.Lfso;
+using Obnevio.RepositoryServer;
+using Obnevio.Workflow.Activities;
+using Obnevio.Workflow.Activities.FindEntry;
+using Obnevio.Workflow.Activities.MoveEntry;
+using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.ComponentModel.AttachedProperties;
+using Obnevio.Workflow.ComponentModel.DataContracts;
+using Obnevio.Workflow.Runtime;
+using Xunit;
+
+namespace Obnevio.Workflow.Tests.Activities
+{
+    // 001's find entry step through the task runtime against the repository stand-in: the entry found by its path
+    // is what a later step, bound to the found entry, works on.
+    public class FindEntryTests
+    {
+        [Fact]
+        public void EntryFoundByPathIsWhatTheNextStepWorksOn()
+        {
+            string name = "Find" + Guid.NewGuid().ToString("N");
+            Server.Open("localhost").CreateRepository(name, "admin", "secret");
+            ConnectionProfile profile = new ConnectionProfile("find", "localhost", name, "admin", "secret");
+            using (LFConnection connection = LFConnection.OpenConnection(profile.ToConnectionInfo(), LfsoVersion.Lfso90))
+            {
+                LFDatabase db = connection.Repository;
+                ILFFolder inbox = LFEntryHelper.CreateFolder(db, db.RootFolder, "Inbox", false, true, null);
+                ((ILFDocument)db.CreateNewEntry(LFEntryType.Document)).Create("Invoice 7", inbox, null, false);
+            }
+
+            TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
+            tasks.Create("workflowTasks");
+            using (Runtime.Server server = new Runtime.Server(tasks))
+            {
+                ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = name, Type = WorkflowExternalObjectType.ConnectionProfile, Value = profile.ToXML() }, true);
+                WorkflowConnectionProfile link = new WorkflowConnectionProfile { Id = 1, Name = name };
+                SequentialWorkflow workflow = new SequentialWorkflow { Name = "Workflow" };
+                workflow.SetValue(WorkflowConnectionProfileCollection.ProfileCollectionProperty, new WorkflowConnectionProfileCollection { link });
+                FindEntryOptions find = new FindEntryOptions();
+                find.SearchInformation.FindById = false;
+                find.SearchInformation.Path = "\\Inbox\\Invoice 7";
+                workflow.Activities.Add(new FindEntryTaskActivity { Name = "Find", ProfileId = link.ProfileId, Options = find });
+                MoveEntryOptions shortcut = new MoveEntryOptions { Action = MoveEntryAction.CreateShortcut, Destination = new EntryPath("\\Cases", EntryPathValidation.CreateIt) };
+                MoveEntryTaskActivity move = new MoveEntryTaskActivity { Name = "Shortcut", ProfileId = link.ProfileId, Options = shortcut };
+                move.SetBinding(EntryInformation82.EntryInformationProperty, new ActivityBind("Find", "OutputEntry"));
+                workflow.Activities.Add(move);
+                Assert.IsType<WorkflowCompletedEventArgs>(server.Run(server.Publish(name, workflow)));
+            }
+
+            using (LFConnection connection = LFConnection.OpenConnection(profile.ToConnectionInfo(), LfsoVersion.Lfso90))
+                Assert.True(connection.Repository.GetEntryByPath("\\Cases\\Invoice 7").IsShortcut);
+        }
+    }
+}
