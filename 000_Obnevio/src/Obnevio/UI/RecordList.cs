@@ -24,6 +24,7 @@ namespace Obnevio.UI
         private readonly ToolStripMenuItem editItem, copyItem, deleteItem, upItem, downItem;
         private string[] subjects = new string[0];
         private bool readOnly;
+        private int lastHeight;
 
         public RecordList()
         {
@@ -61,6 +62,8 @@ namespace Obnevio.UI
 
         /// <summary>Raised when records are added, changed, deleted or moved by the user.</summary>
         public event EventHandler RecordsChanged;
+
+        public event EventHandler<ChangedEventArgs<int>> HeightChanged;
 
         public ReadOnlyCollection<Record> Records
         {
@@ -101,6 +104,19 @@ namespace Obnevio.UI
         public Padding AddButtonMargin
         {
             get { return this.addButton.Margin; }
+        }
+
+        public bool AddButtonEnabled
+        {
+            get { return this.addButton.Enabled; }
+            set { this.addButton.Enabled = value; }
+        }
+
+        /// <summary>Whether the add button's size follows its text.</summary>
+        public bool AddButtonAutoSize
+        {
+            get { return this.addButton.AutoSize; }
+            set { this.addButton.AutoSize = value; }
         }
 
         public bool ShowAddNew
@@ -282,6 +298,16 @@ namespace Obnevio.UI
                 e.Cancel = true;
             else
                 this.EditRecord(this, e);
+        }
+
+        protected override void OnSizeChanged(EventArgs e)
+        {
+            base.OnSizeChanged(e);
+            if (this.Height == this.lastHeight)
+                return;
+            int old = this.lastHeight;
+            this.lastHeight = this.Height;
+            this.HeightChanged?.Invoke(this, new ChangedEventArgs<int>(old, this.Height));
         }
 
         protected virtual void OnRecordsChanged()

@@ -502,6 +502,7 @@ namespace Obnevio.Workflow.UI
         private readonly TokenTextBox textBox = new TokenTextBox();
         private string prevValue = string.Empty;
         private int multilineCount = 1;
+        private bool autoSizeWidth;
 
         public TokenTextboxWithMenu()
         {
@@ -555,6 +556,27 @@ namespace Obnevio.Workflow.UI
                 if (this.multilineCount > 1)
                     this.textBox.Height = this.textBox.Font.Height * this.multilineCount + 6;
             }
+        }
+
+        /// <summary>Whether the box widens and narrows with its text (never under MinimumSize); the token button keeps its place beside it.</summary>
+        [DefaultValue(false)]
+        public bool AutoSizeWidth
+        {
+            get { return this.autoSizeWidth; }
+            set
+            {
+                this.autoSizeWidth = value;
+                this.FitWidthToText();
+            }
+        }
+
+        private void FitWidthToText()
+        {
+            if (!this.autoSizeWidth)
+                return;
+            // The text, room for the caret, and the box's border; the rest of the row keeps its width.
+            int text = TextRenderer.MeasureText(this.textBox.Text + "W", this.textBox.Font).Width + this.textBox.Width - this.textBox.ClientSize.Width;
+            this.Width = Math.Max(this.MinimumSize.Width, this.Width - this.textBox.Width + text);
         }
 
         public bool SupportsAcceptsReturn
@@ -617,6 +639,7 @@ namespace Obnevio.Workflow.UI
         {
             string old = this.prevValue;
             this.prevValue = this.textBox.Text;
+            this.FitWidthToText();
             this.ValueChanged?.Invoke(this, new ChangedEventArgs<string>(old, this.prevValue));
         }
 
