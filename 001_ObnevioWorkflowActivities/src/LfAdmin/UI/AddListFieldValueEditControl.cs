@@ -190,7 +190,7 @@ namespace Obnevio.Workflow.Activities.LfAdmin.UI
 
         private bool ListFieldFilterCallback(LFTemplateField field)
         {
-            return field.Type == LFFieldType.LFFT_LIST;
+            return field.Type == LFFieldType.List;
         }
 
         private void HandleFieldValuesChanged(object sender, EventArgs e)
