@@ -209,6 +209,12 @@ namespace Obnevio.Workflow
         }
     }
 
+    /// <summary>The resource ids of the toolbox categories (<see cref="CommonWorkflowCategoryAttribute"/>).</summary>
+    public static class CommonCategories
+    {
+        public const string FlowControl = "CategoryFlowControl";
+    }
+
     /// <summary>
     /// Represents localized Category attribute using.
     /// resource strings as arguments.

@@ -1,3 +1,4 @@
+using Obnevio.ComponentModel;
 using Obnevio.Workflow;
 using System.ComponentModel.Design;
 using System.Workflow.ComponentModel.Compiler;
