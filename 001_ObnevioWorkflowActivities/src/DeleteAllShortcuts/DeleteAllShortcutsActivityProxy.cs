@@ -19,7 +19,7 @@ namespace Obnevio.Workflow.Activities.DeleteAllShortcuts
     [Workflow.SRBitmap("DeleteAllShortcutsIcon")]
     [HelpTopic("Delete Shortcuts")]
     [DefaultProperty("EntryInformation")]
-    [Workflow.SRManagedToken("ShortcutCount", typeof(Int32), true, MetaTypes = Workflow.TokenMetaTypes.Common)]
+    [Workflow.SRManagedToken("ShortcutCount", typeof(Int32), true, MetaTypes = Obnevio.Workflow.TokenMetaTypes.Common)]
     [Workflow.SRFormatSummary("DeleteShortcutsActivity_Summary", "EntryInformation")]
     public class DeleteAllShortcutsActivityProxy : SingleEntryActivityProxy
     {
@@ -39,7 +39,7 @@ namespace Obnevio.Workflow.Activities.DeleteAllShortcuts
         /// </summary>
         [Workflow.SRDisplayName("DeleteAllShortcutsActivity_EntryInformation_Name")]
         [Sortable(80)]
-        [Workflow.ComponentModel.BindingTarget(true)]
+        [BindingTarget(true)]
         [EntryInformationSummary]
         [EditorBrowsable(EditorBrowsableState.Never)]
         [EditControl(typeof(EntryInformationEditControl), UseDefaultEditControl=false)]
