@@ -272,7 +272,7 @@ namespace Obnevio.Workflow.Activities.CreateToken.UI
 
                 // Passing no token to update opens the dialog to choose an existing token; the
                 // activity chosen last time is offered again and kept for next time.
-                using (var dlg = new UpdateTokenDialog((IActivityProxyEx)this.Context.Instance, tokenInfoToUpdate: null, existingRecords: records, previousActivity: this.CurrentActivity))
+                using (var dlg = new UpdateTokenDialog((IActivityProxyEx)this.Context.Instance, item: null, existingItems: records, defaultActivity: this.CurrentActivity))
                 {
                     dlg.ReadOnly = this.ReadOnly;
                     var result = dlg.ShowDialogRtl(this);

@@ -134,6 +134,12 @@ namespace Obnevio.Workflow.ComponentModel
             get { return string.IsNullOrEmpty(this.ActivityName) ? this.Name : this.ActivityName + "_" + this.Name; }
         }
 
+        /// <summary>The full name in brackets, "[Activity_Name]", as a token stored in bracketed form names it.</summary>
+        public string DelimitedFullName
+        {
+            get { return "[" + this.FullName + "]"; }
+        }
+
         /// <summary>The custom token prefix of a "Prefix.Value" name, or null.</summary>
         public string CustomTokenName
         {
