@@ -4,7 +4,9 @@ using System.Workflow.ComponentModel;
 using System.Workflow.Runtime;
 using Obnevio.Connection;
 using EntryKind = Obnevio.RepositoryServer.EntryKind;
+using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.Activities.Condition;
+using Obnevio.Workflow.Activities.CreateToken;
 using Obnevio.Workflow.BusinessProcess.Filters;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
@@ -18,13 +20,14 @@ using Xunit;
 
 namespace Obnevio.Workflow.Tests.Runtime
 {
-    // Conditions made in the designer (a conditional sequence's condition from its own factory) are published by the
-    // workflow compiler's publisher and decide at runtime, on the starting entry, which sequence runs its activities.
+    // Activities made in the designer (conditional sequences whose conditions come from their own factory, token
+    // activities inside them) are published by the workflow compiler's publisher; at runtime the conditions decide,
+    // on the starting entry, which sequence makes its token.
     public class ConditionPublishTests
     {
         private static readonly Guid ProfileId = Guid.NewGuid();
 
-        // A conditional sequence that runs its (unconditional) inner sequence when the entry's name starts with the prefix.
+        // A conditional sequence that makes its lane token when the entry's name starts with the prefix.
         private static ConditionalSequenceActivityProxy Sequence(string name, string namePrefix)
         {
             ConditionalSequenceActivityProxy sequence = new ConditionalSequenceActivityProxy { DisplayName = name, ProfileId = ProfileId };
@@ -35,7 +38,9 @@ namespace Obnevio.Workflow.Tests.Runtime
             byName.Value = namePrefix;
             condition.EntryConditions.Add(byName);
             sequence.Condition = condition;
-            sequence.AddChild(new ConditionalSequenceActivityProxy { DisplayName = name + "Inner" });
+            CreateTokenActivityProxy lane = new CreateTokenActivityProxy { DisplayName = name + "Lane" };
+            lane.CreateToken.Add(new CreateTokenInformation("Lane", new[] { name }, false, Guid.NewGuid()));
+            sequence.AddChild(lane);
             return sequence;
         }
 
@@ -46,8 +51,8 @@ namespace Obnevio.Workflow.Tests.Runtime
             var repository = Obnevio.RepositoryServer.Server.Open("localhost").CreateRepository(profileName, "admin", "secret");
             var entry = repository.Create(null, repository.Root, "Pen order", EntryKind.Document, false);
             SequentialWorkflowActivityProxy designed = new SequentialWorkflowActivityProxy { DisplayName = "Orders" };
-            designed.AddChild(Sequence("Rush", "Rush"));
             designed.AddChild(Sequence("Pens", "Pen"));
+            designed.AddChild(Sequence("Rush", "Rush"));
             Activity workflow = new ProxyPublisher().Publish(designed);
             workflow.SetValue(WorkflowConnectionProfileCollection.ProfileCollectionProperty, new WorkflowConnectionProfileCollection { new WorkflowConnectionProfile { Name = profileName, ProfileId = ProfileId } });
 
@@ -59,9 +64,8 @@ namespace Obnevio.Workflow.Tests.Runtime
                     Value = new ConnectionProfile(profileName, "localhost", profileName, "admin", "secret").ToXML() });
                 int workflowId = server.Publish(profileName, workflow);
                 WorkflowCompletedEventArgs completed = Assert.IsType<WorkflowCompletedEventArgs>(server.Run(workflowId, new Dictionary<string, object> { { "LfEntryId", entry.Id } }));
-                CompositeActivity root = (CompositeActivity)completed.WorkflowDefinition;
-                Assert.Equal(ActivityExecutionStatus.Initialized, root.GetActivityByName("RushInner").ExecutionStatus);
-                Assert.Equal(ActivityExecutionStatus.Closed, root.GetActivityByName("PensInner").ExecutionStatus);
+                Activity root = completed.WorkflowDefinition;
+                Assert.Equal("Pens", WorkflowTokenManager.ForActivity(root).ResolveTokens(root, "%(Lane)"));
             }
         }
     }
