@@ -43,6 +43,11 @@ namespace Obnevio.Connection.Lfso
 		/// </summary>
 		public abstract LFBriefcaseRequestType Type { get; }
 
+		/// <summary>
+		/// When processing a wait request, how long to wait before FinishedWait; the importers here never ask to wait.
+		/// </summary>
+		public virtual long TimeToWaitInMs { get { return 0; } }
+
 		#endregion
 	}
 }

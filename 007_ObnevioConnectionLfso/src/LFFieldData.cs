@@ -21,6 +21,11 @@ namespace Obnevio.Connection.Lfso
 
         public virtual bool SupportsKeepOldValues { get { return true; } }
 
+        /// <summary>Whether a blank value may replace the field's default; no library here keeps field defaults.</summary>
+        public virtual bool SupportsOverrideDefaultForBlank { get { return false; } }
+
+        public virtual bool OverrideDefaultForBlank { get; set; }
+
         public abstract LFTemplate Template { get; set; }
 
         public abstract void AppendValue(string field, object newVal);
@@ -86,5 +91,12 @@ namespace Obnevio.Connection.Lfso
         public virtual List<int> GetFieldRowNumbersByIndex(int index) { return new List<int>(); }
 
         public virtual void SetFieldRows(string name, List<int> rows) { throw WER.NewNotSupportedException(); }
+
+        /// <summary>Replaces the field's values with these, one by one.</summary>
+        public virtual void SetExpandedFieldValues(string name, List<object> values)
+        {
+            RemoveField(name);
+            AppendValue(name, values.ToArray());
+        }
     }
 }

@@ -80,7 +80,7 @@ namespace Obnevio.Workflow.Activities.AssignTemplate
                     * The if branch handles the above case.
                     */ 
 
-                   this.templateId = XmlUtility.GetAttributeAsInt32(reader, XmlAttributeId, (int?)(-1));
+                   this.templateId = XmlUtility.GetAttributeAsInt32(reader, XmlAttributeId, -1);
                    // A missing Id attribute gives a TemplateId of -1.
                    this.templateName = reader.ReadElementContentAsString();
                }

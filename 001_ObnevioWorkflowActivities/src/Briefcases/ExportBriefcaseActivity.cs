@@ -132,7 +132,7 @@ namespace Obnevio.Workflow.Activities.Briefcases
                     else
                     {
                         level = 20;
-                        this.TrackWarning(WER.NewInvalidOperationException(WorkflowErrors.FileDataActivity_FileNotFoundFormat, fileInfo.FullName));
+                        this.TrackWarning(WER.NewInvalidOperationException(WorkflowErrors.FileNotFound, fileInfo.FullName));
                     }
                 }
                 level = 21;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
 using Obnevio.Collections;
+using Obnevio.UI;
 using Obnevio.UI.EditPanel;
 using static Obnevio.UI.RecordList;
 using Obnevio.Workflow;

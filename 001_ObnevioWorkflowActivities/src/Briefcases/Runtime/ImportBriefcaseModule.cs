@@ -57,8 +57,8 @@ namespace Obnevio.Workflow.Activities.Briefcases.Runtime
                 {
                     using (LFBriefcaseImporter importer = destinationFolder.ImportBriefcase(destinationVolume))
                     {
-                        importer.FolderConflictOption = LFFolderConflictAction.LF_FOLDER_CONFLICT_USE_EXISTING; // folder conflicts utilize existing folders
-                        importer.DocumentConflictOption = LFDocumentConflictAction.LF_DOCUMENT_CONFLICT_CREATE_NEW_VERSION; // document conflicts always create new versions
+                        importer.FolderConflictOption = LFFolderConflictAction.Merge; // folder conflicts utilize existing folders
+                        importer.DocumentConflictOption = LFDocumentConflictAction.Append; // document conflicts always create new versions
                         LFBriefcaseRequest request = importer.Start();
 
                         // Tracks the request from the previous pass so that it is disposed once a
