@@ -302,5 +302,11 @@ namespace Obnevio.Workflow.Activities.Briefcases
         }
 
         #endregion
+
+        /// <summary>The profile the bound entry comes from (the workflow's default one for the starting entry).</summary>
+        internal Guid GetProfileId(ActivityBindingProxy binding, ICompositeActivityProxyEx rootActivity)
+        {
+            return BusinessProcess.EntityProxyUtils.GetProfileId(binding, rootActivity);
+        }
     }
 }

@@ -343,7 +343,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
         /// </summary>
         /// <param name="activity">The activity which its property is changed.</param>
         /// <param name="e">The event argument which includes which property was changed.</param>
-        protected override void OnAnyActivityPropertyChanged(IActivityProxyEx activity, PropertyChangedEventArgs e)
+        protected override void OnAnyActivityPropertyChanged(IActivityProxyEx activity, Obnevio.Workflow.ComponentModel.PropertyChangedEventArgs e)
         {
             base.OnAnyActivityPropertyChanged(activity, e);
 

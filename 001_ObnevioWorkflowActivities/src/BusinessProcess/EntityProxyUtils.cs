@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.ComponentModel.AttachedProperties;
 
 namespace Obnevio.Workflow.Activities.BusinessProcess
 {

@@ -28,7 +28,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
     [HelpTopic("Update Step Instructions")]
     [Designer(typeof(Obnevio.Workflow.Activities.BusinessProcess.UpdateStepInstructionsActivityValidator), typeof(LFValidatorBase))]
     [CombinedPropertiesSummary(new string[] { "StepTarget","Instructions" })]
-    public class UpdateStepInstructionsActivityProxy : Obnevio.Workflow.Activities.BusinessProcess.UpdateStepActivityProxyBase, Obnevio.Workflow.ComponentModel.ITokenRenamedTarget, Obnevio.Workflow.ComponentModel.IManageTokens, Workflow.ComponentModel.ISupportBindingValidation
+    public class UpdateStepInstructionsActivityProxy : Obnevio.Workflow.Activities.BusinessProcess.UpdateStepActivityProxyBase, Obnevio.Workflow.ComponentModel.ITokenRenamedTarget, Obnevio.Workflow.ComponentModel.IManageTokens, Obnevio.Workflow.ComponentModel.ISupportBindingValidation
     {
         // Property names shared by GetProperty, SetProperty, OptionsPropertyNames and the change
         // notifications; renaming one changes the key the designer looks up.
@@ -185,7 +185,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
 
             // One token per activity, named after SafeName, with a localized description resolved
             // for the requested culture.
-            managedTokens.Add(new Workflow.ComponentModel.Token(SafeName, Resources.ResourceManager.GetString("InstructionsToken", cultureInfo), typeof(string), null, false, Workflow.Activities.TokenMetaTypes.Workflow));
+            managedTokens.Add(new Obnevio.Workflow.ComponentModel.Token(SafeName, Resources.ResourceManager.GetString("InstructionsToken", cultureInfo), typeof(string), null, false, Obnevio.Workflow.Activities.TokenMetaTypes.Workflow));
 
             return managedTokens;
         }
@@ -215,12 +215,12 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
         /// <param name="source">The source.  This is typically the activity proxy that initated the call.</param>
         /// <param name="part">The token part or parts that were renamed.</param>
         /// <param name="data">Data associated with the change.</param>
-        void Workflow.ComponentModel.ITokenRenamedTarget.OnTokenRenamed(string oldName, string newName, Workflow.ComponentModel.IActivityProxyEx source, Workflow.ComponentModel.TokenRenamedPart part, object data)
+        void Obnevio.Workflow.ComponentModel.ITokenRenamedTarget.OnTokenRenamed(string oldName, string newName, Obnevio.Workflow.ComponentModel.IActivityProxyEx source, Obnevio.Workflow.ComponentModel.TokenRenamedPart part, object data)
         {
             string instructions;
             // Only when the helper reports a change are the instructions rewritten and the
             // designer refreshed; otherwise nothing is touched.
-            if (Workflow.ComponentModel.ActivityTokenUtil.UpdateNameOfTokens(options.Instructions, oldName, newName, part, data, out instructions))
+            if (Obnevio.Workflow.ComponentModel.ActivityTokenUtil.UpdateNameOfTokens(options.Instructions, oldName, newName, part, data, out instructions))
             {
                 // Written to the field directly rather than through Instructions, so no
                 // OnPropertyChanged fires; the refresh calls below update the grid and summary
@@ -236,7 +236,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
         #region ISupportBindingValidation Members
 
         /// <inheritdoc />
-        string[] Workflow.ComponentModel.ISupportBindingValidation.GetPropertiesWithBindingsToValidate()
+        string[] Obnevio.Workflow.ComponentModel.ISupportBindingValidation.GetPropertiesWithBindingsToValidate()
         {
             // The step reference is the only binding checked; Instructions is validated as a token
             // string by the validator.
@@ -244,12 +244,12 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
         }
 
         /// <inheritdoc />
-        Workflow.ComponentModel.ActivityBindingProxy[] Workflow.ComponentModel.ISupportBindingValidation.GetBindings(string property)
+        Obnevio.Workflow.ComponentModel.ActivityBindingProxy[] Obnevio.Workflow.ComponentModel.ISupportBindingValidation.GetBindings(string property)
         {
             if (property == StepReferencePropertyName)
             {
-                Workflow.ComponentModel.ActivityBindingProxy binding = GetBinding(property);
-                return new Workflow.ComponentModel.ActivityBindingProxy[] { binding };
+                Obnevio.Workflow.ComponentModel.ActivityBindingProxy binding = GetBinding(property);
+                return new Obnevio.Workflow.ComponentModel.ActivityBindingProxy[] { binding };
             }
 
             // Any other property has no bindings to validate and yields null, not an empty array.
@@ -257,7 +257,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
         }
 
         /// <inheritdoc />
-        Type[] Workflow.ComponentModel.ISupportBindingValidation.GetBindingTypes(string property)
+        Type[] Obnevio.Workflow.ComponentModel.ISupportBindingValidation.GetBindingTypes(string property)
         {
             if (property == StepReferencePropertyName)
             {
@@ -268,7 +268,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
         }
 
         /// <inheritdoc />
-        protected override Type GetBindingPropertyType(Workflow.ComponentModel.IWorkflowProxyPublisher publisher, string property, Workflow.ComponentModel.ActivityBindingProxy binding)
+        protected override Type GetBindingPropertyType(Obnevio.Workflow.ComponentModel.IWorkflowProxyPublisher publisher, string property, Obnevio.Workflow.ComponentModel.ActivityBindingProxy binding)
         {
             if (property == StepReferencePropertyName)
             {
@@ -300,7 +300,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
         }
 
         /// <inheritdoc />
-        public override void Publish(Workflow.ComponentModel.IWorkflowProxyPublisher publisher)
+        public override void Publish(Obnevio.Workflow.ComponentModel.IWorkflowProxyPublisher publisher)
         {
             base.Publish(publisher);
             // Publishes the whole options object, not the Instructions string, to the runtime
@@ -309,12 +309,12 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
         }
 
         /// <inheritdoc />
-        protected override void Validate(Workflow.ComponentModel.IValidationErrorCollection collection)
+        protected override void Validate(Obnevio.Workflow.ComponentModel.IValidationErrorCollection collection)
         {
             base.Validate(collection);
 
             // warn when this activity, which must be executable in a business process, is used by a non business process project
-            Workflow.ComponentModel.BusinessProcess.ISupportBusinessProcessOptions rootActivity = RootActivity as Workflow.ComponentModel.BusinessProcess.ISupportBusinessProcessOptions;
+            Obnevio.Workflow.ComponentModel.BusinessProcess.ISupportBusinessProcessOptions rootActivity = RootActivity as Obnevio.Workflow.ComponentModel.BusinessProcess.ISupportBusinessProcessOptions;
             // Only roots that expose business process options are checked; other roots produce no
             // warning.
             if ((rootActivity != null) && (!rootActivity.Options.Enabled))
@@ -325,7 +325,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
         }
 
         /// <inheritdoc />
-        protected override void ValidateProperty(string propertyName, Workflow.ComponentModel.IValidationErrorCollection collection)
+        protected override void ValidateProperty(string propertyName, Obnevio.Workflow.ComponentModel.IValidationErrorCollection collection)
         {
             base.ValidateProperty(propertyName, collection);
         }
@@ -334,7 +334,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
     /// <summary>
     /// UpdateStepInstructionsActivityValidator used to validate UpdateStepInstructionsActivityProxy in a designer.
     /// </summary>
-    class UpdateStepInstructionsActivityValidator : Workflow.ComponentModel.TokenValidatorBase
+    class UpdateStepInstructionsActivityValidator : Obnevio.Workflow.ComponentModel.TokenValidatorBase
     {
         /// <inheritdoc />
         public override void Validate(ValidationContext context)
