@@ -180,7 +180,7 @@ namespace Obnevio.Workflow.ComponentModel
         IWorkflow Workflow { get; }
 
         /// <summary>Whether the view only shows the workflow (a published or running one) and refuses changes.</summary>
-        bool ReadOnly { get; }
+        bool ReadOnly { get; set; }
 
         ISelectionManager SelectionManager { get; }
 
@@ -275,7 +275,7 @@ namespace Obnevio.Workflow.ComponentModel
     }
 }
 
-namespace Obnevio.Workflow
+namespace Obnevio.Workflow.ComponentModel
 {
     /// <summary>How a composite activity runs its children.</summary>
     [Flags]
