@@ -9,6 +9,7 @@ using Obnevio.Workflow.Activities.Exchange.Runtime;
 using Obnevio.Serialization;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.DataContracts;
+using Obnevio.Workflow.ComponentModel.IO;
 using Obnevio.Workflow.ComponentModel.Objects;
 using Obnevio.Workflow.Runtime;
 using Obnevio.Workflow.Runtime.Systems.Tasks;
@@ -79,6 +80,76 @@ namespace Obnevio.Workflow.Tests.Exchange
                 EwsTask saved = EwsTask.Bind(new ExchangeService { Url = new Uri(store), Credentials = new WebCredentials("anna", "") }, new ItemId(reference.ExchangeItemId));
                 Assert.Equal("Sign lease", saved.Subject);
                 Assert.Equal(new DateTime(2027, 2, 1), saved.DueDate);
+            }
+        }
+
+        // Update binds the item of the reference and saves the new field values on it.
+        [Fact]
+        public void UpdateChangesTheItemOfItsReference()
+        {
+            ExchangeTaskItem item = new ExchangeTaskItem();
+            item.SetField(ExchangeItemField.Subject, new[] { "Draft" });
+            string id = ((CreateExchangeItemTaskResult)Create(item).Results[0]).Reference.ExchangeItemId;
+            ExchangeTaskItem changed = new ExchangeTaskItem();
+            changed.SetField(ExchangeItemField.Subject, new[] { "Final" });
+            UpdateExchangeItemTaskOptions options = new UpdateExchangeItemTaskOptions { ExchangeItemReference = new ExchangeItemReference { ServerName = "Mail", ExchangeItemId = id } };
+            options.ProxyOptions.Action = ActivityAction.Update;
+            options.ProxyOptions.ExchangeItem = changed;
+            options.SetWebService(new WebServiceProperties { ServiceURL = new Uri(store).AbsoluteUri, UserName = @"CORP\anna" });
+
+            TaskResult result = (TaskResult)new ExchangeActivityTaskExecutor().Execute(options, new TaskExecutorContext());
+
+            Assert.Empty(result.Warnings);
+            Assert.Equal(id, ((CreateExchangeItemTaskResult)result.Results[0]).Reference.ExchangeItemId);
+            Assert.Equal("Final", EwsTask.Bind(new ExchangeService { Url = new Uri(store), Credentials = new WebCredentials("anna", "") }, new ItemId(id)).Subject);
+        }
+
+        // A second delete of the same item finds nothing: a not-found warning, not a failure.
+        [Fact]
+        public void DeletingAGoneItemWarnsThatItIsNotFound()
+        {
+            ExchangeTaskItem item = new ExchangeTaskItem();
+            item.SetField(ExchangeItemField.Subject, new[] { "Old" });
+            string id = ((CreateExchangeItemTaskResult)Create(item).Results[0]).Reference.ExchangeItemId;
+            DeleteExchangeItemTaskOptions options = new DeleteExchangeItemTaskOptions { ExchangeItemReference = new ExchangeItemReference { ServerName = "Mail", ExchangeItemId = id } };
+            options.ProxyOptions.AdvancedOptions.DeleteMethod = DeleteMethod.HardDelete;
+            options.SetWebService(new WebServiceProperties { ServiceURL = new Uri(store).AbsoluteUri, UserName = @"CORP\anna" });
+
+            Assert.Empty(((TaskResult)new ExchangeActivityTaskExecutor().Execute(options, new TaskExecutorContext())).Warnings);
+            TaskResult again = (TaskResult)new ExchangeActivityTaskExecutor().Execute(options, new TaskExecutorContext());
+
+            Exception warning = Assert.IsType<Exception>(Assert.Single(again.Warnings));
+            Assert.Equal(ServiceError.ErrorItemNotFound, Assert.IsType<ServiceResponseException>(warning.InnerException).ErrorCode);
+        }
+
+        // An iCalendar event is written as a .ics file under the task's workflow folder, its times in UTC.
+        [Fact]
+        public void AnICalendarEventIsWrittenToItsFile()
+        {
+            ExchangeItem item = ExchangeItem.CreateExchangeItemInstanceFromItemType(ExchangeItemType.ICalendarEvent);
+            item.SetField(ExchangeItemField.StartDate, new[] { "2027-03-01 09:00" });
+            item.SetField(ExchangeItemField.EndDate, new[] { "2027-03-01 10:00" });
+            item.SetField(ExchangeItemField.Location, new[] { "Room 4" });
+            item.SetField(ExchangeItemField.ICalFileName, new[] { "review" });
+            CreateICalItemTaskOptions options = new CreateICalItemTaskOptions { FileDirectory = store };
+            options.ProxyOptions.ExchangeItem = item;
+            using (WindowsFileRef folder = new WFDirectoryInfo(store).GetWindowsFileReference())
+            {
+                Directory.CreateDirectory(folder.WindowsPath);
+                try
+                {
+                    TaskResult result = (TaskResult)new ExchangeActivityTaskExecutor().Execute(options, new TaskExecutorContext());
+
+                    Assert.Empty(result.Warnings);
+                    string ics = File.ReadAllText(Path.Combine(folder.WindowsPath, "review.ics"));
+                    Assert.Contains("BEGIN:VEVENT", ics);
+                    Assert.Contains("DTSTART:" + new DateTime(2027, 3, 1, 9, 0, 0, DateTimeKind.Local).ToUniversalTime().ToString("yyyyMMdd'T'HHmmss'Z'"), ics);
+                    Assert.Contains("LOCATION:Room 4", ics);
+                }
+                finally
+                {
+                    Directory.Delete(folder.WindowsPath, true);
+                }
             }
         }
 

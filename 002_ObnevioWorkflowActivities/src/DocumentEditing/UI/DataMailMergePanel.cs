@@ -661,7 +661,7 @@ namespace Obnevio.Workflow.Activities.DocumentEditing.UI
             // uxOptionsPanel
             // 
             resources.ApplyResources(this.uxOptionsPanel, "uxOptionsPanel");
-            this.uxOptionsPanel.Flags = Obnevio.Workflow.Activities.DocumentEditing.UI.MailMergeFlags.None;
+            this.uxOptionsPanel.Flags = Obnevio.Workflow.Activities.DocumentEditing.MailMergeFlags.None;
             this.uxOptionsPanel.IsReadOnly = false;
             this.uxOptionsPanel.Name = "uxOptionsPanel";
             this.uxOptionsPanel.RightToLeftLayout = false;

@@ -23,7 +23,7 @@ namespace Obnevio.Workflow.Activities.DocumentEditing.UI
         {
             try
             {
-                var activityProxyEx = activityProxy as Obnevio.Workflow.Activities.DocumentEditing.UI.ManipulateWordDocumentActivityProxy;
+                var activityProxyEx = activityProxy as Obnevio.Workflow.Activities.DocumentEditing.ManipulateWordDocumentActivityProxy;
                 LicenseUtil.InitializeAspose();
 
                 // Rows already in the grid are collected first, so importing the same document

@@ -53,6 +53,12 @@ namespace Obnevio.Workflow.ComponentModel.AttachedProperties
         {
             get { return WorkflowExternalObjectType.Attachment; }
         }
+
+        /// <summary>The extension of the file's name, with its dot.</summary>
+        public string Extension
+        {
+            get { return System.IO.Path.GetExtension(this.Name); }
+        }
     }
 
     [Serializable]
