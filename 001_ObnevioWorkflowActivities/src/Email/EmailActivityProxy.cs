@@ -6,7 +6,6 @@ using Obnevio.ComponentModel;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
 using Obnevio.Workflow.Conditions;
-using Obnevio.Workflow.Designers.Base;
 
 namespace Obnevio.Workflow.Activities.Email
 {
