@@ -15,12 +15,12 @@ using Xunit;
 
 namespace Obnevio.Workflow.Tests.Activities
 {
-    // 001's find entry step through the task runtime against the repository stand-in: the entry found by its path
-    // is what a later step, bound to the found entry, works on.
+    // 001's find entry steps through the task runtime against the repository stand-in: the entry found by its path
+    // becomes the workflow's starting entry (change starting entry, bound to it), which the next step works on.
     public class FindEntryTests
     {
         [Fact]
-        public void EntryFoundByPathIsWhatTheNextStepWorksOn()
+        public void EntryFoundByPathBecomesTheStartingEntryOfTheNextStep()
         {
             string name = "Find" + Guid.NewGuid().ToString("N");
             Server.Open("localhost").CreateRepository(name, "admin", "secret");
@@ -44,10 +44,11 @@ namespace Obnevio.Workflow.Tests.Activities
                 find.SearchInformation.FindById = false;
                 find.SearchInformation.Path = "\\Inbox\\Invoice 7";
                 workflow.Activities.Add(new FindEntryTaskActivity { Name = "Find", ProfileId = link.ProfileId, Options = find });
+                ChangeStartingEntryActivity change = new ChangeStartingEntryActivity { Name = "Change", ProfileId = link.ProfileId };
+                change.SetBinding(EntryInformation82.EntryInformationProperty, new ActivityBind("Find", "OutputEntry"));
+                workflow.Activities.Add(change);
                 MoveEntryOptions shortcut = new MoveEntryOptions { Action = MoveEntryAction.CreateShortcut, Destination = new EntryPath("\\Cases", EntryPathValidation.CreateIt) };
-                MoveEntryTaskActivity move = new MoveEntryTaskActivity { Name = "Shortcut", ProfileId = link.ProfileId, Options = shortcut };
-                move.SetBinding(EntryInformation82.EntryInformationProperty, new ActivityBind("Find", "OutputEntry"));
-                workflow.Activities.Add(move);
+                workflow.Activities.Add(new MoveEntryTaskActivity { Name = "Shortcut", ProfileId = link.ProfileId, Options = shortcut });
                 Assert.IsType<WorkflowCompletedEventArgs>(server.Run(server.Publish(name, workflow)));
             }
 
