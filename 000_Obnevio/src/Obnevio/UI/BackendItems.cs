@@ -155,4 +155,16 @@ namespace Obnevio.UI
 
         void Refresh();
     }
+
+    /// <summary>A control that takes the focus itself when the edit panel gives it (fromBack: reached going backwards).</summary>
+    public interface ICustomSelectionFocus
+    {
+        void SetSelectionFocus(bool fromBack);
+    }
+
+    /// <summary>A control naming the text box that tokens are put into.</summary>
+    public interface ISpecifyTextBoxTarget
+    {
+        LfTextBox TextBox { get; }
+    }
 }

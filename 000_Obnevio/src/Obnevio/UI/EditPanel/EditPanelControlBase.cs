@@ -259,7 +259,11 @@ namespace Obnevio.UI.EditPanel
         /// <summary>Puts the focus on the control, ready for editing.</summary>
         public virtual void EditProperty()
         {
-            this.SelectNextControl(null, true, true, true, false);
+            ICustomSelectionFocus custom = this as ICustomSelectionFocus;
+            if (custom != null)
+                custom.SetSelectionFocus(false);
+            else
+                this.SelectNextControl(null, true, true, true, false);
         }
 
         /// <summary>Moves the focus to the next field; from the last one, to the next property.</summary>

@@ -497,7 +497,7 @@ namespace Obnevio.Workflow.UI
     }
 
     /// <summary>A token text box with its token button: Value is the text, ValueChanged tells of each change.</summary>
-    public class TokenTextboxWithMenu : ControlWithTokensMenu, ISupportEditMenu
+    public class TokenTextboxWithMenu : ControlWithTokensMenu, ISupportEditMenu, ICustomSelectionFocus
     {
         private readonly TokenTextBox textBox = new TokenTextBox();
         private string prevValue = string.Empty;
@@ -632,6 +632,14 @@ namespace Obnevio.Workflow.UI
         protected override void OnGotFocus(EventArgs e)
         {
             base.OnGotFocus(e);
+            this.textBox.Focus();
+        }
+
+        /// <summary>Focuses the text box keeping its selection; reached going backwards, the caret goes to the end.</summary>
+        public void SetSelectionFocus(bool fromBack)
+        {
+            if (fromBack)
+                this.textBox.Select(this.textBox.TextLength, 0);
             this.textBox.Focus();
         }
 

@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using Obnevio.Project.Data;
+
+namespace Obnevio.UI
+{
+    /// <summary>
+    /// Asks for test values: one row per token of a text (ValueMapping gives each token text its
+    /// value) or per parameter of a query (OK writes the values into the parameters).
+    /// </summary>
+    public class ReplaceParametersDialog : AbstractDialogForm
+    {
+        private readonly DataGridView grid = new DataGridView { Dock = DockStyle.Fill, AllowUserToAddRows = false, AllowUserToDeleteRows = false, RowHeadersVisible = false, AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill };
+        private readonly List<InputParameter> parameters;
+
+        /// <summary>A row for each distinct token of the text.</summary>
+        public ReplaceParametersDialog(List<TokenParserMatch> tokens)
+            : this(tokens.Select(t => t.DelimitedFullTokenName).Distinct().Select(t => Tuple.Create(t, string.Empty)))
+        {
+        }
+
+        /// <summary>A row for each parameter, starting from its value.</summary>
+        public ReplaceParametersDialog(List<InputParameter> parameters)
+            : this(parameters.Select(p => Tuple.Create(p.Name, p.Value)))
+        {
+            this.parameters = parameters;
+        }
+
+        private ReplaceParametersDialog(IEnumerable<Tuple<string, string>> rows)
+        {
+            this.grid.Columns.Add("Name", "Name");
+            this.grid.Columns.Add("Value", "Value");
+            this.grid.Columns[0].ReadOnly = true;
+            foreach (Tuple<string, string> row in rows)
+                this.grid.Rows.Add(row.Item1, row.Item2);
+            Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK };
+            Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
+            FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, AutoSize = true };
+            buttons.Controls.AddRange(new Control[] { cancel, ok });
+            this.Controls.AddRange(new Control[] { this.grid, buttons });
+            this.ClientSize = new Size(400, 240);
+            this.AcceptButton = ok;
+            this.CancelButton = cancel;
+        }
+
+        /// <summary>The value typed for each row's name (token text or parameter name).</summary>
+        public Dictionary<string, string> ValueMapping
+        {
+            get { return this.grid.Rows.Cast<DataGridViewRow>().ToDictionary(r => (string)r.Cells[0].Value, r => Convert.ToString(r.Cells[1].Value)); }
+        }
+
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            this.grid.EndEdit();
+            if (this.DialogResult == DialogResult.OK && this.parameters != null)
+                for (int i = 0; i < this.parameters.Count; i++)
+                    this.parameters[i].Value = Convert.ToString(this.grid.Rows[i].Cells[1].Value);
+            base.OnFormClosed(e);
+        }
+    }
+}
