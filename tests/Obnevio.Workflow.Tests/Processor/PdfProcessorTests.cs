@@ -71,6 +71,83 @@ namespace Obnevio.Workflow.Tests.Processor
             Directory.Delete(dir, true);
         }
 
+        // The field-writer run stamps the values into the entry's PDF and stores it back on the entry.
+        [Fact]
+        public void FieldWriterRunStoresTheValuesInTheEntrysPdf()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "pdfw-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string pdf = Path.Combine(dir, "order.pdf");
+            using (FileStream output = File.Create(pdf))
+            {
+                Document document = new Document();
+                PdfWriter writer = PdfWriter.GetInstance(document, output);
+                document.Open();
+                document.Add(new Paragraph("Order form"));
+                writer.AddAnnotation(new TextField(writer, new Rectangle(50, 700, 250, 720), "Customer") { Text = "Acme" }.GetTextField());
+                document.Close();
+            }
+            var profile = new ConnectionProfile("pdf", "localhost", "PdfJobs", "admin", "secret");
+            int entryId = AddDocument(profile, pdf);
+            PDFFieldProxy customer = PDFFieldProxyFactory.CreatePDFFieldProxy("Customer", "Customer", PDFFieldType.TextBox, 1, 0);
+            customer.Selected = true;
+            PDFUtility.SetFieldValue(customer, "Globex");
+            var options = new PDFFormFieldTaskOptions
+            {
+                TaskType = PDFFormFieldTaskType.FieldWriter,
+                ConnectionProfile = profile,
+                EntryInformation = new EntryInformation82 { Id = entryId },
+                PDFFields = new PDFFieldProxyCollection { customer },
+                PDFGroups = new List<PDFFieldGroup>(),
+                ResultPath = Path.Combine(dir, "result.xml"),
+                TargetPDFDestination = string.Empty
+            };
+            string optionFile = Path.Combine(dir, "run.PDFFields");
+            using (XmlWriter writer = XmlWriter.Create(optionFile))
+                options.WriteXml(writer, null);
+
+            new ProcessPDF().Execute(optionFile);
+
+            string stored = Path.Combine(dir, "stored.pdf");
+            using (LFConnection connection = LFConnection.OpenConnection(profile.ToConnectionInfo(), LfsoVersion.Lfso90))
+            using (LFElectFile electFile = ((ILFDocument)connection.Repository.GetEntryById(entryId)).ElectFile)
+            using (LFElectFileReadStream stream = electFile.ReadStream)
+                stream.Export(stored);
+            PdfReader reader = new PdfReader(stored);
+            Assert.Equal("Globex", reader.AcroFields.GetField("Customer"));
+            reader.Close();
+            Directory.Delete(dir, true);
+        }
+
+        // The metadata run reads the document information of the input PDF into the result file.
+        [Fact]
+        public void MetadataRunReadsTheDocumentInformation()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "pdfm-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string pdf = Path.Combine(dir, "quote.pdf");
+            using (FileStream output = File.Create(pdf))
+            {
+                Document document = new Document();
+                PdfWriter.GetInstance(document, output);
+                document.AddTitle("Quote 7");
+                document.Open();
+                document.Add(new Paragraph("Quote"));
+                document.Close();
+            }
+            var options = new PDFMetadataTaskOptions { InputDocument = new WorkflowFileData { WorkflowPath = pdf }, ResultPath = Path.Combine(dir, "result.xml") };
+            string optionFile = Path.Combine(dir, "run.PDFMetadata");
+            using (XmlWriter writer = XmlWriter.Create(optionFile))
+                options.WriteXml(writer, null);
+
+            new ProcessPDF().Execute(optionFile);
+
+            var result = new ExecutorResultFile();
+            result.Load(options.ResultPath);
+            Assert.Equal("Quote 7", result.Metadata["Title"]);
+            Directory.Delete(dir, true);
+        }
+
         static int AddDocument(ConnectionProfile profile, string pdf)
         {
             if (!Server.Open("localhost").Repositories.Any(r => r.Name == profile.Repository))
