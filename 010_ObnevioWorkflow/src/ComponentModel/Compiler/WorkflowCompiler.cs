@@ -238,7 +238,7 @@ namespace Obnevio.Workflow.ComponentModel.Compiler
 
         public void AddBinding(IActivityProxyEx proxy, string property, Type bindingType, string sourceActivity, string sourceProperty)
         {
-            this.AddBinding(this.ActivityOf(proxy), property, sourceActivity, sourceProperty);
+            this.AddBinding(this.ActivityOf(proxy), property, bindingType, sourceActivity, sourceProperty);
         }
 
         public void AddBinding(string proxy, string property, Type bindingType, string sourceActivity, string sourceProperty)
@@ -251,12 +251,16 @@ namespace Obnevio.Workflow.ComponentModel.Compiler
             }
             if (activity == null)
                 throw new InvalidOperationException(string.Format(CultureInfo.InvariantCulture, "The activity {0} is not part of the published workflow.", proxy));
-            this.AddBinding(activity, property, sourceActivity, sourceProperty);
+            this.AddBinding(activity, property, bindingType, sourceActivity, sourceProperty);
         }
 
-        private void AddBinding(Activity activity, string property, string sourceActivity, string sourceProperty)
+        /// <summary>The property is the activity's own, or one attached by the bound value's type (EntryInformation82, CookieJar, ...).</summary>
+        private void AddBinding(Activity activity, string property, Type bindingType, string sourceActivity, string sourceProperty)
         {
-            activity.SetBinding(DependencyProperty.FromName(property, activity.GetType()), new ActivityBind(sourceActivity, sourceProperty));
+            DependencyProperty dependencyProperty = DependencyProperty.FromName(property, activity.GetType());
+            if (dependencyProperty == null && bindingType != null)
+                dependencyProperty = DependencyProperty.FromName(property, bindingType);
+            activity.SetBinding(dependencyProperty, new ActivityBind(sourceActivity, sourceProperty));
         }
 
         public void AddBinding(IActivityProxyEx proxy, string property, IActivityProxyEx source, string sourceProperty)
