@@ -160,13 +160,10 @@ namespace Obnevio.DistributedProcessing.Modules.OcrLfEntryModuleInterface
         public string ClientApplicationName { get; set; }
         public string ClientApplicationHostName { get; set; }
 
-        /// <summary>Adds the entries once each, in order.</summary>
+        /// <summary>Adds the entries in order (the caller's list may name one entry twice).</summary>
         public void AddEntry(IEnumerable<int> entryIds)
         {
-            foreach (int id in entryIds)
-            {
-                if (!EntryIds.Contains(id)) EntryIds.Add(id);
-            }
+            EntryIds.AddRange(entryIds);
         }
 
         public JobArgs ConvertToJobArgs()

@@ -95,9 +95,10 @@ namespace Obnevio
             this.runs.Add(new Run { Text = text ?? string.Empty, ColorKey = colorKey, FontKey = fontKey });
         }
 
-        public void AddLineBreak()
+        public RtfWriter AddLineBreak()
         {
             this.runs.Add(new Run { LineBreak = true });
+            return this;
         }
 
         /// <summary>Removes the text written; registered colors and fonts stay.</summary>

@@ -7,7 +7,7 @@ namespace Obnevio.Workflow.Activities.DistributedProcessing
 {
     static class DistributedProcessingExtensions
     {
-        internal static DistributedProcessingServerProperties LoadServerProperties(string serverName)
+        internal static DistributedProcessingServerProperties LoadServerProperties(this string serverName)
         {
             string xml;
             var optionsSystem = ServerApplication.GetOptions();

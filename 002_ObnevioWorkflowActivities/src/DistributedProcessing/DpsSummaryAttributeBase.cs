@@ -1,7 +1,6 @@
 using System;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
-using Obnevio.Workflow.DistributedProcessing.UI;
 using Obnevio.Workflow;
 
 namespace Obnevio.Workflow.Activities.DistributedProcessing
@@ -67,7 +66,7 @@ namespace Obnevio.Workflow.Activities.DistributedProcessing
                             return string.Empty;
                         }
 
-                        return profile.ProfileName;
+                        return profile.Name;
                     }
                 }
             }

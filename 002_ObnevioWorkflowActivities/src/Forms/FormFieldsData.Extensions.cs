@@ -1,4 +1,3 @@
-using Obnevio.Activities;
 using Obnevio.Workflow.Objects;
 using Obnevio.Workflow.Objects.Forms;
 using System;

@@ -1,7 +1,6 @@
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
 using Obnevio.Workflow.Objects.Forms;
 using System.Collections.Generic;
-using Obnevio.Workflow.Attributes;
 using Obnevio.Workflow;
 using Obnevio.Workflow.Objects.Options;
 using Obnevio.Workflow.Objects;

@@ -1,12 +1,8 @@
 using Obnevio.Workflow.Activities.Forms;
 using Obnevio.Workflow.Activities.Forms.UI;
-using Obnevio.Workflow.ActivityServices;
 using Obnevio.Workflow.Common;
-using Obnevio.Workflow.Common.Exceptions;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
-using Obnevio.Workflow.FormsService;
-using Obnevio.Workflow.JsonObjectModel;
 
 namespace Obnevio.Workflow.Activities.Forms
 {

@@ -3,7 +3,6 @@ using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
 using Obnevio.Workflow.ComponentModel.IO;
 using Obnevio.Workflow.ComponentModel.Objects;
-using Obnevio.Workflow.Runtime.Projects;
 using Obnevio.Serialization;
 using System;
 using System.Collections.Generic;

@@ -22,7 +22,6 @@ using Obnevio.Project.Data;
 using Obnevio.Workflow.Activities.ScheduleOcr;
 using Obnevio.Workflow.Activities.ScheduleOcr.Runtime;
 using Obnevio.Workflow.Activities.PDF;
-using Obnevio.Workflow.PDF;
 using Obnevio.Workflow.Activities.PDF.UI;
 using System.ServiceModel;
 using System.Net.Mail;

@@ -1,4 +1,7 @@
 using System.ComponentModel;
+using System.ServiceModel;
+using Obnevio.DistributedProcessing.Common;
+using Obnevio.Workflow.ComponentModel.Objects;
 
 namespace Obnevio.Workflow.Runtime
 {
@@ -9,5 +12,20 @@ namespace Obnevio.Workflow.Runtime
     [DisplayName("Distributed Computing Cluster")]
     public sealed class DistributedProcessingSystem : WorkflowSubsystem
     {
+        /// <summary>Hands the job to the server at http://Host:Port/DPS; its faults reach the caller.</summary>
+        public void RunJobAsyncWithCreate(DistributedProcessingServerProperties server, JobArgs jobArgs, out JobId jobId)
+        {
+            var factory = new ChannelFactory<IJobScheduler>(new BasicHttpBinding(), new EndpointAddress(new System.UriBuilder("http", server.Host, server.Port, "DPS").Uri));
+            try
+            {
+                jobId = factory.CreateChannel().RunJobAsyncWithCreate(jobArgs);
+                factory.Close();
+            }
+            catch
+            {
+                factory.Abort();
+                throw;
+            }
+        }
     }
 }

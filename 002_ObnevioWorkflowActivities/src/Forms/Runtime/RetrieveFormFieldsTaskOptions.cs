@@ -4,8 +4,6 @@ using Obnevio.Serialization;
 using System;
 using System.Xml;
 using Newtonsoft.Json;
-using Obnevio.Workflow.Runtime.Formx;
-using Obnevio.WebServices.APIServer;
 
 namespace Obnevio.Workflow.Activities.Forms.Runtime
 {

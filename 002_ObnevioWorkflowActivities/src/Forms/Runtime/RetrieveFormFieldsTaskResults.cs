@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using Obnevio.Serialization;
-using Obnevio.Workflow.Runtime.Formx;
-using Obnevio.WebServices.APIServer;
 
 namespace Obnevio.Workflow.Activities.Forms.Runtime
 {

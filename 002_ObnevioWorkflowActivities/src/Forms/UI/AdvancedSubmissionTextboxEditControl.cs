@@ -10,7 +10,6 @@ using Obnevio.UI;
 using DevProject = global::Obnevio.Project.Data;
 
 using Boolean = System.Boolean;
-using Obnevio.Workflow.Runtime.Formx;
 namespace Obnevio.Workflow.Activities.Forms.UI
 {
     /// <summary>

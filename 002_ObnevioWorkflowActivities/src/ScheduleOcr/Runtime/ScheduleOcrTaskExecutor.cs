@@ -18,7 +18,6 @@ namespace Obnevio.Workflow.Activities.ScheduleOcr.Runtime
 	using Obnevio.Workflow.ComponentModel.IO;
 	using Obnevio.Workflow.ComponentModel.Objects;
 	using Obnevio.Workflow.Runtime;
-	using Obnevio.Workflow.Runtime.DistributedProcessing;
 	using Obnevio.Workflow.Runtime.Systems;
 	using Obnevio.Workflow.Runtime.Systems.Tasks;
 

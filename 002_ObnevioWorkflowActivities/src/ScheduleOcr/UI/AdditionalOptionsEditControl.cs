@@ -57,7 +57,7 @@ namespace Obnevio.Workflow.Activities.ScheduleOcr.UI
 
             AdditionalOcrOptions options = (AdditionalOcrOptions) this.Value;
 
-            writer.Add(ActivityRuleSummaries.Ocr_ImageCleanupOptionsSummary, AdditionalOptionsEditControl.ListNameColorKey, AdditionalOptionsEditControl.HeaderFontKey);
+            writer.Add(Summaries.Ocr_ImageCleanupOptionsSummary, AdditionalOptionsEditControl.ListNameColorKey, AdditionalOptionsEditControl.HeaderFontKey);
 
             writer.AddLineBreak().AddLineBreak();
             // The summary text is built from the context activity under the "AdditionalOcrOptions"

@@ -231,10 +231,14 @@ namespace Obnevio.Workflow.ComponentModel
 
         public bool FormatOnly { get; private set; }
 
+        /// <summary>Format-only: a true or false value is shown as Yes or No.</summary>
+        public bool ReplaceWithYesOrNo { get; set; }
+
         public override string GetSummary(ActivitySummaryContext context)
         {
             if (this.FormatOnly)
-                return string.Format(CultureInfo.CurrentCulture, this.Format ?? "{0}", FormatValue(context.Value));
+                return string.Format(CultureInfo.CurrentCulture, this.Format ?? "{0}", this.ReplaceWithYesOrNo && context.Value is bool yes
+                    ? (yes ? CommonWorkflowStrings.Yes : CommonWorkflowStrings.No) : FormatValue(context.Value));
             string text = !(context.Value is bool) ? this.NullValue : (bool)context.Value ? this.TrueValue : this.FalseValue;
             return string.IsNullOrEmpty(text) || this.Format == null ? text : string.Format(CultureInfo.CurrentCulture, this.Format, text);
         }
