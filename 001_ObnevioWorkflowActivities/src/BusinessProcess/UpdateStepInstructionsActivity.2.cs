@@ -185,7 +185,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
 
             // One token per activity, named after SafeName, with a localized description resolved
             // for the requested culture.
-            managedTokens.Add(new Obnevio.Workflow.ComponentModel.Token(SafeName, Resources.ResourceManager.GetString("InstructionsToken", cultureInfo), typeof(string), null, false, Obnevio.Workflow.Activities.TokenMetaTypes.Workflow));
+            managedTokens.Add(new Obnevio.Workflow.ComponentModel.Token(SafeName, Resources.ResourceManager.GetString("InstructionsToken", cultureInfo), typeof(string), null, false, Obnevio.Workflow.TokenMetaTypes.Workflow));
 
             return managedTokens;
         }

@@ -6,6 +6,12 @@ namespace Obnevio.Workflow.ComponentModel.AttachedProperties
     /// </summary>
     public static class AttachedPropertyUtils
     {
+        /// <summary>A designer over one of the root's collections.</summary>
+        public static AttachedPropertyCollectionDesigner CreateDesigner(this IAttachedPropertyContainer container, IAttachedPropertyCollection collection)
+        {
+            return new AttachedPropertyCollectionDesigner(collection);
+        }
+
         public static WorkflowConnectionProfileCollection GetProfiles(this IAttachedPropertyContainer container, bool create = false)
         {
             return Get<WorkflowConnectionProfileCollection>(container, create);
