@@ -25,11 +25,27 @@ namespace Obnevio.Workflow.Tests.Activities
         [Fact]
         public void MailIsSentThroughTheWorkflowsEmailServer()
         {
+            string transcript = Send(true);
+            Assert.Contains("MAIL FROM:<workflow@localhost>", transcript);
+            Assert.Contains("RCPT TO:<someone@localhost>", transcript);
+            Assert.Contains("Subject: Report", transcript);
+            Assert.Contains(Convert.ToBase64String(Encoding.UTF8.GetBytes("All done.")), transcript);
+        }
+
+        // A step that names no email server sends through the one the server options name as default.
+        [Fact]
+        public void WithoutAServerOfItsOwnTheStepUsesTheServersDefault()
+        {
+            Assert.Contains("RCPT TO:<someone@localhost>", Send(false));
+        }
+
+        // Runs a workflow with one email step against an SMTP listener on this machine; what the listener received.
+        private static string Send(bool named)
+        {
             TcpListener smtp = new TcpListener(IPAddress.Loopback, 0);
             smtp.Start();
             List<string> received = new List<string>();
-            Thread serverThread = new Thread(() => Serve(smtp, received)) { IsBackground = true };
-            serverThread.Start();
+            new Thread(() => Serve(smtp, received)) { IsBackground = true }.Start();
             try
             {
                 TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
@@ -38,12 +54,18 @@ namespace Obnevio.Workflow.Tests.Activities
                 {
                     string name = "Mail" + DateTime.UtcNow.Ticks;
                     EmailServerProperties properties = new EmailServerProperties { Name = name, Host = "127.0.0.1", Port = ((IPEndPoint)smtp.LocalEndpoint).Port, FromAddress = "workflow@localhost" };
-                    ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = name, Type = WorkflowExternalObjectType.EmailServer, Value = properties.SaveXml() }, true);
-                    EmailServerReference link = new EmailServerReference { Id = 1, Name = name };
+                    int id = ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = name, Type = WorkflowExternalObjectType.EmailServer, Value = properties.SaveXml() }, true);
                     SequentialWorkflow workflow = new SequentialWorkflow { Name = "Workflow" };
-                    workflow.SetValue(EmailServerReferenceCollection.EmailServerCollectionProperty, new EmailServerReferenceCollection { link });
-                    Email email = new Email { Subject = "Report", Body = "All done.", TextOnlyBodyFormat = true, ServerReference = link.InternalId };
+                    Email email = new Email { Subject = "Report", Body = "All done.", TextOnlyBodyFormat = true };
                     email.ToAddresses.Add("someone@localhost");
+                    if (named)
+                    {
+                        EmailServerReference link = new EmailServerReference { Id = 1, Name = name };
+                        workflow.SetValue(EmailServerReferenceCollection.EmailServerCollectionProperty, new EmailServerReferenceCollection { link });
+                        email.ServerReference = link.InternalId;
+                    }
+                    else
+                        ServerApplication.GetOptions().SetServerOption(WorkflowServerOptionType.DefaultEmailServerId, id);
                     workflow.Activities.Add(new EmailActivity { Name = "Mail", Email = email });
                     Assert.IsType<WorkflowCompletedEventArgs>(server.Run(server.Publish(name, workflow)));
                 }
@@ -52,11 +74,7 @@ namespace Obnevio.Workflow.Tests.Activities
             {
                 smtp.Stop();
             }
-            string transcript = string.Join("\n", received);
-            Assert.Contains("MAIL FROM:<workflow@localhost>", transcript);
-            Assert.Contains("RCPT TO:<someone@localhost>", transcript);
-            Assert.Contains(Convert.ToBase64String(Encoding.UTF8.GetBytes("All done.")), transcript);
-            Assert.Contains("Subject: Report", transcript);
+            lock (received) return string.Join("\n", received);
         }
 
         // One SMTP session: every command is answered as a mail server does, each line kept.
