@@ -18,63 +18,46 @@ using Xunit;
 
 namespace Obnevio.Workflow.Tests.Activities
 {
-    // 001's email step through the task runtime against SMTP on this machine: the workflow's email server (a server
-    // external object) gives host, port and the sender; the mail arrives with the resolved subject and recipients.
+    // 001's email step through the task runtime against SMTP on this machine.
     public class EmailTests
     {
-        [Fact]
-        public void MailIsSentThroughTheWorkflowsEmailServer()
-        {
-            string transcript = Send(true);
-            Assert.Contains("MAIL FROM:<workflow@localhost>", transcript);
-            Assert.Contains("RCPT TO:<someone@localhost>", transcript);
-            Assert.Contains("Subject: Report", transcript);
-            Assert.Contains(Convert.ToBase64String(Encoding.UTF8.GetBytes("All done.")), transcript);
-        }
-
-        // A step that names no email server sends through the one the server options name as default.
+        // A step that names no email server sends through the one the server options name as default (the executor's
+        // fallback; WorkflowActivityTests sends through a named one).
         [Fact]
         public void WithoutAServerOfItsOwnTheStepUsesTheServersDefault()
-        {
-            Assert.Contains("RCPT TO:<someone@localhost>", Send(false));
-        }
-
-        // Runs a workflow with one email step against an SMTP listener on this machine; what the listener received.
-        private static string Send(bool named)
         {
             TcpListener smtp = new TcpListener(IPAddress.Loopback, 0);
             smtp.Start();
             List<string> received = new List<string>();
             new Thread(() => Serve(smtp, received)) { IsBackground = true }.Start();
-            try
+            TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
+            tasks.Create("workflowTasks");
+            using (Runtime.Server server = new Runtime.Server(tasks))
             {
-                TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
-                tasks.Create("workflowTasks");
-                using (Runtime.Server server = new Runtime.Server(tasks))
+                int previous = ServerApplication.GetOptions().GetServerOption<int>(WorkflowServerOptionType.DefaultEmailServerId);
+                try
                 {
                     string name = "Mail" + DateTime.UtcNow.Ticks;
                     EmailServerProperties properties = new EmailServerProperties { Name = name, Host = "127.0.0.1", Port = ((IPEndPoint)smtp.LocalEndpoint).Port, FromAddress = "workflow@localhost" };
                     int id = ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = name, Type = WorkflowExternalObjectType.EmailServer, Value = properties.SaveXml() }, true);
-                    SequentialWorkflow workflow = new SequentialWorkflow { Name = "Workflow" };
+                    ServerApplication.GetOptions().SetServerOption(WorkflowServerOptionType.DefaultEmailServerId, id);
                     Email email = new Email { Subject = "Report", Body = "All done.", TextOnlyBodyFormat = true };
                     email.ToAddresses.Add("someone@localhost");
-                    if (named)
-                    {
-                        EmailServerReference link = new EmailServerReference { Id = 1, Name = name };
-                        workflow.SetValue(EmailServerReferenceCollection.EmailServerCollectionProperty, new EmailServerReferenceCollection { link });
-                        email.ServerReference = link.InternalId;
-                    }
-                    else
-                        ServerApplication.GetOptions().SetServerOption(WorkflowServerOptionType.DefaultEmailServerId, id);
+                    SequentialWorkflow workflow = new SequentialWorkflow { Name = "Workflow" };
                     workflow.Activities.Add(new EmailActivity { Name = "Mail", Email = email });
                     Assert.IsType<WorkflowCompletedEventArgs>(server.Run(server.Publish(name, workflow)));
                 }
+                finally
+                {
+                    ServerApplication.GetOptions().SetServerOption(WorkflowServerOptionType.DefaultEmailServerId, previous);
+                    smtp.Stop();
+                }
             }
-            finally
+            lock (received)
             {
-                smtp.Stop();
+                Assert.Contains("MAIL FROM:<workflow@localhost>", received);
+                Assert.Contains("RCPT TO:<someone@localhost>", received);
             }
-            lock (received) return string.Join("\n", received);
         }
 
         // One SMTP session: every command is answered as a mail server does, each line kept.
