@@ -38,6 +38,8 @@ namespace Obnevio.Workflow.Activities.Forms
         Time,
         [Obnevio.Workflow.CommonWorkflowDisplayName("RichText")]
         RichText,
+        Transaction,
+        Group,
         /// <summary>
         /// Unknown takes int.MaxValue so it stays above every type, including ones added later.
         /// </summary>

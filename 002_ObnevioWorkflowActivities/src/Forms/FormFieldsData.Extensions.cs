@@ -1,5 +1,6 @@
 using Obnevio.Workflow.Objects;
 using Obnevio.Workflow.Objects.Forms;
+using ObnevioFormAttributeType = Obnevio.Workflow.Activities.Forms.FormFieldType;
 using System;
 using System.Collections.Generic;
 using System.Linq;

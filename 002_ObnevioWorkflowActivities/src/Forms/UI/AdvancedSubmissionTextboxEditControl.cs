@@ -272,7 +272,7 @@ namespace Obnevio.Workflow.Activities.Forms.UI
             {
             }
 
-            public override IEnumerable<Token> GetAllTokens()
+            public override List<Token> GetAllTokens()
             {
                 List<Token> sortedList = new List<Token>(base.GetAllTokens());
                 sortedList.Sort(this);

@@ -22,6 +22,9 @@ namespace Obnevio.Workflow.ComponentModel
         public string DisplayName { get; private set; }
 
         public TokenMetaTypes MetaTypes { get; private set; }
+
+        /// <summary>Whether the column holds several values per row.</summary>
+        public bool IsMultiValued { get; set; }
     }
 
     /// <summary>An activity proxy whose result set's columns become tokens of the activities bound to it.</summary>

@@ -181,6 +181,12 @@ namespace Obnevio.Workflow.ComponentModel
             this.TypeFlags = replace ? types : this.TypeFlags | types;
         }
 
+        /// <summary>Sets the flags (on) or clears them.</summary>
+        public void SetMetaFlags(TokenMetaFlags flags, bool on)
+        {
+            this.MetaFlags = on ? this.MetaFlags | flags : this.MetaFlags & ~flags;
+        }
+
         public void AddCustomMetaType(string metaType)
         {
             if (!string.IsNullOrEmpty(metaType) && !this.HasCustomMetaType(metaType))
@@ -290,7 +296,7 @@ namespace Obnevio.Workflow.ComponentModel
             get { return this.managedTokens.Count > 0 || this.boundTokens.Count > 0; }
         }
 
-        public List<Token> GetAllTokens()
+        public virtual List<Token> GetAllTokens()
         {
             List<Token> tokens = new List<Token>(this.managedTokens);
             foreach (Token token in this.boundTokens)

@@ -1,0 +1,134 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Workflow.Activities;
+using System.Workflow.ComponentModel;
+using System.Workflow.Runtime;
+using Obnevio.FormsServer;
+using FormsHost = Obnevio.FormsServer.Server;
+using Obnevio.Serialization;
+using Obnevio.Workflow.Activities;
+using Obnevio.Workflow.Activities.Forms;
+using Obnevio.Workflow.Activities.Forms.Runtime;
+using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.ComponentModel.AttachedProperties;
+using Obnevio.Workflow.ComponentModel.DataContracts;
+using Obnevio.Workflow.ComponentModel.Objects;
+using Obnevio.Workflow.Runtime;
+using Obnevio.Workflow.Runtime.Systems.Tasks;
+using Xunit;
+
+namespace Obnevio.Workflow.Tests.Forms
+{
+    // The forms tasks against the forms server's stand-in on this machine: a business process started with values by
+    // the forms task executor, then the instance's submission read by a workflow's Retrieve Form Fields step, whose
+    // tokens carry the values and the submitter.
+    public class FormsTests
+    {
+        private static readonly string ServiceName = "Forms" + DateTime.UtcNow.Ticks;
+
+        public class Retrieval : SequenceActivity
+        {
+            public static string InstanceId;
+            public static string SubmissionId;
+
+            public Retrieval()
+            {
+                this.Name = "Retrieval";
+                WorkflowWebServiceCollection services = new WorkflowWebServiceCollection();
+                services.Add(new WorkflowWebService { InternalId = "forms", Name = ServiceName });
+                this.SetValue(WorkflowWebServiceCollection.WorkflowWebServiceCollectionProperty, services);
+                RetrieveFormFieldValueOptions options = new RetrieveFormFieldValueOptions { WebServiceId = "forms" };
+                options.SubmissionOptions.UseStartingInstanceId = false;
+                options.SubmissionOptions.InstanceId = InstanceId;
+                options.SubmissionOptions.UseStartingSubmissionId = false;
+                options.SubmissionOptions.SubmissionId = SubmissionId;
+                options.Fields.Add(new FormAttributeInfo { AttributeId = "1", AttributeName = "Days", FieldType = FormFieldType.Number });
+                options.Fields.Add(new FormAttributeInfo { AttributeId = "2", AttributeName = "Reason", FieldType = FormFieldType.Text });
+                // A field the submission lacks still gets its token, empty.
+                options.Fields.Add(new FormAttributeInfo { AttributeId = "3", AttributeName = "Manager", FieldType = FormFieldType.Text });
+                this.Activities.Add(new RetrieveFormFieldValueActivity { Name = "Get", Options = options });
+                this.Activities.Add(new Probe { Name = "Probe" });
+            }
+        }
+
+        public class Probe : Activity
+        {
+            public static string Seen;
+
+            protected override ActivityExecutionStatus Execute(ActivityExecutionContext context)
+            {
+                Seen = ActivityUtils.GetTokenService(context).ResolveTokens(this, "%(Get_Days)|%(Get_Reason)|%(Get_Manager)|%(Get_Submitter)");
+                return ActivityExecutionStatus.Closed;
+            }
+        }
+
+        private static int FreePort()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        private static StartFormsProcessVariable Value(string id, string memberPath, params string[] values)
+        {
+            return new StartFormsProcessVariable { AttributeId = id, MemberPath = memberPath, Value = values };
+        }
+
+        [Fact]
+        public void StartsAProcessAndAWorkflowReadsItsSubmission()
+        {
+            using (FormsHost forms = new FormsHost(FreePort(), "7", "Leave request"))
+            {
+                WebServiceProperties web = new WebServiceProperties { ServiceURL = forms.Url };
+                TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
+                tasks.Create("workflowTasks");
+                using (Runtime.Server server = new Runtime.Server(tasks))
+                using (WorkflowRuntime runtime = new WorkflowRuntime())
+                using (ManualResetEvent done = new ManualResetEvent(false))
+                {
+                    StartFormsProcessTaskOptions start = new StartFormsProcessTaskOptions { BusinessProcessId = "7", InitiatorSID = "S-1-5-21-7", InitiatorName = "Ada Lovelace" };
+                    start.Variables.Add(Value("1", "Days", "3"));
+                    start.Variables.Add(Value("2", "Reason", "Conference", "travel"));
+                    start.SetWebService(web);
+                    TaskResult started = (TaskResult)new FormsTaskExecutor().Execute(start, new TaskExecutorContext());
+                    Assert.Null(started.CriticalError);
+                    Instance instance = Assert.Single(forms.Instances);
+                    Assert.Equal("7", instance.ProcessId);
+
+                    Retrieval.InstanceId = instance.Id.ToString();
+                    Retrieval.SubmissionId = Assert.Single(instance.Submissions.Keys).ToString();
+                    ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = ServiceName, Type = WorkflowExternalObjectType.ServiceReference, Value = web.SaveXml() });
+                    server.NotifyRuntimeStarted(runtime);
+                    Exception error = null;
+                    runtime.WorkflowCompleted += (s, e) => done.Set();
+                    runtime.WorkflowTerminated += (s, e) => { error = e.Exception; done.Set(); };
+                    runtime.StartRuntime();
+                    runtime.CreateWorkflow(typeof(Retrieval), new Dictionary<string, object>()).Start();
+                    Assert.True(done.WaitOne(TimeSpan.FromSeconds(30)));
+                    Assert.Null(error);
+                }
+                // Several values of a field that does not repeat reach the server as one, a line each.
+                Assert.Equal("3|Conference" + Environment.NewLine + "travel||Ada Lovelace", Probe.Seen);
+            }
+        }
+
+        // A process the server does not hold: the task ends with the server's refusal and nothing starts.
+        [Fact]
+        public void AnUnknownProcessIsNotStarted()
+        {
+            using (FormsHost forms = new FormsHost(FreePort(), "7", "Leave request"))
+            {
+                StartFormsProcessTaskOptions start = new StartFormsProcessTaskOptions { BusinessProcessId = "8" };
+                start.SetWebService(new WebServiceProperties { ServiceURL = forms.Url });
+                using (new Runtime.Server())
+                    Assert.ThrowsAny<Exception>(() => new FormsTaskExecutor().Execute(start, new TaskExecutorContext()));
+                Assert.Empty(forms.Instances);
+            }
+        }
+    }
+}
