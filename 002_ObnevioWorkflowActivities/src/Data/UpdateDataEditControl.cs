@@ -16,7 +16,7 @@ namespace Obnevio.Workflow.Activities.Data
     /// <summary>
     /// Edit controls for a <see cref="UpdateDataActivityProxy"/>
     /// </summary>
-    public class UpdateDataEditControl : UI.EditPanel.EditPanelControlBase, ICustomSelectionFocus
+    public class UpdateDataEditControl : Obnevio.UI.EditPanel.EditPanelControlBase, ICustomSelectionFocus
     {
         private bool initialized = false;
         private DataSourceDesigner designer;
