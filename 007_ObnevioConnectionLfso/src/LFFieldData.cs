@@ -63,6 +63,14 @@ namespace Obnevio.Connection.Lfso
         /// <summary>Whether the field holds several values; null where the library does not tell.</summary>
         public virtual bool? IsMultiValue(string name) { return null; }
 
+        public bool? IsMultiValue(int index) { return IsMultiValue(GetFieldName(index)); }
+
+        /// <summary>Whether the values of an expanded field are blank: none, or each null or empty text.</summary>
+        public static bool IsEmpty(List<object> values)
+        {
+            return values.All(value => value == null || value is DBNull || (value is string && ((string)value).Length == 0));
+        }
+
         /// <summary>
         /// Each field's name (ignoring case) with its values: a multi-value field's one by one, a
         /// single value as one, a blank field none.

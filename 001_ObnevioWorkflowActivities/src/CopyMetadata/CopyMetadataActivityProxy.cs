@@ -30,7 +30,7 @@ namespace Obnevio.Workflow.Activities.CopyMetadata
 		[SRDisplayName("CopyMetadataActivity_TargetEntry_Name")]
 		[Sortable(85)]
 		[BindingTarget(true)]
-		[EditControl(typeof(UI.EntryInformationEditControl), UseDefaultEditControl = false)]
+		[EditControl(typeof(Obnevio.Workflow.UI.EntryInformationEditControl), UseDefaultEditControl = false)]
 		[Activities.Proxies.EntryInformationSummary()]
 		public override EntryInformation82 TargetEntry
 		{
@@ -41,7 +41,7 @@ namespace Obnevio.Workflow.Activities.CopyMetadata
 		[SRDisplayName("CopyMetadataActivity_SourceEntry_Name")]
 		[Sortable(80)]
 		[BindingTarget(true)]
-		[EditControl(typeof(UI.EntryInformationEditControl), UseDefaultEditControl = false)]
+		[EditControl(typeof(Obnevio.Workflow.UI.EntryInformationEditControl), UseDefaultEditControl = false)]
 		[Activities.Proxies.EntryInformationSummary()]
 		public override EntryInformation82 EntryInformation
 		{
