@@ -163,7 +163,7 @@ namespace Obnevio.Workflow.Activities
             {
                 results.ResultValue = singleValue;
                 IEnumerable many = singleValue as IEnumerable;
-                if (many != null && !(singleValue is string) && (options.KeepMultipleValues || options.HasSpecialOption(ResolveTokenOptions.SpecialOptions.ReturnSingleArrayElementAsArray)))
+                if (many != null && !(singleValue is string))
                 {
                     foreach (object item in many)
                         results.Values.Add(matches[0].FormatText != null ? Format(options, matches[0], item) : item);
@@ -239,8 +239,48 @@ namespace Obnevio.Workflow.Activities
             Activity activity = options.ContextActivity ?? this.contextActivity;
             if ((this.TokenMap != null || activity != null) && this.GetMap(activity).TokenValues.TryGetValue(name, out value))
                 return true;
+            if (activity != null && TryGetActivityTokenValue(activity, name, out value))
+                return true;
             value = customValue;
             return custom;
+        }
+
+        /// <summary>
+        /// A token of an activity around the context activity that gives its own tokens (ICustomTokenActivity, a
+        /// loop's current item): its value, or the property its path then names, read from the nearest activity of
+        /// that name around the context activity (the loop's running copy of its body).
+        /// </summary>
+        private static bool TryGetActivityTokenValue(Activity context, string name, out object value)
+        {
+            value = null;
+            RuntimeTokenBindingPath path = new RuntimeTokenBindingPath(name);
+            TokenParserMatch match = TokenParser.RetrieveTokens(TokenParser.CreateToken(name))[0];
+            for (Activity owner = context; owner != null; owner = owner.Parent)
+            {
+                ICustomTokenActivity custom = owner as ICustomTokenActivity;
+                if (custom == null || !string.Equals(owner.Name, path.ActivityName, StringComparison.OrdinalIgnoreCase))
+                    continue;
+                if (custom.TryGetTokenValue(match, out value))
+                    return true;
+                if (!custom.ModifyBindingPath(match, path))
+                    return false;
+                for (Activity holder = context; holder != null; holder = holder.Parent)
+                {
+                    if (!string.Equals(holder.Name, path.ActivityName, StringComparison.OrdinalIgnoreCase))
+                        continue;
+                    string[] parts = path.ActivityProperty.Split('.');
+                    DependencyProperty property = DependencyProperty.FromName(parts[0], holder.GetType());
+                    value = property != null ? holder.GetValue(property) : null;
+                    for (int i = 1; i < parts.Length && value != null; i++)
+                    {
+                        System.Reflection.PropertyInfo part = value.GetType().GetProperty(parts[i]);
+                        value = part == null ? null : part.GetValue(value, null);
+                    }
+                    return property != null;
+                }
+                return false;
+            }
+            return false;
         }
 
         /// <summary>The value at the token's index, or the last value; then the part its regular expression matches.</summary>
