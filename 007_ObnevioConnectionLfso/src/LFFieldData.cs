@@ -21,6 +21,11 @@ namespace Obnevio.Connection.Lfso
 
         public virtual bool SupportsKeepOldValues { get { return true; } }
 
+        /// <summary>Whether a blank value may replace the field's default; no library here keeps field defaults.</summary>
+        public virtual bool SupportsOverrideDefaultForBlank { get { return false; } }
+
+        public virtual bool OverrideDefaultForBlank { get; set; }
+
         public abstract LFTemplate Template { get; set; }
 
         public abstract void AppendValue(string field, object newVal);
@@ -58,6 +63,14 @@ namespace Obnevio.Connection.Lfso
         /// <summary>Whether the field holds several values; null where the library does not tell.</summary>
         public virtual bool? IsMultiValue(string name) { return null; }
 
+        public bool? IsMultiValue(int index) { return IsMultiValue(GetFieldName(index)); }
+
+        /// <summary>Whether the values of an expanded field are blank: none, or each null or empty text.</summary>
+        public static bool IsEmpty(List<object> values)
+        {
+            return values.All(value => value == null || value is DBNull || (value is string && ((string)value).Length == 0));
+        }
+
         /// <summary>
         /// Each field's name (ignoring case) with its values: a multi-value field's one by one, a
         /// single value as one, a blank field none.
@@ -86,5 +99,12 @@ namespace Obnevio.Connection.Lfso
         public virtual List<int> GetFieldRowNumbersByIndex(int index) { return new List<int>(); }
 
         public virtual void SetFieldRows(string name, List<int> rows) { throw WER.NewNotSupportedException(); }
+
+        /// <summary>Replaces the field's values with these, one by one.</summary>
+        public virtual void SetExpandedFieldValues(string name, List<object> values)
+        {
+            RemoveField(name);
+            AppendValue(name, values.ToArray());
+        }
     }
 }

@@ -147,4 +147,24 @@ namespace Obnevio.UI
             get { return this; }
         }
     }
+
+    /// <summary>A view whose content can be fetched again.</summary>
+    public interface IRefreshView
+    {
+        bool CanRefresh { get; }
+
+        void Refresh();
+    }
+
+    /// <summary>A control that takes the focus itself when the edit panel gives it (fromBack: reached going backwards).</summary>
+    public interface ICustomSelectionFocus
+    {
+        void SetSelectionFocus(bool fromBack);
+    }
+
+    /// <summary>A control naming the text box that tokens are put into.</summary>
+    public interface ISpecifyTextBoxTarget
+    {
+        LfTextBox TextBox { get; }
+    }
 }

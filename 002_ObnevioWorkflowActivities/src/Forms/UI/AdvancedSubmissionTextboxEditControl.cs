@@ -10,7 +10,6 @@ using Obnevio.UI;
 using DevProject = global::Obnevio.Project.Data;
 
 using Boolean = System.Boolean;
-using Obnevio.Workflow.Runtime.Formx;
 namespace Obnevio.Workflow.Activities.Forms.UI
 {
     /// <summary>
@@ -273,7 +272,7 @@ namespace Obnevio.Workflow.Activities.Forms.UI
             {
             }
 
-            public override IEnumerable<Token> GetAllTokens()
+            public override List<Token> GetAllTokens()
             {
                 List<Token> sortedList = new List<Token>(base.GetAllTokens());
                 sortedList.Sort(this);

@@ -134,6 +134,12 @@ namespace Obnevio.Workflow.ComponentModel
             get { return string.IsNullOrEmpty(this.ActivityName) ? this.Name : this.ActivityName + "_" + this.Name; }
         }
 
+        /// <summary>The full name in brackets, "[Activity_Name]", as a token stored in bracketed form names it.</summary>
+        public string DelimitedFullName
+        {
+            get { return "[" + this.FullName + "]"; }
+        }
+
         /// <summary>The custom token prefix of a "Prefix.Value" name, or null.</summary>
         public string CustomTokenName
         {
@@ -173,6 +179,12 @@ namespace Obnevio.Workflow.ComponentModel
         public void SetMetaTypes(TokenMetaTypes types, bool replace)
         {
             this.TypeFlags = replace ? types : this.TypeFlags | types;
+        }
+
+        /// <summary>Sets the flags (on) or clears them.</summary>
+        public void SetMetaFlags(TokenMetaFlags flags, bool on)
+        {
+            this.MetaFlags = on ? this.MetaFlags | flags : this.MetaFlags & ~flags;
         }
 
         public void AddCustomMetaType(string metaType)
@@ -284,7 +296,7 @@ namespace Obnevio.Workflow.ComponentModel
             get { return this.managedTokens.Count > 0 || this.boundTokens.Count > 0; }
         }
 
-        public List<Token> GetAllTokens()
+        public virtual List<Token> GetAllTokens()
         {
             List<Token> tokens = new List<Token>(this.managedTokens);
             foreach (Token token in this.boundTokens)

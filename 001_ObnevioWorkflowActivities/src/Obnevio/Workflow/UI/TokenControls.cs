@@ -497,11 +497,12 @@ namespace Obnevio.Workflow.UI
     }
 
     /// <summary>A token text box with its token button: Value is the text, ValueChanged tells of each change.</summary>
-    public class TokenTextboxWithMenu : ControlWithTokensMenu, ISupportEditMenu
+    public class TokenTextboxWithMenu : ControlWithTokensMenu, ISupportEditMenu, ICustomSelectionFocus
     {
         private readonly TokenTextBox textBox = new TokenTextBox();
         private string prevValue = string.Empty;
         private int multilineCount = 1;
+        private bool autoSizeWidth;
 
         public TokenTextboxWithMenu()
         {
@@ -555,6 +556,27 @@ namespace Obnevio.Workflow.UI
                 if (this.multilineCount > 1)
                     this.textBox.Height = this.textBox.Font.Height * this.multilineCount + 6;
             }
+        }
+
+        /// <summary>Whether the box widens and narrows with its text (never under MinimumSize); the token button keeps its place beside it.</summary>
+        [DefaultValue(false)]
+        public bool AutoSizeWidth
+        {
+            get { return this.autoSizeWidth; }
+            set
+            {
+                this.autoSizeWidth = value;
+                this.FitWidthToText();
+            }
+        }
+
+        private void FitWidthToText()
+        {
+            if (!this.autoSizeWidth)
+                return;
+            // The text, room for the caret, and the box's border; the rest of the row keeps its width.
+            int text = TextRenderer.MeasureText(this.textBox.Text + "W", this.textBox.Font).Width + this.textBox.Width - this.textBox.ClientSize.Width;
+            this.Width = Math.Max(this.MinimumSize.Width, this.Width - this.textBox.Width + text);
         }
 
         public bool SupportsAcceptsReturn
@@ -613,10 +635,19 @@ namespace Obnevio.Workflow.UI
             this.textBox.Focus();
         }
 
+        /// <summary>Focuses the text box keeping its selection; reached going backwards, the caret goes to the end.</summary>
+        public void SetSelectionFocus(bool fromBack)
+        {
+            if (fromBack)
+                this.textBox.Select(this.textBox.TextLength, 0);
+            this.textBox.Focus();
+        }
+
         private void HandleTextChanged(object sender, EventArgs e)
         {
             string old = this.prevValue;
             this.prevValue = this.textBox.Text;
+            this.FitWidthToText();
             this.ValueChanged?.Invoke(this, new ChangedEventArgs<string>(old, this.prevValue));
         }
 
