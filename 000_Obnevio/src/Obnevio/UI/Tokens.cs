@@ -178,10 +178,11 @@ namespace Obnevio.UI
             return text.Length == 0 || Regex.IsMatch(text, this.RegEx);
         }
 
-        /// <summary>Turns the token editor on or off.</summary>
-        public void ToggleTokenEditorEnabled(bool enabled)
+        /// <summary>Whether the token editor is on.</summary>
+        public bool ToggleTokenEditorEnabled
         {
-            this.SupportsTokenEditor = enabled;
+            get { return this.SupportsTokenEditor; }
+            set { this.SupportsTokenEditor = value; }
         }
 
         /// <summary>Turns off (or back on) the token editor, go-to-definition and the context menu.</summary>
