@@ -31,6 +31,8 @@ namespace Obnevio.Workflow.Designer
                 if (!first)
                     return;
                 WFSettings.Current = new WFSettings();
+                // The start jobs run against the server once connected (ChangeWorkflowServerAction).
+                DesignerApplication.Designer.Initialize();
                 using (MainForm form = new MainForm())
                 {
                     DUIManager.Instance.Initialize(form);

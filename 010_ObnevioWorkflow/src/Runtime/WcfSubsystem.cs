@@ -123,7 +123,7 @@ namespace Obnevio.Workflow
             {
                 SessionId = session.Key,
                 ServerName = Environment.MachineName,
-                ServerVersion = typeof(WcfSubsystem).Assembly.GetName().Version.ToString(),
+                ServerVersion = WorkflowConnectionVersions.CurrentVersion.ToString(),
             };
         }
 
