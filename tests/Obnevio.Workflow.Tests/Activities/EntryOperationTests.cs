@@ -12,6 +12,7 @@ using Obnevio.Workflow.Activities.Geolocation;
 using Obnevio.Workflow.Activities.LfAdmin;
 using Obnevio.Workflow.Activities.MoveEntry;
 using Obnevio.Workflow.Activities.RetrieveFieldValue;
+using Obnevio.Workflow.Activities.RetrieveText;
 using Obnevio.Workflow.Activities.Versioning;
 using Obnevio.Workflow.Activities.Versioning.Runtime;
 using Obnevio.Workflow.Activities.WebUrl;
@@ -27,7 +28,7 @@ namespace Obnevio.Workflow.Tests.Activities
     // shortcut and copy into folders made on the way (or required to exist), through their task modules.
     public class EntryOperationTests
     {
-        // A field read into a token, version control, a shortcut and a location in a published workflow, run by the task runtime on the workflow's
+        // A field and a page's text read into tokens, version control, a shortcut and a location in a published workflow, run by the task runtime on the workflow's
         // starting entry with the connection profile the server keeps; the history is read back by its module.
         [Fact]
         public void FieldVersionShortcutAndPlaceRunInAWorkflowOnTheStartingEntry()
@@ -52,6 +53,7 @@ namespace Obnevio.Workflow.Tests.Activities
                 workflow.Activities.Add(new VersionControlActivity { Name = "Version", ProfileId = link.ProfileId, Options = new VersionControlOptions { Comment = "approved for %(Fields_Customer) at %(Links_Page)", Labels = "final;;Q3" } });
                 MoveEntryOptions shortcut = new MoveEntryOptions { Action = MoveEntryAction.CreateShortcut, Destination = new EntryPath("\\Cases", EntryPathValidation.CreateIt) };
                 workflow.Activities.Add(new MoveEntryTaskActivity { Name = "Shortcut", ProfileId = link.ProfileId, Options = shortcut });
+                workflow.Activities.Add(new RetrieveTextActivity { Name = "Text", ProfileId = link.ProfileId, Options = new RetrieveTextOptions { PageRange = "2" } });
                 GeographyOptions place = new GeographyOptions { Action = ActivityAction.Assign, InputMode = InputMode.Point, PointLongitude = "13.5", PointLatitude = "52.25", GeoText = "Berlin" };
                 workflow.Activities.Add(new GeolocationActivity { Name = "Place", ProfileId = link.ProfileId, Options = new GeolocationOptions(place) });
                 int workflowId = server.Publish(name, workflow);
@@ -68,7 +70,8 @@ namespace Obnevio.Workflow.Tests.Activities
                     }));
                     Assert.True(done.WaitOne(TimeSpan.FromSeconds(30)));
                 }
-                Assert.IsType<WorkflowCompletedEventArgs>(finished);
+                System.Workflow.ComponentModel.Activity root = Assert.IsType<WorkflowCompletedEventArgs>(finished).WorkflowDefinition;
+                Assert.Equal("Total 99", WorkflowTokenManager.ForActivity(root).ResolveTokens(root, "%(Text_RetrieveTextActivity_TextToken)").TrimEnd());
             }
 
             using (LFConnection connection = LFConnection.OpenConnection(profile.ToConnectionInfo(), LfsoVersion.Lfso90))
@@ -83,7 +86,7 @@ namespace Obnevio.Workflow.Tests.Activities
                 Profile = p, Entry = e, Options = new RetrieveVersionHistoryOptions { WhichColumnsToShow = (int)(DocumentVersionColumns.Comments | DocumentVersionColumns.Labels) },
             }, out List<object> warnings).Single();
             Assert.Empty(warnings);
-            Assert.Equal(new[] { "approved for Acme at http://localhost/WebAccess/index.aspx?db=" + profile.Repository + "#id=" + documentId + ";view=metadata" }, history.ResultsByColumn.Values.First());
+            Assert.Equal(new[] { "approved for Acme at http://localhost/WebAccess/index.aspx?db=" + profile.Repository + "#id=" + documentId + ";view=pages" }, history.ResultsByColumn.Values.First());
             // The list field gains the new choice once; the one it had stays.
             Assert.Equal(new[] { "North", "South" }, Server.Open("localhost").Repositories.Single(r => r.Name == profile.Repository).Fields.Single(f => f.Name == "Region").Choices);
             Assert.Contains("final", history.Summary.Plaintext);
@@ -105,6 +108,7 @@ namespace Obnevio.Workflow.Tests.Activities
                 ILFDocument doc = (ILFDocument)db.CreateNewEntry(LFEntryType.Document);
                 doc.Create("Invoice 7", db.GetEntryById(folderId) as ILFFolder, null, false);
                 documentId = doc.ID;
+                repository.FindEntry(documentId).Pages.AddRange(new[] { new Page { Text = "Net 30" }, new Page { Text = "Total 99" } });
                 LFFieldData fields = doc.FieldData;
                 fields.Template = db.GetTemplateByName("Invoice");
                 fields.SetFieldValue("Customer", "Acme");

@@ -11,6 +11,7 @@ using Obnevio.Workflow.Activities.Condition;
 using Obnevio.Workflow.Activities.CreateDateTime;
 using Obnevio.Workflow.Activities.CreateToken;
 using Obnevio.Workflow.Activities.Formula;
+using Obnevio.Workflow.Activities.Json;
 using Obnevio.Workflow.Activities.PatternMatching;
 using Obnevio.Workflow.Activities.Xml;
 using Obnevio.Workflow.BusinessProcess.Filters;
@@ -63,6 +64,9 @@ namespace Obnevio.Workflow.Tests.Runtime
             PatternMatchingOptions patterns = new PatternMatchingOptions();
             patterns.Patterns.Add(new PatternMatchingInformation("Inks", "%(ReadOrder_Items)", "(i\\w+)", false, PatternMatchingMatchType.FirstMatch, Guid.NewGuid()));
             workflow.Activities.Add(new PatternMatchingActivity { Name = "Match", Options = patterns });
+            ReadJsonOptions json = new ReadJsonOptions { InputJson = "{\"lines\":[{\"sku\":\"%(ReadOrder_First)\",\"qty\":2},{\"sku\":\"Ink\",\"qty\":5}]}" };
+            json.ParsingOptionsList.Add(new JsonParsingOptions { Name = "Big", JPathExpression = "$.lines[?(@.qty > %(ReadOrder_Count))].sku", MatchType = PatternMatchingMatchType.AllMatchesMV, GenerateToken = true });
+            workflow.Activities.Add(new ReadJsonTaskActivity { Name = "ReadLines", Options = json });
             // A time by its parts: 3:15 PM is read on the 24-hour clock.
             CreateDateTimeActivityOptions due = new CreateDateTimeActivityOptions();
             due.DateTimes.Add(new CreateDateTimeToken("At", null, new ComponentTime("3", "15", "00", Obnevio.ComponentModel.HourStyle.Pm, string.Empty), null));
@@ -98,6 +102,7 @@ namespace Obnevio.Workflow.Tests.Runtime
                 Assert.Equal("Pen", tokens.ResolveTokens(root, "%(ReadOrder_First)"));
                 Assert.Equal("6 PEN", tokens.ResolveTokens(root, "%(Price_Total)"));
                 Assert.Equal("Ink", tokens.ResolveTokens(root, "%(Match_Inks)"));
+                Assert.Equal("Ink", tokens.ResolveTokens(root, "%(ReadLines_Big)"));
                 Assert.Equal("|Pens", tokens.ResolveTokens(root, "%(RushLane_Lane)|%(PensLane_Lane)"));
                 Assert.Equal(DateTime.Today.AddHours(15).AddMinutes(15).ToLongTimeString(), tokens.ResolveTokens(root, "%(Due_At)"));
 
