@@ -1,7 +1,6 @@
 using Obnevio.Workflow;
 using Obnevio.Workflow.Activities.PatternMatching;
 using Obnevio.Workflow.Conditions;
-using Obnevio.Workflow.Conditions.UI;
 using Obnevio.Workflow.ComponentModel;
 
 namespace Obnevio.Workflow.Activities.Xml

@@ -2,7 +2,6 @@ using Obnevio.RepositoryAccess;
 using Obnevio.UI;
 using Obnevio.Workflow;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.Conditions.UI;
 using Obnevio.Workflow.UI;
 using System;
 using System.Drawing;

@@ -93,7 +93,7 @@ namespace Obnevio.Workflow.Activities.Xml.UI
             this.uxNamespaces.ReadOnly = false;
             this.uxNamespaces.RightToLeftLayout = false;
             this.uxNamespaces.WrapEnterKeyNavigation = false;
-            this.uxNamespaces.ItemAddedEx += new System.EventHandler<Obnevio.UI.AddedItemEventArgs<Obnevio.Workflow.Activities.Xml.UI.XmlNamespace>>(this.uxNamespaces_ItemAdded);
+            this.uxNamespaces.ItemAddedEx += new System.EventHandler<Obnevio.UI.AddedItemEventArgs<Obnevio.Workflow.Activities.Xml.XmlNamespace>>(this.uxNamespaces_ItemAdded);
             // 
             // XmlNamespaceDialog
             // 
