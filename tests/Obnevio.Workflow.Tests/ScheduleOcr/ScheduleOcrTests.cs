@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Threading;
-using System.Workflow.Activities;
 using System.Workflow.ComponentModel;
 using System.Workflow.Runtime;
 using Obnevio.Connection;
@@ -13,10 +11,10 @@ using Obnevio.DistributedProcessing.Modules.OcrLfEntryModuleInterface;
 using Obnevio.Serialization;
 using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.Activities.DistributedProcessing;
-using Obnevio.Workflow.Activities.DistributedProcessing.Runtime;
 using Obnevio.Workflow.Activities.ScheduleOcr;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
+using Obnevio.Workflow.ComponentModel.Compiler;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.ComponentModel.Objects;
 using Obnevio.Workflow.Runtime;
@@ -26,57 +24,14 @@ using RepoServer = Obnevio.RepositoryServer.Server;
 
 namespace Obnevio.Workflow.Tests.ScheduleOcr
 {
-    // The Schedule OCR step: its starting entry handed as an OCR job to the workflow's distributed-processing
-    // server (the stand-in's job endpoint on this machine), the job's number and success kept in its tokens.
+    // A Schedule OCR step made in the designer and published: run for an entry, it hands the entry as an OCR job to
+    // the workflow's distributed-processing server (the stand-in's job endpoint on this machine) and keeps the job's
+    // number and success in its tokens.
     public class ScheduleOcrTests
     {
         private static readonly Guid ProfileId = Guid.NewGuid();
         private static readonly string ProfileName = "Ocr" + DateTime.UtcNow.Ticks;
         private static readonly string ServerName = "Dps" + DateTime.UtcNow.Ticks;
-
-        public class Ocr : SequenceActivity
-        {
-            public Ocr()
-            {
-                this.Name = "Ocr";
-                this.SetValue(WorkflowConnectionProfileCollection.ProfileCollectionProperty, new WorkflowConnectionProfileCollection { new WorkflowConnectionProfile { Name = ProfileName, ProfileId = ProfileId } });
-                DistributedProcessingServerReferenceCollection servers = new DistributedProcessingServerReferenceCollection();
-                servers.Add(new DistributedProcessingServerReference { InternalId = "dps", Name = ServerName });
-                this.SetValue(DistributedProcessingServerReferenceCollection.DistributedProcessingServerReferenceCollectionProperty, servers);
-                ScheduleOcrProxyOptions options = new ScheduleOcrProxyOptions();
-                options.OcrSettingOptions.Language = "German";
-                options.AdditionalOptions = new AdditionalOcrOptions { Despeckle = true, SpeckleSizeInPixels = "25", Rotate = true, RotationAmountInDegrees = "ninety" };
-                DpsMultiEntryActivityOptions targets = new DpsMultiEntryActivityOptions();
-                targets.Targets.Add(new MultipleEntryTarget { TargetType = MultipleEntryTargetType.StartingEntry });
-                this.Activities.Add(new ScheduleOcrTaskActivity
-                {
-                    Name = "OCR",
-                    ProfileId = ProfileId,
-                    Options = options,
-                    DpsServerOptions = new DpsServerOptions { UseDefault = false, InternalID = "dps" },
-                    DpsMultiEntryOptions = targets,
-                });
-                this.Activities.Add(new Probe { Name = "Probe" });
-            }
-
-            public EntryInformation82 StartingEntry
-            {
-                get { return (EntryInformation82)this.GetValue(EntryInformation82.EntryInformationProperty); }
-                set { this.SetValue(EntryInformation82.EntryInformationProperty, value); }
-            }
-        }
-
-        // Keeps the step's tokens as the workflow has them after it.
-        public class Probe : Activity
-        {
-            public static string Seen;
-
-            protected override ActivityExecutionStatus Execute(ActivityExecutionContext context)
-            {
-                Seen = ActivityUtils.GetTokenService(context).ResolveTokens(this, "%(OCR_OCR job number)|%(OCR_Successfully scheduled OCR job)");
-                return ActivityExecutionStatus.Closed;
-            }
-        }
 
         private static int FreePort()
         {
@@ -87,45 +42,52 @@ namespace Obnevio.Workflow.Tests.ScheduleOcr
             return port;
         }
 
-        // Runs the workflow for a new entry against a job server that can queue the given number of jobs.
-        private static JobServer Schedule(int capacity, out int entryId)
+        // Runs the designed workflow for a new entry against a job server that can queue the given number of jobs;
+        // gives the step's tokens (job number|success).
+        private static string Schedule(JobServer jobs, int port, out int entryId)
         {
             RepoServer repositories = RepoServer.Open("localhost");
             var repository = repositories.Repositories.FirstOrDefault(r => r.Name == ProfileName) ?? repositories.CreateRepository(ProfileName, "admin", "secret");
-            entryId = repository.Create(null, repository.Root, "Scan " + capacity, EntryKind.Document, false).Id;
-            ConnectionProfile profile = new ConnectionProfile(ProfileName, "localhost", repository.Name, "admin", "secret");
-            int port = FreePort();
-            JobServer jobs = new JobServer("localhost", port, capacity, OcrJobArgs.ModuleName);
-            DistributedProcessingServerProperties dps = new DistributedProcessingServerProperties { Name = ServerName, Host = "localhost", Port = port };
+            entryId = repository.Create(null, repository.Root, "Scan " + port, EntryKind.Document, false).Id;
+
+            ScheduleOcrActivityProxy ocr = new ScheduleOcrActivityProxy { DisplayName = "OCR", ProfileId = ProfileId, DpsServerOptions = new DpsServerOptions { UseDefault = false, InternalID = "dps" } };
+            ocr.OcrSettingOptions.Language = "German";
+            ocr.AdditionalOcrOptions = new AdditionalOcrOptions { Despeckle = true, SpeckleSizeInPixels = "25", Rotate = true, RotationAmountInDegrees = "ninety" };
+            // A target without a binding stands for the starting entry.
+            ocr.TargetDocumentOptions.Targets.Add(null);
+            SequentialWorkflowActivityProxy designed = new SequentialWorkflowActivityProxy { DisplayName = "Ocr" };
+            designed.AddChild(ocr);
+            Activity workflow = new ProxyPublisher().Publish(designed);
+            workflow.SetValue(WorkflowConnectionProfileCollection.ProfileCollectionProperty, new WorkflowConnectionProfileCollection { new WorkflowConnectionProfile { Name = ProfileName, ProfileId = ProfileId } });
+            DistributedProcessingServerReferenceCollection servers = new DistributedProcessingServerReferenceCollection();
+            servers.Add(new DistributedProcessingServerReference { InternalId = "dps", Name = ServerName });
+            workflow.SetValue(DistributedProcessingServerReferenceCollection.DistributedProcessingServerReferenceCollectionProperty, servers);
 
             TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
             tasks.Create("workflowTasks");
             using (Runtime.Server server = new Runtime.Server(tasks, new DistributedProcessingSystem()))
-            using (WorkflowRuntime runtime = new WorkflowRuntime())
-            using (ManualResetEvent done = new ManualResetEvent(false))
             {
-                ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = ProfileName, Type = WorkflowExternalObjectType.ConnectionProfile, Value = profile.ToXML() });
+                ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = ProfileName, Type = WorkflowExternalObjectType.ConnectionProfile,
+                    Value = new ConnectionProfile(ProfileName, "localhost", repository.Name, "admin", "secret").ToXML() });
+                DistributedProcessingServerProperties dps = new DistributedProcessingServerProperties { Name = ServerName, Host = "localhost", Port = port };
                 ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = ServerName, Type = WorkflowExternalObjectType.DistributedProcessingServer, Value = dps.SaveXml() });
-                server.NotifyRuntimeStarted(runtime);
-                Exception error = null;
-                runtime.WorkflowCompleted += (s, e) => done.Set();
-                runtime.WorkflowTerminated += (s, e) => { error = e.Exception; done.Set(); };
-                runtime.StartRuntime();
-                EntryInformation82 start = new EntryInformation82("\\Scan " + capacity, entryId, repository.Name, "localhost", Guid.NewGuid());
-                runtime.CreateWorkflow(typeof(Ocr), new Dictionary<string, object> { { "StartingEntry", start } }).Start();
-                Assert.True(done.WaitOne(TimeSpan.FromSeconds(30)));
-                Assert.Null(error);
+                int workflowId = server.Publish(ProfileName + port, workflow);
+                WorkflowCompletedEventArgs completed = Assert.IsType<WorkflowCompletedEventArgs>(server.Run(workflowId, new Dictionary<string, object>
+                {
+                    { "LfEntryId", entryId }, { "LfRepository", repository.Name }, { "LfServer", "localhost" }, { "LfEntryPath", "\\Scan " + port },
+                }));
+                Activity root = completed.WorkflowDefinition;
+                return WorkflowTokenManager.ForActivity(root).ResolveTokens(root, "%(OCR_OCR job number)|%(OCR_Successfully scheduled OCR job)");
             }
-            return jobs;
         }
 
         [Fact]
         public void SchedulesTheStartingEntryAsAnOcrJob()
         {
-            int entryId;
-            using (JobServer jobs = Schedule(1, out entryId))
+            int port = FreePort(), entryId;
+            using (JobServer jobs = new JobServer("localhost", port, 1, OcrJobArgs.ModuleName))
             {
-                Assert.Equal("1|True", Probe.Seen);
+                Assert.Equal("1|True", Schedule(jobs, port, out entryId));
                 OcrJobArgs job = Assert.Single(jobs.Jobs).GetArguments<OcrJobArgs>();
                 Assert.Equal(new List<int> { entryId }, job.EntryIds);
                 Assert.Equal("German", job.OcrEngineOptions.Language);
@@ -141,11 +103,11 @@ namespace Obnevio.Workflow.Tests.ScheduleOcr
         [Fact]
         public void ABusyServerLeavesTheJobUnscheduled()
         {
-            int entryId;
-            using (JobServer jobs = Schedule(0, out entryId))
+            int port = FreePort(), entryId;
+            using (JobServer jobs = new JobServer("localhost", port, 0, OcrJobArgs.ModuleName))
             {
+                Assert.Equal("0|False", Schedule(jobs, port, out entryId));
                 Assert.Empty(jobs.Jobs);
-                Assert.Equal("0|False", Probe.Seen);
             }
         }
     }
