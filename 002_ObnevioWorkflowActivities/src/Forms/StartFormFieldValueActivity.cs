@@ -19,6 +19,7 @@ using SR = Obnevio.Workflow.Resources;
 using WC = Obnevio.Workflow.Common;
 using WER = Obnevio.Workflow.WER;
 using Obnevio.Workflow.Activities.Forms.Runtime;
+using Obnevio.Serialization;
 
 namespace Obnevio.Workflow.Activities.Forms
 {
@@ -307,7 +308,7 @@ namespace Obnevio.Workflow.Activities.Forms
 			// run directly. The workflow carries on, but no form process is started.
 			if (taskService == null)
 			{
-				TrackWarning(WER.NewInvalidOperationException(Events.Id.ActivityMissingDependency, "IFormsTaskService"));
+				TrackWarning(WER.NewInvalidOperationException(WFErr.FailedToFindService, "IFormsTaskService"));
 				Unsubscribe(executionContext, this);
 
 				// don't run this activity at all. Treat it as if it was done directly.
@@ -327,7 +328,7 @@ namespace Obnevio.Workflow.Activities.Forms
 					new TaskResults()
 					{
 						DirectlyExecuted = true,
-						CriticalError = new Exception(SR.NotStartedByForms),
+						CriticalError = new Exception(Resources.NotStartedByForms),
 					});
 				return ActivityExecutionStatus.Closed;
 			}
@@ -344,11 +345,11 @@ namespace Obnevio.Workflow.Activities.Forms
 			// escapes the activity. Every other failure in this method is only tracked.
 			if (string.IsNullOrWhiteSpace(xml))
 			{
-				throw WER.NewInvalidOperationException(Events.Id.Server_Options_WebserviceNotFound, webService.Name);
+				throw WER.NewInvalidOperationException(662, webService.Name);
 			}
 
 			WebServiceProperties serverProperties = new WebServiceProperties();
-			serverProperties.LoadXml(xml);
+			serverProperties.LoadXml(xml, "WebService", null, null, true);
 
 			ExecuteTaskOptions taskOptions = CreateExecuteOptions(executionContext);
 			// When the server is set to run activities as tasks, the task service is told never to
@@ -415,7 +416,7 @@ namespace Obnevio.Workflow.Activities.Forms
 			{
 				if (!options.UseWorkflowAccount)
 				{
-					TrackWarning(SR.StartFormsProcess_InitiatorNotFound);
+					TrackWarning(Resources.StartFormsProcess_InitiatorNotFound);
 				}
 
 				taskOptions.InitiatorSID = string.Empty;

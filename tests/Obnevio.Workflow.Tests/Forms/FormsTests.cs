@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -12,6 +13,7 @@ using Obnevio.Serialization;
 using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.Activities.Forms;
 using Obnevio.Workflow.Activities.Forms.Runtime;
+using Obnevio.Workflow.Activities.Formula;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
 using Obnevio.Workflow.ComponentModel.DataContracts;
@@ -27,7 +29,8 @@ namespace Obnevio.Workflow.Tests.Forms
     // tokens carry the values and the submitter.
     public class FormsTests
     {
-        private static readonly string ServiceName = "Forms" + DateTime.UtcNow.Ticks;
+        // The server options outlive a test (they are in the database): each run names its own service.
+        private static string ServiceName;
 
         public class Retrieval : SequenceActivity
         {
@@ -82,6 +85,7 @@ namespace Obnevio.Workflow.Tests.Forms
         [Fact]
         public void StartsAProcessAndAWorkflowReadsItsSubmission()
         {
+            ServiceName = "Forms" + DateTime.UtcNow.Ticks;
             using (FormsHost forms = new FormsHost(FreePort(), "7", "Leave request"))
             {
                 WebServiceProperties web = new WebServiceProperties { ServiceURL = forms.Url };
@@ -115,6 +119,98 @@ namespace Obnevio.Workflow.Tests.Forms
                 // Several values of a field that does not repeat reach the server as one, a line each.
                 Assert.Equal("3|Conference" + Environment.NewLine + "travel||Ada Lovelace", Probe.Seen);
             }
+        }
+
+        public class Starting : SequenceActivity
+        {
+            public Starting()
+            {
+                this.Name = "Starting";
+                WorkflowWebServiceCollection services = new WorkflowWebServiceCollection();
+                services.Add(new WorkflowWebService { InternalId = "forms", Name = ServiceName });
+                this.SetValue(WorkflowWebServiceCollection.WorkflowWebServiceCollectionProperty, services);
+                PostFormFieldValueOptions options = new PostFormFieldValueOptions { WebServiceId = "forms", UseWorkflowAccount = true };
+                options.Fields.Form = new ObnevioFormBusinessProcessReferenceOptions("Leave request", "7");
+                options.Fields.Add(new FormAttributeInfo { AttributeId = "1", AttributeName = "Days", MemberPath = "Days", FieldType = FormFieldType.Number });
+                options.Fields.Add(new FormAttributeInfo { AttributeId = "2", AttributeName = "Reason", MemberPath = "Reason", FieldType = FormFieldType.Text });
+                // The query's tokens are resolved when the step runs; a line naming no field of the process is left out.
+                options.AdvancedQuery = new AdvancedSubmissionOption { Enabled = true, Value = "Days = %(Formula_Days)\nReason = Trip\nBudget = 100" };
+                FormulaActivityOptions formula = new FormulaActivityOptions();
+                formula.FormulaTokenProxies.Add(new FormulaTokenProxy { TokenName = "Days", Expression = "4 * 3" });
+                this.Activities.Add(new FormulaActivity { Name = "Formula", Options = formula });
+                this.Activities.Add(new StartFormFieldValueActivity { Name = "Start", Options = options });
+            }
+        }
+
+        [Fact]
+        public void AStartStepStartsTheProcessWithTheQuerysValues()
+        {
+            ServiceName = "Forms" + DateTime.UtcNow.Ticks;
+            using (FormsHost forms = new FormsHost(FreePort(), "7", "Leave request"))
+            {
+                TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
+                tasks.Create("workflowTasks");
+                using (Runtime.Server server = new Runtime.Server(tasks))
+                using (WorkflowRuntime runtime = new WorkflowRuntime())
+                using (ManualResetEvent done = new ManualResetEvent(false))
+                {
+                    ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = ServiceName, Type = WorkflowExternalObjectType.ServiceReference, Value = new WebServiceProperties { ServiceURL = forms.Url }.SaveXml() });
+                    server.NotifyRuntimeStarted(runtime);
+                    Exception error = null;
+                    runtime.WorkflowCompleted += (s, e) => done.Set();
+                    runtime.WorkflowTerminated += (s, e) => { error = e.Exception; done.Set(); };
+                    runtime.StartRuntime();
+                    runtime.CreateWorkflow(typeof(Starting), new Dictionary<string, object>()).Start();
+                    Assert.True(done.WaitOne(TimeSpan.FromSeconds(30)));
+                    Assert.Null(error);
+                }
+                Submission submission = Assert.Single(Assert.Single(forms.Instances).Submissions.Values);
+                Assert.Equal(new[] { "Days=12", "Reason=Trip" }, submission.SubmissionAttributeData.Select(v => v.MemberPath + "=" + v.Value).OrderBy(v => v));
+            }
+        }
+
+        public class Variables : SequenceActivity
+        {
+            public Variables()
+            {
+                this.Name = "Variables";
+                SetBPVariablesOptions options = new SetBPVariablesOptions();
+                options.Fields.Add(new FormAttributeInfo { AttributeId = "5", AttributeName = "Approved", MemberPath = "Approved", FieldType = FormFieldType.Text });
+                options.AdvancedQuery = new AdvancedSubmissionOption { Enabled = true, Value = "Approved = yes" };
+                this.Activities.Add(new SetBPVariablesActivity { Name = "Set", Options = options });
+                this.Activities.Add(new DeltaProbe { Name = "Probe" });
+            }
+        }
+
+        public class DeltaProbe : Activity
+        {
+            public static string Seen;
+
+            protected override ActivityExecutionStatus Execute(ActivityExecutionContext context)
+            {
+                Seen = ActivityUtils.GetTokenService(context).ResolveTokens(this, "%($deltaVars)");
+                return ActivityExecutionStatus.Closed;
+            }
+        }
+
+        // The step hands the business process its changed variables as JSON in the workflow's output parameter.
+        [Fact]
+        public void SetVariablesStepWritesTheOutputParameter()
+        {
+            using (WorkflowRuntime runtime = new WorkflowRuntime())
+            using (ManualResetEvent done = new ManualResetEvent(false))
+            {
+                Exception error = null;
+                WorkflowUserParameters parameters = null;
+                runtime.WorkflowCompleted += (s, e) => { parameters = (WorkflowUserParameters)e.WorkflowDefinition.GetValue(SequentialWorkflow.UserDefinedParametersProperty); done.Set(); };
+                runtime.WorkflowTerminated += (s, e) => { error = e.Exception; done.Set(); };
+                runtime.StartRuntime();
+                runtime.CreateWorkflow(typeof(Variables), new Dictionary<string, object>()).Start();
+                Assert.True(done.WaitOne(TimeSpan.FromSeconds(30)));
+                Assert.Null(error);
+                Assert.Contains(parameters.Cast<WorkflowUserParameter>(), p => p.TokenName == "$deltaVars" && p.Style == ParameterStyle.Output);
+            }
+            Assert.Equal("[{\"AttributeId\":5,\"MemberPath\":\"Approved\",\"Value\":\"yes\",\"Type\":\"Text\"}]", DeltaProbe.Seen);
         }
 
         // A process the server does not hold: the task ends with the server's refusal and nothing starts.

@@ -146,6 +146,9 @@ namespace Obnevio.Workflow.Activities
 
         public SpecialOptions Flags { get; set; }
 
+        /// <summary>Rewrites a token's index text (after its tokens are resolved) before it is read as a number.</summary>
+        public Func<TokenParserMatch, string, string> IndexRewriter { get; set; }
+
         /// <summary>Whether each token value is HTML-encoded as it goes into the text.</summary>
         public bool HtmlEncodeTokenValues { get; set; }
 

@@ -291,6 +291,8 @@ namespace Obnevio.Workflow.Activities
             {
                 int index;
                 string indexText = this.ResolveTokens(new ResolveTokenOptions(match.IndexText, options.ContextActivity, false, ResolveTokenMethod.Default) { CustomTokens = options.CustomTokens }).ResultText;
+                if (options.IndexRewriter != null)
+                    indexText = options.IndexRewriter(match, indexText);
                 if (!int.TryParse(indexText.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out index))
                     value = null;
                 else if (list != null && !(value is string))
