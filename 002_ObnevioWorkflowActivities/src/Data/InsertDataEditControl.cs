@@ -3,7 +3,6 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using Obnevio.Extensions;
 using Obnevio.UI;
 using Obnevio.UI.EditPanel;
 using Obnevio.Workflow;
@@ -11,7 +10,6 @@ using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Objects.Data;
 using Obnevio.Project.Data;
 using System.Collections.Generic;
-using Obnevio.IO;
 
 namespace Obnevio.Workflow.Activities.Data
 {

@@ -3,7 +3,7 @@ using Obnevio.Project.Data;
 using Obnevio.Project.Data.UI;
 using Obnevio.Serialization;
 using Obnevio.UI;
-using Obnevio.UI.ControlWithTokens;
+using static Obnevio.UI.ControlWithTokens;
 using Obnevio.Workflow.Actions;
 using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.Activities.Data;
