@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using Obnevio.Collections;
 using Obnevio.UI;
 using Obnevio.Workflow.Objects.Forms;
+using ObnevioFormAttributeType = Obnevio.Workflow.Activities.Forms.FormFieldType;
 
 namespace Obnevio.Workflow.Activities.Forms.UI
 {
@@ -456,8 +457,8 @@ namespace Obnevio.Workflow.Activities.Forms.UI
                     string parentCollectionName = null;
                     FormFieldType? parentFieldType = null;
 
-                    if ( field.FieldType == ObnevioFormAttributeType.Checkboxes ||
-                         field.FieldType == ObnevioFormAttributeType.Picklist )
+                    if ( field.FieldType == ObnevioFormAttributeType.Checkbox ||
+                         field.FieldType == ObnevioFormAttributeType.Select )
                     {
                         // Checkboxes and picklist types carry a trailing asterisk in the type
                         // column.

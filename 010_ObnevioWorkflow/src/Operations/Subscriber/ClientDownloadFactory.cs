@@ -51,7 +51,7 @@ namespace Obnevio.Workflow.Operations.Subscriber
 
                 case KnownTransfer.WebService:
                     ExternalObjectData service = ServerApplication.GetOptions().GetExternalObject(data.GetNameParameter(), WorkflowExternalObjectType.ServiceReference, false);
-                    return service == null ? new MemoryDownload<string>() : new MemoryDownload<string>(service.Name);
+                    return service == null ? new MemoryDownload<ExternalObjectData>() : new MemoryDownload<ExternalObjectData>(new ExternalObjectData { Id = service.Id, Name = service.Name });
 
                 default:
                     return base.CreateDownload(data);

@@ -1,4 +1,5 @@
 using System.Linq;
+using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.Connection;
 
 namespace Obnevio.Workflow.Objects
@@ -18,23 +19,29 @@ namespace Obnevio.Workflow.Objects
         {
             var item = new ItemData(KnownTransfer.WebService);
             item.SetParameter(ParameterSet.NameParameter, name);
-            string found = this.connection.TransferItems<string>(item).FirstOrDefault();
+            ExternalObjectData found = this.connection.TransferItems<ExternalObjectData>(item).FirstOrDefault();
             if (found == null && throwIfMissing)
             {
                 throw WER.NewInvalidOperationException(662, new object[] { name });
             }
-            return found == null ? null : new WebServiceReference(found);
+            return found == null ? null : new WebServiceReference(found.Name, found.Id) { Connection = this.connection };
         }
     }
 
-    /// <summary>A web service of the server, by name.</summary>
+    /// <summary>A web service of the server, by name and the server's id of it.</summary>
     public class WebServiceReference
     {
-        internal WebServiceReference(string name)
+        internal WebServiceReference(string name, int id)
         {
             this.Name = name;
+            this.Id = id;
         }
 
         public string Name { get; private set; }
+
+        public int Id { get; private set; }
+
+        /// <summary>The connection the web service is read through.</summary>
+        public WorkflowConnection Connection { get; set; }
     }
 }
