@@ -1,7 +1,9 @@
 // Stands in for the forms server (an outside web application, not part of this product's source) as far as the
 // workflow's forms activities call its API: a business process is started with the submitted attribute values
 // (POST api/BusinessProcess/{id}/Instance, JSON), which makes an instance with its first submission; a
-// submission's data is read back as XML (GET api/BusinessProcess/Instance/{instance}/Submission/{submission}).
+// submission's data is read back as XML (GET api/BusinessProcess/Instance/{instance}/Submission/{submission}); the
+// processes are listed (GET api/BusinessProcess/Listing) and a process's definition - its forms, attributes and
+// fields, as the server's designer made it - is given (GET api/BusinessProcess/Listing/{id}).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -53,6 +55,7 @@ namespace Obnevio.FormsServer
     {
         private static readonly Regex Start = new Regex("^/api/BusinessProcess/([^/]+)/Instance$");
         private static readonly Regex Read = new Regex("^/api/BusinessProcess/Instance/([0-9]+)/Submission/([0-9]+)$");
+        private static readonly Regex Definition = new Regex("^/api/BusinessProcess/Listing/([^/]+)$");
         private readonly HttpListener listener = new HttpListener();
         private readonly Thread thread;
         private int lastId;
@@ -74,6 +77,9 @@ namespace Obnevio.FormsServer
         public Dictionary<string, string> Processes { get; } = new Dictionary<string, string>();
 
         public List<Instance> Instances { get; } = new List<Instance>();
+
+        /// <summary>A process's definition by its id: the inner XML of its BusinessProcess element (Forms, Attributes, Fields).</summary>
+        public Dictionary<string, string> Definitions { get; } = new Dictionary<string, string>();
 
         private void Serve()
         {
@@ -104,6 +110,7 @@ namespace Obnevio.FormsServer
             string path = context.Request.Url.AbsolutePath;
             Match start = Start.Match(path);
             Match read = Read.Match(path);
+            Match definition = Definition.Match(path);
             XmlDocument response = null;
             if (context.Request.HttpMethod == "POST" && start.Success && Processes.ContainsKey(start.Groups[1].Value))
             {
@@ -121,6 +128,23 @@ namespace Obnevio.FormsServer
                 Submission submission;
                 if (instance != null && instance.Submissions.TryGetValue(int.Parse(read.Groups[2].Value, CultureInfo.InvariantCulture), out submission))
                     response = Data(submission);
+            }
+            else if (context.Request.HttpMethod == "GET" && path == "/api/BusinessProcess/Listing")
+            {
+                response = new XmlDocument();
+                XmlElement list = (XmlElement)response.AppendChild(response.CreateElement("Response")).AppendChild(response.CreateElement("BusinessProcesses"));
+                response.DocumentElement.SetAttribute("Type", "BusinessProcesses");
+                foreach (KeyValuePair<string, string> process in Processes)
+                {
+                    XmlElement item = (XmlElement)list.AppendChild(response.CreateElement("BusinessProcess"));
+                    item.SetAttribute("ID", process.Key);
+                    item.SetAttribute("Name", process.Value);
+                }
+            }
+            else if (context.Request.HttpMethod == "GET" && definition.Success && Definitions.ContainsKey(definition.Groups[1].Value))
+            {
+                response = new XmlDocument();
+                response.LoadXml("<Response Type=\"BusinessProcess\"><BusinessProcess>" + Definitions[definition.Groups[1].Value] + "</BusinessProcess></Response>");
             }
             if (response == null)
             {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.ServiceModel;
 using System.Threading;
 using System.Workflow.Activities;
 using System.Workflow.ComponentModel;
@@ -18,6 +19,11 @@ using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.ComponentModel.Objects;
+using Obnevio.Workflow.Connection;
+using Obnevio.Workflow.Objects;
+using Obnevio.Workflow.Objects.Forms;
+using Microsoft.IdentityModel.Tokens;
+using Obnevio.Workflow.Operations;
 using Obnevio.Workflow.Runtime;
 using Obnevio.Workflow.Runtime.Systems.Tasks;
 using Xunit;
@@ -211,6 +217,66 @@ namespace Obnevio.Workflow.Tests.Forms
                 Assert.Contains(parameters.Cast<WorkflowUserParameter>(), p => p.TokenName == "$deltaVars" && p.Style == ParameterStyle.Output);
             }
             Assert.Equal("[{\"AttributeId\":5,\"MemberPath\":\"Approved\",\"Value\":\"yes\",\"Type\":\"Text\"}]", DeltaProbe.Seen);
+        }
+
+        // Serves each call as WorkflowManagementService does: through the WCF subsystem.
+        [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple, IncludeExceptionDetailInFaults = true)]
+        class ManagementService : IManageWorkflow, IWorkflowServerApi
+        {
+            internal WcfSubsystem Wcf;
+            public ConnectionResults Connect(ConnectionOptions options) => Wcf.Connect(options);
+            public void Disconnect() => Wcf.Disconnect();
+            public void Ping() => Wcf.Ping();
+            public OperationResult ExecuteCommand(OperationCommand data) => Wcf.ExecuteOperation(data);
+            public TransferData TransferDataFromServer(ItemData data) => Wcf.TransferDataFromServer(data);
+        }
+
+        // The designer lists a forms server's processes and reads a process's fields through the workflow server, each
+        // field knowing the fields it sits in: a city of a stop (a complex attribute) of a trip (a collection).
+        [Fact]
+        public void TheDesignerReadsAProcesssFieldsThroughTheWorkflowServer()
+        {
+            ServiceName = "Forms" + DateTime.UtcNow.Ticks;
+            using (FormsHost forms = new FormsHost(FreePort(), "7", "Travel", "9", "Expenses"))
+            {
+                forms.Definitions["7"] = "<Forms><Form ID='f1' Name='Request'/></Forms>"
+                    + "<Attributes><Attribute ID='10' Name='Trips' Type='collection'/><Attribute ID='11' Name='Stop' Type='text' VType='complex' Parent='10'/><Attribute ID='12' Name='City' Type='text' Parent='11'/></Attributes>"
+                    + "<Fields><Field AttributeID='10' Type='collection' FormID='f1' Label='Trips' MemberPath='Trips'/><Field AttributeID='11' Type='text' FormID='f1' Label='Stop' MemberPath='Trips.Stop'/>"
+                    + "<Field AttributeID='12' Type='text' FormID='f1' Label='City' MemberPath='Trips.Stop.City'/></Fields>";
+                var wcf = new WcfSubsystem(new DefaultCommunicationFactory(), new CustomCommunicationFactory());
+                wcf.Create("wcfOperations");
+                using (new Runtime.Server(wcf))
+                {
+                    ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = ServiceName, Type = WorkflowExternalObjectType.ServiceReference, Value = new WebServiceProperties { ServiceURL = forms.Url }.SaveXml() });
+                    var registration = new WorkflowServerRegistration("localhost:" + FreePort());
+                    var host = new ServiceHost(new ManagementService { Wcf = wcf });
+                    host.AddServiceEndpoint(typeof(IManageWorkflow), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, registration.ManagementAddress);
+                    host.AddServiceEndpoint(typeof(IWorkflowServerApi), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, new Uri(registration.ManagementAddress, "Api"));
+                    FederatedServiceCredentials.ConfigureServiceHost(host, new Microsoft.IdentityModel.Configuration.ServiceConfiguration());
+                    host.Open();
+                    try
+                    {
+                        using (var connection = new WorkflowConnection(WorkflowApplication.Default, registration, "Forms test"))
+                        {
+                            connection.Connect();
+                            WebServiceReference reference = connection.Settings.WebServices.GetItem(ServiceName);
+                            List<ObnevioFormBusinessProcess> processes = new ObnevioFormServer(connection, reference).GetAllBusinessProcesses().ToList();
+                            Assert.Equal(new[] { "Expenses", "Travel" }, processes.Select(p => p.Name).OrderBy(n => n));
+                            List<ObnevioFormProcessAttribute> fields = processes.Single(p => p.Id == "7").GetAllAttributes().ToList();
+                            ObnevioFormProcessAttribute city = fields.Single(f => f.AttributeId == "12");
+                            Assert.Equal("Trips\\Stop\\City", city.FormattedAttributeName);
+                            Assert.True(city.IsComplexField);
+                            Assert.True(city.IsRepeatable);
+                            Assert.Equal("Request", city.AssociatedFormName);
+                            Assert.Null(fields.Single(f => f.AttributeId == "10").ParentField);
+                        }
+                    }
+                    finally
+                    {
+                        host.Close();
+                    }
+                }
+            }
         }
 
         // A process the server does not hold: the task ends with the server's refusal and nothing starts.
