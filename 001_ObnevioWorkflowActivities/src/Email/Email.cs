@@ -587,7 +587,7 @@ namespace Obnevio.Workflow.Activities.Email
     /// <param name="reader">A <see cref="System.Xml.XmlReader"/> that contains the XML to deserialize.</param>
     /// <param name="version">The <see cref="System.Version"/> of the Workflow runtime.</param>
     /// <param name="provider">A <see cref="IServiceProvider"/> object that can be used by this type to retrieve external services.</param>
-    public void ReadXml(XmlReader reader, Version version, IServiceProvider provider)
+    public void ReadXml(XmlReader reader, Version version = null, IServiceProvider provider = null)
     {
       // Any other element name leaves this object unchanged and does not move the reader.
       if (string.Equals(reader.Name, XmlElementName, StringComparison.OrdinalIgnoreCase))
@@ -637,7 +637,7 @@ namespace Obnevio.Workflow.Activities.Email
     /// </summary>
     /// <param name="writer">A <see cref="System.Xml.XmlWriter" /> stream to which you want to serialize.</param>
     /// <param name="provider">A <see cref="IServiceProvider"/> object that can be used by this type to retrieve external services.</param>
-    public void WriteXml(XmlWriter writer, IServiceProvider provider)
+    public void WriteXml(XmlWriter writer, IServiceProvider provider = null)
     {
       writer.WriteStartElement(XmlElementName);
 

@@ -67,5 +67,6 @@ namespace Obnevio.Workflow.Connection
         [EnumMember] PublishingStats,
         [EnumMember] ServerOption,
         [EnumMember] WebService,
+        [EnumMember] EmailServer,
     }
 }

@@ -5,12 +5,15 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Linq;
+using System.Workflow.ComponentModel;
 using System.Workflow.Runtime;
 using Obnevio.Serialization;
 using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.Activities.Email;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
+using Obnevio.Workflow.ComponentModel.Compiler;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.ComponentModel.Objects;
 using Obnevio.Workflow.Runtime;
@@ -26,6 +29,46 @@ namespace Obnevio.Workflow.Tests.Activities
         [Fact]
         public void WithoutAServerOfItsOwnTheStepUsesTheServersDefault()
         {
+            List<string> received = Send((name, id) =>
+            {
+                ServerApplication.GetOptions().SetServerOption(WorkflowServerOptionType.DefaultEmailServerId, id);
+                SequentialWorkflow workflow = new SequentialWorkflow { Name = "Workflow" };
+                workflow.Activities.Add(new EmailActivity { Name = "Mail", Email = Mail(null) });
+                return workflow;
+            });
+            Assert.Contains("MAIL FROM:<workflow@localhost>", received);
+            Assert.Contains("RCPT TO:<someone@localhost>", received);
+        }
+
+        // The email step of the designer is published by the workflow compiler's publisher as a sequence holding the
+        // send step it publishes (ActivityPublisher), which mails through the workflow's email server.
+        [Fact]
+        public void DesignedEmailStepIsPublishedWithItsSendStep()
+        {
+            List<string> received = Send((name, id) =>
+            {
+                EmailServerReference link = new EmailServerReference { Id = id, Name = name };
+                SequentialWorkflowActivityProxy designed = new SequentialWorkflowActivityProxy { DisplayName = "Mailing" };
+                designed.AddChild(new EmailSequenceProxy { DisplayName = "Notify", Email = Mail(link.InternalId) });
+                CompositeActivity workflow = (CompositeActivity)new ProxyPublisher().Publish(designed);
+                workflow.SetValue(EmailServerReferenceCollection.EmailServerCollectionProperty, new EmailServerReferenceCollection { link });
+                Assert.IsType<EmailActivity>(((CompositeActivity)workflow.Activities[0]).Activities.Single());
+                return workflow;
+            });
+            Assert.Contains("RCPT TO:<someone@localhost>", received);
+        }
+
+        private static Email Mail(string serverReference)
+        {
+            Email email = new Email { Subject = "Report", Body = "All done.", TextOnlyBodyFormat = true, ServerReference = serverReference };
+            email.ToAddresses.Add("someone@localhost");
+            return email;
+        }
+
+        // Runs the workflow made for an email server (its name and id) that points at an SMTP listener on this
+        // machine; the lines the listener received. The default email server option is put back afterwards.
+        private static List<string> Send(Func<string, int, Activity> workflowFor)
+        {
             TcpListener smtp = new TcpListener(IPAddress.Loopback, 0);
             smtp.Start();
             List<string> received = new List<string>();
@@ -40,12 +83,7 @@ namespace Obnevio.Workflow.Tests.Activities
                     string name = "Mail" + DateTime.UtcNow.Ticks;
                     EmailServerProperties properties = new EmailServerProperties { Name = name, Host = "127.0.0.1", Port = ((IPEndPoint)smtp.LocalEndpoint).Port, FromAddress = "workflow@localhost" };
                     int id = ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = name, Type = WorkflowExternalObjectType.EmailServer, Value = properties.SaveXml() }, true);
-                    ServerApplication.GetOptions().SetServerOption(WorkflowServerOptionType.DefaultEmailServerId, id);
-                    Email email = new Email { Subject = "Report", Body = "All done.", TextOnlyBodyFormat = true };
-                    email.ToAddresses.Add("someone@localhost");
-                    SequentialWorkflow workflow = new SequentialWorkflow { Name = "Workflow" };
-                    workflow.Activities.Add(new EmailActivity { Name = "Mail", Email = email });
-                    Assert.IsType<WorkflowCompletedEventArgs>(server.Run(server.Publish(name, workflow)));
+                    Assert.IsType<WorkflowCompletedEventArgs>(server.Run(server.Publish(name, workflowFor(name, id))));
                 }
                 finally
                 {
@@ -54,10 +92,7 @@ namespace Obnevio.Workflow.Tests.Activities
                 }
             }
             lock (received)
-            {
-                Assert.Contains("MAIL FROM:<workflow@localhost>", received);
-                Assert.Contains("RCPT TO:<someone@localhost>", received);
-            }
+                return new List<string>(received);
         }
 
         // One SMTP session: every command is answered as a mail server does, each line kept.

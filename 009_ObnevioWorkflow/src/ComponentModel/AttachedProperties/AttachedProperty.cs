@@ -54,6 +54,9 @@ namespace Obnevio.Workflow.ComponentModel.AttachedProperties
         new T GetProperty(string internalId);
 
         void Add(T property);
+
+        /// <summary>The internal id of the item used where none is named: the first.</summary>
+        string DefaultInternaId { get; }
     }
 
     /// <summary>
@@ -201,6 +204,11 @@ namespace Obnevio.Workflow.ComponentModel.AttachedProperties
         IAttachedProperty IAttachedPropertyCollection.GetProperty(string internalId)
         {
             return this.GetProperty(internalId);
+        }
+
+        public string DefaultInternaId
+        {
+            get { return this.items.Count == 0 ? null : this.items[0].InternalId; }
         }
 
         public T GetPropertyByName(string name)

@@ -67,6 +67,31 @@ namespace Obnevio.Workflow.ComponentModel.AttachedProperties
             container.SetAttachedPropertyContainer(emailServers.Name, emailServers);
         }
 
+        /// <summary>
+        /// The root's email server references, with one added for each email server of the workflow server (when
+        /// the designer is connected to one) that none names yet; the root keeps the result only when
+        /// addReferenceIfObtained. Null without a root.
+        /// </summary>
+        public static EmailServerReferenceCollection SynchronizeEmailServers(IAttachedPropertyContainer container, PropertyDesignerOptions options, bool addReferenceIfObtained)
+        {
+            if (container == null)
+                return null;
+            EmailServerReferenceCollection servers = new EmailServerReferenceCollection();
+            foreach (EmailServerReference server in container.GetEmailServers() ?? servers)
+                servers.Add(server);
+            if (WorkflowApplication.Default.IsConnected)
+            {
+                foreach (Obnevio.Workflow.Objects.EmailServer server in Obnevio.Workflow.Actions.ActivityActions.GetEmailServers())
+                {
+                    if (servers.GetPropertyByName(server.Name) == null)
+                        servers.Add(new EmailServerReference { Name = server.Name });
+                }
+            }
+            if (addReferenceIfObtained)
+                container.SetEmailServers(servers);
+            return servers;
+        }
+
         /// <summary>Null without a container; without the collection, null or (create) a new empty one put on the container.</summary>
         private static T Get<T>(IAttachedPropertyContainer container, bool create)
             where T : class, IAttachedPropertyCollection, new()

@@ -19,7 +19,7 @@ namespace Obnevio.Workflow.Operations.Subscriber
         public override bool CanCreateDownload(KnownTransfer transferType)
         {
             return transferType == KnownTransfer.ServerOption || transferType == KnownTransfer.SubscriberRules || transferType == KnownTransfer.PublishingStats
-                || transferType == KnownTransfer.WebService;
+                || transferType == KnownTransfer.WebService || transferType == KnownTransfer.EmailServer;
         }
 
         public override ItemDownloadBase CreateDownload(ItemData data)
@@ -52,6 +52,15 @@ namespace Obnevio.Workflow.Operations.Subscriber
                 case KnownTransfer.WebService:
                     ExternalObjectData service = ServerApplication.GetOptions().GetExternalObject(data.GetNameParameter(), WorkflowExternalObjectType.ServiceReference, false);
                     return service == null ? new MemoryDownload<string>() : new MemoryDownload<string>(service.Name);
+
+                case KnownTransfer.EmailServer:
+                    // The names of the email servers; with Flag, the one the server options name as default.
+                    var options = ServerApplication.GetOptions();
+                    if (data.GetNullableParameter<bool>("Flag") != true)
+                        return new MemoryDownload<string>(Array.ConvertAll(options.GetAllExternalObjects(WorkflowExternalObjectType.EmailServer), e => e.Name));
+                    int defaultId = options.GetServerOption<int>(WorkflowServerOptionType.DefaultEmailServerId);
+                    ExternalObjectData mailServer = defaultId > 0 ? options.GetExternalObject(defaultId, false, false) : null;
+                    return mailServer == null || mailServer.Type != WorkflowExternalObjectType.EmailServer ? new MemoryDownload<string>() : new MemoryDownload<string>(mailServer.Name);
 
                 default:
                     return base.CreateDownload(data);

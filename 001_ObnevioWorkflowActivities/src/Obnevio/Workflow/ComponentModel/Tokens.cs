@@ -67,6 +67,21 @@ namespace Obnevio.Workflow.ComponentModel
         {
         }
 
+        /// <summary>The token name of the resource in each culture the workflow's root is set up for, and the invariant one.</summary>
+        public static IEnumerable<Obnevio.Collections.Pair<string, CultureInfo>> GetAllCustomTokenStringVersions(IActivityProxyEx proxy, System.Resources.ResourceManager resources, string resourceName)
+        {
+            List<CultureInfo> cultures = new List<CultureInfo>();
+            SequentialWorkflowActivityProxy root = proxy == null ? null : proxy.RootActivity as SequentialWorkflowActivityProxy;
+            if (root != null)
+            {
+                foreach (string culture in root.InstalledCultures)
+                    cultures.Add(CultureInfo.GetCultureInfo(culture));
+            }
+            cultures.Add(CultureInfo.InvariantCulture);
+            foreach (CultureInfo culture in cultures)
+                yield return new Obnevio.Collections.Pair<string, CultureInfo>(resources.GetString(resourceName, culture), culture);
+        }
+
         public Token(string activityName, string name, Type tokenType, string expression, bool isMultiValue)
             : this(activityName, name, tokenType, expression, isMultiValue, TokenMetaTypes.None)
         {
