@@ -34,7 +34,7 @@ namespace Obnevio.Workflow.Actions
                 using (WorkflowConnection connection = WorkflowConnection.CreateDefaultConnection())
                 {
                     string user = WindowsIdentity.GetCurrent().Name;
-                    return new UpdateUserSearchListingNotification(connection.Database.GetUserSearchFilters(user), null);
+                    return new UpdateUserSearchListingNotification(connection.Database.Tracking.GetUserSearchFilters(user), null);
                 }
             }
             catch (Exception ex)

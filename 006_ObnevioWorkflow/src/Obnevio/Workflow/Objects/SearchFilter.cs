@@ -5,7 +5,7 @@ namespace Obnevio.Workflow.Objects
 {
     /// <summary>
     /// A search of workflow instances saved on the workflow server under a name
-    /// (<see cref="WorkflowDatabase.GetUserSearchFilters"/>).
+    /// (<see cref="WorkflowTracking.GetUserSearchFilters"/>).
     /// </summary>
     public class SearchFilter
     {

@@ -41,12 +41,10 @@ namespace Obnevio.Workflow.Objects
                 .ConvertAll(information => new TemplateWorkflow(Connection, information));
         }
 
-        /// <summary>The searches the user saved on the server (by account name).</summary>
-        public List<SearchFilter> GetUserSearchFilters(string userName)
+        /// <summary>The server's tracking of instances and saved searches.</summary>
+        public WorkflowTracking Tracking
         {
-            ItemData data = new ItemData(KnownTransfer.Filter);
-            data.SetParameter("UserName", userName);
-            return Connection.TransferItems<FilterInfo>(data).ConvertAll(information => new SearchFilter(information));
+            get { return new WorkflowTracking(Connection); }
         }
     }
 

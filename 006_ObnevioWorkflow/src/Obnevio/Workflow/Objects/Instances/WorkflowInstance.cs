@@ -1,0 +1,41 @@
+using System;
+using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.ComponentModel.DataContracts;
+
+namespace Obnevio.Workflow.Objects.Instances
+{
+    /// <summary>An instance's state as the server tracks it (the values of its WorkflowStatusProxy).</summary>
+    public enum WorkflowInstanceStatus
+    {
+        Running = WorkflowStatusProxy.Running,
+        Suspended = WorkflowStatusProxy.Suspended,
+        Completed = WorkflowStatusProxy.Completed,
+        Terminated = WorkflowStatusProxy.Terminated,
+    }
+
+    /// <summary>A workflow instance as the server's tracking shows it (<see cref="WorkflowTracking.RetrieveWorkflowInstance"/>).</summary>
+    public class WorkflowInstance
+    {
+        private readonly WorkflowInstanceData data;
+
+        internal WorkflowInstance(WorkflowInstanceData data)
+        {
+            this.data = data;
+        }
+
+        public Guid InstanceId
+        {
+            get { return this.data.InstanceId; }
+        }
+
+        public string WorkflowName
+        {
+            get { return this.data.WorkflowName; }
+        }
+
+        public WorkflowInstanceStatus Status
+        {
+            get { return (WorkflowInstanceStatus)this.data.InstanceStatus; }
+        }
+    }
+}

@@ -1,0 +1,45 @@
+using System;
+using System.Collections.Generic;
+using Obnevio.Workflow.ComponentModel.DataContracts;
+using Obnevio.Workflow.Connection;
+using Obnevio.Workflow.Objects.Instances;
+
+namespace Obnevio.Workflow.Objects
+{
+    /// <summary>The server's tracking of workflow instances and the searches saved over it (<see cref="WorkflowDatabase.Tracking"/>).</summary>
+    public class WorkflowTracking
+    {
+        private readonly WorkflowConnection connection;
+
+        internal WorkflowTracking(WorkflowConnection connection)
+        {
+            this.connection = connection;
+        }
+
+        /// <summary>The searches the user saved on the server (by account name).</summary>
+        public List<SearchFilter> GetUserSearchFilters(string userName)
+        {
+            ItemData data = new ItemData(KnownTransfer.Filter);
+            data.SetParameter("UserName", userName);
+            return this.connection.TransferItems<FilterInfo>(data).ConvertAll(information => new SearchFilter(information));
+        }
+
+        /// <summary>
+        /// The instance as the server tracks it. One the server does not have (or does not show
+        /// this user) is null, or with mustExist an error.
+        /// </summary>
+        public WorkflowInstance RetrieveWorkflowInstance(Guid instanceId, bool mustExist)
+        {
+            ItemData data = new ItemData(KnownTransfer.RetrieveWorkflowInstanceData);
+            data.SetParameter(ParameterSet.IdParameter, instanceId);
+            List<WorkflowInstanceData> found = this.connection.TransferItems<WorkflowInstanceData>(data);
+            if (found.Count == 0 || found[0] == null)
+            {
+                if (mustExist)
+                    throw WER.NewObjectNotFound("Id", instanceId, "Type", KnownTransfer.RetrieveWorkflowInstanceData);
+                return null;
+            }
+            return new WorkflowInstance(found[0]);
+        }
+    }
+}
