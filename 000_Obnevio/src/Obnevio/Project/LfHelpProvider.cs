@@ -61,9 +61,9 @@ namespace Obnevio.Project
             ShowHelp(parent, navigator, keyword, true, HelpEventSource.NormalHelp);
         }
 
-        public static void ShowHelp(Control parent, HelpNavigator navigator, string keyword, bool useDefaultFile, HelpEventSource source)
+        public static void ShowHelp(Control parent, HelpNavigator navigator, string keyword, bool showErrorMessage, HelpEventSource helpEventSource)
         {
-            ShowHelp(parent, navigator, keyword, useDefaultFile, source, null);
+            ShowHelp(parent, navigator, keyword, showErrorMessage, helpEventSource, null);
         }
 
         /// <summary>Opens the topic (or table of contents, index...) in the help of the application.</summary>

@@ -41,7 +41,7 @@ namespace Obnevio.UI
         }
 
         [DefaultValue(null)]
-        public string HelpTopic { get; set; }
+        public virtual string HelpTopic { get; set; }
 
         [DefaultValue(false)]
         public virtual bool ReadOnly

@@ -22,6 +22,12 @@ namespace Obnevio.Workflow.UI
             get { return this.Context == null ? null : this.Context.Instance as IActivityProxyEx; }
         }
 
+        /// <summary>The workflow (root activity) that keeps the attached properties (profiles, certificates...); null without one.</summary>
+        public Obnevio.Workflow.ComponentModel.AttachedProperties.IAttachedPropertyContainer PropertyContainer
+        {
+            get { return this.ContextActivity == null ? null : this.ContextActivity.RootActivity as Obnevio.Workflow.ComponentModel.AttachedProperties.IAttachedPropertyContainer; }
+        }
+
         protected bool IsLoading
         {
             get { return this.loading; }

@@ -11,6 +11,37 @@ using Obnevio.UI;
 using Obnevio.Workflow.ComponentModel;
 using TokenListMenuItem = Obnevio.UI.ControlWithTokens.TokenListMenuItem;
 
+namespace Obnevio.UI
+{
+    /// <summary>A form or control whose token controls ask their owner, through ShowTokenEditor, for the token editor.</summary>
+    public interface ITokenEditorHost
+    {
+        event EventHandler<ShowTokenEditorArgs> ShowTokenEditor;
+    }
+
+    /// <summary>Asks for the token editor of a token control.</summary>
+    public class ShowTokenEditorArgs : HandledEventArgs
+    {
+        public ShowTokenEditorArgs(Obnevio.Workflow.UI.ControlWithTokensMenu control)
+        {
+            this.Control = control;
+        }
+
+        public Obnevio.Workflow.UI.ControlWithTokensMenu Control { get; private set; }
+    }
+
+    /// <summary>Tells of the token chosen (its text, as it goes into the input).</summary>
+    public class TokenSelectedEventArgs : EventArgs
+    {
+        public TokenSelectedEventArgs(string tokenText)
+        {
+            this.TokenText = tokenText;
+        }
+
+        public string TokenText { get; private set; }
+    }
+}
+
 namespace Obnevio.Workflow.UI
 {
     /// <summary>The tokens of a token control, for a handler of CustomizeTokens to change.</summary>
@@ -25,23 +56,6 @@ namespace Obnevio.Workflow.UI
         public ControlWithTokensMenu Control { get; private set; }
 
         public TokenCollection Tokens { get; private set; }
-    }
-
-    /// <summary>A form or control whose token controls ask their owner, through ShowTokenEditor, for the token editor.</summary>
-    public interface ITokenEditorHost
-    {
-        event EventHandler<ShowTokenEditorArgs> ShowTokenEditor;
-    }
-
-    /// <summary>Asks for the token editor of a token control.</summary>
-    public class ShowTokenEditorArgs : HandledEventArgs
-    {
-        public ShowTokenEditorArgs(ControlWithTokensMenu control)
-        {
-            this.Control = control;
-        }
-
-        public ControlWithTokensMenu Control { get; private set; }
     }
 
     /// <summary>
@@ -161,6 +175,11 @@ namespace Obnevio.Workflow.UI
         public IActivityProxyEx Proxy
         {
             get { return this.proxy; }
+            set
+            {
+                this.proxy = value;
+                this.RefreshTokens();
+            }
         }
 
         /// <summary>The token list as it is shown (activities with their tokens).</summary>
@@ -278,6 +297,15 @@ namespace Obnevio.Workflow.UI
             return !useFilter || this.TokenFilter == null || this.TokenFilter(token, this.TokenFilterUserState);
         }
 
+        /// <summary>Raised when a token is chosen from the list or the token dialog, before it goes into the input.</summary>
+        public event EventHandler<TokenSelectedEventArgs> TokenSelected;
+
+        private void SelectToken(string tokenText)
+        {
+            this.TokenSelected?.Invoke(this, new TokenSelectedEventArgs(tokenText));
+            this.InsertToken(tokenText);
+        }
+
         /// <summary>Puts the token text into the input; derived controls with other inputs override this.</summary>
         protected virtual void InsertToken(string tokenText)
         {
@@ -330,7 +358,7 @@ namespace Obnevio.Workflow.UI
             }
             else
             {
-                menuItem.Click += (s, e) => this.RaiseTokenClicked(item, this.InsertToken);
+                menuItem.Click += (s, e) => this.RaiseTokenClicked(item, this.SelectToken);
             }
             return menuItem;
         }
@@ -362,7 +390,7 @@ namespace Obnevio.Workflow.UI
             string token = ShowTokenDialog(this, this.proxy, available);
             this.AfterShowTokenDialog?.Invoke(this, EventArgs.Empty);
             if (!string.IsNullOrEmpty(token))
-                this.InsertToken(token);
+                this.SelectToken(token);
         }
 
         protected virtual void OnShowTokenDialog(HandledEventArgs e)
@@ -648,7 +676,12 @@ namespace Obnevio.Workflow.UI
             string old = this.prevValue;
             this.prevValue = this.textBox.Text;
             this.FitWidthToText();
-            this.ValueChanged?.Invoke(this, new ChangedEventArgs<string>(old, this.prevValue));
+            this.OnValueChanged(new ChangedEventArgs<string>(old, this.prevValue));
+        }
+
+        protected virtual void OnValueChanged(ChangedEventArgs<string> e)
+        {
+            this.ValueChanged?.Invoke(this, e);
         }
 
         public bool CanUndo() { return ((ISupportEditMenu)this.textBox).CanUndo(); }
