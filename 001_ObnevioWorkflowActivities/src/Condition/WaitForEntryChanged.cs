@@ -234,7 +234,7 @@ namespace Obnevio.Workflow.Activities.Condition
         {
             base.Publish(publisher);
             IActivityProxyEx proxy = this;
-            publisher.AssignToProperty(proxy, ConditionPropertyName, this.Condition);
+            publisher.AssignToProperty(proxy, ConditionPropertyName, new WorkflowActivityCondition { Condition = this.Condition, ProfileId = this.ProfileId });
             publisher.AssignToProperty(proxy, OptionsPropertyName, this.Options);
         }
         #endregion
@@ -254,7 +254,7 @@ namespace Obnevio.Workflow.Activities.Condition
         {
             if (ActivityConditionUtil.UpdateTokenNames(this, this.Condition, oldName, newName, part, data))
             {
-                NotifyPropertyRefresh(ConditionPropertyName, reload: true);
+                NotifyPropertyRefresh(ConditionPropertyName, refreshUI: true);
                 this.Description.RefreshSummary();
             }
         }
@@ -263,7 +263,7 @@ namespace Obnevio.Workflow.Activities.Condition
         {
             if (ActivityConditionUtil.UpdateTokenNames(this, this.Condition, token.OldName, token.NewName, TokenRenamedPart.Name, token))
             {
-                NotifyPropertyRefresh(ConditionPropertyName, reload: true);
+                NotifyPropertyRefresh(ConditionPropertyName, refreshUI: true);
                 this.Description.RefreshSummary();
             }
         }
@@ -358,7 +358,7 @@ namespace Obnevio.Workflow.Activities.Condition
             // activity.
             if (ActivityConditionUtil.UpdateActivityNames(this.Condition, this, e.OldValue, activity))
             {
-                NotifyPropertyRefresh(ConditionPropertyName, reload: true);
+                NotifyPropertyRefresh(ConditionPropertyName, refreshUI: true);
                 this.Description.RefreshSummary();
             }
         }

@@ -335,7 +335,7 @@ namespace Obnevio.Workflow.Activities.Condition
                         int? folderId = (result.ParentEntryId > 0) ? (int?)result.ParentEntryId : null;
                         int? secondEntryId = (result.CreateReferencedEntryEvent) ? (int?)result.ReferencedEntryId : null;
                         RuntimeData.ConditionId = scs.Create(qn, waitCondition, QualifiedName, result.EntryId, result.ExplicitFolderCondition ?
-                            SubscriberConditionType.PrimaryEntry : SubscriberConditionType.ParentEntry);
+                            SubscriberConditionType.DirectFolderCondition : SubscriberConditionType.Normal);
                         scs.LinkEntriesToCondition(RuntimeData.ConditionId, result.Repository, result.EntryId, secondEntryId, folderId);
                         // The activity stays open until OnEvent calls CloseActivity.
                         results.CloseActivity = false;

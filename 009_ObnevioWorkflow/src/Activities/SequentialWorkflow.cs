@@ -10,7 +10,7 @@ namespace Obnevio.Workflow.Activities
     /// the instance was started with (parameters, initiator, starting entry, the workflow's name,
     /// version and starting rule) and the workflow's user-defined parameters.
     /// </summary>
-    public class SequentialWorkflow : SequenceActivity, IWorkflowUserParameters
+    public class SequentialWorkflow : SequenceActivity, IWorkflowUserParameters, IConditionBindResolver
     {
         /// <summary>The root's entry, where the activities look for the starting entry.</summary>
         public static readonly DependencyProperty StartingEntryProperty = EntryInformation82.EntryInformationProperty;

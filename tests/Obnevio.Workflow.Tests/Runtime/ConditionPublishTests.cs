@@ -31,17 +31,21 @@ namespace Obnevio.Workflow.Tests.Runtime
         private static ConditionalSequenceActivityProxy Sequence(string name, string namePrefix)
         {
             ConditionalSequenceActivityProxy sequence = new ConditionalSequenceActivityProxy { DisplayName = name, ProfileId = ProfileId };
-            IConditionExFactory factory = sequence;
-            CompositeConditionEx condition = factory.CreateRootCondition();
-            ConditionEx byName = factory.CreateCondition(typeof(EntryNameConditionProxy), factory.CreateBlankCondition());
-            byName.Operator = EntryConditionOperator.StartsWith;
-            byName.Value = namePrefix;
-            condition.EntryConditions.Add(byName);
-            sequence.Condition = condition;
+            sequence.Condition = ((IConditionExFactory)sequence).CreateRootCondition();
+            sequence.Condition.EntryConditions.Add(Condition(sequence, EntryConditionOperator.StartsWith, namePrefix));
             CreateTokenActivityProxy lane = new CreateTokenActivityProxy { DisplayName = name + "Lane" };
             lane.CreateToken.Add(new CreateTokenInformation("Lane", new[] { name }, false, Guid.NewGuid()));
             sequence.AddChild(lane);
             return sequence;
+        }
+
+        // A condition on the entry's name, made by the activity's own factory.
+        private static ConditionEx Condition(IConditionExFactory factory, EntryConditionOperator op, string value)
+        {
+            ConditionEx byName = factory.CreateCondition(typeof(EntryNameConditionProxy), factory.CreateBlankCondition());
+            byName.Operator = op;
+            byName.Value = value;
+            return byName;
         }
 
         [Fact]
@@ -51,6 +55,11 @@ namespace Obnevio.Workflow.Tests.Runtime
             var repository = Obnevio.RepositoryServer.Server.Open("localhost").CreateRepository(profileName, "admin", "secret");
             var entry = repository.Create(null, repository.Root, "Pen order", EntryKind.Document, false);
             SequentialWorkflowActivityProxy designed = new SequentialWorkflowActivityProxy { DisplayName = "Orders" };
+            // A wait whose condition already holds on the entry lets the run go on at once.
+            WaitForEntryChangedActivityProxy wait = new WaitForEntryChangedActivityProxy { DisplayName = "Arrived", ProfileId = ProfileId };
+            wait.Condition = ((IConditionExFactory)wait).CreateRootCondition();
+            wait.Condition.EntryConditions.Add(Condition(wait, EntryConditionOperator.EndsWith, "order"));
+            designed.AddChild(wait);
             designed.AddChild(Sequence("Pens", "Pen"));
             designed.AddChild(Sequence("Rush", "Rush"));
             Activity workflow = new ProxyPublisher().Publish(designed);

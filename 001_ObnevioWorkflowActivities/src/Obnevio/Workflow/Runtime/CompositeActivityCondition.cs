@@ -55,6 +55,12 @@ namespace Obnevio.Workflow.Runtime
 
         public CompositeConditionEx Condition { get; set; }
 
+        /// <summary>The entry filters that the subscriber keeps waiting on (a wait condition stores the resolved ones).</summary>
+        public static implicit operator CompositeConditionEx(CompositeActivityCondition condition)
+        {
+            return condition == null ? null : condition.Condition;
+        }
+
         public bool IsNegated { get; set; }
 
         public ObnevioTaskEntry Entry { get; set; }
