@@ -172,7 +172,7 @@ namespace Obnevio.Workflow.Activities.Condition
             // when at least one condition exists.
             if (condition != null && condition.Count > 0)
             {
-                publisher.SetDependencyProperty(this, WorkflowActivityCondition.ConditionProperty, new WorkflowActivityCondition { Condition = condition, ProfileId = condition.ProfileId });
+                publisher.SetDependencyProperty(this, WorkflowActivityCondition.ConditionProperty, new WorkflowActivityCondition { Condition = (CompositeConditionEx)condition.Clone(), ProfileId = condition.ProfileId });
             }
         }
 

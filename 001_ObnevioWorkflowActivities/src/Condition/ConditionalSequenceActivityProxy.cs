@@ -158,7 +158,7 @@ namespace Obnevio.Workflow.Activities.Condition
             // validation reports it as empty instead.
             if (condition != null && condition.Count > 0)
             {
-                publisher.SetDependencyProperty(this, WorkflowActivityCondition.ConditionProperty, new WorkflowActivityCondition { Condition = condition, ProfileId = condition.ProfileId });
+                publisher.SetDependencyProperty(this, WorkflowActivityCondition.ConditionProperty, new WorkflowActivityCondition { Condition = (CompositeConditionEx)condition.Clone(), ProfileId = condition.ProfileId });
             }
         }
 

@@ -234,7 +234,7 @@ namespace Obnevio.Workflow.Activities.Condition
         {
             base.Publish(publisher);
             IActivityProxyEx proxy = this;
-            publisher.AssignToProperty(proxy, ConditionPropertyName, new WorkflowActivityCondition { Condition = this.Condition, ProfileId = this.ProfileId });
+            publisher.AssignToProperty(proxy, ConditionPropertyName, new WorkflowActivityCondition { Condition = (CompositeConditionEx)this.Condition?.Clone(), ProfileId = this.ProfileId });
             publisher.AssignToProperty(proxy, OptionsPropertyName, this.Options);
         }
         #endregion
