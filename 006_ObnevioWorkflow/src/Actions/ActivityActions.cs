@@ -20,6 +20,18 @@ namespace Obnevio.Workflow.Actions
             return EmailServers(true).FirstOrDefault();
         }
 
+        /// <summary>The workflow server's attachment of that id (its external object), or null when it has none.</summary>
+        public static Attachment GetAttachment(int id)
+        {
+            ItemData item = new ItemData(KnownTransfer.Attachment);
+            item.SetParameter(ParameterSet.IdParameter, id);
+            using (WorkflowConnection connection = WorkflowConnection.CreateDefaultConnection())
+            {
+                TransferData file = connection.Transfer(item);
+                return file == null ? null : new Attachment(file.FileName, id, file);
+            }
+        }
+
         private static List<EmailServer> EmailServers(bool defaultOnly)
         {
             ItemData item = new ItemData(KnownTransfer.EmailServer);
