@@ -10,6 +10,7 @@ using Obnevio.RepositoryServer;
 using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.Activities.Geolocation;
 using Obnevio.Workflow.Activities.LfAdmin;
+using Obnevio.Workflow.Activities.MigrateEntry;
 using Obnevio.Workflow.Activities.MoveEntry;
 using Obnevio.Workflow.Activities.RetrieveFieldValue;
 using Obnevio.Workflow.Activities.RetrieveText;
@@ -28,7 +29,7 @@ namespace Obnevio.Workflow.Tests.Activities
     // shortcut and copy into folders made on the way (or required to exist), through their task modules.
     public class EntryOperationTests
     {
-        // A field and a page's text read into tokens, version control, a shortcut and a location in a published workflow, run by the task runtime on the workflow's
+        // A field and a page's text read into tokens, version control, a shortcut, migration to a volume and a location in a published workflow, run by the task runtime on the workflow's
         // starting entry with the connection profile the server keeps; the history is read back by its module.
         [Fact]
         public void FieldVersionShortcutAndPlaceRunInAWorkflowOnTheStartingEntry()
@@ -53,6 +54,7 @@ namespace Obnevio.Workflow.Tests.Activities
                 workflow.Activities.Add(new VersionControlActivity { Name = "Version", ProfileId = link.ProfileId, Options = new VersionControlOptions { Comment = "approved for %(Fields_Customer) at %(Links_Page)", Labels = "final;;Q3" } });
                 MoveEntryOptions shortcut = new MoveEntryOptions { Action = MoveEntryAction.CreateShortcut, Destination = new EntryPath("\\Cases", EntryPathValidation.CreateIt) };
                 workflow.Activities.Add(new MoveEntryTaskActivity { Name = "Shortcut", ProfileId = link.ProfileId, Options = shortcut });
+                workflow.Activities.Add(new MigrateEntryActivity { Name = "Archive", ProfileId = link.ProfileId, Options = new MigrateEntryOptions { VolumeInfo = new VolumeLookup(VolumeLookupType.FindByName, "%(Fields_Customer)Archive") } });
                 workflow.Activities.Add(new RetrieveTextActivity { Name = "Text", ProfileId = link.ProfileId, Options = new RetrieveTextOptions { PageRange = "2" } });
                 GeographyOptions place = new GeographyOptions { Action = ActivityAction.Assign, InputMode = InputMode.Point, PointLongitude = "13.5", PointLatitude = "52.25", GeoText = "Berlin" };
                 workflow.Activities.Add(new GeolocationActivity { Name = "Place", ProfileId = link.ProfileId, Options = new GeolocationOptions(place) });
@@ -79,6 +81,7 @@ namespace Obnevio.Workflow.Tests.Activities
             // The point is stored as extended well-known binary: little-endian point with SRID 4326, longitude, latitude.
             var stored = Server.Open("localhost").Repositories.Single(r => r.Name == profile.Repository).FindEntry(documentId);
             Assert.Equal("Berlin", stored.GeoText);
+            Assert.Equal("AcmeArchive", Server.Open("localhost").Repositories.Single(r => r.Name == profile.Repository).GetVolume(stored.VolumeId).Name);
             Assert.Equal(new byte[] { 1, 1, 0, 0, 0x20, 0xE6, 0x10, 0, 0 }, stored.GeoObject.Take(9));
             Assert.Equal(new[] { 13.5, 52.25 }, new[] { BitConverter.ToDouble(stored.GeoObject, 9), BitConverter.ToDouble(stored.GeoObject, 17) });
             RetrieveVersionHistoryTaskResult history = (RetrieveVersionHistoryTaskResult)Version<RetrieveVersionHistoryTaskModule>(profile, documentId, (p, e) => new RetrieveVersionHistoryTaskOptions
@@ -100,6 +103,7 @@ namespace Obnevio.Workflow.Tests.Activities
             repository.AddField("Customer", 1);
             repository.AddField("Region", 2).Choices.Add("North");
             repository.AddTemplate("Invoice", "Customer");
+            repository.AddVolume("AcmeArchive");
             ConnectionProfile profile = new ConnectionProfile("entries", "localhost", name, "admin", "secret");
             using (LFConnection connection = LFConnection.OpenConnection(profile.ToConnectionInfo(), LfsoVersion.Lfso90))
             {
