@@ -1,7 +1,6 @@
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow;
 using Obnevio.Workflow.Objects.DirectoryServices;
-using Obnevio.Workflow.ComponentModel.Conditions.Expressions;
 
 namespace Obnevio.Workflow.Activities.SetDocOwner
 {

@@ -1,5 +1,3 @@
-using Obnevio.Repository.Api.Engine;
-using Obnevio.Repository.Api.Engine.Access;
 using Obnevio.UI;
 using static Obnevio.UI.RecordList;
 using Obnevio.Workflow.ComponentModel;
@@ -34,7 +32,7 @@ namespace Obnevio.Workflow.Activities.WebUrl.UI
       }
     }
 
-    protected override void EditUrlProxy(List<Repository.Api.ComponentModel.ITokenProxyOptions> existingItems, EntryWebUrlProxy item, Obnevio.UI.RecordList.EditRecordEventArgs e)
+    protected override void EditUrlProxy(List<ITokenProxyOptions> existingItems, EntryWebUrlProxy item, Obnevio.UI.RecordList.EditRecordEventArgs e)
     {
       // The limit is checked before the search tokens are added below, so only this list's tokens
       // count toward the eight.

@@ -1,4 +1,3 @@
-using Obnevio.Repository.Api.Engine;
 using Obnevio.UI;
 using static Obnevio.UI.RecordList;
 using Obnevio.Workflow.ComponentModel;
@@ -30,7 +29,7 @@ namespace Obnevio.Workflow.Activities.WebUrl.UI
       }
     }
 
-    protected override void EditUrlProxy(List<Repository.Api.ComponentModel.ITokenProxyOptions> existingItems, EntryWebUrlProxy item, Obnevio.UI.RecordList.EditRecordEventArgs e)
+    protected override void EditUrlProxy(List<ITokenProxyOptions> existingItems, EntryWebUrlProxy item, Obnevio.UI.RecordList.EditRecordEventArgs e)
     {
       // -1 is replaced with 0 before the dialog opens, so the dialog never receives -1.
       if (item.AdditionalProperty == -1)

@@ -1,6 +1,4 @@
 using Obnevio.Collections;
-using Obnevio.Repository.Api.ComponentModel;
-using Obnevio.Repository.Api.Engine;
 using Obnevio.UI.EditPanel;
 using static Obnevio.UI.RecordList;
 using Obnevio.Workflow.ComponentModel;

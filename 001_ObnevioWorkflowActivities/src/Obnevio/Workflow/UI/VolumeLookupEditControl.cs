@@ -144,7 +144,7 @@ namespace Obnevio.Workflow.UI
             RefreshTokenTextBox();
         }
 
-        protected virtual Connection.ConnectionProfile GetConnectionProfile()
+        protected virtual Obnevio.Connection.ConnectionProfile GetConnectionProfile()
         {
             IConnectionProfile profile = CurrentActivity as IConnectionProfile;
             if (profile != null)
@@ -220,7 +220,7 @@ namespace Obnevio.Workflow.UI
         {
             try
             {
-                Connection.ConnectionProfile profile = GetConnectionProfile();
+                Obnevio.Connection.ConnectionProfile profile = GetConnectionProfile();
                 // Without a connection profile on the activity, the button does nothing.
                 if (profile != null)
                 {
