@@ -298,6 +298,12 @@ namespace Obnevio.Workflow.ComponentModel
             this.workflow = workflow;
         }
 
+        /// <summary>Whether the activity belongs to a workflow yet (false while a workflow file is still being read).</summary>
+        protected bool IsInitialized
+        {
+            get { return this.workflow != null; }
+        }
+
         public virtual void Uninitialize(IWorkflow workflow)
         {
             if (this.workflow == workflow)

@@ -7,20 +7,15 @@ using System.Workflow.ComponentModel.Compiler;
 namespace Obnevio.Workflow.ComponentModel
 {
     /// <summary>A property of a design-time activity changed from OldValue to NewValue.</summary>
-    public class PropertyChangedEventArgs : EventArgs
+    public class PropertyChangedEventArgs : ChangedEventArgs<object>
     {
         public PropertyChangedEventArgs(string propertyName, object oldValue, object newValue)
+            : base(oldValue, newValue)
         {
             this.PropertyName = propertyName;
-            this.OldValue = oldValue;
-            this.NewValue = newValue;
         }
 
         public string PropertyName { get; private set; }
-
-        public object OldValue { get; private set; }
-
-        public object NewValue { get; private set; }
     }
 
     /// <summary>

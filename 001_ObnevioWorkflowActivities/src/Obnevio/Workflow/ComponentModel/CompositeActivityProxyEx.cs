@@ -16,6 +16,7 @@ namespace Obnevio.Workflow.ComponentModel
         private const string XmlChildren = "Children";
         private readonly ChildList children;
         private CompositeActivityProxyEx faultHandlers;
+        private CompositeActivityProxyEx cancellationHandler;
         private readonly List<Type> allowedChildTypes = new List<Type>();
         private readonly List<Type> allowedParentTypes = new List<Type>();
 
@@ -58,6 +59,22 @@ namespace Obnevio.Workflow.ComponentModel
                     this.faultHandlers.Parent = this;
                 }
                 return this.faultHandlers;
+            }
+        }
+
+        /// <summary>The activities that run when this one is cancelled.</summary>
+        [Browsable(false)]
+        public ICompositeActivityProxyEx CancellationHandler
+        {
+            get
+            {
+                if (this.cancellationHandler == null)
+                {
+                    this.cancellationHandler = new CompositeActivityProxyEx();
+                    this.cancellationHandler.DisplayName = this.DisplayName + "_CancellationHandler";
+                    this.cancellationHandler.Parent = this;
+                }
+                return this.cancellationHandler;
             }
         }
 
