@@ -52,6 +52,27 @@ namespace Obnevio.UI
 
         public bool EnableRowSelectionChangedEvent { get; set; }
 
+        /// <summary>
+        /// Whether the grid itself starts editing (EditProgrammatically): a click on a cell that
+        /// can be edited, or F2, starts it; typing does not, so that it finds rows
+        /// (UseAdvancedKeyNavigation) and keys like Space are left to the grid.
+        /// </summary>
+        public bool HandlesEditMode
+        {
+            get { return this.EditMode == DataGridViewEditMode.EditProgrammatically; }
+            set { this.EditMode = value ? DataGridViewEditMode.EditProgrammatically : DataGridViewEditMode.EditOnKeystrokeOrF2; }
+        }
+
+        protected override void OnCellMouseDown(DataGridViewCellMouseEventArgs e)
+        {
+            base.OnCellMouseDown(e);
+            if (this.HandlesEditMode && e.Button == MouseButtons.Left && e.RowIndex >= 0 && e.ColumnIndex >= 0 && !this[e.ColumnIndex, e.RowIndex].ReadOnly)
+            {
+                this.CurrentCell = this[e.ColumnIndex, e.RowIndex];
+                this.BeginEdit(false);
+            }
+        }
+
         /// <summary>Sorts by the custom column, then the secondary one, in the orders set.</summary>
         public void SortByCustomColumns()
         {
@@ -94,6 +115,8 @@ namespace Obnevio.UI
 
         protected override bool ProcessDialogKey(Keys keyData)
         {
+            if (this.HandlesEditMode && keyData == Keys.F2 && this.CurrentCell != null && !this.CurrentCell.ReadOnly && !this.IsCurrentCellInEditMode)
+                return this.BeginEdit(true);
             if (this.StandardEnter && (keyData & Keys.KeyCode) == Keys.Enter && !this.IsCurrentCellInEditMode)
             {
                 Form form = this.FindForm();

@@ -221,10 +221,10 @@ namespace Obnevio.Workflow.UI
 
                 foreach (DataGridViewRow row in this.uxFields.Rows)
                 {
-                    FieldDefinition field = (FieldDefinition)row.Tag;
+                    FieldDefinition @field = (FieldDefinition)row.Tag;
                     // Only included multi-value rows appear in the result. Single-value fields and
                     // unticked rows are left out.
-                    if ((bool)row.Cells[0].Value && field.IsMultivalued)
+                    if ((bool)row.Cells[0].Value && @field.IsMultivalued)
                     {
                         DataGridViewCell indexCell = row.Cells[uxColumnIndex.Index];
                         if (!allowRetrievalIndexColumn)
@@ -232,7 +232,7 @@ namespace Obnevio.Workflow.UI
 
                         int[] indices = (int[])indexCell.Tag;
                         // Dictionary.Add throws if two included rows share a field name.
-                        result.Add(field.Name, indices);
+                        result.Add(@field.Name, indices);
                     }
                 }
 
@@ -244,10 +244,10 @@ namespace Obnevio.Workflow.UI
                 {
                     foreach (DataGridViewRow row in this.uxFields.Rows)
                     {
-                        FieldDefinition field = (FieldDefinition)row.Tag;
+                        FieldDefinition @field = (FieldDefinition)row.Tag;
                         int[] indices;
-                        if (value.TryGetValue(field.Name, out indices) &&
-                            field.IsMultivalued)
+                        if (value.TryGetValue(@field.Name, out indices) &&
+                            @field.IsMultivalued)
                         {
                             DataGridViewCell indexCell = row.Cells[uxColumnIndex.Index];
                             
