@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Workflow.ComponentModel;
 using System.Workflow.Runtime;
 using Obnevio.Connection;
@@ -75,6 +76,23 @@ namespace Obnevio.Workflow.Tests.Runtime
                 WorkflowCompletedEventArgs completed = Assert.IsType<WorkflowCompletedEventArgs>(server.Run(workflowId, new Dictionary<string, object> { { "LfEntryId", entry.Id } }));
                 Activity root = completed.WorkflowDefinition;
                 Assert.Equal("Pens", WorkflowTokenManager.ForActivity(root).ResolveTokens(root, "%(Lane)"));
+            }
+        }
+
+        // An activity waiting on its condition is saved with the instance (persistence, a loop's copy of its body) and read back whole.
+        [Fact]
+        public void ConditionOfAWaitingActivityIsSavedWithTheInstance()
+        {
+            CompositeConditionEx condition = new CompositeConditionEx();
+            condition.EntryConditions.Add(new EntryNameCondition { Operator = EntryConditionOperator.StartsWith, Value = "Pen" });
+            WaitForEntryChangedActivity wait = new WaitForEntryChangedActivity { Name = "Arrived", Condition = new WorkflowActivityCondition { Condition = condition, ProfileId = ProfileId } };
+            using (MemoryStream stream = new MemoryStream())
+            {
+                wait.Save(stream);
+                stream.Position = 0;
+                WorkflowActivityCondition read = ((WaitForEntryChangedActivity)Activity.Load(stream, null)).Condition;
+                Assert.Equal(ProfileId, read.ProfileId);
+                Assert.True(read.Condition.Evaluate(new EntryFilterData { EntryFullPath = "\\Pen order" }, new ConditionTraceContext()));
             }
         }
     }

@@ -32,12 +32,32 @@ namespace Obnevio.Workflow.Runtime
     /// The wait condition of an activity as stored with the subscriber ("WaitCondition" element):
     /// evaluated against the entry event whose property cache it is given.
     /// </summary>
-    public class WorkflowActivityCondition : IObnevioWaitCondition, ILfSerializable
+    [Serializable]
+    public class WorkflowActivityCondition : IObnevioWaitCondition, ILfSerializable, System.Runtime.Serialization.ISerializable
     {
         /// <summary>The condition of a conditional activity (branch, loop, wait).</summary>
         public static readonly DependencyProperty ConditionProperty = DependencyProperty.RegisterAttached("Condition", typeof(WorkflowActivityCondition), typeof(WorkflowActivityCondition));
 
         public CompositeConditionEx Condition { get; set; }
+
+        public WorkflowActivityCondition()
+        {
+        }
+
+        /// <summary>Read back as the instance's persistence saved it: the condition in its saved form.</summary>
+        protected WorkflowActivityCondition(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
+        {
+            IsNegated = info.GetBoolean("IsNegated");
+            ProfileId = (Guid)info.GetValue("ProfileId", typeof(Guid));
+            Condition = ConditionSerializer.CreateCondition(info.GetString("Condition"));
+        }
+
+        public void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
+        {
+            info.AddValue("IsNegated", IsNegated);
+            info.AddValue("ProfileId", ProfileId);
+            info.AddValue("Condition", ConditionSerializer.SaveCondition(Condition));
+        }
 
         /// <summary>The workflow's connection profile the condition's entry is read with.</summary>
         public Guid ProfileId { get; set; }
