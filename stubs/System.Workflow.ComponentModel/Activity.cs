@@ -283,7 +283,8 @@ namespace System.Workflow.ComponentModel
 
         public ActivityCollection Activities => this.activities;
 
-        public ReadOnlyCollection<Activity> EnabledActivities => new List<Activity>(this.activities).FindAll(a => a.Enabled).AsReadOnly();
+        /// <summary>The enabled children that run in turn; fault handlers run only on a fault.</summary>
+        public ReadOnlyCollection<Activity> EnabledActivities => new List<Activity>(this.activities).FindAll(a => a.Enabled && !(a is FaultHandlerActivity)).AsReadOnly();
 
         /// <summary>The copies of the given child that run in execution contexts of this activity.</summary>
         protected Activity[] GetDynamicActivities(Activity activity)
@@ -329,10 +330,45 @@ namespace System.Workflow.ComponentModel
         protected internal virtual void OnWorkflowChangesCompleted(ActivityExecutionContext rootContext) { }
     }
 
-    /// <summary>Holds the activities that handle a fault of FaultType (the engine stand-in runs no fault handlers).</summary>
-    public sealed class FaultHandlerActivity : CompositeActivity
+    /// <summary>Runs its activities in turn when its parent handles a fault of FaultType; the parent then closes with the fault handled.</summary>
+    public sealed class FaultHandlerActivity : CompositeActivity, IActivityEventListener<ActivityExecutionStatusChangedEventArgs>
     {
         public Type FaultType { get; set; }
+
+        /// <summary>The first enabled handler of the fault's type among the activity's children that has not run; null for none.</summary>
+        internal static FaultHandlerActivity For(Activity activity, Exception fault)
+        {
+            if (activity is CompositeActivity composite)
+                foreach (Activity child in composite.Activities)
+                    if (child is FaultHandlerActivity handler && handler.Enabled && handler.ExecutionStatus == ActivityExecutionStatus.Initialized
+                        && handler.FaultType != null && handler.FaultType.IsInstanceOfType(fault))
+                        return handler;
+            return null;
+        }
+
+        protected internal override ActivityExecutionStatus Execute(ActivityExecutionContext executionContext) => this.ExecuteNext(executionContext, 0);
+
+        private ActivityExecutionStatus ExecuteNext(ActivityExecutionContext executionContext, int index)
+        {
+            if (index >= this.EnabledActivities.Count)
+            {
+                executionContext.CloseActivity();
+                this.parent.RemoveProperty(ActivityExecutionContext.CurrentExceptionProperty);
+                new ActivityExecutionContext(this.parent).CloseActivity();
+                return ActivityExecutionStatus.Closed;
+            }
+            this.EnabledActivities[index].RegisterForStatusChange(ClosedEvent, this);
+            executionContext.ExecuteActivity(this.EnabledActivities[index]);
+            return ActivityExecutionStatus.Executing;
+        }
+
+        void IActivityEventListener<ActivityExecutionStatusChangedEventArgs>.OnEvent(object sender, ActivityExecutionStatusChangedEventArgs e)
+        {
+            e.Activity.UnregisterForStatusChange(ClosedEvent, this);
+            ActivityExecutionContext context = (ActivityExecutionContext)sender;
+            if (this.ExecutionStatus != ActivityExecutionStatus.Executing) context.CloseActivity();
+            else this.ExecuteNext(context, this.EnabledActivities.IndexOf(e.Activity) + 1);
+        }
     }
 
     /// <summary>Children of a composite activity; adding sets the child's parent.</summary>

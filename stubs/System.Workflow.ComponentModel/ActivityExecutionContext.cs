@@ -96,6 +96,14 @@ namespace System.Workflow.ComponentModel
                         throw new InvalidOperationException("Activity '" + activity.QualifiedName + "' cannot close while it has open execution contexts.");
             }
             Exception fault = result == ActivityExecutionResult.Faulted ? (Exception)activity.GetValue(CurrentExceptionProperty) : null;
+            // A fault handler of the fault's type among the children runs first; it closes this activity, the fault handled.
+            FaultHandlerActivity handler = fault == null ? null : FaultHandlerActivity.For(activity, fault);
+            if (handler != null)
+            {
+                handler.Initialize(this.core);
+                this.ExecuteActivity(handler);
+                return;
+            }
             activity.RemoveProperty(CurrentExceptionProperty);
             activity.Uninitialize(this.core);
             activity.OnClosedInternal(this.core);

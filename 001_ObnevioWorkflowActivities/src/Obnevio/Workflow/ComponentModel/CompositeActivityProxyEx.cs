@@ -210,7 +210,16 @@ namespace Obnevio.Workflow.ComponentModel
             base.Publish(publisher);
             foreach (IActivityProxyEx child in this.children)
                 if (child.Enabled)
+                {
+                    publisher.Context.Push(AdvancedPublishing.CreateActivityPublishingContext(child));
                     child.Publish(publisher);
+                    publisher.Context.Pop();
+                }
+            // Fault handlers that stand in the published tree (a try branch's catch branches) publish with it.
+            if (this.faultHandlers != null)
+                foreach (IActivityProxyEx handler in this.faultHandlers.Children)
+                    if (publisher.GetDynamicActivity(this, handler.SafeName, false) == handler)
+                        handler.Publish(publisher);
         }
 
         public override IActivityProxyEx Clone()
@@ -287,8 +296,6 @@ namespace Obnevio.Workflow.ComponentModel
             {
                 if (item == null)
                     throw new ArgumentNullException(nameof(item));
-                if (item.Parent != null && item.Parent != this.owner)
-                    item.Parent.RemoveChild(item);
                 base.InsertItem(index, item);
                 item.Parent = this.owner;
                 IWorkflow wf = this.owner.Workflow;
