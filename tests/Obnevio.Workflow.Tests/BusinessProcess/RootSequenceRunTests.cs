@@ -11,6 +11,7 @@ using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
 using Obnevio.Workflow.ComponentModel.BusinessProcess;
 using Obnevio.Workflow.ComponentModel.DataContracts;
+using Obnevio.Workflow.ComponentModel.DataContracts.BusinessProcesses;
 using Obnevio.Workflow.Database;
 using Obnevio.Workflow.Runtime;
 using Obnevio.Workflow.Tests.Runtime;
@@ -18,9 +19,10 @@ using Xunit;
 
 namespace Obnevio.Workflow.Tests.BusinessProcess
 {
-    // A published business process (a root sequence with one update step) runs through RuntimeHost: its create task records
+    // A published business process (a root sequence with an entity step around an update) runs through RuntimeHost: its create task records
     // the instance under the resolved custom name with the starting milestone and the workflow's id and sets the process
-    // tokens, the step's task sets the status, and the sequence's close task ends the instance.
+    // tokens, the update's task sets the status, the entity step's tasks open and close its step, and the sequence's close
+    // task ends the instance.
     public class RootSequenceRunTests
     {
         [Fact]
@@ -40,7 +42,13 @@ namespace Obnevio.Workflow.Tests.BusinessProcess
             order.CreateTokens.Add(new CreateTokenInformation("Order", new[] { "17" }, false, Guid.NewGuid()));
             workflow.Activities.Add(new CreateTokenActivity { Name = "NewOrder", Options = order });
             BusinessProcessRootSequence process = new BusinessProcessRootSequence { Name = "Process" };
-            process.Activities.Add(new UpdateEntityActivity { Name = "Approve", ProfileId = profileId, Options = new UpdateEntityActivityOptions { SetStatus = true, Status = "Approved %(Order)" } });
+            EntityStepActivityOptions step = new EntityStepActivityOptions();
+            step.ReportingOptions.StepName = "Review";
+            step.Instructions.Instructions = "Check order %(Order)";
+            // The update runs as the step's substep; a step runs one child, a container where the designer publishes several.
+            EntityStepActivity review = new EntityStepActivity { Name = "Review", ProfileId = profileId, Options = step };
+            review.Activities.Add(new UpdateEntityActivity { Name = "Approve", ProfileId = profileId, Options = new UpdateEntityActivityOptions { SetStatus = true, Status = "Approved %(Order)" } });
+            process.Activities.Add(review);
             workflow.Activities.Add(process);
             TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
             tasks.Create("workflowTasks");
@@ -67,6 +75,10 @@ namespace Obnevio.Workflow.Tests.BusinessProcess
                 Assert.Equal("Approved 17", instance.Status);
                 Assert.Equal(workflowId, instance.WorkflowId);
                 Assert.NotNull(instance.EndDate);
+                // The entity step is recorded with its resolved instructions and closed when its substep has run.
+                BusinessProcessStepData recorded = Assert.Single(new BusinessProcessDBHelper().GetInstanceSteps(instance.Id, true));
+                Assert.Equal(new object[] { "Review", "Check order 17" }, new object[] { recorded.Name, recorded.Instructions });
+                Assert.NotNull(recorded.EndDate);
             }
         }
     }
