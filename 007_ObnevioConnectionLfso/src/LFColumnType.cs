@@ -336,12 +336,8 @@ namespace Obnevio.Connection.Lfso
         Revision, UserName, CreationDateT, PrintingRights, CRFLengthFlag, CRFType, Shortcut, ACLInheritanceFlag,
         OwnerType, IsReadOnly, IsLocked, IsArchived, UserFullName, BarcodeImage, MD5Digest, OCRTextObject,
         PostscriptImageForPrint, Thumbnail, ElectronicFileSize, Keywords, ModificationDateT,
-        /// <summary>The names that FindEntry (and 006's run dialog) give the columns above; lfUnknown is no column.</summary>
-        lfUnknown = 0, lfShortString = Name, lfCreationDate = CreateDate, lfCreatedBy = CreatorName,
-        lfModificationDate = LastDate, lfModifiedBy = ModifierName, EntryNameNoExtensionNoParens = Name,
-        EntryId = Id, entryId = Id, lctypeID = Id, entryName = Name, FullPathNoDatabase = Path, fullPath = Path,
-        CreatedByUserId = CreatorSID, EntryTypeOld = EntryType, entryType = EntryType, ReferenceId = LinkTo,
-        targetId = LinkTo, ReferenceType = LinkType, guid = Uuid
+        /// <summary>No column (FindEntry's sort by a field).</summary>
+        lfUnknown = 0
     }
 
 }

@@ -61,7 +61,7 @@ public class AdditionalColumnData : Obnevio.Serialization.ILfSerializable
         if (reader.Name == XmlElementDataItem)
         {
             // If the Column attribute is missing, lfShortString is used.
-            this.Column = reader.GetAttributeAsEnum<LFColumnType>(XmlAttributeColumn, LFColumnType.lfShortString);
+            this.Column = reader.GetAttributeAsEnum<LFColumnType>(XmlAttributeColumn, LFColumnType.Name);
             string? type = reader.GetAttribute(XmlAttributeType);
             // Type codes match those produced by GetTypeString. A missing or unknown code is read
             // as a string.

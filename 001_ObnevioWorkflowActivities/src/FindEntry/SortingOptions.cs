@@ -102,11 +102,11 @@ public class SortingOptions : ICloneable, IEquatable<SortingOptions>, ILfSeriali
         // and modified by.
         List<SortingProperty> availableSortingProperties = new List<SortingProperty>();
 
-        availableSortingProperties.Add(new SortingProperty(SortingPropertyType.Column, LFColumnType.lfShortString));
-        availableSortingProperties.Add(new SortingProperty(SortingPropertyType.Column, LFColumnType.lfCreationDate));
-        availableSortingProperties.Add(new SortingProperty(SortingPropertyType.Column, LFColumnType.lfCreatedBy));
-        availableSortingProperties.Add(new SortingProperty(SortingPropertyType.Column, LFColumnType.lfModificationDate));
-        availableSortingProperties.Add(new SortingProperty(SortingPropertyType.Column, LFColumnType.lfModifiedBy));
+        availableSortingProperties.Add(new SortingProperty(SortingPropertyType.Column, LFColumnType.Name));
+        availableSortingProperties.Add(new SortingProperty(SortingPropertyType.Column, LFColumnType.CreateDate));
+        availableSortingProperties.Add(new SortingProperty(SortingPropertyType.Column, LFColumnType.CreatorName));
+        availableSortingProperties.Add(new SortingProperty(SortingPropertyType.Column, LFColumnType.LastDate));
+        availableSortingProperties.Add(new SortingProperty(SortingPropertyType.Column, LFColumnType.ModifierName));
 
         return availableSortingProperties;
     }

@@ -41,7 +41,7 @@ namespace Obnevio.Workflow.Activities.FindEntry.Runtime
             }
             else
             {
-                parameters.AddColumnTypeToSortBy(LFColumnType.EntryNameNoExtensionNoParens, true);
+                parameters.AddColumnTypeToSortBy(LFColumnType.Name, true);
             }
         }
         #endregion
@@ -154,13 +154,13 @@ namespace Obnevio.Workflow.Activities.FindEntry.Runtime
             additionalColumns = new WorkflowDataColumnCollection();
 
             // Add the default columns to the query
-            listingOptions.AddStandardColumn(LFColumnType.EntryNameNoExtensionNoParens);
-            listingOptions.AddStandardColumn(LFColumnType.EntryId);
+            listingOptions.AddStandardColumn(LFColumnType.Name);
+            listingOptions.AddStandardColumn(LFColumnType.Id);
             listingOptions.AddStandardColumn(LFColumnType.Owner);
-            listingOptions.AddStandardColumn(LFColumnType.FullPathNoDatabase);
-            listingOptions.AddStandardColumn(LFColumnType.CreatedByUserId);
-            listingOptions.AddStandardColumn(LFColumnType.EntryTypeOld);
-            listingOptions.AddStandardColumn(LFColumnType.ReferenceId);
+            listingOptions.AddStandardColumn(LFColumnType.Path);
+            listingOptions.AddStandardColumn(LFColumnType.CreatorSID);
+            listingOptions.AddStandardColumn(LFColumnType.EntryType);
+            listingOptions.AddStandardColumn(LFColumnType.LinkTo);
 
             if (columnOptions != null && columnOptions.Count > 0)
             {
@@ -333,7 +333,7 @@ namespace Obnevio.Workflow.Activities.FindEntry.Runtime
             // Listing rows are numbered from 1, so the loop runs 1 to RowCount inclusive.
             for (int row = 1; row <= childListing.RowCount; row++)
             {
-                LFEntryType entryType = (LFEntryType)childListing.GetDatumByColType(row, LFColumnType.EntryTypeOld);
+                LFEntryType entryType = (LFEntryType)childListing.GetDatumByColType(row, LFColumnType.EntryType);
                 try
                 {
                     if (entryType == LFEntryType.Document)
@@ -352,7 +352,7 @@ namespace Obnevio.Workflow.Activities.FindEntry.Runtime
                     }
                     else if (entryType == LFEntryType.Shortcut)
                     {
-                        LFEntryType referenceType = (LFEntryType)childListing.GetDatumByColType(row, LFColumnType.ReferenceType);
+                        LFEntryType referenceType = (LFEntryType)childListing.GetDatumByColType(row, LFColumnType.LinkType);
                         if (referenceType == LFEntryType.Document && (entryTypes & FindEntriesTypeOptions.DocumentsShortcuts) == FindEntriesTypeOptions.DocumentsShortcuts)
                         {
                             if (resolveDocumentShortcuts)
@@ -360,7 +360,7 @@ namespace Obnevio.Workflow.Activities.FindEntry.Runtime
                                 // A resolved shortcut is written as the referenced entry itself,
                                 // so the extra columns and fields of the shortcut row are not used
                                 // for it.
-                                int referenceId = (int)childListing.GetDatumByColType(row, LFColumnType.ReferenceId);
+                                int referenceId = (int)childListing.GetDatumByColType(row, LFColumnType.LinkTo);
                                 using (ILFEntry referencedEntry = Database.GetEntryById(referenceId))
                                 {
                                     listing.AddEntry(referencedEntry);
@@ -375,7 +375,7 @@ namespace Obnevio.Workflow.Activities.FindEntry.Runtime
                         {
                             if (resolveFolderShortcuts)
                             {
-                                int referenceId = (int)childListing.GetDatumByColType(row, LFColumnType.ReferenceId);
+                                int referenceId = (int)childListing.GetDatumByColType(row, LFColumnType.LinkTo);
                                 using (ILFEntry referencedEntry = Database.GetEntryById(referenceId))
                                 {
                                     listing.AddEntry(referencedEntry);
@@ -392,8 +392,8 @@ namespace Obnevio.Workflow.Activities.FindEntry.Runtime
                 {
                     // The entry ID and path are attached to the exception so the logged warning
                     // identifies the skipped row.
-                    String entryId = childListing.GetDatumByColTypeAsString(row, LFColumnType.EntryId);
-                    String fullPath = childListing.GetDatumByColTypeAsString(row, LFColumnType.FullPathNoDatabase);
+                    String entryId = childListing.GetDatumByColTypeAsString(row, LFColumnType.Id);
+                    String fullPath = childListing.GetDatumByColTypeAsString(row, LFColumnType.Path);
                     e.Data["Id"] = entryId;
                     e.Data["FullPath"] = fullPath;
                     Warnings.Add(WER.FormatTrackingMessage(WER.lf_TaskSkippedEntryWithInvalidDefinition, entryId, EntryPath.ExtractName(fullPath)));

@@ -174,17 +174,17 @@ namespace Obnevio.Workflow.Activities.FindEntry.Runtime
             dataColumnCollection = new WorkflowDataColumnCollection();
             List<Obnevio.Connection.Lfso.LFColumnType> columns = new List<Obnevio.Connection.Lfso.LFColumnType>();
 
-            parameters.AddStandardColumn(Obnevio.Connection.Lfso.LFColumnType.entryId);
-            parameters.AddStandardColumn(Obnevio.Connection.Lfso.LFColumnType.entryName);
+            parameters.AddStandardColumn(Obnevio.Connection.Lfso.LFColumnType.Id);
+            parameters.AddStandardColumn(Obnevio.Connection.Lfso.LFColumnType.Name);
             if (Options.QueryParams == null || !Options.QueryParams.ExcludePathColumn)
             {
-                parameters.AddStandardColumn(Obnevio.Connection.Lfso.LFColumnType.fullPath);
+                parameters.AddStandardColumn(Obnevio.Connection.Lfso.LFColumnType.Path);
             }
-            parameters.AddStandardColumn(Obnevio.Connection.Lfso.LFColumnType.guid);
-            parameters.AddStandardColumn(Obnevio.Connection.Lfso.LFColumnType.entryType);
+            parameters.AddStandardColumn(Obnevio.Connection.Lfso.LFColumnType.Uuid);
+            parameters.AddStandardColumn(Obnevio.Connection.Lfso.LFColumnType.EntryType);
             if (Options.ResolveShortcuts)
             {
-                parameters.AddStandardColumn(Obnevio.Connection.Lfso.LFColumnType.targetId);
+                parameters.AddStandardColumn(Obnevio.Connection.Lfso.LFColumnType.LinkTo);
             }
 
             if (Options.ColumnOptions != null && Options.ColumnOptions.Count > 0)
@@ -211,14 +211,14 @@ namespace Obnevio.Workflow.Activities.FindEntry.Runtime
         {
             List<Obnevio.Connection.Lfso.LFColumnType> columns = new List<Obnevio.Connection.Lfso.LFColumnType>();
 
-            parameters.AddStandardColumn(Obnevio.Connection.Lfso.LFColumnType.entryId);
-            parameters.AddStandardColumn(Obnevio.Connection.Lfso.LFColumnType.entryName);
+            parameters.AddStandardColumn(Obnevio.Connection.Lfso.LFColumnType.Id);
+            parameters.AddStandardColumn(Obnevio.Connection.Lfso.LFColumnType.Name);
             if (Options.QueryParams == null || !Options.QueryParams.ExcludePathColumn)
             {
-                parameters.AddStandardColumn(Obnevio.Connection.Lfso.LFColumnType.fullPath);
+                parameters.AddStandardColumn(Obnevio.Connection.Lfso.LFColumnType.Path);
             }
-            parameters.AddStandardColumn(Obnevio.Connection.Lfso.LFColumnType.guid);
-            parameters.AddStandardColumn(Obnevio.Connection.Lfso.LFColumnType.entryType);
+            parameters.AddStandardColumn(Obnevio.Connection.Lfso.LFColumnType.Uuid);
+            parameters.AddStandardColumn(Obnevio.Connection.Lfso.LFColumnType.EntryType);
 
             if (Options.ColumnOptions != null && Options.ColumnOptions.Count > 0)
             {
@@ -296,7 +296,7 @@ namespace Obnevio.Workflow.Activities.FindEntry.Runtime
             try
             {
                 EntryInformation82 firstEntry = null;
-                var value = searchResults.GetDatumByColType(i, Obnevio.Connection.Lfso.LFColumnType.entryId);
+                var value = searchResults.GetDatumByColType(i, Obnevio.Connection.Lfso.LFColumnType.Id);
                 try
                 {
                     entryId = Convert.ToInt32(value);
@@ -309,13 +309,13 @@ namespace Obnevio.Workflow.Activities.FindEntry.Runtime
                     // catch.
                     return false;
                 }
-                entryName = searchResults.GetDatumByColTypeAsString(i, Obnevio.Connection.Lfso.LFColumnType.entryName);
-                fullPath = searchResults.GetDatumByColTypeAsString(i, Obnevio.Connection.Lfso.LFColumnType.fullPath);
-                guid = searchResults.GetDatumByColTypeAsString(i, Obnevio.Connection.Lfso.LFColumnType.guid);
+                entryName = searchResults.GetDatumByColTypeAsString(i, Obnevio.Connection.Lfso.LFColumnType.Name);
+                fullPath = searchResults.GetDatumByColTypeAsString(i, Obnevio.Connection.Lfso.LFColumnType.Path);
+                guid = searchResults.GetDatumByColTypeAsString(i, Obnevio.Connection.Lfso.LFColumnType.Uuid);
                 var type = Obnevio.Connection.Lfso.LFEntryType.None;
                 try
                 {
-                    value = searchResults.GetDatumByColType(i, Obnevio.Connection.Lfso.LFColumnType.entryType);
+                    value = searchResults.GetDatumByColType(i, Obnevio.Connection.Lfso.LFColumnType.EntryType);
                     // A null entryType leaves the type as None, so the row is written as an
                     // ordinary entry.
                     if (value != null) type = (Obnevio.Connection.Lfso.LFEntryType)value;
@@ -329,7 +329,7 @@ namespace Obnevio.Workflow.Activities.FindEntry.Runtime
                 {
                     // targetId is present only when ResolveShortcuts is set; ConfigureColumns
                     // makes sure of this.
-                    int targetId = (int)searchResults.GetDatumByColType(i, Obnevio.Connection.Lfso.LFColumnType.targetId);
+                    int targetId = (int)searchResults.GetDatumByColType(i, Obnevio.Connection.Lfso.LFColumnType.LinkTo);
                     Obnevio.Connection.Lfso.LFEntryListingParams parameters = Database.CreateEntryListingParams();
                     this.ConfigureColumns(parameters);
                     this.ConfigureFields(parameters);
