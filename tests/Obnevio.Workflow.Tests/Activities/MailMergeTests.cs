@@ -8,6 +8,7 @@ using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.Activities.DocumentEditing;
 using Obnevio.Workflow.Activities.DocumentEditing.Runtime;
 using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.ComponentModel.Compiler;
 using Obnevio.Workflow.ComponentModel.IO;
 using Obnevio.Workflow.Runtime;
 using Xunit;
@@ -65,22 +66,25 @@ namespace Obnevio.Workflow.Tests.Activities
             AssertMerged(results.FileBookmark.WorkflowPath, "Dear Alice from Berlin");
         }
 
-        // A published workflow's Word document step merges a document of this machine through the document editing task
-        // executor and keeps the merged copy as its result file.
+        // The designer's Word document step is published by the workflow compiler's publisher with its options; the
+        // published workflow merges a document of this machine through the document editing task executor and keeps
+        // the merged copy as its result file.
         [Fact]
-        public void PublishedWorkflowMergesTheDocumentOfItsOptions()
+        public void DesignedWordStepIsPublishedAndMergesTheDocumentOfItsOptions()
         {
             ManipulationOptions manipulations = new ManipulationOptions();
             MailMergeOptions merge = new MailMergeOptions();
             merge.SimpleMergeItems.Add(new SimpleMergeItem { FieldName = "Name", FieldValue = "Bob" });
             manipulations.MailMergeOptions.Add(merge);
-            SequentialWorkflow workflow = new SequentialWorkflow { Name = "Workflow" };
-            workflow.Activities.Add(new ManipulateWordDocumentActivity { Name = "Letter", Options = new ManipulateWordDocumentActivityOptions
+            SequentialWorkflowActivityProxy designed = new SequentialWorkflowActivityProxy { DisplayName = "Workflow" };
+            designed.AddChild(new ManipulateWordDocumentActivityProxy
             {
+                DisplayName = "Letter",
                 FilePath = new WorkflowFileData(Template(), WorkflowFileFlags.IsNative),
                 Manipulations = manipulations,
                 SaveOptions = new SaveDocumentOptions { RenameFile = true, FileName = "Offer" },
-            } });
+            });
+            Activity workflow = new ProxyPublisher().Publish(designed);
             TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
             tasks.Create("workflowTasks");
             using (Runtime.Server server = new Runtime.Server(tasks))
