@@ -8,6 +8,9 @@ namespace Obnevio.Workflow.ComponentModel.AttachedProperties
 {
     public partial class WorkflowConnectionProfile
     {
+        /// <summary>The name of the server's connection profile the workflow links to.</summary>
+        public string ProfileName => this.Name;
+
         public ConnectionProfile GetProfile(OptionsSystem options)
         {
             return this.GetProfile(options, null);
