@@ -41,6 +41,12 @@ namespace Obnevio.Workflow
             return Lookup("Tag", name, profile, proxy, cache, database => database.GetTagByName(name));
         }
 
+        /// <summary>The volume of the given name.</summary>
+        public static object GetVolume(string name, IConnectionProfile profile, IActivityProxyEx proxy, Dictionary<string, object> cache)
+        {
+            return Lookup("Volume", name, profile, proxy, cache, database => database.GetVolumeByName(name));
+        }
+
         /// <summary>
         /// The trustee directory of the given qualified name on the default workflow server and, when
         /// a user or group is named, its trustee of that qualified name (searched by display name).
