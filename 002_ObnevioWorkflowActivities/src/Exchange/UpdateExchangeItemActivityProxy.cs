@@ -42,7 +42,7 @@ namespace Obnevio.Workflow.Activities.Exchange
         public UpdateExchangeItemActivityProxy() : base()
         {
             this.SubscribeToAnyActivityDisplayNameChanged = true;
-            options.Action = Common.ActivityAction.Update;
+            options.Action = ActivityAction.Update;
         }
 
         [Browsable(false)]
@@ -68,7 +68,7 @@ namespace Obnevio.Workflow.Activities.Exchange
                     CreateExchangeItemOptions boundOptions = binding.BoundActivityProxy.GetProperty(OptionsPropertyName) as CreateExchangeItemOptions;
                     if (boundOptions != null && boundOptions.ExchangeItem != null)
                     {
-                        Common.ExchangeItemType exchangeType = boundOptions.ExchangeItem.ItemType;
+                        ExchangeItemType exchangeType = boundOptions.ExchangeItem.ItemType;
                         // A new item instance is built only when the type differs or none exists,
                         // so repeated reads keep the current field values.
                         if (options.ExchangeItem == null || options.ExchangeItem.ItemType != exchangeType)
