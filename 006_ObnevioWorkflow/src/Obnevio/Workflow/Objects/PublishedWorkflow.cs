@@ -1,5 +1,6 @@
 using System;
 using Obnevio.Workflow.ComponentModel.DataContracts;
+using Obnevio.Workflow.Objects.Instances;
 
 namespace Obnevio.Workflow.Objects
 {
@@ -9,10 +10,12 @@ namespace Obnevio.Workflow.Objects
     /// </summary>
     public class PublishedWorkflow
     {
+        private readonly WorkflowConnection connection;
         private readonly WorkflowInformation information;
 
-        internal PublishedWorkflow(WorkflowInformation information)
+        internal PublishedWorkflow(WorkflowConnection connection, WorkflowInformation information)
         {
+            this.connection = connection;
             this.information = information;
         }
 
@@ -39,6 +42,12 @@ namespace Obnevio.Workflow.Objects
         public DateTime LastUpdated
         {
             get { return this.information.LastUpdated; }
+        }
+
+        /// <summary>An instance as the server tracks it, over the connection that listed this workflow (see <see cref="WorkflowTracking.RetrieveWorkflowInstance"/>).</summary>
+        public WorkflowInstance GetWorkflowInstance(Guid instanceId, bool mustExist)
+        {
+            return this.connection.Database.Tracking.RetrieveWorkflowInstance(instanceId, mustExist);
         }
     }
 }

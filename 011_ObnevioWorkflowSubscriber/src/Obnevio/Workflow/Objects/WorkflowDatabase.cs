@@ -31,7 +31,7 @@ namespace Obnevio.Workflow.Objects
         public List<PublishedWorkflow> GetPublishedWorkflows()
         {
             return Connection.TransferItems<WorkflowInformation>(new ItemData(KnownTransfer.Workflow))
-                .ConvertAll(information => new PublishedWorkflow(information));
+                .ConvertAll(information => new PublishedWorkflow(Connection, information));
         }
 
         /// <summary>The workflow templates kept on the server.</summary>
