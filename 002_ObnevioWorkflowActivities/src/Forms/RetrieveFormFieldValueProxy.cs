@@ -314,7 +314,7 @@ namespace Obnevio.Workflow.Activities.Forms
             base.ReadProperties(reader);
             // Every property is read from the options object's XML after the base properties, so
             // the order here must match the order used in WriteProperties.
-            this.options.ReadXml(reader, null);
+            this.options.ReadXml(reader, null, null);
         }
 
         /// <summary>
