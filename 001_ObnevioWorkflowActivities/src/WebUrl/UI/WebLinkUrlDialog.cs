@@ -367,7 +367,7 @@ namespace Obnevio.Workflow.Activities.WebUrl.UI
         private void uxTest_Click(object sender, EventArgs e)
         {
             WebLinkUrlActivityProxy process = (WebLinkUrlActivityProxy)Context.Instance;
-            WorkflowConnectionProfileCollection profiles = AttachedPropertyUtils.GetProfiles(process.RootActivity);
+            WorkflowConnectionProfileCollection profiles = AttachedPropertyUtils.GetProfiles((IAttachedPropertyContainer)process.RootActivity);
             // A test needs a connection profile from the workflow root; without one it shows error
             // 290 and stops.
             if (profiles.Count == 0)

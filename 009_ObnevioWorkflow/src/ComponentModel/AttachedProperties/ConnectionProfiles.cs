@@ -11,7 +11,7 @@ namespace Obnevio.Workflow.ComponentModel.AttachedProperties
         /// <summary>The name of the server's connection profile the workflow links to.</summary>
         public string ProfileName => this.Name;
 
-        public ConnectionProfile GetProfile(OptionsSystem options)
+        public ConnectionProfile GetProfile(OptionsSystem options = null)
         {
             return this.GetProfile(options, null);
         }

@@ -344,7 +344,7 @@ namespace Obnevio.Workflow.Activities.WebUrl.SearchUrl.UI
                             throw new Exception(ActivityWarnings.InvalidWebURL);
                         }
 
-                        Obnevio.RepositoryAccess.Repository repo = dlg.Profile.GetProfile(null, null).Repository;
+                        string repo = dlg.Profile.GetProfile(null, null).Repository;
                         WebAccessSearchUrl searchUrl = new WebAccessSearchUrl(repo, baseUrl);
                         searchUrl.LinkType = this.LinkType;
                         // The search text is resolved with the same values as the address, so both
