@@ -51,6 +51,8 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                         using (var connection = new WorkflowConnection(WorkflowApplication.Default, registration, "Publish test"))
                         {
                             connection.Connect();
+                            // The version the designer checks and the invoke-workflow module compares.
+                            Assert.Equal(WorkflowConnectionVersions.CurrentVersion, connection.ConnectionVersion);
                             string name = "Published " + Guid.NewGuid().ToString("N");
                             var publish = new OperationCommand(KnownOperation.PublishDefinition);
                             publish.SetParameter(ParameterSet.NameParameter, name);
