@@ -295,7 +295,7 @@ namespace Obnevio.UI
         }
 
         /// <summary>Collects the items that a DelayLoadData handler supplies.</summary>
-        public class DelayLoadEventArgs : EventArgs
+        public class DelayLoadEventArgs : EventArgs, IEnumerable<object>
         {
             private readonly List<object> items = new List<object>();
 
@@ -306,6 +306,10 @@ namespace Obnevio.UI
             public IList<object> Items { get { return items; } }
 
             public void Add(object item) { items.Add(item); }
+
+            public IEnumerator<object> GetEnumerator() { return items.GetEnumerator(); }
+
+            System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
 
             private object selectedItem;
 

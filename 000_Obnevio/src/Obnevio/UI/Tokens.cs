@@ -255,7 +255,7 @@ namespace Obnevio.UI
         }
 
         /// <summary>Raised when a token is chosen from the token list; a handler that inserts it sets Handled.</summary>
-        public event EventHandler<Obnevio.Workflow.ComponentModel.HandledEventArgs<TokenListMenuItem>> TokenSelected;
+        public event EventHandler<Obnevio.Workflow.ComponentModel.HandledEventArgs<TokenListMenuItem>> TokenClicked;
 
         /// <summary>Whether the token list offers the token dialog as well.</summary>
         public bool ShowTokenDialogItem { get; set; }
@@ -297,10 +297,10 @@ namespace Obnevio.UI
             this.validation.Visible = lines.Count > 0;
         }
 
-        /// <summary>Called when a token is chosen; inserts it unless a TokenSelected handler did.</summary>
+        /// <summary>Called when a token is chosen; inserts it unless a TokenClicked handler did.</summary>
         protected virtual void OnTokenClicked(Obnevio.Workflow.ComponentModel.HandledEventArgs<TokenListMenuItem> e)
         {
-            this.TokenSelected?.Invoke(this, e);
+            this.TokenClicked?.Invoke(this, e);
         }
 
         internal void RaiseTokenClicked(TokenListMenuItem item, Action<string> insert)
@@ -312,8 +312,9 @@ namespace Obnevio.UI
         }
 
         /// <summary>Puts the token text in place of the box's selection.</summary>
-        public static void InsertTokenIntoTextBox(TextBoxBase box, string text)
+        public static void InsertTokenIntoTextBox(TextBoxBase box, string text, string textBefore = null, string textAfter = null)
         {
+            text = textBefore + text + textAfter;
             int start = box.SelectionStart;
             box.SelectedText = text;
             box.SelectionStart = start + text.Length;
