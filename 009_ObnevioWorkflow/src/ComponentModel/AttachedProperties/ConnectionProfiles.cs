@@ -8,7 +8,10 @@ namespace Obnevio.Workflow.ComponentModel.AttachedProperties
 {
     public partial class WorkflowConnectionProfile
     {
-        public ConnectionProfile GetProfile(OptionsSystem options)
+        /// <summary>The name of the server's connection profile the workflow links to.</summary>
+        public string ProfileName => this.Name;
+
+        public ConnectionProfile GetProfile(OptionsSystem options = null)
         {
             return this.GetProfile(options, null);
         }
