@@ -1,5 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows.Forms;
+using Obnevio.Connection;
+using Obnevio.Connection.Lfso;
+using Obnevio.UI;
+using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Connection;
 using Obnevio.Workflow.Objects;
 
@@ -29,6 +34,23 @@ namespace Obnevio.Workflow.Actions
             {
                 TransferData file = connection.Transfer(item);
                 return file == null ? null : new Attachment(file.FileName, id, file);
+            }
+        }
+
+        /// <summary>
+        /// The path (or, with returnId, the id) of the folder the user picks in the repository's folder browser on the
+        /// profile's repository, starting at the initial path; null when none is picked (a failure is shown).
+        /// </summary>
+        public static string ShowFolderBrowser(ConnectionProfile profile, string initialPath, IWin32Window owner, IActivityProxyEx activity, bool returnId)
+        {
+            using (LFConnection connection = LFConnection.OpenConnection(profile.ToConnectionInfo()))
+            {
+                FolderBrowserResults results = connection.Repository.ShowFolderBrowser(new FolderBrowserOptions { InitialPath = initialPath, ParentWindow = owner, ReturnId = returnId });
+                if (results.Result == DialogResult.OK)
+                    return results.SelectedPath;
+                if (results.Error != null)
+                    ShortErrorDialog.ShowDialog(results.Error, owner);
+                return null;
             }
         }
 
