@@ -10,6 +10,7 @@ using Obnevio.UI;
 using Obnevio.ComponentModel;
 using Obnevio.Workflow.UI;
 using Obnevio.Workflow.UI.FieldControls;
+using Obnevio.Workflow.UI.WorkflowControls;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
 using Obnevio.Workflow.Activities.Exchange.UI;
