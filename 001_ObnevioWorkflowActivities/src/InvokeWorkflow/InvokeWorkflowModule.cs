@@ -92,11 +92,11 @@ namespace Obnevio.Workflow.Activities.InvokeWorkflow
 
             //Getting Initiator
             Obnevio.Workflow.ComponentModel.Initiator initiatorInfo = startActivity.Initiator;
-            Obnevio.Workflow.Objects.Initiator initiator = null;
+            Obnevio.Workflow.ComponentModel.Initiator initiator = null;
             
             if (initiatorInfo != null)
             {
-                initiator = new Obnevio.Workflow.Objects.Initiator(initiatorInfo.Name, initiatorInfo.SID);
+                initiator = new Obnevio.Workflow.ComponentModel.Initiator(initiatorInfo.Name, initiatorInfo.SID);
             }
 
             if (!String.IsNullOrEmpty(options.WorkflowServerName))
@@ -191,7 +191,7 @@ namespace Obnevio.Workflow.Activities.InvokeWorkflow
             StartingEntry startingEntry = GetStartingEntry(entry);
 
             //Getting Initiator
-            Obnevio.Workflow.Objects.Initiator initiator = GetInitiator(startActivity);
+            Obnevio.Workflow.ComponentModel.Initiator initiator = GetInitiator(startActivity);
 
             // Fills a missing server name into the caller's options object, so the change stays on
             // that object after the call.
@@ -306,14 +306,14 @@ namespace Obnevio.Workflow.Activities.InvokeWorkflow
         /// Reads the initiator from a dependency property on the given activity; returns null if it
         /// is missing or of another type.
         /// </summary>
-        private static Obnevio.Workflow.Objects.Initiator GetInitiator(System.Workflow.ComponentModel.Activity startActivity)
+        private static Obnevio.Workflow.ComponentModel.Initiator GetInitiator(System.Workflow.ComponentModel.Activity startActivity)
         {
             Obnevio.Workflow.ComponentModel.Initiator initiatorInfo = startActivity.GetValue(Obnevio.Workflow.ComponentModel.Initiator.InitiatorProperty) as Obnevio.Workflow.ComponentModel.Initiator;
-            Obnevio.Workflow.Objects.Initiator initiator = null;
+            Obnevio.Workflow.ComponentModel.Initiator initiator = null;
 
             if (initiatorInfo != null)
             {
-                initiator = new Obnevio.Workflow.Objects.Initiator(initiatorInfo.Name, initiatorInfo.SID);
+                initiator = new Obnevio.Workflow.ComponentModel.Initiator(initiatorInfo.Name, initiatorInfo.SID);
             }
             return initiator;
         }

@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using Obnevio.Workflow.ComponentModel.DataContracts.Creation;
+using Obnevio.Workflow.Objects.Subscriber;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.Objects.Instances;
 
@@ -42,6 +45,42 @@ namespace Obnevio.Workflow.Objects
         public DateTime LastUpdated
         {
             get { return this.information.LastUpdated; }
+        }
+
+        /// <summary>Starts the workflow named on the entry for the initiator, through the server's creation queue; the rule name says what started it.</summary>
+        public static void StartWorkflow(WorkflowConnection connection, string workflowName, string ruleName, StartingEntry startingEntry, Obnevio.Workflow.ComponentModel.Initiator initiator, WorkflowCreationOptions options)
+        {
+            QueueWorkflowWithMappedParameters(connection, workflowName, ruleName, startingEntry, initiator, options, null);
+        }
+
+        public void StartWorkflow(string ruleName, StartingEntry startingEntry, Obnevio.Workflow.ComponentModel.Initiator initiator, WorkflowCreationOptions options)
+        {
+            StartWorkflow(this.connection, this.Name, ruleName, startingEntry, initiator, options);
+        }
+
+        /// <summary>As <see cref="StartWorkflow(WorkflowConnection, string, string, StartingEntry, Obnevio.Workflow.ComponentModel.Initiator, WorkflowCreationOptions)"/>, the instance also starting with the given parameters.</summary>
+        public static void QueueWorkflowWithMappedParameters(WorkflowConnection connection, string workflowName, string ruleName, StartingEntry startingEntry, Obnevio.Workflow.ComponentModel.Initiator initiator, WorkflowCreationOptions options, Dictionary<string, object> inputParameters)
+        {
+            Dictionary<string, object> parameters = new Dictionary<string, object>();
+            foreach (IDictionary<string, object> given in new IDictionary<string, object>[] { options?.AdditionalParameters, inputParameters })
+            {
+                if (given != null)
+                    foreach (KeyValuePair<string, object> parameter in given)
+                        parameters[parameter.Key] = parameter.Value;
+            }
+            startingEntry?.AddTo(parameters);
+            if (initiator != null)
+            {
+                parameters["LfUser"] = initiator.Name;
+                parameters["LfUserSID"] = initiator.SID;
+            }
+            WorkflowCreationDetails details = new WorkflowCreationDetails(workflowName, ruleName, parameters) { OriginMachineName = Environment.MachineName };
+            QueuedServices.Send<ICreationService>(connection.ConnectionResults.CreationQueueAddress, service => service.CreateWorkflow(details));
+        }
+
+        public void QueueWorkflowWithMappedParameters(string ruleName, StartingEntry startingEntry, Obnevio.Workflow.ComponentModel.Initiator initiator, WorkflowCreationOptions options, Dictionary<string, object> inputParameters)
+        {
+            QueueWorkflowWithMappedParameters(this.connection, this.Name, ruleName, startingEntry, initiator, options, inputParameters);
         }
 
         /// <summary>An instance as the server tracks it, over the connection that listed this workflow (see <see cref="WorkflowTracking.RetrieveWorkflowInstance"/>).</summary>

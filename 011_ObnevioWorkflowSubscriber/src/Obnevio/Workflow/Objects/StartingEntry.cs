@@ -61,5 +61,15 @@ namespace Obnevio.Workflow.Objects
 
         /// <summary>Parameters the instance starts with, by name.</summary>
         public Dictionary<string, object> AdditionalParameters { get; private set; }
+
+        /// <summary>The invoking activity's name, when another workflow's activity starts the instance.</summary>
+        public string InvokingActivityDisplayName { get; private set; }
+
+        /// <summary>The instance is started by another workflow's instance (EndWorkflowActivity reads these parameters).</summary>
+        public void SetInvokingWorkflow(string workflowName, Guid instanceId)
+        {
+            AdditionalParameters["InvokeWorkflowName"] = workflowName;
+            AdditionalParameters["InvokeWorkflowID"] = instanceId.ToString();
+        }
     }
 }

@@ -34,6 +34,17 @@ namespace Obnevio.Workflow.Objects
                 .ConvertAll(information => new PublishedWorkflow(Connection, information));
         }
 
+        /// <summary>The published workflow with the id, whatever the connection's user may see of it; null for none.</summary>
+        public PublishedWorkflow GetPublishedWorkflowBypassSecurity(int workflowId)
+        {
+            return GetPublishedWorkflows().Find(workflow => workflow.Id == workflowId);
+        }
+
+        public PublishedWorkflow GetPublishedWorkflowBypassSecurity(string workflowName)
+        {
+            return GetPublishedWorkflows().Find(workflow => workflow.Name == workflowName);
+        }
+
         /// <summary>The workflow templates kept on the server.</summary>
         public List<TemplateWorkflow> GetTemplateWorkflows()
         {
