@@ -72,6 +72,7 @@ namespace Obnevio.Workflow
         public const int InvalidFileTypeForThisPropertyEditor = WFErr.AttachmentDoesNotHaveAPDFExtension;
         public const int DocumentToDownloadForTemplateFileNotFound = WFErr.ErrorDownloadingPDFFile;
         public const int ParentFolderHasNoDefaultVolume = WFErr.ParentFolderHasNoDefaultVolume;
+        public const int lf_TaskSkippedEntryWithInvalidDefinition = WFErr.TaskSkippedEntryWithInvalidDefinition;
         public const int CannotPublishActivity = WFErr.CannotPublishActivity;
         public const int PdfIsStaticXfaForm_WithoutCleanError = WFErr.PdfIsStaticXfaForm;
 

@@ -2219,6 +2219,10 @@ namespace Obnevio.Workflow
         /// 782: The business process {0} in repository {1} belongs to {2} and was not marked as removed.
         /// </summary>
         public const int WorkflowDeleted_BusinessProcessFound = 782;
+        /// <summary>
+        /// 783: The entry {0} ({1}) was skipped: its definition is not valid.
+        /// </summary>
+        public const int TaskSkippedEntryWithInvalidDefinition = 783;
 
     }
 }

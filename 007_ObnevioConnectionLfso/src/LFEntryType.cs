@@ -48,6 +48,7 @@ namespace Obnevio.Connection.Lfso
         /// <summary>The names that 010's client-rule check gives.</summary>
         Unknown = 9,
         Element = 10,
-        Remote = 11
+        Remote = 11,
+        Volume = 12
     }
 }

@@ -460,7 +460,7 @@ namespace Obnevio.Workflow.Activities.FindEntry
             {
                 // Selecting no entry type at all is an error, since the search could not match
                 // anything.
-                if (FilterOptions.Types == FindEntriesFilterOptions.AllowedTypes.None)
+                if (FilterOptions.Types == FindEntriesTypeOptions.None)
                 {
                     collection.AddError(ActivityWarnings.Validation_FindEntries_Type);
                 }

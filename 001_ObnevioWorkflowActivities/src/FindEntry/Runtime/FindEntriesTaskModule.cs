@@ -396,7 +396,7 @@ namespace Obnevio.Workflow.Activities.FindEntry.Runtime
                     String fullPath = childListing.GetDatumByColTypeAsString(row, LFColumnType.Path);
                     e.Data["Id"] = entryId;
                     e.Data["FullPath"] = fullPath;
-                    Warnings.Add(WER.FormatTrackingMessage(WER.lf_TaskSkippedEntryWithInvalidDefinition, entryId, EntryPath.ExtractName(fullPath)));
+                    Warnings.Add(WER.FormatTrackingMessage(WER.lf_TaskSkippedEntryWithInvalidDefinition, entryId, Obnevio.RepositoryAccess.EntryPath.ExtractName(fullPath)));
                     WfLog.HandleActivityWarning(e);
                 }
             }

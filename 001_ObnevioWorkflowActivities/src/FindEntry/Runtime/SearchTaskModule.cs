@@ -71,10 +71,10 @@ namespace Obnevio.Workflow.Activities.FindEntry.Runtime
 
                 if (Options.QueryParams.FuzzySearch)
                 {
-                    searchOptions.FuzzyLevel = Options.QueryParams.UsePercentageOfWord ? Obnevio.Connection.Lfso.LFFuzzyType.PercentOfWord : Obnevio.Connection.Lfso.LFFuzzyType.Letters;
-                    // The fuzzy value depends on the chosen type. With PercentOfWord a value of 80
-                    // means a percentage of the word; with Letters, 2 means two letters.
-                    searchOptions.FuzzyValue = (searchOptions.FuzzyLevel == Obnevio.Connection.Lfso.LFFuzzyType.PercentOfWord) ? Options.QueryParams.FuzzySearchPercentageOfWord
+                    searchOptions.FuzzyLevel = Options.QueryParams.UsePercentageOfWord ? Obnevio.Connection.Lfso.LFFuzzyType.Percentage : Obnevio.Connection.Lfso.LFFuzzyType.LetterNumber;
+                    // The fuzzy value depends on the chosen type. With Percentage a value of 80
+                    // means a percentage of the word; with LetterNumber, 2 means two letters.
+                    searchOptions.FuzzyValue = (searchOptions.FuzzyLevel == Obnevio.Connection.Lfso.LFFuzzyType.Percentage) ? Options.QueryParams.FuzzySearchPercentageOfWord
                                                 : Options.QueryParams.FuzzySearchNumberOfLetters;
                 }
                 else

@@ -271,7 +271,7 @@ namespace Obnevio.Workflow.Activities.FindEntry.UI
 
             if (uxUseFuzzySearch.Checked)
             {
-                options.FuzzyLevel = uxUseNumberOfLetters.Checked ? LFFuzzyType.NumberOfLetter : LFFuzzyType.PercentageMatch;
+                options.FuzzyLevel = uxUseNumberOfLetters.Checked ? LFFuzzyType.LetterNumber : LFFuzzyType.Percentage;
                 options.FuzzyValue = uxUseNumberOfLetters.Checked ?
                     Convert.ToInt32(uxNumberOfLetters.Value) : Convert.ToInt32(uxPercentage.Value);
             }
