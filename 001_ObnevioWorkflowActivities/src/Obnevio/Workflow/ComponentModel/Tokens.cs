@@ -361,6 +361,12 @@ namespace Obnevio.Workflow.ComponentModel
             return tokens;
         }
 
+        /// <summary>The token of that full name ("Activity_Name", as tokens are written in text), or null.</summary>
+        public Token GetTokenByName(string fullName)
+        {
+            return this.GetAllTokens().Find(token => string.Equals(token.FullName, fullName, StringComparison.OrdinalIgnoreCase));
+        }
+
         public IEnumerator<TokenData> GetEnumerator()
         {
             foreach (TokenData group in this.groups)
