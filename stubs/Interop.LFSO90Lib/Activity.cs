@@ -373,6 +373,7 @@ namespace LFSO90Lib
                 case 13: return e.Extension;
                 case 26: return e.VolumeId;
                 case 27: return e.TemplateId;
+                case 39: return (int)e.Kind;
                 default: return (int)e.Kind == Convert.ToInt32(column) ? (object)e.Kind : null;
             }
         }

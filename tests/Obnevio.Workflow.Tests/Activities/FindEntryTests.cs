@@ -55,5 +55,63 @@ namespace Obnevio.Workflow.Tests.Activities
             using (LFConnection connection = LFConnection.OpenConnection(profile.ToConnectionInfo(), LfsoVersion.Lfso90))
                 Assert.True(connection.Repository.GetEntryByPath("\\Cases\\Invoice 7").IsShortcut);
         }
+
+        // Find entries lists a folder's children through the search service; the filter keeps the documents only,
+        // and the count token the next step reads counts what the listing holds.
+        [Fact]
+        public void FindEntriesListsTheFolderChildrenOfTheChosenTypes()
+        {
+            string name = "Finds" + Guid.NewGuid().ToString("N");
+            Server.Open("localhost").CreateRepository(name, "admin", "secret");
+            ConnectionProfile profile = new ConnectionProfile("finds", "localhost", name, "admin", "secret");
+            using (LFConnection connection = LFConnection.OpenConnection(profile.ToConnectionInfo(), LfsoVersion.Lfso90))
+            {
+                LFDatabase db = connection.Repository;
+                ILFFolder inbox = LFEntryHelper.CreateFolder(db, db.RootFolder, "Inbox", false, true, null);
+                LFEntryHelper.CreateFolder(db, inbox, "Old", false, true, null);
+                ((ILFDocument)db.CreateNewEntry(LFEntryType.Document)).Create("Invoice 7", inbox, null, false);
+                ((ILFDocument)db.CreateNewEntry(LFEntryType.Document)).Create("Invoice 8", inbox, null, false);
+            }
+
+            // The server's UseLFSO option: listings go through LFSO 9 (the repository access wrappers have none).
+            LfsoVersion version = ConnectionInfo.DefaultLFSOVersion;
+            ConnectionInfo.DefaultLFSOVersion = LfsoVersion.Lfso90;
+            try
+            {
+                TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
+                tasks.Create("workflowTasks");
+                using (Runtime.Server server = new Runtime.Server(tasks))
+                {
+                    ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = name, Type = WorkflowExternalObjectType.ConnectionProfile, Value = profile.ToXML() }, true);
+                    WorkflowConnectionProfile link = new WorkflowConnectionProfile { Id = 1, Name = name };
+                    SequentialWorkflow workflow = new SequentialWorkflow { Name = "Workflow" };
+                    workflow.SetValue(WorkflowConnectionProfileCollection.ProfileCollectionProperty, new WorkflowConnectionProfileCollection { link });
+                    FindEntriesOptions find = new FindEntriesOptions();
+                    find.Search.FindById = false;
+                    find.Search.Path = "\\Inbox";
+                    find.Search.ReturnOption = FindEntriesReturnOptions.Children;
+                    find.FilterOptions.Types = FindEntriesTypeOptions.Documents;
+                    workflow.Activities.Add(new FindEntriesTaskActivity { Name = "Find", ProfileId = link.ProfileId, Options = find });
+                    workflow.Activities.Add(new FindEntriesProbe { Name = "Probe" });
+                    Assert.IsType<WorkflowCompletedEventArgs>(server.Run(server.Publish(name, workflow)));
+                }
+            }
+            finally
+            {
+                ConnectionInfo.DefaultLFSOVersion = version;
+            }
+            Assert.Equal("2", FindEntriesProbe.Seen);
+        }
+    }
+
+    public class FindEntriesProbe : System.Workflow.ComponentModel.Activity
+    {
+        public static string Seen;
+
+        protected override ActivityExecutionStatus Execute(ActivityExecutionContext context)
+        {
+            Seen = ActivityUtils.GetTokenService(context).ResolveTokens(this, "%(Find_ResultsCount)");
+            return ActivityExecutionStatus.Closed;
+        }
     }
 }
