@@ -1,12 +1,17 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Obnevio.Connection;
 using Obnevio.Connection.Lfso;
+using Obnevio.Project.Data;
+using Obnevio.Serialization;
 using Obnevio.UI;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Connection;
+using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.Objects;
+using Obnevio.Workflow.Objects.Data;
 
 namespace Obnevio.Workflow.Actions
 {
@@ -34,6 +39,34 @@ namespace Obnevio.Workflow.Actions
             {
                 TransferData file = connection.Transfer(item);
                 return file == null ? null : new Attachment(file.FileName, id, file);
+            }
+        }
+
+        private static readonly Dictionary<string, DataSource> dataSources = new Dictionary<string, DataSource>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>The workflow server's data sources (id and name).</summary>
+        public static List<ExternalObjectData> GetDataSources()
+        {
+            using (WorkflowConnection connection = WorkflowConnection.CreateDefaultConnection())
+                return connection.TransferItems<ExternalObjectData>(new ItemData(KnownTransfer.DataSource));
+        }
+
+        /// <summary>The workflow server's data source of that name, or null; with useCache, the one fetched before under that name when there is one.</summary>
+        public static DataSource GetDataSource(string name, bool useCache)
+        {
+            DataSource dataSource;
+            if (useCache && dataSources.TryGetValue(name, out dataSource))
+                return dataSource;
+            ItemData item = new ItemData(KnownTransfer.DataSource);
+            item.SetParameter(ParameterSet.NameParameter, name);
+            using (WorkflowConnection connection = WorkflowConnection.CreateDefaultConnection())
+            {
+                ExternalObjectData data = connection.TransferItems<ExternalObjectData>(item).FirstOrDefault();
+                if (data == null)
+                    return null;
+                SourceInformation source = new SourceInformation();
+                source.LoadXml(data.Value, SourceInformation.XmlElementName);
+                return dataSources[name] = new DataSource(data.Name, source);
             }
         }
 

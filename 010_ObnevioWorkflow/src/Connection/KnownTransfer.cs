@@ -68,5 +68,6 @@ namespace Obnevio.Workflow.Connection
         [EnumMember] ServerOption,
         [EnumMember] WebService,
         [EnumMember] EmailServer,
+        [EnumMember] DataSource,
     }
 }

@@ -92,6 +92,30 @@ namespace Obnevio.Workflow.ComponentModel.AttachedProperties
             return servers;
         }
 
+        /// <summary>
+        /// The root's data sources, with one added for each data source of the workflow server (when the designer is
+        /// connected to one) that none names yet; the root keeps the result only when addReferenceIfObtained. Null without a root.
+        /// </summary>
+        public static WorkflowDataSourceCollection SynchronizeDataSources(this IAttachedPropertyContainer container, PropertyDesignerOptions options = null, bool addReferenceIfObtained = true)
+        {
+            if (container == null)
+                return null;
+            WorkflowDataSourceCollection sources = new WorkflowDataSourceCollection();
+            foreach (WorkflowDataSource source in container.GetDataSources() ?? sources)
+                sources.Add(source);
+            if (WorkflowApplication.Default.IsConnected)
+            {
+                foreach (Obnevio.Workflow.ComponentModel.DataContracts.ExternalObjectData source in Obnevio.Workflow.Actions.ActivityActions.GetDataSources())
+                {
+                    if (sources.GetPropertyByName(source.Name) == null)
+                        sources.Add(new WorkflowDataSource { Id = source.Id, Name = source.Name });
+                }
+            }
+            if (addReferenceIfObtained)
+                container.SetAttachedPropertyContainer(sources.Name, sources);
+            return sources;
+        }
+
         /// <summary>Null without a container; without the collection, null or (create) a new empty one put on the container.</summary>
         private static T Get<T>(IAttachedPropertyContainer container, bool create)
             where T : class, IAttachedPropertyCollection, new()

@@ -19,7 +19,8 @@ namespace Obnevio.Workflow.Operations.Subscriber
         public override bool CanCreateDownload(KnownTransfer transferType)
         {
             return transferType == KnownTransfer.ServerOption || transferType == KnownTransfer.SubscriberRules || transferType == KnownTransfer.PublishingStats
-                || transferType == KnownTransfer.WebService || transferType == KnownTransfer.EmailServer;
+                || transferType == KnownTransfer.WebService || transferType == KnownTransfer.EmailServer
+                || transferType == KnownTransfer.DataSource;
         }
 
         public override ItemDownloadBase CreateDownload(ItemData data)
@@ -61,6 +62,14 @@ namespace Obnevio.Workflow.Operations.Subscriber
                     int defaultId = options.GetServerOption<int>(WorkflowServerOptionType.DefaultEmailServerId);
                     ExternalObjectData mailServer = defaultId > 0 ? options.GetExternalObject(defaultId, false, false) : null;
                     return mailServer == null || mailServer.Type != WorkflowExternalObjectType.EmailServer ? new MemoryDownload<string>() : new MemoryDownload<string>(mailServer.Name);
+
+                case KnownTransfer.DataSource:
+                    // With a name, that data source with its connection information (or none); else every data source's id and name.
+                    string sourceName = data.GetNameParameter();
+                    if (sourceName == null)
+                        return new MemoryDownload<ExternalObjectData>(Array.ConvertAll(ServerApplication.GetOptions().GetAllExternalObjects(WorkflowExternalObjectType.DataSource), e => new ExternalObjectData { Id = e.Id, Name = e.Name }));
+                    ExternalObjectData source = ServerApplication.GetOptions().GetExternalObject(sourceName, WorkflowExternalObjectType.DataSource, true);
+                    return source == null ? new MemoryDownload<ExternalObjectData>() : new MemoryDownload<ExternalObjectData>(new ExternalObjectData { Id = source.Id, Name = source.Name, Value = source.Value });
 
                 default:
                     return base.CreateDownload(data);
