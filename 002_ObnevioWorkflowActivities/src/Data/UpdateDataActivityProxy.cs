@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Xml;
+using Obnevio.Serialization;
 
 using Obnevio.Collections;
 using Obnevio.Project.Data;

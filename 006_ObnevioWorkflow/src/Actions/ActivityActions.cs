@@ -11,7 +11,6 @@ using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Connection;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.Objects;
-using Obnevio.Workflow.Objects.Data;
 
 namespace Obnevio.Workflow.Actions
 {

@@ -81,6 +81,23 @@ namespace Obnevio.Workflow
             });
         }
 
+        /// <summary>The default workflow server's data source of that name.</summary>
+        public static object GetDataSource(string name, int id, IActivityProxyEx proxy, Dictionary<string, object> cache)
+        {
+            return ServerLookup("DataSource\n" + name, proxy, cache, connection =>
+                (object)Obnevio.Workflow.Actions.ActivityActions.GetDataSource(name, false) ?? WER.FormatErrorMessage(WFErr.DataSourceNotFound, name));
+        }
+
+        /// <summary>The error of reaching the data source (listing its tables), null when it answers; tried once a run.</summary>
+        public static MetadataValidationError TestConnection(DataSource dataSource, IActivityProxyEx proxy, Dictionary<string, object> cache)
+        {
+            return ServerLookup("DataSourceConnection\n" + dataSource.Name, proxy, cache, connection =>
+            {
+                dataSource.GetTables();
+                return null;
+            }) as MetadataValidationError;
+        }
+
         /// <summary>
         /// What opening the attachment as a PDF gave (write access, or the error), as stored under that
         /// password or for every password; null when it was not tried yet.

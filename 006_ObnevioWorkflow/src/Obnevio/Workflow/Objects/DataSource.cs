@@ -3,8 +3,9 @@ using System.Collections.Generic;
 using System.Data;
 using Obnevio.Project.Data;
 using Obnevio.Serialization;
+using Obnevio.Workflow.Objects.Data;
 
-namespace Obnevio.Workflow.Objects.Data
+namespace Obnevio.Workflow.Objects
 {
     /// <summary>A data source of the workflow server as the designer reaches it: its tables, their columns and test queries.</summary>
     public class DataSource
@@ -82,54 +83,5 @@ namespace Obnevio.Workflow.Objects.Data
                     return read(reader);
             }
         }
-    }
-
-    /// <summary>A table of a data source.</summary>
-    public class DataSourceTable
-    {
-        public DataSourceTable(string name, bool supportIdentityColumn)
-        {
-            this.Name = name;
-            this.SupportIdentityColumn = supportIdentityColumn;
-        }
-
-        public string Name { get; private set; }
-
-        /// <summary>Whether a column of the table takes generated identities (an insert can give the new row's identity).</summary>
-        public bool SupportIdentityColumn { get; private set; }
-    }
-
-    /// <summary>A column of a data source's table.</summary>
-    public class DataSourceColumn
-    {
-        public DataSourceColumn(string name, Type type, bool readOnly)
-        {
-            this.Name = name;
-            this.Type = type;
-            this.ReadOnly = readOnly;
-        }
-
-        public string Name { get; private set; }
-
-        public Type Type { get; private set; }
-
-        public bool ReadOnly { get; private set; }
-    }
-
-    /// <summary>What a test query of a data source gave.</summary>
-    public class DataSourceQueryResult
-    {
-        public DataSourceQueryResult()
-        {
-            this.ColumnNames = new List<string>();
-            this.ColumnTypeNames = new List<string>();
-        }
-
-        public List<string> ColumnNames { get; private set; }
-
-        /// <summary>The columns' types, as names Type.GetType finds.</summary>
-        public List<string> ColumnTypeNames { get; private set; }
-
-        public int AffectedRows { get; set; }
     }
 }
