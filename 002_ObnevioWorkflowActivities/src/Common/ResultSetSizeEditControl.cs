@@ -16,6 +16,12 @@ namespace Obnevio.Workflow.Activities.Common
         private readonly ComboBox rows = new ComboBox();
         private readonly TextBox count = new TextBox();
 
+        /// <summary>For rows (002 Data names the control with no constructor arguments).</summary>
+        public ResultSetSizeEditControl()
+            : this(false)
+        {
+        }
+
         public ResultSetSizeEditControl(bool entries)
         {
             string one = entries ? "entry" : "row", many = entries ? "entries" : "rows";
