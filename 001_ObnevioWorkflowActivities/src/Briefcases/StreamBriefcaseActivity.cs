@@ -22,6 +22,7 @@ using Obnevio.Workflow.ComponentModel.AttachedProperties;
 using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Serialization;
 using RAX = Obnevio.RepositoryAccess;
+using EntryPath = Obnevio.Workflow.ComponentModel.EntryPath;
 
 using System.Windows.Forms;
 using System.Xml;
@@ -37,7 +38,7 @@ namespace Obnevio.Workflow.Activities.Briefcases
     [SRDescription("StreamBriefcaseActivity_Desc")]
     [SRBitmap("streamBriefcase")]
     [CommonWorkflowCategory("CategoryObnevio")]
-    [DefaultProperty("EntriesToCopy")]
+    [System.ComponentModel.DefaultProperty("EntriesToCopy")]
     [System.ComponentModel.Designer(typeof(StreamBriefcaseActivityValidator), typeof(LFValidatorBase))]
     [ProxyFor(typeof(StreamBriefcaseSequence))]
     [HelpTopic("Replicate Entries")]

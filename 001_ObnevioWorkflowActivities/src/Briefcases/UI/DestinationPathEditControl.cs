@@ -29,7 +29,7 @@ namespace Obnevio.Workflow.Activities.Briefcases.UI
             // Returns null when the ID matches no profile in the root's list, so the editor gets
             // no connection.
             if (rpcProfile != null)
-                return rpcProfile.GetProfile((LinkedPropertyRetrievalCallback<ConnectionProfile>)null, null);
+                return rpcProfile.GetProfile(null, null);
 
             return null;
         }

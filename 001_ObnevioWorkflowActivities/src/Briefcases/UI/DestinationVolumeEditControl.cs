@@ -29,7 +29,7 @@ namespace Obnevio.Workflow.Activities.Briefcases.UI
             // A null result means no profile matched, so the volume list has no connection to
             // query.
             if (rpcProfile != null)
-                return rpcProfile.GetProfile((LinkedPropertyRetrievalCallback<ConnectionProfile>)null, null);
+                return rpcProfile.GetProfile(null, null);
 
             return null;
         }
