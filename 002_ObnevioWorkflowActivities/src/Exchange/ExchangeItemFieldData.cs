@@ -58,6 +58,11 @@ namespace Obnevio.Workflow.Activities.Exchange
             get { return Info != null && Info.IsRequired; }
         }
 
+        public bool IsMultiLine
+        {
+            get { return FieldType == ExchangeItemFieldType.MultilineText; }
+        }
+
         /// <summary>An address is kept as the XML of its parts.</summary>
         public bool IsXMLData
         {

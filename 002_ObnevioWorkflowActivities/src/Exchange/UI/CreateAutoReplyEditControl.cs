@@ -97,7 +97,7 @@ namespace Obnevio.Workflow.Activities.Exchange.UI
             // parent is replaced completely.
             CreateAutoReplyOptions options = (CreateAutoReplyOptions)Value;
             // NoReply shows the disable message in place of any text.
-            if (options.AutoReplyState == AutoReplyState.NoReply)
+            if (options.AutoReplyState == OutOfOfficeState.Disabled)
             {
                 showBlankValueMessage = true;
                 return;

@@ -17,8 +17,8 @@ namespace Obnevio.Workflow.Activities.Exchange.UI
                 // Warns only when replies are on, the external audience is enabled, the external
                 // message will not be overwritten, and it is blank, since external senders would
                 // then get an empty reply.
-                if (options.AutoReplyState != AutoReplyState.NoReply &&
-                    options.ExternalAudience != ExternalAudience.Disabled &&
+                if (options.AutoReplyState != OutOfOfficeState.Disabled &&
+                    options.ExternalAudience != OutOfOfficeExternalAudience.None &&
                     !options.OverwriteMessage &&
                     string.IsNullOrWhiteSpace(options.ExternalReply))
                 {
