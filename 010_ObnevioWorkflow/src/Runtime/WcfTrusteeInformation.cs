@@ -11,11 +11,22 @@ namespace Obnevio.Workflow.Runtime
 
         public string UserName { get; private set; }
 
-        /// <summary>The user of the account name; the SID is the one the name stands for.</summary>
+        /// <summary>
+        /// The user of the account name; the id is the SID the name stands for, or the name itself where the system
+        /// maps no account (Mono maps none), as PermissionChecker keys a caller without a SID.
+        /// </summary>
         public static WcfTrusteeInformation CreateUser(string userName)
         {
-            SecurityIdentifier sid = (SecurityIdentifier)new NTAccount(userName).Translate(typeof(SecurityIdentifier));
-            return new WcfTrusteeInformation { UserId = sid.Value, UserName = userName };
+            string userId;
+            try
+            {
+                userId = ((SecurityIdentifier)new NTAccount(userName).Translate(typeof(SecurityIdentifier))).Value;
+            }
+            catch (IdentityNotMappedException)
+            {
+                userId = userName;
+            }
+            return new WcfTrusteeInformation { UserId = userId, UserName = userName };
         }
     }
 }

@@ -53,6 +53,8 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                             connection.Connect();
                             // The version the designer checks and the invoke-workflow module compares.
                             Assert.Equal(WorkflowConnectionVersions.CurrentVersion, connection.ConnectionVersion);
+                            // The designer's start job: its user's saved searches, asked by account name.
+                            Assert.NotNull(connection.Database.Tracking.GetUserSearchFilters(System.Security.Principal.WindowsIdentity.GetCurrent().Name));
                             string name = "Published " + Guid.NewGuid().ToString("N");
                             var publish = new OperationCommand(KnownOperation.PublishDefinition);
                             publish.SetParameter(ParameterSet.NameParameter, name);
