@@ -81,16 +81,94 @@ namespace Obnevio.UI
     /// <summary>
     /// A list of values, one row (TItem) each, edited by the controls that CreateValueControl
     /// makes. With AutomaticallyAddNewRow a blank row (IsItemValueDefault) always stands last for
-    /// a new value; rows can be deleted and, with AllowReordering, moved.
+    /// a new value; rows can be deleted and, with AllowReordering, moved. The rows stand one below
+    /// the other at the full width; with AutoSizeHeight the list's height follows them.
     /// </summary>
-    public abstract class MultivaluedListBase<T, TItem> : FlowPanel, IMultivaluedList<T> where TItem : MultivaluedItemBase<T>
+    public abstract class MultivaluedListBase<T, TItem> : RtlUserControl, IMultivaluedList<T> where TItem : MultivaluedItemBase<T>
     {
-        private bool readOnly, allowReordering, automaticallyAddNewRow, leaveSpace = true;
+        private bool readOnly, allowReordering, automaticallyAddNewRow, leaveSpace = true, autoSizeHeight = true, inLayout;
+        private int prevHeight;
 
-        protected MultivaluedListBase()
+        public event EventHandler<ChangedEventArgs<int>> HeightChanged;
+
+        [DefaultValue(true)]
+        public bool AutoSizeHeight
         {
-            this.Orientation = Orientation.Vertical;
-            this.ResizeControlsToFitHorizontally = AutoResize.Width;
+            get { return this.autoSizeHeight; }
+            set { this.autoSizeHeight = value; this.PerformLayout(); }
+        }
+
+        /// <summary>The height that shows every row.</summary>
+        public int GetSuggestedHeight()
+        {
+            int h = this.Padding.Vertical + (this.Height - this.ClientSize.Height);
+            foreach (Control c in this.Controls)
+                if (ControlUtil.IsVisibleSet(c))
+                    h += c.Margin.Vertical + c.Height;
+            return h;
+        }
+
+        /// <summary>Lays the rows out again.</summary>
+        protected void UpdateLayout()
+        {
+            this.PerformLayout();
+        }
+
+        protected override void OnLayout(LayoutEventArgs e)
+        {
+            base.OnLayout(e);
+            if (this.inLayout)
+                return;
+            this.inLayout = true;
+            try
+            {
+                int y = this.Padding.Top + this.AutoScrollPosition.Y, width = this.ClientSize.Width - this.Padding.Horizontal;
+                foreach (Control c in this.Controls)
+                {
+                    if (!ControlUtil.IsVisibleSet(c))
+                        continue;
+                    int w = Math.Max(0, width - c.Margin.Horizontal), x = this.Padding.Left + c.Margin.Left;
+                    c.SetBounds(this.RightToLeft == RightToLeft.Yes ? this.ClientSize.Width - x - w : x, y + c.Margin.Top, w, c.Height);
+                    y += c.Margin.Vertical + c.Height;
+                }
+                if (this.autoSizeHeight && this.Dock != DockStyle.Fill && this.Dock != DockStyle.Left && this.Dock != DockStyle.Right)
+                    this.Height = y - this.AutoScrollPosition.Y + this.Padding.Bottom + (this.Height - this.ClientSize.Height);
+            }
+            finally
+            {
+                this.inLayout = false;
+            }
+        }
+
+        protected override void OnSizeChanged(EventArgs e)
+        {
+            base.OnSizeChanged(e);
+            if (this.Height != this.prevHeight)
+            {
+                int old = this.prevHeight;
+                this.prevHeight = this.Height;
+                this.HeightChanged?.Invoke(this, new ChangedEventArgs<int>(old, this.Height));
+            }
+        }
+
+        protected override void OnControlAdded(ControlEventArgs e)
+        {
+            base.OnControlAdded(e);
+            e.Control.SizeChanged += this.HandleChildChanged;
+            e.Control.VisibleChanged += this.HandleChildChanged;
+        }
+
+        protected override void OnControlRemoved(ControlEventArgs e)
+        {
+            e.Control.SizeChanged -= this.HandleChildChanged;
+            e.Control.VisibleChanged -= this.HandleChildChanged;
+            base.OnControlRemoved(e);
+        }
+
+        private void HandleChildChanged(object sender, EventArgs e)
+        {
+            if (!this.inLayout)
+                this.PerformLayout();
         }
 
         public event EventHandler ItemAdded;
@@ -121,7 +199,7 @@ namespace Obnevio.UI
         public bool AutomaticallyAddNewRow
         {
             get { return this.automaticallyAddNewRow; }
-            set { this.automaticallyAddNewRow = value; this.EnsureNewRow(); }
+            set { this.automaticallyAddNewRow = value; this.CheckForDefaultItem(); }
         }
 
         public bool LeaveSpaceForHiddenDeleteButton
@@ -158,7 +236,7 @@ namespace Obnevio.UI
         }
 
         /// <summary>The values of the rows that are not blank.</summary>
-        public List<T> Values
+        public T[] Values
         {
             get
             {
@@ -166,7 +244,7 @@ namespace Obnevio.UI
                 foreach (TItem item in this.Items)
                     if (!this.IsItemValueDefault(item))
                         values.Add(item.Value);
-                return values;
+                return values.ToArray();
             }
             set
             {
@@ -175,7 +253,7 @@ namespace Obnevio.UI
                 if (value != null)
                     foreach (T each in value)
                         this.AddNew(each);
-                this.EnsureNewRow();
+                this.CheckForDefaultItem();
                 this.ResumeLayout();
             }
         }
@@ -229,7 +307,7 @@ namespace Obnevio.UI
                 return;
             this.Controls.Remove(item);
             item.Dispose();
-            this.EnsureNewRow();
+            this.CheckForDefaultItem();
             this.UpdateRows();
             this.ItemRemoved?.Invoke(this, EventArgs.Empty);
         }
@@ -238,10 +316,11 @@ namespace Obnevio.UI
         protected void OnItemValueModified(TItem item)
         {
             if (this.automaticallyAddNewRow && !this.IsItemValueDefault(item))
-                this.EnsureNewRow();
+                this.CheckForDefaultItem();
         }
 
-        private void EnsureNewRow()
+        /// <summary>Appends a blank row when AutomaticallyAddNewRow wants one and the last row is filled.</summary>
+        protected void CheckForDefaultItem()
         {
             if (!this.automaticallyAddNewRow || this.readOnly || this.IsFrozen)
                 return;

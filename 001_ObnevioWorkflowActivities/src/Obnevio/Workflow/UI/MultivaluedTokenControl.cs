@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using System.Linq;
 using System.Windows.Forms;
 using Obnevio.UI;
 using Obnevio.Workflow.ComponentModel;
@@ -55,15 +54,6 @@ namespace Obnevio.Workflow.UI
         {
             get { return this.disableFeatures; }
             set { this.disableFeatures = value; this.ForEachRow(r => r.TextBox.DisableFeatures = value); }
-        }
-
-        /// <summary>The values of the rows that are not blank; null clears the list.</summary>
-        [Browsable(false)]
-        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-        public new string[] Values
-        {
-            get { return base.Values.ToArray(); }
-            set { base.Values = value == null ? null : value.ToList(); }
         }
 
         public override bool ReadOnly

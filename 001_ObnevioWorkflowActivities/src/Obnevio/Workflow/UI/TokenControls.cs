@@ -563,7 +563,12 @@ namespace Obnevio.Workflow.UI
         public override bool ReadOnly
         {
             get { return this.textBox.ReadOnly; }
-            set { this.textBox.ReadOnly = value; this.TokenButton.Enabled = !value; }
+            set { this.textBox.ReadOnly = value; this.TokenButton.Enabled = !value; this.OnReadOnlyChanged(); }
+        }
+
+        /// <summary>Called when ReadOnly was set; a derived row follows it here.</summary>
+        protected virtual void OnReadOnlyChanged()
+        {
         }
 
         public int MaxLength
