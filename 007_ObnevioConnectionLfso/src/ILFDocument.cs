@@ -97,8 +97,8 @@ namespace Obnevio.Connection.Lfso
         /// <param name="comments">The comments to associate with this document.</param>
         /// <param name="labels">The LFVersionLabels to include in this document's version data.</param>
         void PutUnderVersionControl(
-            String comments,
-            String[] labels);
+            String comments = null,
+            String[] labels = null);
 
         /// <summary>
         /// Returns this document's version history.

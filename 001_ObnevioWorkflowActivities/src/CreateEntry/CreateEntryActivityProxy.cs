@@ -208,7 +208,7 @@ namespace Obnevio.Workflow.Activities.CreateEntry
         /// Gets an enumerator that cycles through the activity tokens supplied by this activity.
         /// </summary>
         /// <returns>An enumerator for the PropertyTokenAttribute collection.</returns>
-        public IEnumerable<Obnevio.Workflow.PropertyTokenAttribute> GetPropertyTokens()
+        public IEnumerable<PropertyTokenAttribute> GetPropertyTokens()
         {
             SRPropertyTokenAttribute output = new SRPropertyTokenAttribute("CreateEntryActivity_OutputEntry_Name");
             output.BindingPath = OutputEntryPropertyName;
@@ -388,7 +388,7 @@ namespace Obnevio.Workflow.Activities.CreateEntry
             {
                 switch (EntryType)
                 {
-                    case EntryCreateType.Unspecified:
+                    case EntryCreateType.None:
                         collection.AddError(ActivityWarnings.Validation_CreateEntry_TypeUnspecified);
                         break;
                 }

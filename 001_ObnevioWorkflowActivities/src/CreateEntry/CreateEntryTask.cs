@@ -75,7 +75,7 @@ namespace Obnevio.Workflow.Activities.CreateEntry
         protected override void ProcessResults(ActivityExecutionContext executionContext, TaskResults results)
         {
             bool boolTokenValue = false;
-            var tokenSvc = Obnevio.Workflow.ActivityUtils.GetTokenService(executionContext);
+            var tokenSvc = ActivityUtils.GetTokenService(executionContext);
 
             if (results.SuccessWithResults)
             {

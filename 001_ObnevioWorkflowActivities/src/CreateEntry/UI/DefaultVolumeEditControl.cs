@@ -1,4 +1,5 @@
 using Obnevio.UI.EditPanel;
+using Obnevio.UI.Properties;
 using Obnevio.Workflow.UI;
 using System.Windows.Forms;
 
@@ -18,15 +19,15 @@ namespace Obnevio.Workflow.Activities.CreateEntry.UI
         public override void RefreshContext()
         {
             base.RefreshContext();
-            EditPanel parentPanel = null;
+            PropertyEditPanel parentPanel = null;
             Control parent = this.Parent;
             // Walks up the control tree to the nearest EditPanel, which may be several levels
             // above this control.
             while (parent != null)
             {
-                if (parent is EditPanel)
+                if (parent is PropertyEditPanel)
                 {
-                    parentPanel = (EditPanel)parent;
+                    parentPanel = (PropertyEditPanel)parent;
                     break;
                 }
 

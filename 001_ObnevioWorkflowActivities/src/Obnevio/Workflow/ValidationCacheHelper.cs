@@ -47,6 +47,18 @@ namespace Obnevio.Workflow
             return Lookup("Volume", name, profile, proxy, cache, database => database.GetVolumeByName(name));
         }
 
+        /// <summary>The volume of the given name on a profile of the workflow (profileId is the id it has there).</summary>
+        public static object GetVolume(string name, ConnectionProfile connectionProfile, Guid profileId, IActivityProxyEx proxy, Dictionary<string, object> cache)
+        {
+            return Lookup("Volume", name, connectionProfile, proxy, cache, database => database.GetVolumeByName(name));
+        }
+
+        /// <summary>Null when a connection of the profile opens (or none is named), else the error.</summary>
+        public static object ValidateProfile(ConnectionProfile connectionProfile, Guid profileId, IActivityProxyEx proxy, Dictionary<string, object> cache)
+        {
+            return Lookup("Profile", string.Empty, connectionProfile, proxy, cache, database => null);
+        }
+
         /// <summary>
         /// The trustee directory of the given qualified name on the default workflow server and, when
         /// a user or group is named, its trustee of that qualified name (searched by display name).
@@ -159,7 +171,11 @@ namespace Obnevio.Workflow
         /// <summary>Runs the lookup on a connection of the profile unless the run has made it already; a text it gives, or an exception, becomes the error.</summary>
         private static object Lookup(string kind, string name, IConnectionProfile profile, IActivityProxyEx proxy, Dictionary<string, object> cache, Func<LFDatabase, object> find)
         {
-            ConnectionProfile connectionProfile = profile == null ? null : profile.ConnectionProfile;
+            return Lookup(kind, name, profile == null ? null : profile.ConnectionProfile, proxy, cache, find);
+        }
+
+        private static object Lookup(string kind, string name, ConnectionProfile connectionProfile, IActivityProxyEx proxy, Dictionary<string, object> cache, Func<LFDatabase, object> find)
+        {
             if (connectionProfile == null)
                 return null;
             string key = kind + "\n" + connectionProfile.ProfileName + "\n" + name;

@@ -122,7 +122,7 @@ namespace Obnevio.UI.Properties
             get { return this.editControl; }
         }
 
-        public string Title { get; private set; }
+        public string Title { get { return this.title.Text; } set { this.title.Text = value; } }
 
         public string Category { get; private set; }
 

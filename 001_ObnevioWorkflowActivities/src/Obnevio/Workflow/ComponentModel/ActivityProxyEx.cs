@@ -310,9 +310,13 @@ namespace Obnevio.Workflow.ComponentModel
                 this.workflow = null;
         }
 
+        /// <summary>The root below which another activity publishes this one as its step (InitializeDynamicActivity); else null.</summary>
+        public ICompositeActivityProxyEx DynamicRootActivity { get; private set; }
+
         /// <summary>Makes this a step that another activity publishes: named as given, below the root but none of its children.</summary>
         public void InitializeDynamicActivity(ICompositeActivityProxyEx root, string name)
         {
+            this.DynamicRootActivity = root;
             this.DisplayName = name;
             this.Parent = root;
         }

@@ -503,6 +503,10 @@ namespace Obnevio.Workflow.ComponentModel
             IDynamicTokenProvider provider = activity as IDynamicTokenProvider;
             if (provider != null)
                 tokens.AddRange(provider.GetTokens(activity, cultureInfo) ?? new List<Token>());
+            Obnevio.Workflow.Activities.IPropertyTokens propertyTokens = activity as Obnevio.Workflow.Activities.IPropertyTokens;
+            if (propertyTokens != null)
+                foreach (Obnevio.Workflow.Activities.PropertyTokenAttribute attribute in propertyTokens.GetPropertyTokens())
+                    tokens.Add(attribute.CreateToken(activity, cultureInfo));
             foreach (System.Reflection.PropertyInfo property in activity.GetType().GetProperties())
             {
                 foreach (DynamicActivityTokenAttribute attribute in property.GetCustomAttributes(typeof(DynamicActivityTokenAttribute), true))

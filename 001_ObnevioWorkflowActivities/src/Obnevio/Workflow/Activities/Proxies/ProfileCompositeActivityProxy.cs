@@ -19,7 +19,7 @@ namespace Obnevio.Workflow.Activities.Proxies
         private Guid profileId;
 
         [Sortable(1)]
-        public Guid ProfileId
+        public virtual Guid ProfileId
         {
             get { return this.profileId; }
             set
@@ -60,6 +60,32 @@ namespace Obnevio.Workflow.Activities.Proxies
             List<string> names = new List<string>(base.GetPropertyNames());
             names.Add(ProfileActivityProxy.ProfileIdPropertyName);
             return names.AsReadOnly();
+        }
+
+        /// <summary>Whether the designer lets activities be dropped into this one.</summary>
+        [Browsable(false)]
+        public virtual bool SupportsChildren
+        {
+            get { return true; }
+        }
+
+        public override void Initialize(IWorkflow workflow)
+        {
+            base.Initialize(workflow);
+            if (workflow != null)
+                workflow.RootActivity.PropertyChanged += this.OnRootActivityPropertyChanged;
+        }
+
+        public override void Uninitialize(IWorkflow workflow)
+        {
+            base.Uninitialize(workflow);
+            if (workflow != null)
+                workflow.RootActivity.PropertyChanged -= this.OnRootActivityPropertyChanged;
+        }
+
+        /// <summary>A property of the workflow's root changed (e.g. its ProfileCollection).</summary>
+        protected virtual void OnRootActivityPropertyChanged(object sender, Obnevio.Workflow.ComponentModel.PropertyChangedEventArgs e)
+        {
         }
 
         public override void Publish(IWorkflowProxyPublisher publisher)
