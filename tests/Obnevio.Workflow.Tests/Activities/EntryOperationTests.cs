@@ -8,6 +8,7 @@ using Obnevio.ComponentModel;
 using Obnevio.Connection.Lfso;
 using Obnevio.RepositoryServer;
 using Obnevio.Workflow.Activities;
+using Obnevio.Workflow.Activities.CreateEntry;
 using Obnevio.Workflow.Activities.Geolocation;
 using Obnevio.Workflow.Activities.LfAdmin;
 using Obnevio.Workflow.Activities.MigrateEntry;
@@ -94,6 +95,24 @@ namespace Obnevio.Workflow.Tests.Activities
             Assert.Equal(new[] { "North", "South" }, Server.Open("localhost").Repositories.Single(r => r.Name == profile.Repository).Fields.Single(f => f.Name == "Region").Choices);
             Assert.Contains("final", history.Summary.Plaintext);
             Assert.Contains("Q3", history.Summary.Plaintext);
+        }
+
+        // Create Entry makes a folder under a parent made on the way; asked again with ReturnExistingEntry it gives the same folder back.
+        [Fact]
+        public void CreateEntryMakesAFolderOnceAndThenReturnsIt()
+        {
+            ConnectionProfile profile = Repository(out int documentId, out int folderId);
+            Func<CreateEntryTaskResult> create = () => (CreateEntryTaskResult)new CreateEntryTaskModule().Execute(new CreateEntryTaskOptions
+            {
+                Profile = new ObnevioTaskProfile { Profile = profile },
+                Options = new CreateEntryOptions { EntryType = EntryCreateType.Folder, EntryName = "Acme ", ParentPath = new EntryPath("\\Inbox\\2026", EntryPathValidation.CreateIt), CreationOptions = AdvancedCreationOptions.ReturnExistingEntry },
+            }).Single();
+            CreateEntryTaskResult first = create(), again = create();
+            Assert.True(first.CreatedNew);
+            Assert.False(again.CreatedNew);
+            Assert.Equal(first.OutputEntry.Id, again.OutputEntry.Id);
+            using (LFConnection connection = LFConnection.OpenConnection(profile.ToConnectionInfo(), LfsoVersion.Lfso90))
+                Assert.Equal(first.OutputEntry.Id, connection.Repository.GetEntryByPath("\\Inbox\\2026\\Acme").ID);
         }
 
         private static ConnectionProfile Repository(out int documentId, out int folderId)
