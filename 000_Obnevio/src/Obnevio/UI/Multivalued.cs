@@ -263,7 +263,11 @@ namespace Obnevio.UI
         {
             TItem item = this.CreateNewItem(value);
             item.Margin = new Padding(0, 0, 0, this.ItemSpacing);
+            IList<TItem> items = this.Items;
+            TItem blank = this.automaticallyAddNewRow && items.Count > 0 && this.IsItemValueDefault(items[items.Count - 1]) ? items[items.Count - 1] : null;
             this.Controls.Add(item);
+            if (blank != null)
+                this.Controls.SetChildIndex(item, this.Controls.GetChildIndex(blank));
             item.Value = value;
             this.UpdateRows();
             this.OnItemAdded(item);
