@@ -150,22 +150,11 @@ namespace Obnevio.Workflow
         /// <summary>Runs the lookup on a connection to the default workflow server unless the run has made it already; a text it gives, or an exception, becomes the error.</summary>
         private static object ServerLookup(string key, IActivityProxyEx proxy, Dictionary<string, object> cache, Func<WorkflowConnection, object> find)
         {
-            object result;
-            if (!cache.TryGetValue(key, out result))
+            return Cached(key, proxy, cache, () =>
             {
-                try
-                {
-                    using (WorkflowConnection connection = WorkflowConnection.CreateDefaultConnection())
-                        result = find(connection);
-                }
-                catch (Exception ex)
-                {
-                    result = ex.Message;
-                }
-                cache[key] = result;
-            }
-            string message = result as string;
-            return message == null ? result : new MetadataValidationError(message, proxy);
+                using (WorkflowConnection connection = WorkflowConnection.CreateDefaultConnection())
+                    return find(connection);
+            });
         }
 
         /// <summary>Runs the lookup on a connection of the profile unless the run has made it already; a text it gives, or an exception, becomes the error.</summary>
@@ -178,15 +167,23 @@ namespace Obnevio.Workflow
         {
             if (connectionProfile == null)
                 return null;
-            string key = kind + "\n" + connectionProfile.ProfileName + "\n" + name;
+            return Cached(kind + "\n" + connectionProfile.ProfileName + "\n" + name, proxy, cache, () =>
+            {
+                ConnectionInfo info = connectionProfile.ToConnectionInfo();
+                using (LFConnection connection = LFConnection.OpenConnection(info, info.Version))
+                    return find(connection.Repository);
+            });
+        }
+
+        /// <summary>The lookup's result under the key, run once per validation run; a text it gives, or an exception's message, becomes the error.</summary>
+        private static object Cached(string key, IActivityProxyEx proxy, Dictionary<string, object> cache, Func<object> find)
+        {
             object result;
             if (!cache.TryGetValue(key, out result))
             {
                 try
                 {
-                    ConnectionInfo info = connectionProfile.ToConnectionInfo();
-                    using (LFConnection connection = LFConnection.OpenConnection(info, info.Version))
-                        result = find(connection.Repository);
+                    result = find();
                 }
                 catch (Exception ex)
                 {
