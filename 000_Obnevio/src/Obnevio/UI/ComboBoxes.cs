@@ -124,7 +124,7 @@ namespace Obnevio.UI
         }
 
         /// <summary>Selects the item, adding it first when the list does not hold it and add is set.</summary>
-        public void SelectItem(object item, bool add)
+        public void SelectItem(object item, bool add = true)
         {
             if (item == null)
             {

@@ -322,9 +322,11 @@ namespace Obnevio.UI
             UpdateLayout();
         }
 
-        public void UpdateLayout()
+        /// <summary>Lays the rows out again; the panel's size after.</summary>
+        public Size UpdateLayout()
         {
             UpdateLayout(false);
+            return Size;
         }
 
         /// <summary>Lays the rows out again; force lays out even while the panel is hidden.</summary>

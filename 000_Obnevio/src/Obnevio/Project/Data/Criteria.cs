@@ -261,4 +261,10 @@ namespace Obnevio.Project.Data
             reader.ReadEndElement();
         }
     }
+
+    /// <summary>Values a criterion can take that are no column's value: NULL (the DB.NULL token, the database's null).</summary>
+    public enum DataType
+    {
+        NULL,
+    }
 }

@@ -263,6 +263,9 @@ namespace Obnevio.Workflow.ComponentModel
         /// <summary>Adds an error, its text formatted with the arguments.</summary>
         void AddError(string format, params object[] args);
 
+        /// <summary>Adds an error with its error number, its text formatted with the arguments.</summary>
+        void AddError(string format, int errorNumber, params object[] args);
+
         void AddWarning(string format, params object[] args);
 
         void AddErrors(IEnumerable<string> errors);
@@ -290,12 +293,12 @@ namespace Obnevio.Workflow.ComponentModel
             get { return this.errors; }
         }
 
-        private void Add(string text, bool warning)
+        private void Add(string text, bool warning, int errorNumber = 0)
         {
             string property = this.PropertyName;
             if (this.activity != null && property != null)
                 property = this.activity.RemapPropertyName(property);
-            this.errors.Add(new ValidationError(text, 0, warning, property));
+            this.errors.Add(new ValidationError(text, errorNumber, warning, property));
         }
 
         private static string Format(string format, object[] args)
@@ -315,6 +318,11 @@ namespace Obnevio.Workflow.ComponentModel
         public void AddError(string format, params object[] args)
         {
             this.Add(Format(format, args), args != null && args.Length == 1 && args[0] is ValidationErrorLevel && (ValidationErrorLevel)args[0] == ValidationErrorLevel.Warning);
+        }
+
+        public void AddError(string format, int errorNumber, params object[] args)
+        {
+            this.Add(Format(format, args), false, errorNumber);
         }
 
         public void AddWarning(string format, params object[] args)

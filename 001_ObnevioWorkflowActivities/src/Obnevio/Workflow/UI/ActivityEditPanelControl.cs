@@ -28,6 +28,12 @@ namespace Obnevio.Workflow.UI
             get { return this.ContextActivity == null ? null : this.ContextActivity.RootActivity as Obnevio.Workflow.ComponentModel.AttachedProperties.IAttachedPropertyContainer; }
         }
 
+        /// <summary>The token meta types the edited property's token controls offer: no property narrows them, so all (None).</summary>
+        protected TokenMetaTypes AllowedTokenTypeFullFilterFlags
+        {
+            get { return TokenMetaTypes.None; }
+        }
+
         protected bool IsLoading
         {
             get { return this.loading; }

@@ -456,6 +456,14 @@ namespace Obnevio.Workflow.UI
             return ShowTokenDialog(control, proxy, tokens, customTokens, unhandledTokenHandler, resolver, filter, filterState) ?? value;
         }
 
+        /// <summary>Shows the token dialog with the tokens (and the custom tokens) and puts the token chosen into the control.</summary>
+        public static void ShowTokenDialog(ControlWithTokens control, IActivityProxyEx proxy, TokenCollection tokens, IEnumerable<Token> customTokens)
+        {
+            string token = ShowTokenDialog(control, proxy, tokens, customTokens, null, null, null, null);
+            if (!string.IsNullOrEmpty(token) && control is ControlWithTokensMenu)
+                ((ControlWithTokensMenu)control).SelectToken(token);
+        }
+
         /// <summary>Shows the token dialog over the control; returns the token chosen, or null.</summary>
         public static string ShowTokenDialog(ControlWithTokens control, IActivityProxyEx proxy, TokenCollection tokens)
         {

@@ -20,6 +20,12 @@ namespace Obnevio.Workflow.Objects
 
         public string Name { get; private set; }
 
+        /// <summary>How the server reaches the source.</summary>
+        public SourceInformation Source
+        {
+            get { return source; }
+        }
+
         /// <summary>The source's tables (schema-qualified), with whether a column of each takes generated identities.</summary>
         public IEnumerable<DataSourceTable> GetTables()
         {

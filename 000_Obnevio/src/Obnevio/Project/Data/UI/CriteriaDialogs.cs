@@ -89,4 +89,80 @@ namespace Obnevio.Project.Data.UI
             base.OnFormClosed(e);
         }
     }
+
+    /// <summary>
+    /// Edits a custom query: its text (typed with tokens) and its parameters (name and value, the
+    /// names as the query gives them). OK keeps them (CustomQuery, CustomParameters).
+    /// </summary>
+    public class CustomQueryEditor : AbstractDialogForm
+    {
+        private readonly TokenTextboxWithMenu query = new TokenTextboxWithMenu { Dock = DockStyle.Fill, MultilineCount = 8 };
+        private readonly DataGridView parameters = new DataGridView { Dock = DockStyle.Bottom, Height = 120, AllowUserToAddRows = true };
+        private readonly Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK };
+
+        public CustomQueryEditor()
+        {
+            Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
+            FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, AutoSize = true };
+            buttons.Controls.AddRange(new Control[] { cancel, this.ok });
+            this.parameters.Columns.Add("Name", "Name");
+            this.parameters.Columns.Add("Value", "Value");
+            this.Controls.AddRange(new Control[] { this.query, this.parameters, buttons });
+            this.Padding = new Padding(8);
+            this.ClientSize = new Size(480, 340);
+            this.FormBorderStyle = FormBorderStyle.Sizable;
+            this.AcceptButton = null;
+            this.CancelButton = cancel;
+            this.query.ShowTokenDialogEvent += (s, e) => this.ShowTokenDialog?.Invoke(s, e);
+        }
+
+        /// <summary>Raised (by the query box) when the token dialog is asked for.</summary>
+        public event HandledEventHandler ShowTokenDialog;
+
+        public bool ShowTokenDialogItem
+        {
+            get { return this.query.ShowTokenDialogItem; }
+            set { this.query.ShowTokenDialogItem = value; }
+        }
+
+        public void SetTokens(List<TokenListMenuItem> tokens, List<TokenListMenuItem> allTokens)
+        {
+            this.query.Tokens = tokens.AsReadOnly();
+            this.query.AllTokens = allTokens.AsReadOnly();
+        }
+
+        public void SetCriteria(Criteria criteria)
+        {
+            this.query.Value = criteria.CustomCriteriaQuery;
+            this.parameters.Rows.Clear();
+            foreach (InputParameter parameter in criteria.CustomCriteriaParameters ?? new InputParameterCollection())
+                this.parameters.Rows.Add(parameter.Name, parameter.Value);
+        }
+
+        public string CustomQuery
+        {
+            get { return this.query.Value; }
+        }
+
+        /// <summary>The parameters of the rows that have a name or a value.</summary>
+        public InputParameterCollection CustomParameters
+        {
+            get
+            {
+                InputParameterCollection result = new InputParameterCollection();
+                foreach (DataGridViewRow row in this.parameters.Rows)
+                    if (!row.IsNewRow)
+                        result.Add(new InputParameter { Name = Convert.ToString(row.Cells[0].Value), Value = Convert.ToString(row.Cells[1].Value) });
+                return result;
+            }
+        }
+
+        protected override void OnReadOnlyChanged()
+        {
+            this.query.ReadOnly = this.ReadOnly;
+            this.parameters.ReadOnly = this.ReadOnly;
+            this.parameters.AllowUserToAddRows = !this.ReadOnly;
+            this.ok.Enabled = !this.ReadOnly;
+        }
+    }
 }
