@@ -13,6 +13,9 @@ namespace Obnevio.Workflow.UI
             this.ShowCreateListItemDialogWarningAgain = true;
             this.ShowInfoTipsOnStartup = true;
             this.CurrentInfoTipNumber = -1;
+            this.ShowRecentFilesList = true;
+            this.RecentFilesToShow = 10;
+            this.ConfirmUpdateWorkflow = true;
         }
 
         public static WFSettings Current { get; set; }
@@ -37,5 +40,19 @@ namespace Obnevio.Workflow.UI
 
         /// <summary>The info tip last shown; -1 before the first.</summary>
         public int CurrentInfoTipNumber { get; set; }
+
+        /// <summary>Whether the File menu lists the recent files, and how many.</summary>
+        public bool ShowRecentFilesList { get; set; }
+
+        public int RecentFilesToShow { get; set; }
+
+        /// <summary>Whether publishing first checks the names the workflow uses against the repository.</summary>
+        public bool ValidateMetadataOnPublish { get; set; }
+
+        /// <summary>Whether publishing over a workflow already on the server asks first.</summary>
+        public bool ConfirmUpdateWorkflow { get; set; }
+
+        /// <summary>Whether opening an instance also shows it in the web viewer.</summary>
+        public bool AutoShowWebViewerWhenOpeningAnInstance { get; set; }
     }
 }

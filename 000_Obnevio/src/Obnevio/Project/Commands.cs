@@ -10,10 +10,10 @@ namespace Obnevio.Project
 
     public delegate void CommandUpdateHandler(object source, CommandUpdateArgs e);
 
-    /// <summary>A command was chosen from a menu, a tool bar or a key.</summary>
-    public class CommandClickedArgs : EventArgs
+    /// <summary>What the handlers of a command are told: the command.</summary>
+    public class CommandArgs : EventArgs
     {
-        public CommandClickedArgs(Command command)
+        public CommandArgs(Command command)
         {
             this.Command = command;
         }
@@ -26,25 +26,27 @@ namespace Obnevio.Project
         }
     }
 
+    /// <summary>A command was chosen from a menu, a tool bar or a key.</summary>
+    public class CommandClickedArgs : CommandArgs
+    {
+        public CommandClickedArgs(Command command)
+            : base(command)
+        {
+        }
+    }
+
     /// <summary>
     /// Asks the update handler of a command for its state; the handler sets Enabled, Checked and
     /// Visible, which start from the command's current state.
     /// </summary>
-    public class CommandUpdateArgs : EventArgs
+    public class CommandUpdateArgs : CommandArgs
     {
         public CommandUpdateArgs(Command command)
+            : base(command)
         {
-            this.Command = command;
             this.Enabled = command.Enabled;
             this.Checked = command.Checked;
             this.Visible = command.Visible;
-        }
-
-        public Command Command { get; private set; }
-
-        public string ID
-        {
-            get { return this.Command.ID; }
         }
 
         public bool Enabled { get; set; }

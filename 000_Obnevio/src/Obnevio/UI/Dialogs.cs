@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Drawing;
 using System.Windows.Forms;
 using Obnevio.Project;
@@ -92,6 +93,7 @@ namespace Obnevio.UI
         private readonly CheckBox doNotShowAgain = new CheckBox();
         private readonly FlowLayoutPanel buttons = new FlowLayoutPanel();
         private readonly MessageBoxButtons buttonSet;
+        private DialogResult? cancelResult;
 
         public MessagePromptDialog(string message, MessageBoxButtons buttons, MessageBoxDefaultButton defaultButton, MessageBoxIcon icon)
         {
@@ -133,6 +135,13 @@ namespace Obnevio.UI
             this.AllowDoNotShowAgain = true;
         }
 
+        /// <summary>As above; Escape (where allowed) answers the button given as cancelButton.</summary>
+        public MessagePromptDialog(string message, MessageBoxButtons buttons, MessageBoxDefaultButton defaultButton, MessageBoxIcon icon, MessageBoxDefaultButton cancelButton)
+            : this(message, buttons, defaultButton, icon)
+        {
+            this.cancelResult = Results(buttons).ElementAtOrDefault(cancelButton == MessageBoxDefaultButton.Button3 ? 2 : cancelButton == MessageBoxDefaultButton.Button2 ? 1 : 0);
+        }
+
         public bool ShowAgain
         {
             get { return !this.doNotShowAgain.Checked; }
@@ -159,7 +168,7 @@ namespace Obnevio.UI
             {
                 if (!this.AllowKeyboardCancel)
                     return true;
-                this.DialogResult = this.buttonSet == MessageBoxButtons.YesNo ? DialogResult.No : DialogResult.Cancel;
+                this.DialogResult = this.cancelResult ?? (this.buttonSet == MessageBoxButtons.YesNo ? DialogResult.No : DialogResult.Cancel);
                 return true;
             }
             return base.ProcessDialogKey(keyData);

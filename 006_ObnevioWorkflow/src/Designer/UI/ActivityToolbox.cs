@@ -68,7 +68,7 @@ namespace Obnevio.Workflow.Designer.UI
     /// types registered with it, in one category of all activities or, when the options allow
     /// several, in the categories the types name.
     /// </summary>
-    public class ActivityToolbox : Toolbox, IActivityToolbox
+    public class ActivityToolbox : Toolbox, IActivityToolbox, ISupportEditMenu
     {
         private readonly Dictionary<string, ActivityTypeInfo> activityTypes = new Dictionary<string, ActivityTypeInfo>();
         private ActivityToolboxFrequentlyUsedCategory frequentlyUsedCategory;
@@ -188,5 +188,56 @@ namespace Obnevio.Workflow.Designer.UI
         {
             return new ActivityToolboxItem(this, name, dataKey, description, category, imageKey);
         }
+
+        /// <summary>Brings the toolbox window to the front and gives it the keyboard.</summary>
+        public void FocusFilter()
+        {
+            DUIManager.Instance.Form.Activate(this);
+            this.Focus();
+        }
+
+        // The edit menu on the toolbox deletes the selected category or item; the toolbox keeps no
+        // undo history, clipboard or multiple selection.
+        public bool CanDelete()
+        {
+            return this.SelectedMember != null && this.SelectedMember.CanDelete;
+        }
+
+        public void Delete()
+        {
+            if (!this.CanDelete())
+                return;
+            IToolboxItem item = this.SelectedMember as IToolboxItem;
+            if (item == null)
+                this.RemoveCategory((IToolboxCategory)this.SelectedMember);
+            else
+                ((ToolboxCategory)this.Categories.First(c => c.Items.Contains(item))).Delete(item, true);
+            this.SelectedMember = null;
+            this.Invalidate();
+        }
+
+        public bool CanUndo() { return false; }
+
+        public bool CanRedo() { return false; }
+
+        public bool CanCut() { return false; }
+
+        public bool CanCopy() { return false; }
+
+        public bool CanPaste() { return false; }
+
+        public bool CanSelectAll() { return false; }
+
+        public void Undo() { }
+
+        public void Redo() { }
+
+        public void Cut() { }
+
+        public void Copy() { }
+
+        public void Paste() { }
+
+        public void SelectAll() { }
     }
 }

@@ -4,10 +4,12 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using System.Workflow.ComponentModel.Compiler;
 using System.Xml;
 using Obnevio.Serialization;
 using Obnevio.Project;
 using Obnevio.UI;
+using Obnevio.Workflow.Actions;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.UI;
 
@@ -23,6 +25,7 @@ namespace Obnevio.Workflow.Designer.UI
         private readonly DUIStatusManager statusManager = new DUIStatusManager();
         private readonly List<string> recentFiles = new List<string>();
         private ErrorPopupForm errorPopup;
+        private IWorkflowUIControl lastWorkflowUIControl;
 
         private DUIManager()
         {
@@ -93,6 +96,19 @@ namespace Obnevio.Workflow.Designer.UI
             get { return this.CurrentDocument?.WorkflowUIControl; }
         }
 
+        /// <summary>
+        /// The view control of the workflow document that was in front before another kind of
+        /// window (a search or an instance) came to the front, while that document stays open; else null.
+        /// </summary>
+        public IWorkflowUIControl SelectedButNotVisibleWorkflowUIControl
+        {
+            get
+            {
+                IWorkflowUIControl last = this.lastWorkflowUIControl;
+                return this.SelectedWorkflowUIControl == null && this.WorkflowDocuments.Any(d => d.WorkflowUIControl == last) ? last : null;
+            }
+        }
+
         /// <summary>Raised when another view control comes to the front (the old and the new one).</summary>
         public event EventHandler<ChangedEventArgs<IWorkflowUIControl>> SelectedWorkflowUIControlChanged;
 
@@ -150,6 +166,8 @@ namespace Obnevio.Workflow.Designer.UI
                 this.MinimapContainer.Target = this.SelectedWorkflowUIControl as WorkflowUIControl;
                 IWorkflowUIControl old = selected;
                 selected = this.SelectedWorkflowUIControl;
+                if (selected != null)
+                    this.lastWorkflowUIControl = selected;
                 if (old != selected)
                     this.SelectedWorkflowUIControlChanged?.Invoke(this, new ChangedEventArgs<IWorkflowUIControl>(old, selected));
             };
@@ -171,19 +189,77 @@ namespace Obnevio.Workflow.Designer.UI
             form.Shown += (sender, e) => new SelectWorkflowServerAction(true).BeginInvoke();
         }
 
+        /// <summary>Opens a new workflow (of the IWorkflow type given, made on the root activity, which takes the name) in a document of its own.</summary>
+        public IWorkflowUIDocument CreateNewCanvas(Type canvasType, ICompositeActivityProxyEx root, string name)
+        {
+            root.DisplayName = name;
+            return this.OpenCanvas(canvasType, root);
+        }
+
+        /// <summary>Asks for workflow files and opens each.</summary>
+        public void OpenWorkflow()
+        {
+            using (OpenFileDialog dialog = new OpenFileDialog { Filter = CommonWorkflowSR.Files.WfxFileFilter, Multiselect = true })
+            {
+                if (this.ShowDialog(dialog) == DialogResult.OK)
+                    foreach (string file in dialog.FileNames)
+                        new OpenWorkflowFileAction(file, true).BeginInvoke();
+            }
+        }
+
+        /// <summary>
+        /// Saves the workflow of the document to its file (asking for one with SaveAs or when it has
+        /// none yet, then adding it to the recent files); false when the user cancels.
+        /// </summary>
+        public bool SaveWorkflow(IWorkflowUIDocument document, SaveType saveType)
+        {
+            string file = document.FilePath;
+            if (saveType == SaveType.SaveAs || file == null)
+            {
+                using (SaveFileDialog dialog = new SaveFileDialog { Filter = CommonWorkflowSR.Files.WfxFileFilter, DefaultExt = CommonWorkflowSR.Files.WfxFileExtension })
+                {
+                    dialog.FileName = CommonWorkflowSR.Files.CleanFileName(document.Name) + CommonWorkflowSR.Files.WfxFileExtension;
+                    if (this.ShowDialog(dialog) != DialogResult.OK)
+                        return false;
+                    file = dialog.FileName;
+                }
+                this.AddFileToRecentFilesList(file);
+            }
+            WorkflowSerializer.Instance.SaveWorkflow(document.Workflow, file, true);
+            document.FilePath = file;
+            document.Modified = false;
+            return true;
+        }
+
         /// <summary>Opens a workflow file in a document of its own.</summary>
         public IWorkflowUIDocument OpenCanvas(string file, bool addToRecentFiles)
         {
             IWorkflowUIDocument document = this.OpenCanvas(WorkflowSerializer.Instance.LoadWorkflow(file));
             document.FilePath = file;
             if (addToRecentFiles)
-            {
-                this.recentFiles.Remove(file);
-                this.recentFiles.Insert(0, file);
-                if (this.recentFiles.Count > this.RecentFilesMax)
-                    this.recentFiles.RemoveAt(this.RecentFilesMax);
-            }
+                this.AddFileToRecentFilesList(file);
             return document;
+        }
+
+        /// <summary>Puts the file first in the recent files list.</summary>
+        public void AddFileToRecentFilesList(string file)
+        {
+            this.recentFiles.Remove(file);
+            this.recentFiles.Insert(0, file);
+            if (this.recentFiles.Count > this.RecentFilesMax)
+                this.recentFiles.RemoveAt(this.RecentFilesMax);
+            this.UpdateRecentFilesList();
+        }
+
+        /// <summary>Shows the recent files (as many as the options say) on the File.RecentFile commands, numbered from 1.</summary>
+        public void UpdateRecentFilesList()
+        {
+            for (int i = 0; i < this.RecentFilesMax; i++)
+            {
+                Command command = BaseProject.CommandManager["File.RecentFile" + i];
+                if (command != null)
+                    command.DisplayName = i < this.recentFiles.Count && i < WFSettings.Current.RecentFilesToShow ? string.Format(CultureInfo.CurrentCulture, "{0} {1}", i + 1, this.recentFiles[i]) : string.Empty;
+            }
         }
 
         /// <summary>Opens a workflow (of the IWorkflow type given, made on the root activity) in a document of its own.</summary>
@@ -217,6 +293,25 @@ namespace Obnevio.Workflow.Designer.UI
             return document;
         }
 
+        /// <summary>Puts the windows back where they stand at first.</summary>
+        public void ResetWindowLayout()
+        {
+            DUIManagerInitializer.SetDefaultWindowLayout();
+        }
+
+        /// <summary>Shows the validation messages of the document's enabled activities; its answer (OK: go on).</summary>
+        public DialogResult ShowValidationForm(IWorkflowUIDocument document, ValidationFormOptions options)
+        {
+            using (ValidationForm form = new ValidationForm(options))
+            {
+                foreach (IActivityProxyEx activity in document.Workflow.GetAllActivities())
+                    if (activity.Enabled)
+                        foreach (ValidationError error in activity.ValidationErrors)
+                            form.AddError(new MetadataValidationError(error.ErrorText, activity, error.IsWarning ? ErrorLevel.Warning : ErrorLevel.Error));
+                return this.ShowDialog(form);
+            }
+        }
+
         public DialogResult ShowMessageBox(string text, MessageBoxButtons buttons, MessageBoxIcon icon)
         {
             return RtlMessageBox.Show(this.Form, text, this.Form.Text, buttons, icon);
@@ -226,6 +321,13 @@ namespace Obnevio.Workflow.Designer.UI
         {
             this.ShowMessageBox(text, MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
+    }
+
+    /// <summary>How DUIManager.SaveWorkflow saves: to the document's file, or to one the user chooses.</summary>
+    public enum SaveType
+    {
+        Save,
+        SaveAs,
     }
 
     /// <summary>How DUIManager.OpenDownloadedWorkflow opens a downloaded workflow.</summary>

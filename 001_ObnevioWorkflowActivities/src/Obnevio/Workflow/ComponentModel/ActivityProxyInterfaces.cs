@@ -150,6 +150,9 @@ namespace Obnevio.Workflow.ComponentModel
         /// <summary>The undo and redo history of the workflow's changes.</summary>
         IUndo<UndoOperation> UndoManager { get; }
 
+        /// <summary>Whether activities of the workflow stand as stubs of proxies that could not be read (such a workflow is not saved).</summary>
+        bool HasActivityProxyStubs { get; }
+
         void SubscribeToNotifications(IWorkflowNotifyTarget target);
 
         void UnsubscribeFromNotifications(IWorkflowNotifyTarget target);

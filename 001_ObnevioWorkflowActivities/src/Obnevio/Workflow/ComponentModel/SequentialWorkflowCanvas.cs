@@ -55,6 +55,12 @@ namespace Obnevio.Workflow.ComponentModel
 
         public IUndo<UndoOperation> UndoManager { get; } = new WorkflowUndoManager();
 
+        // WorkflowSerializer fails the load of a workflow whose activities it cannot read, so no stub stands in one.
+        public bool HasActivityProxyStubs
+        {
+            get { return false; }
+        }
+
         public void SubscribeToNotifications(IWorkflowNotifyTarget target)
         {
             if (!this.targets.Contains(target))

@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Xml.Linq;
+using Obnevio.Workflow.Connection;
 using Obnevio.Workflow.ComponentModel.DataContracts.Creation;
 using Obnevio.Workflow.Objects.Subscriber;
 using Obnevio.Workflow.ComponentModel.DataContracts;
@@ -81,6 +84,29 @@ namespace Obnevio.Workflow.Objects
         public void QueueWorkflowWithMappedParameters(string ruleName, StartingEntry startingEntry, Obnevio.Workflow.ComponentModel.Initiator initiator, WorkflowCreationOptions options, Dictionary<string, object> inputParameters)
         {
             QueueWorkflowWithMappedParameters(this.connection, this.Name, ruleName, startingEntry, initiator, options, inputParameters);
+        }
+
+        /// <summary>How GetFormattedWorkflow writes the definition: indented for reading, or as the server keeps it.</summary>
+        public enum WorkflowFormatType
+        {
+            Formatted,
+            Unformatted,
+        }
+
+        /// <summary>The published definition (its XML, downloaded from the server) in the form asked for.</summary>
+        public StreamWrapper GetFormattedWorkflow(WorkflowFormatType formatType)
+        {
+            var data = new ItemData(KnownTransfer.DefinitionXml);
+            data.SetParameter(ParameterSet.IdParameter, this.Id);
+            var stream = new MemoryStream(this.connection.Transfer(data).Content);
+            if (formatType == WorkflowFormatType.Formatted)
+            {
+                XDocument document = XDocument.Load(stream);
+                stream = new MemoryStream();
+                document.Save(stream);
+                stream.Position = 0;
+            }
+            return new StreamWrapper(stream);
         }
 
         /// <summary>An instance as the server tracks it, over the connection that listed this workflow (see <see cref="WorkflowTracking.RetrieveWorkflowInstance"/>).</summary>

@@ -25,6 +25,12 @@ namespace Obnevio.Workflow.Objects
             }
         }
 
+        /// <summary>Writes the content (from where the stream stands) into the open file.</summary>
+        public void StreamToFile(FileStream file)
+        {
+            this.StreamToStream(file);
+        }
+
         /// <summary>Copies the content (from where the stream stands) into the target.</summary>
         public void StreamToStream(Stream target)
         {

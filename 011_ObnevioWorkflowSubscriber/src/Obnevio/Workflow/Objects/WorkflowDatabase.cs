@@ -45,6 +45,15 @@ namespace Obnevio.Workflow.Objects
             return GetPublishedWorkflows().Find(workflow => workflow.Name == workflowName);
         }
 
+        /// <summary>The published workflow of the name that the connection's user may see; null for none, unless it must exist.</summary>
+        public PublishedWorkflow GetPublishedWorkflow(string workflowName, bool mustExist)
+        {
+            PublishedWorkflow found = GetPublishedWorkflows().Find(workflow => workflow.Name == workflowName);
+            if (found == null && mustExist)
+                throw WER.NewObjectNotFound("Name", workflowName, "Type", KnownTransfer.Workflow);
+            return found;
+        }
+
         /// <summary>The workflow templates kept on the server.</summary>
         public List<TemplateWorkflow> GetTemplateWorkflows()
         {

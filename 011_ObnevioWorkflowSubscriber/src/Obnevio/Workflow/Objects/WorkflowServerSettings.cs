@@ -44,6 +44,19 @@ namespace Obnevio.Workflow.Objects
             }
             return links;
         }
+
+        /// <summary>The repository servers that the subscribers linked to the workflow server monitor.</summary>
+        public List<string> GetAllMonitoredObnevioServers()
+        {
+            var servers = new List<string>();
+            foreach (ObnevioSubscriberLink link in GetAllSubscriberLinks())
+            {
+                string server = link.RetrieveMonitoredRepository().Server;
+                if (!servers.Contains(server))
+                    servers.Add(server);
+            }
+            return servers;
+        }
     }
 
     /// <summary>How the server's programs connect to repositories.</summary>
