@@ -152,6 +152,41 @@ namespace Obnevio.UI
         /// <summary>The pattern the value must match (tokens aside); null for any value.</summary>
         public string RegEx { get; set; }
 
+        /// <summary>Whether the time part of the mask made by GenerateMask takes seconds.</summary>
+        public bool IncludeSecondsIfTimeField { get; set; }
+
+        /// <summary>
+        /// Shows the input mask of a date/time FieldType as the caption of the empty box, made from
+        /// the current culture's short patterns: '#' a digit, '?' a letter of AM/PM (en-US date and
+        /// time: "##/##/#### ##:## ??"). Date is the general date and time, DayMonthYear the date
+        /// alone. Other types show no caption.
+        /// </summary>
+        public void GenerateMask()
+        {
+            System.Globalization.DateTimeFormatInfo format = System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat;
+            string time = this.IncludeSecondsIfTimeField ? format.LongTimePattern : format.ShortTimePattern;
+            string pattern = null;
+            switch (this.FieldType)
+            {
+                case Obnevio.ComponentModel.FieldType.DayMonthYear:
+                case Obnevio.ComponentModel.FieldType.DatePicker:
+                    pattern = format.ShortDatePattern;
+                    break;
+                case Obnevio.ComponentModel.FieldType.Time:
+                case Obnevio.ComponentModel.FieldType.TimePicker:
+                    pattern = time;
+                    break;
+                case Obnevio.ComponentModel.FieldType.Date:
+                case Obnevio.ComponentModel.FieldType.DateTime:
+                case Obnevio.ComponentModel.FieldType.ShortDateTime:
+                case Obnevio.ComponentModel.FieldType.DatePickerWithTime:
+                    pattern = format.ShortDatePattern + " " + time;
+                    break;
+            }
+            this.CaptionText = pattern == null ? null : Regex.Replace(pattern.Replace("'", string.Empty), "([dMyhHms])\\1*|t+",
+                m => m.Value[0] == 't' ? new string('?', m.Length) : new string('#', Math.Max(2, m.Length)));
+        }
+
         public Obnevio.Workflow.ComponentModel.TokenResolver TokenResolver { get; set; }
 
         /// <summary>The value held by the field: the text.</summary>

@@ -35,6 +35,12 @@ namespace Obnevio.Workflow
             return Lookup("Field", name, profile, proxy, cache, database => (object)database.GetTemplateFieldByName(name) ?? WER.FormatErrorMessage(WFErr.FieldNotFound, name));
         }
 
+        /// <summary>The template of the given name.</summary>
+        public static object GetTemplate(string name, IConnectionProfile profile, IActivityProxyEx proxy, Dictionary<string, object> cache)
+        {
+            return Lookup("Template", name, profile, proxy, cache, database => database.GetTemplateByName(name));
+        }
+
         /// <summary>The tag of the given name.</summary>
         public static object GetTag(string name, IConnectionProfile profile, IActivityProxyEx proxy, Dictionary<string, object> cache)
         {

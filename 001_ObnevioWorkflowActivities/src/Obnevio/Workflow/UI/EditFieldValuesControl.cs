@@ -1231,7 +1231,7 @@ namespace Obnevio.Workflow.UI
 
             // uxErrorMessage
             resources.ApplyResources(this.uxErrorMessage, "uxErrorMessage");
-            this.uxErrorMessage.BorderStyle = BorderStyle.None;
+            this.uxErrorMessage.BorderStyle = System.Windows.Forms.BorderStyle.None;
             this.uxErrorMessage.Name = "uxErrorMessage";
             this.uxErrorMessage.ReadOnly = true;
 
