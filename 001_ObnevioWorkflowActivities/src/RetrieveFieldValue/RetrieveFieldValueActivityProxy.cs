@@ -156,7 +156,7 @@ namespace Obnevio.Workflow.Activities.RetrieveFieldValue
                     string name = null;
                     if (field.Index == 0)
                     {
-                        name = string.Format("{0}_{1}", field.Field, Workflow.Resources.ResourceManager.GetString("FieldsDialog_All", cultureInfo));
+                        name = string.Format("{0}_{1}", field.Field, Obnevio.Workflow.Resources.ResourceManager.GetString("FieldsDialog_All", cultureInfo));
                     }
                     else if (field.Index == null)
                     {
@@ -173,7 +173,7 @@ namespace Obnevio.Workflow.Activities.RetrieveFieldValue
                     }
                     else
                     {
-                        var format = Workflow.Resources.ResourceManager.GetString("FieldNameFromEndTokenFormat", cultureInfo);
+                        var format = Obnevio.Workflow.Resources.ResourceManager.GetString("FieldNameFromEndTokenFormat", cultureInfo);
 
                         // The sign is dropped here and the from-end wording is taken from the
                         // format resource, so -3 shows 3 inside that wording.
