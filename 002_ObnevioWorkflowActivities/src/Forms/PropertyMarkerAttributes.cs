@@ -13,4 +13,13 @@ namespace Obnevio.Workflow.Activities.Forms
     public sealed class RequiredPropertyAttribute : Attribute
     {
     }
+
+    /// <summary>Marks a forms step that offers values of the type to bind to under the name; the offer itself is the step's IManageBindingSources.</summary>
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class WebBindingAttribute : Attribute
+    {
+        public WebBindingAttribute(string name, bool isMember, bool normalTokens, Type type)
+        {
+        }
+    }
 }

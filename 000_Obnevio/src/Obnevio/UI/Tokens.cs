@@ -402,6 +402,9 @@ namespace Obnevio.UI
 
             public TokenMetaTypes MetaTypes { get; set; }
 
+            /// <summary>The token's own (custom) meta types, ';'-joined, that an activity's token handlers tell their tokens by.</summary>
+            public string ProgramTokenType { get; set; }
+
             public List<TokenListMenuItem> Children
             {
                 get { return this.children; }

@@ -1,3 +1,5 @@
+using System.Collections;
+using System.Collections.Generic;
 namespace Obnevio.Workflow.ComponentModel.AttachedProperties
 {
     /// <summary>
@@ -114,6 +116,67 @@ namespace Obnevio.Workflow.ComponentModel.AttachedProperties
             if (addReferenceIfObtained)
                 container.SetAttachedPropertyContainer(sources.Name, sources);
             return sources;
+        }
+
+        /// <summary>
+        /// The root's web services, with one added for each web service of the workflow server (when the designer is
+        /// connected to one) that none names yet; the root keeps the result only when addReferenceIfObtained. Null without a root.
+        /// </summary>
+        public static WorkflowWebServiceCollection SynchronizeWebServices(IAttachedPropertyContainer container, PropertyDesignerOptions options, bool addReferenceIfObtained)
+        {
+            if (container == null)
+                return null;
+            WorkflowWebServiceCollection services = new WorkflowWebServiceCollection();
+            foreach (WorkflowWebService service in container.GetWebServices() ?? services)
+                services.Add(service);
+            if (WorkflowApplication.Default.IsConnected)
+            {
+                using (WorkflowConnection connection = WorkflowConnection.CreateDefaultConnection())
+                    foreach (Obnevio.Workflow.ComponentModel.DataContracts.ExternalObjectData service in connection.TransferItems<Obnevio.Workflow.ComponentModel.DataContracts.ExternalObjectData>(new Obnevio.Workflow.Connection.ItemData(Obnevio.Workflow.Connection.KnownTransfer.WebService)))
+                    {
+                        if (services.GetPropertyByName(service.Name) == null)
+                            services.Add(new WorkflowWebService { Id = service.Id, Name = service.Name });
+                    }
+            }
+            if (addReferenceIfObtained)
+                container.SetAttachedPropertyContainer(services.Name, services);
+            return services;
+        }
+
+        /// <summary>
+        /// The root's attachments (made when it has none and addReferenceIfObtained); the server gives the designer no
+        /// listing of its attachments, so there is nothing to add from it. Null without a root.
+        /// </summary>
+        public static WorkflowAttachmentFileCollection SynchronizeAttachments(IAttachedPropertyContainer container, PropertyDesignerOptions options, bool addReferenceIfObtained)
+        {
+            return container == null ? null : container.GetAttachments(addReferenceIfObtained) ?? new WorkflowAttachmentFileCollection();
+        }
+
+        /// <summary>
+        /// The manager of the collection's properties (those the designer options accept) over the options' owner: the one
+        /// chosen (also put in options.SelectedProperty), or null when none is.
+        /// </summary>
+        public static IAttachedProperty ShowManager(IAttachedPropertyContainer container, IActivityProxyEx contextActivity, PropertyDesignerOptions options, GenericManagerOptions managerOptions, IAttachedPropertyCollection collection)
+        {
+            List<IAttachedProperty> shown = new List<IAttachedProperty>();
+            foreach (IAttachedProperty property in (IEnumerable)collection ?? shown)
+            {
+                if (options.DesignerOptions == null || options.DesignerOptions.Accepts(property))
+                    shown.Add(property);
+            }
+            using (PropertyManagerDialog dialog = new PropertyManagerDialog(shown) { Message = managerOptions.Message, Text = managerOptions.Title, HelpTopic = options.HelpTopic, ReadOnly = options.ReadOnly })
+            {
+                dialog.SelectedItem = options.SelectedProperty;
+                dialog.ShowDialog(options.Owner);
+                IAttachedProperty chosen = dialog.SelectedItem as IAttachedProperty;
+                if (chosen != null)
+                {
+                    if (options.DesignerOptions != null)
+                        options.DesignerOptions.Chosen(chosen);
+                    options.SelectedProperty = chosen;
+                }
+                return chosen;
+            }
         }
 
         /// <summary>Null without a container; without the collection, null or (create) a new empty one put on the container.</summary>

@@ -153,16 +153,21 @@ namespace Obnevio.Workflow.ComponentModel.AttachedProperties
         /// <summary>The user the service is signed in as; empty for the default sign-in.</summary>
         public string User { get; set; }
 
+        /// <summary>The kind of service the reference was chosen for (WorkflowWebServiceOptions: Forms, SharePoint, Exchange); empty before.</summary>
+        public string Type { get; set; }
+
         protected override void WriteAttributes(XmlWriter writer)
         {
             writer.WriteAttributeString("ServiceURL", this.ServiceURL ?? string.Empty);
             writer.WriteAttributeString("User", this.User ?? string.Empty);
+            writer.WriteAttributeString("Type", this.Type ?? string.Empty);
         }
 
         protected override void ReadAttributes(XmlReader reader)
         {
             this.ServiceURL = reader.GetAttribute("ServiceURL");
             this.User = reader.GetAttribute("User");
+            this.Type = reader.GetAttribute("Type");
         }
     }
 

@@ -51,6 +51,9 @@ namespace Obnevio.Workflow.Operations.Subscriber
                     }
 
                 case KnownTransfer.WebService:
+                    // With a name, that web service (or none); else every web service's id and name.
+                    if (data.GetNameParameter() == null)
+                        return new MemoryDownload<ExternalObjectData>(Array.ConvertAll(ServerApplication.GetOptions().GetAllExternalObjects(WorkflowExternalObjectType.ServiceReference), e => new ExternalObjectData { Id = e.Id, Name = e.Name }));
                     ExternalObjectData service = ServerApplication.GetOptions().GetExternalObject(data.GetNameParameter(), WorkflowExternalObjectType.ServiceReference, false);
                     return service == null ? new MemoryDownload<ExternalObjectData>() : new MemoryDownload<ExternalObjectData>(new ExternalObjectData { Id = service.Id, Name = service.Name });
 

@@ -134,7 +134,7 @@ namespace Obnevio.Workflow.ComponentModel
                 var menu = new Obnevio.UI.ControlWithTokens.TokenListMenuItem(group.DisplayName, null);
                 foreach (Token token in group.GetAllTokens())
                 {
-                    var item = new Obnevio.UI.ControlWithTokens.TokenListMenuItem(token.Name, token.FullName, token.IsMultiValue, token.TypeFlags);
+                    var item = new Obnevio.UI.ControlWithTokens.TokenListMenuItem(token.Name, token.FullName, token.IsMultiValue, token.TypeFlags) { ProgramTokenType = string.Join(";", token.CustomMetaTypes) };
                     menu.Children.Add(item);
                     this.AllTokens.Add(item);
                 }

@@ -22,7 +22,7 @@ namespace Obnevio.Workflow.Objects
             ExternalObjectData found = this.connection.TransferItems<ExternalObjectData>(item).FirstOrDefault();
             if (found == null && throwIfMissing)
             {
-                throw WER.NewInvalidOperationException(662, new object[] { name });
+                throw new WfsoObjectNotFoundException(WER.FormatErrorMessage(662, name));
             }
             return found == null ? null : new WebServiceReference(found.Name, found.Id) { Connection = this.connection };
         }
@@ -43,5 +43,14 @@ namespace Obnevio.Workflow.Objects
 
         /// <summary>The connection the web service is read through.</summary>
         public WorkflowConnection Connection { get; set; }
+    }
+
+    /// <summary>The server keeps no object of the name asked for.</summary>
+    public class WfsoObjectNotFoundException : System.InvalidOperationException
+    {
+        public WfsoObjectNotFoundException(string message)
+            : base(message)
+        {
+        }
     }
 }
