@@ -246,12 +246,11 @@ namespace Obnevio.Workflow.Runtime
             }
             else
             {
-                // SQL Server limits rows with "top n". Combined with "order by search_id" and
-                // "SI.search_id > @search_id_n", this gives keyset paging: the caller passes the
-                // last id it saw to get the next page.
-                query.Append("select top ");
-                query.Append(pageSize.ToString());
-                query.Append(" ");
+                // PostgreSQL limits rows with "limit n" after the "order by search_id" of the
+                // half (closed below). Combined with "SI.search_id > @search_id_n", this gives keyset
+                // paging: the caller passes the last id it saw to get the next page. The half stands
+                // in parentheses so that two halves can be joined by a union.
+                query.Append("(select ");
             }
             query.Append(" SI.search_id, instance_id, parent_instance_id, IWN.workflow_name, IRN.rule_name, version, IUN.user_name, SI.workflow_id, "
  + " repository_name, server_name, entry_id, entry_name, entry_path, entry_guid, "
@@ -449,9 +448,9 @@ namespace Obnevio.Workflow.Runtime
             {
                 if (!CommandBuilder.UsingOracleDb)
                 {
-                    // On SQL Server each half carries its own "top" and "order by", so each half
-                    // returns at most one page of the lowest search ids above the paging key.
-                    query.Append(" order by search_id asc ");
+                    // Each half carries its own "order by" and "limit", so each half returns at
+                    // most one page of the lowest search ids above the paging key.
+                    query.Append(" order by search_id asc limit " + pageSize.ToString() + ")");
                 }
                 else
                 {
@@ -472,7 +471,7 @@ namespace Obnevio.Workflow.Runtime
                 }
                 else
                 {
-                    query.Append(" order by search_id asc ");
+                    query.Append(" order by search_id asc limit " + pageSize.ToString() + ")");
                 }
             }
         }
@@ -557,9 +556,7 @@ namespace Obnevio.Workflow.Runtime
                 }
                 else
                 {
-                    query.Append("select top ");
-                    query.Append(pageSize.ToString());
-                    query.Append(" * from ( ");
+                    query.Append("select * from ( ");
                 }
             }
 
@@ -586,7 +583,7 @@ namespace Obnevio.Workflow.Runtime
 
             if (searchOptions.ArchiveStatus == Obnevio.Workflow.ComponentModel.DataContracts.ArchiveStatus.Both)
             {
-                // The derived table needs an alias on SQL Server. On Oracle the rownum filter must
+                // The derived table needs an alias on PostgreSQL. On Oracle the rownum filter must
                 // come after the alias and before the order by.
                 query.Append(") t ");
 
@@ -600,6 +597,10 @@ namespace Obnevio.Workflow.Runtime
                 }
 
                 query.Append(" order by search_id asc ");
+                if (!CommandBuilder.UsingOracleDb)
+                {
+                    query.Append(" limit " + pageSize.ToString());
+                }
             }
         }
 

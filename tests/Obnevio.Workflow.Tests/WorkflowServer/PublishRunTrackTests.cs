@@ -8,6 +8,8 @@ using Microsoft.IdentityModel.Tokens;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.Connection;
+using Obnevio.Workflow.Designer;
+using Obnevio.Workflow.Objects;
 using Obnevio.Workflow.Operations;
 using Obnevio.Workflow.Runtime;
 using Obnevio.Workflow.Runtime.Services;
@@ -17,7 +19,7 @@ using Xunit;
 namespace Obnevio.Workflow.Tests.WorkflowServer
 {
     // A workflow published through the management service, started by the creation service (the licence refuses
-    // a direct start), runs to completion and the server's tracking download finds its instance.
+    // a direct start), runs to completion and the server's tracking download and the designer's instance search find its instance.
     public class PublishRunTrackTests
     {
         // Serves each call as WorkflowManagementService does: through the WCF subsystem.
@@ -75,6 +77,20 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                             Assert.Equal(workflowId, found.WorkflowId);
                             Assert.Equal(WorkflowStatusProxy.Completed, found.InstanceStatus);
                             Assert.Equal("Test rule", found.WorkflowRuleName);
+
+                            // The designer's instance search (on its default connection) finds the instance by its workflow's name.
+                            WorkflowApplication.Default.Registration = registration;
+                            using (var searched = new ManualResetEvent(false))
+                            {
+                                Exception error = null;
+                                SearchManager.Instance.SearchFinished += (s, e) => { error = e.Value; searched.Set(); };
+                                Assert.True(SearchManager.Instance.RunSearch(new SearchFilterOptions { WorkflowName = name }, null, false));
+                                Assert.True(searched.WaitOne(TimeSpan.FromSeconds(30)));
+                                Assert.Null(error);
+                                // Only this workflow's instance (it stands once for the running and once for the ended instances).
+                                Assert.NotEmpty(SearchManager.Instance.Results);
+                                Assert.All(SearchManager.Instance.Results, result => Assert.Equal(instanceId, result.WorkflowInstance.InstanceId));
+                            }
                         }
                     }
                     finally

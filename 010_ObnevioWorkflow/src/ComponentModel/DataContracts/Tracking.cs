@@ -94,7 +94,7 @@ namespace Obnevio.Workflow.ComponentModel.DataContracts
     public class FilterOptions
     {
         [DataMember] public Guid? FilterId { get; set; }
-        [DataMember] public Guid? SearchId { get; set; }
+        [DataMember] public long SearchId { get; set; }
         [DataMember] public string WorkflowName { get; set; }
         [DataMember] public int? WorkflowVersion { get; set; }
         [DataMember] public string WorkflowRule { get; set; }
@@ -102,7 +102,7 @@ namespace Obnevio.Workflow.ComponentModel.DataContracts
         [DataMember] public string ActivityName { get; set; }
         [DataMember] public bool OnlySearchExecutingActivities { get; set; }
         [DataMember] public WorkflowStatusProxy[] Statuses { get; set; }
-        [DataMember] public ArchiveStatus ArchiveStatus { get; set; }
+        [DataMember] public ArchiveStatus? ArchiveStatus { get; set; }
         [DataMember] public bool? HasErrors { get; set; }
         [DataMember] public bool? HasWarnings { get; set; }
         [DataMember] public bool? HasInformations { get; set; }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.Connection;
 using Obnevio.Workflow.Objects.Instances;
@@ -22,6 +23,25 @@ namespace Obnevio.Workflow.Objects
             ItemData data = new ItemData(KnownTransfer.Filter);
             data.SetParameter("UserName", userName);
             return this.connection.TransferItems<FilterInfo>(data).ConvertAll(information => new SearchFilter(information));
+        }
+
+        /// <summary>
+        /// The instances the server's tracking finds for the criteria (its FilterInstances search, in this
+        /// user's time zone and culture); those the user may not see are left out.
+        /// </summary>
+        public List<WorkflowInstance> SearchInstances(SearchFilterOptions options)
+        {
+            OperationCommand command = new OperationCommand(KnownOperation.FilterInstances);
+            command.SetParameter("Value", options.ToFilterOptions());
+            command.SetParameter("TimeZone", TimeZoneInfo.Local.ToSerializedString());
+            command.SetParameter("Culture", CultureInfo.CurrentCulture.LCID);
+            OperationResult result = this.connection.ExecuteCommand(command);
+            if (result == null || !result.PendingDownload.HasValue)
+            {
+                return new List<WorkflowInstance>();
+            }
+            return this.connection.TransferItems<FilterResult>(new ItemData { TransferId = result.PendingDownload.Value })
+                .ConvertAll(found => new WorkflowInstance(found.InstanceData));
         }
 
         /// <summary>
