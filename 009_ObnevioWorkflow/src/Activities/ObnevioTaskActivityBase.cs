@@ -157,8 +157,11 @@ namespace Obnevio.Workflow.Activities
     /// </summary>
     public abstract class ProfileTaskObnevioActivityBase : ProfileTaskGenericActivityBase
     {
-        /// <summary>The activity's options, for derived activities that keep them in the base's property.</summary>
-        public static readonly DependencyProperty OptionsProperty = DependencyProperty.Register("Options", typeof(object), typeof(ProfileTaskObnevioActivityBase));
+        /// <summary>
+        /// The activity's options, for derived activities that keep them in the base's property: the same
+        /// property as OptionsBase, which the others read (a proxy publishes either kind to their Options).
+        /// </summary>
+        public static readonly DependencyProperty OptionsProperty = OptionsBaseProperty;
 
         /// <summary>The task to run; null runs none.</summary>
         protected abstract IObnevioTaskOptions GetTaskOptions(ActivityExecutionContext context);
