@@ -75,9 +75,20 @@ namespace Obnevio.Workflow.Actions
         /// </summary>
         public static string ShowFolderBrowser(ConnectionProfile profile, string initialPath, IWin32Window owner, IActivityProxyEx activity, bool returnId)
         {
+            return ShowBrowser(profile, initialPath, owner, returnId, true);
+        }
+
+        /// <summary>The repository's browser of folders and documents: the chosen entry's path (or id), null when cancelled.</summary>
+        public static string ShowEntryBrowser(ConnectionProfile profile, string initialPath, IWin32Window owner, IActivityProxyEx activity, bool returnId)
+        {
+            return ShowBrowser(profile, initialPath, owner, returnId, false);
+        }
+
+        private static string ShowBrowser(ConnectionProfile profile, string initialPath, IWin32Window owner, bool returnId, bool foldersOnly)
+        {
             using (LFConnection connection = LFConnection.OpenConnection(profile.ToConnectionInfo()))
             {
-                FolderBrowserResults results = connection.Repository.ShowFolderBrowser(new FolderBrowserOptions { InitialPath = initialPath, ParentWindow = owner, ReturnId = returnId });
+                FolderBrowserResults results = connection.Repository.ShowFolderBrowser(new FolderBrowserOptions { InitialPath = initialPath, ParentWindow = owner, ReturnId = returnId, FoldersOnly = foldersOnly });
                 if (results.Result == DialogResult.OK)
                     return results.SelectedPath;
                 if (results.Error != null)

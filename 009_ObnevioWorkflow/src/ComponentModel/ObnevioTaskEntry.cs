@@ -36,6 +36,11 @@ namespace Obnevio.Workflow.ComponentModel
 
         public string Server { get; set; }
 
+        public ObnevioTaskEntry Clone()
+        {
+            return (ObnevioTaskEntry)this.MemberwiseClone();
+        }
+
         public EntryInformation82 ToEntryInformation()
         {
             Guid guid;

@@ -69,6 +69,14 @@ namespace Obnevio.Collections
             return items.Count();
         }
 
+        /// <summary>The first item, or <paramref name="defaultValue"/> when there is none.</summary>
+        public static T GetFirstOrDefault<T>(this IEnumerable<T> items, T defaultValue)
+        {
+            foreach (T item in items)
+                return item;
+            return defaultValue;
+        }
+
         /// <summary>True when every value is null or empty (also for no values).</summary>
         public static bool Contains(this IEnumerable<string> values, string value, StringComparison comparison)
         {

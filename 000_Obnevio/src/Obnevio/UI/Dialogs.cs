@@ -191,6 +191,17 @@ namespace Obnevio.UI
         }
     }
 
+    /// <summary>The answer to a MessageBoxPrompt.</summary>
+    public class PromptResult
+    {
+        public PromptResult(DialogResult result)
+        {
+            this.Result = result;
+        }
+
+        public DialogResult Result { get; private set; }
+    }
+
     /// <summary>
     /// A message box that the user can turn off: once "do not show again" is chosen for its key,
     /// Show answers the default result without showing it. Silent does so for every prompt (for
@@ -227,10 +238,10 @@ namespace Obnevio.UI
 
         public bool AllowKeyboardCancel { get; set; }
 
-        public DialogResult Show(IWin32Window owner, string message, string caption)
+        public PromptResult Show(IWin32Window owner, string message, string caption)
         {
             if (Silent || (!string.IsNullOrEmpty(this.key) && turnedOff.ContainsKey(this.key)))
-                return this.defaultResult;
+                return new PromptResult(this.defaultResult);
             using (MessagePromptDialog dialog = new MessagePromptDialog(message, this.buttons, this.defaultButton, this.icon))
             {
                 dialog.Text = string.IsNullOrEmpty(caption) ? this.Text : caption;
@@ -241,7 +252,7 @@ namespace Obnevio.UI
                 this.ShowAgain = dialog.ShowAgain;
                 if (!this.ShowAgain && !string.IsNullOrEmpty(this.key))
                     turnedOff[this.key] = true;
-                return result;
+                return new PromptResult(result);
             }
         }
 

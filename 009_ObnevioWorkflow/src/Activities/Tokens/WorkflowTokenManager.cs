@@ -87,7 +87,12 @@ namespace Obnevio.Workflow.Activities
 
         public string FormatActivityToken(Activity activity, string tokenName)
         {
-            return CommonWorkflowSR.Tokens.CreateActivityToken(activity.Name, tokenName, false);
+            return this.FormatActivityToken(activity.Name, tokenName);
+        }
+
+        public string FormatActivityToken(string activityName, string tokenName)
+        {
+            return CommonWorkflowSR.Tokens.CreateActivityToken(activityName, tokenName, false);
         }
 
         /// <summary>

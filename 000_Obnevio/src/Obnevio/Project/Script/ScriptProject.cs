@@ -7,9 +7,20 @@ using Obnevio.ComponentModel;
 namespace Obnevio.Project.Script
 {
     /// <summary>An item of a script project tree: a folder, a document or a reference.</summary>
+    public enum ScriptItemType
+    {
+        Project,
+        Folder,
+        Document,
+        ReferencesFolder,
+        Reference
+    }
+
     public interface IScriptItem
     {
-        string Name { get; }
+        string Name { get; set; }
+
+        ScriptItemType ItemType { get; }
 
         /// <summary>The item's unique key (compiler messages and editor state refer to items by it).</summary>
         string Key { get; }
@@ -18,7 +29,7 @@ namespace Obnevio.Project.Script
     }
 
     /// <summary>A script item that holds other items.</summary>
-    public interface ICompositeScriptItem
+    public interface ICompositeScriptItem : IScriptItem
     {
         IList<IScriptItem> Children { get; }
     }
@@ -37,7 +48,7 @@ namespace Obnevio.Project.Script
     {
         IEnumerable<IScriptFolder> Folders { get; }
 
-        IEnumerable<IScriptDocument> Documents { get; }
+        IList<IScriptDocument> Documents { get; }
 
         /// <summary>An empty copy of the folder (no children) under a new key.</summary>
         IScriptFolder Clone();
@@ -46,6 +57,8 @@ namespace Obnevio.Project.Script
     public interface IScriptReference : IScriptItem
     {
         string FullName { get; }
+
+        System.Version Version { get; }
     }
 
     public interface IScriptReferencesFolder : IScriptItem, ICompositeScriptItem
@@ -57,6 +70,8 @@ namespace Obnevio.Project.Script
 
     public interface IScriptProject : ICompositeScriptItem
     {
+        ScriptLanguage Language { get; }
+
         IScriptReferencesFolder ReferencesFolder { get; }
     }
 
@@ -67,6 +82,20 @@ namespace Obnevio.Project.Script
         {
             parent.Children.Add(item);
             item.Parent = parent;
+        }
+
+        /// <summary>The item under <paramref name="parent"/> (or the parent itself) whose key is <paramref name="key"/>; null when none is.</summary>
+        public static IScriptItem FindItem(this ICompositeScriptItem parent, string key)
+        {
+            if (parent.Key == key)
+                return parent;
+            foreach (IScriptItem item in parent.Children)
+            {
+                IScriptItem found = item is ICompositeScriptItem ? ((ICompositeScriptItem)item).FindItem(key) : item.Key == key ? item : null;
+                if (found != null)
+                    return found;
+            }
+            return null;
         }
     }
 

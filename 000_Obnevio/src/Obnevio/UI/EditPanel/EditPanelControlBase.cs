@@ -114,7 +114,20 @@ namespace Obnevio.UI.EditPanel
 
         /// <summary>The services, converter and editor of the edited property, and the message shown when its value is not valid.</summary>
         [DefaultValue(null)]
-        public IServiceProvider Provider { get; set; }
+        public IServiceProvider Provider
+        {
+            get { return this.provider; }
+            set
+            {
+                if (this.provider != value)
+                {
+                    this.provider = value;
+                    this.OnProviderChanged();
+                }
+            }
+        }
+
+        private IServiceProvider provider;
 
         [DefaultValue(null)]
         public TypeConverter TypeConverter { get; set; }
@@ -286,6 +299,10 @@ namespace Obnevio.UI.EditPanel
         }
 
         protected virtual void OnContextChanged()
+        {
+        }
+
+        protected virtual void OnProviderChanged()
         {
         }
 

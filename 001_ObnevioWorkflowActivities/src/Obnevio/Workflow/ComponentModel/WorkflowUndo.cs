@@ -34,6 +34,12 @@ namespace Obnevio.Workflow.ComponentModel
         void Redo();
     }
 
+    /// <summary>An activity that decides for some of its properties whether their changes are undone (null: as the others).</summary>
+    public interface IFilterPropertyChangeUndoEvents
+    {
+        bool? ShouldAddPropertyChangeToUndo(string propertyName);
+    }
+
     /// <summary>A property of an activity that had the old value.</summary>
     public class UndoDataForPropertyChanged : IUndoData
     {

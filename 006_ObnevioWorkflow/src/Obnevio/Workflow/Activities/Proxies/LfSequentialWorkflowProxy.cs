@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
+using Obnevio.Project.Script;
 using Obnevio.Serialization;
+using Obnevio.Workflow.Designer.Scripting;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
 
@@ -29,6 +31,19 @@ namespace Obnevio.Workflow.Activities.Proxies
         {
             get { return this.GetProfiles(); }
         }
+
+        /// <summary>The workflow's C# and VB script projects (named after the workflow), which its script activities' folders join while they are edited.</summary>
+        public LanguageSet<IScriptProject> ScriptProjects
+        {
+            get
+            {
+                if (this.scriptProjects == null)
+                    this.scriptProjects = new LanguageSet<IScriptProject>(new WFCSharpScriptProject(this.SafeName), new WFVBScriptProject(this.SafeName));
+                return this.scriptProjects;
+            }
+        }
+
+        private LanguageSet<IScriptProject> scriptProjects;
 
         public IAttachedPropertyCollection GetAttachedPropertyContainer(string name)
         {

@@ -1,0 +1,77 @@
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Obnevio.Project.Script;
+using Obnevio.UI.Properties;
+using Obnevio.Workflow.Activities.Proxies;
+using Obnevio.Workflow.Activities.Scripting;
+using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.Designer.Scripting;
+using Obnevio.Workflow.Tests.UI;
+using Xunit;
+
+namespace Obnevio.Workflow.Tests.Designer
+{
+    // The script step in the designer: its properties pane shows the step's scripts, and the workflow file keeps
+    // them with the tokens registered for them.
+    public class ScriptStepTests : IClassFixture<EditControlTests.Display>
+    {
+        [Fact]
+        public void TheScriptEditControlShowsTheStepsDefaultScript()
+        {
+            var root = new LfSequentialWorkflowProxy { DisplayName = "Orders" };
+            var workflow = new SequentialWorkflowCanvas(root);
+            var step = new ScriptingActivityProxy { DisplayName = "Check order" };
+            root.AddChild(step);
+            // Shown, as in the designer: the tree tells its selection only once it has a window.
+            using (Form form = new Form())
+            using (PropertyEditPanelContainer pane = new PropertyEditPanelContainer { Dock = DockStyle.Fill })
+            {
+                form.Controls.Add(pane);
+                form.Show();
+                pane.SelectedObject = step;
+                Control control = (Control)pane.GetProperty("ScriptFolders").EditControl;
+                TreeView tree = (TreeView)control.Controls.Find("uxFileStructure", true).Single();
+                TextBox preview = (TextBox)control.Controls.Find("uxPreview", true).Single();
+
+                IScriptDocument script = step.CurrentScriptFolder.Documents.Single();
+                Assert.Equal(step.SafeName, tree.Nodes.Cast<TreeNode>().Single().Text);
+                Assert.Equal(script.Name, tree.SelectedNode.Text);
+                Assert.Equal(script.Code, preview.Text);
+                Assert.Contains("namespace WorkflowActivity.Scripting." + step.SafeName, script.Code);
+                Assert.Contains("ScriptClass90", script.Code);
+            }
+        }
+
+        [Fact]
+        public void AScriptStepSavedAndReopenedKeepsItsScriptsAndTokens()
+        {
+            var root = new LfSequentialWorkflowProxy { DisplayName = "Orders" };
+            var workflow = new SequentialWorkflowCanvas(root);
+            var step = new ScriptingActivityProxy { DisplayName = "Check order" };
+            root.AddChild(step);
+            IScriptDocument script = step.CurrentScriptFolder.Documents.Single();
+            script.Code = script.Code.Replace("//", "SetActivityTokenValue(\"Total\", 3); //");
+            step.ScriptTokens = new TokenDetector().GetAllScriptTokens(script.Code);
+
+            string file = Path.GetTempFileName();
+            try
+            {
+                WorkflowSerializer.Instance.SaveWorkflow(workflow, file, true);
+                var reopened = (ScriptingActivityProxy)WorkflowSerializer.Instance.LoadWorkflow(file).RootActivity.Children.Single();
+
+                IScriptDocument reopenedScript = reopened.CurrentScriptFolder.Documents.Single();
+                Assert.Equal(script.Key, reopenedScript.Key);
+                Assert.Equal(script.Code, reopenedScript.Code);
+                ScriptToken token = reopened.ScriptTokens.Single();
+                Assert.Equal("Total", token.Name);
+                Assert.False(token.GlobalToken);
+                Assert.Equal("Total", reopened.GetManagedTokens(null).Single().Name);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+    }
+}
