@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Obnevio.Project.Script;
+using Obnevio.Project.Script.UI;
 using Obnevio.UI.Properties;
 using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.Activities.Scripting;
@@ -72,6 +73,36 @@ namespace Obnevio.Workflow.Tests.Designer
             {
                 File.Delete(file);
             }
+        }
+
+        // What the script editor does on closing: the tokens the scripts set are detected; locked ones stay.
+        [Fact]
+        public void DetectingTokensKeepsLockedOnesAndAddsThoseTheScriptsSet()
+        {
+            var root = new LfSequentialWorkflowProxy { DisplayName = "Orders" };
+            var workflow = new SequentialWorkflowCanvas(root);
+            var step = new ScriptingActivityProxy { DisplayName = "Check order" };
+            root.AddChild(step);
+            IScriptDocument script = step.CurrentScriptFolder.Documents.Single();
+            script.Code = script.Code.Replace("//", "SetActivityTokenValue(\"Total\", 3); SetTokenValue(\"Approved\", true); //");
+
+            using (var projects = new ScriptStudioProjectManager())
+            using (var window = new ScriptTokenRegistration())
+            {
+                IScriptProject project = root.ScriptProjects[step.Language];
+                projects.AddItem(null, project, -1);
+                projects.AddItem(project, step.CurrentScriptFolder, -1);
+                ScriptManager.Instance.ProjectManager = projects;
+                window.SetContext(step, new Token[0]);
+                window.Tokens = new[] { new ScriptToken { Name = "Kept", Locked = true }, new ScriptToken { Name = "Stale" } };
+
+                window.AutoDetectTokens();
+                step.ScriptTokens = window.Tokens;
+            }
+
+            Assert.Equal(new[] { "Kept", "Total", "Approved" }, step.ScriptTokens.Select(token => token.Name));
+            Assert.True(step.ScriptTokens.Last().GlobalToken);
+            Assert.False(step.ScriptTokens.ElementAt(1).GlobalToken);
         }
     }
 }

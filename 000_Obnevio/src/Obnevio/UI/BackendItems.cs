@@ -110,6 +110,16 @@ namespace Obnevio.UI
     {
         private string title = string.Empty, description = string.Empty;
 
+        public BackendUserControl()
+        {
+        }
+
+        /// <summary>A window that saved layouts name <paramref name="key"/>.</summary>
+        public BackendUserControl(string key)
+        {
+            this.Key = key;
+        }
+
         public event TitleChangedEventHandler TitleChanged;
 
         public event DescriptionChangedEventHandler DescriptionChanged;

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using Obnevio.Workflow.Activities;
+using Obnevio.Workflow.ComponentModel;
 
 namespace Obnevio.Workflow.Designer.Scripting
 {
@@ -6,5 +8,16 @@ namespace Obnevio.Workflow.Designer.Scripting
     public interface IScriptWatchWindow
     {
         void AddRun(WatchItemRun run);
+    }
+
+    /// <summary>The script studio's window of the tokens a script activity registers.</summary>
+    public interface IScriptTokensWindow
+    {
+        IEnumerable<ScriptToken> Tokens { get; set; }
+
+        void SetContext(IWFScriptActivity currentProxy, IEnumerable<Token> availableTokens);
+
+        /// <summary>Adds the tokens the scripts set that are not registered yet, and drops unlocked ones they no longer set.</summary>
+        void AutoDetectTokens();
     }
 }

@@ -11,9 +11,7 @@ using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.UI;
 using Obnevio.Workflow.Designer;
-using Obnevio.Workflow.Designer.Commands;
 using Obnevio.UI;
-using Obnevio.Workflow.Scripting;
 
 namespace Obnevio.Workflow.Designer.Scripting
 {

@@ -23,10 +23,84 @@ namespace Obnevio.Project.Script.UI
         }
 
         /// <summary>The script studio's window; null while none is open.</summary>
-        public Form Form { get; set; }
+        public AbstractUIForm Form { get; set; }
 
         /// <summary>The list of the studio's compiler and run messages.</summary>
         public IScriptErrorList ErrorList { get; set; }
+
+        /// <summary>The documents open in the studio's editors; null while no studio is open.</summary>
+        public IScriptDocumentManager DocumentManager { get; set; }
+
+        /// <summary>The projects the studio edits.</summary>
+        public IScriptProjectManager ProjectManager { get; set; }
+    }
+
+    /// <summary>An editor of a script document; Code is its text, saved or not.</summary>
+    public interface IScriptDocumentEditor
+    {
+        IScriptDocument Document { get; }
+
+        string Code { get; }
+    }
+
+    public interface IScriptDocumentManager
+    {
+        IList<IScriptDocument> OpenDocuments { get; }
+
+        IScriptDocumentEditor GetDocumentEditor(IScriptDocument document);
+    }
+
+    public interface IScriptProjectManager
+    {
+        IEnumerable<IScriptProject> Projects { get; }
+
+        IEnumerable<IScriptDocument> GetProjectDocuments(IScriptProject project);
+    }
+
+    /// <summary>The projects a script studio session edits; items added for the session are taken out again with RemoveItem.</summary>
+    public class ScriptStudioProjectManager : IScriptProjectManager, System.IDisposable
+    {
+        private readonly List<IScriptProject> projects = new List<IScriptProject>();
+
+        public IEnumerable<IScriptProject> Projects
+        {
+            get { return this.projects; }
+        }
+
+        /// <summary>The folder that compiled projects are kept in.</summary>
+        public string CachePath { get; set; }
+
+        /// <summary>Adds a project (parent null) or an item under <paramref name="parent"/>, at <paramref name="index"/> or last (-1).</summary>
+        public void AddItem(ICompositeScriptItem parent, IScriptItem item, int index)
+        {
+            if (parent == null)
+            {
+                this.projects.Insert(index < 0 ? this.projects.Count : index, (IScriptProject)item);
+                return;
+            }
+            parent.Children.Insert(index < 0 ? parent.Children.Count : index, item);
+            item.Parent = parent;
+        }
+
+        public void RemoveItem(IScriptItem item)
+        {
+            if (item is IScriptProject)
+                this.projects.Remove((IScriptProject)item);
+            else if (item.Parent != null)
+                item.Parent.Children.Remove(item);
+            item.Parent = null;
+        }
+
+        public IEnumerable<IScriptDocument> GetProjectDocuments(IScriptProject project)
+        {
+            return Runtime.ScriptCompiler.GetDocuments(project);
+        }
+
+        public void Dispose()
+        {
+            if (ScriptManager.Exists && ScriptManager.Instance.ProjectManager == this)
+                ScriptManager.Instance.ProjectManager = null;
+        }
     }
 
     public interface IScriptErrorList
