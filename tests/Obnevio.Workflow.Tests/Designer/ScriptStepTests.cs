@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Obnevio.Project.Script;
+using Obnevio.Project.Script.Runtime;
 using Obnevio.Project.Script.UI;
 using Obnevio.UI.Properties;
 using Obnevio.Workflow.Activities.Proxies;
@@ -41,6 +42,10 @@ namespace Obnevio.Workflow.Tests.Designer
                 Assert.Equal(script.Code, preview.Text);
                 Assert.Contains("namespace WorkflowActivity.Scripting." + step.SafeName, script.Code);
                 Assert.Contains("ScriptClass90", script.Code);
+
+                // Another language gives the step a script of that language.
+                step.Language = Obnevio.ComponentModel.ScriptLanguage.VisualBasic;
+                Assert.Contains("Inherits ScriptClass90", step.CurrentScriptFolder.Documents.Single().Code);
             }
         }
 
@@ -72,6 +77,29 @@ namespace Obnevio.Workflow.Tests.Designer
             finally
             {
                 File.Delete(file);
+            }
+        }
+
+        // The editor builds the step's folder within the workflow's script project, whose references the step sets.
+        [Fact]
+        public void TheStepsScriptBuildsInTheWorkflowsProject()
+        {
+            var root = new LfSequentialWorkflowProxy { DisplayName = "Orders" };
+            var workflow = new SequentialWorkflowCanvas(root);
+            var step = new ScriptingActivityProxy { DisplayName = "Check order" };
+            root.AddChild(step);
+            IScriptDocument script = step.CurrentScriptFolder.Documents.Single();
+            IScriptProject project = root.ScriptProjects[step.Language];
+
+            using (var projects = new ScriptStudioProjectManager())
+            {
+                projects.AddItem(null, project, -1);
+                projects.AddItem(project, step.CurrentScriptFolder, -1);
+                Assert.Empty(ScriptCompiler.Compile(project).Errors);
+
+                script.Code = script.Code.Replace("//", "UndeclaredCall(); //");
+                Assert.NotEmpty(ScriptCompiler.Compile(project).Errors);
+                projects.RemoveItem(step.CurrentScriptFolder);
             }
         }
 

@@ -245,7 +245,7 @@ namespace Obnevio.Workflow.ComponentModel
                 ITokenRenamedSource source = this as ITokenRenamedSource;
                 if (source != null)
                 {
-                    foreach (RenamedToken renamed in source.GetRenamedTokens(property, oldValue, newValue))
+                    foreach (RenamedToken renamed in source.GetRenamedTokens(property, oldValue, newValue) ?? new RenamedToken[0])
                         foreach (IActivityProxyEx activity in wf.GetAllActivities())
                         {
                             ITokenRenamedTarget target = activity as ITokenRenamedTarget;
