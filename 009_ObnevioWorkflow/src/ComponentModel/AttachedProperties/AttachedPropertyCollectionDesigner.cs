@@ -11,5 +11,12 @@ namespace Obnevio.Workflow.ComponentModel
         }
 
         public IAttachedPropertyCollection Collection { get; private set; }
+
+        /// <summary>Shows the collection's items in the manager, owned by the options' window.</summary>
+        public void Manage(AttachedProperties.PropertyDesignerOptions options)
+        {
+            using (AttachedProperties.PropertyManagerDialog dialog = new AttachedProperties.PropertyManagerDialog(this.Collection) { ReadOnly = true, Text = this.Collection.Name })
+                dialog.ShowDialog(options.Owner);
+        }
     }
 }
