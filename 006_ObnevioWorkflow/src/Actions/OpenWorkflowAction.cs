@@ -1,13 +1,23 @@
 using System.IO;
+using System.Windows.Forms;
 using Obnevio.Workflow.Connection;
+using Obnevio.Workflow.Designer.UI;
 using Obnevio.Workflow.Objects;
+using Obnevio.Workflow.UI;
 
 namespace Obnevio.Workflow.Actions
 {
-    /// <summary>Opens a published workflow in the designer: its definition, downloaded from the server.</summary>
+    /// <summary>
+    /// Opens a published workflow in the designer: its definition, downloaded from the server;
+    /// without one given, the user chooses them from the server's list.
+    /// </summary>
     public class OpenWorkflowAction : DesignerAction
     {
         private readonly PublishedWorkflow workflow;
+
+        public OpenWorkflowAction()
+        {
+        }
 
         public OpenWorkflowAction(PublishedWorkflow workflow)
         {
@@ -32,7 +42,14 @@ namespace Obnevio.Workflow.Actions
 
         protected override DesignerNotification Execute()
         {
-            OpenWorkflowInCanvas(this.workflow);
+            if (this.workflow != null)
+                OpenWorkflowInCanvas(this.workflow);
+            else
+                using (WorkflowConnection connection = WorkflowConnection.CreateDefaultConnection())
+                using (ChooseWorkflowDialog dialog = new ChooseWorkflowDialog(false, connection))
+                    if (DUIManager.Instance.ShowDialog(dialog) == DialogResult.OK)
+                        foreach (PublishedWorkflow chosen in dialog.SelectedWorkflows)
+                            OpenWorkflowInCanvas(chosen);
             return DesignerNotification.Empty;
         }
     }

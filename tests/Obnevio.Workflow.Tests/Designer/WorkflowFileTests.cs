@@ -50,6 +50,31 @@ namespace Obnevio.Workflow.Tests.Designer
         }
 
         [Fact]
+        public void TheParametersOfAWorkflowGoToTheServerAndComeBackWithTheFile()
+        {
+            var root = new SequentialWorkflowActivityProxy { DisplayName = "Invoice" };
+            var parameter = new WorkflowParameter { TokenName = "Amount", Style = ParameterStyle.InOut, IsMultivalued = true, Value = new[] { "1", "2" }, SourceNames = new[] { "Total" } };
+            root.Parameters = new ParameterCollection(new[] { parameter }, true);
+            var text = new StringWriter();
+            using (XmlWriter writer = XmlWriter.Create(text))
+                WorkflowSerializer.Instance.SaveWorkflow(new SequentialWorkflowCanvas(root), writer, false);
+
+            // The server reads them from the published source.
+            var read = Assert.Single(Obnevio.Workflow.ComponentModel.Parser.WfxParser.CreateFromSource(text.ToString()).GetParameters());
+            Assert.Equal(new object[] { "Amount", ParameterStyle.InOut, true }, new object[] { read.TokenName, read.Style, read.IsMultivalued });
+            Assert.Equal(new[] { "1", "2" }, read.GetValues());
+            Assert.Equal(new[] { "Total" }, read.GetSourceNames());
+
+            using (var reader = new Obnevio.Serialization.LfXmlTextReader(new StringReader(text.ToString())))
+            {
+                var reopened = (IParameterizedWorkflow)WorkflowSerializer.Instance.ReadWorkflowFromXml(reader).RootActivity;
+                Assert.True(reopened.Parameters.SetOutputValuesViaTokens);
+                Assert.True(reopened.Parameters.HasInputParameters(false, true));
+                Assert.Equal(new[] { "1", "2" }, Assert.Single(reopened.Parameters).Value);
+            }
+        }
+
+        [Fact]
         public void AFileWhoseRootIsNoWorkflowActivityIsAFatalError()
         {
             using (var reader = new Obnevio.Serialization.LfXmlTextReader(new StringReader("<Invoice/>")))

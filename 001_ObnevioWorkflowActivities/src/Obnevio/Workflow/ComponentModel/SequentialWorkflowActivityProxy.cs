@@ -15,7 +15,7 @@ namespace Obnevio.Workflow.ComponentModel
     /// </summary>
     [ProxyFor(typeof(Obnevio.Workflow.Activities.SequentialWorkflow))]
     [Obnevio.ComponentModel.DesignerVisible(false)]
-    public class SequentialWorkflowActivityProxy : CompositeActivityProxyEx, ISupportCanvasMetadata
+    public class SequentialWorkflowActivityProxy : CompositeActivityProxyEx, ISupportCanvasMetadata, IParameterizedWorkflow
     {
         private const string XmlElement = "SequentialWorkflowActivityProxy";
         private const string XmlName = "Name";
@@ -23,6 +23,7 @@ namespace Obnevio.Workflow.ComponentModel
         private const string XmlCulture = "Culture";
         private CanvasMetadataStore metadataStore = new CanvasMetadataStore();
         private readonly List<string> installedCultures = new List<string>();
+        private ParameterCollection parameters;
 
         [Browsable(false)]
         public CanvasMetadataStore MetadataStore
@@ -33,6 +34,19 @@ namespace Obnevio.Workflow.ComponentModel
                 CanvasMetadataStore old = this.metadataStore;
                 this.metadataStore = value ?? new CanvasMetadataStore();
                 this.OnPropertyChanged("MetadataStore", old, this.metadataStore);
+            }
+        }
+
+        /// <summary>The parameters the workflow declares; null for none.</summary>
+        [Browsable(false)]
+        public ParameterCollection Parameters
+        {
+            get { return this.parameters; }
+            set
+            {
+                ParameterCollection old = this.parameters;
+                this.parameters = value;
+                this.OnPropertyChanged("Parameters", old, value);
             }
         }
 
@@ -48,6 +62,7 @@ namespace Obnevio.Workflow.ComponentModel
             SequentialWorkflowActivityProxy copy = (SequentialWorkflowActivityProxy)base.Clone();
             copy.metadataStore = this.metadataStore.Clone();
             copy.installedCultures.AddRange(this.installedCultures);
+            copy.parameters = this.parameters;
             return copy;
         }
 
@@ -76,6 +91,8 @@ namespace Obnevio.Workflow.ComponentModel
                 if (!empty)
                     reader.ReadEndElement();
             }
+            if (reader.MoveToContent() == XmlNodeType.Element && ParameterCollection.IsXmlElement(reader))
+                this.parameters = ParameterCollection.ReadXml(reader);
             base.ReadProperties(reader);
         }
 
@@ -92,6 +109,7 @@ namespace Obnevio.Workflow.ComponentModel
             }
             this.metadataStore.WriteXml(writer);
             writer.WriteEndElement();
+            this.parameters?.WriteXml(writer);
             base.WriteProperties(writer);
         }
     }

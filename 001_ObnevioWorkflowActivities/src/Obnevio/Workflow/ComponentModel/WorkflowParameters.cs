@@ -1,0 +1,146 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Xml;
+
+namespace Obnevio.Workflow.ComponentModel
+{
+    /// <summary>
+    /// A parameter of a workflow being designed: the token it gives the workflow (its name), its
+    /// default values (token expressions), whether starters pass it in, get it out or both, and the
+    /// names it had before.
+    /// </summary>
+    public interface IWorkflowParameter
+    {
+        string Name { get; }
+
+        string TokenName { get; }
+
+        string[] Value { get; }
+
+        bool IsMultivalued { get; }
+
+        ParameterStyle Style { get; }
+
+        TokenMetaTypes TokenTags { get; }
+
+        string[] SourceNames { get; }
+    }
+
+    /// <summary>A workflow root that declares parameters.</summary>
+    public interface IParameterizedWorkflow
+    {
+        ParameterCollection Parameters { get; set; }
+    }
+
+    [Serializable]
+    public class WorkflowParameter : IWorkflowParameter, ICloneable
+    {
+        public string Name
+        {
+            get { return this.TokenName; }
+        }
+
+        public string TokenName { get; set; }
+
+        public string[] Value { get; set; } = new string[0];
+
+        public bool IsMultivalued { get; set; }
+
+        public ParameterStyle Style { get; set; }
+
+        public TokenMetaTypes TokenTags { get; set; }
+
+        public string[] SourceNames { get; set; } = new string[0];
+
+        public object Clone()
+        {
+            WorkflowParameter copy = (WorkflowParameter)this.MemberwiseClone();
+            copy.Value = (string[])this.Value.Clone();
+            copy.SourceNames = (string[])this.SourceNames.Clone();
+            return copy;
+        }
+    }
+
+    /// <summary>
+    /// The parameters of a workflow, and whether the workflow sets its output parameters through
+    /// their tokens. In the workflow file they stand in the root activity's element in the form the
+    /// server reads (WfxParser).
+    /// </summary>
+    public class ParameterCollection : ReadOnlyCollection<IWorkflowParameter>
+    {
+        private const string XmlElement = "Parameters";
+
+        public ParameterCollection(IEnumerable<IWorkflowParameter> parameters, bool setOutputValuesViaTokens)
+            : base(parameters.ToList())
+        {
+            this.SetOutputValuesViaTokens = setOutputValuesViaTokens;
+        }
+
+        public bool SetOutputValuesViaTokens { get; private set; }
+
+        /// <summary>Whether a starter passes any parameter in: one of style In (with includeIn) or InOut (with includeInOut).</summary>
+        public bool HasInputParameters(bool includeIn, bool includeInOut)
+        {
+            return this.Any(p => (includeIn && p.Style == ParameterStyle.In) || (includeInOut && p.Style == ParameterStyle.InOut));
+        }
+
+        internal static bool IsXmlElement(XmlReader reader)
+        {
+            return reader.Name == XmlElement;
+        }
+
+        internal static ParameterCollection ReadXml(XmlReader reader)
+        {
+            bool viaTokens = reader.GetAttribute("SetOutputValuesViaTokens") == "true";
+            var parameters = new List<IWorkflowParameter>();
+            bool empty = reader.IsEmptyElement;
+            reader.ReadStartElement();
+            while (!empty && reader.MoveToContent() == XmlNodeType.Element)
+            {
+                var parameter = new WorkflowParameter
+                {
+                    TokenName = reader.GetAttribute("Name"),
+                    IsMultivalued = reader.GetAttribute("Type") == "Multivalued",
+                    Style = (ParameterStyle)Enum.Parse(typeof(ParameterStyle), reader.GetAttribute("Style") ?? "In"),
+                    TokenTags = (TokenMetaTypes)Enum.Parse(typeof(TokenMetaTypes), reader.GetAttribute("TokenTags") ?? "None"),
+                };
+                var values = new List<string>();
+                var sourceNames = new List<string>();
+                bool emptyParameter = reader.IsEmptyElement;
+                reader.ReadStartElement();
+                while (!emptyParameter && reader.MoveToContent() == XmlNodeType.Element)
+                    (reader.Name == "SourceName" ? sourceNames : values).Add(reader.ReadElementContentAsString());
+                if (!emptyParameter)
+                    reader.ReadEndElement();
+                parameter.Value = values.ToArray();
+                parameter.SourceNames = sourceNames.ToArray();
+                parameters.Add(parameter);
+            }
+            if (!empty)
+                reader.ReadEndElement();
+            return new ParameterCollection(parameters, viaTokens);
+        }
+
+        internal void WriteXml(XmlWriter writer)
+        {
+            writer.WriteStartElement(XmlElement);
+            writer.WriteAttributeString("SetOutputValuesViaTokens", this.SetOutputValuesViaTokens ? "true" : "false");
+            foreach (IWorkflowParameter parameter in this)
+            {
+                writer.WriteStartElement("Parameter");
+                writer.WriteAttributeString("Name", parameter.TokenName);
+                writer.WriteAttributeString("Type", parameter.IsMultivalued ? "Multivalued" : "Single");
+                writer.WriteAttributeString("Style", parameter.Style.ToString());
+                writer.WriteAttributeString("TokenTags", parameter.TokenTags.ToString());
+                foreach (string value in parameter.Value ?? new string[0])
+                    writer.WriteElementString("Value", value);
+                foreach (string name in parameter.SourceNames ?? new string[0])
+                    writer.WriteElementString("SourceName", name);
+                writer.WriteEndElement();
+            }
+            writer.WriteEndElement();
+        }
+    }
+}
