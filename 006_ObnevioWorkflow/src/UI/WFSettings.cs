@@ -16,6 +16,8 @@ namespace Obnevio.Workflow.UI
             this.ShowRecentFilesList = true;
             this.RecentFilesToShow = 10;
             this.ConfirmUpdateWorkflow = true;
+            this.AutosaveFrequency = 10;
+            this.MaximumUndoTransactions = 100;
         }
 
         public static WFSettings Current { get; set; }
@@ -51,6 +53,34 @@ namespace Obnevio.Workflow.UI
 
         /// <summary>Whether publishing over a workflow already on the server asks first.</summary>
         public bool ConfirmUpdateWorkflow { get; set; }
+
+        /// <summary>The connection profile that new activities take; empty for none.</summary>
+        public string DefaultConnectionProfileName { get; set; }
+
+        /// <summary>Whether saving a workflow leaves its edit history (who saved it where) as it was.</summary>
+        public bool DoNotTrackWorkflowFileVersions { get; set; }
+
+        /// <summary>Whether open workflows are saved on the side every AutosaveFrequency minutes.</summary>
+        public bool Autosave { get; set; }
+
+        public int AutosaveFrequency { get; set; }
+
+        /// <summary>Whether a workflow is checked against the repository when it opens.</summary>
+        public bool ValidateMetadataOnLoad { get; set; }
+
+        /// <summary>Whether the designer opens the workflows that were open when it closed.</summary>
+        public bool OpenRecentWfx { get; set; }
+
+        /// <summary>Whether the designer draws in the system's colours instead of its own.</summary>
+        public bool UseStandardColors { get; set; }
+
+        /// <summary>Whether a workflow keeps at most MaximumUndoTransactions steps to undo.</summary>
+        public bool LimitUndoTransactions { get; set; }
+
+        public int MaximumUndoTransactions { get; set; }
+
+        /// <summary>Whether the server and repository lists are filled by looking on the network.</summary>
+        public bool ScanNetworkForRepositoriesAndServers { get; set; }
 
         /// <summary>Whether opening an instance also shows it in the web viewer.</summary>
         public bool AutoShowWebViewerWhenOpeningAnInstance { get; set; }

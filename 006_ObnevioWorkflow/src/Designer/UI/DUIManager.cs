@@ -293,6 +293,13 @@ namespace Obnevio.Workflow.Designer.UI
             return document;
         }
 
+        /// <summary>Shows the designer's options (its pages in Obnevio.Workflow.Designer.Options), the page of the type first.</summary>
+        public DialogResult ShowOptionsDialog(Type selectedPage)
+        {
+            Type[] pages = typeof(DUIManager).Assembly.GetTypes().Where(t => t.Namespace == typeof(Options.DUIOptions).Namespace && t.IsSubclassOf(typeof(OptionsPageBase)) && !t.IsAbstract).ToArray();
+            return OptionsDialog.ShowOptionsDialogWithPages(this.Form, null, pages, selectedPage);
+        }
+
         /// <summary>Puts the windows back where they stand at first.</summary>
         public void ResetWindowLayout()
         {
