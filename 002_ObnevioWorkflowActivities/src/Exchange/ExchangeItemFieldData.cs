@@ -2,9 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
+using System.Xml.Linq;
 using Obnevio.Collections;
 using Obnevio.ComponentModel;
 using Obnevio.Serialization;
+using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.ComponentModel.AttachedProperties;
 
 namespace Obnevio.Workflow.Activities.Exchange
 {
@@ -32,7 +35,17 @@ namespace Obnevio.Workflow.Activities.Exchange
             Values = values ?? new string[0];
         }
 
+        [NonSerialized]
+        private IActivityProxyEx context;
+
         public ExchangeItemField FieldName { get; set; }
+
+        /// <summary>The activity the field is edited for (the designer sets it): a server-attachment field offers its workflow's attachments.</summary>
+        public IActivityProxyEx Context
+        {
+            get { return context; }
+            set { context = value; }
+        }
 
         public string[] Values { get; set; }
 
@@ -69,6 +82,76 @@ namespace Obnevio.Workflow.Activities.Exchange
             get { return FieldType == ExchangeItemFieldType.Address; }
         }
 
+        public bool IsImportant
+        {
+            get { return Info != null && Info.IsImportant; }
+        }
+
+        public bool IsCreateModeOnly
+        {
+            get { return HasFlag(ExchangeItemFieldFlags.CreateModeOnly); }
+        }
+
+        public bool IsUpdateModeOnly
+        {
+            get { return HasFlag(ExchangeItemFieldFlags.UpdateModeOnly); }
+        }
+
+        public bool IsNotVisibleInUI
+        {
+            get { return HasFlag(ExchangeItemFieldFlags.NotVisibleInUI); }
+        }
+
+        /// <summary>The description (GetDescription) tells of updating an item: it is not shown when one is created.</summary>
+        public bool IsOnlyShowDescriptionInUpdate
+        {
+            get { return HasFlag(ExchangeItemFieldFlags.UpdateModeOnlyDescriptions); }
+        }
+
+        /// <summary>A field of the Multiple* types takes a list of values.</summary>
+        public bool IsMultiValued
+        {
+            get
+            {
+                return FieldType == ExchangeItemFieldType.MultipleText || FieldType == ExchangeItemFieldType.MultipleSmtp || FieldType == ExchangeItemFieldType.MultipleFile
+                    || FieldType == ExchangeItemFieldType.MultipleServerAttachments || FieldType == ExchangeItemFieldType.MultipleURI;
+            }
+        }
+
+        /// <summary>No value, or only blank ones.</summary>
+        public bool IsEmptyValue
+        {
+            get { return Values.All(string.IsNullOrWhiteSpace); }
+        }
+
+        private bool HasFlag(ExchangeItemFieldFlags flag)
+        {
+            return Info != null && Info.Flags.HasFlag(flag);
+        }
+
+        /// <summary>The instructions that the field's member carries (SRDescription); null when it has none.</summary>
+        public string GetDescription()
+        {
+            System.ComponentModel.DescriptionAttribute description = AttributeHelper.GetEnumValueAttribute<System.ComponentModel.DescriptionAttribute>(FieldName);
+            return description == null ? null : description.Description;
+        }
+
+        public string GetTypeDisplayName()
+        {
+            return AttributeHelper.GetDisplayName(FieldType);
+        }
+
+        /// <summary>Whether every value passes the designer's checks (ExchangeFieldValidator); the first failure's message.</summary>
+        public bool Validate(out string errorMessage)
+        {
+            Obnevio.Workflow.Activities.Exchange.UI.ExchangeFieldValidator validator = new Obnevio.Workflow.Activities.Exchange.UI.ExchangeFieldValidator();
+            errorMessage = null;
+            foreach (string value in Values)
+                if (!validator.ValidateField(this, value, out errorMessage))
+                    return false;
+            return true;
+        }
+
         public string GetDisplayName()
         {
             string name = AttributeHelper.GetDisplayName(FieldName);
@@ -76,13 +159,21 @@ namespace Obnevio.Workflow.Activities.Exchange
         }
 
         /// <summary>
-        /// The choices of the field (value and text): the members of its enum, or the time zones of
-        /// this machine for a time zone field; empty for other fields.
+        /// The choices of the field (value and text): the members of its enum, the time zones of this
+        /// machine for a time zone field, the attachments of the Context's workflow (as the XML that
+        /// WorkflowServerObjectField reads) for a server-attachment field; empty for other fields.
         /// </summary>
         public List<Display<string>> GetChoices()
         {
             if (FieldType == ExchangeItemFieldType.TimeZone)
                 return TimeZoneInfo.GetSystemTimeZones().Select(zone => new Display<string>(zone.Id, zone.DisplayName)).ToList();
+            if (FieldType == ExchangeItemFieldType.MultipleServerAttachments)
+            {
+                IAttachedPropertyContainer root = Context == null ? null : Context.RootActivity as IAttachedPropertyContainer;
+                WorkflowAttachmentFileCollection attachments = root == null ? null : root.GetAttachments();
+                return (attachments ?? Enumerable.Empty<WorkflowAttachmentFile>()).Select(file => new Display<string>(new XElement("WorkflowServerObject",
+                    new XAttribute("InternalId", file.InternalId), new XAttribute("DisplayName", file.Name), new XAttribute("Id", file.Id)).ToString(), file.Name)).ToList();
+            }
             return (Info == null ? null : Info.ChoiceValues) ?? new List<Display<string>>();
         }
 
@@ -97,12 +188,18 @@ namespace Obnevio.Workflow.Activities.Exchange
         /// <summary>The values as shown: a choice by its text, joined by "; ".</summary>
         public string GetDisplayValueAsJoinedString()
         {
+            return string.Join("; ", GetDisplayValues());
+        }
+
+        /// <summary>The values as shown: a choice by its text.</summary>
+        public string[] GetDisplayValues()
+        {
             List<Display<string>> choices = GetChoices();
-            return string.Join("; ", Values.Select(value =>
+            return Values.Select(value =>
             {
                 Display<string> choice = choices.FirstOrDefault(c => c.Value == value);
                 return choice == null ? value : choice.DisplayValue;
-            }));
+            }).ToArray();
         }
 
         public void ReadXml(XmlReader reader, Version version, IServiceProvider provider)

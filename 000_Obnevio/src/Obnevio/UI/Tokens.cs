@@ -307,6 +307,12 @@ namespace Obnevio.UI
             set { this.validationErrors = value; this.UpdateValidation(); }
         }
 
+        /// <summary>No validation error is set.</summary>
+        public bool IsValid
+        {
+            get { return this.validationError.Length == 0; }
+        }
+
         public bool IsValidationWarning
         {
             get { return this.isValidationWarning; }

@@ -9,6 +9,7 @@ using Obnevio.Workflow.UI.FieldControls;
 using Obnevio.ComponentModel;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Activities.Exchange.UI;
+using Obnevio.Workflow.Activities.AssignTemplate.UI;
 
 namespace Obnevio.Workflow.Activities.Exchange.UI
 {
@@ -39,7 +40,7 @@ namespace Obnevio.Workflow.Activities.Exchange.UI
                 
                 if (field.FieldType == ExchangeItemFieldType.Choice || field.FieldType == ExchangeItemFieldType.StaticChoice || field.FieldType == ExchangeItemFieldType.TimeZone || field.FieldType == ExchangeItemFieldType.MultipleServerAttachments)
                 {
-                    var ctrlChoiceField = new ChoiceFieldControl();
+                    var ctrlChoiceField = new ListFieldControl();
                     // A fixed choice list or server attachment list allows picking only from the
                     // list. Choice and TimeZone also accept typed text.
                     ctrlChoiceField.DropDownStyle = field.FieldType == ExchangeItemFieldType.StaticChoice || field.FieldType == ExchangeItemFieldType.MultipleServerAttachments ? ComboBoxStyle.DropDownList : ComboBoxStyle.DropDown;
@@ -140,10 +141,10 @@ namespace Obnevio.Workflow.Activities.Exchange.UI
             // Each branch must mirror the subscriptions made in CreateFieldControl for the same
             // control type. Control must not be null, because Dispose is called on it
             // unconditionally.
-            if (control is ChoiceFieldControl)
+            if (control is ListFieldControl)
             {
-                ((ChoiceFieldControl)control).ResolveTokens -= resolveTokensHandler;
-                ((ChoiceFieldControl)control).ValidateToken -= validateTokenHandler;
+                ((ListFieldControl)control).ResolveTokens -= resolveTokensHandler;
+                ((ListFieldControl)control).ValidateToken -= validateTokenHandler;
             }
             else if (control is NumberFieldControl)
             {
