@@ -6,16 +6,8 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Drawing.Drawing2D;
 using System.Web;
-using Obnevio.WalkthroughLibrary;
 using Obnevio.Workflow;
-using Obnevio.Workflow.Shared;
-using Obnevio.Workflow.DataObjects;
-using Obnevio.Workflow.Security;
-using Obnevio.Workflow.Shared.Data;
-using Obnevio.CGVDAccess.Sharepoint.ListServices;
 using Obnevio.Workflow.UI;
-using Obnevio.Workflow.UI.DesignerControls;
-using Obnevio.Workflow.UI.Script.Editor;
 using Obnevio.ComponentModel;
 
 using Obnevio.UI;

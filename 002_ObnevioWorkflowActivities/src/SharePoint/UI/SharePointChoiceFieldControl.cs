@@ -6,20 +6,14 @@ using System.Windows.Forms.Design;
 using System.Workflow.Activities;
 
 using Obnevio.Workflow.UI;
-using Obnevio.Workflow.CommonControls;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.BusinessProcessModel;
-using Obnevio.Workflow.DataObjects;
 
-using Obnevio.CGVDAccess.Sharepoint.WebServices;
 using Obnevio.UI;
 using static Obnevio.UI.MultivaluedControl;
 using Obnevio.Workflow;
 using TokenCollection = Obnevio.Workflow.ComponentModel.TokenCollection;
 
-using Obnevio.Workflow.Brokers;
 using Token = Obnevio.Workflow.ComponentModel.Token;
-using TextTokenCollection = Obnevio.Workflow.ComponentModel.TextTokenCollection;
 
 namespace Obnevio.Workflow.Activities.SharePoint.UI
 {
