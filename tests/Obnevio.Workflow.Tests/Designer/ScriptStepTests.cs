@@ -1,4 +1,6 @@
 using System.IO;
+using System.Reflection;
+using System.Xml;
 using System.Linq;
 using System.Windows.Forms;
 using Obnevio.Project.Script;
@@ -8,6 +10,7 @@ using Obnevio.UI.Properties;
 using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.Activities.Scripting;
 using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.ComponentModel.Compiler;
 using Obnevio.Workflow.Designer.Scripting;
 using Obnevio.Workflow.Tests.UI;
 using Xunit;
@@ -100,6 +103,37 @@ namespace Obnevio.Workflow.Tests.Designer
                 script.Code = script.Code.Replace("//", "UndeclaredCall(); //");
                 Assert.NotEmpty(ScriptCompiler.Compile(project).Errors);
                 projects.RemoveItem(step.CurrentScriptFolder);
+            }
+        }
+
+        // Publishing: the server's workflow compiler builds the script steps' scripts into the script assembly it stores.
+        [Fact]
+        public void TheServerCompilesTheScriptStepsIntoTheScriptAssembly()
+        {
+            var root = new LfSequentialWorkflowProxy { DisplayName = "Orders" };
+            var workflow = new SequentialWorkflowCanvas(root);
+            var step = new ScriptingActivityProxy { DisplayName = "Check order" };
+            root.AddChild(step);
+            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            try
+            {
+                string wfx = Path.Combine(folder, "Orders.wfx"), references = Path.Combine(folder, "references.xml");
+                WorkflowSerializer.Instance.SaveWorkflow(workflow, wfx, true);
+                using (XmlWriter writer = XmlWriter.Create(references))
+                    new AllowedScriptReferences().Save(writer);
+
+                CompileResult result = WorkflowCompiler.Compile(new CompilerCommandLine { WfxFile = wfx, ScriptReferencesFile = references, Version = "1.0.0.0", WorkflowId = "7" });
+
+                Assert.Empty(result.Exceptions);
+                Assembly scripts = Assembly.Load(File.ReadAllBytes(result.CSharpScriptAssembly));
+                Assert.NotNull(scripts.GetType("WorkflowActivity.Scripting." + step.SafeName + ".ScriptTemplate"));
+                Assert.Null(result.VBScriptAssembly);
+                result.Cleanup();
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
             }
         }
 

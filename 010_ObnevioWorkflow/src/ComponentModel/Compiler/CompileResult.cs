@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Xml;
 
@@ -179,6 +181,57 @@ namespace Obnevio.Workflow.ComponentModel.Compiler
         public bool AllowFramework { get; set; }
         public string FrameworkKeys { get; set; }
         public StringCollection Assemblies { get; } = new StringCollection();
+
+        /// <summary>What Save wrote to the file; nothing is allowed when there is no file.</summary>
+        public static AllowedScriptReferences Load(string file)
+        {
+            AllowedScriptReferences allowed = new AllowedScriptReferences();
+            if (string.IsNullOrEmpty(file) || !File.Exists(file))
+                return allowed;
+            XmlDocument document = new XmlDocument();
+            document.Load(file);
+            XmlElement root = document.DocumentElement;
+            allowed.AllowLFSO = XmlConvert.ToBoolean(root.GetAttribute("AllowLFSO"));
+            allowed.AllowGeneralGAC = XmlConvert.ToBoolean(root.GetAttribute("AllowGeneralGAC"));
+            allowed.AllowFramework = XmlConvert.ToBoolean(root.GetAttribute("AllowFramework"));
+            allowed.FrameworkKeys = root.GetAttribute("FrameworkKeys");
+            foreach (XmlElement assembly in root.GetElementsByTagName("Assembly"))
+                allowed.Assemblies.Add(assembly.InnerText);
+            return allowed;
+        }
+
+        /// <summary>
+        /// Whether scripts may reference the assembly: the script base classes' own assembly always; a listed one;
+        /// the repository's interop libraries, a framework assembly (its public key token among FrameworkKeys, split
+        /// by ',', ';' or '|') or one in the global assembly cache when those are allowed.
+        /// </summary>
+        public bool Allows(string fullName)
+        {
+            AssemblyName name = new AssemblyName(fullName);
+            if (name.Name == typeof(WorkflowActivity.Scripting.ScriptBase).Assembly.GetName().Name)
+                return true;
+            foreach (string assembly in Assemblies)
+            {
+                if (string.Equals(assembly, fullName, StringComparison.OrdinalIgnoreCase))
+                    return true;
+            }
+            if (AllowLFSO && name.Name.StartsWith("Interop.LFSO", StringComparison.OrdinalIgnoreCase))
+                return true;
+            byte[] token = name.GetPublicKeyToken();
+            string key = token == null ? string.Empty : BitConverter.ToString(token).Replace("-", string.Empty);
+            if (AllowFramework && key.Length > 0 && (FrameworkKeys ?? string.Empty).Split(',', ';', '|').Any(k => string.Equals(k.Trim(), key, StringComparison.OrdinalIgnoreCase)))
+                return true;
+            if (!AllowGeneralGAC)
+                return false;
+            try
+            {
+                return Assembly.ReflectionOnlyLoad(fullName).GlobalAssemblyCache;
+            }
+            catch (IOException)
+            {
+                return false;
+            }
+        }
 
         public void Save(XmlWriter writer)
         {

@@ -3,6 +3,7 @@ using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Threading;
@@ -10,6 +11,11 @@ using System.Workflow.ComponentModel;
 using System.Workflow.ComponentModel.Serialization;
 using System.Xml;
 using Microsoft.CSharp;
+using Obnevio.ComponentModel;
+using Obnevio.Project.Script;
+using Obnevio.Project.Script.Runtime;
+using Obnevio.Workflow.Activities.Proxies;
+using Obnevio.Workflow.Designer.Scripting;
 
 namespace Obnevio.Workflow.ComponentModel.Compiler
 {
@@ -49,6 +55,7 @@ namespace Obnevio.Workflow.ComponentModel.Compiler
                     new WorkflowMarkupSerializer().Serialize(writer, workflow);
                 }
                 CompileAssembly(result, commandLine, workflow.GetType(), markup.ToString(), references);
+                CompileScripts(result, root, AllowedScriptReferences.Load(commandLine.ScriptReferencesFile));
             }
             catch (Exception exception)
             {
@@ -136,6 +143,39 @@ namespace Obnevio.Workflow.ComponentModel.Compiler
                 }
             }
             result.OutputFile = parameters.OutputAssembly;
+        }
+
+        /// <summary>
+        /// The script steps' scripts: per language, the steps' folders are built within the workflow's script
+        /// project (whose references the steps set) into CSharpScriptAssembly or VBScriptAssembly. A reference the
+        /// server does not allow is an error.
+        /// </summary>
+        private static void CompileScripts(CompileResult result, ActivityProxyEx root, AllowedScriptReferences allowed)
+        {
+            LfSequentialWorkflowProxyBase designed = root as LfSequentialWorkflowProxyBase;
+            if (designed == null)
+                return;
+            IWorkflow workflow = new SequentialWorkflowCanvas(designed);
+            foreach (IScriptProject project in designed.ScriptProjects)
+            {
+                IWFScriptActivity[] steps = workflow.GetAllActivities().OfType<IWFScriptActivity>().Where(step => step.Language == project.Language).ToArray();
+                if (steps.Length == 0)
+                    continue;
+                foreach (IWFScriptActivity step in steps)
+                    ScriptProjectBuilder.AddItem(project, step.ScriptFolders[project.Language]);
+                foreach (IScriptReference reference in project.ReferencesFolder.References)
+                {
+                    if (!allowed.Allows(reference.FullName))
+                        result.Exceptions.Add(new InvalidOperationException(string.Format(CultureInfo.InvariantCulture, "The scripts reference {0}, which the server does not allow.", reference.FullName)));
+                }
+                CompilerResults compiled = ScriptCompiler.Compile(project);
+                foreach (CompilerError error in compiled.Errors)
+                    (error.IsWarning ? result.Warnings : result.Exceptions).Add(new InvalidOperationException(error.ToString()));
+                if (project.Language == ScriptLanguage.CSharp)
+                    result.CSharpScriptAssembly = compiled.PathToAssembly;
+                else
+                    result.VBScriptAssembly = compiled.PathToAssembly;
+            }
         }
     }
 
