@@ -201,36 +201,16 @@ namespace Obnevio.Workflow.ComponentModel.Compiler
         }
 
         /// <summary>
-        /// Whether scripts may reference the assembly: the script base classes' own assembly always; a listed one;
-        /// the repository's interop libraries, a framework assembly (its public key token among FrameworkKeys, split
-        /// by ',', ';' or '|') or one in the global assembly cache when those are allowed.
+        /// Whether scripts may reference the assembly, by the rules the designer checks too (AssemblyIsAuthorized);
+        /// the script base classes' own assembly always (the product's signed build passes those rules by its key;
+        /// this build is not signed).
         /// </summary>
         public bool Allows(string fullName)
         {
-            AssemblyName name = new AssemblyName(fullName);
-            if (name.Name == typeof(WorkflowActivity.Scripting.ScriptBase).Assembly.GetName().Name)
+            if (new AssemblyName(fullName).Name == typeof(WorkflowActivity.Scripting.ScriptBase).Assembly.GetName().Name)
                 return true;
-            foreach (string assembly in Assemblies)
-            {
-                if (string.Equals(assembly, fullName, StringComparison.OrdinalIgnoreCase))
-                    return true;
-            }
-            if (AllowLFSO && name.Name.StartsWith("Interop.LFSO", StringComparison.OrdinalIgnoreCase))
-                return true;
-            byte[] token = name.GetPublicKeyToken();
-            string key = token == null ? string.Empty : BitConverter.ToString(token).Replace("-", string.Empty);
-            if (AllowFramework && key.Length > 0 && (FrameworkKeys ?? string.Empty).Split(',', ';', '|').Any(k => string.Equals(k.Trim(), key, StringComparison.OrdinalIgnoreCase)))
-                return true;
-            if (!AllowGeneralGAC)
-                return false;
-            try
-            {
-                return Assembly.ReflectionOnlyLoad(fullName).GlobalAssemblyCache;
-            }
-            catch (IOException)
-            {
-                return false;
-            }
+            string[] keys = AllowFramework ? (FrameworkKeys ?? string.Empty).Split(new[] { ',', ';', '|' }, StringSplitOptions.RemoveEmptyEntries) : null;
+            return CommonWorkflowSR.Applications.AssemblyIsAuthorized(fullName, AllowGeneralGAC, AllowLFSO, keys, Assemblies.Cast<string>());
         }
 
         public void Save(XmlWriter writer)
