@@ -7,7 +7,7 @@ using Obnevio.Workflow.ComponentModel;
 namespace Obnevio.Workflow.UI
 {
     /// <summary>The control a canvas is drawn in, as the canvas sees it: its size, scroll bars and redrawing.</summary>
-    public interface IContainerUI
+    public interface IContainerUI : IWin32Window
     {
         /// <summary>The smallest size the canvas takes: the visible area.</summary>
         Size MinimumCanvasSize { get; }
