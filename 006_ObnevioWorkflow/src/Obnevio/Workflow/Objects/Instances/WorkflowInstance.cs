@@ -33,6 +33,12 @@ namespace Obnevio.Workflow.Objects.Instances
             get { return this.data.WorkflowName; }
         }
 
+        /// <summary>The published workflow the instance runs.</summary>
+        public int WorkflowId
+        {
+            get { return this.data.WorkflowId; }
+        }
+
         public WorkflowInstanceStatus Status
         {
             get { return (WorkflowInstanceStatus)this.data.InstanceStatus; }
