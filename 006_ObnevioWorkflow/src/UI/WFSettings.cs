@@ -16,6 +16,8 @@ namespace Obnevio.Workflow.UI
             this.ShowRecentFilesList = true;
             this.RecentFilesToShow = 10;
             this.ConfirmUpdateWorkflow = true;
+            this.DefaultMaxDescriptionSummaryWidth = 200;
+            this.ShowPropertiesInFullScreen = true;
         }
 
         public static WFSettings Current { get; set; }
@@ -54,5 +56,14 @@ namespace Obnevio.Workflow.UI
 
         /// <summary>Whether opening an instance also shows it in the web viewer.</summary>
         public bool AutoShowWebViewerWhenOpeningAnInstance { get; set; }
+
+        /// <summary>The width the canvas wraps descriptions at when the workflow sets none (int.MaxValue: no wrapping); 200, the canvas' own default.</summary>
+        public int DefaultMaxDescriptionSummaryWidth { get; set; }
+
+        /// <summary>Whether the full screen view shows the properties pane.</summary>
+        public bool ShowPropertiesInFullScreen { get; set; }
+
+        /// <summary>Whether the properties pane shows the properties by category (else with bold labels).</summary>
+        public bool CategorizePropertiesInPropertiesPane { get; set; }
     }
 }

@@ -13,6 +13,8 @@ namespace Obnevio.Project
         AnyCulture,
         NotRequired,
         Localized,
+        /// <summary>Saved culture-neutral (the layout of a pane shared between windows): loads under any culture.</summary>
+        InvariantCulture,
     }
 
     /// <summary>

@@ -4,6 +4,17 @@ namespace Obnevio.UI
 {
     public static class ControlExtensions
     {
+        /// <summary>The control within c (or c itself) that has the keyboard focus, or null.</summary>
+        public static Control FindFocus(this Control c)
+        {
+            if (c.Focused)
+                return c;
+            foreach (Control child in c.Controls)
+                if (child.ContainsFocus)
+                    return FindFocus(child);
+            return null;
+        }
+
         /// <summary>Turns off the automatic sizing of every column (while rows change), keeping the modes to resume.</summary>
         public static void SuspendColumnAutoSizing(this DataGridView grid, out DataGridViewAutoSizeColumnMode[] modes)
         {

@@ -20,16 +20,5 @@ namespace Obnevio.UI
             if (netState != null) return (bool)netState.Invoke(c, new object[] { 2 });
             return false;
         }
-
-        /// <summary>The control within c (or c itself) that has the keyboard focus, or null.</summary>
-        public static Control FindFocus(this Control c)
-        {
-            if (c.Focused)
-                return c;
-            foreach (Control child in c.Controls)
-                if (child.ContainsFocus)
-                    return FindFocus(child);
-            return null;
-        }
     }
 }

@@ -287,8 +287,7 @@ namespace Obnevio.Workflow.Designer.UI
 
         private IWorkflowUIDocument OpenCanvas(IWorkflow workflow)
         {
-            // The sequential workflow view (SequentialWorkflowCanvasUI) is left out; the base canvas draws the workflow.
-            var document = new WorkflowUIDocument(new CanvasUIBase(workflow));
+            var document = new WorkflowUIDocument((CanvasUIBase)WorkflowSerializer.Instance.CreateWorkflowUI(workflow, WorkflowUIDisplayStyle.DesignTimeView));
             this.Form.Items.Add(document);
             return document;
         }
@@ -310,6 +309,40 @@ namespace Obnevio.Workflow.Designer.UI
                             form.AddError(new MetadataValidationError(error.ErrorText, activity, error.IsWarning ? ErrorLevel.Warning : ErrorLevel.Error));
                 return this.ShowDialog(form);
             }
+        }
+
+        /// <summary>The full screen view while it is shown, else null.</summary>
+        public FullScreenDialog FullScreenDialog { get; private set; }
+
+        public bool IsInFullScreenMode
+        {
+            get { return this.FullScreenDialog != null; }
+        }
+
+        /// <summary>Shows the workflow in front in the full screen view until it is closed.</summary>
+        public void ShowFullScreen()
+        {
+            using (FullScreenDialog dialog = new FullScreenDialog())
+            {
+                this.FullScreenDialog = dialog;
+                try
+                {
+                    dialog.OriginalWorkflowUI = this.CurrentDocument?.WorkflowUI;
+                    dialog.ShowDialog(this.Form);
+                }
+                finally
+                {
+                    this.FullScreenDialog = null;
+                }
+            }
+        }
+
+        /// <summary>Shows the options of the designer (its option pages in this library), the page of the type given first.</summary>
+        public void ShowOptionsDialog(Type page)
+        {
+            Type[] pages = typeof(DUIManager).Assembly.GetTypes().Where(t => typeof(OptionsPageBase).IsAssignableFrom(t) && !t.IsAbstract
+                && t.Namespace == page.Namespace).ToArray();
+            OptionsDialog.ShowOptionsDialogWithPages(this.Form, null, pages, page);
         }
 
         public DialogResult ShowMessageBox(string text, MessageBoxButtons buttons, MessageBoxIcon icon)

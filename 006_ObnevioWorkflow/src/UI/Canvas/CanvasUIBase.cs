@@ -43,6 +43,8 @@ namespace Obnevio.Workflow.UI
 
         public IWorkflow Workflow { get; private set; }
 
+        public WorkflowUIDisplayStyle Style { get; set; }
+
         public ISelectionManager SelectionManager
         {
             get { return this.selectionManager; }

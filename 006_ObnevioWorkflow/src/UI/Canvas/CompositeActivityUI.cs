@@ -233,12 +233,12 @@ namespace Obnevio.Workflow.UI
             this.ApplyLayoutUpdate(width, height, childLocations);
         }
 
-        /// <summary>Makes a drop zone at each insert index between the children (none when collapsed).</summary>
+        /// <summary>Makes a drop zone at each insert index between the children (none when collapsed; no locations: there are no children).</summary>
         protected virtual void UpdateDropZones(int width, int height, object additionalData)
         {
             this.dropZones.Clear();
-            Point[] locations = additionalData as Point[];
-            if (!this.IsExpanded || locations == null)
+            Point[] locations = additionalData as Point[] ?? new Point[0];
+            if (!this.IsExpanded)
                 return;
             Rectangle contents = this.ComponentBounds["Contents"];
             int size = this.LayoutConstants["ImageSize"];

@@ -18,6 +18,9 @@ namespace Obnevio.Workflow.UI
 
         bool DrawBorder { get; }
 
+        /// <summary>The display style of the view shown (kept for the next view while none is).</summary>
+        WorkflowUIDisplayStyle Style { get; set; }
+
         /// <summary>How far the view is scrolled right (0 when the bar is hidden).</summary>
         int EffectiveHorizontalScrollBarValue { get; }
 
@@ -94,6 +97,12 @@ namespace Obnevio.Workflow.UI
         private CanvasUIBase canvas;
         private int drawingSuspended;
         private Point? panStart, dragStart;
+        private WorkflowUIDisplayStyle style;
+
+        public WorkflowUIControl()
+            : this(null)
+        {
+        }
 
         public WorkflowUIControl(CanvasUIBase canvas)
         {
@@ -161,6 +170,18 @@ namespace Obnevio.Workflow.UI
         public bool DrawBorder
         {
             get { return this.BorderStyle != BorderStyle.None; }
+            set { this.BorderStyle = value ? BorderStyle.FixedSingle : BorderStyle.None; }
+        }
+
+        public WorkflowUIDisplayStyle Style
+        {
+            get { return this.canvas != null ? this.canvas.Style : this.style; }
+            set
+            {
+                this.style = value;
+                if (this.canvas != null)
+                    this.canvas.Style = value;
+            }
         }
 
         public int EffectiveHorizontalScrollBarValue

@@ -198,7 +198,7 @@ namespace Obnevio.Workflow.UI
     }
 
     /// <summary>The properties pane: the categories of the selected activity's properties, and their saved layout.</summary>
-    public interface IPropertiesViewer
+    public interface IPropertiesViewer : Obnevio.ComponentModel.IPropertySelector, Obnevio.ComponentModel.ISupportEditMenu
     {
         Dictionary<string, bool> PropertyVisibleOverrides { get; }
 

@@ -173,9 +173,12 @@ namespace Obnevio.Workflow.ComponentModel
     }
 
     /// <summary>A view of a workflow (its canvas or tree) in the designer; as a service provider it gives itself and its workflow.</summary>
-    public interface IWorkflowUI : IServiceProvider
+    public interface IWorkflowUI : IServiceProvider, IDisposable
     {
         IWorkflow Workflow { get; }
+
+        /// <summary>How the view shows the workflow: for design, or as a running instance.</summary>
+        WorkflowUIDisplayStyle Style { get; }
 
         /// <summary>Whether the view only shows the workflow (a published or running one) and refuses changes.</summary>
         bool ReadOnly { get; set; }
@@ -198,6 +201,12 @@ namespace Obnevio.Workflow.ComponentModel
         void SuspendLayout(bool suspendDrawing);
 
         void ResumeLayout(bool resumeDrawing, bool performLayout);
+    }
+
+    public enum WorkflowUIDisplayStyle
+    {
+        DesignTimeView,
+        RunTimeView,
     }
 
     /// <summary>Turns design-time activities into the runtime workflow.</summary>

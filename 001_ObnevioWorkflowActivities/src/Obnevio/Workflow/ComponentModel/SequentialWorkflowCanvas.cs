@@ -147,6 +147,13 @@ namespace Obnevio.Workflow.ComponentModel
             return new SequentialWorkflowCanvas((ICompositeActivityProxyEx)root);
         }
 
+        /// <summary>The view of the workflow (its canvas) in the display style.</summary>
+        public IWorkflowUI CreateWorkflowUI(IWorkflow workflow, WorkflowUIDisplayStyle style)
+        {
+            // SequentialWorkflowCanvasUI (the view of a SequentialWorkflowCanvas) is left out: the base canvas draws the workflow.
+            return new Obnevio.Workflow.UI.CanvasUIBase(workflow) { Style = style };
+        }
+
         public IWorkflow LoadWorkflow(string fileName)
         {
             using (LfXmlTextReader reader = new LfXmlTextReader(fileName))

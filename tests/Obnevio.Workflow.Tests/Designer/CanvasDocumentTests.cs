@@ -1,0 +1,64 @@
+using System.Drawing;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using Obnevio.Workflow.Actions;
+using Obnevio.Workflow.Activities.DeleteEntry;
+using Obnevio.Workflow.Activities.Proxies;
+using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.Designer;
+using Obnevio.Workflow.Designer.UI;
+using Obnevio.Workflow.Tests.UI;
+using Obnevio.Workflow.UI;
+using Xunit;
+
+namespace Obnevio.Workflow.Tests.Designer
+{
+    // A new workflow (File > New) opens on a canvas; an activity dropped on it from
+    // the toolbox is saved with it and stands on the canvas again when the file is opened.
+    public class CanvasDocumentTests : IClassFixture<EditControlTests.Display>
+    {
+        [Fact]
+        public void AWorkflowBuiltOnTheCanvasIsSavedAndReopenedOnIt()
+        {
+            WFSettings.Current = WFSettings.Current ?? new WFSettings();
+            string file = Path.GetTempFileName();
+            using (MainForm form = new MainForm { Size = new Size(900, 700) })
+            {
+                DUIManager.Instance.Initialize(form);
+                IWorkflowUIDocument document = DUIManager.Instance.CreateNewCanvas(typeof(SequentialWorkflowCanvas), new LfSequentialWorkflowProxy(), "Order approval");
+                CanvasUIBase canvas = (CanvasUIBase)document.WorkflowUI;
+                Control control = (Control)document.WorkflowUIControl;
+                Rectangle zone = canvas.DropZones[0].Bounds;
+                Point screen = control.PointToScreen(new Point(zone.Left + zone.Width / 2, zone.Top + zone.Height / 2));
+                DataObject data = new DataObject(typeof(DeleteEntryActivityProxy).AssemblyQualifiedName);
+                Drag(control, "OnDragOver", new DragEventArgs(data, 0, screen.X, screen.Y, DragDropEffects.Copy, DragDropEffects.None));
+                Drag(control, "OnDragDrop", new DragEventArgs(data, 0, screen.X, screen.Y, DragDropEffects.Copy, DragDropEffects.Copy));
+                Assert.IsType<DeleteEntryActivityProxy>(Assert.Single(document.Workflow.RootActivity.Children));
+
+                try
+                {
+                    document.FilePath = file;
+                    Assert.True(DUIManager.Instance.SaveWorkflow(document, SaveType.Save));
+                    new OpenWorkflowFileAction(file, true).Invoke();
+                }
+                finally
+                {
+                    File.Delete(file);
+                }
+                IWorkflowUIDocument reopened = DUIManager.Instance.CurrentDocument;
+                Assert.NotSame(document, reopened);
+                Assert.Equal("Order approval", reopened.Name);
+                IActivityProxyEx step = Assert.Single(reopened.Workflow.RootActivity.Children);
+                Assert.IsType<DeleteEntryActivityProxy>(step);
+                Assert.NotNull(reopened.WorkflowUI.GetActivityUI(step));
+                Assert.Equal(file, DUIManager.Instance.RecentFiles[0]);
+            }
+        }
+
+        private static void Drag(Control control, string handler, DragEventArgs e)
+        {
+            control.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { e });
+        }
+    }
+}
