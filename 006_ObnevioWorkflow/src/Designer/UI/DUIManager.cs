@@ -292,6 +292,13 @@ namespace Obnevio.Workflow.Designer.UI
             return document;
         }
 
+        /// <summary>Shows the designer's options (its pages in Obnevio.Workflow.Designer.Options), the page of the type first.</summary>
+        public DialogResult ShowOptionsDialog(Type selectedPage)
+        {
+            Type[] pages = typeof(DUIManager).Assembly.GetTypes().Where(t => t.Namespace == typeof(Options.DUIOptions).Namespace && t.IsSubclassOf(typeof(OptionsPageBase)) && !t.IsAbstract).ToArray();
+            return OptionsDialog.ShowOptionsDialogWithPages(this.Form, null, pages, selectedPage);
+        }
+
         /// <summary>Puts the windows back where they stand at first.</summary>
         public void ResetWindowLayout()
         {
@@ -335,14 +342,6 @@ namespace Obnevio.Workflow.Designer.UI
                     this.FullScreenDialog = null;
                 }
             }
-        }
-
-        /// <summary>Shows the options of the designer (its option pages in this library), the page of the type given first.</summary>
-        public void ShowOptionsDialog(Type page)
-        {
-            Type[] pages = typeof(DUIManager).Assembly.GetTypes().Where(t => typeof(OptionsPageBase).IsAssignableFrom(t) && !t.IsAbstract
-                && t.Namespace == page.Namespace).ToArray();
-            OptionsDialog.ShowOptionsDialogWithPages(this.Form, null, pages, page);
         }
 
         public DialogResult ShowMessageBox(string text, MessageBoxButtons buttons, MessageBoxIcon icon)
