@@ -307,6 +307,12 @@ namespace Obnevio.UI
             set { this.validationErrors = value; this.UpdateValidation(); }
         }
 
+        /// <summary>No validation error is set.</summary>
+        public bool IsValid
+        {
+            get { return this.validationError.Length == 0; }
+        }
+
         public bool IsValidationWarning
         {
             get { return this.isValidationWarning; }
@@ -401,6 +407,9 @@ namespace Obnevio.UI
             public bool IsMultiValued { get; set; }
 
             public TokenMetaTypes MetaTypes { get; set; }
+
+            /// <summary>The token's own (custom) meta types, ';'-joined, that an activity's token handlers tell their tokens by.</summary>
+            public string ProgramTokenType { get; set; }
 
             public List<TokenListMenuItem> Children
             {
