@@ -392,7 +392,8 @@ namespace Obnevio.Workflow
                 return Path.Combine(directory.FullName, fileName);
             }
 
-            public static string CreateDesignerTempFolder(string subFolder, bool createIt, bool throwError)
+            /// <summary>The designer's temporary folder (or its sub folder): created when createChildFolder, its files deleted when makeEmpty.</summary>
+            public static string CreateDesignerTempFolder(string subFolder, bool createChildFolder, bool throwError = false, bool makeEmpty = false)
             {
                 var designerTempPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), WorkflowTempPathPartCurrent);
 
@@ -400,7 +401,7 @@ namespace Obnevio.Workflow
                     designerTempPath = Path.Combine(designerTempPath, subFolder);
 
                 var designerTempDirectory = new DirectoryInfo(designerTempPath);
-                if (createIt && !designerTempDirectory.Exists)
+                if (createChildFolder && !designerTempDirectory.Exists)
                 {
                     try
                     {
@@ -414,6 +415,9 @@ namespace Obnevio.Workflow
                     }
                 }
 
+                if (makeEmpty && designerTempDirectory.Exists)
+                    foreach (FileInfo file in designerTempDirectory.GetFiles())
+                        file.Delete();
                 // The path is returned even when creation failed and throwError is false.
                 return designerTempDirectory.FullName;
             }

@@ -11,6 +11,12 @@ namespace Obnevio
             return form.ShowDialog(owner);
         }
 
+        /// <summary>The reading direction the control shows (its own, or the one it inherits).</summary>
+        public static RightToLeft GetRightToLeftSetting(this Control control)
+        {
+            return control.RightToLeft == RightToLeft.Yes ? RightToLeft.Yes : RightToLeft.No;
+        }
+
         public static void ShowRtl(this Form form, IWin32Window owner)
         {
             TakeDirection(form, owner);

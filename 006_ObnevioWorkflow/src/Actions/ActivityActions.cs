@@ -37,7 +37,7 @@ namespace Obnevio.Workflow.Actions
             using (WorkflowConnection connection = WorkflowConnection.CreateDefaultConnection())
             {
                 TransferData file = connection.Transfer(item);
-                return file == null ? null : new Attachment(file.FileName, id, file);
+                return file == null ? null : new Attachment(file.FileName, id, file) { Connection = connection };
             }
         }
 

@@ -63,6 +63,9 @@ namespace Obnevio.Workflow
             Registration = new WorkflowServerRegistration("localhost");
         }
 
+        /// <summary>Where the application keeps the files it downloads from the server.</summary>
+        public Obnevio.Workflow.Objects.AttachmentCache Cache { get; } = new Obnevio.Workflow.Objects.AttachmentCache();
+
         /// <summary>The application of this process; a plain one until a program sets its own.</summary>
         public static WorkflowApplication Default
         {

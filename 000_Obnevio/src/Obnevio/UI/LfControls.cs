@@ -99,9 +99,24 @@ namespace Obnevio.UI
     /// <summary>A link label whose height follows its text for the width it is given.</summary>
     public class AutoSizingLinkLabel : LfLinkLabel
     {
+        private int prevHeight;
+
         public AutoSizingLinkLabel()
         {
             this.AutoSize = false;
+            this.prevHeight = this.Height;
+        }
+
+        public event EventHandler<ChangedEventArgs<int>> HeightChanged;
+
+        protected override void OnSizeChanged(EventArgs e)
+        {
+            base.OnSizeChanged(e);
+            if (this.Height == this.prevHeight)
+                return;
+            int old = this.prevHeight;
+            this.prevHeight = this.Height;
+            this.HeightChanged?.Invoke(this, new ChangedEventArgs<int>(old, this.Height));
         }
 
         public int GetHeight(int width)

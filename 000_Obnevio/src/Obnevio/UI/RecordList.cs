@@ -10,7 +10,7 @@ namespace Obnevio.UI
 {
     /// <summary>
     /// A list of records, each a title with one value per subject (the columns), and a button that
-    /// adds one. Editing, adding and copying go through the EditRecord event, whose handler
+    /// adds one. Editing, adding and copying go through the HandleEditRecord event, whose handler
     /// fills in the new title, values and tag or cancels; records can be deleted and (when
     /// AllowReordering) moved up and down from their context menu.
     /// </summary>
@@ -55,13 +55,13 @@ namespace Obnevio.UI
         }
 
         /// <summary>Asks for a record to be added, copied or edited.</summary>
-        public event EventHandler<EditRecordEventArgs> EditRecord;
+        public event EventHandler<EditRecordEventArgs> HandleEditRecord;
 
         /// <summary>Asks whether no record has the title yet (besides the records' own titles).</summary>
         public event EventHandler<IsTitleUniqueArgs> IsTitleUnique;
 
         /// <summary>Raised when records are added, changed, deleted or moved by the user.</summary>
-        public event EventHandler RecordsChanged;
+        public event EventHandler ContentsChanged;
 
         public event EventHandler<ChangedEventArgs<int>> HeightChanged;
 
@@ -127,6 +127,46 @@ namespace Obnevio.UI
 
         public bool AllowReordering { get; set; }
 
+        /// <summary>Whether the menu offers to copy a record.</summary>
+        public bool AllowCopyPaste { get; set; } = true;
+
+        /// <summary>Settings of the designer code for collapsible records, row colours and fonts: the list shows each record as one row in the system style.</summary>
+        public bool AllowExpandCollapseAll { get; set; }
+
+        public bool AllowIndividualExpandCollapse { get; set; }
+
+        public Color NormalColor { get; set; }
+
+        public Color HotColor { get; set; }
+
+        public Color PressedColor { get; set; }
+
+        public Color SubjectColor { get; set; }
+
+        public Color TitleColor { get; set; }
+
+        public Color ValueColor { get; set; }
+
+        public Font SubjectFont { get; set; }
+
+        public Font TitleFont { get; set; }
+
+        public Font ValueFont { get; set; }
+
+        /// <summary>The height that shows every record (and the add button) at the width.</summary>
+        public int GetHeight(int width)
+        {
+            int row = this.list.Font.Height + 6;
+            return row * (this.records.Count + 1) + 4 + (this.addButton.Visible ? this.addButton.GetPreferredSize(new Size(width, 0)).Height : 0);
+        }
+
+        /// <summary>Gives the list the height of its records; force does it even while the list is hidden.</summary>
+        public void UpdateLayout(bool force)
+        {
+            if (force || this.Visible)
+                this.Height = this.GetHeight(this.Width);
+        }
+
         public bool ReadOnly
         {
             get { return this.readOnly; }
@@ -165,7 +205,7 @@ namespace Obnevio.UI
             this.ClearRecords(true);
         }
 
-        /// <summary>Removes every record; notify raises RecordsChanged.</summary>
+        /// <summary>Removes every record; notify raises ContentsChanged.</summary>
         public void ClearRecords(bool notify)
         {
             this.records.Clear();
@@ -183,7 +223,7 @@ namespace Obnevio.UI
             return record;
         }
 
-        /// <summary>Adds records (title and values) with their tags, without raising RecordsChanged; returns them.</summary>
+        /// <summary>Adds records (title and values) with their tags, without raising ContentsChanged; returns them.</summary>
         public Record[] AddRecordRange(Pair<string, object[]>[] items, object[] tags)
         {
             Record[] added = new Record[items.Length];
@@ -198,7 +238,7 @@ namespace Obnevio.UI
             return added;
         }
 
-        /// <summary>Asks for a new record (EditRecord with Add) and adds it unless cancelled.</summary>
+        /// <summary>Asks for a new record (HandleEditRecord with Add) and adds it unless cancelled.</summary>
         public void AddNewRecord()
         {
             if (this.readOnly)
@@ -294,10 +334,10 @@ namespace Obnevio.UI
 
         protected virtual void OnEditRecord(EditRecordEventArgs e)
         {
-            if (this.EditRecord == null)
+            if (this.HandleEditRecord == null)
                 e.Cancel = true;
             else
-                this.EditRecord(this, e);
+                this.HandleEditRecord(this, e);
         }
 
         protected override void OnSizeChanged(EventArgs e)
@@ -312,7 +352,7 @@ namespace Obnevio.UI
 
         protected virtual void OnRecordsChanged()
         {
-            this.RecordsChanged?.Invoke(this, EventArgs.Empty);
+            this.ContentsChanged?.Invoke(this, EventArgs.Empty);
         }
 
         private void HandleMenuOpening(object sender, CancelEventArgs e)
@@ -320,6 +360,7 @@ namespace Obnevio.UI
             Record record = this.SelectedRecord;
             this.editItem.Enabled = record != null;
             this.copyItem.Enabled = this.deleteItem.Enabled = record != null && !this.readOnly;
+            this.copyItem.Visible = this.AllowCopyPaste;
             this.upItem.Visible = this.downItem.Visible = this.AllowReordering;
             int index = record == null ? -1 : this.records.IndexOf(record);
             this.upItem.Enabled = !this.readOnly && index > 0;

@@ -10,5 +10,11 @@ namespace Obnevio.Workflow
         {
             get { return new Bitmap(16, 16); }
         }
+
+        /// <summary>The error icon (the system's).</summary>
+        internal static Icon ErrorIcon
+        {
+            get { return SystemIcons.Error; }
+        }
     }
 }

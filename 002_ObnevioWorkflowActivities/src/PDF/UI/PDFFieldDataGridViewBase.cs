@@ -14,6 +14,9 @@ namespace Obnevio.Workflow.Activities.PDF.UI
     /// </summary>
     public abstract class PDFFieldDataGridViewBase : RtlUserControl, IPDFFieldControl, ISupportPaging
     {
+        /// <summary>Justification of the code-analysis suppressions on designer-made code.</summary>
+        protected const string DesignerGeneratedCodeMessageIdJustification = WinForms.Util.SuppressReasons.DesignerGeneratedCode;
+
         /// <summary>
         /// Type of column sorting
         /// </summary>

@@ -345,7 +345,7 @@ namespace Obnevio.Workflow.Activities.PDF.UI
             // Must run before the new images are stored. Clear disposes whatever pdfFormImages
             // currently holds, detaches the old events and resets currentPage to 0.
             Clear();
-            uxEditField.Text = editMode == PDFFormFieldEditMode.ValueReader ? Obnevio.Workflow.Resources.EditPDFValueReaderCommand : Obnevio.Workflow.Resources.EditPDFValueWriterCommand;
+            uxEditField.Text = editMode == PDFFormFieldEditMode.ForFieldReader ? Obnevio.Workflow.Resources.EditPDFValueReaderCommand : Obnevio.Workflow.Resources.EditPDFValueWriterCommand;
             if (pdfFormImages == null)
             {
                 // A null argument is replaced by an empty set, so later code never needs a null

@@ -59,6 +59,25 @@ namespace Obnevio.Workflow.ComponentModel.AttachedProperties
         {
             get { return System.IO.Path.GetExtension(this.Name); }
         }
+
+        /// <summary>The version of the file on the server that the workflow was made with.</summary>
+        public int Version { get; set; }
+
+        /// <summary>Whether the other names the same file of the server, in the same version.</summary>
+        public bool IsEquivlantTo(WorkflowAttachmentFile other)
+        {
+            return other != null && other.Id == this.Id && other.InternalId == this.InternalId && other.Version == this.Version;
+        }
+
+        protected override void WriteAttributes(System.Xml.XmlWriter writer)
+        {
+            writer.WriteAttributeString("Version", System.Xml.XmlConvert.ToString(this.Version));
+        }
+
+        protected override void ReadAttributes(System.Xml.XmlReader reader)
+        {
+            this.Version = Obnevio.Serialization.XmlUtility.GetAttributeAsInt32(reader, "Version", 0);
+        }
     }
 
     [Serializable]

@@ -15,9 +15,9 @@ namespace Obnevio.UI.EditPanel
         public EditRecordControl()
         {
             this.recordList.Dock = DockStyle.Fill;
-            this.recordList.EditRecord += (s, e) => this.OnEditRecord(e);
+            this.recordList.HandleEditRecord += (s, e) => this.OnEditRecord(e);
             this.recordList.IsTitleUnique += (s, e) => e.IsUnique = this.OnGetIsTitleUnique(e);
-            this.recordList.RecordsChanged += (s, e) => { if (!this.PreventLoad) this.Save(); };
+            this.recordList.ContentsChanged += (s, e) => { if (!this.PreventLoad) this.Save(); };
             this.Controls.Add(this.recordList);
         }
 

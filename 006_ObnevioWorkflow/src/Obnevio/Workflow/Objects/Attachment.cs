@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using Obnevio.Workflow.Connection;
 
@@ -18,6 +19,22 @@ namespace Obnevio.Workflow.Objects
             this.file = file;
         }
 
+        /// <summary>The version of the file on the server: the server keeps it in the stored file's name (name.version.extension); 0 when that gives none.</summary>
+        public int Version
+        {
+            get
+            {
+                int version;
+                return int.TryParse(Path.GetExtension(Path.GetFileNameWithoutExtension(this.file.FileName ?? string.Empty)).TrimStart('.'), out version) ? version : 0;
+            }
+        }
+
+        /// <summary>An id of this download of the file, unique among downloads.</summary>
+        public Guid UUID { get; } = Guid.NewGuid();
+
+        /// <summary>The connection the file was downloaded through.</summary>
+        public Obnevio.Workflow.WorkflowConnection Connection { get; set; }
+
         public string Name { get; private set; }
 
         public int Id { get; private set; }
@@ -31,6 +48,19 @@ namespace Obnevio.Workflow.Objects
         public StreamWrapper OpenDownloadFileStream()
         {
             return new StreamWrapper(new MemoryStream(this.file.Content, false));
+        }
+    }
+
+    /// <summary>Keeps the files of downloaded attachments where the designer asks for them.</summary>
+    public class AttachmentCache
+    {
+        /// <summary>Writes the attachment's file to the path; a file already there stays unless overwrite.</summary>
+        public void DownloadAttachmentFile(Attachment attachment, string path, bool overwrite)
+        {
+            if (!overwrite && File.Exists(path))
+                return;
+            using (StreamWrapper content = attachment.OpenDownloadFileStream())
+                content.StreamToFile(path);
         }
     }
 }
