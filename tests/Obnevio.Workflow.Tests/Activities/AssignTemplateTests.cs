@@ -64,7 +64,7 @@ namespace Obnevio.Workflow.Tests.Activities
             Assert.Equal(new object[] { "Acme" }, entry.Fields["Customer"]);
         }
 
-        private static IEnumerable<System.Windows.Forms.Control> All(System.Windows.Forms.Control parent)
+        internal static IEnumerable<System.Windows.Forms.Control> All(System.Windows.Forms.Control parent)
         {
             return parent.Controls.Cast<System.Windows.Forms.Control>().SelectMany(child => new[] { child }.Concat(All(child)));
         }

@@ -1,10 +1,14 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Workflow.ComponentModel;
 using System.Workflow.Runtime;
 using Microsoft.Exchange.WebServices.Data;
 using Obnevio.Workflow.Activities;
+using Obnevio.Workflow.Activities.AssignTemplate.UI;
+using Obnevio.Workflow.Activities.DeleteEntry;
 using Obnevio.Workflow.Activities.Exchange;
+using Obnevio.Workflow.Activities.Exchange.UI;
 using Obnevio.Workflow.Activities.Exchange.Runtime;
 using Obnevio.Serialization;
 using Obnevio.Workflow.ComponentModel;
@@ -13,6 +17,9 @@ using Obnevio.Workflow.ComponentModel.IO;
 using Obnevio.Workflow.ComponentModel.Objects;
 using Obnevio.Workflow.Runtime;
 using Obnevio.Workflow.Runtime.Systems.Tasks;
+using Obnevio.Workflow.Tests.Activities;
+using Obnevio.Workflow.Tests.UI;
+using Obnevio.UI.EditPanel;
 using Xunit;
 using EwsTask = Microsoft.Exchange.WebServices.Data.Task;
 
@@ -20,7 +27,7 @@ namespace Obnevio.Workflow.Tests.Exchange
 {
     // The Exchange item activities' task: the item's fields as the designer keeps them (text, a choice by its
     // shown name), saved by the Exchange task executor through the mail store that stands in for the server.
-    public class ExchangeItemTests : IDisposable
+    public class ExchangeItemTests : IDisposable, IClassFixture<EditControlTests.Display>
     {
         private readonly string store = Path.Combine(Path.GetTempPath(), "ews-test-" + Guid.NewGuid().ToString("N"));
 
@@ -56,6 +63,26 @@ namespace Obnevio.Workflow.Tests.Exchange
             Assert.Equal("Review contract", saved.Subject);
             Assert.Equal(TaskStatus.InProgress, saved.Status);
             Assert.Equal(new DateTime(2027, 1, 15), saved.DueDate);
+        }
+
+        // A subject typed in the designer's item dialog (the field-value control of that field) is the subject of the item made.
+        [Fact]
+        public void SubjectTypedInTheItemDialogIsSavedWithTheItem()
+        {
+            CreateExchangeItemOptions designed;
+            using (CreateExchangeItemSelectionDialog dialog = new CreateExchangeItemSelectionDialog(new PropertyEditContext(new DeleteEntryActivityProxy(), null, null)))
+            {
+                dialog.Options = new CreateExchangeItemOptions { ExchangeItem = new ExchangeTaskItem() };
+                dialog.Show();
+                System.Windows.Forms.Application.DoEvents();
+                EditExchangeItemFieldValueControl subject = AssignTemplateTests.All(dialog).OfType<EditExchangeItemFieldValueControl>().Single(c => c.Field?.FieldName == ExchangeItemField.Subject);
+                AssignTemplateTests.All(subject).OfType<TextFieldControl>().Single().Text = "Call supplier";
+                designed = dialog.Options;
+            }
+
+            ExchangeItemReference reference = ((CreateExchangeItemTaskResult)Create(designed.ExchangeItem).Results[0]).Reference;
+            EwsTask saved = EwsTask.Bind(new ExchangeService { Url = new Uri(store), Credentials = new WebCredentials("anna", "") }, new ItemId(reference.ExchangeItemId));
+            Assert.Equal("Call supplier", saved.Subject);
         }
 
         // The step's publish-time settings (server name, the item's fields) reach the run through the published markup.
