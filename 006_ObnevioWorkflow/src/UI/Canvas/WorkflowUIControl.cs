@@ -7,7 +7,7 @@ using Obnevio.Workflow.ComponentModel;
 namespace Obnevio.Workflow.UI
 {
     /// <summary>The control a canvas is drawn in, as the canvas sees it: its size, scroll bars and redrawing.</summary>
-    public interface IContainerUI
+    public interface IContainerUI : IWin32Window
     {
         /// <summary>The smallest size the canvas takes: the visible area.</summary>
         Size MinimumCanvasSize { get; }
@@ -17,6 +17,9 @@ namespace Obnevio.Workflow.UI
         CanvasScrollBar HorizontalScrollBar { get; }
 
         bool DrawBorder { get; }
+
+        /// <summary>The display style of the view shown (kept for the next view while none is).</summary>
+        WorkflowUIDisplayStyle Style { get; set; }
 
         /// <summary>How far the view is scrolled right (0 when the bar is hidden).</summary>
         int EffectiveHorizontalScrollBarValue { get; }
@@ -94,6 +97,12 @@ namespace Obnevio.Workflow.UI
         private CanvasUIBase canvas;
         private int drawingSuspended;
         private Point? panStart, dragStart;
+        private WorkflowUIDisplayStyle style;
+
+        public WorkflowUIControl()
+            : this(null)
+        {
+        }
 
         public WorkflowUIControl(CanvasUIBase canvas)
         {
@@ -161,6 +170,18 @@ namespace Obnevio.Workflow.UI
         public bool DrawBorder
         {
             get { return this.BorderStyle != BorderStyle.None; }
+            set { this.BorderStyle = value ? BorderStyle.FixedSingle : BorderStyle.None; }
+        }
+
+        public WorkflowUIDisplayStyle Style
+        {
+            get { return this.canvas != null ? this.canvas.Style : this.style; }
+            set
+            {
+                this.style = value;
+                if (this.canvas != null)
+                    this.canvas.Style = value;
+            }
         }
 
         public int EffectiveHorizontalScrollBarValue
