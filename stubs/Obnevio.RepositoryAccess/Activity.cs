@@ -282,6 +282,22 @@ namespace Obnevio.RepositoryAccess.Data
         public string CommandText { get; set; }
         public LfDataReader ExecuteReader()
         {
+            // The trustee directory's queries: trustees (id, name, type, sid) by name (= or LIKE), by sid or by an
+            // attribute's value, and a trustee's attributes (name, value) by its name or sid.
+            var t = System.Text.RegularExpressions.Regex.Match(CommandText ?? "", @"FROM\s+LF\.Trustee(_attr)?\b.*?WHERE\s+(?:TA\.attr_name\s*=\s*'((?:[^']|'')*)'\s+AND\s+)?\w+\.(\w+)\s*(=|LIKE)\s*'((?:[^']|'')*)'", System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Singleline);
+            if (t.Success)
+            {
+                string value = t.Groups[5].Value.Replace("''", "'");
+                var pattern = new System.Text.RegularExpressions.Regex("^" + (t.Groups[4].Value == "=" ? System.Text.RegularExpressions.Regex.Escape(value)
+                    : System.Text.RegularExpressions.Regex.Escape(value).Replace("%", ".*").Replace("\\*", ".*").Replace("_", ".")) + "$", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                string column = t.Groups[3].Value.ToLowerInvariant();
+                List<Core.Trustee> trustees = connection.session.Repo.Trustees.ToList();
+                var found = trustees.Where(x => column == "sid" ? pattern.IsMatch(x.Sid) : column == "trustee_name" ? pattern.IsMatch(x.Name)
+                    : x.Attributes.Any(a => (!t.Groups[2].Success || string.Equals(a.Key, t.Groups[2].Value, StringComparison.OrdinalIgnoreCase)) && pattern.IsMatch(a.Value ?? "")));
+                return new LfDataReader(t.Groups[1].Success
+                    ? found.SelectMany(x => x.Attributes.Select(a => new[] { a.Key, a.Value })).ToList()
+                    : found.Select(x => new[] { (trustees.IndexOf(x) + 1).ToString(), x.Name, x.IsUser ? "U" : "G", x.Sid }).ToList());
+            }
             var m = System.Text.RegularExpressions.Regex.Match(CommandText ?? "", @"^\s*SELECT\s+.+?\s+FROM\s+\w+(?:\s+WHERE\s+(.+))?\s*$", System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Singleline);
             if (!m.Success) throw new ObnevioRepositoryException("Unsupported query: " + CommandText, Core.ErrorCodes.InvalidOperation);
             Session s = connection.session;
@@ -293,12 +309,14 @@ namespace Obnevio.RepositoryAccess.Data
     public class LfDataReader : IDisposable
     {
         readonly List<Core.Entry> rows;
+        readonly List<string[]> values; // a trustee query's rows, whose callers read them from column 1
         int row = -1;
         internal LfDataReader(List<Core.Entry> rows) { this.rows = rows; }
-        public int FieldCount => 2;
-        public bool Read() => ++row < rows.Count;
-        public int GetInt32(int index) => index == 0 ? rows[row].Id : int.Parse(rows[row].Name);
-        public string GetString(int index) => index == 0 ? rows[row].Id.ToString() : rows[row].Name;
+        internal LfDataReader(List<string[]> values) { this.values = values; }
+        public int FieldCount => values == null ? 2 : values.Count == 0 ? 0 : values[0].Length;
+        public bool Read() => ++row < (values == null ? rows.Count : values.Count);
+        public int GetInt32(int index) => values != null ? int.Parse(values[row][index - 1]) : index == 0 ? rows[row].Id : int.Parse(rows[row].Name);
+        public string GetString(int index) => values != null ? values[row][index - 1] : index == 0 ? rows[row].Id.ToString() : rows[row].Name;
         public void Dispose() { }
     }
 }

@@ -13,6 +13,7 @@ using Obnevio.Workflow.Objects;
 using Obnevio.Workflow.Objects.DirectoryServices;
 using Obnevio.Workflow.Actions;
 using Obnevio.Workflow.UI;
+using Obnevio.Workflow.UI.DirectoryServices;
 using Obnevio.UI;
 using Obnevio.UI.EditPanel;
 
@@ -578,8 +579,8 @@ namespace Obnevio.Workflow.Activities.LookupUser
                 {
                     foreach (WorkflowTrusteePropertyReference prop in dir.Properties)
                     {
-                        Display<WorkflowTrusteePropertyReference> disp = new Display<WorkflowTrusteePropertyReference>(prop, prop.PropertyDisplayName);
-                        int index = uxUserLookupFormat.Items.Add(disp);
+                        Display<WorkflowTrusteePropertyReference> dsp = new Display<WorkflowTrusteePropertyReference>(prop, prop.PropertyDisplayName);
+                        int index = uxUserLookupFormat.Items.Add(dsp);
                         if (String.Equals(oldLookupValue, prop.PropertyName))
                             indexToSelect = index;
                     }

@@ -11,6 +11,8 @@ using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Connection;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.Objects;
+using Obnevio.Workflow.Objects.DirectoryServices;
+using Obnevio.Workflow.ComponentModel.AttachedProperties;
 
 namespace Obnevio.Workflow.Actions
 {
@@ -84,6 +86,21 @@ namespace Obnevio.Workflow.Actions
                     ShortErrorDialog.ShowDialog(results.Error, owner);
                 return null;
             }
+        }
+
+        /// <summary>
+        /// The trustee directories of the default workflow server that its user may use. They search through a
+        /// connection of their own, which stays open for them.
+        /// </summary>
+        public static IEnumerable<TrusteeDirectory> GetTrusteeDirectories()
+        {
+            return WorkflowConnection.CreateDefaultConnection().Settings.Directories.GetAllAuthorizedItems();
+        }
+
+        /// <summary>The server's trustee directory that the workflow's directory names (by qualified name); null when there is none.</summary>
+        public static TrusteeDirectory GetTrusteeDirectory(WorkflowTrusteeDirectory directory)
+        {
+            return GetTrusteeDirectories().FirstOrDefault(d => string.Equals(d.Properties.BackingObject.QualifiedName, directory.QualifiedName, StringComparison.OrdinalIgnoreCase));
         }
 
         private static List<EmailServer> EmailServers(bool defaultOnly)

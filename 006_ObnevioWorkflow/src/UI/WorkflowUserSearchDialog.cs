@@ -56,10 +56,33 @@ namespace Obnevio.Workflow.UI
 
         public TrusteeDirectory SelectedProvider { get; set; }
 
-        /// <summary>The user or group picked; null when none is.</summary>
-        public TrusteeSearchResult SelectedUser
+        /// <summary>Which kinds of trustees a search lists.</summary>
+        public enum SearchMode
         {
-            get { return uxResults.SelectedItems.Count == 0 ? null : (TrusteeSearchResult)uxResults.SelectedItems[0].Tag; }
+            UserOnly,
+            GroupOnly,
+        }
+
+        public SearchMode SearchModeSetting { get; set; }
+
+        /// <summary>The text searched for when the dialog opens.</summary>
+        public string SearchValue
+        {
+            get { return uxSearchValue.Text; }
+            set { uxSearchValue.Text = value; }
+        }
+
+        /// <summary>Whether the user may pick another connection profile to search with.</summary>
+        public bool AllowChanges
+        {
+            get { return uxProfiles.Enabled; }
+            set { uxProfiles.Enabled = value; }
+        }
+
+        /// <summary>The user or group picked; null when none is.</summary>
+        public Trustee SelectedUser
+        {
+            get { return uxResults.SelectedItems.Count == 0 ? null : ((TrusteeSearchResult)uxResults.SelectedItems[0].Tag).GetTrustee(); }
         }
 
         /// <summary>Whether the directory is searched with the one profile given (else the user picks among them).</summary>
@@ -91,6 +114,16 @@ namespace Obnevio.Workflow.UI
             dialog.SingleProfileMode = dialog.SingleProfileMode;
         }
 
+        /// <summary>Gives the dialog the connection profile of the activity (when it has one) to search the directory with.</summary>
+        public static void ProcessProfilesForSingleDirectoryConfiguration(WorkflowUserSearchDialog dialog, TrusteeDirectory directory, Obnevio.Workflow.ComponentModel.IActivityProxyEx activity)
+        {
+            Obnevio.Workflow.ComponentModel.IConnectionProfile source = activity as Obnevio.Workflow.ComponentModel.IConnectionProfile;
+            List<ConnectionProfile> profiles = new List<ConnectionProfile>();
+            if (source != null && source.ConnectionProfile != null)
+                profiles.Add(source.ConnectionProfile);
+            ProcessProfilesForSingleDirectoryConfiguration(dialog, directory, profiles, null);
+        }
+
         /// <summary>Lets the user pick a folder of this machine as the dialog's folder.</summary>
         public static void DefaultFolderBrowserHandler(object sender, EventArgs e)
         {
@@ -115,8 +148,13 @@ namespace Obnevio.Workflow.UI
                 return;
             try
             {
-                foreach (TrusteeSearchResult found in SelectedProvider.Search(null, string.IsNullOrEmpty(uxSearchValue.Text) ? "*" : uxSearchValue.Text, null))
-                    uxResults.Items.Add(new ListViewItem(found.ToString()) { Tag = found });
+                TrusteeDirectoryProperties properties = SelectedProvider.Properties;
+                TrusteeProperty[] required = new[] { properties.IdProperty, properties.AccountNameProperty, properties.EmailProperty }.Where(p => p != null).ToArray();
+                foreach (TrusteeSearchResult found in SelectedProvider.Search(null, string.IsNullOrEmpty(uxSearchValue.Text) ? "*" : uxSearchValue.Text, required))
+                {
+                    if (found.GetTrustee().IsGroup == (SearchModeSetting == SearchMode.GroupOnly))
+                        uxResults.Items.Add(new ListViewItem(found.ToString()) { Tag = found });
+                }
             }
             catch (Exception ex)
             {

@@ -231,7 +231,7 @@ namespace Obnevio.Workflow.Activities.LookupUser.UI
             // ContextActivity must be set before the list loads, because it is dereferenced
             // without a check. A null map collection leaves the list empty.
             IAttachedPropertyContainer attachedContainer = ContextActivity.RootActivity as IAttachedPropertyContainer;
-            WorkflowFolderMapCollection folderMaps = ComponentModel.AttachedPropertyUtils.GetFolderMaps(attachedContainer);
+            WorkflowFolderMapCollection folderMaps = ComponentModel.AttachedProperties.AttachedPropertyUtils.GetFolderMaps(attachedContainer);
             if (folderMaps != null)
             {
                 foreach (WorkflowFolderMap folderMap in folderMaps)
@@ -254,7 +254,7 @@ namespace Obnevio.Workflow.Activities.LookupUser.UI
                 if (pair != null)
                 {
                     IAttachedPropertyContainer attachedContainer = ContextActivity.RootActivity as IAttachedPropertyContainer;
-                    WorkflowFolderMapCollection folderMaps = ComponentModel.AttachedPropertyUtils.GetFolderMaps(attachedContainer);
+                    WorkflowFolderMapCollection folderMaps = ComponentModel.AttachedProperties.AttachedPropertyUtils.GetFolderMaps(attachedContainer);
                     WorkflowFolderMap folderMap = folderMaps.GetProperty(pair.Value) as WorkflowFolderMap;
                     ComponentModel.AttachedPropertyCollectionDesigner designer = attachedContainer.CreateDesigner(folderMaps);
                     if (designer != null)
@@ -294,7 +294,7 @@ namespace Obnevio.Workflow.Activities.LookupUser.UI
             try
             {
                 IAttachedPropertyContainer attachedContainer = ContextActivity.RootActivity as IAttachedPropertyContainer;
-                WorkflowFolderMapCollection folderMaps = ComponentModel.AttachedPropertyUtils.GetFolderMaps(attachedContainer);
+                WorkflowFolderMapCollection folderMaps = ComponentModel.AttachedProperties.AttachedPropertyUtils.GetFolderMaps(attachedContainer);
                 ComponentModel.AttachedProperties.GenericManagerOptions managerOptions = new ComponentModel.AttachedProperties.GenericManagerOptions(Obnevio.Workflow.Resources.ChooseAFolderMapMessage);
                 managerOptions.Title = Obnevio.Workflow.Resources.FolderCollectionManager;
                 ComponentModel.AttachedProperties.PropertyDesignerOptions options = new ComponentModel.AttachedProperties.PropertyDesignerOptions(this);
@@ -319,7 +319,7 @@ namespace Obnevio.Workflow.Activities.LookupUser.UI
                 options.HelpTopic = "Folder Collections";
                 // The result is null when the manager returns nothing or something that is not a
                 // WorkflowFolderMap.
-                WorkflowFolderMap folderMap = ComponentModel.AttachedPropertyUtils.ShowManager(attachedContainer, ContextActivity, options, managerOptions, folderMaps) as WorkflowFolderMap;
+                WorkflowFolderMap folderMap = ComponentModel.AttachedProperties.AttachedPropertyUtils.ShowManager(attachedContainer, ContextActivity, options, managerOptions, folderMaps) as WorkflowFolderMap;
                 // The list is reloaded before selecting, so a map that was newly created or
                 // renamed in the manager is present.
                 RefreshValue();

@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Linq;
+
 namespace Obnevio.Workflow.ComponentModel.AttachedProperties
 {
     /// <summary>
@@ -114,6 +117,41 @@ namespace Obnevio.Workflow.ComponentModel.AttachedProperties
             if (addReferenceIfObtained)
                 container.SetAttachedPropertyContainer(sources.Name, sources);
             return sources;
+        }
+
+        /// <summary>
+        /// The root's trustee directories, with one added for each trustee directory of the workflow server (when the
+        /// designer is connected to one) that none names yet (by qualified name); the root keeps the result only when
+        /// addReferenceIfObtained. Null without a root.
+        /// </summary>
+        public static WorkflowTrusteeDirectoryCollection SynchronizeTrusteeDirectories(this IAttachedPropertyContainer container, PropertyDesignerOptions options, bool addReferenceIfObtained)
+        {
+            if (container == null)
+                return null;
+            WorkflowTrusteeDirectoryCollection directories = new WorkflowTrusteeDirectoryCollection();
+            foreach (WorkflowTrusteeDirectory directory in container.GetTrusteeDirectories() ?? directories)
+                directories.Add(directory);
+            if (WorkflowApplication.Default.IsConnected)
+            {
+                foreach (Obnevio.Workflow.Objects.DirectoryServices.TrusteeDirectory server in Obnevio.Workflow.Actions.ActivityActions.GetTrusteeDirectories())
+                {
+                    DataContracts.TrusteeDirectoryData data = server.Properties.BackingObject;
+                    if (directories.Any(d => string.Equals(d.QualifiedName, data.QualifiedName, System.StringComparison.OrdinalIgnoreCase)))
+                        continue;
+                    WorkflowTrusteeDirectory directory = new WorkflowTrusteeDirectory { Id = data.DirectoryId, Name = server.DisplayName, QualifiedName = data.QualifiedName, DirectoryType = server.Settings.DirectoryType.ToString(), Domain = data.Options == null ? null : data.Options.Repository };
+                    foreach (DataContracts.TrusteePropertyData property in new[] { data.DisplayNameProperty, data.AccountNameProperty, data.EmailProperty, data.IdProperty })
+                    {
+                        if (property != null)
+                            directory.Properties.Add(new WorkflowTrusteePropertyReference { PropertyName = property.Name, PropertyDisplayName = property.Display });
+                    }
+                    foreach (DataContracts.TrusteePropertyData property in data.AdditionalProperties ?? new List<DataContracts.TrusteePropertyData>())
+                        directory.Properties.Add(new WorkflowTrusteePropertyReference { PropertyName = property.Name, PropertyDisplayName = property.Display, IsAdditionalProperty = true });
+                    directories.Add(directory);
+                }
+            }
+            if (addReferenceIfObtained)
+                container.SetAttachedPropertyContainer(directories.Name, directories);
+            return directories;
         }
 
         /// <summary>Null without a container; without the collection, null or (create) a new empty one put on the container.</summary>

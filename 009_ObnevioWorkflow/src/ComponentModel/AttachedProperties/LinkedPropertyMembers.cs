@@ -60,22 +60,61 @@ namespace Obnevio.Workflow.ComponentModel.AttachedProperties
 
     public partial class WorkflowTrusteeReference
     {
+        public WorkflowTrusteeReference()
+        {
+        }
+
+        /// <summary>A trustee the user picked in a directory: named by its display name.</summary>
+        public WorkflowTrusteeReference(WorkflowTrusteeDirectory directory, string accountName, string providerId, string displayName, string qualifiedName)
+        {
+            this.InternalDirectoryId = directory.InternalId;
+            this.AccountName = accountName;
+            this.ProviderId = providerId;
+            this.Name = displayName;
+            this.QualifiedName = qualifiedName;
+        }
+
         /// <summary>The internal id of the trustee directory the trustee is in.</summary>
         public string InternalDirectoryId { get; set; }
 
         /// <summary>The trustee's qualified name in its directory.</summary>
         public string QualifiedName { get; set; }
 
+        /// <summary>The trustee's id in its directory.</summary>
+        public string ProviderId { get; set; }
+
+        public string AccountName { get; set; }
+
+        /// <summary>The trustee's display name: the property's name.</summary>
+        public string DisplayName
+        {
+            get { return this.Name; }
+            set { this.Name = value; }
+        }
+
         protected override void WriteAttributes(XmlWriter writer)
         {
             writer.WriteAttributeString("InternalDirectoryId", this.InternalDirectoryId ?? string.Empty);
             writer.WriteAttributeString("QualifiedName", this.QualifiedName ?? string.Empty);
+            writer.WriteAttributeString("ProviderId", this.ProviderId ?? string.Empty);
+            writer.WriteAttributeString("AccountName", this.AccountName ?? string.Empty);
         }
 
         protected override void ReadAttributes(XmlReader reader)
         {
             this.InternalDirectoryId = reader.GetAttribute("InternalDirectoryId");
             this.QualifiedName = reader.GetAttribute("QualifiedName");
+            this.ProviderId = reader.GetAttribute("ProviderId");
+            this.AccountName = reader.GetAttribute("AccountName");
+        }
+    }
+
+    public partial class WorkflowTrusteeReferenceCollection
+    {
+        /// <summary>The trustee of the given id in the directory of the given internal id; null when there is none.</summary>
+        public WorkflowTrusteeReference FindByProviderId(string providerId, string internalDirectoryId)
+        {
+            return this.FirstOrDefault(t => t.ProviderId == providerId && t.InternalDirectoryId == internalDirectoryId);
         }
     }
 
@@ -92,6 +131,9 @@ namespace Obnevio.Workflow.ComponentModel.AttachedProperties
         /// <summary>The kind of directory, as the name of its type.</summary>
         public string DirectoryType { get; set; }
 
+        /// <summary>Where the directory's trustees are: for a repository's directory, the repository's name.</summary>
+        public string Domain { get; set; }
+
         /// <summary>The user properties of the directory that the workflow can look users up by.</summary>
         public WorkflowTrusteePropertyReferenceCollection Properties { get; private set; }
 
@@ -99,6 +141,7 @@ namespace Obnevio.Workflow.ComponentModel.AttachedProperties
         {
             writer.WriteAttributeString("QualifiedName", this.QualifiedName ?? string.Empty);
             writer.WriteAttributeString("DirectoryType", this.DirectoryType ?? string.Empty);
+            writer.WriteAttributeString("Domain", this.Domain ?? string.Empty);
             foreach (WorkflowTrusteePropertyReference property in this.Properties)
             {
                 writer.WriteStartElement("Property");
@@ -113,6 +156,7 @@ namespace Obnevio.Workflow.ComponentModel.AttachedProperties
         {
             this.QualifiedName = reader.GetAttribute("QualifiedName");
             this.DirectoryType = reader.GetAttribute("DirectoryType");
+            this.Domain = reader.GetAttribute("Domain");
             this.Properties.Clear();
             using (XmlReader properties = reader.ReadSubtree())
             {

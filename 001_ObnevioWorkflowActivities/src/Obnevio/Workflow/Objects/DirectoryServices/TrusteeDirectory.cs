@@ -31,6 +31,12 @@ namespace Obnevio.Workflow.Objects.DirectoryServices
 
         public TrusteeDirectoryProperties Properties { get; private set; }
 
+        /// <summary>The directory's settings (its kind); the same view of the server's data as <see cref="Properties"/>.</summary>
+        public TrusteeDirectoryProperties Settings
+        {
+            get { return this.Properties; }
+        }
+
         /// <summary>
         /// The users and groups whose property (the display name when none is given) matches the
         /// value, "*" standing for any text, each with the values of the required properties.
@@ -71,7 +77,26 @@ namespace Obnevio.Workflow.Objects.DirectoryServices
             this.DisplayNameProperty = TrusteeProperty.From(data.DisplayNameProperty);
             this.AccountNameProperty = TrusteeProperty.From(data.AccountNameProperty);
             this.EmailProperty = TrusteeProperty.From(data.EmailProperty);
+            this.IdProperty = TrusteeProperty.From(data.IdProperty);
         }
+
+        /// <summary>The kind of directory, from the server's provider type.</summary>
+        public TrusteeDirectoryType DirectoryType
+        {
+            get
+            {
+                switch (this.BackingObject.Options == null ? UserProviderType.Unknown : this.BackingObject.Options.Type)
+                {
+                    case UserProviderType.ActiveDirectory: return TrusteeDirectoryType.ActiveDirectory;
+                    case UserProviderType.EDirectory: return TrusteeDirectoryType.EDirectory;
+                    case UserProviderType.ObnevioUsers: return TrusteeDirectoryType.Repository;
+                    case UserProviderType.Custom: return TrusteeDirectoryType.Custom;
+                    default: return TrusteeDirectoryType.Unknown;
+                }
+            }
+        }
+
+        public TrusteeProperty IdProperty { get; private set; }
 
         public TrusteeDirectoryData BackingObject { get; private set; }
 
@@ -122,6 +147,25 @@ namespace Obnevio.Workflow.Objects.DirectoryServices
             get { return this.properties.AccountNameProperty == null ? null : this.GetProperty(this.properties.AccountNameProperty.Name); }
         }
 
+        public string DisplayName
+        {
+            get { return this.data.DisplayName; }
+        }
+
+        /// <summary>The user or group found, with the values the search brought.</summary>
+        public Trustee GetTrustee()
+        {
+            return new Trustee
+            {
+                Id = this.properties.IdProperty == null ? null : this.GetProperty(this.properties.IdProperty.Name),
+                AccountName = this.AccountName,
+                DisplayName = this.DisplayName,
+                QualifiedName = this.QualifiedName,
+                Email = this.properties.EmailProperty == null ? null : this.GetProperty(this.properties.EmailProperty.Name),
+                IsGroup = this.data.IsGroup,
+            };
+        }
+
         /// <summary>The value of the property, or null when the search did not bring it.</summary>
         public string GetProperty(string name)
         {
@@ -132,6 +176,38 @@ namespace Obnevio.Workflow.Objects.DirectoryServices
         public override string ToString()
         {
             return this.data.DisplayName;
+        }
+    }
+
+    /// <summary>The kinds of trustee directories as clients tell them apart.</summary>
+    public enum TrusteeDirectoryType
+    {
+        Unknown,
+        ActiveDirectory,
+        EDirectory,
+        Repository,
+        Custom,
+        ImpersonatedUserInfo,
+    }
+
+    /// <summary>A user or group of a trustee directory.</summary>
+    public class Trustee
+    {
+        public string Id { get; set; }
+
+        public string AccountName { get; set; }
+
+        public string DisplayName { get; set; }
+
+        public string QualifiedName { get; set; }
+
+        public string Email { get; set; }
+
+        public bool IsGroup { get; set; }
+
+        public override string ToString()
+        {
+            return this.DisplayName;
         }
     }
 }
