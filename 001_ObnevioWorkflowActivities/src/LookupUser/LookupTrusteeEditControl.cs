@@ -777,15 +777,15 @@ namespace Obnevio.Workflow.Activities.LookupUser
                         switch (style)
                         {
                             case ProxyTrusteeStyle.User:
-                                dlg.SearchModeSetting = WorkflowUserSearchDialog.SearchMode.UserOnly;
+                                dlg.SearchModeSetting = WorkflowUserSearchDialog.SearchMode.Users;
                                 break;
                             case ProxyTrusteeStyle.Group:
-                                dlg.SearchModeSetting = WorkflowUserSearchDialog.SearchMode.GroupOnly;
+                                dlg.SearchModeSetting = WorkflowUserSearchDialog.SearchMode.Groups;
                                 break;
                             // Both searches users only, the same as User.
                             case ProxyTrusteeStyle.Both:
                             default:
-                                dlg.SearchModeSetting = WorkflowUserSearchDialog.SearchMode.UserOnly;
+                                dlg.SearchModeSetting = WorkflowUserSearchDialog.SearchMode.Users;
                                 break;
                         }
 

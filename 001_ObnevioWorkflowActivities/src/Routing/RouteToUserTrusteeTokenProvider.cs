@@ -61,7 +61,7 @@ namespace Obnevio.Workflow.Activities.Routing
                                         // we support user routing on the Group. the user fields that are available
                                         // depend on the group RouteToGroupMembersStyle
                                         // first, one is found => Found trustee
-                                        if (activity_proxy.RoutingOptions.GroupRoutingOption == RouteToGroupMembersStyle.First)
+                                        if (activity_proxy.RoutingOptions.GroupRoutingOption == RouteToGroupMembersStyle.None)
                                         {
                                             // First style: a single member is resolved, so the
                                             // field is read from the lookup's found trustee.

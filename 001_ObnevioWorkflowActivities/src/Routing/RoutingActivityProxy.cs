@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Text;
 using System.Xml;
 using System.Xml.Serialization;
@@ -847,7 +848,7 @@ namespace Obnevio.Workflow.Activities.Routing
             foreach (RoutingEmailOptions emailOptions in this.routingOptions.RoutingEmails)
             {
                 bool emailChanged = false;
-                Email email;
+                Email.Email email;
                 emailChanged |= EmailSequenceProxy.UpdateNameOfTokens(emailOptions.Email, oldName, newName, part, data, out email);
 
                 TimerEventOptions timer;
@@ -1417,7 +1418,7 @@ namespace Obnevio.Workflow.Activities.Routing
         /// replaced, so the clone's address lists must start empty or they end up doubled.
         /// Attachment names are translated on the target in place.
         /// </summary>
-        private void TranslateEmailTokens(Email sourceEmail, ref Email targetEmail)
+        private void TranslateEmailTokens(Email.Email sourceEmail, ref Email.Email targetEmail)
         {
             targetEmail.Subject = this.TranslateTokens(sourceEmail.Subject);
             targetEmail.Body = this.TranslateTokens(sourceEmail.Body);
@@ -1741,10 +1742,10 @@ namespace Obnevio.Workflow.Activities.Routing
             }
         }
 
-        private void PublishEmail(IWorkflowProxyPublisher publisher, Email email, string name)
+        private void PublishEmail(IWorkflowProxyPublisher publisher, Email.Email email, string name)
         {
             EmailSequenceProxy emailProxy = RoutingActivityPublisher.StartPublishActivity<EmailSequenceProxy>(this, name);
-            Email translatedEmail = email.Clone();
+            Email.Email translatedEmail = email.Clone();
             this.TranslateEmailTokens(email, ref translatedEmail);
 
             emailProxy.Email = translatedEmail;
@@ -1817,7 +1818,7 @@ namespace Obnevio.Workflow.Activities.Routing
                         timer.RetryOptions.WaitTime = this.TranslateTokens(timer.RetryOptions.WaitTime);
 
                         EmailSequenceProxy email = RoutingActivityPublisher.StartPublishActivity<EmailSequenceProxy>(this, escalationSequenceEmailName);
-                        Email translatedEmail = emailOptions.Email.Clone();
+                        Email.Email translatedEmail = emailOptions.Email.Clone();
                         this.TranslateEmailTokens(emailOptions.Email, ref translatedEmail);
                         email.Email = translatedEmail;
 
@@ -1930,7 +1931,7 @@ namespace Obnevio.Workflow.Activities.Routing
 
         private void ParseFieldTokens(List<TokenParserMatch> matches, RoutingEmailOptions emailOptions)
         {
-            Email email = emailOptions.Email;
+            Email.Email email = emailOptions.Email;
 
             foreach (string eachToAddress in email.ToAddresses)
             {

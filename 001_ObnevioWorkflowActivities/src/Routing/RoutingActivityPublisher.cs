@@ -23,17 +23,14 @@ namespace Obnevio.Workflow.Activities.Routing
             if (publisher == null)
                 throw WER.NewArgumentNullException("publisher");
 
-            // The publisher is used as a designer serialization manager so an expression context
-            // can be pushed for the duration of Publish.
-            System.ComponentModel.Design.Serialization.IDesignerSerializationManager serializationManager = publisher;
+            // The proxy's publishing context is pushed on the publisher for the duration of Publish.
+            IWorkflowProxyPublisher serializationManager = publisher;
 
             T proxy = new T();
             // Validation stays suspended while the display name is set and the proxy publishes
             // itself; it resumes before the context is popped.
             proxy.SuspendValidation();
             proxy.DisplayName = activityName;
-            // The pushed context points at a field named after the proxy's SafeName on "this", so
-            // code emitted during Publish is attached to that field.
             serializationManager.Context.Push(GetActivityContext(proxy));
             proxy.Publish(publisher);
             proxy.ResumeValidation();
@@ -75,8 +72,10 @@ namespace Obnevio.Workflow.Activities.Routing
             if (publisher == null)
                 throw WER.NewArgumentNullException("publisher");
 
-            System.ComponentModel.Design.Serialization.IDesignerSerializationManager serializationManager = publisher;
+            IWorkflowProxyPublisher serializationManager = publisher;
 
+            // The step runs as the next child of the activity being published (the context on top).
+            publisher.AddDynamicActivity((IActivityProxyEx)serializationManager.Context.Peek(), proxy);
             // Same push, publish, resume, pop order as PublishActivity, for a proxy that
             // StartPublishActivity created.
             serializationManager.Context.Push(GetActivityContext(proxy));
@@ -136,15 +135,11 @@ namespace Obnevio.Workflow.Activities.Routing
 
         #region Helper Method
         /// <summary>
-        /// Builds the expression context that designer serialization uses to resolve the proxy as a
-        /// member of the generated class.
+        /// The publishing context of the proxy, as composites push it around their children.
         /// </summary>
-        private static System.ComponentModel.Design.Serialization.ExpressionContext GetActivityContext(IActivityProxyEx proxy)
+        private static object GetActivityContext(IActivityProxyEx proxy)
         {
-            System.CodeDom.CodeThisReferenceExpression targetObject = new System.CodeDom.CodeThisReferenceExpression();
-            System.CodeDom.CodeFieldReferenceExpression owner = new System.CodeDom.CodeFieldReferenceExpression(targetObject, proxy.SafeName);
-
-            return new System.ComponentModel.Design.Serialization.ExpressionContext(owner, owner.GetType(), proxy);
+            return AdvancedPublishing.CreateActivityPublishingContext(proxy);
         }
         #endregion
     }

@@ -87,7 +87,7 @@ namespace Obnevio.Workflow.Activities.Routing
         case MoveEntryAction.Move:
           switch (moveOptions.Subject)
           {
-            case MoveActionSubject.Self:
+            case MoveActionSubject.Entry:
               return Summaries.RouteEntry;
             case MoveActionSubject.Parent:
               return Summaries.RouteEntryToParent;
@@ -98,7 +98,7 @@ namespace Obnevio.Workflow.Activities.Routing
         case MoveEntryAction.Copy:
           switch (moveOptions.Subject)
           {
-            case MoveActionSubject.Self:
+            case MoveActionSubject.Entry:
               return (Summaries.RouteCopy);
             case MoveActionSubject.Parent:
               return Summaries.RouteCopyToParent;
@@ -109,7 +109,7 @@ namespace Obnevio.Workflow.Activities.Routing
         case MoveEntryAction.CreateShortcut:
           switch (moveOptions.Subject)
           {
-            case MoveActionSubject.Self:
+            case MoveActionSubject.Entry:
               return Summaries.RouteShortcut;
             case MoveActionSubject.Parent:
               return Summaries.RouteShortcutToParent;
@@ -124,8 +124,8 @@ namespace Obnevio.Workflow.Activities.Routing
 
     private string GetDestination(MoveEntryOptions moveOptions, RoutingActivityOptions options)
     {
-      // Contextual routing shows the raw destination path.
-      if (options.RoutingType == RoutingActivityType.Contextual)
+      // Folder routing shows the raw destination path.
+      if (options.RoutingType == RoutingActivityType.Folder)
       {
         return moveOptions.Destination.Path;
       }

@@ -26,9 +26,9 @@ namespace Obnevio.Workflow.Activities.Routing
 
         var sb = new System.Text.StringBuilder();
 
-        // NA returns before the hint below, so no lookup hint appears even when the selection
+        // Folder routing returns before the hint below, so no lookup hint appears even when the selection
         // option is FromToken.
-        if (type == RoutingActivityType.NA)
+        if (type == RoutingActivityType.Folder)
         {
           return string.Empty;
         }

@@ -22,6 +22,7 @@ namespace Obnevio.Workflow.UI
         private readonly Button uxBrowse = new Button { Text = CommonWorkflowStrings.BrowseDDD, Dock = DockStyle.Right };
         private readonly LfListView uxResults = new LfListView { Dock = DockStyle.Fill, View = View.List, MultiSelect = false, FullRowSelect = true };
         private bool singleProfileMode = true;
+        private Trustee preselected;
 
         public WorkflowUserSearchDialog()
         {
@@ -56,11 +57,38 @@ namespace Obnevio.Workflow.UI
 
         public TrusteeDirectory SelectedProvider { get; set; }
 
-        /// <summary>Which kinds of trustees a search lists.</summary>
+        /// <summary>Which kinds of trustees a search lists: users, groups, or both (also when browsing a group's tree).</summary>
         public enum SearchMode
         {
-            UserOnly,
-            GroupOnly,
+            Users,
+            Groups,
+            Both,
+            Tree,
+        }
+
+        /// <summary>Which further properties of the trustees the dialog shows at first.</summary>
+        public enum AdditionalPropertyTypes
+        {
+            None,
+            UsersInGroup,
+        }
+
+        public AdditionalPropertyTypes ShowAdditionalProperties { get; set; }
+
+        /// <summary>Whether the dialog opens showing the selected trustee where it stands.</summary>
+        public bool ViewInPlace { get; set; }
+
+        /// <summary>Whether the user can only look (no new search, no other profile).</summary>
+        public bool ReadOnly
+        {
+            get { return !uxSearch.Enabled; }
+            set { uxSearch.Enabled = !value; uxProfiles.Enabled = !value && AllowChangeConnectionProfile; }
+        }
+
+        public bool AllowChangeConnectionProfile
+        {
+            get { return uxProfiles.Enabled; }
+            set { uxProfiles.Enabled = value; }
         }
 
         public SearchMode SearchModeSetting { get; set; }
@@ -79,10 +107,11 @@ namespace Obnevio.Workflow.UI
             set { uxProfiles.Enabled = value; }
         }
 
-        /// <summary>The user or group picked; null when none is.</summary>
+        /// <summary>The user or group picked (at first, the one given, searched for by its name); null when none is.</summary>
         public Trustee SelectedUser
         {
-            get { return uxResults.SelectedItems.Count == 0 ? null : ((TrusteeSearchResult)uxResults.SelectedItems[0].Tag).GetTrustee(); }
+            get { return uxResults.SelectedItems.Count == 0 ? preselected : ((TrusteeSearchResult)uxResults.SelectedItems[0].Tag).GetTrustee(); }
+            set { preselected = value; SearchValue = value == null ? null : value.DisplayName; }
         }
 
         /// <summary>Whether the directory is searched with the one profile given (else the user picks among them).</summary>
@@ -95,6 +124,12 @@ namespace Obnevio.Workflow.UI
         public ConnectionProfile SelectedProfile
         {
             get { return uxProfiles.SelectedItem as ConnectionProfile; }
+            set
+            {
+                if (value != null && !uxProfiles.Items.Contains(value))
+                    uxProfiles.Items.Add(value);
+                uxProfiles.SelectedItem = value;
+            }
         }
 
         public string FolderPath
@@ -149,10 +184,11 @@ namespace Obnevio.Workflow.UI
             try
             {
                 TrusteeDirectoryProperties properties = SelectedProvider.Properties;
-                TrusteeProperty[] required = new[] { properties.IdProperty, properties.AccountNameProperty, properties.EmailProperty }.Where(p => p != null).ToArray();
+                TrusteeProperty[] required = new[] { properties.IdProperty, properties.AccountNameProperty, properties.EmailProperty, properties.FolderProperty }.Where(p => p != null).ToArray();
                 foreach (TrusteeSearchResult found in SelectedProvider.Search(null, string.IsNullOrEmpty(uxSearchValue.Text) ? "*" : uxSearchValue.Text, required))
                 {
-                    if (found.GetTrustee().IsGroup == (SearchModeSetting == SearchMode.GroupOnly))
+                    bool isGroup = found.GetTrustee().IsGroup;
+                    if ((SearchModeSetting != SearchMode.Users || !isGroup) && (SearchModeSetting != SearchMode.Groups || isGroup))
                         uxResults.Items.Add(new ListViewItem(found.ToString()) { Tag = found });
                 }
             }

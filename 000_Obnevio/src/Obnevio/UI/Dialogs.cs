@@ -135,11 +135,11 @@ namespace Obnevio.UI
             this.AllowDoNotShowAgain = true;
         }
 
-        /// <summary>As above; Escape (where allowed) answers the button given as cancelButton.</summary>
-        public MessagePromptDialog(string message, MessageBoxButtons buttons, MessageBoxDefaultButton defaultButton, MessageBoxIcon icon, MessageBoxDefaultButton cancelButton)
+        /// <summary>As above; Escape (where allowed) answers the (first) button given as cancelButton.</summary>
+        public MessagePromptDialog(string message, MessageBoxButtons buttons, MessageBoxDefaultButton defaultButton, MessageBoxIcon icon, params MessageBoxDefaultButton[] cancelButton)
             : this(message, buttons, defaultButton, icon)
         {
-            this.cancelResult = Results(buttons).ElementAtOrDefault(cancelButton == MessageBoxDefaultButton.Button3 ? 2 : cancelButton == MessageBoxDefaultButton.Button2 ? 1 : 0);
+            this.cancelResult = Results(buttons).ElementAtOrDefault(cancelButton[0] == MessageBoxDefaultButton.Button3 ? 2 : cancelButton[0] == MessageBoxDefaultButton.Button2 ? 1 : 0);
         }
 
         public bool ShowAgain

@@ -51,8 +51,8 @@ namespace Obnevio.Workflow.Activities.Routing.UI
         /// <summary>
         /// Returns the ConnectionProfile that is associated with this dialog
         /// </summary>
-        public Connection.ConnectionProfile ConnectionProfile { get { return connectionProfile; } }
-        Connection.ConnectionProfile connectionProfile;
+        public Obnevio.Connection.ConnectionProfile ConnectionProfile { get { return connectionProfile; } }
+        Obnevio.Connection.ConnectionProfile connectionProfile;
 
         public RoutingActivityOptionsDialog(RoutingActivityOptions options)
             : this(false, options)
@@ -152,7 +152,7 @@ namespace Obnevio.Workflow.Activities.Routing.UI
 
             // Field and tag pages exclude RoutingResult tokens of this activity through the user
             // state that is passed to FilterActivityTokens.
-            uxFieldsPage.TemplateTokensControl.ShowFieldsToken = false;
+            uxFieldsPage.TemplateTokensControl.ShowFieldsTokenItem = false;
             uxFieldsPage.TemplateTokensControl.ShowTokenDialogEvent += BeforeShowToken2;
             uxFieldsPage.TemplateTokensControl.CustomizeTokens += HandleMetadataControlRequestForTokenCustomization;
             uxFieldsPage.TemplateTokensControl.TokenFilter = FilterActivityTokens;
@@ -382,10 +382,10 @@ namespace Obnevio.Workflow.Activities.Routing.UI
                         connectionInfo.SetInstanceId("{CD440D0A-C966-4B7B-9743-EAFF788CC900}");
                     }
 
-                    using (Connection.Lfso.LFConnection conn = Connection.Lfso.LFConnection.OpenConnection(connectionInfo, connectionInfo.Version))
+                    using (Obnevio.Connection.Lfso.LFConnection conn = Obnevio.Connection.Lfso.LFConnection.OpenConnection(connectionInfo, connectionInfo.Version))
                     {
                         var repository = conn.Repository;
-                        foreach (Connection.Lfso.LFTemplateField field in repository.GetAllTemplateFields())
+                        foreach (Obnevio.Connection.Lfso.LFTemplateField field in repository.GetAllTemplateFields())
                         {
                             var fieldType = FieldTypeConverter.ToWorkflowType(field.Type);
                             Type systemType = FieldTypeConverter.ToSystemType(fieldType);
@@ -1205,7 +1205,7 @@ namespace Obnevio.Workflow.Activities.Routing.UI
         {
      
                 var iWorkflowProfile = this.Context.Instance as IWorkflowProfile;
-                Connection.ConnectionProfile connectionProfile = null;
+                Obnevio.Connection.ConnectionProfile connectionProfile = null;
                 if (iWorkflowProfile != null)
                     connectionProfile = iWorkflowProfile.ConnectionProfile;
 
@@ -1213,10 +1213,10 @@ namespace Obnevio.Workflow.Activities.Routing.UI
                 {
                     try
                     {
-                        using (Connection.Lfso.LFConnection conn = Connection.Lfso.LFConnection.OpenConnection(
+                        using (Obnevio.Connection.Lfso.LFConnection conn = Obnevio.Connection.Lfso.LFConnection.OpenConnection(
                             connectionProfile.ToConnectionInfo()))
                         {
-                            Connection.Lfso.FolderBrowserOptions options = new Connection.Lfso.FolderBrowserOptions();
+                            Obnevio.Connection.Lfso.FolderBrowserOptions options = new Obnevio.Connection.Lfso.FolderBrowserOptions();
                             options.RightToLeft = RightToLeft;
                             options.InitialPath = currentFolder;
                             options.ParentWindow = this;
@@ -1224,7 +1224,7 @@ namespace Obnevio.Workflow.Activities.Routing.UI
                             // clear the 'wait' cursor so we don't see the cursor change 
                             // behind the folder browser
                             Cursor.Current = Cursors.Default;
-                            Connection.Lfso.FolderBrowserResults results = conn.Repository.ShowFolderBrowser(options);
+                            Obnevio.Connection.Lfso.FolderBrowserResults results = conn.Repository.ShowFolderBrowser(options);
                             if (results.Result == DialogResult.OK)
                             {
                                 return results.SelectedPath;

@@ -18,6 +18,7 @@ using Obnevio.Workflow.Activities.LookupUser;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
 using Obnevio.Workflow.UI;
+using Obnevio.Workflow.UI.DirectoryServices;
 
 namespace Obnevio.Workflow.Activities.Routing.UI
 {

@@ -49,9 +49,9 @@ namespace Obnevio.Workflow.Activities.Routing.UI
             // entries, because the ConditionTarget getter only recognizes
             // Display<RoutingActivityConditionTarget> items.
             this.uxConditionTarget.Items.Clear();
-            this.uxConditionTarget.Items.Add(new Display<RoutingActivityConditionTarget>(RoutingActivityConditionTarget.InputEntry              , EnumAttribute.GetDisplayName(RoutingActivityConditionTarget.InputEntry              )));
-            this.uxConditionTarget.Items.Add(new Display<RoutingActivityConditionTarget>(RoutingActivityConditionTarget.DestinationTarget        , EnumAttribute.GetDisplayName(RoutingActivityConditionTarget.DestinationTarget        )));
-            this.uxConditionTarget.Items.Add(new Display<RoutingActivityConditionTarget>(RoutingActivityConditionTarget.Destination              , EnumAttribute.GetDisplayName(RoutingActivityConditionTarget.Destination              )));
+            this.uxConditionTarget.Items.Add(new Display<RoutingActivityConditionTarget>(RoutingActivityConditionTarget.InputEntry              , AttributeHelper.GetDisplayName(RoutingActivityConditionTarget.InputEntry              )));
+            this.uxConditionTarget.Items.Add(new Display<RoutingActivityConditionTarget>(RoutingActivityConditionTarget.DestinationTarget        , AttributeHelper.GetDisplayName(RoutingActivityConditionTarget.DestinationTarget        )));
+            this.uxConditionTarget.Items.Add(new Display<RoutingActivityConditionTarget>(RoutingActivityConditionTarget.Destination              , AttributeHelper.GetDisplayName(RoutingActivityConditionTarget.Destination              )));
 
             // With no condition yet, this leaves the target list empty and disabled.
             this.UpdateConditionTarget();

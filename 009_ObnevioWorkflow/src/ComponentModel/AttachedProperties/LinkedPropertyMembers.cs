@@ -116,6 +116,12 @@ namespace Obnevio.Workflow.ComponentModel.AttachedProperties
         {
             return this.FirstOrDefault(t => t.ProviderId == providerId && t.InternalDirectoryId == internalDirectoryId);
         }
+
+        /// <summary>The trustee of the given internal id in the directory of the given internal id; null when there is none.</summary>
+        public WorkflowTrusteeReference Find(string internalId, string internalDirectoryId)
+        {
+            return this.FirstOrDefault(t => t.InternalId == internalId && t.InternalDirectoryId == internalDirectoryId);
+        }
     }
 
     public partial class WorkflowTrusteeDirectory

@@ -268,11 +268,20 @@ namespace Obnevio.Workflow.ComponentModel.Compiler
             this.AddBinding(proxy, property, null, source.SafeName, sourceProperty);
         }
 
+        public void AddBinding(IActivityProxyEx proxy, string property, Type bindingType, IActivityProxyEx source, string sourceProperty)
+        {
+            this.AddBinding(proxy, property, bindingType, source.SafeName, sourceProperty);
+        }
+
         /// <summary>
         /// The runtime sets and resolves token values itself (the workflow's token manager), so a
         /// published token needs nothing in the runtime tree.
         /// </summary>
         public void AddToken(string name, string activityName, Type tokenType, string bindingPath)
+        {
+        }
+
+        public void AddToken(Token token)
         {
         }
 

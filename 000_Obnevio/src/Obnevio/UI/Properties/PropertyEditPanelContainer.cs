@@ -83,7 +83,7 @@ namespace Obnevio.UI.Properties
     /// The panel of one property: its title over the control that edits it (the EditControl
     /// attribute's, else one for its type), and the validation messages of the property.
     /// </summary>
-    public class PropertyEditPanel : RtlPanel
+    public class PropertyEditPanel : EditPanel.EditPanel
     {
         private readonly AutoSizingLabel title = new AutoSizingLabel();
         private readonly AutoSizingLabel errors = new AutoSizingLabel();

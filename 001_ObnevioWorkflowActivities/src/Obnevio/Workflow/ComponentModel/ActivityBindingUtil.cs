@@ -110,7 +110,7 @@ namespace Obnevio.Workflow.ComponentModel
             foreach (PropertyInfo property in activity.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public))
             {
                 BindingSourceAttribute source = (BindingSourceAttribute)Attribute.GetCustomAttribute(property, typeof(BindingSourceAttribute), true);
-                if (source == null || !source.IsMember)
+                if (source == null || !source.IsMember || (activity as ActivityProxyEx)?.IsBindingAllowed(property.Name) == false)
                     continue;
                 PropertyDescriptor descriptor = TypeDescriptor.GetProperties(activity)[property.Name];
                 all.Add(new BindablePropertyInfo(property.Name, descriptor == null ? property.Name : descriptor.DisplayName,

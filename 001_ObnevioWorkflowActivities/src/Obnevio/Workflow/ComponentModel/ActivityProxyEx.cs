@@ -468,6 +468,12 @@ namespace Obnevio.Workflow.ComponentModel
             return false;
         }
 
+        /// <summary>Whether other activities may bind to the property (a binding source) as the activity stands.</summary>
+        public virtual bool IsBindingAllowed(string propertyName)
+        {
+            return true;
+        }
+
         /// <summary>The properties whose bindings Validate checks.</summary>
         public virtual string[] GetPropertiesWithBindingsToValidate()
         {

@@ -219,7 +219,11 @@ namespace Obnevio.Workflow.ComponentModel
 
         void AddBinding(IActivityProxyEx proxy, string property, IActivityProxyEx source, string sourceProperty);
 
+        void AddBinding(IActivityProxyEx proxy, string property, Type bindingType, IActivityProxyEx source, string sourceProperty);
+
         void AddToken(string name, string activityName, Type tokenType, string bindingPath);
+
+        void AddToken(Token token);
 
         /// <summary>An activity published alongside the proxy under the given name, created when asked.</summary>
         IActivityProxyEx GetDynamicActivity(IActivityProxyEx owner, string name, bool create);

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Xml;
 using Obnevio.Workflow.BusinessProcess.Filters;
 using Obnevio.Workflow.Runtime;
@@ -18,6 +19,20 @@ namespace Obnevio.Workflow.ComponentModel
         public int Count
         {
             get { return EntryConditions.Count; }
+        }
+
+        /// <summary>
+        /// Readies the conditions for editing with the activity's services: the entries they are bound to are
+        /// resolved on the activity (IActivityProxyEx), those in groups too when recursive.
+        /// </summary>
+        public void Initialize(IServiceProvider services, bool recursive)
+        {
+            IActivityProxyEx proxy = services.GetService(typeof(IActivityProxyEx)) as IActivityProxyEx;
+            foreach (Conditions.IEntryCondition condition in (recursive ? ActivityConditionUtil.Leaves(this) : EntryConditions).OfType<Conditions.IEntryCondition>())
+            {
+                if (proxy != null && condition.EntryInformation != null)
+                    condition.EntryInformation.GetBoundActivity(proxy);
+            }
         }
 
         /// <summary>Reads the conditions from the activity's "Condition" element of the workflow file.</summary>

@@ -523,6 +523,9 @@ namespace Obnevio.Workflow.ComponentModel
                     tokens.Add(attribute.CreateToken(activity, cultureInfo));
                 }
             }
+            ITokenFilter filter = activity as ITokenFilter;
+            if (filter != null)
+                tokens.RemoveAll(filter.FilterToken);
             return tokens;
         }
 
@@ -592,5 +595,38 @@ namespace Obnevio.Workflow.ComponentModel
         {
             return token.GlobalToken || activity == null ? token.Name : activity.SafeName + "_" + token.Name;
         }
+    }
+
+    /// <summary>
+    /// A token of the "Prefix.Value" kind that an activity makes itself (the repository's fields under "Fields"): the
+    /// prefix token, whose tokens LoadTokens gives when asked, or one of those, "Prefix.Value".
+    /// </summary>
+    public class CustomToken : Token
+    {
+        private readonly Func<string, List<Token>> loadTokens;
+
+        public CustomToken(string activityName, string customTokenName, Type tokenType, Func<string, List<Token>> loadTokens)
+            : base(activityName, customTokenName, tokenType, null)
+        {
+            this.loadTokens = loadTokens;
+        }
+
+        public CustomToken(string activityName, string value, string customTokenName, Type tokenType, string expression)
+            : base(activityName, customTokenName + "." + value, tokenType, expression)
+        {
+        }
+
+        /// <summary>The tokens under the prefix; none for one of them.</summary>
+        public List<Token> LoadTokens()
+        {
+            return this.loadTokens == null ? new List<Token>() : this.loadTokens(this.Name);
+        }
+    }
+
+    /// <summary>An activity that hides some of the tokens it declares, as its settings stand.</summary>
+    public interface ITokenFilter
+    {
+        /// <summary>Whether the token is hidden.</summary>
+        bool FilterToken(Token token);
     }
 }

@@ -28,5 +28,11 @@ namespace Obnevio.Workflow.Objects
                 return connection.TransferItems<TrusteeDirectoryData>(item).FirstOrDefault();
             }).Where(data => data != null).Select(data => new TrusteeDirectory(connection, data)).ToList();
         }
+
+        /// <summary>The authorized directory of the qualified name; null when there is none.</summary>
+        public TrusteeDirectory GetItemByQualifiedName(string qualifiedName)
+        {
+            return GetAllAuthorizedItems().FirstOrDefault(d => string.Equals(d.Properties.BackingObject.QualifiedName, qualifiedName, System.StringComparison.OrdinalIgnoreCase));
+        }
     }
 }

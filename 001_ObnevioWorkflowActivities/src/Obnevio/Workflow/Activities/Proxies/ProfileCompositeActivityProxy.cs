@@ -113,4 +113,58 @@ namespace Obnevio.Workflow.Activities.Proxies
                 writer.WriteElementString(ProfileActivityProxy.ProfileIdPropertyName, this.profileId.ToString());
         }
     }
+
+    /// <summary>
+    /// A design-time activity holding others that works on one repository entry, as <see cref="SingleEntryActivityProxy"/>
+    /// does for a single activity: the entry named, or the one its EntryInformation is bound to.
+    /// </summary>
+    public abstract class SingleEntryCompositeActivityProxy : ProfileCompositeActivityProxy
+    {
+        private EntryInformation82 entryInformation;
+
+        [BindingTarget(true)]
+        [Sortable(80)]
+        public virtual EntryInformation82 EntryInformation
+        {
+            get { return this.entryInformation; }
+            set
+            {
+                if (this.entryInformation == value)
+                    return;
+                EntryInformation82 old = this.entryInformation;
+                this.entryInformation = value;
+                this.OnPropertyChanged(SingleEntryActivityProxy.EntryInformationPropertyName, old, value);
+            }
+        }
+
+        public override bool SetProperty(string propertyName, object value)
+        {
+            if (propertyName == SingleEntryActivityProxy.EntryInformationPropertyName)
+            {
+                this.EntryInformation = (EntryInformation82)value;
+                return true;
+            }
+            return base.SetProperty(propertyName, value);
+        }
+
+        public override ReadOnlyCollection<string> GetPropertyNames()
+        {
+            List<string> names = new List<string>(base.GetPropertyNames());
+            names.Add(SingleEntryActivityProxy.EntryInformationPropertyName);
+            return names.AsReadOnly();
+        }
+
+        protected override void ReadProperties(XmlReader reader)
+        {
+            base.ReadProperties(reader);
+            this.entryInformation = SingleEntryActivityProxy.ReadEntry(reader, EntryInformation82.XmlElementName) ?? this.entryInformation;
+        }
+
+        protected override void WriteProperties(XmlWriter writer)
+        {
+            base.WriteProperties(writer);
+            if (this.entryInformation != null)
+                this.entryInformation.WriteXml(writer);
+        }
+    }
 }

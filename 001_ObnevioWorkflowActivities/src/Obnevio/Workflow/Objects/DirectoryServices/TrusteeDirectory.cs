@@ -62,6 +62,16 @@ namespace Obnevio.Workflow.Objects.DirectoryServices
                 .Select(found => new TrusteeSearchResult(found, this.Properties)).ToList();
         }
 
+        /// <summary>The user or group of the qualified name, with its id, account, e-mail and folder; null (or, asked, an error) when the directory has none.</summary>
+        public Trustee GetTrusteeByQualifiedName(string qualifiedName, bool throwIfNotFound = false)
+        {
+            TrusteeProperty[] required = new[] { this.Properties.IdProperty, this.Properties.AccountNameProperty, this.Properties.EmailProperty, this.Properties.FolderProperty }.Where(p => p != null).ToArray();
+            Trustee found = this.Search(null, "*", required).Where(t => string.Equals(t.QualifiedName, qualifiedName, System.StringComparison.OrdinalIgnoreCase)).Select(t => t.GetTrustee()).FirstOrDefault();
+            if (found == null && throwIfNotFound)
+                throw WER.NewInvalidOperationException(WFErr.Migration_CouldNotFindTrustee, qualifiedName);
+            return found;
+        }
+
         public override string ToString()
         {
             return this.DisplayName;
@@ -78,6 +88,7 @@ namespace Obnevio.Workflow.Objects.DirectoryServices
             this.AccountNameProperty = TrusteeProperty.From(data.AccountNameProperty);
             this.EmailProperty = TrusteeProperty.From(data.EmailProperty);
             this.IdProperty = TrusteeProperty.From(data.IdProperty);
+            this.FolderProperty = TrusteeProperty.From(data.FolderProperty);
         }
 
         /// <summary>The kind of directory, from the server's provider type.</summary>
@@ -97,6 +108,9 @@ namespace Obnevio.Workflow.Objects.DirectoryServices
         }
 
         public TrusteeProperty IdProperty { get; private set; }
+
+        /// <summary>The property that holds a trustee's working folder.</summary>
+        public TrusteeProperty FolderProperty { get; private set; }
 
         public TrusteeDirectoryData BackingObject { get; private set; }
 
@@ -163,6 +177,7 @@ namespace Obnevio.Workflow.Objects.DirectoryServices
                 QualifiedName = this.QualifiedName,
                 Email = this.properties.EmailProperty == null ? null : this.GetProperty(this.properties.EmailProperty.Name),
                 IsGroup = this.data.IsGroup,
+                WorkingFolder = this.properties.FolderProperty == null ? null : this.GetProperty(this.properties.FolderProperty.Name),
             };
         }
 
@@ -204,6 +219,8 @@ namespace Obnevio.Workflow.Objects.DirectoryServices
         public string Email { get; set; }
 
         public bool IsGroup { get; set; }
+
+        public string WorkingFolder { get; set; }
 
         public override string ToString()
         {
