@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Xml;
 
@@ -179,6 +181,37 @@ namespace Obnevio.Workflow.ComponentModel.Compiler
         public bool AllowFramework { get; set; }
         public string FrameworkKeys { get; set; }
         public StringCollection Assemblies { get; } = new StringCollection();
+
+        /// <summary>What Save wrote to the file; nothing is allowed when there is no file.</summary>
+        public static AllowedScriptReferences Load(string file)
+        {
+            AllowedScriptReferences allowed = new AllowedScriptReferences();
+            if (string.IsNullOrEmpty(file) || !File.Exists(file))
+                return allowed;
+            XmlDocument document = new XmlDocument();
+            document.Load(file);
+            XmlElement root = document.DocumentElement;
+            allowed.AllowLFSO = XmlConvert.ToBoolean(root.GetAttribute("AllowLFSO"));
+            allowed.AllowGeneralGAC = XmlConvert.ToBoolean(root.GetAttribute("AllowGeneralGAC"));
+            allowed.AllowFramework = XmlConvert.ToBoolean(root.GetAttribute("AllowFramework"));
+            allowed.FrameworkKeys = root.GetAttribute("FrameworkKeys");
+            foreach (XmlElement assembly in root.GetElementsByTagName("Assembly"))
+                allowed.Assemblies.Add(assembly.InnerText);
+            return allowed;
+        }
+
+        /// <summary>
+        /// Whether scripts may reference the assembly, by the rules the designer checks too (AssemblyIsAuthorized);
+        /// the script base classes' own assembly always (the product's signed build passes those rules by its key;
+        /// this build is not signed).
+        /// </summary>
+        public bool Allows(string fullName)
+        {
+            if (new AssemblyName(fullName).Name == typeof(WorkflowActivity.Scripting.ScriptBase).Assembly.GetName().Name)
+                return true;
+            string[] keys = AllowFramework ? (FrameworkKeys ?? string.Empty).Split(new[] { ',', ';', '|' }, StringSplitOptions.RemoveEmptyEntries) : null;
+            return CommonWorkflowSR.Applications.AssemblyIsAuthorized(fullName, AllowGeneralGAC, AllowLFSO, keys, Assemblies.Cast<string>());
+        }
 
         public void Save(XmlWriter writer)
         {
