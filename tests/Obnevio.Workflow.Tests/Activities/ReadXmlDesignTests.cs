@@ -34,6 +34,9 @@ namespace Obnevio.Workflow.Tests.Activities
                 answer.Tick += (s, e) =>
                 {
                     ReadXmlDialog dialog = Application.OpenForms.OfType<ReadXmlDialog>().FirstOrDefault();
+                    // Anything else open (an error box) is closed, so that a failure ends the test instead of waiting.
+                    foreach (Form other in Application.OpenForms.Cast<Form>().Where(f => f != dialog).ToArray())
+                        other.Close();
                     if (dialog == null)
                         return;
                     answer.Stop();

@@ -102,5 +102,21 @@ namespace Obnevio.Collections
             TValue value;
             return dictionary.TryGetValue(key, out value) ? value : defaultValue;
         }
+
+        /// <summary>Adds the pairs; a key the dictionary holds already keeps its value (KeepFirst).</summary>
+        public static void AddRange<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, IEnumerable<KeyValuePair<TKey, TValue>> pairs, DuplicateKeyResolution resolution)
+        {
+            foreach (KeyValuePair<TKey, TValue> pair in pairs)
+            {
+                if (!dictionary.ContainsKey(pair.Key))
+                    dictionary.Add(pair.Key, pair.Value);
+            }
+        }
+    }
+
+    /// <summary>What AddRange does with a key the dictionary holds already.</summary>
+    public enum DuplicateKeyResolution
+    {
+        KeepFirst,
     }
 }

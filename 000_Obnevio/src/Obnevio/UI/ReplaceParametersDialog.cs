@@ -29,7 +29,7 @@ namespace Obnevio.UI
             this.parameters = parameters;
         }
 
-        private ReplaceParametersDialog(IEnumerable<Tuple<string, string>> rows)
+        protected ReplaceParametersDialog(IEnumerable<Tuple<string, string>> rows)
         {
             this.grid.Columns.Add("Name", "Name");
             this.grid.Columns.Add("Value", "Value");
@@ -59,6 +59,27 @@ namespace Obnevio.UI
                 for (int i = 0; i < this.parameters.Count; i++)
                     this.parameters[i].Value = Convert.ToString(this.grid.Rows[i].Cells[1].Value);
             base.OnFormClosed(e);
+        }
+    }
+
+    /// <summary>
+    /// Test values for the tokens of a formula, each kept with the token's type (FormulaTokenForm's test link).
+    /// </summary>
+    public class ReplaceParametersDialog2 : ReplaceParametersDialog
+    {
+        private readonly Dictionary<string, Obnevio.Workflow.TokenMetaTypes> tokenTypes;
+
+        /// <summary>A row for each token text.</summary>
+        public ReplaceParametersDialog2(Dictionary<string, Obnevio.Workflow.TokenMetaTypes> tokenTypes)
+            : base(tokenTypes.Keys.Select(t => Tuple.Create(t, string.Empty)))
+        {
+            this.tokenTypes = tokenTypes;
+        }
+
+        /// <summary>The value typed for each token text, with the token's type.</summary>
+        public Dictionary<string, Tuple<object, Obnevio.Workflow.TokenMetaTypes>> GetValueMapping()
+        {
+            return this.ValueMapping.ToDictionary(v => v.Key, v => Tuple.Create((object)v.Value, this.tokenTypes[v.Key]));
         }
     }
 }
