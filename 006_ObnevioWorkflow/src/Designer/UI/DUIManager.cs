@@ -287,10 +287,16 @@ namespace Obnevio.Workflow.Designer.UI
 
         private IWorkflowUIDocument OpenCanvas(IWorkflow workflow)
         {
-            // The sequential workflow view (SequentialWorkflowCanvasUI) is left out; the base canvas draws the workflow.
-            var document = new WorkflowUIDocument(new CanvasUIBase(workflow));
+            var document = new WorkflowUIDocument((CanvasUIBase)WorkflowSerializer.Instance.CreateWorkflowUI(workflow, WorkflowUIDisplayStyle.DesignTimeView));
             this.Form.Items.Add(document);
             return document;
+        }
+
+        /// <summary>Shows the designer's options (its pages in Obnevio.Workflow.Designer.Options), the page of the type first.</summary>
+        public DialogResult ShowOptionsDialog(Type selectedPage)
+        {
+            Type[] pages = typeof(DUIManager).Assembly.GetTypes().Where(t => t.Namespace == typeof(Options.DUIOptions).Namespace && t.IsSubclassOf(typeof(OptionsPageBase)) && !t.IsAbstract).ToArray();
+            return OptionsDialog.ShowOptionsDialogWithPages(this.Form, null, pages, selectedPage);
         }
 
         /// <summary>Puts the windows back where they stand at first.</summary>
@@ -309,6 +315,32 @@ namespace Obnevio.Workflow.Designer.UI
                         foreach (ValidationError error in activity.ValidationErrors)
                             form.AddError(new MetadataValidationError(error.ErrorText, activity, error.IsWarning ? ErrorLevel.Warning : ErrorLevel.Error));
                 return this.ShowDialog(form);
+            }
+        }
+
+        /// <summary>The full screen view while it is shown, else null.</summary>
+        public FullScreenDialog FullScreenDialog { get; private set; }
+
+        public bool IsInFullScreenMode
+        {
+            get { return this.FullScreenDialog != null; }
+        }
+
+        /// <summary>Shows the workflow in front in the full screen view until it is closed.</summary>
+        public void ShowFullScreen()
+        {
+            using (FullScreenDialog dialog = new FullScreenDialog())
+            {
+                this.FullScreenDialog = dialog;
+                try
+                {
+                    dialog.OriginalWorkflowUI = this.CurrentDocument?.WorkflowUI;
+                    dialog.ShowDialog(this.Form);
+                }
+                finally
+                {
+                    this.FullScreenDialog = null;
+                }
             }
         }
 

@@ -1,0 +1,170 @@
+using System.IO;
+using System.Reflection;
+using System.Xml;
+using System.Linq;
+using System.Windows.Forms;
+using Obnevio.Project.Script;
+using Obnevio.Project.Script.Runtime;
+using Obnevio.Project.Script.UI;
+using Obnevio.UI.Properties;
+using Obnevio.Workflow.Activities.Proxies;
+using Obnevio.Workflow.Activities.Scripting;
+using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.ComponentModel.Compiler;
+using Obnevio.Workflow.Designer.Scripting;
+using Obnevio.Workflow.Tests.UI;
+using Xunit;
+
+namespace Obnevio.Workflow.Tests.Designer
+{
+    // The script step in the designer: its properties pane shows the step's scripts, and the workflow file keeps
+    // them with the tokens registered for them.
+    public class ScriptStepTests : IClassFixture<EditControlTests.Display>
+    {
+        [Fact]
+        public void TheScriptEditControlShowsTheStepsDefaultScript()
+        {
+            var root = new LfSequentialWorkflowProxy { DisplayName = "Orders" };
+            var workflow = new SequentialWorkflowCanvas(root);
+            var step = new ScriptingActivityProxy { DisplayName = "Check order" };
+            root.AddChild(step);
+            // Shown, as in the designer: the tree tells its selection only once it has a window.
+            using (Form form = new Form())
+            using (PropertyEditPanelContainer pane = new PropertyEditPanelContainer { Dock = DockStyle.Fill })
+            {
+                form.Controls.Add(pane);
+                form.Show();
+                pane.SelectedObject = step;
+                Control control = (Control)pane.GetProperty("ScriptFolders").EditControl;
+                TreeView tree = (TreeView)control.Controls.Find("uxFileStructure", true).Single();
+                TextBox preview = (TextBox)control.Controls.Find("uxPreview", true).Single();
+
+                IScriptDocument script = step.CurrentScriptFolder.Documents.Single();
+                Assert.Equal(step.SafeName, tree.Nodes.Cast<TreeNode>().Single().Text);
+                Assert.Equal(script.Name, tree.SelectedNode.Text);
+                Assert.Equal(script.Code, preview.Text);
+                Assert.Contains("namespace WorkflowActivity.Scripting." + step.SafeName, script.Code);
+                Assert.Contains("ScriptClass90", script.Code);
+
+                // Another language gives the step a script of that language.
+                step.Language = Obnevio.ComponentModel.ScriptLanguage.VisualBasic;
+                Assert.Contains("Inherits ScriptClass90", step.CurrentScriptFolder.Documents.Single().Code);
+            }
+        }
+
+        [Fact]
+        public void AScriptStepSavedAndReopenedKeepsItsScriptsAndTokens()
+        {
+            var root = new LfSequentialWorkflowProxy { DisplayName = "Orders" };
+            var workflow = new SequentialWorkflowCanvas(root);
+            var step = new ScriptingActivityProxy { DisplayName = "Check order" };
+            root.AddChild(step);
+            IScriptDocument script = step.CurrentScriptFolder.Documents.Single();
+            script.Code = script.Code.Replace("//", "SetActivityTokenValue(\"Total\", 3); //");
+            step.ScriptTokens = new TokenDetector().GetAllScriptTokens(script.Code);
+
+            string file = Path.GetTempFileName();
+            try
+            {
+                WorkflowSerializer.Instance.SaveWorkflow(workflow, file, true);
+                var reopened = (ScriptingActivityProxy)WorkflowSerializer.Instance.LoadWorkflow(file).RootActivity.Children.Single();
+
+                IScriptDocument reopenedScript = reopened.CurrentScriptFolder.Documents.Single();
+                Assert.Equal(script.Key, reopenedScript.Key);
+                Assert.Equal(script.Code, reopenedScript.Code);
+                ScriptToken token = reopened.ScriptTokens.Single();
+                Assert.Equal("Total", token.Name);
+                Assert.False(token.GlobalToken);
+                Assert.Equal("Total", reopened.GetManagedTokens(null).Single().Name);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        // The editor builds the step's folder within the workflow's script project, whose references the step sets.
+        [Fact]
+        public void TheStepsScriptBuildsInTheWorkflowsProject()
+        {
+            var root = new LfSequentialWorkflowProxy { DisplayName = "Orders" };
+            var workflow = new SequentialWorkflowCanvas(root);
+            var step = new ScriptingActivityProxy { DisplayName = "Check order" };
+            root.AddChild(step);
+            IScriptDocument script = step.CurrentScriptFolder.Documents.Single();
+            IScriptProject project = root.ScriptProjects[step.Language];
+
+            using (var projects = new ScriptStudioProjectManager())
+            {
+                projects.AddItem(null, project, -1);
+                projects.AddItem(project, step.CurrentScriptFolder, -1);
+                Assert.Empty(ScriptCompiler.Compile(project).Errors);
+
+                script.Code = script.Code.Replace("//", "UndeclaredCall(); //");
+                Assert.NotEmpty(ScriptCompiler.Compile(project).Errors);
+                projects.RemoveItem(step.CurrentScriptFolder);
+            }
+        }
+
+        // Publishing: the server's workflow compiler builds the script steps' scripts into the script assembly it stores.
+        [Fact]
+        public void TheServerCompilesTheScriptStepsIntoTheScriptAssembly()
+        {
+            var root = new LfSequentialWorkflowProxy { DisplayName = "Orders" };
+            var workflow = new SequentialWorkflowCanvas(root);
+            var step = new ScriptingActivityProxy { DisplayName = "Check order" };
+            root.AddChild(step);
+            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            try
+            {
+                string wfx = Path.Combine(folder, "Orders.wfx"), references = Path.Combine(folder, "references.xml");
+                WorkflowSerializer.Instance.SaveWorkflow(workflow, wfx, true);
+                using (XmlWriter writer = XmlWriter.Create(references))
+                    new AllowedScriptReferences().Save(writer);
+
+                CompileResult result = WorkflowCompiler.Compile(new CompilerCommandLine { WfxFile = wfx, ScriptReferencesFile = references, Version = "1.0.0.0", WorkflowId = "7" });
+
+                Assert.Empty(result.Exceptions);
+                Assembly scripts = Assembly.Load(File.ReadAllBytes(result.CSharpScriptAssembly));
+                Assert.NotNull(scripts.GetType("WorkflowActivity.Scripting." + step.SafeName + ".ScriptTemplate"));
+                Assert.Null(result.VBScriptAssembly);
+                result.Cleanup();
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        // What the script editor does on closing: the tokens the scripts set are detected; locked ones stay.
+        [Fact]
+        public void DetectingTokensKeepsLockedOnesAndAddsThoseTheScriptsSet()
+        {
+            var root = new LfSequentialWorkflowProxy { DisplayName = "Orders" };
+            var workflow = new SequentialWorkflowCanvas(root);
+            var step = new ScriptingActivityProxy { DisplayName = "Check order" };
+            root.AddChild(step);
+            IScriptDocument script = step.CurrentScriptFolder.Documents.Single();
+            script.Code = script.Code.Replace("//", "SetActivityTokenValue(\"Total\", 3); SetTokenValue(\"Approved\", true); //");
+
+            using (var projects = new ScriptStudioProjectManager())
+            using (var window = new ScriptTokenRegistration())
+            {
+                IScriptProject project = root.ScriptProjects[step.Language];
+                projects.AddItem(null, project, -1);
+                projects.AddItem(project, step.CurrentScriptFolder, -1);
+                ScriptManager.Instance.ProjectManager = projects;
+                window.SetContext(step, new Token[0]);
+                window.Tokens = new[] { new ScriptToken { Name = "Kept", Locked = true }, new ScriptToken { Name = "Stale" } };
+
+                window.AutoDetectTokens();
+                step.ScriptTokens = window.Tokens;
+            }
+
+            Assert.Equal(new[] { "Kept", "Total", "Approved" }, step.ScriptTokens.Select(token => token.Name));
+            Assert.True(step.ScriptTokens.Last().GlobalToken);
+            Assert.False(step.ScriptTokens.ElementAt(1).GlobalToken);
+        }
+    }
+}
