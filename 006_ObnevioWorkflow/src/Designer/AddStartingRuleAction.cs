@@ -31,7 +31,7 @@ namespace Obnevio.Workflow.Designer
         {
             try
             {
-                var type = createSchedule ? PublishingWizardType.AddSchedule : PublishingWizardType.AddStartingRule;
+                var type = createSchedule ? PublishingWizardType.NewSchedule : PublishingWizardType.NewCondition;
                 using (var driver = new PublishingWizardDriver(workflow, type))
                 {
                     driver.ShowWizard(DUIManager.Instance.Form);

@@ -56,9 +56,36 @@ namespace Obnevio.Workflow.Tests.Designer
             }
         }
 
+        // The full screen view (View > Full Screen) works on its own copy of the canvas and hands
+        // the zoom chosen there back to the document when it closes.
+        [Fact]
+        public void TheFullScreenViewHandsItsZoomBackToTheDocument()
+        {
+            WFSettings.Current = WFSettings.Current ?? new WFSettings();
+            using (MainForm form = new MainForm { Size = new Size(900, 700) })
+            {
+                DUIManager.Instance.Initialize(form);
+                IWorkflowUIDocument document = DUIManager.Instance.CreateNewCanvas(typeof(SequentialWorkflowCanvas), new LfSequentialWorkflowProxy(), "Order approval");
+                using (FullScreenDialog dialog = new FullScreenDialog())
+                {
+                    dialog.OriginalWorkflowUI = document.WorkflowUI;
+                    dialog.Show();
+                    Invoke(dialog, "ProcessDialogKey", Keys.Control | Keys.OemMinus);
+                    Assert.Equal(1m, ((ICanvasUI)document.WorkflowUI).ZoomLevel);
+                    dialog.Close();
+                }
+                Assert.Equal(0.75m, ((ICanvasUI)document.WorkflowUI).ZoomLevel);
+            }
+        }
+
         private static void Drag(Control control, string handler, DragEventArgs e)
         {
-            control.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { e });
+            Invoke(control, handler, e);
+        }
+
+        private static void Invoke(Control control, string method, object argument)
+        {
+            control.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { argument });
         }
     }
 }
