@@ -1,12 +1,10 @@
 namespace Obnevio.Workflow.Designer
 {
-    using Obnevio.Workflow.Instructions.Execution;
     using Obnevio.Workflow.Objects;
     using Obnevio.Workflow.Designer.UI;
     using Obnevio.Workflow.Designer.Wfi;
     using System;
     using Obnevio.Workflow.Designer.Properties;
-    using Obnevio.Workflow.Configurator;
     using Obnevio.Workflow.UI.Search;
 
     public class OpenWorkflowInstanceAction : DesignerAction

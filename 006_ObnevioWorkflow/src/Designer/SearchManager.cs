@@ -1,9 +1,17 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Threading;
+using System.Xml;
+using Obnevio.Serialization;
 using Obnevio.Project;
 using Obnevio.Project.Feedback;
+using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.Connection;
+using Obnevio.Workflow.Designer.UI;
 using Obnevio.Workflow.Objects;
+using Obnevio.Workflow.Objects.Instances;
 using Obnevio.Workflow.UI.Search;
 
 namespace Obnevio.Workflow.Designer
@@ -52,6 +60,66 @@ namespace Obnevio.Workflow.Designer
             return true;
         }
 
+        /// <summary>Opens the instance (as the server tracks it now) in the designer; see the other form.</summary>
+        public void OpenDetails(Guid instanceId, SearchInstanceView? view = null)
+        {
+            WorkflowInstance instance;
+            using (WorkflowConnection connection = WorkflowConnection.CreateDefaultConnection())
+            {
+                instance = connection.Database.Tracking.RetrieveWorkflowInstance(instanceId, true);
+            }
+            this.OpenDetails(instance, instance.StartingEntry, view);
+        }
+
+        /// <summary>
+        /// Shows the instance in a window of its own, with the workflow version it runs; a window
+        /// the instance has open already shows it as given. The view given comes to the front.
+        /// </summary>
+        public void OpenDetails(WorkflowInstance instance, StartingEntry startingEntry, SearchInstanceView? view = null)
+        {
+            DUIInstanceDetails details = DUIManager.Instance.Items.OfType<DUIInstanceDetails>().FirstOrDefault(open => open.Details != null && open.Details.InstanceId == instance.InstanceId);
+            if (details != null)
+            {
+                details.RefreshContext(instance);
+            }
+            else
+            {
+                details = new DUIInstanceDetails();
+                DUIManager.Instance.Items.Add(details);
+                try
+                {
+                    details.Workflow = DownloadWorkflow(instance);
+                }
+                catch (Exception ex)
+                {
+                    ExceptionHandler.DiagnosticException(ex);
+                    details.FailedToLoadCanvas = true;
+                }
+                details.SetContext(new InstanceDetailsContext { Instance = instance, StartingEntry = startingEntry });
+            }
+            if (view.HasValue)
+            {
+                details.DetailsControl.CurrentView = view.Value;
+            }
+            DUIManager.Instance.Form.Activate(details);
+        }
+
+        private static IWorkflow DownloadWorkflow(WorkflowInstance instance)
+        {
+            ItemData data = new ItemData(KnownTransfer.DefinitionXml);
+            data.SetParameter(ParameterSet.IdParameter, instance.WorkflowId);
+            data.SetParameter("Version", instance.Version);
+            byte[] definition;
+            using (WorkflowConnection connection = WorkflowConnection.CreateDefaultConnection())
+            {
+                definition = connection.Transfer(data).Content;
+            }
+            using (LfXmlTextReader xml = new LfXmlTextReader(new StreamReader(new MemoryStream(definition))) { WhitespaceHandling = WhitespaceHandling.None })
+            {
+                return WorkflowSerializer.Instance.ReadWorkflowFromXml(xml);
+            }
+        }
+
         private void Search(object options)
         {
             Exception error = null;
@@ -74,6 +142,14 @@ namespace Obnevio.Workflow.Designer
                 BaseProject.SetStatusMessage();
             }
             this.SearchFinished?.Invoke(this, new EventArgs<Exception>(error));
+        }
+
+        /// <summary>The instance an instance window shows and the entry it started on.</summary>
+        public class InstanceDetailsContext
+        {
+            public WorkflowInstance Instance { get; set; }
+
+            public StartingEntry StartingEntry { get; set; }
         }
     }
 }

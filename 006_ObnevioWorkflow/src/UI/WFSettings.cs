@@ -54,5 +54,8 @@ namespace Obnevio.Workflow.UI
 
         /// <summary>Whether opening an instance also shows it in the web viewer.</summary>
         public bool AutoShowWebViewerWhenOpeningAnInstance { get; set; }
+
+        /// <summary>The criteria of the last workflow statistics report, which the report dialog starts with.</summary>
+        public Obnevio.Workflow.Objects.SearchFilterOptions LastUsedSearchFilterOptions { get; set; }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.ServiceModel;
 using System.Text;
 using System.Threading;
@@ -9,18 +10,21 @@ using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.Connection;
 using Obnevio.Workflow.Designer;
+using Obnevio.Workflow.Designer.UI;
 using Obnevio.Workflow.Objects;
 using Obnevio.Workflow.Operations;
 using Obnevio.Workflow.Runtime;
 using Obnevio.Workflow.Runtime.Services;
 using Obnevio.Workflow.Tests.Runtime;
+using Obnevio.Workflow.Tests.UI;
+using Obnevio.Workflow.UI;
 using Xunit;
 
 namespace Obnevio.Workflow.Tests.WorkflowServer
 {
     // A workflow published through the management service, started by the creation service (the licence refuses
     // a direct start), runs to completion and the server's tracking download and the designer's instance search find its instance.
-    public class PublishRunTrackTests
+    public class PublishRunTrackTests : IClassFixture<EditControlTests.Display>
     {
         // Serves each call as WorkflowManagementService does: through the WCF subsystem.
         [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple, IncludeExceptionDetailInFaults = true)]
@@ -90,6 +94,19 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                                 // Only this workflow's instance (it stands once for the running and once for the ended instances).
                                 Assert.NotEmpty(SearchManager.Instance.Results);
                                 Assert.All(SearchManager.Instance.Results, result => Assert.Equal(instanceId, result.WorkflowInstance.InstanceId));
+                            }
+
+                            // The designer opens the instance: a window of its own shows it with the workflow version it ran.
+                            WFSettings.Current = WFSettings.Current ?? new WFSettings();
+                            using (MainForm form = new MainForm())
+                            {
+                                DUIManager.Instance.Initialize(form);
+                                new OpenWorkflowInstanceAction(instanceId).Invoke();
+                                DUIInstanceDetails details = Assert.Single(DUIManager.Instance.Items.OfType<DUIInstanceDetails>());
+                                Assert.Equal(instanceId, details.Details.InstanceId);
+                                Assert.Equal(name, details.Title);
+                                Assert.False(details.FailedToLoadCanvas);
+                                Assert.NotNull(details.WorkflowUI);
                             }
                         }
                     }

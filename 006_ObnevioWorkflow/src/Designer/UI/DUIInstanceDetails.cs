@@ -16,7 +16,6 @@ using Obnevio.Workflow.BusinessProcess;
 
 using Obnevio.Workflow.UI;
 using Obnevio.Workflow.UI.Search;
-using Obnevio.Workflow.Objects.Spec;
 
 using Obnevio.Workflow.ComponentModel;
 
@@ -393,7 +392,7 @@ namespace Obnevio.Workflow.Designer.UI
                                 // 0.8 s is not.
                                 info.IsInteresting = (info.Duration > maximumExpectedExecutionTime);
                                 info.IsDynamicActivity = false;
-                                info.IsComposite = activityUi.Activity.ExecutionStyle != ActivityExecutionStyle.Normal;
+                                info.IsComposite = activityUi.Activity.ExecutionStyle != ChildrenExecutionStyle.None;
 
                                 // Composite activities are also considered interesting, but we don't want to highlight them
                                 info.IsInteresting &= !info.IsComposite;
@@ -420,7 +419,7 @@ namespace Obnevio.Workflow.Designer.UI
                                     // We are no longer 'discovering' all children ... and therfore the server will give us 'base_<num>_children'
                                     // to indicate that a composite activity created children. The original activity that created the children
                                     // will be in the string above though.
-                                    info.IsComposite = messageAsActivity.ActivityName.EndsWith("_Children") || activityUi.Activity.ExecutionStyle != ActivityExecutionStyle.Normal;
+                                    info.IsComposite = messageAsActivity.ActivityName.EndsWith("_Children") || activityUi.Activity.ExecutionStyle != ChildrenExecutionStyle.None;
 
                                     // Composite activities are also considered interesting, but we don't want to highlight them.
                                     info.IsInteresting &= !info.IsComposite;

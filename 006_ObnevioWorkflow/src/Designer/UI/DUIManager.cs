@@ -12,6 +12,7 @@ using Obnevio.UI;
 using Obnevio.Workflow.Actions;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.UI;
+using Obnevio.Workflow.UI.Search;
 
 namespace Obnevio.Workflow.Designer.UI
 {
@@ -26,6 +27,8 @@ namespace Obnevio.Workflow.Designer.UI
         private readonly List<string> recentFiles = new List<string>();
         private ErrorPopupForm errorPopup;
         private IWorkflowUIControl lastWorkflowUIControl;
+        // The views of an instance window's workflow (shown, or loaded but not shown): that window sets them.
+        private IWorkflowUIControl instanceWorkflowUIControl, instanceHiddenWorkflowUIControl;
 
         private DUIManager()
         {
@@ -84,29 +87,43 @@ namespace Obnevio.Workflow.Designer.UI
             get { return this.Toolbox; }
         }
 
+        /// <summary>The windows of the main window (documents and tool windows).</summary>
+        public BackendItemCollection Items
+        {
+            get { return this.Form.Items; }
+        }
+
         /// <summary>The workflow document shown in front, or null.</summary>
         public IWorkflowUIDocument CurrentDocument
         {
             get { return this.Form.SelectedDocument as IWorkflowUIDocument; }
         }
 
-        /// <summary>The view control of the workflow document shown in front, or null.</summary>
+        /// <summary>
+        /// The view control of the workflow document shown in front, or null. With an instance in
+        /// front (ISearchDetails) it is the one the instance's window sets while its workflow shows.
+        /// </summary>
         public IWorkflowUIControl SelectedWorkflowUIControl
         {
-            get { return this.CurrentDocument?.WorkflowUIControl; }
+            get { return this.Form.SelectedDocument is ISearchDetails ? this.instanceWorkflowUIControl : this.CurrentDocument?.WorkflowUIControl; }
+            set { this.instanceWorkflowUIControl = value; }
         }
 
         /// <summary>
         /// The view control of the workflow document that was in front before another kind of
         /// window (a search or an instance) came to the front, while that document stays open; else null.
+        /// With an instance in front, the view of its workflow that its window sets while the workflow is loaded but not shown.
         /// </summary>
         public IWorkflowUIControl SelectedButNotVisibleWorkflowUIControl
         {
             get
             {
+                if (this.Form.SelectedDocument is ISearchDetails)
+                    return this.instanceHiddenWorkflowUIControl;
                 IWorkflowUIControl last = this.lastWorkflowUIControl;
                 return this.SelectedWorkflowUIControl == null && this.WorkflowDocuments.Any(d => d.WorkflowUIControl == last) ? last : null;
             }
+            set { this.instanceHiddenWorkflowUIControl = value; }
         }
 
         /// <summary>Raised when another view control comes to the front (the old and the new one).</summary>

@@ -52,6 +52,7 @@ namespace Obnevio.Workflow.UI
         private Rectangle bounds;
         private int layoutSuspended;
         private bool initialized, readOnly;
+        private ExecutionState executionState;
 
         public ActivityUI(IActivityProxyEx activity)
         {
@@ -129,6 +130,16 @@ namespace Obnevio.Workflow.UI
         {
             get { return this.readOnly || (this.Parent != null && this.Parent.ReadOnly); }
             set { this.readOnly = value; }
+        }
+
+        public ExecutionState ExecutionState
+        {
+            get { return this.executionState; }
+            set
+            {
+                this.executionState = value;
+                this.Invalidate();
+            }
         }
 
         public Padding Padding { get; set; }
@@ -471,6 +482,9 @@ namespace Obnevio.Workflow.UI
                 this.DrawHotIndicator(g);
             if (this.IsSelected)
                 this.DrawSelectionIndicator(g);
+            if (this.ExecutionState != ExecutionState.None)
+                using (Pen pen = new Pen(this.ExecutionState == ExecutionState.Running ? Color.Orange : Color.Green, 2))
+                    g.DrawRectangle(pen, Rectangle.Inflate(Rectangle.Union(this.GetComponentBounds("Image"), this.GetComponentBounds("Name")), 4, 4));
             bool enabled = this.Enabled;
             Rectangle r = this.GetComponentBounds("Image");
             if (!r.IsEmpty)

@@ -82,6 +82,13 @@ namespace Obnevio.Workflow.UI
         }
     }
 
+    /// <summary>Whether a workflow view is for designing or shows a workflow instance.</summary>
+    public enum WorkflowUIDisplayStyle
+    {
+        DesignTimeView,
+        RunTimeView,
+    }
+
     /// <summary>
     /// The control showing a workflow canvas: draws it scrolled, passes the mouse and keys to
     /// it, and in pan mode moves the view with the mouse.
@@ -94,6 +101,13 @@ namespace Obnevio.Workflow.UI
         private CanvasUIBase canvas;
         private int drawingSuspended;
         private Point? panStart, dragStart;
+        private bool readOnly;
+
+        /// <summary>A control that shows no workflow until one is set (Workflow).</summary>
+        public WorkflowUIControl()
+            : this(null)
+        {
+        }
 
         public WorkflowUIControl(CanvasUIBase canvas)
         {
@@ -131,9 +145,13 @@ namespace Obnevio.Workflow.UI
             }
         }
 
+        /// <summary>A run-time view shows a workflow instance: its canvas refuses changes.</summary>
+        public WorkflowUIDisplayStyle Style { get; set; }
+
         public IWorkflow Workflow
         {
             get { return this.canvas == null ? null : this.canvas.Workflow; }
+            set { this.WorkflowUI = value == null ? null : new CanvasUIBase(value) { ReadOnly = this.readOnly || this.Style == WorkflowUIDisplayStyle.RunTimeView }; }
         }
 
         public bool PanMode { get; set; }
@@ -141,6 +159,12 @@ namespace Obnevio.Workflow.UI
         public bool ReadOnly
         {
             get { return this.canvas != null && this.canvas.ReadOnly; }
+            set
+            {
+                this.readOnly = value;
+                if (this.canvas != null)
+                    this.canvas.ReadOnly = value;
+            }
         }
 
         public Size MinimumCanvasSize

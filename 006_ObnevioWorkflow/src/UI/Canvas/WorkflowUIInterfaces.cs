@@ -8,6 +8,15 @@ using Obnevio.Workflow.ComponentModel;
 
 namespace Obnevio.Workflow.ComponentModel
 {
+    /// <summary>How far an activity ran in the workflow instance a run-time view shows.</summary>
+    public enum ExecutionState
+    {
+        None,
+        Running,
+        Finished,
+        Completed,
+    }
+
     /// <summary>The shape of an activity on a workflow view: where it stands (canvas coordinates) and how it is laid out.</summary>
     public interface IActivityUI
     {
@@ -33,6 +42,9 @@ namespace Obnevio.Workflow.ComponentModel
         bool IsAncestorDisabled { get; }
 
         bool ReadOnly { get; set; }
+
+        /// <summary>What the activity did in the instance a run-time view shows (None on a design view).</summary>
+        ExecutionState ExecutionState { get; set; }
 
         bool IsSelected { get; }
 
@@ -140,7 +152,8 @@ namespace Obnevio.Workflow.UI
 
         IWorkflowUI WorkflowUI { get; }
 
-        IWorkflow Workflow { get; }
+        /// <summary>The workflow shown; setting one shows it on a view of its own.</summary>
+        IWorkflow Workflow { get; set; }
 
         /// <summary>Whether dragging moves the view instead of selecting.</summary>
         bool PanMode { get; set; }
@@ -148,7 +161,7 @@ namespace Obnevio.Workflow.UI
         bool ContainsFocus { get; }
 
         /// <summary>Whether the view only shows its workflow and refuses changes.</summary>
-        bool ReadOnly { get; }
+        bool ReadOnly { get; set; }
 
         bool Focus();
 

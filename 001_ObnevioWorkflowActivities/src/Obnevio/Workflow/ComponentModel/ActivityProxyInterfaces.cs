@@ -29,6 +29,9 @@ namespace Obnevio.Workflow.ComponentModel
         /// <summary>Same as SafeName.</summary>
         string Name { get; }
 
+        /// <summary>How the activities inside it run (None for an activity that holds none).</summary>
+        ChildrenExecutionStyle ExecutionStyle { get; }
+
         /// <summary>The unique identifier of the activity in its workflow; tokens carry it.</summary>
         string SafeName { get; set; }
 

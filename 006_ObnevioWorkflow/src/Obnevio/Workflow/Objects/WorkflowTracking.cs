@@ -44,6 +44,20 @@ namespace Obnevio.Workflow.Objects
                 .ConvertAll(found => new WorkflowInstance(found.InstanceData));
         }
 
+        /// <summary>What the server's tracking recorded of the instance's activities, in the order they started.</summary>
+        public List<WorkflowInstanceMessage> RetrieveInstanceMessages(Guid instanceId)
+        {
+            OperationCommand command = new OperationCommand(KnownOperation.RetrieveInstanceActivityMessages);
+            command.SetParameter(ParameterSet.IdParameter, instanceId);
+            OperationResult result = this.connection.ExecuteCommand(command);
+            if (result == null || !result.PendingDownload.HasValue)
+            {
+                return new List<WorkflowInstanceMessage>();
+            }
+            return this.connection.TransferItems<ActivityDetail>(new ItemData { TransferId = result.PendingDownload.Value })
+                .ConvertAll(detail => (WorkflowInstanceMessage)new WorkflowInstanceActivityStatusMessage(detail));
+        }
+
         /// <summary>
         /// The instance as the server tracks it. One the server does not have (or does not show
         /// this user) is null, or with mustExist an error.

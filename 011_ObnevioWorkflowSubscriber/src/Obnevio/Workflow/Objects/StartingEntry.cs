@@ -28,6 +28,12 @@ namespace Obnevio.Workflow.Objects
 
         public string Server { get; private set; }
 
+        /// <summary>Whether this stands for no entry (an instance started without one).</summary>
+        public bool IsEmptyEntry
+        {
+            get { return this.Id <= 0; }
+        }
+
         /// <summary>Writes the entry into an instance's starting parameters, under the names the server reads.</summary>
         internal void AddTo(IDictionary<string, object> parameters)
         {

@@ -33,6 +33,23 @@ namespace Obnevio.Workflow.Objects.Instances
             get { return this.data.WorkflowName; }
         }
 
+        public int WorkflowId
+        {
+            get { return this.data.WorkflowId; }
+        }
+
+        /// <summary>The version of the workflow the instance runs.</summary>
+        public int Version
+        {
+            get { return this.data.Version; }
+        }
+
+        /// <summary>The entry the instance started on (an empty entry when it started on none).</summary>
+        public StartingEntry StartingEntry
+        {
+            get { return new StartingEntry(this.data.StartingEntryId, this.data.StartingEntryPath, this.data.StartingEntryGuid, this.data.StartingEntryRepository, this.data.StartingEntryServer); }
+        }
+
         public WorkflowInstanceStatus Status
         {
             get { return (WorkflowInstanceStatus)this.data.InstanceStatus; }
