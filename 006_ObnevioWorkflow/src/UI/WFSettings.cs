@@ -18,6 +18,8 @@ namespace Obnevio.Workflow.UI
             this.ConfirmUpdateWorkflow = true;
             this.AutosaveFrequency = 10;
             this.MaximumUndoTransactions = 100;
+            this.DefaultMaxDescriptionSummaryWidth = 200;
+            this.ShowPropertiesInFullScreen = true;
         }
 
         public static WFSettings Current { get; set; }
@@ -87,5 +89,14 @@ namespace Obnevio.Workflow.UI
 
         /// <summary>The criteria of the last workflow statistics report, which the report dialog starts with.</summary>
         public Obnevio.Workflow.Objects.SearchFilterOptions LastUsedSearchFilterOptions { get; set; }
+
+        /// <summary>The width the canvas wraps descriptions at when the workflow sets none (int.MaxValue: no wrapping); 200, the canvas' own default.</summary>
+        public int DefaultMaxDescriptionSummaryWidth { get; set; }
+
+        /// <summary>Whether the full screen view shows the properties pane.</summary>
+        public bool ShowPropertiesInFullScreen { get; set; }
+
+        /// <summary>Whether the properties pane shows the properties by category (else with bold labels).</summary>
+        public bool CategorizePropertiesInPropertiesPane { get; set; }
     }
 }

@@ -7,7 +7,7 @@ using Obnevio.Workflow.ComponentModel;
 namespace Obnevio.Workflow.UI
 {
     /// <summary>The control a canvas is drawn in, as the canvas sees it: its size, scroll bars and redrawing.</summary>
-    public interface IContainerUI
+    public interface IContainerUI : IWin32Window
     {
         /// <summary>The smallest size the canvas takes: the visible area.</summary>
         Size MinimumCanvasSize { get; }
@@ -17,6 +17,9 @@ namespace Obnevio.Workflow.UI
         CanvasScrollBar HorizontalScrollBar { get; }
 
         bool DrawBorder { get; }
+
+        /// <summary>The display style of the view shown (kept for the next view while none is).</summary>
+        WorkflowUIDisplayStyle Style { get; set; }
 
         /// <summary>How far the view is scrolled right (0 when the bar is hidden).</summary>
         int EffectiveHorizontalScrollBarValue { get; }
@@ -82,13 +85,6 @@ namespace Obnevio.Workflow.UI
         }
     }
 
-    /// <summary>Whether a workflow view is for designing or shows a workflow instance.</summary>
-    public enum WorkflowUIDisplayStyle
-    {
-        DesignTimeView,
-        RunTimeView,
-    }
-
     /// <summary>
     /// The control showing a workflow canvas: draws it scrolled, passes the mouse and keys to
     /// it, and in pan mode moves the view with the mouse.
@@ -101,9 +97,9 @@ namespace Obnevio.Workflow.UI
         private CanvasUIBase canvas;
         private int drawingSuspended;
         private Point? panStart, dragStart;
+        private WorkflowUIDisplayStyle style;
         private bool readOnly;
 
-        /// <summary>A control that shows no workflow until one is set (Workflow).</summary>
         public WorkflowUIControl()
             : this(null)
         {
@@ -145,13 +141,16 @@ namespace Obnevio.Workflow.UI
             }
         }
 
-        /// <summary>A run-time view shows a workflow instance: its canvas refuses changes.</summary>
-        public WorkflowUIDisplayStyle Style { get; set; }
-
+        /// <summary>Setting a workflow shows it on a view in this control's style; a run-time view (an instance's) refuses changes.</summary>
         public IWorkflow Workflow
         {
             get { return this.canvas == null ? null : this.canvas.Workflow; }
-            set { this.WorkflowUI = value == null ? null : new CanvasUIBase(value) { ReadOnly = this.readOnly || this.Style == WorkflowUIDisplayStyle.RunTimeView }; }
+            set
+            {
+                this.WorkflowUI = value == null ? null : WorkflowSerializer.Instance.CreateWorkflowUI(value, this.Style);
+                if (this.canvas != null)
+                    this.canvas.ReadOnly = this.readOnly || this.Style == WorkflowUIDisplayStyle.RunTimeView;
+            }
         }
 
         public bool PanMode { get; set; }
@@ -185,6 +184,18 @@ namespace Obnevio.Workflow.UI
         public bool DrawBorder
         {
             get { return this.BorderStyle != BorderStyle.None; }
+            set { this.BorderStyle = value ? BorderStyle.FixedSingle : BorderStyle.None; }
+        }
+
+        public WorkflowUIDisplayStyle Style
+        {
+            get { return this.canvas != null ? this.canvas.Style : this.style; }
+            set
+            {
+                this.style = value;
+                if (this.canvas != null)
+                    this.canvas.Style = value;
+            }
         }
 
         public int EffectiveHorizontalScrollBarValue
