@@ -22,6 +22,7 @@ namespace Obnevio.Workflow.UI
         private readonly Button uxBrowse = new Button { Text = CommonWorkflowStrings.BrowseDDD, Dock = DockStyle.Right };
         private readonly LfListView uxResults = new LfListView { Dock = DockStyle.Fill, View = View.List, MultiSelect = false, FullRowSelect = true };
         private bool singleProfileMode = true;
+        private Trustee preselected;
 
         public WorkflowUserSearchDialog()
         {
@@ -56,10 +57,61 @@ namespace Obnevio.Workflow.UI
 
         public TrusteeDirectory SelectedProvider { get; set; }
 
-        /// <summary>The user or group picked; null when none is.</summary>
-        public TrusteeSearchResult SelectedUser
+        /// <summary>Which kinds of trustees a search lists: users, groups, or both (also when browsing a group's tree).</summary>
+        public enum SearchMode
         {
-            get { return uxResults.SelectedItems.Count == 0 ? null : (TrusteeSearchResult)uxResults.SelectedItems[0].Tag; }
+            Users,
+            Groups,
+            Both,
+            Tree,
+        }
+
+        /// <summary>Which further properties of the trustees the dialog shows at first.</summary>
+        public enum AdditionalPropertyTypes
+        {
+            None,
+            UsersInGroup,
+        }
+
+        public AdditionalPropertyTypes ShowAdditionalProperties { get; set; }
+
+        /// <summary>Whether the dialog opens showing the selected trustee where it stands.</summary>
+        public bool ViewInPlace { get; set; }
+
+        /// <summary>Whether the user can only look (no new search, no other profile).</summary>
+        public bool ReadOnly
+        {
+            get { return !uxSearch.Enabled; }
+            set { uxSearch.Enabled = !value; uxProfiles.Enabled = !value && AllowChangeConnectionProfile; }
+        }
+
+        public bool AllowChangeConnectionProfile
+        {
+            get { return uxProfiles.Enabled; }
+            set { uxProfiles.Enabled = value; }
+        }
+
+        public SearchMode SearchModeSetting { get; set; }
+
+        /// <summary>The text searched for when the dialog opens.</summary>
+        public string SearchValue
+        {
+            get { return uxSearchValue.Text; }
+            set { uxSearchValue.Text = value; }
+        }
+
+        /// <summary>Whether the user may pick another connection profile to search with.</summary>
+        public bool AllowChanges
+        {
+            get { return uxProfiles.Enabled; }
+            set { uxProfiles.Enabled = value; }
+        }
+
+        /// <summary>The user or group picked (at first, the one given, searched for by its name); null when none is.</summary>
+        public Trustee SelectedUser
+        {
+            get { return uxResults.SelectedItems.Count == 0 ? preselected : ((TrusteeSearchResult)uxResults.SelectedItems[0].Tag).GetTrustee(); }
+            set { preselected = value; SearchValue = value == null ? null : value.DisplayName; }
         }
 
         /// <summary>Whether the directory is searched with the one profile given (else the user picks among them).</summary>
@@ -72,6 +124,12 @@ namespace Obnevio.Workflow.UI
         public ConnectionProfile SelectedProfile
         {
             get { return uxProfiles.SelectedItem as ConnectionProfile; }
+            set
+            {
+                if (value != null && !uxProfiles.Items.Contains(value))
+                    uxProfiles.Items.Add(value);
+                uxProfiles.SelectedItem = value;
+            }
         }
 
         public string FolderPath
@@ -89,6 +147,16 @@ namespace Obnevio.Workflow.UI
                 dialog.uxProfiles.SelectedItem = selectedProfile ?? profiles[0];
             dialog.SelectedProvider = directory;
             dialog.SingleProfileMode = dialog.SingleProfileMode;
+        }
+
+        /// <summary>Gives the dialog the connection profile of the activity (when it has one) to search the directory with.</summary>
+        public static void ProcessProfilesForSingleDirectoryConfiguration(WorkflowUserSearchDialog dialog, TrusteeDirectory directory, Obnevio.Workflow.ComponentModel.IActivityProxyEx activity)
+        {
+            Obnevio.Workflow.ComponentModel.IConnectionProfile source = activity as Obnevio.Workflow.ComponentModel.IConnectionProfile;
+            List<ConnectionProfile> profiles = new List<ConnectionProfile>();
+            if (source != null && source.ConnectionProfile != null)
+                profiles.Add(source.ConnectionProfile);
+            ProcessProfilesForSingleDirectoryConfiguration(dialog, directory, profiles, null);
         }
 
         /// <summary>Lets the user pick a folder of this machine as the dialog's folder.</summary>
@@ -115,8 +183,14 @@ namespace Obnevio.Workflow.UI
                 return;
             try
             {
-                foreach (TrusteeSearchResult found in SelectedProvider.Search(null, string.IsNullOrEmpty(uxSearchValue.Text) ? "*" : uxSearchValue.Text, null))
-                    uxResults.Items.Add(new ListViewItem(found.ToString()) { Tag = found });
+                TrusteeDirectoryProperties properties = SelectedProvider.Properties;
+                TrusteeProperty[] required = new[] { properties.IdProperty, properties.AccountNameProperty, properties.EmailProperty, properties.FolderProperty }.Where(p => p != null).ToArray();
+                foreach (TrusteeSearchResult found in SelectedProvider.Search(null, string.IsNullOrEmpty(uxSearchValue.Text) ? "*" : uxSearchValue.Text, required))
+                {
+                    bool isGroup = found.GetTrustee().IsGroup;
+                    if ((SearchModeSetting != SearchMode.Users || !isGroup) && (SearchModeSetting != SearchMode.Groups || isGroup))
+                        uxResults.Items.Add(new ListViewItem(found.ToString()) { Tag = found });
+                }
             }
             catch (Exception ex)
             {
