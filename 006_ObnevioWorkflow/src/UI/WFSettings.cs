@@ -87,6 +87,9 @@ namespace Obnevio.Workflow.UI
         /// <summary>Whether opening an instance also shows it in the web viewer.</summary>
         public bool AutoShowWebViewerWhenOpeningAnInstance { get; set; }
 
+        /// <summary>The criteria of the last workflow statistics report, which the report dialog starts with.</summary>
+        public Obnevio.Workflow.Objects.SearchFilterOptions LastUsedSearchFilterOptions { get; set; }
+
         /// <summary>The width the canvas wraps descriptions at when the workflow sets none (int.MaxValue: no wrapping); 200, the canvas' own default.</summary>
         public int DefaultMaxDescriptionSummaryWidth { get; set; }
 

@@ -29,6 +29,9 @@ namespace Obnevio.Workflow.ComponentModel
         /// <summary>Same as SafeName.</summary>
         string Name { get; }
 
+        /// <summary>How the activities inside it run (None for an activity that holds none).</summary>
+        ChildrenExecutionStyle ExecutionStyle { get; }
+
         /// <summary>The unique identifier of the activity in its workflow; tokens carry it.</summary>
         string SafeName { get; set; }
 
@@ -228,7 +231,11 @@ namespace Obnevio.Workflow.ComponentModel
 
         void AddBinding(IActivityProxyEx proxy, string property, IActivityProxyEx source, string sourceProperty);
 
+        void AddBinding(IActivityProxyEx proxy, string property, Type bindingType, IActivityProxyEx source, string sourceProperty);
+
         void AddToken(string name, string activityName, Type tokenType, string bindingPath);
+
+        void AddToken(Token token);
 
         /// <summary>An activity published alongside the proxy under the given name, created when asked.</summary>
         IActivityProxyEx GetDynamicActivity(IActivityProxyEx owner, string name, bool create);
