@@ -2223,6 +2223,10 @@ namespace Obnevio.Workflow
         /// 783: The entry {0} ({1}) was skipped: its definition is not valid.
         /// </summary>
         public const int TaskSkippedEntryWithInvalidDefinition = 783;
+        /// <summary>
+        /// 784: Unable to use the attached property {0}.
+        /// </summary>
+        public const int OperationInvalid_UnableToUseAttachedProperty = 784;
 
     }
 }
