@@ -97,7 +97,7 @@ namespace Obnevio.Workflow.UI
         private CanvasUIBase canvas;
         private int drawingSuspended;
         private Point? panStart, dragStart;
-        private WorkflowUIDisplayStyle style;
+        private WorkflowUIDisplayStyle? style;
         private bool readOnly;
 
         public WorkflowUIControl()
@@ -134,6 +134,8 @@ namespace Obnevio.Workflow.UI
                 this.canvas = (CanvasUIBase)value;
                 if (this.canvas != null)
                 {
+                    if (this.style != null)
+                        this.canvas.Style = this.style.Value;
                     this.canvas.SetContainer(this, this.RightToLeft == System.Windows.Forms.RightToLeft.Yes);
                     this.canvas.PerformLayout();
                 }
@@ -189,7 +191,7 @@ namespace Obnevio.Workflow.UI
 
         public WorkflowUIDisplayStyle Style
         {
-            get { return this.canvas != null ? this.canvas.Style : this.style; }
+            get { return this.canvas != null ? this.canvas.Style : this.style.GetValueOrDefault(); }
             set
             {
                 this.style = value;
