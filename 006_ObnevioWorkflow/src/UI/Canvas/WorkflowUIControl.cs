@@ -98,6 +98,7 @@ namespace Obnevio.Workflow.UI
         private int drawingSuspended;
         private Point? panStart, dragStart;
         private WorkflowUIDisplayStyle style;
+        private bool readOnly;
 
         public WorkflowUIControl()
             : this(null)
@@ -140,9 +141,16 @@ namespace Obnevio.Workflow.UI
             }
         }
 
+        /// <summary>Setting a workflow shows it on a view in this control's style; a run-time view (an instance's) refuses changes.</summary>
         public IWorkflow Workflow
         {
             get { return this.canvas == null ? null : this.canvas.Workflow; }
+            set
+            {
+                this.WorkflowUI = value == null ? null : WorkflowSerializer.Instance.CreateWorkflowUI(value, this.Style);
+                if (this.canvas != null)
+                    this.canvas.ReadOnly = this.readOnly || this.Style == WorkflowUIDisplayStyle.RunTimeView;
+            }
         }
 
         public bool PanMode { get; set; }
@@ -150,6 +158,12 @@ namespace Obnevio.Workflow.UI
         public bool ReadOnly
         {
             get { return this.canvas != null && this.canvas.ReadOnly; }
+            set
+            {
+                this.readOnly = value;
+                if (this.canvas != null)
+                    this.canvas.ReadOnly = value;
+            }
         }
 
         public Size MinimumCanvasSize
