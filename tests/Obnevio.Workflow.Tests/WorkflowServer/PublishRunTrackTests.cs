@@ -82,25 +82,26 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                             Assert.Equal(WorkflowStatusProxy.Completed, found.InstanceStatus);
                             Assert.Equal("Test rule", found.WorkflowRuleName);
 
-                            // The designer's instance search (on its default connection) finds the instance by its workflow's name.
+                            // The designer's instance search (on its default connection) finds the instance by its workflow's
+                            // name and lists it in the results pane; opened, it shows in a window of its own with the workflow
+                            // version it ran.
                             WorkflowApplication.Default.Registration = registration;
+                            WFSettings.Current = WFSettings.Current ?? new WFSettings();
+                            using (MainForm form = new MainForm())
                             using (var searched = new ManualResetEvent(false))
                             {
+                                DUIManager.Instance.Initialize(form);
                                 Exception error = null;
                                 SearchManager.Instance.SearchFinished += (s, e) => { error = e.Value; searched.Set(); };
                                 Assert.True(SearchManager.Instance.RunSearch(new SearchFilterOptions { WorkflowName = name }, null, false));
                                 Assert.True(searched.WaitOne(TimeSpan.FromSeconds(30)));
                                 Assert.Null(error);
+                                System.Windows.Forms.Application.DoEvents();
+                                DUIManager.Instance.SearchResults.SelectAll();
                                 // Only this workflow's instance (it stands once for the running and once for the ended instances).
-                                Assert.NotEmpty(SearchManager.Instance.Results);
-                                Assert.All(SearchManager.Instance.Results, result => Assert.Equal(instanceId, result.WorkflowInstance.InstanceId));
-                            }
+                                Assert.NotEmpty(DUIManager.Instance.SearchResults.SelectedResults);
+                                Assert.All(DUIManager.Instance.SearchResults.SelectedResults, result => Assert.Equal(instanceId, result.WorkflowInstance.InstanceId));
 
-                            // The designer opens the instance: a window of its own shows it with the workflow version it ran.
-                            WFSettings.Current = WFSettings.Current ?? new WFSettings();
-                            using (MainForm form = new MainForm())
-                            {
-                                DUIManager.Instance.Initialize(form);
                                 new OpenWorkflowInstanceAction(instanceId).Invoke();
                                 DUIInstanceDetails details = Assert.Single(DUIManager.Instance.Items.OfType<DUIInstanceDetails>());
                                 Assert.Equal(instanceId, details.Details.InstanceId);

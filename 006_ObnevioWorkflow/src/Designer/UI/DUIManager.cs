@@ -142,12 +142,12 @@ namespace Obnevio.Workflow.Designer.UI
         public IBackendItem InitiallySelectedWindow { get; set; }
 
         // The instance search windows and the rule manager: null until their windows are built
-        // (SearchContainer, SearchToolbox, DUIRunningActivitiesResults are left out; no file holds the rule manager).
+        // (SearchContainer and SearchToolbox are left out; no file holds the rule manager).
         public IBackendItem SearchControl { get; private set; }
 
         public IBackendItem SearchToolbox { get; private set; }
 
-        public IBackendItem SearchResults { get; private set; }
+        public SearchResultsView SearchResults { get; private set; }
 
         public IBackendItem RuleManager { get; private set; }
 
@@ -197,6 +197,10 @@ namespace Obnevio.Workflow.Designer.UI
             this.ErrorLog = new ErrorLogView();
             form.DockTo(this.ErrorLog, null, DockLocation.Bottom);
             form.CloseWindow(this.ErrorLog);
+            // The instances the searches find dock at the bottom, closed until a search ends.
+            this.SearchResults = new SearchResultsView();
+            form.DockTo(this.SearchResults, null, DockLocation.Bottom);
+            form.CloseWindow(this.SearchResults);
             this.errorPopup = new ErrorPopupForm();
             this.FindReplace = new DUIFindReplace();
             form.DockTo(this.FindReplace, null, DockLocation.Bottom);
