@@ -114,6 +114,17 @@ namespace Obnevio.Workflow.Actions
             return GetTrusteeDirectories().FirstOrDefault(d => string.Equals(d.Properties.BackingObject.QualifiedName, directory.QualifiedName, StringComparison.OrdinalIgnoreCase));
         }
 
+        /// <summary>
+        /// The users and groups of the directories that the text names: by qualified name when it is one, else by
+        /// display name; each with its e-mail address.
+        /// </summary>
+        public static IEnumerable<TrusteeSearchResult> SearchForTrustee(string text, IEnumerable<TrusteeDirectory> directories)
+        {
+            bool qualified = Obnevio.Workflow.ComponentModel.DirectoryServices.WorkflowUserProvider.IsQualifiedName(text);
+            return directories.SelectMany(directory => directory.Search(null, qualified ? "*" : text, directory.Properties.EmailProperty == null ? null : new[] { directory.Properties.EmailProperty })
+                .Where(found => !qualified || string.Equals(found.QualifiedName, text, StringComparison.OrdinalIgnoreCase))).ToList();
+        }
+
         private static List<EmailServer> EmailServers(bool defaultOnly)
         {
             ItemData item = new ItemData(KnownTransfer.EmailServer);

@@ -94,6 +94,7 @@ namespace Obnevio.Workflow
                 targets = processors.ToArray();
             foreach (IDesignerNotificationProcessor processor in targets)
                 processor.ProcessNotification(notification);
+            (notification as Notifications.MessageBoxNotification)?.Show();
             if (notification.Error != null && !notification.Handled)
             {
                 notification.Handled = true;

@@ -198,4 +198,48 @@ namespace Obnevio.Workflow.UI
             }
         }
     }
+
+    /// <summary>Lets the user pick one of the users and groups that a name matched in several directories.</summary>
+    public class WorkflowUserSelectionForm : Form
+    {
+        private readonly LfListView uxResults = new LfListView { Dock = DockStyle.Fill, View = View.Details, MultiSelect = false, FullRowSelect = true };
+
+        public WorkflowUserSelectionForm()
+        {
+            Width = 420;
+            Height = 300;
+            StartPosition = FormStartPosition.CenterParent;
+            uxResults.Columns.Add(CommonWorkflowStrings.Name, 200);
+            uxResults.Columns.Add(string.Empty, 180);
+            var buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 32, FlowDirection = FlowDirection.RightToLeft };
+            var cancel = new Button { Text = CommonWorkflowStrings.Cancel, DialogResult = DialogResult.Cancel };
+            var ok = new Button { Text = CommonWorkflowStrings.OK, DialogResult = DialogResult.OK };
+            buttons.Controls.Add(cancel);
+            buttons.Controls.Add(ok);
+            Controls.Add(uxResults);
+            Controls.Add(buttons);
+            AcceptButton = ok;
+            CancelButton = cancel;
+            uxResults.DoubleClick += (s, e) => { if (SelectedUser != null) DialogResult = DialogResult.OK; };
+        }
+
+        /// <summary>The user or group picked; null when none is.</summary>
+        public TrusteeSearchResult SelectedUser
+        {
+            get { return uxResults.SelectedItems.Count == 0 ? null : (TrusteeSearchResult)uxResults.SelectedItems[0].Tag; }
+        }
+
+        /// <summary>Lists the matches, each with the directory it is in (the one whose qualified name starts its own).</summary>
+        public void SetFormInformation(IEnumerable<TrusteeDirectory> directories, IEnumerable<TrusteeSearchResult> results)
+        {
+            uxResults.Items.Clear();
+            foreach (TrusteeSearchResult found in results)
+            {
+                TrusteeDirectory directory = directories.FirstOrDefault(d => found.QualifiedName != null && found.QualifiedName.StartsWith(d.Properties.BackingObject.QualifiedName ?? "\0", StringComparison.OrdinalIgnoreCase));
+                uxResults.Items.Add(new ListViewItem(new[] { found.ToString(), directory == null ? string.Empty : directory.DisplayName }) { Tag = found });
+            }
+            if (uxResults.Items.Count > 0)
+                uxResults.Items[0].Selected = true;
+        }
+    }
 }

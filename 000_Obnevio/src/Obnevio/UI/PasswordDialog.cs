@@ -38,6 +38,13 @@ namespace Obnevio.UI
             set { this.HelpTopic = value; }
         }
 
+        /// <summary>Adds the text at the end of the password (and of its confirmation).</summary>
+        protected void AppendToPassword(string text)
+        {
+            this.password.Text += text;
+            this.confirmation.Text += text;
+        }
+
         /// <summary>The password typed in, encrypted.</summary>
         public SecureString Password
         {

@@ -289,6 +289,9 @@ namespace Obnevio.UI
             this.ShowTokenDialogItem = true;
         }
 
+        /// <summary>The font size the control was laid out for; the panel is scaled with the form that holds it.</summary>
+        public SizeF AutoScaleDimensions { get; set; }
+
         /// <summary>Raised when a token is chosen from the token list; a handler that inserts it sets Handled.</summary>
         public event EventHandler<Obnevio.Workflow.ComponentModel.HandledEventArgs<TokenListMenuItem>> TokenClicked;
 

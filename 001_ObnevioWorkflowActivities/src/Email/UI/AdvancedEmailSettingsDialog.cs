@@ -396,7 +396,7 @@ namespace Obnevio.Workflow.Activities.Email.UI
                                             property = emailServerReference;
                                         }
                                         Display<EmailServerReference> item3 = new(property!, property!.Name);
-                                        uxEmailServers.SelectItem(item3, enableControl: true);
+                                        uxEmailServers.SelectItem(item3, true);
                                     }
                                 }
                             }

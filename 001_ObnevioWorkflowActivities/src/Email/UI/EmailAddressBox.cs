@@ -1,5 +1,6 @@
 using Obnevio.Project;
 using Obnevio.Workflow.Actions;
+using Obnevio.Workflow.ComponentModel.DirectoryServices;
 using Obnevio.Workflow.Notifications;
 using Obnevio.Workflow.Objects.DirectoryServices;
 using Obnevio.Workflow.UI;
@@ -165,7 +166,7 @@ namespace Obnevio.Workflow.Activities.Email.UI
         {
             try
             {
-                if (TrusteeUtilites.IsQualifiedName(address))
+                if (WorkflowUserProvider.IsQualifiedName(address))
                 {
                     var trustee = ActivityActions.SearchForTrustee(address, providers).FirstOrDefault();
                     if (trustee != null)
@@ -184,7 +185,7 @@ namespace Obnevio.Workflow.Activities.Email.UI
             }
             // A qualified name that still survives after lookup becomes empty, so callers never
             // receive an unresolved qualified name from here.
-            if (TrusteeUtilites.IsQualifiedName(address))
+            if (WorkflowUserProvider.IsQualifiedName(address))
             {
                 address = string.Empty;
             }
@@ -259,7 +260,7 @@ namespace Obnevio.Workflow.Activities.Email.UI
                                 bool validName = true;
                                 // there could be normal text if this was generated from drag and drop...we may want to make sure that this is a real name
 
-                                if (TrusteeUtilites.IsQualifiedName(address))
+                                if (WorkflowUserProvider.IsQualifiedName(address))
                                 {
                                     // A qualified name that cannot be resolved comes back as an
                                     // empty string and is still added to the list.
@@ -290,7 +291,7 @@ namespace Obnevio.Workflow.Activities.Email.UI
                                     {
                                         trustee = results[0].GetTrustee();
                                         string address2 = GetAddress(trustee, address);
-                                        if (!TrusteeUtilites.IsQualifiedName(address2))
+                                        if (!WorkflowUserProvider.IsQualifiedName(address2))
                                         {
                                             emailAddresses.Add(address2);
                                             addedEmail = false;
@@ -310,7 +311,7 @@ namespace Obnevio.Workflow.Activities.Email.UI
                                             {
                                                 trustee = dialog.SelectedUser.GetTrustee();
                                                 string address2 = GetAddress(trustee, address);
-                                                if (!TrusteeUtilites.IsQualifiedName(address2))
+                                                if (!WorkflowUserProvider.IsQualifiedName(address2))
                                                 {
                                                     emailAddresses.Add(address2);
                                                     addedEmail = false;

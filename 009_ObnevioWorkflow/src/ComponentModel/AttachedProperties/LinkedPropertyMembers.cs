@@ -42,6 +42,15 @@ namespace Obnevio.Workflow.ComponentModel.AttachedProperties
         }
     }
 
+    public partial class EmailServerReferenceCollection
+    {
+        /// <summary>The references in a list of their own.</summary>
+        public static explicit operator List<EmailServerReference>(EmailServerReferenceCollection collection)
+        {
+            return collection.ToList();
+        }
+    }
+
     public partial class EmailServerReference
     {
         /// <summary>Whether email activities that name no server use this one.</summary>

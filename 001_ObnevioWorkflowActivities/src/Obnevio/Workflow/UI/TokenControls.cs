@@ -20,7 +20,7 @@ namespace Obnevio.UI
     }
 
     /// <summary>Asks for the token editor of a token control.</summary>
-    public class ShowTokenEditorArgs : HandledEventArgs
+    public class ShowTokenEditorArgs : CancelEventArgs
     {
         public ShowTokenEditorArgs(Obnevio.Workflow.UI.ControlWithTokensMenu control)
         {
@@ -530,6 +530,34 @@ namespace Obnevio.Workflow.UI
             if (this.list.Items.Count > 0)
                 this.list.SelectedIndex = 0;
         }
+    }
+
+    /// <summary>
+    /// The token dialog over the tokens an activity can use (its token service's); TokenValue is the token chosen, as
+    /// written in text (at first, the value given).
+    /// </summary>
+    public class TokenBindingDialog : TokenDialog
+    {
+        private string tokenValue;
+
+        public TokenBindingDialog(IActivityProxyEx proxy, IProxyTokenService tokenService, List<Token> customTokens, Type tokenType)
+            : this(proxy, tokenService, customTokens, tokenType, null, null, null)
+        {
+        }
+
+        public TokenBindingDialog(IActivityProxyEx proxy, IProxyTokenService tokenService, List<Token> customTokens, Type tokenType, TokenResolver resolver, Func<Token, object, bool> filter, object filterState)
+            : base(tokenService == null ? new TokenCollection() : tokenService.RetrieveTokenDataFromContextActivity(proxy))
+        {
+        }
+
+        public string TokenValue
+        {
+            get { return this.SelectedTokenText ?? this.tokenValue; }
+            set { this.tokenValue = value; }
+        }
+
+        /// <summary>Whether the value given is shown selected; the dialog shows the token list, where nothing is typed.</summary>
+        public bool SelectAllTextInitially { get; set; }
     }
 
     /// <summary>A token text box with its token button: Value is the text, ValueChanged tells of each change.</summary>
