@@ -63,6 +63,15 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                             var source = new BinaryFileUpload { FileName = "published.wfx", Content = Encoding.UTF8.GetBytes("<SequentialWorkflowActivityProxy><Name>" + name + "</Name></SequentialWorkflowActivityProxy>") };
                             int workflowId = ((WorkflowPublishResults)connection.ExecuteCommand(publish, new Dictionary<string, BinaryFileUpload> { { "Source", source } }).Results[WcfOperationResult.ValueName]).WorkflowId;
 
+                            // The designer's termination options of the workflow are kept by the server.
+                            PublishedWorkflow published = connection.Database.GetPublishedWorkflow(name, true);
+                            TerminationOptions termination = published.GetTerminationOptions();
+                            Assert.False(termination.SendEmailOnTermination);
+                            termination.ProcessEmails = "admin@localhost";
+                            termination.Update();
+                            Assert.Equal("admin@localhost", published.GetTerminationOptions().ProcessEmails);
+                            Assert.Equal("admin@localhost", ServerApplication.GetOptions().GetWorkflowOption(workflowId, WorkflowServerOptionType.WorkflowAdminEmails, false));
+
                             Guid instanceId = Guid.Empty;
                             using (var completed = new ManualResetEvent(false))
                             {

@@ -11,8 +11,8 @@ namespace Obnevio.Workflow.Operations.Subscriber
     /// <summary>
     /// The downloads the subscriber and the designer ask for beside the other factories' ones: a
     /// server option's value (by its id), the subscribers' starting rules (those reacting to
-    /// repository events, active, with their conditions; a name limits them to that workflow) and
-    /// when the rules last changed (the latest publish).
+    /// repository events, active, with their conditions; a name limits them to that workflow),
+    /// when the rules last changed (the latest publish), and a workflow's own option (Id, Option).
     /// </summary>
     internal sealed class ClientDownloadFactory : CommunicationServiceFactory
     {
@@ -20,7 +20,7 @@ namespace Obnevio.Workflow.Operations.Subscriber
         {
             return transferType == KnownTransfer.ServerOption || transferType == KnownTransfer.SubscriberRules || transferType == KnownTransfer.PublishingStats
                 || transferType == KnownTransfer.WebService || transferType == KnownTransfer.EmailServer
-                || transferType == KnownTransfer.DataSource;
+                || transferType == KnownTransfer.DataSource || transferType == KnownTransfer.WorkflowOptions;
         }
 
         public override ItemDownloadBase CreateDownload(ItemData data)
@@ -34,6 +34,11 @@ namespace Obnevio.Workflow.Operations.Subscriber
                         throw WER.NewArgumentNullException("Id");
                     }
                     return new MemoryDownload<bool>(Convert.ToBoolean(ServerApplication.GetOptions().GetServerOption((WorkflowServerOptionType)id.Value)));
+
+                case KnownTransfer.WorkflowOptions:
+                    int workflowId = data.GetIdParameter<int>() ?? throw WER.NewArgumentNullException("Id");
+                    WorkflowServerOptionType option = data.GetNullableParameter<WorkflowServerOptionType>("Option") ?? throw WER.NewArgumentNullException("Option");
+                    return new MemoryDownload<string>(Convert.ToString(ServerApplication.GetOptions().GetWorkflowOption(workflowId, option, true), System.Globalization.CultureInfo.InvariantCulture));
 
                 case KnownTransfer.SubscriberRules:
                     string name = data.GetNameParameter();

@@ -52,6 +52,7 @@ namespace Obnevio.Workflow.Operations.Workflow
                 case KnownOperation.GenerateToolbox:
                 case KnownOperation.WorkflowReportOperation:
                 case KnownOperation.SearchWorkflowDefinitions:
+                case KnownOperation.SetWorkflowOptions:
                     return true;
             }
             return false;
@@ -77,6 +78,7 @@ namespace Obnevio.Workflow.Operations.Workflow
                 case KnownOperation.GenerateInstanceReport: retVal = new GenerateInstanceReportOperation(); break;
                 case KnownOperation.SearchWorkflowDefinitions: retVal = new SearchWorkflowDefinitionsOperation(); break;
                 case KnownOperation.WorkflowReportOperation: retVal = new WorkflowReportOperation(); break;
+                case KnownOperation.SetWorkflowOptions: retVal = new SetWorkflowOptionsOperation(); break;
             }
 
             return retVal;

@@ -86,6 +86,17 @@ namespace Obnevio.Workflow.Objects
             QueueWorkflowWithMappedParameters(this.connection, this.Name, ruleName, startingEntry, initiator, options, inputParameters);
         }
 
+        /// <summary>The server's options for the workflow's terminated instances.</summary>
+        public TerminationOptions GetTerminationOptions()
+        {
+            return new TerminationOptions(this.connection, this.Id);
+        }
+
+        public PerformanceOptions GetPerformanceOptions()
+        {
+            return new PerformanceOptions(this.connection, this.Id);
+        }
+
         /// <summary>How GetFormattedWorkflow writes the definition: indented for reading, or as the server keeps it.</summary>
         public enum WorkflowFormatType
         {
