@@ -14,40 +14,16 @@ namespace Obnevio.Workflow.Objects
     /// A workflow published on the workflow server, as the server lists it to a client
     /// (<see cref="WorkflowDatabase.GetPublishedWorkflows"/>).
     /// </summary>
-    public class PublishedWorkflow
+    public class PublishedWorkflow : WorkflowObject
     {
-        private readonly WorkflowConnection connection;
-        private readonly WorkflowInformation information;
-
         internal PublishedWorkflow(WorkflowConnection connection, WorkflowInformation information)
+            : base(connection, information)
         {
-            this.connection = connection;
-            this.information = information;
-        }
-
-        public int Id
-        {
-            get { return this.information.WorkflowId; }
-        }
-
-        public string Name
-        {
-            get { return this.information.Name; }
-        }
-
-        public string Description
-        {
-            get { return this.information.Description; }
-        }
-
-        public int Version
-        {
-            get { return this.information.Version; }
         }
 
         public DateTime LastUpdated
         {
-            get { return this.information.LastUpdated; }
+            get { return this.Information.LastUpdated; }
         }
 
         /// <summary>Starts the workflow named on the entry for the initiator, through the server's creation queue; the rule name says what started it.</summary>
@@ -58,7 +34,7 @@ namespace Obnevio.Workflow.Objects
 
         public void StartWorkflow(string ruleName, StartingEntry startingEntry, Obnevio.Workflow.ComponentModel.Initiator initiator, WorkflowCreationOptions options)
         {
-            StartWorkflow(this.connection, this.Name, ruleName, startingEntry, initiator, options);
+            StartWorkflow(this.Connection, this.Name, ruleName, startingEntry, initiator, options);
         }
 
         /// <summary>As <see cref="StartWorkflow(WorkflowConnection, string, string, StartingEntry, Obnevio.Workflow.ComponentModel.Initiator, WorkflowCreationOptions)"/>, the instance also starting with the given parameters.</summary>
@@ -83,18 +59,18 @@ namespace Obnevio.Workflow.Objects
 
         public void QueueWorkflowWithMappedParameters(string ruleName, StartingEntry startingEntry, Obnevio.Workflow.ComponentModel.Initiator initiator, WorkflowCreationOptions options, Dictionary<string, object> inputParameters)
         {
-            QueueWorkflowWithMappedParameters(this.connection, this.Name, ruleName, startingEntry, initiator, options, inputParameters);
+            QueueWorkflowWithMappedParameters(this.Connection, this.Name, ruleName, startingEntry, initiator, options, inputParameters);
         }
 
         /// <summary>The server's options for the workflow's terminated instances.</summary>
         public TerminationOptions GetTerminationOptions()
         {
-            return new TerminationOptions(this.connection, this.Id);
+            return new TerminationOptions(this.Connection, this.Id);
         }
 
         public PerformanceOptions GetPerformanceOptions()
         {
-            return new PerformanceOptions(this.connection, this.Id);
+            return new PerformanceOptions(this.Connection, this.Id);
         }
 
         /// <summary>How GetFormattedWorkflow writes the definition: indented for reading, or as the server keeps it.</summary>
@@ -109,7 +85,7 @@ namespace Obnevio.Workflow.Objects
         {
             var data = new ItemData(KnownTransfer.DefinitionXml);
             data.SetParameter(ParameterSet.IdParameter, this.Id);
-            var stream = new MemoryStream(this.connection.Transfer(data).Content);
+            var stream = new MemoryStream(this.Connection.Transfer(data).Content);
             if (formatType == WorkflowFormatType.Formatted)
             {
                 XDocument document = XDocument.Load(stream);
@@ -123,7 +99,7 @@ namespace Obnevio.Workflow.Objects
         /// <summary>An instance as the server tracks it, over the connection that listed this workflow (see <see cref="WorkflowTracking.RetrieveWorkflowInstance"/>).</summary>
         public WorkflowInstance GetWorkflowInstance(Guid instanceId, bool mustExist)
         {
-            return this.connection.Database.Tracking.RetrieveWorkflowInstance(instanceId, mustExist);
+            return this.Connection.Database.Tracking.RetrieveWorkflowInstance(instanceId, mustExist);
         }
     }
 }

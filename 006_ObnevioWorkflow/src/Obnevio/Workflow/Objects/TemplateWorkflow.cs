@@ -8,36 +8,17 @@ namespace Obnevio.Workflow.Objects
     /// A workflow template kept on the workflow server, which a new workflow starts from
     /// (<see cref="WorkflowDatabase.GetTemplateWorkflows"/>).
     /// </summary>
-    public class TemplateWorkflow
+    public class TemplateWorkflow : WorkflowObject
     {
-        private readonly WorkflowInformation information;
-        private readonly WorkflowConnection connection;
-
         internal TemplateWorkflow(WorkflowConnection connection, WorkflowInformation information)
+            : base(connection, information)
         {
-            this.connection = connection;
-            this.information = information;
-        }
-
-        public int Id
-        {
-            get { return this.information.WorkflowId; }
-        }
-
-        public string Name
-        {
-            get { return this.information.Name; }
-        }
-
-        public string Description
-        {
-            get { return this.information.Description; }
         }
 
         /// <summary>The template's workflow file, fetched over a new connection to the server it was listed by.</summary>
         public StreamWrapper DownloadXml()
         {
-            using (var download = new WorkflowConnection(this.connection.Application, this.connection.Server, this.connection.ApplicationName))
+            using (var download = new WorkflowConnection(this.Connection.Application, this.Connection.Server, this.Connection.ApplicationName))
             {
                 download.Connect();
                 var data = new ItemData(KnownTransfer.TemplateXml);
