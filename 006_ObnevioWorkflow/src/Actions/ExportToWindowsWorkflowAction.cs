@@ -9,6 +9,8 @@ using System.Windows.Forms;
 
 namespace Obnevio.Workflow.Actions
 {
+    using Resources = Obnevio.Workflow.Designer.Resources;
+
     /// <summary>
     /// Exports the current workflow document.
     /// </summary>

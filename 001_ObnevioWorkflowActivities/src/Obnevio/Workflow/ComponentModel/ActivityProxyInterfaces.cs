@@ -150,6 +150,9 @@ namespace Obnevio.Workflow.ComponentModel
         /// <summary>The undo and redo history of the workflow's changes.</summary>
         IUndo<UndoOperation> UndoManager { get; }
 
+        /// <summary>Writes the workflow as C#: a class whose constructor builds the runtime activities it publishes into.</summary>
+        void Publish(string fileName);
+
         /// <summary>Whether activities of the workflow stand as stubs of proxies that could not be read (such a workflow is not saved).</summary>
         bool HasActivityProxyStubs { get; }
 

@@ -55,6 +55,11 @@ namespace Obnevio.Workflow.ComponentModel
 
         public IUndo<UndoOperation> UndoManager { get; } = new WorkflowUndoManager();
 
+        public void Publish(string fileName)
+        {
+            Compiler.WorkflowCodeWriter.Write(this.RootActivity, fileName);
+        }
+
         // WorkflowSerializer fails the load of a workflow whose activities it cannot read, so no stub stands in one.
         public bool HasActivityProxyStubs
         {
