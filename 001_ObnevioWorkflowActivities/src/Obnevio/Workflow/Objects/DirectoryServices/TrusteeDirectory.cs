@@ -31,6 +31,12 @@ namespace Obnevio.Workflow.Objects.DirectoryServices
 
         public TrusteeDirectoryProperties Properties { get; private set; }
 
+        /// <summary>The directory's settings (its kind); the same view of the server's data as <see cref="Properties"/>.</summary>
+        public TrusteeDirectoryProperties Settings
+        {
+            get { return this.Properties; }
+        }
+
         /// <summary>
         /// The users and groups whose property (the display name when none is given) matches the
         /// value, "*" standing for any text, each with the values of the required properties.
@@ -56,6 +62,16 @@ namespace Obnevio.Workflow.Objects.DirectoryServices
                 .Select(found => new TrusteeSearchResult(found, this.Properties)).ToList();
         }
 
+        /// <summary>The user or group of the qualified name, with its id, account, e-mail and folder; null (or, asked, an error) when the directory has none.</summary>
+        public Trustee GetTrusteeByQualifiedName(string qualifiedName, bool throwIfNotFound = false)
+        {
+            TrusteeProperty[] required = new[] { this.Properties.IdProperty, this.Properties.AccountNameProperty, this.Properties.EmailProperty, this.Properties.FolderProperty }.Where(p => p != null).ToArray();
+            Trustee found = this.Search(null, "*", required).Where(t => string.Equals(t.QualifiedName, qualifiedName, System.StringComparison.OrdinalIgnoreCase)).Select(t => t.GetTrustee()).FirstOrDefault();
+            if (found == null && throwIfNotFound)
+                throw WER.NewInvalidOperationException(WFErr.Migration_CouldNotFindTrustee, qualifiedName);
+            return found;
+        }
+
         public override string ToString()
         {
             return this.DisplayName;
@@ -71,7 +87,30 @@ namespace Obnevio.Workflow.Objects.DirectoryServices
             this.DisplayNameProperty = TrusteeProperty.From(data.DisplayNameProperty);
             this.AccountNameProperty = TrusteeProperty.From(data.AccountNameProperty);
             this.EmailProperty = TrusteeProperty.From(data.EmailProperty);
+            this.IdProperty = TrusteeProperty.From(data.IdProperty);
+            this.FolderProperty = TrusteeProperty.From(data.FolderProperty);
         }
+
+        /// <summary>The kind of directory, from the server's provider type.</summary>
+        public TrusteeDirectoryType DirectoryType
+        {
+            get
+            {
+                switch (this.BackingObject.Options == null ? UserProviderType.Unknown : this.BackingObject.Options.Type)
+                {
+                    case UserProviderType.ActiveDirectory: return TrusteeDirectoryType.ActiveDirectory;
+                    case UserProviderType.EDirectory: return TrusteeDirectoryType.EDirectory;
+                    case UserProviderType.ObnevioUsers: return TrusteeDirectoryType.Repository;
+                    case UserProviderType.Custom: return TrusteeDirectoryType.Custom;
+                    default: return TrusteeDirectoryType.Unknown;
+                }
+            }
+        }
+
+        public TrusteeProperty IdProperty { get; private set; }
+
+        /// <summary>The property that holds a trustee's working folder.</summary>
+        public TrusteeProperty FolderProperty { get; private set; }
 
         public TrusteeDirectoryData BackingObject { get; private set; }
 
@@ -122,6 +161,26 @@ namespace Obnevio.Workflow.Objects.DirectoryServices
             get { return this.properties.AccountNameProperty == null ? null : this.GetProperty(this.properties.AccountNameProperty.Name); }
         }
 
+        public string DisplayName
+        {
+            get { return this.data.DisplayName; }
+        }
+
+        /// <summary>The user or group found, with the values the search brought.</summary>
+        public Trustee GetTrustee()
+        {
+            return new Trustee
+            {
+                Id = this.properties.IdProperty == null ? null : this.GetProperty(this.properties.IdProperty.Name),
+                AccountName = this.AccountName,
+                DisplayName = this.DisplayName,
+                QualifiedName = this.QualifiedName,
+                Email = this.properties.EmailProperty == null ? null : this.GetProperty(this.properties.EmailProperty.Name),
+                IsGroup = this.data.IsGroup,
+                WorkingFolder = this.properties.FolderProperty == null ? null : this.GetProperty(this.properties.FolderProperty.Name),
+            };
+        }
+
         /// <summary>The value of the property, or null when the search did not bring it.</summary>
         public string GetProperty(string name)
         {
@@ -132,6 +191,40 @@ namespace Obnevio.Workflow.Objects.DirectoryServices
         public override string ToString()
         {
             return this.data.DisplayName;
+        }
+    }
+
+    /// <summary>The kinds of trustee directories as clients tell them apart.</summary>
+    public enum TrusteeDirectoryType
+    {
+        Unknown,
+        ActiveDirectory,
+        EDirectory,
+        Repository,
+        Custom,
+        ImpersonatedUserInfo,
+    }
+
+    /// <summary>A user or group of a trustee directory.</summary>
+    public class Trustee
+    {
+        public string Id { get; set; }
+
+        public string AccountName { get; set; }
+
+        public string DisplayName { get; set; }
+
+        public string QualifiedName { get; set; }
+
+        public string Email { get; set; }
+
+        public bool IsGroup { get; set; }
+
+        public string WorkingFolder { get; set; }
+
+        public override string ToString()
+        {
+            return this.DisplayName;
         }
     }
 }
