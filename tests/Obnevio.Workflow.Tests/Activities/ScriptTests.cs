@@ -2,10 +2,15 @@ using System;
 using System.CodeDom.Compiler;
 using System.Data.Common;
 using System.IO;
+using System.Linq;
 using System.Workflow.Runtime;
 using Microsoft.CSharp;
 using Obnevio.Workflow.Activities;
+using Obnevio.Project.Script;
+using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.Activities.Scripting;
+using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.ComponentModel.Compiler;
 using Obnevio.Workflow.Database;
 using Obnevio.Workflow.Runtime;
 using Obnevio.Workflow.Runtime.Scripting;
@@ -39,20 +44,55 @@ namespace Obnevio.Workflow.Tests.Activities
                 workflow.Activities.Add(new ScriptTaskActivity { Name = "Script1", Options = new ScriptActivityOptions() });
                 workflow.Activities.Add(new ScriptTokenProbe { Name = "Probe", Text = "%(Script1_Said)" });
                 int workflowId = server.Publish("Script" + DateTime.UtcNow.Ticks, workflow);
-                using (DbHelper helper = new DbHelper())
-                using (DbConnection connection = helper.CreateSqlConnection())
-                {
-                    DbCommand store = connection.CreateCommand();
-                    CommandBuilder.PublishedWorkflows.BuildUpdateCSharpScriptAssembly(store);
-                    CommandBuilder.AddParameterValue(store, "assembly", File.ReadAllBytes(parameters.OutputAssembly));
-                    CommandBuilder.AddParameterValue(store, "workflow_id", workflowId);
-                    CommandBuilder.AddParameterValue(store, "version", 1);
-                    CommandExecutor.ExecuteNonQuery(store, true);
-                }
+                StoreScriptAssembly(workflowId, parameters.OutputAssembly);
                 WorkflowActivityTests.TokenProbe.Seen = null;
                 Assert.IsType<WorkflowCompletedEventArgs>(server.Run(workflowId));
             }
             Assert.Equal("hello Script1", WorkflowActivityTests.TokenProbe.Seen);
+        }
+
+        // A script step made in the designer: the server's workflow compiler builds its script (as on publishing), and
+        // the published workflow runs it.
+        [Fact]
+        public void ADesignedScriptStepBuiltByTheServerSetsItsToken()
+        {
+            var designed = new LfSequentialWorkflowProxy { DisplayName = "Greeting" };
+            var canvas = new SequentialWorkflowCanvas(designed);
+            var step = new ScriptingActivityProxy { DisplayName = "Greet" };
+            designed.AddChild(step);
+            IScriptDocument script = step.CurrentScriptFolder.Documents.Single();
+            script.Code = script.Code.Insert(script.Code.IndexOf('{', script.Code.IndexOf("void Execute()")) + 1, "SetActivityTokenValue(\"Said\", \"hello\");");
+            string wfx = Path.GetTempFileName();
+            WorkflowSerializer.Instance.SaveWorkflow(canvas, wfx, true);
+            CompileResult compiled = WorkflowCompiler.Compile(new CompilerCommandLine { WfxFile = wfx, Version = "1.0.0.0", WorkflowId = "1" });
+            File.Delete(wfx);
+            Assert.Empty(compiled.Exceptions);
+
+            TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
+            tasks.Create("workflowTasks");
+            using (Runtime.Server server = new Runtime.Server(tasks, new ScriptingServicesSystem()))
+            {
+                int workflowId = server.Publish("Greeting" + DateTime.UtcNow.Ticks, new ProxyPublisher().Publish(designed));
+                StoreScriptAssembly(workflowId, compiled.CSharpScriptAssembly);
+                System.Workflow.ComponentModel.Activity root = Assert.IsType<WorkflowCompletedEventArgs>(server.Run(workflowId)).WorkflowDefinition;
+                Assert.Equal("hello", WorkflowTokenManager.ForActivity(root).ResolveTokens(root, "%(Greet_Said)"));
+            }
+            compiled.Cleanup();
+        }
+
+        // What the server does with a compiled script assembly on publishing: version 1 of the workflow runs it.
+        private static void StoreScriptAssembly(int workflowId, string assembly)
+        {
+            using (DbHelper helper = new DbHelper())
+            using (DbConnection connection = helper.CreateSqlConnection())
+            {
+                DbCommand store = connection.CreateCommand();
+                CommandBuilder.PublishedWorkflows.BuildUpdateCSharpScriptAssembly(store);
+                CommandBuilder.AddParameterValue(store, "assembly", File.ReadAllBytes(assembly));
+                CommandBuilder.AddParameterValue(store, "workflow_id", workflowId);
+                CommandBuilder.AddParameterValue(store, "version", 1);
+                CommandExecutor.ExecuteNonQuery(store, true);
+            }
         }
     }
 }

@@ -60,7 +60,7 @@ namespace Obnevio.Workflow.Tests.Designer
             var step = new ScriptingActivityProxy { DisplayName = "Check order" };
             root.AddChild(step);
             IScriptDocument script = step.CurrentScriptFolder.Documents.Single();
-            script.Code = script.Code.Replace("//", "SetActivityTokenValue(\"Total\", 3); //");
+            script.Code = script.Code.Insert(script.Code.IndexOf('{', script.Code.IndexOf("void Execute()")) + 1, "SetActivityTokenValue(\"Total\", 3);");
             step.ScriptTokens = new TokenDetector().GetAllScriptTokens(script.Code);
 
             string file = Path.GetTempFileName();
@@ -100,7 +100,7 @@ namespace Obnevio.Workflow.Tests.Designer
                 projects.AddItem(project, step.CurrentScriptFolder, -1);
                 Assert.Empty(ScriptCompiler.Compile(project).Errors);
 
-                script.Code = script.Code.Replace("//", "UndeclaredCall(); //");
+                script.Code = script.Code.Insert(script.Code.IndexOf('{', script.Code.IndexOf("void Execute()")) + 1, "UndeclaredCall();");
                 Assert.NotEmpty(ScriptCompiler.Compile(project).Errors);
                 projects.RemoveItem(step.CurrentScriptFolder);
             }
@@ -146,7 +146,7 @@ namespace Obnevio.Workflow.Tests.Designer
             var step = new ScriptingActivityProxy { DisplayName = "Check order" };
             root.AddChild(step);
             IScriptDocument script = step.CurrentScriptFolder.Documents.Single();
-            script.Code = script.Code.Replace("//", "SetActivityTokenValue(\"Total\", 3); SetTokenValue(\"Approved\", true); //");
+            script.Code = script.Code.Insert(script.Code.IndexOf('{', script.Code.IndexOf("void Execute()")) + 1, "SetActivityTokenValue(\"Total\", 3); SetTokenValue(\"Approved\", true);");
 
             using (var projects = new ScriptStudioProjectManager())
             using (var window = new ScriptTokenRegistration())
