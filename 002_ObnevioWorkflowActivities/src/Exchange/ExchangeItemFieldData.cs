@@ -61,6 +61,12 @@ namespace Obnevio.Workflow.Activities.Exchange
             get { return AttributeHelper.GetEnumValueAttribute<ExchangeItemFieldInfoAttribute>(FieldName); }
         }
 
+        /// <summary>The type of the field's value as its tokens give it: the field's object type, else text.</summary>
+        public Type GetFieldObjectType()
+        {
+            return Info == null || Info.ObjectType == null ? typeof(string) : Info.ObjectType;
+        }
+
         public ExchangeItemFieldType FieldType
         {
             get { return Info == null ? ExchangeItemFieldType.Unknown : Info.FieldType; }
