@@ -267,7 +267,7 @@ namespace Obnevio.Workflow.Activities.ForEach
 
         protected override string CollectionDisplayName
         {
-            get { return SR.ForEachEntryActivity_EntryCollection_Name; }
+            get { return Resources.ForEachEntryActivity_EntryCollection_Name; }
         }
         protected override string CurrentItemPropertyName
         {

@@ -167,7 +167,7 @@ namespace Obnevio.Workflow.Activities.ForEach
 
                 if (iSupportDataTokens != null)
                 {
-                    Obnevio.Workflow.ComponentModel.DataToken[] dataTokenList = iSupportDataTokens.GetTokens(this, binding, cultureInfo);
+                    Obnevio.Workflow.ComponentModel.DataToken[] dataTokenList = iSupportDataTokens.GetTokens(this, binding, cultureInfo).ToArray();
   
                     for (int i = 0; i < dataTokenList.Length; i++)
                     {

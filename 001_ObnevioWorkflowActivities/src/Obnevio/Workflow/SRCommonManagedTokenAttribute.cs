@@ -12,6 +12,11 @@ namespace Obnevio.Workflow
         {
         }
 
+        public SRCommonManagedTokenAttribute(string tokenName, string typeName, bool appendActivityName)
+            : base(tokenName, typeName, appendActivityName)
+        {
+        }
+
         protected override string LocalizeString(string value, CultureInfo cultureInfo)
         {
             if (!string.IsNullOrEmpty(value))

@@ -290,4 +290,10 @@ namespace Obnevio.Workflow
         /// <summary>The meta types of the tokens that hold numbers.</summary>
         public const TokenMetaTypes NumberMetaTypes = TokenMetaTypes.Number | TokenMetaTypes.Float | TokenMetaTypes.Integer | TokenMetaTypes.Int32 | TokenMetaTypes.LFInt64 | TokenMetaTypes.Numeric | TokenMetaTypes.NumberToken;
     }
+
+    /// <summary>Token types named by what they hold (the for-each loops' iteration count).</summary>
+    public static class TypeFlagConstants
+    {
+        public const TokenMetaTypes NonNegativeInteger = TokenMetaTypes.Integer;
+    }
 }

@@ -244,10 +244,19 @@ namespace Obnevio.Workflow.ComponentModel.Compiler
             ICompositeActivityProxyEx composite = proxy as ICompositeActivityProxyEx;
             if (composite != null)
             {
+                // A loop runs its children in the container it names (the for-each body).
+                CompositeActivity holder = (CompositeActivity)activity;
+                CompositeActivityProxyEx container = (proxy as CompositeActivityProxyEx)?.CreatePublishedChildContainer();
+                if (container != null)
+                {
+                    Activity body = this.Create(container);
+                    holder.Activities.Add(body);
+                    holder = (CompositeActivity)body;
+                }
                 foreach (IActivityProxyEx child in composite.Children)
                 {
                     if (child.Enabled)
-                        ((CompositeActivity)activity).Activities.Add(this.Create(child));
+                        holder.Activities.Add(this.Create(child));
                 }
             }
             return activity;

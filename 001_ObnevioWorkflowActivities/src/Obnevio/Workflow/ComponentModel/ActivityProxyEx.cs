@@ -229,6 +229,12 @@ namespace Obnevio.Workflow.ComponentModel
             return this.GetPropertyNames().Contains(propertyName);
         }
 
+        /// <summary>Raises PropertyChanged with a change given (one that another activity's change makes to this one).</summary>
+        protected void RaisePropertyChangedEvent(PropertyChangedEventArgs e)
+        {
+            this.PropertyChanged?.Invoke(this, e);
+        }
+
         /// <summary>
         /// Raises PropertyChanged and tells the workflow; renames the tokens that the change renames
         /// (for an ITokenRenamedSource); validates the property again and refreshes the summary.

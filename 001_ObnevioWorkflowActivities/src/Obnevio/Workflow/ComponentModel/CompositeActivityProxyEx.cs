@@ -174,6 +174,25 @@ namespace Obnevio.Workflow.ComponentModel
             return null;
         }
 
+        /// <summary>The name the child container is published under.</summary>
+        protected string ChildContainerDisplayName
+        {
+            get { return this.SafeName + "_ChildContainer"; }
+        }
+
+        /// <summary>
+        /// The container the publisher puts the children in, named ChildContainerDisplayName (PublishChildContainer);
+        /// null for none, or when the only child is such a container already (as a publishing activity builds it).
+        /// </summary>
+        internal CompositeActivityProxyEx CreatePublishedChildContainer()
+        {
+            CompositeActivityProxyEx container = this.PublishChildContainer ? this.CreateChildContainer() : null;
+            if (container == null || (this.children.Count == 1 && this.children[0].GetType() == container.GetType()))
+                return null;
+            container.DisplayName = this.ChildContainerDisplayName;
+            return container;
+        }
+
         protected virtual void OnChildAdded(IActivityProxyEx child)
         {
         }
