@@ -71,6 +71,32 @@ namespace Obnevio.Workflow.Actions
             }
         }
 
+        /// <summary>The workflow server's distributed-processing servers (id and name); with defaultOnly, the one its options name as default (or none).</summary>
+        public static List<ExternalObjectData> GetDistributedProcessingServers(bool defaultOnly)
+        {
+            ItemData item = new ItemData(KnownTransfer.DistributedProcessingServer);
+            if (defaultOnly)
+                item.SetParameter("Flag", true);
+            using (WorkflowConnection connection = WorkflowConnection.CreateDefaultConnection())
+                return connection.TransferItems<ExternalObjectData>(item);
+        }
+
+        /// <summary>The workflow server's distributed-processing server of that name, or null.</summary>
+        public static DistributedProcessingServer GetDistributedProcessingServer(string name)
+        {
+            ItemData item = new ItemData(KnownTransfer.DistributedProcessingServer);
+            item.SetParameter(ParameterSet.NameParameter, name);
+            using (WorkflowConnection connection = WorkflowConnection.CreateDefaultConnection())
+            {
+                ExternalObjectData data = connection.TransferItems<ExternalObjectData>(item).FirstOrDefault();
+                if (data == null)
+                    return null;
+                Obnevio.Workflow.ComponentModel.Objects.DistributedProcessingServerProperties properties = new Obnevio.Workflow.ComponentModel.Objects.DistributedProcessingServerProperties();
+                properties.LoadXml(data.Value, Obnevio.Workflow.ComponentModel.Objects.DistributedProcessingServerProperties.XmlElementName);
+                return new DistributedProcessingServer(data.Name, properties);
+            }
+        }
+
         /// <summary>
         /// The path (or, with returnId, the id) of the folder the user picks in the repository's folder browser on the
         /// profile's repository, starting at the initial path; null when none is picked (a failure is shown).

@@ -70,5 +70,6 @@ namespace Obnevio.Workflow.Connection
         [EnumMember] EmailServer,
         [EnumMember] DataSource,
         [EnumMember] WorkflowOptions,
+        [EnumMember] DistributedProcessingServer,
     }
 }

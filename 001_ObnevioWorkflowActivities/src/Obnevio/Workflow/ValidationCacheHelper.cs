@@ -116,6 +116,23 @@ namespace Obnevio.Workflow
             }) as MetadataValidationError;
         }
 
+        /// <summary>The default workflow server's distributed-processing server of that name.</summary>
+        public static object GetDistributedProcessingServer(string name, int id, IActivityProxyEx proxy, Dictionary<string, object> cache)
+        {
+            return ServerLookup("DistributedProcessingServer\n" + name, proxy, cache, connection =>
+                (object)Obnevio.Workflow.Actions.ActivityActions.GetDistributedProcessingServer(name) ?? WER.FormatErrorMessage(WFErr.Dps_ServerNotFound, name));
+        }
+
+        /// <summary>The error of reaching the distributed-processing server's endpoint, null when it answers; tried once a run.</summary>
+        public static MetadataValidationError TestConnection(DistributedProcessingServer server, IActivityProxyEx proxy, Dictionary<string, object> cache)
+        {
+            return ServerLookup("DistributedProcessingServerConnection\n" + server.Name, proxy, cache, connection =>
+            {
+                server.TestConnection();
+                return null;
+            }) as MetadataValidationError;
+        }
+
         /// <summary>
         /// What opening the attachment as a PDF gave (write access, or the error), as stored under that
         /// password or for every password; null when it was not tried yet.

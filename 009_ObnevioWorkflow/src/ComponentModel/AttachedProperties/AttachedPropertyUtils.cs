@@ -145,6 +145,34 @@ namespace Obnevio.Workflow.ComponentModel.AttachedProperties
         }
 
         /// <summary>
+        /// The root's distributed-processing servers, with one added for each of the workflow server's (when the designer is
+        /// connected to one) that none names yet, and the server's default marked; the root keeps the result only when
+        /// addReferenceIfObtained. Null without a root.
+        /// </summary>
+        public static DistributedProcessingServerReferenceCollection SynchronizeDpsServers(IAttachedPropertyContainer container, PropertyDesignerOptions options, bool addReferenceIfObtained)
+        {
+            if (container == null)
+                return null;
+            DistributedProcessingServerReferenceCollection servers = new DistributedProcessingServerReferenceCollection();
+            foreach (DistributedProcessingServerReference server in container.GetAttachedPropertyContainer(servers.Name) as DistributedProcessingServerReferenceCollection ?? servers)
+                servers.Add(server);
+            if (WorkflowApplication.Default.IsConnected)
+            {
+                foreach (Obnevio.Workflow.ComponentModel.DataContracts.ExternalObjectData server in Obnevio.Workflow.Actions.ActivityActions.GetDistributedProcessingServers(false))
+                {
+                    if (servers.GetPropertyByName(server.Name) == null)
+                        servers.Add(new DistributedProcessingServerReference { Id = server.Id, Name = server.Name });
+                }
+                Obnevio.Workflow.ComponentModel.DataContracts.ExternalObjectData defaultServer = Obnevio.Workflow.Actions.ActivityActions.GetDistributedProcessingServers(true).FirstOrDefault();
+                foreach (DistributedProcessingServerReference server in servers)
+                    server.IsDefault = defaultServer != null && string.Equals(server.Name, defaultServer.Name, System.StringComparison.OrdinalIgnoreCase);
+            }
+            if (addReferenceIfObtained)
+                container.SetAttachedPropertyContainer(servers.Name, servers);
+            return servers;
+        }
+
+        /// <summary>
         /// The root's attachments (made when it has none and addReferenceIfObtained); the server gives the designer no
         /// listing of its attachments, so there is nothing to add from it. Null without a root.
         /// </summary>

@@ -67,6 +67,21 @@ namespace Obnevio.Workflow.ComponentModel.AttachedProperties
         }
     }
 
+    public partial class DistributedProcessingServerReference
+    {
+        /// <summary>Whether the server's options name this server as the default (as the last synchronization found).</summary>
+        public bool IsDefault { get; set; }
+    }
+
+    public partial class DistributedProcessingServerReferenceCollection
+    {
+        /// <summary>The server that steps using the default run on; null when none is known.</summary>
+        public DistributedProcessingServerReference DefaultItem
+        {
+            get { return this.FirstOrDefault(server => server.IsDefault); }
+        }
+    }
+
     public partial class WorkflowTrusteeReference
     {
         public WorkflowTrusteeReference()

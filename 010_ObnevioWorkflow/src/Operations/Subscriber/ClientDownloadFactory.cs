@@ -20,7 +20,7 @@ namespace Obnevio.Workflow.Operations.Subscriber
         {
             return transferType == KnownTransfer.ServerOption || transferType == KnownTransfer.SubscriberRules || transferType == KnownTransfer.PublishingStats
                 || transferType == KnownTransfer.WebService || transferType == KnownTransfer.EmailServer
-                || transferType == KnownTransfer.DataSource || transferType == KnownTransfer.WorkflowOptions;
+                || transferType == KnownTransfer.DataSource || transferType == KnownTransfer.WorkflowOptions || transferType == KnownTransfer.DistributedProcessingServer;
         }
 
         public override ItemDownloadBase CreateDownload(ItemData data)
@@ -72,11 +72,20 @@ namespace Obnevio.Workflow.Operations.Subscriber
                     return mailServer == null || mailServer.Type != WorkflowExternalObjectType.EmailServer ? new MemoryDownload<string>() : new MemoryDownload<string>(mailServer.Name);
 
                 case KnownTransfer.DataSource:
-                    // With a name, that data source with its connection information (or none); else every data source's id and name.
+                case KnownTransfer.DistributedProcessingServer:
+                    // With a name, that data source (distributed-processing server) with its connection information (or none); with
+                    // Flag, the distributed-processing server the server options name as default; else every one's id and name.
+                    WorkflowExternalObjectType sourceType = data.ItemType == KnownTransfer.DataSource ? WorkflowExternalObjectType.DataSource : WorkflowExternalObjectType.DistributedProcessingServer;
                     string sourceName = data.GetNameParameter();
+                    if (data.GetNullableParameter<bool>("Flag") == true)
+                    {
+                        int defaultDps = ServerApplication.GetOptions().GetServerOption<int>(WorkflowServerOptionType.DefaultDistributedProcessingServer);
+                        ExternalObjectData dps = defaultDps > 0 ? ServerApplication.GetOptions().GetExternalObject(defaultDps, false, false) : null;
+                        return dps == null || dps.Type != sourceType ? new MemoryDownload<ExternalObjectData>() : new MemoryDownload<ExternalObjectData>(new ExternalObjectData { Id = dps.Id, Name = dps.Name });
+                    }
                     if (sourceName == null)
-                        return new MemoryDownload<ExternalObjectData>(Array.ConvertAll(ServerApplication.GetOptions().GetAllExternalObjects(WorkflowExternalObjectType.DataSource), e => new ExternalObjectData { Id = e.Id, Name = e.Name }));
-                    ExternalObjectData source = ServerApplication.GetOptions().GetExternalObject(sourceName, WorkflowExternalObjectType.DataSource, true);
+                        return new MemoryDownload<ExternalObjectData>(Array.ConvertAll(ServerApplication.GetOptions().GetAllExternalObjects(sourceType), e => new ExternalObjectData { Id = e.Id, Name = e.Name }));
+                    ExternalObjectData source = ServerApplication.GetOptions().GetExternalObject(sourceName, sourceType, true);
                     return source == null ? new MemoryDownload<ExternalObjectData>() : new MemoryDownload<ExternalObjectData>(new ExternalObjectData { Id = source.Id, Name = source.Name, Value = source.Value });
 
                 default:
