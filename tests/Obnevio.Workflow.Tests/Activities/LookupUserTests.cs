@@ -8,6 +8,7 @@ using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.Activities.LookupUser;
 using Obnevio.Workflow.Activities.LookupUser.Runtime;
 using Obnevio.Workflow.Activities.Proxies;
+using Obnevio.Workflow.Activities.Routing;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
 using Obnevio.Workflow.ComponentModel.Compiler;
@@ -18,7 +19,7 @@ using Xunit;
 
 namespace Obnevio.Workflow.Tests.Activities
 {
-    // 001's look up user step, published from its designer proxy, finds a user of the repository's own
+    // 001's look up user and route steps, published from their designer proxies, find a user of the repository's own
     // trustee directory (the server reaches the repository through the system profile a subscriber links).
     public class LookupUserTests : IDisposable
     {
@@ -90,6 +91,27 @@ namespace Obnevio.Workflow.Tests.Activities
                 return lookup;
             });
             Assert.Equal("jdoe", ((CompositeActivity)root).EnabledActivities.OfType<LookupTrusteeActivity>().Single().FoundTrustee.AccountName);
+        }
+
+        // Route to user: the user named is looked up in the directory, and the entry moved to the folder given.
+        [Fact]
+        public void RouteToUserMovesTheEntryForTheUserFound()
+        {
+            Run((directory, profile) =>
+            {
+                RoutingUserProxy route = new RoutingUserProxy { DisplayName = "Route", ProfileId = profile };
+                RoutingActivityOptions options = route.RoutingOptions.Clone();
+                options.RoutingSelectionOption = RoutingActivityUserSelectionOption.FromToken;
+                options.RoutingDirectoryId = directory.InternalId;
+                options.RoutingLookupFormatName = directory.Properties[0].PropertyName;
+                options.RoutingUserData = "jdoe";
+                options.RouteToSpecifiedFolder = true;
+                options.SpecifiedFolder = "\\Routed";
+                route.RoutingOptions = options;
+                return route;
+            });
+            using (LFConnection connection = LFConnection.OpenConnection(new ConnectionProfile(name, "localhost", name, "admin", "secret").ToConnectionInfo()))
+                Assert.NotNull(connection.Repository.GetEntryByPath("\\Routed\\Claim 9"));
         }
     }
 }
