@@ -164,6 +164,7 @@ namespace Obnevio.UI
     {
         private string errorMessage = string.Empty;
         private bool autoHide;
+        private bool isWarning;
         private readonly System.Windows.Forms.ToolTip tip = new System.Windows.Forms.ToolTip();
 
         public ValidationButton()
@@ -182,6 +183,17 @@ namespace Obnevio.UI
                 this.tip.SetToolTip(this, this.errorMessage);
                 if (this.autoHide)
                     this.Visible = this.errorMessage.Length > 0;
+            }
+        }
+
+        /// <summary>Whether the button shows a warning sign instead of the error sign.</summary>
+        public bool IsWarning
+        {
+            get { return this.isWarning; }
+            set
+            {
+                this.isWarning = value;
+                this.Image = (value ? SystemIcons.Warning : SystemIcons.Error).ToBitmap();
             }
         }
 
