@@ -111,6 +111,15 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                                 Assert.NotEmpty(DUIManager.Instance.SearchResults.SelectedResults);
                                 Assert.All(DUIManager.Instance.SearchResults.SelectedResults, result => Assert.Equal(instanceId, result.WorkflowInstance.InstanceId));
 
+                                // Saved under a name, the search is among the user's saved searches (the designer's start job) with its criteria.
+                                SearchFilter saved = connection.Database.Tracking.ConstructNewSearchFilter();
+                                saved.Options = SearchManager.Instance.CurrentSearch;
+                                saved.Author = Environment.UserName;
+                                saved.Name = name;
+                                saved.Create();
+                                var listing = (Notifications.UpdateUserSearchListingNotification)new Actions.RetrieveUserSearchFiltersAction().Invoke();
+                                Assert.Equal(name, Assert.Single(listing.UserSearches, search => search.FilterId == saved.FilterId).Options.WorkflowName);
+
                                 new OpenWorkflowInstanceAction(instanceId).Invoke();
                                 DUIInstanceDetails details = Assert.Single(DUIManager.Instance.Items.OfType<DUIInstanceDetails>());
                                 Assert.Equal(instanceId, details.Details.InstanceId);

@@ -30,6 +30,18 @@ namespace Obnevio.Workflow.Objects
         /// <summary>The most instances one search returns (0: the server's page of 50).</summary>
         public int PageSize { get; set; }
 
+        internal static SearchFilterOptions FromFilterOptions(FilterOptions options)
+        {
+            return new SearchFilterOptions
+            {
+                WorkflowName = options.WorkflowName,
+                WorkflowRule = options.WorkflowRule,
+                WorkflowUser = options.WorkflowUser,
+                ArchivalStatus = (ArchiveStatus?)options.ArchiveStatus,
+                PageSize = options.PageSize,
+            };
+        }
+
         internal FilterOptions ToFilterOptions()
         {
             return new FilterOptions

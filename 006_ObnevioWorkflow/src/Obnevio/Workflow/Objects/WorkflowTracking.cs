@@ -25,6 +25,21 @@ namespace Obnevio.Workflow.Objects
             return this.connection.TransferItems<FilterInfo>(data).ConvertAll(information => new SearchFilter(information));
         }
 
+        /// <summary>A search to save (Create), with a new id and empty criteria.</summary>
+        public SearchFilter ConstructNewSearchFilter()
+        {
+            return SearchFilter.CreateNew();
+        }
+
+        /// <summary>The saved search of the id, or null when the server has none.</summary>
+        public SearchFilter GetSearchFilter(Guid filterId)
+        {
+            ItemData data = new ItemData(KnownTransfer.Filter);
+            data.SetParameter(ParameterSet.IdParameter, filterId);
+            List<Filter> found = this.connection.TransferItems<Filter>(data);
+            return found.Count == 0 || found[0] == null ? null : new SearchFilter(found[0]);
+        }
+
         /// <summary>
         /// The instances the server's tracking finds for the criteria (its FilterInstances search, in this
         /// user's time zone and culture); those the user may not see are left out.
