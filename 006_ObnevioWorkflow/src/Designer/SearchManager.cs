@@ -34,8 +34,41 @@ namespace Obnevio.Workflow.Designer
             get { return instance; }
         }
 
-        /// <summary>Raised on the search's thread when it ended, with its error (null when it ran).</summary>
+        /// <summary>Raised before a search starts, with its criteria; a handler may cancel it.</summary>
+        public event EventHandler<CancelEventArgs<SearchFilterOptions>> SearchStarting;
+
+        /// <summary>Raised on the search's thread once the server answered and before the results are kept; a handler may cancel the search.</summary>
+        public event System.ComponentModel.CancelEventHandler SearchRunning;
+
+        /// <summary>Raised on the search's thread when it ended, with its error (null when it ran or was cancelled).</summary>
         public event EventHandler<EventArgs<Exception>> SearchFinished;
+
+        /// <summary>Which instances searches that set none look at: running ones, ended ones or both (the search panes' check marks).</summary>
+        public SearchFilterOptions.ArchiveStatus ArchiveStatus { get; private set; } = SearchFilterOptions.ArchiveStatus.ReturnAll;
+
+        /// <summary>Takes the ended instances in or out of the searches (one kind always stays).</summary>
+        public void ToggleCompletedArchiveStatus()
+        {
+            this.SetArchiveStatus(true, this.ArchiveStatus == SearchFilterOptions.ArchiveStatus.ReturnRunning);
+        }
+
+        /// <summary>Takes the running instances in or out of the searches (one kind always stays).</summary>
+        public void ToggleRunningArchiveStatus()
+        {
+            this.SetArchiveStatus(this.ArchiveStatus == SearchFilterOptions.ArchiveStatus.ReturnArchived, true);
+        }
+
+        // Turning one kind off turns the other on when it was off.
+        private void SetArchiveStatus(bool running, bool completed)
+        {
+            this.ArchiveStatus = running && completed ? SearchFilterOptions.ArchiveStatus.ReturnAll : running ? SearchFilterOptions.ArchiveStatus.ReturnRunning : SearchFilterOptions.ArchiveStatus.ReturnArchived;
+        }
+
+        /// <summary>Shows the designer's options.</summary>
+        public void ShowOptions()
+        {
+            DUIManager.Instance.ShowOptionsDialog(null);
+        }
 
         /// <summary>The criteria of the last search.</summary>
         public SearchFilterOptions CurrentSearch { get; private set; }
@@ -53,6 +86,16 @@ namespace Obnevio.Workflow.Designer
             if (options == null)
             {
                 return false;
+            }
+            EventHandler<CancelEventArgs<SearchFilterOptions>> starting = this.SearchStarting;
+            if (starting != null)
+            {
+                CancelEventArgs<SearchFilterOptions> args = new CancelEventArgs<SearchFilterOptions>(options);
+                starting(this, args);
+                if (args.Cancel)
+                {
+                    return false;
+                }
             }
             this.CurrentSearch = options;
             CommandTracker.RecordCommand("User.Search", "SearchManager", isCommonSearch ? "CommonSearch" : name);
@@ -129,7 +172,13 @@ namespace Obnevio.Workflow.Designer
                 BaseProject.SetStatusMessage(this, Resources.SearchingStatusMessage);
                 using (WorkflowConnection connection = WorkflowConnection.CreateDefaultConnection())
                 {
-                    this.Results = connection.Database.Tracking.SearchInstances((SearchFilterOptions)options).ConvertAll(found => new SearchResult(found));
+                    List<SearchResult> results = connection.Database.Tracking.SearchInstances((SearchFilterOptions)options).ConvertAll(found => new SearchResult(found));
+                    System.ComponentModel.CancelEventArgs running = new System.ComponentModel.CancelEventArgs();
+                    this.SearchRunning?.Invoke(this, running);
+                    if (!running.Cancel)
+                    {
+                        this.Results = results;
+                    }
                 }
             }
             catch (Exception ex)
