@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using Obnevio.UI.Properties;
+using Obnevio.Workflow.Activities.AssignTemplate;
 using Obnevio.Workflow.Activities.DeleteEntry;
 using Xunit;
 
@@ -28,6 +29,22 @@ namespace Obnevio.Workflow.Tests.UI
 
                 Assert.True(delete.Options.PurgeEntry);
                 Assert.False(delete.Options.EmptyFoldersOnly);
+            }
+        }
+
+        // The assign-template step's template control refreshes its context (tokens, template list) when it is shown.
+        [Fact]
+        public void RemoveChosenInTheTemplateEditControlReachesTheActivity()
+        {
+            AssignTemplateActivityProxy assign = new AssignTemplateActivityProxy();
+            using (PropertyEditPanelContainer pane = new PropertyEditPanelContainer())
+            {
+                pane.SelectedObject = assign;
+                Control control = (Control)pane.GetProperty("Template").EditControl;
+
+                ((RadioButton)control.Controls.Find("uxRemove", true).Single()).Checked = true;
+
+                Assert.Equal(AssignTemplateAction.Remove, assign.Template.Action);
             }
         }
 

@@ -263,10 +263,12 @@ namespace Obnevio.UI.EditPanel
             }
         }
 
-        /// <summary>Follows a change of what the property depends on (other activities, tokens).</summary>
+        /// <summary>
+        /// Follows a change of what the property depends on (other activities, tokens): the controls that depend on it
+        /// override it (and call it from their OnContextChanged).
+        /// </summary>
         public virtual void RefreshContext()
         {
-            this.OnContextChanged();
         }
 
         /// <summary>Puts the focus on the control, ready for editing.</summary>
