@@ -79,8 +79,8 @@ namespace Obnevio.Workflow.Activities.Routing.UI
             // The timer values must request proxy expressions on demand because we don't know whether they act as absolute durations or as URIs pointing to durations
             uxDateTimeContainer.CustomizeTokens += CustomizeScheduleTokens;
 
-            ((LfMaskedField)this.uxDateTimeContainer.TextBox).FieldType = Obnevio.ComponentModel.FieldType.Date;
-            ((LfMaskedField)this.uxDateTimeContainer.TextBox).RegEx = "##/##/#### ##:## ??";
+            ((TokenTextBox)this.uxDateTimeContainer.TextBox).FieldType = Obnevio.ComponentModel.FieldType.Date;
+            ((TokenTextBox)this.uxDateTimeContainer.TextBox).RegEx = "##/##/#### ##:## ??";
 
             //LFET-38460 - Hide the Email remainder count token and modifier. 
             uxRepeatCount.TokenFilter = this.FilterToken;
@@ -267,7 +267,7 @@ namespace Obnevio.Workflow.Activities.Routing.UI
                 if (!string.IsNullOrWhiteSpace(specifiedDateTime))
                 {
                     // Convert to local time!
-                    ComponentModel.CurrentCultureDateTime parser = new Workflow.ComponentModel.CurrentCultureDateTime(specifiedDateTime, true, true);
+                    CurrentCultureDateTime parser = new CurrentCultureDateTime(specifiedDateTime, true, true);
                     if (parser.ConversionSuccessful)
                     {
                         specifiedDateTime = parser.LocalValue;
@@ -584,7 +584,7 @@ namespace Obnevio.Workflow.Activities.Routing.UI
                 // Convert from local time to invariant time
                 string invariantValueText = uxDateTimeContainer.TextBox.FieldValue as string;
 
-                ComponentModel.InvariantCultureDateTime parser = new ComponentModel.InvariantCultureDateTime(invariantValueText, true, true);
+                InvariantCultureDateTime parser = new InvariantCultureDateTime(invariantValueText, true, true);
                 if (parser.ConversionSuccessful)
                 {
                     invariantValueText = parser.InvariantValue;

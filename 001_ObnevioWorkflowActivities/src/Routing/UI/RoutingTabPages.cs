@@ -251,36 +251,83 @@ namespace Obnevio.Workflow.Activities.Routing.UI
     }
 
     /// <summary>
-    /// The e-mail page of the routing dialog: the e-mails the step sends, by name; Remove takes the selected one out.
+    /// The e-mail page of the routing dialog: the e-mails the step sends, by name; the one selected is edited below
+    /// (its message, and when it is sent again), Add makes another, Remove takes the selected one out.
     /// </summary>
     public class EmailTabPage : RtlUserControl
     {
-        private readonly ListBox uxEmails = new ListBox { Dock = DockStyle.Fill, IntegralHeight = false };
-        private readonly Button uxRemove = new Button { Text = CommonWorkflowStrings.Remove, Dock = DockStyle.Bottom };
+        private readonly ListBox uxEmails = new ListBox { Dock = DockStyle.Top, Height = 80, IntegralHeight = false };
+        private readonly EmailScheduleControl uxSchedule = new EmailScheduleControl { Dock = DockStyle.Fill, Visible = false };
+        private readonly Button uxAdd = new Button { Text = CommonWorkflowStrings.Add, AutoSize = true };
+        private readonly Button uxRemove = new Button { Text = CommonWorkflowStrings.Remove, AutoSize = true };
         private bool readOnly;
 
         public EmailTabPage()
         {
+            FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Top, AutoSize = true };
+            buttons.Controls.Add(this.uxAdd);
+            buttons.Controls.Add(this.uxRemove);
+            this.Controls.Add(this.uxSchedule);
+            this.Controls.Add(buttons);
             this.Controls.Add(this.uxEmails);
-            this.Controls.Add(this.uxRemove);
+            this.uxAdd.Click += (s, e) => this.uxEmails.SelectedIndex = this.uxEmails.Items.Add(new RoutingEmailOptions());
             this.uxRemove.Click += (s, e) =>
             {
                 if (this.uxEmails.SelectedIndex >= 0)
                     this.uxEmails.Items.RemoveAt(this.uxEmails.SelectedIndex);
             };
+            this.uxEmails.SelectedIndexChanged += (s, e) =>
+            {
+                this.uxSchedule.Visible = this.uxEmails.SelectedItem != null;
+                this.uxSchedule.LoadOptions(this.uxEmails.SelectedItem as RoutingEmailOptions);
+            };
+            this.uxSchedule.ValueChanged += (s, e) =>
+            {
+                if (this.uxEmails.SelectedIndex >= 0)
+                    this.uxEmails.Items[this.uxEmails.SelectedIndex] = this.uxEmails.SelectedItem;
+            };
+            this.uxSchedule.ValidateToken += (s, e) => this.ValidateToken?.Invoke(this, e);
+            this.uxSchedule.ShowTokenDialog += (s, e) => this.ShowTokenDialogForSchedule?.Invoke(s, e);
+            this.uxSchedule.ShowTokenEditor += (s, e) =>
+            {
+                if (this.ShowTokenDialog == null)
+                    return;
+                this.ShowTokenDialog(e.Control, e);
+                e.Cancel = true;
+            };
+            this.uxSchedule.CustomizeTokens += (s, e) =>
+            {
+                RequestEventArgs<IEnumerable<Token>> request = new RequestEventArgs<IEnumerable<Token>>();
+                this.GetCustomTokens?.Invoke(this, request);
+                if (request.Value == null)
+                    return;
+                TokenData custom = new TokenData(this.Context == null ? null : this.Context.Instance as IActivityProxyEx);
+                custom.BoundTokens.UnionWith(request.Value);
+                e.Tokens.Add(custom);
+            };
         }
 
         public event EventHandler<TokenTextBoxBase.ValidateTokenEventArgs> ValidateToken;
 
+        /// <summary>Asks the dialog to show its token dialog for the e-mail control (the sender).</summary>
         public event EventHandler ShowTokenDialog;
 
+        /// <summary>Asks the dialog for its own tokens (the repository's fields, the reminder count).</summary>
         public event EventHandler<RequestEventArgs<IEnumerable<Token>>> GetCustomTokens;
 
         public event HandledEventHandler ShowTokenDialogForSchedule;
 
-        public ITypeDescriptorContext Context { get; set; }
+        public ITypeDescriptorContext Context
+        {
+            get { return this.uxSchedule.Context; }
+            set { this.uxSchedule.Context = value; }
+        }
 
-        public IServiceProvider Provider { get; set; }
+        public IServiceProvider Provider
+        {
+            get { return this.uxSchedule.Provider; }
+            set { this.uxSchedule.Provider = value; }
+        }
 
         public bool ReadOnly
         {
@@ -288,10 +335,12 @@ namespace Obnevio.Workflow.Activities.Routing.UI
             set
             {
                 this.readOnly = value;
-                this.uxRemove.Enabled = !value;
+                this.uxSchedule.ReadOnly = value;
+                this.uxAdd.Enabled = this.uxRemove.Enabled = !value;
             }
         }
 
+        /// <summary>The e-mails (copies are edited).</summary>
         public List<RoutingEmailOptions> Emails
         {
             get
@@ -306,12 +355,15 @@ namespace Obnevio.Workflow.Activities.Routing.UI
                 this.uxEmails.Items.Clear();
                 foreach (RoutingEmailOptions email in value ?? new List<RoutingEmailOptions>())
                     this.uxEmails.Items.Add(email.Clone());
+                this.uxSchedule.Visible = false;
             }
         }
 
-        /// <summary>The e-mails' texts name tokens by their text only, so there is no token list to load.</summary>
+        /// <summary>The e-mail control offers the activity's tokens that the filter keeps.</summary>
         public void LoadTokens(Func<Token, object, bool> filterActivityTokens)
         {
+            this.uxSchedule.TokenFilter = filterActivityTokens;
+            this.uxSchedule.RefreshContext();
         }
     }
 }

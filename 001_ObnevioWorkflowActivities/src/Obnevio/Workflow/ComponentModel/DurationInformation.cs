@@ -42,7 +42,7 @@ namespace Obnevio.Workflow.ComponentModel
         public bool ExcludeWeekendsAndHolidays { get; set; }
 
         /// <summary>Stored in invariant form when it is a date; otherwise as typed (e.g. a token).</summary>
-        public string SpecifiedDateTime { get; private set; }
+        public string SpecifiedDateTime { get; set; }
 
         /// <summary>
         /// The expiration in UTC; previous (a due date computed before) gives the date of a time-only
