@@ -48,7 +48,7 @@ namespace Obnevio.Workflow.Designer
         {
             get
             {
-                return Settings.Default.WorkflowServer;
+                return Properties.Settings.Default.WorkflowServer;
             }
         }
 

@@ -70,7 +70,7 @@ namespace Obnevio.Workflow.Designer
                     DesignerApplication.Designer.WorkflowServerMachine);
 
                 bool serverValidationCheck = false;
-                if (!loadDefault || !Settings.Default.WorkflowServerHasBeenSet)
+                if (!loadDefault || !Properties.Settings.Default.WorkflowServerHasBeenSet)
                 {
                     using (ChooseWorkflowServerDialog dialog = new ChooseWorkflowServerDialog())
                     {
@@ -80,7 +80,7 @@ namespace Obnevio.Workflow.Designer
                         List<WorkflowServerRegistration> serverChoices = new List<WorkflowServerRegistration>();
                         // The choices are saved machine names followed by discovered servers.
                         // Discovery may still be running, in which case that list can be empty.
-                        foreach (String machineName in Settings.Default.WorkflowServerList)
+                        foreach (String machineName in Properties.Settings.Default.WorkflowServerList)
                         {
                             serverChoices.Add(new WorkflowServerRegistration(machineName));
                         }

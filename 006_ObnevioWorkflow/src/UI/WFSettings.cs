@@ -20,6 +20,7 @@ namespace Obnevio.Workflow.UI
             this.MaximumUndoTransactions = 100;
             this.DefaultMaxDescriptionSummaryWidth = 200;
             this.ShowPropertiesInFullScreen = true;
+            this.ScriptEditorConfirmClose = true;
         }
 
         public static WFSettings Current { get; set; }
@@ -61,6 +62,12 @@ namespace Obnevio.Workflow.UI
 
         /// <summary>Whether saving a workflow leaves its edit history (who saved it where) as it was.</summary>
         public bool DoNotTrackWorkflowFileVersions { get; set; }
+
+        /// <summary>Whether closing the script editor with changes asks first.</summary>
+        public bool ScriptEditorConfirmClose { get; set; }
+
+        /// <summary>Whether closing the script editor registers the tokens its scripts set.</summary>
+        public bool ScriptEditorDetectTokensOnClose { get; set; }
 
         /// <summary>Whether open workflows are saved on the side every AutosaveFrequency minutes.</summary>
         public bool Autosave { get; set; }

@@ -93,5 +93,6 @@ namespace Obnevio.Workflow.Connection
         [EnumMember] GenerateToolbox,
         [EnumMember] WorkflowReportOperation,
         [EnumMember] RegisterProfile,
+        [EnumMember] SaveScriptReference,
     }
 }

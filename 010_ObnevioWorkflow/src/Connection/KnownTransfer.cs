@@ -69,5 +69,6 @@ namespace Obnevio.Workflow.Connection
         [EnumMember] WebService,
         [EnumMember] EmailServer,
         [EnumMember] DataSource,
+        [EnumMember] ServerFileListing,
     }
 }

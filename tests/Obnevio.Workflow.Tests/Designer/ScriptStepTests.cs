@@ -13,6 +13,7 @@ using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.Compiler;
 using Obnevio.Workflow.Designer.Scripting;
 using Obnevio.Workflow.Tests.UI;
+using Obnevio.Workflow.UI;
 using Xunit;
 
 namespace Obnevio.Workflow.Tests.Designer
@@ -134,6 +135,42 @@ namespace Obnevio.Workflow.Tests.Designer
             finally
             {
                 Directory.Delete(folder, true);
+            }
+        }
+
+        // The script editor: a script opened from the step's folder, changed and saved changes the step's script; the
+        // namespace line of the folder stays as it is.
+        [Fact]
+        public void AScriptEditedAndSavedInTheEditorChangesTheStepsScript()
+        {
+            WFSettings.Current = WFSettings.Current ?? new WFSettings();
+            var root = new LfSequentialWorkflowProxy { DisplayName = "Orders" };
+            var workflow = new SequentialWorkflowCanvas(root);
+            var step = new ScriptingActivityProxy { DisplayName = "Check order" };
+            root.AddChild(step);
+            IScriptDocument script = step.CurrentScriptFolder.Documents.Single();
+            using (var projects = new ScriptStudioProjectManager())
+            using (var editor = new WFScriptEditor(step))
+            {
+                IScriptProject project = root.ScriptProjects[step.Language];
+                projects.AddItem(null, project, -1);
+                projects.AddItem(project, step.CurrentScriptFolder, -1);
+                editor.Initialize(projects);
+                editor.Show();
+
+                ScriptManager.Instance.DocumentManager.Open(script);
+                RichTextBox text = (RichTextBox)ScriptManager.Instance.DocumentManager.CurrentDocumentControl.EditorControl;
+                text.AppendText("// checked");
+                Assert.False(editor.IsModified);
+                ScriptManager.Instance.DocumentManager.Save(script);
+
+                Assert.EndsWith("// checked", script.Code);
+                Assert.True(editor.IsModified);
+                text.Select(script.Code.IndexOf("Scripting", System.StringComparison.Ordinal), 0);
+                KeyPressEventArgs typed = new KeyPressEventArgs('x');
+                typeof(Control).GetMethod("OnKeyPress", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(text, new object[] { typed });
+                Assert.True(typed.Handled);
+                projects.RemoveItem(step.CurrentScriptFolder);
             }
         }
 

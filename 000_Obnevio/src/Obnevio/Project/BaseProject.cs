@@ -33,6 +33,9 @@ namespace Obnevio.Project
             get { return commandManager; }
         }
 
+        /// <summary>The application's settings, by section.</summary>
+        public static Settings Settings { get; } = new Settings();
+
         public static LayoutManager LayoutManager
         {
             get { return layoutManager; }

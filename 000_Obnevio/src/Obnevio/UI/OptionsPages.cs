@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
@@ -143,7 +144,7 @@ namespace Obnevio.UI
             this.CancelButton = cancel;
             this.applyButton.Click += (s, e) => this.Apply();
             this.pageList.AfterSelect += (s, e) => this.ShowPage(e.Node.Tag as OptionsPageBase ?? (e.Node.Nodes.Count > 0 ? e.Node.Nodes[0].Tag as OptionsPageBase : null));
-            foreach (var group in pageTypes.Select(t => (OptionsPageBase)Activator.CreateInstance(t))
+            foreach (var group in pageTypes.Where(Loads).Select(t => (OptionsPageBase)Activator.CreateInstance(t))
                 .GroupBy(p => GetAttribute<OptionGroupAttribute>(p)?.Group ?? p.Text)
                 .OrderBy(g => GetAttribute<OptionGroupPriorityAttribute>(g.First())?.Priority ?? OptionPriorityAttribute.OptionPriority.Medium)
                 .ThenBy(g => g.Key, StringComparer.CurrentCulture))
@@ -161,6 +162,16 @@ namespace Obnevio.UI
                 }
             }
             this.pageList.ExpandAll();
+        }
+
+        /// <summary>Asked for each page type (the sender) before its page is made; a cancelled type gets no page.</summary>
+        public static event CancelEventHandler LoadOptionsType;
+
+        private static bool Loads(Type pageType)
+        {
+            CancelEventArgs e = new CancelEventArgs();
+            LoadOptionsType?.Invoke(pageType, e);
+            return !e.Cancel;
         }
 
         /// <summary>The page shown now.</summary>

@@ -5,13 +5,13 @@ using Obnevio.Workflow.ComponentModel;
 namespace Obnevio.Workflow.Designer.Scripting
 {
     /// <summary>The script studio's window that lists the values test runs watched.</summary>
-    public interface IScriptWatchWindow
+    public interface IScriptWatchWindow : Obnevio.UI.IBackendItem
     {
         void AddRun(WatchItemRun run);
     }
 
     /// <summary>The script studio's window of the tokens a script activity registers.</summary>
-    public interface IScriptTokensWindow
+    public interface IScriptTokensWindow : Obnevio.UI.IBackendItem
     {
         IEnumerable<ScriptToken> Tokens { get; set; }
 
@@ -19,5 +19,11 @@ namespace Obnevio.Workflow.Designer.Scripting
 
         /// <summary>Adds the tokens the scripts set that are not registered yet, and drops unlocked ones they no longer set.</summary>
         void AutoDetectTokens();
+    }
+
+    /// <summary>The script studio's window of the tokens a script may use; a token chosen goes into the current document.</summary>
+    public interface IScriptTokenPickerWindow : Obnevio.UI.IBackendItem
+    {
+        void SetContext(IActivityProxyEx currentProxy, IEnumerable<Token> availableTokens);
     }
 }

@@ -9,7 +9,6 @@ using System.Drawing;
 using Obnevio.Workflow;
 using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.Flowchart;
 using Obnevio.Project;
 using Obnevio.Project.Script;
 using System.ServiceModel;

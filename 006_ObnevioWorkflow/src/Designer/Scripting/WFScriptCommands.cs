@@ -8,7 +8,6 @@ using Obnevio.ComponentModel;
 using System.CodeDom.Compiler;
 using Obnevio.Project.Script;
 using Obnevio.Project.Script.UI;
-using Obnevio.Project.Script.UI.Runtime;
 using Obnevio.Project.Script.ComponentModel.Dom;
 using Obnevio.UI;
 using System.ComponentModel;
@@ -16,26 +15,17 @@ using Obnevio.Workflow.UI;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Designer.UI;
 using Obnevio.Workflow;
-using Lfsm = Obnevio.Workflow.ServerMethods;
-using LfsoWs = Obnevio.Workflow.Lfso;
 using Obnevio.Workflow.Objects.Options;
-using Obnevio.Workflow.Designer.Remoting;
-using Lfso = Obnevio.Workflow.ServerObjects;
 using Obnevio.Workflow.Objects;
-using Obnevio.Workflow.Designer.Base;
 using Obnevio.Workflow.Connection;
 using Obnevio.Workflow.BusinessProcess;
 using Obnevio.Workflow.Common;
-using Obnevio.Workflow.Lfso;
 using Obnevio.Workflow.Conditions;
-using Obnevio.Workflow.Conditions.UI;
 using System.Threading;
-using Lflowchart = Obnevio.Workflow.Flowchart;
 using System.Security.Principal;
 using System.Security.AccessControl;
 using Obnevio.Project;
 using Obnevio.Project.TabbedUI;
-using Obnevio.Workflow.ServerObjectParameters;
 
 namespace Obnevio.Workflow.Designer.Scripting
 {

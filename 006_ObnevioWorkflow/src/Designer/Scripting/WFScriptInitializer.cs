@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using Obnevio.Project.Script;
 using Obnevio.Project.Script.UI;
+using Obnevio.Serialization;
 using Obnevio.UI;
 using Obnevio.UI.FindReplace;
 using Obnevio.Project.Script.Runtime;

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.CodeDom.Compiler;
 using Obnevio.Project.Script;
 using Obnevio.Project.Script.UI;
-using Obnevio.Project.Script.UI.Runtime;
 using Obnevio.Project.Script.Runtime;
 using Obnevio.Workflow.Designer.Scripting;
 using Obnevio.Workflow.UI;
@@ -13,11 +12,9 @@ using System.Drawing;
 using System.IO;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Activities;
-using Obnevio.Workflow.Scripting;
 using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.Designer.UI;
 using Obnevio.Project;
-using Obnevio.Project.Script.ServerObjects;
 
 namespace Obnevio.Workflow.Designer.Scripting
 {

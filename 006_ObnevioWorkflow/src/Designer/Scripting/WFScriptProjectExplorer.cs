@@ -2,9 +2,7 @@ using System.Windows.Forms;
 using Obnevio.Workflow.UI;
 using Obnevio.UI;
 using Obnevio.Project.Script.UI;
-using Obnevio.Project.Script.UI.Runtime;
 using Obnevio.Project.Script;
-using Obnevio.Project.Script.ServerObjects;
 
 namespace Obnevio.Workflow.Designer.Scripting
 {

@@ -16,7 +16,7 @@ namespace Obnevio.Workflow.Operations.Scripting
   {
     public override Boolean CanCreateOperation(KnownOperation operation)
     {
-      if (operation == KnownOperation.ResolveAssembly)
+      if (operation == KnownOperation.ResolveAssembly || operation == KnownOperation.SaveScriptReference)
         return true;
       return base.CanCreateOperation(operation);
     }
@@ -25,6 +25,8 @@ namespace Obnevio.Workflow.Operations.Scripting
     {
       if (data.Operation == KnownOperation.ResolveAssembly)
         return (WcfOperationBase) new ResolveAssemblyOperation();
+      if (data.Operation == KnownOperation.SaveScriptReference)
+        return new SaveScriptReferenceOperation();
       return base.CreateOperation(data);
     }
 

@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.IO;
 using System.Collections.Generic;
 using System.Data.Common;
 using Obnevio.Workflow.ComponentModel;
@@ -20,7 +22,7 @@ namespace Obnevio.Workflow.Operations.Subscriber
         {
             return transferType == KnownTransfer.ServerOption || transferType == KnownTransfer.SubscriberRules || transferType == KnownTransfer.PublishingStats
                 || transferType == KnownTransfer.WebService || transferType == KnownTransfer.EmailServer
-                || transferType == KnownTransfer.DataSource;
+                || transferType == KnownTransfer.DataSource || transferType == KnownTransfer.ServerFileListing;
         }
 
         public override ItemDownloadBase CreateDownload(ItemData data)
@@ -33,7 +35,12 @@ namespace Obnevio.Workflow.Operations.Subscriber
                     {
                         throw WER.NewArgumentNullException("Id");
                     }
-                    return new MemoryDownload<bool>(Convert.ToBoolean(ServerApplication.GetOptions().GetServerOption((WorkflowServerOptionType)id.Value)));
+                    // A text option (such as the framework key tokens) as text, the others as a flag.
+                    object option = ServerApplication.GetOptions().GetServerOption((WorkflowServerOptionType)id.Value);
+                    return option is string ? (ItemDownloadBase)new MemoryDownload<string>((string)option) : new MemoryDownload<bool>(Convert.ToBoolean(option));
+
+                case KnownTransfer.ServerFileListing:
+                    return new MemoryDownload<string>(ListServerFolder(data.GetNameParameter()));
 
                 case KnownTransfer.SubscriberRules:
                     string name = data.GetNameParameter();
@@ -77,6 +84,27 @@ namespace Obnevio.Workflow.Operations.Subscriber
                 default:
                     return base.CreateDownload(data);
             }
+        }
+
+        /// <summary>
+        /// The folders (ending with the separator) and the files the file browser allows in a folder of the server; without a
+        /// folder, the roots. Nothing when the server's file browser is off.
+        /// </summary>
+        private static List<string> ListServerFolder(string folder)
+        {
+            List<string> entries = new List<string>();
+            Runtime.FileSystemBrowserSystem browser = ServerApplication.GetSystem<Runtime.FileSystemBrowserSystem>();
+            if (browser == null || !(bool)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.FileBrowserEnabled))
+                return entries;
+            if (string.IsNullOrEmpty(folder))
+            {
+                entries.AddRange(Directory.GetLogicalDrives());
+                return entries;
+            }
+            DirectoryInfo directory = new DirectoryInfo(folder);
+            entries.AddRange(directory.GetDirectories().Select(d => d.FullName + Path.DirectorySeparatorChar));
+            entries.AddRange(directory.GetFiles().Where(browser.IsFileAuthorized).Select(f => f.FullName));
+            return entries;
         }
     }
 }

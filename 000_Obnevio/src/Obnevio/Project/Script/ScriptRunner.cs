@@ -50,7 +50,7 @@ namespace Obnevio.Project.Script
     /// What the script studio asks of the activity whose scripts it tests: which methods are entry points,
     /// the values they are called with, and what to do before and after a run.
     /// </summary>
-    public interface IWFScriptRunner
+    public interface IWFScriptRunner : IDisposable
     {
         /// <summary>The return type an entry point must have; null for none.</summary>
         Type ScriptMethodReturnType { get; }

@@ -14,6 +14,7 @@ namespace Obnevio.Workflow.Objects
             ObnevioProfiles = new ObnevioProfileSettings(connection);
             Directories = new TrusteeDirectorySettings(connection);
             WebServices = new WebServiceSettings(connection);
+            Scripting = new Options.ScriptingSettings(connection);
         }
 
         public SubscriberSettings Subscribers { get; private set; }
@@ -23,6 +24,8 @@ namespace Obnevio.Workflow.Objects
         public TrusteeDirectorySettings Directories { get; private set; }
 
         public WebServiceSettings WebServices { get; private set; }
+
+        public Options.ScriptingSettings Scripting { get; private set; }
     }
 
     /// <summary>The subscribers the server knows and the repositories they are linked to.</summary>

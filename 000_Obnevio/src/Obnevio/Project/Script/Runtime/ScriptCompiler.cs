@@ -29,7 +29,13 @@ namespace Obnevio.Project.Script.Runtime
             foreach (IScriptReference reference in project.ReferencesFolder.References)
                 parameters.ReferencedAssemblies.Add(Locate(reference));
             using (CodeDomProvider provider = project.Language == ScriptLanguage.CSharp ? (CodeDomProvider)new CSharpCodeProvider() : new VBCodeProvider())
-                return provider.CompileAssemblyFromSource(parameters, sources);
+            {
+                // One file per document, named by its place among the project's documents, so that a message's file names its document.
+                string[] files = sources.Select((code, index) => Path.Combine(folder, index + "." + provider.FileExtension)).ToArray();
+                for (int index = 0; index < files.Length; index++)
+                    File.WriteAllText(files[index], sources[index]);
+                return provider.CompileAssemblyFromFile(parameters, files);
+            }
         }
 
         /// <summary>The documents under <paramref name="parent"/>, folders' documents in tree order.</summary>

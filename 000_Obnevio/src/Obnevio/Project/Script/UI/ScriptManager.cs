@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
+using Obnevio.Collections;
+using Obnevio.UI.FindReplace;
 using System.Windows.Forms;
 using Obnevio.UI;
 using Obnevio.Workflow.Activities;
@@ -25,6 +27,42 @@ namespace Obnevio.Project.Script.UI
         /// <summary>The script studio's window; null while none is open.</summary>
         public AbstractUIForm Form { get; set; }
 
+        /// <summary>The open script studio (the same window as Form).</summary>
+        public ScriptStudio ScriptEditor { get; set; }
+
+        /// <summary>The windows of the studio.</summary>
+        public BackendItemCollection Items
+        {
+            get { return this.Form.Items; }
+        }
+
+        public IScriptCommands Commands { get; set; }
+
+        public IScriptExplorer ProjectExplorer { get; set; }
+
+        public IScriptUIProcessor UIProcessor { get; set; }
+
+        public IFindReplaceManager<ScriptFindReplaceScope> FindReplace { get; set; }
+
+        /// <summary>The item selected in the project explorer.</summary>
+        public IScriptItem SelectedItem
+        {
+            get { return this.ProjectExplorer != null ? this.ProjectExplorer.SelectedItem : null; }
+            set { this.UIProcessor.SelectItem(value); }
+        }
+
+        /// <summary>The item of the studio's projects whose key is <paramref name="key"/>; null when none is.</summary>
+        public IScriptItem FindItem(string key)
+        {
+            return this.ProjectManager == null ? null : this.ProjectManager.Projects.Select(project => project.FindItem(key)).FirstOrDefault(item => item != null);
+        }
+
+        /// <summary>Starts over for a studio that opens.</summary>
+        public static void Reset()
+        {
+            instance = null;
+        }
+
         /// <summary>The list of the studio's compiler and run messages.</summary>
         public IScriptErrorList ErrorList { get; set; }
 
@@ -41,13 +79,40 @@ namespace Obnevio.Project.Script.UI
         IScriptDocument Document { get; }
 
         string Code { get; }
+
+        /// <summary>The line of the caret, from 1.</summary>
+        int CurrentLine { get; }
+
+        int SelectionStart { get; }
+
+        string SelectedText { get; }
+
+        Control EditorControl { get; }
+
+        /// <summary>The text of a line, from 0.</summary>
+        string GetLineText(int line);
+
+        /// <summary>The line and column (both from 1) of a character index.</summary>
+        Pair<int, int> GetLineAndColumnFromIndex(int index);
+
+        void ReplaceSelectedCode(string code);
     }
 
     public interface IScriptDocumentManager
     {
         IList<IScriptDocument> OpenDocuments { get; }
 
+        IScriptDocument CurrentDocument { get; set; }
+
+        IScriptDocumentEditor CurrentDocumentControl { get; }
+
         IScriptDocumentEditor GetDocumentEditor(IScriptDocument document);
+
+        void Open(IScriptDocument document);
+
+        void Save(IScriptDocument document);
+
+        void Close(IScriptDocument document);
     }
 
     public interface IScriptProjectManager
@@ -58,8 +123,10 @@ namespace Obnevio.Project.Script.UI
     }
 
     /// <summary>The projects a script studio session edits; items added for the session are taken out again with RemoveItem.</summary>
-    public class ScriptStudioProjectManager : IScriptProjectManager, System.IDisposable
+    public class ScriptStudioProjectManager : IScriptProjectManager, IScriptProcessor, System.IDisposable
     {
+        public event System.EventHandler<ScriptItemEventArgs> ItemChanged;
+
         private readonly List<IScriptProject> projects = new List<IScriptProject>();
 
         public IEnumerable<IScriptProject> Projects
@@ -78,17 +145,39 @@ namespace Obnevio.Project.Script.UI
                 this.projects.Insert(index < 0 ? this.projects.Count : index, (IScriptProject)item);
                 return;
             }
+            ICompositeScriptItem previousParent = item.Parent;
+            if (previousParent != null)
+                previousParent.Children.Remove(item);
             parent.Children.Insert(index < 0 ? parent.Children.Count : index, item);
             item.Parent = parent;
+            this.OnItemChanged(item, previousParent == null ? ScriptItemChange.Added : ScriptItemChange.Moved, previousParent, null);
         }
 
         public void RemoveItem(IScriptItem item)
         {
+            ICompositeScriptItem previousParent = item.Parent;
             if (item is IScriptProject)
                 this.projects.Remove((IScriptProject)item);
             else if (item.Parent != null)
                 item.Parent.Children.Remove(item);
             item.Parent = null;
+            this.OnItemChanged(item, ScriptItemChange.Removed, previousParent, null);
+        }
+
+        public void RenameItem(IScriptItem item, string name)
+        {
+            item.Name = name;
+            this.OnItemChanged(item, ScriptItemChange.Renamed, item.Parent, null);
+        }
+
+        public void UpdateItem(IScriptItem item, string reason)
+        {
+            this.OnItemChanged(item, ScriptItemChange.Updated, item.Parent, reason);
+        }
+
+        private void OnItemChanged(IScriptItem item, ScriptItemChange change, ICompositeScriptItem previousParent, string reason)
+        {
+            this.ItemChanged?.Invoke(this, new ScriptItemEventArgs(item, change, previousParent, reason));
         }
 
         public IEnumerable<IScriptDocument> GetProjectDocuments(IScriptProject project)
@@ -103,9 +192,58 @@ namespace Obnevio.Project.Script.UI
         }
     }
 
-    public interface IScriptErrorList
+    public enum ScriptItemChange
+    {
+        Added,
+        Moved,
+        Removed,
+        Renamed,
+        Updated
+    }
+
+    public class ScriptItemEventArgs : System.EventArgs
+    {
+        public ScriptItemEventArgs(IScriptItem item, ScriptItemChange change, ICompositeScriptItem previousParent, string reason)
+        {
+            Item = item;
+            Change = change;
+            PreviousParent = previousParent;
+            Reason = reason;
+        }
+
+        public IScriptItem Item { get; private set; }
+
+        public ScriptItemChange Change { get; private set; }
+
+        public ICompositeScriptItem PreviousParent { get; private set; }
+
+        /// <summary>What an update changed: "CodeChanged", "EnabledChanged".</summary>
+        public string Reason { get; private set; }
+    }
+
+    /// <summary>Makes the changes of the studio's projects and tells of them.</summary>
+    public interface IScriptProcessor
+    {
+        event System.EventHandler<ScriptItemEventArgs> ItemChanged;
+
+        void AddItem(ICompositeScriptItem parent, IScriptItem item, int index);
+
+        void RemoveItem(IScriptItem item);
+
+        void RenameItem(IScriptItem item, string name);
+
+        void UpdateItem(IScriptItem item, string reason);
+    }
+
+    public interface IScriptErrorList : IBackendItem
     {
         void ReportError(string source, ScriptErrorSeverity severity, string message);
+
+        /// <summary>Reports a build's errors and warnings, each at its document.</summary>
+        void ReportErrors(IScriptProject project, System.CodeDom.Compiler.CompilerResults results);
+
+        /// <summary>Forgets the messages of <paramref name="source"/>.</summary>
+        void Clear(string source);
 
         ScriptCompilerMessage[] GetAllMessages();
     }
@@ -119,6 +257,7 @@ namespace Obnevio.Project.Script.UI
         public ScriptErrorList()
         {
             this.Key = "ScriptErrorList";
+            this.Title = "Error List";
             this.list.Columns.Add("Severity");
             this.list.Columns.Add("Description", 300);
             this.list.Columns.Add("File");
@@ -131,14 +270,43 @@ namespace Obnevio.Project.Script.UI
             this.Add(new ScriptCompilerMessage(source, string.Empty, severity, message, null, 0, 0, null));
         }
 
+        /// <summary>The compiler names each document's file by its place among the project's documents.</summary>
+        public void ReportErrors(IScriptProject project, System.CodeDom.Compiler.CompilerResults results)
+        {
+            IScriptDocument[] documents = Runtime.ScriptCompiler.GetDocuments(project).ToArray();
+            foreach (System.CodeDom.Compiler.CompilerError error in results.Errors)
+            {
+                int index;
+                IScriptDocument document = int.TryParse(System.IO.Path.GetFileNameWithoutExtension(error.FileName), out index) && index < documents.Length ? documents[index] : null;
+                this.Add(new ScriptCompilerMessage(Obnevio.Workflow.Resources.ScriptEditor_ErrorSource_Build, error.ErrorNumber, error.IsWarning ? ScriptErrorSeverity.Warning : ScriptErrorSeverity.Error, error.ErrorText,
+                    document == null ? null : new Display<string>(document.Key, document.Name), error.Line, error.Column, project.Name));
+            }
+        }
+
+        public void Clear(string source)
+        {
+            this.messages.RemoveAll(message => message.Source == source);
+            this.list.Items.Clear();
+            foreach (ScriptCompilerMessage message in this.messages)
+                this.Show(message);
+        }
+
         public ScriptCompilerMessage[] GetAllMessages()
         {
             return this.messages.ToArray();
         }
 
+        /// <summary>Paints the window's tool strip.</summary>
+        public ToolStripRenderer ToolStripRenderer { get; set; }
+
         private void Add(ScriptCompilerMessage message)
         {
             this.messages.Add(message);
+            this.Show(message);
+        }
+
+        private void Show(ScriptCompilerMessage message)
+        {
             this.list.Items.Add(new ListViewItem(new[] { message.Severity.ToString(), message.Description,
                 message.File != null ? message.File.DisplayValue : string.Empty, message.Line > 0 ? message.Line.ToString() : string.Empty }));
         }
