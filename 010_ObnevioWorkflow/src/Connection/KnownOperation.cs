@@ -93,6 +93,7 @@ namespace Obnevio.Workflow.Connection
         [EnumMember] GenerateToolbox,
         [EnumMember] WorkflowReportOperation,
         [EnumMember] RegisterProfile,
+        [EnumMember] SetWorkflowOptions,
         [EnumMember] SaveScriptReference,
     }
 }

@@ -69,6 +69,7 @@ namespace Obnevio.Workflow.Connection
         [EnumMember] WebService,
         [EnumMember] EmailServer,
         [EnumMember] DataSource,
+        [EnumMember] WorkflowOptions,
         [EnumMember] ServerFileListing,
     }
 }
