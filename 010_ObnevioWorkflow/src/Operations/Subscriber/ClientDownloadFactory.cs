@@ -36,8 +36,8 @@ namespace Obnevio.Workflow.Operations.Subscriber
                         throw WER.NewArgumentNullException("Id");
                     }
                     // A text option (such as the framework key tokens) as text, the others as a flag.
-                    object option = ServerApplication.GetOptions().GetServerOption((WorkflowServerOptionType)id.Value);
-                    return option is string ? (ItemDownloadBase)new MemoryDownload<string>((string)option) : new MemoryDownload<bool>(Convert.ToBoolean(option));
+                    object value = ServerApplication.GetOptions().GetServerOption((WorkflowServerOptionType)id.Value);
+                    return value is string ? (ItemDownloadBase)new MemoryDownload<string>((string)value) : new MemoryDownload<bool>(Convert.ToBoolean(value));
 
                 case KnownTransfer.ServerFileListing:
                     return new MemoryDownload<string>(ListServerFolder(data.GetNameParameter()));
