@@ -172,6 +172,17 @@ namespace Obnevio.Project.Script.UI
             }
             base.OnFormClosed(e);
         }
+
+        /// <summary>A studio disposed without being closed takes its commands away too.</summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && this.initializer != null)
+            {
+                this.initializer.Dispose();
+                this.initializer = null;
+            }
+            base.Dispose(disposing);
+        }
     }
 
     /// <summary>What makes a studio's parts and takes part in its life: constructed, loaded, closed.</summary>
