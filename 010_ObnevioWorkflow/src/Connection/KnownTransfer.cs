@@ -70,6 +70,7 @@ namespace Obnevio.Workflow.Connection
         [EnumMember] EmailServer,
         [EnumMember] DataSource,
         [EnumMember] WorkflowOptions,
+        [EnumMember] DistributedProcessingServer,
         [EnumMember] ServerFileListing,
     }
 }
