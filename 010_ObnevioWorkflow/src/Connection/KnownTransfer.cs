@@ -71,5 +71,6 @@ namespace Obnevio.Workflow.Connection
         [EnumMember] DataSource,
         [EnumMember] WorkflowOptions,
         [EnumMember] DistributedProcessingServer,
+        [EnumMember] ServerFileListing,
     }
 }
