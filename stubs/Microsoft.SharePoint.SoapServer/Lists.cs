@@ -83,6 +83,16 @@ namespace Obnevio.Workflow.Activities.SharePoint.Server
                 Store.ListNames().Select(name => new XElement(XName.Get("List", "http://schemas.microsoft.com/sharepoint/soap/"), new XAttribute("Title", name)))));
         }
 
+        /// <summary>The list's schema: a List element with its Fields; every list has the required Title text field.</summary>
+        public XmlNode GetList(string listName)
+        {
+            Store.LoadItems(listName);
+            XNamespace soap = "http://schemas.microsoft.com/sharepoint/soap/";
+            return ToXmlNode(new XElement(soap + "List", new XAttribute("Title", listName),
+                new XElement(soap + "Fields", new XElement(soap + "Field", new XAttribute("Type", "Text"), new XAttribute("Name", "Title"),
+                    new XAttribute("DisplayName", "Title"), new XAttribute("Required", "TRUE"), new XAttribute("MaxLength", "255")))));
+        }
+
         public XmlNode UpdateListItems(string listName, XmlNode updates)
         {
             SiteStore store = Store;

@@ -35,7 +35,7 @@ namespace Obnevio
         }
 
         /// <summary>The first T on the field of an enum value; null for values that are not a single member.</summary>
-        public static T GetEnumValueAttribute<T>(object enumValue) where T : Attribute
+        public static T GetEnumValueAttribute<T>(this object enumValue) where T : Attribute
         {
             T[] attributes = GetEnumValueAttributes<T>(enumValue == null ? null : enumValue.GetType(), enumValue);
             return attributes.Length > 0 ? attributes[0] : null;

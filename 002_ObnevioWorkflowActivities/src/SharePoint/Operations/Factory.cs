@@ -172,7 +172,7 @@ namespace Obnevio.Workflow.Activities.SharePoint.Operations
                 if (!sharepoint2007SchemaOnly)
                 {
                     var visibleAttribute = fieldType.GetEnumValueAttribute<Obnevio.ComponentModel.DesignerVisibleAttribute>();
-                    if ((fieldType != SharePointFieldData.FieldType.WorkflowStatus) && (fieldType != SharePointFieldData.FieldType.Attachments))
+                    if ((fieldType != SharePointColumnType.WorkflowStatus) && (fieldType != SharePointColumnType.Attachments))
                     {
                         if (visibleAttribute == null || !visibleAttribute.Visible)
                         {
@@ -264,13 +264,13 @@ namespace Obnevio.Workflow.Activities.SharePoint.Operations
             }
         }
 
-        private static SharePointFieldData.FieldType SetFieldType(XmlElement fieldElement, SharePointFieldData fieldData)
+        private static SharePointColumnType SetFieldType(XmlElement fieldElement, SharePointFieldData fieldData)
         {
-            SharePointFieldData.FieldType fieldType;
-            bool valid = System.Enum.TryParse<SharePointFieldData.FieldType>(fieldElement.GetAttribute("Type"), true, out fieldType);
+            SharePointColumnType fieldType;
+            bool valid = System.Enum.TryParse<SharePointColumnType>(fieldElement.GetAttribute("Type"), true, out fieldType);
             if (!valid)
             {
-                fieldType = SharePointFieldData.FieldType.Unknown;
+                fieldType = SharePointColumnType.Unknown;
             }
 
             fieldData.Type = fieldType;

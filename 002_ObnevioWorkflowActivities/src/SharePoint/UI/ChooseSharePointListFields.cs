@@ -7,7 +7,6 @@ using System.Linq;
 using System.Windows.Forms;
 using Obnevio.UI;
 using Obnevio.Workflow.Activities.SharePoint;
-using Obnevio.Workflow.Designer.Base.Values;
 using Obnevio.Workflow.Objects;
 using Obnevio.Workflow.Objects.SharePoint;
 using Obnevio.Workflow.Runtime;
@@ -98,11 +97,11 @@ namespace Obnevio.Workflow.Activities.SharePoint.UI
 
                     foreach (DataGridViewRow row in uxFields.Rows)
                     {
-                        foreach (SharePointListField field in value)
+                        foreach (SharePointListField @field in value)
                         {
                             // A row matches either by reference or by field Name, so field objects
                             // that are separate instances with the same name still match.
-                            if (field == (SharePointListField)row.Tag || field.Name == ((SharePointListField)row.Tag).Name)
+                            if (@field == (SharePointListField)row.Tag || @field.Name == ((SharePointListField)row.Tag).Name)
                             {
                                 row.Cells[0].Value = true;
                                 break;

@@ -158,7 +158,7 @@ namespace Obnevio.Workflow.Activities.SharePoint.UI
 
                     if (server == null)
                     {
-                        throw WER.NewException(WER.ErrorCode.SharePointActivity_ServerNotFound);
+                        throw WER.NewException((int)WER.ErrorCode.SharePointActivity_ServerNotFound);
                     }
 
                     // The designer-side entry only carries the name; connection details come from

@@ -204,7 +204,7 @@ namespace Obnevio.Workflow.Activities.SharePoint.UI
                             MessageBoxButtons.YesNo,
                             MessageBoxDefaultButton.Button2,
                             MessageBoxIcon.Exclamation,
-                            new List<MessageBoxDefaultButton>() { MessageBoxDefaultButton.Button2 }))
+                            new List<MessageBoxDefaultButton>() { MessageBoxDefaultButton.Button2 }.ToArray()))
                         {
                             if (dlg.ShowDialogRtl(this) == DialogResult.No)
                             {
@@ -441,7 +441,7 @@ namespace Obnevio.Workflow.Activities.SharePoint.UI
                         // DateOnly.
                         fieldValue.SetFlag(SharePointFieldValueFlags.IsDate, format == SharePointListFieldFormat.DateOnly);
                     }
-                    if (field.Type == SharePointListFieldType.User || field.Type == SharePointListFieldType.UserSingleValue)
+                    if (field.Type == SharePointColumnType.User || field.Type == SharePointColumnType.UserMulti)
                     {
                         // The PeopleOnly flag is considered only for user fields.
                         fieldValue.SetFlag(SharePointFieldValueFlags.PeopleOnly, field.HasAttribute(SharePointListFieldAttributes.PeopleOnly));
@@ -451,7 +451,7 @@ namespace Obnevio.Workflow.Activities.SharePoint.UI
                     int intFieldSize;
                     // A size that is missing, unparsable, zero or negative falls back to 65535.
                     // For example, "abc" or "-5" both give 65535.
-                    if (!field.TryGetProperty(SharePointListFieldProperty.FieldSize, ref fieldSize)
+                    if (!field.TryGetProperty(SharePointListFieldProperty.MaxLength, ref fieldSize)
                         || !int.TryParse(fieldSize, out intFieldSize)
                         || intFieldSize <= 0)
                     {

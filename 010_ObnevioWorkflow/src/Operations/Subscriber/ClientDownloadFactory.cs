@@ -64,11 +64,11 @@ namespace Obnevio.Workflow.Operations.Subscriber
                     }
 
                 case KnownTransfer.WebService:
-                    // With a name, that web service (or none); else every web service's id and name.
+                    // With a name, that web service with its settings (or none); else every web service's id and name.
                     if (data.GetNameParameter() == null)
                         return new MemoryDownload<ExternalObjectData>(Array.ConvertAll(ServerApplication.GetOptions().GetAllExternalObjects(WorkflowExternalObjectType.ServiceReference), e => new ExternalObjectData { Id = e.Id, Name = e.Name }));
-                    ExternalObjectData service = ServerApplication.GetOptions().GetExternalObject(data.GetNameParameter(), WorkflowExternalObjectType.ServiceReference, false);
-                    return service == null ? new MemoryDownload<ExternalObjectData>() : new MemoryDownload<ExternalObjectData>(new ExternalObjectData { Id = service.Id, Name = service.Name });
+                    ExternalObjectData service = ServerApplication.GetOptions().GetExternalObject(data.GetNameParameter(), WorkflowExternalObjectType.ServiceReference, true);
+                    return service == null ? new MemoryDownload<ExternalObjectData>() : new MemoryDownload<ExternalObjectData>(new ExternalObjectData { Id = service.Id, Name = service.Name, Value = service.Value });
 
                 case KnownTransfer.EmailServer:
                     // The names of the email servers; with Flag, the one the server options name as default.

@@ -24,7 +24,16 @@ namespace Obnevio.Workflow.Objects
             {
                 throw new WfsoObjectNotFoundException(WER.FormatErrorMessage(662, name));
             }
-            return found == null ? null : new WebServiceReference(found.Name, found.Id) { Connection = this.connection };
+            return found == null ? null : new WebServiceReference(found.Name, found.Id) { Connection = this.connection, Value = found.Value };
+        }
+
+        /// <summary>Has the server reach the service with these settings; an error when it does not answer.</summary>
+        public void TestServiceReference(Options.WebServiceOptions options)
+        {
+            // Only SharePoint references are tested from the client (CreateSharePointListItemActivityValidator).
+            var command = new OperationCommand(KnownOperation.SharePointTestServer);
+            command.SetParameter("Value", options.Value);
+            this.connection.ExecuteCommand(command);
         }
     }
 
@@ -43,6 +52,14 @@ namespace Obnevio.Workflow.Objects
 
         /// <summary>The connection the web service is read through.</summary>
         public WorkflowConnection Connection { get; set; }
+
+        /// <summary>The service's settings as the server keeps them (WebServiceProperties XML).</summary>
+        internal string Value { get; set; }
+
+        public Options.WebServiceOptions GetWebServiceOptions()
+        {
+            return new Options.WebServiceOptions { Value = this.Value };
+        }
     }
 
     /// <summary>The server keeps no object of the name asked for.</summary>
