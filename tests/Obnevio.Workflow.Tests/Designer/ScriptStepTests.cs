@@ -12,6 +12,8 @@ using Obnevio.Workflow.Activities.Scripting;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.Compiler;
 using Obnevio.Workflow.Designer.Scripting;
+using Obnevio.Workflow.Designer;
+using Obnevio.Workflow.Designer.UI;
 using Obnevio.Workflow.Tests.UI;
 using Obnevio.Workflow.UI;
 using Xunit;
@@ -171,6 +173,45 @@ namespace Obnevio.Workflow.Tests.Designer
                 typeof(Control).GetMethod("OnKeyPress", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(text, new object[] { typed });
                 Assert.True(typed.Handled);
                 projects.RemoveItem(step.CurrentScriptFolder);
+            }
+        }
+
+        // The designer's script editor for a step (what the step's edit control opens): it shows the script asked for, builds
+        // the scripts when it closes and keeps what was open for the next time.
+        [Fact]
+        public void TheEditorOpenedForAStepShowsItsScriptAndKeepsWhatWasOpen()
+        {
+            WFSettings.Current = WFSettings.Current ?? new WFSettings();
+            using (MainForm form = new MainForm { Size = new System.Drawing.Size(900, 700) })
+            {
+                DUIManager.Instance.Initialize(form);
+                var root = new LfSequentialWorkflowProxy();
+                DUIManager.Instance.CreateNewCanvas(typeof(SequentialWorkflowCanvas), root, "Orders");
+                var step = new ScriptingActivityProxy { DisplayName = "Check order" };
+                root.AddChild(step);
+                IScriptDocument script = step.CurrentScriptFolder.Documents.Single();
+                IScriptDocument shown = null;
+                using (Timer close = new Timer { Interval = 200 })
+                {
+                    close.Tick += (sender, e) =>
+                    {
+                        WFScriptEditor editor = Application.OpenForms.OfType<WFScriptEditor>().FirstOrDefault();
+                        if (editor != null && editor.Visible)
+                        {
+                            close.Stop();
+                            shown = ScriptManager.Instance.DocumentManager.CurrentDocument;
+                            editor.Close();
+                        }
+                    };
+                    close.Start();
+                    ScriptCompilerMessage[] messages;
+                    new WFScriptManager(root).ShowEditor(step, script.Key, out messages);
+                    Assert.Empty(messages);
+                }
+                Assert.Same(script, shown);
+                WFScriptEditorUIState state = step.ScriptFoldersUIStates[step.Language];
+                Assert.Equal(script.Key, state.CurrentDocumentKey);
+                Assert.Equal(new[] { script.Key }, state.OpenedDocuments);
             }
         }
 

@@ -252,7 +252,13 @@ namespace Obnevio.Project
         {
             TabControl tabs = window.Page.Parent as TabControl;
             if (tabs != null)
+            {
+                // Mono moves the focus out of a removed last page into its tab control before the control forgets the
+                // page, and then reads its selected tab past the end: the last page is unselected first.
+                if (tabs.TabPages.Count == 1)
+                    tabs.SelectedIndex = -1;
                 tabs.TabPages.Remove(window.Page);
+            }
             if (window.FloatForm != null)
             {
                 window.FloatForm.Controls.Remove(window.Item.Control);

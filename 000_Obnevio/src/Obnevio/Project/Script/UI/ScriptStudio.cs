@@ -58,6 +58,8 @@ namespace Obnevio.Project.Script.UI
 
         protected ScriptStudio()
         {
+            // The name keys the studio's saved layout.
+            this.Name = this.GetType().Name;
             this.Text = "Script Editor";
             this.StartPosition = FormStartPosition.CenterParent;
             this.Size = new Size(900, 650);
