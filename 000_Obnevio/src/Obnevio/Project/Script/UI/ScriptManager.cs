@@ -36,8 +36,6 @@ namespace Obnevio.Project.Script.UI
             get { return this.Form.Items; }
         }
 
-        public IScriptCommands Commands { get; set; }
-
         public IScriptExplorer ProjectExplorer { get; set; }
 
         public IScriptUIProcessor UIProcessor { get; set; }
@@ -253,9 +251,12 @@ namespace Obnevio.Project.Script.UI
     {
         private readonly List<ScriptCompilerMessage> messages = new List<ScriptCompilerMessage>();
         private readonly ListView list = new ListView { Dock = DockStyle.Fill, View = View.Details, FullRowSelect = true };
+        private readonly ToolStrip strip = new ToolStrip { Dock = DockStyle.Top, GripStyle = ToolStripGripStyle.Hidden };
+        private readonly ToolStripLabel counts = new ToolStripLabel();
 
         public ScriptErrorList()
         {
+            this.strip.Items.Add(this.counts);
             this.Key = "ScriptErrorList";
             this.Title = "Error List";
             this.list.Columns.Add("Severity");
@@ -263,6 +264,8 @@ namespace Obnevio.Project.Script.UI
             this.list.Columns.Add("File");
             this.list.Columns.Add("Line");
             this.Controls.Add(this.list);
+            this.Controls.Add(this.strip);
+            this.UpdateCounts();
         }
 
         public void ReportError(string source, ScriptErrorSeverity severity, string message)
@@ -289,6 +292,7 @@ namespace Obnevio.Project.Script.UI
             this.list.Items.Clear();
             foreach (ScriptCompilerMessage message in this.messages)
                 this.Show(message);
+            this.UpdateCounts();
         }
 
         public ScriptCompilerMessage[] GetAllMessages()
@@ -296,13 +300,23 @@ namespace Obnevio.Project.Script.UI
             return this.messages.ToArray();
         }
 
-        /// <summary>Paints the window's tool strip.</summary>
-        public ToolStripRenderer ToolStripRenderer { get; set; }
+        /// <summary>Paints the window's tool strip (the counts of errors and warnings).</summary>
+        public ToolStripRenderer ToolStripRenderer
+        {
+            get { return this.strip.Renderer; }
+            set { this.strip.Renderer = value; }
+        }
 
         private void Add(ScriptCompilerMessage message)
         {
             this.messages.Add(message);
             this.Show(message);
+            this.UpdateCounts();
+        }
+
+        private void UpdateCounts()
+        {
+            this.counts.Text = string.Format("{0} errors, {1} warnings", this.messages.Count(m => m.Severity == ScriptErrorSeverity.Error), this.messages.Count(m => m.Severity == ScriptErrorSeverity.Warning));
         }
 
         private void Show(ScriptCompilerMessage message)

@@ -236,7 +236,7 @@ namespace Obnevio.Project.Script.UI
         public override void Initialize(ScriptStudio form, IScriptProjectManager manager)
         {
             ScriptManager scripts = ScriptManager.Instance;
-            scripts.Commands = this.commands = this.CreateCommandsInternal(form);
+            this.commands = this.CreateCommandsInternal(form);
             scripts.DocumentManager = this.CreateDocumentManagerInternal();
             IScriptExplorer explorer = this.CreateProjectExplorerInternal();
             scripts.ProjectExplorer = explorer;
