@@ -243,6 +243,33 @@ namespace Obnevio.Workflow.ComponentModel.AttachedProperties
             return directories;
         }
 
+        /// <summary>
+        /// The root's certificate references, with one added for each certificate of the workflow server's store (when
+        /// the designer is connected to one) that none names yet (by thumbprint); the root keeps the result only when
+        /// addReferenceIfObtained. Null without a root.
+        /// </summary>
+        public static X509CertificateReferenceCollection SynchronizeCertificates(IAttachedPropertyContainer container, PropertyDesignerOptions options, bool addReferenceIfObtained)
+        {
+            if (container == null)
+                return null;
+            X509CertificateReferenceCollection certificates = new X509CertificateReferenceCollection();
+            foreach (X509CertificateReference certificate in container.GetCertificates() ?? certificates)
+                certificates.Add(certificate);
+            if (WorkflowApplication.Default.IsConnected)
+            {
+                using (WorkflowConnection connection = WorkflowConnection.CreateDefaultConnection())
+                    foreach (string raw in connection.TransferItems<string>(new Obnevio.Workflow.Connection.ItemData(Obnevio.Workflow.Connection.KnownTransfer.FetchCertificates)))
+                    {
+                        System.Security.Cryptography.X509Certificates.X509Certificate2 found = new System.Security.Cryptography.X509Certificates.X509Certificate2(System.Convert.FromBase64String(raw));
+                        if (!certificates.Any(c => string.Equals(c.Thumbprint, found.Thumbprint, System.StringComparison.OrdinalIgnoreCase)))
+                            certificates.Add(new X509CertificateReference { Name = found.GetNameInfo(System.Security.Cryptography.X509Certificates.X509NameType.SimpleName, false), Thumbprint = found.Thumbprint });
+                    }
+            }
+            if (addReferenceIfObtained)
+                container.SetAttachedPropertyContainer(certificates.Name, certificates);
+            return certificates;
+        }
+
         /// <summary>Null without a container; without the collection, null or (create) a new empty one put on the container.</summary>
         private static T Get<T>(IAttachedPropertyContainer container, bool create)
             where T : class, IAttachedPropertyCollection, new()
