@@ -95,7 +95,7 @@ namespace Obnevio.Workflow.Activities.Exchange
             }
         }
 
-        public void WriteXml(XmlWriter writer, IServiceProvider provider)
+        public void WriteXml(XmlWriter writer, IServiceProvider provider = null)
         {
             writer.WriteStartElement(XmlElementName);
             // With no item, no ItemType attribute is written, so reading back produces a Task

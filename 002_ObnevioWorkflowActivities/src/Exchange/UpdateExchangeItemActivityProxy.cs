@@ -87,7 +87,7 @@ namespace Obnevio.Workflow.Activities.Exchange
                             options.ExchangeItem = newOptions;
                             // Options is refreshed so that the editor shows the field set of the
                             // new item type.
-                            this.NotifyPropertyRefresh(OptionsPropertyName, andRelatedProperties: false, andSeaReload: true, andDescription: true);
+                            this.NotifyPropertyRefresh(OptionsPropertyName, refreshSummary: true, refreshBindings: false, refreshUI: true);
                         }
                         return null;
                     }

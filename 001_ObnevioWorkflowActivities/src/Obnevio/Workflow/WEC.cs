@@ -7,5 +7,7 @@ namespace Obnevio.Workflow
         public const int EmailServerIsDisabled = WFErr.EmailServerDisabled;
         public const int EmailFromAddressMissing = WFErr.EmailAddressNotSpecified;
         public const int EmailAttachmentNotFound = WFErr.UnknownAttachmentNotFound;
+        public const int CustomWorkflowActivity_WorkflowRef_Removed = WFErr.OperationInvalid_UnableToUseAttachedProperty;
+        public const int ExchangeItemActivity_Exchange_EmptyOptionsError = WFErr.Exchange_NoFieldsConfigured;
     }
 }

@@ -196,6 +196,12 @@ namespace Obnevio.Workflow.ComponentModel.AttachedProperties
             return this.items.Find(item => string.Equals(item.InternalId, internalId, StringComparison.OrdinalIgnoreCase));
         }
 
+        /// <summary>The property of that internal id; null for an empty id (no default is taken for it).</summary>
+        public T GetPropertyNoDefaultForEmptyId(string internalId)
+        {
+            return string.IsNullOrEmpty(internalId) ? default(T) : this.GetProperty(internalId);
+        }
+
         public T Find(string internalId)
         {
             return this.GetProperty(internalId);

@@ -62,7 +62,7 @@ namespace Obnevio.Workflow.ComponentModel
 
         private readonly List<string> customMetaTypes = new List<string>();
 
-        public Token(string activityName, string name, Type tokenType, string expression)
+        public Token(string activityName, string name, Type tokenType, string expression = null)
             : this(activityName, name, tokenType, expression, false)
         {
         }
