@@ -373,7 +373,9 @@ namespace LFSO90Lib
                 case 13: return e.Extension;
                 case 26: return e.VolumeId;
                 case 27: return e.TemplateId;
+                case 36: return e.Id == Repo.Root.Id ? "" : Repo.PathOf(Repo.FindEntry(e.ParentId));
                 case 39: return (int)e.Kind;
+                case 51: return e.Guid.ToString("B").ToUpperInvariant();
                 default: return (int)e.Kind == Convert.ToInt32(column) ? (object)e.Kind : null;
             }
         }

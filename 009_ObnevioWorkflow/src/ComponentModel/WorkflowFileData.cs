@@ -54,7 +54,8 @@ namespace Obnevio.Workflow.ComponentModel
         Folder = 1L << 13,
         Container = 1L << 14,
         IsXmlFile = 1L << 15,
-        AllowChangeable = 1L << 16,
+        /// <summary>A listing the workflow may change: find entries' entry listing, which the for-each-entry loop reads as an Entry listing.</summary>
+        AllowChangeable = 1L << 16 | Entry,
         Compress = 1L << 17,
         Secure = 1L << 18,
         Stream = 1L << 19,
