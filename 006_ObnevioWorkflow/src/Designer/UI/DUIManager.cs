@@ -201,6 +201,7 @@ namespace Obnevio.Workflow.Designer.UI
             this.FindReplace = new DUIFindReplace();
             form.DockTo(this.FindReplace, null, DockLocation.Bottom);
             form.CloseWindow(this.FindReplace);
+            DUIManagerInitializer.ConstructStatusBar();
 
             // Once the window shows, the designer connects to the workflow server it used last (asking for one the first time).
             form.Shown += (sender, e) => new SelectWorkflowServerAction(true).BeginInvoke();
