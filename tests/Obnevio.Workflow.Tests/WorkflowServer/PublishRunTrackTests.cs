@@ -94,12 +94,13 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                             // The designer's instance search (on its default connection) finds the instance by its workflow's
                             // name and lists it in the results pane; opened, it shows in a window of its own with the workflow
                             // version it ran.
-                            WorkflowApplication.Default.Registration = registration;
                             WFSettings.Current = WFSettings.Current ?? new WFSettings();
                             using (MainForm form = new MainForm())
                             using (var searched = new ManualResetEvent(false))
                             {
+                                // The designer's window (its status bar) makes the designer's application the default one: pointed at this server as its choose-server dialog does.
                                 DUIManager.Instance.Initialize(form);
+                                WorkflowApplication.Default.Registration = registration;
                                 Exception error = null;
                                 SearchManager.Instance.SearchFinished += (s, e) => { error = e.Value; searched.Set(); };
                                 Assert.True(SearchManager.Instance.RunSearch(new SearchFilterOptions { WorkflowName = name }, null, false));
