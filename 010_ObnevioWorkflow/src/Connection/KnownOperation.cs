@@ -94,5 +94,6 @@ namespace Obnevio.Workflow.Connection
         [EnumMember] WorkflowReportOperation,
         [EnumMember] RegisterProfile,
         [EnumMember] SetWorkflowOptions,
+        [EnumMember] SaveScriptReference,
     }
 }
