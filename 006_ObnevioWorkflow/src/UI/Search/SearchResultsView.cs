@@ -33,11 +33,22 @@ namespace Obnevio.Workflow.UI.Search
             this.Controls.Add(this.list);
             // The search ends on its own thread: the pane (its handle made here) shows the results on its own.
             this.CreateHandle();
-            SearchManager.Instance.SearchFinished += (sender, e) => this.BeginInvoke((MethodInvoker)(() =>
+            SearchManager.Instance.SearchFinished += this.HandleSearchFinished;
+        }
+
+        private void HandleSearchFinished(object sender, EventArgs<Exception> e)
+        {
+            this.BeginInvoke((MethodInvoker)(() =>
             {
                 this.Refresh();
                 DUIManager.Instance.Form.Activate(this);
             }));
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            SearchManager.Instance.SearchFinished -= this.HandleSearchFinished;
+            base.Dispose(disposing);
         }
 
         public IEnumerable<SearchResult> SelectedResults
