@@ -6,10 +6,13 @@ using System.Workflow.Runtime;
 using System.Xml;
 using Obnevio.Serialization;
 using Obnevio.Workflow.Activities;
+using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.Activities.SharePoint;
 using Obnevio.Workflow.Activities.SharePoint.Runtime;
 using Obnevio.Workflow.Activities.SharePoint.Server;
 using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.ComponentModel.AttachedProperties;
+using Obnevio.Workflow.ComponentModel.Compiler;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.ComponentModel.Objects;
 using Obnevio.Workflow.Runtime;
@@ -96,6 +99,34 @@ namespace Obnevio.Workflow.Tests.SharePoint
                 Assert.IsType<WorkflowCompletedEventArgs>(server.Run(server.Publish("Remove" + DateTime.UtcNow.Ticks, workflow)));
             }
             Assert.DoesNotContain(Rows(lists), r => r.GetAttribute("ows_ID") == item.ListItemId);
+        }
+
+        // A create step made in the designer (its server one of the workflow's web services), published and run,
+        // makes the item with its field values in the list.
+        [Fact]
+        public void DesignedCreateStepMakesTheItem()
+        {
+            WorkflowWebService service = new WorkflowWebService { Name = "SharePointDesigned" + DateTime.UtcNow.Ticks };
+            Lists lists = new Lists { Url = new Uri(site).AbsoluteUri + "/_vti_bin/Lists.asmx" };
+            lists.AddList("Tasks", string.Empty, 100);
+            LfSequentialWorkflowProxy designed = new LfSequentialWorkflowProxy { DisplayName = "Tasks" };
+            designed.GetWebServices(true).Add(service);
+            CreateSharePointListItemActivityProxy create = new CreateSharePointListItemActivityProxy { DisplayName = "Create" };
+            designed.AddChild(create);
+            create.WebServiceId = service.InternalId;
+            create.Options.ListName = "Tasks";
+            create.Options.FieldData.Add(new SharePointFieldProxyData { Name = "Title", FieldType = SharePointColumnType.Text, Data = new[] { "Review contract" } });
+            Activity workflow = new ProxyPublisher().Publish(designed);
+            workflow.SetValue(WorkflowWebServiceCollection.WorkflowWebServiceCollectionProperty, new WorkflowWebServiceCollection { service });
+            TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
+            tasks.Create("workflowTasks");
+            using (Runtime.Server server = new Runtime.Server(tasks))
+            {
+                ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = service.Name, Type = WorkflowExternalObjectType.ServiceReference, Value = new WebServiceProperties { ServiceURL = new Uri(site).AbsoluteUri }.SaveXml() });
+                WorkflowEventArgs finished = server.Run(server.Publish(service.Name, workflow));
+                Assert.True(finished is WorkflowCompletedEventArgs, (finished as WorkflowTerminatedEventArgs)?.Exception?.ToString());
+            }
+            Assert.Equal("Review contract", Assert.Single(Rows(lists)).GetAttribute("ows_Title"));
         }
 
         private static XmlElement[] Rows(Lists lists)
