@@ -7,6 +7,7 @@ using Obnevio.Project.Script;
 using Obnevio.Project.Script.Runtime;
 using Obnevio.Project.Script.UI;
 using Obnevio.UI.Properties;
+using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.Activities.Scripting;
 using Obnevio.Workflow.ComponentModel;
@@ -212,6 +213,35 @@ namespace Obnevio.Workflow.Tests.Designer
                 WFScriptEditorUIState state = step.ScriptFoldersUIStates[step.Language];
                 Assert.Equal(script.Key, state.CurrentDocumentKey);
                 Assert.Equal(new[] { script.Key }, state.OpenedDocuments);
+            }
+        }
+
+        // A test run's watched values in the editor's watch window: one row per name with its last value, the earlier ones
+        // as its history.
+        [Fact]
+        public void TheWatchWindowShowsARunsLastValuesWithTheirHistory()
+        {
+            var root = new LfSequentialWorkflowProxy { DisplayName = "Orders" };
+            var workflow = new SequentialWorkflowCanvas(root);
+            var step = new ScriptingActivityProxy { DisplayName = "Check order" };
+            root.AddChild(step);
+            using (var projects = new ScriptStudioProjectManager())
+            using (var editor = new WFScriptEditor(step))
+            {
+                editor.Initialize(projects);
+                editor.Show();
+                WatchItemRun run = new WatchItemRun();
+                run.AddWatchItem(WatchItem.Create("Total", 3));
+                run.AddWatchItem(WatchItem.Create("Total", 4));
+                run.AddWatchItem(WatchItem.Create("Name", "Ada"));
+
+                ScriptExtensions.AddToToolWindow(run);
+
+                Control window = (Control)ScriptExtensions.FindToolWindow<IScriptWatchWindow>();
+                DataGridView rows = (DataGridView)window.Controls.Find("uxWatchItems", true).Single();
+                Assert.Equal(new[] { "Total|4", "Name|Ada" }, rows.Rows.Cast<DataGridViewRow>().Select(row => row.Cells[0].Value + "|" + row.Cells[1].Value));
+                WatchItem total = (WatchItem)rows.Rows[0].Tag;
+                Assert.Equal(new object[] { 3 }, total.PreviousItems.Select(item => item.Value));
             }
         }
 
