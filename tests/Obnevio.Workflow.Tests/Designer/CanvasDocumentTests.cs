@@ -27,7 +27,7 @@ namespace Obnevio.Workflow.Tests.Designer
             {
                 DUIManager.Instance.Initialize(form);
                 IWorkflowUIDocument document = DUIManager.Instance.CreateNewCanvas(typeof(SequentialWorkflowCanvas), new LfSequentialWorkflowProxy(), "Order approval");
-                CanvasUIBase canvas = (CanvasUIBase)document.WorkflowUI;
+                SequentialWorkflowCanvasUI canvas = Assert.IsType<SequentialWorkflowCanvasUI>(document.WorkflowUI);
                 Control control = (Control)document.WorkflowUIControl;
                 Rectangle zone = canvas.DropZones[0].Bounds;
                 Point screen = control.PointToScreen(new Point(zone.Left + zone.Width / 2, zone.Top + zone.Height / 2));
@@ -51,7 +51,7 @@ namespace Obnevio.Workflow.Tests.Designer
                 Assert.Equal("Order approval", reopened.Name);
                 IActivityProxyEx step = Assert.Single(reopened.Workflow.RootActivity.Children);
                 Assert.IsType<DeleteEntryActivityProxy>(step);
-                Assert.NotNull(reopened.WorkflowUI.GetActivityUI(step));
+                Assert.NotNull(Assert.IsType<SequentialWorkflowCanvasUI>(reopened.WorkflowUI).GetActivityUI(step));
                 Assert.Equal(file, DUIManager.Instance.RecentFiles[0]);
             }
         }

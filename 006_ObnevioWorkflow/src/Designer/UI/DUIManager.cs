@@ -365,6 +365,12 @@ namespace Obnevio.Workflow.Designer.UI
             }
         }
 
+        /// <summary>Brings up the editor of the selected activity's default property, in the properties pane shown.</summary>
+        public void EditDefaultProperty()
+        {
+            (this.IsInFullScreenMode ? this.FullScreenDialog.PropertiesViewer : this.PropertiesViewer).EditDefaultProperty();
+        }
+
         public DialogResult ShowMessageBox(string text, MessageBoxButtons buttons, MessageBoxIcon icon)
         {
             return RtlMessageBox.Show(this.Form, text, this.Form.Text, buttons, icon);

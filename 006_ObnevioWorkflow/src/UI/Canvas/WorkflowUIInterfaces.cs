@@ -233,6 +233,9 @@ namespace Obnevio.Workflow.UI
 
         /// <summary>Shows the next category.</summary>
         void ToggleCategory();
+
+        /// <summary>Brings up the editor of the selected activity's default property.</summary>
+        void EditDefaultProperty();
     }
 }
 

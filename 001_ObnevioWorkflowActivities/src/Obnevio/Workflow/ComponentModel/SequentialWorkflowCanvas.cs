@@ -155,8 +155,8 @@ namespace Obnevio.Workflow.ComponentModel
         /// <summary>The view of the workflow (its canvas) in the display style.</summary>
         public IWorkflowUI CreateWorkflowUI(IWorkflow workflow, WorkflowUIDisplayStyle style)
         {
-            // SequentialWorkflowCanvasUI (the view of a SequentialWorkflowCanvas) is left out: the base canvas draws the workflow.
-            return new Obnevio.Workflow.UI.CanvasUIBase(workflow) { Style = style };
+            SequentialWorkflowCanvas sequential = workflow as SequentialWorkflowCanvas;
+            return sequential != null ? new Obnevio.Workflow.UI.SequentialWorkflowCanvasUI(sequential) { Style = style } : new Obnevio.Workflow.UI.CanvasUIBase(workflow) { Style = style };
         }
 
         public IWorkflow LoadWorkflow(string fileName)

@@ -96,6 +96,32 @@ namespace Obnevio.Workflow.ComponentModel
         {
             return this.Text;
         }
+
+        /// <summary>
+        /// The longest line of a description that is not wrapped at a width (characters). No file
+        /// gives the number: 80 is a guess (the properties pane's validation message lines).
+        /// </summary>
+        public const int MaxSummaryLineLength = 80;
+
+        /// <summary>The text with each line longer than MaxSummaryLineLength broken at its last space before that length (else at the length).</summary>
+        public static string EnforceSummaryLineLength(string description)
+        {
+            StringBuilder result = new StringBuilder();
+            foreach (string line in description.Split('\n'))
+            {
+                string rest = line.TrimEnd('\r');
+                while (rest.Length > MaxSummaryLineLength)
+                {
+                    int cut = rest.LastIndexOf(' ', MaxSummaryLineLength);
+                    if (cut <= 0)
+                        cut = MaxSummaryLineLength;
+                    result.AppendLine(rest.Substring(0, cut));
+                    rest = rest.Substring(cut).TrimStart(' ');
+                }
+                result.AppendLine(rest);
+            }
+            return result.ToString(0, result.Length - Environment.NewLine.Length);
+        }
     }
 
     public static class SummaryGenerationUtil
