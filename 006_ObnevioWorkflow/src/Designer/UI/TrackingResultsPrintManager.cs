@@ -70,7 +70,7 @@ namespace Obnevio.Workflow.Designer.UI
             // results.
             Objects.SearchFilterOptions SearchFilterOptions = SearchManager.Instance.CurrentSearch;
             document.Title = Resources.SearchResultsPrintDocumentTitle;
-            document.Description = StringConvert.GetString(SearchFilterOptions, "        • {0}");
+            document.Description = Objects.StringConvert.GetString(SearchFilterOptions, "        • {0}");
             return document;
         }
     }
