@@ -94,6 +94,12 @@ namespace Obnevio.Workflow.Activities
             return token;
         }
 
+        /// <summary>Deletes the record of an instance queue (the id RegisterInstanceQueue's token holds); nothing without the service.</summary>
+        public static void DeleteInstanceQueue(ActivityExecutionContext context, long queueId)
+        {
+            GetService<IInstanceQueueService>(context)?.DeleteInstanceQueue(queueId);
+        }
+
         /// <summary>The cultures tokens are named in: the current one, then the invariant one when asked for.</summary>
         public static IEnumerable<CultureInfo> GetEachCultureInfo(ActivityExecutionContext context, bool includeInvariant)
         {

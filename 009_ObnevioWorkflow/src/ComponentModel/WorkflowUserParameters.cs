@@ -14,7 +14,8 @@ namespace Obnevio.Workflow.ComponentModel
         In,
         Out,
         InOut,
-        Output = Out
+        Output = Out,
+        Input = In
     }
 
     /// <summary>A workflow (root activity) that declares parameters of its own.</summary>
@@ -90,6 +91,24 @@ namespace Obnevio.Workflow.ComponentModel
                     Type = type,
                     Value = type == "Multivalued" ? (object)values : values.FirstOrDefault(),
                 });
+            }
+        }
+
+        /// <summary>
+        /// Sets the token of each output parameter to the value an invoked instance gave it in its parameters
+        /// document (CreateXmlDocument's form); a parameter the document lacks keeps its value.
+        /// </summary>
+        public static void SetOutputParameters(System.Workflow.ComponentModel.ActivityExecutionContext context, Obnevio.Workflow.Activities.ITokenService tokenService, WorkflowUserParameters parameters, string parametersXml)
+        {
+            if (parameters == null || string.IsNullOrEmpty(parametersXml))
+                return;
+            List<ServerDataItem> items = new List<ServerDataItem>();
+            ParseXmlDocumentForDownload(parametersXml, items);
+            foreach (WorkflowUserParameter parameter in parameters)
+            {
+                ServerDataItem item = items.Find(i => i.Key == parameter.TokenName);
+                if (parameter.Style == ParameterStyle.Out && item != null)
+                    tokenService.SetTokenValue(context.Activity, parameter.TokenName, item.Value);
             }
         }
 

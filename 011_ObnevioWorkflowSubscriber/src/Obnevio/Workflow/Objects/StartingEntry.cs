@@ -77,5 +77,31 @@ namespace Obnevio.Workflow.Objects
             AdditionalParameters["InvokeWorkflowName"] = workflowName;
             AdditionalParameters["InvokeWorkflowID"] = instanceId.ToString();
         }
+
+        /// <summary>How deep the new instance stands in a chain of invoked workflows (1: invoked by a workflow nothing invoked).</summary>
+        public int InvokeDepth { get; private set; }
+
+        /// <summary>
+        /// The invoking workflow and instance, the rule the new instance starts under (the invoking step), the invoker's
+        /// management address and the depth, as start parameters named in CommonWorkflowSR.Identifiers.
+        /// </summary>
+        public void SetInvokingWorkflow(string workflowName, Guid instanceId, string invokingRuleName, string managementUrl, int invokeDepth)
+        {
+            SetInvokingWorkflow(workflowName, instanceId);
+            InvokingActivityDisplayName = invokingRuleName;
+            InvokeDepth = invokeDepth;
+            AdditionalParameters[CommonWorkflowSR.Identifiers.SyncWorkflow_ActivityDisplayName] = invokingRuleName;
+            AdditionalParameters[CommonWorkflowSR.Identifiers.InvokeWorkflow_InvokerManagementAddress] = managementUrl;
+            AdditionalParameters[CommonWorkflowSR.Identifiers.InvokeDepth] = invokeDepth;
+        }
+
+        /// <summary>Where the new instance reports its end: the invoking workflow, step and queue, through the notification address.</summary>
+        public void SetSynchronizationCallback(int workflowId, string activityName, string queueName, string address)
+        {
+            AdditionalParameters[CommonWorkflowSR.Identifiers.SyncWorkflow_WorkflowId] = workflowId;
+            AdditionalParameters[CommonWorkflowSR.Identifiers.SyncWorkflow_ActivityName] = activityName;
+            AdditionalParameters[CommonWorkflowSR.Identifiers.SyncWorkflow_WorkflowQueue] = queueName;
+            AdditionalParameters[CommonWorkflowSR.Identifiers.SyncWorkflow_NotifyQueue] = address;
+        }
     }
 }
