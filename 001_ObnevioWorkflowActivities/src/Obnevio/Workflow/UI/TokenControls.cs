@@ -444,7 +444,12 @@ namespace Obnevio.Workflow.UI
             if (customTokens != null)
             {
                 TokenData custom = new TokenData(proxy);
-                custom.ManagedTokens.UnionWith(customTokens);
+                // A prefix token (the repository's fields) is offered as the tokens under it.
+                foreach (Token token in customTokens)
+                {
+                    List<Token> under = token is CustomToken ? ((CustomToken)token).LoadTokens() : new List<Token>();
+                    custom.ManagedTokens.UnionWith(under.Count > 0 ? under : new List<Token> { token });
+                }
                 shown.Add(custom);
             }
             return ShowTokenDialog(control, proxy, shown);
