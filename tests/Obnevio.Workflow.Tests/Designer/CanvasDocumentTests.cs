@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Drawing.Printing;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
@@ -78,14 +79,40 @@ namespace Obnevio.Workflow.Tests.Designer
             }
         }
 
+        // A printed workflow: its name on top of the first page, then the activities its printable
+        // canvas draws, on one page while they fit.
+        [Fact]
+        public void APrintedWorkflowDrawsItsActivitiesUnderItsName()
+        {
+            WFSettings.Current = WFSettings.Current ?? new WFSettings();
+            var root = new LfSequentialWorkflowProxy { DisplayName = "Order approval" };
+            root.AddChild(new DeleteEntryActivityProxy { DisplayName = "Delete entry" });
+            var canvas = (CanvasUIBase)WorkflowSerializer.Instance.CreateWorkflowUI(new SequentialWorkflowCanvas(root), WorkflowUIDisplayStyle.DesignTimeView);
+            using (var document = new CanvasPrintDocument(canvas, false) { Title = "Order approval" })
+            using (var page = new Bitmap(850, 1100))
+            using (Graphics graphics = Graphics.FromImage(page))
+            {
+                graphics.Clear(Color.White);
+                Invoke(document, "OnBeginPrint", new PrintEventArgs());
+                var e = new PrintPageEventArgs(graphics, new Rectangle(100, 100, 650, 900), new Rectangle(0, 0, 850, 1100), null);
+                Invoke(document, "OnPrintPage", e);
+                Assert.False(e.HasMorePages);
+                int drawn = 0;
+                for (int y = 160; y < 1000; y += 2)
+                    for (int x = 100; x < 750; x += 2)
+                        drawn += page.GetPixel(x, y).ToArgb() == Color.White.ToArgb() ? 0 : 1;
+                Assert.True(drawn > 50);
+            }
+        }
+
         private static void Drag(Control control, string handler, DragEventArgs e)
         {
             Invoke(control, handler, e);
         }
 
-        private static void Invoke(Control control, string method, object argument)
+        private static void Invoke(object target, string method, object argument)
         {
-            control.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { argument });
+            target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, new object[] { argument });
         }
     }
 }

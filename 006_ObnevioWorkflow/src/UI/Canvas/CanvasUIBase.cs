@@ -14,7 +14,7 @@ namespace Obnevio.Workflow.UI
     /// layout, the selection, the shapes of all activities (made again as the workflow changes),
     /// and the mouse and key handling of the control showing it.
     /// </summary>
-    public class CanvasUIBase : CompositeActivityUI, IWorkflowUI, ICanvasUI, ISupportCompactLayout, IWorkflowNotifyTarget, IServiceProvider
+    public class CanvasUIBase : CompositeActivityUI, IWorkflowUI, ICanvasUI, ISupportCompactLayout, IWorkflowNotifyTarget, IServiceProvider, ISupportPrinting
     {
         private static readonly decimal[] zoomLevels = { 2m, 1m, 0.75m, 0.5m, 0.25m };
         private readonly SelectionManager selectionManager;
@@ -120,6 +120,28 @@ namespace Obnevio.Workflow.UI
         }
 
         public bool ShowActivityDescriptionsByDefault { get; set; }
+
+        public bool CanPrint
+        {
+            get { return true; }
+        }
+
+        public System.Drawing.Printing.PageSettings PageSettings { get; set; }
+
+        public void ShowPrintDialog()
+        {
+            CanvasPrintManager.Instance.ShowPrintDialog(this);
+        }
+
+        public void ShowPrintPreviewDialog()
+        {
+            CanvasPrintManager.Instance.ShowPrintPreviewDialog(this);
+        }
+
+        public void ShowPageSetupDialog()
+        {
+            CanvasPrintManager.Instance.ShowPageSetupDialog(this);
+        }
 
         public bool ShowActivitySummariesByDefault { get; set; }
 
