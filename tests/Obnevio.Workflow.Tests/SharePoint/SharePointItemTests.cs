@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.ServiceModel;
 using System.Workflow.ComponentModel;
 using System.Workflow.Runtime;
 using System.Xml;
@@ -15,6 +18,11 @@ using Obnevio.Workflow.ComponentModel.AttachedProperties;
 using Obnevio.Workflow.ComponentModel.Compiler;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.ComponentModel.Objects;
+using Obnevio.Workflow.Connection;
+using Obnevio.Workflow.Objects;
+using Obnevio.Workflow.Objects.SharePoint;
+using Obnevio.Workflow.Operations;
+using Microsoft.IdentityModel.Tokens;
 using Obnevio.Workflow.Runtime;
 using Obnevio.Workflow.Runtime.Systems.Tasks;
 using Xunit;
@@ -127,6 +135,59 @@ namespace Obnevio.Workflow.Tests.SharePoint
                 Assert.True(finished is WorkflowCompletedEventArgs, (finished as WorkflowTerminatedEventArgs)?.Exception?.ToString());
             }
             Assert.Equal("Review contract", Assert.Single(Rows(lists)).GetAttribute("ows_Title"));
+        }
+
+        [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple, IncludeExceptionDetailInFaults = true)]
+        class ManagementService : IManageWorkflow, IWorkflowServerApi
+        {
+            internal WcfSubsystem Wcf;
+            public ConnectionResults Connect(ConnectionOptions options) => Wcf.Connect(options);
+            public void Disconnect() => Wcf.Disconnect();
+            public void Ping() => Wcf.Ping();
+            public OperationResult ExecuteCommand(OperationCommand data) => Wcf.ExecuteOperation(data);
+            public TransferData TransferDataFromServer(ItemData data) => Wcf.TransferDataFromServer(data);
+        }
+
+        // The designer (the create step's dialog and validator) reads the site's lists and a list's fields through the
+        // workflow server, which reads them from the site: a list has its required Title field.
+        [Fact]
+        public void TheDesignerReadsAListsFieldsThroughTheWorkflowServer()
+        {
+            string serviceName = "SharePointLists" + DateTime.UtcNow.Ticks;
+            new Lists { Url = new Uri(site).AbsoluteUri + "/_vti_bin/Lists.asmx" }.AddList("Tasks", string.Empty, 100);
+            var wcf = new WcfSubsystem(new DefaultCommunicationFactory(), new CustomCommunicationFactory());
+            wcf.Create("wcfOperations");
+            using (new Runtime.Server(wcf))
+            {
+                ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = serviceName, Type = WorkflowExternalObjectType.ServiceReference, Value = new WebServiceProperties { ServiceURL = new Uri(site).AbsoluteUri }.SaveXml() });
+                TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+                listener.Start();
+                var registration = new WorkflowServerRegistration("localhost:" + ((IPEndPoint)listener.LocalEndpoint).Port);
+                listener.Stop();
+                var host = new ServiceHost(new ManagementService { Wcf = wcf });
+                host.AddServiceEndpoint(typeof(IManageWorkflow), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, registration.ManagementAddress);
+                host.AddServiceEndpoint(typeof(IWorkflowServerApi), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, new Uri(registration.ManagementAddress, "Api"));
+                FederatedServiceCredentials.ConfigureServiceHost(host, new Microsoft.IdentityModel.Configuration.ServiceConfiguration());
+                host.Open();
+                try
+                {
+                    using (var connection = new WorkflowConnection(WorkflowApplication.Default, registration, "SharePoint test"))
+                    {
+                        connection.Connect();
+                        WebServiceReference reference = connection.Settings.WebServices.GetItem(serviceName);
+                        connection.Settings.WebServices.TestServiceReference(reference.GetWebServiceOptions());
+                        SharePointServer server = new SharePointServer(connection, reference);
+                        Assert.Equal("Tasks", Assert.Single(server.GetSharePointLists()).Title);
+                        SharePointListField title = Assert.Single(server.GetList("Tasks").GetAllFieldsForCreation());
+                        Assert.Equal(SharePointColumnType.Text, title.Type);
+                        Assert.True(title.HasAttribute(SharePointListFieldAttributes.Required));
+                    }
+                }
+                finally
+                {
+                    host.Close();
+                }
+            }
         }
 
         private static XmlElement[] Rows(Lists lists)
