@@ -5,6 +5,7 @@ using System.Linq;
 using System.ServiceModel;
 using System.Text;
 using System.Threading;
+using System.Windows.Forms;
 using Microsoft.IdentityModel.Tokens;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.DataContracts;
@@ -136,6 +137,55 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                     }
                 }
             }
+
+            // The designer's Workflow > Delete: the workflow checked in the server's list is deleted on the server.
+            public bool DeleteFromTheDesigner()
+            {
+                var wcf = new WcfSubsystem(new DefaultCommunicationFactory(), new CustomCommunicationFactory());
+                wcf.Create("wcfOperations");
+                using (var server = new Server(wcf))
+                {
+                    var registration = new WorkflowServerRegistration("localhost:18736");
+                    var host = new ServiceHost(new ManagementService { Wcf = wcf });
+                    host.AddServiceEndpoint(typeof(IManageWorkflow), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, registration.ManagementAddress);
+                    host.AddServiceEndpoint(typeof(IWorkflowServerApi), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, new Uri(registration.ManagementAddress, "Api"));
+                    FederatedServiceCredentials.ConfigureServiceHost(host, new Microsoft.IdentityModel.Configuration.ServiceConfiguration());
+                    host.Open();
+                    try
+                    {
+                        using (var connection = new WorkflowConnection(WorkflowApplication.Default, registration, "Delete test"))
+                        {
+                            connection.Connect();
+                            string name = "Deleted " + Guid.NewGuid().ToString("N");
+                            var publish = new OperationCommand(KnownOperation.PublishDefinition);
+                            var source = new BinaryFileUpload { FileName = "deleted.wfx", Content = Encoding.UTF8.GetBytes("<SequentialWorkflowActivityProxy><Name>" + name + "</Name></SequentialWorkflowActivityProxy>") };
+                            connection.ExecuteCommand(publish, new Dictionary<string, BinaryFileUpload> { { "Source", source } });
+                            Assert.NotNull(connection.Database.GetPublishedWorkflow(name, false));
+
+                            WorkflowApplication.Default.Registration = registration;
+                            // The user checks the workflow in the list and answers OK.
+                            var chooser = new System.Windows.Forms.Timer { Interval = 200 };
+                            chooser.Tick += (s, e) =>
+                            {
+                                ChooseWorkflowDialog dialog = Application.OpenForms.OfType<ChooseWorkflowDialog>().FirstOrDefault();
+                                if (dialog == null)
+                                    return;
+                                CheckedListBox list = dialog.Controls.OfType<CheckedListBox>().Single();
+                                list.SetItemChecked(list.Items.Cast<PublishedWorkflow>().ToList().FindIndex(w => w.Name == name), true);
+                                dialog.DialogResult = DialogResult.OK;
+                            };
+                            chooser.Start();
+                            new Obnevio.Workflow.Actions.DeleteWorkflowsAction().Invoke();
+                            chooser.Dispose();
+                            return connection.Database.GetPublishedWorkflow(name, false) == null;
+                        }
+                    }
+                    finally
+                    {
+                        host.Close();
+                    }
+                }
+            }
         }
 
         [Fact]
@@ -149,6 +199,16 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
             // (which answers an empty log request and ends) makes that this folder, where the compiler is.
             domain.ExecuteAssembly(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Obnevio.Workflow.Activities.83.Processor.exe"), new[] { "GetErrorLog:" });
             ((IsolatedRun)domain.CreateInstanceAndUnwrap(typeof(IsolatedRun).Assembly.FullName, typeof(IsolatedRun).FullName)).PublishRunAndTrack();
+        }
+
+        [Fact]
+        public void AWorkflowIsDeletedFromTheDesigner()
+        {
+            AppDomainSetup setup = AppDomain.CurrentDomain.SetupInformation;
+            setup.ShadowCopyFiles = "false";
+            AppDomain domain = AppDomain.CreateDomain("Delete", null, setup);
+            domain.ExecuteAssembly(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Obnevio.Workflow.Activities.83.Processor.exe"), new[] { "GetErrorLog:" });
+            Assert.True(((IsolatedRun)domain.CreateInstanceAndUnwrap(typeof(IsolatedRun).Assembly.FullName, typeof(IsolatedRun).FullName)).DeleteFromTheDesigner());
         }
     }
 }
