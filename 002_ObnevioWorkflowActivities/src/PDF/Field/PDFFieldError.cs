@@ -8,6 +8,7 @@ namespace Obnevio.Workflow.Activities.PDF.Field
     /// Class used to record errors encountered when a sub pattern assigns indices to named capture group values.
     /// </summary>
     #region LF_MOD_38732
+    [Serializable]
     public class PDFFieldError : ILfSerializable
     {
         /// <summary>

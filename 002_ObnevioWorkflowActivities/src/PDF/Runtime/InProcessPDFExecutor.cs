@@ -129,7 +129,8 @@ namespace Obnevio.Workflow.Activities.PDF.Runtime
 
         /// <summary>
         /// Fills the selected fields, and each group's fields in order with the group's values, then saves
-        /// the PDF to TargetPDFDestination or, when none is given, back into the document.
+        /// the PDF back into the document (TargetPDFDestination is the step's downloaded copy, which the
+        /// published cleanup step deletes).
         /// </summary>
         private void WriteFields(string source, ExecutorResultFile result, ILFDocument document)
         {
@@ -146,7 +147,7 @@ namespace Obnevio.Workflow.Activities.PDF.Runtime
                 }
             }
 
-            string target = string.IsNullOrEmpty(this.Options.TargetPDFDestination) ? Path.GetTempFileName() : this.Options.TargetPDFDestination;
+            string target = Path.GetTempFileName();
             PdfReader reader = new PdfReader(source, this.Options.PasswordBytes);
             using (FileStream output = new FileStream(target, FileMode.Create, FileAccess.Write))
             {
@@ -171,25 +172,22 @@ namespace Obnevio.Workflow.Activities.PDF.Runtime
             }
             reader.Close();
 
-            if (string.IsNullOrEmpty(this.Options.TargetPDFDestination))
+            try
             {
-                try
+                document.LockObject(LFLockType.Write);
+                using (LFElectFile electFile = document.ElectFile)
                 {
-                    document.LockObject(LFLockType.Write);
-                    using (LFElectFile electFile = document.ElectFile)
+                    using (LFElectFileWriteStream stream = electFile.WriteStream)
                     {
-                        using (LFElectFileWriteStream stream = electFile.WriteStream)
-                        {
-                            stream.Import(target);
-                        }
-                        electFile.Update();
+                        stream.Import(target);
                     }
+                    electFile.Update();
                 }
-                finally
-                {
-                    document.UnlockObject();
-                    File.Delete(target);
-                }
+            }
+            finally
+            {
+                document.UnlockObject();
+                File.Delete(target);
             }
         }
 
