@@ -29,7 +29,7 @@ namespace Obnevio.Workflow.Designer.Feedback
                     return false;
                 }
                 // Off only skips this round and is asked again next time, unlike Suspended.
-                return (feedbackLevel != FeedbackLevel.Off);
+                return (feedbackLevel != FeedbackLevel.None);
             }
         }
 
