@@ -246,11 +246,12 @@ namespace Obnevio.Workflow.Runtime
             }
             else
             {
-                // PostgreSQL limits rows with "limit n" after the "order by search_id" of the
-                // half (closed below). Combined with "SI.search_id > @search_id_n", this gives keyset
-                // paging: the caller passes the last id it saw to get the next page. The half stands
-                // in parentheses so that two halves can be joined by a union.
-                query.Append("(select ");
+                // SQL Server limits rows with "top n". Combined with "order by search_id" and
+                // "SI.search_id > @search_id_n", this gives keyset paging: the caller passes the
+                // last id it saw to get the next page.
+                query.Append("select top ");
+                query.Append(pageSize.ToString());
+                query.Append(" ");
             }
             query.Append(" SI.search_id, instance_id, parent_instance_id, IWN.workflow_name, IRN.rule_name, version, IUN.user_name, SI.workflow_id, "
  + " repository_name, server_name, entry_id, entry_name, entry_path, entry_guid, "
@@ -448,9 +449,9 @@ namespace Obnevio.Workflow.Runtime
             {
                 if (!CommandBuilder.UsingOracleDb)
                 {
-                    // Each half carries its own "order by" and "limit", so each half returns at
-                    // most one page of the lowest search ids above the paging key.
-                    query.Append(" order by search_id asc limit " + pageSize.ToString() + ")");
+                    // On SQL Server each half carries its own "top" and "order by", so each half
+                    // returns at most one page of the lowest search ids above the paging key.
+                    query.Append(" order by search_id asc ");
                 }
                 else
                 {
@@ -471,7 +472,7 @@ namespace Obnevio.Workflow.Runtime
                 }
                 else
                 {
-                    query.Append(" order by search_id asc limit " + pageSize.ToString() + ")");
+                    query.Append(" order by search_id asc ");
                 }
             }
         }
@@ -556,7 +557,9 @@ namespace Obnevio.Workflow.Runtime
                 }
                 else
                 {
-                    query.Append("select * from ( ");
+                    query.Append("select top ");
+                    query.Append(pageSize.ToString());
+                    query.Append(" * from ( ");
                 }
             }
 
@@ -583,7 +586,7 @@ namespace Obnevio.Workflow.Runtime
 
             if (searchOptions.ArchiveStatus == Obnevio.Workflow.ComponentModel.DataContracts.ArchiveStatus.Both)
             {
-                // The derived table needs an alias on PostgreSQL. On Oracle the rownum filter must
+                // The derived table needs an alias on SQL Server. On Oracle the rownum filter must
                 // come after the alias and before the order by.
                 query.Append(") t ");
 
@@ -597,10 +600,6 @@ namespace Obnevio.Workflow.Runtime
                 }
 
                 query.Append(" order by search_id asc ");
-                if (!CommandBuilder.UsingOracleDb)
-                {
-                    query.Append(" limit " + pageSize.ToString());
-                }
             }
         }
 
