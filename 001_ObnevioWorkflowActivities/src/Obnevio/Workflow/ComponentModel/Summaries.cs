@@ -146,9 +146,24 @@ namespace Obnevio.Workflow.ComponentModel
     /// property).
     /// </summary>
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Property, AllowMultiple = false, Inherited = true)]
-    public abstract class SummaryGenerationAttribute : Attribute
+    public class SummaryGenerationAttribute : Attribute
     {
-        public abstract string GetSummary(ActivitySummaryContext context);
+        protected SummaryGenerationAttribute()
+        {
+        }
+
+        /// <summary>The summary is made by an instance of <paramref name="summaryType"/> (a summary attribute).</summary>
+        public SummaryGenerationAttribute(Type summaryType)
+        {
+            SummaryType = summaryType;
+        }
+
+        public Type SummaryType { get; }
+
+        public virtual string GetSummary(ActivitySummaryContext context)
+        {
+            return ((SummaryGenerationAttribute)Activator.CreateInstance(SummaryType)).GetSummary(context);
+        }
 
         /// <summary>The summary of the activity: that of the summary attribute on its class.</summary>
         public static string GetActivitySummary(IActivityProxyEx activity)
