@@ -355,6 +355,15 @@ namespace Obnevio.Serialization
             return ParseBoolean(reader.ReadElementContentAsString());
         }
 
+        /// <summary>Reads the element (of that name, when one is given) as an integer; content that is no integer gives the default.</summary>
+        public static int ReadElementContentAsInt(this XmlReader reader, string elementName, int defaultValue)
+        {
+            if (elementName != null)
+                VerifyElementName(reader, elementName);
+            int value;
+            return int.TryParse(reader.ReadElementContentAsString(), NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : defaultValue;
+        }
+
         public static Guid ReadElementContentAsGuid(this XmlReader reader, Guid defaultValue)
         {
             Guid value;

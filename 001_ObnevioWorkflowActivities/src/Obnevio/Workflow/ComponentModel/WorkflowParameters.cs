@@ -94,9 +94,29 @@ namespace Obnevio.Workflow.ComponentModel
         internal static ParameterCollection ReadXml(XmlReader reader)
         {
             bool viaTokens = reader.GetAttribute("SetOutputValuesViaTokens") == "true";
+            return new ParameterCollection(ParameterSerializer.ReadParameters(reader, XmlElement), viaTokens);
+        }
+
+        internal void WriteXml(XmlWriter writer)
+        {
+            writer.WriteStartElement(XmlElement);
+            writer.WriteAttributeString("SetOutputValuesViaTokens", this.SetOutputValuesViaTokens ? "true" : "false");
+            ParameterSerializer.WriteParameterElements(writer, this);
+            writer.WriteEndElement();
+        }
+    }
+
+    /// <summary>
+    /// Reads and writes a list of parameters as the element elementName holding one Parameter
+    /// element each (the form of the workflow file's root, which the server reads).
+    /// </summary>
+    public static class ParameterSerializer
+    {
+        public static ReadOnlyCollection<IWorkflowParameter> ReadParameters(XmlReader reader, string elementName)
+        {
             var parameters = new List<IWorkflowParameter>();
             bool empty = reader.IsEmptyElement;
-            reader.ReadStartElement();
+            reader.ReadStartElement(elementName);
             while (!empty && reader.MoveToContent() == XmlNodeType.Element)
             {
                 var parameter = new WorkflowParameter
@@ -120,14 +140,21 @@ namespace Obnevio.Workflow.ComponentModel
             }
             if (!empty)
                 reader.ReadEndElement();
-            return new ParameterCollection(parameters, viaTokens);
+            return parameters.AsReadOnly();
         }
 
-        internal void WriteXml(XmlWriter writer)
+        public static void WriteParameters(XmlWriter writer, IEnumerable<IWorkflowParameter> parameters, string elementName)
         {
-            writer.WriteStartElement(XmlElement);
-            writer.WriteAttributeString("SetOutputValuesViaTokens", this.SetOutputValuesViaTokens ? "true" : "false");
-            foreach (IWorkflowParameter parameter in this)
+            if (parameters == null)
+                return;
+            writer.WriteStartElement(elementName);
+            WriteParameterElements(writer, parameters);
+            writer.WriteEndElement();
+        }
+
+        internal static void WriteParameterElements(XmlWriter writer, IEnumerable<IWorkflowParameter> parameters)
+        {
+            foreach (IWorkflowParameter parameter in parameters)
             {
                 writer.WriteStartElement("Parameter");
                 writer.WriteAttributeString("Name", parameter.TokenName);
@@ -140,7 +167,6 @@ namespace Obnevio.Workflow.ComponentModel
                     writer.WriteElementString("SourceName", name);
                 writer.WriteEndElement();
             }
-            writer.WriteEndElement();
         }
     }
 }
