@@ -213,6 +213,7 @@ namespace Obnevio.Workflow
     public static class CommonCategories
     {
         public const string FlowControl = "CategoryFlowControl";
+        public const string Workflow = "CategoryWorkflow";
     }
 
     /// <summary>

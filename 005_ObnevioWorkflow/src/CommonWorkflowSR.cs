@@ -1681,4 +1681,13 @@ namespace Obnevio.Workflow
             }
         }
     }
+
+    /// <summary>The time-span texts of <see cref="CommonWorkflowSR.Convert"/> in the extension form some callers use.</summary>
+    public static class TimeSpanExtensions
+    {
+        public static string ConvertTimeSpanToShortString(this TimeSpan span, int percision = 2, bool alwaysIncludeMilliseconds = false)
+        {
+            return CommonWorkflowSR.Convert.ConvertTimeSpanToShortString(span, percision, alwaysIncludeMilliseconds);
+        }
+    }
 }

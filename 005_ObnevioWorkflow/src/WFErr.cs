@@ -2227,6 +2227,14 @@ namespace Obnevio.Workflow
         /// 784: Unable to use the attached property {0}.
         /// </summary>
         public const int OperationInvalid_UnableToUseAttachedProperty = 784;
+        /// <summary>
+        /// 785: The service {0} is not available.
+        /// </summary>
+        public const int InvalidService = 785;
+        /// <summary>
+        /// 786: The property {0} cannot be negative or zero.
+        /// </summary>
+        public const int PropertyCannotBeNegativeOrZero = 786;
 
     }
 }

@@ -2,6 +2,7 @@ using Obnevio.ComponentModel;
 using Obnevio.RepositoryAccess;
 using Obnevio.Serialization;
 using Obnevio.UI;
+using Obnevio.UI.EditPanel;
 using Obnevio.Workflow;
 using Obnevio.Workflow.Activities.Sequence.UI;
 using Obnevio.Workflow.Activities.Proxies;

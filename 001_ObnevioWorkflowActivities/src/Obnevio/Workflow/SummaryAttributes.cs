@@ -158,6 +158,13 @@ namespace Obnevio.Workflow
             set;
         }
 
+        /// <summary>When true, the summary line starts with a bullet ("• ").</summary>
+        public bool IncludeBulletPoint
+        {
+            get;
+            set;
+        }
+
         public override string EmptyValueReplacement
         {
             get
@@ -183,6 +190,10 @@ namespace Obnevio.Workflow
                 if (!string.IsNullOrEmpty(base.Format))
                 {
                     base.Format = SummaryResources.GetString(base.Format, this.UseCommonWorkflowResources);
+                }
+                if (this.IncludeBulletPoint)
+                {
+                    base.Format = "• " + (base.Format ?? "{0}");
                 }
                 if (!string.IsNullOrEmpty(base.EmptyValueReplacement) && this.LocalizeEmptyValueReplacement)
                 {
