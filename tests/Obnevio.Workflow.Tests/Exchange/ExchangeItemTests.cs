@@ -12,6 +12,9 @@ using Obnevio.Workflow.Activities.Exchange.UI;
 using Obnevio.Workflow.Activities.Exchange.Runtime;
 using Obnevio.Serialization;
 using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.Activities.Proxies;
+using Obnevio.Workflow.ComponentModel.AttachedProperties;
+using Obnevio.Workflow.ComponentModel.Compiler;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.ComponentModel.IO;
 using Obnevio.Workflow.ComponentModel.Objects;
@@ -178,6 +181,38 @@ namespace Obnevio.Workflow.Tests.Exchange
                     Directory.Delete(folder.WindowsPath, true);
                 }
             }
+        }
+
+        // An auto-reply step made in the designer (its server one of the workflow's web services), published and
+        // run, turns on the out-of-office replies of its mailbox (the messages sent as HTML).
+        [Fact]
+        public void DesignedAutoReplyStepSetsTheMailboxOutOfOffice()
+        {
+            WorkflowWebService service = new WorkflowWebService { Name = "ExchangeDesigned" + DateTime.UtcNow.Ticks };
+            LfSequentialWorkflowProxy designed = new LfSequentialWorkflowProxy { DisplayName = "Away" };
+            designed.GetWebServices(true).Add(service);
+            CreateAutoReplyActivityProxy autoReply = new CreateAutoReplyActivityProxy { DisplayName = "Auto reply" };
+            designed.AddChild(autoReply);
+            autoReply.WebServiceId = service.InternalId;
+            autoReply.Options.SmtpAddress = "anna@corp.example";
+            autoReply.Options.AutoReplyState = OutOfOfficeState.Enabled;
+            autoReply.Options.InternalReply = "Back on Monday";
+            autoReply.Options.ExternalReply = "I am out of the office";
+            autoReply.Options.OverwriteMessage = true;
+            Activity workflow = new ProxyPublisher().Publish(designed);
+            workflow.SetValue(WorkflowWebServiceCollection.WorkflowWebServiceCollectionProperty, new WorkflowWebServiceCollection { service });
+            TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
+            tasks.Create("workflowTasks");
+            using (Runtime.Server server = new Runtime.Server(tasks))
+            {
+                ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = service.Name, Type = WorkflowExternalObjectType.ServiceReference, Value = new WebServiceProperties { ServiceURL = new Uri(store).AbsoluteUri, UserName = @"CORP\anna" }.SaveXml() });
+                WorkflowEventArgs finished = server.Run(server.Publish(service.Name, workflow));
+                Assert.True(finished is WorkflowCompletedEventArgs, (finished as WorkflowTerminatedEventArgs)?.Exception?.ToString());
+            }
+            OofSettings oof = new ExchangeService { Url = new Uri(store), Credentials = new WebCredentials("anna", "") }.GetUserOofSettings("anna@corp.example");
+            Assert.Equal(OofState.Enabled, oof.State);
+            Assert.Equal("<html><body>Back on Monday</body></html>", oof.InternalReply.Message);
+            Assert.Equal("<html><body>I am out of the office</body></html>", oof.ExternalReply.Message);
         }
 
         [Fact]
