@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using Obnevio.UI.Properties;
 using Obnevio.Workflow.Activities.AssignTemplate;
 using Obnevio.Workflow.Activities.DeleteEntry;
+using Obnevio.Workflow.Activities.Sequence;
 using Xunit;
 
 namespace Obnevio.Workflow.Tests.UI
@@ -45,6 +46,26 @@ namespace Obnevio.Workflow.Tests.UI
                 ((RadioButton)control.Controls.Find("uxRemove", true).Single()).Checked = true;
 
                 Assert.Equal(AssignTemplateAction.Remove, assign.Template.Action);
+            }
+        }
+
+        // The synchronization sequence's options control: the workflow scope chosen reaches the proxy's options (a new clone), the rest kept.
+        [Fact]
+        public void WorkflowScopeChosenInTheSynchronizationEditControlReachesTheSequence()
+        {
+            SimpleSynchronizationSequenceProxy sequence = new SimpleSynchronizationSequenceProxy();
+            SimpleSynchronizationOptions before = sequence.Options;
+            using (PropertyEditPanelContainer pane = new PropertyEditPanelContainer())
+            {
+                pane.SelectedObject = sequence;
+                Control control = (Control)pane.GetProperty("Options").EditControl;
+
+                ((RadioButton)control.Controls.Find("uxWorkflowScope", true).Single()).Checked = true;
+
+                Assert.True(sequence.Options.WorkflowScoped);
+                Assert.NotSame(before, sequence.Options);
+                Assert.Equal(before.LockingCriteria, sequence.Options.LockingCriteria);
+                Assert.Equal(60000, sequence.Options.LockingTimeout);
             }
         }
 
