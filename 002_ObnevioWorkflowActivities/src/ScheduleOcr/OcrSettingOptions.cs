@@ -35,6 +35,18 @@ namespace Obnevio.Workflow.Activities.ScheduleOcr
 
         public OmniPageOcrOptimization Optimization { get; set; } = OmniPageOcrOptimization.Balanced;
 
+        /// <summary>
+        /// The OCR engine's languages, key to display name. The engine and its own list are not here: the list holds
+        /// the languages that the settings control names (English and its common languages), each shown by its key.
+        /// </summary>
+        public static System.Collections.Generic.Dictionary<string, string> ReadSupportedLanguages()
+        {
+            var languages = new System.Collections.Generic.Dictionary<string, string>();
+            foreach (string key in new[] { "English", "Chinese Simplified", "Chinese Traditional", "French", "Italian", "Portuguese(Brazil)", "Spanish" })
+                languages.Add(key, key);
+            return languages;
+        }
+
         public OcrSettingOptions Clone()
         {
             return (OcrSettingOptions)MemberwiseClone();

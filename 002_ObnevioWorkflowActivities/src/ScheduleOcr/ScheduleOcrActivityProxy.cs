@@ -28,7 +28,7 @@ namespace Obnevio.Workflow.Activities.ScheduleOcr
 
         private ScheduleOcrProxyOptions options = new ScheduleOcrProxyOptions();
 
-        [Sortable(13), SRDisplayName("ScheduleOcrActivityProxy_OcrSettingOptions")]
+        [EditControl(typeof(OcrSettingsEditControl)), Sortable(13), SRDisplayName("ScheduleOcrActivityProxy_OcrSettingOptions")]
         public OcrSettingOptions OcrSettingOptions
         {
             get { return this.options.OcrSettingOptions; }

@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using Obnevio.UI.Properties;
 using Obnevio.Workflow.Activities.AssignTemplate;
 using Obnevio.Workflow.Activities.DeleteEntry;
+using Obnevio.Workflow.Activities.ScheduleOcr;
 using Obnevio.Workflow.Activities.Sequence;
 using Xunit;
 
@@ -66,6 +67,24 @@ namespace Obnevio.Workflow.Tests.UI
                 Assert.NotSame(before, sequence.Options);
                 Assert.Equal(before.LockingCriteria, sequence.Options.LockingCriteria);
                 Assert.Equal(60000, sequence.Options.LockingTimeout);
+            }
+        }
+
+        // The schedule-OCR step's settings control: the language chosen (English first in its list) and the speed choice reach the proxy.
+        [Fact]
+        public void LanguageChosenInTheOcrSettingsEditControlReachesTheStep()
+        {
+            ScheduleOcrActivityProxy ocr = new ScheduleOcrActivityProxy();
+            using (PropertyEditPanelContainer pane = new PropertyEditPanelContainer())
+            {
+                pane.SelectedObject = ocr;
+                Control control = (Control)pane.GetProperty("OcrSettingOptions").EditControl;
+
+                ((ComboBox)control.Controls.Find("uxLanguageCombobox", true).Single()).SelectedIndex = 0;
+                ((RadioButton)control.Controls.Find("uxSpeedRadioButton", true).Single()).Checked = true;
+
+                Assert.Equal("English", ocr.OcrSettingOptions.Language);
+                Assert.Equal(OmniPageOcrOptimization.Speed, ocr.OcrSettingOptions.Optimization);
             }
         }
 
