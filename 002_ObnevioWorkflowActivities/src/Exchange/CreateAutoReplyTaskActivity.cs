@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Drawing.Design;
 using System.Resources;
 using System.Workflow.ComponentModel;
+using System.Workflow.ComponentModel.Compiler;
 using System.Workflow.ComponentModel.Design;
 using System.Workflow.ComponentModel.Serialization;
 using System.Xml;

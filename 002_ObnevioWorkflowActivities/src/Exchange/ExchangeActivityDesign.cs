@@ -26,20 +26,4 @@ namespace Obnevio.Workflow.Activities.Exchange
     {
         public const string CatMiscellaneous = "Miscellaneous";
     }
-
-    /// <summary>How a property's value is validated before publishing (as the designer's ValidationOptionAttribute
-    /// of System.Workflow.ComponentModel.Compiler, which the Exchange task activities do not import).</summary>
-    public enum ValidationOption
-    {
-        None,
-        Optional,
-        Required
-    }
-
-    [AttributeUsage(AttributeTargets.Property)]
-    public sealed class ValidationOptionAttribute : Attribute
-    {
-        public ValidationOptionAttribute(ValidationOption option) { Option = option; }
-        public ValidationOption Option { get; }
-    }
 }
