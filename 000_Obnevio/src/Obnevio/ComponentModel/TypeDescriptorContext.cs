@@ -21,7 +21,7 @@ namespace Obnevio.ComponentModel
 
         public IServiceProvider ServiceProvider { get; set; }
 
-        public object GetService(Type serviceType)
+        public virtual object GetService(Type serviceType)
         {
             return this.ServiceProvider == null ? null : this.ServiceProvider.GetService(serviceType);
         }

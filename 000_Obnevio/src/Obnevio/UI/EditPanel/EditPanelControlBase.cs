@@ -49,40 +49,19 @@ namespace Obnevio.UI.EditPanel
     /// The context of a property being edited: the object that has it, the property and the
     /// services of the host.
     /// </summary>
-    public class PropertyEditContext : ITypeDescriptorContext
+    public class PropertyEditContext : Obnevio.ComponentModel.TypeDescriptorContext
     {
-        private readonly IServiceProvider services;
-
         public PropertyEditContext(object instance, PropertyDescriptor propertyDescriptor, IServiceProvider services)
+            : base(null, instance, propertyDescriptor)
         {
-            this.Instance = instance;
-            this.PropertyDescriptor = propertyDescriptor;
-            this.services = services;
+            this.ServiceProvider = services;
         }
 
-        public IContainer Container
-        {
-            get { return null; }
-        }
-
-        public object Instance { get; private set; }
-
-        public PropertyDescriptor PropertyDescriptor { get; private set; }
-
-        public object GetService(Type serviceType)
+        public override object GetService(Type serviceType)
         {
             if (serviceType.IsInstanceOfType(this.Instance))
                 return this.Instance;
-            return this.services == null ? null : this.services.GetService(serviceType);
-        }
-
-        public void OnComponentChanged()
-        {
-        }
-
-        public bool OnComponentChanging()
-        {
-            return true;
+            return base.GetService(serviceType);
         }
     }
 
