@@ -30,6 +30,7 @@ namespace Obnevio.Workflow.Actions
             using (WorkflowConnection connection = WorkflowConnection.CreateDefaultConnection())
             {
                 var ids = new List<int>();
+                var deleted = new List<PublishedWorkflow>();
                 if (this.templates)
                 {
                     using (var dialog = new ChooseWorkflowTemplateDialog(connection))
@@ -40,7 +41,8 @@ namespace Obnevio.Workflow.Actions
                 {
                     using (var dialog = new ChooseWorkflowDialog(false, connection))
                         if (DUIManager.Instance.ShowDialog(dialog) == DialogResult.OK)
-                            ids.AddRange(dialog.SelectedWorkflows.ConvertAll(workflow => workflow.Id));
+                            deleted.AddRange(dialog.SelectedWorkflows);
+                    ids.AddRange(deleted.ConvertAll(workflow => workflow.Id));
                 }
                 foreach (int id in ids)
                 {
@@ -49,6 +51,9 @@ namespace Obnevio.Workflow.Actions
                     command.SetParameter("IsTemplate", this.templates);
                     connection.ExecuteCommand(command);
                 }
+                // The panes that list the server's workflows drop the deleted ones.
+                if (deleted.Count > 0)
+                    return new Notifications.WorkflowsDeletedNotification(deleted);
             }
             return DesignerNotification.Empty;
         }

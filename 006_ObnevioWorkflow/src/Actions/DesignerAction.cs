@@ -39,7 +39,7 @@ namespace Obnevio.Workflow
             {
                 notification = DesignerNotification.ReportError(ex);
             }
-            Dispatch(notification);
+            Dispatch(notification, (this as QueueNotificationAction)?.sender);
             if (this.FinishedCallback != null)
                 this.FinishedCallback(this, notification);
             return notification;
@@ -85,7 +85,8 @@ namespace Obnevio.Workflow
                 processors.Remove(processor);
         }
 
-        private static void Dispatch(DesignerNotification notification)
+        // The sender (a pane that reported the notification itself) is not told of it.
+        private static void Dispatch(DesignerNotification notification, IDesignerNotificationProcessor sender)
         {
             if (notification == DesignerNotification.Empty)
                 return;
@@ -93,7 +94,8 @@ namespace Obnevio.Workflow
             lock (processors)
                 targets = processors.ToArray();
             foreach (IDesignerNotificationProcessor processor in targets)
-                processor.ProcessNotification(notification);
+                if (processor != sender)
+                    processor.ProcessNotification(notification);
             (notification as Notifications.MessageBoxNotification)?.Show();
             if (notification.Error != null && !notification.Handled)
             {
@@ -107,6 +109,7 @@ namespace Obnevio.Workflow
     public class QueueNotificationAction : DesignerAction
     {
         private readonly DesignerNotification notification;
+        internal IDesignerNotificationProcessor sender;
 
         public QueueNotificationAction(DesignerNotification notification)
         {
@@ -117,6 +120,12 @@ namespace Obnevio.Workflow
         public static void Report(DesignerNotification notification)
         {
             new QueueNotificationAction(notification).BeginInvoke();
+        }
+
+        /// <summary>Tells the others of what the sender (a pane) did; the sender itself is not told.</summary>
+        public static void Report(DesignerNotification notification, IDesignerNotificationProcessor sender)
+        {
+            new QueueNotificationAction(notification) { sender = sender }.BeginInvoke();
         }
 
         protected override DesignerNotification Execute()
