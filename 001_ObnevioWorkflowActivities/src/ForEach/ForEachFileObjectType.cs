@@ -32,6 +32,13 @@ namespace Obnevio.Workflow.Activities.ForEach
         /// </summary>
         [Browsable(false)]
         Unknown = 7,
+
+        /// <summary>
+        /// The token value is a textual filter that names a file collection (the proxy asks for a file
+        /// collection when it is blank); the runtime loop has no case for it.
+        /// </summary>
+        [Browsable(false)]
+        Filter = 9,
     }
 
     #endregion

@@ -33,6 +33,21 @@ namespace Obnevio.Workflow
             return WorkflowApplication.Default.Open();
         }
 
+        private static WorkflowConnection defaultConnection;
+
+        /// <summary>The default application's shared connection: opened on first use and again once it is no longer connected; nobody disposes it.</summary>
+        public static WorkflowConnection DefaultConnection
+        {
+            get
+            {
+                if (defaultConnection == null || !defaultConnection.IsConnected)
+                {
+                    defaultConnection = CreateDefaultConnection();
+                }
+                return defaultConnection;
+            }
+        }
+
         /// <summary>A connection to the named server, under the given application name.</summary>
         public static WorkflowConnection CreateConnection(string serverName, string applicationName)
         {

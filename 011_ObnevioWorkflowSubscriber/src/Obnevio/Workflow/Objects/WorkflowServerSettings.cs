@@ -15,6 +15,7 @@ namespace Obnevio.Workflow.Objects
             Directories = new TrusteeDirectorySettings(connection);
             WebServices = new WebServiceSettings(connection);
             Scripting = new Options.ScriptingSettings(connection);
+            FileBrowserOptions = new FileBrowserSettings(connection);
         }
 
         public SubscriberSettings Subscribers { get; private set; }
@@ -26,6 +27,8 @@ namespace Obnevio.Workflow.Objects
         public WebServiceSettings WebServices { get; private set; }
 
         public Options.ScriptingSettings Scripting { get; private set; }
+
+        public FileBrowserSettings FileBrowserOptions { get; private set; }
     }
 
     /// <summary>The subscribers the server knows and the repositories they are linked to.</summary>
@@ -79,6 +82,29 @@ namespace Obnevio.Workflow.Objects
             {
                 var data = new ItemData(KnownTransfer.ServerOption);
                 data.SetParameter(ParameterSet.IdParameter, (int)WorkflowServerOptionType.UseSSL);
+                List<bool> values = this.connection.TransferItems<bool>(data);
+                return values.Count > 0 && values[0];
+            }
+        }
+    }
+
+    /// <summary>The server's file browser (the FileBrowser* server options), as a client reads it.</summary>
+    public class FileBrowserSettings
+    {
+        private readonly WorkflowConnection connection;
+
+        internal FileBrowserSettings(WorkflowConnection connection)
+        {
+            this.connection = connection;
+        }
+
+        /// <summary>Whether the server lets its Windows files and folders be browsed (the server option FileBrowserEnabled), read now.</summary>
+        public bool Enabled
+        {
+            get
+            {
+                var data = new ItemData(KnownTransfer.ServerOption);
+                data.SetParameter(ParameterSet.IdParameter, (int)WorkflowServerOptionType.FileBrowserEnabled);
                 List<bool> values = this.connection.TransferItems<bool>(data);
                 return values.Count > 0 && values[0];
             }
