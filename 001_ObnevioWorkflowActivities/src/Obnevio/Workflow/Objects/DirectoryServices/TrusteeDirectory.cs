@@ -107,6 +107,12 @@ namespace Obnevio.Workflow.Objects.DirectoryServices
             }
         }
 
+        /// <summary>The repository the directory's settings name, or null.</summary>
+        public string Repository
+        {
+            get { return this.BackingObject.Options == null ? null : this.BackingObject.Options.Repository; }
+        }
+
         public TrusteeProperty IdProperty { get; private set; }
 
         /// <summary>The property that holds a trustee's working folder.</summary>
