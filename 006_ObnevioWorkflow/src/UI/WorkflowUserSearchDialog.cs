@@ -18,6 +18,7 @@ namespace Obnevio.Workflow.UI
         private readonly TextBox uxSearchValue = new TextBox { Dock = DockStyle.Fill };
         private readonly Button uxSearch = new Button { Text = CommonWorkflowStrings.Search, Dock = DockStyle.Right };
         private readonly ComboBox uxProfiles = new ComboBox { Dock = DockStyle.Top, DropDownStyle = ComboBoxStyle.DropDownList };
+        private readonly ComboBox uxProviders = new ComboBox { Dock = DockStyle.Top, DropDownStyle = ComboBoxStyle.DropDownList, Visible = false };
         private readonly TextBox uxFolderPath = new TextBox { Dock = DockStyle.Fill };
         private readonly Button uxBrowse = new Button { Text = CommonWorkflowStrings.BrowseDDD, Dock = DockStyle.Right };
         private readonly LfListView uxResults = new LfListView { Dock = DockStyle.Fill, View = View.List, MultiSelect = false, FullRowSelect = true };
@@ -44,12 +45,14 @@ namespace Obnevio.Workflow.UI
             Controls.Add(search);
             Controls.Add(folder);
             Controls.Add(uxProfiles);
+            Controls.Add(uxProviders);
             Controls.Add(buttons);
             AcceptButton = ok;
             CancelButton = cancel;
             uxSearch.Click += (s, e) => RunSearch();
             uxBrowse.Click += (s, e) => FolderBrowse?.Invoke(this, EventArgs.Empty);
             uxProfiles.Visible = false;
+            uxProviders.SelectedIndexChanged += (s, e) => SelectedProvider = (TrusteeDirectory)uxProviders.SelectedItem;
         }
 
         /// <summary>Raised when the user asks to pick a folder (the browse button); the handler sets <see cref="FolderPath"/>.</summary>
@@ -64,6 +67,8 @@ namespace Obnevio.Workflow.UI
             Groups,
             Both,
             Tree,
+            /// <summary>Users of the workflow server's directories, which the user picks among (SetProviders).</summary>
+            ObnevioUserSearch,
         }
 
         /// <summary>Which further properties of the trustees the dialog shows at first.</summary>
@@ -138,6 +143,14 @@ namespace Obnevio.Workflow.UI
             set { uxFolderPath.Text = value; }
         }
 
+        /// <summary>The directories the user may search (a list to pick from when there are several).</summary>
+        public void SetProviders(IEnumerable<TrusteeDirectory> providers)
+        {
+            uxProviders.Items.Clear();
+            uxProviders.Items.AddRange(providers.Cast<object>().ToArray());
+            uxProviders.Visible = uxProviders.Items.Count > 1;
+        }
+
         /// <summary>Gives the dialog the connection profiles a directory can be searched with.</summary>
         public static void ProcessProfilesForSingleDirectoryConfiguration(WorkflowUserSearchDialog dialog, TrusteeDirectory directory, List<ConnectionProfile> profiles, ConnectionProfile selectedProfile)
         {
@@ -174,6 +187,8 @@ namespace Obnevio.Workflow.UI
         {
             base.OnShown(e);
             Text = SelectedProvider == null ? string.Empty : SelectedProvider.DisplayName;
+            if (uxProviders.Items.Contains(SelectedProvider))
+                uxProviders.SelectedItem = SelectedProvider;
         }
 
         private void RunSearch()
@@ -188,7 +203,7 @@ namespace Obnevio.Workflow.UI
                 foreach (TrusteeSearchResult found in SelectedProvider.Search(null, string.IsNullOrEmpty(uxSearchValue.Text) ? "*" : uxSearchValue.Text, required))
                 {
                     bool isGroup = found.GetTrustee().IsGroup;
-                    if ((SearchModeSetting != SearchMode.Users || !isGroup) && (SearchModeSetting != SearchMode.Groups || isGroup))
+                    if ((SearchModeSetting != SearchMode.Users && SearchModeSetting != SearchMode.ObnevioUserSearch || !isGroup) && (SearchModeSetting != SearchMode.Groups || isGroup))
                         uxResults.Items.Add(new ListViewItem(found.ToString()) { Tag = found });
                 }
             }

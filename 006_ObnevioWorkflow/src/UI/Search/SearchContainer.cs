@@ -19,6 +19,9 @@ using Obnevio.Workflow.ComponentModel;
 
 namespace Obnevio.Workflow.UI.Search
 {
+    // The pane's texts are the designer's (Obnevio.Workflow.Resources would be found first).
+    using Resources = Obnevio.Workflow.Designer.Resources;
+
     /// <summary>
     /// Represents the wrapper around SearchControl.
     /// </summary>

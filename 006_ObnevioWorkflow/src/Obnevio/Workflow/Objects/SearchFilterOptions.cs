@@ -24,11 +24,19 @@ namespace Obnevio.Workflow.Objects
 
         public string WorkflowUser { get; set; }
 
+        public string EntryPath { get; set; }
+
         /// <summary>Null: the server chooses the instances to look at from the statuses searched.</summary>
         public ArchiveStatus? ArchivalStatus { get; set; }
 
         /// <summary>The most instances one search returns (0: the server's page of 50).</summary>
         public int PageSize { get; set; }
+
+        /// <summary>A copy of the criteria (its own list of statuses).</summary>
+        public SearchFilterOptions Clone()
+        {
+            return (SearchFilterOptions)this.MemberwiseClone();
+        }
 
         internal static SearchFilterOptions FromFilterOptions(FilterOptions options)
         {

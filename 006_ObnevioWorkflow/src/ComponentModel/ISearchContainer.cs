@@ -1,0 +1,7 @@
+namespace Obnevio.Workflow.ComponentModel
+{
+    /// <summary>The designer's search criteria pane (SearchContainer).</summary>
+    public interface ISearchContainer
+    {
+    }
+}
