@@ -7,7 +7,9 @@ create table workflow_code (workflow_id integer not null, version integer not nu
 create table workflow_link (workflow_id integer not null, workflow_version integer not null, object_id text, object_type integer, object_uuid uuid);
 create table workflow_template (template_id serial primary key, name text not null unique, description text);
 create table workflow_template_code (template_id integer primary key, code text, last_update timestamp);
-create table starting_rule (rule_id serial primary key, rule_name text not null, rule_type smallint not null, action_id integer not null, is_active boolean not null default true, rule_xml text);
+create table starting_rule (rule_id serial primary key, rule_name text not null, rule_type smallint not null, action_id integer not null, is_active boolean not null default true, rule_xml text,
+  description text, creation_trigger integer not null default 0, trigger_on_entry boolean not null default false, trigger_on_source_folder boolean not null default false,
+  trigger_on_destination_folder boolean not null default false, trigger_on_copied_entry_source boolean not null default false);
 
 -- Persistence: instance_state.owner_id is the workflow whose runtime runs the instance
 create table instance_state (instance_id uuid primary key, state bytea, status integer not null, unlocked boolean not null, blocked boolean not null, owner_id integer,

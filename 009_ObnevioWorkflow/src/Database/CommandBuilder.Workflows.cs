@@ -215,9 +215,41 @@ namespace Obnevio.Workflow.Database
             /// </summary>
             public static void BuildGetStartingRulesByTypeCommand(DbCommand command, bool forWorkflow, bool enabledOnly, bool includeConditions)
             {
-                Text(command, "select SR.rule_id, SR.rule_name, SR.action_id, W.name, SR.is_active, " + (includeConditions ? "SR.rule_xml" : "null")
-                    + " from starting_rule SR left join workflow W on W.workflow_id = SR.action_id where SR.rule_type = @rule_type"
+                Text(command, StartingRuleColumns(includeConditions) + " where SR.rule_type = @rule_type"
                     + (forWorkflow ? " and SR.action_id = @workflow_id" : string.Empty) + (enabledOnly ? " and SR.is_active" : string.Empty) + " order by SR.rule_id");
+            }
+
+            /// <summary>The rules of every start type, as BuildGetStartingRulesByTypeCommand reads them.</summary>
+            public static void BuildGetAllStartingRulesCommand(DbCommand command, bool includeConditions)
+            {
+                Text(command, StartingRuleColumns(includeConditions) + " order by SR.rule_id");
+            }
+
+            /// <summary>
+            /// The columns a rule is read with: id, name, workflow id and name, whether active, the XML (or null), the
+            /// events it reacts to, which entries it starts on, its description and start type.
+            /// </summary>
+            private static string StartingRuleColumns(bool includeConditions)
+            {
+                return "select SR.rule_id, SR.rule_name, SR.action_id, W.name, SR.is_active, " + (includeConditions ? "SR.rule_xml" : "null")
+                    + ", SR.creation_trigger, SR.trigger_on_entry, SR.trigger_on_source_folder, SR.trigger_on_destination_folder, SR.trigger_on_copied_entry_source, SR.description, SR.rule_type"
+                    + " from starting_rule SR left join workflow W on W.workflow_id = SR.action_id";
+            }
+
+            /// <summary>Adds a rule (parameters as the columns' names); gives its id.</summary>
+            public static void BuildInsertStartingRuleCommand(DbCommand command)
+            {
+                Text(command, "insert into starting_rule (rule_name, rule_type, action_id, is_active, rule_xml, description, creation_trigger, trigger_on_entry, trigger_on_source_folder,"
+                    + " trigger_on_destination_folder, trigger_on_copied_entry_source) values (@rule_name, @rule_type, @action_id, @is_active, @rule_xml, @description, @creation_trigger,"
+                    + " @trigger_on_entry, @trigger_on_source_folder, @trigger_on_destination_folder, @trigger_on_copied_entry_source) returning rule_id");
+            }
+
+            /// <summary>Changes the rule @rule_id (parameters as BuildInsertStartingRuleCommand's, but its workflow).</summary>
+            public static void BuildUpdateStartingRuleCommand(DbCommand command)
+            {
+                Text(command, "update starting_rule set rule_name = @rule_name, rule_type = @rule_type, is_active = @is_active, rule_xml = @rule_xml, description = @description,"
+                    + " creation_trigger = @creation_trigger, trigger_on_entry = @trigger_on_entry, trigger_on_source_folder = @trigger_on_source_folder,"
+                    + " trigger_on_destination_folder = @trigger_on_destination_folder, trigger_on_copied_entry_source = @trigger_on_copied_entry_source where rule_id = @rule_id");
             }
 
             public static void BuildGetStartingRuleXmlCommand(DbCommand command)

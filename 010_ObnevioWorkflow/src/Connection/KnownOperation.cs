@@ -95,5 +95,6 @@ namespace Obnevio.Workflow.Connection
         [EnumMember] RegisterProfile,
         [EnumMember] SetWorkflowOptions,
         [EnumMember] SaveScriptReference,
+        [EnumMember] SaveStartingRule,
     }
 }

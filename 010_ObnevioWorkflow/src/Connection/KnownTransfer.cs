@@ -72,5 +72,6 @@ namespace Obnevio.Workflow.Connection
         [EnumMember] WorkflowOptions,
         [EnumMember] DistributedProcessingServer,
         [EnumMember] ServerFileListing,
+        [EnumMember] StartingRules,
     }
 }

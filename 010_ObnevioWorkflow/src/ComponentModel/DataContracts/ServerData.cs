@@ -81,6 +81,8 @@ namespace Obnevio.Workflow.ComponentModel.DataContracts
         [DataMember] public bool TriggerOnSourceFolder { get; set; }
         [DataMember] public bool TriggerOnDestinationFolder { get; set; }
         [DataMember] public bool TriggerOnCopiedEntrySource { get; set; }
+        [DataMember] public WorkflowStartType RuleType { get; set; }
+        [DataMember] public string Description { get; set; }
     }
 
     /// <summary>

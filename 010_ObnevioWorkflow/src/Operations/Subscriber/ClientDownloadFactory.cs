@@ -23,7 +23,7 @@ namespace Obnevio.Workflow.Operations.Subscriber
             return transferType == KnownTransfer.ServerOption || transferType == KnownTransfer.SubscriberRules || transferType == KnownTransfer.PublishingStats
                 || transferType == KnownTransfer.WebService || transferType == KnownTransfer.EmailServer
                 || transferType == KnownTransfer.DataSource || transferType == KnownTransfer.WorkflowOptions || transferType == KnownTransfer.DistributedProcessingServer
-                || transferType == KnownTransfer.ServerFileListing;
+                || transferType == KnownTransfer.ServerFileListing || transferType == KnownTransfer.StartingRules;
         }
 
         public override ItemDownloadBase CreateDownload(ItemData data)
@@ -52,6 +52,12 @@ namespace Obnevio.Workflow.Operations.Subscriber
                     string name = data.GetNameParameter();
                     List<WorkflowStartingRuleInfo> rules = StartingRuleHelper.Instance.GetAllStartingRules(WorkflowStartType.EventedActivity, true, true);
                     return new MemoryDownload<WorkflowStartingRuleInfo>(name == null ? rules : rules.FindAll(r => string.Equals(r.WorkflowName, name, StringComparison.OrdinalIgnoreCase)));
+
+                case KnownTransfer.StartingRules:
+                    // Every rule the designer lists (of all start types, with their XML); a name gives that rule only.
+                    string ruleName = data.GetNameParameter();
+                    List<WorkflowStartingRuleInfo> allRules = StartingRuleHelper.Instance.GetAllStartingRules(true);
+                    return new MemoryDownload<WorkflowStartingRuleInfo>(ruleName == null ? allRules : allRules.FindAll(r => string.Equals(r.Name, ruleName, StringComparison.OrdinalIgnoreCase)));
 
                 case KnownTransfer.PublishingStats:
                     using (DbHelper helper = new DbHelper())

@@ -53,6 +53,7 @@ namespace Obnevio.Workflow.Operations.Workflow
                 case KnownOperation.WorkflowReportOperation:
                 case KnownOperation.SearchWorkflowDefinitions:
                 case KnownOperation.SetWorkflowOptions:
+                case KnownOperation.SaveStartingRule:
                     return true;
             }
             return false;
@@ -79,6 +80,7 @@ namespace Obnevio.Workflow.Operations.Workflow
                 case KnownOperation.SearchWorkflowDefinitions: retVal = new SearchWorkflowDefinitionsOperation(); break;
                 case KnownOperation.WorkflowReportOperation: retVal = new WorkflowReportOperation(); break;
                 case KnownOperation.SetWorkflowOptions: retVal = new SetWorkflowOptionsOperation(); break;
+                case KnownOperation.SaveStartingRule: retVal = new SaveStartingRuleOperation(); break;
             }
 
             return retVal;

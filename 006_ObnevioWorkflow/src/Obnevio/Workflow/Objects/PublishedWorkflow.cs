@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Xml.Linq;
 using Obnevio.Workflow.Connection;
+using Obnevio.Workflow.ComponentModel.Conditions.Rules;
 using Obnevio.Workflow.ComponentModel.DataContracts.Creation;
 using Obnevio.Workflow.Objects.Subscriber;
 using Obnevio.Workflow.ComponentModel.DataContracts;
@@ -60,6 +62,18 @@ namespace Obnevio.Workflow.Objects
         public void QueueWorkflowWithMappedParameters(string ruleName, StartingEntry startingEntry, Obnevio.Workflow.ComponentModel.Initiator initiator, WorkflowCreationOptions options, Dictionary<string, object> inputParameters)
         {
             QueueWorkflowWithMappedParameters(this.Connection, this.Name, ruleName, startingEntry, initiator, options, inputParameters);
+        }
+
+        /// <summary>The workflow's starting rules as the server keeps them.</summary>
+        public IEnumerable<StartingRule> StartingRules
+        {
+            get { return this.Connection.Database.GetAllStartingRules().Where(rule => rule.WorkflowId == this.Id).ToArray(); }
+        }
+
+        /// <summary>A new starting rule of the kind for this workflow, active; it is on the server once created.</summary>
+        public StartingRule ConstructNewStartingRule(StartingRuleType ruleType)
+        {
+            return StartingRule.FromInfo(new WorkflowStartingRuleInfo { WorkflowId = this.Id, WorkflowName = this.Name, RuleType = (WorkflowStartType)ruleType, IsActive = true });
         }
 
         /// <summary>The server's options for the workflow's terminated instances.</summary>

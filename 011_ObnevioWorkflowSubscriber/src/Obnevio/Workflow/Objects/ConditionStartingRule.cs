@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.ComponentModel.Conditions.Rules;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.ComponentModel.DataContracts.Creation;
 using Obnevio.Workflow.Objects.Subscriber;
@@ -9,17 +11,24 @@ namespace Obnevio.Workflow.Objects
     /// <summary>
     /// A starting rule that starts its workflow when a repository event satisfies its condition:
     /// the subscriber evaluates <see cref="ConditionXml"/> and sends the start to the server's
-    /// creation queue.
+    /// creation queue; the designer sets the event (<see cref="Trigger"/>) and the entry the
+    /// workflow starts on (<see cref="WorkflowInvokeTarget"/>).
     /// </summary>
-    public class ConditionStartingRule
+    public class ConditionStartingRule : StartingRule
     {
         private readonly WorkflowStartingRuleInfo info;
         private readonly string creationQueueAddress;
 
         internal ConditionStartingRule(WorkflowStartingRuleInfo info, string creationQueueAddress)
+            : base(info)
         {
             this.info = info;
             this.creationQueueAddress = creationQueueAddress;
+        }
+
+        internal ConditionStartingRule(WorkflowStartingRuleInfo info)
+            : this(info, null)
+        {
         }
 
         /// <summary>The rule as the server sent it (a <see cref="WorkflowStartingRuleInfo"/>).</summary>
@@ -28,24 +37,59 @@ namespace Obnevio.Workflow.Objects
             get { return this.info; }
         }
 
-        public string Name
+        /// <summary>The repository event the rule reacts to (the server's <see cref="CreationTriggers"/>).</summary>
+        public ConditionStartingRuleTrigger Trigger
         {
-            get { return this.info.Name; }
+            get
+            {
+                switch (this.info.CreationTrigger)
+                {
+                    case CreationTriggers.AddEntry: return ConditionStartingRuleTrigger.Creation;
+                    case CreationTriggers.ProcessCompleted: return ConditionStartingRuleTrigger.Change;
+                    case CreationTriggers.MoveEntry: return ConditionStartingRuleTrigger.Move;
+                    case CreationTriggers.CopyEntry: return ConditionStartingRuleTrigger.Copy;
+                    case CreationTriggers.DeleteEntry: return ConditionStartingRuleTrigger.Deletion;
+                    case CreationTriggers.AnnotationCreated: return ConditionStartingRuleTrigger.Annotation;
+                    case CreationTriggers.DocumentSigned: return ConditionStartingRuleTrigger.Signature;
+                    default: return ConditionStartingRuleTrigger.Unknown;
+                }
+            }
+            set
+            {
+                switch (value)
+                {
+                    case ConditionStartingRuleTrigger.Creation: this.info.CreationTrigger = CreationTriggers.AddEntry; break;
+                    case ConditionStartingRuleTrigger.Change: this.info.CreationTrigger = CreationTriggers.MetadataChanged; break;
+                    case ConditionStartingRuleTrigger.Move: this.info.CreationTrigger = CreationTriggers.MoveEntry; break;
+                    case ConditionStartingRuleTrigger.Copy: this.info.CreationTrigger = CreationTriggers.CopyEntry; break;
+                    case ConditionStartingRuleTrigger.Deletion: this.info.CreationTrigger = CreationTriggers.DeleteEntry; break;
+                    case ConditionStartingRuleTrigger.Annotation: this.info.CreationTrigger = CreationTriggers.AnnotationCreated; break;
+                    case ConditionStartingRuleTrigger.Signature: this.info.CreationTrigger = CreationTriggers.DocumentSigned; break;
+                    default: this.info.CreationTrigger = CreationTriggers.None; break;
+                }
+            }
         }
 
-        public int WorkflowId
+        /// <summary>The entry the workflow starts on, kept as the TriggerOn flags the subscriber reads.</summary>
+        public ConditionStartingRuleTarget WorkflowInvokeTarget
         {
-            get { return this.info.WorkflowId; }
-        }
-
-        public string WorkflowName
-        {
-            get { return this.info.WorkflowName; }
-        }
-
-        public bool IsActive
-        {
-            get { return this.info.IsActive; }
+            get
+            {
+                if (this.info.TriggerOnCopiedEntrySource)
+                    return ConditionStartingRuleTarget.OriginalEntry;
+                if (this.info.TriggerOnSourceFolder)
+                    return ConditionStartingRuleTarget.CurrentFolder;
+                if (this.info.TriggerOnDestinationFolder)
+                    return ConditionStartingRuleTarget.CurrentEntry;
+                return ConditionStartingRuleTarget.Default;
+            }
+            set
+            {
+                this.info.TriggerOnEntry = value == ConditionStartingRuleTarget.Default;
+                this.info.TriggerOnDestinationFolder = value == ConditionStartingRuleTarget.CurrentEntry;
+                this.info.TriggerOnSourceFolder = value == ConditionStartingRuleTarget.CurrentFolder;
+                this.info.TriggerOnCopiedEntrySource = value == ConditionStartingRuleTarget.OriginalEntry;
+            }
         }
 
         /// <summary>The rule's condition, as the condition serializer writes it.</summary>

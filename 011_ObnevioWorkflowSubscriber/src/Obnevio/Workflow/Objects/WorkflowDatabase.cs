@@ -54,6 +54,21 @@ namespace Obnevio.Workflow.Objects
             return found;
         }
 
+        /// <summary>The starting rule of the name (names are unique whatever their case); null for none.</summary>
+        public StartingRule GetStartingRule(string ruleName)
+        {
+            var data = new ItemData(KnownTransfer.StartingRules);
+            data.SetParameter(ParameterSet.NameParameter, ruleName);
+            List<WorkflowStartingRuleInfo> rules = Connection.TransferItems<WorkflowStartingRuleInfo>(data);
+            return rules.Count == 0 ? null : StartingRule.FromInfo(rules[0]);
+        }
+
+        /// <summary>The starting rules of all published workflows.</summary>
+        public StartingRule[] GetAllStartingRules()
+        {
+            return Connection.TransferItems<WorkflowStartingRuleInfo>(new ItemData(KnownTransfer.StartingRules)).ConvertAll(StartingRule.FromInfo).ToArray();
+        }
+
         /// <summary>The workflow templates kept on the server.</summary>
         public List<TemplateWorkflow> GetTemplateWorkflows()
         {
