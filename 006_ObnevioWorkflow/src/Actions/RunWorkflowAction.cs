@@ -652,7 +652,7 @@ namespace Obnevio.Workflow.Actions
                 throw new Exception(Obnevio.Workflow.Designer.Resources.UserDoesNotHavePermission);
             }
 
-            StartWorkflowResult results = workflow.StartWorkflowDirectly(Obnevio.Workflow.Designer.Resources.RunWorkflowRuleName, startingEntry, initiator, workflowCreationOptions, options.Parameters);
+            Obnevio.Workflow.ComponentModel.DataContracts.StartWorkflowResultData results = workflow.StartWorkflowDirectly(Obnevio.Workflow.Designer.Resources.RunWorkflowRuleName, startingEntry, initiator, workflowCreationOptions, options.Parameters);
             if (!string.IsNullOrEmpty(results.ErrorMessage))
             {
                 throw new Exception(results.ErrorMessage);
@@ -705,8 +705,8 @@ namespace Obnevio.Workflow.Actions
                     try
                     {
                         Obnevio.Connection.Lfso.LFEntryListingParams listingParams = repo.CreateEntryListingParams();
-                        listingParams.AddStandardColumn(Obnevio.Connection.Lfso.LFColumnType.lctypeID);
-                        listingParams.EntryFilter = Obnevio.Connection.Lfso.LFEntryFilter.elfList;
+                        listingParams.AddStandardColumn(Obnevio.Connection.Lfso.LFColumnType.Id);
+                        listingParams.EntryFilter = Obnevio.Connection.Lfso.LFEntryFilter.All;
                         // The listing parameters ask for the id column only. Each row's entry is
                         // then fetched again to build its full starting entry.
                         listing = (((Obnevio.Connection.Lfso.ILFFolder)folder).GetEntryListing(listingParams, 100));
@@ -728,13 +728,13 @@ namespace Obnevio.Workflow.Actions
                         // Listing rows are 1-based. With RowCount 3, the rows read are 1, 2 and 3.
                         for (int i = 1; i <= listing.RowCount; i++)
                         {
-                            int entryId = (int)listing.GetDatumByColType(i, Obnevio.Connection.Lfso.LFColumnType.lctypeID);
+                            int entryId = (int)listing.GetDatumByColType(i, Obnevio.Connection.Lfso.LFColumnType.Id);
                             Obnevio.Connection.Lfso.ILFEntry entry = repo.GetEntryById(entryId);
                             StartingEntry newStartingEntry = new StartingEntry(entry.ID, entry.FullPath, new Guid(entry.EntryGUID), entry.Connection.DatabaseName, entry.Connection.ServerName);
                             // The creation options object is shared, so a new instance id must be
                             // set before each start. Otherwise every item would reuse one id.
                             workflowCreationOptions.WorkflowInstanceId = Guid.NewGuid();
-                            StartWorkflowResult results = workflow.StartWorkflowDirectly(Obnevio.Workflow.Designer.Resources.RunWorkflowRuleName, newStartingEntry, initiator, workflowCreationOptions, options.Parameters);
+                            Obnevio.Workflow.ComponentModel.DataContracts.StartWorkflowResultData results = workflow.StartWorkflowDirectly(Obnevio.Workflow.Designer.Resources.RunWorkflowRuleName, newStartingEntry, initiator, workflowCreationOptions, options.Parameters);
                             instanceIds.Add(results.InstanceId);
                             startingEntries.Add(newStartingEntry);
                         }

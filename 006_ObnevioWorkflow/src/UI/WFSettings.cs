@@ -25,6 +25,9 @@ namespace Obnevio.Workflow.UI
 
         public static WFSettings Current { get; set; }
 
+        /// <summary>The options the run command saved (the run dialog's choices as XML), by "server;workflow id" and "server;Canvas&lt;document key&gt;".</summary>
+        public WFSettingsCollection DebugOptions { get; } = new WFSettingsCollection();
+
         /// <summary>Whether flowchart workflows can be made and their commands have keys.</summary>
         public bool EnableFlowcharts { get; set; }
 

@@ -60,6 +60,18 @@ namespace Obnevio.Workflow
             this.ClientSize = new Size(560, 320);
         }
 
+        /// <summary>The form of the workflow the control shows: double-clicking a message selects its activity there.</summary>
+        public ValidationForm(Obnevio.Workflow.UI.IWorkflowUIControl control, ValidationFormOptions options)
+            : this(options)
+        {
+            this.errorList.DoubleClick += (s, e) =>
+            {
+                MetadataValidationError error = this.errorList.SelectedItems.Count == 0 ? null : this.errorList.SelectedItems[0].Tag as MetadataValidationError;
+                if (error != null && error.Proxy != null && control.WorkflowUI != null)
+                    control.WorkflowUI.SelectionManager.SelectActivity(error.Proxy, true);
+            };
+        }
+
         public ValidationFormOptions Options { get; private set; }
 
         /// <summary>The messages reported, those marked first ahead of the others.</summary>

@@ -21,5 +21,21 @@ namespace Obnevio.Workflow
             }
             return true;
         }
+
+        /// <summary>True when an enabled activity of the workflow has a validation warning.</summary>
+        public static bool HasWarnings(this IWorkflow workflow)
+        {
+            foreach (IActivityProxyEx activity in workflow.GetAllActivities())
+            {
+                if (!activity.Enabled)
+                    continue;
+                foreach (ValidationError error in activity.ValidationErrors)
+                {
+                    if (error.IsWarning)
+                        return true;
+                }
+            }
+            return false;
+        }
     }
 }

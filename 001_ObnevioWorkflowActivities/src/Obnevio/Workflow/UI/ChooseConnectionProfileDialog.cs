@@ -2,6 +2,7 @@ using System.Windows.Forms;
 using Obnevio.Connection;
 using Obnevio.UI;
 using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.ComponentModel.AttachedProperties;
 
 namespace Obnevio.Workflow.UI
 {
@@ -38,6 +39,20 @@ namespace Obnevio.Workflow.UI
             IConnectionProfile owner = activity as IConnectionProfile;
             if (owner != null && owner.ConnectionProfile != null)
                 this.uxProfiles.SelectedIndex = this.uxProfiles.FindStringExact(owner.ConnectionProfile.ToString());
+        }
+
+        /// <summary>With workflowProfilesOnly, the dialog lists only the profiles attached to the workflow of the root activity.</summary>
+        public ChooseConnectionProfileDialog(IActivityProxyEx activity, bool workflowProfilesOnly)
+            : this(activity)
+        {
+            IAttachedPropertyContainer root = activity as IAttachedPropertyContainer;
+            if (!workflowProfilesOnly || root == null)
+                return;
+            this.uxProfiles.Items.Clear();
+            WorkflowConnectionProfileCollection profiles = root.GetProfiles(false);
+            if (profiles != null)
+                foreach (WorkflowConnectionProfile profile in profiles)
+                    this.uxProfiles.Items.Add(profile.GetProfile(null, null));
         }
 
         public ConnectionProfile SelectedConnectionProfile

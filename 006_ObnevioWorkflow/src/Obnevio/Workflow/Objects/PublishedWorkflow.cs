@@ -62,6 +62,42 @@ namespace Obnevio.Workflow.Objects
             QueueWorkflowWithMappedParameters(this.Connection, this.Name, ruleName, startingEntry, initiator, options, inputParameters);
         }
 
+        /// <summary>
+        /// Starts an instance at once on the server (its direct start operation, which checks the licence and the
+        /// caller's rights), with the options' instance id and the parameters by token name; the server's answer says
+        /// which instance started or why none did.
+        /// </summary>
+        public StartWorkflowResultData StartWorkflowDirectly(string ruleName, StartingEntry startingEntry, Obnevio.Workflow.ComponentModel.Initiator initiator, WorkflowCreationOptions options, IEnumerable<InstanceParameter> instanceParameters)
+        {
+            Dictionary<string, object> parameters = new Dictionary<string, object>();
+            if (instanceParameters != null)
+                foreach (InstanceParameter parameter in instanceParameters)
+                    parameters[parameter.TokenName] = parameter.Value;
+            if (options != null)
+                foreach (KeyValuePair<string, object> parameter in options.AdditionalParameters)
+                    parameters[parameter.Key] = parameter.Value;
+            startingEntry?.AddTo(parameters);
+            if (initiator != null)
+            {
+                parameters["LfUser"] = initiator.Name;
+                parameters["LfUserSID"] = initiator.SID;
+            }
+            var command = new OperationCommand(KnownOperation.StartWorkflowDirectly);
+            command.SetParameter("CreationDetails", new WorkflowCreationDetails(this.Id, ruleName, parameters) { WorkflowName = this.Name, OriginMachineName = Environment.MachineName });
+            if (options != null && options.WorkflowInstanceId != Guid.Empty)
+                command.SetParameter(ParameterSet.IdParameter, options.WorkflowInstanceId);
+            return (StartWorkflowResultData)this.Connection.ExecuteCommand(command).Value;
+        }
+
+        /// <summary>What the connected user may do with the workflow, as the server answers.</summary>
+        public EffectiveRights GetEffectiveRights()
+        {
+            var command = new OperationCommand(KnownOperation.GetEffectiveRights);
+            command.SetParameter(ParameterSet.IdParameter, this.Id);
+            command.SetParameter("Type", (int)AuditObjectType.Workflow);
+            return new EffectiveRights((Obnevio.Workflow.Runtime.Configuration.ObjectAccess.WorkflowServerAccessRightTypes)System.Convert.ToUInt32(this.Connection.ExecuteCommand(command).Value));
+        }
+
         /// <summary>The server's options for the workflow's terminated instances.</summary>
         public TerminationOptions GetTerminationOptions()
         {

@@ -20,6 +20,9 @@ namespace Obnevio.Workflow.Objects
 
         public string WorkflowName { get; set; }
 
+        /// <summary>Null: instances of every version of the workflow.</summary>
+        public int? WorkflowVersion { get; set; }
+
         public string WorkflowRule { get; set; }
 
         public string WorkflowUser { get; set; }
@@ -35,6 +38,7 @@ namespace Obnevio.Workflow.Objects
             return new SearchFilterOptions
             {
                 WorkflowName = options.WorkflowName,
+                WorkflowVersion = options.WorkflowVersion,
                 WorkflowRule = options.WorkflowRule,
                 WorkflowUser = options.WorkflowUser,
                 ArchivalStatus = (ArchiveStatus?)options.ArchiveStatus,
@@ -47,6 +51,7 @@ namespace Obnevio.Workflow.Objects
             return new FilterOptions
             {
                 WorkflowName = this.WorkflowName,
+                WorkflowVersion = this.WorkflowVersion,
                 WorkflowRule = this.WorkflowRule,
                 WorkflowUser = this.WorkflowUser,
                 ArchiveStatus = (ComponentModel.DataContracts.ArchiveStatus?)this.ArchivalStatus,

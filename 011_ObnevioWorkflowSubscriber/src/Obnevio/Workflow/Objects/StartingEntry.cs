@@ -65,6 +65,9 @@ namespace Obnevio.Workflow.Objects
 
         public bool MoreThanOneWorkflow { get; private set; }
 
+        /// <summary>The id the new instance gets when it is started directly (Guid.Empty: the server gives one).</summary>
+        public Guid WorkflowInstanceId { get; set; }
+
         /// <summary>Parameters the instance starts with, by name.</summary>
         public Dictionary<string, object> AdditionalParameters { get; private set; }
 
