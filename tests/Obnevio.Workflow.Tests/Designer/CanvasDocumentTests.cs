@@ -9,6 +9,7 @@ using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Designer;
 using Obnevio.Workflow.Designer.UI;
+using Obnevio.Workflow.Flowchart.UI;
 using Obnevio.Workflow.Tests.UI;
 using Obnevio.Workflow.UI;
 using Xunit;
@@ -76,6 +77,23 @@ namespace Obnevio.Workflow.Tests.Designer
                     dialog.Close();
                 }
                 Assert.Equal(0.75m, ((ICanvasUI)document.WorkflowUI).ZoomLevel);
+            }
+        }
+
+        // A flowchart opens on the flowchart canvas, laid out at the size of the window's canvas
+        // area rather than at the size of its contents.
+        [Fact]
+        public void AFlowchartOpensOnACanvasTheSizeOfItsWindow()
+        {
+            WFSettings.Current = WFSettings.Current ?? new WFSettings();
+            using (MainForm form = new MainForm { Size = new Size(900, 700) })
+            {
+                DUIManager.Instance.Initialize(form);
+                IWorkflowUIDocument document = DUIManager.Instance.OpenCanvas(typeof(FlowchartWorkflowCanvas), new LfSequentialWorkflowProxy());
+                FlowchartWorkflowCanvasUI canvas = Assert.IsType<FlowchartWorkflowCanvasUI>(document.WorkflowUI);
+                Size area = ((IContainerUI)document.WorkflowUIControl).MinimumCanvasSize;
+                Assert.True(area.Width > 0 && area.Height > 0);
+                Assert.Equal(area, canvas.Bounds.Size);
             }
         }
 

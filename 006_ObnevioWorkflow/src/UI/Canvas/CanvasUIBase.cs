@@ -147,12 +147,23 @@ namespace Obnevio.Workflow.UI
 
         internal CanvasMouseEventManager MouseEventManager
         {
-            get { return this.mouseEventManager ?? (this.mouseEventManager = this.CreateMouseEventHandler()); }
+            get { return this.mouseEventManager ?? (this.mouseEventManager = this.NewMouseEventManager()); }
         }
 
         internal CanvasCommandManager CommandManager
         {
-            get { return this.commandManager ?? (this.commandManager = this.CreateCommandManager()); }
+            get { return this.commandManager ?? (this.commandManager = this.NewCommandManager()); }
+        }
+
+        /// <summary>Makes the mouse handling of the canvas (a flowchart canvas makes its own kind).</summary>
+        internal virtual CanvasMouseEventManager NewMouseEventManager()
+        {
+            return this.CreateMouseEventHandler();
+        }
+
+        internal virtual CanvasCommandManager NewCommandManager()
+        {
+            return this.CreateCommandManager();
         }
 
         /// <summary>Shows the canvas in the container (null takes it out).</summary>

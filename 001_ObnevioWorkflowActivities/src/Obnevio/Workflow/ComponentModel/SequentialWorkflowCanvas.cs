@@ -155,6 +155,9 @@ namespace Obnevio.Workflow.ComponentModel
         /// <summary>The view of the workflow (its canvas) in the display style.</summary>
         public IWorkflowUI CreateWorkflowUI(IWorkflow workflow, WorkflowUIDisplayStyle style)
         {
+            Obnevio.Workflow.Flowchart.UI.FlowchartWorkflowCanvas flowchart = workflow as Obnevio.Workflow.Flowchart.UI.FlowchartWorkflowCanvas;
+            if (flowchart != null)
+                return new Obnevio.Workflow.UI.FlowchartWorkflowCanvasUI(flowchart) { Style = style };
             SequentialWorkflowCanvas sequential = workflow as SequentialWorkflowCanvas;
             return sequential != null ? new Obnevio.Workflow.UI.SequentialWorkflowCanvasUI(sequential) { Style = style } : new Obnevio.Workflow.UI.CanvasUIBase(workflow) { Style = style };
         }
