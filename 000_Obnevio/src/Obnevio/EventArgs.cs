@@ -75,6 +75,9 @@ namespace Obnevio
         public T Value { get; private set; }
     }
 
+    /// <summary>An event whose handlers may cancel what is about to happen to the value.</summary>
+    public delegate void CancelEventHandler<T>(object sender, CancelEventArgs<T> e);
+
     /// <summary>Carries one string with an event.</summary>
     public class StringArgs : EventArgs
     {

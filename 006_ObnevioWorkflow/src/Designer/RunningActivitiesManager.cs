@@ -43,7 +43,7 @@ namespace Obnevio.Workflow.Designer
         /// </summary>
         /// <param name="filter">The filter to use when retrieving the results for the report / search.</param>
         /// <returns>True if the report was able to run, false otherwise.</returns>
-        public bool RunActivitiesReport(SearchFilterOptions filter)
+        public bool RunActivitiesReport(SearchFilterOptions filter = null)
         {
             // Usage feedback is recorded only for a filter the caller passed in. A rerun that
             // falls back to lastOptions is not counted again.

@@ -61,7 +61,7 @@ namespace Obnevio.Project
             ShowHelp(parent, navigator, keyword, true, HelpEventSource.NormalHelp);
         }
 
-        public static void ShowHelp(Control parent, HelpNavigator navigator, string keyword, bool showErrorMessage, HelpEventSource helpEventSource)
+        public static void ShowHelp(Control parent, HelpNavigator navigator, string keyword, bool showErrorMessage, HelpEventSource helpEventSource = HelpEventSource.NormalHelp)
         {
             ShowHelp(parent, navigator, keyword, showErrorMessage, helpEventSource, null);
         }

@@ -69,6 +69,9 @@ namespace Obnevio.UI
         {
             this.CellTemplate = new TreeGridViewCell();
         }
+
+        /// <summary>The image a node shows before its text (none is drawn here).</summary>
+        public Image DefaultNodeImage { get; set; }
     }
 
     /// <summary>A cell of the tree column: its text stands after the row's indentation and box.</summary>

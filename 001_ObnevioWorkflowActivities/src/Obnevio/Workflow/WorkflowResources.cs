@@ -11,6 +11,12 @@ namespace Obnevio.Workflow
             get { return new Bitmap(16, 16); }
         }
 
+        /// <summary>An empty icon (16x16).</summary>
+        internal static Icon Blank
+        {
+            get { return Icon.FromHandle(new Bitmap(16, 16).GetHicon()); }
+        }
+
         /// <summary>The error icon (the system's).</summary>
         internal static Icon ErrorIcon
         {

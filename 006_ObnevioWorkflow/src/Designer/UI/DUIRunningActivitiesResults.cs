@@ -1,4 +1,4 @@
-using CommonWorkflowSR;
+using static Obnevio.Workflow.CommonWorkflowSR;
 using Obnevio.ComponentModel;
 using Obnevio.Project;
 using Obnevio.Project.Feedback;
@@ -16,7 +16,7 @@ using System.Drawing.Printing;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
-using c = CommonWorkflowSR.Convert;
+using c = Obnevio.Workflow.CommonWorkflowSR.Convert;
 
 namespace Obnevio.Workflow.Designer.UI
 {
@@ -623,7 +623,7 @@ namespace Obnevio.Workflow.Designer.UI
             try
             {
                 CommandTracker.RecordCommand("RunningActivitiesResults.Export", "ContextMenu");
-                ExportUtils.ExportToCsv(this.uxResults, Obnevio.Workflow.Designer.UI.Resources.ExportSearchResultFileDefaultName);
+                ExportUtils.ExportToCsv(this.uxResults, Obnevio.Workflow.Designer.Resources.ExportSearchResultFileDefaultName);
             }
             catch (Exception err)
             {

@@ -72,7 +72,7 @@ namespace Obnevio.Workflow.Designer.UI
             _ = SearchManager.Instance.CurrentSearch;
             document.Title = Resources.RunningActivitiesReportPrintDocumentTitle;
             // Renders the manager's current search through an indented bullet format.
-            document.Description = StringConvert.GetString(this.manager.CurrentSearch, "        • {0}");
+            document.Description = Objects.StringConvert.GetString(this.manager.CurrentSearch, "        • {0}");
             return document;
 		}
     }

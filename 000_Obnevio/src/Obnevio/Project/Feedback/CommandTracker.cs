@@ -25,7 +25,7 @@ namespace Obnevio.Project.Feedback
             get { return false; }
         }
 
-        public static void RecordCommand(string commandId, string source, string data)
+        public static void RecordCommand(string commandId, string source, string data = null)
         {
             CommandTracker tracker = CurrentTracker;
             if (tracker != null)

@@ -26,6 +26,21 @@ namespace Obnevio.Workflow.Objects
             get { return this.Information.LastUpdated; }
         }
 
+        /// <summary>The workflow's published version of the number (its definition is downloaded by <see cref="DownloadXml"/>).</summary>
+        public PublishedWorkflow GetVersion(int version)
+        {
+            return new PublishedWorkflow(this.Connection, new WorkflowInformation(this.Id, this.Name, this.Description, version) { LastUpdated = this.LastUpdated });
+        }
+
+        /// <summary>The definition of this version of the workflow, downloaded from the server.</summary>
+        public override StreamWrapper DownloadXml()
+        {
+            var data = new ItemData(KnownTransfer.DefinitionXml);
+            data.SetParameter(ParameterSet.IdParameter, this.Id);
+            data.SetParameter("Version", this.Version);
+            return new StreamWrapper(new MemoryStream(this.Connection.Transfer(data).Content, false));
+        }
+
         /// <summary>Starts the workflow named on the entry for the initiator, through the server's creation queue; the rule name says what started it.</summary>
         public static void StartWorkflow(WorkflowConnection connection, string workflowName, string ruleName, StartingEntry startingEntry, Obnevio.Workflow.ComponentModel.Initiator initiator, WorkflowCreationOptions options)
         {

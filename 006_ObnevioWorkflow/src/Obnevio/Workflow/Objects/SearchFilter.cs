@@ -1,5 +1,6 @@
 using System;
 using Obnevio.Workflow.ComponentModel.DataContracts;
+using Obnevio.Workflow.ComponentModel.Search;
 using Obnevio.Workflow.Connection;
 
 namespace Obnevio.Workflow.Objects
@@ -9,7 +10,7 @@ namespace Obnevio.Workflow.Objects
     /// (<see cref="WorkflowTracking.GetUserSearchFilters"/>). Create, Update and Delete go to the
     /// server over a connection of their own.
     /// </summary>
-    public class SearchFilter
+    public class SearchFilter : SearchFilterInfo
     {
         private SearchFilterOptions options;
 
@@ -27,10 +28,6 @@ namespace Obnevio.Workflow.Objects
             this.IsPublic = filter.PublicFilter;
             this.options = SearchFilterOptions.FromFilterOptions(filter.Options);
         }
-
-        public Guid FilterId { get; private set; }
-
-        public string Name { get; set; }
 
         /// <summary>The account name of the user the search is saved for.</summary>
         public string Author { get; set; }

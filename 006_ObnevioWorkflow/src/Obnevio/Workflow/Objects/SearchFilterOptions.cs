@@ -18,6 +18,23 @@ namespace Obnevio.Workflow.Objects
             ReturnAll = ComponentModel.DataContracts.ArchiveStatus.Both,
         }
 
+        /// <summary>The instance statuses a report counts (the server's <see cref="ComponentModel.WorkflowStatusProxy"/> values).</summary>
+        public enum WorkflowStatus
+        {
+            Executing = ComponentModel.WorkflowStatusProxy.Executing,
+            Finished = ComponentModel.WorkflowStatusProxy.Finished,
+            Canceled = ComponentModel.WorkflowStatusProxy.Canceled,
+        }
+
+        /// <summary>How a start or status time criterion is given (the server's DateTimeStyle).</summary>
+        public enum DateTimeStyle
+        {
+            None = ComponentModel.DataContracts.DateTimeStyle.None,
+        }
+
+        /// <summary>The paging key: the server returns what lies after it (0: from the start).</summary>
+        public long SearchId { get; set; }
+
         public string WorkflowName { get; set; }
 
         public string WorkflowRule { get; set; }
@@ -30,6 +47,49 @@ namespace Obnevio.Workflow.Objects
         /// <summary>The most instances one search returns (0: the server's page of 50).</summary>
         public int PageSize { get; set; }
 
+        /// <summary>Null or empty: every status.</summary>
+        public WorkflowStatus[] Statuses { get; set; }
+
+        public DateTimeStyle StartTimeStyle { get; set; }
+
+        public DateTimeStyle StatusTimeStyle { get; set; }
+
+        /// <summary>The repository server's name (wildcards allowed).</summary>
+        public string Server { get; set; }
+
+        public string Repository { get; set; }
+
+        /// <summary>The name of an activity of the instances (wildcards allowed).</summary>
+        public string ExecutingActivity { get; set; }
+
+        /// <summary>Whether <see cref="ExecutingActivity"/> only matches activities still executing.</summary>
+        public bool SearchExecutingActivitiesOnly { get; set; }
+
+        public string EntryName { get; set; }
+
+        public bool EntryNameOnlyForStartingEntry { get; set; }
+
+        public string EntryPath { get; set; }
+
+        public int? MinEntryId { get; set; }
+
+        public int? MaxEntryId { get; set; }
+
+        public bool EntryIdOnlyForStartingEntry { get; set; }
+
+        public string UserDataName { get; set; }
+
+        public string UserDataValue { get; set; }
+
+        public bool? HasErrors { get; set; }
+
+        public bool? HasWarnings { get; set; }
+
+        public bool? HasInformation { get; set; }
+
+        /// <summary>One instance to look for (the server's criteria have no instance id: it is not sent).</summary>
+        public Guid? InstanceId { get; set; }
+
         internal static SearchFilterOptions FromFilterOptions(FilterOptions options)
         {
             return new SearchFilterOptions
@@ -39,6 +99,25 @@ namespace Obnevio.Workflow.Objects
                 WorkflowUser = options.WorkflowUser,
                 ArchivalStatus = (ArchiveStatus?)options.ArchiveStatus,
                 PageSize = options.PageSize,
+                SearchId = options.SearchId,
+                Statuses = options.Statuses == null ? null : Array.ConvertAll(options.Statuses, status => (WorkflowStatus)status),
+                StartTimeStyle = (DateTimeStyle)options.StartTimeStyle,
+                StatusTimeStyle = (DateTimeStyle)options.StatusTimeStyle,
+                Server = options.Server,
+                Repository = options.Repository,
+                ExecutingActivity = options.ActivityName,
+                SearchExecutingActivitiesOnly = options.OnlySearchExecutingActivities,
+                EntryName = options.EntryName,
+                EntryNameOnlyForStartingEntry = options.EntryNameOnlyForStartingEntry,
+                EntryPath = options.EntryPath,
+                MinEntryId = options.MinEntryId,
+                MaxEntryId = options.MaxEntryId,
+                EntryIdOnlyForStartingEntry = options.EntryIdOnlyForStartingEntry,
+                UserDataName = options.UserDataName,
+                UserDataValue = options.UserDataValue,
+                HasErrors = options.HasErrors,
+                HasWarnings = options.HasWarnings,
+                HasInformation = options.HasInformations,
             };
         }
 
@@ -51,6 +130,25 @@ namespace Obnevio.Workflow.Objects
                 WorkflowUser = this.WorkflowUser,
                 ArchiveStatus = (ComponentModel.DataContracts.ArchiveStatus?)this.ArchivalStatus,
                 PageSize = this.PageSize,
+                SearchId = this.SearchId,
+                Statuses = this.Statuses == null ? null : Array.ConvertAll(this.Statuses, status => (ComponentModel.WorkflowStatusProxy)status),
+                StartTimeStyle = (ComponentModel.DataContracts.DateTimeStyle)this.StartTimeStyle,
+                StatusTimeStyle = (ComponentModel.DataContracts.DateTimeStyle)this.StatusTimeStyle,
+                Server = this.Server,
+                Repository = this.Repository,
+                ActivityName = this.ExecutingActivity,
+                OnlySearchExecutingActivities = this.SearchExecutingActivitiesOnly,
+                EntryName = this.EntryName,
+                EntryNameOnlyForStartingEntry = this.EntryNameOnlyForStartingEntry,
+                EntryPath = this.EntryPath,
+                MinEntryId = this.MinEntryId,
+                MaxEntryId = this.MaxEntryId,
+                EntryIdOnlyForStartingEntry = this.EntryIdOnlyForStartingEntry,
+                UserDataName = this.UserDataName,
+                UserDataValue = this.UserDataValue,
+                HasErrors = this.HasErrors,
+                HasWarnings = this.HasWarnings,
+                HasInformations = this.HasInformation,
             };
         }
     }

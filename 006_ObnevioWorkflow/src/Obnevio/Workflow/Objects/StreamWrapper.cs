@@ -37,6 +37,15 @@ namespace Obnevio.Workflow.Objects
             this.InnerStream.CopyTo(target);
         }
 
+        /// <summary>The content (from where the stream stands) as text.</summary>
+        public string StreamToString()
+        {
+            using (StreamReader reader = new StreamReader(this.InnerStream, System.Text.Encoding.UTF8, true, 1024, true))
+            {
+                return reader.ReadToEnd();
+            }
+        }
+
         public void Dispose()
         {
             this.InnerStream.Dispose();

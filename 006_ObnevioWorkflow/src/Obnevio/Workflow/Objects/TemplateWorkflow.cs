@@ -16,7 +16,7 @@ namespace Obnevio.Workflow.Objects
         }
 
         /// <summary>The template's workflow file, fetched over a new connection to the server it was listed by.</summary>
-        public StreamWrapper DownloadXml()
+        public override StreamWrapper DownloadXml()
         {
             using (var download = new WorkflowConnection(this.Connection.Application, this.Connection.Server, this.Connection.ApplicationName))
             {

@@ -35,5 +35,8 @@ namespace Obnevio.Workflow.Objects
         {
             get { return this.Information.Version; }
         }
+
+        /// <summary>The workflow's file (its XML) as the server keeps it.</summary>
+        public abstract StreamWrapper DownloadXml();
     }
 }

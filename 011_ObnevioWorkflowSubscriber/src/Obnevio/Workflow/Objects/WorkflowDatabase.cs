@@ -45,6 +45,12 @@ namespace Obnevio.Workflow.Objects
             return GetPublishedWorkflows().Find(workflow => workflow.Name == workflowName);
         }
 
+        /// <summary>The published workflow with the id that the connection's user may see; null for none.</summary>
+        public PublishedWorkflow GetPublishedWorkflow(int workflowId)
+        {
+            return GetPublishedWorkflows().Find(workflow => workflow.Id == workflowId);
+        }
+
         /// <summary>The published workflow of the name that the connection's user may see; null for none, unless it must exist.</summary>
         public PublishedWorkflow GetPublishedWorkflow(string workflowName, bool mustExist)
         {
@@ -65,6 +71,12 @@ namespace Obnevio.Workflow.Objects
         public WorkflowTracking Tracking
         {
             get { return new WorkflowTracking(Connection); }
+        }
+
+        /// <summary>The server's reports over its tracking.</summary>
+        public WorkflowReporting Reporting
+        {
+            get { return new WorkflowReporting(Connection); }
         }
     }
 
