@@ -17,6 +17,7 @@ namespace Obnevio.ComponentModel
         NextDayOfWeek,
         NextMonth,
         ComponentsDate,
+        OnlyDate,
     }
 
     /// <summary>How the time of a date-time token is given: none, as text, or by its parts.</summary>
@@ -25,5 +26,6 @@ namespace Obnevio.ComponentModel
         NoTime,
         StringTime,
         ComponentsTime,
+        OnlyTime,
     }
 }

@@ -252,8 +252,8 @@ namespace Obnevio.Workflow.Activities.CreateDateTime.UI
                 // Initialize the adjustment settings
                 uxApplyAdjustments.Checked = value.Adjustments != null
                     && value.Adjustments.Count > 0 && value.ApplyAdjustments
-                    && value.DateStyle != DateSpecificationStyle.None
-                    && value.TimeStyle != TimeSpecificationStyle.None;
+                    && value.DateStyle != DateSpecificationStyle.NoDate
+                    && value.TimeStyle != TimeSpecificationStyle.NoTime;
                 List<AdjustDateTimeControl.Adjustment> displayedAdjustments = new List<AdjustDateTimeControl.Adjustment>();
                 if (value.Adjustments != null)
                 {
@@ -455,8 +455,8 @@ namespace Obnevio.Workflow.Activities.CreateDateTime.UI
             // we want to validate that the user doesn't select 'only date' and 
             // 'only time' -- this is considered bad practice.
             bool dateXORtime =
-                (uxDate.DateStyle == DateSpecificationStyle.OnlyDate || uxDate.DateStyle == DateSpecificationStyle.None) 
-                && (uxTime.TimeStyle == TimeSpecificationStyle.OnlyTime || uxTime.TimeStyle == TimeSpecificationStyle.None);
+                (uxDate.DateStyle == DateSpecificationStyle.OnlyDate || uxDate.DateStyle == DateSpecificationStyle.NoDate) 
+                && (uxTime.TimeStyle == TimeSpecificationStyle.OnlyTime || uxTime.TimeStyle == TimeSpecificationStyle.NoTime);
 
             // This condition validates all of the inputs to the dialog. Yes, it is a long condition
             // and can be messy, but it is easy to add to this condition or change its bounds.
@@ -551,9 +551,9 @@ namespace Obnevio.Workflow.Activities.CreateDateTime.UI
             // flag is true, the unit list is narrowed to match, and the default unit falls back to
             // Hours or Days.
             bool showTime = uxTime.TimeStyle == TimeSpecificationStyle.OnlyTime
-                            || uxTime.TimeStyle == TimeSpecificationStyle.None;
+                            || uxTime.TimeStyle == TimeSpecificationStyle.NoTime;
             bool showDate = uxDate.DateStyle == DateSpecificationStyle.OnlyDate
-                            || uxDate.DateStyle == DateSpecificationStyle.None;
+                            || uxDate.DateStyle == DateSpecificationStyle.NoDate;
 
             if (showTime && showDate)
             {

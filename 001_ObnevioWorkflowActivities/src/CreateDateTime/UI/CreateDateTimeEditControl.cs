@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
+using EditPanel = Obnevio.UI.EditPanel;
 
 namespace Obnevio.Workflow.Activities.CreateDateTime.UI
 {
@@ -122,12 +123,12 @@ namespace Obnevio.Workflow.Activities.CreateDateTime.UI
 					NextDayOfWeekDate nextMonday = new NextDayOfWeekDate(DayOfWeek.Monday, date.Date);
 					NextMonthDate firstDayOfNextMonth = new NextMonthDate(1, date.Date);
 					ComponentDate componentDate = new ComponentDate(TokenParser.CreateToken(Resources.DateToken, true, "%M"), TokenParser.CreateToken(Resources.DateToken, true, "%d"), TokenParser.CreateToken(Resources.DateToken, true, "yyy"));
-					ComponentTime componentTime = new ComponentTime(TokenParser.CreateToken(Resources.TimeToken, true, "%H"), TokenParser.CreateToken(Resources.TimeToken, true, "%m"), TokenParser.CreateToken(Resources.TimeToken, true, "%s"), Obnevio.ComponentModel.HourStyle.None, TokenParser.CreateToken(Resources.TimeToken, true, "tt"));
+					ComponentTime componentTime = new ComponentTime(TokenParser.CreateToken(Resources.TimeToken, true, "%H"), TokenParser.CreateToken(Resources.TimeToken, true, "%m"), TokenParser.CreateToken(Resources.TimeToken, true, "%s"), Obnevio.ComponentModel.HourStyle.TwentyFour, TokenParser.CreateToken(Resources.TimeToken, true, "tt"));
 
 					// A new token defaults to the current date and time, with next Monday, the
 					// first of next month and component parts prefilled from the date and time
 					// tokens, plus a fresh Guid.
-					newSchema = new CreateDateTimeTokenProxy(e.Title, Obnevio.ComponentModel.DateSpecificationStyle.CurrentDate, Obnevio.ComponentModel.TimeSpecificationStyle.CurrentTime, date, nextMonday, firstDayOfNextMonth, componentDate, time, componentTime, null, Guid.NewGuid());
+					newSchema = new CreateDateTimeTokenProxy(e.Title, Obnevio.ComponentModel.DateSpecificationStyle.StringDate, Obnevio.ComponentModel.TimeSpecificationStyle.StringTime, date, nextMonday, firstDayOfNextMonth, componentDate, time, componentTime, null, Guid.NewGuid());
 				}
 				else if (e.Action == RecordList.EditRecordSourceAction.CopyRecord)
 				{

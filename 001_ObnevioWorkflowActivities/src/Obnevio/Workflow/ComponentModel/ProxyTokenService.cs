@@ -126,6 +126,9 @@ namespace Obnevio.Workflow.ComponentModel
 
         public List<Obnevio.UI.ControlWithTokens.TokenListMenuItem> AllTokens { get; private set; }
 
+        /// <summary>Tokens with any of these meta types are left out of the lists.</summary>
+        public TokenMetaTypes ExcludeFilter { get; set; }
+
         /// <summary>Adds a submenu per group of the collection (its tokens under its display name).</summary>
         public void BuildList(TokenCollection tokens)
         {
@@ -134,6 +137,8 @@ namespace Obnevio.Workflow.ComponentModel
                 var menu = new Obnevio.UI.ControlWithTokens.TokenListMenuItem(group.DisplayName, null);
                 foreach (Token token in group.GetAllTokens())
                 {
+                    if (this.ExcludeFilter != TokenMetaTypes.None && token.HasAnyMetaType(this.ExcludeFilter))
+                        continue;
                     var item = new Obnevio.UI.ControlWithTokens.TokenListMenuItem(token.Name, token.FullName, token.IsMultiValue, token.TypeFlags) { ProgramTokenType = string.Join(";", token.CustomMetaTypes) };
                     menu.Children.Add(item);
                     this.AllTokens.Add(item);
