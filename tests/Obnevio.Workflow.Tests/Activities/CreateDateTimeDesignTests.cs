@@ -5,6 +5,7 @@ using System.Workflow.Runtime;
 using Obnevio.ComponentModel;
 using Obnevio.UI;
 using Obnevio.UI.Properties;
+using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.Activities.CreateDateTime;
 using Obnevio.Workflow.Activities.CreateDateTime.UI;
 using Obnevio.Workflow.ComponentModel;
@@ -23,6 +24,7 @@ namespace Obnevio.Workflow.Tests.Activities
             CreateDateTimeActivityProxy step = new CreateDateTimeActivityProxy { DisplayName = "Due" };
             SequentialWorkflowActivityProxy designed = new SequentialWorkflowActivityProxy { DisplayName = "Dates" };
             designed.AddChild(step);
+            new SequentialWorkflowCanvas(designed);
             using (PropertyEditPanelContainer pane = new PropertyEditPanelContainer())
             using (Timer answer = new Timer { Interval = 50 })
             {
