@@ -141,9 +141,11 @@ namespace Obnevio.Workflow.Designer.UI
         /// <summary>The tool window that takes the focus first (the toolbox in design mode, else the search toolbox).</summary>
         public IBackendItem InitiallySelectedWindow { get; set; }
 
-        // The instance search windows and the rule manager: null until their windows are built
-        // (SearchContainer and SearchToolbox are left out; no file holds the rule manager).
-        public IBackendItem SearchControl { get; private set; }
+        /// <summary>The instance search criteria pane, a tab of the toolbox group (closed until a search is wanted).</summary>
+        public SearchContainer SearchControl { get; private set; }
+
+        // The search toolbox and the rule manager: null until their windows are built
+        // (SearchToolbox is left out; no file holds the rule manager).
 
         public IBackendItem SearchToolbox { get; private set; }
 
@@ -191,6 +193,9 @@ namespace Obnevio.Workflow.Designer.UI
             this.PropertiesViewer = new DUIPropertiesViewer { Title = Resources.Command_Properties };
             form.DockTo(this.PropertiesViewer, null, form.RightToLeft == RightToLeft.Yes ? DockLocation.Left : DockLocation.Right);
             form.Activate(this.PropertiesViewer);
+            this.SearchControl = new SearchContainer { Key = "Search", Title = Resources.Command_TrackingSearchPane };
+            form.DockTo(this.SearchControl, this.Toolbox, DockLocation.Center);
+            form.CloseWindow(this.SearchControl);
 
             // The error log docks at the bottom, closed until an error is looked up; the popup
             // tells of each error as it is reported.

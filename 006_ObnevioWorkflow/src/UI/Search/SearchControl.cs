@@ -189,6 +189,12 @@ namespace Obnevio.Workflow.UI.Search
                 case SearchControlNotificationType.EditedWorkflow:
                     this.SetNames(this.uxWorkflow, new[] { (PublishedWorkflow)data }, workflow => workflow.Name, false);
                     break;
+                case SearchControlNotificationType.UpdateRulesListing:
+                    this.SetNames(this.uxRule, (IEnumerable<StartingRule>)data, rule => rule.Name, false);
+                    break;
+                case SearchControlNotificationType.RulesDeleted:
+                    this.RemoveNames(this.uxRule, (IEnumerable<StartingRule>)data, rule => rule.Name);
+                    break;
                 case SearchControlNotificationType.WorkflowsDeleted:
                     this.RemoveNames(this.uxWorkflow, (IEnumerable<PublishedWorkflow>)data, workflow => workflow.Name);
                     break;

@@ -45,6 +45,12 @@ namespace Obnevio.Workflow.Objects
             return GetPublishedWorkflows().Find(workflow => workflow.Name == workflowName);
         }
 
+        /// <summary>The published workflow with the id that the connection's user may see; null for none.</summary>
+        public PublishedWorkflow GetPublishedWorkflow(int workflowId)
+        {
+            return GetPublishedWorkflows().Find(workflow => workflow.Id == workflowId);
+        }
+
         /// <summary>The published workflow of the name that the connection's user may see; null for none, unless it must exist.</summary>
         public PublishedWorkflow GetPublishedWorkflow(string workflowName, bool mustExist)
         {
@@ -52,6 +58,21 @@ namespace Obnevio.Workflow.Objects
             if (found == null && mustExist)
                 throw WER.NewObjectNotFound("Name", workflowName, "Type", KnownTransfer.Workflow);
             return found;
+        }
+
+        /// <summary>The starting rule of the name (names are unique whatever their case); null for none.</summary>
+        public StartingRule GetStartingRule(string ruleName)
+        {
+            var data = new ItemData(KnownTransfer.StartingRules);
+            data.SetParameter(ParameterSet.NameParameter, ruleName);
+            List<WorkflowStartingRuleInfo> rules = Connection.TransferItems<WorkflowStartingRuleInfo>(data);
+            return rules.Count == 0 ? null : StartingRule.FromInfo(rules[0]);
+        }
+
+        /// <summary>The starting rules of all published workflows.</summary>
+        public StartingRule[] GetAllStartingRules()
+        {
+            return Connection.TransferItems<WorkflowStartingRuleInfo>(new ItemData(KnownTransfer.StartingRules)).ConvertAll(StartingRule.FromInfo).ToArray();
         }
 
         /// <summary>The workflow templates kept on the server.</summary>
@@ -65,6 +86,12 @@ namespace Obnevio.Workflow.Objects
         public WorkflowTracking Tracking
         {
             get { return new WorkflowTracking(Connection); }
+        }
+
+        /// <summary>The server's reports over its tracking.</summary>
+        public WorkflowReporting Reporting
+        {
+            get { return new WorkflowReporting(Connection); }
         }
     }
 
