@@ -2235,6 +2235,18 @@ namespace Obnevio.Workflow
         /// 786: The property {0} cannot be negative or zero.
         /// </summary>
         public const int PropertyCannotBeNegativeOrZero = 786;
+        /// <summary>
+        /// 787: The designer settings file is not valid.
+        /// </summary>
+        public const int DesignerSettingsFileIsNotValid = 787;
+        /// <summary>
+        /// 788: The file {0} could not be recovered.
+        /// </summary>
+        public const int TheFileCouldNotBeRecovered = 788;
+        /// <summary>
+        /// 789: The file could not be opened from its original location {0}.
+        /// </summary>
+        public const int FileFromOriginalLocationCouldNotBeOpened = 789;
 
     }
 }

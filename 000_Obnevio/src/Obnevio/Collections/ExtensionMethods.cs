@@ -88,6 +88,13 @@ namespace Obnevio.Collections
             return values.All(string.IsNullOrEmpty);
         }
 
+        /// <summary>Removes each of the items from the collection (those it does not hold are passed over).</summary>
+        public static void RemoveRange<T>(this ICollection<T> collection, IEnumerable<T> items)
+        {
+            foreach (T item in items.ToList())
+                collection.Remove(item);
+        }
+
         /// <summary>True when the list holds the same assembly (name, version and key).</summary>
         public static bool IsIn(this AssemblyName assemblyName, IEnumerable<AssemblyName> assemblies)
         {

@@ -30,6 +30,8 @@ namespace Obnevio.Workflow.Designer.UI
             foreach (CategoryAttribute category in type.GetCustomAttributes(typeof(CategoryAttribute), true))
                 categories.Add(category.Category);
             this.Categories = categories;
+            MetadataAttribute metadata = (MetadataAttribute)attributes[typeof(MetadataAttribute)];
+            this.Metadata = metadata == null ? new string[0] : metadata.Metadata;
         }
 
         public Type Type { get; private set; }
@@ -42,6 +44,9 @@ namespace Obnevio.Workflow.Designer.UI
 
         public IEnumerable<string> Categories { get; private set; }
 
+        /// <summary>The search tags (metadata) the type's attribute gives; none without one.</summary>
+        public string[] Metadata { get; private set; }
+
         /// <summary>What the toolbox item carries: the proxy type's name.</summary>
         public string DataKey
         {
@@ -51,6 +56,17 @@ namespace Obnevio.Workflow.Designer.UI
         public string ImageKey
         {
             get { return this.Type.FullName; }
+        }
+
+        /// <summary>Adds an item of the type, with its tags, to the end of the toolbox's category of the name (made when it has none).</summary>
+        public IToolboxItem AddToToolbox(ActivityToolbox toolbox, string category)
+        {
+            IToolboxCategory target = toolbox.Categories.FirstOrDefault(c => c != toolbox.FrequentlyUsedCategory && c.Name == category);
+            if (target == null)
+                toolbox.AddCategory(target = new ActivityToolboxCategory(toolbox, category, string.Empty, !toolbox.AutoCollapseMode));
+            IToolboxItem item = new ActivityToolboxItem(toolbox, this.DisplayName, this.DataKey, this.Description, category, this.ImageKey, this.Metadata);
+            ((ToolboxCategory)target).AddItem(item, -1);
+            return item;
         }
 
         /// <summary>The activity types of the assembly: its public, creatable designer proxies.</summary>
@@ -115,6 +131,18 @@ namespace Obnevio.Workflow.Designer.UI
         public void RegisterActivityTypeInfo(ActivityTypeInfo info)
         {
             this.activityTypes[info.DataKey] = info;
+        }
+
+        public void UnregisterActivityTypeInfo(ActivityTypeInfo info)
+        {
+            this.activityTypes.Remove(info.DataKey);
+        }
+
+        /// <summary>The activity type an item's data key names (the registered one, else the type the name loads).</summary>
+        public Type GetData(string dataKey)
+        {
+            ActivityTypeInfo info;
+            return this.activityTypes.TryGetValue(dataKey, out info) ? info.Type : Type.GetType(dataKey);
         }
 
         /// <summary>An item of the categories other than the frequently used one that carries the key.</summary>

@@ -80,7 +80,7 @@ namespace Obnevio.Workflow.UI
         }
 
         /// <summary>The image of the activity type: a blank placeholder (the first commit holds no activity images), greyed when disabled.</summary>
-        public static Image GetActivityImage(Type type, decimal zoomLevel, bool disabled)
+        public static Image GetActivityImage(Type type, decimal zoomLevel, bool disabled = false)
         {
             int size = Math.Max(1, (int)(32 * zoomLevel));
             Bitmap image = new Bitmap(size, size);
