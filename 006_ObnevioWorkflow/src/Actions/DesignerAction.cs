@@ -103,28 +103,6 @@ namespace Obnevio.Workflow
         }
     }
 
-    /// <summary>A job that only passes a notification on to the processors.</summary>
-    public class QueueNotificationAction : DesignerAction
-    {
-        private readonly DesignerNotification notification;
-
-        public QueueNotificationAction(DesignerNotification notification)
-        {
-            this.notification = notification;
-        }
-
-        /// <summary>Passes the notification on, later, from the thread that calls this.</summary>
-        public static void Report(DesignerNotification notification)
-        {
-            new QueueNotificationAction(notification).BeginInvoke();
-        }
-
-        protected override DesignerNotification Execute()
-        {
-            return this.notification;
-        }
-    }
-
     /// <summary>An object of the designer that reacts to what the jobs report.</summary>
     public interface IDesignerNotificationProcessor
     {
@@ -142,7 +120,7 @@ namespace Obnevio.Workflow
         }
 
         /// <summary>The error the job ended with, or null.</summary>
-        public Exception Error { get; protected set; }
+        public Exception Error { get; set; }
 
         /// <summary>Whether the error has been dealt with (shown, or meant to pass silently).</summary>
         public bool Handled { get; set; }
@@ -183,5 +161,30 @@ namespace Obnevio.Workflow
         WorkflowPublished,
         WorkflowsChanged,
         WorkflowsDeleted,
+    }
+}
+
+namespace Obnevio.Workflow.Notifications
+{
+    /// <summary>A job that only passes a notification on to the processors.</summary>
+    public class QueueNotificationAction : DesignerAction
+    {
+        private readonly DesignerNotification notification;
+
+        public QueueNotificationAction(DesignerNotification notification)
+        {
+            this.notification = notification;
+        }
+
+        /// <summary>Passes the notification on, later, from the thread that calls this.</summary>
+        public static void Report(DesignerNotification notification)
+        {
+            new QueueNotificationAction(notification).BeginInvoke();
+        }
+
+        protected override DesignerNotification Execute()
+        {
+            return this.notification;
+        }
     }
 }

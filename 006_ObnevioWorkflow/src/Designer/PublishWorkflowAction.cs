@@ -745,7 +745,7 @@ namespace Obnevio.Workflow.Designer
                 && rootActivityProxy.BusinessProcessOptions != null
                 && rootActivityProxy.BusinessProcessOptions.Enabled)
             {
-                if (rootActivityProxy.BusinessProcessOptions.Flags.HasFlag(ComponentModel.BusinessProcess.WorkflowBusinessProcessFlags.ClientTriggerType))
+                if (rootActivityProxy.BusinessProcessOptions.Flags.HasFlag(Obnevio.Workflow.ComponentModel.BusinessProcess.WorkflowBusinessProcessFlags.ClientTriggerType))
                 {
                     return true;
                 }
@@ -765,8 +765,8 @@ namespace Obnevio.Workflow.Designer
                 && rootActivityProxy.BusinessProcessOptions != null
                 && rootActivityProxy.BusinessProcessOptions.Enabled)
             {
-                if (rootActivityProxy.BusinessProcessOptions.Flags.HasFlag(ComponentModel.BusinessProcess.WorkflowBusinessProcessFlags.ClientTriggerType)
-                    || rootActivityProxy.BusinessProcessOptions.Flags.HasFlag(ComponentModel.BusinessProcess.WorkflowBusinessProcessFlags.ApprovalType))
+                if (rootActivityProxy.BusinessProcessOptions.Flags.HasFlag(Obnevio.Workflow.ComponentModel.BusinessProcess.WorkflowBusinessProcessFlags.ClientTriggerType)
+                    || rootActivityProxy.BusinessProcessOptions.Flags.HasFlag(Obnevio.Workflow.ComponentModel.BusinessProcess.WorkflowBusinessProcessFlags.ApprovalType))
                 {
                     return true;
                 }

@@ -30,6 +30,9 @@ namespace Obnevio.Workflow.UI
         /// <summary>The designer's main window, which the dialogs are shown over.</summary>
         public AbstractUIForm Form { get; protected set; }
 
+        /// <summary>The window that shows the server's starting rules by workflow, while one is open (else null).</summary>
+        public IRuleManager RuleManager { get; set; }
+
         /// <summary>How many files the recent files list holds: the most the designer's options let it show.</summary>
         public int RecentFilesMax
         {
@@ -64,7 +67,7 @@ namespace Obnevio.Workflow.UI
         /// <summary>Passes a notification to the registered objects at once, on this thread.</summary>
         public void NotifyCommandProcessors(DesignerNotification notification)
         {
-            new QueueNotificationAction(notification).Invoke();
+            new Notifications.QueueNotificationAction(notification).Invoke();
         }
 
         public DialogResult ShowDialog(Form dialog)
@@ -81,5 +84,15 @@ namespace Obnevio.Workflow.UI
         {
             ShortErrorDialog.ShowDialog(error, this.Form);
         }
+    }
+
+    /// <summary>A window that shows the server's starting rules by workflow (see <see cref="DUIManagerBase.RuleManager"/>).</summary>
+    public interface IRuleManager
+    {
+        /// <summary>Whether the window can read the rules again now.</summary>
+        bool CanRefresh { get; }
+
+        /// <summary>Reads the workflows and their rules from the server again.</summary>
+        void RefreshWorkflowTree();
     }
 }

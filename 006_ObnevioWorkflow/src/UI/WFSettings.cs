@@ -21,6 +21,8 @@ namespace Obnevio.Workflow.UI
             this.DefaultMaxDescriptionSummaryWidth = 200;
             this.ShowPropertiesInFullScreen = true;
             this.ScriptEditorConfirmClose = true;
+            this.ShowNoRulesPromptForNewWorkflows = true;
+            this.ShowNoRulesPromptForUpdatedWorkflows = true;
         }
 
         public static WFSettings Current { get; set; }
@@ -56,6 +58,18 @@ namespace Obnevio.Workflow.UI
 
         /// <summary>Whether publishing over a workflow already on the server asks first.</summary>
         public bool ConfirmUpdateWorkflow { get; set; }
+
+        /// <summary>Whether publishing a new workflow offers to make a starting rule for it.</summary>
+        public bool ShowNoRulesPromptForNewWorkflows { get; set; }
+
+        /// <summary>Whether publishing over a workflow that has no starting rules offers to make one.</summary>
+        public bool ShowNoRulesPromptForUpdatedWorkflows { get; set; }
+
+        /// <summary>Whether publishing adds <see cref="EmailAddressForPublisher"/> to the workflow's termination e-mails.</summary>
+        public bool AutoSubscribeToTerminationEmails { get; set; }
+
+        /// <summary>The publisher's e-mail address that publishing subscribes to the workflow's termination e-mails.</summary>
+        public string EmailAddressForPublisher { get; set; }
 
         /// <summary>The connection profile that new activities take; empty for none.</summary>
         public string DefaultConnectionProfileName { get; set; }

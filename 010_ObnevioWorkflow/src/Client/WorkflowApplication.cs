@@ -244,6 +244,19 @@ namespace Obnevio.Workflow
 
         public string ServerName { get; private set; }
 
+        /// <summary>What the server tells about itself (its service name, version, ...), asked over a connection of the default application.</summary>
+        public Obnevio.Workflow.ComponentModel.DataContracts.WorkflowServerInfoData Information
+        {
+            get
+            {
+                using (var connection = new WorkflowConnection(WorkflowApplication.Default, this, null))
+                {
+                    connection.Connect();
+                    return connection.TransferItems<Obnevio.Workflow.ComponentModel.DataContracts.WorkflowServerInfoData>(new Obnevio.Workflow.Connection.ItemData(Obnevio.Workflow.Connection.KnownTransfer.ServerInformation))[0];
+                }
+            }
+        }
+
         /// <summary>The management service's address on this server.</summary>
         public Uri ManagementAddress
         {

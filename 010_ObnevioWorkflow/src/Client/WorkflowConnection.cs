@@ -47,6 +47,12 @@ namespace Obnevio.Workflow
 
         public string ApplicationName { get; private set; }
 
+        /// <summary>The name the server is registered under.</summary>
+        public string ServerName
+        {
+            get { return Server.ServerName; }
+        }
+
         /// <summary>Identifies the server, for keys that must differ between servers.</summary>
         public string ServerId
         {

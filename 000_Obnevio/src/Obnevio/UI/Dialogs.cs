@@ -142,6 +142,13 @@ namespace Obnevio.UI
             this.cancelResult = Results(buttons).ElementAtOrDefault(cancelButton[0] == MessageBoxDefaultButton.Button3 ? 2 : cancelButton[0] == MessageBoxDefaultButton.Button2 ? 1 : 0);
         }
 
+        /// <summary>As above, the message set off by the padding.</summary>
+        public MessagePromptDialog(string message, MessageBoxButtons buttons, MessageBoxDefaultButton defaultButton, MessageBoxIcon icon, Padding messagePadding, MessageBoxDefaultButton[] cancelButton)
+            : this(message, buttons, defaultButton, icon, cancelButton)
+        {
+            this.message.Padding = messagePadding;
+        }
+
         public bool ShowAgain
         {
             get { return !this.doNotShowAgain.Checked; }

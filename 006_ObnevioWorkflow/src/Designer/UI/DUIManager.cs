@@ -377,6 +377,14 @@ namespace Obnevio.Workflow.Designer.UI
             return RtlMessageBox.Show(this.Form, text, this.Form.Text, buttons, icon);
         }
 
+        /// <summary>Shows a window (not modal) over the main window, in its reading direction; it stays until it is closed or disposed.</summary>
+        public void ShowForm(Form form)
+        {
+            form.RightToLeft = this.Form.RightToLeft;
+            form.Show(this.Form);
+            form.Update();
+        }
+
         public void ShowErrorBox(string text)
         {
             this.ShowMessageBox(text, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -388,6 +396,8 @@ namespace Obnevio.Workflow.Designer.UI
     {
         Save,
         SaveAs,
+        /// <summary>The workflow written for the workflow server (publishing), not to a file of the user's.</summary>
+        WorkflowDesigner,
     }
 
     /// <summary>How DUIManager.OpenDownloadedWorkflow opens a downloaded workflow.</summary>

@@ -71,6 +71,37 @@ namespace Obnevio.Workflow.ComponentModel.AttachedProperties
         }
 
         /// <summary>
+        /// Brings the root's collection of the collection's kind up to date with the workflow server (the root keeps the
+        /// result), through the Synchronize* method of that kind; a failure is returned, not thrown (null when none).
+        /// A kind the server holds nothing for is left as it is.
+        /// </summary>
+        public static System.Exception Synchronize(IAttachedPropertyCollection collection, IAttachedPropertyContainer container, PropertyDesignerOptions options)
+        {
+            try
+            {
+                if (collection is EmailServerReferenceCollection)
+                    SynchronizeEmailServers(container, options, true);
+                else if (collection is WorkflowDataSourceCollection)
+                    SynchronizeDataSources(container, options, true);
+                else if (collection is WorkflowWebServiceCollection)
+                    SynchronizeWebServices(container, options, true);
+                else if (collection is DistributedProcessingServerReferenceCollection)
+                    SynchronizeDpsServers(container, options, true);
+                else if (collection is WorkflowAttachmentFileCollection)
+                    SynchronizeAttachments(container, options, true);
+                else if (collection is WorkflowTrusteeDirectoryCollection)
+                    SynchronizeTrusteeDirectories(container, options, true);
+                else if (collection is X509CertificateReferenceCollection)
+                    SynchronizeCertificates(container, options, true);
+                return null;
+            }
+            catch (System.Exception error)
+            {
+                return error;
+            }
+        }
+
+        /// <summary>
         /// The root's email server references, with one added for each email server of the workflow server (when
         /// the designer is connected to one) that none names yet; the root keeps the result only when
         /// addReferenceIfObtained. Null without a root.

@@ -187,6 +187,12 @@ namespace Obnevio.Workflow.ComponentModel
             ((ActivityProxyEx)workflow.RootActivity).WriteXml(writer, null);
         }
 
+        /// <summary>Writes the workflow shown in the view (the view holds no more than the workflow's own file keeps).</summary>
+        public void SaveWorkflow(IWorkflow workflow, XmlWriter writer, bool recordEdit, IWorkflowUI workflowUI)
+        {
+            this.SaveWorkflow(workflow, writer, recordEdit);
+        }
+
         public void SaveWorkflow(IWorkflowUI workflowUI, string fileName, bool recordEdit)
         {
             this.SaveWorkflow(workflowUI.Workflow, fileName, recordEdit);

@@ -26,6 +26,33 @@ namespace Obnevio.Workflow.Objects
             get { return this.Information.LastUpdated; }
         }
 
+        /// <summary>When the server last published the workflow (the server keeps UTC times).</summary>
+        public DateTime LastUpdatedUTC
+        {
+            get { return DateTime.SpecifyKind(this.Information.LastUpdated, DateTimeKind.Utc); }
+        }
+
+        /// <summary>Whether any version of the workflow has instances still running, as the server's version list tells.</summary>
+        public bool HasRunningInstances
+        {
+            get
+            {
+                var data = new ItemData(KnownTransfer.Version);
+                data.SetParameter(ParameterSet.IdParameter, this.Id);
+                return this.Connection.TransferItems<WorkflowInformation>(data).Exists(version => version.HasActiveInstances);
+            }
+        }
+
+        /// <summary>Moves the workflow's running instances on to its current version (the server's Version action on the workflow).</summary>
+        public void UpdateRunningInstances()
+        {
+            var command = new OperationCommand(KnownOperation.ExecuteWorkflow);
+            command.SetParameter("WorkflowId", this.Id);
+            command.SetParameter("Action", WorkflowInstanceControlAction.Version);
+            command.SetParameter("Version", this.Version);
+            this.Connection.ExecuteCommand(command);
+        }
+
         /// <summary>Starts the workflow named on the entry for the initiator, through the server's creation queue; the rule name says what started it.</summary>
         public static void StartWorkflow(WorkflowConnection connection, string workflowName, string ruleName, StartingEntry startingEntry, Obnevio.Workflow.ComponentModel.Initiator initiator, WorkflowCreationOptions options)
         {

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.IO;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.Connection;
 
@@ -14,7 +16,7 @@ namespace Obnevio.Workflow.Objects
 
         public WorkflowConnection Connection { get; }
 
-        internal WorkflowInformation Information { get; }
+        internal WorkflowInformation Information { get; private set; }
 
         public int Id
         {
@@ -34,6 +36,30 @@ namespace Obnevio.Workflow.Objects
         public int Version
         {
             get { return this.Information.Version; }
+        }
+    
+        /// <summary>
+        /// Publishes the workflow file in the stream to the server: over this workflow when the server has it, else as a
+        /// new one (the server takes the name from the file). Afterwards the object is the server's new version.
+        /// </summary>
+        public void Create(Obnevio.Serialization.TempFileStream source)
+        {
+            bool isTemplate = this is TemplateWorkflow;
+            var command = new OperationCommand(KnownOperation.PublishDefinition);
+            if (this.Id > 0)
+                command.SetParameter(ParameterSet.IdParameter, this.Id);
+            command.SetParameter("IsTemplate", isTemplate);
+            source.Position = 0;
+            var content = new MemoryStream();
+            source.CopyTo(content);
+            var uploads = new Dictionary<string, BinaryFileUpload>
+            {
+                { "Source", new BinaryFileUpload { FileName = Path.GetFileName(source.FilePath), Content = content.ToArray() } }
+            };
+            int id = ((WorkflowPublishResults)this.Connection.ExecuteCommand(command, uploads).Value).WorkflowId;
+
+            List<WorkflowInformation> listed = this.Connection.TransferItems<WorkflowInformation>(new ItemData(isTemplate ? KnownTransfer.Template : KnownTransfer.Workflow));
+            this.Information = listed.Find(information => information.WorkflowId == id) ?? new WorkflowInformation { WorkflowId = id };
         }
     }
 }

@@ -54,6 +54,42 @@ namespace Obnevio.Workflow.Objects
             return found;
         }
 
+        /// <summary>The published workflow with the id that the connection's user may see.</summary>
+        public PublishedWorkflow GetPublishedWorkflow(int workflowId)
+        {
+            PublishedWorkflow found = GetPublishedWorkflows().Find(workflow => workflow.Id == workflowId);
+            if (found == null)
+                throw WER.NewObjectNotFound("Id", workflowId, "Type", KnownTransfer.Workflow);
+            return found;
+        }
+
+        /// <summary>The template with the id.</summary>
+        public TemplateWorkflow GetTemplateWorkflow(int templateId)
+        {
+            TemplateWorkflow found = GetTemplateWorkflows().Find(template => template.Id == templateId);
+            if (found == null)
+                throw WER.NewObjectNotFound("Id", templateId, "Type", KnownTransfer.Template);
+            return found;
+        }
+
+        /// <summary>The template of the name; null for none, unless it must exist.</summary>
+        public TemplateWorkflow GetTemplateWorkflow(string templateName, bool mustExist)
+        {
+            TemplateWorkflow found = GetTemplateWorkflows().Find(template => template.Name == templateName);
+            if (found == null && mustExist)
+                throw WER.NewObjectNotFound("Name", templateName, "Type", KnownTransfer.Template);
+            return found;
+        }
+
+        /// <summary>A workflow (or template) the server does not have yet; <see cref="WorkflowObject.Create"/> publishes it.</summary>
+        public WorkflowObject ConstructNewWorkflow(bool isTemplate)
+        {
+            var information = new WorkflowInformation { WorkflowId = -1 };
+            if (isTemplate)
+                return new TemplateWorkflow(Connection, information);
+            return new PublishedWorkflow(Connection, information);
+        }
+
         /// <summary>The workflow templates kept on the server.</summary>
         public List<TemplateWorkflow> GetTemplateWorkflows()
         {

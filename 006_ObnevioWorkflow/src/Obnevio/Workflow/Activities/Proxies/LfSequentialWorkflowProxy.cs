@@ -6,6 +6,7 @@ using Obnevio.Serialization;
 using Obnevio.Workflow.Designer.Scripting;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
+using Obnevio.Workflow.ComponentModel.BusinessProcess;
 
 namespace Obnevio.Workflow.Activities.Proxies
 {
@@ -15,7 +16,7 @@ namespace Obnevio.Workflow.Activities.Proxies
     /// its own properties, one element per collection.
     /// </summary>
     [Obnevio.ComponentModel.DesignerVisible(false)]
-    public class LfSequentialWorkflowProxyBase : SequentialWorkflowActivityProxy, IAttachedPropertyContainer
+    public class LfSequentialWorkflowProxyBase : SequentialWorkflowActivityProxy, IAttachedPropertyContainer, ISupportBusinessProcessOptions
     {
         private static readonly Type[] CollectionTypes =
         {
@@ -30,6 +31,19 @@ namespace Obnevio.Workflow.Activities.Proxies
         public WorkflowConnectionProfileCollection ProfileCollection
         {
             get { return this.GetProfiles(); }
+        }
+
+        /// <summary>Whether and how the workflow runs as a business process; null when never set. The workflow file keeps them after the collections.</summary>
+        public WorkflowBusinessProcessOptions BusinessProcessOptions { get; set; }
+
+        WorkflowBusinessProcessOptions ISupportBusinessProcessOptions.Options
+        {
+            get { return this.BusinessProcessOptions; }
+        }
+
+        string ISupportBusinessProcessOptions.OptionsPropertyName
+        {
+            get { return "BusinessProcessOptions"; }
         }
 
         /// <summary>The workflow's C# and VB script projects (named after the workflow), which its script activities' folders join while they are edited.</summary>
@@ -77,7 +91,14 @@ namespace Obnevio.Workflow.Activities.Proxies
                     collection = null;
                 }
                 if (collection == null)
+                {
+                    if (reader.Name == WorkflowBusinessProcessOptions.XmlElementName)
+                    {
+                        this.BusinessProcessOptions = new WorkflowBusinessProcessOptions();
+                        this.BusinessProcessOptions.ReadXml(reader, null, null);
+                    }
                     break;
+                }
                 ((ILfSerializable)collection).ReadXml(reader, null, null);
                 this.collections[collection.Name] = collection;
             }
@@ -88,6 +109,8 @@ namespace Obnevio.Workflow.Activities.Proxies
             base.WriteProperties(writer);
             foreach (IAttachedPropertyCollection collection in this.collections.Values)
                 ((ILfSerializable)collection).WriteXml(writer, null);
+            if (this.BusinessProcessOptions != null)
+                this.BusinessProcessOptions.WriteXml(writer, null);
         }
     }
 
