@@ -61,5 +61,8 @@ namespace Obnevio.Workflow.Objects
             List<WorkflowInformation> listed = this.Connection.TransferItems<WorkflowInformation>(new ItemData(isTemplate ? KnownTransfer.Template : KnownTransfer.Workflow));
             this.Information = listed.Find(information => information.WorkflowId == id) ?? new WorkflowInformation { WorkflowId = id };
         }
+
+        /// <summary>The workflow's file (its XML) as the server keeps it.</summary>
+        public abstract StreamWrapper DownloadXml();
     }
 }
