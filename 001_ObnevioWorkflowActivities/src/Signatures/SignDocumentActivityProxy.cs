@@ -456,7 +456,7 @@ namespace Obnevio.Workflow.Activities.Signatures
             
             // Signature ids are only checked when the signing level is NoCountersigning and ids
             // are requested.
-            if (propertyName == TargetPropertiesPropertyName && this.TargetProperties.SigningLevel == SigningLevelType.NoCountersigning)
+            if (propertyName == TargetPropertiesPropertyName && this.TargetProperties.SigningLevel == DocumentSigningLevel.DocumentOnly)
             {
                 if (this.TargetProperties.IncludeSignatureIds)
                 {

@@ -99,6 +99,21 @@ namespace Obnevio.Workflow
             });
         }
 
+        /// <summary>The certificate of that name in the default workflow server's certificate store.</summary>
+        public static object GetCertificate(string name, int id, IActivityProxyEx proxy, Dictionary<string, object> cache)
+        {
+            return ServerLookup("Certificate\n" + name, proxy, cache, connection =>
+            {
+                foreach (string raw in connection.TransferItems<string>(new ItemData(KnownTransfer.FetchCertificates)))
+                {
+                    var found = new System.Security.Cryptography.X509Certificates.X509Certificate2(Convert.FromBase64String(raw));
+                    if (string.Equals(found.GetNameInfo(System.Security.Cryptography.X509Certificates.X509NameType.SimpleName, false), name, StringComparison.OrdinalIgnoreCase))
+                        return new WFX509Certificate(found);
+                }
+                return WER.FormatErrorMessage(WFErr.CertificateWasNotFoundInStore, name);
+            });
+        }
+
         /// <summary>The default workflow server's data source of that name.</summary>
         public static object GetDataSource(string name, int id, IActivityProxyEx proxy, Dictionary<string, object> cache)
         {
