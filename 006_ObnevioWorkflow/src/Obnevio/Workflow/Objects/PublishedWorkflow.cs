@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Xml.Linq;
 using Obnevio.Workflow.Connection;
+using Obnevio.Workflow.ComponentModel.Conditions.Rules;
 using Obnevio.Workflow.ComponentModel.DataContracts.Creation;
 using Obnevio.Workflow.Objects.Subscriber;
 using Obnevio.Workflow.ComponentModel.DataContracts;
@@ -24,6 +26,33 @@ namespace Obnevio.Workflow.Objects
         public DateTime LastUpdated
         {
             get { return this.Information.LastUpdated; }
+        }
+
+        /// <summary>When the server last published the workflow (the server keeps UTC times).</summary>
+        public DateTime LastUpdatedUTC
+        {
+            get { return DateTime.SpecifyKind(this.Information.LastUpdated, DateTimeKind.Utc); }
+        }
+
+        /// <summary>Whether any version of the workflow has instances still running, as the server's version list tells.</summary>
+        public bool HasRunningInstances
+        {
+            get
+            {
+                var data = new ItemData(KnownTransfer.Version);
+                data.SetParameter(ParameterSet.IdParameter, this.Id);
+                return this.Connection.TransferItems<WorkflowInformation>(data).Exists(version => version.HasActiveInstances);
+            }
+        }
+
+        /// <summary>Moves the workflow's running instances on to its current version (the server's Version action on the workflow).</summary>
+        public void UpdateRunningInstances()
+        {
+            var command = new OperationCommand(KnownOperation.ExecuteWorkflow);
+            command.SetParameter("WorkflowId", this.Id);
+            command.SetParameter("Action", WorkflowInstanceControlAction.Version);
+            command.SetParameter("Version", this.Version);
+            this.Connection.ExecuteCommand(command);
         }
 
         /// <summary>The workflow's published version of the number (its definition is downloaded by <see cref="DownloadXml"/>).</summary>
@@ -75,6 +104,18 @@ namespace Obnevio.Workflow.Objects
         public void QueueWorkflowWithMappedParameters(string ruleName, StartingEntry startingEntry, Obnevio.Workflow.ComponentModel.Initiator initiator, WorkflowCreationOptions options, Dictionary<string, object> inputParameters)
         {
             QueueWorkflowWithMappedParameters(this.Connection, this.Name, ruleName, startingEntry, initiator, options, inputParameters);
+        }
+
+        /// <summary>The workflow's starting rules as the server keeps them.</summary>
+        public IEnumerable<StartingRule> StartingRules
+        {
+            get { return this.Connection.Database.GetAllStartingRules().Where(rule => rule.WorkflowId == this.Id).ToArray(); }
+        }
+
+        /// <summary>A new starting rule of the kind for this workflow, active; it is on the server once created.</summary>
+        public StartingRule ConstructNewStartingRule(StartingRuleType ruleType)
+        {
+            return StartingRule.FromInfo(new WorkflowStartingRuleInfo { WorkflowId = this.Id, WorkflowName = this.Name, RuleType = (WorkflowStartType)ruleType, IsActive = true });
         }
 
         /// <summary>
