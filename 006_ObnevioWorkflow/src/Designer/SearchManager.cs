@@ -64,6 +64,20 @@ namespace Obnevio.Workflow.Designer
             this.ArchiveStatus = running && completed ? SearchFilterOptions.ArchiveStatus.ReturnAll : running ? SearchFilterOptions.ArchiveStatus.ReturnRunning : SearchFilterOptions.ArchiveStatus.ReturnArchived;
         }
 
+        /// <summary>Writes which instances the searches look at (the search panes' check marks).</summary>
+        public void Save(XmlWriter writer)
+        {
+            writer.WriteElementString("ArchiveStatus", this.ArchiveStatus.ToString());
+        }
+
+        /// <summary>Reads what Save wrote, when the reader stands on it.</summary>
+        public void Load(XmlReader reader)
+        {
+            reader.MoveToContent();
+            if (reader.IsStartElement("ArchiveStatus"))
+                this.ArchiveStatus = (SearchFilterOptions.ArchiveStatus)Enum.Parse(typeof(SearchFilterOptions.ArchiveStatus), reader.ReadElementContentAsString());
+        }
+
         /// <summary>Shows the designer's options.</summary>
         public void ShowOptions()
         {

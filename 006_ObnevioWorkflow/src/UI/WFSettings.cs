@@ -1,3 +1,7 @@
+using System;
+using System.Reflection;
+using System.Xml;
+
 namespace Obnevio.Workflow.UI
 {
     /// <summary>
@@ -29,6 +33,59 @@ namespace Obnevio.Workflow.UI
 
         /// <summary>The options the run command saved (the run dialog's choices as XML), by "server;workflow id" and "server;Canvas&lt;document key&gt;".</summary>
         public WFSettingsCollection DebugOptions { get; } = new WFSettingsCollection();
+
+        /// <summary>Raised when the options were (re)loaded (Options.xml), and when the startup options were, for what follows them.</summary>
+        public event EventHandler Loaded;
+
+        public event EventHandler StartupOptionsLoaded;
+
+        public void OnLoaded()
+        {
+            this.Loaded?.Invoke(this, EventArgs.Empty);
+        }
+
+        public void OnStartupOptionsLoaded()
+        {
+            this.StartupOptionsLoaded?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Reads the publishing options an old designer file kept (its PublishingWizard element, the
+        /// reader on it): each child element sets the option of its name; others are passed over.
+        /// </summary>
+        public void ReadOldPublishingSettings(XmlReader reader)
+        {
+            if (reader.IsEmptyElement)
+            {
+                reader.Read();
+                return;
+            }
+            reader.ReadStartElement();
+            reader.MoveToContent();
+            while (reader.NodeType == XmlNodeType.Element)
+            {
+                PropertyInfo property = typeof(WFSettings).GetProperty(reader.Name);
+                if (property != null && property.CanWrite && (property.PropertyType.IsPrimitive || property.PropertyType == typeof(string)))
+                    property.SetValue(this, reader.ReadElementContentAs(property.PropertyType, null), null);
+                else
+                    reader.Skip();
+                reader.MoveToContent();
+            }
+            reader.ReadEndElement();
+        }
+
+        /// <summary>Whether the workflow's properties show the link that edits its parameters.</summary>
+        public bool ShowEditParametersLink { get; set; }
+
+        /// <summary>Whether the toolbox keeps its activities in alphabetical order.</summary>
+        public bool EnforceToolboxAlphabeticalOrder { get; set; }
+
+        public bool DisableToolTips { get; set; }
+
+        /// <summary>Whether new canvases show the activities' descriptions and summaries.</summary>
+        public bool ShowActivityDescriptionsByDefault { get; set; }
+
+        public bool ShowActivitySummariesByDefault { get; set; }
 
         /// <summary>Whether flowchart workflows can be made and their commands have keys.</summary>
         public bool EnableFlowcharts { get; set; }

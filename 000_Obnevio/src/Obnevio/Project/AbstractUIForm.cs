@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
+using System.Xml;
 using Obnevio.Project.CommandManager;
 using Obnevio.UI;
 
@@ -27,6 +28,52 @@ namespace Obnevio.Project
 
         protected virtual void PreInitializeComponent()
         {
+        }
+
+        /// <summary>Takes the bounds saved under the window's name (SaveFormPosition), when the reader is on them; on a failure the window keeps those it had.</summary>
+        public virtual void LoadFormPosition(XmlReader reader)
+        {
+            this.LoadPosition(reader, this.Name);
+        }
+
+        public virtual void SaveFormPosition(XmlWriter writer)
+        {
+            this.SavePosition(writer, this.Name);
+        }
+
+        /// <summary>Reads the bounds SavePosition wrote under <paramref name="name"/>, if the reader is on them.</summary>
+        protected void LoadPosition(XmlReader reader, string name)
+        {
+            Rectangle bounds = this.Bounds;
+            FormStartPosition start = this.StartPosition;
+            try
+            {
+                reader.MoveToContent();
+                if (reader.IsStartElement(name))
+                {
+                    this.StartPosition = FormStartPosition.Manual;
+                    this.Bounds = new Rectangle(XmlConvert.ToInt32(reader.GetAttribute("X")), XmlConvert.ToInt32(reader.GetAttribute("Y")),
+                        XmlConvert.ToInt32(reader.GetAttribute("Width")), XmlConvert.ToInt32(reader.GetAttribute("Height")));
+                    reader.Skip();
+                }
+            }
+            catch
+            {
+                this.StartPosition = start;
+                this.Bounds = bounds;
+                throw;
+            }
+        }
+
+        protected void SavePosition(XmlWriter writer, string name)
+        {
+            Rectangle bounds = this.WindowState == FormWindowState.Normal ? this.Bounds : this.RestoreBounds;
+            writer.WriteStartElement(name);
+            writer.WriteAttributeString("X", XmlConvert.ToString(bounds.X));
+            writer.WriteAttributeString("Y", XmlConvert.ToString(bounds.Y));
+            writer.WriteAttributeString("Width", XmlConvert.ToString(bounds.Width));
+            writer.WriteAttributeString("Height", XmlConvert.ToString(bounds.Height));
+            writer.WriteEndElement();
         }
 
         /// <summary>Fills the key map with the keys of the commands; derived windows add theirs.</summary>

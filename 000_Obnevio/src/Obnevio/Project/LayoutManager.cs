@@ -15,6 +15,8 @@ namespace Obnevio.Project
         Localized,
         /// <summary>Saved culture-neutral (the layout of a pane shared between windows): loads under any culture.</summary>
         InvariantCulture,
+        /// <summary>The culture saved under does not matter (a layout that any culture may use).</summary>
+        Optional,
     }
 
     /// <summary>

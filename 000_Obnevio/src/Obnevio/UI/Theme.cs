@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
+using System.Xml;
 using Obnevio.UI.Properties;
 
 namespace Obnevio.UI
@@ -18,6 +20,11 @@ namespace Obnevio.UI
             get { return SystemInformation.HighContrast; }
         }
 
+        private const string XmlThemes = "Themes";
+        private const string XmlTheme = "Theme";
+        private const string XmlColor = "Color";
+        private static readonly ColorConverter colorConverter = new ColorConverter();
+
         private static readonly Dictionary<string, object> themes = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase)
         {
             { "Properties", new SystemPropertiesTheme() },
@@ -29,6 +36,102 @@ namespace Obnevio.UI
             object theme;
             themes.TryGetValue(name, out theme);
             return theme;
+        }
+
+        /// <summary>
+        /// Reads the themes SaveThemes wrote (the reader on their element or before it): each named
+        /// theme of the application takes the colors given, keeping its own for the others.
+        /// </summary>
+        public static void LoadThemes(XmlReader reader)
+        {
+            reader.MoveToContent();
+            if (reader.IsEmptyElement)
+            {
+                reader.Read();
+                return;
+            }
+            reader.ReadStartElement(XmlThemes);
+            reader.MoveToContent();
+            while (reader.IsStartElement(XmlTheme))
+            {
+                string name = reader.GetAttribute("Name");
+                object current = name == null ? null : GetTheme(name);
+                Dictionary<string, Color> colors = ReadColors(current);
+                if (reader.IsEmptyElement)
+                {
+                    reader.Read();
+                }
+                else
+                {
+                    reader.ReadStartElement();
+                    reader.MoveToContent();
+                    while (reader.IsStartElement(XmlColor))
+                    {
+                        string colorName = reader.GetAttribute("Name");
+                        Color color = (Color)colorConverter.ConvertFromInvariantString(reader.ReadElementContentAsString());
+                        if (colorName != null && colors.ContainsKey(colorName))
+                            colors[colorName] = color;
+                        reader.MoveToContent();
+                    }
+                    reader.ReadEndElement();
+                }
+                if (current is IPropertyEditPanelTheme)
+                    themes[name] = new StoredPropertiesTheme(colors);
+                reader.MoveToContent();
+            }
+            reader.ReadEndElement();
+        }
+
+        /// <summary>Writes the colors of each theme of the application.</summary>
+        public static void SaveThemes(XmlWriter writer)
+        {
+            writer.WriteStartElement(XmlThemes);
+            foreach (KeyValuePair<string, object> theme in themes)
+            {
+                writer.WriteStartElement(XmlTheme);
+                writer.WriteAttributeString("Name", theme.Key);
+                foreach (KeyValuePair<string, Color> color in ReadColors(theme.Value))
+                {
+                    writer.WriteStartElement(XmlColor);
+                    writer.WriteAttributeString("Name", color.Key);
+                    writer.WriteString(colorConverter.ConvertToInvariantString(color.Value));
+                    writer.WriteEndElement();
+                }
+                writer.WriteEndElement();
+            }
+            writer.WriteEndElement();
+        }
+
+        /// <summary>The colors of the theme, by the name of the property giving each.</summary>
+        private static Dictionary<string, Color> ReadColors(object theme)
+        {
+            Dictionary<string, Color> colors = new Dictionary<string, Color>(StringComparer.Ordinal);
+            if (theme != null)
+                foreach (PropertyInfo property in theme.GetType().GetProperties())
+                    if (property.PropertyType == typeof(Color) && property.GetIndexParameters().Length == 0)
+                        colors[property.Name] = (Color)property.GetValue(theme, null);
+            return colors;
+        }
+
+        /// <summary>A properties pane theme of the colors a themes file gave.</summary>
+        private sealed class StoredPropertiesTheme : IPropertyEditPanelTheme
+        {
+            private readonly Dictionary<string, Color> colors;
+
+            public StoredPropertiesTheme(Dictionary<string, Color> colors)
+            {
+                this.colors = colors;
+            }
+
+            public Color PanelBackColor { get { return this.colors["PanelBackColor"]; } }
+
+            public Color PanelForeColor { get { return this.colors["PanelForeColor"]; } }
+
+            public Color TitleBackColor { get { return this.colors["TitleBackColor"]; } }
+
+            public Color TitleForeColor { get { return this.colors["TitleForeColor"]; } }
+
+            public Color SelectedTitleBackColor { get { return this.colors["SelectedTitleBackColor"]; } }
         }
 
         /// <summary>The properties pane in the system's window colours.</summary>

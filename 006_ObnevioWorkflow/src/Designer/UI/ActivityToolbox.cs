@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
+using System.Xml;
 using Obnevio.ComponentModel;
 using Obnevio.UI.Toolbox2;
 using Obnevio.Workflow.ComponentModel;
@@ -84,10 +85,74 @@ namespace Obnevio.Workflow.Designer.UI
     /// types registered with it, in one category of all activities or, when the options allow
     /// several, in the categories the types name.
     /// </summary>
-    public class ActivityToolbox : Toolbox, IActivityToolbox, ISupportEditMenu
+    public class ActivityToolbox : Toolbox, IActivityToolbox, ISupportEditMenu, IToolbox
     {
         private readonly Dictionary<string, ActivityTypeInfo> activityTypes = new Dictionary<string, ActivityTypeInfo>();
         private ActivityToolboxFrequentlyUsedCategory frequentlyUsedCategory;
+
+        /// <summary>The toolbox the window shows (the window is the toolbox itself).</summary>
+        public ActivityToolbox Toolbox
+        {
+            get { return this; }
+        }
+
+        /// <summary>
+        /// Reads a toolbox layout (the reader on its Toolbox element or before it): its Category
+        /// elements (Name, Expanded) in order, each with the Item elements (Name, DataKey) of its
+        /// activities. Items of types not registered are passed over; the frequently used category
+        /// stays as it is.
+        /// </summary>
+        public void ReadXml(XmlReader reader)
+        {
+            this.SuspendLayoutUpdates();
+            try
+            {
+                foreach (IToolboxCategory category in new List<IToolboxCategory>(this.Categories))
+                    if (category != this.frequentlyUsedCategory)
+                        this.RemoveCategory(category);
+                if (!this.Categories.Contains(this.FrequentlyUsedCategory))
+                    this.AddCategory(this.FrequentlyUsedCategory);
+                reader.MoveToContent();
+                if (reader.IsEmptyElement)
+                {
+                    reader.Read();
+                    return;
+                }
+                reader.ReadStartElement("Toolbox");
+                reader.MoveToContent();
+                while (reader.IsStartElement("Category"))
+                {
+                    string name = reader.GetAttribute("Name");
+                    ToolboxCategory category = new ActivityToolboxCategory(this, name, string.Empty, reader.GetAttribute("Expanded") != "false");
+                    this.AddCategory(category);
+                    if (reader.IsEmptyElement)
+                    {
+                        reader.Read();
+                    }
+                    else
+                    {
+                        reader.ReadStartElement();
+                        reader.MoveToContent();
+                        while (reader.IsStartElement("Item"))
+                        {
+                            ActivityTypeInfo info;
+                            if (this.activityTypes.TryGetValue(reader.GetAttribute("DataKey") ?? string.Empty, out info))
+                                category.AddItem(this.CreateItem(reader.GetAttribute("Name") ?? info.DisplayName, info.DataKey, info.Description, name, info.ImageKey), -1);
+                            reader.Skip();
+                            reader.MoveToContent();
+                        }
+                        reader.ReadEndElement();
+                    }
+                    reader.MoveToContent();
+                }
+                reader.ReadEndElement();
+            }
+            finally
+            {
+                this.FrequentlyUsedCategory.UpdateItems();
+                this.ResumeLayoutUpdates(true);
+            }
+        }
 
         /// <summary>The categories start collapsed and open one at a time.</summary>
         public bool AutoCollapseMode { get; set; }

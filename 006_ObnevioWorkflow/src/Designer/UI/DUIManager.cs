@@ -40,6 +40,13 @@ namespace Obnevio.Workflow.Designer.UI
             get { return instance ?? (instance = new DUIManager()); }
         }
 
+        /// <summary>The document and the tool window that were in front when the designer closed (its layout says), to be brought to the front again.</summary>
+        public string DocumentPathToLoadAsSelected { get; set; }
+
+        public string NameOfToolWindowToLoadAsSelected { get; set; }
+
+        public bool IsToolWindowToLoadAsSelectedATabbedDoc { get; set; }
+
         /// <summary>Whether the designer opened to design workflows (else to search instances).</summary>
         public bool DesignMode { get; set; }
 
@@ -236,6 +243,18 @@ namespace Obnevio.Workflow.Designer.UI
         public bool SaveWorkflow(IWorkflowUIDocument document, SaveType saveType)
         {
             string file = document.FilePath;
+            if (saveType == SaveType.SaveAutosaveFile)
+            {
+                // "~$" and the name of the document's file (or of the workflow): the name the
+                // designer matches an autosave file to its open file by when it starts again.
+                string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), @"Obnevio\WF\Autosave\");
+                Directory.CreateDirectory(folder);
+                string autosave = Path.Combine(folder, "~$" + (file == null ? CommonWorkflowSR.Files.CleanFileName(document.Name) : Path.GetFileNameWithoutExtension(file)) + CommonWorkflowSR.Files.WfxFileExtension);
+                using (XmlWriter writer = XmlWriter.Create(autosave, new XmlWriterSettings { Indent = true }))
+                    WorkflowSerializer.Instance.SaveWorkflow(document.Workflow, writer, false);
+                document.AutoSaveFilePath = autosave;
+                return true;
+            }
             if (saveType == SaveType.SaveAs || file == null)
             {
                 using (SaveFileDialog dialog = new SaveFileDialog { Filter = CommonWorkflowSR.Files.WfxFileFilter, DefaultExt = CommonWorkflowSR.Files.WfxFileExtension })
@@ -398,6 +417,8 @@ namespace Obnevio.Workflow.Designer.UI
         SaveAs,
         /// <summary>The workflow written for the workflow server (publishing), not to a file of the user's.</summary>
         WorkflowDesigner,
+        /// <summary>A copy of the workflow in the autosave folder (the document keeps its file and stays modified).</summary>
+        SaveAutosaveFile,
     }
 
     /// <summary>How DUIManager.OpenDownloadedWorkflow opens a downloaded workflow.</summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
+using System.Xml;
 using Obnevio.ComponentModel;
 using Obnevio.UI;
 using Obnevio.Workflow.Designer;
@@ -49,6 +50,22 @@ namespace Obnevio.Workflow.UI.Search
         {
             SearchManager.Instance.SearchFinished -= this.HandleSearchFinished;
             base.Dispose(disposing);
+        }
+
+        /// <summary>Reads the widths of the columns (Column elements: Name, Width) the reader stands on.</summary>
+        public void LoadLayout(XmlReader reader)
+        {
+            reader.MoveToContent();
+            while (reader.IsStartElement("Column"))
+            {
+                string name = reader.GetAttribute("Name");
+                ColumnHeader column = this.list.Columns.Cast<ColumnHeader>().FirstOrDefault(c => c.Text == name);
+                int width;
+                if (column != null && int.TryParse(reader.GetAttribute("Width"), out width))
+                    column.Width = width;
+                reader.Skip();
+                reader.MoveToContent();
+            }
         }
 
         public IEnumerable<SearchResult> SelectedResults

@@ -181,6 +181,14 @@ namespace Obnevio.Workflow.ComponentModel
             }
         }
 
+        /// <summary>Deletes the document's autosave file, if it has one, and forgets it.</summary>
+        public void DeleteAutoSaveFile(IWorkflowUIDocument document)
+        {
+            if (!string.IsNullOrEmpty(document.AutoSaveFilePath) && File.Exists(document.AutoSaveFilePath))
+                File.Delete(document.AutoSaveFilePath);
+            document.AutoSaveFilePath = null;
+        }
+
         /// <summary>Writes the workflow; recordEdit adds this machine and user to the root's version history first.</summary>
         public void SaveWorkflow(IWorkflow workflow, XmlWriter writer, bool recordEdit)
         {

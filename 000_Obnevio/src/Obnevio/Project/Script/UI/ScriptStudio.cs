@@ -109,40 +109,6 @@ namespace Obnevio.Project.Script.UI
             return new AssemblyName[0];
         }
 
-        public virtual void LoadFormPosition(XmlReader reader)
-        {
-            this.LoadPosition(reader, this.Name);
-        }
-
-        public virtual void SaveFormPosition(XmlWriter writer)
-        {
-            this.SavePosition(writer, this.Name);
-        }
-
-        /// <summary>Reads the bounds SavePosition wrote under <paramref name="name"/>, if the reader is on them.</summary>
-        protected void LoadPosition(XmlReader reader, string name)
-        {
-            reader.MoveToContent();
-            if (reader.IsStartElement(name))
-            {
-                this.StartPosition = FormStartPosition.Manual;
-                this.Bounds = new Rectangle(XmlConvert.ToInt32(reader.GetAttribute("X")), XmlConvert.ToInt32(reader.GetAttribute("Y")),
-                    XmlConvert.ToInt32(reader.GetAttribute("Width")), XmlConvert.ToInt32(reader.GetAttribute("Height")));
-                reader.Skip();
-            }
-        }
-
-        protected void SavePosition(XmlWriter writer, string name)
-        {
-            Rectangle bounds = this.WindowState == FormWindowState.Normal ? this.Bounds : this.RestoreBounds;
-            writer.WriteStartElement(name);
-            writer.WriteAttributeString("X", XmlConvert.ToString(bounds.X));
-            writer.WriteAttributeString("Y", XmlConvert.ToString(bounds.Y));
-            writer.WriteAttributeString("Width", XmlConvert.ToString(bounds.Width));
-            writer.WriteAttributeString("Height", XmlConvert.ToString(bounds.Height));
-            writer.WriteEndElement();
-        }
-
         protected override void AssignCommandKeys(CommandKeyMap keyMap)
         {
             base.AssignCommandKeys(keyMap);
