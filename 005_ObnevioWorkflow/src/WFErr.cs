@@ -2235,6 +2235,10 @@ namespace Obnevio.Workflow
         /// 786: The property {0} cannot be negative or zero.
         /// </summary>
         public const int PropertyCannotBeNegativeOrZero = 786;
+        /// <summary>
+        /// 790: Records management is not supported by this repository.
+        /// </summary>
+        public const int RecordsManagementMethodsAreNotSupported = 790;
 
     }
 }
