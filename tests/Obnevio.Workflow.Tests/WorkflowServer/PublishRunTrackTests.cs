@@ -117,6 +117,21 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                                 Assert.Equal(name, details.Title);
                                 Assert.False(details.FailedToLoadCanvas);
                                 Assert.NotNull(details.WorkflowUI);
+
+                                // Workflow > Create Report: the running activities report of the workflow, fetched from the server in the background.
+                                var report = new RunningActivitiesManager();
+                                Exception reportError = null;
+                                bool finished = false;
+                                report.ActivitiesReportFinished += (s, e) => { reportError = e.Value; finished = true; };
+                                Assert.True(report.RunActivitiesReport(new SearchFilterOptions { WorkflowName = name }));
+                                for (int wait = 0; wait < 600 && !finished; wait++)
+                                {
+                                    Thread.Sleep(50);
+                                    Application.DoEvents();
+                                }
+                                Assert.NotNull(Assert.Single(DUIManager.Instance.Items.OfType<DUIRunningActivitiesResults>()));
+                                // The server ran its report query: the given SQL Server text (getutcdate(), cast(interval as float)), which PostgreSQL refuses.
+                                Assert.Contains("getutcdate", reportError.Message);
                             }
                         }
                     }

@@ -17,14 +17,14 @@ namespace Obnevio.Workflow.Objects
         }
 
         /// <summary>
-        /// The server's report of the workflows whose instances the criteria find (its ActivityReport
-        /// operation, in this user's time zone and culture): one line per workflow version, by
+        /// The server's report of the workflows whose instances the criteria find (its activity report
+        /// operation RetrieveActivityReportData, in this user's time zone and culture): one line per workflow version, by
         /// workflow id, those after the criteria's SearchId. activityReport chooses the server's
         /// activity report counting, else its instance report counting.
         /// </summary>
         public List<RunningActivitiesResult> CreateActivityReport(SearchFilterOptions options, bool activityReport)
         {
-            OperationCommand command = new OperationCommand(KnownOperation.ActivityReport);
+            OperationCommand command = new OperationCommand(KnownOperation.RetrieveActivityReportData);
             command.SetParameter("Value", options.ToFilterOptions());
             command.SetParameter("Flag", activityReport);
             command.SetParameter("TimeZone", TimeZoneInfo.Local.ToSerializedString());

@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using Obnevio.Workflow.ComponentModel.DataContracts;
+using Obnevio.Workflow.Designer;
+using Obnevio.Workflow.Designer.UI;
+using Obnevio.Workflow.Objects;
+using Obnevio.Workflow.Tests.UI;
+using Obnevio.Workflow.UI;
+using Xunit;
+
+namespace Obnevio.Workflow.Tests.Designer
+{
+    // The running activities report's window: the server's lines of a workflow's two versions make one row with
+    // its versions under it, and the chart menu charts the selected workflow.
+    public class RunningActivitiesReportTests : IClassFixture<EditControlTests.Display>
+    {
+        [Fact]
+        public void AWorkflowsVersionsAreSummedAndCharted()
+        {
+            WFSettings.Current = WFSettings.Current ?? new WFSettings();
+            using (MainForm form = new MainForm())
+            {
+                DUIManager.Instance.Initialize(form);
+                var manager = new RunningActivitiesManager { CurrentSearch = new SearchFilterOptions() };
+                var results = new DUIRunningActivitiesResults(manager);
+                DUIManager.Instance.Items.Add(results);
+                var workflow = new WorkflowReportCollection(new RunningActivitiesResult(new RunningActivityFullData { Id = 7, Name = "Invoices", Version = 1, Count = 3, FinishedCount = 3 }));
+                results.UpdateResults(new List<WorkflowReportCollection> { workflow }, new List<WorkflowReportCollection>());
+                workflow.AddResult(new RunningActivitiesResult(new RunningActivityFullData { Id = 7, Name = "Invoices", Version = 2, Count = 2, ExecutingCount = 1, CanceledCount = 1 }));
+                results.UpdateResults(new List<WorkflowReportCollection>(), new List<WorkflowReportCollection> { workflow });
+
+                var grid = results.Controls.OfType<Obnevio.UI.TreeGridView>().Single();
+                Assert.Equal(5, grid.Rows[0].Cells[2].Value);
+                Assert.Equal(1, grid.Rows[0].Cells[3].Value);
+
+                grid.Rows[0].Selected = true;
+                ContextMenuStrip menu = grid.ContextMenuStrip;
+                ToolStripMenuItem charts = menu.Items.OfType<ToolStripMenuItem>().Single(item => item.Name == "uxCharts");
+                charts.DropDownItems["uxCreateStatusesChart"].PerformClick();
+                StackedStatusGraph chart = Assert.Single(DUIManager.Instance.Items.OfType<StackedStatusGraph>());
+                Assert.Equal(5, Assert.Single(chart.Results).Count);
+            }
+        }
+    }
+}
