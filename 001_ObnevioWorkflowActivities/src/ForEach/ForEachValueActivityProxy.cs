@@ -16,10 +16,10 @@ using Obnevio.Workflow.Activities.ForEach.Design;
 using Obnevio.Workflow.UI;
 using Obnevio.Workflow.UI.Controls;
 
-using SR = Obnevio.Workflow.Resources;
-
 namespace Obnevio.Workflow.Activities.ForEach
 {
+    using SR = Obnevio.Workflow.Resources;
+
     /// <summary>
     /// A proxy class to represent a ForEachValueActivity on the client side
     /// </summary>

@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Workflow.ComponentModel;
 using System.Workflow.Runtime;
 using Obnevio.Connection;
 using Obnevio.Connection.Lfso;
 using Obnevio.Workflow.Activities;
+using Obnevio.Workflow.Activities.CreateToken;
 using Obnevio.Workflow.Activities.FindEntry;
 using Obnevio.Workflow.Activities.MoveEntry;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
@@ -72,6 +75,58 @@ namespace Obnevio.Workflow.Tests.Runtime
             {
                 Assert.True(connection.Repository.GetEntryByPath("\\Cases\\Invoice 7").IsShortcut);
                 Assert.True(connection.Repository.GetEntryByPath("\\Cases\\Invoice 8").IsShortcut);
+            }
+        }
+
+        // A designed for-each-value loop over a multi-value token runs its body once per value, its CurrentValue the value.
+        [Fact]
+        public void DesignedValueLoopRunsItsBodyOnEachValue()
+        {
+            ForEachValueActivityProxy loop = new ForEachValueActivityProxy { DisplayName = "Loop", Collection = new List<string> { "%(Items)" } };
+            Assert.Equal("Pen/Ink/", RunLoop(loop, "CurrentValue", new[] { "Pen", "Ink" }));
+        }
+
+        // A designed for-each-file loop over a Windows folder (the server allowing unrestricted file processing) runs
+        // its body once per file in it.
+        [Fact]
+        public void DesignedFileLoopRunsItsBodyOnEachFileOfAFolder()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "a.txt"), "a");
+            File.WriteAllText(Path.Combine(folder, "b.txt"), "b");
+            ForEachFileActivityProxy loop = new ForEachFileActivityProxy { DisplayName = "Loop" };
+            loop.Options.TokenObjectType = ForEachFileObjectType.WindowsDirectory;
+            loop.Options.TokenValue = folder;
+            Assert.Equal("x/x/", RunLoop(loop, null, new string[0]));
+        }
+
+        // Publishes NewItems (the multi-value token Items), then the loop whose body appends the loop's current item (or x)
+        // and "/" to the token Seen, runs it and gives Seen.
+        private static string RunLoop(ForEachActivityProxyBase loop, string currentItem, string[] items)
+        {
+            SequentialWorkflowActivityProxy designed = new SequentialWorkflowActivityProxy { DisplayName = "Loops" };
+            CreateTokenActivityProxy newItems = new CreateTokenActivityProxy { DisplayName = "NewItems" };
+            newItems.CreateToken.Add(new CreateTokenInformation("Items", items, true, Guid.NewGuid()));
+            CreateTokenActivityProxy note = new CreateTokenActivityProxy { DisplayName = "Note" };
+            note.CreateToken.Add(new CreateTokenInformation("Seen", new[] { "%(Seen)" + (currentItem == null ? "x" : "%(Loop_" + currentItem + ")") + "/" }, false, Guid.NewGuid()));
+            designed.AddChild(newItems);
+            designed.AddChild(loop);
+            loop.AddChild(note);
+            using (Server server = new Server())
+            {
+                bool unrestricted = (bool)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.UnrestrictedFileProcessing);
+                ServerApplication.GetOptions().SetServerOption(WorkflowServerOptionType.UnrestrictedFileProcessing, true);
+                try
+                {
+                    Activity workflow = new ProxyPublisher().Publish(designed);
+                    WorkflowCompletedEventArgs completed = Assert.IsType<WorkflowCompletedEventArgs>(server.Run(server.Publish("Loops" + Guid.NewGuid().ToString("N"), workflow)));
+                    return WorkflowTokenManager.ForActivity(completed.WorkflowDefinition).ResolveTokens(completed.WorkflowDefinition, "%(Seen)");
+                }
+                finally
+                {
+                    ServerApplication.GetOptions().SetServerOption(WorkflowServerOptionType.UnrestrictedFileProcessing, unrestricted);
+                }
             }
         }
     }

@@ -57,6 +57,18 @@ namespace Obnevio.Workflow.Activities
             return new WorkflowTokenManager { contextActivity = activity };
         }
 
+        /// <summary>The meta types of a token whose values are taken as the given type (a for-each-value loop's CurrentValue).</summary>
+        public static TokenMetaTypes GetMetaTypes(Obnevio.Workflow.Activities.ForEach.PrimaryTokenType tokenType)
+        {
+            switch (tokenType)
+            {
+                case Obnevio.Workflow.Activities.ForEach.PrimaryTokenType.CaselessStringToken:
+                    return TokenMetaTypes.String;
+                default:
+                    return TokenMetaTypes.None;
+            }
+        }
+
         /// <summary>Binds the manager to the tokens of the workflow of the root activity.</summary>
         public void SetRootActivity(Activity rootActivity)
         {

@@ -391,9 +391,21 @@ namespace Obnevio.Workflow.ComponentModel
             this.NewName = newName;
         }
 
+        /// <summary>A token that keeps its name but now stands for values of other meta types.</summary>
+        public RenamedToken(string oldName, string newName, TokenMetaTypes oldMetaTypes, TokenMetaTypes newMetaTypes)
+            : this(oldName, newName)
+        {
+            this.OldMetaTypes = oldMetaTypes;
+            this.NewMetaTypes = newMetaTypes;
+        }
+
         public string OldName { get; private set; }
 
         public string NewName { get; private set; }
+
+        public TokenMetaTypes OldMetaTypes { get; private set; }
+
+        public TokenMetaTypes NewMetaTypes { get; private set; }
     }
 
     /// <summary>An activity that offers tokens of its own.</summary>
