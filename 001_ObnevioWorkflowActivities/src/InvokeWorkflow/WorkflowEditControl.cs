@@ -6,6 +6,7 @@ using Obnevio.Workflow.Actions;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Objects;
 using Obnevio.Workflow.UI;
+using Obnevio.Workflow.UI.Parameters;
 using System;
 using System.ComponentModel;
 using System.Drawing;
@@ -379,7 +380,7 @@ namespace Obnevio.Workflow.Activities.InvokeWorkflow
 					// Get the list of workflows.
 					using (WorkflowConnection connection = WorkflowConnection.CreateConnection(server, null))
 					{
-						foreach (PublishedWorkflow item in connection.Database.GetAllPublishedWorkflows())
+						foreach (PublishedWorkflow item in connection.Database.GetPublishedWorkflows())
 						{
 							var invokeReference = new InvokeWorkflowReference(item);
 							e.Add(invokeReference);

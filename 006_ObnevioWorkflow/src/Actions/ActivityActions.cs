@@ -19,6 +19,18 @@ namespace Obnevio.Workflow.Actions
     /// <summary>What the activities' designers and validators ask the default workflow server.</summary>
     public static class ActivityActions
     {
+        /// <summary>
+        /// The workflow published under the name on the connection's server, whatever the connection's
+        /// user may see of it (viewing it and reading its parameters only read); throws when there is none.
+        /// </summary>
+        public static PublishedWorkflow GetPublishedWorkflow(string workflowName, WorkflowConnection connection)
+        {
+            PublishedWorkflow workflow = connection.Database.GetPublishedWorkflowBypassSecurity(workflowName);
+            if (workflow == null)
+                throw WER.NewObjectNotFound("Name", workflowName, "Type", KnownTransfer.Workflow);
+            return workflow;
+        }
+
         /// <summary>The email servers the workflow server has.</summary>
         public static IEnumerable<EmailServer> GetEmailServers()
         {

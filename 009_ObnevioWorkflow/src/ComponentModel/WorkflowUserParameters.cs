@@ -15,7 +15,9 @@ namespace Obnevio.Workflow.ComponentModel
         Out,
         InOut,
         Output = Out,
-        Input = In
+        Input = In,
+        OutputRuntime = Out,
+        InputVariable = In
     }
 
     /// <summary>A workflow (root activity) that declares parameters of its own.</summary>
@@ -26,10 +28,28 @@ namespace Obnevio.Workflow.ComponentModel
 
     /// <summary>A parameter of a workflow: a token and its values (token expressions).</summary>
     [Serializable]
-    public class WorkflowUserParameter
+    public class WorkflowUserParameter : IWorkflowParameter, ICloneable
     {
         public WorkflowUserParameter()
         {
+        }
+
+        /// <summary>The parameter as an activity designed it.</summary>
+        public WorkflowUserParameter(IWorkflowParameter parameter)
+        {
+            this.TokenName = parameter.TokenName;
+            this.Value.AddRange(parameter.Value ?? new string[0]);
+            this.IsMultivalued = parameter.IsMultivalued;
+            this.TokenTags = parameter.TokenTags;
+            this.Style = parameter.Style;
+            this.SourceNames = parameter.SourceNames ?? new string[0];
+        }
+
+        /// <summary>An input parameter that stands for the tokens of those names.</summary>
+        public WorkflowUserParameter(string tokenName, string[] value, bool isMultivalued, TokenMetaTypes tokenTags, string[] sourceNames)
+            : this(tokenName, value, isMultivalued, tokenTags, false)
+        {
+            this.SourceNames = sourceNames;
         }
 
         public WorkflowUserParameter(string tokenName, string[] value, bool isMultivalued, TokenMetaTypes tokenTags, bool isOutput)
@@ -50,6 +70,47 @@ namespace Obnevio.Workflow.ComponentModel
         public bool IsMultivalued { get; set; }
 
         public ParameterStyle Style { get; set; }
+
+        /// <summary>The names the parameter had before (the tokens it stands for).</summary>
+        public string[] SourceNames { get; set; } = new string[0];
+
+        string IProxyToken.Name
+        {
+            get { return this.TokenName; }
+        }
+
+        bool IProxyToken.GlobalToken
+        {
+            get { return false; }
+        }
+
+        TokenMetaTypes IProxyToken.MetaTypes
+        {
+            get { return this.TokenTags; }
+        }
+
+        string[] IWorkflowParameter.Value
+        {
+            get { return this.Value.ToArray(); }
+        }
+
+        public object Clone()
+        {
+            WorkflowUserParameter copy = (WorkflowUserParameter)this.MemberwiseClone();
+            copy.Value = new List<string>(this.Value);
+            copy.SourceNames = (string[])this.SourceNames.Clone();
+            return copy;
+        }
+
+        public IWorkflowParameter Clone(string propertyName, object value)
+        {
+            WorkflowUserParameter copy = (WorkflowUserParameter)this.Clone();
+            if (propertyName == "Value")
+                copy.Value = new List<string>((string[])value);
+            else if (propertyName == "TokenName")
+                copy.TokenName = (string)value;
+            return copy;
+        }
     }
 
     [Serializable]

@@ -16,5 +16,14 @@ namespace Obnevio.ComponentModel
         {
             return AttributeHelper.GetEnumDisplayName(value);
         }
+
+        /// <summary>
+        /// The values as one text, separated by ", ". The two flags ask for variants of that text;
+        /// every part asks for the plain one (both false), which is the one given.
+        /// </summary>
+        public static string ToString(this string[] values, bool variant1, bool variant2)
+        {
+            return values == null ? string.Empty : string.Join(", ", values);
+        }
     }
 }

@@ -99,6 +99,16 @@ namespace Obnevio.Workflow
             });
         }
 
+        /// <summary>The workflow published under the name on the named workflow server (whatever its user may see of it).</summary>
+        public static object GetWorkflow(string name, int id, string serverName, IActivityProxyEx proxy, Dictionary<string, object> cache)
+        {
+            return Cached("Workflow\n" + serverName + "\n" + name, proxy, cache, () =>
+            {
+                using (WorkflowConnection connection = WorkflowConnection.CreateConnection(serverName, null))
+                    return (object)connection.Database.GetPublishedWorkflowBypassSecurity(name) ?? WER.FormatErrorMessage(WFErr.WorkflowDoesNotExist);
+            });
+        }
+
         /// <summary>The default workflow server's data source of that name.</summary>
         public static object GetDataSource(string name, int id, IActivityProxyEx proxy, Dictionary<string, object> cache)
         {

@@ -594,7 +594,7 @@ namespace Obnevio.Workflow.ComponentModel
             if (this.validationSuspended > 0)
                 return;
             this.validationErrors.Clear();
-            var collection = new ValidationErrorCollectionEx(this, null);
+            var collection = new ActivityValidationErrorCollection(this, null);
             this.Validate(collection);
             foreach (ValidationError error in collection.Errors)
                 this.validationErrors.Add(error);
@@ -612,7 +612,7 @@ namespace Obnevio.Workflow.ComponentModel
             for (int i = this.validationErrors.Count - 1; i >= 0; i--)
                 if (this.validationErrors[i].PropertyName == mapped)
                     this.validationErrors.RemoveAt(i);
-            var collection = new ValidationErrorCollectionEx(this, propertyName);
+            var collection = new ActivityValidationErrorCollection(this, propertyName);
             this.ValidateProperty(propertyName, collection);
             foreach (ValidationError error in collection.Errors)
                 this.validationErrors.Add(error);
@@ -624,7 +624,7 @@ namespace Obnevio.Workflow.ComponentModel
         /// <summary>Validates every property named by GetPropertyNames, then the collection properties.</summary>
         protected virtual void Validate(IValidationErrorCollection collection)
         {
-            ValidationErrorCollectionEx errors = collection as ValidationErrorCollectionEx;
+            ActivityValidationErrorCollection errors = collection as ActivityValidationErrorCollection;
             foreach (string property in this.GetPropertyNames())
             {
                 if (errors != null)

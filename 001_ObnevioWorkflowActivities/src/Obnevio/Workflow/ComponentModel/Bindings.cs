@@ -274,12 +274,12 @@ namespace Obnevio.Workflow.ComponentModel
     }
 
     /// <summary>The validation messages found for one activity (and, while set, one of its properties).</summary>
-    public class ValidationErrorCollectionEx : IValidationErrorCollection
+    public class ActivityValidationErrorCollection : IValidationErrorCollection
     {
         private readonly ActivityProxyEx activity;
         private readonly List<ValidationError> errors = new List<ValidationError>();
 
-        public ValidationErrorCollectionEx(ActivityProxyEx activity, string propertyName)
+        public ActivityValidationErrorCollection(ActivityProxyEx activity, string propertyName)
         {
             this.activity = activity;
             this.PropertyName = propertyName;
@@ -291,6 +291,15 @@ namespace Obnevio.Workflow.ComponentModel
         public IList<ValidationError> Errors
         {
             get { return this.errors; }
+        }
+
+        /// <summary>Drops the messages added for the property being validated now (all of them while none is).</summary>
+        public void ClearErrors()
+        {
+            string property = this.PropertyName;
+            if (this.activity != null && property != null)
+                property = this.activity.RemapPropertyName(property);
+            this.errors.RemoveAll(error => property == null || error.PropertyName == property);
         }
 
         private void Add(string text, bool warning, int errorNumber = 0)

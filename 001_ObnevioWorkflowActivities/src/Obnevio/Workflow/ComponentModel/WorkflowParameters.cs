@@ -9,12 +9,11 @@ namespace Obnevio.Workflow.ComponentModel
     /// <summary>
     /// A parameter of a workflow being designed: the token it gives the workflow (its name), its
     /// default values (token expressions), whether starters pass it in, get it out or both, and the
-    /// names it had before.
+    /// names it had before. As a token (IProxyToken) it is named after the activity that gives it,
+    /// with its tags as meta types.
     /// </summary>
-    public interface IWorkflowParameter
+    public interface IWorkflowParameter : IProxyToken
     {
-        string Name { get; }
-
         string TokenName { get; }
 
         string[] Value { get; }
@@ -26,6 +25,9 @@ namespace Obnevio.Workflow.ComponentModel
         TokenMetaTypes TokenTags { get; }
 
         string[] SourceNames { get; }
+
+        /// <summary>A copy whose property of that name (Value or TokenName) holds the value given.</summary>
+        IWorkflowParameter Clone(string propertyName, object value);
     }
 
     /// <summary>A workflow root that declares parameters.</summary>
@@ -54,12 +56,54 @@ namespace Obnevio.Workflow.ComponentModel
 
         public string[] SourceNames { get; set; } = new string[0];
 
+        bool IProxyToken.GlobalToken
+        {
+            get { return false; }
+        }
+
+        TokenMetaTypes IProxyToken.MetaTypes
+        {
+            get { return this.TokenTags; }
+        }
+
         public object Clone()
         {
             WorkflowParameter copy = (WorkflowParameter)this.MemberwiseClone();
             copy.Value = (string[])this.Value.Clone();
             copy.SourceNames = (string[])this.SourceNames.Clone();
             return copy;
+        }
+
+        public IWorkflowParameter Clone(string propertyName, object value)
+        {
+            WorkflowParameter copy = (WorkflowParameter)this.Clone();
+            if (propertyName == "Value")
+                copy.Value = (string[])value;
+            else if (propertyName == "TokenName")
+                copy.TokenName = (string)value;
+            return copy;
+        }
+    }
+
+    /// <summary>The arguments of a workflow that an activity invokes, by the side they go to.</summary>
+    public static class WorkflowParameterExtensions
+    {
+        /// <summary>
+        /// The parameters a starter passes in (In, InOut). A placeholder (one not given any value) is
+        /// kept with includePlaceholders; an edge-case placeholder (one whose values are all blank)
+        /// with includeEdgeCasePlaceholders.
+        /// </summary>
+        public static ReadOnlyCollection<IWorkflowParameter> ExtractInputParameters(this ReadOnlyCollection<IWorkflowParameter> parameters, bool includePlaceholders, bool includeEdgeCasePlaceholders)
+        {
+            return parameters.Where(p => (p.Style == ParameterStyle.In || p.Style == ParameterStyle.InOut)
+                && (includePlaceholders || (p.Value != null && p.Value.Length > 0))
+                && (includeEdgeCasePlaceholders || p.Value == null || p.Value.Length == 0 || p.Value.Any(v => !string.IsNullOrWhiteSpace(v)))).ToList().AsReadOnly();
+        }
+
+        /// <summary>The parameters a starter gets out (Out): the tokens the invoking activity gives them.</summary>
+        public static ReadOnlyCollection<IWorkflowParameter> ExtractOutputParameters(this ReadOnlyCollection<IWorkflowParameter> parameters)
+        {
+            return parameters.Where(p => p.Style == ParameterStyle.Out).ToList().AsReadOnly();
         }
     }
 

@@ -62,6 +62,14 @@ namespace Obnevio.Workflow.Objects
             QueueWorkflowWithMappedParameters(this.Connection, this.Name, ruleName, startingEntry, initiator, options, inputParameters);
         }
 
+        /// <summary>The parameters the workflow takes, as the server reads them from its published source.</summary>
+        public List<PublishedWorkflowParameter> GetAllParameters()
+        {
+            var data = new ItemData(KnownTransfer.WorkflowParameters);
+            data.SetParameter(ParameterSet.IdParameter, this.Id);
+            return this.Connection.TransferItems<WorkflowParameterData>(data).ConvertAll(parameter => new PublishedWorkflowParameter(parameter));
+        }
+
         /// <summary>The server's options for the workflow's terminated instances.</summary>
         public TerminationOptions GetTerminationOptions()
         {
