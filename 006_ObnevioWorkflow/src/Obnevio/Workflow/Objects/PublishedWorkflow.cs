@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Xml.Linq;
 using Obnevio.Workflow.Connection;
+using Obnevio.Workflow.ComponentModel.Conditions.Rules;
 using Obnevio.Workflow.ComponentModel.DataContracts.Creation;
 using Obnevio.Workflow.Objects.Subscriber;
 using Obnevio.Workflow.ComponentModel.DataContracts;
@@ -24,6 +26,21 @@ namespace Obnevio.Workflow.Objects
         public DateTime LastUpdated
         {
             get { return this.Information.LastUpdated; }
+        }
+
+        /// <summary>The workflow's published version of the number (its definition is downloaded by <see cref="DownloadXml"/>).</summary>
+        public PublishedWorkflow GetVersion(int version)
+        {
+            return new PublishedWorkflow(this.Connection, new WorkflowInformation(this.Id, this.Name, this.Description, version) { LastUpdated = this.LastUpdated });
+        }
+
+        /// <summary>The definition of this version of the workflow, downloaded from the server.</summary>
+        public override StreamWrapper DownloadXml()
+        {
+            var data = new ItemData(KnownTransfer.DefinitionXml);
+            data.SetParameter(ParameterSet.IdParameter, this.Id);
+            data.SetParameter("Version", this.Version);
+            return new StreamWrapper(new MemoryStream(this.Connection.Transfer(data).Content, false));
         }
 
         /// <summary>Starts the workflow named on the entry for the initiator, through the server's creation queue; the rule name says what started it.</summary>
@@ -68,6 +85,54 @@ namespace Obnevio.Workflow.Objects
             var data = new ItemData(KnownTransfer.WorkflowParameters);
             data.SetParameter(ParameterSet.IdParameter, this.Id);
             return this.Connection.TransferItems<WorkflowParameterData>(data).ConvertAll(parameter => new PublishedWorkflowParameter(parameter));
+        }
+
+        /// <summary>The workflow's starting rules as the server keeps them.</summary>
+        public IEnumerable<StartingRule> StartingRules
+        {
+            get { return this.Connection.Database.GetAllStartingRules().Where(rule => rule.WorkflowId == this.Id).ToArray(); }
+        }
+
+        /// <summary>A new starting rule of the kind for this workflow, active; it is on the server once created.</summary>
+        public StartingRule ConstructNewStartingRule(StartingRuleType ruleType)
+        {
+            return StartingRule.FromInfo(new WorkflowStartingRuleInfo { WorkflowId = this.Id, WorkflowName = this.Name, RuleType = (WorkflowStartType)ruleType, IsActive = true });
+        }
+
+        /// <summary>
+        /// Starts an instance at once on the server (its direct start operation, which checks the licence and the
+        /// caller's rights), with the options' instance id and the parameters by token name; the server's answer says
+        /// which instance started or why none did.
+        /// </summary>
+        public StartWorkflowResultData StartWorkflowDirectly(string ruleName, StartingEntry startingEntry, Obnevio.Workflow.ComponentModel.Initiator initiator, WorkflowCreationOptions options, IEnumerable<InstanceParameter> instanceParameters)
+        {
+            Dictionary<string, object> parameters = new Dictionary<string, object>();
+            if (instanceParameters != null)
+                foreach (InstanceParameter parameter in instanceParameters)
+                    parameters[parameter.TokenName] = parameter.Value;
+            if (options != null)
+                foreach (KeyValuePair<string, object> parameter in options.AdditionalParameters)
+                    parameters[parameter.Key] = parameter.Value;
+            startingEntry?.AddTo(parameters);
+            if (initiator != null)
+            {
+                parameters["LfUser"] = initiator.Name;
+                parameters["LfUserSID"] = initiator.SID;
+            }
+            var command = new OperationCommand(KnownOperation.StartWorkflowDirectly);
+            command.SetParameter("CreationDetails", new WorkflowCreationDetails(this.Id, ruleName, parameters) { WorkflowName = this.Name, OriginMachineName = Environment.MachineName });
+            if (options != null && options.WorkflowInstanceId != Guid.Empty)
+                command.SetParameter(ParameterSet.IdParameter, options.WorkflowInstanceId);
+            return (StartWorkflowResultData)this.Connection.ExecuteCommand(command).Value;
+        }
+
+        /// <summary>What the connected user may do with the workflow, as the server answers.</summary>
+        public EffectiveRights GetEffectiveRights()
+        {
+            var command = new OperationCommand(KnownOperation.GetEffectiveRights);
+            command.SetParameter(ParameterSet.IdParameter, this.Id);
+            command.SetParameter("Type", (int)AuditObjectType.Workflow);
+            return new EffectiveRights((Obnevio.Workflow.Runtime.Configuration.ObjectAccess.WorkflowServerAccessRightTypes)System.Convert.ToUInt32(this.Connection.ExecuteCommand(command).Value));
         }
 
         /// <summary>The server's options for the workflow's terminated instances.</summary>
