@@ -45,6 +45,12 @@ namespace Obnevio.Workflow.Objects
             return GetPublishedWorkflows().Find(workflow => workflow.Name == workflowName);
         }
 
+        /// <summary>The published workflow of the name that the connection's user may see; null for none.</summary>
+        public PublishedWorkflow GetPublishedWorkflow(string workflowName)
+        {
+            return GetPublishedWorkflow(workflowName, false);
+        }
+
         /// <summary>The published workflow of the name that the connection's user may see; null for none, unless it must exist.</summary>
         public PublishedWorkflow GetPublishedWorkflow(string workflowName, bool mustExist)
         {
