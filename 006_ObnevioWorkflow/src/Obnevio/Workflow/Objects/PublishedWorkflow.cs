@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Xml.Linq;
 using Obnevio.Workflow.Connection;
+using Obnevio.Workflow.ComponentModel.Conditions.Rules;
 using Obnevio.Workflow.ComponentModel.DataContracts.Creation;
 using Obnevio.Workflow.Objects.Subscriber;
 using Obnevio.Workflow.ComponentModel.DataContracts;
@@ -24,6 +26,21 @@ namespace Obnevio.Workflow.Objects
         public DateTime LastUpdated
         {
             get { return this.Information.LastUpdated; }
+        }
+
+        /// <summary>The workflow's published version of the number (its definition is downloaded by <see cref="DownloadXml"/>).</summary>
+        public PublishedWorkflow GetVersion(int version)
+        {
+            return new PublishedWorkflow(this.Connection, new WorkflowInformation(this.Id, this.Name, this.Description, version) { LastUpdated = this.LastUpdated });
+        }
+
+        /// <summary>The definition of this version of the workflow, downloaded from the server.</summary>
+        public override StreamWrapper DownloadXml()
+        {
+            var data = new ItemData(KnownTransfer.DefinitionXml);
+            data.SetParameter(ParameterSet.IdParameter, this.Id);
+            data.SetParameter("Version", this.Version);
+            return new StreamWrapper(new MemoryStream(this.Connection.Transfer(data).Content, false));
         }
 
         /// <summary>Starts the workflow named on the entry for the initiator, through the server's creation queue; the rule name says what started it.</summary>
@@ -60,6 +77,18 @@ namespace Obnevio.Workflow.Objects
         public void QueueWorkflowWithMappedParameters(string ruleName, StartingEntry startingEntry, Obnevio.Workflow.ComponentModel.Initiator initiator, WorkflowCreationOptions options, Dictionary<string, object> inputParameters)
         {
             QueueWorkflowWithMappedParameters(this.Connection, this.Name, ruleName, startingEntry, initiator, options, inputParameters);
+        }
+
+        /// <summary>The workflow's starting rules as the server keeps them.</summary>
+        public IEnumerable<StartingRule> StartingRules
+        {
+            get { return this.Connection.Database.GetAllStartingRules().Where(rule => rule.WorkflowId == this.Id).ToArray(); }
+        }
+
+        /// <summary>A new starting rule of the kind for this workflow, active; it is on the server once created.</summary>
+        public StartingRule ConstructNewStartingRule(StartingRuleType ruleType)
+        {
+            return StartingRule.FromInfo(new WorkflowStartingRuleInfo { WorkflowId = this.Id, WorkflowName = this.Name, RuleType = (WorkflowStartType)ruleType, IsActive = true });
         }
 
         /// <summary>
