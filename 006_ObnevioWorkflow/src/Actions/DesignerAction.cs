@@ -39,7 +39,7 @@ namespace Obnevio.Workflow
             {
                 notification = DesignerNotification.ReportError(ex);
             }
-            Dispatch(notification, (this as QueueNotificationAction)?.sender);
+            Dispatch(notification, (this as Notifications.QueueNotificationAction)?.sender);
             if (this.FinishedCallback != null)
                 this.FinishedCallback(this, notification);
             return notification;
@@ -105,35 +105,6 @@ namespace Obnevio.Workflow
         }
     }
 
-    /// <summary>A job that only passes a notification on to the processors.</summary>
-    public class QueueNotificationAction : DesignerAction
-    {
-        private readonly DesignerNotification notification;
-        internal IDesignerNotificationProcessor sender;
-
-        public QueueNotificationAction(DesignerNotification notification)
-        {
-            this.notification = notification;
-        }
-
-        /// <summary>Passes the notification on, later, from the thread that calls this.</summary>
-        public static void Report(DesignerNotification notification)
-        {
-            new QueueNotificationAction(notification).BeginInvoke();
-        }
-
-        /// <summary>Tells the others of what the sender (a pane) did; the sender itself is not told.</summary>
-        public static void Report(DesignerNotification notification, IDesignerNotificationProcessor sender)
-        {
-            new QueueNotificationAction(notification) { sender = sender }.BeginInvoke();
-        }
-
-        protected override DesignerNotification Execute()
-        {
-            return this.notification;
-        }
-    }
-
     /// <summary>An object of the designer that reacts to what the jobs report.</summary>
     public interface IDesignerNotificationProcessor
     {
@@ -151,7 +122,7 @@ namespace Obnevio.Workflow
         }
 
         /// <summary>The error the job ended with, or null.</summary>
-        public Exception Error { get; protected set; }
+        public Exception Error { get; set; }
 
         /// <summary>Whether the error has been dealt with (shown, or meant to pass silently).</summary>
         public bool Handled { get; set; }
@@ -192,5 +163,37 @@ namespace Obnevio.Workflow
         WorkflowPublished,
         WorkflowsChanged,
         WorkflowsDeleted,
+    }
+}
+
+namespace Obnevio.Workflow.Notifications
+{
+    /// <summary>A job that only passes a notification on to the processors.</summary>
+    public class QueueNotificationAction : DesignerAction
+    {
+        private readonly DesignerNotification notification;
+        internal IDesignerNotificationProcessor sender;
+
+        public QueueNotificationAction(DesignerNotification notification)
+        {
+            this.notification = notification;
+        }
+
+        /// <summary>Passes the notification on, later, from the thread that calls this.</summary>
+        public static void Report(DesignerNotification notification)
+        {
+            new QueueNotificationAction(notification).BeginInvoke();
+        }
+
+        /// <summary>Tells the others of what the sender (a pane) did; the sender itself is not told.</summary>
+        public static void Report(DesignerNotification notification, IDesignerNotificationProcessor sender)
+        {
+            new QueueNotificationAction(notification) { sender = sender }.BeginInvoke();
+        }
+
+        protected override DesignerNotification Execute()
+        {
+            return this.notification;
+        }
     }
 }
