@@ -1,3 +1,7 @@
+using System;
+using System.Reflection;
+using System.Xml;
+
 namespace Obnevio.Workflow.UI
 {
     /// <summary>
@@ -21,12 +25,67 @@ namespace Obnevio.Workflow.UI
             this.DefaultMaxDescriptionSummaryWidth = 200;
             this.ShowPropertiesInFullScreen = true;
             this.ScriptEditorConfirmClose = true;
+            this.ShowNoRulesPromptForNewWorkflows = true;
+            this.ShowNoRulesPromptForUpdatedWorkflows = true;
         }
 
         public static WFSettings Current { get; set; }
 
         /// <summary>The options the run command saved (the run dialog's choices as XML), by "server;workflow id" and "server;Canvas&lt;document key&gt;".</summary>
         public WFSettingsCollection DebugOptions { get; } = new WFSettingsCollection();
+
+        /// <summary>Raised when the options were (re)loaded (Options.xml), and when the startup options were, for what follows them.</summary>
+        public event EventHandler Loaded;
+
+        public event EventHandler StartupOptionsLoaded;
+
+        public void OnLoaded()
+        {
+            this.Loaded?.Invoke(this, EventArgs.Empty);
+        }
+
+        public void OnStartupOptionsLoaded()
+        {
+            this.StartupOptionsLoaded?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Reads the publishing options an old designer file kept (its PublishingWizard element, the
+        /// reader on it): each child element sets the option of its name; others are passed over.
+        /// </summary>
+        public void ReadOldPublishingSettings(XmlReader reader)
+        {
+            if (reader.IsEmptyElement)
+            {
+                reader.Read();
+                return;
+            }
+            reader.ReadStartElement();
+            reader.MoveToContent();
+            while (reader.NodeType == XmlNodeType.Element)
+            {
+                PropertyInfo property = typeof(WFSettings).GetProperty(reader.Name);
+                if (property != null && property.CanWrite && (property.PropertyType.IsPrimitive || property.PropertyType == typeof(string)))
+                    property.SetValue(this, reader.ReadElementContentAs(property.PropertyType, null), null);
+                else
+                    reader.Skip();
+                reader.MoveToContent();
+            }
+            reader.ReadEndElement();
+        }
+
+        /// <summary>Whether the workflow's properties show the link that edits its parameters.</summary>
+        public bool ShowEditParametersLink { get; set; }
+
+        /// <summary>Whether the toolbox keeps its activities in alphabetical order.</summary>
+        public bool EnforceToolboxAlphabeticalOrder { get; set; }
+
+        public bool DisableToolTips { get; set; }
+
+        /// <summary>Whether new canvases show the activities' descriptions and summaries.</summary>
+        public bool ShowActivityDescriptionsByDefault { get; set; }
+
+        public bool ShowActivitySummariesByDefault { get; set; }
 
         /// <summary>Whether flowchart workflows can be made and their commands have keys.</summary>
         public bool EnableFlowcharts { get; set; }
@@ -59,6 +118,18 @@ namespace Obnevio.Workflow.UI
 
         /// <summary>Whether publishing over a workflow already on the server asks first.</summary>
         public bool ConfirmUpdateWorkflow { get; set; }
+
+        /// <summary>Whether publishing a new workflow offers to make a starting rule for it.</summary>
+        public bool ShowNoRulesPromptForNewWorkflows { get; set; }
+
+        /// <summary>Whether publishing over a workflow that has no starting rules offers to make one.</summary>
+        public bool ShowNoRulesPromptForUpdatedWorkflows { get; set; }
+
+        /// <summary>Whether publishing adds <see cref="EmailAddressForPublisher"/> to the workflow's termination e-mails.</summary>
+        public bool AutoSubscribeToTerminationEmails { get; set; }
+
+        /// <summary>The publisher's e-mail address that publishing subscribes to the workflow's termination e-mails.</summary>
+        public string EmailAddressForPublisher { get; set; }
 
         /// <summary>The connection profile that new activities take; empty for none.</summary>
         public string DefaultConnectionProfileName { get; set; }

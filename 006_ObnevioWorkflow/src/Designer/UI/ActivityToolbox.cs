@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
+using System.Xml;
 using Obnevio.ComponentModel;
 using Obnevio.UI.Toolbox2;
 using Obnevio.Workflow.ComponentModel;
@@ -30,6 +31,8 @@ namespace Obnevio.Workflow.Designer.UI
             foreach (CategoryAttribute category in type.GetCustomAttributes(typeof(CategoryAttribute), true))
                 categories.Add(category.Category);
             this.Categories = categories;
+            MetadataAttribute metadata = (MetadataAttribute)attributes[typeof(MetadataAttribute)];
+            this.Metadata = metadata == null ? new string[0] : metadata.Metadata;
         }
 
         public Type Type { get; private set; }
@@ -42,6 +45,9 @@ namespace Obnevio.Workflow.Designer.UI
 
         public IEnumerable<string> Categories { get; private set; }
 
+        /// <summary>The search tags (metadata) the type's attribute gives; none without one.</summary>
+        public string[] Metadata { get; private set; }
+
         /// <summary>What the toolbox item carries: the proxy type's name.</summary>
         public string DataKey
         {
@@ -51,6 +57,17 @@ namespace Obnevio.Workflow.Designer.UI
         public string ImageKey
         {
             get { return this.Type.FullName; }
+        }
+
+        /// <summary>Adds an item of the type, with its tags, to the end of the toolbox's category of the name (made when it has none).</summary>
+        public IToolboxItem AddToToolbox(ActivityToolbox toolbox, string category)
+        {
+            IToolboxCategory target = toolbox.Categories.FirstOrDefault(c => c != toolbox.FrequentlyUsedCategory && c.Name == category);
+            if (target == null)
+                toolbox.AddCategory(target = new ActivityToolboxCategory(toolbox, category, string.Empty, !toolbox.AutoCollapseMode));
+            IToolboxItem item = new ActivityToolboxItem(toolbox, this.DisplayName, this.DataKey, this.Description, category, this.ImageKey, this.Metadata);
+            ((ToolboxCategory)target).AddItem(item, -1);
+            return item;
         }
 
         /// <summary>The activity types of the assembly: its public, creatable designer proxies.</summary>
@@ -68,10 +85,74 @@ namespace Obnevio.Workflow.Designer.UI
     /// types registered with it, in one category of all activities or, when the options allow
     /// several, in the categories the types name.
     /// </summary>
-    public class ActivityToolbox : Toolbox, IActivityToolbox, ISupportEditMenu
+    public class ActivityToolbox : Toolbox, IActivityToolbox, ISupportEditMenu, IToolbox
     {
         private readonly Dictionary<string, ActivityTypeInfo> activityTypes = new Dictionary<string, ActivityTypeInfo>();
         private ActivityToolboxFrequentlyUsedCategory frequentlyUsedCategory;
+
+        /// <summary>The toolbox the window shows (the window is the toolbox itself).</summary>
+        public ActivityToolbox Toolbox
+        {
+            get { return this; }
+        }
+
+        /// <summary>
+        /// Reads a toolbox layout (the reader on its Toolbox element or before it): its Category
+        /// elements (Name, Expanded) in order, each with the Item elements (Name, DataKey) of its
+        /// activities. Items of types not registered are passed over; the frequently used category
+        /// stays as it is.
+        /// </summary>
+        public void ReadXml(XmlReader reader)
+        {
+            this.SuspendLayoutUpdates();
+            try
+            {
+                foreach (IToolboxCategory category in new List<IToolboxCategory>(this.Categories))
+                    if (category != this.frequentlyUsedCategory)
+                        this.RemoveCategory(category);
+                if (!this.Categories.Contains(this.FrequentlyUsedCategory))
+                    this.AddCategory(this.FrequentlyUsedCategory);
+                reader.MoveToContent();
+                if (reader.IsEmptyElement)
+                {
+                    reader.Read();
+                    return;
+                }
+                reader.ReadStartElement("Toolbox");
+                reader.MoveToContent();
+                while (reader.IsStartElement("Category"))
+                {
+                    string name = reader.GetAttribute("Name");
+                    ToolboxCategory category = new ActivityToolboxCategory(this, name, string.Empty, reader.GetAttribute("Expanded") != "false");
+                    this.AddCategory(category);
+                    if (reader.IsEmptyElement)
+                    {
+                        reader.Read();
+                    }
+                    else
+                    {
+                        reader.ReadStartElement();
+                        reader.MoveToContent();
+                        while (reader.IsStartElement("Item"))
+                        {
+                            ActivityTypeInfo info;
+                            if (this.activityTypes.TryGetValue(reader.GetAttribute("DataKey") ?? string.Empty, out info))
+                                category.AddItem(this.CreateItem(reader.GetAttribute("Name") ?? info.DisplayName, info.DataKey, info.Description, name, info.ImageKey), -1);
+                            reader.Skip();
+                            reader.MoveToContent();
+                        }
+                        reader.ReadEndElement();
+                    }
+                    reader.MoveToContent();
+                }
+                reader.ReadEndElement();
+            }
+            finally
+            {
+                this.FrequentlyUsedCategory.UpdateItems();
+                this.ResumeLayoutUpdates(true);
+            }
+        }
 
         /// <summary>The categories start collapsed and open one at a time.</summary>
         public bool AutoCollapseMode { get; set; }
@@ -115,6 +196,18 @@ namespace Obnevio.Workflow.Designer.UI
         public void RegisterActivityTypeInfo(ActivityTypeInfo info)
         {
             this.activityTypes[info.DataKey] = info;
+        }
+
+        public void UnregisterActivityTypeInfo(ActivityTypeInfo info)
+        {
+            this.activityTypes.Remove(info.DataKey);
+        }
+
+        /// <summary>The activity type an item's data key names (the registered one, else the type the name loads).</summary>
+        public Type GetData(string dataKey)
+        {
+            ActivityTypeInfo info;
+            return this.activityTypes.TryGetValue(dataKey, out info) ? info.Type : Type.GetType(dataKey);
         }
 
         /// <summary>An item of the categories other than the frequently used one that carries the key.</summary>

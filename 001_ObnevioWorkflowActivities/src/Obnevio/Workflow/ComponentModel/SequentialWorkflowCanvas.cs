@@ -181,6 +181,14 @@ namespace Obnevio.Workflow.ComponentModel
             }
         }
 
+        /// <summary>Deletes the document's autosave file, if it has one, and forgets it.</summary>
+        public void DeleteAutoSaveFile(IWorkflowUIDocument document)
+        {
+            if (!string.IsNullOrEmpty(document.AutoSaveFilePath) && File.Exists(document.AutoSaveFilePath))
+                File.Delete(document.AutoSaveFilePath);
+            document.AutoSaveFilePath = null;
+        }
+
         /// <summary>Writes the workflow; recordEdit adds this machine and user to the root's version history first.</summary>
         public void SaveWorkflow(IWorkflow workflow, XmlWriter writer, bool recordEdit)
         {
@@ -188,6 +196,12 @@ namespace Obnevio.Workflow.ComponentModel
             if (recordEdit && metadata != null)
                 metadata.MetadataStore.VersionHistory.AddEdit();
             ((ActivityProxyEx)workflow.RootActivity).WriteXml(writer, null);
+        }
+
+        /// <summary>Writes the workflow shown in the view (the view holds no more than the workflow's own file keeps).</summary>
+        public void SaveWorkflow(IWorkflow workflow, XmlWriter writer, bool recordEdit, IWorkflowUI workflowUI)
+        {
+            this.SaveWorkflow(workflow, writer, recordEdit);
         }
 
         public void SaveWorkflow(IWorkflowUI workflowUI, string fileName, bool recordEdit)

@@ -28,6 +28,33 @@ namespace Obnevio.Workflow.Objects
             get { return this.Information.LastUpdated; }
         }
 
+        /// <summary>When the server last published the workflow (the server keeps UTC times).</summary>
+        public DateTime LastUpdatedUTC
+        {
+            get { return DateTime.SpecifyKind(this.Information.LastUpdated, DateTimeKind.Utc); }
+        }
+
+        /// <summary>Whether any version of the workflow has instances still running, as the server's version list tells.</summary>
+        public bool HasRunningInstances
+        {
+            get
+            {
+                var data = new ItemData(KnownTransfer.Version);
+                data.SetParameter(ParameterSet.IdParameter, this.Id);
+                return this.Connection.TransferItems<WorkflowInformation>(data).Exists(version => version.HasActiveInstances);
+            }
+        }
+
+        /// <summary>Moves the workflow's running instances on to its current version (the server's Version action on the workflow).</summary>
+        public void UpdateRunningInstances()
+        {
+            var command = new OperationCommand(KnownOperation.ExecuteWorkflow);
+            command.SetParameter("WorkflowId", this.Id);
+            command.SetParameter("Action", WorkflowInstanceControlAction.Version);
+            command.SetParameter("Version", this.Version);
+            this.Connection.ExecuteCommand(command);
+        }
+
         /// <summary>The workflow's published version of the number (its definition is downloaded by <see cref="DownloadXml"/>).</summary>
         public PublishedWorkflow GetVersion(int version)
         {
@@ -77,6 +104,14 @@ namespace Obnevio.Workflow.Objects
         public void QueueWorkflowWithMappedParameters(string ruleName, StartingEntry startingEntry, Obnevio.Workflow.ComponentModel.Initiator initiator, WorkflowCreationOptions options, Dictionary<string, object> inputParameters)
         {
             QueueWorkflowWithMappedParameters(this.Connection, this.Name, ruleName, startingEntry, initiator, options, inputParameters);
+        }
+
+        /// <summary>The parameters the workflow takes, as the server reads them from its published source.</summary>
+        public List<PublishedWorkflowParameter> GetAllParameters()
+        {
+            var data = new ItemData(KnownTransfer.WorkflowParameters);
+            data.SetParameter(ParameterSet.IdParameter, this.Id);
+            return this.Connection.TransferItems<WorkflowParameterData>(data).ConvertAll(parameter => new PublishedWorkflowParameter(parameter));
         }
 
         /// <summary>The workflow's starting rules as the server keeps them.</summary>
