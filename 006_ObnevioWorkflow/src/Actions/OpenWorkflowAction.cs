@@ -14,6 +14,7 @@ namespace Obnevio.Workflow.Actions
     public class OpenWorkflowAction : DesignerAction
     {
         private readonly PublishedWorkflow workflow;
+        private readonly int? workflowId;
 
         public OpenWorkflowAction()
         {
@@ -22,6 +23,12 @@ namespace Obnevio.Workflow.Actions
         public OpenWorkflowAction(PublishedWorkflow workflow)
         {
             this.workflow = workflow;
+        }
+
+        /// <summary>Opens the published workflow of the id (as the server lists it when the job runs).</summary>
+        public OpenWorkflowAction(int workflowId)
+        {
+            this.workflowId = workflowId;
         }
 
         /// <summary>
@@ -44,6 +51,9 @@ namespace Obnevio.Workflow.Actions
         {
             if (this.workflow != null)
                 OpenWorkflowInCanvas(this.workflow);
+            else if (this.workflowId.HasValue)
+                using (WorkflowConnection connection = WorkflowConnection.CreateDefaultConnection())
+                    OpenWorkflowInCanvas(connection.Database.GetPublishedWorkflow(this.workflowId.Value));
             else
                 using (WorkflowConnection connection = WorkflowConnection.CreateDefaultConnection())
                 using (ChooseWorkflowDialog dialog = new ChooseWorkflowDialog(false, connection))

@@ -7,6 +7,7 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.IdentityModel.Tokens;
+using Obnevio.UI;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.Connection;
@@ -191,9 +192,9 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                 }
             }
 
-            // The search pane: the criteria saved under the name typed in the name dialog are among the user's saved
-            // searches; Search runs them on the server (whose given "select top n" query PostgreSQL refuses: the search
-            // ends with that error and the button reads Search again).
+            // The search pane and toolbox: the criteria saved under the name typed in the name dialog show among the
+            // toolbox's saved searches; the pane's Search and the toolbox item each run them on the server (whose given
+            // "select top n" query PostgreSQL refuses: the search ends with that error and the button reads Search again).
             public string SaveAndSearchFromThePane()
             {
                 var wcf = new WcfSubsystem(new DefaultCommunicationFactory(), new CustomCommunicationFactory());
@@ -215,34 +216,46 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                             DUIManager.Instance.Initialize(form);
                             WorkflowApplication.Default.Registration = registration;
                             var pane = DUIManager.Instance.SearchControl;
+                            var toolbox = DUIManager.Instance.SearchToolbox;
+                            // With its window made, the toolbox shows the search's error on this thread.
+                            Assert.NotEqual(IntPtr.Zero, toolbox.Handle);
                             pane.ProcessNotification(new Notifications.ConnectionHealthNotification(true));
                             pane.LoadFilterOptions(new SearchFilterOptions { WorkflowName = name });
-                            var namer = new System.Windows.Forms.Timer { Interval = 200 };
-                            namer.Tick += (s, e) =>
+                            // The user names the search and closes the error box.
+                            var user = new System.Windows.Forms.Timer { Interval = 200 };
+                            user.Tick += (s, e) =>
                             {
-                                RenameDialog dialog = Application.OpenForms.OfType<RenameDialog>().FirstOrDefault();
-                                if (dialog == null)
-                                    return;
-                                dialog.NewName = name;
-                                dialog.DialogResult = DialogResult.OK;
+                                foreach (AbstractDialogForm dialog in Application.OpenForms.OfType<AbstractDialogForm>().ToList())
+                                {
+                                    if (dialog is RenameDialog)
+                                        ((RenameDialog)dialog).NewName = name;
+                                    dialog.DialogResult = DialogResult.OK;
+                                }
                             };
-                            namer.Start();
+                            user.Start();
                             // The pane's menu as a click on its item tells it (Mono's PerformClick does not reach the menu's ItemClicked).
                             Action<string> click = item => typeof(ToolStrip).GetMethod("OnItemClicked", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
                                 .Invoke(pane.ContextMenuStrip, new object[] { new ToolStripItemClickedEventArgs(pane.ContextMenuStrip.Items[item]) });
                             click("uxSaveMenuItem");
-                            namer.Dispose();
-                            var listing = (Notifications.UpdateUserSearchListingNotification)new Actions.RetrieveUserSearchFiltersAction().Invoke();
-                            Assert.Equal(name, Assert.Single(listing.UserSearches, search => search.Name == name).Options.WorkflowName);
+                            // Listed as at the designer's start, the saved search shows in the search toolbox.
+                            new Actions.RetrieveUserSearchFiltersAction().Invoke();
+                            var saved = (Obnevio.UI.Toolbox2.ToolboxItem)toolbox.Categories.SelectMany(c => c.Items).Single(i => i.Name == name);
 
                             Exception error = null;
-                            var finished = new ManualResetEvent(false);
+                            var searched = new List<string>();
+                            var finished = new AutoResetEvent(false);
+                            SearchManager.Instance.SearchStarting += (s, e) => searched.Add(e.Value.WorkflowName);
                             SearchManager.Instance.SearchFinished += (s, e) => { error = e.Value; finished.Set(); };
                             click("uxSearchMenuItem");
-                            Assert.Equal(name, SearchManager.Instance.CurrentSearch.WorkflowName);
                             Assert.True(finished.WaitOne(TimeSpan.FromSeconds(30)));
                             Application.DoEvents();
                             Assert.Equal("Search", pane.Controls.OfType<Button>().Single().Text);
+                            // Activated in the toolbox, the saved search runs again.
+                            saved.Activate();
+                            Assert.True(finished.WaitOne(TimeSpan.FromSeconds(30)));
+                            Application.DoEvents();
+                            user.Dispose();
+                            Assert.Equal(new[] { name, name }, searched);
                             return error == null ? null : error.Message;
                         }
                     }

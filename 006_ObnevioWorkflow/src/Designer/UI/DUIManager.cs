@@ -151,10 +151,10 @@ namespace Obnevio.Workflow.Designer.UI
         /// <summary>The instance search criteria pane, a tab of the toolbox group (closed until a search is wanted).</summary>
         public SearchContainer SearchControl { get; private set; }
 
-        // The search toolbox and the rule manager: null until their windows are built
-        // (SearchToolbox is left out; no file holds the rule manager).
+        /// <summary>The quick searches, saved searches and published workflows, a tab of the toolbox group (closed while designing).</summary>
+        public SearchToolbox SearchToolbox { get; private set; }
 
-        public IBackendItem SearchToolbox { get; private set; }
+        // The rule manager: null until its window is built (no file holds it).
 
         public SearchResultsView SearchResults { get; private set; }
 
@@ -200,9 +200,15 @@ namespace Obnevio.Workflow.Designer.UI
             this.PropertiesViewer = new DUIPropertiesViewer { Title = Resources.Command_Properties };
             form.DockTo(this.PropertiesViewer, null, form.RightToLeft == RightToLeft.Yes ? DockLocation.Left : DockLocation.Right);
             form.Activate(this.PropertiesViewer);
+            this.SearchToolbox = new SearchToolbox { Title = Resources.Command_ViewCommonSearches };
+            form.DockTo(this.SearchToolbox, this.Toolbox, DockLocation.Center);
             this.SearchControl = new SearchContainer { Key = "Search", Title = Resources.Command_TrackingSearchPane };
-            form.DockTo(this.SearchControl, this.Toolbox, DockLocation.Center);
+            form.DockTo(this.SearchControl, this.SearchToolbox, DockLocation.Center);
             form.CloseWindow(this.SearchControl);
+            if (this.DesignMode)
+                form.CloseWindow(this.SearchToolbox);
+            else
+                form.Activate(this.SearchToolbox);
 
             // The error log docks at the bottom, closed until an error is looked up; the popup
             // tells of each error as it is reported.

@@ -147,28 +147,28 @@ namespace Obnevio.Workflow.Designer.UI {
             this.activeWorkflows = new ActiveWorkflowsCategory(this);
             this.AddCategory(this.activeWorkflows);
 
-            this.uxNoServerLabel.Text = Properties.Resources.SearchPanelWorkflowServerNotConnected;
+            this.uxNoServerLabel.Text = Resources.SearchPanelWorkflowServerNotConnected;
             DUIManager.Instance.AddCommandProcessor(this);
 
             // Each icon is disposed after conversion. The stored image comes from ToBitmap, not
             // from the icon itself.
-            using (Icon icon = new Icon(Properties.Resources.TodayActivity, 16, 16)) {
+            using (Icon icon = new Icon(Resources.TodayActivity, 16, 16)) {
                 this.ImageList["TodayActivity"] = icon.ToBitmap();
             }
 
-            using (Icon icon = new Icon(Properties.Resources.TodayTerminatedActivity, 16, 16)) {
+            using (Icon icon = new Icon(Resources.TodayTerminatedActivity, 16, 16)) {
                 this.ImageList["TodayTerminatedActivity"] = icon.ToBitmap();
             }
 
-            using (Icon icon = new Icon(Properties.Resources.TodayCompletedActivity, 16, 16)) {
+            using (Icon icon = new Icon(Resources.TodayCompletedActivity, 16, 16)) {
                 this.ImageList["TodayCompletedActivity"] = icon.ToBitmap();
             }
 
-            using (Icon icon = new Icon(Properties.Resources.Today15Activity, 16, 16)) {
+            using (Icon icon = new Icon(Resources.Today15Activity, 16, 16)) {
                 this.ImageList["Today15Activity"] = icon.ToBitmap();
             }
 
-            using (Icon icon = new Icon(Properties.Resources.WorkflowItem, 16, 16)) {
+            using (Icon icon = new Icon(Resources.WorkflowItem, 16, 16)) {
                 this.ImageList["WorkflowItem"] = icon.ToBitmap();
             }
 
@@ -176,19 +176,19 @@ namespace Obnevio.Workflow.Designer.UI {
                 this.ImageList["BusinessProcessItem"] = icon.ToBitmap();
             }
 
-            using (Icon icon = new Icon(Properties.Resources.RecentItem, 16, 16)) {
+            using (Icon icon = new Icon(Resources.RecentItem, 16, 16)) {
                 this.ImageList["RecentItem"] = icon.ToBitmap();
             }
 
-            using (Icon icon = new Icon(Properties.Resources.SearchItem, 16, 16)) {
+            using (Icon icon = new Icon(Resources.SearchItem, 16, 16)) {
                 this.ImageList["SearchItem"] = icon.ToBitmap();
             }
 
-            using (Icon icon = new Icon(Properties.Resources.Warning, 16, 16)) {
+            using (Icon icon = new Icon(Resources.Warning, 16, 16)) {
                 this.ImageList["WarningItem"] = icon.ToBitmap();
             }
 
-            using (Icon icon = new Icon(Properties.Resources.NewCustomSearch, 16, 16)) {
+            using (Icon icon = new Icon(Resources.NewCustomSearch, 16, 16)) {
                 this.ImageList["NewSearch"] = icon.ToBitmap();
             }
         }
@@ -246,8 +246,8 @@ namespace Obnevio.Workflow.Designer.UI {
             // Running is checked unless the scope is archived-only, and Completed is checked
             // unless the scope is unarchived-only. Both are checked when the scope covers
             // everything.
-            this.uxIncludeRunning.Checked = (SearchManager.Instance.ArchiveStatus != Obnevio.Workflow.Objects.SearchFilterOptions.ArchiveStatus.Completed);
-            this.uxIncludeCompleted.Checked = (SearchManager.Instance.ArchiveStatus != Obnevio.Workflow.Objects.SearchFilterOptions.ArchiveStatus.NotCompleted);
+            this.uxIncludeRunning.Checked = (SearchManager.Instance.ArchiveStatus != Obnevio.Workflow.Objects.SearchFilterOptions.ArchiveStatus.ReturnArchived);
+            this.uxIncludeCompleted.Checked = (SearchManager.Instance.ArchiveStatus != Obnevio.Workflow.Objects.SearchFilterOptions.ArchiveStatus.ReturnRunning);
             this.uxSearchItemMenu.Show(this, x, y);
         }
 
@@ -277,7 +277,7 @@ namespace Obnevio.Workflow.Designer.UI {
                     this.SetWorkflows(new List<Obnevio.Workflow.Objects.PublishedWorkflow>());
                     this.SetUserSearches(new List<Obnevio.Workflow.Objects.SearchFilter>());
                     break;
-                case DesignerNotificationType.ApproveWorkflow:
+                case DesignerNotificationType.WorkflowPublished:
                     Obnevio.Workflow.Notifications.WorkflowPublishedNotification approveNotification = ((Obnevio.Workflow.Notifications.WorkflowPublishedNotification)notification);
                     if (approveNotification.CreatedNew) {
                         this.AddPublishedWorkflow(approveNotification.WorkflowObject);
@@ -300,10 +300,10 @@ namespace Obnevio.Workflow.Designer.UI {
                     this.SelectedMember = item;
                     DUIManager.Instance.Form.Activate(this);
                     break;
-                case DesignerNotificationType.UpdateUserSearch:
+                case DesignerNotificationType.UserSearchUpdated:
                     this.RefreshUserSearch(((Obnevio.Workflow.Notifications.UserSearchUpdatedNotification)notification).UserSearchFilter);
                     break;
-                case DesignerNotificationType.DiscardWorkflow:
+                case DesignerNotificationType.WorkflowsDeleted:
                     // Deletion is matched by workflow id. Only the first matching entry is removed
                     // for each deleted process.
                     foreach (Obnevio.Workflow.Objects.PublishedWorkflow info in (((Obnevio.Workflow.Notifications.WorkflowsDeletedNotification)notification).Workflows)) {
@@ -702,7 +702,7 @@ namespace Obnevio.Workflow.Designer.UI {
                     userSearch.BeginEdit();
                 }
             } catch (Exception ex) {
-                Obnevio.Workflow.Designer.UI.ShortErrorDialog.ShowDialog(ex, this);
+                Obnevio.Workflow.ShortErrorDialog.ShowDialog(ex, this);
             }
         }
 
@@ -715,7 +715,7 @@ namespace Obnevio.Workflow.Designer.UI {
                     Obnevio.Project.Feedback.CommandTracker.RecordCommand("SearchToolbox.Delete", "ContextMenu");
                 }
             } catch (Exception ex) {
-                Obnevio.Workflow.Designer.UI.ShortErrorDialog.ShowDialog(ex, this);
+                Obnevio.Workflow.ShortErrorDialog.ShowDialog(ex, this);
             }
         }
 
@@ -739,7 +739,7 @@ namespace Obnevio.Workflow.Designer.UI {
             try {
                 new Obnevio.Workflow.Actions.UpdateWorkflowListingAction().Invoke();
             } catch (Exception ex) {
-                Obnevio.Workflow.Designer.UI.ShortErrorDialog.ShowDialog(ex, this);
+                Obnevio.Workflow.ShortErrorDialog.ShowDialog(ex, this);
             }
         }
 
@@ -761,7 +761,7 @@ namespace Obnevio.Workflow.Designer.UI {
 
             // A non-null value is the exception the search ended with.
             if (e.Value != null) {
-                Obnevio.Workflow.Designer.UI.ShortErrorDialog.ShowDialog(e.Value, this);
+                Obnevio.Workflow.ShortErrorDialog.ShowDialog(e.Value, this);
             }
         }
 
@@ -1163,7 +1163,7 @@ namespace Obnevio.Workflow.Designer.UI {
         /// </summary>
         private class NewSearchToolboxItem : Obnevio.UI.Toolbox2.ToolboxItem {
             public NewSearchToolboxItem(Obnevio.UI.Toolbox2.ToolboxCategory category)
-                : base(category.Toolbox, Properties.Resources.NewSearchText, Guid.NewGuid().ToString(), Properties.Resources.NewSearchDescription, category.Name, "NewSearch") {
+                : base(category.Toolbox, Resources.NewSearchText, Guid.NewGuid().ToString(), Resources.NewSearchDescription, category.Name, "NewSearch") {
             }
         }
 
@@ -1280,14 +1280,14 @@ namespace Obnevio.Workflow.Designer.UI {
                         case Obnevio.Workflow.Objects.SearchFilterOptions.WorkflowStatus.Completed:
                         case Obnevio.Workflow.Objects.SearchFilterOptions.WorkflowStatus.Terminated:
                             //these two statuses are archived
-                            searchOptions.ArchivalStatus = Obnevio.Workflow.Objects.SearchFilterOptions.ArchiveStatus.Completed;
+                            searchOptions.ArchivalStatus = Obnevio.Workflow.Objects.SearchFilterOptions.ArchiveStatus.ReturnArchived;
                             break;
                         case Obnevio.Workflow.Objects.SearchFilterOptions.WorkflowStatus.Running:
                         case Obnevio.Workflow.Objects.SearchFilterOptions.WorkflowStatus.Waiting:
                         case Obnevio.Workflow.Objects.SearchFilterOptions.WorkflowStatus.Suspended:
                         case Obnevio.Workflow.Objects.SearchFilterOptions.WorkflowStatus.Paused:
                         case Obnevio.Workflow.Objects.SearchFilterOptions.WorkflowStatus.Unknown:
-                            searchOptions.ArchivalStatus = Obnevio.Workflow.Objects.SearchFilterOptions.ArchiveStatus.NotCompleted;
+                            searchOptions.ArchivalStatus = Obnevio.Workflow.Objects.SearchFilterOptions.ArchiveStatus.ReturnRunning;
                             break;
                     }
                 }
@@ -1382,7 +1382,7 @@ namespace Obnevio.Workflow.Designer.UI {
                     this.filter.Delete();
                     base.Delete();
                 } catch (Exception ex) {
-                    Obnevio.Workflow.Designer.UI.ShortErrorDialog.ShowDialog(ex, Toolbox);
+                    Obnevio.Workflow.ShortErrorDialog.ShowDialog(ex, Toolbox);
                 }
             }
 
@@ -1412,7 +1412,7 @@ namespace Obnevio.Workflow.Designer.UI {
 
                     DUIManager.Instance.SearchControl.NotifySearchRenamed(oldName, newName, this.filter.FilterId);
                 } catch (Exception ex) {
-                    Obnevio.Workflow.Designer.UI.ShortErrorDialog.ShowDialog(ex, Toolbox);
+                    Obnevio.Workflow.ShortErrorDialog.ShowDialog(ex, Toolbox);
                 }
             }
         }
@@ -1497,7 +1497,7 @@ namespace Obnevio.Workflow.Designer.UI {
                 get {
                     if (cancelButton == null) {
                         cancelButton = new Button();
-                        cancelButton.Text = Properties.Resources.CancelButtonText;
+                        cancelButton.Text = Resources.CancelButtonText;
                         cancelButton.Name = "uxCancel";
                         cancelButton.Anchor = AnchorStyles.Top | AnchorStyles.Right;
                         cancelButton.Size = new Size(65, 22);

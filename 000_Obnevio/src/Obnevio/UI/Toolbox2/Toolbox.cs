@@ -23,6 +23,11 @@ namespace Obnevio.UI.Toolbox2
 
         /// <summary>Lets the user type a new name over the member.</summary>
         void BeginEdit();
+
+        /// <summary>Moves the member one place up (an item in its category, a category among the categories).</summary>
+        void MoveUp();
+
+        void MoveDown();
     }
 
     /// <summary>An entry of a toolbox category; DataKey is what a drag from it carries.</summary>
@@ -33,6 +38,9 @@ namespace Obnevio.UI.Toolbox2
         string ImageKey { get; }
         bool CanCut { get; }
         bool CanCopy { get; }
+
+        /// <summary>The item's place in its category (-1 outside one).</summary>
+        int Index { get; }
     }
 
     public interface IToolboxCategory : IToolboxMember
@@ -40,6 +48,7 @@ namespace Obnevio.UI.Toolbox2
         IList<IToolboxItem> Items { get; }
         bool IsExpanded { get; set; }
         bool Visible { get; set; }
+        int ItemCount { get; }
     }
 
     /// <summary>The font and colours a toolbox draws with.</summary>
@@ -63,7 +72,27 @@ namespace Obnevio.UI.Toolbox2
         public ToolboxSettings()
         {
             this.UseToolTipTitle = true;
+            this.AllowDragDrop = true;
+            this.LinkBehavior = LinkBehavior.SystemDefault;
+            this.EmptyCategoryMessage = "There are no usable items in this group.";
         }
+
+        /// <summary>Whether item names are drawn as links (underlined as LinkBehavior says, in the link colour).</summary>
+        public bool ShowItemsAsLinks { get; set; }
+
+        public LinkBehavior LinkBehavior { get; set; }
+
+        /// <summary>Whether items may be dragged (out of the toolbox, or to another place in it).</summary>
+        public bool AllowDragDrop { get; set; }
+
+        /// <summary>Whether categories are kept in name order as they are added.</summary>
+        public bool AutomaticCategorySorting { get; set; }
+
+        /// <summary>Whether items are kept in name order as they are added.</summary>
+        public bool AutomaticItemSorting { get; set; }
+
+        /// <summary>The text an open category without items shows.</summary>
+        public string EmptyCategoryMessage { get; set; }
 
         /// <summary>Whether an item's tool tip shows its name as title above its description.</summary>
         public bool UseToolTipTitle { get; set; }
@@ -71,6 +100,74 @@ namespace Obnevio.UI.Toolbox2
         public ToolboxTabHandling TabHandling { get; set; }
     }
 
+
+    /// <summary>How a category or item is drawn in one state (normal, hot, selected, selected and hot); empty colours and a null font leave the toolbox's own.</summary>
+    public class ToolboxMemberDrawingInfo
+    {
+        public Color BackgroundColor { get; set; }
+        public bool DrawBorder { get; set; }
+        public Color BorderColor { get; set; }
+        public Color TextColor { get; set; }
+        public Font Font { get; set; }
+        public bool UseGradient { get; set; }
+    }
+
+    /// <summary>How the categories (or the items) of a toolbox look and what the user may do with them.</summary>
+    public class ToolboxMemberSettings
+    {
+        public ToolboxMemberSettings()
+        {
+            this.DrawingInfo = new ToolboxMemberDrawingInfo();
+            this.HotDrawingInfo = new ToolboxMemberDrawingInfo();
+            this.SelectedDrawingInfo = new ToolboxMemberDrawingInfo();
+            this.SelectedAndHotDrawingInfo = new ToolboxMemberDrawingInfo();
+            this.AllowCreation = this.AllowDeletion = this.AllowRenaming = this.AllowReordering = true;
+            this.ImageTextSpace = 4;
+        }
+
+        /// <summary>Space around the member's row.</summary>
+        public Padding Padding { get; set; }
+        public ToolboxMemberDrawingInfo DrawingInfo { get; private set; }
+        public ToolboxMemberDrawingInfo HotDrawingInfo { get; private set; }
+        public ToolboxMemberDrawingInfo SelectedDrawingInfo { get; private set; }
+        public ToolboxMemberDrawingInfo SelectedAndHotDrawingInfo { get; private set; }
+        public bool AllowCreation { get; set; }
+        public bool AllowDeletion { get; set; }
+        public bool AllowRenaming { get; set; }
+        public bool AllowReordering { get; set; }
+
+        /// <summary>The space between an item's image and its name.</summary>
+        public int ImageTextSpace { get; set; }
+
+        /// <summary>The drawing of the state.</summary>
+        internal ToolboxMemberDrawingInfo For(bool selected, bool hot)
+        {
+            return selected ? (hot ? this.SelectedAndHotDrawingInfo : this.SelectedDrawingInfo) : (hot ? this.HotDrawingInfo : this.DrawingInfo);
+        }
+    }
+
+    /// <summary>The images of a toolbox's items, by key.</summary>
+    public class ToolboxImageList
+    {
+        private readonly ImageList images;
+
+        internal ToolboxImageList(ImageList images)
+        {
+            this.images = images;
+        }
+
+        public Image this[string key]
+        {
+            get { return key != null && this.images.Images.ContainsKey(key) ? this.images.Images[key] : null; }
+            set
+            {
+                if (this.images.Images.ContainsKey(key))
+                    this.images.Images.RemoveByKey(key);
+                if (value != null)
+                    this.images.Images.Add(key, value);
+            }
+        }
+    }
 
     /// <summary>
     /// A list of categories, each a header that opens and closes a list of items with their
@@ -95,6 +192,9 @@ namespace Obnevio.UI.Toolbox2
         public Toolbox()
         {
             this.Settings = new ToolboxSettings();
+            this.ItemSettings = new ToolboxMemberSettings();
+            this.CategorySettings = new ToolboxMemberSettings();
+            this.ImageList = new ToolboxImageList(this.images);
             this.DoubleBuffered = true;
             this.AutoScroll = true;
             this.BackColor = SystemColors.Window;
@@ -105,6 +205,98 @@ namespace Obnevio.UI.Toolbox2
         public event EventHandler<ItemActivatedEventArgs> ItemActivated;
 
         public ToolboxSettings Settings { get; private set; }
+
+        public ToolboxMemberSettings ItemSettings { get; private set; }
+
+        public ToolboxMemberSettings CategorySettings { get; private set; }
+
+        /// <summary>The item images by key (those of Images).</summary>
+        public ToolboxImageList ImageList { get; private set; }
+
+        /// <summary>How far items stand in from the toolbox's edge.</summary>
+        public int ItemIndent
+        {
+            get { return 4; }
+        }
+
+        /// <summary>The category of the name; null when there is none.</summary>
+        public IToolboxCategory this[string name]
+        {
+            get { return this.categories.FirstOrDefault(c => c.Name == name); }
+        }
+
+        /// <summary>The DataKey of the item last copied (Copy); null for none.</summary>
+        public string ClipboardItemID { get; set; }
+
+        /// <summary>The member under the mouse.</summary>
+        protected IToolboxMember HotMember { get; private set; }
+
+        internal bool IsHot(IToolboxMember member)
+        {
+            return member != null && member == this.HotMember;
+        }
+
+        /// <summary>Set while the toolbox's context menu shows: no tool tips then.</summary>
+        protected bool ShowingContextMenu { get; set; }
+
+        /// <summary>The item whose DataKey is the id; null when none is.</summary>
+        public IToolboxItem FindItem(string id)
+        {
+            return this.categories.SelectMany(c => c.Items).FirstOrDefault(i => i.DataKey == id);
+        }
+
+        /// <summary>Remembers the selected item (if it may be copied) for Paste.</summary>
+        public void Copy()
+        {
+            IToolboxItem item = this.SelectedMember as IToolboxItem;
+            if (item != null && item.CanCopy)
+                this.ClipboardItemID = item.DataKey;
+        }
+
+        /// <summary>Puts a new item made from the item copied (CreateItem) after the selected item, or at the end of the selected category.</summary>
+        public void Paste()
+        {
+            IToolboxItem copied = string.IsNullOrEmpty(this.ClipboardItemID) ? null : this.FindItem(this.ClipboardItemID);
+            IToolboxMember target = this.SelectedMember;
+            if (copied == null || target == null || !target.CanPaste)
+                return;
+            ToolboxCategory category = (target as ToolboxCategory) ?? this.categories.OfType<ToolboxCategory>().FirstOrDefault(c => c.Items.Contains(target as IToolboxItem));
+            if (category == null)
+                return;
+            IToolboxItem item = this.CreateItem(copied.Name, Guid.NewGuid().ToString(), copied.Description, category.Name, copied.ImageKey);
+            category.AddItem(item, target is IToolboxItem ? ((IToolboxItem)target).Index + 1 : -1);
+            this.SelectedMember = item;
+        }
+
+        /// <summary>Empties the category (its items disposed of); with removeCategory it goes too. With confirm the user is asked first.</summary>
+        public void Delete(IToolboxCategory category, bool removeCategory, bool confirm)
+        {
+            if (confirm && RtlMessageBox.Show(this, string.Format("Delete '{0}'?", category.Name), this.Text, MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
+                return;
+            ToolboxCategory owned = category as ToolboxCategory;
+            if (owned != null)
+            {
+                this.SuspendLayoutUpdates();
+                foreach (IToolboxItem item in owned.Items.ToList())
+                    owned.Delete(item, true);
+                this.ResumeLayoutUpdates(false);
+            }
+            if (removeCategory)
+                this.RemoveCategory(category);
+            else
+                this.UpdateLayout();
+        }
+
+        /// <summary>Moves the category one place among the categories.</summary>
+        internal void MoveCategory(IToolboxCategory category, int offset)
+        {
+            int index = this.categories.IndexOf(category);
+            if (index < 0 || index + offset < 0 || index + offset >= this.categories.Count)
+                return;
+            this.categories.RemoveAt(index);
+            this.categories.Insert(index + offset, category);
+            this.UpdateLayout();
+        }
 
         public ImageList Images
         {
@@ -143,6 +335,8 @@ namespace Obnevio.UI.Toolbox2
         public void AddCategory(IToolboxCategory category)
         {
             this.categories.Add(category);
+            if (this.Settings.AutomaticCategorySorting)
+                this.categories.Sort((a, b) => string.Compare(a.Name, b.Name, StringComparison.CurrentCulture));
             this.UpdateLayout();
         }
 
@@ -283,7 +477,13 @@ namespace Obnevio.UI.Toolbox2
         {
             base.OnMouseMove(e);
             IToolboxItem item = this.HitTest(e.Location) as IToolboxItem;
-            if (e.Button == MouseButtons.Left && item != null && item == this.SelectedMember
+            IToolboxMember hot = this.HitTest(e.Location);
+            if (hot != this.HotMember)
+            {
+                this.HotMember = hot;
+                this.Invalidate();
+            }
+            if (e.Button == MouseButtons.Left && item != null && item == this.SelectedMember && this.Settings.AllowDragDrop
                 && (Math.Abs(e.X - this.dragStart.X) > SystemInformation.DragSize.Width || Math.Abs(e.Y - this.dragStart.Y) > SystemInformation.DragSize.Height))
             {
                 this.draggedItem = item;
@@ -299,11 +499,21 @@ namespace Obnevio.UI.Toolbox2
                 }
                 return;
             }
-            if (item == this.toolTipItem)
+            if (item == this.toolTipItem || this.ShowingContextMenu)
                 return;
             this.toolTipItem = item;
             this.toolTip.ToolTipTitle = item != null && this.Settings.UseToolTipTitle ? item.Name : string.Empty;
             this.toolTip.SetToolTip(this, item == null ? null : item.Description);
+        }
+
+        protected override void OnMouseLeave(EventArgs e)
+        {
+            base.OnMouseLeave(e);
+            if (this.HotMember != null)
+            {
+                this.HotMember = null;
+                this.Invalidate();
+            }
         }
 
         protected override void OnMouseDoubleClick(MouseEventArgs e)
@@ -552,6 +762,53 @@ namespace Obnevio.UI.Toolbox2
 
         public virtual bool CanSort { get { return this.items.Count > 1; } }
 
+        public int ItemCount
+        {
+            get { return this.items.Count; }
+        }
+
+        public void MoveUp()
+        {
+            if (this.CanMoveUp)
+                this.toolbox.MoveCategory(this, -1);
+        }
+
+        public void MoveDown()
+        {
+            if (this.CanMoveDown)
+                this.toolbox.MoveCategory(this, 1);
+        }
+
+        /// <summary>Puts the item at the end of the category (in name order when the toolbox sorts items).</summary>
+        public void AddItem(IToolboxItem item)
+        {
+            this.AddItem(item, -1);
+        }
+
+        /// <summary>Takes the item out of the category and disposes of it.</summary>
+        public void Delete(IToolboxItem item)
+        {
+            this.Delete(item, true);
+        }
+
+        /// <summary>Sorts the items as the comparer orders them.</summary>
+        public void Sort(IComparer<IToolboxItem> comparer)
+        {
+            this.items.Sort(comparer);
+            this.toolbox.UpdateLayout();
+        }
+
+        /// <summary>Moves the item by the offset within the category.</summary>
+        internal void MoveItem(IToolboxItem item, int offset)
+        {
+            int index = this.items.IndexOf(item);
+            if (index < 0 || index + offset < 0 || index + offset >= this.items.Count)
+                return;
+            this.items.RemoveAt(index);
+            this.items.Insert(index + offset, item);
+            this.toolbox.UpdateLayout();
+        }
+
         public void BeginEdit()
         {
             this.toolbox.BeginEdit(this);
@@ -574,6 +831,8 @@ namespace Obnevio.UI.Toolbox2
             if (index < 0 || index > this.items.Count)
                 index = this.items.Count;
             this.items.Insert(index, item);
+            if (this.toolbox.Settings.AutomaticItemSorting)
+                this.items.Sort((a, b) => string.Compare(a.Name, b.Name, StringComparison.CurrentCulture));
             ToolboxItem toolboxItem = item as ToolboxItem;
             if (toolboxItem != null)
                 toolboxItem.Category = this.Name;
@@ -611,10 +870,15 @@ namespace Obnevio.UI.Toolbox2
 
         internal void Draw(Graphics g, IToolboxDrawingInfo drawingInfo)
         {
-            using (Brush brush = new SolidBrush(this.toolbox.SelectedMember == this ? drawingInfo.SelectedColor : drawingInfo.HeaderColor))
+            bool selected = this.toolbox.SelectedMember == this;
+            ToolboxMemberDrawingInfo state = this.toolbox.CategorySettings.For(selected, this.toolbox.IsHot(this));
+            using (Brush brush = new SolidBrush(!state.BackgroundColor.IsEmpty ? state.BackgroundColor : selected ? drawingInfo.SelectedColor : drawingInfo.HeaderColor))
                 g.FillRectangle(brush, this.Bounds);
-            using (Font bold = new Font(drawingInfo.Font, FontStyle.Bold))
-                TextRenderer.DrawText(g, (this.IsExpanded ? "- " : "+ ") + this.Name, bold, this.Bounds, drawingInfo.TextColor, TextFormatFlags.VerticalCenter | TextFormatFlags.Left | TextFormatFlags.EndEllipsis);
+            if (state.DrawBorder)
+                using (Pen pen = new Pen(state.BorderColor.IsEmpty ? drawingInfo.TextColor : state.BorderColor))
+                    g.DrawRectangle(pen, this.Bounds.X, this.Bounds.Y, this.Bounds.Width - 1, this.Bounds.Height - 1);
+            using (Font bold = new Font(state.Font ?? drawingInfo.Font, FontStyle.Bold))
+                TextRenderer.DrawText(g, (this.IsExpanded ? "- " : "+ ") + this.Name, bold, this.Bounds, state.TextColor.IsEmpty ? drawingInfo.TextColor : state.TextColor, TextFormatFlags.VerticalCenter | TextFormatFlags.Left | TextFormatFlags.EndEllipsis);
         }
 
         internal void DrawEmpty(Graphics g, IToolboxDrawingInfo drawingInfo)
@@ -625,7 +889,7 @@ namespace Obnevio.UI.Toolbox2
         /// <summary>Draws the message of an empty category in EmptyBounds.</summary>
         protected virtual void DrawEmptyMessage(Graphics g, IToolboxDrawingInfo drawingInfo)
         {
-            TextRenderer.DrawText(g, "There are no usable items in this group.", drawingInfo.Font, this.EmptyBounds, SystemColors.GrayText, this.toolbox.EmptyCategoryFlags);
+            TextRenderer.DrawText(g, this.toolbox.Settings.EmptyCategoryMessage, drawingInfo.Font, this.EmptyBounds, SystemColors.GrayText, this.toolbox.EmptyCategoryFlags);
         }
 
         public virtual void Dispose()
@@ -694,10 +958,51 @@ namespace Obnevio.UI.Toolbox2
             }
         }
 
-        /// <summary>Space above and below the item's row.</summary>
+        /// <summary>Space around the item's row (the toolbox's ItemSettings.Padding).</summary>
         protected virtual Padding Padding
         {
-            get { return Padding.Empty; }
+            get { return this.toolbox.ItemSettings.Padding; }
+        }
+
+        /// <summary>How the toolbox draws its items.</summary>
+        protected ToolboxMemberSettings Settings
+        {
+            get { return this.toolbox.ItemSettings; }
+        }
+
+        /// <summary>The item's image (of its ImageKey); null when the toolbox has none.</summary>
+        protected Image ImageInternal
+        {
+            get { return this.toolbox.ImageList[this.ImageKey]; }
+        }
+
+        public int Index
+        {
+            get
+            {
+                IToolboxCategory category = this.OwningCategory;
+                return category == null ? -1 : category.Items.IndexOf(this);
+            }
+        }
+
+        /// <summary>The item's place among the items its category shows.</summary>
+        public int VisibleIndex
+        {
+            get { return this.Index; }
+        }
+
+        public void MoveUp()
+        {
+            ToolboxCategory category = this.OwningCategory as ToolboxCategory;
+            if (category != null && this.CanMoveUp)
+                category.MoveItem(this, -1);
+        }
+
+        public void MoveDown()
+        {
+            ToolboxCategory category = this.OwningCategory as ToolboxCategory;
+            if (category != null && this.CanMoveDown)
+                category.MoveItem(this, 1);
         }
 
         protected Toolbox ToolboxInternal
@@ -790,14 +1095,19 @@ namespace Obnevio.UI.Toolbox2
         {
             this.DrawBackground(g, drawingInfo);
             Rectangle row = new Rectangle(this.bounds.X, this.bounds.Y + this.Padding.Top, this.bounds.Width, RowHeightOf(this));
-            int x = row.X + 4;
+            int x = row.X + this.toolbox.ItemIndent + this.Padding.Left;
             if (this.ImageKey != null && this.toolbox.Images.Images.ContainsKey(this.ImageKey))
             {
                 g.DrawImage(this.toolbox.Images.Images[this.ImageKey], x, row.Y + (row.Height - 16) / 2, 16, 16);
             }
-            x += 20;
-            bool selected = this.toolbox.SelectedMember == this;
-            TextRenderer.DrawText(g, this.name, drawingInfo.Font, new Rectangle(x, row.Y, row.Right - x, row.Height), selected ? SystemColors.HighlightText : drawingInfo.TextColor, TextFormatFlags.VerticalCenter | TextFormatFlags.Left | TextFormatFlags.EndEllipsis);
+            x += 16 + this.Settings.ImageTextSpace;
+            bool selected = this.toolbox.SelectedMember == this, hot = this.toolbox.IsHot(this);
+            ToolboxMemberDrawingInfo state = this.Settings.For(selected, hot);
+            Color color = !state.TextColor.IsEmpty ? state.TextColor : this.toolbox.Settings.ShowItemsAsLinks ? SystemColors.HotTrack : state.BackgroundColor.IsEmpty && selected ? SystemColors.HighlightText : drawingInfo.TextColor;
+            LinkBehavior links = this.toolbox.Settings.LinkBehavior;
+            bool underline = this.toolbox.Settings.ShowItemsAsLinks && (links == LinkBehavior.AlwaysUnderline || links == LinkBehavior.SystemDefault || (links == LinkBehavior.HoverUnderline && hot));
+            using (Font font = new Font(state.Font ?? drawingInfo.Font, underline ? FontStyle.Underline : FontStyle.Regular))
+                TextRenderer.DrawText(g, this.name, font, new Rectangle(x, row.Y, row.Right - this.Padding.Right - x, row.Height), color, TextFormatFlags.VerticalCenter | TextFormatFlags.Left | TextFormatFlags.EndEllipsis);
         }
 
         private static int RowHeightOf(ToolboxItem item)
@@ -808,8 +1118,13 @@ namespace Obnevio.UI.Toolbox2
         /// <summary>Fills the item's row: highlighted while selected.</summary>
         protected virtual void DrawBackground(Graphics g, IToolboxDrawingInfo drawingInfo)
         {
-            using (Brush brush = new SolidBrush(this.toolbox.SelectedMember == this ? drawingInfo.SelectedColor : drawingInfo.BackColor))
+            bool selected = this.toolbox.SelectedMember == this;
+            ToolboxMemberDrawingInfo state = this.Settings.For(selected, this.toolbox.IsHot(this));
+            using (Brush brush = new SolidBrush(!state.BackgroundColor.IsEmpty ? state.BackgroundColor : selected ? drawingInfo.SelectedColor : drawingInfo.BackColor))
                 g.FillRectangle(brush, this.bounds);
+            if (state.DrawBorder)
+                using (Pen pen = new Pen(state.BorderColor.IsEmpty ? drawingInfo.TextColor : state.BorderColor))
+                    g.DrawRectangle(pen, this.bounds.X, this.bounds.Y, this.bounds.Width - 1, this.bounds.Height - 1);
         }
 
         public virtual void Dispose()

@@ -23,6 +23,12 @@ namespace Obnevio.Workflow.Objects
         {
         }
 
+        /// <summary>Whether the workflow is a business process (the server's workflow flag 2, as its report of business process instances reads it).</summary>
+        public PublishedWorkflowType WorkflowType
+        {
+            get { return (this.Information.Flags & 2) != 0 ? PublishedWorkflowType.BusinessProcess : PublishedWorkflowType.Workflow; }
+        }
+
         public DateTime LastUpdated
         {
             get { return this.Information.LastUpdated; }
@@ -201,5 +207,12 @@ namespace Obnevio.Workflow.Objects
         {
             return this.Connection.Database.Tracking.RetrieveWorkflowInstance(instanceId, mustExist);
         }
+    }
+
+    /// <summary>What a published workflow is: a plain workflow or a business process.</summary>
+    public enum PublishedWorkflowType
+    {
+        Workflow,
+        BusinessProcess,
     }
 }
