@@ -9,7 +9,6 @@ namespace Obnevio.Workflow.Designer
     using Obnevio.Connection.Lfso;
     using Obnevio.Workflow.Designer.UI;
     using Obnevio.Workflow.Designer.Wfi;
-    using Obnevio.Workflow.Instructions.Execution;
     using Obnevio.Workflow.Objects;
     using System;
     using System.ComponentModel.Design;

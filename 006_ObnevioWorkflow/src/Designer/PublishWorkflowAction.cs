@@ -6,6 +6,7 @@ using Obnevio.Project;
 using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
+using Obnevio.Workflow.ComponentModel.Conditions.Rules;
 using Obnevio.Workflow.Designer.UI;
 using Obnevio.Workflow.Objects;
 using Obnevio.Workflow.UI;

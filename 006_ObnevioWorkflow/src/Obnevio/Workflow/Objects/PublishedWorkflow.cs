@@ -106,6 +106,12 @@ namespace Obnevio.Workflow.Objects
             QueueWorkflowWithMappedParameters(this.Connection, this.Name, ruleName, startingEntry, initiator, options, inputParameters);
         }
 
+        /// <summary>A business process when one of its starting rules is a business process's (client) rule.</summary>
+        public PublishedWorkflowType WorkflowType
+        {
+            get { return this.StartingRules.Any(rule => rule.RuleType == StartingRuleType.BusinessProcess) ? PublishedWorkflowType.BusinessProcess : PublishedWorkflowType.Standard; }
+        }
+
         /// <summary>The workflow's starting rules as the server keeps them.</summary>
         public IEnumerable<StartingRule> StartingRules
         {
@@ -193,5 +199,12 @@ namespace Obnevio.Workflow.Objects
         {
             return this.Connection.Database.Tracking.RetrieveWorkflowInstance(instanceId, mustExist);
         }
+    }
+
+    /// <summary>What a published workflow is started as: by its rules and users, or as a repository business process.</summary>
+    public enum PublishedWorkflowType
+    {
+        Standard,
+        BusinessProcess,
     }
 }
