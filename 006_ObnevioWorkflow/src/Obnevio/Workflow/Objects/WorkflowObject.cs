@@ -10,11 +10,25 @@ namespace Obnevio.Workflow.Objects
     {
         internal WorkflowObject(WorkflowConnection connection, WorkflowInformation information)
         {
-            this.Connection = connection;
+            this.connection = connection;
             this.Information = information;
         }
 
-        public WorkflowConnection Connection { get; }
+        private readonly WorkflowConnection connection;
+
+        /// <summary>
+        /// The connection the object was listed over, connected again when it has been closed since: the designer keeps
+        /// the objects (a published workflow, its rules and options) after the connection that listed them is disposed.
+        /// </summary>
+        public WorkflowConnection Connection
+        {
+            get
+            {
+                if (!this.connection.IsConnected)
+                    this.connection.Connect();
+                return this.connection;
+            }
+        }
 
         internal WorkflowInformation Information { get; private set; }
 
