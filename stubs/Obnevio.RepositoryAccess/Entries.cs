@@ -163,7 +163,7 @@ namespace Obnevio.RepositoryAccess
             });
     }
 
-    public class FolderInfo : EntryInfo
+    public partial class FolderInfo : EntryInfo
     {
         public FolderInfo(Session session) : base(session) { }
         public bool IsRecordFolder => E.IsRecordFolder;
@@ -189,7 +189,7 @@ namespace Obnevio.RepositoryAccess
             new FolderListing(session, Repo.Children(E).Where(e => settings == null || settings.Accepts(e)).ToList());
     }
 
-    public class DocumentInfo : EntryInfo
+    public partial class DocumentInfo : EntryInfo
     {
         public DocumentInfo(Session session) : base(session) { }
         public override void Create(FolderInfo parent, string name, EntryNameOption option) => Create(parent, name, null, option);

@@ -54,15 +54,15 @@ namespace Obnevio.Workflow.Activities.RecordsManagement.RunTime
                     // and are skipped without a warning.
                     switch (type)
                     {
-                        case LFEntryType.LFDocumentType:
+                        case LFEntryType.Document:
                             DocumentInfo docInfo = ((IBackingObject)lfEntry).BackingObject as DocumentInfo;
                             HandleRecordOptions(lfEntry, docInfo, Options);
                             break;
-                        case LFEntryType.LFFolderType:
+                        case LFEntryType.Folder:
                             FolderInfo _folderInfo = ((IBackingObject)lfEntry).BackingObject as FolderInfo;
                             HandleRecordFolderOptions(lfEntry, _folderInfo, Options);
                             break;
-                        case LFEntryType.LFSeriesType:
+                        case LFEntryType.Series:
                             RecordSeriesInfo _recordSeriesInfo = ((IBackingObject)lfEntry).BackingObject as RecordSeriesInfo;
                             HandleRecordSeriesOptions(lfEntry, _recordSeriesInfo, Options);
                             break;
