@@ -702,7 +702,7 @@ namespace Obnevio.Workflow.Designer.UI
             {
               reader.ReadStartElement("SearchView");
               SearchManager.Instance.Load(reader);
-              if (reader.IsEmptyElement)
+              if (reader.NodeType == XmlNodeType.EndElement)
               {
                 reader.ReadEndElement();
               }
