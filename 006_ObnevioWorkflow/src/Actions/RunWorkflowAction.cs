@@ -606,7 +606,7 @@ namespace Obnevio.Workflow.Actions
         {
             using (MessageBoxPrompt prompt = new MessageBoxPrompt("RunWorkflowPrompt", "Run Workflow", DialogResult.OK, true, MessageBoxIcon.Asterisk, MessageBoxButtons.OK, MessageBoxDefaultButton.Button1))
             {
-                prompt.Show(Obnevio.Workflow.Designer.UI.DUIManager.Instance.Form, string.Format(CommonWorkflowStrings.RunWorkflowDialog_StartingWorkflow, workflow.Name), string.Empty);
+                prompt.Show(Obnevio.Workflow.Designer.UI.DUIManager.Instance.Form, string.Format(CommonWorkflowStrings.RunWorkflowDialog_StartingWorkflow, workflow.Name, startingEntry == null ? string.Empty : startingEntry.FullPath), string.Empty);
             }
 
             if (startingEntry != null && !string.IsNullOrEmpty(startingEntry.Server) && !string.IsNullOrEmpty(startingEntry.Repository))
