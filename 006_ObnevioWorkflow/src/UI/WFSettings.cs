@@ -60,6 +60,12 @@ namespace Obnevio.Workflow.UI
         /// <summary>Whether publishing over a workflow already on the server asks first.</summary>
         public bool ConfirmUpdateWorkflow { get; set; }
 
+        /// <summary>Whether the publishing wizard always goes on to make a starting rule (its choice is not offered).</summary>
+        public bool AlwaysSetupStartingRuleInWizard { get; set; }
+
+        /// <summary>The connection profile the publishing wizard chose last; empty for the default profile.</summary>
+        public string PublishingWizardProfileName { get; set; }
+
         /// <summary>The connection profile that new activities take; empty for none.</summary>
         public string DefaultConnectionProfileName { get; set; }
 

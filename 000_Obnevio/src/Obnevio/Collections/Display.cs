@@ -6,7 +6,7 @@ namespace Obnevio.Collections
     /// A value with the text shown for it in lists and combo boxes. Two items are equal when their
     /// values are, so an item built for a value selects the listed item of that value.
     /// </summary>
-    public class Display<T>
+    public class Display<T> : IValued
     {
         public Display(T value)
             : this(value, value == null ? string.Empty : value.ToString())
@@ -20,6 +20,11 @@ namespace Obnevio.Collections
         }
 
         public T Value { get; private set; }
+
+        object IValued.Value
+        {
+            get { return this.Value; }
+        }
 
         public string DisplayValue { get; private set; }
 
@@ -38,5 +43,11 @@ namespace Obnevio.Collections
         {
             return this.Value == null ? 0 : EqualityComparer<T>.Default.GetHashCode(this.Value);
         }
+    }
+
+    /// <summary>A list item that carries a value beside its text (a <see cref="Display{T}"/> of any type).</summary>
+    public interface IValued
+    {
+        object Value { get; }
     }
 }

@@ -66,6 +66,12 @@ namespace Obnevio.Project
             ShowHelp(parent, navigator, keyword, showErrorMessage, helpEventSource, null);
         }
 
+        /// <summary>Opens the help of the application at its table of contents.</summary>
+        public static void ShowHelp(Control parent, bool useDefaultFile, HelpEventSource source, string context)
+        {
+            ShowHelp(parent, HelpNavigator.TableOfContents, null, useDefaultFile, source, context);
+        }
+
         /// <summary>Opens the topic (or table of contents, index...) in the help of the application.</summary>
         public static void ShowHelp(Control parent, HelpNavigator navigator, string keyword, bool useDefaultFile, HelpEventSource source, string context)
         {

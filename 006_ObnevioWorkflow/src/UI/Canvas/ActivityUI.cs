@@ -313,7 +313,7 @@ namespace Obnevio.Workflow.UI
         protected string GetDescriptionAndSummary()
         {
             CanvasUIBase canvas = this.Canvas;
-            string description = canvas == null || canvas.ShowActivityDescriptionsByDefault ? this.Activity.Description.Text : null;
+            string description = canvas == null || canvas.ShowActivityDescriptionsByDefault ? this.Activity.Description.Description : null;
             string summary = canvas == null || canvas.ShowActivitySummariesByDefault ? this.Activity.Description.Summary : null;
             if (string.IsNullOrEmpty(description))
                 return summary;

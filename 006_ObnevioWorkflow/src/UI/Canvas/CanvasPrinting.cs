@@ -33,7 +33,7 @@ namespace Obnevio.Workflow.UI
         protected override LfPrintDocument CreatePrintDocument(ISupportPrinting objectToPrint, int currentPage, bool rightToLeft)
         {
             CanvasUIBase canvas = (CanvasUIBase)objectToPrint;
-            return new CanvasPrintDocument(canvas, rightToLeft) { Title = canvas.Workflow.WorkflowName, Description = canvas.Workflow.RootActivity.Description.Text };
+            return new CanvasPrintDocument(canvas, rightToLeft) { Title = canvas.Workflow.WorkflowName, Description = canvas.Workflow.RootActivity.Description.Description };
         }
     }
 

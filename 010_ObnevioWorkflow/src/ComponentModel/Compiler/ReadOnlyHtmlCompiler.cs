@@ -42,8 +42,8 @@ namespace Obnevio.Workflow.ComponentModel.Compiler
         /// <summary>What stands between the workflow's name and its activities.</summary>
         protected virtual void WriteHeader(XmlWriter writer)
         {
-            if (!string.IsNullOrEmpty(this.root.Description.Text))
-                writer.WriteElementString("p", this.root.Description.Text);
+            if (!string.IsNullOrEmpty(this.root.Description.Description))
+                writer.WriteElementString("p", this.root.Description.Description);
         }
 
         private static void WriteActivities(XmlWriter writer, ICompositeActivityProxyEx parent)
@@ -59,8 +59,8 @@ namespace Obnevio.Workflow.ComponentModel.Compiler
                 writer.WriteElementString("b", activity.DisplayName);
                 Type type = activity.GetType();
                 writer.WriteString(" (" + AttributeHelper.GetDisplayName(type, type.Name) + ")");
-                if (!string.IsNullOrEmpty(activity.Description.Text))
-                    writer.WriteElementString("p", activity.Description.Text);
+                if (!string.IsNullOrEmpty(activity.Description.Description))
+                    writer.WriteElementString("p", activity.Description.Description);
                 ICompositeActivityProxyEx composite = activity as ICompositeActivityProxyEx;
                 if (composite != null)
                     WriteActivities(writer, composite);

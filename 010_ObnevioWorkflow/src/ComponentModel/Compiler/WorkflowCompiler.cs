@@ -45,7 +45,7 @@ namespace Obnevio.Workflow.ComponentModel.Compiler
                     root.ReadXml(reader, null, null);
                 }
                 result.Name = root.DisplayName;
-                result.Description = root.Description.Text;
+                result.Description = root.Description.Description;
                 result.WorkflowId = int.Parse(commandLine.WorkflowId, CultureInfo.InvariantCulture);
 
                 Activity workflow = new ProxyPublisher().Publish(root);

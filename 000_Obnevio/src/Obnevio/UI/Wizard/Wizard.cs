@@ -42,8 +42,17 @@ namespace Obnevio.UI.Wizard
             this.back.Click += (s, e) => this.Back();
             this.next.Click += (s, e) => this.Next();
             this.cancel.Click += (s, e) => this.Close(DialogResult.Cancel);
-            this.help.Click += (s, e) => this.OnHelpRequested(new HelpEventArgs(Point.Empty));
+            this.help.Click += (s, e) =>
+            {
+                if (this.HelpButtonClicked != null)
+                    this.HelpButtonClicked(this, EventArgs.Empty);
+                else
+                    this.OnHelpRequested(new HelpEventArgs(Point.Empty));
+            };
         }
+
+        /// <summary>The Help button was clicked; without a handler the click asks for help as F1 does.</summary>
+        public event EventHandler HelpButtonClicked;
 
         public PageCollection Pages
         {

@@ -194,7 +194,7 @@ namespace Obnevio.Workflow.ComponentModel
             switch (propertyName)
             {
                 case DisplayNamePropertyName: return this.DisplayName;
-                case DescriptionPropertyName: return this.description.Text;
+                case DescriptionPropertyName: return this.description.Description;
                 case EnabledPropertyName: return this.Enabled;
             }
             PropertyInfo property = this.GetType().GetProperty(propertyName, BindingFlags.Instance | BindingFlags.Public);
@@ -209,7 +209,7 @@ namespace Obnevio.Workflow.ComponentModel
                     this.DisplayName = (string)value;
                     return true;
                 case DescriptionPropertyName:
-                    this.description.Text = (string)value;
+                    this.description.Description = (string)value;
                     return true;
                 case EnabledPropertyName:
                     this.Enabled = (bool)value;
@@ -672,7 +672,7 @@ namespace Obnevio.Workflow.ComponentModel
             copy.displayName = this.displayName;
             copy.safeName = this.safeName;
             copy.enabled = this.enabled;
-            copy.description.Text = this.description.Text;
+            copy.description.Description = this.description.Description;
             foreach (string property in this.GetPropertyNames())
             {
                 if (property == DisplayNamePropertyName || property == DescriptionPropertyName || property == EnabledPropertyName)
@@ -756,7 +756,7 @@ namespace Obnevio.Workflow.ComponentModel
             reader.MoveToContent();
             if (reader.NodeType == XmlNodeType.Element && reader.Name == XmlDescription)
             {
-                this.description.Text = reader.ReadElementContentAsString();
+                this.description.Description = reader.ReadElementContentAsString();
                 reader.MoveToContent();
             }
             if (reader.NodeType == XmlNodeType.Element && reader.Name == XmlBindings)
@@ -786,8 +786,8 @@ namespace Obnevio.Workflow.ComponentModel
 
         protected virtual void WriteProperties(XmlWriter writer)
         {
-            if (!string.IsNullOrEmpty(this.description.Text))
-                writer.WriteElementString(XmlDescription, this.description.Text);
+            if (!string.IsNullOrEmpty(this.description.Description))
+                writer.WriteElementString(XmlDescription, this.description.Description);
             if (this.bindings.Count > 0)
             {
                 writer.WriteStartElement(XmlBindings);

@@ -15,6 +15,12 @@ namespace Obnevio.Workflow.ComponentModel
         /// <summary>The workflow's connection profile that the entry is read with (the activity's, given before publishing).</summary>
         public Guid ProfileId { get; set; }
 
+        /// <summary>Adds the condition (or group) at the end.</summary>
+        public void Add(ConditionEx condition)
+        {
+            EntryConditions.Add(condition);
+        }
+
         /// <summary>How many conditions it holds, a group counting as one.</summary>
         public int Count
         {

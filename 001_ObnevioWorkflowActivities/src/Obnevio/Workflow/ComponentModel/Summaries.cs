@@ -66,7 +66,7 @@ namespace Obnevio.Workflow.ComponentModel
         public event EventHandler TextChanged;
 
         /// <summary>The description that the user wrote.</summary>
-        public string Text
+        public string Description
         {
             get { return this.text ?? string.Empty; }
             set
@@ -94,7 +94,7 @@ namespace Obnevio.Workflow.ComponentModel
 
         public override string ToString()
         {
-            return this.Text;
+            return this.Description;
         }
 
         /// <summary>

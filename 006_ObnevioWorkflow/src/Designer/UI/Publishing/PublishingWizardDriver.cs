@@ -10,7 +10,6 @@ using Obnevio.UI.Wizard;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.Conditions;
 using Obnevio.Workflow.ComponentModel.Conditions.Rules;
-using Obnevio.Workflow.Lfso;
 using Obnevio.Workflow.Objects;
 using Obnevio.Workflow.Notifications;
 using Obnevio.Workflow.UI;
@@ -442,7 +441,7 @@ namespace Obnevio.Workflow.Designer.UI.Publishing
                                 ConditionStartingRule rule = (ConditionStartingRule)this.startingRuleToPublish;
                                 // A new condition rule starts by firing on file creation and
                                 // targeting the root entry.
-                                rule.Trigger = ConditionStartingRuleTrigger.FileCreate;
+                                rule.Trigger = ConditionStartingRuleTrigger.Creation;
                                 rule.WorkflowInvokeTarget = ConditionStartingRuleTarget.RootEntry;
                                 // The wizard type follows the chosen rule type so that the help
                                 // topic and later checks match it.
@@ -682,7 +681,7 @@ namespace Obnevio.Workflow.Designer.UI.Publishing
             {
                 // The failure is wrapped with the rule-publishing message before being reported to
                 // the wizard.
-                Exception inner = WER.NewInvalidOperationException((int)CommonWorkflowStrings.Error_PublishRule, e);
+                Exception inner = WER.NewInvalidOperationException((int)WFErr.PublishRule, e);
                 wizard.NotifyConditionPublishFinished(false, inner);
             }
         }
@@ -739,7 +738,7 @@ namespace Obnevio.Workflow.Designer.UI.Publishing
             }
             catch (Exception e)
             {
-                Exception inner = WER.NewInvalidOperationException((int)CommonWorkflowStrings.Error_PublishWorkflow, e);
+                Exception inner = WER.NewInvalidOperationException((int)WFErr.PublishWorkflow, e);
                 wizard.Invoke(new Action<bool, Exception>(wizard.NotifyWorkflowPublishFinished), new object[] { false, inner });
             }
         }

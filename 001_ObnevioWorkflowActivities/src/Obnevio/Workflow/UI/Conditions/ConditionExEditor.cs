@@ -9,13 +9,17 @@ using Obnevio.Workflow.BusinessProcess.Filters;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.Conditions;
 
-namespace Obnevio.Workflow.UI.Conditions
+namespace Obnevio.Workflow.UI
 {
     /// <summary>Why the editor's menus are made again.</summary>
     public enum ConditionEditorRefreshMenuReason
     {
         StartingEventChanged,
     }
+}
+
+namespace Obnevio.Workflow.UI.Conditions
+{
 
     /// <summary>Values (connection profiles, ...) that narrow what an editor's conditions offer, by key.</summary>
     public class ConditionFilterService
