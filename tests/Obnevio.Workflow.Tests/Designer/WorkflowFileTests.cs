@@ -12,7 +12,7 @@ namespace Obnevio.Workflow.Tests.Designer
         public void AWorkflowSavedAndReopenedKeepsItsActivitiesAndMetadata()
         {
             var root = new SequentialWorkflowActivityProxy { DisplayName = "Order approval" };
-            root.Description.Text = "Routes orders";
+            root.Description.Description = "Routes orders";
             var workflow = new SequentialWorkflowCanvas(root);
             var step = new CompositeActivityProxyEx { DisplayName = "Review" };
             root.AddChild(step);
