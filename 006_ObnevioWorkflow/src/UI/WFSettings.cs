@@ -119,6 +119,12 @@ namespace Obnevio.Workflow.UI
         /// <summary>Whether publishing over a workflow already on the server asks first.</summary>
         public bool ConfirmUpdateWorkflow { get; set; }
 
+        /// <summary>Whether the publishing wizard always goes on to make a starting rule (its choice is not offered).</summary>
+        public bool AlwaysSetupStartingRuleInWizard { get; set; }
+
+        /// <summary>The connection profile the publishing wizard chose last; empty for the default profile.</summary>
+        public string PublishingWizardProfileName { get; set; }
+
         /// <summary>Whether publishing a new workflow offers to make a starting rule for it.</summary>
         public bool ShowNoRulesPromptForNewWorkflows { get; set; }
 

@@ -190,6 +190,68 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                     }
                 }
             }
+
+            // The search pane: the criteria saved under the name typed in the name dialog are among the user's saved
+            // searches; Search runs them on the server (whose given "select top n" query PostgreSQL refuses: the search
+            // ends with that error and the button reads Search again).
+            public string SaveAndSearchFromThePane()
+            {
+                var wcf = new WcfSubsystem(new DefaultCommunicationFactory(), new CustomCommunicationFactory());
+                wcf.Create("wcfOperations");
+                using (var server = new Server(wcf))
+                {
+                    var registration = new WorkflowServerRegistration("localhost:18738");
+                    var host = new ServiceHost(new ManagementService { Wcf = wcf });
+                    host.AddServiceEndpoint(typeof(IManageWorkflow), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, registration.ManagementAddress);
+                    host.AddServiceEndpoint(typeof(IWorkflowServerApi), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, new Uri(registration.ManagementAddress, "Api"));
+                    FederatedServiceCredentials.ConfigureServiceHost(host, new Microsoft.IdentityModel.Configuration.ServiceConfiguration());
+                    host.Open();
+                    try
+                    {
+                        WFSettings.Current = WFSettings.Current ?? new WFSettings();
+                        string name = "Pane " + Guid.NewGuid().ToString("N");
+                        using (MainForm form = new MainForm())
+                        {
+                            DUIManager.Instance.Initialize(form);
+                            WorkflowApplication.Default.Registration = registration;
+                            var pane = DUIManager.Instance.SearchControl;
+                            pane.ProcessNotification(new Notifications.ConnectionHealthNotification(true));
+                            pane.LoadFilterOptions(new SearchFilterOptions { WorkflowName = name });
+                            var namer = new System.Windows.Forms.Timer { Interval = 200 };
+                            namer.Tick += (s, e) =>
+                            {
+                                RenameDialog dialog = Application.OpenForms.OfType<RenameDialog>().FirstOrDefault();
+                                if (dialog == null)
+                                    return;
+                                dialog.NewName = name;
+                                dialog.DialogResult = DialogResult.OK;
+                            };
+                            namer.Start();
+                            // The pane's menu as a click on its item tells it (Mono's PerformClick does not reach the menu's ItemClicked).
+                            Action<string> click = item => typeof(ToolStrip).GetMethod("OnItemClicked", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                                .Invoke(pane.ContextMenuStrip, new object[] { new ToolStripItemClickedEventArgs(pane.ContextMenuStrip.Items[item]) });
+                            click("uxSaveMenuItem");
+                            namer.Dispose();
+                            var listing = (Notifications.UpdateUserSearchListingNotification)new Actions.RetrieveUserSearchFiltersAction().Invoke();
+                            Assert.Equal(name, Assert.Single(listing.UserSearches, search => search.Name == name).Options.WorkflowName);
+
+                            Exception error = null;
+                            var finished = new ManualResetEvent(false);
+                            SearchManager.Instance.SearchFinished += (s, e) => { error = e.Value; finished.Set(); };
+                            click("uxSearchMenuItem");
+                            Assert.Equal(name, SearchManager.Instance.CurrentSearch.WorkflowName);
+                            Assert.True(finished.WaitOne(TimeSpan.FromSeconds(30)));
+                            Application.DoEvents();
+                            Assert.Equal("Search", pane.Controls.OfType<Button>().Single().Text);
+                            return error == null ? null : error.Message;
+                        }
+                    }
+                    finally
+                    {
+                        host.Close();
+                    }
+                }
+            }
         }
 
         [Fact]
@@ -213,6 +275,17 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
             AppDomain domain = AppDomain.CreateDomain("Delete", null, setup);
             domain.ExecuteAssembly(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Obnevio.Workflow.Activities.83.Processor.exe"), new[] { "GetErrorLog:" });
             Assert.True(((IsolatedRun)domain.CreateInstanceAndUnwrap(typeof(IsolatedRun).Assembly.FullName, typeof(IsolatedRun).FullName)).DeleteFromTheDesigner());
+        }
+
+        [Fact]
+        public void ASearchIsSavedAndRunFromTheSearchPane()
+        {
+            AppDomainSetup setup = AppDomain.CurrentDomain.SetupInformation;
+            setup.ShadowCopyFiles = "false";
+            AppDomain domain = AppDomain.CreateDomain("Search", null, setup);
+            domain.ExecuteAssembly(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Obnevio.Workflow.Activities.83.Processor.exe"), new[] { "GetErrorLog:" });
+            string error = ((IsolatedRun)domain.CreateInstanceAndUnwrap(typeof(IsolatedRun).Assembly.FullName, typeof(IsolatedRun).FullName)).SaveAndSearchFromThePane();
+            Assert.True(error.Contains("syntax error"), error);
         }
     }
 }
