@@ -23,12 +23,6 @@ namespace Obnevio.Workflow.Objects
         {
         }
 
-        /// <summary>Whether the workflow is a business process (the server's workflow flag 2, as its report of business process instances reads it).</summary>
-        public PublishedWorkflowType WorkflowType
-        {
-            get { return (this.Information.Flags & 2) != 0 ? PublishedWorkflowType.BusinessProcess : PublishedWorkflowType.Workflow; }
-        }
-
         public DateTime LastUpdated
         {
             get { return this.Information.LastUpdated; }
@@ -110,6 +104,12 @@ namespace Obnevio.Workflow.Objects
         public void QueueWorkflowWithMappedParameters(string ruleName, StartingEntry startingEntry, Obnevio.Workflow.ComponentModel.Initiator initiator, WorkflowCreationOptions options, Dictionary<string, object> inputParameters)
         {
             QueueWorkflowWithMappedParameters(this.Connection, this.Name, ruleName, startingEntry, initiator, options, inputParameters);
+        }
+
+        /// <summary>A business process when one of its starting rules is a business process's (client) rule.</summary>
+        public PublishedWorkflowType WorkflowType
+        {
+            get { return this.StartingRules.Any(rule => rule.RuleType == StartingRuleType.BusinessProcess) ? PublishedWorkflowType.BusinessProcess : PublishedWorkflowType.Standard; }
         }
 
         /// <summary>The parameters the workflow takes, as the server reads them from its published source.</summary>
@@ -209,10 +209,10 @@ namespace Obnevio.Workflow.Objects
         }
     }
 
-    /// <summary>What a published workflow is: a plain workflow or a business process.</summary>
+    /// <summary>What a published workflow is started as: by its rules and users, or as a repository business process.</summary>
     public enum PublishedWorkflowType
     {
-        Workflow,
+        Standard,
         BusinessProcess,
     }
 }
