@@ -24,7 +24,6 @@ using Obnevio.Project;
 using Obnevio.Project.Feedback;
 using Obnevio.Collections;
 using Obnevio.ComponentModel;
-using Obnevio.Workflow.Common.Text;
 using Obnevio.Workflow.UI.Svr;
 using Obnevio.Workflow.UI.Search;
 using Obnevio.Workflow.Feedback;
