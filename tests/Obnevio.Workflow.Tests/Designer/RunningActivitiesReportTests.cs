@@ -12,7 +12,7 @@ using Xunit;
 namespace Obnevio.Workflow.Tests.Designer
 {
     // The running activities report's window: the server's lines of a workflow's two versions make one row with
-    // its versions under it, and the chart menu charts the selected workflow.
+    // its versions under it, and the chart menu charts the selected workflow (its bar drawn).
     public class RunningActivitiesReportTests : IClassFixture<EditControlTests.Display>
     {
         [Fact]
@@ -40,6 +40,12 @@ namespace Obnevio.Workflow.Tests.Designer
                 charts.DropDownItems["uxCreateStatusesChart"].PerformClick();
                 StackedStatusGraph chart = Assert.Single(DUIManager.Instance.Items.OfType<StackedStatusGraph>());
                 Assert.Equal(5, Assert.Single(chart.Results).Count);
+                using (var bitmap = new System.Drawing.Bitmap(640, 480))
+                {
+                    chart.Size = bitmap.Size;
+                    chart.DrawToBitmap(bitmap, new System.Drawing.Rectangle(0, 0, 640, 480));
+                    Assert.NotEqual(System.Drawing.Color.White.ToArgb(), bitmap.GetPixel(320, 300).ToArgb());
+                }
             }
         }
     }
