@@ -116,7 +116,6 @@ namespace Obnevio.Workflow.UI
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
-            int initialId = this.SelectedWorkflowId;
             this.Connection = WorkflowConnection.CreateDefaultConnection();
             this.workflows.AddRange(this.Connection.Database.GetPublishedWorkflows().OrderBy(workflow => workflow.Name, StringComparer.CurrentCultureIgnoreCase));
             this.uxWorkflow.Items.AddRange(this.workflows.Select(workflow => (object)workflow.Name).ToArray());
@@ -130,11 +129,17 @@ namespace Obnevio.Workflow.UI
                     : info.CurrentWorkflowInfo.HasBeenModified ? string.Format("\"{0}\" has changes that are not published: running it offers to publish them first.", info.CurrentWorkflowInfo.WorkflowDisplayName)
                     : string.Empty;
 
-            this.SelectedWorkflowId = initialId;
             if (!string.IsNullOrEmpty(this.InitiallySelectedWorkflow))
                 this.uxWorkflow.SelectedItem = this.InitiallySelectedWorkflow;
             else if (this.uxWorkflow.Items.Count > 0)
                 this.uxWorkflow.SelectedIndex = 0;
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && this.Connection != null)
+                this.Connection.Dispose();
+            base.Dispose(disposing);
         }
 
         /// <summary>Shows the parameters of the workflow selected, then the options saved for it.</summary>
