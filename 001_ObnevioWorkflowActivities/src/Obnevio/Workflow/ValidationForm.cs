@@ -29,6 +29,9 @@ namespace Obnevio.Workflow
         public bool SkipValidation { get; set; }
 
         public bool PreviouslyUnpublished { get; set; }
+
+        /// <summary>The text of a Cancel button beside OK (the form answers Cancel); none when not set.</summary>
+        public string CancelButtonText { get; set; }
     }
 
     /// <summary>Shows what the validators are checking and lists the messages they report.</summary>
@@ -57,6 +60,12 @@ namespace Obnevio.Workflow
             this.Controls.Add(this.actionLabel);
             this.Controls.Add(ok);
             this.AcceptButton = ok;
+            if (options.CancelButtonText != null)
+            {
+                Button cancel = new Button { Text = options.CancelButtonText, DialogResult = DialogResult.Cancel, Dock = DockStyle.Bottom };
+                this.Controls.Add(cancel);
+                this.CancelButton = cancel;
+            }
             this.ClientSize = new Size(560, 320);
         }
 

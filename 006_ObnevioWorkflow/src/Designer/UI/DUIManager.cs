@@ -354,14 +354,25 @@ namespace Obnevio.Workflow.Designer.UI
         /// <summary>Shows the validation messages of the document's enabled activities; its answer (OK: go on).</summary>
         public DialogResult ShowValidationForm(IWorkflowUIDocument document, ValidationFormOptions options)
         {
-            using (ValidationForm form = new ValidationForm(options))
-            {
-                foreach (IActivityProxyEx activity in document.Workflow.GetAllActivities())
-                    if (activity.Enabled)
-                        foreach (ValidationError error in activity.ValidationErrors)
-                            form.AddError(new MetadataValidationError(error.ErrorText, activity, error.IsWarning ? ErrorLevel.Warning : ErrorLevel.Error));
+            using (ValidationForm form = CreateValidationForm(document, options))
                 return this.ShowDialog(form);
-            }
+        }
+
+        /// <summary>As <see cref="ShowValidationForm(IWorkflowUIDocument, ValidationFormOptions)"/>, over the given window (a wizard's).</summary>
+        public DialogResult ShowValidationForm(IWin32Window owner, IWorkflowUIDocument document, ValidationFormOptions options)
+        {
+            using (ValidationForm form = CreateValidationForm(document, options))
+                return form.ShowDialog(owner);
+        }
+
+        private static ValidationForm CreateValidationForm(IWorkflowUIDocument document, ValidationFormOptions options)
+        {
+            ValidationForm form = new ValidationForm(options);
+            foreach (IActivityProxyEx activity in document.Workflow.GetAllActivities())
+                if (activity.Enabled)
+                    foreach (ValidationError error in activity.ValidationErrors)
+                        form.AddError(new MetadataValidationError(error.ErrorText, activity, error.IsWarning ? ErrorLevel.Warning : ErrorLevel.Error));
+            return form;
         }
 
         /// <summary>The full screen view while it is shown, else null.</summary>

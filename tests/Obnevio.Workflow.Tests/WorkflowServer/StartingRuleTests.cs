@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.ServiceModel;
+using System.Text;
+using System.Windows.Forms;
+using Microsoft.IdentityModel.Tokens;
+using Obnevio.UI.Wizard;
+using Obnevio.Workflow.ComponentModel.Conditions.Rules;
+using Obnevio.Workflow.Connection;
+using Obnevio.Workflow.Designer;
+using Obnevio.Workflow.Designer.UI;
+using Obnevio.Workflow.Designer.UI.Publishing;
+using Obnevio.Workflow.Objects;
+using Obnevio.Workflow.Operations;
+using Obnevio.Workflow.Runtime;
+using Obnevio.Workflow.Tests.Runtime;
+using Obnevio.Workflow.Tests.UI;
+using Obnevio.Workflow.UI;
+using Xunit;
+
+namespace Obnevio.Workflow.Tests.WorkflowServer
+{
+    // The designer's Add Starting Rule: the publishing wizard's rule pages make a condition rule of a published workflow on the server.
+    public class StartingRuleTests : IClassFixture<EditControlTests.Display>
+    {
+        [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple, IncludeExceptionDetailInFaults = true)]
+        class ManagementService : IManageWorkflow, IWorkflowServerApi
+        {
+            internal WcfSubsystem Wcf;
+            public ConnectionResults Connect(ConnectionOptions options) => Wcf.Connect(options);
+            public void Disconnect() => Wcf.Disconnect();
+            public void Ping() => Wcf.Ping();
+            public OperationResult ExecuteCommand(OperationCommand data) => Wcf.ExecuteOperation(data);
+            public TransferData TransferDataFromServer(ItemData data) => Wcf.TransferDataFromServer(data);
+        }
+
+        public class IsolatedRun : MarshalByRefObject
+        {
+            public void AddConditionRule()
+            {
+                var wcf = new WcfSubsystem(new DefaultCommunicationFactory(), new CustomCommunicationFactory());
+                wcf.Create("wcfOperations");
+                using (var server = new Server(wcf))
+                {
+                    var registration = new WorkflowServerRegistration("localhost:18741");
+                    var host = new ServiceHost(new ManagementService { Wcf = wcf });
+                    host.AddServiceEndpoint(typeof(IManageWorkflow), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, registration.ManagementAddress);
+                    host.AddServiceEndpoint(typeof(IWorkflowServerApi), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, new Uri(registration.ManagementAddress, "Api"));
+                    FederatedServiceCredentials.ConfigureServiceHost(host, new Microsoft.IdentityModel.Configuration.ServiceConfiguration());
+                    host.Open();
+                    try
+                    {
+                        using (var connection = new WorkflowConnection(WorkflowApplication.Default, registration, "Rule test"))
+                        {
+                            connection.Connect();
+                            string name = "Ruled " + Guid.NewGuid().ToString("N");
+                            var publish = new OperationCommand(KnownOperation.PublishDefinition);
+                            var source = new BinaryFileUpload { FileName = "ruled.wfx", Content = Encoding.UTF8.GetBytes("<SequentialWorkflowActivityProxy><Name>" + name + "</Name></SequentialWorkflowActivityProxy>") };
+                            connection.ExecuteCommand(publish, new Dictionary<string, BinaryFileUpload> { { "Source", source } });
+                            PublishedWorkflow published = connection.Database.GetPublishedWorkflow(name, true);
+
+                            WFSettings.Current = WFSettings.Current ?? new WFSettings();
+                            using (MainForm form = new MainForm())
+                            {
+                                DUIManager.Instance.Initialize(form);
+                                WorkflowApplication.Default.Registration = registration;
+                                // The user names the rule, picks the Move event started on the entry's source folder, keeps the blank condition and publishes.
+                                string ruleName = "Rule " + name;
+                                int ticks = 0;
+                                var user = new Timer { Interval = 200 };
+                                user.Tick += (s, e) =>
+                                {
+                                    PublishingWizard wizard = Application.OpenForms.OfType<PublishingWizard>().FirstOrDefault();
+                                    if (++ticks > 150)
+                                        Application.OpenForms.OfType<Form>().Where(f => f != form).ToList().ForEach(f => f.Close());
+                                    if (wizard == null || !wizard.WizardControl.NextEnabled)
+                                        return;
+                                    if (wizard.CurrentPageType == PublishingWizardPageType.RuleProperties)
+                                        wizard.RuleName = ruleName;
+                                    if (wizard.CurrentPageType == PublishingWizardPageType.ConditionProperties)
+                                    {
+                                        wizard.EventType = ConditionStartingRuleTrigger.Move;
+                                        wizard.InvokedEntry = ConditionStartingRuleTarget.CurrentFolder;
+                                    }
+                                    typeof(Wizard).GetMethod("Next", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(wizard.WizardControl, null);
+                                };
+                                user.Start();
+                                var created = (Notifications.RulesCreatedNotification)new AddStartingRuleAction(published).Invoke();
+                                user.Dispose();
+
+                                Assert.Equal(ruleName, Assert.Single(created.StartingRules).Name);
+                                var rule = Assert.IsType<ConditionStartingRule>(connection.Database.GetStartingRule(ruleName));
+                                Assert.Equal(published.Id, rule.WorkflowId);
+                                Assert.True(rule.IsActive);
+                                Assert.Equal(ConditionStartingRuleTrigger.Move, rule.Trigger);
+                                Assert.Equal(ConditionStartingRuleTarget.CurrentFolder, rule.WorkflowInvokeTarget);
+                                Assert.Contains("Type=\"Name\"", rule.RuleValue);
+                                Assert.Equal(ruleName, Assert.Single(published.StartingRules).Name);
+                            }
+                        }
+                    }
+                    finally
+                    {
+                        host.Close();
+                    }
+                }
+            }
+        }
+
+        [Fact]
+        public void AConditionRuleMadeInTheWizardIsKeptByTheServer()
+        {
+            AppDomainSetup setup = AppDomain.CurrentDomain.SetupInformation;
+            setup.ShadowCopyFiles = "false";
+            AppDomain domain = AppDomain.CreateDomain("Rule", null, setup);
+            domain.ExecuteAssembly(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Obnevio.Workflow.Activities.83.Processor.exe"), new[] { "GetErrorLog:" });
+            ((IsolatedRun)domain.CreateInstanceAndUnwrap(typeof(IsolatedRun).Assembly.FullName, typeof(IsolatedRun).FullName)).AddConditionRule();
+        }
+    }
+}
