@@ -202,7 +202,7 @@ namespace Obnevio.Workflow.Designer.UI
             form.Activate(this.PropertiesViewer);
             this.SearchToolbox = new SearchToolbox { Title = Resources.Command_ViewCommonSearches };
             form.DockTo(this.SearchToolbox, this.Toolbox, DockLocation.Center);
-            this.SearchControl = new SearchContainer { Key = "Search", Title = Resources.Command_TrackingSearchPane };
+            this.SearchControl = new SearchContainer { Key = SR.TrackingSearchKey, Title = Resources.Command_TrackingSearchPane };
             form.DockTo(this.SearchControl, this.SearchToolbox, DockLocation.Center);
             form.CloseWindow(this.SearchControl);
             if (this.DesignMode)

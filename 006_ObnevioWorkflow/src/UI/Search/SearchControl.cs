@@ -64,6 +64,9 @@ namespace Obnevio.Workflow.UI.Search
             this.AddCategory(CommonWorkflowStrings.Entry);
             this.AddRow(this.uxEntryPathLabel);
             this.AddRow(this.uxEntryPath);
+            // The room left stays under the last criterion.
+            this.uxCriteria.RowCount++;
+            this.uxCriteria.RowStyles.Add(new RowStyle(SizeType.Percent, 100));
             this.Controls.Add(this.uxCriteria);
 
             this.uxWorkflow.TextChanged += this.HandleCriterionChanged;
