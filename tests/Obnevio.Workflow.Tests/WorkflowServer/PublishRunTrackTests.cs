@@ -9,6 +9,7 @@ using System.Windows.Forms;
 using Microsoft.IdentityModel.Tokens;
 using Obnevio.UI;
 using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.ComponentModel.AttachedProperties;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.Connection;
 using Obnevio.Workflow.Designer;
@@ -192,6 +193,139 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                 }
             }
 
+            // The designer's Workflow > Publish: the workflow open on the canvas is published new, then again over itself as
+            // its next version; the canvas keeps the server's id and version.
+            public int[] PublishFromTheDesigner()
+            {
+                var wcf = new WcfSubsystem(new DefaultCommunicationFactory(), new CustomCommunicationFactory());
+                wcf.Create("wcfOperations");
+                using (var server = new Server(wcf))
+                {
+                    var registration = new WorkflowServerRegistration("localhost:18740");
+                    var host = new ServiceHost(new ManagementService { Wcf = wcf });
+                    host.AddServiceEndpoint(typeof(IManageWorkflow), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, registration.ManagementAddress);
+                    host.AddServiceEndpoint(typeof(IWorkflowServerApi), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, new Uri(registration.ManagementAddress, "Api"));
+                    FederatedServiceCredentials.ConfigureServiceHost(host, new Microsoft.IdentityModel.Configuration.ServiceConfiguration());
+                    host.Open();
+                    try
+                    {
+                        WFSettings.Current = new WFSettings { ShowNoRulesPromptForNewWorkflows = false, ShowNoRulesPromptForUpdatedWorkflows = false };
+                        string name = "Designer " + Guid.NewGuid().ToString("N");
+                        using (MainForm form = new MainForm())
+                        {
+                            DUIManager.Instance.Initialize(form);
+                            WorkflowApplication.Default.Registration = registration;
+                            IWorkflowUIDocument document = DUIManager.Instance.CreateNewCanvas(typeof(SequentialWorkflowCanvas), new Obnevio.Workflow.Activities.Proxies.LfSequentialWorkflowProxy(), name);
+                            var first = (Notifications.WorkflowPublishedNotification)new PublishWorkflowAction(document, PublishWorkflowActionFlags.HideResultPrompt).Invoke();
+                            Assert.True(first.CreatedNew);
+                            Assert.Equal(name, first.WorkflowObject.Name);
+                            var again = (Notifications.WorkflowPublishedNotification)new PublishWorkflowAction(document, PublishWorkflowActionFlags.HideResultPrompt | PublishWorkflowActionFlags.UpdateWithoutPrompt).Invoke();
+                            Assert.False(again.CreatedNew);
+                            Assert.True(document.HasBeenPublished);
+                            var metadata = ((ISupportCanvasMetadata)document.Workflow.RootActivity).MetadataStore;
+                            return new[] { first.WorkflowObject.Id, again.WorkflowObject.Id, metadata.GetMetadataItem(CanvasMetadataItem.ServerObjectId, 0), first.WorkflowObject.Version, metadata.GetMetadataItem(CanvasMetadataItem.ServerObjectVersion, 0) };
+                        }
+                    }
+                    finally
+                    {
+                        host.Close();
+                    }
+                }
+            }
+
+            // Publishing a business process whose name a live process of another source (a forms server) holds in the
+            // repository asks first; answered Yes, the process is taken over (its source becomes this server) and the
+            // workflow is published.
+            public string[] PublishTakingOverABusinessProcess()
+            {
+                var wcf = new WcfSubsystem(new DefaultCommunicationFactory(), new CustomCommunicationFactory());
+                wcf.Create("wcfOperations");
+                using (var server = new Server(wcf))
+                {
+                    var registration = new WorkflowServerRegistration("localhost:18742");
+                    var host = new ServiceHost(new ManagementService { Wcf = wcf });
+                    host.AddServiceEndpoint(typeof(IManageWorkflow), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, registration.ManagementAddress);
+                    host.AddServiceEndpoint(typeof(IWorkflowServerApi), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, new Uri(registration.ManagementAddress, "Api"));
+                    FederatedServiceCredentials.ConfigureServiceHost(host, new Microsoft.IdentityModel.Configuration.ServiceConfiguration());
+                    host.Open();
+                    try
+                    {
+                        WFSettings.Current = new WFSettings { ShowNoRulesPromptForNewWorkflows = false };
+                        string name = "Process " + Guid.NewGuid().ToString("N");
+                        Obnevio.RepositoryServer.Server.Open("localhost").CreateRepository(name, "admin", "secret");
+                        var profile = new Obnevio.Connection.ConnectionProfile(name, "localhost", name, "admin", "secret");
+                        ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = name, Type = WorkflowExternalObjectType.ConnectionProfile, Value = profile.ToXML() });
+                        // The repository access library has no business-process database (its first commit throws NotImplemented): the COM library's.
+                        Obnevio.Connection.ConnectionInfo.DefaultLFSOVersion = Obnevio.Connection.LfsoVersion.Lfso90;
+                        Obnevio.Connection.Lfso.LFBusinessProcess process;
+                        using (var repository = Obnevio.Connection.Lfso.LFConnection.OpenConnection(profile.ToConnectionInfo()))
+                        using (var processes = repository.Repository.GetBusinessProcessDatabase())
+                        {
+                            process = processes.CreateBusinessProcess();
+                            process.Name = name;
+                            process.Source = "Forms:srv1";
+                            process.Create();
+                        }
+                        Guid profileId = Guid.NewGuid();
+                        var root = new Obnevio.Workflow.Activities.Proxies.LfSequentialWorkflowProxy();
+                        root.SetAttachedPropertyContainer(new WorkflowConnectionProfileCollection().Name, new WorkflowConnectionProfileCollection { new WorkflowConnectionProfile { Name = name, ProfileId = profileId } });
+                        root.BusinessProcessOptions = new Obnevio.Workflow.ComponentModel.BusinessProcess.WorkflowBusinessProcessOptions { Enabled = true, Flags = Obnevio.Workflow.ComponentModel.BusinessProcess.WorkflowBusinessProcessFlags.ApprovalType, ConnectionProfileId = profileId.ToString() };
+                        using (MainForm form = new MainForm())
+                        using (var answer = new System.Windows.Forms.Timer { Interval = 200 })
+                        {
+                            DUIManager.Instance.Initialize(form);
+                            WorkflowApplication.Default.Registration = registration;
+                            IWorkflowUIDocument document = DUIManager.Instance.CreateNewCanvas(typeof(SequentialWorkflowCanvas), root, name);
+                            string asked = null;
+                            answer.Tick += (s, e) =>
+                            {
+                                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != form && f.Controls.OfType<Button>().Any(b => b.Text.Contains("Yes")));
+                                if (box == null)
+                                    return;
+                                answer.Stop();
+                                asked = box.Text;
+                                box.Controls.OfType<Button>().First(b => b.Text.Contains("Yes")).PerformClick();
+                            };
+                            answer.Start();
+                            var published = (Notifications.WorkflowPublishedNotification)new PublishWorkflowAction(document, PublishWorkflowActionFlags.HideResultPrompt).Invoke();
+
+                            // Its business-process rule configured (Workflow > Business Process): the instructions typed in the
+                            // dialog go to the repository's process and the rule on the server names the process.
+                            StartingRule rule = published.WorkflowObject.ConstructNewStartingRule(Obnevio.Workflow.ComponentModel.Conditions.Rules.StartingRuleType.BusinessProcess);
+                            rule.Name = name;
+                            rule.Create();
+                            answer.Dispose();
+                            using (var configure = new System.Windows.Forms.Timer { Interval = 200 })
+                            {
+                                configure.Tick += (s, e) =>
+                                {
+                                    Form warning = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Controls.OfType<Button>().Any(b => b.Text.Contains("Yes")));
+                                    if (warning != null)
+                                        warning.Controls.OfType<Button>().First(b => b.Text.Contains("Yes")).PerformClick();
+                                    BusinessProcessConfigurationForm dialog = Application.OpenForms.OfType<BusinessProcessConfigurationForm>().FirstOrDefault();
+                                    if (dialog == null || warning != null || dialog.InstructionsControl.Instructions == "Sign the order")
+                                        return;
+                                    dialog.InstructionsControl.Instructions = "Sign the order";
+                                    // Clicked after the tick, so that the next tick answers the no-filters warning OK asks first.
+                                    dialog.BeginInvoke((Action)((Button)dialog.Controls.Find("uxOK", true).Single()).PerformClick);
+                                };
+                                configure.Start();
+                                var manage = new ManageBusinessProcessAction(published.WorkflowObject, rule);
+                                Assert.Null(manage.Invoke().Error);
+                                Assert.False(manage.WasCancelled);
+                            }
+                            var ruleDocument = new Obnevio.Workflow.ComponentModel.Objects.ClientStartingRuleDocument();
+                            ruleDocument.LoadXml(published.WorkflowObject.Connection.Database.GetStartingRule(name).RuleValue);
+                            return new[] { published.WorkflowObject.Name, process.Source, asked, ServerApplication.Instance.ServiceName, process.StartInstructions, ruleDocument.BusinessProcessId == process.Id ? "same" : "other" };
+                        }
+                    }
+                    finally
+                    {
+                        host.Close();
+                    }
+                }
+            }
+
             // The search pane and toolbox: the criteria saved under the name typed in the name dialog show among the
             // toolbox's saved searches; the pane's Search and the toolbox item each run them on the server (whose given
             // "select top n" query PostgreSQL refuses: the search ends with that error and the button reads Search again).
@@ -299,6 +433,34 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
             domain.ExecuteAssembly(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Obnevio.Workflow.Activities.83.Processor.exe"), new[] { "GetErrorLog:" });
             string error = ((IsolatedRun)domain.CreateInstanceAndUnwrap(typeof(IsolatedRun).Assembly.FullName, typeof(IsolatedRun).FullName)).SaveAndSearchFromThePane();
             Assert.True(error.Contains("syntax error"), error);
+        }
+
+        [Fact]
+        public void AWorkflowIsPublishedFromTheDesigner()
+        {
+            AppDomainSetup setup = AppDomain.CurrentDomain.SetupInformation;
+            setup.ShadowCopyFiles = "false";
+            AppDomain domain = AppDomain.CreateDomain("Publish", null, setup);
+            domain.ExecuteAssembly(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Obnevio.Workflow.Activities.83.Processor.exe"), new[] { "GetErrorLog:" });
+            int[] ids = ((IsolatedRun)domain.CreateInstanceAndUnwrap(typeof(IsolatedRun).Assembly.FullName, typeof(IsolatedRun).FullName)).PublishFromTheDesigner();
+            Assert.Equal(ids[0], ids[1]);
+            Assert.Equal(ids[0], ids[2]);
+            Assert.Equal(ids[3] + 1, ids[4]);
+        }
+
+        [Fact]
+        public void ABusinessProcessIsTakenOverAndConfiguredFromTheDesigner()
+        {
+            AppDomainSetup setup = AppDomain.CurrentDomain.SetupInformation;
+            setup.ShadowCopyFiles = "false";
+            AppDomain domain = AppDomain.CreateDomain("Process", null, setup);
+            domain.ExecuteAssembly(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Obnevio.Workflow.Activities.83.Processor.exe"), new[] { "GetErrorLog:" });
+            string[] result = ((IsolatedRun)domain.CreateInstanceAndUnwrap(typeof(IsolatedRun).Assembly.FullName, typeof(IsolatedRun).FullName)).PublishTakingOverABusinessProcess();
+            Assert.StartsWith("Process ", result[0]);
+            Assert.Equal("WF:" + result[3], result[1]);
+            Assert.NotNull(result[2]);
+            Assert.Contains("Sign the order", result[4]);
+            Assert.Equal("same", result[5]);
         }
     }
 }
