@@ -70,8 +70,7 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                                 // The user names the rule, picks the Move event started on the entry's source folder, keeps the blank condition and publishes.
                                 string ruleName = "Rule " + name;
                                 int ticks = 0;
-                                var user = new Timer { Interval = 200 };
-                                user.Tick += (s, e) =>
+                                EventHandler tick = (s, e) =>
                                 {
                                     PublishingWizard wizard = Application.OpenForms.OfType<PublishingWizard>().FirstOrDefault();
                                     if (++ticks > 150)
@@ -87,6 +86,8 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                                     }
                                     typeof(Wizard).GetMethod("Next", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(wizard.WizardControl, null);
                                 };
+                                var user = new Timer { Interval = 200 };
+                                user.Tick += tick;
                                 user.Start();
                                 var created = (Notifications.RulesCreatedNotification)new AddStartingRuleAction(published).Invoke();
                                 user.Dispose();
@@ -99,6 +100,19 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                                 Assert.Equal(ConditionStartingRuleTarget.CurrentFolder, rule.WorkflowInvokeTarget);
                                 Assert.Contains("Type=\"Name\"", rule.RuleValue);
                                 Assert.Equal(ruleName, Assert.Single(published.StartingRules).Name);
+
+                                // A schedule rule (the schedule editor's new daily trigger) is scheduled by the server at once.
+                                ruleName = "Schedule " + name;
+                                ticks = 0;
+                                user = new Timer { Interval = 200 };
+                                user.Tick += tick;
+                                user.Start();
+                                new AddStartingRuleAction(published, true).Invoke();
+                                user.Dispose();
+                                StartingRule schedule = connection.Database.GetStartingRule(ruleName);
+                                Assert.Equal(StartingRuleType.Schedule, schedule.RuleType);
+                                Assert.True(ScheduledTaskHelper.DoesScheduleExist(schedule.RuleId, published.Id));
+                                Assert.NotNull(Obnevio.Project.TaskScheduler.Trigger.Create(schedule.RuleValue).NextEventAfter(DateTime.Now));
                             }
                         }
                     }
