@@ -199,7 +199,7 @@ namespace Obnevio.Workflow.UI.Search
             // Notification types not listed here are ignored.
             switch (notification.Type)
             {
-                case DesignerNotificationType.UpdateWorkflowListing:
+                case DesignerNotificationType.ViewWorkflowListing:
                     {
                         UpdateWorkflowListingNotification value = (UpdateWorkflowListingNotification)notification;
                         this.uxSearchCriteria.ReceiveNotification(SearchControlNotificationType.UpdateWorkflowListing,
