@@ -89,6 +89,7 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                                 var user = new Timer { Interval = 200 };
                                 user.Tick += tick;
                                 user.Start();
+                                DateTime before = DateTime.UtcNow;
                                 var created = (Notifications.RulesCreatedNotification)new AddStartingRuleAction(published).Invoke();
                                 user.Dispose();
 
@@ -100,6 +101,8 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                                 Assert.Equal(ConditionStartingRuleTarget.CurrentFolder, rule.WorkflowInvokeTarget);
                                 Assert.Contains("Type=\"Name\"", rule.RuleValue);
                                 Assert.Equal(ruleName, Assert.Single(published.StartingRules).Name);
+                                // The subscribers see that the rules changed (and read them again).
+                                Assert.True(connection.Database.PublishingStats.RulesLastModifedUTC >= before);
 
                                 // A schedule rule (the schedule editor's new daily trigger) is scheduled by the server at once.
                                 ruleName = "Schedule " + name;

@@ -14,7 +14,7 @@ namespace Obnevio.Workflow.Operations.Subscriber
     /// The downloads the subscriber and the designer ask for beside the other factories' ones: a
     /// server option's value (by its id), the subscribers' starting rules (those reacting to
     /// repository events, active, with their conditions; a name limits them to that workflow),
-    /// when the rules last changed (the latest publish), and a workflow's own option (Id, Option).
+    /// when the rules last changed (the latest publish, or the server's last change of a rule), and a workflow's own option (Id, Option).
     /// </summary>
     internal sealed class ClientDownloadFactory : CommunicationServiceFactory
     {
@@ -66,7 +66,9 @@ namespace Obnevio.Workflow.Operations.Subscriber
                         DbCommand command = connection.CreateCommand();
                         command.CommandText = "select max(last_update) from workflow_code";
                         object last = CommandExecutor.ExecuteScalar(command, true);
-                        return last is DateTime ? new MemoryDownload<DateTime>((DateTime)last) : new MemoryDownload<DateTime>();
+                        // A rule saved or deleted since (the server's RulesLastUpdated) counts as a change too.
+                        DateTime rulesUpdated = ServerApplication.Instance.RulesLastUpdated;
+                        return new MemoryDownload<DateTime>(last is DateTime && (DateTime)last > rulesUpdated ? (DateTime)last : rulesUpdated);
                     }
 
                 case KnownTransfer.WebService:
