@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Collections;
 using System.IO;
 using System.Windows.Forms;
@@ -416,5 +417,61 @@ namespace Obnevio.Connection.Lfso
         public virtual LFEntryAccessRule CreateEntryAccessRule(NTAccount account, LFAccessRight entryRights,
                                                                 LFEntryAceScope scope, AccessControlType type) { throw new NotSupportedException(); }
         #endregion // Abstract methods
+
+        #region Records management
+
+        /// <summary>The Repository Access session of the connection; the COM libraries have no records management.</summary>
+        private Obnevio.RepositoryAccess.Session RecordsSession
+        {
+            get
+            {
+                Obnevio.RepositoryAccess.Session session = this.Connection == null ? null : this.Connection.BackingObject as Obnevio.RepositoryAccess.Session;
+                if (session == null)
+                    throw WER.NewNotSupportedException(Obnevio.Workflow.WorkflowMessages.RecordsManagementMethodsAreNotSupported);
+                return session;
+            }
+        }
+
+        public IEnumerable<RepositoryAccess91.LFEventRA> GetAllRecordEvents()
+        {
+            return Obnevio.RepositoryAccess.Records.RecordsDefinitions.GetAllEvents(this.RecordsSession).Select(e => new RepositoryAccess91.LFEventRA(e)).ToList();
+        }
+
+        public RepositoryAccess91.LFEventRA GetRecordEvent(int id)
+        {
+            return new RepositoryAccess91.LFEventRA(Obnevio.RepositoryAccess.Records.RecordsDefinitions.GetEvent(this.RecordsSession, id));
+        }
+
+        public IEnumerable<RepositoryAccess91.LFCycleRA> GetAllCycles()
+        {
+            return Obnevio.RepositoryAccess.Records.RecordsDefinitions.GetAllCycles(this.RecordsSession).Select(c => new RepositoryAccess91.LFCycleRA(c)).ToList();
+        }
+
+        public IEnumerable<RepositoryAccess91.LFRecordLocationRA> GetAllRecordLocations()
+        {
+            return Obnevio.RepositoryAccess.Records.RecordsDefinitions.GetAllLocations(this.RecordsSession).Select(l => new RepositoryAccess91.LFRecordLocationRA(l)).ToList();
+        }
+
+        public IEnumerable<RepositoryAccess91.LFCutoffInstructionRA> GetAllCutoffInstructions()
+        {
+            return Obnevio.RepositoryAccess.Records.RecordsDefinitions.GetAllCutoffInstructions(this.RecordsSession).Select(c => new RepositoryAccess91.LFCutoffInstructionRA(c)).ToList();
+        }
+
+        public RepositoryAccess91.LFCutoffInstructionRA GetCutoffInstructionById(int id)
+        {
+            return new RepositoryAccess91.LFCutoffInstructionRA(Obnevio.RepositoryAccess.Records.RecordsDefinitions.GetCutoffInstruction(this.RecordsSession, id));
+        }
+
+        public RepositoryAccess91.LFRetentionScheduleRA[] GetAllRetentionSchedules()
+        {
+            return Obnevio.RepositoryAccess.Records.RecordsDefinitions.GetAllSchedules(this.RecordsSession).Select(r => new RepositoryAccess91.LFRetentionScheduleRA(r)).ToArray();
+        }
+
+        public RepositoryAccess91.LFRetentionScheduleRA GetRetentionScheduleById(int id)
+        {
+            return new RepositoryAccess91.LFRetentionScheduleRA(Obnevio.RepositoryAccess.Records.RecordsDefinitions.GetSchedule(this.RecordsSession, id));
+        }
+
+        #endregion // Records management
     }
 }

@@ -75,13 +75,88 @@ namespace Obnevio.RepositoryAccess.Records
 
 namespace Obnevio.RepositoryAccess.Records
 {
-    /// <summary>A cutoff instruction of the repository: the events whose dates it reads.</summary>
+    /// <summary>A cutoff instruction of the repository: when records are cut off, and the events whose dates it reads.</summary>
     public class CutoffCriterionInfo
     {
         readonly List<int> events = new List<int>();
         internal CutoffCriterionInfo(int id) { Id = id; }
         public int Id { get; }
+        public string Name { get; internal set; }
+        public string Description { get; internal set; }
+        /// <summary>The number of the retention type (after an event, a time, or both).</summary>
+        public int RetentionType { get; internal set; }
+        public int CalendarCycleId { get; internal set; }
+        public int Interval { get; internal set; }
+        /// <summary>The number of the action taken when the instruction triggers.</summary>
+        public int TriggerAction { get; internal set; }
+        public int TriggerLocationId { get; internal set; }
+        public int TriggerLinkTypeId { get; internal set; }
         public bool ContainsEvent(int eventId) => events.Contains(eventId);
+    }
+
+    /// <summary>An event of the repository that records wait for (its date is set on each record).</summary>
+    public class RecordEventInfo
+    {
+        internal RecordEventInfo(int id, string name, string description) { Id = id; Name = name; Description = description; }
+        public int Id { get; }
+        public string Name { get; }
+        public string Description { get; }
+    }
+
+    /// <summary>A calendar cycle (when cutoffs fall): its code and description.</summary>
+    public class CycleInfo
+    {
+        internal CycleInfo(int id, string code, string description) { Id = id; Code = code; Description = description; }
+        public int Id { get; }
+        public string Code { get; }
+        public string Description { get; }
+    }
+
+    /// <summary>A place records are transferred to.</summary>
+    public class RecordLocationInfo
+    {
+        internal RecordLocationInfo(int id, string name) { Id = id; Name = name; }
+        public int Id { get; }
+        public string Name { get; }
+    }
+
+    /// <summary>A retention (disposition) schedule: how long records are kept and what happens then.</summary>
+    public class DispositionScheduleInfo
+    {
+        internal DispositionScheduleInfo(int id, string name) { Id = id; Name = name; }
+        public int Id { get; }
+        public string Name { get; }
+        public string Type { get; internal set; }
+        public int HoldMonths { get; internal set; }
+        public string Location { get; internal set; }
+        public bool? KeepMetadata { get; internal set; }
+        public string AltEvent { get; internal set; }
+        public string AltSchedule { get; internal set; }
+    }
+
+    /// <summary>The records-management definitions of a repository (events, cycles, locations, cutoff instructions, schedules).</summary>
+    public static class RecordsDefinitions
+    {
+        class Store
+        {
+            public readonly List<RecordEventInfo> Events = new List<RecordEventInfo>();
+            public readonly List<CycleInfo> Cycles = new List<CycleInfo>();
+            public readonly List<RecordLocationInfo> Locations = new List<RecordLocationInfo>();
+            public readonly List<DispositionScheduleInfo> Schedules = new List<DispositionScheduleInfo>();
+        }
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Core.Repository, Store> stores = new System.Runtime.CompilerServices.ConditionalWeakTable<Core.Repository, Store>();
+        static Store Of(Session session) => stores.GetOrCreateValue(session.Repo);
+        static T Find<T>(List<T> list, Func<T, bool> match, string what) { lock (list) return list.FirstOrDefault(match) ?? throw new ObnevioRepositoryException(what + " not found.", Core.ErrorCodes.EntryNotFound); }
+        static IList<T> All<T>(List<T> list) { lock (list) return list.ToList(); }
+
+        public static IList<RecordEventInfo> GetAllEvents(Session session) => All(Of(session).Events);
+        public static RecordEventInfo GetEvent(Session session, int id) => Find(Of(session).Events, e => e.Id == id, "Event " + id);
+        public static IList<CycleInfo> GetAllCycles(Session session) => All(Of(session).Cycles);
+        public static IList<RecordLocationInfo> GetAllLocations(Session session) => All(Of(session).Locations);
+        public static IList<CutoffCriterionInfo> GetAllCutoffInstructions(Session session) => CutoffInstructions.All(session);
+        public static CutoffCriterionInfo GetCutoffInstruction(Session session, int id) => CutoffInstructions.Find(session, id) ?? throw new ObnevioRepositoryException("Cutoff instruction " + id + " not found.", Core.ErrorCodes.EntryNotFound);
+        public static IList<DispositionScheduleInfo> GetAllSchedules(Session session) => All(Of(session).Schedules);
+        public static DispositionScheduleInfo GetSchedule(Session session, int id) => Find(Of(session).Schedules, e => e.Id == id, "Retention schedule " + id);
     }
 
     /// <summary>The records-management state of an entry, as the server keeps it.</summary>
@@ -134,6 +209,7 @@ namespace Obnevio.RepositoryAccess.Records
     {
         static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Core.Repository, List<CutoffCriterionInfo>> stores = new System.Runtime.CompilerServices.ConditionalWeakTable<Core.Repository, List<CutoffCriterionInfo>>();
         internal static CutoffCriterionInfo Find(Session session, int id) { var store = stores.GetOrCreateValue(session.Repo); lock (store) return store.FirstOrDefault(c => c.Id == id); }
+        internal static IList<CutoffCriterionInfo> All(Session session) { var store = stores.GetOrCreateValue(session.Repo); lock (store) return store.ToList(); }
     }
 
     /// <summary>A record series: a folder of records that share their retention.</summary>

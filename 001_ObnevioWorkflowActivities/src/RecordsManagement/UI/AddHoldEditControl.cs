@@ -2,7 +2,7 @@ namespace Obnevio.Workflow.Activities.RecordsManagement.UI
 {
     using System;
     using System.Windows.Forms;
-    using Obnevio.Connection.Lfso.RepositoryAccess;
+    using Obnevio.Connection.Lfso.RepositoryAccess91;
     using Obnevio.UI;
     using Obnevio.Workflow.ComponentModel;
     using Obnevio.Workflow.Runtime;

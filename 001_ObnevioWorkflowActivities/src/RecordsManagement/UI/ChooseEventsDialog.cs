@@ -8,7 +8,7 @@ namespace Obnevio.Workflow.Activities.RecordsManagement.UI
     using System.Linq;
     using System.Windows.Forms;
     using Obnevio.Connection;
-    using Obnevio.Connection.Lfso.RepositoryAccess;
+    using Obnevio.Connection.Lfso.RepositoryAccess91;
     using Obnevio.UI;
 
     /// <summary>

@@ -1,6 +1,6 @@
 namespace Obnevio.Workflow.Activities.RecordsManagement.UI
 {
-    using Obnevio.Connection.Lfso.RepositoryAccess;
+    using Obnevio.Connection.Lfso.RepositoryAccess91;
     using Obnevio.Connection.Lfso;
     using Obnevio.Connection;
     using Obnevio.UI;

@@ -259,7 +259,7 @@ namespace Obnevio.Workflow.Activities.RecordsManagement.UI
                         var repository = connection.Repository;
                         foreach (var eventItem in eventItems)
                         {
-                            Obnevio.Connection.Lfso.RepositoryAccess.LFEventRA eventRA = repository.GetRecordEvent(eventItem.Id);
+                            Obnevio.Connection.Lfso.RepositoryAccess91.LFEventRA eventRA = repository.GetRecordEvent(eventItem.Id);
                             if (eventRA != null)
                             {
                                 eventItem.Name = eventRA.Name;

@@ -1,6 +1,6 @@
 using Obnevio.Connection;
 using Obnevio.Connection.Lfso;
-using Obnevio.Connection.Lfso.RepositoryAccess;
+using Obnevio.Connection.Lfso.RepositoryAccess91;
 using Obnevio.UI;
 using System;
 using System.Collections.Generic;
