@@ -47,18 +47,19 @@ namespace Obnevio.Workflow.ComponentModel
 
         /// <summary>An input parameter that stands for the tokens of those names.</summary>
         public WorkflowUserParameter(string tokenName, string[] value, bool isMultivalued, TokenMetaTypes tokenTags, string[] sourceNames)
-            : this(tokenName, value, isMultivalued, tokenTags, false)
+            : this(tokenName, value, isMultivalued, tokenTags, true)
         {
             this.SourceNames = sourceNames;
         }
 
-        public WorkflowUserParameter(string tokenName, string[] value, bool isMultivalued, TokenMetaTypes tokenTags, bool isOutput)
+        /// <summary>A parameter a starter passes in (isInput) or gets out (the invoke step's edit control gives false for an output).</summary>
+        public WorkflowUserParameter(string tokenName, string[] value, bool isMultivalued, TokenMetaTypes tokenTags, bool isInput)
         {
             this.TokenName = tokenName;
             this.Value.AddRange(value);
             this.IsMultivalued = isMultivalued;
             this.TokenTags = tokenTags;
-            this.Style = isOutput ? ParameterStyle.Out : ParameterStyle.In;
+            this.Style = isInput ? ParameterStyle.In : ParameterStyle.Out;
         }
 
         public TokenMetaTypes TokenTags { get; set; }

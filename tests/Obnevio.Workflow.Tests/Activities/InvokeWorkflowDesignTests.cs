@@ -23,7 +23,7 @@ namespace Obnevio.Workflow.Tests.Activities
             step.Workflow = new InvokeWorkflowReference { WorkflowName = "Child", Parameters = new List<IWorkflowParameter>
             {
                 new WorkflowUserParameter("Who", new string[0], false, TokenMetaTypes.String, new[] { "Who" }),
-                new WorkflowUserParameter("Result", new string[0], false, TokenMetaTypes.String, true),
+                new WorkflowUserParameter("Result", new string[0], false, TokenMetaTypes.String, false),
             }.AsReadOnly() };
             SequentialWorkflowActivityProxy designed = new SequentialWorkflowActivityProxy { DisplayName = "Caller" };
             designed.AddChild(step);
