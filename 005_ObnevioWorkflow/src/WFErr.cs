@@ -2247,6 +2247,10 @@ namespace Obnevio.Workflow
         /// 789: The file could not be opened from its original location {0}.
         /// </summary>
         public const int FileFromOriginalLocationCouldNotBeOpened = 789;
+        /// <summary>
+        /// 790: Records management is not supported by this repository.
+        /// </summary>
+        public const int RecordsManagementMethodsAreNotSupported = 790;
 
     }
 }

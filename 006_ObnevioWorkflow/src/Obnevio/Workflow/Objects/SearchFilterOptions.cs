@@ -24,12 +24,22 @@ namespace Obnevio.Workflow.Objects
             Executing = ComponentModel.WorkflowStatusProxy.Executing,
             Finished = ComponentModel.WorkflowStatusProxy.Finished,
             Canceled = ComponentModel.WorkflowStatusProxy.Canceled,
+            Running = ComponentModel.WorkflowStatusProxy.Running,
+            Suspended = ComponentModel.WorkflowStatusProxy.Suspended,
+            Completed = ComponentModel.WorkflowStatusProxy.Completed,
+            Terminated = ComponentModel.WorkflowStatusProxy.Terminated,
+            /// <summary>Idle: waiting for an event.</summary>
+            Waiting = ComponentModel.WorkflowStatusProxy.Idle,
+            // The server tracks no status of these two (a search for them finds nothing).
+            Paused = -2,
+            Unknown = -1,
         }
 
         /// <summary>How a start or status time criterion is given (the server's DateTimeStyle).</summary>
         public enum DateTimeStyle
         {
             None = ComponentModel.DataContracts.DateTimeStyle.None,
+            Any = ComponentModel.DataContracts.DateTimeStyle.Any,
         }
 
         /// <summary>The paging key: the server returns what lies after it (0: from the start).</summary>
@@ -50,12 +60,23 @@ namespace Obnevio.Workflow.Objects
         /// <summary>The most instances one search returns (0: the server's page of 50).</summary>
         public int PageSize { get; set; }
 
+        /// <summary>A copy of the criteria (its own list of statuses).</summary>
+        public SearchFilterOptions Clone()
+        {
+            SearchFilterOptions copy = (SearchFilterOptions)this.MemberwiseClone();
+            copy.Statuses = this.Statuses == null ? null : (WorkflowStatus[])this.Statuses.Clone();
+            return copy;
+        }
+
         /// <summary>Null or empty: every status.</summary>
         public WorkflowStatus[] Statuses { get; set; }
 
         public DateTimeStyle StartTimeStyle { get; set; }
 
         public DateTimeStyle StatusTimeStyle { get; set; }
+
+        /// <summary>Instances whose status changed at or after this time (UTC).</summary>
+        public DateTime? MinStatusTime { get; set; }
 
         /// <summary>The repository server's name (wildcards allowed).</summary>
         public string Server { get; set; }
@@ -107,6 +128,7 @@ namespace Obnevio.Workflow.Objects
                 Statuses = options.Statuses == null ? null : Array.ConvertAll(options.Statuses, status => (WorkflowStatus)status),
                 StartTimeStyle = (DateTimeStyle)options.StartTimeStyle,
                 StatusTimeStyle = (DateTimeStyle)options.StatusTimeStyle,
+                MinStatusTime = options.MinStatusTime,
                 Server = options.Server,
                 Repository = options.Repository,
                 ExecutingActivity = options.ActivityName,
@@ -139,6 +161,7 @@ namespace Obnevio.Workflow.Objects
                 Statuses = this.Statuses == null ? null : Array.ConvertAll(this.Statuses, status => (ComponentModel.WorkflowStatusProxy)status),
                 StartTimeStyle = (ComponentModel.DataContracts.DateTimeStyle)this.StartTimeStyle,
                 StatusTimeStyle = (ComponentModel.DataContracts.DateTimeStyle)this.StatusTimeStyle,
+                MinStatusTime = this.MinStatusTime,
                 Server = this.Server,
                 Repository = this.Repository,
                 ActivityName = this.ExecutingActivity,
