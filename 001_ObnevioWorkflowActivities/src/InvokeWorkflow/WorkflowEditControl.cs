@@ -699,7 +699,7 @@ namespace Obnevio.Workflow.Activities.InvokeWorkflow
 					// string makes Enum.Parse throw and the whole refresh fails.
 					TokenMetaTypes tags = (TokenMetaTypes)System.Enum.Parse(typeof(TokenMetaTypes), definition.TokenTags);
 
-					var wup = new WorkflowUserParameter(definition.TokenName, existingValues, definition.IsMultivalued, tags, new [] { definition.TokenName });
+					var wup = new WorkflowParameter(definition.TokenName, existingValues, definition.IsMultivalued, tags, new [] { definition.TokenName });
 					workflowInputParms.Add(wup);
 				}
 				else if (definition.Style == PublishedWorkflowParameter.ParameterStyle.Output)
@@ -714,7 +714,7 @@ namespace Obnevio.Workflow.Activities.InvokeWorkflow
 
 					// Outputs never carry values; only their token name and tags are configured
 					// here, and SourceNames ties them to the server's token.
-					var wup = new WorkflowUserParameter(token, new string[] { }, definition.IsMultivalued, tags, false);
+					var wup = new WorkflowParameter(token, new string[] { }, definition.IsMultivalued, tags, false);
 					wup.SourceNames = new string[] { definition.TokenName };
 					workflowInputParms.Add(wup);
 				}

@@ -28,7 +28,7 @@ namespace Obnevio.Workflow.ComponentModel
 
     /// <summary>A parameter of a workflow: a token and its values (token expressions).</summary>
     [Serializable]
-    public class WorkflowUserParameter : IWorkflowParameter, ICloneable
+    public class WorkflowUserParameter
     {
         public WorkflowUserParameter()
         {
@@ -42,24 +42,15 @@ namespace Obnevio.Workflow.ComponentModel
             this.IsMultivalued = parameter.IsMultivalued;
             this.TokenTags = parameter.TokenTags;
             this.Style = parameter.Style;
-            this.SourceNames = parameter.SourceNames ?? new string[0];
         }
 
-        /// <summary>An input parameter that stands for the tokens of those names.</summary>
-        public WorkflowUserParameter(string tokenName, string[] value, bool isMultivalued, TokenMetaTypes tokenTags, string[] sourceNames)
-            : this(tokenName, value, isMultivalued, tokenTags, true)
-        {
-            this.SourceNames = sourceNames;
-        }
-
-        /// <summary>A parameter a starter passes in (isInput) or gets out (the invoke step's edit control gives false for an output).</summary>
-        public WorkflowUserParameter(string tokenName, string[] value, bool isMultivalued, TokenMetaTypes tokenTags, bool isInput)
+        public WorkflowUserParameter(string tokenName, string[] value, bool isMultivalued, TokenMetaTypes tokenTags, bool isOutput)
         {
             this.TokenName = tokenName;
             this.Value.AddRange(value);
             this.IsMultivalued = isMultivalued;
             this.TokenTags = tokenTags;
-            this.Style = isInput ? ParameterStyle.In : ParameterStyle.Out;
+            this.Style = isOutput ? ParameterStyle.Out : ParameterStyle.In;
         }
 
         public TokenMetaTypes TokenTags { get; set; }
@@ -71,47 +62,6 @@ namespace Obnevio.Workflow.ComponentModel
         public bool IsMultivalued { get; set; }
 
         public ParameterStyle Style { get; set; }
-
-        /// <summary>The names the parameter had before (the tokens it stands for).</summary>
-        public string[] SourceNames { get; set; } = new string[0];
-
-        string IProxyToken.Name
-        {
-            get { return this.TokenName; }
-        }
-
-        bool IProxyToken.GlobalToken
-        {
-            get { return false; }
-        }
-
-        TokenMetaTypes IProxyToken.MetaTypes
-        {
-            get { return this.TokenTags; }
-        }
-
-        string[] IWorkflowParameter.Value
-        {
-            get { return this.Value.ToArray(); }
-        }
-
-        public object Clone()
-        {
-            WorkflowUserParameter copy = (WorkflowUserParameter)this.MemberwiseClone();
-            copy.Value = new List<string>(this.Value);
-            copy.SourceNames = (string[])this.SourceNames.Clone();
-            return copy;
-        }
-
-        public IWorkflowParameter Clone(string propertyName, object value)
-        {
-            WorkflowUserParameter copy = (WorkflowUserParameter)this.Clone();
-            if (propertyName == "Value")
-                copy.Value = new List<string>((string[])value);
-            else if (propertyName == "TokenName")
-                copy.TokenName = (string)value;
-            return copy;
-        }
     }
 
     [Serializable]

@@ -22,8 +22,8 @@ namespace Obnevio.Workflow.Tests.Activities
             InvokeWorkflowActivityProxy step = new InvokeWorkflowActivityProxy { DisplayName = "Invoke", IsSynchronous = true };
             step.Workflow = new InvokeWorkflowReference { WorkflowName = "Child", Parameters = new List<IWorkflowParameter>
             {
-                new WorkflowUserParameter("Who", new string[0], false, TokenMetaTypes.String, new[] { "Who" }),
-                new WorkflowUserParameter("Result", new string[0], false, TokenMetaTypes.String, false),
+                new WorkflowParameter("Who", new string[0], false, TokenMetaTypes.String, new[] { "Who" }),
+                new WorkflowParameter("Result", new string[0], false, TokenMetaTypes.String, false),
             }.AsReadOnly() };
             SequentialWorkflowActivityProxy designed = new SequentialWorkflowActivityProxy { DisplayName = "Caller" };
             designed.AddChild(step);

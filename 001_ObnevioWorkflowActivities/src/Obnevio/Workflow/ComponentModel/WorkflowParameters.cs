@@ -39,6 +39,27 @@ namespace Obnevio.Workflow.ComponentModel
     [Serializable]
     public class WorkflowParameter : IWorkflowParameter, ICloneable
     {
+        public WorkflowParameter()
+        {
+        }
+
+        /// <summary>An input parameter that stands for the tokens of those names (as the invoke step's edit control takes it from the server).</summary>
+        public WorkflowParameter(string tokenName, string[] value, bool isMultivalued, TokenMetaTypes tokenTags, string[] sourceNames)
+            : this(tokenName, value, isMultivalued, tokenTags, true)
+        {
+            this.SourceNames = sourceNames;
+        }
+
+        /// <summary>A parameter a starter passes in (isInput) or gets out (the invoke step's edit control gives false for an output).</summary>
+        public WorkflowParameter(string tokenName, string[] value, bool isMultivalued, TokenMetaTypes tokenTags, bool isInput)
+        {
+            this.TokenName = tokenName;
+            this.Value = value;
+            this.IsMultivalued = isMultivalued;
+            this.TokenTags = tokenTags;
+            this.Style = isInput ? ParameterStyle.In : ParameterStyle.Out;
+        }
+
         public string Name
         {
             get { return this.TokenName; }
