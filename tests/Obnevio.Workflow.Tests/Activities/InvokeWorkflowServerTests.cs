@@ -42,7 +42,7 @@ namespace Obnevio.Workflow.Tests.Activities
                 wcf.Create("wcfOperations");
                 using (new Server(wcf))
                 {
-                    var registration = new WorkflowServerRegistration("localhost:18738");
+                    var registration = new WorkflowServerRegistration("localhost:18752");
                     var host = new ServiceHost(new ManagementService { Wcf = wcf });
                     host.AddServiceEndpoint(typeof(IManageWorkflow), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, registration.ManagementAddress);
                     host.AddServiceEndpoint(typeof(IWorkflowServerApi), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, new Uri(registration.ManagementAddress, "Api"));
