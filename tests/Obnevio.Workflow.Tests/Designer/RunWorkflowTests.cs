@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.ServiceModel;
+using System.Text;
+using System.Windows.Forms;
+using Microsoft.IdentityModel.Tokens;
+using Obnevio.Workflow.Actions;
+using Obnevio.Workflow.Activities.Proxies;
+using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.Connection;
+using Obnevio.Workflow.Designer;
+using Obnevio.Workflow.Designer.UI;
+using Obnevio.Workflow.Objects;
+using Obnevio.Workflow.Runtime;
+using Obnevio.Workflow.Tests.UI;
+using Obnevio.Workflow.Operations;
+using Obnevio.Workflow.ComponentModel.DataContracts;
+using Obnevio.Workflow.UI;
+using Xunit;
+
+namespace Obnevio.Workflow.Tests.Designer
+{
+    // Workflow > Run on a workflow published from the canvas: the run dialog's choices are kept for the workflow
+    // and the direct start reaches the server, whose refusal (no licence here) the designer shows as an error.
+    public class RunWorkflowTests : IClassFixture<EditControlTests.Display>
+    {
+        [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple, IncludeExceptionDetailInFaults = true)]
+        class ManagementService : IManageWorkflow, IWorkflowServerApi
+        {
+            internal WcfSubsystem Wcf;
+            public ConnectionResults Connect(ConnectionOptions options) => Wcf.Connect(options);
+            public void Disconnect() => Wcf.Disconnect();
+            public void Ping() => Wcf.Ping();
+            public OperationResult ExecuteCommand(OperationCommand data) => Wcf.ExecuteOperation(data);
+            public TransferData TransferDataFromServer(ItemData data) => Wcf.TransferDataFromServer(data);
+        }
+
+        public class IsolatedRun : MarshalByRefObject
+        {
+            public string[] RunFromTheDesigner(out bool optionsKept)
+            {
+                var wcf = new WcfSubsystem(new DefaultCommunicationFactory(), new CustomCommunicationFactory());
+                wcf.Create("wcfOperations");
+                using (new Obnevio.Workflow.Tests.Runtime.Server(wcf))
+                {
+                    var registration = new WorkflowServerRegistration("localhost:18741");
+                    var host = new ServiceHost(new ManagementService { Wcf = wcf });
+                    host.AddServiceEndpoint(typeof(IManageWorkflow), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, registration.ManagementAddress);
+                    host.AddServiceEndpoint(typeof(IWorkflowServerApi), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, new Uri(registration.ManagementAddress, "Api"));
+                    FederatedServiceCredentials.ConfigureServiceHost(host, new Microsoft.IdentityModel.Configuration.ServiceConfiguration());
+                    host.Open();
+                    try
+                    {
+                        WorkflowApplication.Default.Registration = registration;
+                        WFSettings.Current = WFSettings.Current ?? new WFSettings();
+                        string name = "Run " + Guid.NewGuid().ToString("N");
+                        using (var connection = WorkflowConnection.CreateDefaultConnection())
+                        using (MainForm form = new MainForm())
+                        {
+                            var publish = new OperationCommand(KnownOperation.PublishDefinition);
+                            var source = new BinaryFileUpload { FileName = "run.wfx", Content = Encoding.UTF8.GetBytes("<SequentialWorkflowActivityProxy><Name>" + name + "</Name></SequentialWorkflowActivityProxy>") };
+                            connection.ExecuteCommand(publish, new Dictionary<string, BinaryFileUpload> { { "Source", source } });
+                            PublishedWorkflow published = connection.Database.GetPublishedWorkflow(name, true);
+
+                            // The canvas the workflow was published from: it carries the server's id and version.
+                            DUIManager.Instance.Initialize(form);
+                            WorkflowApplication.Default.Registration = registration;
+                            IWorkflowUIDocument document = DUIManager.Instance.CreateNewCanvas(typeof(SequentialWorkflowCanvas), new LfSequentialWorkflowProxy(), name);
+                            CanvasMetadataStore metadata = ((ISupportCanvasMetadata)document.Workflow.RootActivity).MetadataStore;
+                            metadata.SetMetadataItem(CanvasMetadataItem.WorkflowId, published.Id);
+                            metadata.SetMetadataItem(CanvasMetadataItem.WorkflowVersion, published.Version);
+                            document.Modified = false;
+                            document.HasBeenPublished = true;
+
+                            // The user runs it from the dialog with the options as they stand; the designer's messages are answered and read.
+                            var shown = new List<string>();
+                            var user = new Timer { Interval = 200 };
+                            user.Tick += (s, e) =>
+                            {
+                                foreach (Form open in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                                {
+                                    if (open is RunWorkflowDialog)
+                                        open.Controls.OfType<Button>().Single(b => b.Text == "Run").PerformClick();
+                                    else if (open is ShortErrorDialog)
+                                    {
+                                        shown.Add(((ShortErrorDialog)open).Error.Message);
+                                        open.DialogResult = DialogResult.OK;
+                                    }
+                                    else
+                                        open.DialogResult = DialogResult.OK;
+                                }
+                            };
+                            user.Start();
+                            new RunWorkflowAction().Invoke();
+                            user.Dispose();
+                            optionsKept = WFSettings.Current.DebugOptions.ContainsSetting(RunWorkflowAction.GetRunWorkflowXmlKey(connection.ServerId, published.Id.ToString()));
+                            return shown.ToArray();
+                        }
+                    }
+                    finally
+                    {
+                        host.Close();
+                    }
+                }
+            }
+        }
+
+        [Fact]
+        public void ARunReachesTheServerWhichRefusesItUnlicensed()
+        {
+            AppDomainSetup setup = AppDomain.CurrentDomain.SetupInformation;
+            setup.ShadowCopyFiles = "false";
+            AppDomain domain = AppDomain.CreateDomain("Run", null, setup);
+            domain.ExecuteAssembly(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Obnevio.Workflow.Activities.83.Processor.exe"), new[] { "GetErrorLog:" });
+            bool optionsKept;
+            string[] shown = ((IsolatedRun)domain.CreateInstanceAndUnwrap(typeof(IsolatedRun).Assembly.FullName, typeof(IsolatedRun).FullName)).RunFromTheDesigner(out optionsKept);
+            Assert.True(optionsKept);
+            Assert.Equal(WER.NewInvalidOperationException(WFErr.WorkflowServerNeedsLicense).Message, Assert.Single(shown));
+        }
+    }
+}
