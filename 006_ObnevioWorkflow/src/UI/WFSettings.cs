@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using System.Xml;
+using Obnevio.Project;
 
 namespace Obnevio.Workflow.UI
 {
@@ -39,9 +41,34 @@ namespace Obnevio.Workflow.UI
 
         public event EventHandler StartupOptionsLoaded;
 
+        /// <summary>The options were (re)loaded: those the options file holds (its Designer section) are taken, then the dependents told.</summary>
         public void OnLoaded()
         {
+            Settings section = BaseProject.Settings[SettingsSection];
+            foreach (PropertyInfo property in PlainProperties())
+            {
+                object value = section.GetValue<object>(property.Name, null);
+                if (property.PropertyType.IsInstanceOfType(value))
+                    property.SetValue(this, value, null);
+            }
             this.Loaded?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>Puts the options (those of a plain type) into the application settings, which the options file is written from.</summary>
+        public void WriteSettings()
+        {
+            Settings section = BaseProject.Settings[SettingsSection];
+            foreach (PropertyInfo property in PlainProperties())
+                section.SetValue(property.Name, property.GetValue(this, null));
+        }
+
+        private const string SettingsSection = "Designer";
+
+        private static IEnumerable<PropertyInfo> PlainProperties()
+        {
+            foreach (PropertyInfo property in typeof(WFSettings).GetProperties(BindingFlags.Public | BindingFlags.Instance))
+                if (property.CanWrite && (property.PropertyType.IsPrimitive || property.PropertyType == typeof(string)))
+                    yield return property;
         }
 
         public void OnStartupOptionsLoaded()

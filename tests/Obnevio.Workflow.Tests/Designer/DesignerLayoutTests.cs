@@ -84,8 +84,12 @@ namespace Obnevio.Workflow.Tests.Designer
             WFSettings.Current = WFSettings.Current ?? new WFSettings();
             Settings scripting = BaseProject.Settings["DesignerLayoutTests"];
             scripting.SetValue("TabWidth", 3);
+            int tip = WFSettings.Current.CurrentInfoTipNumber;
+            WFSettings.Current.CurrentInfoTipNumber = tip + 5;
+            WFSettings.Current.WriteSettings();
             DUIManagerSerializer.SaveOptions();
             scripting.SetValue("TabWidth", 8);
+            WFSettings.Current.CurrentInfoTipNumber = tip;
             try
             {
                 DUIManagerSerializer.LoadOptions();
@@ -95,6 +99,9 @@ namespace Obnevio.Workflow.Tests.Designer
                 File.Delete(CommonWorkflowSR.Files.CreateSettingsFile("Options.xml", null, true, false));
             }
             Assert.Equal(3, scripting.GetValue("TabWidth", 0));
+            // The designer's own options come back too.
+            Assert.Equal(tip + 5, WFSettings.Current.CurrentInfoTipNumber);
+            WFSettings.Current.CurrentInfoTipNumber = tip;
         }
     }
 }

@@ -81,7 +81,8 @@ namespace Obnevio.Project
 
         public void SaveCommonSettings(XmlWriter writer, IServiceProvider provider)
         {
-            this.CommonOptions.WriteValues(writer, null);
+            // The writer has already emptied the common options file: what was read from it (or set since) is written, not read again.
+            (this.commonOptions ?? (this.commonOptions = new CommonSettings())).WriteValues(writer, null);
         }
 
         public void LoadApplicationSettings(XmlReader reader, Version version, IServiceProvider provider)
