@@ -45,7 +45,7 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                 wcf.Create("wcfOperations");
                 using (var server = new Server(wcf))
                 {
-                    var registration = new WorkflowServerRegistration("localhost:18741");
+                    var registration = new WorkflowServerRegistration("localhost:18787");
                     var host = new ServiceHost(new ManagementService { Wcf = wcf });
                     host.AddServiceEndpoint(typeof(IManageWorkflow), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, registration.ManagementAddress);
                     host.AddServiceEndpoint(typeof(IWorkflowServerApi), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, new Uri(registration.ManagementAddress, "Api"));
