@@ -6,15 +6,21 @@ using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.Activities.RecordsManagement;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Runtime;
+using Obnevio.Workflow.UI;
 using Xunit;
 
 namespace Obnevio.Workflow.Tests.Activities
 {
     // The records-management task run by the runtime's task executor against the repository stand-in: a hold put on a
-    // folder holds the document in it (taking the document off it is refused as inherited), and a filing date makes the
-    // document a record.
-    public class RecordsManagementTaskTests
+    // folder holds the document in it (taking the document off it is refused as inherited) and is listed by the
+    // designer's hold selection, and a filing date makes the document a record.
+    public class RecordsManagementTaskTests : IClassFixture<UI.EditControlTests.Display>
     {
+        private sealed class Profiled : IConnectionProfile
+        {
+            public ConnectionProfile ConnectionProfile { get; set; }
+        }
+
         [Fact]
         public void AFolderHoldIsInheritedAndAFilingDateMakesARecord()
         {
@@ -35,6 +41,8 @@ namespace Obnevio.Workflow.Tests.Activities
 
             TaskResult held = (TaskResult)new ObnevioTaskExecutor().Execute(task(folder.Id, RecordsManagementAction.AddFreeze), null);
             Assert.Null(held.CriticalError);
+            using (HoldSelectionDialog holds = new HoldSelectionDialog(new Profiled { ConnectionProfile = profile }, "Litigation"))
+                Assert.Equal("Litigation", holds.SelectedItem.Key);
             TaskResult removed = (TaskResult)new ObnevioTaskExecutor().Execute(task(document.Id, RecordsManagementAction.DeleteFreeze), null);
             Assert.Equal(string.Format(ActivityWarnings.RecordsManagement_Unfreeze_AnInheritedHold, "Litigation", "Contract"), removed.Warnings.Single().ToString());
             TaskResult filed = (TaskResult)new ObnevioTaskExecutor().Execute(task(document.Id, RecordsManagementAction.SetFilingDate), null);
