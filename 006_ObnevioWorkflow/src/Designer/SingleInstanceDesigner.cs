@@ -1,6 +1,7 @@
 using System;
 using System.Threading;
 using System.Windows.Forms;
+using Obnevio.Project;
 using Obnevio.Workflow.Designer.UI;
 using Obnevio.Workflow.UI;
 
@@ -31,11 +32,41 @@ namespace Obnevio.Workflow.Designer
                 if (!first)
                     return;
                 WFSettings.Current = new WFSettings();
+                // The options decide what the window shows (the flowchart commands, ...): read before it is built;
+                // so is the layout's extra info (design or search mode, the canvases open last).
+                DUIManagerSerializer.LoadStartupOptions();
+                DUIManagerSerializer.LoadOptions();
+                bool layoutLoaded = DUIManagerSerializer.LoadLayouts();
+                DUIManagerSerializer.LoadAdditionalLayoutInfo();
                 // The start jobs run against the server once connected (ChangeWorkflowServerAction).
                 DesignerApplication.Designer.Initialize();
                 using (MainForm form = new MainForm())
                 {
                     DUIManager.Instance.Initialize(form);
+                    if (!layoutLoaded)
+                        DUIManagerSerializer.LoadWindowLayoutDefault();
+                    DUIManagerSerializer.LoadFormPosition();
+                    DUIManagerSerializer.LoadToolbar();
+                    DUIManagerSerializer.LoadToolboxLayout();
+                    DUIManagerSerializer.LoadPropertiesViewerStates();
+                    DUIManagerSerializer.LoadSearchResultsLayout();
+                    DUIManagerSerializer.LoadUserSettings();
+                    DUIManagerSerializer.LoadAutoSaveFiles();
+                    form.Shown += (sender, e) => DUIManagerSerializer.LoadPreviouslyOpenAndAutoSavedCanvases();
+                    // What the next start brings back is saved as the window closes (the options first: they make the folder).
+                    form.FormClosed += (sender, e) =>
+                    {
+                        WFSettings.Current.WriteSettings();
+                        DUIManagerSerializer.SaveOptions();
+                        DUIManagerSerializer.SaveStartupOptions();
+                        LayoutManager layouts = DUIManager.Instance.LayoutManager;
+                        layouts.SaveLayout("FormPositionKey", form.SaveFormPosition);
+                        layouts.SaveLayout("Toolbar", DUIManagerSerializer.SaveToolbar);
+                        layouts.SaveLayout("PropertiesViewerCachedStatesKey", DUIManager.Instance.PropertiesViewer.Save);
+                        layouts.SaveLayout("AdditionalLayoutInfoKey", DUIManagerSerializer.SaveAdditionalLayoutInfo);
+                        DUIManagerSerializer.SaveLayouts();
+                        DUIManagerSerializer.SaveUserSettings();
+                    };
                     Application.Run(form);
                 }
             }
