@@ -154,8 +154,6 @@ namespace Obnevio.Workflow.Designer.UI
         /// <summary>The quick searches, saved searches and published workflows, a tab of the toolbox group (closed while designing).</summary>
         public SearchToolbox SearchToolbox { get; private set; }
 
-        // The rule manager: null until its window is built (no file holds it).
-
         public SearchResultsView SearchResults { get; private set; }
 
         public IBackendItem RuleManager { get; private set; }
@@ -219,6 +217,12 @@ namespace Obnevio.Workflow.Designer.UI
             this.SearchResults = new SearchResultsView();
             form.DockTo(this.SearchResults, null, DockLocation.Bottom);
             form.CloseWindow(this.SearchResults);
+            // The starting rules by workflow dock at the bottom, closed until View > Rule manager.
+            RuleManagerView ruleManager = new RuleManagerView();
+            this.RuleManager = ruleManager;
+            base.RuleManager = ruleManager;
+            form.DockTo(ruleManager, null, DockLocation.Bottom);
+            form.CloseWindow(ruleManager);
             this.errorPopup = new ErrorPopupForm();
             this.FindReplace = new DUIFindReplace();
             form.DockTo(this.FindReplace, null, DockLocation.Bottom);
