@@ -26,6 +26,7 @@ namespace Obnevio.Workflow.Designer.UI
         private readonly DUIStatusManager statusManager = new DUIStatusManager();
         private readonly List<string> recentFiles = new List<string>();
         private ErrorPopupForm errorPopup;
+        private Commands commands;
         private IWorkflowUIControl lastWorkflowUIControl;
         // The views of an instance window's workflow (shown, or loaded but not shown): that window sets them.
         private IWorkflowUIControl instanceWorkflowUIControl, instanceHiddenWorkflowUIControl;
@@ -176,6 +177,13 @@ namespace Obnevio.Workflow.Designer.UI
         {
             this.Form = form;
             form.Text = BaseProject.Name;
+            // The commands first: the menus, the toolbar and the window's keys are made of them.
+            this.commands = new Commands(form.RightToLeft);
+            this.ToolStrip = DUIManagerInitializer.ConstructToolbar();
+            this.ToolStrip.Dock = DockStyle.Top;
+            form.Controls.Add(this.ToolStrip);
+            form.MainMenuStrip = LfMainMenu.GenerateMenuStrip(DUIManagerInitializer.ConstructMainMenu());
+            form.Controls.Add(form.MainMenuStrip);
 
             this.Toolbox = new ActivityToolbox { Name = "ActivityToolbox", Title = Resources.Command_Toolbox };
             foreach (ActivityTypeInfo info in ActivityTypeInfo.GetActivityTypes(typeof(IActivityProxyEx).Assembly))
