@@ -178,6 +178,8 @@ namespace Obnevio.Workflow.Designer.UI
             this.Form = form;
             form.Text = BaseProject.Name;
             // The commands first: the menus, the toolbar and the window's keys are made of them.
+            // A window set up again takes the commands afresh (each command ID is registered once).
+            this.commands?.Dispose();
             this.commands = new Commands(form.RightToLeft);
             this.ToolStrip = DUIManagerInitializer.ConstructToolbar();
             this.ToolStrip.Dock = DockStyle.Top;
