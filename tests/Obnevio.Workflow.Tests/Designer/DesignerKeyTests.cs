@@ -23,6 +23,10 @@ namespace Obnevio.Workflow.Tests.Designer
             int zooms = 0;
             Command zoomIn = new Command { ID = "View.ZoomIn" };
             zoomIn.Clicked += (sender, args) => zooms++;
+            // In place of the designer's own zoom command while this test runs, when a window has registered it.
+            Command designers = BaseProject.CommandManager["View.ZoomIn"];
+            if (designers != null)
+                BaseProject.CommandManager.Remove(designers);
             BaseProject.CommandManager.Add(zoomIn);
             try
             {
@@ -36,6 +40,8 @@ namespace Obnevio.Workflow.Tests.Designer
             finally
             {
                 BaseProject.CommandManager.Remove(zoomIn);
+                if (designers != null)
+                    BaseProject.CommandManager.Add(designers);
             }
 
             try
