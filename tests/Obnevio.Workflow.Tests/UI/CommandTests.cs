@@ -12,20 +12,12 @@ namespace Obnevio.Workflow.Tests.UI
             bool documentOpen = false;
             Command save = new Command { ID = "Tests.File.Save", DisplayName = "Save" };
             save.Update += (source, e) => e.Enabled = documentOpen;
-            BaseProject.CommandManager.Add(save);
-            try
-            {
-                BaseProject.CommandManager.UpdateAll();
-                Assert.False(save.Enabled);
+            save.UpdateState();
+            Assert.False(save.Enabled);
 
-                documentOpen = true;
-                BaseProject.CommandManager.UpdateAll();
-                Assert.True(save.Enabled);
-            }
-            finally
-            {
-                BaseProject.CommandManager.Remove(save);
-            }
+            documentOpen = true;
+            save.UpdateState();
+            Assert.True(save.Enabled);
         }
 
         [Fact]
