@@ -8,6 +8,8 @@ using System.Text;
 using System.Windows.Forms;
 using Microsoft.IdentityModel.Tokens;
 using Obnevio.UI.Wizard;
+using Obnevio.Workflow.Activities.Proxies;
+using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.Conditions.Rules;
 using Obnevio.Workflow.Connection;
 using Obnevio.Workflow.Designer;
@@ -23,7 +25,7 @@ using Xunit;
 
 namespace Obnevio.Workflow.Tests.WorkflowServer
 {
-    // The designer's Add Starting Rule: the publishing wizard's rule pages make a condition rule of a published workflow on the server.
+    // The designer's Add Starting Rule and Publish: the publishing wizard publishes a canvas and makes condition and schedule rules that the server keeps.
     public class StartingRuleTests : IClassFixture<EditControlTests.Display>
     {
         [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple, IncludeExceptionDetailInFaults = true)]
@@ -84,7 +86,8 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                                         wizard.EventType = ConditionStartingRuleTrigger.Move;
                                         wizard.InvokedEntry = ConditionStartingRuleTarget.CurrentFolder;
                                     }
-                                    typeof(Wizard).GetMethod("Next", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(wizard.WizardControl, null);
+                                    // Posted, so that a dialog the step shows does not stop this timer.
+                                    wizard.BeginInvoke(new Action(() => typeof(Wizard).GetMethod("Next", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(wizard.WizardControl, null)));
                                 };
                                 var user = new Timer { Interval = 200 };
                                 user.Tick += tick;
@@ -116,6 +119,28 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                                 Assert.Equal(StartingRuleType.Schedule, schedule.RuleType);
                                 Assert.True(ScheduledTaskHelper.DoesScheduleExist(schedule.RuleId, published.Id));
                                 Assert.NotNull(Obnevio.Project.TaskScheduler.Trigger.Create(schedule.RuleValue).NextEventAfter(DateTime.Now));
+
+                                // Publish with the wizard: a new canvas is published under the name typed (the validation form answered OK), then its rule made.
+                                string newName = "Wizard " + name;
+                                ruleName = "Rule " + newName;
+                                ticks = 0;
+                                IWorkflowUIDocument document = DUIManager.Instance.CreateNewCanvas(typeof(SequentialWorkflowCanvas), new LfSequentialWorkflowProxy(), newName);
+                                user = new Timer { Interval = 200 };
+                                user.Tick += (s, e) =>
+                                {
+                                    foreach (Form open in Application.OpenForms.Cast<Form>().Where(f => f.Modal && !(f is PublishingWizard)).ToList())
+                                        open.DialogResult = DialogResult.OK;
+                                    PublishingWizard wizard = Application.OpenForms.OfType<PublishingWizard>().FirstOrDefault();
+                                    if (wizard != null && wizard.CurrentPageType == PublishingWizardPageType.WorkflowProperties)
+                                        wizard.WorkflowName = newName;
+                                    tick(s, e);
+                                };
+                                user.Start();
+                                using (var driver = new PublishingWizardDriver(document))
+                                    Assert.Equal(DialogResult.OK, driver.ShowWizard(form));
+                                user.Dispose();
+                                PublishedWorkflow wizardPublished = connection.Database.GetPublishedWorkflow(newName, true);
+                                Assert.Equal(ruleName, Assert.Single(wizardPublished.StartingRules).Name);
                             }
                         }
                     }
