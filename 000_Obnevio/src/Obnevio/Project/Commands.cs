@@ -78,7 +78,20 @@ namespace Obnevio.Project
 
         public string ID { get; set; }
 
-        public string DisplayName { get; set; }
+        /// <summary>The command's name; its items show it (unless Text is set) as it changes (the recent files' slots).</summary>
+        public string DisplayName
+        {
+            get { return this.displayName; }
+            set
+            {
+                if (this.displayName == value)
+                    return;
+                this.displayName = value;
+                this.OnStateChanged();
+            }
+        }
+
+        private string displayName;
 
         public string Description { get; set; }
 
