@@ -26,6 +26,7 @@ namespace Obnevio.Workflow.Designer.UI
         private readonly DUIStatusManager statusManager = new DUIStatusManager();
         private readonly List<string> recentFiles = new List<string>();
         private ErrorPopupForm errorPopup;
+        private Commands commands;
         private IWorkflowUIControl lastWorkflowUIControl;
         // The views of an instance window's workflow (shown, or loaded but not shown): that window sets them.
         private IWorkflowUIControl instanceWorkflowUIControl, instanceHiddenWorkflowUIControl;
@@ -154,8 +155,6 @@ namespace Obnevio.Workflow.Designer.UI
         /// <summary>The quick searches, saved searches and published workflows, a tab of the toolbox group (closed while designing).</summary>
         public SearchToolbox SearchToolbox { get; private set; }
 
-        // The rule manager: null until its window is built (no file holds it).
-
         public SearchResultsView SearchResults { get; private set; }
 
         public IBackendItem RuleManager { get; private set; }
@@ -176,6 +175,15 @@ namespace Obnevio.Workflow.Designer.UI
         {
             this.Form = form;
             form.Text = BaseProject.Name;
+            // The commands first: the menus, the toolbar and the window's keys are made of them.
+            // A window set up again takes the commands afresh (each command ID is registered once).
+            this.commands?.Dispose();
+            this.commands = new Commands(form.RightToLeft);
+            this.ToolStrip = DUIManagerInitializer.ConstructToolbar();
+            this.ToolStrip.Dock = DockStyle.Top;
+            form.Controls.Add(this.ToolStrip);
+            form.MainMenuStrip = LfMainMenu.GenerateMenuStrip(DUIManagerInitializer.ConstructMainMenu());
+            form.Controls.Add(form.MainMenuStrip);
 
             this.Toolbox = new ActivityToolbox { Name = "ActivityToolbox", Title = Resources.Command_Toolbox };
             foreach (ActivityTypeInfo info in ActivityTypeInfo.GetActivityTypes(typeof(IActivityProxyEx).Assembly))
@@ -219,6 +227,12 @@ namespace Obnevio.Workflow.Designer.UI
             this.SearchResults = new SearchResultsView();
             form.DockTo(this.SearchResults, null, DockLocation.Bottom);
             form.CloseWindow(this.SearchResults);
+            // The starting rules by workflow dock at the bottom, closed until View > Rule manager.
+            RuleManagerView ruleManager = new RuleManagerView();
+            this.RuleManager = ruleManager;
+            base.RuleManager = ruleManager;
+            form.DockTo(ruleManager, null, DockLocation.Bottom);
+            form.CloseWindow(ruleManager);
             this.errorPopup = new ErrorPopupForm();
             this.FindReplace = new DUIFindReplace();
             form.DockTo(this.FindReplace, null, DockLocation.Bottom);
