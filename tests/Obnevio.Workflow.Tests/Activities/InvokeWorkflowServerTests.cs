@@ -23,16 +23,6 @@ namespace Obnevio.Workflow.Tests.Activities
     // its own name) and the output.
     public class InvokeWorkflowServerTests : IClassFixture<UI.EditControlTests.Display>
     {
-        [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple, IncludeExceptionDetailInFaults = true)]
-        class ManagementService : IManageWorkflow, IWorkflowServerApi
-        {
-            internal WcfSubsystem Wcf;
-            public ConnectionResults Connect(ConnectionOptions options) => Wcf.Connect(options);
-            public void Disconnect() => Wcf.Disconnect();
-            public void Ping() => Wcf.Ping();
-            public OperationResult ExecuteCommand(OperationCommand data) => Wcf.ExecuteOperation(data);
-            public TransferData TransferDataFromServer(ItemData data) => Wcf.TransferDataFromServer(data);
-        }
 
         public class IsolatedRun : MarshalByRefObject
         {
@@ -43,11 +33,7 @@ namespace Obnevio.Workflow.Tests.Activities
                 using (new Server(wcf))
                 {
                     var registration = new WorkflowServerRegistration("localhost:18752");
-                    var host = new ServiceHost(new ManagementService { Wcf = wcf });
-                    host.AddServiceEndpoint(typeof(IManageWorkflow), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, registration.ManagementAddress);
-                    host.AddServiceEndpoint(typeof(IWorkflowServerApi), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, new Uri(registration.ManagementAddress, "Api"));
-                    FederatedServiceCredentials.ConfigureServiceHost(host, new Microsoft.IdentityModel.Configuration.ServiceConfiguration());
-                    host.Open();
+                    var host = ManagementHost.Open(wcf, registration);
                     try
                     {
                         string name = "Invoked " + Guid.NewGuid().ToString("N");

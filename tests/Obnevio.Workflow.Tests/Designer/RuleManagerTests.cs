@@ -21,16 +21,6 @@ namespace Obnevio.Workflow.Tests.Designer
     // View > Rule manager: the designer's rule manager lists a rule made on the server under its workflow.
     public class RuleManagerTests : IClassFixture<EditControlTests.Display>
     {
-        [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple, IncludeExceptionDetailInFaults = true)]
-        class ManagementService : IManageWorkflow, IWorkflowServerApi
-        {
-            internal WcfSubsystem Wcf;
-            public ConnectionResults Connect(ConnectionOptions options) => Wcf.Connect(options);
-            public void Disconnect() => Wcf.Disconnect();
-            public void Ping() => Wcf.Ping();
-            public OperationResult ExecuteCommand(OperationCommand data) => Wcf.ExecuteOperation(data);
-            public TransferData TransferDataFromServer(ItemData data) => Wcf.TransferDataFromServer(data);
-        }
 
         public class IsolatedRun : MarshalByRefObject
         {
@@ -41,11 +31,7 @@ namespace Obnevio.Workflow.Tests.Designer
                 using (new Obnevio.Workflow.Tests.Runtime.Server(wcf))
                 {
                     var registration = new WorkflowServerRegistration("localhost:18796");
-                    var host = new ServiceHost(new ManagementService { Wcf = wcf });
-                    host.AddServiceEndpoint(typeof(IManageWorkflow), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, registration.ManagementAddress);
-                    host.AddServiceEndpoint(typeof(IWorkflowServerApi), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, new Uri(registration.ManagementAddress, "Api"));
-                    FederatedServiceCredentials.ConfigureServiceHost(host, new Microsoft.IdentityModel.Configuration.ServiceConfiguration());
-                    host.Open();
+                    var host = ManagementHost.Open(wcf, registration);
                     try
                     {
                         WorkflowApplication.Default.Registration = registration;

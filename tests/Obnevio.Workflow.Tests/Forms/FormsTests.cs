@@ -219,17 +219,6 @@ namespace Obnevio.Workflow.Tests.Forms
             Assert.Equal("[{\"AttributeId\":5,\"MemberPath\":\"Approved\",\"Value\":\"yes\",\"Type\":\"Text\"}]", DeltaProbe.Seen);
         }
 
-        // Serves each call as WorkflowManagementService does: through the WCF subsystem.
-        [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple, IncludeExceptionDetailInFaults = true)]
-        class ManagementService : IManageWorkflow, IWorkflowServerApi
-        {
-            internal WcfSubsystem Wcf;
-            public ConnectionResults Connect(ConnectionOptions options) => Wcf.Connect(options);
-            public void Disconnect() => Wcf.Disconnect();
-            public void Ping() => Wcf.Ping();
-            public OperationResult ExecuteCommand(OperationCommand data) => Wcf.ExecuteOperation(data);
-            public TransferData TransferDataFromServer(ItemData data) => Wcf.TransferDataFromServer(data);
-        }
 
         // The designer lists a forms server's processes and reads a process's fields through the workflow server, each
         // field knowing the fields it sits in: a city of a stop (a complex attribute) of a trip (a collection).
@@ -249,11 +238,7 @@ namespace Obnevio.Workflow.Tests.Forms
                 {
                     ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = ServiceName, Type = WorkflowExternalObjectType.ServiceReference, Value = new WebServiceProperties { ServiceURL = forms.Url }.SaveXml() });
                     var registration = new WorkflowServerRegistration("localhost:" + FreePort());
-                    var host = new ServiceHost(new ManagementService { Wcf = wcf });
-                    host.AddServiceEndpoint(typeof(IManageWorkflow), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, registration.ManagementAddress);
-                    host.AddServiceEndpoint(typeof(IWorkflowServerApi), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, new Uri(registration.ManagementAddress, "Api"));
-                    FederatedServiceCredentials.ConfigureServiceHost(host, new Microsoft.IdentityModel.Configuration.ServiceConfiguration());
-                    host.Open();
+                    var host = ManagementHost.Open(wcf, registration);
                     try
                     {
                         using (var connection = new WorkflowConnection(WorkflowApplication.Default, registration, "Forms test"))

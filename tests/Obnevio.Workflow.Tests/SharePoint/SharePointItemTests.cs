@@ -137,16 +137,6 @@ namespace Obnevio.Workflow.Tests.SharePoint
             Assert.Equal("Review contract", Assert.Single(Rows(lists)).GetAttribute("ows_Title"));
         }
 
-        [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple, IncludeExceptionDetailInFaults = true)]
-        class ManagementService : IManageWorkflow, IWorkflowServerApi
-        {
-            internal WcfSubsystem Wcf;
-            public ConnectionResults Connect(ConnectionOptions options) => Wcf.Connect(options);
-            public void Disconnect() => Wcf.Disconnect();
-            public void Ping() => Wcf.Ping();
-            public OperationResult ExecuteCommand(OperationCommand data) => Wcf.ExecuteOperation(data);
-            public TransferData TransferDataFromServer(ItemData data) => Wcf.TransferDataFromServer(data);
-        }
 
         // The designer (the create step's dialog and validator) reads the site's lists and a list's fields through the
         // workflow server, which reads them from the site: a list has its required Title field.
@@ -164,11 +154,7 @@ namespace Obnevio.Workflow.Tests.SharePoint
                 listener.Start();
                 var registration = new WorkflowServerRegistration("localhost:" + ((IPEndPoint)listener.LocalEndpoint).Port);
                 listener.Stop();
-                var host = new ServiceHost(new ManagementService { Wcf = wcf });
-                host.AddServiceEndpoint(typeof(IManageWorkflow), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, registration.ManagementAddress);
-                host.AddServiceEndpoint(typeof(IWorkflowServerApi), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, new Uri(registration.ManagementAddress, "Api"));
-                FederatedServiceCredentials.ConfigureServiceHost(host, new Microsoft.IdentityModel.Configuration.ServiceConfiguration());
-                host.Open();
+                var host = ManagementHost.Open(wcf, registration);
                 try
                 {
                     using (var connection = new WorkflowConnection(WorkflowApplication.Default, registration, "SharePoint test"))

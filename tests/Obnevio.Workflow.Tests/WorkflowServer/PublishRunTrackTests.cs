@@ -29,17 +29,6 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
     // a direct start), runs to completion and the server's tracking download and the designer's instance search find its instance.
     public class PublishRunTrackTests : IClassFixture<EditControlTests.Display>
     {
-        // Serves each call as WorkflowManagementService does: through the WCF subsystem.
-        [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple, IncludeExceptionDetailInFaults = true)]
-        class ManagementService : IManageWorkflow, IWorkflowServerApi
-        {
-            internal WcfSubsystem Wcf;
-            public ConnectionResults Connect(ConnectionOptions options) => Wcf.Connect(options);
-            public void Disconnect() => Wcf.Disconnect();
-            public void Ping() => Wcf.Ping();
-            public OperationResult ExecuteCommand(OperationCommand data) => Wcf.ExecuteOperation(data);
-            public TransferData TransferDataFromServer(ItemData data) => Wcf.TransferDataFromServer(data);
-        }
 
         public class IsolatedRun : MarshalByRefObject
         {
@@ -50,11 +39,7 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                 using (var server = new Server(wcf))
                 {
                     var registration = new WorkflowServerRegistration("localhost:18734");
-                    var host = new ServiceHost(new ManagementService { Wcf = wcf });
-                    host.AddServiceEndpoint(typeof(IManageWorkflow), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, registration.ManagementAddress);
-                    host.AddServiceEndpoint(typeof(IWorkflowServerApi), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, new Uri(registration.ManagementAddress, "Api"));
-                    FederatedServiceCredentials.ConfigureServiceHost(host, new Microsoft.IdentityModel.Configuration.ServiceConfiguration());
-                    host.Open();
+                    var host = ManagementHost.Open(wcf, registration);
                     try
                     {
                         using (var connection = new WorkflowConnection(WorkflowApplication.Default, registration, "Publish test"))
@@ -152,11 +137,7 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                 using (var server = new Server(wcf))
                 {
                     var registration = new WorkflowServerRegistration("localhost:18736");
-                    var host = new ServiceHost(new ManagementService { Wcf = wcf });
-                    host.AddServiceEndpoint(typeof(IManageWorkflow), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, registration.ManagementAddress);
-                    host.AddServiceEndpoint(typeof(IWorkflowServerApi), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, new Uri(registration.ManagementAddress, "Api"));
-                    FederatedServiceCredentials.ConfigureServiceHost(host, new Microsoft.IdentityModel.Configuration.ServiceConfiguration());
-                    host.Open();
+                    var host = ManagementHost.Open(wcf, registration);
                     try
                     {
                         using (var connection = new WorkflowConnection(WorkflowApplication.Default, registration, "Delete test"))
@@ -202,11 +183,7 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                 using (var server = new Server(wcf))
                 {
                     var registration = new WorkflowServerRegistration("localhost:18740");
-                    var host = new ServiceHost(new ManagementService { Wcf = wcf });
-                    host.AddServiceEndpoint(typeof(IManageWorkflow), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, registration.ManagementAddress);
-                    host.AddServiceEndpoint(typeof(IWorkflowServerApi), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, new Uri(registration.ManagementAddress, "Api"));
-                    FederatedServiceCredentials.ConfigureServiceHost(host, new Microsoft.IdentityModel.Configuration.ServiceConfiguration());
-                    host.Open();
+                    var host = ManagementHost.Open(wcf, registration);
                     try
                     {
                         WFSettings.Current = new WFSettings { ShowNoRulesPromptForNewWorkflows = false, ShowNoRulesPromptForUpdatedWorkflows = false };
@@ -243,11 +220,7 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                 using (var server = new Server(wcf))
                 {
                     var registration = new WorkflowServerRegistration("localhost:18742");
-                    var host = new ServiceHost(new ManagementService { Wcf = wcf });
-                    host.AddServiceEndpoint(typeof(IManageWorkflow), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, registration.ManagementAddress);
-                    host.AddServiceEndpoint(typeof(IWorkflowServerApi), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, new Uri(registration.ManagementAddress, "Api"));
-                    FederatedServiceCredentials.ConfigureServiceHost(host, new Microsoft.IdentityModel.Configuration.ServiceConfiguration());
-                    host.Open();
+                    var host = ManagementHost.Open(wcf, registration);
                     try
                     {
                         WFSettings.Current = new WFSettings { ShowNoRulesPromptForNewWorkflows = false };
@@ -336,11 +309,7 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                 using (var server = new Server(wcf))
                 {
                     var registration = new WorkflowServerRegistration("localhost:18738");
-                    var host = new ServiceHost(new ManagementService { Wcf = wcf });
-                    host.AddServiceEndpoint(typeof(IManageWorkflow), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, registration.ManagementAddress);
-                    host.AddServiceEndpoint(typeof(IWorkflowServerApi), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, new Uri(registration.ManagementAddress, "Api"));
-                    FederatedServiceCredentials.ConfigureServiceHost(host, new Microsoft.IdentityModel.Configuration.ServiceConfiguration());
-                    host.Open();
+                    var host = ManagementHost.Open(wcf, registration);
                     try
                     {
                         WFSettings.Current = WFSettings.Current ?? new WFSettings();

@@ -28,16 +28,6 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
     // The designer's Add Starting Rule and Publish: the publishing wizard publishes a canvas and makes condition and schedule rules that the server keeps.
     public class StartingRuleTests : IClassFixture<EditControlTests.Display>
     {
-        [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple, IncludeExceptionDetailInFaults = true)]
-        class ManagementService : IManageWorkflow, IWorkflowServerApi
-        {
-            internal WcfSubsystem Wcf;
-            public ConnectionResults Connect(ConnectionOptions options) => Wcf.Connect(options);
-            public void Disconnect() => Wcf.Disconnect();
-            public void Ping() => Wcf.Ping();
-            public OperationResult ExecuteCommand(OperationCommand data) => Wcf.ExecuteOperation(data);
-            public TransferData TransferDataFromServer(ItemData data) => Wcf.TransferDataFromServer(data);
-        }
 
         public class IsolatedRun : MarshalByRefObject
         {
@@ -48,11 +38,7 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                 using (var server = new Server(wcf))
                 {
                     var registration = new WorkflowServerRegistration("localhost:18787");
-                    var host = new ServiceHost(new ManagementService { Wcf = wcf });
-                    host.AddServiceEndpoint(typeof(IManageWorkflow), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, registration.ManagementAddress);
-                    host.AddServiceEndpoint(typeof(IWorkflowServerApi), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, new Uri(registration.ManagementAddress, "Api"));
-                    FederatedServiceCredentials.ConfigureServiceHost(host, new Microsoft.IdentityModel.Configuration.ServiceConfiguration());
-                    host.Open();
+                    var host = ManagementHost.Open(wcf, registration);
                     try
                     {
                         using (var connection = new WorkflowConnection(WorkflowApplication.Default, registration, "Rule test"))
