@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.ServiceModel;
 using Microsoft.IdentityModel.Tokens;
 using Obnevio.Workflow.Connection;
@@ -30,6 +31,21 @@ namespace Obnevio.Workflow.Tests
             FederatedServiceCredentials.ConfigureServiceHost(host, new Microsoft.IdentityModel.Configuration.ServiceConfiguration());
             host.Open();
             return host;
+        }
+
+        /// <summary>
+        /// An object of T made in a domain of its own for a server run: not shadow-copied, and with a run of the processor
+        /// (which answers an empty log request and ends) made beforehand, because the server starts its workflow compiler from
+        /// beside its entry assembly, which is then this folder. The domain stays loaded: unloading it under Mono's closing
+        /// WCF listener threads crashes the run now and then.
+        /// </summary>
+        public static T InServerDomain<T>(string name) where T : MarshalByRefObject
+        {
+            AppDomainSetup setup = AppDomain.CurrentDomain.SetupInformation;
+            setup.ShadowCopyFiles = "false";
+            AppDomain domain = AppDomain.CreateDomain(name, null, setup);
+            domain.ExecuteAssembly(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Obnevio.Workflow.Activities.83.Processor.exe"), new[] { "GetErrorLog:" });
+            return (T)domain.CreateInstanceAndUnwrap(typeof(T).Assembly.FullName, typeof(T).FullName);
         }
     }
 }

@@ -70,12 +70,7 @@ namespace Obnevio.Workflow.Tests.Activities
         [Fact]
         public void ChoosingAWorkflowGivesTheStepItsParameters()
         {
-            AppDomainSetup setup = AppDomain.CurrentDomain.SetupInformation;
-            setup.ShadowCopyFiles = "false";
-            AppDomain domain = AppDomain.CreateDomain("Invoke", null, setup);
-            // The server compiles the published workflow from beside its entry assembly (see PublishRunTrackTests).
-            domain.ExecuteAssembly(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Obnevio.Workflow.Activities.83.Processor.exe"), new[] { "GetErrorLog:" });
-            string[] parameters = ((IsolatedRun)domain.CreateInstanceAndUnwrap(typeof(IsolatedRun).Assembly.FullName, typeof(IsolatedRun).FullName)).ChooseWorkflow();
+            string[] parameters = ManagementHost.InServerDomain<IsolatedRun>("Invoke").ChooseWorkflow();
             Assert.Equal(new[] { "in Who Who False", "out Result Result True" }, parameters);
         }
     }

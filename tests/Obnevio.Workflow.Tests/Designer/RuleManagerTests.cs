@@ -68,12 +68,8 @@ namespace Obnevio.Workflow.Tests.Designer
         [Fact]
         public void ARuleOnTheServerShowsUnderItsWorkflow()
         {
-            AppDomainSetup setup = AppDomain.CurrentDomain.SetupInformation;
-            setup.ShadowCopyFiles = "false";
-            AppDomain domain = AppDomain.CreateDomain("Rules", null, setup);
-            domain.ExecuteAssembly(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Obnevio.Workflow.Activities.83.Processor.exe"), new[] { "GetErrorLog:" });
             string name;
-            string[] rules = ((IsolatedRun)domain.CreateInstanceAndUnwrap(typeof(IsolatedRun).Assembly.FullName, typeof(IsolatedRun).FullName)).RulesShown(out name);
+            string[] rules = ManagementHost.InServerDomain<IsolatedRun>("Rules").RulesShown(out name);
             Assert.Equal("Rule " + name, Assert.Single(rules));
         }
     }

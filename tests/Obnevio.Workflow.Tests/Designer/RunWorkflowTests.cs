@@ -96,12 +96,8 @@ namespace Obnevio.Workflow.Tests.Designer
         [Fact]
         public void ARunReachesTheServerWhichRefusesItUnlicensed()
         {
-            AppDomainSetup setup = AppDomain.CurrentDomain.SetupInformation;
-            setup.ShadowCopyFiles = "false";
-            AppDomain domain = AppDomain.CreateDomain("Run", null, setup);
-            domain.ExecuteAssembly(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Obnevio.Workflow.Activities.83.Processor.exe"), new[] { "GetErrorLog:" });
             bool optionsKept;
-            string[] shown = ((IsolatedRun)domain.CreateInstanceAndUnwrap(typeof(IsolatedRun).Assembly.FullName, typeof(IsolatedRun).FullName)).RunFromTheDesigner(out optionsKept);
+            string[] shown = ManagementHost.InServerDomain<IsolatedRun>("Run").RunFromTheDesigner(out optionsKept);
             Assert.True(optionsKept);
             Assert.Equal(WER.NewInvalidOperationException(WFErr.WorkflowServerNeedsLicense).Message, Assert.Single(shown));
         }

@@ -373,45 +373,26 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
         [Fact]
         public void PublishedWorkflowRunsAndIsFoundInTracking()
         {
-            AppDomainSetup setup = AppDomain.CurrentDomain.SetupInformation;
-            setup.ShadowCopyFiles = "false";
-            // The domain stays loaded: unloading it under Mono's closing WCF listener threads crashes the run now and then.
-            AppDomain domain = AppDomain.CreateDomain("Server", null, setup);
-            // The server starts its workflow compiler from beside its entry assembly: a run of the processor
-            // (which answers an empty log request and ends) makes that this folder, where the compiler is.
-            domain.ExecuteAssembly(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Obnevio.Workflow.Activities.83.Processor.exe"), new[] { "GetErrorLog:" });
-            ((IsolatedRun)domain.CreateInstanceAndUnwrap(typeof(IsolatedRun).Assembly.FullName, typeof(IsolatedRun).FullName)).PublishRunAndTrack();
+            ManagementHost.InServerDomain<IsolatedRun>("Server").PublishRunAndTrack();
         }
 
         [Fact]
         public void AWorkflowIsDeletedFromTheDesigner()
         {
-            AppDomainSetup setup = AppDomain.CurrentDomain.SetupInformation;
-            setup.ShadowCopyFiles = "false";
-            AppDomain domain = AppDomain.CreateDomain("Delete", null, setup);
-            domain.ExecuteAssembly(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Obnevio.Workflow.Activities.83.Processor.exe"), new[] { "GetErrorLog:" });
-            Assert.True(((IsolatedRun)domain.CreateInstanceAndUnwrap(typeof(IsolatedRun).Assembly.FullName, typeof(IsolatedRun).FullName)).DeleteFromTheDesigner());
+            Assert.True(ManagementHost.InServerDomain<IsolatedRun>("Delete").DeleteFromTheDesigner());
         }
 
         [Fact]
         public void ASearchIsSavedAndRunFromTheSearchPane()
         {
-            AppDomainSetup setup = AppDomain.CurrentDomain.SetupInformation;
-            setup.ShadowCopyFiles = "false";
-            AppDomain domain = AppDomain.CreateDomain("Search", null, setup);
-            domain.ExecuteAssembly(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Obnevio.Workflow.Activities.83.Processor.exe"), new[] { "GetErrorLog:" });
-            string error = ((IsolatedRun)domain.CreateInstanceAndUnwrap(typeof(IsolatedRun).Assembly.FullName, typeof(IsolatedRun).FullName)).SaveAndSearchFromThePane();
+            string error = ManagementHost.InServerDomain<IsolatedRun>("Search").SaveAndSearchFromThePane();
             Assert.True(error.Contains("syntax error"), error);
         }
 
         [Fact]
         public void AWorkflowIsPublishedFromTheDesigner()
         {
-            AppDomainSetup setup = AppDomain.CurrentDomain.SetupInformation;
-            setup.ShadowCopyFiles = "false";
-            AppDomain domain = AppDomain.CreateDomain("Publish", null, setup);
-            domain.ExecuteAssembly(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Obnevio.Workflow.Activities.83.Processor.exe"), new[] { "GetErrorLog:" });
-            int[] ids = ((IsolatedRun)domain.CreateInstanceAndUnwrap(typeof(IsolatedRun).Assembly.FullName, typeof(IsolatedRun).FullName)).PublishFromTheDesigner();
+            int[] ids = ManagementHost.InServerDomain<IsolatedRun>("Publish").PublishFromTheDesigner();
             Assert.Equal(ids[0], ids[1]);
             Assert.Equal(ids[0], ids[2]);
             Assert.Equal(ids[3] + 1, ids[4]);
@@ -420,11 +401,7 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
         [Fact]
         public void ABusinessProcessIsTakenOverAndConfiguredFromTheDesigner()
         {
-            AppDomainSetup setup = AppDomain.CurrentDomain.SetupInformation;
-            setup.ShadowCopyFiles = "false";
-            AppDomain domain = AppDomain.CreateDomain("Process", null, setup);
-            domain.ExecuteAssembly(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Obnevio.Workflow.Activities.83.Processor.exe"), new[] { "GetErrorLog:" });
-            string[] result = ((IsolatedRun)domain.CreateInstanceAndUnwrap(typeof(IsolatedRun).Assembly.FullName, typeof(IsolatedRun).FullName)).PublishTakingOverABusinessProcess();
+            string[] result = ManagementHost.InServerDomain<IsolatedRun>("Process").PublishTakingOverABusinessProcess();
             Assert.StartsWith("Process ", result[0]);
             Assert.Equal("WF:" + result[3], result[1]);
             Assert.NotNull(result[2]);

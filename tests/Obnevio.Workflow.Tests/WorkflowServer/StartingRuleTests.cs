@@ -141,11 +141,7 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
         [Fact]
         public void AConditionRuleMadeInTheWizardIsKeptByTheServer()
         {
-            AppDomainSetup setup = AppDomain.CurrentDomain.SetupInformation;
-            setup.ShadowCopyFiles = "false";
-            AppDomain domain = AppDomain.CreateDomain("Rule", null, setup);
-            domain.ExecuteAssembly(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Obnevio.Workflow.Activities.83.Processor.exe"), new[] { "GetErrorLog:" });
-            ((IsolatedRun)domain.CreateInstanceAndUnwrap(typeof(IsolatedRun).Assembly.FullName, typeof(IsolatedRun).FullName)).AddConditionRule();
+            ManagementHost.InServerDomain<IsolatedRun>("Rule").AddConditionRule();
         }
     }
 }
