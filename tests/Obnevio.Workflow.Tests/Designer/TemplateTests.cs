@@ -1,101 +1,100 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.ServiceModel;
-using System.Text;
 using System.Windows.Forms;
-using System.Xml;
-using Obnevio.Workflow.Actions;
+using Obnevio.Project;
+using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.Connection;
 using Obnevio.Workflow.Designer;
 using Obnevio.Workflow.Designer.UI;
-using Obnevio.Workflow.Objects;
+using Obnevio.Workflow.Operations;
+using Obnevio.Workflow.Runtime;
 using Obnevio.Workflow.Tests.UI;
 using Obnevio.Workflow.UI;
 using Xunit;
 
 namespace Obnevio.Workflow.Tests.Designer
 {
-    // A new workflow started from a template kept on the server: the template's workflow file is
-    // fetched and opened in a document of its own as a workflow not yet saved.
+    // A new workflow started from a template kept on the server: published there as a template from the
+    // designer (Workflow > Publish > Template), chosen in the template dialog of File > New > "Open template
+    // workflow", its workflow file is fetched and opened in a document of its own as a workflow not yet saved.
     public class TemplateTests : IClassFixture<EditControlTests.Display>
     {
-        [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple)]
-        class WorkflowServer : IManageWorkflow, IWorkflowServerApi
-        {
-            public ConnectionResults Connect(ConnectionOptions options) { return new ConnectionResults { SessionId = Guid.NewGuid(), ServerName = "localhost", ServerVersion = "10.4" }; }
-            public void Disconnect() { }
-            public void Ping() { }
-            public OperationResult ExecuteCommand(OperationCommand data) { throw new NotSupportedException(); }
-
-            public TransferData TransferDataFromServer(ItemData data)
-            {
-                byte[] content = data.ItemType == KnownTransfer.Template
-                    ? new MemoryDownload<WorkflowInformation>(new List<WorkflowInformation> { new WorkflowInformation(4, "Approval", "Asks for approval", 1) }).GetContent()
-                    : data.ItemType == KnownTransfer.TemplateXml && data.GetIdParameter<int>() == 4
-                        ? Encoding.UTF8.GetBytes(Template())
-                        : new byte[0];
-                return new TransferData { ItemType = data.ItemType, Content = content };
-            }
-        }
-
-        // The template's workflow file as the designer writes it.
-        static string Template()
-        {
-            var text = new StringBuilder();
-            using (XmlWriter writer = XmlWriter.Create(text))
-                WorkflowSerializer.Instance.SaveWorkflow(new SequentialWorkflowCanvas(new SequentialWorkflowActivityProxy { DisplayName = "Approval" }), writer, false);
-            return text.ToString();
-        }
-
         public class IsolatedRun : MarshalByRefObject
         {
-            public string OpenTemplate()
+            public string[] OpenTemplate()
             {
-                var registration = new WorkflowServerRegistration("localhost:18735");
-                var host = new ServiceHost(new WorkflowServer());
-                host.AddServiceEndpoint(typeof(IManageWorkflow), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, registration.ManagementAddress);
-                host.AddServiceEndpoint(typeof(IWorkflowServerApi), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, new Uri(registration.ManagementAddress, "Api"));
-                host.Open();
-                WFSettings.Current = WFSettings.Current ?? new WFSettings();
-                // An error the action shows would wait for the user: its dialog is closed after a while.
-                var closer = new Timer { Interval = 10000 };
-                closer.Tick += (sender, e) => Application.OpenForms.Cast<Form>().Where(form => form.Modal).ToList().ForEach(form => form.Close());
-                closer.Start();
-                try
+                var wcf = new WcfSubsystem(new DefaultCommunicationFactory(), new CustomCommunicationFactory());
+                wcf.Create("wcfOperations");
+                using (new Obnevio.Workflow.Tests.Runtime.Server(wcf))
                 {
-                    using (MainForm form = new MainForm())
+                    var registration = new WorkflowServerRegistration("localhost:18735");
+                    var host = ManagementHost.Open(wcf, registration);
+                    try
                     {
-                        DUIManager.Instance.Initialize(form);
-                        // As the template dialog does: the list's connection is closed before the download.
-                        TemplateWorkflow template;
-                        using (var connection = new WorkflowConnection(WorkflowApplication.Default, registration, null))
+                        WFSettings.Current = new WFSettings { ShowNoRulesPromptForNewWorkflows = false };
+                        string name = "Approval " + Guid.NewGuid().ToString("N");
+                        using (MainForm form = new MainForm())
                         {
-                            connection.Connect();
-                            template = connection.Database.GetTemplateWorkflows().Single();
+                            DUIManager.Instance.Initialize(form);
+                            WorkflowApplication.Default.Registration = registration;
+                            IWorkflowUIDocument source = DUIManager.Instance.CreateNewCanvas(typeof(SequentialWorkflowCanvas), new LfSequentialWorkflowProxy(), name);
+                            var publish = new PublishWorkflowAction(source, PublishWorkflowActionFlags.HideResultPrompt);
+                            publish.SetFlag(PublishWorkflowActionFlags.IsTemplate, true);
+                            Assert.Null(publish.Invoke().Error);
+
+                            // The user picks the template in the dialog the menu item opens.
+                            string listed = null;
+                            var user = new Timer { Interval = 200 };
+                            user.Tick += (s, e) =>
+                            {
+                                ChooseWorkflowTemplateDialog dialog = Application.OpenForms.OfType<ChooseWorkflowTemplateDialog>().FirstOrDefault();
+                                ListBox templates = dialog?.Controls.OfType<ListBox>().Single();
+                                if (templates == null || templates.Items.Count == 0)
+                                    return;
+                                user.Stop();
+                                listed = string.Join(",", templates.Items.Cast<object>().Select(templates.GetItemText));
+                                templates.SelectedIndex = templates.Items.Cast<object>().ToList().FindIndex(t => templates.GetItemText(t) == name);
+                                dialog.AcceptButton.PerformClick();
+                            };
+                            user.Start();
+                            string description = BaseProject.CommandManager["File.New.WorkflowTypes"].Description;
+                            All(form.MainMenuStrip.Items).Single(i => i.ToolTipText == description).PerformClick();
+                            for (int wait = 0; wait < 300 && DUIManager.Instance.WorkflowDocuments.Count < 2; wait++)
+                            {
+                                System.Threading.Thread.Sleep(50);
+                                Application.DoEvents();
+                            }
+                            user.Dispose();
+                            IWorkflowUIDocument document = DUIManager.Instance.WorkflowDocuments.Last();
+                            Assert.NotSame(source, document);
+                            return new[] { name, listed, document.Workflow.WorkflowName + " " + document.Modified + " " + (document.FilePath == null) };
                         }
-                        new OpenTemplateAction(template).Invoke();
-                        IWorkflowUIDocument document = DUIManager.Instance.WorkflowDocuments.Single();
-                        return document.Workflow.WorkflowName + " " + document.Modified + " " + (document.FilePath == null);
+                    }
+                    finally
+                    {
+                        host.Close();
                     }
                 }
-                finally
+            }
+
+            private static System.Collections.Generic.IEnumerable<ToolStripMenuItem> All(ToolStripItemCollection items)
+            {
+                foreach (ToolStripMenuItem item in items.OfType<ToolStripMenuItem>())
                 {
-                    closer.Dispose();
-                    host.Close();
+                    yield return item;
+                    foreach (ToolStripMenuItem child in All(item.DropDownItems))
+                        yield return child;
                 }
             }
         }
 
         [Fact]
-        public void ATemplateOpensAsANewWorkflow()
+        public void ATemplatePublishedFromTheDesignerOpensFromTheFileMenuAsANewWorkflow()
         {
-            // Own domain (a fresh designer and WCF host), kept loaded as in WfiTests.
-            AppDomain domain = AppDomain.CreateDomain("Template", null, AppDomain.CurrentDomain.SetupInformation);
-            var run = (IsolatedRun)domain.CreateInstanceAndUnwrap(typeof(IsolatedRun).Assembly.FullName, typeof(IsolatedRun).FullName);
-            Assert.Equal("Approval True True", run.OpenTemplate());
+            string[] shown = ManagementHost.InServerDomain<IsolatedRun>("Template").OpenTemplate();
+            Assert.Contains(shown[0], shown[1].Split(','));
+            Assert.Equal(shown[0] + " True True", shown[2]);
         }
     }
 }

@@ -104,7 +104,7 @@ namespace Obnevio.Project
                 sync(null, EventArgs.Empty);
                 command.StateChanged += sync;
                 item.Disposed += (s, e) => command.StateChanged -= sync;
-                if (this.Menu == null)
+                if (this.Menu == null || this.Menu.Items.Count == 0)
                     item.Click += (s, e) => command.Execute();
             }
             return item;
