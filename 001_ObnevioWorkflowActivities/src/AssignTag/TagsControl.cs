@@ -415,7 +415,8 @@ namespace Obnevio.Workflow.Activities.AssignTag
         /// Gives the name column the width left after the fixed columns, the visible scrollbar and
         /// 3 pixels of border. For example, Width 400 with Remove 60, Apply 50, Secure 20 and a
         /// 17-pixel scrollbar leaves 250. In narrow mode the name column takes exactly this width;
-        /// otherwise it fits its text and is capped at it.
+        /// otherwise it fits its text and is capped at it. Never below the column's minimum width (which
+        /// .NET's column takes by itself and Mono's column refuses).
         /// </summary>
         private void UpdateTagNameColumnWidth()
         {
@@ -430,13 +431,13 @@ namespace Obnevio.Workflow.Activities.AssignTag
 
             if (UseNarrowMode)
             {
-                uxName.Width = Width - uxRemove.Width - uxApply.Width - uxSecure.Width - 3 - vScrollBarWidth;
+                uxName.Width = Math.Max(uxName.MinimumWidth, Width - uxRemove.Width - uxApply.Width - uxSecure.Width - 3 - vScrollBarWidth);
 
             }
             else
             {
                 uxTags.AutoResizeColumn(uxName.Index, DataGridViewAutoSizeColumnMode.AllCells);
-                uxName.Width = Math.Min(uxName.Width, (Width - uxRemove.Width - uxApply.Width - uxSecure.Width - 3 - vScrollBarWidth));
+                uxName.Width = Math.Max(uxName.MinimumWidth, Math.Min(uxName.Width, (Width - uxRemove.Width - uxApply.Width - uxSecure.Width - 3 - vScrollBarWidth)));
             }
         }
 

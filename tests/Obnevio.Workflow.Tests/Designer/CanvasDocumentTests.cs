@@ -1,9 +1,12 @@
+using System;
 using System.Drawing;
 using System.Drawing.Printing;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Obnevio.Workflow.Actions;
+using Obnevio.Workflow.Activities.AssignTag;
 using Obnevio.Workflow.Activities.DeleteEntry;
 using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.ComponentModel;
@@ -55,6 +58,45 @@ namespace Obnevio.Workflow.Tests.Designer
                 Assert.IsType<DeleteEntryActivityProxy>(step);
                 Assert.NotNull(Assert.IsType<SequentialWorkflowCanvasUI>(reopened.WorkflowUI).GetActivityUI(step));
                 Assert.Equal(file, DUIManager.Instance.RecentFiles[0]);
+            }
+        }
+
+        // An Assign Tag activity dropped on the canvas is selected and its properties, the tags grid among them,
+        // fill the properties pane (the grid's name column is sized no narrower than its minimum: Mono's column
+        // refuses a narrower width, which ended the drop and left the pane blank).
+        [Fact]
+        public void ADroppedAssignTagShowsItsPropertiesInThePane()
+        {
+            WFSettings.Current = WFSettings.Current ?? new WFSettings();
+            using (MainForm form = new MainForm { Size = new Size(900, 700) })
+            {
+                DUIManager.Instance.Initialize(form);
+                // The document tabs tell which document is in front (and so which canvas the pane follows) once they have a window.
+                Assert.NotEqual(IntPtr.Zero, form.Controls.Find("Documents", false).Single().Handle);
+                IWorkflowUIDocument document = DUIManager.Instance.CreateNewCanvas(typeof(SequentialWorkflowCanvas), new LfSequentialWorkflowProxy(), "Tagging");
+                SequentialWorkflowCanvasUI canvas = (SequentialWorkflowCanvasUI)document.WorkflowUI;
+                Control control = (Control)document.WorkflowUIControl;
+                Rectangle zone = canvas.DropZones[0].Bounds;
+                Point screen = control.PointToScreen(new Point(zone.Left + zone.Width / 2, zone.Top + zone.Height / 2));
+                DataObject data = new DataObject(typeof(AssignTagActivityProxy).AssemblyQualifiedName);
+                Drag(control, "OnDragOver", new DragEventArgs(data, 0, screen.X, screen.Y, DragDropEffects.Copy, DragDropEffects.None));
+                Drag(control, "OnDragDrop", new DragEventArgs(data, 0, screen.X, screen.Y, DragDropEffects.Copy, DragDropEffects.Copy));
+
+                IActivityProxyEx tag = Assert.IsType<AssignTagActivityProxy>(Assert.Single(document.Workflow.RootActivity.Children));
+                Assert.Same(tag, canvas.SelectionManager.SelectionFocus.Activity);
+                Assert.Single(Find<TagsControl>(DUIManager.Instance.PropertiesViewer));
+                Assert.Empty(DUIManager.Instance.ErrorLog.Entries);
+            }
+        }
+
+        private static System.Collections.Generic.IEnumerable<T> Find<T>(Control parent) where T : Control
+        {
+            foreach (Control child in parent.Controls)
+            {
+                if (child is T)
+                    yield return (T)child;
+                foreach (T inner in Find<T>(child))
+                    yield return inner;
             }
         }
 

@@ -394,9 +394,18 @@ namespace Obnevio.Workflow.UI
                 CanvasDragDropManager.OnDragDrop(this.canvas, e.Data);
             if (zone == null || type == null)
                 return;
-            IActivityProxyEx activity = (IActivityProxyEx)Activator.CreateInstance(type);
-            ((ICompositeActivityProxyEx)zone.Target.Activity).InsertChild(zone.Index, activity);
-            this.canvas.SelectionManager.SelectActivity(activity, true);
+            // An error of the new activity (or of the editors its selection builds) is shown as the designer
+            // shows errors; let through, it would end the window system's drop and leave the window half updated.
+            try
+            {
+                IActivityProxyEx activity = (IActivityProxyEx)Activator.CreateInstance(type);
+                ((ICompositeActivityProxyEx)zone.Target.Activity).InsertChild(zone.Index, activity);
+                this.canvas.SelectionManager.SelectActivity(activity, true);
+            }
+            catch (Exception ex)
+            {
+                Obnevio.Project.BaseProject.ShowErrorMessage(ex);
+            }
         }
 
         protected override bool ProcessDialogKey(Keys keyData)

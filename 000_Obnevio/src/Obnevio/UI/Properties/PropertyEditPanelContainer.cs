@@ -486,6 +486,19 @@ namespace Obnevio.UI.Properties
         private void BuildPanels()
         {
             this.SuspendLayout();
+            // Resumed even when an edit control fails to build: the pane lays itself out again at the next selection.
+            try
+            {
+                this.BuildPanelsOfSelectedObject();
+            }
+            finally
+            {
+                this.ResumeLayout();
+            }
+        }
+
+        private void BuildPanelsOfSelectedObject()
+        {
             foreach (PropertyEditPanel panel in this.panels)
             {
                 this.body.Controls.Remove(panel);
@@ -524,7 +537,6 @@ namespace Obnevio.UI.Properties
             this.body.Visible = this.selectedObject != null;
             this.ArrangePanels();
             this.UpdateDependencies();
-            this.ResumeLayout();
         }
 
         private static int Order(PropertyDescriptor property)
