@@ -1,32 +1,60 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
+using Obnevio.Project;
 using Obnevio.UI;
+using Obnevio.Workflow.Designer;
 using Obnevio.Workflow.Designer.Options;
+using Obnevio.Workflow.Designer.UI;
 using Obnevio.Workflow.Tests.UI;
 using Obnevio.Workflow.UI;
 using Xunit;
 
 namespace Obnevio.Workflow.Tests.Designer
 {
-    // Tools > Options: the designer's general page shows the settings and gives back those the user changed when applied.
+    // Tools > Options: the designer's option pages (the types of its assembly that load) open on the general page,
+    // which shows the settings and gives back those the user changed when OK is clicked.
     public class OptionsTests : IClassFixture<EditControlTests.Display>
     {
         [Fact]
         public void AChangeOnTheGeneralPageReachesTheSettingsWhenApplied()
         {
             WFSettings.Current = new WFSettings { RecentFilesToShow = 3 };
-            using (var dialog = new OptionsDialog(new[] { typeof(DUIOptions) }))
+            using (MainForm form = new MainForm())
             {
-                dialog.SelectPage(typeof(DUIOptions));
-                var count = (NumericUpDown)dialog.CurrentPage.Controls.Find("uxRecentFilesCount", true).Single();
-                Assert.Equal(3, count.Value);
-                count.Value = 7;
-                Assert.True(dialog.CurrentPage.IsDirty);
-                Assert.Equal(3, WFSettings.Current.RecentFilesToShow);
+                DUIManager.Instance.Initialize(form);
+                var shown = new List<string>();
+                var user = new Timer { Interval = 200 };
+                user.Tick += (s, e) =>
+                {
+                    OptionsDialog dialog = Application.OpenForms.OfType<OptionsDialog>().FirstOrDefault();
+                    if (dialog == null)
+                        return;
+                    user.Stop();
+                    shown.AddRange(dialog.Pages.Select(page => page.GetType().Name));
+                    var count = (NumericUpDown)dialog.CurrentPage.Controls.Find("uxRecentFilesCount", true).Single();
+                    shown.Add(count.Value.ToString());
+                    count.Value = 7;
+                    shown.Add(dialog.CurrentPage.IsDirty.ToString());
+                    dialog.AcceptButton.PerformClick();
+                };
+                user.Start();
+                string description = BaseProject.CommandManager["Tools.Options"].Description;
+                All(form.MainMenuStrip.Items).Single(i => i.ToolTipText == description).PerformClick();
+                user.Dispose();
 
-                dialog.Apply();
+                Assert.Equal(new[] { "3", "CanvasOptions", "DUIOptions", "True" }, shown.OrderBy(t => t, System.StringComparer.Ordinal).ToArray());
                 Assert.Equal(7, WFSettings.Current.RecentFilesToShow);
-                Assert.False(dialog.CurrentPage.IsDirty);
+            }
+        }
+
+        private static IEnumerable<ToolStripMenuItem> All(ToolStripItemCollection items)
+        {
+            foreach (ToolStripMenuItem item in items.OfType<ToolStripMenuItem>())
+            {
+                yield return item;
+                foreach (ToolStripMenuItem child in All(item.DropDownItems))
+                    yield return child;
             }
         }
     }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using System.Workflow.ComponentModel.Compiler;
 using System.Xml;
@@ -361,7 +362,12 @@ namespace Obnevio.Workflow.Designer.UI
         /// <summary>Shows the designer's options (its pages in Obnevio.Workflow.Designer.Options), the page of the type first.</summary>
         public DialogResult ShowOptionsDialog(Type selectedPage)
         {
-            Type[] pages = typeof(DUIManager).Assembly.GetTypes().Where(t => t.Namespace == typeof(Options.DUIOptions).Namespace && t.IsSubclassOf(typeof(OptionsPageBase)) && !t.IsAbstract).ToArray();
+            Type[] types;
+            // The types that load: under Mono some of the library's types (those over members Mono's
+            // System.ServiceModel lacks) don't, and GetTypes then throws with the others in the exception.
+            try { types = typeof(DUIManager).Assembly.GetTypes(); }
+            catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
+            Type[] pages = types.Where(t => t.Namespace == typeof(Options.DUIOptions).Namespace && t.IsSubclassOf(typeof(OptionsPageBase)) && !t.IsAbstract).ToArray();
             return OptionsDialog.ShowOptionsDialogWithPages(this.Form, null, pages, selectedPage);
         }
 
