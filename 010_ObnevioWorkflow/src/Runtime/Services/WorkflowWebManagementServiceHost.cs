@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel.Design;
 using System.Diagnostics;
 using System.ServiceModel;
+using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
 
 namespace Obnevio.Workflow.Runtime.Services
@@ -31,6 +32,16 @@ namespace Obnevio.Workflow.Runtime.Services
                     ServiceHost host = new ServiceHost(typeof(WorkflowWebManagementService),
                         new Uri("http://localhost/wfs"));
 
+                    // The operations read the request body as a stream, whatever its content type (or none).
+                    foreach (ServiceEndpoint endpoint in host.Description.Endpoints)
+                        if (endpoint.Binding is WebHttpBinding web)
+                        {
+                            web.ContentTypeMapper = new MyWebContentMapper();
+                            CustomBinding binding = new CustomBinding(web);
+                            int encoding = binding.Elements.IndexOf(binding.Elements.Find<MessageEncodingBindingElement>());
+                            binding.Elements[encoding] = new WebApiEncodingBindingElement((MessageEncodingBindingElement)binding.Elements[encoding]);
+                            endpoint.Binding = binding;
+                        }
                     host.Open();
                     WfLog.Log(String.Format(@"Web Communication services started."));
                     serviceHost = host;
