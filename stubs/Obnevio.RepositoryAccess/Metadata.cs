@@ -433,6 +433,7 @@ namespace Obnevio.RepositoryAccess
 
 namespace Obnevio.RepositoryAccess.Common
 {
+    [Serializable]
     public struct LfColor : IEquatable<LfColor>
     {
         public bool Equals(LfColor other) => argb == other.argb;
@@ -451,6 +452,7 @@ namespace Obnevio.RepositoryAccess.Common
         public byte B => (byte)argb;
     }
 
+    [Serializable]
     public struct LfPoint
     {
         public LfPoint(int x, int y) { X = x; Y = y; }
@@ -458,6 +460,7 @@ namespace Obnevio.RepositoryAccess.Common
         public int Y { get; set; }
     }
 
+    [Serializable]
     public struct LfRectangle
     {
         public int Left { get; set; }

@@ -79,7 +79,8 @@ namespace Obnevio.RepositoryServer
         public byte[] ElectronicFile;
         public string Extension = "", MimeType = "";
         public int TargetId;
-        public int LockedBySession;
+        /// <summary>The session of this process that locked the entry: a lock is not kept in the repository's file.</summary>
+        [NonSerialized] public int LockedBySession;
         public readonly List<Ace> Acl = new List<Ace>();
         public bool InheritsRights = true;
         public bool IsRecord, IsRecordFolder;

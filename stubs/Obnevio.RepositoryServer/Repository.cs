@@ -1,25 +1,31 @@
 // Stands in for one repository of the repository server: sessions, the entry tree and what hangs on it, rights,
-// the activity journal and notifications.
+// the activity journal and notifications; kept in a file that the processes of this machine share.
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 
 namespace Obnevio.RepositoryServer
 {
     public sealed class Session
     {
-        static int lastId;
+        readonly Repository repository;
+        /// <summary>A session's number is the repository's, so that the sessions of all processes differ.</summary>
         internal Session(Repository repository, Trustee user, string applicationName)
         {
-            Repository = repository; User = user; ApplicationName = applicationName; Id = Interlocked.Increment(ref lastId);
+            this.repository = repository; User = user; ApplicationName = applicationName; Id = repository.NextId();
         }
         public int Id { get; }
-        public Repository Repository { get; }
+        /// <summary>The repository, as its file holds it now: the clients reach it here at each call.</summary>
+        public Repository Repository { get { repository.Refresh(); return repository; } }
         public Trustee User { get; }
         public string ApplicationName { get; set; }
         public bool IsTerminated { get; private set; }
-        public void Terminate() { IsTerminated = true; Repository.EndSession(this); }
+        public void Terminate() { IsTerminated = true; repository.EndSession(this); }
         internal void Check() { if (IsTerminated) throw new RepositoryError(ErrorCodes.InvalidSession, "The session has ended."); }
     }
 
@@ -57,22 +63,272 @@ namespace Obnevio.RepositoryServer
         public Dictionary<string, string> Options { get; } = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         public Entry Root => entries[1];
 
-        public int NextId() { lock (Sync) return nextId++; }
+        public int NextId() { using (Change()) return nextId++; }
         string NewSid() => "S-1-5-21-1000-1000-1000-" + (1000 + NextId());
 
-        /// <summary>Read from the server's folder: no session of another process is open here.</summary>
+        /// <summary>Read from the server's folder: no session of this process is open on it yet.</summary>
         [System.Runtime.Serialization.OnDeserialized]
         void Deserialized(System.Runtime.Serialization.StreamingContext context)
         {
             sessions = new List<Session>();
-            foreach (Entry e in entries.Values) e.LockedBySession = 0;
+        }
+
+        // ---- one repository for the processes of this machine
+
+        /// <summary>The repository's file in the server's folder (null: kept in memory only) and how it was when this process
+        /// last read or wrote it; this repository as it was then; the lock of the file while a change goes on.</summary>
+        [NonSerialized] string file;
+        [NonSerialized] DateTime fileTime;
+        [NonSerialized] long fileLength;
+        [NonSerialized] byte[] written;
+        [NonSerialized] IDisposable fileLock;
+        [NonSerialized] int changes;
+        [NonSerialized] bool deleted, flushDue;
+        [NonSerialized] Timer flusher;
+
+        /// <summary>Its file was removed (the repository deleted): nothing is written any more.</summary>
+        internal bool Deleted => deleted;
+
+        /// <summary>Writes a new repository into <paramref name="path"/>.</summary>
+        internal void Create(string path)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            using (Server.Lock(path))
+            {
+                if (File.Exists(path)) throw new RepositoryError(ErrorCodes.AlreadyExists, "Repository already exists: " + Name);
+                lock (Sync) { file = path; Write(); }
+            }
+        }
+
+        /// <summary>Reads the repository of <paramref name="path"/> (null when it is gone).</summary>
+        internal static Repository Read(Server server, string path)
+        {
+            using (Server.Lock(path))
+            {
+                var info = new FileInfo(path);
+                if (!info.Exists) return null;
+                byte[] bytes = File.ReadAllBytes(path);
+                var repository = (Repository)Deserialize(bytes);
+                repository.Server = server; repository.file = path; repository.written = bytes;
+                repository.fileTime = info.LastWriteTimeUtc; repository.fileLength = info.Length;
+                return repository;
+            }
+        }
+
+        /// <summary>
+        /// Begins a change, which the result ends when disposed. The outermost change of a thread holds the repository's
+        /// file under its lock: it reads the repository again if another process wrote it since, and at its end writes what
+        /// changed, so that a change is kept when it is made and the other processes see it, the journal included.
+        /// </summary>
+        internal IDisposable Change()
+        {
+            Monitor.Enter(Sync);
+            try
+            {
+                if (changes++ == 0 && file != null && !deleted && !(deleted = !Directory.Exists(Path.GetDirectoryName(file))))
+                {
+                    fileLock = Server.Lock(file);
+                    ReadIfChanged();
+                }
+            }
+            catch
+            {
+                EndChange();
+                throw;
+            }
+            return new ChangeEnd(this);
+        }
+
+        sealed class ChangeEnd : IDisposable
+        {
+            Repository repository;
+            internal ChangeEnd(Repository repository) { this.repository = repository; }
+            public void Dispose() { repository?.EndChange(); repository = null; }
+        }
+
+        void EndChange()
+        {
+            try
+            {
+                if (--changes == 0 && fileLock != null)
+                    try { Write(); }
+                    finally { fileLock.Dispose(); fileLock = null; }
+            }
+            finally
+            {
+                Monitor.Exit(Sync);
+            }
+        }
+
+        bool FileChanged()
+        {
+            var info = new FileInfo(file);
+            return !info.Exists || info.LastWriteTimeUtc != fileTime || info.Length != fileLength;
+        }
+
+        /// <summary>
+        /// At each call of a client: reads the repository again when another process changed its file, and has what the
+        /// call changes in the repository's objects directly (not through a method of this class) written soon after.
+        /// </summary>
+        internal void Refresh()
+        {
+            if (file == null || deleted) return;
+            ReadAgain();
+            lock (Sync)
+                if (!flushDue)
+                {
+                    flushDue = true;
+                    // A write that fails here fails again at the next change, where its client hears of it.
+                    if (flusher == null) flusher = new Timer(state => { try { Flush(); } catch (Exception) { } });
+                    flusher.Change(100, Timeout.Infinite);
+                }
+        }
+
+        void ReadAgain()
+        {
+            if (file != null && !deleted && FileChanged())
+                using (Change()) { }
+        }
+
+        /// <summary>Writes what this process changed in the repository's objects directly.</summary>
+        internal void Flush()
+        {
+            lock (Sync) flushDue = false;
+            if (file != null && !deleted)
+                using (Change()) { }
+        }
+
+        /// <summary>Under the file's lock: takes in what the file holds if another process wrote it since.</summary>
+        void ReadIfChanged()
+        {
+            var info = new FileInfo(file);
+            if (!info.Exists) { deleted = true; return; }
+            if (info.LastWriteTimeUtc == fileTime && info.Length == fileLength) return;
+            var read = (Repository)Deserialize(File.ReadAllBytes(file));
+            bool changedHere = !Serialize(this).SequenceEqual(written);
+            if (changedHere) read.Keep(this, (Repository)Deserialize(written));
+            Adopt(this, read);
+            fileTime = info.LastWriteTimeUtc; fileLength = info.Length;
+            // What was changed here is still to be written.
+            written = changedHere ? new byte[0] : Serialize(this);
+            Monitor.PulseAll(Sync);
+        }
+
+        /// <summary>Under the file's lock: writes the repository if it changed since it was read or written.</summary>
+        void Write()
+        {
+            if (deleted) return;
+            byte[] bytes = Serialize(this);
+            if (written != null && bytes.SequenceEqual(written)) return;
+            if (written != null && !File.Exists(file)) { deleted = true; return; }
+            string temporary = file + "." + Guid.NewGuid().ToString("N");
+            File.WriteAllBytes(temporary, bytes);
+            if (File.Exists(file)) File.Replace(temporary, file, null); else File.Move(temporary, file);
+            var info = new FileInfo(file);
+            fileTime = info.LastWriteTimeUtc; fileLength = info.Length; written = bytes;
+        }
+
+        static byte[] Serialize(object o)
+        {
+            var stream = new MemoryStream();
+            new BinaryFormatter().Serialize(stream, o);
+            return stream.ToArray();
+        }
+
+        static object Deserialize(byte[] bytes) => new BinaryFormatter().Deserialize(new MemoryStream(bytes));
+
+        /// <summary>
+        /// Puts into this repository, as read from the file, what <paramref name="mine"/> (this process's copy) changed since
+        /// <paramref name="before"/> (the copy as last read or written): the objects it changed or added, less those it removed.
+        /// </summary>
+        void Keep(Repository mine, Repository before)
+        {
+            foreach (FieldInfo f in typeof(Repository).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
+            {
+                if (f.IsNotSerialized || f.Name == nameof(journal)) continue;
+                if (f.GetValue(this) is IDictionary table)
+                {
+                    var m = (IDictionary)f.GetValue(mine); var b = (IDictionary)f.GetValue(before);
+                    foreach (DictionaryEntry e in m)
+                        if (!b.Contains(e.Key) || !Same(e.Value, b[e.Key])) table[e.Key] = e.Value;
+                    foreach (object key in b.Keys)
+                        if (!m.Contains(key)) table.Remove(key);
+                }
+                else if (f.GetValue(this) is IList list && !(list is Array))
+                {
+                    var m = ByKey((IList)f.GetValue(mine)); var b = ByKey((IList)f.GetValue(before)); var t = ByKey(list);
+                    foreach (var e in m)
+                        if (!b.TryGetValue(e.Key, out object was) || !Same(e.Value, was))
+                        {
+                            if (t.TryGetValue(e.Key, out object there)) list[list.IndexOf(there)] = e.Value; else list.Add(e.Value);
+                        }
+                    foreach (var e in b)
+                        if (!m.ContainsKey(e.Key) && t.TryGetValue(e.Key, out object there)) list.Remove(there);
+                }
+            }
+        }
+
+        static bool Same(object a, object b) =>
+            a is string || a is ValueType ? Equals(a, b) : a != null && b != null && Serialize(a).SequenceEqual(Serialize(b));
+
+        /// <summary>What tells the objects of a list apart: their number, else their position.</summary>
+        static object Key(object item)
+        {
+            Type type = item?.GetType();
+            const BindingFlags instance = BindingFlags.Instance | BindingFlags.Public;
+            FieldInfo key = type == null ? null : type.GetField("Id", instance) ?? type.GetField("Sid", instance) ?? type.GetField("Number", instance) ?? type.GetField("Sequence", instance);
+            return key?.GetValue(item);
+        }
+
+        static Dictionary<object, object> ByKey(IList list)
+        {
+            var table = new Dictionary<object, object>();
+            foreach (object item in list) if (Key(item) != null) table[Key(item)] = item;
+            return table;
+        }
+
+        /// <summary>
+        /// Gives <paramref name="held"/>, an object of this process, the state of <paramref name="read"/>, its counterpart read
+        /// from the file, keeping the objects, lists and tables that clients of this process may hold.
+        /// </summary>
+        static object Adopt(object held, object read)
+        {
+            if (held == null || read == null || held.GetType() != read.GetType()) return read;
+            if (ReferenceEquals(held, read) || held.GetType() == typeof(object)) return held;
+            if (held is Array || held is string || held is ValueType) return read;
+            if (held is IDictionary table)
+            {
+                var before = new Hashtable();
+                foreach (DictionaryEntry e in table) before[e.Key] = e.Value;
+                table.Clear();
+                foreach (DictionaryEntry e in (IDictionary)read) table[e.Key] = Adopt(before[e.Key], e.Value);
+                return held;
+            }
+            if (held is IList list)
+            {
+                var before = list.Cast<object>().ToList();
+                var byKey = ByKey(list);
+                list.Clear();
+                int i = 0;
+                foreach (object item in (IList)read)
+                {
+                    object key = Key(item), match = key != null ? (byKey.TryGetValue(key, out object m) ? m : null) : i < before.Count ? before[i] : null;
+                    list.Add(Adopt(match, item));
+                    i++;
+                }
+                return held;
+            }
+            if (held.GetType().Namespace != typeof(Repository).Namespace) return read;
+            foreach (FieldInfo f in held.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
+                if (!f.IsNotSerialized) f.SetValue(held, Adopt(f.GetValue(held), f.GetValue(read)));
+            return held;
         }
 
         // ---- sessions
 
         public Session LogIn(string userName, string password, string applicationName)
         {
-            lock (Sync)
+            using (Change())
             {
                 Trustee user = Trustees.FirstOrDefault(t => t.IsUser && string.Equals(t.Name, userName, StringComparison.OrdinalIgnoreCase));
                 if (user == null || user.Disabled || user.Password != (password ?? ""))
@@ -85,19 +341,18 @@ namespace Obnevio.RepositoryServer
 
         internal void EndSession(Session session)
         {
-            lock (Sync)
+            using (Change())
             {
                 sessions.Remove(session);
                 foreach (Entry e in entries.Values.Where(e => e.LockedBySession == session.Id)) e.LockedBySession = 0;
             }
-            Server.Save(this);
         }
 
         // ---- trustees
 
         public Trustee AddUser(string name, string password)
         {
-            lock (Sync)
+            using (Change())
             {
                 if (FindTrustee(name) != null) throw new RepositoryError(ErrorCodes.AlreadyExists, "Trustee already exists: " + name);
                 var t = new Trustee { Name = name, Sid = NewSid(), IsUser = true, Password = password ?? "" };
@@ -108,7 +363,7 @@ namespace Obnevio.RepositoryServer
 
         public Trustee AddGroup(string name)
         {
-            lock (Sync)
+            using (Change())
             {
                 if (FindTrustee(name) != null) throw new RepositoryError(ErrorCodes.AlreadyExists, "Trustee already exists: " + name);
                 var t = new Trustee { Name = name, Sid = NewSid(), IsUser = false };
@@ -222,7 +477,7 @@ namespace Obnevio.RepositoryServer
         public Entry Create(Session session, Entry parent, string name, EntryKind kind, bool autoRename, int volumeId = 0, int targetId = 0)
         {
             CheckName(name);
-            lock (Sync)
+            using (Change())
             {
                 if (parent == null || !parent.IsFolder || FindEntry(parent.Id) == null) throw RepositoryError.NotFound("parent folder");
                 Demand(session, parent, kind == EntryKind.Folder ? Rights.CreateFolder : Rights.CreateDocument);
@@ -244,7 +499,7 @@ namespace Obnevio.RepositoryServer
         public void Rename(Session session, Entry e, string name)
         {
             CheckName(name);
-            lock (Sync)
+            using (Change())
             {
                 Demand(session, e, Rights.WriteMetadata);
                 if (Children(FindEntry(e.ParentId)).Any(c => c.Id != e.Id && string.Equals(c.Name, name, StringComparison.OrdinalIgnoreCase)))
@@ -256,7 +511,7 @@ namespace Obnevio.RepositoryServer
         /// <summary>Moves an entry into another folder, optionally under a new name.</summary>
         public void Move(Session session, Entry e, Entry destination, string newName, bool autoRename)
         {
-            lock (Sync)
+            using (Change())
             {
                 if (destination == null || !destination.IsFolder || FindEntry(destination.Id) == null) throw RepositoryError.NotFound("destination folder");
                 if (e.Id == Root.Id) throw new RepositoryError(ErrorCodes.InvalidOperation, "The root folder cannot be moved.");
@@ -281,7 +536,7 @@ namespace Obnevio.RepositoryServer
         /// <summary>Copies an entry (with its contents, and a folder with its children) into a folder.</summary>
         public Entry Copy(Session session, Entry source, Entry destination, string name, bool autoRename)
         {
-            lock (Sync)
+            using (Change())
             {
                 Demand(session, source, Rights.Read);
                 Entry copy = Create(session, destination, string.IsNullOrEmpty(name) ? source.Name : name, source.Kind, autoRename, source.VolumeId, source.TargetId);
@@ -302,7 +557,7 @@ namespace Obnevio.RepositoryServer
         /// <summary>Deletes an entry, a folder with all its children, and the shortcuts to them.</summary>
         public void Delete(Session session, Entry e)
         {
-            lock (Sync)
+            using (Change())
             {
                 if (FindEntry(e.Id) == null) throw RepositoryError.NotFound("ID " + e.Id);
                 if (e.Id == Root.Id) throw new RepositoryError(ErrorCodes.InvalidOperation, "The root folder cannot be deleted.");
@@ -354,7 +609,7 @@ namespace Obnevio.RepositoryServer
 
         public Field AddField(string name, int type)
         {
-            lock (Sync)
+            using (Change())
             {
                 if (Fields.Any(f => string.Equals(f.Name, name, StringComparison.OrdinalIgnoreCase))) throw new RepositoryError(ErrorCodes.AlreadyExists, "Field already exists: " + name);
                 var f = new Field { Id = NextId(), Name = name, Type = type };
@@ -365,7 +620,7 @@ namespace Obnevio.RepositoryServer
 
         public Template AddTemplate(string name, params string[] fieldNames)
         {
-            lock (Sync)
+            using (Change())
             {
                 if (Templates.Any(t => string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase))) throw new RepositoryError(ErrorCodes.AlreadyExists, "Template already exists: " + name);
                 var t = new Template { Id = NextId(), Name = name };
@@ -377,7 +632,7 @@ namespace Obnevio.RepositoryServer
 
         public Tag AddTag(string name, bool secure)
         {
-            lock (Sync)
+            using (Change())
             {
                 var t = new Tag { Id = NextId(), Name = name, IsSecure = secure };
                 Tags.Add(t);
@@ -387,7 +642,7 @@ namespace Obnevio.RepositoryServer
 
         public Volume AddVolume(string name)
         {
-            lock (Sync)
+            using (Change())
             {
                 var v = new Volume { Id = NextId(), Name = name };
                 Volumes.Add(v);
@@ -398,7 +653,7 @@ namespace Obnevio.RepositoryServer
         /// <summary>Assigns a template (0: none); fields that the new template lacks are dropped.</summary>
         public void SetTemplate(Session session, Entry e, int templateId)
         {
-            lock (Sync)
+            using (Change())
             {
                 Demand(session, e, Rights.WriteMetadata);
                 if (templateId != 0) GetTemplate(templateId);
@@ -414,7 +669,7 @@ namespace Obnevio.RepositoryServer
         /// <summary>Sets the values of a field after checking them against the field's type and size.</summary>
         public void SetField(Session session, Entry e, string fieldName, IEnumerable<object> values)
         {
-            lock (Sync)
+            using (Change())
             {
                 Demand(session, e, Rights.WriteMetadata);
                 Field f = GetField(fieldName);
@@ -495,7 +750,7 @@ namespace Obnevio.RepositoryServer
 
         public Activity Record(Session session, ActivityKind kind, Entry e)
         {
-            lock (Sync)
+            using (Change())
             {
                 var a = new Activity
                 {
@@ -515,7 +770,8 @@ namespace Obnevio.RepositoryServer
 
         public IList<Activity> ActivitiesOf(int entryId) { lock (Sync) return journal.Where(a => a.EntryId == entryId).ToList(); }
 
-        /// <summary>Waits up to <paramref name="timeout"/> for the first activity after <paramref name="sequence"/> that <paramref name="match"/> accepts.</summary>
+        /// <summary>Waits up to <paramref name="timeout"/> for the first activity after <paramref name="sequence"/> that <paramref name="match"/> accepts,
+        /// made in this process or in another (its file looked at every tenth of a second).</summary>
         public Activity WaitForActivity(long sequence, Func<Activity, bool> match, TimeSpan timeout)
         {
             DateTime end = DateTime.UtcNow + timeout;
@@ -526,7 +782,9 @@ namespace Obnevio.RepositoryServer
                     Activity a = journal.FirstOrDefault(x => x.Sequence > sequence && match(x));
                     if (a != null) return a;
                     TimeSpan left = end - DateTime.UtcNow;
-                    if (left <= TimeSpan.Zero || !Monitor.Wait(Sync, left)) return journal.FirstOrDefault(x => x.Sequence > sequence && match(x));
+                    if (file != null && left > TimeSpan.FromMilliseconds(100)) left = TimeSpan.FromMilliseconds(100);
+                    if (left <= TimeSpan.Zero || !Monitor.Wait(Sync, left) && DateTime.UtcNow >= end) return journal.FirstOrDefault(x => x.Sequence > sequence && match(x));
+                    ReadAgain();
                 }
             }
         }

@@ -1,6 +1,7 @@
 // Stands in for the repository server that the client libraries (LFSO80Lib..LFSO90Lib, Obnevio.RepositoryAccess,
 // Obnevio.DocumentServices) reach over the network: the server of this machine, holding its repositories in memory;
-// with OBNEVIO_REPOSITORY_ROOT set, also in that folder, so that the processes of this machine share them.
+// with OBNEVIO_REPOSITORY_ROOT set, in that folder, a file each, which every process of this machine that names the
+// folder uses as one repository (see Repository.Change).
 // A server name is accepted only when it names this machine (localhost, a loopback or local address, the host name).
 using System;
 using System.Collections.Generic;
@@ -8,7 +9,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.NetworkInformation;
-using System.Runtime.Serialization.Formatters.Binary;
+using System.Threading;
 
 namespace Obnevio.RepositoryServer
 {
@@ -36,13 +37,21 @@ namespace Obnevio.RepositoryServer
     /// <summary>The repository server of this machine.</summary>
     public sealed class Server
     {
+        /// <summary>The folder that keeps the repositories, a file each (unset: memory only), shared by the processes of
+        /// this machine: a change is written when it is made, and a repository is read again when its file changed.</summary>
+        static readonly string root = Environment.GetEnvironmentVariable("OBNEVIO_REPOSITORY_ROOT");
         static readonly Server local = new Server();
         readonly Dictionary<string, Repository> repositories = new Dictionary<string, Repository>(StringComparer.OrdinalIgnoreCase);
-        /// <summary>The folder that keeps the repositories, a file each (unset: memory only): a repository is read from it at
-        /// its first use in a process and written back when it is created and when one of its sessions ends.</summary>
-        static readonly string root = Environment.GetEnvironmentVariable("OBNEVIO_REPOSITORY_ROOT");
 
-        Server() { Name = Environment.MachineName; Serial = "UNLICENSED"; }
+        Server()
+        {
+            Name = Environment.MachineName; Serial = "UNLICENSED";
+            if (root == null) return;
+            // What a process changed in its repositories' objects directly is written at the latest when it ends.
+            EventHandler flush = (sender, e) => { lock (repositories) foreach (Repository r in repositories.Values) r.Flush(); };
+            AppDomain.CurrentDomain.ProcessExit += flush;
+            AppDomain.CurrentDomain.DomainUnload += flush;
+        }
 
         public string Name { get; }
         public string Version => "10.4.0.0";
@@ -90,6 +99,7 @@ namespace Obnevio.RepositoryServer
             {
                 lock (repositories)
                 {
+                    foreach (string name in repositories.Keys.ToList()) Load(name);
                     if (root != null && Directory.Exists(root))
                         foreach (string file in Directory.GetFiles(root, "*.repository")) Load(Path.GetFileNameWithoutExtension(file));
                     return repositories.Values.ToList();
@@ -110,26 +120,43 @@ namespace Obnevio.RepositoryServer
 
         static string FileOf(string name) => Path.Combine(root, name + ".repository");
 
+        /// <summary>The repository of this process under <paramref name="name"/>, read again if its file changed, or read
+        /// from its file at its first use; none when there is none or its file was removed.</summary>
         Repository Load(string name)
         {
-            if (repositories.TryGetValue(name, out Repository repository)) return repository;
+            if (repositories.TryGetValue(name, out Repository repository))
+            {
+                repository.Refresh();
+                if (!repository.Deleted) return repository;
+                repositories.Remove(name);
+            }
             if (root == null || name.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0 || !File.Exists(FileOf(name))) return null;
-            using (Stream stream = File.OpenRead(FileOf(name)))
-                repository = (Repository)new BinaryFormatter().Deserialize(stream);
-            repository.Server = this;
+            repository = Repository.Read(this, FileOf(name));
+            if (repository == null) return null;
             repositories.Add(name, repository);
             return repository;
         }
 
-        internal static void Save(Repository repository)
+        /// <summary>Takes the lock of a repository's file, which one process of this machine (and one of its threads) holds
+        /// at a time: the file is read and written under it; disposing the result gives it up.</summary>
+        internal static IDisposable Lock(string file)
         {
-            if (root == null) return;
-            Directory.CreateDirectory(root);
-            string file = FileOf(repository.Name), temporary = file + "." + Guid.NewGuid().ToString("N");
-            lock (repository.Sync)
-                using (Stream stream = File.Create(temporary))
-                    new BinaryFormatter().Serialize(stream, repository);
-            if (File.Exists(file)) File.Replace(temporary, file, null); else File.Move(temporary, file);
+            while (true)
+            {
+                FileStream stream = null;
+                try
+                {
+                    // Mono refuses a second open within the process (its other threads and domains), the lock other processes.
+                    stream = new FileStream(Path.ChangeExtension(file, ".lock"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None);
+                    stream.Lock(0, 1);
+                    return stream;
+                }
+                catch (IOException e) when (!(e is DirectoryNotFoundException))
+                {
+                    stream?.Dispose();
+                    Thread.Sleep(2);
+                }
+            }
         }
 
         /// <summary>Creates a repository with an administrator account (the set-up a repository administrator does).</summary>
@@ -140,8 +167,8 @@ namespace Obnevio.RepositoryServer
                 if (Load(name) != null)
                     throw new RepositoryError(ErrorCodes.AlreadyExists, "Repository already exists: " + name);
                 var repository = new Repository(this, name, adminName, adminPassword);
+                if (root != null) repository.Create(FileOf(name));
                 repositories.Add(name, repository);
-                Save(repository);
                 return repository;
             }
         }
@@ -152,7 +179,8 @@ namespace Obnevio.RepositoryServer
             lock (repositories)
             {
                 repositories.Remove(name);
-                if (root != null) File.Delete(FileOf(name));
+                if (root != null)
+                    using (Lock(FileOf(name))) File.Delete(FileOf(name));
             }
         }
     }

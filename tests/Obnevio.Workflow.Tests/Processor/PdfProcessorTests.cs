@@ -148,7 +148,7 @@ namespace Obnevio.Workflow.Tests.Processor
             Directory.Delete(dir, true);
         }
 
-        static int AddDocument(ConnectionProfile profile, string pdf)
+        internal static int AddDocument(ConnectionProfile profile, string pdf)
         {
             if (!Server.Open("localhost").Repositories.Any(r => r.Name == profile.Repository))
                 Server.Open("localhost").CreateRepository(profile.Repository, "admin", "secret");
