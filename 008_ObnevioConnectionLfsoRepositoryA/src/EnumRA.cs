@@ -307,8 +307,8 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
             // Enum.GetValues also yields composite members such as All and any zero-valued member.
             // A zero member always passes the mask test, and a composite passes only when all its
             // bits are set, but neither matches a case below, so the default arm drops them. Only
-            // the nine single-activity flags listed here reach the result, and any other bits in
-            // the input are ignored.
+            // the single-activity flags listed here reach the result, and any other bits in the
+            // input are ignored.
             foreach (LFNotificationSubscription sub in Enum.GetValues(typeof(LFNotificationSubscription)))
             {
                 // This is a full-mask test rather than an any-bit test. A member only counts when
@@ -317,6 +317,33 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
                 {
                     switch (sub)
                     {
+                        case LFNotificationSubscription.CreateEntry:
+                            result |= Factories.Activity.NotificationActivities.NotificationActivityCreateEntry;
+                            break;
+                        case LFNotificationSubscription.DeleteEntry:
+                            result |= Factories.Activity.NotificationActivities.NotificationActivityDeleteEntry;
+                            break;
+                        case LFNotificationSubscription.CopyEntry:
+                            result |= Factories.Activity.NotificationActivities.NotificationActivityCopyEntry;
+                            break;
+                        case LFNotificationSubscription.MoveEntry:
+                            result |= Factories.Activity.NotificationActivities.NotificationActivityMoveEntry;
+                            break;
+                        case LFNotificationSubscription.PropDelete:
+                            result |= Factories.Activity.NotificationActivities.NotificationActivityTagPropDelete;
+                            break;
+                        case LFNotificationSubscription.PropModify:
+                            result |= Factories.Activity.NotificationActivities.NotificationActivityTagPropModify;
+                            break;
+                        case LFNotificationSubscription.DBOptionModify:
+                            result |= Factories.Activity.NotificationActivities.NotificationActivityDBOptionModify;
+                            break;
+                        case LFNotificationSubscription.ReleaseEntry:
+                            result |= Factories.Activity.NotificationActivities.NotificationActivityReleaseEntry;
+                            break;
+                        case LFNotificationSubscription.RestoreEntry:
+                            result |= Factories.Activity.NotificationActivities.NotificationActivityRestoreEntry;
+                            break;
                         case LFNotificationSubscription.DocumentCheckedInToRepository:
                             result |= Factories.Activity.NotificationActivities.DocumentCheckedInToRepository;
                             break;
@@ -354,7 +381,7 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
         }
 
         /// <summary>
-        /// There is no fallback here. Any scope other than the three listed throws
+        /// There is no fallback here. Any scope other than the six listed throws
         /// ArgumentException.
         /// </summary>
         internal static Obnevio.RepositoryAccess.Activity.NotificationSubscriptionScope ParseSubscriptionType(
@@ -362,6 +389,12 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
         {
             switch (subscriptionType)
             {
+                case LFSubscriptionType.All:
+                    return Factories.Activity.NotificationSubscriptionScope.NotificationSubscriptionAll;
+                case LFSubscriptionType.FolderChildren:
+                    return Factories.Activity.NotificationSubscriptionScope.NotificationSubscriptionFolderChildren;
+                case LFSubscriptionType.Entry:
+                    return Factories.Activity.NotificationSubscriptionScope.NotificationSubscriptionEntry;
                 case LFSubscriptionType.CurrentEntryAndDescendants:
                     return Factories.Activity.NotificationSubscriptionScope.CurrentEntryAndDescendants;
                 case LFSubscriptionType.ThisEntryOnly:

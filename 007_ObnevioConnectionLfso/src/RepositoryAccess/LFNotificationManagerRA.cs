@@ -44,12 +44,12 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
         public override int SubscribeNotification(LFSubscriptionType subscriptionType, ILFEntry entry, LFNotificationSubscription subscription, LFNotificationFlags flags)
         {
             // The entry must be an LFEntryRA; any other implementation throws
-            // InvalidCastException.
+            // InvalidCastException. No entry (null) subscribes to the whole repository.
             LFEntryRA lfEntry = (LFEntryRA)entry;
             NotificationActivities activities = subscription.ParseNotificationSubscription();
             NotificationSubscriptionScope scope = subscriptionType.ParseSubscriptionType();
             NotificationSubscriptionOptions options = flags.ParseNotificationFlags();
-            var info = Manager.Subscribe((EntryInfo)lfEntry.BackingObject, scope, activities, options);
+            var info = Manager.Subscribe((EntryInfo)lfEntry?.BackingObject, scope, activities, options);
             // Callers keep this ID to unsubscribe later.
             return info.Id;
         }
