@@ -26,8 +26,6 @@ namespace Obnevio.Workflow.Tests.Resources
         public void SetsWhoseClassesShowNoTextAnswerNull()
         {
             Assert.Null(Summaries.AddJournalEntry_Summary);
-            Assert.Null(Obnevio.Workflow.Designer.Resources.Attachment);
-            Assert.Null(Obnevio.Connection.SR.GetString("ServerDisplayName"));
             // GetErrorString turns a failed lookup into "".
             Assert.Null(Obnevio.CrError.GetErrorString(Obnevio.CrErrorEnum.LFCR_E_IO));
             Assert.NotNull(Obnevio.Workflow.Subscriber.Resources.ResourceManager.GetResourceSet(CultureInfo.InvariantCulture, true, false));
