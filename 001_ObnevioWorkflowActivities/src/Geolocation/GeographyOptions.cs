@@ -35,9 +35,7 @@ namespace Obnevio.Workflow.Activities.Geolocation
                     if (geoOptions.InputMode == InputMode.Point)
                         {
                             value.AppendBulletLine(string.Format(Obnevio.Workflow.Summaries.Geolocation_Latitude, geoOptions.PointLatitude), false);
-                            // Both lines use the latitude format string; the second shows the
-                            // longitude value.
-                            value.AppendBulletLine(string.Format(Obnevio.Workflow.Summaries.Geolocation_Latitude, geoOptions.PointLongitude), false);
+                            value.AppendBulletLine(string.Format(Obnevio.Workflow.Summaries.Geolocation_Longitude, geoOptions.PointLongitude), false);
                         }
                         else 
                         {
