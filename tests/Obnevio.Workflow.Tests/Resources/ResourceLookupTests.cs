@@ -1,5 +1,11 @@
+using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Resources;
+using Obnevio.ComponentModel;
 using Xunit;
 
 namespace Obnevio.Workflow.Tests.Resources
@@ -22,13 +28,48 @@ namespace Obnevio.Workflow.Tests.Resources
             Assert.Equal("manage_tips", Obnevio.Workflow.Designer.InfoTips.Tip1);
         }
 
+        // Every text that the library reads by a key is there: each string of its strongly typed
+        // resource classes, each display name, description, category and instructions text that its
+        // attributes look up, and the message of each repository error code.
         [Fact]
-        public void SetsWhoseClassesShowNoTextAnswerNull()
+        public void EveryKeyTheLibraryReadsHasText()
         {
-            Assert.Null(Summaries.AddJournalEntry_Summary);
-            // GetErrorString turns a failed lookup into "".
-            Assert.Null(Obnevio.CrError.GetErrorString(Obnevio.CrErrorEnum.LFCR_E_IO));
-            Assert.NotNull(Obnevio.Workflow.Subscriber.Resources.ResourceManager.GetResourceSet(CultureInfo.InvariantCulture, true, false));
+            Assembly library = typeof(CommonWorkflowStrings).Assembly;
+            Type[] types;
+            try { types = library.GetTypes(); }
+            catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
+            MethodInfo localizeCategory = typeof(CategoryAttribute).GetMethod("GetLocalizedString", BindingFlags.Instance | BindingFlags.NonPublic);
+            Type[] texts = { typeof(DisplayNameAttribute), typeof(DescriptionAttribute), typeof(CategoryAttribute), typeof(InstructionsAttribute) };
+            List<string> missing = new List<string>();
+            foreach (Type type in types)
+            {
+                PropertyInfo manager = type.GetProperty("ResourceManager", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+                if (manager != null && manager.PropertyType == typeof(ResourceManager))
+                    foreach (PropertyInfo text in type.GetProperties(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                        if (text.PropertyType == typeof(string) && text.GetValue(null) == null)
+                            missing.Add(type.FullName + "." + text.Name);
+                foreach (MemberInfo member in type.GetMembers(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.DeclaredOnly).Concat(new[] { type }))
+                    foreach (CustomAttributeData data in member.GetCustomAttributesData())
+                    {
+                        if (data.AttributeType.Assembly != library || !texts.Any(t => t.IsAssignableFrom(data.AttributeType)))
+                            continue;
+                        object[] arguments = data.ConstructorArguments.Select(a => a.Value).ToArray();
+                        string[] keys = arguments.OfType<string>().ToArray();
+                        Type resources = arguments.OfType<Type>().FirstOrDefault();
+                        object attribute = data.Constructor.Invoke(arguments);
+                        // A text read from a given resource class falls back to a default, which hides a missing key.
+                        if (resources != null ? new ResourceManager(resources).GetString(keys.Last()) == null
+                            : attribute is CategoryAttribute ? localizeCategory.Invoke(attribute, new object[] { keys[0] }) == null
+                            : attribute is DisplayNameAttribute ? ((DisplayNameAttribute)attribute).DisplayName == null
+                            : attribute is DescriptionAttribute ? ((DescriptionAttribute)attribute).Description == null
+                            : ((InstructionsAttribute)attribute).Instructions == null)
+                            missing.Add(member.DeclaringType + "." + member.Name + ": " + data.AttributeType.Name + "(" + string.Join(", ", keys) + ")");
+                    }
+            }
+            foreach (CrErrorEnum code in Enum.GetValues(typeof(CrErrorEnum)))
+                if (string.IsNullOrEmpty(CrError.GetErrorString(code)))
+                    missing.Add("CrError." + code);
+            Assert.Empty(missing);
         }
 
         [Fact]
