@@ -74,7 +74,7 @@ namespace Obnevio.Workflow.Tests.Activities
                     Assert.True(done.WaitOne(TimeSpan.FromSeconds(30)));
                 }
                 System.Workflow.ComponentModel.Activity root = Assert.IsType<WorkflowCompletedEventArgs>(finished).WorkflowDefinition;
-                Assert.Equal("Total 99", WorkflowTokenManager.ForActivity(root).ResolveTokens(root, "%(Text_RetrieveTextActivity_TextToken)").TrimEnd());
+                Assert.Equal("Total 99", WorkflowTokenManager.ForActivity(root).ResolveTokens(root, "%(Text_Text)").TrimEnd());
             }
 
             using (LFConnection connection = LFConnection.OpenConnection(profile.ToConnectionInfo(), LfsoVersion.Lfso90))

@@ -110,7 +110,7 @@ namespace Obnevio.Workflow.Tests.Activities
 
         protected override ActivityExecutionStatus Execute(ActivityExecutionContext context)
         {
-            Seen = ActivityUtils.GetTokenService(context).ResolveTokens(this, "%(Find_ResultsCount)");
+            Seen = ActivityUtils.GetTokenService(context).ResolveTokens(this, "%(Find_Results Count)");
             return ActivityExecutionStatus.Closed;
         }
     }

@@ -58,7 +58,7 @@ namespace Obnevio.Workflow.Tests.Activities
                     SequentialWorkflow workflow = new SequentialWorkflow { Name = "Workflow" };
                     workflow.SetValue(WorkflowWebServiceCollection.WorkflowWebServiceCollectionProperty, new WorkflowWebServiceCollection { link });
                     workflow.Activities.Add(Request("Ping", link, "ping"));
-                    workflow.Activities.Add(Request("Echo", link, "echo?said=%(Ping_WebRequestContentToken)"));
+                    workflow.Activities.Add(Request("Echo", link, "echo?said=%(Ping_Content)"));
                     Assert.IsType<WorkflowCompletedEventArgs>(server.Run(server.Publish(name, workflow)));
                 }
             }
