@@ -74,6 +74,28 @@ namespace Obnevio.Workflow.Tests.Designer
             }
         }
 
+        // A step whose options end in a list (Track Tokens naming its tokens) reads the list's end tag and the steps after it.
+        [Fact]
+        public void ATrackTokensStepNamingTokensIsReopenedWithThem()
+        {
+            var root = new SequentialWorkflowActivityProxy { DisplayName = "Audit" };
+            var track = new Obnevio.Workflow.Activities.Tracking.TrackTokenActivityProxy { DisplayName = "Track" };
+            track.Options.Tokens.AddRange(new[] { "Amount", "Customer" });
+            root.AddChild(track);
+            root.AddChild(new CompositeActivityProxyEx { DisplayName = "Review" });
+            var text = new StringWriter();
+            using (XmlWriter writer = XmlWriter.Create(text))
+                WorkflowSerializer.Instance.SaveWorkflow(new SequentialWorkflowCanvas(root), writer, false);
+
+            using (var reader = new Obnevio.Serialization.LfXmlTextReader(new StringReader(text.ToString())))
+            {
+                var reopened = (SequentialWorkflowActivityProxy)WorkflowSerializer.Instance.ReadWorkflowFromXml(reader).RootActivity;
+                Assert.Empty(reader.Errors);
+                Assert.Equal(new[] { "Amount", "Customer" }, ((Obnevio.Workflow.Activities.Tracking.TrackTokenActivityProxy)reopened.Children[0]).Options.Tokens);
+                Assert.Equal("Review", reopened.Children[1].DisplayName);
+            }
+        }
+
         [Fact]
         public void AFileWhoseRootIsNoWorkflowActivityIsAFatalError()
         {

@@ -80,13 +80,18 @@ namespace Obnevio.Serialization
         /// <summary>
         /// Moves past an element that has no content. With a name, the reader must be on that element
         /// (otherwise ThrowUnexpectedElementError); an element written with a separate end tag must have
-        /// nothing between its tags.
+        /// nothing between its tags. On the end tag of an element whose content was read, it moves past that end tag.
         /// </summary>
         public static void ReadEmptyElement(this XmlReader reader, string elementName)
         {
             reader.MoveToContent();
             if (elementName != null && reader.Name != elementName)
                 ThrowUnexpectedElementError(reader, elementName);
+            if (reader.NodeType == XmlNodeType.EndElement)
+            {
+                reader.ReadEndElement();
+                return;
+            }
             bool isEmpty = reader.IsEmptyElement;
             reader.ReadStartElement();
             if (!isEmpty)
