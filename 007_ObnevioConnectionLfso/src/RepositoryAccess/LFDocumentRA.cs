@@ -142,6 +142,20 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
             }
         }
 
+        /// <summary>
+        /// The form of ILFDocument91 that names the volume (CreateEntryTaskModule calls it when the connection supports
+        /// volumes by name); without a name, the Create overload that takes no volume name is used.
+        /// </summary>
+        public void Create(string name, ILFFolder parentFolder, string volumeName, bool autoRename)
+        {
+            FolderInfo parentFolderInfo = (FolderInfo)((LFObject)parentFolder).BackingObject;
+            EntryNameOption entryNameOption = autoRename ? EntryNameOption.OverwriteOne | EntryNameOption.Rename : EntryNameOption.OverwriteOne;
+            if (string.IsNullOrEmpty(volumeName))
+                Info.Create(parentFolderInfo, name, entryNameOption);
+            else
+                Info.Create(parentFolderInfo, name, volumeName, entryNameOption);
+        }
+
         public LFCollection<LFEntryLink> FindLinks() => new LFCollectionRA<LFEntryLink, EntryLinkInfo>(Info.GetEntryLinks(false), Connection);
 
 #pragma warning disable 1591 // Disable missing XML-comment warning
