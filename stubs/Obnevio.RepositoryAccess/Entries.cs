@@ -147,6 +147,10 @@ namespace Obnevio.RepositoryAccess
             Call.Run(() => { Repo.Demand(S, E, Core.Rights.WriteMetadata); if (E.Tags.Remove(tagId)) Repo.Record(S, Core.ActivityKind.UnassignTag, E); });
 
         public EntrySecurity GetAccessControl() => new EntrySecurity(this);
+        /// <summary>Writes the entry's rules, which an EntrySecurity of this stand-in changes in place: asks for the right to.</summary>
+        public void SetAccessControl(EntrySecurity security) => security.Save();
+        /// <summary>Undoes local changes: this stand-in writes each change through when it is made, so there are none.</summary>
+        public void Reset() { }
         public IList<EntryLinkInfo> GetEntryLinks(bool includeTargets) =>
             Repo.Links.Where(l => l.SourceId == E.Id || (includeTargets && l.TargetId == E.Id)).Select(l => new EntryLinkInfo(l)).ToList();
 
@@ -558,19 +562,25 @@ namespace Obnevio.RepositoryAccess
     public class EntryAccessRule
     {
         internal readonly Core.Ace ace;
-        internal EntryAccessRule(Core.Ace ace) { this.ace = ace; }
+        /// <summary>Whether the rule allows (else denies): kept apart from the rights, which may be none.</summary>
+        internal readonly bool allows;
+        internal EntryAccessRule(Core.Ace ace) { this.ace = ace; allows = ace.Allow != 0; }
         public EntryAccessRule(IdentityReference identity, EntryRights rights, EntryAccessScope scope, System.Security.AccessControl.AccessControlType type)
         {
+            allows = type == System.Security.AccessControl.AccessControlType.Allow;
             ace = new Core.Ace { TrusteeName = identity.Value, TrusteeSid = identity.Value, Scope = (int)scope };
             if (type == System.Security.AccessControl.AccessControlType.Allow) ace.Allow = ToRights(rights); else ace.Deny = ToRights(rights);
         }
+        /// <summary>A rule naming a repository account (user or group), by its SID.</summary>
+        public EntryAccessRule(AccountReference account, EntryRights rights, EntryAccessScope scope, System.Security.AccessControl.AccessControlType type)
+            : this(new NTAccount(account.AccountName), rights, scope, type) { ace.TrusteeSid = account.ToSecurityIdentifier().Value; }
         static Core.Rights ToRights(EntryRights r) => r == EntryRights.All ? Core.Rights.All : (Core.Rights)(int)r & Core.Rights.All;
         public IdentityReference IdentityReference => new NTAccount(ace.TrusteeName);
         /// <summary>The repository account the rule names, or null for a Windows account.</summary>
-        public AccountReference AccountReference => null;
+        public AccountReference AccountReference => ace.TrusteeSid != null && ace.TrusteeSid.StartsWith("S-") ? new AccountReference(ace.TrusteeName, null) : null;
         public EntryRights EntryRights => (EntryRights)(int)(ace.Allow != 0 ? ace.Allow : ace.Deny);
         public EntryAccessScope EntryAccessScope => (EntryAccessScope)ace.Scope;
-        public System.Security.AccessControl.AccessControlType AccessControlType => ace.Allow != 0 ? System.Security.AccessControl.AccessControlType.Allow : System.Security.AccessControl.AccessControlType.Deny;
+        public System.Security.AccessControl.AccessControlType AccessControlType => allows ? System.Security.AccessControl.AccessControlType.Allow : System.Security.AccessControl.AccessControlType.Deny;
     }
 
     public class AccessRuleCollection : List<EntryAccessRule> { internal AccessRuleCollection(IEnumerable<EntryAccessRule> rules) : base(rules) { } }
@@ -602,7 +612,7 @@ namespace Obnevio.RepositoryAccess
         /// <summary>Replaces the trustee's rules of the same kind with <paramref name="rule"/>.</summary>
         public void SetAccessRule(EntryAccessRule rule) { RemoveAccessRuleAll(rule); info.E.Acl.Add(rule.ace); }
         IEnumerable<Core.Ace> Same(EntryAccessRule rule) =>
-            info.E.Acl.Where(a => a.TrusteeName == rule.ace.TrusteeName && (a.Allow != 0) == (rule.ace.Allow != 0));
+            info.E.Acl.Where(a => a.TrusteeName == rule.ace.TrusteeName && (a.Allow != 0) == rule.allows);
         public bool AreAccessRulesProtected => !info.E.InheritsRights;
         public void SetAccessRuleProtection(bool isProtected, bool preserveInheritance) => info.E.InheritsRights = !isProtected;
         public void Save() => Call.Run(() => info.Repo.Demand(info.S, info.E, Core.Rights.WriteEntryAccess));

@@ -12,9 +12,9 @@ namespace Obnevio.Workflow.Activities.AssignRights
             {
                 try
                 {
-                    // Servers at version 1040 and above use AccessRightsModuleRA; older ones use
-                    // AccessRightsModule with the database.
-                    if ((int)Connection.Version >= 1040)
+                    // Servers at version 1040 and above and the repository access library's entries use
+                    // AccessRightsModuleRA; older ones use AccessRightsModule with the database.
+                    if ((int)Connection.Version >= 1040 || entry is IEntryInfo)
                     {
                         using (var accessRightsModule = new AccessRightsModuleRA())
                         {

@@ -446,17 +446,17 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
 
         public override LFAccountReference CreateAccountReference(string trustee)
         {
-            throw new System.NotImplementedException();
+            return new LFAccountReferenceRA(new AccountReference(trustee, this.GetSession()), Connection);
         }
 
         public override LFEntryAccessRule CreateEntryAccessRule(LFAccountReference account, LFAccessRight entryRights, LFEntryAceScope scope, AccessControlType type)
         {
-            throw new System.NotImplementedException();
+            return new LFEntryAccessRuleRA(new EntryAccessRule((AccountReference)account.BackingObject, entryRights.ToRA(), scope.ToRA(), type), account, Connection);
         }
 
         public override LFEntryAccessRule CreateEntryAccessRule(NTAccount ntAccount, LFAccessRight entryRights, LFEntryAceScope scope, AccessControlType type)
         {
-            throw new System.NotImplementedException();
+            return new LFEntryAccessRuleRA(new EntryAccessRule(ntAccount, entryRights.ToRA(), scope.ToRA(), type), ntAccount, Connection);
         } 
     }
 }

@@ -9,7 +9,7 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
     /// General entry adapter; use CreateLFEntry so documents, shortcuts and folders get their
     /// specialised wrappers.
     /// </summary>
-    internal class LFEntryRA : LFObject, ILFEntry
+    internal class LFEntryRA : LFObject, ILFEntry, IEntryInfo
     {
         public LFEntryRA(EntryInfo entryInfo, LFConnection connection)
             : base(entryInfo, connection)
@@ -198,7 +198,22 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
 
         public LFEntrySecurity GetAccessControl()
         {
-            throw new NotImplementedException();
+            return new LFEntrySecurityRA(Info.GetAccessControl(), Connection);
+        }
+
+        public void SetAccessControl(LFEntrySecurity entryRights)
+        {
+            Info.SetAccessControl((EntrySecurity)entryRights.BackingObject);
+        }
+
+        public void Save()
+        {
+            Info.Save();
+        }
+
+        public void Reset()
+        {
+            Info.Reset();
         }
 
         public IList<int> GetAllShortcutIds()
