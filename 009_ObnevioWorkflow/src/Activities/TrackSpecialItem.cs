@@ -7,7 +7,7 @@ namespace Obnevio.Workflow.Activities
     public static class TrackSpecialItem
     {
         /// <summary>Starts the reason of a workflow that ended normally.</summary>
-        public const string CompletedWorkflowMarker = "$Completed:";
+        public const string CompletedWorkflowMarker = "~completed~";
 
         /// <summary>The reason marked as the reason of a completed workflow; an empty reason stays empty.</summary>
         public static string CreateCompletedWorkflowReason(string reason)
