@@ -1,6 +1,9 @@
 using System;
 using System.Linq;
+using Obnevio.Workflow.ComponentModel.DataContracts.BusinessProcesses;
+using Obnevio.Workflow.Connection;
 using Obnevio.Workflow.Database;
+using Obnevio.Workflow.Operations;
 using Obnevio.Workflow.Runtime.Caching;
 using Xunit;
 
@@ -49,6 +52,51 @@ namespace Obnevio.Workflow.Tests.Database
             Assert.NotNull(participant.EndTime);
             Assert.Equal("alice", participant.TrusteeData.AccountName);
             Assert.Equal("Approver", participant.RoleData.RoleName);
+        }
+
+        // A client downloads an instance's steps and participants from the workflow server.
+        [Fact]
+        public void StepsAndParticipantsAreDownloadedFromTheServer()
+        {
+            var wcf = new WcfSubsystem(new DefaultCommunicationFactory(), new CustomCommunicationFactory());
+            wcf.Create("wcfOperations");
+            using (new Runtime.Server(wcf))
+            {
+                var helper = new BusinessProcessDBHelper();
+                long instanceId = DateTime.UtcNow.Ticks;
+                using (BusinessProcessTransaction tx = helper.StartTransactionForStepUpdate(0))
+                {
+                    helper.InsertBusinessProcessInstance(tx, instanceId, "Order 18", "Open", 7, 0, null, TimeSpan.Zero);
+                    tx.Commit();
+                }
+                int roleId = helper.InsertBusinessProcessRole(7, "Reviewer", 0);
+                int trusteeId = helper.InsertBusinessProcessTrustee("S-1-5-21-1-2-4-" + (instanceId % 100000), "bob", "Bob", "bob@example.com", false);
+                using (BusinessProcessTransaction tx = helper.StartTransactionForStepCreation(instanceId, "Review", "review-report", null, "Read the order", null, 0))
+                {
+                    helper.InsertBusinessProcessParticipant(tx, roleId, trusteeId, null, 0);
+                    tx.Commit();
+                }
+
+                var registration = new WorkflowServerRegistration("localhost:19502");
+                var host = ManagementHost.Open(wcf, registration);
+                try
+                {
+                    using (var connection = new WorkflowConnection(WorkflowApplication.Default, registration, "Process test"))
+                    {
+                        connection.Connect();
+                        var steps = new ItemData(KnownTransfer.BusinessProcessInstanceSteps);
+                        steps.SetParameter("SearchId", instanceId);
+                        Assert.Equal("Read the order", Assert.Single(connection.TransferItems<BusinessProcessStepData>(steps)).Instructions);
+                        var participants = new ItemData(KnownTransfer.BusinessProcessInstanceParticipants);
+                        participants.SetParameter("SearchId", instanceId);
+                        Assert.Equal("bob", Assert.Single(connection.TransferItems<BusinessProcessParticipantData>(participants)).TrusteeData.AccountName);
+                    }
+                }
+                finally
+                {
+                    host.Close();
+                }
+            }
         }
     }
 }
