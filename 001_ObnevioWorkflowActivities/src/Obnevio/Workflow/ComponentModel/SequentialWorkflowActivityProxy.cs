@@ -66,6 +66,19 @@ namespace Obnevio.Workflow.ComponentModel
             return copy;
         }
 
+        /// <summary>Publishes the workflow with its parameters as the runtime root's user-defined parameters.</summary>
+        public override void Publish(IWorkflowProxyPublisher publisher)
+        {
+            base.Publish(publisher);
+            if (this.parameters != null)
+            {
+                WorkflowUserParameters published = new WorkflowUserParameters();
+                foreach (IWorkflowParameter parameter in this.parameters)
+                    published.Add(new WorkflowUserParameter(parameter));
+                publisher.SetDependencyProperty(this, Obnevio.Workflow.Activities.SequentialWorkflow.UserDefinedParametersProperty, published);
+            }
+        }
+
         /// <summary>Reads the name block, then the description and bindings.</summary>
         protected override void ReadProperties(XmlReader reader)
         {

@@ -77,6 +77,18 @@ namespace Obnevio.Workflow.Activities.Proxies
             return copy;
         }
 
+        /// <summary>Publishes the workflow; each collection goes onto the runtime root under the dependency property of its name, where the activities read it.</summary>
+        public override void Publish(IWorkflowProxyPublisher publisher)
+        {
+            base.Publish(publisher);
+            foreach (IAttachedPropertyCollection collection in this.collections.Values)
+            {
+                System.Workflow.ComponentModel.DependencyProperty property = System.Workflow.ComponentModel.DependencyProperty.FromName(collection.Name, collection.GetType());
+                if (property != null)
+                    publisher.SetDependencyProperty(this, property, collection);
+            }
+        }
+
         protected override void ReadProperties(XmlReader reader)
         {
             base.ReadProperties(reader);
