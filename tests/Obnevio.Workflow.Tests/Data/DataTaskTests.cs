@@ -122,7 +122,7 @@ namespace Obnevio.Workflow.Tests.Data
             tasks.Create("workflowTasks");
             using (Runtime.Server server = new Runtime.Server(tasks))
                 Assert.IsType<WorkflowCompletedEventArgs>(server.Run(server.Publish("Data" + DateTime.UtcNow.Ticks, workflow)));
-            using (NpgsqlConnection connection = new NpgsqlConnection(DbHelper.DefaultConnectionString))
+            using (NpgsqlConnection connection = new NpgsqlConnection(DbHelper.ConnectionString))
             using (NpgsqlCommand command = new NpgsqlCommand("SELECT m.message FROM search_activity_messages a JOIN search_message m ON m.message_id = a.message_id WHERE a.activity_name = @step", connection))
             {
                 connection.Open();
