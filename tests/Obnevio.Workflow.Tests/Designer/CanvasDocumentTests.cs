@@ -5,9 +5,12 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using System.Workflow.ComponentModel.Compiler;
+using Obnevio.Project;
 using Obnevio.Workflow.Actions;
 using Obnevio.Workflow.Activities.AssignTag;
 using Obnevio.Workflow.Activities.DeleteEntry;
+using Obnevio.Workflow.Activities.Delay;
 using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Designer;
@@ -86,6 +89,52 @@ namespace Obnevio.Workflow.Tests.Designer
                 Assert.Same(tag, canvas.SelectionManager.SelectionFocus.Activity);
                 Assert.Single(Find<TagsControl>(DUIManager.Instance.PropertiesViewer));
                 Assert.Empty(DUIManager.Instance.ErrorLog.Entries);
+            }
+        }
+
+        // Workflow > Validate on a workflow opened from its file checks the values read from the file: a delay of five
+        // minutes saved by the designer is not reported as a delay of zero (its value when the activity was made).
+        [Fact]
+        public void AnOpenedWorkflowIsValidatedWithTheValuesOfItsFile()
+        {
+            WFSettings.Current = WFSettings.Current ?? new WFSettings();
+            string file = Path.GetTempFileName();
+            using (MainForm form = new MainForm { Size = new Size(900, 700) })
+            {
+                DUIManager.Instance.Initialize(form);
+                IWorkflowUIDocument document = DUIManager.Instance.CreateNewCanvas(typeof(SequentialWorkflowCanvas), new LfSequentialWorkflowProxy(), "Reminder");
+                var delay = new DelayActivityProxy();
+                document.Workflow.RootActivity.AddChild(delay);
+                Assert.Contains(ActivityWarnings.Validation_DurationIsZero, delay.ValidationErrors.Cast<ValidationError>().Select(error => error.ErrorText));
+                delay.Duration = new DurationInformation { Minutes = "5" };
+                Assert.True(delay.IsValid);
+                var errors = new System.Collections.Generic.List<string>();
+                var user = new Timer { Interval = 200 };
+                user.Tick += (s, e) =>
+                {
+                    ValidationForm shown = Application.OpenForms.OfType<ValidationForm>().FirstOrDefault();
+                    if (shown == null)
+                        return;
+                    user.Stop();
+                    errors.AddRange(shown.Errors.Select(error => error.Message));
+                    shown.DialogResult = DialogResult.Cancel;
+                };
+                try
+                {
+                    document.FilePath = file;
+                    Assert.True(DUIManager.Instance.SaveWorkflow(document, SaveType.Save));
+                    new OpenWorkflowFileAction(file, false).Invoke();
+                    Assert.NotSame(document, DUIManager.Instance.CurrentDocument);
+                    user.Start();
+                    BaseProject.CommandManager["Workflow.Validate"].Execute();
+                }
+                finally
+                {
+                    user.Dispose();
+                    File.Delete(file);
+                }
+                Assert.DoesNotContain(ActivityWarnings.Validation_DurationIsZero, errors);
+                Assert.True(Assert.IsType<DelayActivityProxy>(Assert.Single(DUIManager.Instance.CurrentDocument.Workflow.RootActivity.Children)).IsValid);
             }
         }
 

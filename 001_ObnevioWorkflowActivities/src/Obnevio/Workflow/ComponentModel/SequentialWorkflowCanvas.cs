@@ -149,7 +149,11 @@ namespace Obnevio.Workflow.ComponentModel
             ActivityProxyEx root = (ActivityProxyEx)Activator.CreateInstance(type, true);
             IXmlFileInformation information = reader as IXmlFileInformation;
             root.ReadXml(reader, information != null ? information.Version : null, null);
-            return new SequentialWorkflowCanvas((ICompositeActivityProxyEx)root);
+            SequentialWorkflowCanvas workflow = new SequentialWorkflowCanvas((ICompositeActivityProxyEx)root);
+            // The activities were validated when they were made, before the file gave them their values: validated again.
+            foreach (IActivityProxyEx activity in workflow.GetAllActivities())
+                (activity as ActivityProxyEx)?.RefreshOtherValidationErrors();
+            return workflow;
         }
 
         /// <summary>The view of the workflow (its canvas) in the display style.</summary>
