@@ -1059,8 +1059,8 @@ namespace Obnevio.Workflow.Actions
                 if (proxy != null)
                 {
                     var metadata = proxy.MetadataStore;
-                    int metadataVersion = metadata.GetMetadataItem<int>(CanvasMetadataItem.WorkflowVersion, 0);
-                    int metadataId = metadata.GetMetadataItem<int>(CanvasMetadataItem.WorkflowId, 0);
+                    int metadataVersion = metadata.GetMetadataItem<int>(CanvasMetadataItem.ServerObjectVersion, 0);
+                    int metadataId = metadata.GetMetadataItem<int>(CanvasMetadataItem.ServerObjectId, 0);
                     openWorkflowVersion = metadataVersion;
 
                     // With local metadata of version 5 and id 7 against a server copy of version 4
@@ -1165,7 +1165,7 @@ namespace Obnevio.Workflow.Actions
                     if (proxy != null)
                     {
                         var metadata = proxy.MetadataStore;
-                        int metadataId = metadata.GetMetadataItem<int>(CanvasMetadataItem.WorkflowId, 0);
+                        int metadataId = metadata.GetMetadataItem<int>(CanvasMetadataItem.ServerObjectId, 0);
 
                         if (foundWorkflow != null && foundWorkflow.Id != metadataId)//the open or embedded workflow is not from the current published relationship
                         {

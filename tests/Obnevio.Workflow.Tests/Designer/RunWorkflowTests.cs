@@ -40,25 +40,17 @@ namespace Obnevio.Workflow.Tests.Designer
                     try
                     {
                         WorkflowApplication.Default.Registration = registration;
-                        WFSettings.Current = WFSettings.Current ?? new WFSettings();
+                        WFSettings.Current = new WFSettings { ShowNoRulesPromptForNewWorkflows = false };
                         string name = "Run " + Guid.NewGuid().ToString("N");
                         using (var connection = WorkflowConnection.CreateDefaultConnection())
                         using (MainForm form = new MainForm())
                         {
-                            var publish = new OperationCommand(KnownOperation.PublishDefinition);
-                            var source = new BinaryFileUpload { FileName = "run.wfx", Content = Encoding.UTF8.GetBytes("<SequentialWorkflowActivityProxy><Name>" + name + "</Name></SequentialWorkflowActivityProxy>") };
-                            connection.ExecuteCommand(publish, new Dictionary<string, BinaryFileUpload> { { "Source", source } });
-                            PublishedWorkflow published = connection.Database.GetPublishedWorkflow(name, true);
-
-                            // The canvas the workflow was published from: it carries the server's id and version.
+                            // A canvas published from the designer (Workflow > Publish): the publish keeps the server's id and version on it.
                             DUIManager.Instance.Initialize(form);
                             WorkflowApplication.Default.Registration = registration;
                             IWorkflowUIDocument document = DUIManager.Instance.CreateNewCanvas(typeof(SequentialWorkflowCanvas), new LfSequentialWorkflowProxy(), name);
-                            CanvasMetadataStore metadata = ((ISupportCanvasMetadata)document.Workflow.RootActivity).MetadataStore;
-                            metadata.SetMetadataItem(CanvasMetadataItem.WorkflowId, published.Id);
-                            metadata.SetMetadataItem(CanvasMetadataItem.WorkflowVersion, published.Version);
-                            document.Modified = false;
-                            document.HasBeenPublished = true;
+                            Assert.Null(new PublishWorkflowAction(document, PublishWorkflowActionFlags.HideResultPrompt).Invoke().Error);
+                            PublishedWorkflow published = connection.Database.GetPublishedWorkflow(name, true);
 
                             // The user runs it from the dialog with the options as they stand; the designer's messages are answered and read.
                             var shown = new List<string>();

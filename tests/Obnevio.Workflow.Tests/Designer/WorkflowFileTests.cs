@@ -16,7 +16,7 @@ namespace Obnevio.Workflow.Tests.Designer
             var workflow = new SequentialWorkflowCanvas(root);
             var step = new CompositeActivityProxyEx { DisplayName = "Review" };
             root.AddChild(step);
-            root.MetadataStore.SetMetadataItem(CanvasMetadataItem.WorkflowId, 42);
+            root.MetadataStore.SetMetadataItem(CanvasMetadataItem.ServerObjectId, 42);
             Assert.True(workflow.Modified);
 
             string file = Path.GetTempFileName();
@@ -40,7 +40,7 @@ namespace Obnevio.Workflow.Tests.Designer
                 Assert.Equal("Order approval", reopened.WorkflowName);
                 Assert.Equal("Review", Assert.Single(reopenedRoot.Children).DisplayName);
                 Assert.Same(reopened, reopenedRoot.Children[0].Workflow);
-                Assert.Equal(42, reopenedRoot.MetadataStore.GetMetadataItem(CanvasMetadataItem.WorkflowId, 0));
+                Assert.Equal(42, reopenedRoot.MetadataStore.GetMetadataItem(CanvasMetadataItem.ServerObjectId, 0));
                 Assert.Equal(System.Environment.MachineName, reopenedRoot.MetadataStore.VersionHistory.CurrentVersion.EditorMachine);
             }
             finally

@@ -140,8 +140,6 @@ namespace Obnevio.Workflow.ComponentModel
         DocumentVersion,
         DocumentVersionNumber,
         WorkingDocId,
-        WorkflowId,
-        WorkflowVersion,
         ServerGuid,
         ServerObjectId,
         ServerObjectName,
