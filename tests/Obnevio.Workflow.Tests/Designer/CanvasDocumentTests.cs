@@ -138,6 +138,55 @@ namespace Obnevio.Workflow.Tests.Designer
             }
         }
 
+        // An activity dropped on the canvas changes the workflow: its tab shows the star, and File > Close asks first
+        // (the closing prompt); Cancel keeps the document open, Don't save closes it.
+        [Fact]
+        public void AnAddedActivityMarksTheDocumentChangedAndCloseAsks()
+        {
+            WFSettings.Current = WFSettings.Current ?? new WFSettings();
+            using (MainForm form = new MainForm { Size = new Size(900, 700) })
+            {
+                DUIManager.Instance.Initialize(form);
+                IWorkflowUIDocument document = DUIManager.Instance.CreateNewCanvas(typeof(SequentialWorkflowCanvas), new LfSequentialWorkflowProxy(), "Order approval");
+                Assert.False(document.Modified);
+                SequentialWorkflowCanvasUI canvas = (SequentialWorkflowCanvasUI)document.WorkflowUI;
+                Control control = (Control)document.WorkflowUIControl;
+                Rectangle zone = canvas.DropZones[0].Bounds;
+                Point screen = control.PointToScreen(new Point(zone.Left + zone.Width / 2, zone.Top + zone.Height / 2));
+                DataObject data = new DataObject(typeof(DeleteEntryActivityProxy).AssemblyQualifiedName);
+                Drag(control, "OnDragOver", new DragEventArgs(data, 0, screen.X, screen.Y, DragDropEffects.Copy, DragDropEffects.None));
+                Drag(control, "OnDragDrop", new DragEventArgs(data, 0, screen.X, screen.Y, DragDropEffects.Copy, DragDropEffects.Copy));
+                Assert.True(document.Modified);
+                Assert.Equal("Order approval *", ((Obnevio.UI.IBackendItem)document).Title);
+
+                var asked = new System.Collections.Generic.List<string>();
+                string answer = "uxCancel";
+                var user = new Timer { Interval = 200 };
+                user.Tick += (s, e) =>
+                {
+                    ClosingPrompt prompt = Application.OpenForms.OfType<ClosingPrompt>().FirstOrDefault();
+                    if (prompt == null)
+                        return;
+                    asked.Add(answer);
+                    ((Button)prompt.Controls.Find(answer, true).Single()).PerformClick();
+                };
+                user.Start();
+                try
+                {
+                    BaseProject.CommandManager["File.Close"].Execute();
+                    Assert.NotEqual(Obnevio.UI.ToolWindowState.Hidden, form.GetToolWindowState(document));
+                    answer = "uxDiscard";
+                    BaseProject.CommandManager["File.Close"].Execute();
+                }
+                finally
+                {
+                    user.Dispose();
+                }
+                Assert.Equal(new[] { "uxCancel", "uxDiscard" }, asked);
+                Assert.Equal(Obnevio.UI.ToolWindowState.Hidden, form.GetToolWindowState(document));
+            }
+        }
+
         private static System.Collections.Generic.IEnumerable<T> Find<T>(Control parent) where T : Control
         {
             foreach (Control child in parent.Controls)

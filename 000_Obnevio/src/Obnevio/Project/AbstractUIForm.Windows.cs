@@ -35,6 +35,9 @@ namespace Obnevio.Project
 
         public event SelectedDocumentChangedEventHandler SelectedDocumentChanged;
 
+        /// <summary>Raised before a window is closed (not when it is removed from Items); a handler may cancel.</summary>
+        public event EventHandler<BackendItemClosingEventArgs> WindowClosing;
+
         /// <summary>Raised when something is dragged over or dropped on the document tabs.</summary>
         public event DragEventHandler TabContainerDragEnter, TabContainerDragDrop;
 
@@ -108,7 +111,7 @@ namespace Obnevio.Project
 
         private void OnItemRemoved(object sender, BackendItemEventArgs e)
         {
-            this.CloseWindow(e.Item);
+            this.CloseWindow(e.Item, false);
             this.windows.Remove(e.Item);
         }
 
@@ -240,9 +243,22 @@ namespace Obnevio.Project
 
         public void CloseWindow(IBackendItem item)
         {
+            this.CloseWindow(item, true);
+        }
+
+        /// <summary>Closes the window; ask: the WindowClosing handlers may keep it open first.</summary>
+        private void CloseWindow(IBackendItem item, bool ask)
+        {
             Window window;
             if (item == null || !this.windows.TryGetValue(item, out window) || window.Closed)
                 return;
+            if (ask)
+            {
+                BackendItemClosingEventArgs closing = new BackendItemClosingEventArgs(item);
+                this.WindowClosing?.Invoke(this, closing);
+                if (closing.Cancel)
+                    return;
+            }
             window.Closed = true;
             this.Detach(window);
             item.Visible = false;

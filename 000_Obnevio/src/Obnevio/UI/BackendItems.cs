@@ -105,6 +105,17 @@ namespace Obnevio.UI
         public IBackendItem Item { get; private set; }
     }
 
+    /// <summary>A window of the main form is about to be closed by the user; Cancel keeps it open.</summary>
+    public class BackendItemClosingEventArgs : BackendItemEventArgs
+    {
+        public BackendItemClosingEventArgs(IBackendItem item)
+            : base(item)
+        {
+        }
+
+        public bool Cancel { get; set; }
+    }
+
     /// <summary>A user control shown as a window of the main form; setting Title also names the control.</summary>
     public class BackendUserControl : UserControl, IBackendItem
     {

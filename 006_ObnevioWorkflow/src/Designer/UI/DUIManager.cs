@@ -239,6 +239,8 @@ namespace Obnevio.Workflow.Designer.UI
             form.DockTo(this.FindReplace, null, DockLocation.Bottom);
             form.CloseWindow(this.FindReplace);
             DUIManagerInitializer.ConstructStatusBar();
+            // A changed workflow's document asks before it closes (ClosingPrompt: save, publish, discard or cancel).
+            form.WindowClosing += (sender, e) => e.Cancel = !this.ConfirmClose(e.Item as IWorkflowUIDocument);
 
             // Once the window shows, the designer connects to the workflow server it used last (asking for one the first time).
             form.Shown += (sender, e) => new SelectWorkflowServerAction(true).BeginInvoke();
@@ -249,6 +251,27 @@ namespace Obnevio.Workflow.Designer.UI
         {
             root.DisplayName = name;
             return this.OpenCanvas(canvasType, root);
+        }
+
+        /// <summary>Whether the document may close: unchanged, or the user saved (or published) or discarded its changes.</summary>
+        private bool ConfirmClose(IWorkflowUIDocument document)
+        {
+            if (document == null || !document.Modified || document.WorkflowUI.ReadOnly)
+                return true;
+            using (ClosingPrompt prompt = new ClosingPrompt(document))
+            {
+                switch (this.ShowDialog(prompt))
+                {
+                    case DialogResult.Yes:
+                        if (prompt.ShouldPublish)
+                            return new PublishWorkflowAction(document, PublishWorkflowActionFlags.ShowProgress).Invoke().Error == null;
+                        return this.SaveWorkflow(document, SaveType.Save);
+                    case DialogResult.No:
+                        return true;
+                    default:
+                        return false;
+                }
+            }
         }
 
         /// <summary>Asks for workflow files and opens each.</summary>

@@ -424,7 +424,7 @@ namespace Obnevio.Workflow.UI
     }
 
     /// <summary>The document tab of a workflow: its canvas control, titled with the workflow's name (a star while modified).</summary>
-    public class WorkflowUIDocument : BackendUserControl, IWorkflowUIDocument
+    public class WorkflowUIDocument : BackendUserControl, IWorkflowUIDocument, IWorkflowNotifyTarget
     {
         private readonly WorkflowUIControl control;
 
@@ -436,6 +436,7 @@ namespace Obnevio.Workflow.UI
             this.Controls.Add(this.control);
             canvas.Workflow.ActivityPropertyChanged += (s, e) => this.Modified = true;
             canvas.Workflow.ActivityDisplayNameChanged += (s, e) => this.Modified = true;
+            canvas.Workflow.SubscribeToNotifications(this);
             this.UpdateTitle();
         }
 
@@ -482,6 +483,30 @@ namespace Obnevio.Workflow.UI
             string title = this.Name + (this.Modified ? " *" : string.Empty);
             if (title != this.Title)
                 this.Title = title;
+        }
+
+        // Activities added, moved or removed change the workflow as property changes do.
+        void IWorkflowNotifyTarget.OnActivityAdded(IWorkflow workflow, IActivityProxyEx activity)
+        {
+            this.Modified = true;
+        }
+
+        void IWorkflowNotifyTarget.OnActivityMoved(IWorkflow workflow, IActivityProxyEx activity, ICompositeActivityProxyEx previousParent, int previousIndex)
+        {
+            this.Modified = true;
+        }
+
+        void IWorkflowNotifyTarget.OnActivityRemoved(IWorkflow workflow, IActivityProxyEx activity, ICompositeActivityProxyEx previousParent, int previousIndex)
+        {
+            this.Modified = true;
+        }
+
+        void IWorkflowNotifyTarget.OnActivityCopied(IWorkflow workflow, IActivityProxyEx source, IActivityProxyEx copy)
+        {
+        }
+
+        void IWorkflowNotifyTarget.OnActivityUpdated(IWorkflow workflow, IActivityProxyEx activity, string reason)
+        {
         }
     }
 
