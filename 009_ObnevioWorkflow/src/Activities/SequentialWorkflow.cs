@@ -59,11 +59,16 @@ namespace Obnevio.Workflow.Activities
             }
         }
 
-        /// <summary>Tracks what the instance was started with ("{10}": its rule, user and version), the tracking's root row.</summary>
+        /// <summary>
+        /// Tracks what the instance was started with ("{10}": its rule, user and version), the
+        /// tracking's root row, and the entry it started on ("{12}").
+        /// </summary>
         protected override ActivityExecutionStatus Execute(ActivityExecutionContext executionContext)
         {
             if (this.WorkflowInformation != null)
                 this.TrackData("{10}", this.WorkflowInformation);
+            if (this.StartingEntry != null)
+                this.TrackData("{12}", this.StartingEntry);
             return base.Execute(executionContext);
         }
 
