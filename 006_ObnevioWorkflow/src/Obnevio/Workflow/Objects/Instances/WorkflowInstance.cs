@@ -45,10 +45,18 @@ namespace Obnevio.Workflow.Objects.Instances
             get { return this.data.Version; }
         }
 
-        /// <summary>The entry the instance started on (an empty entry when it started on none).</summary>
+        /// <summary>
+        /// The entry the instance started on (an empty entry when it started on none); the tracking
+        /// gives its folder's path and its name apart.
+        /// </summary>
         public StartingEntry StartingEntry
         {
-            get { return new StartingEntry(this.data.StartingEntryId, this.data.StartingEntryPath, this.data.StartingEntryGuid, this.data.StartingEntryRepository, this.data.StartingEntryServer); }
+            get
+            {
+                string path = this.data.StartingEntryPath ?? string.Empty;
+                string fullPath = path.EndsWith(@"") ? path + this.data.StartingEntryName : path + @"" + this.data.StartingEntryName;
+                return new StartingEntry(this.data.StartingEntryId, fullPath, this.data.StartingEntryGuid, this.data.StartingEntryRepository, this.data.StartingEntryServer);
+            }
         }
 
         public WorkflowInstanceStatus Status
