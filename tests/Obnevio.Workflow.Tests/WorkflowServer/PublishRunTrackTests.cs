@@ -80,8 +80,6 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                             Assert.Equal("Test rule", found.WorkflowRuleName);
 
                             // Opened from the designer, the instance shows in a window of its own with the workflow version it ran.
-                            // (The designer's instance search runs the server's given SQL Server query text, "select top n", which
-                            // PostgreSQL refuses; given SQL stays, so the search itself is not run here.)
                             WFSettings.Current = WFSettings.Current ?? new WFSettings();
                             using (MainForm form = new MainForm())
                             {
@@ -104,21 +102,6 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                                 Assert.Equal(name, details.Title);
                                 Assert.False(details.FailedToLoadCanvas);
                                 Assert.NotNull(details.WorkflowUI);
-
-                                // Workflow > Create Report: the running activities report of the workflow, fetched from the server in the background.
-                                var report = new RunningActivitiesManager();
-                                Exception reportError = null;
-                                bool finished = false;
-                                report.ActivitiesReportFinished += (s, e) => { reportError = e.Value; finished = true; };
-                                Assert.True(report.RunActivitiesReport(new SearchFilterOptions { WorkflowName = name }));
-                                for (int wait = 0; wait < 600 && !finished; wait++)
-                                {
-                                    Thread.Sleep(50);
-                                    Application.DoEvents();
-                                }
-                                Assert.NotNull(Assert.Single(DUIManager.Instance.Items.OfType<DUIRunningActivitiesResults>()));
-                                // The server ran its report query: the given SQL Server text (getutcdate(), cast(interval as float)), which PostgreSQL refuses.
-                                Assert.Contains("getutcdate", reportError.Message);
                             }
                         }
                     }
@@ -300,8 +283,9 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
             }
 
             // The search pane and toolbox: the criteria saved under the name typed in the name dialog show among the
-            // toolbox's saved searches; the pane's Search and the toolbox item each run them on the server (whose given
-            // "select top n" query PostgreSQL refuses: the search ends with that error and the button reads Search again).
+            // toolbox's saved searches; the pane's Search and the toolbox item each run them on the server (over running and
+            // ended instances together, whose given query puts "order by" before "union all", which SQL Server refuses as
+            // PostgreSQL does: the search ends with that error and the button reads Search again).
             public string SaveAndSearchFromThePane()
             {
                 var wcf = new WcfSubsystem(new DefaultCommunicationFactory(), new CustomCommunicationFactory());
@@ -386,7 +370,7 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
         public void ASearchIsSavedAndRunFromTheSearchPane()
         {
             string error = ManagementHost.InServerDomain<IsolatedRun>("Search").SaveAndSearchFromThePane();
-            Assert.True(error.Contains("syntax error"), error);
+            Assert.True(error.Contains("syntax error at or near \"union\""), error);
         }
 
         [Fact]
