@@ -43,13 +43,15 @@ create table search_entry_log (like search_entry including all);
 create table search_activity_messages_log (like search_activity_messages including all);
 create table search_parameters_log (like search_parameters including all);
 -- The reports' given SQL is SQL Server's: getutcdate(), and a difference of two datetimes cast as
--- float, which is in days. The reporting view gives its times as datetime, whose difference is in days.
+-- float, which is in days. The reporting view gives its times as datetime, whose difference is in days,
+-- and an instance's status as the reports count it: executing (0, 2, 4, 5), finished (1) or canceled (3).
 create domain datetime as timestamp;
 create function getutcdate() returns datetime language sql stable as $$ select (now() at time zone 'utc')::datetime $$;
 create function datetime_difference_days(datetime, datetime) returns double precision language sql immutable as $$ select extract(epoch from ($1::timestamp - $2::timestamp)) / 86400 $$;
 create operator - (leftarg = datetime, rightarg = datetime, function = datetime_difference_days);
 create view workflow_reporting_log_view as
-  select SI.search_id as report_id, SI.instance_id, SI.workflow_id, IWN.workflow_name, SI.version, IRN.rule_name, IUN.user_name as initiator, SS.status,
+  select SI.search_id as report_id, SI.instance_id, SI.workflow_id, IWN.workflow_name, SI.version, IRN.rule_name, IUN.user_name as initiator,
+  case when SS.status = 6 then 1 when SS.status in (7, 8, 9) then 3 when SS.status in (10, 11) then 0 else SS.status end as status,
   SS.start_time::datetime as start_time, SS.status_time::datetime as end_time
   from search_instance SI left join search_status SS on SS.search_id = SI.search_id left join index_workflow_name IWN on IWN.workflow_id = SI.workflow_id
   left join index_rule_name IRN on IRN.rule_name_id = SI.workflow_rule left join index_user_name IUN on IUN.user_name_id = SI.workflow_user;
