@@ -17,6 +17,8 @@ namespace Obnevio.UI
         private AutoResize fitHorizontally, fitVertically;
         private bool arrangeByTabOrder, autoSizeHeight = true, inLayout;
         private int prevHeight;
+        private Control stretched;
+        private int stretchedWidth;
 
         /// <summary>
         /// Which controls are stretched to fill the panel. None leaves sizes alone; First stretches
@@ -189,10 +191,21 @@ namespace Obnevio.UI
             }
 
             int total = 0, bottom = Padding.Top;
-            foreach (Control c in list) total += c.Width + c.Margin.Horizontal;
             int stretch = -1;
             if (fitHorizontally != AutoResize.None && list.Count > 0)
                 stretch = (fitHorizontally & (AutoResize.First | AutoResize.Left)) != 0 && (fitHorizontally & (AutoResize.Last | AutoResize.LastControl)) == 0 ? 0 : list.Count - 1;
+            // A control stretched before, when another is the one stretched now, gets its own width back.
+            if (apply && stretched != null && (stretch < 0 || list[stretch] != stretched))
+            {
+                stretched.Width = stretchedWidth;
+                stretched = null;
+            }
+            if (apply && stretch >= 0 && stretched == null)
+            {
+                stretched = list[stretch];
+                stretchedWidth = stretched.Width;
+            }
+            foreach (Control c in list) total += c.Width + c.Margin.Horizontal;
             int left = Padding.Left;
             for (int i = 0; i < list.Count; i++)
             {
