@@ -50,8 +50,8 @@ namespace Obnevio.Workflow
             this.errorList.Dock = DockStyle.Fill;
             this.errorList.View = View.Details;
             this.errorList.FullRowSelect = true;
-            this.errorList.Columns.Add(string.Empty, 150);
-            this.errorList.Columns.Add(string.Empty, 400);
+            this.errorList.Columns.Add(CommonWorkflowStrings.Activity, 150);
+            this.errorList.Columns.Add(CommonWorkflowStrings.Description, 400);
             Button ok = new Button();
             ok.Text = "OK";
             ok.DialogResult = DialogResult.OK;
