@@ -1,16 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Workflow.ComponentModel;
-using System.Workflow.Runtime;
 using Obnevio.FormsServer;
 using Obnevio.Serialization;
 using Obnevio.Workflow.Activities.Forms;
 using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
-using Obnevio.Workflow.ComponentModel.Compiler;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.ComponentModel.Objects;
 using Obnevio.Workflow.Runtime;
@@ -19,43 +15,63 @@ using FormsHost = Obnevio.FormsServer.Server;
 
 namespace Obnevio.Workflow.Tests.Forms
 {
-    // A Start Forms Process step made in the designer (its server one of the workflow's web services) and published:
-    // run, it starts the business process on the forms server's stand-in with the values of its query.
+    // A workflow of forms steps made in the designer (their server one of the workflow's web services, which the
+    // workflow server's settings point at the forms server's stand-in), published and started as the forms server
+    // starts it, for a submission of a process: the Retrieve step reads the submission's values and submitter into
+    // tokens, the Start step starts another instance of the process with the values of its query, which uses them.
     public class FormsDesignerTests
     {
-        [Fact]
-        public void DesignedStartStepStartsTheProcess()
+        public class IsolatedRun : MarshalByRefObject
         {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            WorkflowWebService service = new WorkflowWebService { Name = "FormsDesigned" + DateTime.UtcNow.Ticks };
-            using (FormsHost forms = new FormsHost(port, "7", "Leave request"))
+            /// <summary>The values of the instance that the workflow started, as "member path=value", and its process.</summary>
+            public string[] RetrieveAndStart()
             {
-                LfSequentialWorkflowProxy designed = new LfSequentialWorkflowProxy { DisplayName = "Leave" };
-                designed.GetWebServices(true).Add(service);
-                StartFormProcessActivityProxy start = new StartFormProcessActivityProxy { DisplayName = "Start" };
-                designed.AddChild(start);
-                start.WebServiceId = service.InternalId;
-                start.TrusteeOptions.UseWorkflowAccount = true;
-                ObnevioFormFieldOptions fields = new ObnevioFormFieldOptions { Form = new ObnevioFormBusinessProcessReferenceOptions("Leave request", "7") };
-                fields.Add(new FormAttributeInfo { AttributeId = "1", AttributeName = "Days", MemberPath = "Days", FieldType = FormFieldType.Number });
-                start.Fields = fields;
-                start.Query = new AdvancedSubmissionOption { Enabled = true, Value = "Days = 3" };
-                Activity workflow = new ProxyPublisher().Publish(designed);
-                workflow.SetValue(WorkflowWebServiceCollection.WorkflowWebServiceCollectionProperty, new WorkflowWebServiceCollection { service });
-
-                TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
-                tasks.Create("workflowTasks");
-                using (Runtime.Server server = new Runtime.Server(tasks))
+                using (FormsHost forms = new FormsHost(19711, "7", "Leave request"))
+                using (DesignedRun run = new DesignedRun(19710))
                 {
+                    WorkflowWebService service = new WorkflowWebService { Name = "Forms" + run.Name };
                     ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = service.Name, Type = WorkflowExternalObjectType.ServiceReference, Value = new WebServiceProperties { ServiceURL = forms.Url }.SaveXml() });
-                    Assert.IsType<WorkflowCompletedEventArgs>(server.Run(server.Publish(service.Name, workflow)));
+                    Instance submitted = new Instance { ProcessId = "7", Id = 101 };
+                    submitted.Submissions[102] = new Submission { Submitter = new Submitter { FullName = "Ada Lovelace" }, SubmissionAttributeData = new[]
+                    {
+                        new SubmittedValue { AttributeId = 1, MemberPath = "Days", Value = "3" }, new SubmittedValue { AttributeId = 2, MemberPath = "Reason", Value = "Conference" },
+                    } };
+                    forms.Instances.Add(submitted);
+
+                    RetrieveFormFieldValueProxy get = new RetrieveFormFieldValueProxy { DisplayName = "Get", WebServiceId = service.InternalId };
+                    ObnevioFormFieldOptions read = new ObnevioFormFieldOptions { Form = new ObnevioFormBusinessProcessReferenceOptions("Leave request", "7") };
+                    read.Add(new FormAttributeInfo { AttributeId = "1", AttributeName = "Days", MemberPath = "Days", FieldType = FormFieldType.Number });
+                    read.Add(new FormAttributeInfo { AttributeId = "2", AttributeName = "Reason", MemberPath = "Reason", FieldType = FormFieldType.Text });
+                    // A field the submission lacks still gets its token, empty.
+                    read.Add(new FormAttributeInfo { AttributeId = "3", AttributeName = "Manager", MemberPath = "Manager", FieldType = FormFieldType.Text });
+                    get.Fields = read;
+                    StartFormProcessActivityProxy start = new StartFormProcessActivityProxy { DisplayName = "Start" };
+                    start.TrusteeOptions.UseWorkflowAccount = true;
+                    ObnevioFormFieldOptions fields = new ObnevioFormFieldOptions { Form = new ObnevioFormBusinessProcessReferenceOptions("Leave request", "7") };
+                    fields.Add(new FormAttributeInfo { AttributeId = "1", AttributeName = "Days", MemberPath = "Days", FieldType = FormFieldType.Number });
+                    fields.Add(new FormAttributeInfo { AttributeId = "2", AttributeName = "Reason", MemberPath = "Reason", FieldType = FormFieldType.Text });
+                    LfSequentialWorkflowProxy designed = run.Design(get, start);
+                    designed.GetWebServices(true).Add(service);
+                    start.WebServiceId = service.InternalId;
+                    start.Fields = fields;
+                    // The query's tokens are resolved when the step runs; a line naming no field of the process is left out.
+                    start.Query = new AdvancedSubmissionOption { Enabled = true, Value = "Days = %(Get_Days)\nReason = %(Get_Reason) of %(Get_Submitter)%(Get_Manager)\nBudget = 100" };
+                    InstanceParameterCollection parameters = new InstanceParameterCollection
+                    {
+                        new InstanceParameterData { Name = "FormsBPInstanceID", Value = "101" }, new InstanceParameterData { Name = "FormsSubmissionID", Value = "102" },
+                        new InstanceParameterData { Name = "$AppType", Value = "Forms" },
+                    };
+                    run.Complete(designed, null, parameters);
+                    Instance started = forms.Instances.Single(instance => instance != submitted);
+                    return new[] { started.ProcessId }.Concat(started.Submissions.Single().Value.SubmissionAttributeData.Select(v => v.MemberPath + "=" + v.Value).OrderBy(v => v)).ToArray();
                 }
-                Submission submission = Assert.Single(Assert.Single(forms.Instances).Submissions.Values);
-                Assert.Equal("Days=3", string.Join(",", submission.SubmissionAttributeData.Select(v => v.MemberPath + "=" + v.Value)));
             }
+        }
+
+        [Fact]
+        public void DesignedStepsReadASubmissionAndStartTheProcessWithItsValues()
+        {
+            Assert.Equal(new[] { "7", "Days=3", "Reason=Conference of Ada Lovelace" }, ManagementHost.InServerDomain<IsolatedRun>("Forms").RetrieveAndStart());
         }
     }
 }

@@ -30,49 +30,13 @@ using Xunit;
 
 namespace Obnevio.Workflow.Tests.Forms
 {
-    // The forms tasks against the forms server's stand-in on this machine: a business process started with values by
-    // the forms task executor, then the instance's submission read by a workflow's Retrieve Form Fields step, whose
-    // tokens carry the values and the submitter.
+    // The forms tasks against the forms server's stand-in on this machine: the rules of a process's start by the forms
+    // task executor, the Set Variables step's output, the designer's view of a process (a designed workflow's forms
+    // steps run through the server in FormsDesignerTests).
     public class FormsTests
     {
         // The server options outlive a test (they are in the database): each run names its own service.
         private static string ServiceName;
-
-        public class Retrieval : SequenceActivity
-        {
-            public static string InstanceId;
-            public static string SubmissionId;
-
-            public Retrieval()
-            {
-                this.Name = "Retrieval";
-                WorkflowWebServiceCollection services = new WorkflowWebServiceCollection();
-                services.Add(new WorkflowWebService { InternalId = "forms", Name = ServiceName });
-                this.SetValue(WorkflowWebServiceCollection.WorkflowWebServiceCollectionProperty, services);
-                RetrieveFormFieldValueOptions options = new RetrieveFormFieldValueOptions { WebServiceId = "forms" };
-                options.SubmissionOptions.UseStartingInstanceId = false;
-                options.SubmissionOptions.InstanceId = InstanceId;
-                options.SubmissionOptions.UseStartingSubmissionId = false;
-                options.SubmissionOptions.SubmissionId = SubmissionId;
-                options.Fields.Add(new FormAttributeInfo { AttributeId = "1", AttributeName = "Days", FieldType = FormFieldType.Number });
-                options.Fields.Add(new FormAttributeInfo { AttributeId = "2", AttributeName = "Reason", FieldType = FormFieldType.Text });
-                // A field the submission lacks still gets its token, empty.
-                options.Fields.Add(new FormAttributeInfo { AttributeId = "3", AttributeName = "Manager", FieldType = FormFieldType.Text });
-                this.Activities.Add(new RetrieveFormFieldValueActivity { Name = "Get", Options = options });
-                this.Activities.Add(new Probe { Name = "Probe" });
-            }
-        }
-
-        public class Probe : Activity
-        {
-            public static string Seen;
-
-            protected override ActivityExecutionStatus Execute(ActivityExecutionContext context)
-            {
-                Seen = ActivityUtils.GetTokenService(context).ResolveTokens(this, "%(Get_Days)|%(Get_Reason)|%(Get_Manager)|%(Get_Submitter)");
-                return ActivityExecutionStatus.Closed;
-            }
-        }
 
         private static int FreePort()
         {
@@ -88,90 +52,21 @@ namespace Obnevio.Workflow.Tests.Forms
             return new StartFormsProcessVariable { AttributeId = id, MemberPath = memberPath, Value = values };
         }
 
+        // Several values of a field that does not repeat reach the server as one, a line each.
         [Fact]
-        public void StartsAProcessAndAWorkflowReadsItsSubmission()
+        public void SeveralValuesOfAFieldReachTheServerAsOne()
         {
-            ServiceName = "Forms" + DateTime.UtcNow.Ticks;
-            using (FormsHost forms = new FormsHost(FreePort(), "7", "Leave request"))
+            using (FormsHost forms = new FormsHost(19712, "7", "Leave request"))
             {
-                WebServiceProperties web = new WebServiceProperties { ServiceURL = forms.Url };
-                TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
-                tasks.Create("workflowTasks");
-                using (Runtime.Server server = new Runtime.Server(tasks))
-                using (WorkflowRuntime runtime = new WorkflowRuntime())
-                using (ManualResetEvent done = new ManualResetEvent(false))
-                {
-                    StartFormsProcessTaskOptions start = new StartFormsProcessTaskOptions { BusinessProcessId = "7", InitiatorSID = "S-1-5-21-7", InitiatorName = "Ada Lovelace" };
-                    start.Variables.Add(Value("1", "Days", "3"));
-                    start.Variables.Add(Value("2", "Reason", "Conference", "travel"));
-                    start.SetWebService(web);
-                    TaskResult started = (TaskResult)new FormsTaskExecutor().Execute(start, new TaskExecutorContext());
-                    Assert.Null(started.CriticalError);
-                    Instance instance = Assert.Single(forms.Instances);
-                    Assert.Equal("7", instance.ProcessId);
-
-                    Retrieval.InstanceId = instance.Id.ToString();
-                    Retrieval.SubmissionId = Assert.Single(instance.Submissions.Keys).ToString();
-                    ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = ServiceName, Type = WorkflowExternalObjectType.ServiceReference, Value = web.SaveXml() });
-                    server.NotifyRuntimeStarted(runtime);
-                    Exception error = null;
-                    runtime.WorkflowCompleted += (s, e) => done.Set();
-                    runtime.WorkflowTerminated += (s, e) => { error = e.Exception; done.Set(); };
-                    runtime.StartRuntime();
-                    runtime.CreateWorkflow(typeof(Retrieval), new Dictionary<string, object>()).Start();
-                    Assert.True(done.WaitOne(TimeSpan.FromSeconds(30)));
-                    Assert.Null(error);
-                }
-                // Several values of a field that does not repeat reach the server as one, a line each.
-                Assert.Equal("3|Conference" + Environment.NewLine + "travel||Ada Lovelace", Probe.Seen);
-            }
-        }
-
-        public class Starting : SequenceActivity
-        {
-            public Starting()
-            {
-                this.Name = "Starting";
-                WorkflowWebServiceCollection services = new WorkflowWebServiceCollection();
-                services.Add(new WorkflowWebService { InternalId = "forms", Name = ServiceName });
-                this.SetValue(WorkflowWebServiceCollection.WorkflowWebServiceCollectionProperty, services);
-                PostFormFieldValueOptions options = new PostFormFieldValueOptions { WebServiceId = "forms", UseWorkflowAccount = true };
-                options.Fields.Form = new ObnevioFormBusinessProcessReferenceOptions("Leave request", "7");
-                options.Fields.Add(new FormAttributeInfo { AttributeId = "1", AttributeName = "Days", MemberPath = "Days", FieldType = FormFieldType.Number });
-                options.Fields.Add(new FormAttributeInfo { AttributeId = "2", AttributeName = "Reason", MemberPath = "Reason", FieldType = FormFieldType.Text });
-                // The query's tokens are resolved when the step runs; a line naming no field of the process is left out.
-                options.AdvancedQuery = new AdvancedSubmissionOption { Enabled = true, Value = "Days = %(Formula_Days)\nReason = Trip\nBudget = 100" };
-                FormulaActivityOptions formula = new FormulaActivityOptions();
-                formula.FormulaTokenProxies.Add(new FormulaTokenProxy { TokenName = "Days", Expression = "4 * 3" });
-                this.Activities.Add(new FormulaActivity { Name = "Formula", Options = formula });
-                this.Activities.Add(new StartFormFieldValueActivity { Name = "Start", Options = options });
-            }
-        }
-
-        [Fact]
-        public void AStartStepStartsTheProcessWithTheQuerysValues()
-        {
-            ServiceName = "Forms" + DateTime.UtcNow.Ticks;
-            using (FormsHost forms = new FormsHost(FreePort(), "7", "Leave request"))
-            {
-                TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
-                tasks.Create("workflowTasks");
-                using (Runtime.Server server = new Runtime.Server(tasks))
-                using (WorkflowRuntime runtime = new WorkflowRuntime())
-                using (ManualResetEvent done = new ManualResetEvent(false))
-                {
-                    ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = ServiceName, Type = WorkflowExternalObjectType.ServiceReference, Value = new WebServiceProperties { ServiceURL = forms.Url }.SaveXml() });
-                    server.NotifyRuntimeStarted(runtime);
-                    Exception error = null;
-                    runtime.WorkflowCompleted += (s, e) => done.Set();
-                    runtime.WorkflowTerminated += (s, e) => { error = e.Exception; done.Set(); };
-                    runtime.StartRuntime();
-                    runtime.CreateWorkflow(typeof(Starting), new Dictionary<string, object>()).Start();
-                    Assert.True(done.WaitOne(TimeSpan.FromSeconds(30)));
-                    Assert.Null(error);
-                }
+                StartFormsProcessTaskOptions start = new StartFormsProcessTaskOptions { BusinessProcessId = "7", InitiatorSID = "S-1-5-21-7", InitiatorName = "Ada Lovelace" };
+                start.Variables.Add(Value("1", "Days", "3"));
+                start.Variables.Add(Value("2", "Reason", "Conference", "travel"));
+                start.SetWebService(new WebServiceProperties { ServiceURL = forms.Url });
+                using (new Runtime.Server())
+                    Assert.Null(((TaskResult)new FormsTaskExecutor().Execute(start, new TaskExecutorContext())).CriticalError);
                 Submission submission = Assert.Single(Assert.Single(forms.Instances).Submissions.Values);
-                Assert.Equal(new[] { "Days=12", "Reason=Trip" }, submission.SubmissionAttributeData.Select(v => v.MemberPath + "=" + v.Value).OrderBy(v => v));
+                Assert.Equal(new[] { "Days=3", "Reason=Conference" + Environment.NewLine + "travel" }, submission.SubmissionAttributeData.Select(v => v.MemberPath + "=" + v.Value));
+                Assert.Equal("Ada Lovelace", submission.Submitter.FullName);
             }
         }
 

@@ -258,6 +258,10 @@ namespace Obnevio.Workflow.Activities
                 return true;
             if (activity != null && TryGetActivityTokenValue(activity, name, out value))
                 return true;
+            // A parameter the instance was started with (a forms submission's ids), as its root keeps them.
+            SequentialWorkflow root = activity == null ? null : ActivityUtils.GetRootActivity(activity) as SequentialWorkflow;
+            if (root != null && root.WorkflowParameters != null && root.WorkflowParameters.Parameters.TryGetValue(name, out value))
+                return true;
             value = customValue;
             return custom;
         }
