@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.ServiceModel;
 using System.Threading;
 using System.Workflow.Runtime;
@@ -29,14 +30,14 @@ namespace Obnevio.Workflow.Tests
         private readonly Runtime.Server server;
         private readonly ServiceHost host;
 
-        /// <summary>A server with its management service at localhost:port, and the fresh repository with its profile.</summary>
-        public DesignedRun(int port)
+        /// <summary>A server (with the further subsystems) with its management service at localhost:port, and the fresh repository with its profile.</summary>
+        public DesignedRun(int port, params Subsystem[] more)
         {
             var wcf = new WcfSubsystem(new DefaultCommunicationFactory(), new CustomCommunicationFactory());
             wcf.Create("wcfOperations");
             var tasks = new TaskDatabaseSubsystem();
             tasks.Create("workflowTasks");
-            this.server = new Runtime.Server(wcf, tasks);
+            this.server = new Runtime.Server(new Subsystem[] { wcf, tasks }.Concat(more).ToArray());
             this.Registration = new WorkflowServerRegistration("localhost:" + port);
             this.host = ManagementHost.Open(wcf, this.Registration);
             this.Name = "Designed" + Guid.NewGuid().ToString("N");

@@ -1,114 +1,79 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Workflow.ComponentModel;
 using System.Workflow.Runtime;
-using Obnevio.Connection;
 using Obnevio.DistributedProcessing.Common;
 using Obnevio.DistributedProcessing.Modules.OcrLfEntryModuleInterface;
 using Obnevio.Serialization;
 using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.Activities.DistributedProcessing;
+using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.Activities.ScheduleOcr;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
-using Obnevio.Workflow.ComponentModel.Compiler;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.ComponentModel.Objects;
 using Obnevio.Workflow.Runtime;
 using Xunit;
+using Entry = Obnevio.RepositoryServer.Entry;
 using EntryKind = Obnevio.RepositoryServer.EntryKind;
-using RepoServer = Obnevio.RepositoryServer.Server;
 
 namespace Obnevio.Workflow.Tests.ScheduleOcr
 {
-    // A Schedule OCR step made in the designer and published: run for an entry, it hands the entry as an OCR job to
-    // the workflow's distributed-processing server (the stand-in's job endpoint on this machine) and keeps the job's
-    // number and success in its tokens.
+    // A Schedule OCR step made in the designer (its server one of the workflow's distributed-processing servers),
+    // published and started on an entry: it hands the entry as an OCR job to that server (the stand-in's job endpoint
+    // on this machine, named in the workflow server's settings) and keeps the job's number and success in its tokens.
     public class ScheduleOcrTests
     {
-        private static readonly Guid ProfileId = Guid.NewGuid();
-        private static readonly string ProfileName = "Ocr" + DateTime.UtcNow.Ticks;
-        private static readonly string ServerName = "Dps" + DateTime.UtcNow.Ticks;
-
-        private static int FreePort()
+        public class IsolatedRun : MarshalByRefObject
         {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
-        // Runs the designed workflow for a new entry against a job server that can queue the given number of jobs;
-        // gives the step's tokens (job number|success).
-        private static string Schedule(JobServer jobs, int port, out int entryId)
-        {
-            RepoServer repositories = RepoServer.Open("localhost");
-            var repository = repositories.Repositories.FirstOrDefault(r => r.Name == ProfileName) ?? repositories.CreateRepository(ProfileName, "admin", "secret");
-            entryId = repository.Create(null, repository.Root, "Scan " + port, EntryKind.Document, false).Id;
-
-            ScheduleOcrActivityProxy ocr = new ScheduleOcrActivityProxy { DisplayName = "OCR", ProfileId = ProfileId, DpsServerOptions = new DpsServerOptions { UseDefault = false, InternalID = "dps" } };
-            ocr.OcrSettingOptions.Language = "German";
-            ocr.AdditionalOcrOptions = new AdditionalOcrOptions { Despeckle = true, SpeckleSizeInPixels = "25", Rotate = true, RotationAmountInDegrees = "ninety" };
-            // A target without a binding stands for the starting entry.
-            ocr.TargetDocumentOptions.Targets.Add(null);
-            SequentialWorkflowActivityProxy designed = new SequentialWorkflowActivityProxy { DisplayName = "Ocr" };
-            designed.AddChild(ocr);
-            Activity workflow = new ProxyPublisher().Publish(designed);
-            workflow.SetValue(WorkflowConnectionProfileCollection.ProfileCollectionProperty, new WorkflowConnectionProfileCollection { new WorkflowConnectionProfile { Name = ProfileName, ProfileId = ProfileId } });
-            DistributedProcessingServerReferenceCollection servers = new DistributedProcessingServerReferenceCollection();
-            servers.Add(new DistributedProcessingServerReference { InternalId = "dps", Name = ServerName });
-            workflow.SetValue(DistributedProcessingServerReferenceCollection.DistributedProcessingServerReferenceCollectionProperty, servers);
-
-            TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
-            tasks.Create("workflowTasks");
-            using (Runtime.Server server = new Runtime.Server(tasks, new DistributedProcessingSystem()))
+            /// <summary>The step's tokens (job number|success), the entry's id and the jobs the server took, as "entry ids|language|cleanup|speckle size|rotate|user".</summary>
+            public string[] Schedule(int port, int jobPort, int jobs)
             {
-                ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = ProfileName, Type = WorkflowExternalObjectType.ConnectionProfile,
-                    Value = new ConnectionProfile(ProfileName, "localhost", repository.Name, "admin", "secret").ToXML() });
-                DistributedProcessingServerProperties dps = new DistributedProcessingServerProperties { Name = ServerName, Host = "localhost", Port = port };
-                ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = ServerName, Type = WorkflowExternalObjectType.DistributedProcessingServer, Value = dps.SaveXml() });
-                int workflowId = server.Publish(ProfileName + port, workflow);
-                WorkflowCompletedEventArgs completed = Assert.IsType<WorkflowCompletedEventArgs>(server.Run(workflowId, new Dictionary<string, object>
+                using (JobServer server = new JobServer("localhost", jobPort, jobs, OcrJobArgs.ModuleName))
+                using (DesignedRun run = new DesignedRun(port, new DistributedProcessingSystem()))
                 {
-                    { "LfEntryId", entryId }, { "LfRepository", repository.Name }, { "LfServer", "localhost" }, { "LfEntryPath", "\\Scan " + port },
-                }));
-                Activity root = completed.WorkflowDefinition;
-                return WorkflowTokenManager.ForActivity(root).ResolveTokens(root, "%(OCR_OCR job number)|%(OCR_Successfully scheduled OCR job)");
+                    string dpsName = "Dps" + run.Name;
+                    ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = dpsName, Type = WorkflowExternalObjectType.DistributedProcessingServer,
+                        Value = new DistributedProcessingServerProperties { Name = dpsName, Host = "localhost", Port = jobPort }.SaveXml() });
+                    Entry entry = run.Repository.Create(null, run.Repository.Root, "Scan", EntryKind.Document, false);
+                    DistributedProcessingServerReference dps = new DistributedProcessingServerReference { Name = dpsName };
+                    ScheduleOcrActivityProxy ocr = new ScheduleOcrActivityProxy { DisplayName = "OCR", ProfileId = run.Profile.ProfileId, DpsServerOptions = new DpsServerOptions { UseDefault = false, InternalID = dps.InternalId } };
+                    ocr.OcrSettingOptions.Language = "German";
+                    ocr.AdditionalOcrOptions = new AdditionalOcrOptions { Despeckle = true, SpeckleSizeInPixels = "25", Rotate = true, RotationAmountInDegrees = "ninety" };
+                    // A target without a binding stands for the starting entry.
+                    ocr.TargetDocumentOptions.Targets.Add(null);
+                    LfSequentialWorkflowProxy designed = run.Design(ocr);
+                    DistributedProcessingServerReferenceCollection servers = new DistributedProcessingServerReferenceCollection();
+                    servers.Add(dps);
+                    designed.SetAttachedPropertyContainer(servers.Name, servers);
+                    Activity root = run.Complete(designed, entry).WorkflowDefinition;
+                    string tokens = WorkflowTokenManager.ForActivity(root).ResolveTokens(root, "%(OCR_OCR job number)|%(OCR_Successfully scheduled OCR job)");
+                    return new[] { tokens, entry.Id.ToString() }.Concat(server.Jobs.Select(job => job.GetArguments<OcrJobArgs>()).Select(job => string.Join("|",
+                        string.Join(",", job.EntryIds), job.OcrEngineOptions.Language, job.OcrEngineOptions.PerformImageCleanup, job.OcrEngineOptions.ImageCleanupOptions.SpeckleSizeInPixels,
+                        job.OcrEngineOptions.ImageCleanupOptions.Rotate, string.IsNullOrEmpty(job.LfsConnectionArgs.DelegatedAccessTokenUserName)))).ToArray();
+                }
             }
         }
 
         [Fact]
         public void SchedulesTheStartingEntryAsAnOcrJob()
         {
-            int port = FreePort(), entryId;
-            using (JobServer jobs = new JobServer("localhost", port, 1, OcrJobArgs.ModuleName))
-            {
-                Assert.Equal("1|True", Schedule(jobs, port, out entryId));
-                OcrJobArgs job = Assert.Single(jobs.Jobs).GetArguments<OcrJobArgs>();
-                Assert.Equal(new List<int> { entryId }, job.EntryIds);
-                Assert.Equal("German", job.OcrEngineOptions.Language);
-                // Cleanup goes on: the speckle size is capped at 10, a rotation that is no number is dropped.
-                Assert.True(job.OcrEngineOptions.PerformImageCleanup);
-                Assert.Equal(10, job.OcrEngineOptions.ImageCleanupOptions.SpeckleSizeInPixels);
-                Assert.False(job.OcrEngineOptions.ImageCleanupOptions.Rotate);
-                Assert.False(string.IsNullOrEmpty(job.LfsConnectionArgs.DelegatedAccessTokenUserName));
-            }
+            string[] run = ManagementHost.InServerDomain<IsolatedRun>("Ocr").Schedule(19700, 19701, 1);
+            Assert.Equal("1|True", run[0]);
+            // Cleanup goes on: the speckle size is capped at 10, a rotation that is no number is dropped; the job
+            // reaches the repository as a user.
+            Assert.Equal(run[1] + "|German|True|10|False|False", Assert.Single(run.Skip(2)));
         }
 
         // A busy server refuses the job: the step does not stop the workflow, its tokens say no job was scheduled.
         [Fact]
         public void ABusyServerLeavesTheJobUnscheduled()
         {
-            int port = FreePort(), entryId;
-            using (JobServer jobs = new JobServer("localhost", port, 0, OcrJobArgs.ModuleName))
-            {
-                Assert.Equal("0|False", Schedule(jobs, port, out entryId));
-                Assert.Empty(jobs.Jobs);
-            }
+            string[] run = ManagementHost.InServerDomain<IsolatedRun>("Ocr busy").Schedule(19702, 19703, 0);
+            Assert.Equal("0|False", run[0]);
+            Assert.Equal(2, run.Length);
         }
     }
 }
