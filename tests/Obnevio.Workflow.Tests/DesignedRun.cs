@@ -71,7 +71,7 @@ namespace Obnevio.Workflow.Tests
         {
             var file = new MemoryStream();
             using (XmlWriter writer = XmlWriter.Create(file, new XmlWriterSettings { Indent = true }))
-                WorkflowSerializer.Instance.SaveWorkflow(new SequentialWorkflowCanvas(designed), writer, true);
+                WorkflowSerializer.Instance.SaveWorkflow(designed.Workflow ?? new SequentialWorkflowCanvas(designed), writer, true);
             using (var connection = new WorkflowConnection(WorkflowApplication.Default, this.Registration, "Designed run"))
             {
                 connection.Connect();

@@ -37,13 +37,13 @@ namespace Obnevio.Workflow.ComponentModel.Compiler
                     Thread.CurrentThread.CurrentUICulture = CultureInfo.GetCultureInfo(commandLine.CultureInfo);
                 List<string> references = LoadReferences(commandLine.ReferenceFile);
 
-                ActivityProxyEx root;
+                // Read as the designer reads a workflow file: the root within its workflow, whose token service the activities ask.
+                IWorkflow designed;
                 using (XmlReader reader = XmlReader.Create(commandLine.WfxFile, new XmlReaderSettings { IgnoreComments = true, IgnoreWhitespace = true, CheckCharacters = false }))
                 {
-                    reader.MoveToContent();
-                    root = (ActivityProxyEx)Activator.CreateInstance(FindProxyType(reader.LocalName), true);
-                    root.ReadXml(reader, null, null);
+                    designed = WorkflowSerializer.Instance.ReadWorkflowFromXml(reader);
                 }
+                ActivityProxyEx root = (ActivityProxyEx)designed.RootActivity;
                 result.Name = root.DisplayName;
                 result.Description = root.Description.Description;
                 result.WorkflowId = int.Parse(commandLine.WorkflowId, CultureInfo.InvariantCulture);
@@ -55,7 +55,7 @@ namespace Obnevio.Workflow.ComponentModel.Compiler
                     new WorkflowMarkupSerializer().Serialize(writer, workflow);
                 }
                 CompileAssembly(result, commandLine, workflow.GetType(), markup.ToString(), references);
-                CompileScripts(result, root, AllowedScriptReferences.Load(commandLine.ScriptReferencesFile));
+                CompileScripts(result, designed, AllowedScriptReferences.Load(commandLine.ScriptReferencesFile));
             }
             catch (Exception exception)
             {
@@ -79,23 +79,6 @@ namespace Obnevio.Workflow.ComponentModel.Compiler
                 }
             }
             return references;
-        }
-
-        /// <summary>The design-time activity class that the workflow file's root element names.</summary>
-        private static Type FindProxyType(string name)
-        {
-            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                Type[] types;
-                try { types = assembly.GetTypes(); }
-                catch (ReflectionTypeLoadException e) { types = e.Types; }
-                foreach (Type type in types)
-                {
-                    if (type != null && type.Name == name && typeof(ActivityProxyEx).IsAssignableFrom(type) && !type.IsAbstract)
-                        return type;
-                }
-            }
-            throw new InvalidOperationException(string.Format(CultureInfo.InvariantCulture, "The workflow file's root activity {0} is not a known activity.", name));
         }
 
         private static void CompileAssembly(CompileResult result, CompilerCommandLine commandLine, Type rootType, string markup, List<string> references)
@@ -150,12 +133,11 @@ namespace Obnevio.Workflow.ComponentModel.Compiler
         /// project (whose references the steps set) into CSharpScriptAssembly or VBScriptAssembly. A reference the
         /// server does not allow is an error.
         /// </summary>
-        private static void CompileScripts(CompileResult result, ActivityProxyEx root, AllowedScriptReferences allowed)
+        private static void CompileScripts(CompileResult result, IWorkflow workflow, AllowedScriptReferences allowed)
         {
-            LfSequentialWorkflowProxyBase designed = root as LfSequentialWorkflowProxyBase;
+            LfSequentialWorkflowProxyBase designed = workflow.RootActivity as LfSequentialWorkflowProxyBase;
             if (designed == null)
                 return;
-            IWorkflow workflow = new SequentialWorkflowCanvas(designed);
             foreach (IScriptProject project in designed.ScriptProjects)
             {
                 IWFScriptActivity[] steps = workflow.GetAllActivities().OfType<IWFScriptActivity>().Where(step => step.Language == project.Language).ToArray();
