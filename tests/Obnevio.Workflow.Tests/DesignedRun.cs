@@ -56,11 +56,15 @@ namespace Obnevio.Workflow.Tests
         /// <summary>The workflow's link to the server's profile of the repository; the activities name it by ProfileId.</summary>
         public WorkflowConnectionProfile Profile { get; }
 
-        /// <summary>A new workflow of the activities, named as the run, linked to the repository's profile.</summary>
+        /// <summary>
+        /// A new workflow, named as the run and linked to the repository's profile, open as in the designer (within its
+        /// workflow), with the activities placed on it one after the other.
+        /// </summary>
         public LfSequentialWorkflowProxy Design(params IActivityProxyEx[] activities)
         {
             var designed = new LfSequentialWorkflowProxy { DisplayName = this.Name };
             designed.GetProfiles(true).Add(this.Profile);
+            new SequentialWorkflowCanvas(designed);
             foreach (IActivityProxyEx activity in activities)
                 designed.AddChild(activity);
             return designed;
@@ -71,13 +75,21 @@ namespace Obnevio.Workflow.Tests
         {
             var file = new MemoryStream();
             using (XmlWriter writer = XmlWriter.Create(file, new XmlWriterSettings { Indent = true }))
-                WorkflowSerializer.Instance.SaveWorkflow(designed.Workflow ?? new SequentialWorkflowCanvas(designed), writer, true);
+                WorkflowSerializer.Instance.SaveWorkflow(designed.Workflow, writer, true);
             using (var connection = new WorkflowConnection(WorkflowApplication.Default, this.Registration, "Designed run"))
             {
                 connection.Connect();
                 var publish = new OperationCommand(KnownOperation.PublishDefinition);
                 var source = new BinaryFileUpload { FileName = designed.DisplayName + ".wfx", Content = file.ToArray() };
-                return ((WorkflowPublishResults)connection.ExecuteCommand(publish, new Dictionary<string, BinaryFileUpload> { { "Source", source } }).Results[WcfOperationResult.ValueName]).WorkflowId;
+                try
+                {
+                    return ((WorkflowPublishResults)connection.ExecuteCommand(publish, new Dictionary<string, BinaryFileUpload> { { "Source", source } }).Results[WcfOperationResult.ValueName]).WorkflowId;
+                }
+                catch (FaultException error)
+                {
+                    // The server's fault, as one that crosses back to the tests' domain (Mono serializes no fault).
+                    throw new InvalidOperationException("The publish failed: " + error.Message);
+                }
             }
         }
 

@@ -42,6 +42,13 @@ namespace Obnevio.Workflow.Activities
             set { this.SetValue(StartingEntryProperty, value); }
         }
 
+        /// <summary>The cookies the workflow's web requests share: where a new web request step's cookie binding points (WorkflowCookies of the root).</summary>
+        public Web.CookieJar WorkflowCookies
+        {
+            get { return (Web.CookieJar)this.GetValue(Web.CookieJar.WorkflowCookiesProperty); }
+            set { this.SetValue(Web.CookieJar.WorkflowCookiesProperty, value); }
+        }
+
         public string WorkflowName { get; set; }
 
         public int WorkflowVersion { get; set; }

@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
-using System.Workflow.Runtime;
 using Obnevio.Serialization;
-using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.Activities.Web;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
@@ -17,60 +14,64 @@ using Xunit;
 
 namespace Obnevio.Workflow.Tests.Activities
 {
-    // 001's web request step through the task runtime against HTTP on this machine: the workflow's web service
-    // (a server external object) gives the address, the response body becomes a token a later request sends on.
+    // 001's web request step published through the server against HTTP on this machine: the workflow's web service (a
+    // server external object) gives the address; the response body becomes a token that the next request sends on, with
+    // the cookies of the first, which its cookie binding to the first step names.
     public class WebRequestTests
     {
-        [Fact]
-        public void ResponseOfOneRequestIsSentOnByTheNext()
+        public class IsolatedRun : MarshalByRefObject
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            List<string> requests = new List<string>();
-            using (HttpListener listener = new HttpListener())
+            /// <summary>The requests the HTTP server received, each with its Cookie header.</summary>
+            public string[] LoginAndFetch()
             {
-                listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-                listener.Start();
-                ThreadPool.QueueUserWorkItem(_ =>
+                var requests = new List<string>();
+                using (var listener = new HttpListener())
+                using (DesignedRun run = new DesignedRun(19103))
                 {
-                    while (listener.IsListening)
+                    listener.Prefixes.Add("http://127.0.0.1:19102/");
+                    listener.Start();
+                    ThreadPool.QueueUserWorkItem(_ =>
                     {
-                        HttpListenerContext context;
-                        try { context = listener.GetContext(); } catch (HttpListenerException) { return; } catch (ObjectDisposedException) { return; }
-                        lock (requests) requests.Add(context.Request.HttpMethod + " " + context.Request.Url.PathAndQuery);
-                        byte[] body = Encoding.UTF8.GetBytes("pong");
-                        context.Response.ContentType = "text/plain";
-                        context.Response.OutputStream.Write(body, 0, body.Length);
-                        context.Response.Close();
-                    }
-                });
+                        while (listener.IsListening)
+                        {
+                            HttpListenerContext context;
+                            try { context = listener.GetContext(); } catch (HttpListenerException) { return; } catch (ObjectDisposedException) { return; } catch (InvalidOperationException) { return; }
+                            lock (requests) requests.Add(context.Request.HttpMethod + " " + context.Request.Url.PathAndQuery + " " + context.Request.Headers["Cookie"]);
+                            context.Response.AppendHeader("Set-Cookie", "session=abc; Path=/");
+                            byte[] body = Encoding.UTF8.GetBytes("pong");
+                            context.Response.ContentType = "text/plain";
+                            context.Response.OutputStream.Write(body, 0, body.Length);
+                            context.Response.Close();
+                        }
+                    });
 
-                TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
-                tasks.Create("workflowTasks");
-                using (Runtime.Server server = new Runtime.Server(tasks))
-                {
-                    string name = "Web" + DateTime.UtcNow.Ticks;
-                    WebServiceProperties service = new WebServiceProperties { ServiceURL = "http://127.0.0.1:" + port + "/" };
-                    ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = name, Type = WorkflowExternalObjectType.ServiceReference, Value = service.SaveXml() }, true);
-                    WorkflowWebService link = new WorkflowWebService { Id = 1, Name = name };
-                    SequentialWorkflow workflow = new SequentialWorkflow { Name = "Workflow" };
-                    workflow.SetValue(WorkflowWebServiceCollection.WorkflowWebServiceCollectionProperty, new WorkflowWebServiceCollection { link });
-                    workflow.Activities.Add(Request("Ping", link, "ping"));
-                    workflow.Activities.Add(Request("Echo", link, "echo?said=%(Ping_WebRequestContentToken)"));
-                    Assert.IsType<WorkflowCompletedEventArgs>(server.Run(server.Publish(name, workflow)));
+                    WebServiceProperties service = new WebServiceProperties { ServiceURL = "http://127.0.0.1:19102/" };
+                    int id = ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = run.Name, Type = WorkflowExternalObjectType.ServiceReference, Value = service.SaveXml() }, true);
+                    WorkflowWebService link = new WorkflowWebService { Id = id, Name = run.Name };
+                    HttpWebRequestActivityProxy login = Request("Login", link, "login");
+                    HttpWebRequestActivityProxy fetch = Request("Fetch", link, "fetch?said=%(Login_WebRequestContentToken)");
+                    var designed = run.Design(login, fetch);
+                    designed.GetWebServices(true).Add(link);
+                    fetch.SetBinding(HttpWebRequestActivityProxy.InputCookiesPropertyName, new ActivityBindingProxy(login, HttpWebRequestActivityProxy.OutputCookiesPropertyName));
+                    run.Complete(designed, null);
                 }
+                lock (requests)
+                    return requests.ToArray();
             }
-            Assert.Equal(new[] { "GET /ping", "GET /echo?said=pong" }, requests);
+
+            private static HttpWebRequestActivityProxy Request(string name, WorkflowWebService service, string path)
+            {
+                HttpWebRequestActivityProxy request = new HttpWebRequestActivityProxy { DisplayName = name, WebServiceId = service.InternalId };
+                request.WebRequestOptions.HttpMethod = WebRequestHttpMethod.Get;
+                request.WebRequestOptions.UrlFragment = path;
+                return request;
+            }
         }
 
-        private static HttpWebRequestTaskActivity Request(string name, WorkflowWebService service, string path)
+        [Fact]
+        public void ResponseAndCookiesOfOneRequestAreSentOnByTheNext()
         {
-            HttpWebRequestProxyOptions options = new HttpWebRequestProxyOptions { WebServiceId = service.InternalId };
-            options.WebRequestOptions.HttpMethod = WebRequestHttpMethod.Get;
-            options.WebRequestOptions.UrlFragment = path;
-            return new HttpWebRequestTaskActivity { Name = name, Options = options };
+            Assert.Equal(new[] { "GET /login ", "GET /fetch?said=pong session=abc" }, ManagementHost.InServerDomain<IsolatedRun>("Web").LoginAndFetch());
         }
     }
 }

@@ -27,7 +27,6 @@ namespace Obnevio.Workflow.Tests.Formula
                 {
                     ArithmeticActivityProxy step = new ArithmeticActivityProxy { DisplayName = "Price" };
                     LfSequentialWorkflowProxy designed = run.Design(step);
-                    new SequentialWorkflowCanvas(designed);
                     using (PropertyEditPanelContainer pane = new PropertyEditPanelContainer())
                     using (Timer answer = new Timer { Interval = 50 })
                     {

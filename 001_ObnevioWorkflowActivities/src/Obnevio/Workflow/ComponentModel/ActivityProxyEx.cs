@@ -553,7 +553,11 @@ namespace Obnevio.Workflow.ComponentModel
         public virtual void Publish(IWorkflowProxyPublisher publisher)
         {
             foreach (KeyValuePair<string, ActivityBindingProxy> binding in new List<KeyValuePair<string, ActivityBindingProxy>>(this.bindings))
+            {
+                // A binding read from a workflow file names its activity only: found first, so that its property's type is known.
+                binding.Value.GetBoundActivity(this);
                 this.OnPublishBinding(publisher, binding.Key, binding.Value);
+            }
         }
 
         /// <summary>Brings the activity's state up to date before it is published.</summary>
