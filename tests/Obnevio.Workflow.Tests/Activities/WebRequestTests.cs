@@ -49,7 +49,7 @@ namespace Obnevio.Workflow.Tests.Activities
                     int id = ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = run.Name, Type = WorkflowExternalObjectType.ServiceReference, Value = service.SaveXml() }, true);
                     WorkflowWebService link = new WorkflowWebService { Id = id, Name = run.Name };
                     HttpWebRequestActivityProxy login = Request("Login", link, "login");
-                    HttpWebRequestActivityProxy fetch = Request("Fetch", link, "fetch?said=%(Login_WebRequestContentToken)");
+                    HttpWebRequestActivityProxy fetch = Request("Fetch", link, "fetch?said=%(Login_Content)");
                     var designed = run.Design(login, fetch);
                     designed.GetWebServices(true).Add(link);
                     fetch.SetBinding(HttpWebRequestActivityProxy.InputCookiesPropertyName, new ActivityBindingProxy(login, HttpWebRequestActivityProxy.OutputCookiesPropertyName));
