@@ -42,6 +42,13 @@ namespace Obnevio.Workflow.Activities
             set { this.SetValue(StartingEntryProperty, value); }
         }
 
+        /// <summary>The cookies the workflow's web requests share: where a new web request step's cookie binding points (WorkflowCookies of the root).</summary>
+        public Web.CookieJar WorkflowCookies
+        {
+            get { return (Web.CookieJar)this.GetValue(Web.CookieJar.WorkflowCookiesProperty); }
+            set { this.SetValue(Web.CookieJar.WorkflowCookiesProperty, value); }
+        }
+
         public string WorkflowName { get; set; }
 
         public int WorkflowVersion { get; set; }
@@ -59,11 +66,16 @@ namespace Obnevio.Workflow.Activities
             }
         }
 
-        /// <summary>Tracks what the instance was started with ("{10}": its rule, user and version), the tracking's root row.</summary>
+        /// <summary>
+        /// Tracks what the instance was started with ("{10}": its rule, user and version), the
+        /// tracking's root row, and the entry it started on ("{12}").
+        /// </summary>
         protected override ActivityExecutionStatus Execute(ActivityExecutionContext executionContext)
         {
             if (this.WorkflowInformation != null)
                 this.TrackData("{10}", this.WorkflowInformation);
+            if (this.StartingEntry != null)
+                this.TrackData("{12}", this.StartingEntry);
             return base.Execute(executionContext);
         }
 
