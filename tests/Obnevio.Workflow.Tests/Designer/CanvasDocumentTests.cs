@@ -18,6 +18,7 @@ using Obnevio.Workflow.Designer.UI;
 using Obnevio.Workflow.Flowchart.UI;
 using Obnevio.Workflow.Tests.UI;
 using Obnevio.Workflow.UI;
+using Obnevio.Workflow.UI.Drawing;
 using Xunit;
 
 namespace Obnevio.Workflow.Tests.Designer
@@ -184,6 +185,35 @@ namespace Obnevio.Workflow.Tests.Designer
                 }
                 Assert.Equal(new[] { "uxCancel", "uxDiscard" }, asked);
                 Assert.Equal(Obnevio.UI.ToolWindowState.Hidden, form.GetToolWindowState(document));
+            }
+        }
+
+        // A workflow's canvas draws its start and finish shapes (in the colours the minimap marks them with), above
+        // and below its activities.
+        [Fact]
+        public void TheCanvasDrawsTheStartAndFinishShapes()
+        {
+            WFSettings.Current = WFSettings.Current ?? new WFSettings();
+            using (MainForm form = new MainForm { Size = new Size(900, 700) })
+            {
+                DUIManager.Instance.Initialize(form);
+                IWorkflowUIDocument document = DUIManager.Instance.CreateNewCanvas(typeof(SequentialWorkflowCanvas), new LfSequentialWorkflowProxy(), "Order approval");
+                document.Workflow.RootActivity.AddChild(new DeleteEntryActivityProxy());
+                SequentialWorkflowCanvasUI canvas = (SequentialWorkflowCanvasUI)document.WorkflowUI;
+                // As the canvas control paints it.
+                using (Bitmap drawn = new Bitmap(canvas.Left + canvas.Width, canvas.Top + canvas.Height))
+                using (Graphics graphics = Graphics.FromImage(drawn))
+                {
+                    graphics.Clear(Color.White);
+                    canvas.Draw(graphics);
+                    Rectangle start = canvas.ComponentBounds["StartImage"], finish = canvas.ComponentBounds["FinishImage"];
+                    Assert.True(start.Bottom < canvas.GetActivityUI(document.Workflow.RootActivity.Children[0]).Top);
+                    Assert.True(finish.Top > canvas.GetActivityUI(document.Workflow.RootActivity.Children[0]).Bounds.Bottom);
+                    Point middle = new Point(canvas.Left + start.Left + start.Width / 2, canvas.Top + start.Top + start.Height / 2);
+                    Assert.Equal(((SolidBrush)MinimapTheme.StartIndicatorBrush).Color.ToArgb(), drawn.GetPixel(middle.X, middle.Y).ToArgb());
+                    middle = new Point(canvas.Left + finish.Left + finish.Width / 2, canvas.Top + finish.Top + finish.Height / 2);
+                    Assert.Equal(((SolidBrush)MinimapTheme.FinishIndicatorBrush).Color.ToArgb(), drawn.GetPixel(middle.X, middle.Y).ToArgb());
+                }
             }
         }
 

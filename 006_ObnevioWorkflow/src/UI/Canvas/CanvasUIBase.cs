@@ -261,6 +261,24 @@ namespace Obnevio.Workflow.UI
             this.DrawCursorShadow(g);
         }
 
+        /// <summary>
+        /// Draws the root's parts, and the start and finish shapes where a canvas lays out its start and finish
+        /// images ("StartImage", "FinishImage"): the images it draws there are blank placeholders (the first
+        /// commit holds none), so the shapes stand under them in the colours the minimap marks them with.
+        /// </summary>
+        protected override void DrawContent(Graphics g)
+        {
+            base.DrawContent(g);
+            Rectangle start = this.GetComponentBounds("StartImage"), finish = this.GetComponentBounds("FinishImage");
+            System.Drawing.Drawing2D.SmoothingMode smoothing = g.SmoothingMode;
+            g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
+            if (!start.IsEmpty)
+                g.FillEllipse(Drawing.MinimapTheme.StartIndicatorBrush, start);
+            if (!finish.IsEmpty)
+                g.FillEllipse(Drawing.MinimapTheme.FinishIndicatorBrush, finish);
+            g.SmoothingMode = smoothing;
+        }
+
         /// <summary>Draws the drop zones of the shape while something is dragged.</summary>
         protected virtual void DrawDropZones(Graphics g, ICompositeActivityUI activity)
         {
