@@ -37,12 +37,7 @@ namespace Obnevio.Workflow.Tests.Designer
                 DUIManager.Instance.Initialize(form);
                 IWorkflowUIDocument document = DUIManager.Instance.CreateNewCanvas(typeof(SequentialWorkflowCanvas), new LfSequentialWorkflowProxy(), "Order approval");
                 SequentialWorkflowCanvasUI canvas = Assert.IsType<SequentialWorkflowCanvasUI>(document.WorkflowUI);
-                Control control = (Control)document.WorkflowUIControl;
-                Rectangle zone = canvas.DropZones[0].Bounds;
-                Point screen = control.PointToScreen(new Point(zone.Left + zone.Width / 2, zone.Top + zone.Height / 2));
-                DataObject data = new DataObject(typeof(DeleteEntryActivityProxy).AssemblyQualifiedName);
-                Drag(control, "OnDragOver", new DragEventArgs(data, 0, screen.X, screen.Y, DragDropEffects.Copy, DragDropEffects.None));
-                Drag(control, "OnDragDrop", new DragEventArgs(data, 0, screen.X, screen.Y, DragDropEffects.Copy, DragDropEffects.Copy));
+                DropFromToolbox(document, typeof(DeleteEntryActivityProxy), 0);
                 Assert.IsType<DeleteEntryActivityProxy>(Assert.Single(document.Workflow.RootActivity.Children));
 
                 try
@@ -79,12 +74,7 @@ namespace Obnevio.Workflow.Tests.Designer
                 Assert.NotEqual(IntPtr.Zero, form.Controls.Find("Documents", false).Single().Handle);
                 IWorkflowUIDocument document = DUIManager.Instance.CreateNewCanvas(typeof(SequentialWorkflowCanvas), new LfSequentialWorkflowProxy(), "Tagging");
                 SequentialWorkflowCanvasUI canvas = (SequentialWorkflowCanvasUI)document.WorkflowUI;
-                Control control = (Control)document.WorkflowUIControl;
-                Rectangle zone = canvas.DropZones[0].Bounds;
-                Point screen = control.PointToScreen(new Point(zone.Left + zone.Width / 2, zone.Top + zone.Height / 2));
-                DataObject data = new DataObject(typeof(AssignTagActivityProxy).AssemblyQualifiedName);
-                Drag(control, "OnDragOver", new DragEventArgs(data, 0, screen.X, screen.Y, DragDropEffects.Copy, DragDropEffects.None));
-                Drag(control, "OnDragDrop", new DragEventArgs(data, 0, screen.X, screen.Y, DragDropEffects.Copy, DragDropEffects.Copy));
+                DropFromToolbox(document, typeof(AssignTagActivityProxy), 0);
 
                 IActivityProxyEx tag = Assert.IsType<AssignTagActivityProxy>(Assert.Single(document.Workflow.RootActivity.Children));
                 Assert.Same(tag, canvas.SelectionManager.SelectionFocus.Activity);
@@ -151,12 +141,7 @@ namespace Obnevio.Workflow.Tests.Designer
                 IWorkflowUIDocument document = DUIManager.Instance.CreateNewCanvas(typeof(SequentialWorkflowCanvas), new LfSequentialWorkflowProxy(), "Order approval");
                 Assert.False(document.Modified);
                 SequentialWorkflowCanvasUI canvas = (SequentialWorkflowCanvasUI)document.WorkflowUI;
-                Control control = (Control)document.WorkflowUIControl;
-                Rectangle zone = canvas.DropZones[0].Bounds;
-                Point screen = control.PointToScreen(new Point(zone.Left + zone.Width / 2, zone.Top + zone.Height / 2));
-                DataObject data = new DataObject(typeof(DeleteEntryActivityProxy).AssemblyQualifiedName);
-                Drag(control, "OnDragOver", new DragEventArgs(data, 0, screen.X, screen.Y, DragDropEffects.Copy, DragDropEffects.None));
-                Drag(control, "OnDragDrop", new DragEventArgs(data, 0, screen.X, screen.Y, DragDropEffects.Copy, DragDropEffects.Copy));
+                DropFromToolbox(document, typeof(DeleteEntryActivityProxy), 0);
                 Assert.True(document.Modified);
                 Assert.Equal("Order approval *", ((Obnevio.UI.IBackendItem)document).Title);
 
@@ -293,9 +278,15 @@ namespace Obnevio.Workflow.Tests.Designer
             }
         }
 
-        private static void Drag(Control control, string handler, DragEventArgs e)
+        /// <summary>Drags a toolbox item of the activity type over the document's canvas and drops it on the drop zone.</summary>
+        internal static void DropFromToolbox(IWorkflowUIDocument document, Type type, int zone)
         {
-            Invoke(control, handler, e);
+            Control control = (Control)document.WorkflowUIControl;
+            Rectangle bounds = ((CompositeActivityUI)document.WorkflowUI).DropZones[zone].Bounds;
+            Point screen = control.PointToScreen(new Point(bounds.Left + bounds.Width / 2, bounds.Top + bounds.Height / 2));
+            DataObject data = new DataObject(type.AssemblyQualifiedName);
+            Invoke(control, "OnDragOver", new DragEventArgs(data, 0, screen.X, screen.Y, DragDropEffects.Copy, DragDropEffects.None));
+            Invoke(control, "OnDragDrop", new DragEventArgs(data, 0, screen.X, screen.Y, DragDropEffects.Copy, DragDropEffects.Copy));
         }
 
         private static void Invoke(object target, string method, object argument)

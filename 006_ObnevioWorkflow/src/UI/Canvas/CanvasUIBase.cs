@@ -14,8 +14,10 @@ namespace Obnevio.Workflow.UI
     /// layout, the selection, the shapes of all activities (made again as the workflow changes),
     /// and the mouse and key handling of the control showing it.
     /// </summary>
-    public class CanvasUIBase : CompositeActivityUI, IWorkflowUI, ICanvasUI, ISupportCompactLayout, IWorkflowNotifyTarget, IServiceProvider, ISupportPrinting
+    public class CanvasUIBase : CompositeActivityUI, IWorkflowUI, ICanvasUI, ISupportCompactLayout, IWorkflowNotifyTarget, IServiceProvider, ISupportPrinting, ISupportEditMenu
     {
+        /// <summary>Copies of the activities last cut or copied on a canvas, for pasting on any canvas of the designer.</summary>
+        private static readonly List<IActivityProxyEx> clipboard = new List<IActivityProxyEx>();
         private static readonly decimal[] zoomLevels = { 2m, 1m, 0.75m, 0.5m, 0.25m };
         private readonly SelectionManager selectionManager;
         private decimal zoomLevel = 1m;
@@ -293,6 +295,159 @@ namespace Obnevio.Workflow.UI
             using (Pen pen = new Pen(SystemColors.ControlDark) { DashStyle = System.Drawing.Drawing2D.DashStyle.Dash })
                 g.DrawRectangle(pen, this.DragLocation.Value.X - size / 2, this.DragLocation.Value.Y - size / 2, size, size);
         }
+
+        #region Edit menu
+
+        /// <summary>The selected activities (not the workflow itself), those inside another selected one left out, in workflow order.</summary>
+        private List<IActivityProxyEx> SelectedActivities
+        {
+            get
+            {
+                List<IActivityProxyEx> selected = this.SelectionManager.SelectedActivities.Where(ui => ui != this).Select(ui => ui.Activity).ToList();
+                return this.Workflow.GetAllActivities().Where(a => selected.Contains(a) && !selected.Any(other => other != a && IsInside(a, other))).ToList();
+            }
+        }
+
+        private static bool IsInside(IActivityProxyEx activity, IActivityProxyEx composite)
+        {
+            for (IActivityProxyEx parent = activity.Parent; parent != null; parent = parent.Parent)
+                if (parent == composite)
+                    return true;
+            return false;
+        }
+
+        private IMultiUndo History
+        {
+            get { return this.Workflow.UndoManager as IMultiUndo; }
+        }
+
+        public bool CanUndo()
+        {
+            return !this.ReadOnly && this.History != null && this.History.UndoTransactions.Length > 0;
+        }
+
+        public bool CanRedo()
+        {
+            return !this.ReadOnly && this.History != null && this.History.RedoTransactions.Length > 0;
+        }
+
+        public bool CanCut()
+        {
+            return this.CanDelete();
+        }
+
+        public bool CanCopy()
+        {
+            return this.SelectedActivities.Count > 0;
+        }
+
+        public bool CanPaste()
+        {
+            return !this.ReadOnly && clipboard.Count > 0;
+        }
+
+        public bool CanDelete()
+        {
+            return !this.ReadOnly && this.SelectedActivities.Count > 0;
+        }
+
+        public bool CanSelectAll()
+        {
+            return this.Workflow.RootActivity.Children.Count > 0;
+        }
+
+        public void Undo()
+        {
+            if (this.CanUndo())
+                this.History.Undo(1);
+        }
+
+        public void Redo()
+        {
+            if (this.CanRedo())
+                this.History.Redo(1);
+        }
+
+        public void Cut()
+        {
+            if (!this.CanCut())
+                return;
+            this.Copy();
+            this.RemoveSelected(Obnevio.Workflow.Designer.Resources.Command_Cut);
+        }
+
+        /// <summary>Keeps copies of the selected activities (as they are now) for Paste.</summary>
+        public void Copy()
+        {
+            List<IActivityProxyEx> selected = this.SelectedActivities;
+            if (selected.Count == 0)
+                return;
+            clipboard.Clear();
+            clipboard.AddRange(selected.Select(a => a.Clone()));
+        }
+
+        /// <summary>Inserts copies of the cut or copied activities after the selected activity (at the end of the workflow when none is), one undo step, and selects them.</summary>
+        public void Paste()
+        {
+            if (!this.CanPaste())
+                return;
+            IActivityProxyEx focus = this.SelectionManager.SelectionFocus == null ? null : this.SelectionManager.SelectionFocus.Activity;
+            ICompositeActivityProxyEx parent = focus == null || focus.Parent == null ? this.Workflow.RootActivity : focus.Parent;
+            int index = focus == null || focus.Parent == null ? parent.Children.Count : parent.Children.IndexOf(focus) + 1;
+            List<IActivityProxyEx> pasted = clipboard.Select(a => a.Clone()).ToList();
+            this.Workflow.UndoManager.BeginTransaction();
+            try
+            {
+                foreach (IActivityProxyEx copy in pasted)
+                    parent.InsertChild(index++, copy);
+            }
+            finally
+            {
+                this.Workflow.UndoManager.EndTransaction(Describe(Obnevio.Workflow.Designer.Resources.Command_Paste, pasted));
+            }
+            for (int i = 0; i < pasted.Count; i++)
+                this.SelectionManager.SelectActivity(pasted[i], i == 0);
+        }
+
+        public void Delete()
+        {
+            if (this.CanDelete())
+                this.RemoveSelected(Obnevio.Workflow.Designer.Resources.Command_Delete);
+        }
+
+        public void SelectAll()
+        {
+            bool first = true;
+            foreach (IActivityUI ui in this.GetAllActivities())
+                if (ui != this)
+                {
+                    ((SelectionManager)this.SelectionManager).Select(ui, first);
+                    first = false;
+                }
+        }
+
+        /// <summary>Takes the selected activities out of the workflow, one undo step described by the command.</summary>
+        private void RemoveSelected(string command)
+        {
+            List<IActivityProxyEx> selected = this.SelectedActivities;
+            this.Workflow.UndoManager.BeginTransaction();
+            try
+            {
+                foreach (IActivityProxyEx activity in selected)
+                    activity.Parent.RemoveChild(activity);
+            }
+            finally
+            {
+                this.Workflow.UndoManager.EndTransaction(Describe(command, selected));
+            }
+        }
+
+        private static string Describe(string command, IEnumerable<IActivityProxyEx> activities)
+        {
+            return command + " " + string.Join(", ", activities.Select(a => a.DisplayName));
+        }
+
+        #endregion
 
         public IActivityUI GetActivityUI(IActivityProxyEx activity)
         {

@@ -399,7 +399,17 @@ namespace Obnevio.Workflow.UI
             try
             {
                 IActivityProxyEx activity = (IActivityProxyEx)Activator.CreateInstance(type);
-                ((ICompositeActivityProxyEx)zone.Target.Activity).InsertChild(zone.Index, activity);
+                // One undo step, with the changes the activity makes as it comes into the workflow.
+                IUndo<UndoOperation> undo = this.canvas.Workflow.UndoManager;
+                undo.BeginTransaction();
+                try
+                {
+                    ((ICompositeActivityProxyEx)zone.Target.Activity).InsertChild(zone.Index, activity);
+                }
+                finally
+                {
+                    undo.EndTransaction(activity.DisplayName);
+                }
                 this.canvas.SelectionManager.SelectActivity(activity, true);
             }
             catch (Exception ex)

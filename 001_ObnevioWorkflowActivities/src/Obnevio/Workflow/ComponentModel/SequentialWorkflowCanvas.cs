@@ -85,19 +85,37 @@ namespace Obnevio.Workflow.ComponentModel
 
         public void NotifyActivityAdded(IActivityProxyEx activity)
         {
+            this.RecordUndo(UndoOperation.ActivityAdded, new UndoDataForActivityAdded(activity), activity.DisplayName);
             foreach (IWorkflowNotifyTarget target in this.targets.ToArray())
                 target.OnActivityAdded(this, activity);
         }
 
         public void NotifyActivityRemoved(IActivityProxyEx activity, ICompositeActivityProxyEx previousParent, int previousIndex)
         {
+            this.RecordUndo(UndoOperation.ActivityRemoved, new UndoDataForActivityRemoved(activity, previousParent, previousIndex), activity.DisplayName);
             foreach (IWorkflowNotifyTarget target in this.targets.ToArray())
                 target.OnActivityRemoved(this, activity, previousParent, previousIndex);
         }
 
+        /// <summary>
+        /// Tells the subscribers; the change is recorded for undo unless the activity leaves its changes of the
+        /// property out (IFilterPropertyChangeUndoEvents), or the property is the safe name, which follows the display name.
+        /// </summary>
         public void NotifyPropertyChanged(IActivityProxyEx activity, PropertyChangedEventArgs e)
         {
+            IFilterPropertyChangeUndoEvents filter = activity as IFilterPropertyChangeUndoEvents;
+            if (e.PropertyName != ActivityProxyEx.SafeNamePropertyName && (filter == null || filter.ShouldAddPropertyChangeToUndo(e.PropertyName) != false))
+                this.RecordUndo(UndoOperation.PropertyChanged, new UndoDataForPropertyChanged(activity, e.PropertyName, e.OldValue),
+                    string.Format(Resources.UndoTransaction_PropertyChanged, e.PropertyName, activity.DisplayName));
             this.ActivityPropertyChanged?.Invoke(activity, e);
+        }
+
+        /// <summary>Records the change in a transaction of its own, described as given (within a transaction a caller opened, as part of it).</summary>
+        private void RecordUndo(UndoOperation operation, IUndoData data, string description)
+        {
+            this.UndoManager.BeginTransaction();
+            this.UndoManager.Add(operation, data);
+            this.UndoManager.EndTransaction(description);
         }
 
         public void NotifyDisplayNameChanged(IActivityProxyEx activity, ChangedEventArgs<string> e)

@@ -9,6 +9,8 @@ namespace Obnevio.Workflow.ComponentModel
     public enum UndoOperation
     {
         PropertyChanged,
+        ActivityAdded,
+        ActivityRemoved,
     }
 
     /// <summary>Records changes of type T in named transactions, to undo them later.</summary>
@@ -54,17 +56,72 @@ namespace Obnevio.Workflow.ComponentModel
             this.value = oldValue;
         }
 
-        /// <summary>Puts the kept value back and keeps the one it replaces (so Redo is Undo again).</summary>
+        /// <summary>Puts the kept value back and keeps the one it replaces (so Redo is Undo again); a property the activity's SetProperty does not name is set through its setter.</summary>
         public void Undo()
         {
             object current = this.activity.GetProperty(this.propertyName);
-            this.activity.SetProperty(this.propertyName, this.value);
+            if (!this.activity.SetProperty(this.propertyName, this.value))
+            {
+                System.Reflection.PropertyInfo property = this.activity.GetType().GetProperty(this.propertyName);
+                if (property != null && property.CanWrite && property.GetIndexParameters().Length == 0)
+                    property.SetValue(this.activity, this.value, null);
+            }
             this.value = current;
         }
 
         public void Redo()
         {
             this.Undo();
+        }
+    }
+
+    /// <summary>An activity that came into its parent at the index: undone, it leaves again.</summary>
+    public class UndoDataForActivityAdded : IUndoData
+    {
+        private readonly IActivityProxyEx activity;
+        private readonly ICompositeActivityProxyEx parent;
+        private readonly int index;
+
+        public UndoDataForActivityAdded(IActivityProxyEx activity)
+        {
+            this.activity = activity;
+            this.parent = activity.Parent;
+            this.index = this.parent.Children.IndexOf(activity);
+        }
+
+        public void Undo()
+        {
+            this.parent.RemoveChild(this.activity);
+        }
+
+        public void Redo()
+        {
+            this.parent.InsertChild(this.index, this.activity);
+        }
+    }
+
+    /// <summary>An activity that left its parent from the index: undone, it comes back there.</summary>
+    public class UndoDataForActivityRemoved : IUndoData
+    {
+        private readonly IActivityProxyEx activity;
+        private readonly ICompositeActivityProxyEx parent;
+        private readonly int index;
+
+        public UndoDataForActivityRemoved(IActivityProxyEx activity, ICompositeActivityProxyEx previousParent, int previousIndex)
+        {
+            this.activity = activity;
+            this.parent = previousParent;
+            this.index = previousIndex;
+        }
+
+        public void Undo()
+        {
+            this.parent.InsertChild(this.index, this.activity);
+        }
+
+        public void Redo()
+        {
+            this.parent.RemoveChild(this.activity);
         }
     }
 
