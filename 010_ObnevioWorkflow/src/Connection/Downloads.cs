@@ -124,9 +124,14 @@ namespace Obnevio.Workflow.Connection
             ownsFile = true;
         }
 
-        public BinaryFileDownload(FileInfo file)
+        /// <summary>A download of the file's bytes, copied now: a caller may delete the file right after (an extracted error log).</summary>
+        public BinaryFileDownload(FileInfo file) : this()
         {
-            path = file.FullName;
+            using (FileStream source = file.Open(FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
+            using (var copy = new FileStream(path, FileMode.Create, FileAccess.Write))
+            {
+                source.CopyTo(copy);
+            }
             fileName = file.Name;
         }
 
