@@ -85,9 +85,9 @@ namespace Obnevio.Workflow.Tests
                 {
                     return ((WorkflowPublishResults)connection.ExecuteCommand(publish, new Dictionary<string, BinaryFileUpload> { { "Source", source } }).Results[WcfOperationResult.ValueName]).WorkflowId;
                 }
-                catch (FaultException error)
+                catch (Exception error)
                 {
-                    // The server's fault, as one that crosses back to the tests' domain (Mono serializes no fault).
+                    // The server's fault, as one that crosses back to the tests' domain (Mono serializes no fault, nor an error holding one).
                     throw new InvalidOperationException("The publish failed: " + error.Message);
                 }
             }

@@ -132,7 +132,8 @@ namespace Obnevio.Workflow.Activities.Condition
         public override void Publish(IWorkflowProxyPublisher publisher)
         {
             base.Publish(publisher);
-            publisher.AssignToProperty(this, ConditionPropertyName, this.Condition);
+            // The runtime loop reads its condition with the profile it is evaluated through, as the conditional sequence publishes it.
+            publisher.AssignToProperty(this, ConditionPropertyName, this.Condition == null ? null : new WorkflowActivityCondition { Condition = this.Condition, ProfileId = this.ProfileId });
             // Publishes the field itself, so the published value is the same options instance the
             // proxy holds.
             publisher.AssignToProperty(this, OptionsPropertyName, this.options);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.Common;
 using System.IO;
 using System.Workflow.ComponentModel;
 using System.Workflow.Runtime;
@@ -8,6 +9,7 @@ using EntryKind = Obnevio.RepositoryServer.EntryKind;
 using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.Activities.Condition;
 using Obnevio.Workflow.Activities.CreateToken;
+using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.BusinessProcess.Filters;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
@@ -21,23 +23,70 @@ using Xunit;
 
 namespace Obnevio.Workflow.Tests.Runtime
 {
-    // Activities made in the designer (conditional sequences whose conditions come from their own factory, token
-    // activities inside them) are published by the workflow compiler's publisher; at runtime the conditions decide,
-    // on the starting entry, which sequence makes its token.
+    // Activities made in the designer (conditional sequences and a repeat loop whose conditions come from their own
+    // factory, token activities inside them) are published through the server; at runtime the conditions decide, on the
+    // starting entry read through the workflow's profile, which sequence makes its token and how often the loop runs.
     public class ConditionPublishTests
     {
         private static readonly Guid ProfileId = Guid.NewGuid();
 
-        // A conditional sequence that makes its lane token when the entry's name starts with the prefix.
-        private static ConditionalSequenceActivityProxy Sequence(string name, string namePrefix)
+        public class IsolatedRun : MarshalByRefObject
         {
-            ConditionalSequenceActivityProxy sequence = new ConditionalSequenceActivityProxy { DisplayName = name, ProfileId = ProfileId };
-            sequence.Condition = ((IConditionExFactory)sequence).CreateRootCondition();
-            sequence.Condition.EntryConditions.Add(Condition(sequence, EntryConditionOperator.StartsWith, namePrefix));
-            CreateTokenActivityProxy lane = new CreateTokenActivityProxy { DisplayName = name + "Lane" };
-            lane.CreateToken.Add(new CreateTokenInformation("Lane", new[] { name }, false, Guid.NewGuid()));
-            sequence.AddChild(lane);
-            return sequence;
+            /// <summary>The lane token after the run, and the output parameters tracked for the instance.</summary>
+            public string[] DecideOnTheEntry()
+            {
+                using (DesignedRun run = new DesignedRun(19104))
+                {
+                    var entry = run.Repository.Create(null, run.Repository.Root, "Pen order", EntryKind.Document, false);
+                    // A wait whose condition already holds on the entry lets the run go on at once.
+                    WaitForEntryChangedActivityProxy wait = new WaitForEntryChangedActivityProxy { DisplayName = "Arrived", ProfileId = run.Profile.ProfileId };
+                    wait.Condition = ((IConditionExFactory)wait).CreateRootCondition();
+                    wait.Condition.EntryConditions.Add(Condition(wait, EntryConditionOperator.EndsWith, "order"));
+                    LfSequentialWorkflowProxy designed = run.Design(wait, Sequence(run, "Pens", "Pen"), Sequence(run, "Rush", "Rush"));
+                    designed.Parameters = new ParameterCollection(new[] { new WorkflowParameter("Lane", new[] { "%(Lane)" }, false, TokenMetaTypes.String, false) }, false);
+                    WorkflowCompletedEventArgs completed = run.Complete(designed, entry);
+                    Activity root = completed.WorkflowDefinition;
+                    using (DbHelper helper = new DbHelper())
+                    using (DbConnection connection = helper.CreateSqlConnection())
+                    using (DbCommand command = connection.CreateCommand())
+                    {
+                        command.CommandText = "select p.parameters from search_parameters_log p join search_instance_log i using (search_id) where i.instance_id = @instance_id and p.direction = 1";
+                        CommandBuilder.AddParameterValue(command, "instance_id", completed.WorkflowInstance.InstanceId);
+                        return new[] { WorkflowTokenManager.ForActivity(root).ResolveTokens(root, "%(Lane)"), Convert.ToString(CommandExecutor.ExecuteScalar(command, true)) };
+                    }
+                }
+            }
+
+            /// <summary>The token the loop's body added to in each pass.</summary>
+            public string RepeatWhileTheEntryMatches()
+            {
+                using (DesignedRun run = new DesignedRun(19105))
+                {
+                    var entry = run.Repository.Create(null, run.Repository.Root, "Pen order", EntryKind.Document, false);
+                    WhileLoopActivityProxy loop = new WhileLoopActivityProxy { DisplayName = "Loop", ProfileId = run.Profile.ProfileId };
+                    loop.Condition = ((IConditionExFactory)loop).CreateRootCondition();
+                    loop.Condition.EntryConditions.Add(Condition(loop, EntryConditionOperator.StartsWith, "Pen"));
+                    loop.Options = new WhileLoopOptions { LoopWhileTrue = true, MaxIterationsEnabled = true, MaxIterations = "3" };
+                    CreateTokenActivityProxy pass = new CreateTokenActivityProxy { DisplayName = "Pass" };
+                    pass.CreateToken.Add(new CreateTokenInformation("Seen", new[] { "%(Seen)x" }, false, Guid.NewGuid()));
+                    LfSequentialWorkflowProxy designed = run.Design(loop);
+                    loop.AddChild(pass);
+                    Activity root = run.Complete(designed, entry).WorkflowDefinition;
+                    return WorkflowTokenManager.ForActivity(root).ResolveTokens(root, "%(Seen)");
+                }
+            }
+
+            // A conditional sequence that makes its lane token when the entry's name starts with the prefix.
+            private static ConditionalSequenceActivityProxy Sequence(DesignedRun run, string name, string namePrefix)
+            {
+                ConditionalSequenceActivityProxy sequence = new ConditionalSequenceActivityProxy { DisplayName = name, ProfileId = run.Profile.ProfileId };
+                sequence.Condition = ((IConditionExFactory)sequence).CreateRootCondition();
+                sequence.Condition.EntryConditions.Add(Condition(sequence, EntryConditionOperator.StartsWith, namePrefix));
+                CreateTokenActivityProxy lane = new CreateTokenActivityProxy { DisplayName = name + "Lane" };
+                lane.CreateToken.Add(new CreateTokenInformation("Lane", new[] { name }, false, Guid.NewGuid()));
+                sequence.AddChild(lane);
+                return sequence;
+            }
         }
 
         // A condition on the entry's name, made by the activity's own factory.
@@ -52,31 +101,15 @@ namespace Obnevio.Workflow.Tests.Runtime
         [Fact]
         public void DesignedConditionDecidesWhichSequenceRuns()
         {
-            string profileName = "Cond" + DateTime.UtcNow.Ticks;
-            var repository = Obnevio.RepositoryServer.Server.Open("localhost").CreateRepository(profileName, "admin", "secret");
-            var entry = repository.Create(null, repository.Root, "Pen order", EntryKind.Document, false);
-            SequentialWorkflowActivityProxy designed = new SequentialWorkflowActivityProxy { DisplayName = "Orders" };
-            // A wait whose condition already holds on the entry lets the run go on at once.
-            WaitForEntryChangedActivityProxy wait = new WaitForEntryChangedActivityProxy { DisplayName = "Arrived", ProfileId = ProfileId };
-            wait.Condition = ((IConditionExFactory)wait).CreateRootCondition();
-            wait.Condition.EntryConditions.Add(Condition(wait, EntryConditionOperator.EndsWith, "order"));
-            designed.AddChild(wait);
-            designed.AddChild(Sequence("Pens", "Pen"));
-            designed.AddChild(Sequence("Rush", "Rush"));
-            Activity workflow = new ProxyPublisher().Publish(designed);
-            workflow.SetValue(WorkflowConnectionProfileCollection.ProfileCollectionProperty, new WorkflowConnectionProfileCollection { new WorkflowConnectionProfile { Name = profileName, ProfileId = ProfileId } });
+            string[] result = ManagementHost.InServerDomain<IsolatedRun>("Condition").DecideOnTheEntry();
+            Assert.Equal("Pens", result[0]);
+            Assert.Equal("<Parameters><Parameter Name=\"Lane\" Type=\"Single\"><Value>Pens</Value></Parameter></Parameters>", result[1]);
+        }
 
-            TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
-            tasks.Create("workflowTasks");
-            using (Server server = new Server(tasks))
-            {
-                ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = profileName, Type = WorkflowExternalObjectType.ConnectionProfile,
-                    Value = new ConnectionProfile(profileName, "localhost", profileName, "admin", "secret").ToXML() });
-                int workflowId = server.Publish(profileName, workflow);
-                WorkflowCompletedEventArgs completed = Assert.IsType<WorkflowCompletedEventArgs>(server.Run(workflowId, new Dictionary<string, object> { { "LfEntryId", entry.Id } }));
-                Activity root = completed.WorkflowDefinition;
-                Assert.Equal("Pens", WorkflowTokenManager.ForActivity(root).ResolveTokens(root, "%(Lane)"));
-            }
+        [Fact]
+        public void RepeatLoopRunsWhileItsConditionHoldsUpToItsLimit()
+        {
+            Assert.Equal("xxx", ManagementHost.InServerDomain<IsolatedRun>("Repeat").RepeatWhileTheEntryMatches());
         }
 
         // An activity waiting on its condition is saved with the instance (persistence, a loop's copy of its body) and read back whole.
