@@ -27,7 +27,7 @@ namespace Obnevio.Workflow.ComponentModel
         public const string SafeNamePropertyName = "SafeName";
         private const string XmlDescription = "Description";
         private const string XmlBindings = "Bindings";
-        private const string XmlBinding = "Binding";
+        private const string XmlBinding = "BindingPath";
 
         private readonly Dictionary<string, ActivityBindingProxy> bindings = new Dictionary<string, ActivityBindingProxy>(StringComparer.Ordinal);
         private readonly ValidationErrorCollection validationErrors = new ValidationErrorCollection();
@@ -495,6 +495,9 @@ namespace Obnevio.Workflow.ComponentModel
         /// <summary>The bound activity publishes the binding, so that it can point it at a step it publishes.</summary>
         protected virtual void OnPublishBinding(IWorkflowProxyPublisher publisher, string property, ActivityBindingProxy binding)
         {
+            // An entry binding left unbound (none, or one naming no activity) stands for the starting entry: nothing to bind.
+            if (binding == null || string.IsNullOrEmpty(binding.BoundActivity))
+                return;
             Type bindingType = this.GetBindingPropertyType(publisher, property, binding);
             IActivityProxyEx source = binding.GetBoundActivity(this);
             if (source != null)

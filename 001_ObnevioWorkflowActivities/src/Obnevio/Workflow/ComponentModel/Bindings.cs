@@ -14,7 +14,7 @@ namespace Obnevio.Workflow.ComponentModel
     /// </summary>
     public class ActivityBindingProxy : ICloneable, IEquatable<ActivityBindingProxy>, ILfSerializable
     {
-        private const string XmlElement = "Binding";
+        private const string XmlElement = "BindingPath";
         private IActivityProxyEx boundActivityProxy;
         private string boundActivity;
 
