@@ -1,14 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
-using System.Workflow.Runtime;
 using Obnevio.Connection;
 using Obnevio.ComponentModel;
 using Obnevio.Connection.Lfso;
 using Obnevio.RepositoryServer;
 using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.Activities.CreateEntry;
+using Obnevio.Workflow.Activities.DeleteEntry;
+using Obnevio.Workflow.Activities.RenameEntry;
 using Obnevio.Workflow.Activities.Geolocation;
 using Obnevio.Workflow.Activities.LfAdmin;
 using Obnevio.Workflow.Activities.MigrateEntry;
@@ -19,9 +19,6 @@ using Obnevio.Workflow.Activities.Versioning;
 using Obnevio.Workflow.Activities.Versioning.Runtime;
 using Obnevio.Workflow.Activities.WebUrl;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.ComponentModel.AttachedProperties;
-using Obnevio.Workflow.ComponentModel.DataContracts;
-using Obnevio.Workflow.Runtime;
 using Xunit;
 
 namespace Obnevio.Workflow.Tests.Activities
@@ -30,71 +27,109 @@ namespace Obnevio.Workflow.Tests.Activities
     // shortcut and copy into folders made on the way (or required to exist), through their task modules.
     public class EntryOperationTests
     {
-        // A field and a page's text read into tokens, version control, a shortcut, migration to a volume and a location in a published workflow, run by the task runtime on the workflow's
-        // starting entry with the connection profile the server keeps; the history is read back by its module.
+        public class IsolatedRun : MarshalByRefObject
+        {
+            /// <summary>
+            /// A new document made under a folder made on the way; the starting entry copied, moved and renamed; an entry
+            /// chosen in the designer deleted. The paths of the repository's entries after the run, the new one's kind.
+            /// </summary>
+            public string[] CreateCopyMoveRenameAndDelete()
+            {
+                using (DesignedRun run = new DesignedRun(19200))
+                {
+                    Obnevio.RepositoryServer.Repository repository = run.Repository;
+                    Entry inbox = repository.Create(null, repository.Root, "Inbox", EntryKind.Folder, false);
+                    Entry invoice = repository.Create(null, inbox, "Invoice 7", EntryKind.Document, false);
+                    Entry draft = repository.Create(null, repository.Root, "Old draft", EntryKind.Document, false);
+                    Guid profile = run.Profile.ProfileId;
+                    var delete = new DeleteEntryActivityProxy { DisplayName = "Delete", ProfileId = profile };
+                    delete.EntryInformation = new EntryInformation82(repository.PathOf(draft), draft.Id, run.Name, "localhost", draft.Guid);
+                    delete.Options.PurgeEntry = true;
+                    run.Complete(run.Design(
+                        new CreateEntryActivityProxy { DisplayName = "Create", ProfileId = profile, EntryType = EntryCreateType.Document, EntryName = "Letter", ParentPath = new EntryPath("\\Letters", EntryPathValidation.CreateIt) },
+                        new MoveEntryTaskActivityProxy { DisplayName = "Copy", ProfileId = profile, Action = MoveEntryAction.Copy, NewPath = new EntryPath("\\Archive", EntryPathValidation.CreateIt) },
+                        new MoveEntryTaskActivityProxy { DisplayName = "Move", ProfileId = profile, Action = MoveEntryAction.Move, NewPath = new EntryPath("\\Cases", EntryPathValidation.CreateIt) },
+                        new RenameEntryActivityProxy { DisplayName = "Rename", ProfileId = profile, NewName = "Invoice 8" },
+                        delete), invoice);
+                    Entry letter = repository.GetEntry(null, "\\Letters\\Letter");
+                    Func<Entry, IEnumerable<Entry>> all = null;
+                    all = folder => repository.Children(folder).SelectMany(e => new[] { e }.Concat(e.IsFolder ? all(e) : new Entry[0]));
+                    return all(repository.Root).Select(repository.PathOf).OrderBy(p => p, StringComparer.Ordinal).Concat(new[] { letter.Kind.ToString(), repository.PathOf(invoice) }).ToArray();
+                }
+            }
+
+            /// <summary>The text token, the shortcut, the place, volume and point, the history's comment, the list's choices,
+            /// the history's summary, the repository's name and the entry's id.</summary>
+            public string[] FieldVersionShortcutAndPlace()
+            {
+                using (DesignedRun run = new DesignedRun(19201))
+                {
+                    Obnevio.RepositoryServer.Repository repository = run.Repository;
+                    repository.AddField("Customer", 1);
+                    repository.AddField("Region", 2).Choices.Add("North");
+                    repository.AddTemplate("Invoice", "Customer");
+                    repository.AddVolume("AcmeArchive");
+                    Entry invoice = repository.Create(null, repository.Create(null, repository.Root, "Inbox", EntryKind.Folder, false), "Invoice 7", EntryKind.Document, false);
+                    invoice.Pages.AddRange(new[] { new Page { Text = "Net 30" }, new Page { Text = "Total 99" } });
+                    repository.SetTemplate(null, invoice, repository.GetTemplate("Invoice").Id);
+                    repository.SetField(null, invoice, "Customer", new object[] { "Acme" });
+                    Guid profile = run.Profile.ProfileId;
+                    var fields = new RetrieveFieldValueActivityProxy { DisplayName = "Fields", ProfileId = profile };
+                    fields.FieldNames.Add(new FieldNameInformation("Customer", null, FieldType.String));
+                    var links = new WebAccessUrlActivityProxy { DisplayName = "Links", ProfileId = profile };
+                    links.WebUrls.Add(new EntryWebUrlProxy { TokenName = "Page", BaseUrl = "http://localhost/WebAccess", LinkType = WebAccessLinkType.ViewEntry });
+                    var place = new GeolocationActivityProxy { DisplayName = "Place", ProfileId = profile };
+                    place.GeoOptions = new GeographyOptions { Action = ActivityAction.Assign, InputMode = InputMode.Point, PointLongitude = "13.5", PointLatitude = "52.25", GeoText = "Berlin" };
+                    System.Workflow.ComponentModel.Activity root = run.Complete(run.Design(
+                        fields,
+                        links,
+                        new AddListFieldValueTaskActivityProxy { DisplayName = "Regions", ProfileId = profile, Options = new AddListFieldValueOptions { FieldName = "Region", NewValues = { "South", "North" } } },
+                        new VersionControlActivityProxy { DisplayName = "Version", ProfileId = profile, Options = new VersionControlOptions { Comment = "approved for %(Fields_Customer) at %(Links_Page)", Labels = "final;;Q3" } },
+                        new MoveEntryTaskActivityProxy { DisplayName = "Shortcut", ProfileId = profile, Action = MoveEntryAction.CreateShortcut, NewPath = new EntryPath("\\Cases", EntryPathValidation.CreateIt) },
+                        new MigrateEntryActivityProxy { DisplayName = "Archive", ProfileId = profile, TargetVolume = new VolumeLookup(VolumeLookupType.FindByName, "%(Fields_Customer)Archive") },
+                        new RetrieveTextActivityProxy { DisplayName = "Text", ProfileId = profile, PageRange = "2" },
+                        place), invoice).WorkflowDefinition;
+
+                    var connection = new ConnectionProfile(run.Name, "localhost", run.Name, "admin", "secret");
+                    RetrieveVersionHistoryTaskResult history = (RetrieveVersionHistoryTaskResult)Version<RetrieveVersionHistoryTaskModule>(connection, invoice.Id, (p, e) => new RetrieveVersionHistoryTaskOptions
+                    {
+                        Profile = p, Entry = e, Options = new RetrieveVersionHistoryOptions { WhichColumnsToShow = (int)(DocumentVersionColumns.Comments | DocumentVersionColumns.Labels) },
+                    }, out List<object> warnings).Single();
+                    // The point is stored as extended well-known binary: little-endian point with SRID 4326, longitude, latitude.
+                    return new[]
+                    {
+                        WorkflowTokenManager.ForActivity(root).ResolveTokens(root, "%(Text_RetrieveTextActivity_TextToken)").TrimEnd(),
+                        repository.FindPath("\\Cases\\Invoice 7").IsShortcut.ToString(), invoice.GeoText, repository.GetVolume(invoice.VolumeId).Name,
+                        BitConverter.ToString(invoice.GeoObject.Take(9).ToArray()), BitConverter.ToDouble(invoice.GeoObject, 9) + " " + BitConverter.ToDouble(invoice.GeoObject, 17),
+                        warnings.Count == 0 ? history.ResultsByColumn.Values.First().Single() : string.Join("; ", warnings),
+                        string.Join(" ", repository.GetField("Region").Choices.OrderBy(c => c)), history.Summary.Plaintext, run.Name, invoice.Id.ToString(),
+                    };
+                }
+            }
+        }
+
+        // The entry steps as the designer makes them, published and run on a starting entry of a fresh repository.
+        [Fact]
+        public void EntriesAreCreatedCopiedMovedRenamedAndDeleted()
+        {
+            Assert.Equal(new[] { "\\Archive", "\\Archive\\Invoice 7", "\\Cases", "\\Cases\\Invoice 8", "\\Inbox", "\\Letters", "\\Letters\\Letter", "Document", "\\Cases\\Invoice 8" },
+                ManagementHost.InServerDomain<IsolatedRun>("Entries").CreateCopyMoveRenameAndDelete());
+        }
+
+        // A field and a page's text read into tokens, a web access link, a list field's new choices, version control, a shortcut,
+        // migration to a volume and a location, as the designer makes them, published and run on the starting entry; the
+        // history is read back by its module.
         [Fact]
         public void FieldVersionShortcutAndPlaceRunInAWorkflowOnTheStartingEntry()
         {
-            ConnectionProfile profile = Repository(out int documentId, out int folderId);
-            TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
-            tasks.Create("workflowTasks");
-            using (Runtime.Server server = new Runtime.Server(tasks))
-            {
-                string name = "Entries" + DateTime.UtcNow.Ticks;
-                ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = name, Type = WorkflowExternalObjectType.ConnectionProfile, Value = profile.ToXML() }, true);
-                WorkflowConnectionProfile link = new WorkflowConnectionProfile { Id = 1, Name = name };
-                SequentialWorkflow workflow = new SequentialWorkflow { Name = "Workflow" };
-                workflow.SetValue(WorkflowConnectionProfileCollection.ProfileCollectionProperty, new WorkflowConnectionProfileCollection { link });
-                RetrieveFieldValueOptions customer = new RetrieveFieldValueOptions();
-                customer.FieldNames.Add(new FieldNameInformation("Customer", null, FieldType.String));
-                workflow.Activities.Add(new RetrieveFieldValueTaskActivity { Name = "Fields", ProfileId = link.ProfileId, Options = customer });
-                WebUrlActivity links = new WebUrlActivity { Name = "Links", ProfileId = link.ProfileId, Options = new WebUrlActivityOptions() };
-                links.Options.Urls.Add(new UrlOptions { TokenName = "Page", PropertyName = EntryInformation82.GetEntryPropertyName(0), ProfileId = link.ProfileId, BaseUrl = "http://localhost/WebAccess", LinkType = WebAccessLinkType.ViewEntry });
-                workflow.Activities.Add(links);
-                workflow.Activities.Add(new AddListFieldValueTaskActivity { Name = "Regions", ProfileId = link.ProfileId, Options = new AddListFieldValueOptions { FieldName = "Region", NewValues = { "South", "North" } } });
-                workflow.Activities.Add(new VersionControlActivity { Name = "Version", ProfileId = link.ProfileId, Options = new VersionControlOptions { Comment = "approved for %(Fields_Customer) at %(Links_Page)", Labels = "final;;Q3" } });
-                MoveEntryOptions shortcut = new MoveEntryOptions { Action = MoveEntryAction.CreateShortcut, Destination = new EntryPath("\\Cases", EntryPathValidation.CreateIt) };
-                workflow.Activities.Add(new MoveEntryTaskActivity { Name = "Shortcut", ProfileId = link.ProfileId, Options = shortcut });
-                workflow.Activities.Add(new MigrateEntryActivity { Name = "Archive", ProfileId = link.ProfileId, Options = new MigrateEntryOptions { VolumeInfo = new VolumeLookup(VolumeLookupType.FindByName, "%(Fields_Customer)Archive") } });
-                workflow.Activities.Add(new RetrieveTextActivity { Name = "Text", ProfileId = link.ProfileId, Options = new RetrieveTextOptions { PageRange = "2" } });
-                GeographyOptions place = new GeographyOptions { Action = ActivityAction.Assign, InputMode = InputMode.Point, PointLongitude = "13.5", PointLatitude = "52.25", GeoText = "Berlin" };
-                workflow.Activities.Add(new GeolocationActivity { Name = "Place", ProfileId = link.ProfileId, Options = new GeolocationOptions(place) });
-                int workflowId = server.Publish(name, workflow);
-
-                WorkflowEventArgs finished = null;
-                using (ManualResetEvent done = new ManualResetEvent(false))
-                {
-                    WorkflowRuntime runtime = server.GetWorkflowRuntime(workflowId);
-                    runtime.WorkflowCompleted += (s, e) => { finished = e; done.Set(); };
-                    runtime.WorkflowTerminated += (s, e) => { finished = e; done.Set(); };
-                    server.CreateWorkflow(new WorkflowCreationDetails(workflowId, "Test rule", new Dictionary<string, object>
-                    {
-                        { "LfEntryId", documentId.ToString() }, { "LfEntryPath", "\\Inbox\\Invoice 7" }, { "LfRepository", profile.Repository }, { "LfServer", "localhost" },
-                    }));
-                    Assert.True(done.WaitOne(TimeSpan.FromSeconds(30)));
-                }
-                System.Workflow.ComponentModel.Activity root = Assert.IsType<WorkflowCompletedEventArgs>(finished).WorkflowDefinition;
-                Assert.Equal("Total 99", WorkflowTokenManager.ForActivity(root).ResolveTokens(root, "%(Text_RetrieveTextActivity_TextToken)").TrimEnd());
-            }
-
-            using (LFConnection connection = LFConnection.OpenConnection(profile.ToConnectionInfo(), LfsoVersion.Lfso90))
-                Assert.True(connection.Repository.GetEntryByPath("\\Cases\\Invoice 7").IsShortcut);
-            // The point is stored as extended well-known binary: little-endian point with SRID 4326, longitude, latitude.
-            var stored = Server.Open("localhost").Repositories.Single(r => r.Name == profile.Repository).FindEntry(documentId);
-            Assert.Equal("Berlin", stored.GeoText);
-            Assert.Equal("AcmeArchive", Server.Open("localhost").Repositories.Single(r => r.Name == profile.Repository).GetVolume(stored.VolumeId).Name);
-            Assert.Equal(new byte[] { 1, 1, 0, 0, 0x20, 0xE6, 0x10, 0, 0 }, stored.GeoObject.Take(9));
-            Assert.Equal(new[] { 13.5, 52.25 }, new[] { BitConverter.ToDouble(stored.GeoObject, 9), BitConverter.ToDouble(stored.GeoObject, 17) });
-            RetrieveVersionHistoryTaskResult history = (RetrieveVersionHistoryTaskResult)Version<RetrieveVersionHistoryTaskModule>(profile, documentId, (p, e) => new RetrieveVersionHistoryTaskOptions
-            {
-                Profile = p, Entry = e, Options = new RetrieveVersionHistoryOptions { WhichColumnsToShow = (int)(DocumentVersionColumns.Comments | DocumentVersionColumns.Labels) },
-            }, out List<object> warnings).Single();
-            Assert.Empty(warnings);
-            Assert.Equal(new[] { "approved for Acme at http://localhost/WebAccess/index.aspx?db=" + profile.Repository + "#id=" + documentId + ";view=pages" }, history.ResultsByColumn.Values.First());
+            string[] run = ManagementHost.InServerDomain<IsolatedRun>("Version").FieldVersionShortcutAndPlace();
+            Assert.Equal("Total 99", run[0]);
+            Assert.Equal(new[] { "True", "Berlin", "AcmeArchive", "01-01-00-00-20-E6-10-00-00", "13.5 52.25" }, run.Skip(1).Take(5));
+            Assert.Equal("approved for Acme at http://localhost/WebAccess/index.aspx?db=" + run[9] + "#id=" + run[10] + ";view=pages", run[6]);
             // The list field gains the new choice once; the one it had stays.
-            Assert.Equal(new[] { "North", "South" }, Server.Open("localhost").Repositories.Single(r => r.Name == profile.Repository).Fields.Single(f => f.Name == "Region").Choices);
-            Assert.Contains("final", history.Summary.Plaintext);
-            Assert.Contains("Q3", history.Summary.Plaintext);
+            Assert.Equal("North South", run[7]);
+            Assert.Contains("final", run[8]);
+            Assert.Contains("Q3", run[8]);
         }
 
         // Create Entry makes a folder under a parent made on the way; asked again with ReturnExistingEntry it gives the same folder back.
