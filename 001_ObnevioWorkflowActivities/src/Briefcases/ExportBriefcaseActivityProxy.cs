@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Xml;
 using Obnevio.ComponentModel;
+using Obnevio.Workflow.Activities.Briefcases.Runtime;
 using Obnevio.Workflow.Activities.Briefcases.UI;
 using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.ComponentModel;
@@ -245,6 +246,18 @@ namespace Obnevio.Workflow.Activities.Briefcases
         #endregion
 
         #region Overrides
+
+        /// <summary>
+        /// The runtime step's options: the entries to export as its targets (each bound entry published on its entry
+        /// property, the starting entry as such), the file, the cipher and the export flags.
+        /// </summary>
+        public override void Publish(IWorkflowProxyPublisher publisher)
+        {
+            base.Publish(publisher);
+            ExportBriefcaseActivityOptions published = new ExportBriefcaseActivityOptions { ExportPath = options.ExportPath, BriefcaseCipher = options.BriefcaseCipher, ExportOptions = options.Entries.Options };
+            MultipleEntryTargetUtils.ProcessOptionsForPublishing(publisher, this, published.Targets, options.Entries.Entries, this.OnPublishBinding);
+            publisher.AssignToProperty(this, "Options", published);
+        }
 
         protected override Type GetBindingPropertyType(IWorkflowProxyPublisher publisher, string property, ActivityBindingProxy binding)
         {
