@@ -98,7 +98,7 @@ namespace Obnevio.Workflow.Tests.Activities
                     // The point is stored as extended well-known binary: little-endian point with SRID 4326, longitude, latitude.
                     return new[]
                     {
-                        WorkflowTokenManager.ForActivity(root).ResolveTokens(root, "%(Text_RetrieveTextActivity_TextToken)").TrimEnd(),
+                        WorkflowTokenManager.ForActivity(root).ResolveTokens(root, "%(Text_Text)").TrimEnd(),
                         repository.FindPath("\\Cases\\Invoice 7").IsShortcut.ToString(), invoice.GeoText, repository.GetVolume(invoice.VolumeId).Name,
                         BitConverter.ToString(invoice.GeoObject.Take(9).ToArray()), BitConverter.ToDouble(invoice.GeoObject, 9) + " " + BitConverter.ToDouble(invoice.GeoObject, 17),
                         warnings.Count == 0 ? history.ResultsByColumn.Values.First().Single() : string.Join("; ", warnings),
