@@ -1,3 +1,4 @@
+using System.IO;
 using System.Security.Principal;
 
 namespace Obnevio.Workflow
@@ -19,7 +20,36 @@ namespace Obnevio.Workflow
             {
                 return sid.Value;
             }
-            return ((SecurityIdentifier)new NTAccount(identity.Name).Translate(typeof(SecurityIdentifier))).Value;
+            return AccountSid(identity.Name).Value;
+        }
+
+        /// <summary>
+        /// The SID the account name stands for. Where the system maps none (Mono maps only the
+        /// well-known names), a user of this machine's account database (/etc/passwd) has the
+        /// Unix-user SID S-1-22-1-&lt;uid&gt;, as Samba names these accounts.
+        /// </summary>
+        public static SecurityIdentifier AccountSid(string name)
+        {
+            try
+            {
+                return (SecurityIdentifier)new NTAccount(name).Translate(typeof(SecurityIdentifier));
+            }
+            catch (IdentityNotMappedException)
+            {
+                string user = name.Substring(name.LastIndexOf('\\') + 1);
+                if (File.Exists("/etc/passwd"))
+                {
+                    foreach (string line in File.ReadLines("/etc/passwd"))
+                    {
+                        string[] fields = line.Split(':');
+                        if (fields.Length > 2 && fields[0] == user)
+                        {
+                            return new SecurityIdentifier("S-1-22-1-" + fields[2]);
+                        }
+                    }
+                }
+                throw;
+            }
         }
 
         /// <summary>

@@ -32,7 +32,15 @@ namespace Obnevio.Workflow.Connection
             {
                 return default(T);
             }
-            return (T)ConvertValue(value, typeof(T));
+            try
+            {
+                return (T)ConvertValue(value, typeof(T));
+            }
+            catch (InvalidCastException)
+            {
+                // A value of another kind reads as none: the factories read an "Id" as byte[], then as string.
+                return default(T);
+            }
         }
 
         public T? GetNullableParameter<T>(string name) where T : struct

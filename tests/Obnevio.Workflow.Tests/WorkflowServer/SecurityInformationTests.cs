@@ -1,0 +1,57 @@
+using System.Collections.Generic;
+using System.Security.Principal;
+using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.ComponentModel.DataContracts;
+using Obnevio.Workflow.Connection;
+using Obnevio.Workflow.Operations;
+using Obnevio.Workflow.Runtime;
+using Obnevio.Workflow.Tests.Runtime;
+using Xunit;
+
+namespace Obnevio.Workflow.Tests.WorkflowServer
+{
+    // The server's security through the management API, for an account of this machine: its rights set (by the server's
+    // own account, as a call from this machine runs) and read back by its SID, in string and in binary form.
+    public class SecurityInformationTests
+    {
+        [Fact]
+        public void AnAccountOfThisMachineGetsRightsAndTheyAreReadBack()
+        {
+            SecurityIdentifier sid = IdentityHelper.AccountSid("daemon");
+            var wcf = new WcfSubsystem(new DefaultCommunicationFactory(), new CustomCommunicationFactory());
+            wcf.Create("wcfOperations");
+            using (new Server(wcf))
+            {
+                var registration = new WorkflowServerRegistration("localhost:19303");
+                var host = ManagementHost.Open(wcf, registration);
+                try
+                {
+                    using (var connection = new WorkflowConnection(WorkflowApplication.Default, registration, "Security test"))
+                    {
+                        connection.Connect();
+                        var rights = WorkflowServerPermissionTypes.UseClient | WorkflowServerPermissionTypes.ManageItems;
+                        var set = new OperationCommand(KnownOperation.SetSecurityInformationOperation);
+                        set.SetParameter("Value", new WorkflowUserInformation(sid, new WorkflowPermission { Permissions = rights }) { Name = "daemon" });
+                        Assert.True(connection.ExecuteCommand(set).Executed);
+
+                        var byString = new ItemData(KnownTransfer.WorkflowUser);
+                        byString.SetParameter("Id", sid.Value);
+                        WorkflowUserInformation read = Assert.Single(connection.TransferItems<WorkflowUserInformation>(byString));
+                        Assert.Equal("daemon", read.Name);
+                        Assert.Equal(rights, read.Permission.Permissions);
+
+                        var binary = new byte[sid.BinaryLength];
+                        sid.GetBinaryForm(binary, 0);
+                        var byBinary = new ItemData(KnownTransfer.WorkflowUser);
+                        byBinary.SetParameter("Id", binary);
+                        Assert.Equal(rights, Assert.Single(connection.TransferItems<WorkflowUserInformation>(byBinary)).Permission.Permissions);
+                    }
+                }
+                finally
+                {
+                    host.Close();
+                }
+            }
+        }
+    }
+}
