@@ -42,9 +42,9 @@ namespace Obnevio.Workflow.Tests
             this.host = ManagementHost.Open(wcf, this.Registration);
             this.Name = "Designed" + Guid.NewGuid().ToString("N");
             this.Repository = Obnevio.RepositoryServer.Server.Open("localhost").CreateRepository(this.Name, "admin", "secret");
-            ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = this.Name, Type = WorkflowExternalObjectType.ConnectionProfile,
+            int profile = ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = this.Name, Type = WorkflowExternalObjectType.ConnectionProfile,
                 Value = new ConnectionProfile(this.Name, "localhost", this.Name, "admin", "secret").ToXML() });
-            this.Profile = new WorkflowConnectionProfile { Name = this.Name, ProfileId = Guid.NewGuid() };
+            this.Profile = new WorkflowConnectionProfile { Name = this.Name, Id = profile, ProfileId = Guid.NewGuid() };
         }
 
         public WorkflowServerRegistration Registration { get; }
@@ -54,7 +54,7 @@ namespace Obnevio.Workflow.Tests
 
         public Obnevio.RepositoryServer.Repository Repository { get; }
 
-        /// <summary>The workflow's link to the server's profile of the repository; the activities name it by ProfileId.</summary>
+        /// <summary>The workflow's link to the server's profile of the repository (its option id there); the activities name it by ProfileId.</summary>
         public WorkflowConnectionProfile Profile { get; }
 
         /// <summary>

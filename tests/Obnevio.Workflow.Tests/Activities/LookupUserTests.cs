@@ -11,107 +11,135 @@ using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.Activities.Routing;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
-using Obnevio.Workflow.ComponentModel.Compiler;
 using Obnevio.Workflow.ComponentModel.DataContracts;
+using Obnevio.Workflow.Connection;
 using Obnevio.Workflow.ComponentModel.DirectoryServices;
 using Obnevio.Workflow.Runtime;
 using Xunit;
 
 namespace Obnevio.Workflow.Tests.Activities
 {
-    // 001's look up user and route steps, published from their designer proxies, find a user of the repository's own
-    // trustee directory (the server reaches the repository through the system profile a subscriber links).
-    public class LookupUserTests : IDisposable
+    // 001's look up user and route steps, designed and published through the server, find a user of the repository's own
+    // trustee directory (the server reaches the repository through the system profile a subscriber links); without its
+    // directory the step does not publish, and the server says why and keeps nothing.
+    public class LookupUserTests
     {
-        private readonly string name = "Lookup" + Guid.NewGuid().ToString("N");
-        private readonly Obnevio.RepositoryServer.Repository repository;
-        private readonly ObnevioManagementSystem management = new ObnevioManagementSystem();
-        private int profileId;
-
-        public LookupUserTests()
+        public class IsolatedRun : MarshalByRefObject
         {
-            repository = Obnevio.RepositoryServer.Server.Open("localhost").CreateRepository(name, "admin", "secret");
-            repository.AddUser("jdoe", "pw");
-        }
+            private readonly ObnevioManagementSystem management = new ObnevioManagementSystem();
 
-        public void Dispose()
-        {
-            management.DeleteRegisteredSubscriber("Subscriber-" + name);
-            new OptionsSystem().DeleteExternalObject(profileId);
-        }
-
-        // Publishes the designed workflow (its directory the repository's) and runs it on the document as starting entry.
-        private Activity Run(Func<WorkflowTrusteeDirectory, Guid, IActivityProxyEx> step)
-        {
-            TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
-            tasks.Create("workflowTasks");
-            using (Runtime.Server server = new Runtime.Server(tasks, management, new DirectoryServicesSystem()))
+            /// <summary>The account of the user the step found.</summary>
+            public string FindUser()
             {
-                ConnectionProfile profile = new ConnectionProfile(name, "localhost", name, "admin", "secret");
-                profileId = ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = name, Type = WorkflowExternalObjectType.ConnectionProfile, Value = profile.ToXML() });
-                management.AddRegisteredSubscriber("Subscriber-" + name);
-                management.LinkSubscriberToRepository("Subscriber-" + name, profileId);
-                WorkflowUserProvider provider = ServerApplication.GetSystem<DirectoryServicesSystem>().AddProvider(new UserProviderOptionsData
-                    { Name = name, Type = UserProviderType.ObnevioUsers, Server = "localhost", Repository = name, DistinguishedName = repository.Guid.ToString() });
-
-                LfSequentialWorkflowProxyBase designed = new LfSequentialWorkflowProxyBase { DisplayName = "Users" };
-                string account = provider.Properties.AccountNameProperty.Name;
-                WorkflowTrusteeDirectory directory = new WorkflowTrusteeDirectory { Name = name, QualifiedName = provider.ProviderQualifiedName };
-                directory.Properties.Add(new WorkflowTrusteePropertyReference { PropertyName = account, PropertyDisplayName = account });
-                designed.GetTrusteeDirectories(true).Add(directory);
-                WorkflowConnectionProfile link = new WorkflowConnectionProfile { Name = name, Id = profileId };
-                designed.AddChild(step(directory, link.ProfileId));
-                Activity workflow = new ProxyPublisher().Publish(designed);
-                workflow.SetValue(WorkflowConnectionProfileCollection.ProfileCollectionProperty, new WorkflowConnectionProfileCollection { link });
-
-                int documentId;
-                using (LFConnection connection = LFConnection.OpenConnection(profile.ToConnectionInfo()))
+                return Run(19106, (run, directory) =>
                 {
-                    ILFDocument doc = (ILFDocument)connection.Repository.CreateNewEntry(LFEntryType.Document);
-                    doc.Create("Claim 9", connection.Repository.RootFolder, null, false);
-                    documentId = doc.ID;
+                    LookupUserActivityProxy lookup = new LookupUserActivityProxy { DisplayName = "Find user" };
+                    LookupTrusteeProxyOptions options = lookup.ProxyOptions.Clone();
+                    options.ProviderInternalId = directory.InternalId;
+                    options.LookupFormat = directory.Properties[0].PropertyName;
+                    options.LookupValue = "jdoe";
+                    lookup.ProxyOptions = options;
+                    return lookup;
+                }, (run, root) => ((CompositeActivity)root).EnabledActivities.OfType<LookupTrusteeActivity>().Single().FoundTrustee.AccountName);
+            }
+
+            /// <summary>The path the entry has after the route to user.</summary>
+            public string RouteToUser()
+            {
+                return Run(19107, (run, directory) =>
+                {
+                    RoutingUserProxy route = new RoutingUserProxy { DisplayName = "Route", ProfileId = run.Profile.ProfileId };
+                    RoutingActivityOptions options = route.RoutingOptions.Clone();
+                    options.RoutingSelectionOption = RoutingActivityUserSelectionOption.FromToken;
+                    options.RoutingDirectoryId = directory.InternalId;
+                    options.RoutingLookupFormatName = directory.Properties[0].PropertyName;
+                    options.RoutingUserData = "jdoe";
+                    options.RouteToSpecifiedFolder = true;
+                    options.SpecifiedFolder = "\\Routed";
+                    route.RoutingOptions = options;
+                    return route;
+                }, (run, root) => run.Repository.PathOf(run.Repository.FindEntry(this.entryId)));
+            }
+
+            /// <summary>What the publish of a look up whose directory the workflow lacks answered, and whether the server kept the workflow.</summary>
+            public string[] PublishWithoutTheDirectory()
+            {
+                using (DesignedRun run = new DesignedRun(19108))
+                {
+                    LookupUserActivityProxy lookup = new LookupUserActivityProxy { DisplayName = "Find user" };
+                    LookupTrusteeProxyOptions options = lookup.ProxyOptions.Clone();
+                    options.ProviderInternalId = Guid.NewGuid().ToString();
+                    options.LookupValue = "jdoe";
+                    lookup.ProxyOptions = options;
+                    string answer;
+                    try
+                    {
+                        answer = "published as " + run.Publish(run.Design(lookup));
+                    }
+                    catch (InvalidOperationException error)
+                    {
+                        answer = error.Message;
+                    }
+                    using (var connection = new WorkflowConnection(WorkflowApplication.Default, run.Registration, "Kept?"))
+                    {
+                        connection.Connect();
+                        return new[] { answer, connection.Database.GetPublishedWorkflow(run.Name, false) == null ? "not kept" : "kept" };
+                    }
                 }
-                WorkflowEventArgs finished = server.Run(server.Publish(name, workflow), new System.Collections.Generic.Dictionary<string, object> { { "LfEntryId", documentId } });
-                Assert.True(finished is WorkflowCompletedEventArgs, (finished as WorkflowTerminatedEventArgs)?.Exception?.ToString());
-                return ((WorkflowCompletedEventArgs)finished).WorkflowDefinition;
+            }
+
+            private int entryId;
+
+            // Publishes the designed workflow (its directory the repository's) and runs it on a document as starting entry; what the check reads after.
+            private string Run(int port, Func<DesignedRun, WorkflowTrusteeDirectory, IActivityProxyEx> step, Func<DesignedRun, Activity, string> check)
+            {
+                using (DesignedRun run = new DesignedRun(port, management, new DirectoryServicesSystem()))
+                {
+                    run.Repository.AddUser("jdoe", "pw");
+                    management.AddRegisteredSubscriber("Subscriber-" + run.Name);
+                    try
+                    {
+                        management.LinkSubscriberToRepository("Subscriber-" + run.Name, run.Profile.Id);
+                        WorkflowUserProvider provider = ServerApplication.GetSystem<DirectoryServicesSystem>().AddProvider(new UserProviderOptionsData
+                            { Name = run.Name, Type = UserProviderType.ObnevioUsers, Server = "localhost", Repository = run.Name, DistinguishedName = run.Repository.Guid.ToString() });
+                        string account = provider.Properties.AccountNameProperty.Name;
+                        WorkflowTrusteeDirectory directory = new WorkflowTrusteeDirectory { Name = run.Name, QualifiedName = provider.ProviderQualifiedName };
+                        directory.Properties.Add(new WorkflowTrusteePropertyReference { PropertyName = account, PropertyDisplayName = account });
+                        LfSequentialWorkflowProxy designed = run.Design();
+                        designed.GetTrusteeDirectories(true).Add(directory);
+                        designed.AddChild(step(run, directory));
+                        Obnevio.RepositoryServer.Entry entry = run.Repository.Create(null, run.Repository.Root, "Claim 9", Obnevio.RepositoryServer.EntryKind.Document, false);
+                        this.entryId = entry.Id;
+                        return check(run, run.Complete(designed, entry).WorkflowDefinition);
+                    }
+                    finally
+                    {
+                        management.DeleteRegisteredSubscriber("Subscriber-" + run.Name);
+                    }
+                }
             }
         }
 
         [Fact]
         public void UserIsFoundByAccountNameInTheRepositoryDirectory()
         {
-            Activity root = Run((directory, profile) =>
-            {
-                LookupUserActivityProxy lookup = new LookupUserActivityProxy { DisplayName = "Find user" };
-                LookupTrusteeProxyOptions options = lookup.ProxyOptions.Clone();
-                options.ProviderInternalId = directory.InternalId;
-                options.LookupFormat = directory.Properties[0].PropertyName;
-                options.LookupValue = "jdoe";
-                lookup.ProxyOptions = options;
-                return lookup;
-            });
-            Assert.Equal("jdoe", ((CompositeActivity)root).EnabledActivities.OfType<LookupTrusteeActivity>().Single().FoundTrustee.AccountName);
+            Assert.Equal("jdoe", ManagementHost.InServerDomain<IsolatedRun>("Lookup").FindUser());
         }
 
         // Route to user: the user named is looked up in the directory, and the entry moved to the folder given.
         [Fact]
         public void RouteToUserMovesTheEntryForTheUserFound()
         {
-            Run((directory, profile) =>
-            {
-                RoutingUserProxy route = new RoutingUserProxy { DisplayName = "Route", ProfileId = profile };
-                RoutingActivityOptions options = route.RoutingOptions.Clone();
-                options.RoutingSelectionOption = RoutingActivityUserSelectionOption.FromToken;
-                options.RoutingDirectoryId = directory.InternalId;
-                options.RoutingLookupFormatName = directory.Properties[0].PropertyName;
-                options.RoutingUserData = "jdoe";
-                options.RouteToSpecifiedFolder = true;
-                options.SpecifiedFolder = "\\Routed";
-                route.RoutingOptions = options;
-                return route;
-            });
-            using (LFConnection connection = LFConnection.OpenConnection(new ConnectionProfile(name, "localhost", name, "admin", "secret").ToConnectionInfo()))
-                Assert.NotNull(connection.Repository.GetEntryByPath("\\Routed\\Claim 9"));
+            Assert.Equal("\\Routed\\Claim 9", ManagementHost.InServerDomain<IsolatedRun>("Route").RouteToUser());
+        }
+
+        // A look up whose directory the workflow does not hold: the publish answers the compiler's error and the server keeps nothing.
+        [Fact]
+        public void WithoutItsDirectoryTheStepIsNotPublished()
+        {
+            string[] result = ManagementHost.InServerDomain<IsolatedRun>("NoDirectory").PublishWithoutTheDirectory();
+            Assert.Contains("Unable to find directory", result[0]);
+            Assert.Equal("not kept", result[1]);
         }
     }
 }

@@ -4,6 +4,7 @@ using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Xml;
 
@@ -111,14 +112,25 @@ namespace Obnevio.Workflow.ComponentModel.Compiler
             return element.HasAttribute(name) ? element.GetAttribute(name) : null;
         }
 
-        /// <summary>Exceptions travel whole (type, message, data), binary serialized.</summary>
+        /// <summary>
+        /// Exceptions travel whole (type, message, data), binary serialized; one that does not serialize (its type or
+        /// what it holds is not serializable) travels as an InvalidOperationException of its message.
+        /// </summary>
         private static void WriteExceptions(XmlWriter writer, string name, List<Exception> exceptions)
         {
             foreach (Exception exception in exceptions)
             {
                 using (MemoryStream stream = new MemoryStream())
                 {
-                    new BinaryFormatter().Serialize(stream, exception);
+                    try
+                    {
+                        new BinaryFormatter().Serialize(stream, exception);
+                    }
+                    catch (SerializationException)
+                    {
+                        stream.SetLength(0);
+                        new BinaryFormatter().Serialize(stream, new InvalidOperationException(exception.Message));
+                    }
                     writer.WriteElementString(name, Convert.ToBase64String(stream.ToArray()));
                 }
             }
