@@ -92,7 +92,8 @@ namespace Obnevio.Workflow.Designer
 
         /// <summary>
         /// Starts a search with the criteria (null: those of the last search); false when there are
-        /// none. isCommonSearch tells the usage feedback that one of the toolbox's common searches ran.
+        /// none. Criteria that set no archive status look at the instances <see cref="ArchiveStatus"/>
+        /// names. isCommonSearch tells the usage feedback that one of the toolbox's common searches ran.
         /// </summary>
         public bool RunSearch(SearchFilterOptions options, string name, bool isCommonSearch)
         {
@@ -100,6 +101,11 @@ namespace Obnevio.Workflow.Designer
             if (options == null)
             {
                 return false;
+            }
+            if (options.ArchivalStatus == null)
+            {
+                options = options.Clone();
+                options.ArchivalStatus = this.ArchiveStatus;
             }
             EventHandler<CancelEventArgs<SearchFilterOptions>> starting = this.SearchStarting;
             if (starting != null)

@@ -52,7 +52,8 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                         found.Add("Idle: " + Search(connection, new FilterOptions { WorkflowName = run.Name, Statuses = new[] { WorkflowStatusProxy.Idle } }).Count);
                     }
 
-                    // The designer's search of the same runs: listed in its results pane; a double click opens the first.
+                    // The designer's search pane: the workflow's name typed, Include Running Workflows unchecked in its menu, Search
+                    // clicked; the ended runs are listed in the results pane and a double click opens the first.
                     WFSettings.Current = WFSettings.Current ?? new WFSettings();
                     using (MainForm form = new MainForm())
                     using (var finished = new ManualResetEvent(false))
@@ -61,8 +62,13 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                         WorkflowApplication.Default.Registration = run.Registration;
                         Exception error = null;
                         SearchManager.Instance.SearchFinished += (s, e) => { error = e.Value; finished.Set(); };
-                        Assert.True(SearchManager.Instance.RunSearch(new SearchFilterOptions { WorkflowName = run.Name, EntryName = "Invoice*", EntryNameOnlyForStartingEntry = true,
-                            ArchivalStatus = SearchFilterOptions.ArchiveStatus.ReturnArchived }, null, false));
+                        SearchContainer pane = DUIManager.Instance.SearchControl;
+                        pane.ProcessNotification(new Notifications.ConnectionHealthNotification(true));
+                        pane.LoadFilterOptions(new SearchFilterOptions { WorkflowName = run.Name });
+                        // The menu's item as a click on it tells it (Mono's PerformClick does not reach the menu's ItemClicked).
+                        typeof(ToolStrip).GetMethod("OnItemClicked", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                            .Invoke(pane.ContextMenuStrip, new object[] { new ToolStripItemClickedEventArgs(pane.ContextMenuStrip.Items["uxIncludeRunningWorkflows"]) });
+                        pane.Controls.OfType<Button>().Single().PerformClick();
                         Assert.True(finished.WaitOne(TimeSpan.FromSeconds(30)));
                         Assert.Null(error);
                         Application.DoEvents();
@@ -100,7 +106,7 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                 "Active: Invoice 1 Completed, Invoice 2 Completed", "Active: Invoice 3 Completed", "Active: ",
                 "Archived: Invoice 1 Completed, Invoice 2 Completed", "Archived: Invoice 3 Completed", "Archived: ",
                 "Idle: 0",
-                @"Listed: \Invoice 1, \Invoice 2, \Invoice 3",
+                @"Listed: \Invoice 1, \Invoice 2, \Invoice 3, \Receipt 1",
                 "Opened: True",
             }, ManagementHost.InServerDomain<IsolatedRun>("Search").SearchRuns());
         }
