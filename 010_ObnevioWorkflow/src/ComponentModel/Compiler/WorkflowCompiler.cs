@@ -14,7 +14,9 @@ using Microsoft.CSharp;
 using Obnevio.ComponentModel;
 using Obnevio.Project.Script;
 using Obnevio.Project.Script.Runtime;
+using Obnevio.Workflow.Activities.BusinessProcess;
 using Obnevio.Workflow.Activities.Proxies;
+using Obnevio.Workflow.ComponentModel.BusinessProcess;
 using Obnevio.Workflow.Designer.Scripting;
 
 namespace Obnevio.Workflow.ComponentModel.Compiler
@@ -234,6 +236,13 @@ namespace Obnevio.Workflow.ComponentModel.Compiler
                     Activity body = this.Create(container);
                     holder.Activities.Add(body);
                     holder = (CompositeActivity)body;
+                }
+                // A business process runs its steps in its root sequence, which records the process instance.
+                else if ((proxy as ISupportBusinessProcessOptions)?.Options?.Enabled == true)
+                {
+                    Activity process = new BusinessProcessRootSequence { Name = proxy.SafeName + "_BusinessProcess" };
+                    holder.Activities.Add(process);
+                    holder = (CompositeActivity)process;
                 }
                 foreach (IActivityProxyEx child in composite.Children)
                 {

@@ -77,7 +77,7 @@ namespace Obnevio.Workflow.Activities.Proxies
             return copy;
         }
 
-        /// <summary>Publishes the workflow; each collection goes onto the runtime root under the dependency property of its name, where the activities read it.</summary>
+        /// <summary>Publishes the workflow; each collection, and the business-process options, go onto the runtime root under the dependency property of its name, where the activities read it.</summary>
         public override void Publish(IWorkflowProxyPublisher publisher)
         {
             base.Publish(publisher);
@@ -87,6 +87,8 @@ namespace Obnevio.Workflow.Activities.Proxies
                 if (property != null)
                     publisher.SetDependencyProperty(this, property, collection);
             }
+            if (this.BusinessProcessOptions != null)
+                publisher.SetDependencyProperty(this, WorkflowBusinessProcessOptions.WorkflowBusinessProcessOptionsProperty, this.BusinessProcessOptions);
         }
 
         protected override void ReadProperties(XmlReader reader)
