@@ -432,7 +432,7 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
         
         public override LFBusinessProcessDatabase GetBusinessProcessDatabase()
         {
-            throw new System.NotImplementedException();
+            return new LFBusinessProcessDatabaseRA(this.Connection);
         }
 
         /// <summary>
