@@ -38,11 +38,11 @@ namespace Obnevio.Workflow.Activities
 {
     public static partial class ActivityUtils
     {
-        /// <summary>The workflow's connection profile of the id, or null.</summary>
+        /// <summary>The workflow's connection profile of the id (its default profile for an empty id, as the designer shows it), or null.</summary>
         public static ConnectionProfile GetConnectionProfile(this ActivityExecutionContext context, Guid profileId)
         {
             WorkflowConnectionProfileCollection profiles = (WorkflowConnectionProfileCollection)GetAttachedPropertyContainer(context, WorkflowConnectionProfileCollection.ProfileCollectionProperty);
-            WorkflowConnectionProfile profile = profiles == null ? null : profiles.GetProfile(profileId);
+            WorkflowConnectionProfile profile = profiles == null ? null : profileId == Guid.Empty ? profiles.DefaultProfile : profiles.GetProfile(profileId);
             return profile == null ? null : profile.GetProfile(null);
         }
     }
