@@ -4,6 +4,13 @@ using System.IO;
 using System.Linq;
 using System.ServiceModel;
 using System.Text;
+using System.Windows.Forms;
+using Obnevio.Workflow.Actions;
+using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.Designer;
+using Obnevio.Workflow.Designer.UI;
+using Obnevio.Workflow.Objects;
+using Obnevio.Workflow.UI;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.Connection;
 using Obnevio.Workflow.Designer.Wfi;
@@ -13,7 +20,7 @@ namespace Obnevio.Workflow.Tests.Designer
 {
     // A workflow exported from the server to a .wfi file and imported back: the import finds that the
     // server has a workflow of its name; renamed, it is published as a new workflow under the new name.
-    public class WfiTests
+    public class WfiTests : IClassFixture<Obnevio.Workflow.Tests.UI.EditControlTests.Display>
     {
         [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple)]
         class WorkflowServer : IManageWorkflow, IWorkflowServerApi
@@ -85,6 +92,110 @@ namespace Obnevio.Workflow.Tests.Designer
                     host.Close();
                 }
             }
+        }
+
+        // Workflow > Import workflow: the wizard over a .wfi file exported from the server, its workflow renamed on
+        // the page of those the server has, imports it to the server (published under the new name, with the
+        // activities of the exported definition), and the designer tells that the import succeeded.
+        public class WizardRun : MarshalByRefObject
+        {
+            public string[] ImportThroughTheWizard()
+            {
+                var wcf = new Obnevio.Workflow.WcfSubsystem(new Obnevio.Workflow.Operations.DefaultCommunicationFactory(), new Obnevio.Workflow.Operations.CustomCommunicationFactory());
+                wcf.Create("wcfOperations");
+                using (new Obnevio.Workflow.Tests.Runtime.Server(wcf))
+                {
+                    var registration = new WorkflowServerRegistration("localhost:19800");
+                    var host = ManagementHost.Open(wcf, registration);
+                    string file = Path.GetTempFileName();
+                    try
+                    {
+                        WFSettings.Current = new WFSettings { ShowNoRulesPromptForNewWorkflows = false };
+                        string name = "Reminder " + Guid.NewGuid().ToString("N"), renamed = name + " imported";
+                        var seen = new List<string>();
+                        using (var form = new Obnevio.Workflow.Designer.MainForm())
+                        {
+                            DUIManager.Instance.Initialize(form);
+                            WorkflowApplication.Default.Registration = registration;
+                            IWorkflowUIDocument document = DUIManager.Instance.CreateNewCanvas(typeof(SequentialWorkflowCanvas), new Obnevio.Workflow.Activities.Proxies.LfSequentialWorkflowProxy(), name);
+                            document.Workflow.RootActivity.AddChild(new Obnevio.Workflow.Activities.Delay.DelayActivityProxy { Duration = new DurationInformation { Minutes = "5" } });
+                            Assert.Null(new PublishWorkflowAction(document, PublishWorkflowActionFlags.HideResultPrompt).Invoke().Error);
+                            using (var connection = WorkflowConnection.CreateDefaultConnection())
+                                WorkflowExporter.Export(new[] { connection.Database.GetPublishedWorkflow(name, true) }, file, connection, DUIManager.Instance.Version);
+
+                            // The user goes through the wizard, renaming the workflow where it shows among those the server has.
+                            var user = new System.Windows.Forms.Timer { Interval = 200 };
+                            user.Tick += (s, e) =>
+                            {
+                                foreach (Form open in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                                {
+                                    var wizard = open as WorkflowImportWizard;
+                                    if (wizard == null)
+                                    {
+                                        // The designer's message at the end (Import succeeded; else an error).
+                                        var text = open.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+                                        seen.Add(open.GetType().Name + ": " + (text == null ? open.Text : text.GetValue(open)));
+                                        open.DialogResult = DialogResult.OK;
+                                        continue;
+                                    }
+                                    var pages = (Obnevio.UI.Wizard.Wizard)wizard.Controls.Find("uxWizard", true).Single();
+                                    seen.Add(pages.Page.Name);
+                                    if (pages.Page.Name == "uxConflictingWorkflowsPage")
+                                    {
+                                        var grid = (DataGridView)pages.Page.Controls.Find("uxConflictingWorkflowsGrid", true).Single();
+                                        grid[1, 0].Value = ImportAction.Rename;
+                                        grid[2, 0].Value = renamed;
+                                    }
+                                    AllButtons(pages).First(b => b.Text == "Next >" || b.Text == "Finish").PerformClick();
+                                }
+                            };
+                            user.Start();
+                            new ShowImportWizardAction(file).Invoke();
+                            for (int wait = 0; wait < 400 && !seen.Any(t => t.Contains(": ")); wait++)
+                            {
+                                System.Threading.Thread.Sleep(50);
+                                Application.DoEvents();
+                            }
+                            user.Dispose();
+                            using (var connection = WorkflowConnection.CreateDefaultConnection())
+                            {
+                                PublishedWorkflow imported = connection.Database.GetPublishedWorkflow(renamed, false);
+                                seen.Add(imported == null ? "not on the server" : imported.Name == renamed ? "renamed on the server" : imported.Name);
+                                var data = new ItemData(KnownTransfer.DefinitionXml);
+                                if (imported != null)
+                                {
+                                    data.SetParameter(ParameterSet.IdParameter, imported.Id);
+                                    seen.Add(Encoding.UTF8.GetString(connection.Transfer(data).Content).Contains("Minutes=\"5\"") ? "with the delay" : "without the delay");
+                                }
+                            }
+                        }
+                        return seen.Distinct().ToArray();
+                    }
+                    finally
+                    {
+                        File.Delete(file);
+                        host.Close();
+                    }
+                }
+            }
+
+            private static IEnumerable<Button> AllButtons(Control parent)
+            {
+                foreach (Control child in parent.Controls)
+                {
+                    if (child is Button)
+                        yield return (Button)child;
+                    foreach (Button inner in AllButtons(child))
+                        yield return inner;
+                }
+            }
+        }
+
+        [Fact]
+        public void TheImportWizardImportsAnExportedWorkflowToTheServer()
+        {
+            string[] seen = ManagementHost.InServerDomain<WizardRun>("ImportWizard").ImportThroughTheWizard();
+            Assert.Equal(new[] { "uxStartPage", "uxConflictingWorkflowsPage", "uxFinishPage", "MessageBoxForm: " + Obnevio.Workflow.Designer.Resources.Import_Succeeded, "renamed on the server", "with the delay" }, seen);
         }
 
         [Fact]

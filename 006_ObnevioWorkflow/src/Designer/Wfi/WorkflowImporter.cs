@@ -180,38 +180,47 @@ namespace Obnevio.Workflow.Designer.Wfi
         public ImportResult TryImport(Action<string> reportProgress)
         {
             var publishedIds = new List<int>();
-            foreach (ImportWorkflowName workflow in workflows)
+            // Over a connection of its own to the same server: the import runs in the background, and the
+            // wizard's connection is closed once the wizard is.
+            using (var importing = new WorkflowConnection(connection.Application, connection.Server, connection.ApplicationName))
             {
-                running.WaitOne();
-                if (cancelled)
-                    return ImportResult.Cancelled;
-                if (!workflow.IsPublishing || namesToExclude.Contains(workflow.OldName))
-                    continue;
+                importing.Connect();
+                foreach (ImportWorkflowName workflow in workflows)
+                {
+                    running.WaitOne();
+                    if (cancelled)
+                        return ImportResult.Cancelled;
+                    if (!workflow.IsPublishing || namesToExclude.Contains(workflow.OldName))
+                        continue;
 
-                reportProgress(workflow.PublishingName);
-                try
-                {
-                    publishedIds.Add(Publish(workflow));
+                    reportProgress(workflow.PublishingName);
+                    try
+                    {
+                        publishedIds.Add(Publish(importing, workflow));
+                    }
+                    catch (Exception ex)
+                    {
+                        PublishingErrors.Add(ex);
+                    }
                 }
-                catch (Exception ex)
-                {
-                    PublishingErrors.Add(ex);
-                }
+
+                Results.AddRange(importing.Database.GetPublishedWorkflows().Where(published => publishedIds.Contains(published.Id)));
             }
-
-            Results.AddRange(connection.Database.GetPublishedWorkflows().Where(published => publishedIds.Contains(published.Id)));
             return PublishingErrors.Count == 0 ? ImportResult.Completed : ImportResult.PublishingFailed;
         }
 
-        private int Publish(ImportWorkflowName workflow)
+        private static int Publish(WorkflowConnection connection, ImportWorkflowName workflow)
         {
             string definition = workflow.Definition;
             if (workflow.PublishAction == ImportAction.Rename)
             {
-                // The server takes the workflow's name from its root proxy's Name element.
+                // The server takes the workflow's name from its root proxy's Name element; the designer (and the
+                // workflow compiler) from the root activity's display name.
                 var document = new XmlDocument();
                 document.LoadXml(definition);
                 document.SelectSingleNode("//SequentialWorkflowActivityProxy/Name").InnerText = workflow.NewName;
+                if (document.DocumentElement.HasAttribute(ActivityProxyEx.DisplayNamePropertyName))
+                    document.DocumentElement.SetAttribute(ActivityProxyEx.DisplayNamePropertyName, workflow.NewName);
                 definition = document.OuterXml;
             }
 
