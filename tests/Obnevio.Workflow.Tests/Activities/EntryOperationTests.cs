@@ -6,6 +6,7 @@ using Obnevio.ComponentModel;
 using Obnevio.Connection.Lfso;
 using Obnevio.RepositoryServer;
 using Obnevio.Workflow.Activities;
+using Obnevio.Workflow.Activities.AssignTag;
 using Obnevio.Workflow.Activities.CreateEntry;
 using Obnevio.Workflow.Activities.DeleteEntry;
 using Obnevio.Workflow.Activities.RenameEntry;
@@ -106,6 +107,23 @@ namespace Obnevio.Workflow.Tests.Activities
                     };
                 }
             }
+
+            /// <summary>The starting entry's tags and their comments after the run.</summary>
+            public string[] AssignAndRemoveTags()
+            {
+                using (DesignedRun run = new DesignedRun(19204))
+                {
+                    Tag draft = run.Repository.AddTag("Draft", false);
+                    run.Repository.AddTag("Approved", false);
+                    Entry invoice = run.Repository.Create(null, run.Repository.Root, "Invoice 7", EntryKind.Document, false);
+                    invoice.Tags[draft.Id] = "";
+                    var tags = new AssignTagActivityProxy { DisplayName = "Tags", ProfileId = run.Profile.ProfileId };
+                    tags.SetTagData.Add(new TagValue("Approved", "checked"));
+                    tags.RemoveTagData.Add(new TagValue("Draft", null));
+                    run.Complete(run.Design(tags), invoice);
+                    return invoice.Tags.Select(t => run.Repository.GetTag(t.Key).Name + ": " + t.Value).ToArray();
+                }
+            }
         }
 
         // The entry steps as the designer makes them, published and run on a starting entry of a fresh repository.
@@ -114,6 +132,13 @@ namespace Obnevio.Workflow.Tests.Activities
         {
             Assert.Equal(new[] { "\\Archive", "\\Archive\\Invoice 7", "\\Cases", "\\Cases\\Invoice 8", "\\Inbox", "\\Letters", "\\Letters\\Letter", "Document", "\\Cases\\Invoice 8" },
                 ManagementHost.InServerDomain<IsolatedRun>("Entries").CreateCopyMoveRenameAndDelete());
+        }
+
+        // A tag assigned with its comment and another removed on the starting entry.
+        [Fact]
+        public void TagsAreAssignedAndRemoved()
+        {
+            Assert.Equal(new[] { "Approved: checked" }, ManagementHost.InServerDomain<IsolatedRun>("Tags").AssignAndRemoveTags());
         }
 
         // A field and a page's text read into tokens, a web access link, a list field's new choices, version control, a shortcut,
