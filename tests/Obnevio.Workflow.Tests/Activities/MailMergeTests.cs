@@ -2,15 +2,12 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Workflow.ComponentModel;
-using System.Workflow.Runtime;
 using DocumentFormat.OpenXml.Packaging;
 using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.Activities.DocumentEditing;
 using Obnevio.Workflow.Activities.DocumentEditing.Runtime;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.ComponentModel.Compiler;
 using Obnevio.Workflow.ComponentModel.IO;
-using Obnevio.Workflow.Runtime;
 using Xunit;
 using W = DocumentFormat.OpenXml.Wordprocessing;
 
@@ -66,34 +63,41 @@ namespace Obnevio.Workflow.Tests.Activities
             AssertMerged(results.FileBookmark.WorkflowPath, "Dear Alice from Berlin");
         }
 
-        // The designer's Word document step is published by the workflow compiler's publisher with its options; the
-        // published workflow merges a document of this machine through the document editing task executor and keeps
-        // the merged copy as its result file.
+        public class IsolatedRun : MarshalByRefObject
+        {
+            /// <summary>The name of the step's result file and the text of the merged copy.</summary>
+            public string[] MergeDesignedStep(string template)
+            {
+                using (DesignedRun run = new DesignedRun(19206))
+                {
+                    ManipulationOptions manipulations = new ManipulationOptions();
+                    MailMergeOptions merge = new MailMergeOptions();
+                    merge.SimpleMergeItems.Add(new SimpleMergeItem { FieldName = "Name", FieldValue = "Bob" });
+                    manipulations.MailMergeOptions.Add(merge);
+                    var letter = new ManipulateWordDocumentActivityProxy
+                    {
+                        DisplayName = "Letter",
+                        FilePath = new WorkflowFileData(template, WorkflowFileFlags.IsNative),
+                        Manipulations = manipulations,
+                        SaveOptions = new SaveDocumentOptions { RenameFile = true, FileName = "Offer" },
+                    };
+                    Activity root = run.Complete(run.Design(letter), null).WorkflowDefinition;
+                    WorkflowFileData result = ((ManipulateWordDocumentActivity)((CompositeActivity)root).Activities[0]).ResultFile;
+                    using (WordprocessingDocument merged = WordprocessingDocument.Open(WFFile.OpenRead(result.WorkflowPath), false))
+                    {
+                        W.Body body = merged.MainDocumentPart.Document.Body;
+                        return new[] { Path.GetFileName(result.WorkflowPath), string.Concat(body.Descendants<W.Text>().Select(t => t.Text)), body.Descendants<W.SimpleField>().Count().ToString() };
+                    }
+                }
+            }
+        }
+
+        // The designer's Word document step, published through the server's compiler and run, merges a document of this
+        // machine through the document editing task executor and keeps the merged copy as its result file.
         [Fact]
         public void DesignedWordStepIsPublishedAndMergesTheDocumentOfItsOptions()
         {
-            ManipulationOptions manipulations = new ManipulationOptions();
-            MailMergeOptions merge = new MailMergeOptions();
-            merge.SimpleMergeItems.Add(new SimpleMergeItem { FieldName = "Name", FieldValue = "Bob" });
-            manipulations.MailMergeOptions.Add(merge);
-            SequentialWorkflowActivityProxy designed = new SequentialWorkflowActivityProxy { DisplayName = "Workflow" };
-            designed.AddChild(new ManipulateWordDocumentActivityProxy
-            {
-                DisplayName = "Letter",
-                FilePath = new WorkflowFileData(Template(), WorkflowFileFlags.IsNative),
-                Manipulations = manipulations,
-                SaveOptions = new SaveDocumentOptions { RenameFile = true, FileName = "Offer" },
-            });
-            Activity workflow = new ProxyPublisher().Publish(designed);
-            TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
-            tasks.Create("workflowTasks");
-            using (Runtime.Server server = new Runtime.Server(tasks))
-            {
-                Activity root = Assert.IsType<WorkflowCompletedEventArgs>(server.Run(server.Publish("Letter" + DateTime.UtcNow.Ticks, workflow))).WorkflowDefinition;
-                WorkflowFileData result = ((ManipulateWordDocumentActivity)((CompositeActivity)root).Activities[0]).ResultFile;
-                Assert.EndsWith("Offer.docx", result.WorkflowPath);
-                AssertMerged(result.WorkflowPath, "Dear Bob from CITY");
-            }
+            Assert.Equal(new[] { "Offer.docx", "Dear Bob from CITY", "0" }, ManagementHost.InServerDomain<IsolatedRun>("Word").MergeDesignedStep(Template()));
         }
 
         private static void AssertMerged(string file, string text)
