@@ -22,15 +22,63 @@ using RepoServer = Obnevio.RepositoryServer.Server;
 
 namespace Obnevio.Workflow.Tests.PDF
 {
-    // A PDF field writer step made in the designer, published and kept in the workflow markup as the server stores
-    // it: its field step keeps the writer task and the downloaded copy it works on, and its task fills the form
-    // field of the entry's PDF.
+    // A PDF field writer step made in the designer, published through the server's compiler and started on a document
+    // whose electronic file is a PDF form: its steps download the file, fill the chosen field (the processor's run) and
+    // store the form back in the document.
     public class PDFFieldDesignerTests
     {
+        public class IsolatedRun : MarshalByRefObject
+        {
+            /// <summary>The form field's value in the document's file after the run.</summary>
+            public string FillDesignedField(string form)
+            {
+                // The server makes each workflow's folder of files as its runtime starts (WorkflowFileSystem).
+                using (DesignedRun run = new DesignedRun(19207, new Obnevio.Workflow.Runtime.WorkflowFileSystem()))
+                {
+                    ConnectionProfile profile = new ConnectionProfile(run.Name, "localhost", run.Name, "admin", "secret");
+                    int entryId;
+                    using (LFConnection connection = LFConnection.OpenConnection(profile.ToConnectionInfo(), LfsoVersion.Lfso90))
+                    {
+                        ILFDocument doc = (ILFDocument)connection.Repository.CreateNewEntry(LFEntryType.Document);
+                        doc.Create("Form", connection.Repository.RootFolder, null, false);
+                        using (LFElectFile electFile = doc.ElectFile)
+                        {
+                            using (LFElectFileWriteStream stream = electFile.WriteStream)
+                                stream.Import(form);
+                            electFile.Update();
+                        }
+                        entryId = doc.ID;
+                    }
+
+                    PDFFieldWriterActivityProxy fill = new PDFFieldWriterActivityProxy { DisplayName = "Fill", ProfileId = run.Profile.ProfileId };
+                    using (PDFFieldCollection fields = new PDFFieldCollection(form, new List<PDFFieldType>()))
+                        fill.Options.PDFFields = new PDFFieldProxyCollection(fields);
+                    PDFFieldProxy field = fill.Options.PDFFields.Find(f => f.Name == "Name");
+                    field.Selected = true;
+                    PDFUtility.SetFieldValue(field, "Ada");
+                    run.Complete(run.Design(fill), run.Repository.FindEntry(entryId));
+
+                    using (LFConnection connection = LFConnection.OpenConnection(profile.ToConnectionInfo(), LfsoVersion.Lfso90))
+                    using (LFElectFile electFile = ((ILFDocument)connection.Repository.GetEntryById(entryId)).ElectFile)
+                    using (LFElectFileReadStream stream = electFile.ReadStream)
+                        stream.Export(form);
+                    PdfReader reader = new PdfReader(form);
+                    try
+                    {
+                        return reader.AcroFields.GetField("Name");
+                    }
+                    finally
+                    {
+                        reader.Close();
+                    }
+                }
+            }
+        }
+
         [Fact]
         public void PublishedWriterStepFillsTheEntrysPDFField()
         {
-            string name = "PdfDesigned" + DateTime.UtcNow.Ticks, form = Path.GetTempFileName();
+            string form = Path.GetTempFileName();
             using (FileStream stream = File.Create(form))
             {
                 Document document = new Document(PageSize.A4);
@@ -40,57 +88,21 @@ namespace Obnevio.Workflow.Tests.PDF
                 writer.AddAnnotation(new TextField(writer, new Rectangle(100, 700, 300, 720), "Name") { Text = "old" }.GetTextField());
                 document.Close();
             }
-            RepoServer.Open("localhost").CreateRepository(name, "admin", "secret");
-            ConnectionProfile profile = new ConnectionProfile(name, "localhost", name, "admin", "secret");
-            int entryId;
-            using (LFConnection connection = LFConnection.OpenConnection(profile.ToConnectionInfo(), LfsoVersion.Lfso90))
+            // The steps run the processor in a process of its own, which reaches the repository through the folder that the
+            // server's side names (SharedRepositoryTests).
+            string repositories = Path.Combine(Path.GetTempPath(), "pdf-repositories-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("OBNEVIO_REPOSITORY_ROOT", repositories);
+            try
             {
-                ILFDocument doc = (ILFDocument)connection.Repository.CreateNewEntry(LFEntryType.Document);
-                doc.Create("Form", connection.Repository.RootFolder, null, false);
-                using (LFElectFile electFile = doc.ElectFile)
-                {
-                    using (LFElectFileWriteStream stream = electFile.WriteStream)
-                        stream.Import(form);
-                    electFile.Update();
-                }
-                entryId = doc.ID;
+                Assert.Equal("Ada", ManagementHost.InServerDomain<IsolatedRun>("Pdf").FillDesignedField(form));
             }
-
-            PDFFieldWriterActivityProxy fill = new PDFFieldWriterActivityProxy { DisplayName = "Fill" };
-            using (PDFFieldCollection fields = new PDFFieldCollection(form, new List<PDFFieldType>()))
-                fill.Options.PDFFields = new PDFFieldProxyCollection(fields);
-            PDFFieldProxy field = fill.Options.PDFFields.Find(f => f.Name == "Name");
-            field.Selected = true;
-            PDFUtility.SetFieldValue(field, "Ada");
-            SequentialWorkflowActivityProxy designed = new SequentialWorkflowActivityProxy { DisplayName = "Pdf" };
-            designed.AddChild(fill);
-            StringBuilder markup = new StringBuilder();
-            using (XmlWriter writer = XmlWriter.Create(markup))
-                new WorkflowMarkupSerializer().Serialize(writer, new ProxyPublisher().Publish(designed));
-            CompositeActivity stored = (CompositeActivity)new WorkflowMarkupSerializer().Deserialize(XmlReader.Create(new StringReader(markup.ToString())));
-            PDFFormFieldOptions options = ((CompositeActivity)stored.Activities[0]).Activities.OfType<PDFFieldActivity>().Single().Options;
-            Assert.Equal(PDFFormFieldTaskType.FieldWriter, options.TaskType);
-            Assert.False(string.IsNullOrEmpty(options.TargetPDFFile));
-
-            new InProcessPDFExecutor(new PDFFormFieldTaskOptions
+            finally
             {
-                TaskType = options.TaskType,
-                ConnectionProfile = profile,
-                EntryInformation = new EntryInformation82 { Id = entryId },
-                PDFFields = options.PDFFields,
-                PDFGroups = options.PDFGroups,
-                TargetPDFDestination = options.TargetPDFFile,
-                ResultPath = Path.GetTempFileName()
-            }).Execute();
-
-            using (LFConnection connection = LFConnection.OpenConnection(profile.ToConnectionInfo(), LfsoVersion.Lfso90))
-            using (LFElectFile electFile = ((ILFDocument)connection.Repository.GetEntryById(entryId)).ElectFile)
-            using (LFElectFileReadStream stream = electFile.ReadStream)
-                stream.Export(form);
-            PdfReader reader = new PdfReader(form);
-            Assert.Equal("Ada", reader.AcroFields.GetField("Name"));
-            reader.Close();
-            File.Delete(form);
+                Environment.SetEnvironmentVariable("OBNEVIO_REPOSITORY_ROOT", null);
+                File.Delete(form);
+                if (Directory.Exists(repositories))
+                    Directory.Delete(repositories, true);
+            }
         }
     }
 }
