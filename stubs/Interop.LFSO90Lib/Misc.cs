@@ -1,5 +1,6 @@
 // Stands in for the trustee, stamp, certificate, signature, briefcase, business-process and journal objects of the
-// server-object library (LFSO80Lib..LFSO90Lib).
+// server-object library (LFSO80Lib..LFSO90Lib); the server stand-in keeps certificates, business processes, their
+// entities and journals in the repository.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -133,19 +134,37 @@ namespace LFSO90Lib
     }
     public class LFX509Certificate : ILFX509Certificate { }
 
+    /// <summary>The certificates the repository keeps, each tied to a trustee.</summary>
     public class ILFCertificateStore : ILFObject
     {
-        static readonly List<LFX509Certificate> store = new List<LFX509Certificate>();
-        ILFCollection Of(IEnumerable<LFX509Certificate> list) => new ILFCollection(list.Select(c => (object)In(c)));
-        public ILFCollection GetAllCertificatesInStore() { lock (store) return Of(store.ToList()); }
-        public LFX509Certificate GetCertificateByThumbprint(string thumbprint) { lock (store) return store.FirstOrDefault(c => string.Equals(c.Thumbprint, thumbprint, StringComparison.OrdinalIgnoreCase)) ?? throw new RepositoryError(ErrorCodes.EntryNotFound, "Certificate not found: " + thumbprint); }
-        public ILFCollection GetCertificatesWithAssociatedSID(string sid, bool recurseGroups = false) { lock (store) return Of(store.Where(c => c.associatedSid == sid).ToList()); }
-        public ILFCollection GetCertificatesWithSubject(string subject) { lock (store) return Of(store.Where(c => c.Subject.IndexOf(subject, StringComparison.OrdinalIgnoreCase) >= 0).ToList()); }
-        public void RemoveCertificate(object certificate) { lock (store) store.Remove((LFX509Certificate)certificate); }
-        public void RemoveCertificateByThumbprint(string thumbprint) { lock (store) store.RemoveAll(c => string.Equals(c.Thumbprint, thumbprint, StringComparison.OrdinalIgnoreCase)); }
+        List<LFX509Certificate> All()
+        {
+            Repository r = Repo;
+            lock (r.Sync)
+                return r.Certificates.Select(c => In(new LFX509Certificate { certificate = new System.Security.Cryptography.X509Certificates.X509Certificate2(c.RawData), associatedSid = c.AssociatedSid })).ToList();
+        }
+        ILFCollection Of(IEnumerable<LFX509Certificate> list) => new ILFCollection(list.Cast<object>());
+        static bool Is(ILFX509Certificate c, string thumbprint) => string.Equals(c.Thumbprint, thumbprint, StringComparison.OrdinalIgnoreCase);
+        void Remove(Func<ILFX509Certificate, bool> match)
+        {
+            Repository r = Repo;
+            using (r.Change())
+                r.Certificates.RemoveAll(c => match(new LFX509Certificate { certificate = new System.Security.Cryptography.X509Certificates.X509Certificate2(c.RawData), associatedSid = c.AssociatedSid }));
+        }
+        public ILFCollection GetAllCertificatesInStore() => Of(All());
+        public LFX509Certificate GetCertificateByThumbprint(string thumbprint) => All().FirstOrDefault(c => Is(c, thumbprint)) ?? throw new RepositoryError(ErrorCodes.EntryNotFound, "Certificate not found: " + thumbprint);
+        public ILFCollection GetCertificatesWithAssociatedSID(string sid, bool recurseGroups = false) => Of(All().Where(c => c.associatedSid == sid));
+        public ILFCollection GetCertificatesWithSubject(string subject) => Of(All().Where(c => c.Subject.IndexOf(subject, StringComparison.OrdinalIgnoreCase) >= 0));
+        public void RemoveCertificate(object certificate)
+        {
+            var removed = (LFX509Certificate)certificate;
+            Remove(c => Is(c, removed.Thumbprint) && c.associatedSid == removed.associatedSid);
+        }
+        public void RemoveCertificateByThumbprint(string thumbprint) => Remove(c => Is(c, thumbprint));
         public void AddCertificate(object rawData, string sid)
         {
-            lock (store) store.Add(new LFX509Certificate { certificate = new System.Security.Cryptography.X509Certificates.X509Certificate2((byte[])rawData), associatedSid = sid });
+            Repository r = Repo;
+            using (r.Change()) r.Certificates.Add(new Certificate { Id = r.NextId(), RawData = (byte[])rawData, AssociatedSid = sid });
         }
     }
 
@@ -324,44 +343,76 @@ namespace LFSO90Lib
         public override void Dispose() => received.Dispose();
     }
 
-    // ---- business processes
+    // ---- business processes, their entities and journals, kept in the repository
 
     public class ILFBusinessProcess : ILFObject
     {
-        public int ID { get; internal set; }
-        public string Name { get; set; }
-        public int Version { get; set; }
-        public string Definition { get; set; }
-        public string Source { get; set; }
-        public string StartInstructions { get; set; }
-        public string SecurityPolicy { get; set; }
-        public int Flags { get; set; }
-        public long Executions { get; set; }
-        public double AverageDuration { get; set; }
-        public double MaximumDuration { get; set; }
-        public void Create(object database) { session = session ?? ((ILFObject)database).session; ID = Repo.NextId(); BusinessProcessStore.Processes.Add(this); }
-        public void Update() { }
-        public void Delete() => BusinessProcessStore.Processes.Remove(this);
+        internal BusinessProcess process = new BusinessProcess();
+        public int ID => process.Id;
+        public string Name { get => process.Name; set => process.Name = value; }
+        public int Version { get => process.Version; set => process.Version = value; }
+        public string Definition { get => process.Definition; set => process.Definition = value; }
+        public string Source { get => process.Source; set => process.Source = value; }
+        public string StartInstructions { get => process.StartInstructions; set => process.StartInstructions = value; }
+        public string SecurityPolicy { get => process.SecurityPolicy; set => process.SecurityPolicy = value; }
+        public int Flags { get => process.Flags; set => process.Flags = value; }
+        public long Executions { get => process.Executions; set => process.Executions = value; }
+        public double AverageDuration { get => process.AverageDuration; set => process.AverageDuration = value; }
+        public double MaximumDuration { get => process.MaximumDuration; set => process.MaximumDuration = value; }
+        public void Create(object database)
+        {
+            session = session ?? ((ILFObject)database).session;
+            Repository r = Repo;
+            using (r.Change())
+            {
+                process.Id = r.NextId();
+                r.BusinessProcesses.Add(process);
+            }
+        }
+        /// <summary>Writes the process's changes to the repository.</summary>
+        public void Update() { using (Repo.Change()) { } }
+        public void Delete() { Repository r = Repo; using (r.Change()) r.BusinessProcesses.RemoveAll(p => p.Id == ID); }
     }
 
     public class ILFBusinessProcessEntity : ILFObject
     {
-        public int ID { get; internal set; }
-        public string Name { get; set; }
-        public int BusinessProcessID { get; set; }
+        internal BusinessProcessEntity entity = new BusinessProcessEntity();
+        public int ID => (int)entity.Id;
+        public string Name { get => entity.Name; set => entity.Name = value; }
+        public int BusinessProcessID { get => entity.BusinessProcessId; set => entity.BusinessProcessId = value; }
         /// <summary>The parent entity's id, or null for none.</summary>
-        public object ParentEntityID { get; set; }
-        public string SourceID { get; set; }
-        public string Status { get; set; }
-        public DateTime StartDate { get; set; }
+        public object ParentEntityID { get => entity.ParentEntityId == 0 ? null : (object)entity.ParentEntityId; set => entity.ParentEntityId = value == null ? 0 : Convert.ToInt64(value); }
+        public string SourceID { get => entity.SourceId; set => entity.SourceId = value; }
+        public string Status { get => entity.Status; set => entity.Status = value; }
+        public DateTime StartDate { get => Local(entity.StartTimeUtc); set => entity.StartTimeUtc = Utc(value); }
         /// <summary>The end date, or null while the entity runs.</summary>
-        public object EndDate { get; set; }
-        public string UserInstructions { get; set; }
-        public object AssociatedEntryIDs { get; set; } = new int[0];
-        public object AssociatedTrusteeSIDs { get; set; } = new string[0];
-        public void Create(object database) { session = session ?? ((ILFObject)database).session; ID = Repo.NextId(); BusinessProcessStore.Entities.Add(this); }
-        public void Update() { }
-        public void Delete() => BusinessProcessStore.Entities.Remove(this);
+        public object EndDate { get => entity.EndTimeUtc == DateTime.MinValue ? null : (object)Local(entity.EndTimeUtc); set => entity.EndTimeUtc = value == null ? DateTime.MinValue : Utc(Convert.ToDateTime(value)); }
+        public string UserInstructions { get => entity.UserInstructions; set => entity.UserInstructions = value; }
+        public object AssociatedEntryIDs
+        {
+            get => entity.EntryIds.ToArray();
+            set { entity.EntryIds.Clear(); entity.EntryIds.AddRange((int[])value ?? new int[0]); }
+        }
+        public object AssociatedTrusteeSIDs
+        {
+            get => entity.TrusteeSids.ToArray();
+            set { entity.TrusteeSids.Clear(); entity.TrusteeSids.AddRange((string[])value ?? new string[0]); }
+        }
+        static DateTime Local(DateTime utc) => utc == DateTime.MinValue ? utc : utc.ToLocalTime();
+        static DateTime Utc(DateTime time) => time == DateTime.MinValue ? time : time.ToUniversalTime();
+        public void Create(object database)
+        {
+            session = session ?? ((ILFObject)database).session;
+            Repository r = Repo;
+            using (r.Change())
+            {
+                entity.Id = r.NextId();
+                r.BusinessProcessEntities.Add(entity);
+            }
+        }
+        /// <summary>Writes the entity's changes to the repository.</summary>
+        public void Update() { using (Repo.Change()) { } }
+        public void Delete() { Repository r = Repo; using (r.Change()) r.BusinessProcessEntities.RemoveAll(e => e.Id == ID); }
     }
 
     public class LFBusinessProcess : ILFBusinessProcess { }
@@ -369,28 +420,24 @@ namespace LFSO90Lib
     public class LFBusinessProcessEntity : ILFBusinessProcessEntity { }
     public class LFBusinessProcessEntityClass : LFBusinessProcessEntity { }
 
-    static class BusinessProcessStore
-    {
-        public static readonly List<ILFBusinessProcess> Processes = new List<ILFBusinessProcess>();
-        public static readonly List<ILFBusinessProcessEntity> Entities = new List<ILFBusinessProcessEntity>();
-    }
-
     public class ILFBusinessProcessDatabase : ILFObject
     {
-        static List<ILFBusinessProcess> P => BusinessProcessStore.Processes;
-        static List<ILFBusinessProcessEntity> E => BusinessProcessStore.Entities;
+        List<ILFBusinessProcess> P { get { Repository r = Repo; lock (r.Sync) return r.BusinessProcesses.Select(p => (ILFBusinessProcess)In(new LFBusinessProcessClass { process = p })).ToList(); } }
+        List<ILFBusinessProcessEntity> E { get { Repository r = Repo; lock (r.Sync) return r.BusinessProcessEntities.Select(e => (ILFBusinessProcessEntity)In(new LFBusinessProcessEntityClass { entity = e })).ToList(); } }
         public ILFCollection GetAllProcesses() => new ILFCollection(P.Cast<object>());
         public ILFCollection GetProcessesByName(string name) => new ILFCollection(P.Where(p => p.Name == name).Cast<object>());
         public ILFBusinessProcess LookupProcessByID(int id) => P.FirstOrDefault(p => p.ID == id) ?? throw new RepositoryError(ErrorCodes.EntryNotFound, "Process not found: " + id);
-        public void DeleteProcessByID(int id) => P.RemoveAll(p => p.ID == id);
+        public void DeleteProcessByID(int id) { Repository r = Repo; using (r.Change()) r.BusinessProcesses.RemoveAll(p => p.Id == id); }
         public ILFBusinessProcessEntity LookupEntityByID(long id) => E.FirstOrDefault(p => p.ID == id) ?? throw new RepositoryError(ErrorCodes.EntryNotFound, "Entity not found: " + id);
-        public void DeleteEntityByID(long id, int flags) => E.RemoveAll(p => p.ID == id);
+        public void DeleteEntityByID(long id, int flags) { Repository r = Repo; using (r.Change()) r.BusinessProcessEntities.RemoveAll(e => e.Id == id); }
         public ILFCollection GetEntitiesByEntryID(int entryId) => new ILFCollection(E.Where(x => ((int[])x.AssociatedEntryIDs).Contains(entryId)).Cast<object>());
         public ILFCollection GetEntitiesByParentID(long parentId) => new ILFCollection(E.Where(x => x.ParentEntityID != null && Convert.ToInt64(x.ParentEntityID) == parentId).Cast<object>());
         public ILFCollection GetEntitiesBySource(string sourceId) => new ILFCollection(E.Where(x => x.SourceID == sourceId).Cast<object>());
     }
 
-    // ---- journals: named lists of text entries attached to the repository
+    // ---- journals: named lists of text entries of the repository; the journal attached to an object is the one named
+    // after it: a business process entity's "BPENTITY$" and its id (the name the connection layer opens it by), an entry's
+    // "ENTRY$" and its id
 
     public class ILFJournalEntry : ILFObject
     {
@@ -402,42 +449,49 @@ namespace LFSO90Lib
 
     public class ILFJournal : ILFObject
     {
-        static readonly Dictionary<int, ILFJournal> journals = new Dictionary<int, ILFJournal>();
-        static readonly Dictionary<int, List<ILFJournalEntry>> store = new Dictionary<int, List<ILFJournalEntry>>();
-        List<ILFJournalEntry> entries { get { lock (store) { if (!store.TryGetValue(ID, out List<ILFJournalEntry> l)) store[ID] = l = new List<ILFJournalEntry>(); return l; } } }
+        Journal journal;
         int current = -1;
-        public int ID { get; private set; }
-        public string Name { get; set; }
+        List<JournalEntry> Entries { get { Repository r = Repo; lock (r.Sync) return journal.Entries.ToList(); } }
+        public int ID => journal?.Id ?? 0;
+        public string Name { get => journal?.Name; set { if (journal != null) journal.Name = value; } }
         /// <summary>Opens the journal named <paramref name="name"/>, creating it when there is none; true when created.</summary>
         public bool CreateJournal(object owner, string name)
         {
-            lock (journals)
+            session = session ?? ((ILFObject)owner).session;
+            Repository r = Repo;
+            using (r.Change())
             {
-                ILFJournal existing = journals.Values.FirstOrDefault(j => j.Name == name);
-                if (existing != null) { ID = existing.ID; Name = name; return false; }
-                ID = journals.Count + 1; Name = name; journals[ID] = this;
+                journal = r.Journals.FirstOrDefault(j => string.Equals(j.Name, name, StringComparison.OrdinalIgnoreCase));
+                if (journal != null) return false;
+                r.Journals.Add(journal = new Journal { Id = r.NextId(), Name = name });
                 return true;
             }
         }
-        /// <summary>Attaches a journal to <paramref name="owner"/>; true when it had none yet.</summary>
-        public bool CreateAttachedJournal(object owner)
+        /// <summary>Attaches a journal to <paramref name="owner"/> (an entry or a business process entity); true when it had none yet.</summary>
+        public bool CreateAttachedJournal(object owner) =>
+            CreateJournal(owner, owner is ILFEntry entry ? "ENTRY$" + entry.ID : "BPENTITY$" + ((ILFBusinessProcessEntity)owner).ID);
+        public int AppendEntry(string schema, string text)
         {
-            lock (attached)
+            using (Repo.Change())
             {
-                if (attached.Contains(owner)) return false;
-                attached.Add(owner);
-                CreateJournal(owner, owner.ToString());
-                return true;
+                var e = new JournalEntry { Id = journal.Entries.Count == 0 ? 1 : journal.Entries.Max(x => x.Id) + 1, Schema = schema, Text = text, TimestampUtc = DateTime.UtcNow };
+                journal.Entries.Add(e);
+                return (int)e.Id;
             }
         }
-        static readonly HashSet<object> attached = new HashSet<object>();
-        public int AppendEntry(string schema, string text) { var e = new ILFJournalEntry { ID = entries.Count + 1, Schema = schema, Text = text, Timestamp = DateTime.Now }; entries.Add(e); return e.ID; }
-        public void DeleteEntry(long id) => entries.RemoveAll(e => e.ID == id);
+        public void DeleteEntry(long id) { using (Repo.Change()) journal.Entries.RemoveAll(e => e.Id == id); }
         public void Commit() { }
-        public void Delete() { lock (journals) journals.Remove(ID); }
+        public void Delete() { Repository r = Repo; using (r.Change()) r.Journals.RemoveAll(j => j.Id == ID); }
         public void Reset() => current = -1;
-        public bool MoveNext() => ++current < entries.Count;
-        public ILFJournalEntry Current => entries[current];
+        public bool MoveNext() => ++current < Entries.Count;
+        public ILFJournalEntry Current
+        {
+            get
+            {
+                JournalEntry e = Entries[current];
+                return In(new ILFJournalEntry { ID = (int)e.Id, Schema = e.Schema, Text = e.Text, Timestamp = e.TimestampUtc.ToLocalTime() });
+            }
+        }
         public int CurrentEntryID => Current.ID;
         public string CurrentEntrySchema => Current.Schema;
         public string CurrentEntryText => Current.Text;

@@ -1,5 +1,5 @@
 // Stands in for the business processes, their entities and journals, the repository's options, certificates and
-// briefcases of the repository's .NET client library, over the repository server stand-in.
+// briefcases of the repository's .NET client library, over the repository server stand-in (which keeps them in the repository).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,148 +11,171 @@ using Core = Obnevio.RepositoryServer;
 
 namespace Obnevio.RepositoryAccess
 {
-    // ---- business processes, kept per repository
-
-    static class ProcessStore
-    {
-        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Core.Repository, List<BusinessProcessInfo>> processes = new System.Runtime.CompilerServices.ConditionalWeakTable<Core.Repository, List<BusinessProcessInfo>>();
-        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Core.Repository, List<BusinessProcessEntityInfo>> entities = new System.Runtime.CompilerServices.ConditionalWeakTable<Core.Repository, List<BusinessProcessEntityInfo>>();
-        internal static List<BusinessProcessInfo> Processes(Session s) => processes.GetOrCreateValue(s.Repo);
-        internal static List<BusinessProcessEntityInfo> Entities(Session s) => entities.GetOrCreateValue(s.Repo);
-    }
+    // ---- business processes, their entities and journals, kept in the repository
 
     public class BusinessProcessInfo
     {
         readonly Session session;
-        public BusinessProcessInfo(Session session) { this.session = session; }
-        public int Id { get; internal set; }
-        public string Name { get; set; }
-        public int Version { get; set; }
-        public string Definition { get; set; }
-        public string Source { get; set; }
-        public string StartInstructions { get; set; }
-        public string SecurityPolicy { get; set; }
-        public int Flags { get; set; }
-        public long Executions { get; set; }
-        public double AverageDuration { get; set; }
-        public double MaximumDuration { get; set; }
+        readonly Core.BusinessProcess process;
+        public BusinessProcessInfo(Session session) : this(session, new Core.BusinessProcess()) { }
+        internal BusinessProcessInfo(Session session, Core.BusinessProcess process) { this.session = session; this.process = process; }
+        internal Core.BusinessProcess P => process;
+        public int Id => process.Id;
+        public string Name { get => process.Name; set => process.Name = value; }
+        public int Version { get => process.Version; set => process.Version = value; }
+        public string Definition { get => process.Definition; set => process.Definition = value; }
+        public string Source { get => process.Source; set => process.Source = value; }
+        public string StartInstructions { get => process.StartInstructions; set => process.StartInstructions = value; }
+        public string SecurityPolicy { get => process.SecurityPolicy; set => process.SecurityPolicy = value; }
+        public int Flags { get => process.Flags; set => process.Flags = value; }
+        public long Executions { get => process.Executions; set => process.Executions = value; }
+        public double AverageDuration { get => process.AverageDuration; set => process.AverageDuration = value; }
+        public double MaximumDuration { get => process.MaximumDuration; set => process.MaximumDuration = value; }
         bool deleted;
         public void Delete() => deleted = true;
-        public void Save() { if (deleted) ProcessStore.Processes(session).Remove(this); }
+        /// <summary>Writes the process's changes to the repository, or removes it when it was deleted.</summary>
+        public void Save()
+        {
+            Core.Repository r = session.Repo;
+            using (r.Change())
+                if (deleted) r.BusinessProcesses.RemoveAll(p => p.Id == Id);
+        }
     }
 
     public class BusinessProcessInfoReader : ObnevioObjectReader<BusinessProcessInfo> { internal BusinessProcessInfoReader(IEnumerable<BusinessProcessInfo> items) : base(items) { } }
 
     public static class BusinessProcess
     {
+        static List<BusinessProcessInfo> All(Session s) { Core.Repository r = s.Repo; lock (r.Sync) return r.BusinessProcesses.Select(p => new BusinessProcessInfo(s, p)).ToList(); }
         public static BusinessProcessInfo Create(BusinessProcessInfo info, Session session)
         {
-            info.Id = session.Repo.NextId();
-            ProcessStore.Processes(session).Add(info);
+            Core.Repository r = session.Repo;
+            using (r.Change())
+            {
+                info.P.Id = r.NextId();
+                r.BusinessProcesses.Add(info.P);
+            }
             return info;
         }
         public static BusinessProcessInfo GetInfo(int id, Session session) =>
-            ProcessStore.Processes(session).FirstOrDefault(p => p.Id == id) ?? throw new ObnevioRepositoryException("Business process not found: " + id, Core.ErrorCodes.EntryNotFound);
-        public static BusinessProcessInfoReader EnumAll(Session session) => new BusinessProcessInfoReader(ProcessStore.Processes(session).ToList());
-        public static BusinessProcessInfoReader EnumByName(string name, Session session) => new BusinessProcessInfoReader(ProcessStore.Processes(session).Where(p => p.Name == name).ToList());
-        public static void Delete(int id, Session session) => ProcessStore.Processes(session).RemoveAll(p => p.Id == id);
+            All(session).FirstOrDefault(p => p.Id == id) ?? throw new ObnevioRepositoryException("Business process not found: " + id, Core.ErrorCodes.EntryNotFound);
+        public static BusinessProcessInfoReader EnumAll(Session session) => new BusinessProcessInfoReader(All(session));
+        public static BusinessProcessInfoReader EnumByName(string name, Session session) => new BusinessProcessInfoReader(All(session).Where(p => p.Name == name));
+        public static void Delete(int id, Session session) { Core.Repository r = session.Repo; using (r.Change()) r.BusinessProcesses.RemoveAll(p => p.Id == id); }
     }
 
     public class BusinessProcessEntityInfo
     {
         readonly Session session;
-        readonly List<int> entries = new List<int>();
-        readonly List<SecurityIdentifier> trustees = new List<SecurityIdentifier>();
-        public BusinessProcessEntityInfo(Session session) { this.session = session; }
+        readonly Core.BusinessProcessEntity entity;
+        public BusinessProcessEntityInfo(Session session) : this(session, new Core.BusinessProcessEntity()) { }
+        internal BusinessProcessEntityInfo(Session session, Core.BusinessProcessEntity entity) { this.session = session; this.entity = entity; }
         internal Session Session => session;
-        public long Id { get; internal set; }
-        public string Name { get; set; }
-        public int BusinessProcessId { get; set; }
-        public long ParentEntityId { get; set; }
-        public string SourceId { get; set; }
-        public string Status { get; set; }
-        public DateTime StartTimeUtc { get; set; }
+        internal Core.BusinessProcessEntity E => entity;
+        public long Id => entity.Id;
+        public string Name { get => entity.Name; set => entity.Name = value; }
+        public int BusinessProcessId { get => entity.BusinessProcessId; set => entity.BusinessProcessId = value; }
+        public long ParentEntityId { get => entity.ParentEntityId; set => entity.ParentEntityId = value; }
+        public string SourceId { get => entity.SourceId; set => entity.SourceId = value; }
+        public string Status { get => entity.Status; set => entity.Status = value; }
+        public DateTime StartTimeUtc { get => entity.StartTimeUtc; set => entity.StartTimeUtc = value; }
         public DateTime StartTime => StartTimeUtc == DateTime.MinValue ? DateTime.MinValue : StartTimeUtc.ToLocalTime();
-        public DateTime EndTimeUtc { get; set; }
+        public DateTime EndTimeUtc { get => entity.EndTimeUtc; set => entity.EndTimeUtc = value; }
         public DateTime EndTime => EndTimeUtc == DateTime.MinValue ? DateTime.MinValue : EndTimeUtc.ToLocalTime();
-        public string UserInstructions { get; set; }
-        public int[] AssociatedEntryIds => entries.ToArray();
-        public IList<SecurityIdentifier> AssociatedTrusteeSids => trustees.ToList();
-        public void ClearAssociatedEntries() => entries.Clear();
-        public void AddAssociatedEntries(IEnumerable<int> ids) => entries.AddRange(ids ?? new int[0]);
-        public void ClearAssociatedTrustees() => trustees.Clear();
-        public void AddAssociatedTrustees(IEnumerable<SecurityIdentifier> sids) => trustees.AddRange(sids ?? new SecurityIdentifier[0]);
+        public string UserInstructions { get => entity.UserInstructions; set => entity.UserInstructions = value; }
+        public int[] AssociatedEntryIds => entity.EntryIds.ToArray();
+        public IList<SecurityIdentifier> AssociatedTrusteeSids => entity.TrusteeSids.Select(sid => new SecurityIdentifier(sid)).ToList();
+        public void ClearAssociatedEntries() => entity.EntryIds.Clear();
+        public void AddAssociatedEntries(IEnumerable<int> ids) => entity.EntryIds.AddRange(ids ?? new int[0]);
+        public void ClearAssociatedTrustees() => entity.TrusteeSids.Clear();
+        public void AddAssociatedTrustees(IEnumerable<SecurityIdentifier> sids) => entity.TrusteeSids.AddRange((sids ?? new SecurityIdentifier[0]).Select(sid => sid.Value));
         bool deleted;
         public void Delete() => deleted = true;
-        public void Save() { if (deleted) ProcessStore.Entities(session).Remove(this); }
+        /// <summary>Writes the entity's changes to the repository, or removes it when it was deleted.</summary>
+        public void Save()
+        {
+            Core.Repository r = session.Repo;
+            using (r.Change())
+                if (deleted) r.BusinessProcessEntities.RemoveAll(e => e.Id == Id);
+        }
     }
 
     public class BusinessProcessEntityInfoReader : ObnevioObjectReader<BusinessProcessEntityInfo> { internal BusinessProcessEntityInfoReader(IEnumerable<BusinessProcessEntityInfo> items) : base(items) { } }
 
     public static class BusinessProcessEntity
     {
-        static List<BusinessProcessEntityInfo> E(Session s) => ProcessStore.Entities(s);
+        static List<BusinessProcessEntityInfo> All(Session s) { Core.Repository r = s.Repo; lock (r.Sync) return r.BusinessProcessEntities.Select(e => new BusinessProcessEntityInfo(s, e)).ToList(); }
+        static int Remove(Session s, Predicate<Core.BusinessProcessEntity> match) { Core.Repository r = s.Repo; using (r.Change()) return r.BusinessProcessEntities.RemoveAll(match); }
         public static BusinessProcessEntityInfo Create(BusinessProcessEntityInfo info, Session session)
         {
-            info.Id = session.Repo.NextId();
-            E(session).Add(info);
+            Core.Repository r = session.Repo;
+            using (r.Change())
+            {
+                info.E.Id = r.NextId();
+                r.BusinessProcessEntities.Add(info.E);
+            }
             return info;
         }
         public static BusinessProcessEntityInfo GetInfo(long id, Session session) =>
-            E(session).FirstOrDefault(e => e.Id == id) ?? throw new ObnevioRepositoryException("Business process entity not found: " + id, Core.ErrorCodes.EntryNotFound);
-        public static BusinessProcessEntityInfoReader EnumBySource(string sourceId, Session session) => new BusinessProcessEntityInfoReader(E(session).Where(e => e.SourceId == sourceId).ToList());
-        public static BusinessProcessEntityInfoReader EnumByParent(long parentId, Session session) => new BusinessProcessEntityInfoReader(E(session).Where(e => e.ParentEntityId == parentId).ToList());
-        public static BusinessProcessEntityInfoReader EnumByEntry(int entryId, Session session) => new BusinessProcessEntityInfoReader(E(session).Where(e => e.AssociatedEntryIds.Contains(entryId)).ToList());
-        public static void Delete(long id, Session session) => E(session).RemoveAll(e => e.Id == id);
+            All(session).FirstOrDefault(e => e.Id == id) ?? throw new ObnevioRepositoryException("Business process entity not found: " + id, Core.ErrorCodes.EntryNotFound);
+        public static BusinessProcessEntityInfoReader EnumBySource(string sourceId, Session session) => new BusinessProcessEntityInfoReader(All(session).Where(e => e.SourceId == sourceId));
+        public static BusinessProcessEntityInfoReader EnumByParent(long parentId, Session session) => new BusinessProcessEntityInfoReader(All(session).Where(e => e.ParentEntityId == parentId));
+        public static BusinessProcessEntityInfoReader EnumByEntry(int entryId, Session session) => new BusinessProcessEntityInfoReader(All(session).Where(e => e.AssociatedEntryIds.Contains(entryId)));
+        public static void Delete(long id, Session session) => Remove(session, e => e.Id == id);
         /// <summary>Removes the entities tied to an entry; gives how many there were.</summary>
-        public static int DeleteByEntry(int entryId, Session session) => E(session).RemoveAll(e => e.AssociatedEntryIds.Contains(entryId));
+        public static int DeleteByEntry(int entryId, Session session) => Remove(session, e => e.EntryIds.Contains(entryId));
     }
 
-    /// <summary>A journal: numbered text entries, kept under a name or for an object such as a business process entity.</summary>
+    /// <summary>
+    /// A journal of the repository: numbered text entries, kept under a name. The journal attached to an object is the one
+    /// named after it: a business process entity's "BPENTITY$" and its id (the name the connection layer opens it by), an
+    /// entry's "ENTRY$" and its id.
+    /// </summary>
     public class Journal
     {
-        static readonly Dictionary<string, Journal> named = new Dictionary<string, Journal>(StringComparer.OrdinalIgnoreCase);
-        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<object, Journal> attached = new System.Runtime.CompilerServices.ConditionalWeakTable<object, Journal>();
-        static int lastId;
-        readonly List<JournalEntry> entries = new List<JournalEntry>();
-        Journal(string name) { Name = name; Id = System.Threading.Interlocked.Increment(ref lastId); }
-        public Journal(BusinessProcessEntityInfo entity) : this(Attached(entity, out bool _)) { }
-        Journal(Journal shared) { Name = shared.Name; Id = shared.Id; entries = shared.entries; }
-        public int Id { get; }
-        public string Name { get; }
+        readonly Session session;
+        readonly Core.Journal journal;
+        Journal(Session session, Core.Journal journal) { this.session = session; this.journal = journal; }
+        public Journal(BusinessProcessEntityInfo entity) : this(entity.Session, Find(entity.Session, NameOf(entity), out _)) { }
+        public int Id => journal.Id;
+        public string Name => journal.Name;
         /// <summary>The journal of this name in the session's repository; <paramref name="createdNew"/> tells whether it was made now.</summary>
-        public static Journal Open(string name, Session session, out bool createdNew)
+        public static Journal Open(string name, Session session, out bool createdNew) => new Journal(session, Find(session, name, out createdNew));
+        /// <summary>The journal kept for <paramref name="owner"/> (an entry or a business process entity).</summary>
+        public static Journal Attached(object owner, out bool createdNew) =>
+            Open(NameOf(owner), owner is EntryInfo entry ? entry.session : ((BusinessProcessEntityInfo)owner).Session, out createdNew);
+        static string NameOf(object owner) => owner is EntryInfo entry ? "ENTRY$" + entry.Id : "BPENTITY$" + ((BusinessProcessEntityInfo)owner).Id;
+        static Core.Journal Find(Session session, string name, out bool createdNew)
         {
-            string key = session.Repo.Guid + "|" + name;
-            lock (named)
+            Core.Repository r = session.Repo;
+            using (r.Change())
             {
-                createdNew = !named.TryGetValue(key, out Journal j);
-                if (createdNew) named[key] = j = new Journal(name);
-                return j;
+                Core.Journal journal = r.Journals.FirstOrDefault(j => string.Equals(j.Name, name, StringComparison.OrdinalIgnoreCase));
+                createdNew = journal == null;
+                if (createdNew) r.Journals.Add(journal = new Core.Journal { Id = r.NextId(), Name = name });
+                return journal;
             }
         }
-        /// <summary>The journal kept for <paramref name="owner"/>.</summary>
-        public static Journal Attached(object owner, out bool createdNew)
+        public IList<JournalEntry> Entries
         {
-            lock (named)
+            get
             {
-                createdNew = !attached.TryGetValue(owner, out Journal j);
-                if (createdNew) attached.Add(owner, j = new Journal(owner.GetType().Name));
-                return j;
+                Core.Repository r = session.Repo;
+                lock (r.Sync) return journal.Entries.Select(e => new JournalEntry { Id = e.Id, Schema = e.Schema, Text = e.Text, TimestampUtc = e.TimestampUtc }).ToList();
             }
         }
-        public IList<JournalEntry> Entries { get { lock (entries) return entries.ToList(); } }
         public JournalEntry AddEntry(string schema, string text)
         {
-            lock (entries)
+            Core.Repository r = session.Repo;
+            using (r.Change())
             {
-                var entry = new JournalEntry { Id = entries.Count == 0 ? 1 : entries.Max(e => e.Id) + 1, Schema = schema, Text = text, TimestampUtc = DateTime.UtcNow };
-                entries.Add(entry);
-                return entry;
+                var entry = new Core.JournalEntry { Id = journal.Entries.Count == 0 ? 1 : journal.Entries.Max(e => e.Id) + 1, Schema = schema, Text = text, TimestampUtc = DateTime.UtcNow };
+                journal.Entries.Add(entry);
+                return new JournalEntry { Id = entry.Id, Schema = schema, Text = text, TimestampUtc = entry.TimestampUtc };
             }
         }
-        public void DeleteEntry(long id) { lock (entries) entries.RemoveAll(e => e.Id == id); }
-        public void Delete() { lock (entries) entries.Clear(); }
+        public void DeleteEntry(long id) { Core.Repository r = session.Repo; using (r.Change()) journal.Entries.RemoveAll(e => e.Id == id); }
+        public void Delete() { Core.Repository r = session.Repo; using (r.Change()) r.Journals.RemoveAll(j => j.Id == Id); }
     }
 
     public class JournalEntry
@@ -191,20 +214,23 @@ namespace Obnevio.RepositoryAccess
     /// <summary>The certificates the repository keeps, each tied to a trustee.</summary>
     public class LfCertificateStore
     {
-        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Core.Repository, List<LfX509Certificate>> stores = new System.Runtime.CompilerServices.ConditionalWeakTable<Core.Repository, List<LfX509Certificate>>();
-        readonly List<LfX509Certificate> store;
-        public LfCertificateStore(Session session) { store = stores.GetOrCreateValue(session.Repo); }
-        public IList<LfX509Certificate> GetAllCertificates() { lock (store) return store.ToList(); }
-        public LfX509Certificate GetCertificate(string thumbprint)
+        readonly Session session;
+        public LfCertificateStore(Session session) { this.session = session; }
+        static LfX509Certificate Of(Core.Certificate c) => new LfX509Certificate(new X509Certificate2(c.RawData), c.AssociatedSid == null ? null : new SecurityIdentifier(c.AssociatedSid));
+        IList<LfX509Certificate> Where(Func<LfX509Certificate, bool> match) { Core.Repository r = session.Repo; lock (r.Sync) return r.Certificates.Select(Of).Where(match).ToList(); }
+        void Remove(Func<LfX509Certificate, bool> match) { Core.Repository r = session.Repo; using (r.Change()) r.Certificates.RemoveAll(c => match(Of(c))); }
+        static bool Is(LfX509Certificate c, string thumbprint) => string.Equals(c.Certificate.Thumbprint, thumbprint, StringComparison.OrdinalIgnoreCase);
+        public IList<LfX509Certificate> GetAllCertificates() => Where(c => true);
+        public LfX509Certificate GetCertificate(string thumbprint) =>
+            Where(c => Is(c, thumbprint)).FirstOrDefault() ?? throw new ObnevioRepositoryException("Certificate not found: " + thumbprint, Core.ErrorCodes.EntryNotFound);
+        public IList<LfX509Certificate> GetCertificates(SecurityIdentifier sid, bool recurseGroups) => Where(c => c.AssociatedSid == sid);
+        public void AddCertificate(X509Certificate2 certificate, SecurityIdentifier sid)
         {
-            lock (store)
-                return store.FirstOrDefault(c => string.Equals(c.Certificate.Thumbprint, thumbprint, StringComparison.OrdinalIgnoreCase))
-                    ?? throw new ObnevioRepositoryException("Certificate not found: " + thumbprint, Core.ErrorCodes.EntryNotFound);
+            Core.Repository r = session.Repo;
+            using (r.Change()) r.Certificates.Add(new Core.Certificate { Id = r.NextId(), RawData = certificate.RawData, AssociatedSid = sid?.Value });
         }
-        public IList<LfX509Certificate> GetCertificates(SecurityIdentifier sid, bool recurseGroups) { lock (store) return store.Where(c => c.AssociatedSid == sid).ToList(); }
-        public void AddCertificate(X509Certificate2 certificate, SecurityIdentifier sid) { lock (store) store.Add(new LfX509Certificate(certificate, sid)); }
-        public void RemoveCertificate(LfX509Certificate certificate) { lock (store) store.Remove(certificate); }
-        public void RemoveCertificate(string thumbprint) { lock (store) store.RemoveAll(c => string.Equals(c.Certificate.Thumbprint, thumbprint, StringComparison.OrdinalIgnoreCase)); }
+        public void RemoveCertificate(LfX509Certificate certificate) => Remove(c => Is(c, certificate.Certificate.Thumbprint) && c.AssociatedSid == certificate.AssociatedSid);
+        public void RemoveCertificate(string thumbprint) => Remove(c => Is(c, thumbprint));
     }
 }
 

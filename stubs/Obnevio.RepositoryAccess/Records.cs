@@ -1,7 +1,6 @@
 // Stands in for the records-management objects of the repository's .NET client library (namespace
 // Obnevio.RepositoryAccess.Records) that the callers name: the repository's holds (freezes) and the record properties
-// of documents (records), folders (record folders) and record series, kept per repository beside the server
-// stand-in's store.
+// of documents (records), folders (record folders) and record series, which the server stand-in keeps in the repository.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,26 +12,43 @@ namespace Obnevio.RepositoryAccess.Records
     /// <summary>A hold of the repository: its reason, when it is expected to end, and the entries it holds.</summary>
     public class FreezeInfo
     {
-        readonly List<int> entries = new List<int>();
-        internal FreezeInfo(int id, string reason, DateTime expectedEndDate) { Id = id; Reason = reason; ExpectedEndDate = expectedEndDate; }
-        public int Id { get; }
-        public string Reason { get; }
-        public DateTime ExpectedEndDate { get; }
+        readonly Core.Hold hold;
+        internal FreezeInfo(Core.Hold hold) { this.hold = hold; }
+        public int Id => hold.Id;
+        public string Reason => hold.Reason;
+        public DateTime ExpectedEndDate => hold.ExpectedEndDate;
         /// <summary>Whether the hold holds the entry itself (not through a folder above it).</summary>
-        public bool Holds(EntryInfo entry) { lock (entries) return entries.Contains(entry.Id); }
+        public bool Holds(EntryInfo entry) { lock (entry.Repo.Sync) return hold.EntryIds.Contains(entry.Id); }
         /// <summary>Whether the hold holds a folder above the entry (and so the entry with it).</summary>
         public bool HoldsParentOf(EntryInfo entry)
         {
-            lock (entries)
-                for (Core.Entry e = entry.Repo.FindEntry(entry.ParentId); e != null; e = e.ParentId == e.Id ? null : entry.Repo.FindEntry(e.ParentId))
-                    if (entries.Contains(e.Id))
+            Core.Repository r = entry.Repo;
+            lock (r.Sync)
+                for (Core.Entry e = r.FindEntry(entry.ParentId); e != null; e = e.ParentId == e.Id ? null : r.FindEntry(e.ParentId))
+                    if (hold.EntryIds.Contains(e.Id))
                         return true;
             return false;
         }
         /// <summary>Puts the entry (and what lies under it) on hold.</summary>
-        public void AddEntry(EntryInfo entry) => Call.Run(() => { entry.Repo.Demand(entry.S, entry.E, Core.Rights.WriteMetadata); lock (entries) if (!entries.Contains(entry.Id)) entries.Add(entry.Id); });
+        public void AddEntry(EntryInfo entry) => Call.Run(() =>
+        {
+            Core.Repository r = entry.Repo;
+            using (r.Change())
+            {
+                r.Demand(entry.S, entry.E, Core.Rights.WriteMetadata);
+                if (!hold.EntryIds.Contains(entry.Id)) hold.EntryIds.Add(entry.Id);
+            }
+        });
         /// <summary>Takes the entry off the hold; false when the hold does not hold it itself.</summary>
-        public bool RemoveEntry(EntryInfo entry) => Call.Run(() => { entry.Repo.Demand(entry.S, entry.E, Core.Rights.WriteMetadata); lock (entries) return entries.Remove(entry.Id); });
+        public bool RemoveEntry(EntryInfo entry) => Call.Run(() =>
+        {
+            Core.Repository r = entry.Repo;
+            using (r.Change())
+            {
+                r.Demand(entry.S, entry.E, Core.Rights.WriteMetadata);
+                return hold.EntryIds.Remove(entry.Id);
+            }
+        });
     }
 
     /// <summary>The holds of a repository, read one after the other.</summary>
@@ -47,28 +63,25 @@ namespace Obnevio.RepositoryAccess.Records
 
     public static class Freeze
     {
-        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Core.Repository, List<FreezeInfo>> stores = new System.Runtime.CompilerServices.ConditionalWeakTable<Core.Repository, List<FreezeInfo>>();
-        internal static List<FreezeInfo> Of(Session session) => stores.GetOrCreateValue(session.Repo);
-
         /// <summary>Makes a hold of the session's repository; a reason names one hold only.</summary>
         public static FreezeInfo Create(Session session, string reason, DateTime expectedEndDate)
         {
-            List<FreezeInfo> store = Of(session);
-            lock (store)
+            Core.Repository r = session.Repo;
+            using (r.Change())
             {
-                if (store.Any(f => string.Equals(f.Reason, reason, StringComparison.OrdinalIgnoreCase)))
+                if (r.Holds.Any(f => string.Equals(f.Reason, reason, StringComparison.OrdinalIgnoreCase)))
                     throw new ObnevioRepositoryException("A hold with this reason already exists: " + reason, Core.ErrorCodes.AlreadyExists);
-                FreezeInfo freeze = new FreezeInfo(store.Count == 0 ? 1 : store.Max(f => f.Id) + 1, reason, expectedEndDate);
-                store.Add(freeze);
-                return freeze;
+                var hold = new Core.Hold { Id = r.Holds.Count == 0 ? 1 : r.Holds.Max(f => f.Id) + 1, Reason = reason, ExpectedEndDate = expectedEndDate };
+                r.Holds.Add(hold);
+                return new FreezeInfo(hold);
             }
         }
 
         /// <summary>Every hold of the session's repository.</summary>
         public static FreezeInfoReader EnumAll(Session session)
         {
-            List<FreezeInfo> store = Of(session);
-            lock (store) return new FreezeInfoReader(store);
+            Core.Repository r = session.Repo;
+            lock (r.Sync) return new FreezeInfoReader(r.Holds.Select(h => new FreezeInfo(h)));
         }
     }
 }
@@ -78,26 +91,26 @@ namespace Obnevio.RepositoryAccess.Records
     /// <summary>A cutoff instruction of the repository: when records are cut off, and the events whose dates it reads.</summary>
     public class CutoffCriterionInfo
     {
-        readonly List<int> events = new List<int>();
-        internal CutoffCriterionInfo(int id) { Id = id; }
-        public int Id { get; }
-        public string Name { get; internal set; }
-        public string Description { get; internal set; }
+        readonly Core.CutoffInstruction c;
+        internal CutoffCriterionInfo(Core.CutoffInstruction c) { this.c = c; }
+        public int Id => c.Id;
+        public string Name => c.Name;
+        public string Description => c.Description;
         /// <summary>The number of the retention type (after an event, a time, or both).</summary>
-        public int RetentionType { get; internal set; }
-        public int CalendarCycleId { get; internal set; }
-        public int Interval { get; internal set; }
+        public int RetentionType => c.RetentionType;
+        public int CalendarCycleId => c.CalendarCycleId;
+        public int Interval => c.Interval;
         /// <summary>The number of the action taken when the instruction triggers.</summary>
-        public int TriggerAction { get; internal set; }
-        public int TriggerLocationId { get; internal set; }
-        public int TriggerLinkTypeId { get; internal set; }
-        public bool ContainsEvent(int eventId) => events.Contains(eventId);
+        public int TriggerAction => c.TriggerAction;
+        public int TriggerLocationId => c.TriggerLocationId;
+        public int TriggerLinkTypeId => c.TriggerLinkTypeId;
+        public bool ContainsEvent(int eventId) => c.EventIds.Contains(eventId);
     }
 
     /// <summary>An event of the repository that records wait for (its date is set on each record).</summary>
     public class RecordEventInfo
     {
-        internal RecordEventInfo(int id, string name, string description) { Id = id; Name = name; Description = description; }
+        internal RecordEventInfo(Core.RecordEvent e) { Id = e.Id; Name = e.Name; Description = e.Description; }
         public int Id { get; }
         public string Name { get; }
         public string Description { get; }
@@ -106,7 +119,7 @@ namespace Obnevio.RepositoryAccess.Records
     /// <summary>A calendar cycle (when cutoffs fall): its code and description.</summary>
     public class CycleInfo
     {
-        internal CycleInfo(int id, string code, string description) { Id = id; Code = code; Description = description; }
+        internal CycleInfo(Core.Cycle c) { Id = c.Id; Code = c.Code; Description = c.Description; }
         public int Id { get; }
         public string Code { get; }
         public string Description { get; }
@@ -115,7 +128,7 @@ namespace Obnevio.RepositoryAccess.Records
     /// <summary>A place records are transferred to.</summary>
     public class RecordLocationInfo
     {
-        internal RecordLocationInfo(int id, string name) { Id = id; Name = name; }
+        internal RecordLocationInfo(Core.RecordLocation l) { Id = l.Id; Name = l.Name; }
         public int Id { get; }
         public string Name { get; }
     }
@@ -123,52 +136,32 @@ namespace Obnevio.RepositoryAccess.Records
     /// <summary>A retention (disposition) schedule: how long records are kept and what happens then.</summary>
     public class DispositionScheduleInfo
     {
-        internal DispositionScheduleInfo(int id, string name) { Id = id; Name = name; }
-        public int Id { get; }
-        public string Name { get; }
-        public string Type { get; internal set; }
-        public int HoldMonths { get; internal set; }
-        public string Location { get; internal set; }
-        public bool? KeepMetadata { get; internal set; }
-        public string AltEvent { get; internal set; }
-        public string AltSchedule { get; internal set; }
+        readonly Core.RetentionSchedule s;
+        internal DispositionScheduleInfo(Core.RetentionSchedule s) { this.s = s; }
+        public int Id => s.Id;
+        public string Name => s.Name;
+        public string Type => s.Type;
+        public int HoldMonths => s.HoldMonths;
+        public string Location => s.Location;
+        public bool? KeepMetadata => s.KeepMetadata;
+        public string AltEvent => s.AltEvent;
+        public string AltSchedule => s.AltSchedule;
     }
 
     /// <summary>The records-management definitions of a repository (events, cycles, locations, cutoff instructions, schedules).</summary>
     public static class RecordsDefinitions
     {
-        class Store
-        {
-            public readonly List<RecordEventInfo> Events = new List<RecordEventInfo>();
-            public readonly List<CycleInfo> Cycles = new List<CycleInfo>();
-            public readonly List<RecordLocationInfo> Locations = new List<RecordLocationInfo>();
-            public readonly List<DispositionScheduleInfo> Schedules = new List<DispositionScheduleInfo>();
-        }
-        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Core.Repository, Store> stores = new System.Runtime.CompilerServices.ConditionalWeakTable<Core.Repository, Store>();
-        static Store Of(Session session) => stores.GetOrCreateValue(session.Repo);
-        static T Find<T>(List<T> list, Func<T, bool> match, string what) { lock (list) return list.FirstOrDefault(match) ?? throw new ObnevioRepositoryException(what + " not found.", Core.ErrorCodes.EntryNotFound); }
-        static IList<T> All<T>(List<T> list) { lock (list) return list.ToList(); }
+        static List<T> All<S, T>(Session session, Func<Core.Repository, List<S>> list, Func<S, T> wrap) { Core.Repository r = session.Repo; lock (r.Sync) return list(r).Select(wrap).ToList(); }
+        static T Find<T>(IList<T> list, Func<T, bool> match, string what) => list.FirstOrDefault(match) ?? throw new ObnevioRepositoryException(what + " not found.", Core.ErrorCodes.EntryNotFound);
 
-        public static IList<RecordEventInfo> GetAllEvents(Session session) => All(Of(session).Events);
-        public static RecordEventInfo GetEvent(Session session, int id) => Find(Of(session).Events, e => e.Id == id, "Event " + id);
-        public static IList<CycleInfo> GetAllCycles(Session session) => All(Of(session).Cycles);
-        public static IList<RecordLocationInfo> GetAllLocations(Session session) => All(Of(session).Locations);
-        public static IList<CutoffCriterionInfo> GetAllCutoffInstructions(Session session) => CutoffInstructions.All(session);
-        public static CutoffCriterionInfo GetCutoffInstruction(Session session, int id) => CutoffInstructions.Find(session, id) ?? throw new ObnevioRepositoryException("Cutoff instruction " + id + " not found.", Core.ErrorCodes.EntryNotFound);
-        public static IList<DispositionScheduleInfo> GetAllSchedules(Session session) => All(Of(session).Schedules);
-        public static DispositionScheduleInfo GetSchedule(Session session, int id) => Find(Of(session).Schedules, e => e.Id == id, "Retention schedule " + id);
-    }
-
-    /// <summary>The records-management state of an entry, as the server keeps it.</summary>
-    class RecordState
-    {
-        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Core.Entry, RecordState> states = new System.Runtime.CompilerServices.ConditionalWeakTable<Core.Entry, RecordState>();
-        internal static RecordState Of(Core.Entry e) => states.GetOrCreateValue(e);
-        public bool IsCutoff;
-        public int DispositionScheduleId, CutoffCriterionId;
-        public DateTime FilingDate;
-        public Dictionary<int, DateTime> EventDates = new Dictionary<int, DateTime>();
-        public RecordState Copy() => new RecordState { IsCutoff = IsCutoff, DispositionScheduleId = DispositionScheduleId, CutoffCriterionId = CutoffCriterionId, FilingDate = FilingDate, EventDates = new Dictionary<int, DateTime>(EventDates) };
+        public static IList<RecordEventInfo> GetAllEvents(Session session) => All(session, r => r.RecordEvents, e => new RecordEventInfo(e));
+        public static RecordEventInfo GetEvent(Session session, int id) => Find(GetAllEvents(session), e => e.Id == id, "Event " + id);
+        public static IList<CycleInfo> GetAllCycles(Session session) => All(session, r => r.Cycles, c => new CycleInfo(c));
+        public static IList<RecordLocationInfo> GetAllLocations(Session session) => All(session, r => r.RecordLocations, l => new RecordLocationInfo(l));
+        public static IList<CutoffCriterionInfo> GetAllCutoffInstructions(Session session) => All(session, r => r.CutoffInstructions, c => new CutoffCriterionInfo(c));
+        public static CutoffCriterionInfo GetCutoffInstruction(Session session, int id) => Find(GetAllCutoffInstructions(session), c => c.Id == id, "Cutoff instruction " + id);
+        public static IList<DispositionScheduleInfo> GetAllSchedules(Session session) => All(session, r => r.RetentionSchedules, s => new DispositionScheduleInfo(s));
+        public static DispositionScheduleInfo GetSchedule(Session session, int id) => Find(GetAllSchedules(session), e => e.Id == id, "Retention schedule " + id);
     }
 
     /// <summary>
@@ -177,8 +170,21 @@ namespace Obnevio.RepositoryAccess.Records
     public class RecordProperties
     {
         readonly EntryInfo entry;
-        readonly RecordState edited;
-        internal RecordProperties(EntryInfo entry) { this.entry = entry; edited = RecordState.Of(entry.E).Copy(); }
+        readonly Core.RecordState edited = new Core.RecordState();
+        internal RecordProperties(EntryInfo entry)
+        {
+            this.entry = entry;
+            Copy(entry.E.RecordState, edited);
+            edited.IsCutoff = entry.E.RecordState.IsCutoff;
+        }
+        static void Copy(Core.RecordState from, Core.RecordState to)
+        {
+            to.DispositionScheduleId = from.DispositionScheduleId;
+            to.CutoffCriterionId = from.CutoffCriterionId;
+            to.FilingDate = from.FilingDate;
+            to.EventDates.Clear();
+            foreach (var date in from.EventDates) to.EventDates.Add(date.Key, date.Value);
+        }
         public bool IsCutoff => edited.IsCutoff;
         /// <summary>An entry can be cut off once it has a cutoff instruction and a date for each event the instruction reads.</summary>
         public bool IsEligibleForCutoff => edited.CutoffCriterionId > 0 && (GetCutoffCriterion() == null || edited.EventDates.Count > 0);
@@ -188,28 +194,17 @@ namespace Obnevio.RepositoryAccess.Records
         public void SetEventDate(int eventId, DateTime date) => edited.EventDates[eventId] = date;
         public void RemoveEvent(int eventId) => edited.EventDates.Remove(eventId);
         /// <summary>The cutoff instruction assigned, null when none is (or the repository has no instruction of that id).</summary>
-        public CutoffCriterionInfo GetCutoffCriterion() => CutoffInstructions.Find(entry.session, edited.CutoffCriterionId);
+        public CutoffCriterionInfo GetCutoffCriterion() => RecordsDefinitions.GetAllCutoffInstructions(entry.session).FirstOrDefault(c => c.Id == edited.CutoffCriterionId);
         public void Save() => Call.Run(() =>
         {
-            entry.Repo.Demand(entry.S, entry.E, Core.Rights.WriteMetadata);
-            RecordState state = RecordState.Of(entry.E);
-            lock (state)
+            Core.Repository r = entry.Repo;
+            using (r.Change())
             {
-                state.DispositionScheduleId = edited.DispositionScheduleId;
-                state.CutoffCriterionId = edited.CutoffCriterionId;
-                state.FilingDate = edited.FilingDate;
-                state.EventDates = new Dictionary<int, DateTime>(edited.EventDates);
+                r.Demand(entry.S, entry.E, Core.Rights.WriteMetadata);
+                Copy(edited, entry.E.RecordState);
+                entry.E.Modified = DateTime.Now;
             }
-            entry.E.Modified = DateTime.Now;
         });
-    }
-
-    /// <summary>The cutoff instructions of each repository.</summary>
-    static class CutoffInstructions
-    {
-        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Core.Repository, List<CutoffCriterionInfo>> stores = new System.Runtime.CompilerServices.ConditionalWeakTable<Core.Repository, List<CutoffCriterionInfo>>();
-        internal static CutoffCriterionInfo Find(Session session, int id) { var store = stores.GetOrCreateValue(session.Repo); lock (store) return store.FirstOrDefault(c => c.Id == id); }
-        internal static IList<CutoffCriterionInfo> All(Session session) { var store = stores.GetOrCreateValue(session.Repo); lock (store) return store.ToList(); }
     }
 
     /// <summary>A record series: a folder of records that share their retention.</summary>
@@ -226,8 +221,12 @@ namespace Obnevio.RepositoryAccess.Records
         {
             if (!isRecord)
                 throw new Core.RepositoryError(Core.ErrorCodes.InvalidOperation, "The entry is not a record: " + entry.Name);
-            entry.Repo.Demand(entry.S, entry.E, Core.Rights.WriteMetadata);
-            RecordState.Of(entry.E).IsCutoff = cutoff;
+            Core.Repository r = entry.Repo;
+            using (r.Change())
+            {
+                r.Demand(entry.S, entry.E, Core.Rights.WriteMetadata);
+                entry.E.RecordState.IsCutoff = cutoff;
+            }
         });
     }
 }

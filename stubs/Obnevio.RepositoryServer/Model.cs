@@ -1,4 +1,5 @@
-// Stands in for the repository server's data: entries, pages, fields, templates, tags, volumes, trustees, activities.
+// Stands in for the repository server's data: entries, pages, fields, templates, tags, volumes, trustees, activities,
+// business processes and their entities, journals, certificates, holds and records-management definitions.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -91,6 +92,8 @@ namespace Obnevio.RepositoryServer
         /// <summary>The entry's location (EWKB; empty for none) and the text that describes it.</summary>
         public byte[] GeoObject = new byte[0];
         public string GeoText = "";
+        /// <summary>The records-management state of a record, record folder or record series.</summary>
+        public readonly RecordState RecordState = new RecordState();
         public bool IsFolder => Kind == EntryKind.Folder;
         public bool IsDocument => Kind == EntryKind.Document;
         public bool IsShortcut => Kind == EntryKind.Shortcut;
@@ -196,5 +199,116 @@ namespace Obnevio.RepositoryServer
         public string UserName, UserSid;
         public int SessionId;
         public DateTime Time = DateTime.Now;
+    }
+
+    /// <summary>A business process of the repository.</summary>
+    [Serializable]
+    public sealed class BusinessProcess
+    {
+        public int Id;
+        public string Name, Definition, Source, StartInstructions, SecurityPolicy;
+        public int Version, Flags;
+        public long Executions;
+        public double AverageDuration, MaximumDuration;
+    }
+
+    /// <summary>An instance of a business process (an entity): times are UTC, DateTime.MinValue for none; no parent is 0.</summary>
+    [Serializable]
+    public sealed class BusinessProcessEntity
+    {
+        public long Id;
+        public string Name, SourceId, Status, UserInstructions;
+        public int BusinessProcessId;
+        public long ParentEntityId;
+        public DateTime StartTimeUtc, EndTimeUtc;
+        public readonly List<int> EntryIds = new List<int>();
+        public readonly List<string> TrusteeSids = new List<string>();
+    }
+
+    /// <summary>A journal: numbered text entries under a name.</summary>
+    [Serializable]
+    public sealed class Journal
+    {
+        public int Id;
+        public string Name;
+        public readonly List<JournalEntry> Entries = new List<JournalEntry>();
+    }
+
+    [Serializable]
+    public sealed class JournalEntry
+    {
+        public long Id;
+        public string Schema, Text;
+        public DateTime TimestampUtc;
+    }
+
+    /// <summary>A certificate of the repository's store, tied to a trustee.</summary>
+    [Serializable]
+    public sealed class Certificate
+    {
+        public int Id;
+        public byte[] RawData;
+        public string AssociatedSid;
+    }
+
+    /// <summary>A hold (freeze): its reason, when it is expected to end, and the entries it holds itself.</summary>
+    [Serializable]
+    public sealed class Hold
+    {
+        public int Id;
+        public string Reason;
+        public DateTime ExpectedEndDate;
+        public readonly List<int> EntryIds = new List<int>();
+    }
+
+    // ---- records-management definitions and the record state of entries
+
+    [Serializable]
+    public sealed class RecordEvent
+    {
+        public int Id;
+        public string Name, Description;
+    }
+
+    [Serializable]
+    public sealed class Cycle
+    {
+        public int Id;
+        public string Code, Description;
+    }
+
+    [Serializable]
+    public sealed class RecordLocation
+    {
+        public int Id;
+        public string Name;
+    }
+
+    [Serializable]
+    public sealed class RetentionSchedule
+    {
+        public int Id;
+        public string Name, Type, Location, AltEvent, AltSchedule;
+        public int HoldMonths;
+        public bool? KeepMetadata;
+    }
+
+    /// <summary>A cutoff instruction; the retention type and trigger action are the client library's numbers.</summary>
+    [Serializable]
+    public sealed class CutoffInstruction
+    {
+        public int Id;
+        public string Name, Description;
+        public int RetentionType, CalendarCycleId, Interval, TriggerAction, TriggerLocationId, TriggerLinkTypeId;
+        public readonly List<int> EventIds = new List<int>();
+    }
+
+    [Serializable]
+    public sealed class RecordState
+    {
+        public bool IsCutoff;
+        public int DispositionScheduleId, CutoffCriterionId;
+        public DateTime FilingDate;
+        public readonly Dictionary<int, DateTime> EventDates = new Dictionary<int, DateTime>();
     }
 }

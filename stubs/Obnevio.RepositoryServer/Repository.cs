@@ -61,6 +61,16 @@ namespace Obnevio.RepositoryServer
         public List<Link> Links { get; } = new List<Link>();
         public List<Stamp> Stamps { get; } = new List<Stamp>();
         public Dictionary<string, string> Options { get; } = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        public List<BusinessProcess> BusinessProcesses { get; } = new List<BusinessProcess>();
+        public List<BusinessProcessEntity> BusinessProcessEntities { get; } = new List<BusinessProcessEntity>();
+        public List<Journal> Journals { get; } = new List<Journal>();
+        public List<Certificate> Certificates { get; } = new List<Certificate>();
+        public List<Hold> Holds { get; } = new List<Hold>();
+        public List<RecordEvent> RecordEvents { get; } = new List<RecordEvent>();
+        public List<Cycle> Cycles { get; } = new List<Cycle>();
+        public List<RecordLocation> RecordLocations { get; } = new List<RecordLocation>();
+        public List<RetentionSchedule> RetentionSchedules { get; } = new List<RetentionSchedule>();
+        public List<CutoffInstruction> CutoffInstructions { get; } = new List<CutoffInstruction>();
         public Entry Root => entries[1];
 
         public int NextId() { using (Change()) return nextId++; }
@@ -118,9 +128,10 @@ namespace Obnevio.RepositoryServer
         /// <summary>
         /// Begins a change, which the result ends when disposed. The outermost change of a thread holds the repository's
         /// file under its lock: it reads the repository again if another process wrote it since, and at its end writes what
-        /// changed, so that a change is kept when it is made and the other processes see it, the journal included.
+        /// changed, so that a change is kept when it is made and the other processes see it, the journal included. The client
+        /// libraries make their changes of the repository's objects in it too.
         /// </summary>
-        internal IDisposable Change()
+        public IDisposable Change()
         {
             Monitor.Enter(Sync);
             try

@@ -21,7 +21,8 @@ namespace Obnevio.Workflow.Tests.Repository
     // The processes of this machine that name one OBNEVIO_REPOSITORY_ROOT share its repositories: the external
     // processor, started in a process of its own as the runtime starts it, writes a PDF field of a document; the
     // test's side (a domain that reads that root), which holds the repository and listens to its notifications,
-    // hears of the processor's write and reads the new value back.
+    // hears of the processor's write and reads the new value back. A domain has its own copy of the stand-in's objects,
+    // as a process has.
     public class SharedRepositoryTests
     {
         public class Side : MarshalByRefObject
@@ -77,6 +78,56 @@ namespace Obnevio.Workflow.Tests.Repository
                 string value = reader.AcroFields.GetField("Customer");
                 reader.Close();
                 return value;
+            }
+        }
+
+        // A business process and its entity, made in one process as the designer and the workflow server make them, are
+        // read in another (through the server-object library, as a server set to use it reads them).
+        public class ProcessSide : MarshalByRefObject
+        {
+            readonly ConnectionProfile profile = new ConnectionProfile("shared", "localhost", "SharedProcesses", "admin", "secret");
+
+            public long[] Make()
+            {
+                Obnevio.RepositoryServer.Server.Open("localhost").CreateRepository(profile.Repository, "admin", "secret");
+                using (LFConnection connection = LFConnection.OpenConnection(profile.ToConnectionInfo()))
+                using (LFBusinessProcessDatabase processes = connection.Repository.GetBusinessProcessDatabase())
+                using (LFBusinessProcess process = processes.CreateBusinessProcess())
+                using (LFBusinessProcessEntity entity = processes.CreateBusinessProcessEntity())
+                {
+                    process.Name = "Orders";
+                    process.Create();
+                    entity.Name = "Order-17";
+                    entity.BusinessProcessId = process.Id;
+                    entity.Create();
+                    return new[] { process.Id, entity.Id };
+                }
+            }
+
+            public string Read(int processId, long entityId)
+            {
+                using (LFConnection connection = LFConnection.OpenConnection(profile.ToConnectionInfo(), LfsoVersion.Lfso90))
+                using (LFBusinessProcessDatabase processes = connection.Repository.GetBusinessProcessDatabase())
+                using (LFBusinessProcessEntity entity = processes.LookupEntityByID(entityId))
+                using (LFBusinessProcess process = processes.LookupProcessByID(entity.BusinessProcessId))
+                    return entity.Name + "|" + process.Name + "|" + (process.Id == processId);
+            }
+        }
+
+        [Fact]
+        public void BusinessProcessAndEntityMadeInOneProcessAreReadInAnother()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "shared-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("OBNEVIO_REPOSITORY_ROOT", dir);
+            try
+            {
+                long[] made = ManagementHost.InServerDomain<ProcessSide>("process-maker").Make();
+                Assert.Equal("Order-17|Orders|True", ManagementHost.InServerDomain<ProcessSide>("process-reader").Read((int)made[0], made[1]));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("OBNEVIO_REPOSITORY_ROOT", null);
+                Directory.Delete(dir, true);
             }
         }
 
