@@ -285,6 +285,8 @@ namespace Obnevio.UI
             this.validation.Size = new Size(16, 16);
             this.validation.Margin = new Padding(2, 3, 0, 0);
             this.validation.Visible = false;
+            // The panel may arrange its children by tab order: the input first, then the sign, then the token button.
+            this.validation.TabIndex = 1;
             this.Controls.Add(this.validation);
             this.ShowTokenDialogItem = true;
         }

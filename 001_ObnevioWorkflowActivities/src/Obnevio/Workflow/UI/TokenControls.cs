@@ -80,6 +80,7 @@ namespace Obnevio.Workflow.UI
             this.tokenButton.Size = new Size(20, 20);
             this.tokenButton.Margin = new Padding(2, 0, 0, 0);
             this.tokenButton.TabStop = false;
+            this.tokenButton.TabIndex = 2;
             this.tokenButton.Click += (s, e) => this.ShowTokenMenu();
             this.Controls.Add(this.tokenButton);
             this.ResizeControlsToFitHorizontally = AutoResize.First;
@@ -127,6 +128,7 @@ namespace Obnevio.Workflow.UI
                 {
                     this.Controls.Add(value);
                     this.Controls.SetChildIndex(value, 0);
+                    value.TabIndex = 0;
                 }
             }
         }
@@ -774,6 +776,7 @@ namespace Obnevio.Workflow.UI
             this.InputControl = this.textBox;
             this.Controls.Add(this.spin);
             this.Controls.SetChildIndex(this.spin, 1);
+            this.spin.TabIndex = 1;
             this.ReplaceBlankWithMinimum = true;
         }
 
