@@ -17,139 +17,162 @@ namespace Obnevio.Workflow.Tests.UI
     // from its .resx, and no two visible controls that the .resx places side by side overlap.
     public class FormLayoutTests : IClassFixture<EditControlTests.Display>
     {
-        private static readonly string[] LayoutProperties = { "Location", "Size", "Dock", "Anchor", "TabIndex" };
-        private readonly Dictionary<Type, HashSet<string>> laidOut = new Dictionary<Type, HashSet<string>>();
-        private int named, placedByResources;
-
         [Fact]
         public void EveryFormOpensFromItsResourcesWithNoSiblingsOverlapping()
         {
-            Assembly library = typeof(ControlUtil).Assembly;
-            Type[] types;
-            try { types = library.GetTypes(); }
-            catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
-            List<string> overlaps = new List<string>(), missing = new List<string>();
-            int opened = 0;
-            foreach (Type type in types.Where(t => typeof(Control).IsAssignableFrom(t) && !t.IsAbstract && !t.ContainsGenericParameters
-                && library.GetManifestResourceInfo(t.FullName + ".resources") != null).OrderBy(t => t.FullName))
-            {
-                Control control = Open(type, missing);
-                if (control == null)
-                    continue;
-                opened++;
-                Form form = control as Form ?? new Form { ClientSize = control.Size };
-                if (form != control)
-                    form.Controls.Add(control);
-                LayOut(form);
-                FindOverlaps(type, form, overlaps);
-                List<Control> every = new List<Control>();
-                Collect(form, every);
-                try { form.Dispose(); }
-                catch (Exception) { every.ForEach(GC.SuppressFinalize); }
-            }
+            // The forms are opened in a domain of their own: some subscribe to the designer's static
+            // events or take its singletons, which the other tests of the run must not see.
+            AppDomain domain = AppDomain.CreateDomain("Forms", null, AppDomain.CurrentDomain.SetupInformation);
+            var run = (Opening)domain.CreateInstanceAndUnwrap(typeof(Opening).Assembly.FullName, typeof(Opening).FullName);
+            run.OpenEveryForm();
 
-            Assert.Empty(missing);
-            Assert.Empty(overlaps);
-            Assert.True(opened > 150, opened + " forms opened");
+            Assert.Empty(run.Missing);
+            Assert.Empty(run.Overlaps);
+            Assert.True(run.Opened > 150, run.Opened + " forms opened");
             // The controls the forms name are placed by their .resx, not left where they were made.
-            Assert.True(this.placedByResources > this.named * 4 / 5, this.placedByResources + " of " + this.named + " controls placed by the resources");
+            Assert.True(run.PlacedByResources > run.Named * 4 / 5, run.PlacedByResources + " of " + run.Named + " controls placed by the resources");
         }
 
-        // The constructor with the fewest parameters, given what it asks for where that can be made
-        // without arguments; a form that needs the designer's or a server's context is left out,
-        // one that misses a resource is reported.
-        private static Control Open(Type type, List<string> missing)
+        public class Opening : MarshalByRefObject
         {
-            ConstructorInfo ctor = type.GetConstructor(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null)
-                ?? type.GetConstructors(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).OrderBy(c => c.GetParameters().Length).FirstOrDefault();
-            if (ctor == null)
-                return null;
-            object instance = FormatterServices.GetUninitializedObject(type);
-            try
+            private static readonly string[] LayoutProperties = { "Location", "Size", "Dock", "Anchor", "TabIndex" };
+            private readonly Dictionary<Type, HashSet<string>> laidOut = new Dictionary<Type, HashSet<string>>();
+            private int named, placedByResources;
+            private readonly List<string> overlaps = new List<string>(), missing = new List<string>();
+            private int opened;
+
+            public string[] Overlaps { get { return this.overlaps.ToArray(); } }
+
+            public string[] Missing { get { return this.missing.ToArray(); } }
+
+            public int Opened { get { return this.opened; } }
+
+            public int Named { get { return this.named; } }
+
+            public int PlacedByResources { get { return this.placedByResources; } }
+
+            public void OpenEveryForm()
             {
-                ctor.Invoke(instance, ctor.GetParameters().Select(p => Argument(p.ParameterType)).ToArray());
-                return (Control)instance;
-            }
-            catch (TargetInvocationException e)
-            {
-                // A control whose constructor failed must not be finalized: its Dispose would run on half-made fields.
-                GC.SuppressFinalize(instance);
-                if (e.InnerException is MissingManifestResourceException)
-                    missing.Add(type.FullName + ": " + e.InnerException.Message);
-                return null;
-            }
-        }
-
-        private static object Argument(Type type)
-        {
-            if (type == typeof(string))
-                return string.Empty;
-            if (type.IsValueType)
-                return Activator.CreateInstance(type);
-            Type[] types;
-            try { types = type.Assembly.GetTypes(); }
-            catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
-            Type made = type.IsAbstract || type.IsInterface
-                ? types.Where(t => type.IsAssignableFrom(t) && !t.IsAbstract && !t.IsInterface && !typeof(Control).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null).OrderBy(t => t.Name.Length).FirstOrDefault()
-                : type.GetConstructor(Type.EmptyTypes) != null ? type : null;
-            try { return made == null ? null : Activator.CreateInstance(made); }
-            catch (TargetInvocationException) { return null; }
-        }
-
-        private static void LayOut(Control control)
-        {
-            control.PerformLayout();
-            foreach (Control child in control.Controls)
-                LayOut(child);
-        }
-
-        private static void Collect(Control control, List<Control> every)
-        {
-            every.Add(control);
-            foreach (Control child in control.Controls)
-                Collect(child, every);
-        }
-
-        private void FindOverlaps(Type type, Control parent, List<string> overlaps)
-        {
-            List<Control> placed = parent.Controls.Cast<Control>().Where(c => ControlUtil.IsVisibleSet(c) && this.IsLaidOut(c) && c.Width > 0 && c.Height > 0).ToList();
-            this.named += parent.Controls.Cast<Control>().Count(c => !string.IsNullOrEmpty(c.Name));
-            this.placedByResources += parent.Controls.Cast<Control>().Count(this.IsLaidOut);
-            for (int i = 0; i < placed.Count; i++)
-                for (int j = i + 1; j < placed.Count; j++)
-                    if (placed[i].Bounds.IntersectsWith(placed[j].Bounds))
-                        overlaps.Add(string.Format("{0}: {1} {2} / {3} {4}", type.Name, placed[i].Name, placed[i].Bounds, placed[j].Name, placed[j].Bounds));
-            foreach (Control child in parent.Controls)
-                this.FindOverlaps(type, child, overlaps);
-        }
-
-        // Whether the .resx of a form holding the control (or of that form's base classes) places it.
-        private bool IsLaidOut(Control control)
-        {
-            if (string.IsNullOrEmpty(control.Name))
-                return false;
-            for (Control holder = control.Parent; holder != null; holder = holder.Parent)
-                for (Type type = holder.GetType(); type != null && type != typeof(Control); type = type.BaseType)
-                    if (this.LaidOutNames(type).Contains(control.Name))
-                        return true;
-            return false;
-        }
-
-        private HashSet<string> LaidOutNames(Type type)
-        {
-            HashSet<string> names;
-            if (this.laidOut.TryGetValue(type, out names))
-                return names;
-            names = new HashSet<string>();
-            if (type.Assembly.GetManifestResourceInfo(type.FullName + ".resources") != null)
-                foreach (DictionaryEntry entry in new ComponentResourceManager(type).GetResourceSet(CultureInfo.InvariantCulture, true, true))
+                Assembly library = typeof(ControlUtil).Assembly;
+                Type[] types;
+                try { types = library.GetTypes(); }
+                catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
+                foreach (Type type in types.Where(t => typeof(Control).IsAssignableFrom(t) && !t.IsAbstract && !t.ContainsGenericParameters
+                    && library.GetManifestResourceInfo(t.FullName + ".resources") != null).OrderBy(t => t.FullName))
                 {
-                    string key = (string)entry.Key;
-                    int dot = key.LastIndexOf('.');
-                    if (dot > 0 && LayoutProperties.Contains(key.Substring(dot + 1)))
-                        names.Add(key.Substring(0, dot));
+                    Control control = Open(type, missing);
+                    if (control == null)
+                        continue;
+                    opened++;
+                    Form form = control as Form ?? new Form { ClientSize = control.Size };
+                    if (form != control)
+                        form.Controls.Add(control);
+                    LayOut(form);
+                    FindOverlaps(type, form, overlaps);
+                    List<Control> every = new List<Control>();
+                    Collect(form, every);
+                    try { form.Dispose(); }
+                    catch (Exception) { every.ForEach(GC.SuppressFinalize); }
                 }
-            return this.laidOut[type] = names;
+
+            }
+
+            // The constructor with the fewest parameters, given what it asks for where that can be made
+            // without arguments; a form that needs the designer's or a server's context is left out,
+            // one that misses a resource is reported.
+            private static Control Open(Type type, List<string> missing)
+            {
+                ConstructorInfo ctor = type.GetConstructor(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null)
+                    ?? type.GetConstructors(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).OrderBy(c => c.GetParameters().Length).FirstOrDefault();
+                if (ctor == null)
+                    return null;
+                object instance = FormatterServices.GetUninitializedObject(type);
+                try
+                {
+                    ctor.Invoke(instance, ctor.GetParameters().Select(p => Argument(p.ParameterType)).ToArray());
+                    return (Control)instance;
+                }
+                catch (TargetInvocationException e)
+                {
+                    // A control whose constructor failed must not be finalized: its Dispose would run on half-made fields.
+                    GC.SuppressFinalize(instance);
+                    if (e.InnerException is MissingManifestResourceException)
+                        missing.Add(type.FullName + ": " + e.InnerException.Message);
+                    return null;
+                }
+            }
+
+            private static object Argument(Type type)
+            {
+                if (type == typeof(string))
+                    return string.Empty;
+                if (type.IsValueType)
+                    return Activator.CreateInstance(type);
+                Type[] types;
+                try { types = type.Assembly.GetTypes(); }
+                catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
+                Type made = type.IsAbstract || type.IsInterface
+                    ? types.Where(t => type.IsAssignableFrom(t) && !t.IsAbstract && !t.IsInterface && !typeof(Control).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null).OrderBy(t => t.Name.Length).FirstOrDefault()
+                    : type.GetConstructor(Type.EmptyTypes) != null ? type : null;
+                try { return made == null ? null : Activator.CreateInstance(made); }
+                catch (TargetInvocationException) { return null; }
+            }
+
+            private static void LayOut(Control control)
+            {
+                control.PerformLayout();
+                foreach (Control child in control.Controls)
+                    LayOut(child);
+            }
+
+            private static void Collect(Control control, List<Control> every)
+            {
+                every.Add(control);
+                foreach (Control child in control.Controls)
+                    Collect(child, every);
+            }
+
+            private void FindOverlaps(Type type, Control parent, List<string> overlaps)
+            {
+                List<Control> placed = parent.Controls.Cast<Control>().Where(c => ControlUtil.IsVisibleSet(c) && this.IsLaidOut(c) && c.Width > 0 && c.Height > 0).ToList();
+                this.named += parent.Controls.Cast<Control>().Count(c => !string.IsNullOrEmpty(c.Name));
+                this.placedByResources += parent.Controls.Cast<Control>().Count(this.IsLaidOut);
+                for (int i = 0; i < placed.Count; i++)
+                    for (int j = i + 1; j < placed.Count; j++)
+                        if (placed[i].Bounds.IntersectsWith(placed[j].Bounds))
+                            overlaps.Add(string.Format("{0}: {1} {2} / {3} {4}", type.Name, placed[i].Name, placed[i].Bounds, placed[j].Name, placed[j].Bounds));
+                foreach (Control child in parent.Controls)
+                    this.FindOverlaps(type, child, overlaps);
+            }
+
+            // Whether the .resx of a form holding the control (or of that form's base classes) places it.
+            private bool IsLaidOut(Control control)
+            {
+                if (string.IsNullOrEmpty(control.Name))
+                    return false;
+                for (Control holder = control.Parent; holder != null; holder = holder.Parent)
+                    for (Type type = holder.GetType(); type != null && type != typeof(Control); type = type.BaseType)
+                        if (this.LaidOutNames(type).Contains(control.Name))
+                            return true;
+                return false;
+            }
+
+            private HashSet<string> LaidOutNames(Type type)
+            {
+                HashSet<string> names;
+                if (this.laidOut.TryGetValue(type, out names))
+                    return names;
+                names = new HashSet<string>();
+                if (type.Assembly.GetManifestResourceInfo(type.FullName + ".resources") != null)
+                    foreach (DictionaryEntry entry in new ComponentResourceManager(type).GetResourceSet(CultureInfo.InvariantCulture, true, true))
+                    {
+                        string key = (string)entry.Key;
+                        int dot = key.LastIndexOf('.');
+                        if (dot > 0 && LayoutProperties.Contains(key.Substring(dot + 1)))
+                            names.Add(key.Substring(0, dot));
+                    }
+                return this.laidOut[type] = names;
+            }
         }
     }
 }
