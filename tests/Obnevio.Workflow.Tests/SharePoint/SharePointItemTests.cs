@@ -4,8 +4,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.ServiceModel;
-using System.Workflow.ComponentModel;
-using System.Workflow.Runtime;
 using System.Xml;
 using Obnevio.Serialization;
 using Obnevio.Workflow.Activities;
@@ -15,7 +13,6 @@ using Obnevio.Workflow.Activities.SharePoint.Runtime;
 using Obnevio.Workflow.Activities.SharePoint.Server;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
-using Obnevio.Workflow.ComponentModel.Compiler;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.ComponentModel.Objects;
 using Obnevio.Workflow.Connection;
@@ -83,60 +80,44 @@ namespace Obnevio.Workflow.Tests.SharePoint
             Assert.DoesNotContain(Rows(lists), r => r.GetAttribute("ows_ID") == item.ListItemId);
         }
 
-        // A published workflow's delete step removes the item of its reference, the server named by a web service setting.
-        [Fact]
-        public void PublishedWorkflowDeletesTheItemOfItsReference()
+        public class IsolatedRun : MarshalByRefObject
         {
-            string serverName = "Intranet" + DateTime.UtcNow.Ticks;
-            WebServiceProperties web = new WebServiceProperties { ServiceURL = new Uri(site).AbsoluteUri };
-            Lists lists = new Lists { Url = web.ServiceURL + "/_vti_bin/Lists.asmx" };
-            lists.AddList("Tasks", string.Empty, 100);
-            CreateSharePointListItemTaskOptions create = new CreateSharePointListItemTaskOptions { ServerName = serverName };
-            create.ProxyOptions.ListName = "Tasks";
-            create.ProxyOptions.FieldData.Add(Field("Title", SharePointColumnType.Text, "Old"));
-            create.SetWebService(web);
-            TaskResult created = (TaskResult)new SharePointActivityTaskExecutor().Execute(create, new TaskExecutorContext());
-            SharePointListItemReference item = ((CreateSharePointListItemTaskResult)created.Results[0]).Reference;
-            SequentialWorkflow workflow = new SequentialWorkflow { Name = "Workflow" };
-            workflow.Activities.Add(new DeleteSharePointListItemActivity { Name = "Remove", Options = new DeleteSharePointListItemOptions(), ListItem = item });
-            TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
-            tasks.Create("workflowTasks");
-            using (Runtime.Server server = new Runtime.Server(tasks))
+            /// <summary>The titles of the list's items after the run.</summary>
+            public string[] CreateTwoAndDeleteOne(string site)
             {
-                ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = serverName, Type = WorkflowExternalObjectType.ServiceReference, Value = web.SaveXml() });
-                Assert.IsType<WorkflowCompletedEventArgs>(server.Run(server.Publish("Remove" + DateTime.UtcNow.Ticks, workflow)));
+                using (DesignedRun run = new DesignedRun(19208))
+                {
+                    Lists lists = new Lists { Url = new Uri(site).AbsoluteUri + "/_vti_bin/Lists.asmx" };
+                    lists.AddList("Tasks", string.Empty, 100);
+                    // The server's web service setting of the site, which the workflow's web service names.
+                    ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = run.Name, Type = WorkflowExternalObjectType.ServiceReference, Value = new WebServiceProperties { ServiceURL = new Uri(site).AbsoluteUri }.SaveXml() });
+                    WorkflowWebService service = new WorkflowWebService { Name = run.Name };
+                    CreateSharePointListItemActivityProxy review = new CreateSharePointListItemActivityProxy { DisplayName = "Review" };
+                    CreateSharePointListItemActivityProxy keep = new CreateSharePointListItemActivityProxy { DisplayName = "Keep" };
+                    DeleteSharePointListItemActivityProxy remove = new DeleteSharePointListItemActivityProxy { DisplayName = "Remove" };
+                    LfSequentialWorkflowProxy designed = run.Design(review, keep, remove);
+                    designed.GetWebServices(true).Add(service);
+                    foreach (CreateSharePointListItemActivityProxy create in new[] { review, keep })
+                    {
+                        create.WebServiceId = service.InternalId;
+                        create.Options.ListName = "Tasks";
+                        create.Options.FieldData.Add(new SharePointFieldProxyData { Name = "Title", FieldType = SharePointColumnType.Text, Data = new[] { create.DisplayName + " contract" } });
+                    }
+                    // The item to delete is the one the first step made.
+                    remove.SetBinding(DeleteSharePointListItemActivityProxy.ListItemPropertyName, new ActivityBindingProxy(review, CreateSharePointListItemActivity.ListItemPropertyName));
+                    run.Complete(designed, null);
+                    return Rows(lists).Select(r => r.GetAttribute("ows_Title")).ToArray();
+                }
             }
-            Assert.DoesNotContain(Rows(lists), r => r.GetAttribute("ows_ID") == item.ListItemId);
         }
 
-        // A create step made in the designer (its server one of the workflow's web services), published and run,
-        // makes the item with its field values in the list.
+        // Create steps made in the designer (their server one of the workflow's web services) and a delete step bound to
+        // the first one's item, published through the server's compiler and run: the second item stays in the list.
         [Fact]
-        public void DesignedCreateStepMakesTheItem()
+        public void DesignedStepsCreateItemsAndDeleteOneOfThem()
         {
-            WorkflowWebService service = new WorkflowWebService { Name = "SharePointDesigned" + DateTime.UtcNow.Ticks };
-            Lists lists = new Lists { Url = new Uri(site).AbsoluteUri + "/_vti_bin/Lists.asmx" };
-            lists.AddList("Tasks", string.Empty, 100);
-            LfSequentialWorkflowProxy designed = new LfSequentialWorkflowProxy { DisplayName = "Tasks" };
-            designed.GetWebServices(true).Add(service);
-            CreateSharePointListItemActivityProxy create = new CreateSharePointListItemActivityProxy { DisplayName = "Create" };
-            designed.AddChild(create);
-            create.WebServiceId = service.InternalId;
-            create.Options.ListName = "Tasks";
-            create.Options.FieldData.Add(new SharePointFieldProxyData { Name = "Title", FieldType = SharePointColumnType.Text, Data = new[] { "Review contract" } });
-            Activity workflow = new ProxyPublisher().Publish(designed);
-            workflow.SetValue(WorkflowWebServiceCollection.WorkflowWebServiceCollectionProperty, new WorkflowWebServiceCollection { service });
-            TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
-            tasks.Create("workflowTasks");
-            using (Runtime.Server server = new Runtime.Server(tasks))
-            {
-                ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = service.Name, Type = WorkflowExternalObjectType.ServiceReference, Value = new WebServiceProperties { ServiceURL = new Uri(site).AbsoluteUri }.SaveXml() });
-                WorkflowEventArgs finished = server.Run(server.Publish(service.Name, workflow));
-                Assert.True(finished is WorkflowCompletedEventArgs, (finished as WorkflowTerminatedEventArgs)?.Exception?.ToString());
-            }
-            Assert.Equal("Review contract", Assert.Single(Rows(lists)).GetAttribute("ows_Title"));
+            Assert.Equal(new[] { "Keep contract" }, ManagementHost.InServerDomain<IsolatedRun>("SharePoint").CreateTwoAndDeleteOne(site));
         }
-
 
         // The designer (the create step's dialog and validator) reads the site's lists and a list's fields through the
         // workflow server, which reads them from the site: a list has its required Title field.
