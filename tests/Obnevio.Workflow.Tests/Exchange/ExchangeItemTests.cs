@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Workflow.ComponentModel;
-using System.Workflow.Runtime;
 using Microsoft.Exchange.WebServices.Data;
 using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.Activities.AssignTemplate.UI;
@@ -14,7 +13,6 @@ using Obnevio.Serialization;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
-using Obnevio.Workflow.ComponentModel.Compiler;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.ComponentModel.IO;
 using Obnevio.Workflow.ComponentModel.Objects;
@@ -88,31 +86,6 @@ namespace Obnevio.Workflow.Tests.Exchange
             Assert.Equal("Call supplier", saved.Subject);
         }
 
-        // The step's publish-time settings (server name, the item's fields) reach the run through the published markup.
-        [Fact]
-        public void PublishedWorkflowCreatesTheItemOfItsOptions()
-        {
-            string serverName = "Mail" + DateTime.UtcNow.Ticks;
-            ExchangeTaskItem item = new ExchangeTaskItem();
-            item.SetField(ExchangeItemField.Subject, new[] { "Sign lease" });
-            item.SetField(ExchangeItemField.DueDate, new[] { "2027-02-01" });
-            SequentialWorkflow workflow = new SequentialWorkflow { Name = "Workflow" };
-            workflow.Activities.Add(new CreateExchangeItemActivity { Name = "Lease", ServerName = serverName, Options = new CreateExchangeItemOptions { ExchangeItem = item } });
-            TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
-            tasks.Create("workflowTasks");
-            using (Runtime.Server server = new Runtime.Server(tasks))
-            {
-                string web = new WebServiceProperties { ServiceURL = new Uri(store).AbsoluteUri, UserName = @"CORP\anna" }.SaveXml();
-                ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = serverName, Type = WorkflowExternalObjectType.ServiceReference, Value = web });
-                var completed = Assert.IsType<WorkflowCompletedEventArgs>(server.Run(server.Publish("Lease" + DateTime.UtcNow.Ticks, workflow)));
-                ExchangeItemReference reference = ((CreateExchangeItemActivity)((CompositeActivity)completed.WorkflowDefinition).Activities[0]).ExchangeItemReference;
-                Assert.Equal(serverName, reference.ServerName);
-                EwsTask saved = EwsTask.Bind(new ExchangeService { Url = new Uri(store), Credentials = new WebCredentials("anna", "") }, new ItemId(reference.ExchangeItemId));
-                Assert.Equal("Sign lease", saved.Subject);
-                Assert.Equal(new DateTime(2027, 2, 1), saved.DueDate);
-            }
-        }
-
         // Update binds the item of the reference and saves the new field values on it.
         [Fact]
         public void UpdateChangesTheItemOfItsReference()
@@ -183,36 +156,48 @@ namespace Obnevio.Workflow.Tests.Exchange
             }
         }
 
-        // An auto-reply step made in the designer (its server one of the workflow's web services), published and
-        // run, turns on the out-of-office replies of its mailbox (the messages sent as HTML).
-        [Fact]
-        public void DesignedAutoReplyStepSetsTheMailboxOutOfOffice()
+        public class IsolatedRun : MarshalByRefObject
         {
-            WorkflowWebService service = new WorkflowWebService { Name = "ExchangeDesigned" + DateTime.UtcNow.Ticks };
-            LfSequentialWorkflowProxy designed = new LfSequentialWorkflowProxy { DisplayName = "Away" };
-            designed.GetWebServices(true).Add(service);
-            CreateAutoReplyActivityProxy autoReply = new CreateAutoReplyActivityProxy { DisplayName = "Auto reply" };
-            designed.AddChild(autoReply);
-            autoReply.WebServiceId = service.InternalId;
-            autoReply.Options.SmtpAddress = "anna@corp.example";
-            autoReply.Options.AutoReplyState = OutOfOfficeState.Enabled;
-            autoReply.Options.InternalReply = "Back on Monday";
-            autoReply.Options.ExternalReply = "I am out of the office";
-            autoReply.Options.OverwriteMessage = true;
-            Activity workflow = new ProxyPublisher().Publish(designed);
-            workflow.SetValue(WorkflowWebServiceCollection.WorkflowWebServiceCollectionProperty, new WorkflowWebServiceCollection { service });
-            TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
-            tasks.Create("workflowTasks");
-            using (Runtime.Server server = new Runtime.Server(tasks))
+            /// <summary>The subject and due date of the task item made, and the mailbox's out-of-office state and replies.</summary>
+            public string[] CreateItemAndSetAutoReply(string store)
             {
-                ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = service.Name, Type = WorkflowExternalObjectType.ServiceReference, Value = new WebServiceProperties { ServiceURL = new Uri(store).AbsoluteUri, UserName = @"CORP\anna" }.SaveXml() });
-                WorkflowEventArgs finished = server.Run(server.Publish(service.Name, workflow));
-                Assert.True(finished is WorkflowCompletedEventArgs, (finished as WorkflowTerminatedEventArgs)?.Exception?.ToString());
+                using (DesignedRun run = new DesignedRun(19209))
+                {
+                    // The server's web service setting of the mail server, which the workflow's web service names.
+                    ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = run.Name, Type = WorkflowExternalObjectType.ServiceReference, Value = new WebServiceProperties { ServiceURL = new Uri(store).AbsoluteUri, UserName = @"CORP\anna" }.SaveXml() });
+                    WorkflowWebService service = new WorkflowWebService { Name = run.Name };
+                    CreateExchangeItemActivityProxy lease = new CreateExchangeItemActivityProxy { DisplayName = "Lease" };
+                    CreateAutoReplyActivityProxy autoReply = new CreateAutoReplyActivityProxy { DisplayName = "Auto reply" };
+                    LfSequentialWorkflowProxy designed = run.Design(lease, autoReply);
+                    designed.GetWebServices(true).Add(service);
+                    lease.WebServiceId = service.InternalId;
+                    lease.ExchangeItem.SetField(ExchangeItemField.Subject, new[] { "Sign lease" });
+                    lease.ExchangeItem.SetField(ExchangeItemField.DueDate, new[] { "2027-02-01" });
+                    autoReply.WebServiceId = service.InternalId;
+                    autoReply.Options.SmtpAddress = "anna@corp.example";
+                    autoReply.Options.AutoReplyState = OutOfOfficeState.Enabled;
+                    autoReply.Options.InternalReply = "Back on Monday";
+                    autoReply.Options.ExternalReply = "I am out of the office";
+                    autoReply.Options.OverwriteMessage = true;
+                    Activity root = run.Complete(designed, null).WorkflowDefinition;
+
+                    ExchangeItemReference reference = ((CreateExchangeItemActivity)((CompositeActivity)root).Activities[0]).ExchangeItemReference;
+                    ExchangeService mail = new ExchangeService { Url = new Uri(store), Credentials = new WebCredentials("anna", "") };
+                    EwsTask saved = EwsTask.Bind(mail, new ItemId(reference.ExchangeItemId));
+                    OofSettings oof = mail.GetUserOofSettings("anna@corp.example");
+                    return new[] { reference.ServerName == run.Name ? "server" : reference.ServerName, saved.Subject, saved.DueDate.Value.ToString("yyyy-MM-dd"), oof.State.ToString(), oof.InternalReply.Message, oof.ExternalReply.Message };
+                }
             }
-            OofSettings oof = new ExchangeService { Url = new Uri(store), Credentials = new WebCredentials("anna", "") }.GetUserOofSettings("anna@corp.example");
-            Assert.Equal(OofState.Enabled, oof.State);
-            Assert.Equal("<html><body>Back on Monday</body></html>", oof.InternalReply.Message);
-            Assert.Equal("<html><body>I am out of the office</body></html>", oof.ExternalReply.Message);
+        }
+
+        // A task item step and an auto-reply step made in the designer (their server one of the workflow's web services),
+        // published through the server's compiler and run: the item is made in the mailbox, whose out-of-office replies
+        // are turned on (the messages sent as HTML).
+        [Fact]
+        public void DesignedStepsCreateTheItemAndSetTheMailboxOutOfOffice()
+        {
+            Assert.Equal(new[] { "server", "Sign lease", "2027-02-01", "Enabled", "<html><body>Back on Monday</body></html>", "<html><body>I am out of the office</body></html>" },
+                ManagementHost.InServerDomain<IsolatedRun>("Exchange").CreateItemAndSetAutoReply(store));
         }
 
         [Fact]
