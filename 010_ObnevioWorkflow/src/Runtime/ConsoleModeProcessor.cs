@@ -34,6 +34,8 @@ namespace Obnevio.Workflow.Runtime
         /// </summary>
         public void ProcessConsoleCommands()
         {
+            // The console's user is the account that runs the server.
+            System.Threading.Thread.CurrentPrincipal = new System.Security.Principal.WindowsPrincipal(System.Security.Principal.WindowsIdentity.GetCurrent());
             bool exit = false;
             do
             {
