@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using System.Workflow.ComponentModel;
 using System.Workflow.Runtime;
@@ -13,77 +14,102 @@ using Obnevio.Workflow.ComponentModel.AttachedProperties;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.Runtime;
 using Obnevio.Workflow.Activities.ForEach;
+using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.ComponentModel.Compiler;
 using Xunit;
 
 namespace Obnevio.Workflow.Tests.Runtime
 {
-    // A designed for-each loop is published with its body in the container the loop names, which the runtime loop
-    // runs once per item; a step bound to the loop's current entry reads the body's current item.
+    // A designed for-each loop, published through the server, runs its body once per item; a step bound to the loop's
+    // current entry reads the body's current item.
     public class ForEachDesignTests
     {
+        public class IsolatedRun : MarshalByRefObject
+        {
+            /// <summary>Whether each document of the folder has its shortcut in \Cases after the run.</summary>
+            public bool[] ShortcutEachEntryFound()
+            {
+                using (DesignedRun run = new DesignedRun(19109))
+                {
+                    var inbox = run.Repository.Create(null, run.Repository.Root, "Inbox", Obnevio.RepositoryServer.EntryKind.Folder, false);
+                    run.Repository.Create(null, inbox, "Invoice 7", Obnevio.RepositoryServer.EntryKind.Document, false);
+                    run.Repository.Create(null, inbox, "Invoice 8", Obnevio.RepositoryServer.EntryKind.Document, false);
+                    FindEntriesActivityProxy find = new FindEntriesActivityProxy { DisplayName = "Find", ProfileId = run.Profile.ProfileId };
+                    find.EntryPath.FindById = false;
+                    find.EntryPath.Path = "\\Inbox";
+                    find.FilterOptions.Types = FindEntriesTypeOptions.Documents;
+                    ForEachEntryActivityProxy loop = new ForEachEntryActivityProxy { DisplayName = "Loop" };
+                    LfSequentialWorkflowProxy designed = run.Design(find, loop);
+                    loop.SetBinding(ForEachActivityProxyBase.CollectionPropertyName, new ActivityBindingProxy(find, "OutputEntries"));
+                    MoveEntryTaskActivityProxy shortcut = new MoveEntryTaskActivityProxy { DisplayName = "Shortcut", ProfileId = run.Profile.ProfileId };
+                    loop.AddChild(shortcut);
+                    shortcut.Options = new MoveEntryOptions { Action = MoveEntryAction.CreateShortcut, Destination = new EntryPath("\\Cases", EntryPathValidation.CreateIt) };
+                    shortcut.SetBinding("EntryInformation", new ActivityBindingProxy(loop, ForEachEntryActivityProxy.CurrentEntryPropertyName));
+                    // The server's UseLFSO option: listings go through LFSO 9, as in FindEntryTests.
+                    ConnectionInfo.DefaultLFSOVersion = LfsoVersion.Lfso90;
+                    run.Complete(designed, null);
+                    return new[] { "\\Cases\\Invoice 7", "\\Cases\\Invoice 8" }.Select(path => run.Repository.FindPath(path)?.IsShortcut == true).ToArray();
+                }
+            }
+
+            /// <summary>Seen after a for-each-value loop over the values of Items (Pen, Ink).</summary>
+            public string LoopOverValues()
+            {
+                ForEachValueActivityProxy loop = new ForEachValueActivityProxy { DisplayName = "Loop", Collection = new List<string> { "%(Items)" } };
+                return RunLoop(19110, loop, "CurrentValue", new[] { "Pen", "Ink" });
+            }
+
+            /// <summary>Seen after a for-each-file loop over the Windows folder.</summary>
+            public string LoopOverFiles(string folder)
+            {
+                ForEachFileActivityProxy loop = new ForEachFileActivityProxy { DisplayName = "Loop" };
+                loop.Options.TokenObjectType = ForEachFileObjectType.WindowsDirectory;
+                loop.Options.TokenValue = folder;
+                return RunLoop(19111, loop, null, new string[0]);
+            }
+
+            /// <summary>
+            /// Publishes NewItems (the multi-value token Items), then the loop whose body appends the loop's current item (or
+            /// x) and "/" to the token Seen, runs it and gives Seen.
+            /// </summary>
+            private static string RunLoop(int port, ForEachActivityProxyBase loop, string currentItem, string[] items)
+            {
+                using (DesignedRun run = new DesignedRun(port))
+                {
+                    CreateTokenActivityProxy newItems = new CreateTokenActivityProxy { DisplayName = "NewItems" };
+                    newItems.CreateToken.Add(new CreateTokenInformation("Items", items, true, Guid.NewGuid()));
+                    CreateTokenActivityProxy note = new CreateTokenActivityProxy { DisplayName = "Note" };
+                    note.CreateToken.Add(new CreateTokenInformation("Seen", new[] { "%(Seen)" + (currentItem == null ? "x" : "%(Loop_" + currentItem + ")") + "/" }, false, Guid.NewGuid()));
+                    LfSequentialWorkflowProxy designed = run.Design(newItems, loop);
+                    loop.AddChild(note);
+                    bool unrestricted = (bool)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.UnrestrictedFileProcessing);
+                    ServerApplication.GetOptions().SetServerOption(WorkflowServerOptionType.UnrestrictedFileProcessing, true);
+                    try
+                    {
+                        Activity root = run.Complete(designed, null).WorkflowDefinition;
+                        return WorkflowTokenManager.ForActivity(root).ResolveTokens(root, "%(Seen)");
+                    }
+                    finally
+                    {
+                        ServerApplication.GetOptions().SetServerOption(WorkflowServerOptionType.UnrestrictedFileProcessing, unrestricted);
+                    }
+                }
+            }
+        }
+
         // Find entries lists a folder's documents, and the loop's body makes a shortcut of each, its entry bound to the
-        // loop's current entry (listings through LFSO 9, the server's UseLFSO option, as in FindEntryTests).
+        // loop's current entry.
         [Fact]
         public void DesignedLoopRunsItsBodyOnEachEntryFound()
         {
-            string name = "Loop" + Guid.NewGuid().ToString("N");
-            Obnevio.RepositoryServer.Server.Open("localhost").CreateRepository(name, "admin", "secret");
-            ConnectionProfile profile = new ConnectionProfile("loop", "localhost", name, "admin", "secret");
-            using (LFConnection connection = LFConnection.OpenConnection(profile.ToConnectionInfo(), LfsoVersion.Lfso90))
-            {
-                LFDatabase db = connection.Repository;
-                ILFFolder inbox = LFEntryHelper.CreateFolder(db, db.RootFolder, "Inbox", false, true, null);
-                ((ILFDocument)db.CreateNewEntry(LFEntryType.Document)).Create("Invoice 7", inbox, null, false);
-                ((ILFDocument)db.CreateNewEntry(LFEntryType.Document)).Create("Invoice 8", inbox, null, false);
-            }
-            WorkflowConnectionProfile link = new WorkflowConnectionProfile { Id = 1, Name = name };
-            SequentialWorkflowActivityProxy designed = new SequentialWorkflowActivityProxy { DisplayName = "Shortcuts" };
-            FindEntriesActivityProxy find = new FindEntriesActivityProxy { DisplayName = "Find", ProfileId = link.ProfileId };
-            find.EntryPath.FindById = false;
-            find.EntryPath.Path = "\\Inbox";
-            find.FilterOptions.Types = FindEntriesTypeOptions.Documents;
-            ForEachEntryActivityProxy loop = new ForEachEntryActivityProxy { DisplayName = "Loop" };
-            loop.SetBinding(ForEachActivityProxyBase.CollectionPropertyName, new ActivityBindingProxy(find, "OutputEntries"));
-            MoveEntryTaskActivityProxy shortcut = new MoveEntryTaskActivityProxy { DisplayName = "Shortcut", ProfileId = link.ProfileId };
-            shortcut.Options = new MoveEntryOptions { Action = MoveEntryAction.CreateShortcut, Destination = new EntryPath("\\Cases", EntryPathValidation.CreateIt) };
-            shortcut.SetBinding("EntryInformation", new ActivityBindingProxy(loop, ForEachEntryActivityProxy.CurrentEntryPropertyName));
-            designed.AddChild(find);
-            designed.AddChild(loop);
-            loop.AddChild(shortcut);
-
-            LfsoVersion version = ConnectionInfo.DefaultLFSOVersion;
-            ConnectionInfo.DefaultLFSOVersion = LfsoVersion.Lfso90;
-            try
-            {
-                TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
-                tasks.Create("workflowTasks");
-                using (Server server = new Server(tasks))
-                {
-                    ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = name, Type = WorkflowExternalObjectType.ConnectionProfile, Value = profile.ToXML() }, true);
-                    Activity workflow = new ProxyPublisher().Publish(designed);
-                    workflow.SetValue(WorkflowConnectionProfileCollection.ProfileCollectionProperty, new WorkflowConnectionProfileCollection { link });
-                    Assert.IsType<WorkflowCompletedEventArgs>(server.Run(server.Publish(name, workflow)));
-                }
-            }
-            finally
-            {
-                ConnectionInfo.DefaultLFSOVersion = version;
-            }
-            using (LFConnection connection = LFConnection.OpenConnection(profile.ToConnectionInfo(), LfsoVersion.Lfso90))
-            {
-                Assert.True(connection.Repository.GetEntryByPath("\\Cases\\Invoice 7").IsShortcut);
-                Assert.True(connection.Repository.GetEntryByPath("\\Cases\\Invoice 8").IsShortcut);
-            }
+            Assert.Equal(new[] { true, true }, ManagementHost.InServerDomain<IsolatedRun>("Entries").ShortcutEachEntryFound());
         }
 
         // A designed for-each-value loop over a multi-value token runs its body once per value, its CurrentValue the value.
         [Fact]
         public void DesignedValueLoopRunsItsBodyOnEachValue()
         {
-            ForEachValueActivityProxy loop = new ForEachValueActivityProxy { DisplayName = "Loop", Collection = new List<string> { "%(Items)" } };
-            Assert.Equal("Pen/Ink/", RunLoop(loop, "CurrentValue", new[] { "Pen", "Ink" }));
+            Assert.Equal("Pen/Ink/", ManagementHost.InServerDomain<IsolatedRun>("Values").LoopOverValues());
         }
 
         // A designed for-each-file loop over a Windows folder (the server allowing unrestricted file processing) runs
@@ -95,39 +121,7 @@ namespace Obnevio.Workflow.Tests.Runtime
             Directory.CreateDirectory(folder);
             File.WriteAllText(Path.Combine(folder, "a.txt"), "a");
             File.WriteAllText(Path.Combine(folder, "b.txt"), "b");
-            ForEachFileActivityProxy loop = new ForEachFileActivityProxy { DisplayName = "Loop" };
-            loop.Options.TokenObjectType = ForEachFileObjectType.WindowsDirectory;
-            loop.Options.TokenValue = folder;
-            Assert.Equal("x/x/", RunLoop(loop, null, new string[0]));
-        }
-
-        // Publishes NewItems (the multi-value token Items), then the loop whose body appends the loop's current item (or x)
-        // and "/" to the token Seen, runs it and gives Seen.
-        private static string RunLoop(ForEachActivityProxyBase loop, string currentItem, string[] items)
-        {
-            SequentialWorkflowActivityProxy designed = new SequentialWorkflowActivityProxy { DisplayName = "Loops" };
-            CreateTokenActivityProxy newItems = new CreateTokenActivityProxy { DisplayName = "NewItems" };
-            newItems.CreateToken.Add(new CreateTokenInformation("Items", items, true, Guid.NewGuid()));
-            CreateTokenActivityProxy note = new CreateTokenActivityProxy { DisplayName = "Note" };
-            note.CreateToken.Add(new CreateTokenInformation("Seen", new[] { "%(Seen)" + (currentItem == null ? "x" : "%(Loop_" + currentItem + ")") + "/" }, false, Guid.NewGuid()));
-            designed.AddChild(newItems);
-            designed.AddChild(loop);
-            loop.AddChild(note);
-            using (Server server = new Server())
-            {
-                bool unrestricted = (bool)ServerApplication.GetOptions().GetServerOption(WorkflowServerOptionType.UnrestrictedFileProcessing);
-                ServerApplication.GetOptions().SetServerOption(WorkflowServerOptionType.UnrestrictedFileProcessing, true);
-                try
-                {
-                    Activity workflow = new ProxyPublisher().Publish(designed);
-                    WorkflowCompletedEventArgs completed = Assert.IsType<WorkflowCompletedEventArgs>(server.Run(server.Publish("Loops" + Guid.NewGuid().ToString("N"), workflow)));
-                    return WorkflowTokenManager.ForActivity(completed.WorkflowDefinition).ResolveTokens(completed.WorkflowDefinition, "%(Seen)");
-                }
-                finally
-                {
-                    ServerApplication.GetOptions().SetServerOption(WorkflowServerOptionType.UnrestrictedFileProcessing, unrestricted);
-                }
-            }
+            Assert.Equal("x/x/", ManagementHost.InServerDomain<IsolatedRun>("Files").LoopOverFiles(folder));
         }
     }
 }
