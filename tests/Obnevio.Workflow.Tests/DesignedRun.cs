@@ -40,6 +40,8 @@ namespace Obnevio.Workflow.Tests
             this.server = new Runtime.Server(new Subsystem[] { wcf, tasks }.Concat(more).ToArray());
             this.Registration = new WorkflowServerRegistration("localhost:" + port);
             this.host = ManagementHost.Open(wcf, this.Registration);
+            // As the server's management host tells it when it opens: the current server, which invoked workflows start on.
+            ServerApplication.ManagementServiceUrl = "localhost:" + port;
             this.Name = "Designed" + Guid.NewGuid().ToString("N");
             this.Repository = Obnevio.RepositoryServer.Server.Open("localhost").CreateRepository(this.Name, "admin", "secret");
             int profile = ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = this.Name, Type = WorkflowExternalObjectType.ConnectionProfile,

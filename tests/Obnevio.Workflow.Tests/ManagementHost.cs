@@ -2,8 +2,10 @@ using System;
 using System.IO;
 using System.ServiceModel;
 using Microsoft.IdentityModel.Tokens;
+using Obnevio.Workflow.ComponentModel.DataContracts.Creation;
 using Obnevio.Workflow.Connection;
 using Obnevio.Workflow.Runtime;
+using Obnevio.Workflow.Runtime.Services;
 
 namespace Obnevio.Workflow.Tests
 {
@@ -12,22 +14,48 @@ namespace Obnevio.Workflow.Tests
     internal static class ManagementHost
     {
         [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple, IncludeExceptionDetailInFaults = true)]
-        private class ManagementService : IManageWorkflow, IWorkflowServerApi
+        private class ManagementService : IManageWorkflow, IWorkflowServerApi, ICreationService
         {
             internal WcfSubsystem Wcf;
-            public ConnectionResults Connect(ConnectionOptions options) => Wcf.Connect(options);
+            internal string CreationAddress;
+
+            /// <summary>As WorkflowManagementService connects: with the address of the creation service, which answers here too.</summary>
+            public ConnectionResults Connect(ConnectionOptions options)
+            {
+                ConnectionResults results = Wcf.Connect(options);
+                if (results != null)
+                    results.CreationQueueAddress = CreationAddress;
+                return results;
+            }
+
+            public void CreateWorkflow(InstanceCreationData instanceCreationData) => new CreationService().CreateWorkflow(instanceCreationData);
+
+            public void CreateWorkflow(WorkflowCreationDetails workflowCreationDetails, Guid instanceId) => this.CreateWorkflow(workflowCreationDetails);
+
+            /// <summary>
+            /// As CreationService starts the details through WorkflowManager (the workflow named found by its name), on the
+            /// runtime host of the server application, which a test's server stands in for.
+            /// </summary>
+            public void CreateWorkflow(WorkflowCreationDetails workflowCreationDetails)
+            {
+                if (workflowCreationDetails.WorkflowId <= 0)
+                    workflowCreationDetails.WorkflowId = ServerApplication.Instance.GetWorkflowId(workflowCreationDetails.WorkflowName);
+                ServerApplication.Instance.CreateWorkflow(workflowCreationDetails);
+            }
             public void Disconnect() => Wcf.Disconnect();
             public void Ping() => Wcf.Ping();
             public OperationResult ExecuteCommand(OperationCommand data) => Wcf.ExecuteOperation(data);
             public TransferData TransferDataFromServer(ItemData data) => Wcf.TransferDataFromServer(data);
         }
 
-        /// <summary>Opens the endpoints at the registration's management address (and its "Api" below it).</summary>
+        /// <summary>Opens the endpoints at the registration's management address (and its "Api" and "CreationService" beside it).</summary>
         public static ServiceHost Open(WcfSubsystem wcf, WorkflowServerRegistration registration)
         {
-            var host = new ServiceHost(new ManagementService { Wcf = wcf });
+            Uri creation = new Uri(registration.ManagementAddress, "CreationService");
+            var host = new ServiceHost(new ManagementService { Wcf = wcf, CreationAddress = creation.AbsoluteUri });
             host.AddServiceEndpoint(typeof(IManageWorkflow), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, registration.ManagementAddress);
             host.AddServiceEndpoint(typeof(IWorkflowServerApi), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, new Uri(registration.ManagementAddress, "Api"));
+            host.AddServiceEndpoint(typeof(ICreationService), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, creation);
             FederatedServiceCredentials.ConfigureServiceHost(host, new Microsoft.IdentityModel.Configuration.ServiceConfiguration());
             host.Open();
             return host;

@@ -53,7 +53,7 @@ namespace Obnevio.Workflow.Activities
 
         /// <summary>
         /// The workflow's name (its display name when the parameters name none), version and starting rule, set as the
-        /// root's, and with the starting user as the root's <see cref="ObnevioWorkflowInformation"/>.
+        /// root's, and with the starting user (and an invoked instance's invoker) as the root's <see cref="ObnevioWorkflowInformation"/>.
         /// </summary>
         public static void SetWorkflowInformation(IDictionary<string, object> parameters, IDictionary<string, object> rootParameters)
         {
@@ -64,6 +64,9 @@ namespace Obnevio.Workflow.Activities
             if (parameters.TryGetValue("WorkflowVersion", out version) && version != null)
                 rootParameters["WorkflowVersion"] = information.Version = Convert.ToInt32(version, CultureInfo.InvariantCulture);
             rootParameters["RuleName"] = information.RuleName;
+            Guid parent;
+            if (Guid.TryParse(Text(parameters, CommonWorkflowSR.Identifiers.InvokeWFID), out parent))
+                information.ParentWorkflowId = parent;
             rootParameters["WorkflowInformation"] = information;
         }
 
