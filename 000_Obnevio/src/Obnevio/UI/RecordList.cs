@@ -37,7 +37,8 @@ namespace Obnevio.UI
             this.list.DoubleClick += (s, e) => this.EditSelected();
             this.list.KeyDown += this.HandleListKeyDown;
             this.addButton.AutoSize = true;
-            this.addButton.Dock = DockStyle.Bottom;
+            // The add button keeps its own width at the list's bottom left (an edit control may put a button of its own beside it).
+            this.addButton.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
             this.addButton.Text = "Add...";
             this.addButton.Click += (s, e) => this.AddNewRecord();
             this.editItem = new ToolStripMenuItem("Edit...", null, (s, e) => this.EditSelected());
@@ -153,11 +154,20 @@ namespace Obnevio.UI
 
         public Font ValueFont { get; set; }
 
+        protected override void OnLayout(LayoutEventArgs e)
+        {
+            Padding room = new Padding(0, 0, 0, this.addButton.Visible ? this.addButton.Height + this.addButton.Margin.Vertical : 0);
+            if (this.Padding != room)
+                this.Padding = room;
+            this.addButton.Location = new Point(this.addButton.Margin.Left, this.Height - this.addButton.Height - this.addButton.Margin.Bottom);
+            base.OnLayout(e);
+        }
+
         /// <summary>The height that shows every record (and the add button) at the width.</summary>
         public int GetHeight(int width)
         {
             int row = this.list.Font.Height + 6;
-            return row * (this.records.Count + 1) + 4 + (this.addButton.Visible ? this.addButton.GetPreferredSize(new Size(width, 0)).Height : 0);
+            return row * (this.records.Count + 1) + 4 + (this.addButton.Visible ? this.addButton.GetPreferredSize(new Size(width, 0)).Height + this.addButton.Margin.Vertical : 0);
         }
 
         /// <summary>Gives the list the height of its records; force does it even while the list is hidden.</summary>
