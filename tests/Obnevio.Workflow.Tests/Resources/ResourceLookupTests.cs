@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Drawing;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
@@ -28,8 +29,8 @@ namespace Obnevio.Workflow.Tests.Resources
             Assert.Equal("manage_tips", Obnevio.Workflow.Designer.InfoTips.Tip1);
         }
 
-        // Every text that the library reads by a key is there: each string of its strongly typed
-        // resource classes, each display name, description, category and instructions text that its
+        // Every text that the library reads by a key is there: each string, image and icon of its strongly
+        // typed resource classes, each display name, description, category and instructions text that its
         // attributes look up, and the message of each repository error code.
         [Fact]
         public void EveryKeyTheLibraryReadsHasText()
@@ -46,7 +47,7 @@ namespace Obnevio.Workflow.Tests.Resources
                 PropertyInfo manager = type.GetProperty("ResourceManager", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
                 if (manager != null && manager.PropertyType == typeof(ResourceManager))
                     foreach (PropertyInfo text in type.GetProperties(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-                        if (text.PropertyType == typeof(string) && text.GetValue(null) == null)
+                        if ((text.PropertyType == typeof(string) || typeof(Image).IsAssignableFrom(text.PropertyType) || text.PropertyType == typeof(Icon)) && text.GetValue(null) == null)
                             missing.Add(type.FullName + "." + text.Name);
                 foreach (MemberInfo member in type.GetMembers(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.DeclaredOnly).Concat(new[] { type }))
                     foreach (CustomAttributeData data in member.GetCustomAttributesData())
