@@ -2152,7 +2152,7 @@ namespace Obnevio.Workflow {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} day.
+        ///   Looks up a localized string similar to day.
         /// </summary>
         public static string Duration_Day {
             get {
@@ -2161,7 +2161,7 @@ namespace Obnevio.Workflow {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} days.
+        ///   Looks up a localized string similar to days.
         /// </summary>
         public static string Duration_Days {
             get {
@@ -2170,7 +2170,7 @@ namespace Obnevio.Workflow {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} days, .
+        ///   Looks up a localized string similar to days.
         /// </summary>
         public static string Duration_Days2 {
             get {
@@ -2188,7 +2188,7 @@ namespace Obnevio.Workflow {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} hour.
+        ///   Looks up a localized string similar to hour.
         /// </summary>
         public static string Duration_Hour {
             get {
@@ -2197,7 +2197,7 @@ namespace Obnevio.Workflow {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} hours.
+        ///   Looks up a localized string similar to hours.
         /// </summary>
         public static string Duration_Hours {
             get {
@@ -2206,7 +2206,7 @@ namespace Obnevio.Workflow {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} hours, .
+        ///   Looks up a localized string similar to hours.
         /// </summary>
         public static string Duration_Hours2 {
             get {
@@ -2224,7 +2224,7 @@ namespace Obnevio.Workflow {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} ms.
+        ///   Looks up a localized string similar to ms.
         /// </summary>
         public static string Duration_Millisecond {
             get {
@@ -2233,7 +2233,7 @@ namespace Obnevio.Workflow {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} milliseconds.
+        ///   Looks up a localized string similar to milliseconds.
         /// </summary>
         public static string Duration_Milliseconds {
             get {
@@ -2260,7 +2260,7 @@ namespace Obnevio.Workflow {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} minute.
+        ///   Looks up a localized string similar to minute.
         /// </summary>
         public static string Duration_Minute {
             get {
@@ -2269,7 +2269,7 @@ namespace Obnevio.Workflow {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} minutes.
+        ///   Looks up a localized string similar to minutes.
         /// </summary>
         public static string Duration_Minutes {
             get {
@@ -2278,7 +2278,7 @@ namespace Obnevio.Workflow {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} minutes, .
+        ///   Looks up a localized string similar to minutes.
         /// </summary>
         public static string Duration_Minutes2 {
             get {
@@ -2296,7 +2296,7 @@ namespace Obnevio.Workflow {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} months.
+        ///   Looks up a localized string similar to months.
         /// </summary>
         public static string Duration_Months {
             get {
@@ -2314,7 +2314,7 @@ namespace Obnevio.Workflow {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} second.
+        ///   Looks up a localized string similar to second.
         /// </summary>
         public static string Duration_Second {
             get {
@@ -2323,7 +2323,7 @@ namespace Obnevio.Workflow {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} seconds.
+        ///   Looks up a localized string similar to seconds.
         /// </summary>
         public static string Duration_Seconds {
             get {
@@ -2350,7 +2350,7 @@ namespace Obnevio.Workflow {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} weeks.
+        ///   Looks up a localized string similar to weeks.
         /// </summary>
         public static string Duration_Weeks {
             get {
@@ -2368,7 +2368,7 @@ namespace Obnevio.Workflow {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} years.
+        ///   Looks up a localized string similar to years.
         /// </summary>
         public static string Duration_Years {
             get {
