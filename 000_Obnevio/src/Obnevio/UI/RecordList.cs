@@ -120,11 +120,9 @@ namespace Obnevio.UI
             set { this.addButton.AutoSize = value; }
         }
 
-        public bool ShowAddNew
-        {
-            get { return this.addButton.Visible; }
-            set { this.addButton.Visible = value; }
-        }
+        /// <summary>Whether the list offers an add-new entry among its records: it has none (the controls that turn it off
+        /// still use the add button, beside which they put a button of their own), so the add button shows either way.</summary>
+        public bool ShowAddNew { get; set; }
 
         public bool AllowReordering { get; set; }
 
