@@ -96,7 +96,11 @@ namespace Obnevio.UI
         {
             base.OnControlAdded(e);
             if (e.Control != this.title)
+            {
                 e.Control.Visible = this.expanded;
+                // Docking goes from the back: the title, at the back, takes the top before a content that fills the rest.
+                this.title.SendToBack();
+            }
         }
 
         protected override void OnResize(EventArgs eventargs)
