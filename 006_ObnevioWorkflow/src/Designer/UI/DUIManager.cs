@@ -235,7 +235,7 @@ namespace Obnevio.Workflow.Designer.UI
             form.DockTo(ruleManager, null, DockLocation.Bottom);
             form.CloseWindow(ruleManager);
             this.errorPopup = new ErrorPopupForm();
-            this.FindReplace = new DUIFindReplace();
+            this.FindReplace = new DUIFindReplace { Title = Resources.Find_WindowName };
             form.DockTo(this.FindReplace, null, DockLocation.Bottom);
             form.CloseWindow(this.FindReplace);
             DUIManagerInitializer.ConstructStatusBar();

@@ -9,7 +9,9 @@ namespace Obnevio.Workflow.ComponentModel.Find
     /// <summary>The workflows a find searches.</summary>
     public enum FindScope
     {
+        [Obnevio.Workflow.Designer.SRDisplayName("FindScope_CurrentWorkflow")]
         CurrentWorkflow,
+        [Obnevio.Workflow.Designer.SRDisplayName("FindScope_OpenWorkflows")]
         OpenWorkflows
     }
 
