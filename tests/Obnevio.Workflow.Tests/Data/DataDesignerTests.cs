@@ -1,6 +1,5 @@
 using System;
 using System.Workflow.ComponentModel;
-using System.Workflow.Runtime;
 using Npgsql;
 using Obnevio.Project.Data;
 using Obnevio.Serialization;
@@ -10,7 +9,6 @@ using Obnevio.Workflow.Activities.Data;
 using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
-using Obnevio.Workflow.ComponentModel.Compiler;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.Database;
 using Obnevio.Workflow.Runtime;
@@ -18,39 +16,49 @@ using Xunit;
 
 namespace Obnevio.Workflow.Tests.Data
 {
-    // A lookup step made in the designer (its data source one of the workflow's, by internal id) and published: run,
-    // it finds the row in the local PostgreSQL cluster and gives its columns as tokens.
+    // An insert step and a lookup step made in the designer (their data source one of the workflow's, by internal id, the
+    // server's external object), published through the server and run: the insert adds the row to a table of the local
+    // PostgreSQL cluster and gives its identity as a token, the lookup finds the row by it and gives its columns as tokens.
     public class DataDesignerTests
     {
-        [Fact]
-        public void DesignedLookupFindsTheRowThroughTheWorkflowsDataSource()
+        public class IsolatedRun : MarshalByRefObject
         {
-            string table = "data_designer_" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            WorkflowDataSource source = new WorkflowDataSource { Name = "Db" + DateTime.UtcNow.Ticks };
-            Run("CREATE TABLE \"" + table + "\" (id serial PRIMARY KEY, name text); INSERT INTO \"" + table + "\" (name) VALUES ('Ada'), ('Grace')");
-            try
+            /// <summary>The rows of the table after the run, and the lookup's tokens.</summary>
+            public string[] InsertAndLookUp(string table)
             {
-                LfSequentialWorkflowProxy designed = new LfSequentialWorkflowProxy { DisplayName = "Lookup" };
-                designed.GetDataSources(true).Add(source);
-                Criteria criteria = new Criteria { Table = new Table(table) };
-                criteria.Add(new Criterion(new Column("name", typeof(string))) { Value = "Grace" });
-                LookupActivityProxy lookup = new LookupActivityProxy { DisplayName = "Find" };
-                designed.AddChild(lookup);
-                lookup.DataSourceId = source.InternalId;
-                lookup.Criteria = criteria;
-                lookup.ResultSetSize = new ResultSetSize { Rows = ResultSetSizeType.FirstRowOnly };
-                Activity workflow = new ProxyPublisher().Publish(designed);
-                workflow.SetValue(WorkflowDataSourceCollection.WorkflowDataSourceCollectionProperty, new WorkflowDataSourceCollection { source });
-
-                TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
-                tasks.Create("workflowTasks");
-                using (Runtime.Server server = new Runtime.Server(tasks))
+                using (DesignedRun run = new DesignedRun(19113))
                 {
+                    WorkflowDataSource source = new WorkflowDataSource { Name = run.Name };
                     string info = new SourceInformation { Provider = "Npgsql", ConnectionString = DbHelper.DefaultConnectionString }.SaveXml();
                     source.Id = ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = source.Name, Type = WorkflowExternalObjectType.DataSource, Value = info });
-                    Activity root = Assert.IsType<WorkflowCompletedEventArgs>(server.Run(server.Publish(source.Name, workflow))).WorkflowDefinition;
-                    Assert.Equal("Grace|2", WorkflowTokenManager.ForActivity(root).ResolveTokens(root, "%(Find_name)|%(Find_id)"));
+                    InsertDataActivityProxy insert = new InsertDataActivityProxy { DisplayName = "Add" };
+                    LookupActivityProxy lookup = new LookupActivityProxy { DisplayName = "Find" };
+                    LfSequentialWorkflowProxy designed = run.Design(insert, lookup);
+                    designed.GetDataSources(true).Add(source);
+                    Criteria added = new Criteria { Table = new Table(table) };
+                    added.Add(new Criterion(new Column("name", typeof(string))) { Value = "Ada", Flags = CriterionFlags.Activate });
+                    added.IsCreateIdentityTokenEnabled = true;
+                    insert.DataSourceId = source.InternalId;
+                    insert.Criteria = added;
+                    Criteria found = new Criteria { Table = new Table(table) };
+                    found.Add(new Criterion(new Column("id", typeof(int))) { Value = "%(Add_Identity)" });
+                    lookup.DataSourceId = source.InternalId;
+                    lookup.Criteria = found;
+                    lookup.ResultSetSize = new ResultSetSize { Rows = ResultSetSizeType.FirstRowOnly };
+                    Activity root = run.Complete(designed, null).WorkflowDefinition;
+                    return new[] { Convert.ToString(Run("SELECT string_agg(id || ':' || name, ',') FROM \"" + table + "\"")), WorkflowTokenManager.ForActivity(root).ResolveTokens(root, "%(Add_Identity):%(Find_name)") };
                 }
+            }
+        }
+
+        [Fact]
+        public void DesignedInsertAddsTheRowAndTheLookupReadsItBack()
+        {
+            string table = "data_designer_" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            Run("CREATE TABLE \"" + table + "\" (id serial PRIMARY KEY, name text); INSERT INTO \"" + table + "\" (name) VALUES ('Grace')");
+            try
+            {
+                Assert.Equal(new[] { "1:Grace,2:Ada", "2:Ada" }, ManagementHost.InServerDomain<IsolatedRun>("Data").InsertAndLookUp(table));
             }
             finally
             {
@@ -58,13 +66,13 @@ namespace Obnevio.Workflow.Tests.Data
             }
         }
 
-        private static void Run(string sql)
+        private static object Run(string sql)
         {
             using (NpgsqlConnection connection = new NpgsqlConnection(DbHelper.DefaultConnectionString))
             using (NpgsqlCommand command = new NpgsqlCommand(sql, connection))
             {
                 connection.Open();
-                command.ExecuteNonQuery();
+                return command.ExecuteScalar();
             }
         }
     }

@@ -84,31 +84,6 @@ namespace Obnevio.Workflow.Tests.Data
             }
         }
 
-        // A published workflow's insert step adds a row (its identity as a token) and its lookup step reads the row back
-        // into tokens, the data source named by the workflow server's external object.
-        [Fact]
-        public void PublishedWorkflowInsertsAndLooksUpThroughTheDataSource()
-        {
-            string source = "Db" + DateTime.UtcNow.Ticks;
-            Criteria insert = Criteria(new Criterion(new Column("name", typeof(string))) { Value = "Ada", Flags = CriterionFlags.Activate });
-            insert.IsCreateIdentityTokenEnabled = true;
-            SequentialWorkflow workflow = new SequentialWorkflow { Name = "Workflow" };
-            workflow.SetValue(WorkflowDataSourceCollection.WorkflowDataSourceCollectionProperty, new WorkflowDataSourceCollection());
-            workflow.Activities.Add(new DataActivity { Name = "Add", DataSource = new DataSourceData(source, "0", DataQueryType.Insert), Criteria = insert.SaveXml() });
-            workflow.Activities.Add(new DataActivity { Name = "Find", DataSource = new DataSourceData(source, "0", DataQueryType.Lookup), ResultSetSize = new ResultSetSize { Rows = ResultSetSizeType.FirstRowOnly }, Criteria = Criteria(new Criterion(new Column("id", typeof(int))) { Value = "%(Add_Identity)" }).SaveXml() });
-            TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
-            tasks.Create("workflowTasks");
-            using (Runtime.Server server = new Runtime.Server(tasks))
-            {
-                string info = new SourceInformation { Provider = "Npgsql", ConnectionString = DbHelper.DefaultConnectionString }.SaveXml();
-                ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = source, Type = WorkflowExternalObjectType.DataSource, Value = info });
-                Activity root = Assert.IsType<WorkflowCompletedEventArgs>(server.Run(server.Publish("Data" + DateTime.UtcNow.Ticks, workflow))).WorkflowDefinition;
-                ITokenService tokens = WorkflowTokenManager.ForActivity(root);
-                Assert.Equal(Convert.ToString(Run("SELECT id FROM \"" + table + "\" WHERE name = 'Ada'")), tokens.ResolveTokens(root, "%(Add_Identity)"));
-                Assert.Equal("Ada", tokens.ResolveTokens(root, "%(Find_name)"));
-            }
-        }
-
         // A step whose data source the server does not know tracks the error that names it and runs no statement.
         [Fact]
         public void AStepWithoutItsDataSourceTracksTheErrorAndInsertsNothing()
