@@ -5,7 +5,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
-using System.Linq;
 using System.Workflow.ComponentModel;
 using System.Workflow.Runtime;
 using Obnevio.Serialization;
@@ -13,7 +12,6 @@ using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.Activities.Email;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
-using Obnevio.Workflow.ComponentModel.Compiler;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.ComponentModel.Objects;
 using Obnevio.Workflow.Runtime;
@@ -40,22 +38,45 @@ namespace Obnevio.Workflow.Tests.Activities
             Assert.Contains("RCPT TO:<someone@localhost>", received);
         }
 
-        // The email step of the designer is published by the workflow compiler's publisher as a sequence holding the
-        // send step it publishes (ActivityPublisher), which mails through the workflow's email server.
+        public class IsolatedRun : MarshalByRefObject
+        {
+            /// <summary>The lines the SMTP listener received from the designed email step, its server one of the workflow's.</summary>
+            public string[] SendDesignedMail()
+            {
+                TcpListener smtp = new TcpListener(IPAddress.Loopback, 0);
+                smtp.Start();
+                List<string> received = new List<string>();
+                new Thread(() => Serve(smtp, received)) { IsBackground = true }.Start();
+                try
+                {
+                    using (DesignedRun run = new DesignedRun(19114))
+                    {
+                        EmailServerProperties properties = new EmailServerProperties { Name = run.Name, Host = "127.0.0.1", Port = ((IPEndPoint)smtp.LocalEndpoint).Port, FromAddress = "workflow@localhost" };
+                        int id = ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = run.Name, Type = WorkflowExternalObjectType.EmailServer, Value = properties.SaveXml() }, true);
+                        EmailServerReference link = new EmailServerReference { Id = id, Name = run.Name };
+                        var designed = run.Design(new EmailSequenceProxy { DisplayName = "Notify", Email = Mail(link.InternalId) });
+                        designed.GetEmailServers(true).Add(link);
+                        run.Complete(designed, null);
+                    }
+                }
+                finally
+                {
+                    smtp.Stop();
+                }
+                lock (received)
+                    return received.ToArray();
+            }
+        }
+
+        // The email step of the designer, published through the server (a sequence holding the send step it publishes,
+        // ActivityPublisher), mails through the workflow's email server, a server's one that points at SMTP on this machine.
         [Fact]
         public void DesignedEmailStepIsPublishedWithItsSendStep()
         {
-            List<string> received = Send((name, id) =>
-            {
-                EmailServerReference link = new EmailServerReference { Id = id, Name = name };
-                SequentialWorkflowActivityProxy designed = new SequentialWorkflowActivityProxy { DisplayName = "Mailing" };
-                designed.AddChild(new EmailSequenceProxy { DisplayName = "Notify", Email = Mail(link.InternalId) });
-                CompositeActivity workflow = (CompositeActivity)new ProxyPublisher().Publish(designed);
-                workflow.SetValue(EmailServerReferenceCollection.EmailServerCollectionProperty, new EmailServerReferenceCollection { link });
-                Assert.IsType<EmailActivity>(((CompositeActivity)workflow.Activities[0]).Activities.Single());
-                return workflow;
-            });
+            string[] received = ManagementHost.InServerDomain<IsolatedRun>("Mail").SendDesignedMail();
+            Assert.Contains("MAIL FROM:<workflow@localhost>", received);
             Assert.Contains("RCPT TO:<someone@localhost>", received);
+            Assert.Contains("Subject: Report", received);
         }
 
         private static Email Mail(string serverReference)
