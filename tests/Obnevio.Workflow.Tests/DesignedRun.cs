@@ -133,10 +133,12 @@ namespace Obnevio.Workflow.Tests
             return (WorkflowCompletedEventArgs)ended;
         }
 
+        /// <summary>Stops the server; the domain stays loaded, so its idle database connections are closed (PostgreSQL's are few).</summary>
         public void Dispose()
         {
             this.host.Close();
             this.server.Dispose();
+            Npgsql.NpgsqlConnection.ClearAllPools();
         }
     }
 }
