@@ -187,10 +187,13 @@ namespace LFSO90Lib
             return In(new ILFProgress(1));
         }
 
-        internal readonly List<LFDocumentSignature> signatures = new List<LFDocumentSignature>();
-        public LFDocumentSignatureCollection GetSignatures(Document_Signature_Property property) =>
-            In(new LFDocumentSignatureCollectionClass(Repo.Options.TryGetValue("signatures:" + E.Id, out string _) ? Signatures() : new List<object>()));
-        List<object> Signatures() => SignatureStore.Of(E).Cast<object>().ToList();
+        /// <summary>The document's signatures, which the repository keeps.</summary>
+        public LFDocumentSignatureCollection GetSignatures(Document_Signature_Property property)
+        {
+            Repository r = Repo;
+            lock (r.Sync)
+                return In(new LFDocumentSignatureCollectionClass(r.Signatures.Where(x => x.EntryId == E.Id).Select(x => (object)In(new LFDocumentSignature(E, x))).ToList()));
+        }
 
         /// <summary>Signs the document as it is now, countersigning <paramref name="targets"/> if any.</summary>
         public LFDocumentSignature SignDocument(string method, LFSigningKeyPair keyPair, LFDocumentSignatureCollection targets, object image, string imageMimeType, string comments, object hints) =>
@@ -200,23 +203,24 @@ namespace LFSO90Lib
             AddSignature(method, (Array)manifest, targets, image, imageMimeType, comments);
         internal LFDocumentSignature AddSignature(string method, Array manifest, LFDocumentSignatureCollection targets, object image, string imageMimeType, string comments)
         {
-            var sig = In(new LFDocumentSignature(E, Repo.NextId(), session.User.Sid, comments) { Image = image, ImageMimeType = imageMimeType, SignatureMethod = method });
-            if (manifest != null) sig.SignatureValue = manifest;
-            if (targets != null) sig.Targets.AddRange(targets.items);
-            SignatureStore.Add(Repo, E, sig);
-            return sig;
+            Repository r = Repo;
+            using (r.Change())
+            {
+                var signature = new DocumentSignature
+                {
+                    Id = r.NextId(), EntryId = E.Id, SignerSid = session.User.Sid, Comments = comments, TimestampUtc = DateTime.UtcNow,
+                    DocumentVersion = E.Versions.Count == 0 ? 1 : E.Versions.Max(v => v.Number),
+                    Image = image as byte[], ImageMimeType = imageMimeType, SignatureMethod = method
+                };
+                signature.Value = (byte[])manifest ?? LFDocumentSignature.Digest(E, comments);
+                if (targets != null) signature.TargetIds.AddRange(targets.items.Cast<ILFDocumentSignature>().Select(t => t.SignatureID));
+                r.Signatures.Add(signature);
+                return In(new LFDocumentSignature(E, signature));
+            }
         }
     }
     public class LFDocument : ILFDocument { }
     public class LFDocumentClass : LFDocument { }
-
-    /// <summary>The signatures of documents, kept beside the repository.</summary>
-    static class SignatureStore
-    {
-        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Entry, List<LFDocumentSignature>> table = new System.Runtime.CompilerServices.ConditionalWeakTable<Entry, List<LFDocumentSignature>>();
-        public static List<LFDocumentSignature> Of(Entry e) => table.GetOrCreateValue(e);
-        public static void Add(Repository r, Entry e, LFDocumentSignature s) { Of(e).Add(s); r.Options["signatures:" + e.Id] = Of(e).Count.ToString(); }
-    }
 
     public class ILFShortcut : ILFEntry
     {

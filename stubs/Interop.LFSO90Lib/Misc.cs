@@ -1,6 +1,6 @@
 // Stands in for the trustee, stamp, certificate, signature, briefcase, business-process and journal objects of the
-// server-object library (LFSO80Lib..LFSO90Lib); the server stand-in keeps certificates, business processes, their
-// entities and journals in the repository.
+// server-object library (LFSO80Lib..LFSO90Lib); the server stand-in keeps certificates, document signatures, business
+// processes, their entities and journals in the repository.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -189,49 +189,50 @@ namespace LFSO90Lib
     }
     public class LFSigningKeyPairFactoryClass : LFSigningKeyPairFactory { }
 
+    /// <summary>A signature of a document, which the repository keeps.</summary>
     public class ILFDocumentSignature : ILFObject
     {
         readonly Entry entry;
-        internal ILFDocumentSignature(Entry entry, int id, string signerSid, string comments)
-        {
-            this.entry = entry; SignatureID = id; SignerSID = signerSid; Comments = comments; Timestamp = DateTime.Now;
-            DocumentVersion = entry.Versions.Count == 0 ? 1 : entry.Versions.Max(v => v.Number);
-            SignatureValue = Digest();
-        }
-        byte[] Digest()
+        readonly DocumentSignature signature;
+        internal ILFDocumentSignature(Entry entry, DocumentSignature signature) { this.entry = entry; this.signature = signature; }
+        internal static byte[] Digest(Entry entry, string comments)
         {
             using (var sha = SHA256.Create())
-                return sha.ComputeHash(Encoding.UTF8.GetBytes(entry.Guid + "|" + entry.Name + "|" + Comments).Concat(entry.ElectronicFile ?? new byte[0]).ToArray());
+                return sha.ComputeHash(Encoding.UTF8.GetBytes(entry.Guid + "|" + entry.Name + "|" + comments).Concat(entry.ElectronicFile ?? new byte[0]).ToArray());
         }
-        public int SignatureID { get; }
-        public string SignerSID { get; }
-        public string Comments { get; }
-        public DateTime Timestamp { get; }
+        public int SignatureID => signature.Id;
+        public string SignerSID => signature.SignerSid;
+        public string Comments => signature.Comments;
+        public DateTime Timestamp => signature.TimestampUtc.ToLocalTime();
         public Array DigitalTimestamp => null;
-        public int DocumentVersion { get; }
-        public object Image { get; internal set; }
-        public string ImageMimeType { get; internal set; }
-        public Array SignatureValue { get; internal set; }
+        public int DocumentVersion => signature.DocumentVersion;
+        public object Image => signature.Image;
+        public string ImageMimeType => signature.ImageMimeType;
+        public Array SignatureValue => signature.Value;
         public string SigningCertificateThumbprint => "";
-        public string SignatureMethod { get; internal set; } = "RSA-SHA1";
-        public bool IsCounterSignature => Targets.Count > 0;
-        internal List<object> Targets = new List<object>();
-        public LFDocumentSignatureCollection GetCounterSignatures(Document_Signature_Property property) =>
-            new LFDocumentSignatureCollectionClass(SignatureStore.Of(entry).Where(s => s.Targets.Contains(this)).Cast<object>().ToList());
-        public LFDocumentSignatureCollection GetTargetSignatures(Document_Signature_Property property) => new LFDocumentSignatureCollectionClass(Targets);
+        public string SignatureMethod => signature.SignatureMethod ?? "RSA-SHA1";
+        public bool IsCounterSignature => signature.TargetIds.Count > 0;
+        LFDocumentSignatureCollection Of(Func<DocumentSignature, bool> match)
+        {
+            Repository r = Repo;
+            lock (r.Sync)
+                return In(new LFDocumentSignatureCollectionClass(r.Signatures.Where(match).Select(s => (object)In(new LFDocumentSignature(entry, s))).ToList()));
+        }
+        public LFDocumentSignatureCollection GetCounterSignatures(Document_Signature_Property property) => Of(s => s.TargetIds.Contains(SignatureID));
+        public LFDocumentSignatureCollection GetTargetSignatures(Document_Signature_Property property) => Of(s => signature.TargetIds.Contains(s.Id));
         /// <summary>Valid while the document still has the contents that were signed.</summary>
         public Signature_Verification_Status Verify(int flags = 0) =>
-            SignatureValue is byte[] b && b.SequenceEqual(Digest()) ? Signature_Verification_Status.Sig_Verification_Success : Signature_Verification_Status.Sig_Verification_Inavlid_Signature;
+            signature.Value != null && signature.Value.SequenceEqual(Digest(entry, Comments)) ? Signature_Verification_Status.Sig_Verification_Success : Signature_Verification_Status.Sig_Verification_Inavlid_Signature;
         public Signature_Verification_Status VerifyEx(int flags, object hints) => Verify(flags);
         /// <summary>Removes the signature; with <paramref name="invalidateCounterSignatures"/> the signatures that countersign it go too.</summary>
         public void Delete(bool invalidateCounterSignatures)
         {
-            List<LFDocumentSignature> all = SignatureStore.Of(entry);
-            if (invalidateCounterSignatures) all.RemoveAll(s => s.Targets.Contains(this));
-            all.Remove((LFDocumentSignature)this);
+            Repository r = Repo;
+            using (r.Change())
+                r.Signatures.RemoveAll(s => s.Id == SignatureID || invalidateCounterSignatures && s.TargetIds.Contains(SignatureID));
         }
     }
-    public class LFDocumentSignature : ILFDocumentSignature { internal LFDocumentSignature(Entry e, int id, string sid, string comments) : base(e, id, sid, comments) { } }
+    public class LFDocumentSignature : ILFDocumentSignature { internal LFDocumentSignature(Entry e, DocumentSignature s) : base(e, s) { } }
 
     public class ILFDocumentSignatureCollection : ILFCollection
     {

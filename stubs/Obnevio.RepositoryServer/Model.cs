@@ -1,5 +1,5 @@
 // Stands in for the repository server's data: entries, pages, fields, templates, tags, volumes, trustees, activities,
-// business processes and their entities, journals, certificates, holds and records-management definitions.
+// business processes and their entities, journals, certificates, document signatures, holds and records-management definitions.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -249,6 +249,20 @@ namespace Obnevio.RepositoryServer
         public int Id;
         public byte[] RawData;
         public string AssociatedSid;
+    }
+
+    /// <summary>
+    /// A signature of a document (EntryId): its value is a digest of the document as signed (or the signer's manifest); it
+    /// countersigns the signatures of TargetIds. The time is UTC.
+    /// </summary>
+    [Serializable]
+    public sealed class DocumentSignature
+    {
+        public int Id, EntryId, DocumentVersion;
+        public string SignerSid, Comments, SignatureMethod, ImageMimeType;
+        public DateTime TimestampUtc;
+        public byte[] Image, Value;
+        public readonly List<int> TargetIds = new List<int>();
     }
 
     /// <summary>A hold (freeze): its reason, when it is expected to end, and the entries it holds itself.</summary>

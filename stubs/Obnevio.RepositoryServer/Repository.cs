@@ -65,6 +65,7 @@ namespace Obnevio.RepositoryServer
         public List<BusinessProcessEntity> BusinessProcessEntities { get; } = new List<BusinessProcessEntity>();
         public List<Journal> Journals { get; } = new List<Journal>();
         public List<Certificate> Certificates { get; } = new List<Certificate>();
+        public List<DocumentSignature> Signatures { get; } = new List<DocumentSignature>();
         public List<Hold> Holds { get; } = new List<Hold>();
         public List<RecordEvent> RecordEvents { get; } = new List<RecordEvent>();
         public List<Cycle> Cycles { get; } = new List<Cycle>();
