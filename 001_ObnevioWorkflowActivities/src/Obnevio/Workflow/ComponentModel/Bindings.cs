@@ -268,6 +268,9 @@ namespace Obnevio.Workflow.ComponentModel
 
         void AddWarning(string format, params object[] args);
 
+        /// <summary>Adds a warning with its warning number, its text formatted with the arguments.</summary>
+        void AddWarning(string format, int warningNumber, params object[] args);
+
         void AddErrors(IEnumerable<string> errors);
 
         void AddErrors(IEnumerable<string> errors, ValidationErrorLevel level);
@@ -337,6 +340,11 @@ namespace Obnevio.Workflow.ComponentModel
         public void AddWarning(string format, params object[] args)
         {
             this.Add(Format(format, args), true);
+        }
+
+        public void AddWarning(string format, int warningNumber, params object[] args)
+        {
+            this.Add(Format(format, args), true, warningNumber);
         }
 
         public void AddError(string text, ErrorType type)
