@@ -27,6 +27,7 @@ namespace Obnevio.Workflow.Tests.UI
             run.OpenEveryForm();
 
             Assert.Empty(run.Missing);
+            Assert.Empty(run.Unplaced);
             Assert.Empty(run.Overlaps);
             Assert.True(run.Opened > 150, run.Opened + " forms opened");
             // The controls the forms name are placed by their .resx, not left where they were made.
@@ -38,12 +39,14 @@ namespace Obnevio.Workflow.Tests.UI
             private static readonly string[] LayoutProperties = { "Location", "Size", "Dock", "Anchor", "TabIndex" };
             private readonly Dictionary<Type, HashSet<string>> laidOut = new Dictionary<Type, HashSet<string>>();
             private int named, placedByResources;
-            private readonly List<string> overlaps = new List<string>(), missing = new List<string>();
+            private readonly List<string> overlaps = new List<string>(), missing = new List<string>(), unplaced = new List<string>();
             private int opened;
 
             public string[] Overlaps { get { return this.overlaps.ToArray(); } }
 
             public string[] Missing { get { return this.missing.ToArray(); } }
+
+            public string[] Unplaced { get { return this.unplaced.ToArray(); } }
 
             public int Opened { get { return this.opened; } }
 
@@ -68,6 +71,12 @@ namespace Obnevio.Workflow.Tests.UI
                     if (form != control)
                         form.Controls.Add(control);
                     LayOut(form);
+                    // A .resx that places none of the controls its form makes (and names) leaves them piled up
+                    // where they were made, which no overlap between placed controls shows.
+                    IEnumerable<Control> own = type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                        .Where(f => typeof(Control).IsAssignableFrom(f.FieldType)).Select(f => f.GetValue(control)).OfType<Control>();
+                    if (!this.LaidOutNames(type).Any(n => n != "$this") && own.Any(c => !string.IsNullOrEmpty(c.Name) && !this.IsLaidOut(c)))
+                        unplaced.Add(type.FullName);
                     FindOverlaps(type, form, overlaps);
                     List<Control> every = new List<Control>();
                     Collect(form, every);
