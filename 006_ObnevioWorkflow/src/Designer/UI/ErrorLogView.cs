@@ -29,8 +29,8 @@ namespace Obnevio.Workflow.Designer.UI
             this.uxErrors.View = View.Details;
             this.uxErrors.FullRowSelect = true;
             this.uxErrors.MultiSelect = false;
-            this.uxErrors.Columns.Add("", 120);
-            this.uxErrors.Columns.Add("", 600);
+            this.uxErrors.Columns.Add(CommonWorkflowStrings.Time, 120);
+            this.uxErrors.Columns.Add(CommonWorkflowStrings.Error, 600);
             this.Controls.Add(this.uxErrors);
             BaseProject.ShowError += new ErrorHandler(this.BaseProject_ShowError);
         }
