@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using System.Threading;
 using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.DataContracts;
@@ -80,6 +81,10 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                 {
                     var all = new ItemData(KnownTransfer.WorkflowServerTimerData);
                     WorkflowServerTimerData emails = connection.TransferItems<WorkflowServerTimerData>(all).Single(t => t.TimerType == WorkflowServerTimerType.TerminationEmails);
+                    // The server skips a run within 55 seconds of the timer's last one, which an earlier test run on this database may have made.
+                    TimeSpan skipped = (emails.LastRun ?? DateTime.MinValue).AddSeconds(56) - DateTime.UtcNow;
+                    if (skipped > TimeSpan.Zero)
+                        Thread.Sleep(skipped);
                     DateTime before = DateTime.UtcNow.AddSeconds(-1);
                     var trigger = new OperationCommand(KnownOperation.TriggerTimer);
                     trigger.SetParameter(ParameterSet.IdParameter, emails.TimerId);
