@@ -93,6 +93,9 @@ namespace Obnevio.Workflow.Tests.Activities
                 CommandBuilder.AddParameterValue(store, "version", 1);
                 CommandExecutor.ExecuteNonQuery(store, true);
             }
+            // The tests' server data outlives the databases they run on: a script cached there for this workflow id (another
+            // database's workflow) goes, so that the run exports the one stored here.
+            File.Delete(new ScriptingServicesSystem().GetWorkflowInstanceScriptAssembly(workflowId, Guid.Empty, Obnevio.ComponentModel.ScriptLanguage.CSharp, 1).Location.FullName);
         }
     }
 }
