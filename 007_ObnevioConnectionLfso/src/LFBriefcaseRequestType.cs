@@ -44,11 +44,12 @@ namespace Obnevio.Connection.Lfso
         LF_BRIEFCASE_REQUEST_TYPE_DONE = Finished,
         LF_BRIEFCASE_REQUEST_TYPE_SET_PASSWORD = SetPassword,
         /// <summary>
-        /// The kinds of briefcase that the repository access library reports.
+        /// The names that the repository access library gives its requests (EnumRA): its importer asks for the briefcase's
+        /// data as Import.
         /// </summary>
         Unknown = 0,
+        Import = Data,
         New = 20,
-        Import,
         Publish,
         PublishAll,
         Synchronize,

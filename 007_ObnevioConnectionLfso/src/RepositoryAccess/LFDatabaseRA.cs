@@ -358,7 +358,7 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
 
         public override LFBriefcaseExporter CreateBriefcaseExporter()
         {
-            throw new System.NotImplementedException();
+            return new LFBriefcaseExporterRA(new BriefcaseExporter(this.GetSession()), Connection);
         }
         
         public override LFSecuredLDAPAccountCollection GetAllSecuredLDAPAccounts()

@@ -35,9 +35,6 @@ namespace Obnevio.Workflow.Tests.Activities
             /// <summary>The names under the folder that the import made, after the starting entry was exported to a file and imported.</summary>
             public string[] ExportAndImport(string directory)
             {
-                // The repository access library's importer asks for no data (its requests name kinds of briefcase), so the
-                // server's tasks connect through the COM library, as its UseLFSOForConnections option makes them.
-                ConnectionInfo.DefaultLFSOVersion = LfsoVersion.Lfso90;
                 using (DesignedRun run = new DesignedRun(19203))
                 {
                     Entry contract = run.Repository.Create(null, run.Repository.Root, "Contract 3", EntryKind.Document, false);
