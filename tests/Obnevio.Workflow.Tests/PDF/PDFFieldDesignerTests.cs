@@ -100,8 +100,8 @@ namespace Obnevio.Workflow.Tests.PDF
             {
                 Environment.SetEnvironmentVariable("OBNEVIO_REPOSITORY_ROOT", null);
                 File.Delete(form);
-                if (Directory.Exists(repositories))
-                    Directory.Delete(repositories, true);
+                // The server domain's repository sessions may still write their files here as it unloads: what is left stays in the temp folder.
+                try { Directory.Delete(repositories, true); } catch (IOException) { }
             }
         }
     }

@@ -50,7 +50,8 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                             Thread.Sleep(50);
                             Application.DoEvents();
                         }
-                        Assert.Null(error);
+                        if (error != null)
+                            throw new InvalidOperationException(error.ToString());
                         DUIRunningActivitiesResults results = Assert.Single(DUIManager.Instance.Items.OfType<DUIRunningActivitiesResults>());
                         Obnevio.UI.TreeGridView grid = Activities.AssignTemplateTests.All(results).OfType<Obnevio.UI.TreeGridView>().Single();
                         shown.AddRange(grid.Rows.Cast<DataGridViewRow>().Select(row => (WorkflowReportCollection)row.Tag)
