@@ -134,7 +134,7 @@ namespace Obnevio.UI
 
         public OptionsDialog(IEnumerable<Type> pageTypes)
         {
-            this.Size = new Size(640, 460);
+            this.Size = new Size(640, 500);
             Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK };
             Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
             FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, AutoSize = true };
