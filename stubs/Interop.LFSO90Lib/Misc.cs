@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Xml.Linq;
 using Obnevio.RepositoryServer;
@@ -177,14 +178,31 @@ namespace LFSO90Lib
     public class LFSigningKeyPairFactory : ILFObject
     {
         public LFSigningKeyPair CreateFromPfx(string file, string password) => new LFSigningKeyPair();
-        /// <summary>A key pair of the certificate named by the "CertificateData" argument (name and value in turn).</summary>
+        /// <summary>
+        /// A key pair of the certificate named by the "CertificateData" argument (name and value in turn): the certificate,
+        /// or a PKCS #12 file holding it with its key (as X509Certificate2.Export(Pfx) writes it; Mono's writes no integrity
+        /// check without a password, which its own reader refuses, so such a file is read here).
+        /// </summary>
         public LFSigningKeyPair GetSigningKeyPair(string method, object[] args)
         {
             var pair = new LFSigningKeyPair();
             for (int i = 0; i + 1 < args.Length; i += 2)
                 if ((string)args[i] == "CertificateData")
-                    pair.Certificate = new LFX509Certificate { certificate = new System.Security.Cryptography.X509Certificates.X509Certificate2((byte[])args[i + 1]) };
+                    pair.Certificate = new LFX509Certificate { certificate = Certificate((byte[])args[i + 1]) };
             return pair;
+        }
+        static X509Certificate2 Certificate(byte[] data)
+        {
+            try
+            {
+                return new X509Certificate2(data);
+            }
+            catch (CryptographicException)
+            {
+            }
+            var pkcs12 = new Org.BouncyCastle.Pkcs.Pkcs12StoreBuilder().Build();
+            pkcs12.Load(new MemoryStream(data), new char[0]);
+            return new X509Certificate2(pkcs12.GetCertificate(pkcs12.Aliases.First(pkcs12.IsKeyEntry)).Certificate.GetEncoded());
         }
     }
     public class LFSigningKeyPairFactoryClass : LFSigningKeyPairFactory { }
