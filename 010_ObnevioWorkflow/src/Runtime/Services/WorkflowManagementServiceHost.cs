@@ -116,7 +116,8 @@ namespace Obnevio.Workflow.Runtime.Services
         {
             foreach (ServiceEndpoint endpoint in host.Description.Endpoints)
             {
-                if (endpoint.Address.Uri.AbsoluteUri.StartsWith("net.tcp://"))
+                // This build's management endpoints are plain HTTP (Mono's net.tcp serves one session per endpoint at a time).
+                if (endpoint.Address.Uri.AbsoluteUri.StartsWith("net.tcp://") || endpoint.Address.Uri.Scheme == Uri.UriSchemeHttp)
                 {
                     return string.Format(@"{0}:{1}", endpoint.Address.Uri.Host, endpoint.Address.Uri.Port);
                 }
