@@ -21,13 +21,16 @@ namespace Obnevio.Workflow.Objects.Subscriber
                 throw new InvalidOperationException(string.Format("The workflow server gave no address for its {0} queue.", typeof(T).Name));
             }
             // The server names a queue "<machine>/<path>" (its hosts' Address); its queued services
-            // answer over HTTP on the management port, at localhost when the machine is this one.
+            // answer over HTTP on the management port (in a server's process its own, else the default),
+            // at localhost when the machine is this one.
             Uri uri;
             if (!Uri.TryCreate(address, UriKind.Absolute, out uri))
             {
                 string machine = address.Substring(0, address.IndexOf('/'));
                 machine = string.Equals(machine, Environment.MachineName, StringComparison.OrdinalIgnoreCase) ? "localhost" : machine;
-                uri = new Uri("http://" + machine + ":" + WorkflowServerRegistration.DefaultPort + address.Substring(address.IndexOf('/')));
+                string management = ServerApplication.ManagementServiceUrl;
+                string port = management != null && management.Contains(":") ? management.Substring(management.LastIndexOf(':') + 1) : WorkflowServerRegistration.DefaultPort.ToString();
+                uri = new Uri("http://" + machine + ":" + port + address.Substring(address.IndexOf('/')));
             }
             ChannelFactory<T> factory;
             lock (Factories)
