@@ -49,6 +49,19 @@ namespace Obnevio.Workflow.Activities
             set { this.SetValue(Web.CookieJar.WorkflowCookiesProperty, value); }
         }
 
+        /// <summary>The invoking instance of an invoked workflow, and how it is told of this one's end (a synchronous invoke's queue).</summary>
+        public WorkflowInvokerInformation InvokerInformation
+        {
+            get { return (WorkflowInvokerInformation)this.GetValue(WorkflowInvokerInformation.InvokerInformationProperty); }
+            set { this.SetValue(WorkflowInvokerInformation.InvokerInformationProperty, value); }
+        }
+
+        public InstanceCallbackInformation InstanceCallback
+        {
+            get { return (InstanceCallbackInformation)this.GetValue(InstanceCallbackInformation.InstanceCallbackProperty); }
+            set { this.SetValue(InstanceCallbackInformation.InstanceCallbackProperty, value); }
+        }
+
         public string WorkflowName { get; set; }
 
         public int WorkflowVersion { get; set; }

@@ -53,7 +53,8 @@ namespace Obnevio.Workflow.Activities
 
         /// <summary>
         /// The workflow's name (its display name when the parameters name none), version and starting rule, set as the
-        /// root's, and with the starting user (and an invoked instance's invoker) as the root's <see cref="ObnevioWorkflowInformation"/>.
+        /// root's, and with the starting user (and an invoked instance's invoker) as the root's <see cref="ObnevioWorkflowInformation"/>;
+        /// an invoked instance's invoker and, for a synchronous invoke, where its end is sent, as the root's too.
         /// </summary>
         public static void SetWorkflowInformation(IDictionary<string, object> parameters, IDictionary<string, object> rootParameters)
         {
@@ -66,7 +67,18 @@ namespace Obnevio.Workflow.Activities
             rootParameters["RuleName"] = information.RuleName;
             Guid parent;
             if (Guid.TryParse(Text(parameters, CommonWorkflowSR.Identifiers.InvokeWFID), out parent))
+            {
                 information.ParentWorkflowId = parent;
+                object depth;
+                rootParameters["InvokerInformation"] = new WorkflowInvokerInformation { InvokingWorkflowName = Text(parameters, CommonWorkflowSR.Identifiers.InvokeWFName), InvokingInstanceId = parent,
+                    ActivityName = Text(parameters, CommonWorkflowSR.Identifiers.SyncWorkflow_ActivityDisplayName),
+                    InvokeStackDepth = parameters.TryGetValue(CommonWorkflowSR.Identifiers.InvokeDepth, out depth) && depth != null ? Convert.ToInt32(depth, CultureInfo.InvariantCulture) : 1 };
+                // A synchronous invoke waits on a queue of its step, which this instance's end is sent to.
+                string queue = Text(parameters, CommonWorkflowSR.Identifiers.SyncWorkflow_WorkflowQueue);
+                if (!string.IsNullOrEmpty(queue))
+                    rootParameters["InstanceCallback"] = new InstanceCallbackInformation { InvokingInstanceId = parent, QueueName = queue, Address = Text(parameters, CommonWorkflowSR.Identifiers.SyncWorkflow_NotifyQueue),
+                        ActivityName = Text(parameters, CommonWorkflowSR.Identifiers.SyncWorkflow_ActivityName), WorkflowId = Convert.ToInt32(parameters[CommonWorkflowSR.Identifiers.SyncWorkflow_WorkflowId], CultureInfo.InvariantCulture) };
+            }
             rootParameters["WorkflowInformation"] = information;
         }
 
