@@ -10,14 +10,15 @@ using Obnevio.Workflow.Runtime.Services;
 namespace Obnevio.Workflow.Tests
 {
     // The workflow server's management and download endpoints over plain HTTP, each call served as
-    // WorkflowManagementService serves it: through the WCF subsystem.
+    // WorkflowManagementService serves it: through the WCF subsystem; beside them the creation and notification services.
     internal static class ManagementHost
     {
         [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple, IncludeExceptionDetailInFaults = true)]
-        private class ManagementService : IManageWorkflow, IWorkflowServerApi, ICreationService
+        private class ManagementService : IManageWorkflow, IWorkflowServerApi, ICreationService, INotificationService
         {
             internal WcfSubsystem Wcf;
             internal string CreationAddress;
+            private readonly NotificationService notification = new NotificationService();
 
             /// <summary>As WorkflowManagementService connects: with the address of the creation service, which answers here too.</summary>
             public ConnectionResults Connect(ConnectionOptions options)
@@ -42,13 +43,33 @@ namespace Obnevio.Workflow.Tests
                     workflowCreationDetails.WorkflowId = ServerApplication.Instance.GetWorkflowId(workflowCreationDetails.WorkflowName);
                 ServerApplication.Instance.CreateWorkflow(workflowCreationDetails);
             }
+            public void NotifyCondition(int workflowId, long conditionId, object data) => notification.NotifyCondition(workflowId, conditionId, data);
+            public void NotifyEntryDeleted(int workflowId, int entryId, string repository, object data) => notification.NotifyEntryDeleted(workflowId, entryId, repository, data);
+
+            /// <summary>
+            /// As NotificationService hands an activity's notification to the waiting instance's queue once it is idle, on the
+            /// runtime host of the server application, which a test's server stands in for.
+            /// </summary>
+            public void NotifyActivity(WorkflowNotificationDetails details)
+            {
+                ServerApplication.Instance.GetWorkflowInstance(details.WorkflowId, details.InstanceId).EnqueueItemOnIdle(new QueueName(details.QueueName), new NotificationEventData
+                {
+                    NotificationError = details.NotificationError, NotificationMessage = details.NotificationMessage, TerminatingError = details.TerminatingError, NotificationXml = details.Xml,
+                    Tokens = details.Tokens, IsManualOverride = details.ManualOverride, NotificationType = details.NotificationType,
+                }, null, null);
+            }
+
+            public void NotifyEntryMoved(long conditionId, int oldParentId, int newParentId, object data) => notification.NotifyEntryMoved(conditionId, oldParentId, newParentId, data);
             public void Disconnect() => Wcf.Disconnect();
             public void Ping() => Wcf.Ping();
             public OperationResult ExecuteCommand(OperationCommand data) => Wcf.ExecuteOperation(data);
             public TransferData TransferDataFromServer(ItemData data) => Wcf.TransferDataFromServer(data);
         }
 
-        /// <summary>Opens the endpoints at the registration's management address (and its "Api" and "CreationService" beside it).</summary>
+        /// <summary>
+        /// Opens the endpoints at the registration's management address (and its "Api", "CreationService" and "NotificationService"
+        /// beside it); the notification service's address is the server's, as NotificationServiceHost names it when it starts.
+        /// </summary>
         public static ServiceHost Open(WcfSubsystem wcf, WorkflowServerRegistration registration)
         {
             Uri creation = new Uri(registration.ManagementAddress, "CreationService");
@@ -56,6 +77,9 @@ namespace Obnevio.Workflow.Tests
             host.AddServiceEndpoint(typeof(IManageWorkflow), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, registration.ManagementAddress);
             host.AddServiceEndpoint(typeof(IWorkflowServerApi), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, new Uri(registration.ManagementAddress, "Api"));
             host.AddServiceEndpoint(typeof(ICreationService), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, creation);
+            Uri notification = new Uri(registration.ManagementAddress, "NotificationService");
+            host.AddServiceEndpoint(typeof(INotificationService), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, notification);
+            ServerApplication.NotificationQueueConnectionString = "False|" + notification.AbsoluteUri;
             FederatedServiceCredentials.ConfigureServiceHost(host, new Microsoft.IdentityModel.Configuration.ServiceConfiguration());
             host.Open();
             return host;

@@ -19,8 +19,9 @@ using Xunit;
 namespace Obnevio.Workflow.Tests.Activities
 {
     // An invoke-workflow step as the designer makes it: the invoked workflow's input argument given a value in the step's
-    // edit control (its input grid); caller and child published through the server, the caller started: it starts the
-    // child on the current server with the argument; the child's instance records the caller's as its parent.
+    // edit control (its input grid), the invoke synchronous; caller and child published through the server, the caller
+    // started: it starts the child on the current server with the argument and ends once the child's end is sent back to
+    // its step; the child's instance records the caller's as its parent.
     public class InvokeWorkflowDesignTests : IClassFixture<UI.EditControlTests.Display>
     {
         public class IsolatedRun : MarshalByRefObject
@@ -43,7 +44,7 @@ namespace Obnevio.Workflow.Tests.Activities
 
                     CreateTokenActivityProxy name = new CreateTokenActivityProxy { DisplayName = "Name" };
                     name.CreateToken.Add(new CreateTokenInformation("Name", new[] { "Ada" }, false, Guid.NewGuid()));
-                    InvokeWorkflowActivityProxy step = new InvokeWorkflowActivityProxy { DisplayName = "Invoke" };
+                    InvokeWorkflowActivityProxy step = new InvokeWorkflowActivityProxy { DisplayName = "Invoke", IsSynchronous = true };
                     LfSequentialWorkflowProxy caller = run.Design(name, step);
                     step.Workflow = new InvokeWorkflowReference { WorkflowId = childId, WorkflowName = child.DisplayName, Parameters = new List<IWorkflowParameter>
                     {
@@ -66,7 +67,7 @@ namespace Obnevio.Workflow.Tests.Activities
                     {
                         command.CommandText = "select i.parent_instance_id, p.parameters from search_instance_log i join search_parameters_log p using (search_id) where i.workflow_id = @workflow_id and p.direction = 1";
                         CommandBuilder.AddParameterValue(command, "workflow_id", childId);
-                        // The child runs on after its caller has ended.
+                        // The child's tracking may be written just after its end reached the caller.
                         for (int wait = 0; wait < 300; wait++)
                         {
                             using (DbDataReader reader = CommandExecutor.ExecuteReader(command, true))
