@@ -262,6 +262,9 @@ namespace Obnevio.Project
             window.Closed = true;
             this.Detach(window);
             item.Visible = false;
+            // A document closes for good; a tool window waits to be opened again.
+            if (window.State == ToolWindowState.DockAsTabbedDocument)
+                this.items.Remove(item);
         }
 
         private void Detach(Window window)
@@ -269,10 +272,10 @@ namespace Obnevio.Project
             TabControl tabs = window.Page.Parent as TabControl;
             if (tabs != null)
             {
-                // Mono moves the focus out of a removed last page into its tab control before the control forgets the
-                // page, and then reads its selected tab past the end: the last page is unselected first.
-                if (tabs.TabPages.Count == 1)
-                    tabs.SelectedIndex = -1;
+                // Mono moves the focus out of a removed page into its tab control before the control selects another,
+                // and then reads its selected tab past the end: a selected last page hands the selection on first.
+                if (tabs.SelectedTab == window.Page && tabs.SelectedIndex == tabs.TabCount - 1)
+                    tabs.SelectedIndex = tabs.TabCount - 2;
                 tabs.TabPages.Remove(window.Page);
             }
             if (window.FloatForm != null)

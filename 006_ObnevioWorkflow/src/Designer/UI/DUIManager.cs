@@ -239,8 +239,9 @@ namespace Obnevio.Workflow.Designer.UI
             form.DockTo(this.FindReplace, null, DockLocation.Bottom);
             form.CloseWindow(this.FindReplace);
             DUIManagerInitializer.ConstructStatusBar();
-            // A changed workflow's document asks before it closes (ClosingPrompt: save, publish, discard or cancel).
+            // A changed workflow's document asks before it closes, and before the window closes (ClosingPrompt: save, publish, discard or cancel).
             form.WindowClosing += (sender, e) => e.Cancel = !this.ConfirmClose(e.Item as IWorkflowUIDocument);
+            form.FormClosing += (sender, e) => e.Cancel = !this.WorkflowDocuments.All(this.ConfirmClose);
 
             // Once the window shows, the designer connects to the workflow server it used last (asking for one the first time).
             form.Shown += (sender, e) => new SelectWorkflowServerAction(true).BeginInvoke();
