@@ -210,6 +210,8 @@ namespace Obnevio.Workflow.Designer.UI
             form.DockTo(this.PropertiesViewer, null, form.RightToLeft == RightToLeft.Yes ? DockLocation.Left : DockLocation.Right);
             form.Activate(this.PropertiesViewer);
             this.SearchToolbox = new SearchToolbox { Title = Resources.Command_ViewCommonSearches };
+            // The searches end on their own thread: the toolbox (its handle made here) shows their errors on the window's thread.
+            this.SearchToolbox.CreateControl();
             form.DockTo(this.SearchToolbox, this.Toolbox, DockLocation.Center);
             this.SearchControl = new SearchContainer { Key = SR.TrackingSearchKey, Title = Resources.Command_TrackingSearchPane };
             form.DockTo(this.SearchControl, this.SearchToolbox, DockLocation.Center);
