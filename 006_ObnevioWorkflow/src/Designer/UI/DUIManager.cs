@@ -236,7 +236,13 @@ namespace Obnevio.Workflow.Designer.UI
             base.RuleManager = ruleManager;
             form.DockTo(ruleManager, null, DockLocation.Bottom);
             form.CloseWindow(ruleManager);
-            this.errorPopup = new ErrorPopupForm();
+            // The popup tells of each error at the window's corner: made once the window has its bounds, its handle made on
+            // the window's thread (where it shows the errors reported on other threads too).
+            form.Load += (sender, e) =>
+            {
+                this.errorPopup = new ErrorPopupForm();
+                IntPtr handle = this.errorPopup.Handle;
+            };
             this.FindReplace = new DUIFindReplace();
             form.DockTo(this.FindReplace, null, DockLocation.Bottom);
             form.CloseWindow(this.FindReplace);
