@@ -243,7 +243,7 @@ namespace Obnevio.Workflow.Designer.UI
                 this.errorPopup = new ErrorPopupForm();
                 IntPtr handle = this.errorPopup.Handle;
             };
-            this.FindReplace = new DUIFindReplace();
+            this.FindReplace = new DUIFindReplace { Title = Resources.Find_WindowName };
             form.DockTo(this.FindReplace, null, DockLocation.Bottom);
             form.CloseWindow(this.FindReplace);
             DUIManagerInitializer.ConstructStatusBar();
