@@ -210,6 +210,8 @@ namespace Obnevio.Workflow.Designer.UI
             form.DockTo(this.PropertiesViewer, null, form.RightToLeft == RightToLeft.Yes ? DockLocation.Left : DockLocation.Right);
             form.Activate(this.PropertiesViewer);
             this.SearchToolbox = new SearchToolbox { Title = Resources.Command_ViewCommonSearches };
+            // The searches end on their own thread: the toolbox (its handle made here) shows their errors on the window's thread.
+            this.SearchToolbox.CreateControl();
             form.DockTo(this.SearchToolbox, this.Toolbox, DockLocation.Center);
             this.SearchControl = new SearchContainer { Key = SR.TrackingSearchKey, Title = Resources.Command_TrackingSearchPane };
             form.DockTo(this.SearchControl, this.SearchToolbox, DockLocation.Center);
@@ -234,13 +236,20 @@ namespace Obnevio.Workflow.Designer.UI
             base.RuleManager = ruleManager;
             form.DockTo(ruleManager, null, DockLocation.Bottom);
             form.CloseWindow(ruleManager);
-            this.errorPopup = new ErrorPopupForm();
+            // The popup tells of each error at the window's corner: made once the window has its bounds, its handle made on
+            // the window's thread (where it shows the errors reported on other threads too).
+            form.Load += (sender, e) =>
+            {
+                this.errorPopup = new ErrorPopupForm();
+                IntPtr handle = this.errorPopup.Handle;
+            };
             this.FindReplace = new DUIFindReplace { Title = Resources.Find_WindowName };
             form.DockTo(this.FindReplace, null, DockLocation.Bottom);
             form.CloseWindow(this.FindReplace);
             DUIManagerInitializer.ConstructStatusBar();
-            // A changed workflow's document asks before it closes (ClosingPrompt: save, publish, discard or cancel).
+            // A changed workflow's document asks before it closes, and before the window closes (ClosingPrompt: save, publish, discard or cancel).
             form.WindowClosing += (sender, e) => e.Cancel = !this.ConfirmClose(e.Item as IWorkflowUIDocument);
+            form.FormClosing += (sender, e) => e.Cancel = !this.WorkflowDocuments.All(this.ConfirmClose);
 
             // Once the window shows, the designer connects to the workflow server it used last (asking for one the first time).
             form.Shown += (sender, e) => new SelectWorkflowServerAction(true).BeginInvoke();
