@@ -225,7 +225,7 @@ namespace Obnevio.Workflow.UI
             Height = 300;
             StartPosition = FormStartPosition.CenterParent;
             uxResults.Columns.Add(CommonWorkflowStrings.Name, 200);
-            uxResults.Columns.Add(string.Empty, 180);
+            uxResults.Columns.Add(CommonWorkflowStrings.TrusteeDirectory, 180);
             var buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 32, FlowDirection = FlowDirection.RightToLeft };
             var cancel = new Button { Text = CommonWorkflowStrings.Cancel, DialogResult = DialogResult.Cancel };
             var ok = new Button { Text = CommonWorkflowStrings.OK, DialogResult = DialogResult.OK };
