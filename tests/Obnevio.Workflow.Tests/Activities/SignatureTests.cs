@@ -23,8 +23,8 @@ using Xunit;
 
 namespace Obnevio.Workflow.Tests.Activities
 {
-    // 001's signature steps as the designer makes them, published and run on a document of a fresh repository, which
-    // another process (a domain that reads the same repository folder) signed.
+    // 001's signature steps as the designer makes them, published and run on a document of a fresh repository (for the
+    // delete step, signed by another process: a domain that reads the same repository folder).
     public class SignatureTests
     {
         /// <summary>A client of the repository in a process of its own: signs documents and lists their signatures.</summary>
