@@ -60,6 +60,25 @@ namespace Obnevio.Workflow.Tests.Designer
             }
         }
 
+        // Two activities of one type dropped on a workflow are told apart by their names ("Delay", "Delay 2"), and so are
+        // their safe names (the names the published workflow gives them).
+        [Fact]
+        public void TwoDroppedActivitiesOfOneTypeGetNamesOfTheirOwn()
+        {
+            WFSettings.Current = WFSettings.Current ?? new WFSettings();
+            using (MainForm form = new MainForm { Size = new Size(900, 700) })
+            {
+                DUIManager.Instance.Initialize(form);
+                IWorkflowUIDocument document = DUIManager.Instance.CreateNewCanvas(typeof(SequentialWorkflowCanvas), new LfSequentialWorkflowProxy(), "Reminders");
+                DropFromToolbox(document, typeof(DelayActivityProxy), 0);
+                DropFromToolbox(document, typeof(DelayActivityProxy), 1);
+
+                var steps = document.Workflow.RootActivity.Children;
+                Assert.Equal(new[] { "Delay", "Delay 2" }, steps.Select(step => step.DisplayName));
+                Assert.Equal(new[] { "Delay", "Delay_2" }, steps.Select(step => step.SafeName));
+            }
+        }
+
         // An Assign Tag activity dropped on the canvas is selected and its properties, the tags grid among them,
         // fill the properties pane (the grid's name column is sized no narrower than its minimum: Mono's column
         // refuses a narrower width, which ended the drop and left the pane blank).

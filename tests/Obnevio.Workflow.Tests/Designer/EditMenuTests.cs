@@ -15,7 +15,7 @@ using Xunit;
 
 namespace Obnevio.Workflow.Tests.Designer
 {
-    // The Edit menu on the canvas in front: with an activity selected its items are on, Copy and Paste add a copy after
+    // The Edit menu on the canvas in front: with an activity selected its items are on, Copy and Paste add a copy (named apart) after
     // it, Delete takes one out, and Undo and Redo step back and forth over what was added, removed or changed (each
     // change an undo step of its own, described in the Undo list).
     public class EditMenuTests : IClassFixture<EditControlTests.Display>
@@ -86,7 +86,7 @@ namespace Obnevio.Workflow.Tests.Designer
                 "DelayActivityProxy,DelayActivityProxy' True",
                 "Edit.Delete:1",
                 "delay left",
-                "Delete Delay | Paste Delay | Delay",
+                "Delete Delay 2 | Paste Delay 2 | Delay",
                 "Edit.Undo:2",
                 "Edit.Redo:1",
                 "Edit.Undo:1 0",

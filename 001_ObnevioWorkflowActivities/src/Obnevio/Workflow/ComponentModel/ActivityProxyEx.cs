@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Globalization;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Workflow.ComponentModel.Compiler;
@@ -302,6 +303,9 @@ namespace Obnevio.Workflow.ComponentModel
         public virtual void Initialize(IWorkflow workflow)
         {
             this.workflow = workflow;
+            // An activity that joins the workflow (dropped, pasted) takes a name that no other activity of it has: "Delay", "Delay 2".
+            if (workflow != null)
+                this.DisplayName = this.DisplayName.Uniquify(workflow.GetAllActivities().Where(other => other != this).Select(other => other.DisplayName), true, true, true, StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>Whether the activity belongs to a workflow yet (false while a workflow file is still being read).</summary>
