@@ -13,6 +13,7 @@ using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.Connection;
+using Obnevio.Workflow.Operations;
 using Obnevio.Workflow.ComponentModel.DirectoryServices;
 using Obnevio.Workflow.Runtime;
 using Xunit;
@@ -20,7 +21,8 @@ using Xunit;
 namespace Obnevio.Workflow.Tests.Activities
 {
     // 001's look up user and route steps, designed and published through the server, find a user of the repository's own
-    // trustee directory (the server reaches the repository through the system profile a subscriber links); without its
+    // trustee directory, added to the server through its management service and taken from there into the workflow as the
+    // designer does (the server reaches the repository through the system profile a subscriber links); without its
     // directory the step does not publish, and the server says why and keeps nothing.
     public class LookupUserTests
     {
@@ -36,7 +38,7 @@ namespace Obnevio.Workflow.Tests.Activities
                     LookupUserActivityProxy lookup = new LookupUserActivityProxy { DisplayName = "Find user" };
                     LookupTrusteeProxyOptions options = lookup.ProxyOptions.Clone();
                     options.ProviderInternalId = directory.InternalId;
-                    options.LookupFormat = directory.Properties[0].PropertyName;
+                    options.LookupFormat = directory.Properties.Single(p => p.PropertyName == "account").PropertyName;
                     options.LookupValue = "jdoe";
                     lookup.ProxyOptions = options;
                     return lookup;
@@ -52,7 +54,7 @@ namespace Obnevio.Workflow.Tests.Activities
                     RoutingActivityOptions options = route.RoutingOptions.Clone();
                     options.RoutingSelectionOption = RoutingActivityUserSelectionOption.FromToken;
                     options.RoutingDirectoryId = directory.InternalId;
-                    options.RoutingLookupFormatName = directory.Properties[0].PropertyName;
+                    options.RoutingLookupFormatName = directory.Properties.Single(p => p.PropertyName == "account").PropertyName;
                     options.RoutingUserData = "jdoe";
                     options.RouteToSpecifiedFolder = true;
                     options.SpecifiedFolder = "\\Routed";
@@ -90,7 +92,9 @@ namespace Obnevio.Workflow.Tests.Activities
 
             private int entryId;
 
-            // Publishes the designed workflow (its directory the repository's) and runs it on a document as starting entry; what the check reads after.
+            // Publishes the designed workflow and runs it on a document as starting entry; what the check reads after. The
+            // repository's directory is added to the server through its management service (AddUserProvider), and the workflow
+            // takes it from the server as the steps' edit controls do, through a designer connected to the server.
             private string Run(int port, Func<DesignedRun, WorkflowTrusteeDirectory, IActivityProxyEx> step, Func<DesignedRun, Activity, string> check)
             {
                 using (DesignedRun run = new DesignedRun(port, management, new DirectoryServicesSystem()))
@@ -100,17 +104,20 @@ namespace Obnevio.Workflow.Tests.Activities
                     try
                     {
                         management.LinkSubscriberToRepository("Subscriber-" + run.Name, run.Profile.Id);
-                        WorkflowUserProvider provider = ServerApplication.GetSystem<DirectoryServicesSystem>().AddProvider(new UserProviderOptionsData
-                            { Name = run.Name, Type = UserProviderType.ObnevioUsers, Server = "localhost", Repository = run.Name, DistinguishedName = run.Repository.Guid.ToString() });
-                        string account = provider.Properties.AccountNameProperty.Name;
-                        WorkflowTrusteeDirectory directory = new WorkflowTrusteeDirectory { Name = run.Name, QualifiedName = provider.ProviderQualifiedName };
-                        directory.Properties.Add(new WorkflowTrusteePropertyReference { PropertyName = account, PropertyDisplayName = account });
-                        LfSequentialWorkflowProxy designed = run.Design();
-                        designed.GetTrusteeDirectories(true).Add(directory);
-                        designed.AddChild(step(run, directory));
-                        Obnevio.RepositoryServer.Entry entry = run.Repository.Create(null, run.Repository.Root, "Claim 9", Obnevio.RepositoryServer.EntryKind.Document, false);
-                        this.entryId = entry.Id;
-                        return check(run, run.Complete(designed, entry).WorkflowDefinition);
+                        WorkflowApplication.Default.Registration = run.Registration;
+                        using (var designer = new WorkflowConnection(WorkflowApplication.Default, run.Registration, "Designer"))
+                        {
+                            designer.Connect();
+                            var add = new OperationCommand(KnownOperation.CreateUserProvider);
+                            add.SetParameter("Value", new UserProviderOptionsData { Name = run.Name, Type = UserProviderType.ObnevioUsers, Server = "localhost", Repository = run.Name, DistinguishedName = run.Repository.Guid.ToString() });
+                            designer.ExecuteCommand(add);
+                            LfSequentialWorkflowProxy designed = run.Design();
+                            WorkflowTrusteeDirectory directory = designed.SynchronizeTrusteeDirectories(null, true).Single(d => d.Name == run.Name);
+                            designed.AddChild(step(run, directory));
+                            Obnevio.RepositoryServer.Entry entry = run.Repository.Create(null, run.Repository.Root, "Claim 9", Obnevio.RepositoryServer.EntryKind.Document, false);
+                            this.entryId = entry.Id;
+                            return check(run, run.Complete(designed, entry).WorkflowDefinition);
+                        }
                     }
                     finally
                     {
