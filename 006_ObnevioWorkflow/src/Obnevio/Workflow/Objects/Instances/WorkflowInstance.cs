@@ -8,6 +8,7 @@ namespace Obnevio.Workflow.Objects.Instances
     public enum WorkflowInstanceStatus
     {
         Running = WorkflowStatusProxy.Running,
+        Idle = WorkflowStatusProxy.Idle,
         Suspended = WorkflowStatusProxy.Suspended,
         Completed = WorkflowStatusProxy.Completed,
         Terminated = WorkflowStatusProxy.Terminated,
