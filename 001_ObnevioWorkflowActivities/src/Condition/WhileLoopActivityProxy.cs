@@ -120,6 +120,12 @@ namespace Obnevio.Workflow.Activities.Condition
             SubscribeToAnyActivitySafeNameChanged = true;
         }
 
+        // The runtime loop runs its first child in each pass: the steps go into a sequence.
+        protected override CompositeActivityProxyEx CreateChildContainer()
+        {
+            return new SequenceActivityProxy();
+        }
+
         // Always empty: the iteration token is declared through the SRManagedToken attribute, and
         // this provider adds no other tokens.
         List<Token> IDynamicTokenProvider.GetTokens(IActivityProxyEx activity, System.Globalization.CultureInfo culture)

@@ -9,6 +9,7 @@ using EntryKind = Obnevio.RepositoryServer.EntryKind;
 using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.Activities.Condition;
 using Obnevio.Workflow.Activities.CreateToken;
+using Obnevio.Workflow.Activities.RenameEntry;
 using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.BusinessProcess.Filters;
 using Obnevio.Workflow.ComponentModel;
@@ -57,8 +58,8 @@ namespace Obnevio.Workflow.Tests.Runtime
                 }
             }
 
-            /// <summary>The token the loop's body added to in each pass.</summary>
-            public string RepeatWhileTheEntryMatches()
+            /// <summary>The token the loop's body added to in each pass, for a loop its limit ends and one its condition ends (and that entry's name).</summary>
+            public string[] RepeatWhileTheEntryMatches()
             {
                 using (DesignedRun run = new DesignedRun(19105))
                 {
@@ -72,7 +73,22 @@ namespace Obnevio.Workflow.Tests.Runtime
                     LfSequentialWorkflowProxy designed = run.Design(loop);
                     loop.AddChild(pass);
                     Activity root = run.Complete(designed, entry).WorkflowDefinition;
-                    return WorkflowTokenManager.ForActivity(root).ResolveTokens(root, "%(Seen)");
+
+                    // A while loop (condition checked before each pass) whose body renames the entry until its name holds "xx".
+                    var renamed = run.Repository.Create(null, run.Repository.Root, "Pen order 2", EntryKind.Document, false);
+                    WhileLoopActivityProxy loopWhile = new WhileLoopActivityProxy { DisplayName = "While", ProfileId = run.Profile.ProfileId };
+                    loopWhile.Condition = ((IConditionExFactory)loopWhile).CreateRootCondition();
+                    loopWhile.Condition.EntryConditions.Add(Condition(loopWhile, EntryConditionOperator.DoesNotContains, "xx"));
+                    loopWhile.Options = new WhileLoopOptions { CheckType = LoopCheckType.CheckBefore, LoopWhileTrue = true, MaxIterationsEnabled = true, MaxIterations = "5" };
+                    CreateTokenActivityProxy mark = new CreateTokenActivityProxy { DisplayName = "Mark" };
+                    mark.CreateToken.Add(new CreateTokenInformation("Seen", new[] { "%(Seen)x" }, false, Guid.NewGuid()));
+                    LfSequentialWorkflowProxy designedWhile = run.Design(loopWhile);
+                    designedWhile.DisplayName = run.Name + "While";
+                    loopWhile.AddChild(mark);
+                    loopWhile.AddChild(new RenameEntryActivityProxy { DisplayName = "Rename", ProfileId = run.Profile.ProfileId, NewName = "Pen %(Seen)" });
+                    Activity rootWhile = run.Complete(designedWhile, renamed).WorkflowDefinition;
+                    return new[] { WorkflowTokenManager.ForActivity(root).ResolveTokens(root, "%(Seen)"), WorkflowTokenManager.ForActivity(rootWhile).ResolveTokens(rootWhile, "%(Seen)"),
+                        run.Repository.FindEntry(renamed.Id).Name };
                 }
             }
 
@@ -106,10 +122,11 @@ namespace Obnevio.Workflow.Tests.Runtime
             Assert.Equal("<Parameters><Parameter Name=\"Lane\" Type=\"Single\"><Value>Pens</Value></Parameter></Parameters>", result[1]);
         }
 
+        // The loop's limit ends a loop whose condition keeps holding; a condition its own body makes false ends it before its limit.
         [Fact]
         public void RepeatLoopRunsWhileItsConditionHoldsUpToItsLimit()
         {
-            Assert.Equal("xxx", ManagementHost.InServerDomain<IsolatedRun>("Repeat").RepeatWhileTheEntryMatches());
+            Assert.Equal(new[] { "xxx", "xx", "Pen xx" }, ManagementHost.InServerDomain<IsolatedRun>("Repeat").RepeatWhileTheEntryMatches());
         }
 
         // An activity waiting on its condition is saved with the instance (persistence, a loop's copy of its body) and read back whole.
