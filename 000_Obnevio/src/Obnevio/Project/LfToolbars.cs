@@ -131,7 +131,18 @@ namespace Obnevio.Project
         /// <summary>The toolbar as a tool strip; its command items follow their commands' state, brought up to date while the application is idle.</summary>
         public static ToolStrip GenerateToolStrip(LfToolbar toolbar)
         {
-            return toolbar.Fill(new ToolStrip { Dock = DockStyle.Top, Visible = toolbar.Visible });
+            ToolStrip strip = toolbar.Fill(new ToolStrip { Dock = DockStyle.Top, Visible = toolbar.Visible });
+            // Mono's layout that moves items to or from the overflow lays the overflow out with the items it held before: an
+            // item back on the strip keeps its place there and is drawn over the first ones. Laid out once more, it moves none.
+            string placements = null;
+            strip.LayoutCompleted += (s, e) =>
+            {
+                string now = string.Join(",", strip.Items.Cast<ToolStripItem>().Select(item => item.Placement));
+                if (placements != null && now != placements && strip.IsHandleCreated)
+                    strip.BeginInvoke((Action)strip.PerformLayout);
+                placements = now;
+            };
+            return strip;
         }
 
         protected T Fill<T>(T strip) where T : ToolStrip
