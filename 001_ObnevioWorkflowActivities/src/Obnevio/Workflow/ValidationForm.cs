@@ -55,17 +55,18 @@ namespace Obnevio.Workflow
             Button ok = new Button();
             ok.Text = "OK";
             ok.DialogResult = DialogResult.OK;
-            ok.Dock = DockStyle.Bottom;
+            FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, AutoSize = true };
             this.Controls.Add(this.errorList);
             this.Controls.Add(this.actionLabel);
-            this.Controls.Add(ok);
+            this.Controls.Add(buttons);
             this.AcceptButton = ok;
             if (options.CancelButtonText != null)
             {
-                Button cancel = new Button { Text = options.CancelButtonText, DialogResult = DialogResult.Cancel, Dock = DockStyle.Bottom };
-                this.Controls.Add(cancel);
+                Button cancel = new Button { Text = options.CancelButtonText, DialogResult = DialogResult.Cancel };
+                buttons.Controls.Add(cancel);
                 this.CancelButton = cancel;
             }
+            buttons.Controls.Add(ok);
             this.ClientSize = new Size(560, 320);
         }
 
