@@ -403,7 +403,7 @@ namespace Obnevio.UI
                 }
                 if (hasControl)
                 {
-                    int x = hasLabel && !stacked ? Padding.Left + labelWidth : Padding.Left;
+                    int x = !stacked ? Padding.Left + labelWidth : Padding.Left;
                     int cy = hasLabel && stacked ? y + rowHeight : y;
                     int cw = Math.Max(0, Padding.Left + inner - x - c.Margin.Horizontal);
                     int ch = HeightFor(c, cw);
