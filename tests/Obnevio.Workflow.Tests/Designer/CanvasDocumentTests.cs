@@ -79,6 +79,25 @@ namespace Obnevio.Workflow.Tests.Designer
             }
         }
 
+        // A property changed as the properties pane changes it shows in the shape's summary at once: the shape grows to hold it.
+        [Fact]
+        public void AChangedPropertyShowsInTheShapesSummary()
+        {
+            WFSettings.Current = WFSettings.Current ?? new WFSettings();
+            using (MainForm form = new MainForm { Size = new Size(900, 700) })
+            {
+                DUIManager.Instance.Initialize(form);
+                IWorkflowUIDocument document = DUIManager.Instance.CreateNewCanvas(typeof(SequentialWorkflowCanvas), new LfSequentialWorkflowProxy(), "Reminder");
+                DropFromToolbox(document, typeof(DelayActivityProxy), 0);
+                var delay = (DelayActivityProxy)document.Workflow.RootActivity.Children.Single();
+                SequentialWorkflowCanvasUI canvas = (SequentialWorkflowCanvasUI)document.WorkflowUI;
+                int height = canvas.GetActivityUI(delay).Bounds.Height;
+
+                delay.Duration = new DurationInformation { Minutes = "5" };
+                Assert.True(canvas.GetActivityUI(delay).Bounds.Height > height);
+            }
+        }
+
         // An Assign Tag activity dropped on the canvas is selected and its properties, the tags grid among them,
         // fill the properties pane (the grid's name column is sized no narrower than its minimum: Mono's column
         // refuses a narrower width, which ended the drop and left the pane blank).

@@ -59,6 +59,13 @@ namespace Obnevio.Workflow.UI
             this.Activity = activity;
             this.IsExpanded = true;
             this.Padding = new Padding(4);
+            // A new summary (a property changed) may need more room: the shape is laid out again.
+            activity.Description.SummaryChanged += this.HandleSummaryChanged;
+        }
+
+        private void HandleSummaryChanged(object sender, EventArgs e)
+        {
+            this.PerformLayout();
         }
 
         public IActivityProxyEx Activity { get; private set; }
@@ -593,6 +600,7 @@ namespace Obnevio.Workflow.UI
 
         public virtual void Dispose()
         {
+            this.Activity.Description.SummaryChanged -= this.HandleSummaryChanged;
             CompositeActivityUI composite = this as CompositeActivityUI;
             if (composite != null)
                 foreach (ActivityUI child in composite.ChildUIs)
