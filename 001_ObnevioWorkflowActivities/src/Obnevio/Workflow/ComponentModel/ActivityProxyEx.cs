@@ -321,6 +321,7 @@ namespace Obnevio.Workflow.ComponentModel
         }
 
         /// <summary>The root below which another activity publishes this one as its step (InitializeDynamicActivity); else null.</summary>
+        [Browsable(false)]
         public ICompositeActivityProxyEx DynamicRootActivity { get; private set; }
 
         /// <summary>Makes this a step that another activity publishes: named as given, below the root but none of its children.</summary>

@@ -47,6 +47,7 @@ namespace Obnevio.Workflow.Activities.Proxies
         }
 
         /// <summary>The workflow's C# and VB script projects (named after the workflow), which its script activities' folders join while they are edited.</summary>
+        [System.ComponentModel.Browsable(false)]
         public LanguageSet<IScriptProject> ScriptProjects
         {
             get
