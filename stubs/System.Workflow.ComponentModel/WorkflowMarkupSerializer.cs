@@ -222,6 +222,8 @@ namespace System.Workflow.ComponentModel.Serialization
             IList children = serializer.GetChildren(manager, obj);
             if (children != null)
                 foreach (object child in children) this.WriteObject(manager, writer, child);
+            else if (obj is IDictionary entries)
+                foreach (DictionaryEntry entry in entries) this.WriteObject(manager, writer, entry.Value, serializer.SerializeToString(manager, entry.Key));
             writer.WriteEndElement();
         }
 
@@ -306,6 +308,11 @@ namespace System.Workflow.ComponentModel.Serialization
                     reader.MoveToContent();
                     ((DependencyObject)obj).SetValue(dp, this.ReadObject(manager, reader));
                     reader.ReadEndElement();
+                }
+                else if (obj is IDictionary entries && serializer.GetChildren(manager, obj) == null)
+                {
+                    object key = serializer.DeserializeFromString(manager, entries.GetType().GetProperty("Item").GetIndexParameters()[0].ParameterType, reader.GetAttribute("Key", XamlNs));
+                    entries[key] = this.ReadObject(manager, reader);
                 }
                 else serializer.AddChild(manager, obj, this.ReadObject(manager, reader));
             }
