@@ -17,6 +17,7 @@ namespace Obnevio.Workflow.Activities
             this.VisibleToSelf = true;
             this.VisibleToOthers = true;
             this.VisibleToChildren = true;
+            this.UseParentTokenName = true;
         }
 
         public string TokenName { get; private set; }
@@ -31,7 +32,7 @@ namespace Obnevio.Workflow.Activities
 
         public bool VisibleToChildren { get; set; }
 
-        /// <summary>The token takes the name of the activity that owns this one.</summary>
+        /// <summary>The tokens under this parent token are named after it ("Parent_Child"); the attributes that turn it off say so.</summary>
         public bool UseParentTokenName { get; set; }
 
         public override object TypeId
@@ -99,9 +100,10 @@ namespace Obnevio.Workflow.Activities
         /// <summary>The design-time property that the token stands for, when it differs from BindingPath.</summary>
         public string ProxyPropertyName { get; set; }
 
+        /// <summary>The token reads "Activity.BindingPath", as the publisher binds it.</summary>
         public override Token CreateToken(IActivityProxyEx activity, CultureInfo cultureInfo)
         {
-            return new Token(activity.SafeName, this.GetTokenName(cultureInfo), this.Type ?? typeof(object), this.BindingPath, this.MultiValued, this.MetaTypes, this.Flags);
+            return new Token(activity.SafeName, this.GetTokenName(cultureInfo), this.Type ?? typeof(object), string.IsNullOrEmpty(this.BindingPath) ? null : activity.SafeName + "." + this.BindingPath, this.MultiValued, this.MetaTypes, this.Flags);
         }
     }
 }

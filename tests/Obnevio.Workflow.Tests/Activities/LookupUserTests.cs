@@ -8,6 +8,7 @@ using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.Activities.LookupUser;
 using Obnevio.Workflow.Activities.LookupUser.Runtime;
 using Obnevio.Workflow.Activities.Proxies;
+using Obnevio.Workflow.Activities.RenameEntry;
 using Obnevio.Workflow.Activities.Routing;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
@@ -30,7 +31,7 @@ namespace Obnevio.Workflow.Tests.Activities
         {
             private readonly ObnevioManagementSystem management = new ObnevioManagementSystem();
 
-            /// <summary>The account of the user the step found.</summary>
+            /// <summary>The path the entry has after a step renamed it after the tokens of the user the look up found.</summary>
             public string FindUser()
             {
                 return Run(19106, (run, directory) =>
@@ -41,8 +42,8 @@ namespace Obnevio.Workflow.Tests.Activities
                     options.LookupFormat = directory.Properties.Single(p => p.PropertyName == "account").PropertyName;
                     options.LookupValue = "jdoe";
                     lookup.ProxyOptions = options;
-                    return lookup;
-                }, (run, root) => ((CompositeActivity)root).EnabledActivities.OfType<LookupTrusteeActivity>().Single().FoundTrustee.AccountName);
+                    return new IActivityProxyEx[] { lookup, new RenameEntryActivityProxy { DisplayName = "Rename", ProfileId = run.Profile.ProfileId, NewName = "%(Find_user_Account) found %(Find_user_Results Found)" } };
+                }, (run, root) => run.Repository.PathOf(run.Repository.FindEntry(this.entryId)));
             }
 
             /// <summary>The path the entry has after the route to user.</summary>
@@ -59,7 +60,7 @@ namespace Obnevio.Workflow.Tests.Activities
                     options.RouteToSpecifiedFolder = true;
                     options.SpecifiedFolder = "\\Routed";
                     route.RoutingOptions = options;
-                    return route;
+                    return new IActivityProxyEx[] { route };
                 }, (run, root) => run.Repository.PathOf(run.Repository.FindEntry(this.entryId)));
             }
 
@@ -95,7 +96,7 @@ namespace Obnevio.Workflow.Tests.Activities
             // Publishes the designed workflow and runs it on a document as starting entry; what the check reads after. The
             // repository's directory is added to the server through its management service (AddUserProvider), and the workflow
             // takes it from the server as the steps' edit controls do, through a designer connected to the server.
-            private string Run(int port, Func<DesignedRun, WorkflowTrusteeDirectory, IActivityProxyEx> step, Func<DesignedRun, Activity, string> check)
+            private string Run(int port, Func<DesignedRun, WorkflowTrusteeDirectory, IActivityProxyEx[]> steps, Func<DesignedRun, Activity, string> check)
             {
                 using (DesignedRun run = new DesignedRun(port, management, new DirectoryServicesSystem()))
                 {
@@ -113,7 +114,8 @@ namespace Obnevio.Workflow.Tests.Activities
                             designer.ExecuteCommand(add);
                             LfSequentialWorkflowProxy designed = run.Design();
                             WorkflowTrusteeDirectory directory = designed.SynchronizeTrusteeDirectories(null, true).Single(d => d.Name == run.Name);
-                            designed.AddChild(step(run, directory));
+                            foreach (IActivityProxyEx step in steps(run, directory))
+                                designed.AddChild(step);
                             Obnevio.RepositoryServer.Entry entry = run.Repository.Create(null, run.Repository.Root, "Claim 9", Obnevio.RepositoryServer.EntryKind.Document, false);
                             this.entryId = entry.Id;
                             return check(run, run.Complete(designed, entry).WorkflowDefinition);
@@ -127,10 +129,11 @@ namespace Obnevio.Workflow.Tests.Activities
             }
         }
 
+        // The user is found by account name, and the step's tokens (the found user's account, whether any was found) reach the next step.
         [Fact]
-        public void UserIsFoundByAccountNameInTheRepositoryDirectory()
+        public void UserFoundByAccountNameGivesItsTokensToTheNextStep()
         {
-            Assert.Equal("jdoe", ManagementHost.InServerDomain<IsolatedRun>("Lookup").FindUser());
+            Assert.Equal("\\jdoe found True", ManagementHost.InServerDomain<IsolatedRun>("Lookup").FindUser());
         }
 
         // Route to user: the user named is looked up in the directory, and the entry moved to the folder given.

@@ -258,6 +258,8 @@ namespace Obnevio.Workflow.Activities
                 return true;
             if (activity != null && TryGetActivityTokenValue(activity, name, out value))
                 return true;
+            if (activity != null && TryGetBoundTokenValue(activity, name, out value))
+                return true;
             // A parameter the instance was started with (a forms submission's ids), as its root keeps them.
             SequentialWorkflow root = activity == null ? null : ActivityUtils.GetRootActivity(activity) as SequentialWorkflow;
             if (root != null && root.WorkflowParameters != null && root.WorkflowParameters.Parameters.TryGetValue(name, out value))
@@ -302,6 +304,40 @@ namespace Obnevio.Workflow.Activities
                 return false;
             }
             return false;
+        }
+
+        /// <summary>
+        /// A token that the published workflow binds (the root's TokenBindingMap): the path it names, "Activity.Property.Part",
+        /// read from the nearest activity of that name; a part may be a method with one text argument or none ("GetProperty(x)")
+        /// or an item by its key ("CurrentItem[Name]"). A part of nothing is nothing.
+        /// </summary>
+        private static bool TryGetBoundTokenValue(Activity context, string name, out object value)
+        {
+            value = null;
+            Obnevio.Workflow.ComponentModel.TokenBindingMap map = ActivityUtils.GetRootActivity(context).GetValue(Obnevio.Workflow.ComponentModel.TokenBindingMap.TokenBindingMapProperty) as Obnevio.Workflow.ComponentModel.TokenBindingMap;
+            string path;
+            if (map == null || !map.TryGetValue(name, out path))
+                return false;
+            Match part = Regex.Match(path, @"([^.(\[]+)(?:\(([^)]*)\)|\[([^\]]*)\])?");
+            value = context.GetActivityByName(part.Groups[1].Value);
+            for (part = part.NextMatch(); part.Success && value != null; part = part.NextMatch())
+            {
+                string member = part.Groups[1].Value, argument = part.Groups[2].Value;
+                if (part.Groups[2].Success)
+                {
+                    System.Reflection.MethodInfo method = value.GetType().GetMethod(member, argument.Length == 0 ? Type.EmptyTypes : new[] { typeof(string) });
+                    value = method == null ? null : method.Invoke(value, argument.Length == 0 ? null : new object[] { argument });
+                    continue;
+                }
+                System.Reflection.PropertyInfo property = value.GetType().GetProperty(member);
+                value = property == null ? null : property.GetValue(value, null);
+                if (part.Groups[3].Success && value != null)
+                {
+                    System.Reflection.PropertyInfo item = value.GetType().GetProperty("Item", new[] { typeof(string) });
+                    value = item == null ? null : item.GetValue(value, new object[] { part.Groups[3].Value });
+                }
+            }
+            return true;
         }
 
         /// <summary>The value at the token's index, or the last value; then the part its regular expression matches.</summary>

@@ -204,16 +204,24 @@ namespace Obnevio.Workflow.ComponentModel.Compiler
     {
         private readonly Dictionary<IActivityProxyEx, Activity> activities = new Dictionary<IActivityProxyEx, Activity>();
         private readonly Stack<object> context = new Stack<object>();
+        private readonly TokenBindingMap tokens = new TokenBindingMap();
 
         public Stack<object> Context
         {
             get { return this.context; }
         }
 
+        /// <summary>The runtime tree; then each published activity's tokens go into the root's token bindings (PublishToken).</summary>
         public Activity Publish(IActivityProxyEx rootProxy)
         {
             Activity workflow = this.Create(rootProxy);
             rootProxy.Publish(this);
+            workflow.SetValue(TokenBindingMap.TokenBindingMapProperty, this.tokens);
+            foreach (ActivityProxyEx proxy in this.activities.Keys.OfType<ActivityProxyEx>().ToList())
+            {
+                foreach (Token token in ActivityTokenUtil.GetDeclaredTokens(proxy, CultureInfo.CurrentUICulture))
+                    proxy.PublishToken(this, token);
+            }
             return workflow;
         }
 
@@ -314,15 +322,19 @@ namespace Obnevio.Workflow.ComponentModel.Compiler
         }
 
         /// <summary>
-        /// The runtime sets and resolves token values itself (the workflow's token manager), so a
-        /// published token needs nothing in the runtime tree.
+        /// A token that reads a value of the runtime tree: its name ("Activity_Name") and the path it reads
+        /// ("Activity.Property.Part") go into the root's token bindings, which the runtime's token manager resolves.
+        /// A token without a path is one the running activity sets itself.
         /// </summary>
         public void AddToken(string name, string activityName, Type tokenType, string bindingPath)
         {
+            if (!string.IsNullOrEmpty(bindingPath))
+                this.tokens[new Token(activityName, name, tokenType).FullName] = bindingPath;
         }
 
         public void AddToken(Token token)
         {
+            this.AddToken(token.Name, token.ActivityName, token.TokenType, token.Expression);
         }
 
         /// <summary>

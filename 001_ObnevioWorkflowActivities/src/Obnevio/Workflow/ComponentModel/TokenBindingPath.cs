@@ -1,17 +1,16 @@
 namespace Obnevio.Workflow.ComponentModel
 {
-    /// <summary>Where a published token is read: the activity, its property, and the rest of the token's path ("Property.Part").</summary>
+    /// <summary>Where a published token is read: the activity, its property, and the rest of the token's path ("Activity.Property.Part").</summary>
     public class TokenBindingPath
     {
         private readonly string rest;
 
         public TokenBindingPath(Token token)
         {
-            string expression = token.Expression ?? string.Empty;
-            int separator = expression.IndexOf('.');
-            this.ActivityName = token.ActivityName;
-            this.PropertyName = separator < 0 ? expression : expression.Substring(0, separator);
-            this.rest = separator < 0 ? string.Empty : expression.Substring(separator);
+            string[] parts = (token.Expression ?? string.Empty).Split(new[] { '.' }, 3);
+            this.ActivityName = parts[0];
+            this.PropertyName = parts.Length > 1 ? parts[1] : string.Empty;
+            this.rest = parts.Length > 2 ? "." + parts[2] : string.Empty;
         }
 
         public string ActivityName { get; set; }

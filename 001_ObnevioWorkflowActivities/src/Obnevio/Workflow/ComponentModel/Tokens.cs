@@ -532,13 +532,33 @@ namespace Obnevio.Workflow.ComponentModel
                         propertyToken.BindingPath = propertyToken.BindingPath ?? property.Name;
                         propertyToken.Type = propertyToken.Type ?? property.PropertyType;
                     }
-                    tokens.Add(attribute.CreateToken(activity, cultureInfo));
+                    Token token = attribute.CreateToken(activity, cultureInfo);
+                    if (!string.IsNullOrEmpty(token.Name))
+                        tokens.Add(token);
+                    if (propertyToken != null && propertyToken.IsParentToken)
+                        tokens.AddRange(GetChildTokens(token, propertyToken, cultureInfo));
                 }
             }
             ITokenFilter filter = activity as ITokenFilter;
             if (filter != null)
                 tokens.RemoveAll(filter.FilterToken);
             return tokens;
+        }
+
+        /// <summary>
+        /// The tokens under a parent token: those its value's type declares on its properties, reading "Parent.Property",
+        /// named after the parent token ("Parent_Child") unless it has no name or does not lend it (UseParentTokenName).
+        /// </summary>
+        private static IEnumerable<Token> GetChildTokens(Token parent, Obnevio.Workflow.Activities.PropertyTokenAttribute attribute, CultureInfo cultureInfo)
+        {
+            foreach (System.Reflection.PropertyInfo property in parent.TokenType.GetProperties())
+            {
+                foreach (Obnevio.Workflow.Activities.TokenAttributeBase child in property.GetCustomAttributes(typeof(Obnevio.Workflow.Activities.TokenAttributeBase), true))
+                {
+                    string name = attribute.UseParentTokenName && !string.IsNullOrEmpty(parent.Name) ? parent.Name + "_" + child.GetTokenName(cultureInfo) : child.GetTokenName(cultureInfo);
+                    yield return new Token(parent.ActivityName, name, property.PropertyType, parent.Expression + "." + property.Name, child.MultiValued, child.MetaTypes);
+                }
+            }
         }
 
         /// <summary>The full names of the tokens that the other activities of the workflow offer.</summary>
