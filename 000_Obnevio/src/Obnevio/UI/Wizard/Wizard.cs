@@ -91,7 +91,7 @@ namespace Obnevio.UI.Wizard
             set { this.cancel.Enabled = value; }
         }
 
-        /// <summary>The text of the Next button; Next, or Finish on a finish page, when not set.</summary>
+        /// <summary>The text of the Next button on the page shown; Next, or Finish on a finish page, when not set.</summary>
         public string NextButtonText
         {
             get { return this.nextButtonText; }
@@ -166,6 +166,8 @@ namespace Obnevio.UI.Wizard
         private void ShowPage(WizardPage target)
         {
             this.page = target;
+            // A Next text set for a page lasts while it shows; its ShowFrom handlers set it again.
+            this.nextButtonText = null;
             foreach (WizardPage each in this.pages)
                 each.Visible = each == target;
             target.Dock = DockStyle.Fill;
