@@ -23,9 +23,9 @@ namespace Obnevio.Workflow.Designer.Options
             panel.Controls.Add(new Label { Text = "Default description width:", AutoSize = true });
             panel.Controls.AddRange(new Control[] { this.uxDescriptionWidth, this.uxShowPropertiesInFullScreen, this.uxCategorizeProperties });
             this.Controls.Add(panel);
-            this.uxDescriptionWidth.ValueChanged += (s, e) => this.SetDirty();
-            this.uxShowPropertiesInFullScreen.CheckedChanged += (s, e) => this.SetDirty();
-            this.uxCategorizeProperties.CheckedChanged += (s, e) => this.SetDirty();
+            this.uxDescriptionWidth.ValueChanged += (s, e) => this.Changed();
+            this.uxShowPropertiesInFullScreen.CheckedChanged += (s, e) => this.Changed();
+            this.uxCategorizeProperties.CheckedChanged += (s, e) => this.Changed();
         }
 
         protected override void OnBeforeShow()
@@ -35,11 +35,22 @@ namespace Obnevio.Workflow.Designer.Options
             base.OnBeforeShow();
         }
 
+        /// <summary>Whether the controls are being filled from the settings (which changes nothing).</summary>
+        private bool loading;
+
+        private void Changed()
+        {
+            if (!this.loading)
+                this.SetDirty();
+        }
+
         protected override void OnCancelChanges()
         {
+            this.loading = true;
             this.uxDescriptionWidth.Value = Math.Max(this.uxDescriptionWidth.Minimum, WFSettings.Current.DefaultMaxDescriptionSummaryWidth);
             this.uxShowPropertiesInFullScreen.Checked = WFSettings.Current.ShowPropertiesInFullScreen;
             this.uxCategorizeProperties.Checked = WFSettings.Current.CategorizePropertiesInPropertiesPane;
+            this.loading = false;
             base.OnCancelChanges();
         }
 
