@@ -1,5 +1,6 @@
 using System;
 using System.Workflow.ComponentModel;
+using System.Xml;
 
 namespace Obnevio.Workflow.ComponentModel
 {
@@ -31,6 +32,19 @@ namespace Obnevio.Workflow.ComponentModel
 
         protected virtual void ValidateFaultType(IValidationErrorCollection collection)
         {
+        }
+
+        /// <summary>The fault type is saved with the workflow (set directly on reading: no change events).</summary>
+        protected override void ReadProperties(XmlReader reader)
+        {
+            base.ReadProperties(reader);
+            if (reader.Name == "FaultType") { this.faultType = reader.ReadElementContentAsString(); }
+        }
+
+        protected override void WriteProperties(XmlWriter writer)
+        {
+            base.WriteProperties(writer);
+            writer.WriteElementString("FaultType", this.faultType);
         }
 
         public override void Publish(IWorkflowProxyPublisher publisher)
