@@ -335,6 +335,9 @@ namespace System.Workflow.ComponentModel
     {
         public Type FaultType { get; set; }
 
+        /// <summary>The fault this handler handles (its parent's), kept once it runs.</summary>
+        public Exception Fault { get; private set; }
+
         /// <summary>The first enabled handler of the fault's type among the activity's children that has not run; null for none.</summary>
         internal static FaultHandlerActivity For(Activity activity, Exception fault)
         {
@@ -346,7 +349,11 @@ namespace System.Workflow.ComponentModel
             return null;
         }
 
-        protected internal override ActivityExecutionStatus Execute(ActivityExecutionContext executionContext) => this.ExecuteNext(executionContext, 0);
+        protected internal override ActivityExecutionStatus Execute(ActivityExecutionContext executionContext)
+        {
+            this.Fault = (Exception)this.parent.GetValue(ActivityExecutionContext.CurrentExceptionProperty);
+            return this.ExecuteNext(executionContext, 0);
+        }
 
         private ActivityExecutionStatus ExecuteNext(ActivityExecutionContext executionContext, int index)
         {

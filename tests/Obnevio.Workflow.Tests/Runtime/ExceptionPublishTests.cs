@@ -1,52 +1,47 @@
 using System;
-using System.Collections.Generic;
-using System.Workflow.ComponentModel;
-using System.Workflow.Runtime;
+using Obnevio.RepositoryServer;
 using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.Activities.CreateToken;
 using Obnevio.Workflow.Activities.Exceptions;
+using Obnevio.Workflow.Activities.RenameEntry;
 using Obnevio.Workflow.ComponentModel;
-using Obnevio.Workflow.ComponentModel.Compiler;
-using Obnevio.Workflow.Database;
-using Obnevio.Workflow.Runtime;
 using Xunit;
 
 namespace Obnevio.Workflow.Tests.Runtime
 {
-    // A try-catch block made in the designer is published by the workflow compiler's publisher; at runtime a
-    // failing step of its try branch runs the catch branch, and the workflow goes on.
+    // A try-catch block made in the designer, published through the server's compiler: at runtime a failing step of its try
+    // branch runs the catch branch, whose steps read the caught fault's tokens, and the workflow goes on.
     public class ExceptionPublishTests
     {
-        private static CreateTokenActivityProxy Token(string name, string value)
+        public class IsolatedRun : MarshalByRefObject
         {
-            CreateTokenActivityProxy token = new CreateTokenActivityProxy { DisplayName = name };
-            token.CreateToken.Add(new CreateTokenInformation(value, new[] { value }, false, Guid.NewGuid()));
-            return token;
+            /// <summary>The starting entry's path after the run and the token of the step after the block.</summary>
+            public string[] CatchARenameThatFails()
+            {
+                using (DesignedRun run = new DesignedRun(19400))
+                {
+                    Entry invoice = run.Repository.Create(null, run.Repository.Root, "Invoice 7", EntryKind.Document, false);
+                    Guid profile = run.Profile.ProfileId;
+                    ExceptionCompositeProxy block = new ExceptionCompositeProxy { DisplayName = "TryCatch" };
+                    block.Children[0].DisplayName = "Try";
+                    ((ICompositeActivityProxyEx)block.Children[0]).AddChild(new RenameEntryActivityProxy { DisplayName = "Fail", ProfileId = profile, NewName = "Bad*name" });
+                    ExceptionCatchProxy caught = (ExceptionCatchProxy)block.Children[1];
+                    caught.DisplayName = "Catch";
+                    caught.FaultType = typeof(Exception).AssemblyQualifiedName;
+                    caught.AddChild(new RenameEntryActivityProxy { DisplayName = "Handle", ProfileId = profile, NewName = "Failed %(Catch_Error Code)" });
+                    CreateTokenActivityProxy after = new CreateTokenActivityProxy { DisplayName = "After" };
+                    after.CreateToken.Add(new CreateTokenInformation("Done", new[] { "Done" }, false, Guid.NewGuid()));
+                    System.Workflow.ComponentModel.Activity root = run.Complete(run.Design(block, after), invoice).WorkflowDefinition;
+                    return new[] { run.Repository.PathOf(invoice), WorkflowTokenManager.ForActivity(root).ResolveTokens(root, "%(Done)") };
+                }
+            }
         }
 
+        // The rename to an invalid name fails with the repository's code (9019); the catch branch names the entry after it.
         [Fact]
-        public void CaughtFailureRunsTheCatchBranch()
+        public void CaughtFailureRunsTheCatchBranchWithItsErrorCode()
         {
-            SequentialWorkflowActivityProxy designed = new SequentialWorkflowActivityProxy { DisplayName = "Guarded" };
-            ExceptionCompositeProxy block = new ExceptionCompositeProxy { DisplayName = "TryCatch" };
-            block.Children[0].DisplayName = "Try";
-            ((ICompositeActivityProxyEx)block.Children[0]).AddChild(new ThrowProxy { DisplayName = "Fail", FaultType = typeof(InvalidOperationException).AssemblyQualifiedName });
-            ExceptionCatchProxy caught = (ExceptionCatchProxy)block.Children[1];
-            caught.DisplayName = "Catch";
-            caught.FaultType = typeof(Exception).AssemblyQualifiedName;
-            caught.AddChild(Token("Handle", "Caught"));
-            designed.AddChild(block);
-            designed.AddChild(Token("After", "Done"));
-            Activity workflow = new ProxyPublisher().Publish(designed);
-
-            TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
-            tasks.Create("workflowTasks");
-            using (Server server = new Server(tasks))
-            {
-                int workflowId = server.Publish("Guarded" + DateTime.UtcNow.Ticks, workflow);
-                Activity root = Assert.IsType<WorkflowCompletedEventArgs>(server.Run(workflowId, new Dictionary<string, object>())).WorkflowDefinition;
-                Assert.Equal("Caught Done", WorkflowTokenManager.ForActivity(root).ResolveTokens(root, "%(Caught) %(Done)"));
-            }
+            Assert.Equal(new[] { "\\Failed 9019", "Done" }, ManagementHost.InServerDomain<IsolatedRun>("Exceptions").CatchARenameThatFails());
         }
     }
 }

@@ -309,7 +309,8 @@ namespace Obnevio.Workflow.Activities
         /// <summary>
         /// A token that the published workflow binds (the root's TokenBindingMap): the path it names, "Activity.Property.Part",
         /// read from the nearest activity of that name; a part may be a method with one text argument or none ("GetProperty(x)")
-        /// or an item by its key ("CurrentItem[Name]"). A part of nothing is nothing.
+        /// or an item by its key ("CurrentItem[Name]"); "Path~Finder" gives the value the path reads to the finder of that name
+        /// here (FindErrorCode). A part of nothing is nothing.
         /// </summary>
         private static bool TryGetBoundTokenValue(Activity context, string name, out object value)
         {
@@ -318,7 +319,8 @@ namespace Obnevio.Workflow.Activities
             string path;
             if (map == null || !map.TryGetValue(name, out path))
                 return false;
-            Match part = Regex.Match(path, @"([^.(\[]+)(?:\(([^)]*)\)|\[([^\]]*)\])?");
+            string[] finder = path.Split('~');
+            Match part = Regex.Match(finder[0], @"([^.(\[]+)(?:\(([^)]*)\)|\[([^\]]*)\])?");
             value = context.GetActivityByName(part.Groups[1].Value);
             for (part = part.NextMatch(); part.Success && value != null; part = part.NextMatch())
             {
@@ -337,7 +339,26 @@ namespace Obnevio.Workflow.Activities
                     value = item == null ? null : item.GetValue(value, new object[] { part.Groups[3].Value });
                 }
             }
+            System.Reflection.MethodInfo find = finder.Length > 1 ? typeof(WorkflowTokenManager).GetMethod(finder[1], System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static) : null;
+            value = find == null || value == null ? value : find.Invoke(null, new[] { value });
             return true;
+        }
+
+        /// <summary>
+        /// The error code of a fault ("Fault~FindErrorCode"): that of the fault or of the first of its inner faults that has one,
+        /// as an ErrorCode (the product's and the repository's errors; 0 is none) or under Data["ErrorCode"] (as WER reads it).
+        /// </summary>
+        private static object FindErrorCode(object value)
+        {
+            for (Exception fault = value as Exception; fault != null; fault = fault.InnerException)
+            {
+                System.Reflection.PropertyInfo code = fault.GetType().GetProperty("ErrorCode");
+                if (code != null && code.PropertyType == typeof(int) && (int)code.GetValue(fault, null) != 0)
+                    return code.GetValue(fault, null);
+                if (fault.Data["ErrorCode"] is int)
+                    return fault.Data["ErrorCode"];
+            }
+            return null;
         }
 
         /// <summary>The value at the token's index, or the last value; then the part its regular expression matches.</summary>
