@@ -21,6 +21,18 @@ namespace Obnevio.Workflow.Activities.Email.UI
             writer.Add(email.Subject ?? string.Empty);
         }
 
+        /// <summary>Edits a copy of the e-mail in the e-mail editor (the dialog changes what it is given), kept when OK is chosen.</summary>
+        protected override void ShowEditor()
+        {
+            using (EmailEditorDialog dialog = new EmailEditorDialog(this.Context, this.Provider, Actions.ActivityActions.GetTrusteeDirectories()))
+            {
+                dialog.ReadOnly = this.ReadOnly;
+                dialog.EditedEmail = ((Email)Value ?? new Email()).Clone();
+                if (dialog.ShowDialogRtl(this) == DialogResult.OK)
+                    this.Value = dialog.EditedEmail;
+            }
+        }
+
         /// <summary>The body as the editor's box can hold it: cut to the box's maximum length.</summary>
         public static string CheckBodySize(string body, Email email, TextBoxBase box)
         {
