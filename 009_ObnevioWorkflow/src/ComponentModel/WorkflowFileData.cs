@@ -65,7 +65,8 @@ namespace Obnevio.Workflow.ComponentModel
         FromTokenEditor = 1L << 22,
         TokenizedPath = 1L << 23,
         ExplicitlySpecified = 1L << 24,
-        ExternalData = 1L << 25,
+        /// <summary>The table of entries an outside query found (the search's results): the for-each loops read it as an Entry listing and as Data rows.</summary>
+        ExternalData = 1L << 25 | Entry | Data,
         OutputFile = 1L << 26,
         Output = OutputFile,
         EnableEmail = 1L << 27,

@@ -7,6 +7,7 @@ using System.Workflow.Runtime;
 using Obnevio.Connection;
 using Obnevio.Connection.Lfso;
 using Obnevio.Workflow.Activities;
+using Obnevio.Workflow.Activities.Common;
 using Obnevio.Workflow.Activities.CreateToken;
 using Obnevio.Workflow.Activities.FindEntry;
 using Obnevio.Workflow.Activities.MoveEntry;
@@ -49,6 +50,28 @@ namespace Obnevio.Workflow.Tests.Runtime
                     ConnectionInfo.DefaultLFSOVersion = LfsoVersion.Lfso90;
                     run.Complete(designed, null);
                     return new[] { "\\Cases\\Invoice 7", "\\Cases\\Invoice 8" }.Select(path => run.Repository.FindPath(path)?.IsShortcut == true).ToArray();
+                }
+            }
+
+            /// <summary>Seen after a for-each-row loop over a search's results (all rows), noting each pass's row by its tokens.</summary>
+            public string LoopOverSearchResults()
+            {
+                using (DesignedRun run = new DesignedRun(19401))
+                {
+                    var inbox = run.Repository.Create(null, run.Repository.Root, "Inbox", Obnevio.RepositoryServer.EntryKind.Folder, false);
+                    run.Repository.Create(null, inbox, "Invoice 7", Obnevio.RepositoryServer.EntryKind.Document, false);
+                    run.Repository.Create(null, inbox, "Invoice 8", Obnevio.RepositoryServer.EntryKind.Document, false);
+                    SearchActivityProxy search = new SearchActivityProxy { DisplayName = "Search", ProfileId = run.Profile.ProfileId, Query = new AdvancedQuery("{LF:Name=\"Invoice*\"}", false), ResultSetSize = new ResultSetSize { Rows = ResultSetSizeType.AllRows } };
+                    ForEachResultActivityProxy loop = new ForEachResultActivityProxy { DisplayName = "Loop" };
+                    LfSequentialWorkflowProxy designed = run.Design(search, loop);
+                    loop.SetBinding(ForEachActivityProxyBase.CollectionPropertyName, new ActivityBindingProxy(search, "OutputEntries"));
+                    CreateTokenActivityProxy note = new CreateTokenActivityProxy { DisplayName = "Note" };
+                    note.CreateToken.Add(new CreateTokenInformation("Seen", new[] { "%(Seen)%(Loop_Full Path)=%(Loop_ID)/" }, false, Guid.NewGuid()));
+                    loop.AddChild(note);
+                    // The server's UseLFSO option: the search's listing goes through LFSO 9, as in ShortcutEachEntryFound.
+                    ConnectionInfo.DefaultLFSOVersion = LfsoVersion.Lfso90;
+                    Activity root = run.Complete(designed, null).WorkflowDefinition;
+                    return WorkflowTokenManager.ForActivity(root).ResolveTokens(root, "%(Seen)");
                 }
             }
 
@@ -103,6 +126,14 @@ namespace Obnevio.Workflow.Tests.Runtime
         public void DesignedLoopRunsItsBodyOnEachEntryFound()
         {
             Assert.Equal(new[] { true, true }, ManagementHost.InServerDomain<IsolatedRun>("Entries").ShortcutEachEntryFound());
+        }
+
+        // A designed for-each-row loop over the results of a search runs its body once per entry found, the row's columns
+        // its tokens.
+        [Fact]
+        public void DesignedRowLoopOverSearchResultsGivesEachPassItsRowsTokens()
+        {
+            Assert.Equal("\\Inbox\\Invoice 7=3/\\Inbox\\Invoice 8=4/", ManagementHost.InServerDomain<IsolatedRun>("Search").LoopOverSearchResults());
         }
 
         // A designed for-each-value loop over a multi-value token runs its body once per value, its CurrentValue the value.
