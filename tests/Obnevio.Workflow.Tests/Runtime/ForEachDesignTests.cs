@@ -53,25 +53,35 @@ namespace Obnevio.Workflow.Tests.Runtime
                 }
             }
 
-            /// <summary>Seen after a for-each-row loop over a search's results (all rows), noting each pass's row by its tokens.</summary>
+            /// <summary>
+            /// Seen after a for-each-row loop over a search's results (all rows, with the template's name), noting each pass's row
+            /// by its tokens; then Listed after a for-each-entry loop over them, noting each pass's template name.
+            /// </summary>
             public string LoopOverSearchResults()
             {
                 using (DesignedRun run = new DesignedRun(19401))
                 {
                     var inbox = run.Repository.Create(null, run.Repository.Root, "Inbox", Obnevio.RepositoryServer.EntryKind.Folder, false);
                     run.Repository.Create(null, inbox, "Invoice 7", Obnevio.RepositoryServer.EntryKind.Document, false);
-                    run.Repository.Create(null, inbox, "Invoice 8", Obnevio.RepositoryServer.EntryKind.Document, false);
+                    var invoice = run.Repository.Create(null, inbox, "Invoice 8", Obnevio.RepositoryServer.EntryKind.Document, false);
+                    run.Repository.SetTemplate(null, invoice, run.Repository.AddTemplate("Invoice").Id);
                     SearchActivityProxy search = new SearchActivityProxy { DisplayName = "Search", ProfileId = run.Profile.ProfileId, Query = new AdvancedQuery("{LF:Name=\"Invoice*\"}", false), ResultSetSize = new ResultSetSize { Rows = ResultSetSizeType.AllRows } };
+                    search.AdditionalColumns.Columns.Add((int)LFColumnType.TemplateName);
                     ForEachResultActivityProxy loop = new ForEachResultActivityProxy { DisplayName = "Loop" };
-                    LfSequentialWorkflowProxy designed = run.Design(search, loop);
+                    ForEachEntryActivityProxy entries = new ForEachEntryActivityProxy { DisplayName = "Entries" };
+                    LfSequentialWorkflowProxy designed = run.Design(search, loop, entries);
                     loop.SetBinding(ForEachActivityProxyBase.CollectionPropertyName, new ActivityBindingProxy(search, "OutputEntries"));
+                    entries.SetBinding(ForEachActivityProxyBase.CollectionPropertyName, new ActivityBindingProxy(search, "OutputEntries"));
                     CreateTokenActivityProxy note = new CreateTokenActivityProxy { DisplayName = "Note" };
                     note.CreateToken.Add(new CreateTokenInformation("Seen", new[] { "%(Seen)%(Loop_Full Path)=%(Loop_ID)/" }, false, Guid.NewGuid()));
                     loop.AddChild(note);
+                    CreateTokenActivityProxy list = new CreateTokenActivityProxy { DisplayName = "List" };
+                    list.CreateToken.Add(new CreateTokenInformation("Listed", new[] { "%(Listed)%(Entries_CurrentEntry_TemplateName)/" }, false, Guid.NewGuid()));
+                    entries.AddChild(list);
                     // The server's UseLFSO option: the search's listing goes through LFSO 9, as in ShortcutEachEntryFound.
                     ConnectionInfo.DefaultLFSOVersion = LfsoVersion.Lfso90;
                     Activity root = run.Complete(designed, null).WorkflowDefinition;
-                    return WorkflowTokenManager.ForActivity(root).ResolveTokens(root, "%(Seen)");
+                    return WorkflowTokenManager.ForActivity(root).ResolveTokens(root, "%(Seen)|%(Listed)");
                 }
             }
 
@@ -128,12 +138,12 @@ namespace Obnevio.Workflow.Tests.Runtime
             Assert.Equal(new[] { true, true }, ManagementHost.InServerDomain<IsolatedRun>("Entries").ShortcutEachEntryFound());
         }
 
-        // A designed for-each-row loop over the results of a search runs its body once per entry found, the row's columns
-        // its tokens.
+        // Designed for-each-row and for-each-entry loops over the results of a search run their body once per entry found,
+        // the row's columns its tokens.
         [Fact]
-        public void DesignedRowLoopOverSearchResultsGivesEachPassItsRowsTokens()
+        public void DesignedLoopsOverSearchResultsGiveEachPassItsRowsTokens()
         {
-            Assert.Equal("\\Inbox\\Invoice 7=3/\\Inbox\\Invoice 8=4/", ManagementHost.InServerDomain<IsolatedRun>("Search").LoopOverSearchResults());
+            Assert.Equal("\\Inbox\\Invoice 7=3/\\Inbox\\Invoice 8=4/|/Invoice/", ManagementHost.InServerDomain<IsolatedRun>("Search").LoopOverSearchResults());
         }
 
         // A designed for-each-value loop over a multi-value token runs its body once per value, its CurrentValue the value.

@@ -276,7 +276,10 @@ namespace Obnevio.Workflow.Activities
         private static bool TryGetActivityTokenValue(Activity context, string name, out object value)
         {
             value = null;
-            RuntimeTokenBindingPath path = new RuntimeTokenBindingPath(name);
+            // A token the workflow binds is read by its path ("Loop.CurrentEntry[FullPath]"), in a name's form ("Loop_CurrentEntry_FullPath").
+            Obnevio.Workflow.ComponentModel.TokenBindingMap map = ActivityUtils.GetRootActivity(context).GetValue(Obnevio.Workflow.ComponentModel.TokenBindingMap.TokenBindingMapProperty) as Obnevio.Workflow.ComponentModel.TokenBindingMap;
+            string bound;
+            RuntimeTokenBindingPath path = new RuntimeTokenBindingPath(map != null && map.TryGetValue(name, out bound) ? Regex.Replace(bound, @"[.\[\]]+", "_").TrimEnd('_') : name);
             TokenParserMatch match = TokenParser.RetrieveTokens(TokenParser.CreateToken(name))[0];
             for (Activity owner = context; owner != null; owner = owner.Parent)
             {
@@ -296,6 +299,14 @@ namespace Obnevio.Workflow.Activities
                     value = property != null ? holder.GetValue(property) : null;
                     for (int i = 1; i < parts.Length && value != null; i++)
                     {
+                        // An entry read from a row of a listing (a loop over found entries) gives that row's columns.
+                        object column;
+                        Obnevio.Workflow.ComponentModel.EntryInformation82.ExtendedEntryInformation82 listed = value as Obnevio.Workflow.ComponentModel.EntryInformation82.ExtendedEntryInformation82;
+                        if (listed != null && listed.Row.TryGetValue(parts[i], out column))
+                        {
+                            value = column;
+                            continue;
+                        }
                         System.Reflection.PropertyInfo part = value.GetType().GetProperty(parts[i]);
                         value = part == null ? null : part.GetValue(value, null);
                     }
