@@ -152,13 +152,19 @@ namespace Obnevio.UI
             try
             {
                 int h = Arrange(ClientSize.Width, true);
-                if (autoSizeHeight && Dock != DockStyle.Fill && Dock != DockStyle.Left && Dock != DockStyle.Right)
+                if (autoSizeHeight && !HeightSetByParent)
                     Height = h + (Height - ClientSize.Height);
             }
             finally
             {
                 inLayout = false;
             }
+        }
+
+        /// <summary>Whether the panel's height is its parent's to give (docked to fill or to a side, or anchored top and bottom), not its content's.</summary>
+        protected bool HeightSetByParent
+        {
+            get { return Dock == DockStyle.Fill || Dock == DockStyle.Left || Dock == DockStyle.Right || (Anchor & (AnchorStyles.Top | AnchorStyles.Bottom)) == (AnchorStyles.Top | AnchorStyles.Bottom); }
         }
 
         private int Arrange(int width, bool apply)

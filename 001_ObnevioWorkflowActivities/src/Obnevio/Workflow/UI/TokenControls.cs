@@ -711,6 +711,14 @@ namespace Obnevio.Workflow.UI
             this.textBox.Focus();
         }
 
+        /// <summary>A multi-line box given its height by its parent fills that height.</summary>
+        protected override void OnLayout(LayoutEventArgs levent)
+        {
+            if (this.textBox.Multiline && this.HeightSetByParent)
+                this.textBox.Height = Math.Max(this.textBox.Font.Height + 6, this.ClientSize.Height - this.Padding.Vertical);
+            base.OnLayout(levent);
+        }
+
         /// <summary>Focuses the text box keeping its selection; reached going backwards, the caret goes to the end.</summary>
         public void SetSelectionFocus(bool fromBack)
         {
