@@ -152,7 +152,7 @@ namespace Obnevio.UI
             try
             {
                 int h = Arrange(ClientSize.Width, true);
-                if (autoSizeHeight && !HeightSetByParent)
+                if (autoSizeHeight && Dock != DockStyle.Fill && Dock != DockStyle.Left && Dock != DockStyle.Right)
                     Height = h + (Height - ClientSize.Height);
             }
             finally
