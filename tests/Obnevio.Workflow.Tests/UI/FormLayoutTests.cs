@@ -34,6 +34,23 @@ namespace Obnevio.Workflow.Tests.UI
             Assert.True(run.PlacedByResources > run.Named * 4 / 5, run.PlacedByResources + " of " + run.Named + " controls placed by the resources");
         }
 
+        // The e-mail editor puts the toolstrip and the body under the attachments once they show: the body
+        // takes the room left above the OK row, the rows keep their labels beside them.
+        [Fact]
+        public void EmailEditorShowingAttachmentsKeepsItsBodyAboveTheOkRow()
+        {
+            using (var dialog = new Obnevio.Workflow.Activities.Email.UI.EmailEditorDialog(new Obnevio.ComponentModel.TypeDescriptorContext(null, null, null), null, new Obnevio.Workflow.Objects.DirectoryServices.TrusteeDirectory[0]))
+            {
+                dialog.ShowAttachments = true;
+                Control body = dialog.Controls.Find("uxBody", true).First(), ok = dialog.Controls.Find("uxOK", true).First();
+                Control attach = dialog.Controls.Find("uxAttach", true).First(), attachments = dialog.Controls.Find("uxAttachments", true).First();
+
+                Assert.True(body.Bottom <= ok.Top, body.Bounds + " / " + ok.Bounds);
+                Assert.True(body.Top >= attachments.Parent.Top + attachments.Bottom, body.Bounds + " / " + attachments.Bounds);
+                Assert.Equal(attach.Top, attachments.Top);
+            }
+        }
+
         public class Opening : MarshalByRefObject
         {
             private static readonly string[] LayoutProperties = { "Location", "Size", "Dock", "Anchor", "TabIndex" };
