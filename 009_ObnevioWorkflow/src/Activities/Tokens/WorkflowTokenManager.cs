@@ -277,9 +277,8 @@ namespace Obnevio.Workflow.Activities
         {
             value = null;
             // A token the workflow binds is read by its path ("Loop.CurrentEntry[FullPath]"), in a name's form ("Loop_CurrentEntry_FullPath").
-            Obnevio.Workflow.ComponentModel.TokenBindingMap map = ActivityUtils.GetRootActivity(context).GetValue(Obnevio.Workflow.ComponentModel.TokenBindingMap.TokenBindingMapProperty) as Obnevio.Workflow.ComponentModel.TokenBindingMap;
-            string bound;
-            RuntimeTokenBindingPath path = new RuntimeTokenBindingPath(map != null && map.TryGetValue(name, out bound) ? Regex.Replace(bound, @"[.\[\]]+", "_").TrimEnd('_') : name);
+            string bound = BoundPath(context, name);
+            RuntimeTokenBindingPath path = new RuntimeTokenBindingPath(bound != null ? Regex.Replace(bound, @"[.\[\]]+", "_").TrimEnd('_') : name);
             TokenParserMatch match = TokenParser.RetrieveTokens(TokenParser.CreateToken(name))[0];
             for (Activity owner = context; owner != null; owner = owner.Parent)
             {
@@ -326,9 +325,8 @@ namespace Obnevio.Workflow.Activities
         private static bool TryGetBoundTokenValue(Activity context, string name, out object value)
         {
             value = null;
-            Obnevio.Workflow.ComponentModel.TokenBindingMap map = ActivityUtils.GetRootActivity(context).GetValue(Obnevio.Workflow.ComponentModel.TokenBindingMap.TokenBindingMapProperty) as Obnevio.Workflow.ComponentModel.TokenBindingMap;
-            string path;
-            if (map == null || !map.TryGetValue(name, out path))
+            string path = BoundPath(context, name);
+            if (path == null)
                 return false;
             string[] finder = path.Split('~');
             Match part = Regex.Match(finder[0], @"([^.(\[]+)(?:\(([^)]*)\)|\[([^\]]*)\])?");
@@ -353,6 +351,14 @@ namespace Obnevio.Workflow.Activities
             System.Reflection.MethodInfo find = finder.Length > 1 ? typeof(WorkflowTokenManager).GetMethod(finder[1], System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static) : null;
             value = find == null || value == null ? value : find.Invoke(null, new[] { value });
             return true;
+        }
+
+        /// <summary>The path that the published workflow binds the token to (the root's TokenBindingMap), or null.</summary>
+        private static string BoundPath(Activity context, string name)
+        {
+            Obnevio.Workflow.ComponentModel.TokenBindingMap map = ActivityUtils.GetRootActivity(context).GetValue(Obnevio.Workflow.ComponentModel.TokenBindingMap.TokenBindingMapProperty) as Obnevio.Workflow.ComponentModel.TokenBindingMap;
+            string path;
+            return map != null && map.TryGetValue(name, out path) ? path : null;
         }
 
         /// <summary>
