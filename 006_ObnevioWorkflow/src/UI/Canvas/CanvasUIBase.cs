@@ -304,16 +304,8 @@ namespace Obnevio.Workflow.UI
             get
             {
                 List<IActivityProxyEx> selected = this.SelectionManager.SelectedActivities.Where(ui => ui != this).Select(ui => ui.Activity).ToList();
-                return this.Workflow.GetAllActivities().Where(a => selected.Contains(a) && !selected.Any(other => other != a && IsInside(a, other))).ToList();
+                return this.Workflow.GetAllActivities().Where(a => selected.Contains(a) && !selected.Any(other => other != a && ProxyTokenService.IsInside(a, other))).ToList();
             }
-        }
-
-        private static bool IsInside(IActivityProxyEx activity, IActivityProxyEx composite)
-        {
-            for (IActivityProxyEx parent = activity.Parent; parent != null; parent = parent.Parent)
-                if (parent == composite)
-                    return true;
-            return false;
         }
 
         private IMultiUndo History

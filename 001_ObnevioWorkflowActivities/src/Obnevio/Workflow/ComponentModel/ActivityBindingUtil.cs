@@ -243,12 +243,7 @@ namespace Obnevio.Workflow.ComponentModel
 
         private static bool IsAncestor(IActivityProxyEx ancestor, IActivityProxyEx activity)
         {
-            if (activity == null)
-                return true;
-            for (IActivityProxyEx parent = activity.Parent; parent != null; parent = parent.Parent)
-                if (parent == ancestor)
-                    return true;
-            return false;
+            return activity == null || ProxyTokenService.IsInside(activity, ancestor);
         }
 
         private static bool Exists(IEnumerable<Type> types, Predicate<Type> match)

@@ -69,7 +69,8 @@ namespace Obnevio.Workflow.ComponentModel
             return this.RetrieveActivityTokens(activity, false).GetAllTokens().Count > 0;
         }
 
-        private static bool IsInside(IActivityProxyEx activity, IActivityProxyEx ancestor)
+        /// <summary>Whether the activity stands (at any depth) within the ancestor.</summary>
+        internal static bool IsInside(IActivityProxyEx activity, IActivityProxyEx ancestor)
         {
             for (IActivityProxyEx parent = activity.Parent; parent != null; parent = parent.Parent)
                 if (parent == ancestor)
