@@ -133,7 +133,7 @@ namespace Obnevio.Workflow
             }
             if (licenses == null || !licenses.IsWorkflowLicensed())
             {
-                throw WER.NewInvalidOperationException(WFErr.WorkflowServerNeedsLicense);
+                throw WER.NewInvalidOperationException(WFErr.WorkflowServerNeedsLicense, Obnevio.Connection.Lfso.LFLicenseRegime.Rio);
             }
         }
 

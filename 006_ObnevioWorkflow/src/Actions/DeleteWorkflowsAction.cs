@@ -39,7 +39,7 @@ namespace Obnevio.Workflow.Actions
                 }
                 else
                 {
-                    using (var dialog = new ChooseWorkflowDialog(false, connection))
+                    using (var dialog = new ChooseWorkflowDialog(false, connection) { Text = Obnevio.Workflow.Designer.Resources.Command_DeleteWorkflow })
                         if (DUIManager.Instance.ShowDialog(dialog) == DialogResult.OK)
                             deleted.AddRange(dialog.SelectedWorkflows);
                     ids.AddRange(deleted.ConvertAll(workflow => workflow.Id));

@@ -56,7 +56,7 @@ namespace Obnevio.Workflow.Actions
                     OpenWorkflowInCanvas(connection.Database.GetPublishedWorkflow(this.workflowId.Value));
             else
                 using (WorkflowConnection connection = WorkflowConnection.CreateDefaultConnection())
-                using (ChooseWorkflowDialog dialog = new ChooseWorkflowDialog(false, connection))
+                using (ChooseWorkflowDialog dialog = new ChooseWorkflowDialog(false, connection) { Text = Obnevio.Workflow.Designer.Resources.Command_OpenPublishedWorkflows })
                     if (DUIManager.Instance.ShowDialog(dialog) == DialogResult.OK)
                         foreach (PublishedWorkflow chosen in dialog.SelectedWorkflows)
                             OpenWorkflowInCanvas(chosen);

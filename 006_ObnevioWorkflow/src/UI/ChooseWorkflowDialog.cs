@@ -7,7 +7,8 @@ namespace Obnevio.Workflow.UI
 {
     /// <summary>
     /// Lets the user check one or more of the workflows published on the connection's server (for
-    /// export or formatting); with exportOptions, also whether each goes to a file of its own.
+    /// export or formatting; opening and deleting give their own title); with exportOptions, also
+    /// whether each goes to a file of its own.
     /// </summary>
     public class ChooseWorkflowDialog : AbstractDialogForm
     {

@@ -248,8 +248,9 @@ namespace Obnevio.Workflow.Runtime
             {
                 // SQL Server limits rows with "top n". Combined with "order by search_id" and
                 // "SI.search_id > @search_id_n", this gives keyset paging: the caller passes the
-                // last id it saw to get the next page.
-                query.Append("select top ");
+                // last id it saw to get the next page. As on Oracle, the half is wrapped in a
+                // subselect, so that its "order by" stands inside it and a union may follow.
+                query.Append("select * from (select top ");
                 query.Append(pageSize.ToString());
                 query.Append(" ");
             }
@@ -451,7 +452,7 @@ namespace Obnevio.Workflow.Runtime
                 {
                     // On SQL Server each half carries its own "top" and "order by", so each half
                     // returns at most one page of the lowest search ids above the paging key.
-                    query.Append(" order by search_id asc ");
+                    query.Append(" order by search_id asc) h1 ");
                 }
                 else
                 {
@@ -472,7 +473,7 @@ namespace Obnevio.Workflow.Runtime
                 }
                 else
                 {
-                    query.Append(" order by search_id asc ");
+                    query.Append(" order by search_id asc) h2 ");
                 }
             }
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Printing;
 using System.IO;
@@ -9,6 +10,7 @@ using System.Workflow.ComponentModel.Compiler;
 using Obnevio.Project;
 using Obnevio.Workflow.Actions;
 using Obnevio.Workflow.Activities.AssignTag;
+using Obnevio.Workflow.Activities.CreateToken;
 using Obnevio.Workflow.Activities.DeleteEntry;
 using Obnevio.Workflow.Activities.Delay;
 using Obnevio.Workflow.Activities.Proxies;
@@ -95,6 +97,22 @@ namespace Obnevio.Workflow.Tests.Designer
 
                 delay.Duration = new DurationInformation { Minutes = "5" };
                 Assert.True(canvas.GetActivityUI(delay).Bounds.Height > height);
+            }
+        }
+
+        // A Create Token step's summary on the canvas names the tokens it creates, each by its value.
+        [Fact]
+        public void ACreateTokenShowsItsTokensInItsSummary()
+        {
+            WFSettings.Current = WFSettings.Current ?? new WFSettings();
+            using (MainForm form = new MainForm { Size = new Size(900, 700) })
+            {
+                DUIManager.Instance.Initialize(form);
+                IWorkflowUIDocument document = DUIManager.Instance.CreateNewCanvas(typeof(SequentialWorkflowCanvas), new LfSequentialWorkflowProxy(), "Totals");
+                DropFromToolbox(document, typeof(CreateTokenActivityProxy), 0);
+                var step = (CreateTokenActivityProxy)document.Workflow.RootActivity.Children.Single();
+                step.CreateToken = new List<CreateTokenInformation> { new CreateTokenInformation("Amount", new[] { "5" }, false, Guid.NewGuid()) };
+                Assert.Equal("Tokens:" + Environment.NewLine + "\u2022 Assign 5 to %(Amount)", step.Description.Summary);
             }
         }
 

@@ -91,7 +91,7 @@ namespace Obnevio.Workflow.Tests.Designer
             bool optionsKept;
             string[] shown = ManagementHost.InServerDomain<IsolatedRun>("Run").RunFromTheDesigner(out optionsKept);
             Assert.True(optionsKept);
-            Assert.Equal(WER.NewInvalidOperationException(WFErr.WorkflowServerNeedsLicense).Message, Assert.Single(shown));
+            Assert.EndsWith("Workflow server needs license to connect to a Obnevio Rio Server.", Assert.Single(shown));
         }
     }
 }

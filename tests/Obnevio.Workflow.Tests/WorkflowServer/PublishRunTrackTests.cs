@@ -102,6 +102,22 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                                 Assert.Equal(name, details.Title);
                                 Assert.False(details.FailedToLoadCanvas);
                                 Assert.NotNull(details.WorkflowUI);
+
+                                // The search toolbox's quick links over running and ended instances together list the instance
+                                // (their criteria kept to this workflow: the database holds other tests' instances too).
+                                var toolbox = DUIManager.Instance.SearchToolbox;
+                                Assert.NotEqual(IntPtr.Zero, toolbox.Handle);
+                                Exception error = null;
+                                var finished = new AutoResetEvent(false);
+                                SearchManager.Instance.SearchStarting += (s, e) => e.Value.WorkflowName = name;
+                                SearchManager.Instance.SearchFinished += (s, e) => { error = e.Value; finished.Set(); };
+                                foreach (string link in new[] { "Activity in the last 15 minutes", "Today's Activity" })
+                                {
+                                    ((Obnevio.UI.Toolbox2.ToolboxItem)toolbox.Categories.SelectMany(c => c.Items).Single(i => i.Name == link)).Activate();
+                                    Assert.True(Pumped(finished));
+                                    Assert.Null(error);
+                                    Assert.Equal(new[] { instanceId }, SearchManager.Instance.Results.Select(r => r.WorkflowInstance.InstanceId).Distinct());
+                                }
                             }
                         }
                     }
@@ -112,8 +128,23 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                 }
             }
 
-            // The designer's Workflow > Delete: the workflow checked in the server's list is deleted on the server.
-            public bool DeleteFromTheDesigner()
+            // Waits up to 30 seconds for the search to finish, the window's messages handled meanwhile (the results pane
+            // shows what it found on the window's thread).
+            private static bool Pumped(WaitHandle finished)
+            {
+                for (int wait = 0; wait < 600; wait++)
+                {
+                    bool done = finished.WaitOne(50);
+                    Application.DoEvents();
+                    if (done)
+                        return true;
+                }
+                return false;
+            }
+
+            // The designer's Workflow > Delete: the workflow checked in the server's list is deleted on the server. The list
+            // of File > Open published (closed here unanswered) and that of Delete bear their commands' titles.
+            public string[] DeleteFromTheDesigner()
             {
                 var wcf = new WcfSubsystem(new DefaultCommunicationFactory(), new CustomCommunicationFactory());
                 wcf.Create("wcfOperations");
@@ -134,20 +165,29 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
 
                             WorkflowApplication.Default.Registration = registration;
                             // The user checks the workflow in the list and answers OK.
+                            var titles = new List<string>();
                             var chooser = new System.Windows.Forms.Timer { Interval = 200 };
                             chooser.Tick += (s, e) =>
                             {
                                 ChooseWorkflowDialog dialog = Application.OpenForms.OfType<ChooseWorkflowDialog>().FirstOrDefault();
-                                if (dialog == null)
+                                if (dialog == null || dialog.DialogResult != DialogResult.None)
                                     return;
+                                titles.Add(dialog.Text);
+                                if (titles.Count == 1)
+                                {
+                                    dialog.DialogResult = DialogResult.Cancel;
+                                    return;
+                                }
                                 CheckedListBox list = dialog.Controls.OfType<CheckedListBox>().Single();
                                 list.SetItemChecked(list.Items.Cast<PublishedWorkflow>().ToList().FindIndex(w => w.Name == name), true);
                                 dialog.DialogResult = DialogResult.OK;
                             };
                             chooser.Start();
+                            new Obnevio.Workflow.Actions.OpenWorkflowAction().Invoke();
                             new Obnevio.Workflow.Actions.DeleteWorkflowsAction().Invoke();
                             chooser.Dispose();
-                            return connection.Database.GetPublishedWorkflow(name, false) == null;
+                            titles.Add((connection.Database.GetPublishedWorkflow(name, false) == null).ToString());
+                            return titles.ToArray();
                         }
                     }
                     finally
@@ -284,8 +324,7 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
 
             // The search pane and toolbox: the criteria saved under the name typed in the name dialog show among the
             // toolbox's saved searches; the pane's Search and the toolbox item each run them on the server (over running and
-            // ended instances together, whose given query puts "order by" before "union all", which SQL Server refuses as
-            // PostgreSQL does: the search ends with that error and the button reads Search again).
+            // ended instances together) and the button reads Search again.
             public string SaveAndSearchFromThePane()
             {
                 var wcf = new WcfSubsystem(new DefaultCommunicationFactory(), new CustomCommunicationFactory());
@@ -334,13 +373,11 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                             SearchManager.Instance.SearchStarting += (s, e) => searched.Add(e.Value.WorkflowName);
                             SearchManager.Instance.SearchFinished += (s, e) => { error = e.Value; finished.Set(); };
                             click("uxSearchMenuItem");
-                            Assert.True(finished.WaitOne(TimeSpan.FromSeconds(30)));
-                            Application.DoEvents();
+                            Assert.True(Pumped(finished));
                             Assert.Equal("Search", pane.Controls.OfType<Button>().Single().Text);
                             // Activated in the toolbox, the saved search runs again.
                             saved.Activate();
-                            Assert.True(finished.WaitOne(TimeSpan.FromSeconds(30)));
-                            Application.DoEvents();
+                            Assert.True(Pumped(finished));
                             user.Dispose();
                             Assert.Equal(new[] { name, name }, searched);
                             return error == null ? null : error.Message;
@@ -363,14 +400,13 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
         [Fact]
         public void AWorkflowIsDeletedFromTheDesigner()
         {
-            Assert.True(ManagementHost.InServerDomain<IsolatedRun>("Delete").DeleteFromTheDesigner());
+            Assert.Equal(new[] { "Open published workflows", "Delete workflow", "True" }, ManagementHost.InServerDomain<IsolatedRun>("Delete").DeleteFromTheDesigner());
         }
 
         [Fact]
         public void ASearchIsSavedAndRunFromTheSearchPane()
         {
-            string error = ManagementHost.InServerDomain<IsolatedRun>("Search").SaveAndSearchFromThePane();
-            Assert.True(error.Contains("syntax error at or near \"union\""), error);
+            Assert.Null(ManagementHost.InServerDomain<IsolatedRun>("Search").SaveAndSearchFromThePane());
         }
 
         [Fact]

@@ -327,8 +327,9 @@ namespace Obnevio.Workflow.ComponentModel
     }
 
     /// <summary>
-    /// The summary of a list, one item a line (bulleted when asked); a missing list is summarised
-    /// by NullValueSummaryAttributeType made with NullValueSummaryAttributeArgs.
+    /// The summary of a list, one item a line (bulleted when asked), each item by the summary
+    /// attribute on its class unless ValueSummaryAttributeType names one; an empty list has none;
+    /// a missing list is summarised by NullValueSummaryAttributeType made with NullValueSummaryAttributeArgs.
     /// </summary>
     public class ListSummaryAttribute : SummaryGenerationAttribute
     {
@@ -386,8 +387,9 @@ namespace Obnevio.Workflow.ComponentModel
             {
                 if (this.Filter(context, item))
                     continue;
-                string text = item is ActivityBindingProxy ? ((ActivityBindingProxy)item).GetSummary() : valueSummary != null ? valueSummary.GetSummary(new ActivitySummaryContext(context.Activity, context.PropertyName, item, context.Options)) : FormatValue(item);
-                if (this.ItemFormat != null)
+                SummaryGenerationAttribute itemSummary = valueSummary ?? (item == null || item is IActivityProxyEx ? null : (SummaryGenerationAttribute)Attribute.GetCustomAttribute(item.GetType(), typeof(SummaryGenerationAttribute), true));
+                string text = item is ActivityBindingProxy ? ((ActivityBindingProxy)item).GetSummary() : itemSummary != null ? itemSummary.GetSummary(new ActivitySummaryContext(context.Activity, context.PropertyName, item, context.Options)) : FormatValue(item);
+                if (!string.IsNullOrEmpty(this.ItemFormat))
                     text = string.Format(CultureInfo.CurrentCulture, this.ItemFormat, text);
                 if (summary.Length > 0)
                     summary.Append(Environment.NewLine);
@@ -395,6 +397,8 @@ namespace Obnevio.Workflow.ComponentModel
                     summary.Append("\u2022 ");
                 summary.Append(text);
             }
+            if (summary.Length == 0)
+                return string.Empty;
             string result = this.Format == null ? summary.ToString() : string.Format(CultureInfo.CurrentCulture, this.Format, summary);
             return this.UseExtraLine && result.Length > 0 ? Environment.NewLine + result : result;
         }
