@@ -169,7 +169,7 @@ namespace Obnevio.Workflow.Activities
             results.CleanedUp = true;
             results.ExecutionStatus = ActivityExecutionStatus.Closed;
             this.Unsubscribe(context, this);
-            TaskActivityCore.Close(context, results);
+            TaskActivityCore.Close(context, results, this.TrackWarning);
         }
 
         private ActivityExecutionStatus HandleResults(ActivityExecutionContext context, TaskResults results)
@@ -278,7 +278,7 @@ namespace Obnevio.Workflow.Activities
             results.CleanedUp = true;
             results.ExecutionStatus = ActivityExecutionStatus.Closed;
             this.Unsubscribe(context, this);
-            TaskActivityCore.Close(context, results);
+            TaskActivityCore.Close(context, results, this.TrackWarning);
         }
 
         protected void TrackError(Exception error)
@@ -358,13 +358,15 @@ namespace Obnevio.Workflow.Activities
         }
 
         /// <summary>
-        /// Raises the critical error when the results ask for it; else closes the activity that
+        /// Raises the critical error when the results ask for it, else tracks it as a warning; then closes the activity that
         /// got its results from its queue (a task run at once closes by the status it returns).
         /// </summary>
-        public static void Close(ActivityExecutionContext context, TaskResults results)
+        public static void Close(ActivityExecutionContext context, TaskResults results, Action<Exception> warning)
         {
             if (results.CriticalError != null && results.ThrowCriticalError)
                 throw results.CriticalError;
+            if (results.CriticalError != null)
+                warning(results.CriticalError);
             if (!results.DirectlyExecuted)
                 context.CloseActivity();
         }
