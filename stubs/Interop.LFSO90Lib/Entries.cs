@@ -89,8 +89,11 @@ namespace LFSO90Lib
         public override void Dispose() { }
 
         /// <summary>Makes this object a copy of <paramref name="source"/> under <paramref name="parentFolder"/>.</summary>
-        public void CreateCopyOf(object source, string name, object parentFolder, bool autoRename) =>
-            entry = Repo.Copy(session ?? ((ILFObject)source).session, Of(source), Of(parentFolder), name, autoRename);
+        public void CreateCopyOf(object source, string name, object parentFolder, bool autoRename)
+        {
+            session = session ?? ((ILFObject)source).session;
+            entry = Repo.Copy(session, Of(source), Of(parentFolder), name, autoRename);
+        }
 
         public void Move(object destinationFolder, bool autoRename) => Repo.Move(session, E, Of(destinationFolder), null, autoRename);
         public void Move(object destinationFolder, string newName, bool autoRename) => Repo.Move(session, E, Of(destinationFolder), newName, autoRename);

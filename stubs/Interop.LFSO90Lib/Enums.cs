@@ -739,6 +739,8 @@ namespace LFSO90Lib
         Privilege_FilterExpressions = 22,
         LFSO_PRIVILEGE_ALL = 31,
         Privilege_All = 31,
+        /// <summary>Searching trustees by name, as the workflow server's directory of repository users does.</summary>
+        SearchTrusteeName = 32,
         LFSO_PRIVILEGE_ALL_USER_AREAS = 19,
         Privilege_SeeAllUserAreas = 19,
         SeeAllUserAreas = 19,

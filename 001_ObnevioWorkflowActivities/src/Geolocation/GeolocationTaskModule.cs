@@ -32,7 +32,10 @@ namespace Obnevio.Workflow.Activities.Geolocation
                 if (entry is ILFDocument || entry is ILFFolder)
                 {
                     Obnevio.Connection.ConnectionInfo connectionInfo = this.Options.Profile.Profile.ToConnectionInfo();
-                    using (LFConnection connection = LFConnection.OpenConnection(connectionInfo))
+                    // The session is the repository access library's: the COM library's default is raised to it, as
+                    // Find Entry raises its connection.
+                    Obnevio.Connection.LfsoVersion version = Obnevio.Connection.ConnectionInfo.DefaultLFSOVersion;
+                    using (LFConnection connection = LFConnection.OpenConnection(connectionInfo, version == Obnevio.Connection.LfsoVersion.Lfso90 ? Obnevio.Connection.LfsoVersion.RepositoryAccess104 : version))
                     {
                         // The repository geography calls need the underlying session, which is
                         // reached through the connection's backing object.

@@ -616,6 +616,8 @@ namespace Obnevio.Connection.Lfso.LFSO90
                     return LFSO90Lib.Privilege.DeleteVersionRev;
                 case LFPrivilege.Discussions:
                     return LFSO90Lib.Privilege.Discussions;
+                case LFPrivilege.SearchTrusteeName:
+                    return LFSO90Lib.Privilege.SearchTrusteeName;
                 // All maps to the native combined value Privilege_All.
                 case LFPrivilege.All:
                     return LFSO90Lib.Privilege.Privilege_All;

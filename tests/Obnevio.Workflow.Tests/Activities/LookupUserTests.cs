@@ -96,7 +96,7 @@ namespace Obnevio.Workflow.Tests.Activities
             // Publishes the designed workflow and runs it on a document as starting entry; what the check reads after. The
             // repository's directory is added to the server through its management service (AddUserProvider), and the workflow
             // takes it from the server as the steps' edit controls do, through a designer connected to the server.
-            private string Run(int port, Func<DesignedRun, WorkflowTrusteeDirectory, IActivityProxyEx[]> steps, Func<DesignedRun, Activity, string> check)
+            private protected string Run(int port, Func<DesignedRun, WorkflowTrusteeDirectory, IActivityProxyEx[]> steps, Func<DesignedRun, Activity, string> check)
             {
                 using (DesignedRun run = new DesignedRun(port, management, new DirectoryServicesSystem()))
                 {

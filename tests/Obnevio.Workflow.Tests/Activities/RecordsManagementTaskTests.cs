@@ -11,9 +11,9 @@ using Xunit;
 
 namespace Obnevio.Workflow.Tests.Activities
 {
-    // The records-management task run by the runtime's task executor against the repository stand-in: a hold put on a
-    // folder holds the document in it (taking the document off it is refused as inherited) and is listed by the
-    // designer's hold selection, and a filing date makes the document a record.
+    // The records-management task run by the runtime's task executor (over the server's COM-library connection) against the
+    // repository stand-in: a hold put on a folder holds the document in it (taking the document off it is refused as
+    // inherited) and is listed by the designer's hold selection, and a filing date makes the document a record.
     public class RecordsManagementTaskTests : IClassFixture<UI.EditControlTests.Display>
     {
         private sealed class Profiled : IConnectionProfile
@@ -38,14 +38,29 @@ namespace Obnevio.Workflow.Tests.Activities
                 options.Options.FilingDate = "2026-03-14";
                 return options;
             };
+            // Run with the server's COM-library connection (its UseLFSOForConnections option), which the task raises to the
+            // repository access library that keeps the records; the designer's dialog connects as it does by default.
+            Func<RecordsManagementTaskOptions, TaskResult> execute = options =>
+            {
+                LfsoVersion version = ConnectionInfo.DefaultLFSOVersion;
+                ConnectionInfo.DefaultLFSOVersion = LfsoVersion.Lfso90;
+                try
+                {
+                    return (TaskResult)new ObnevioTaskExecutor().Execute(options, null);
+                }
+                finally
+                {
+                    ConnectionInfo.DefaultLFSOVersion = version;
+                }
+            };
 
-            TaskResult held = (TaskResult)new ObnevioTaskExecutor().Execute(task(folder.Id, RecordsManagementAction.AddFreeze), null);
+            TaskResult held = execute(task(folder.Id, RecordsManagementAction.AddFreeze));
             Assert.Null(held.CriticalError);
             using (HoldSelectionDialog holds = new HoldSelectionDialog(new Profiled { ConnectionProfile = profile }, "Litigation"))
                 Assert.Equal("Litigation", holds.SelectedItem.Key);
-            TaskResult removed = (TaskResult)new ObnevioTaskExecutor().Execute(task(document.Id, RecordsManagementAction.DeleteFreeze), null);
+            TaskResult removed = execute(task(document.Id, RecordsManagementAction.DeleteFreeze));
             Assert.Equal(string.Format(ActivityWarnings.RecordsManagement_Unfreeze_AnInheritedHold, "Litigation", "Contract"), removed.Warnings.Single().ToString());
-            TaskResult filed = (TaskResult)new ObnevioTaskExecutor().Execute(task(document.Id, RecordsManagementAction.SetFilingDate), null);
+            TaskResult filed = execute(task(document.Id, RecordsManagementAction.SetFilingDate));
             Assert.Null(filed.CriticalError);
             Assert.True(document.IsRecord);
         }

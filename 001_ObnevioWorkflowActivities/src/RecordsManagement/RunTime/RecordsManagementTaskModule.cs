@@ -14,6 +14,19 @@ namespace Obnevio.Workflow.Activities.RecordsManagement.RunTime
     /// </summary>
     public class RecordsManagementTaskModule : ObnevioTaskModuleImpl<RecordsManagementTaskOptions>
     {
+        /// <summary>
+        /// The records are the repository access library's entries: a COM-library connection is raised to it, as
+        /// Version Control raises its connection.
+        /// </summary>
+        protected override void BeforeOpenConnection(ConnectionInfo connectionInformation)
+        {
+            if (connectionInformation.Version == LfsoVersion.Lfso90)
+            {
+                connectionInformation.Version = LfsoVersion.RepositoryAccess104;
+            }
+            base.BeforeOpenConnection(connectionInformation);
+        }
+
 
         /// <inheritdoc />
         protected override void OnExecute(List<Object> results)
