@@ -827,11 +827,12 @@ namespace Obnevio.Workflow.Runtime
                     {
                         if (reader.Read())
                         {
-                            // On Oracle the code is read as one string. Otherwise it is read in
-                            // 1000-char chunks. For example, 2300 chars read 1000, 1000, then 300.
-                            // Writing the whole buffer is exact only because the loop runs only
-                            // while the buffer is full.
-                            if (CommandBuilder.UsingOracleDb)
+                            // On Oracle and PostgreSQL the code is read as one string (Npgsql's GetChars
+                            // skips to its offset in whole steps of 1024 chars: offset 2000 reads from
+                            // 2048). Otherwise it is read in 1000-char chunks. For example, 2300 chars
+                            // read 1000, 1000, then 300. Writing the whole buffer is exact only because
+                            // the loop runs only while the buffer is full.
+                            if (CommandBuilder.UsingOracleDb || reader is Npgsql.NpgsqlDataReader)
                             {
                                 using (StringWriter sw = new StringWriter())
                                 {
@@ -1207,7 +1208,8 @@ namespace Obnevio.Workflow.Runtime
                     {
                         if (reader.Read())
                         {
-                            if (CommandBuilder.UsingOracleDb)
+                            // One string on PostgreSQL too, as GetWorkflowCode reads it.
+                            if (CommandBuilder.UsingOracleDb || reader is Npgsql.NpgsqlDataReader)
                             {
                                 using (StringWriter sw = new StringWriter())
                                 {
