@@ -157,11 +157,11 @@ namespace Obnevio.Workflow.Activities.Condition
                     // server-wide limit is tracked as a warning.
                     if (Options.MaxIterationsEnabled)
                     {
-                        this.TrackInformation(WER.NewException(WorkflowAdapterEnum.MaxIterationsReached, maximumIterations).Message);
+                        this.TrackInformation(WER.NewException(WorkflowAdapterEnum.MaxIterationsReached, this.Name, iteration, maximumIterations).Message);
                     }
                     else
                     {
-                        this.TrackWarning(WER.NewException(WorkflowAdapterEnum.MaxIterationsReachedRuntime, maximumIterations));
+                        this.TrackWarning(WER.NewException(WorkflowAdapterEnum.MaxIterationsReachedRuntime, this.Name, iteration, maximumIterations));
                     }
                 }
             }

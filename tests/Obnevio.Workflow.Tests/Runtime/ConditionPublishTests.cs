@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.IO;
+using System.Linq;
 using System.Workflow.ComponentModel;
 using System.Workflow.Runtime;
 using Obnevio.Connection;
@@ -72,7 +73,8 @@ namespace Obnevio.Workflow.Tests.Runtime
                     pass.CreateToken.Add(new CreateTokenInformation("Seen", new[] { "%(Seen)x" }, false, Guid.NewGuid()));
                     LfSequentialWorkflowProxy designed = run.Design(loop);
                     loop.AddChild(pass);
-                    Activity root = run.Complete(designed, entry).WorkflowDefinition;
+                    WorkflowCompletedEventArgs limited = run.Complete(designed, entry);
+                    Activity root = limited.WorkflowDefinition;
 
                     // A while loop (condition checked before each pass) whose body renames the entry until its name holds "xx".
                     var renamed = run.Repository.Create(null, run.Repository.Root, "Pen order 2", EntryKind.Document, false);
@@ -87,8 +89,17 @@ namespace Obnevio.Workflow.Tests.Runtime
                     loopWhile.AddChild(mark);
                     loopWhile.AddChild(new RenameEntryActivityProxy { DisplayName = "Rename", ProfileId = run.Profile.ProfileId, NewName = "Pen %(Seen)" });
                     Activity rootWhile = run.Complete(designedWhile, renamed).WorkflowDefinition;
-                    return new[] { WorkflowTokenManager.ForActivity(root).ResolveTokens(root, "%(Seen)"), WorkflowTokenManager.ForActivity(rootWhile).ResolveTokens(rootWhile, "%(Seen)"),
-                        run.Repository.FindEntry(renamed.Id).Name };
+                    // What the loop its limit ended tracked (a message without a tracking key).
+                    using (DbHelper helper = new DbHelper())
+                    using (DbConnection connection = helper.CreateSqlConnection())
+                    using (DbCommand command = connection.CreateCommand())
+                    {
+                        command.CommandText = "select m.message from search_activity_messages_log a join search_message m using (message_id) join search_instance_log i using (search_id) "
+                            + "where i.instance_id = @instance_id and a.activity_name = 'Loop' and a.tracking_key is null";
+                        CommandBuilder.AddParameterValue(command, "instance_id", limited.WorkflowInstance.InstanceId);
+                        return new[] { WorkflowTokenManager.ForActivity(root).ResolveTokens(root, "%(Seen)"), WorkflowTokenManager.ForActivity(rootWhile).ResolveTokens(rootWhile, "%(Seen)"),
+                            run.Repository.FindEntry(renamed.Id).Name, Convert.ToString(CommandExecutor.ExecuteScalar(command, true)) };
+                    }
                 }
             }
 
@@ -122,11 +133,14 @@ namespace Obnevio.Workflow.Tests.Runtime
             Assert.Equal("<Parameters><Parameter Name=\"Lane\" Type=\"Single\"><Value>Pens</Value></Parameter></Parameters>", result[1]);
         }
 
-        // The loop's limit ends a loop whose condition keeps holding; a condition its own body makes false ends it before its limit.
+        // The loop's limit ends a loop whose condition keeps holding, and the loop tells its name, passes and limit; a
+        // condition its own body makes false ends it before its limit.
         [Fact]
         public void RepeatLoopRunsWhileItsConditionHoldsUpToItsLimit()
         {
-            Assert.Equal(new[] { "xxx", "xx", "Pen xx" }, ManagementHost.InServerDomain<IsolatedRun>("Repeat").RepeatWhileTheEntryMatches());
+            string[] result = ManagementHost.InServerDomain<IsolatedRun>("Repeat").RepeatWhileTheEntryMatches();
+            Assert.Equal(new[] { "xxx", "xx", "Pen xx" }, result.Take(3));
+            Assert.Contains("The activity 'Loop' has iterated 3 times. This is too many iterations as the limit is 3.", result[3]);
         }
 
         // An activity waiting on its condition is saved with the instance (persistence, a loop's copy of its body) and read back whole.
