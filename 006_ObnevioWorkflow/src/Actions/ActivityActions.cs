@@ -27,7 +27,7 @@ namespace Obnevio.Workflow.Actions
         {
             PublishedWorkflow workflow = connection.Database.GetPublishedWorkflowBypassSecurity(workflowName);
             if (workflow == null)
-                throw WER.NewObjectNotFound("Name", workflowName, "Type", KnownTransfer.Workflow);
+                throw WER.NewInvalidOperationException(WFErr.ObjectNotFound, KnownTransfer.Workflow, workflowName);
             return workflow;
         }
 

@@ -112,8 +112,9 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                 }
             }
 
-            // The designer's Workflow > Delete: the workflow checked in the server's list is deleted on the server.
-            public bool DeleteFromTheDesigner()
+            // The designer's Workflow > Delete: the workflow checked in the server's list is deleted on the server, and
+            // then read by its name as one that must be there: the server's name and the deleted workflow's.
+            public string[] DeleteFromTheDesigner()
             {
                 var wcf = new WcfSubsystem(new DefaultCommunicationFactory(), new CustomCommunicationFactory());
                 wcf.Create("wcfOperations");
@@ -147,7 +148,8 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                             chooser.Start();
                             new Obnevio.Workflow.Actions.DeleteWorkflowsAction().Invoke();
                             chooser.Dispose();
-                            return connection.Database.GetPublishedWorkflow(name, false) == null;
+                            Assert.Null(connection.Database.GetPublishedWorkflow(name, false));
+                            return new[] { name, Assert.ThrowsAny<Exception>(() => connection.Database.GetPublishedWorkflow(name, true)).Message };
                         }
                     }
                     finally
@@ -363,7 +365,8 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
         [Fact]
         public void AWorkflowIsDeletedFromTheDesigner()
         {
-            Assert.True(ManagementHost.InServerDomain<IsolatedRun>("Delete").DeleteFromTheDesigner());
+            string[] deleted = ManagementHost.InServerDomain<IsolatedRun>("Delete").DeleteFromTheDesigner();
+            Assert.Contains("Workflow has not been found: " + deleted[0], deleted[1]);
         }
 
         [Fact]

@@ -85,7 +85,7 @@ namespace Obnevio.Workflow.Objects
             if (found.Count == 0 || found[0] == null)
             {
                 if (mustExist)
-                    throw WER.NewObjectNotFound("Id", instanceId, "Type", KnownTransfer.RetrieveWorkflowInstanceData);
+                    throw WER.NewInvalidOperationException(WFErr.ObjectNotFound, KnownTransfer.RetrieveWorkflowInstanceData, instanceId);
                 return null;
             }
             return new WorkflowInstance(found[0]);

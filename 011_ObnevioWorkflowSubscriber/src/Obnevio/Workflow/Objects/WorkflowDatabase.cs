@@ -62,7 +62,7 @@ namespace Obnevio.Workflow.Objects
         {
             PublishedWorkflow found = GetPublishedWorkflows().Find(workflow => workflow.Name == workflowName);
             if (found == null && mustExist)
-                throw WER.NewObjectNotFound("Name", workflowName, "Type", KnownTransfer.Workflow);
+                throw WER.NewInvalidOperationException(WFErr.ObjectNotFound, KnownTransfer.Workflow, workflowName);
             return found;
         }
 
@@ -71,7 +71,7 @@ namespace Obnevio.Workflow.Objects
         {
             TemplateWorkflow found = GetTemplateWorkflows().Find(template => template.Id == templateId);
             if (found == null)
-                throw WER.NewObjectNotFound("Id", templateId, "Type", KnownTransfer.Template);
+                throw WER.NewInvalidOperationException(WFErr.ObjectNotFound, KnownTransfer.Template, templateId);
             return found;
         }
 
@@ -80,7 +80,7 @@ namespace Obnevio.Workflow.Objects
         {
             TemplateWorkflow found = GetTemplateWorkflows().Find(template => template.Name == templateName);
             if (found == null && mustExist)
-                throw WER.NewObjectNotFound("Name", templateName, "Type", KnownTransfer.Template);
+                throw WER.NewInvalidOperationException(WFErr.ObjectNotFound, KnownTransfer.Template, templateName);
             return found;
         }
 
