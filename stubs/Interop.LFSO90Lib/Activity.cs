@@ -38,11 +38,11 @@ namespace LFSO90Lib
             w.activity = a; w.session = owner.session;
             return w;
         }
-        public Activity_Type Type
+        public Activity_Type Type => TypeOf(activity.Kind);
+        internal static Activity_Type TypeOf(ActivityKind kind)
         {
-            get
             {
-                switch (activity.Kind)
+                switch (kind)
                 {
                     case ActivityKind.CreateEntry: return Activity_Type.CreateEntry;
                     case ActivityKind.CopyEntry: return Activity_Type.CopyEntry;
@@ -82,10 +82,10 @@ namespace LFSO90Lib
     public class ILFCreateEntryActivity : ILFActivity { public bool IsLocked => Repo.FindEntry(activity.EntryId)?.LockedBySession > 0; }
     public class ILFReleaseEntryActivity : ILFActivity
     {
-        /// <summary>The activities that the release covered, as flags: the server records none apart.</summary>
-        public uint Activities => 0;
+        /// <summary>The activities that the release took in, as flags: an activity type n is bit n - 1.</summary>
+        public uint Activities => (activity.Released ?? new ActivityKind[0]).Aggregate(0u, (m, k) => m | 1u << ((int)TypeOf(k) - 1));
         public bool IsVersionControlled => Repo.FindEntry(activity.EntryId)?.VersionControlled ?? false;
-        public bool get_HasActivity(Activity_Type type) => Type == type;
+        public bool get_HasActivity(Activity_Type type) => Type == type || (activity.Released ?? new ActivityKind[0]).Any(k => TypeOf(k) == type);
     }
     public class ILFRestoreEntryActivity : ILFActivity { }
     public class ILFVersioningActivity : ILFActivity

@@ -32,11 +32,11 @@ namespace Obnevio.RepositoryAccess.Activity
         public long SequenceNumber => activity.Sequence;
         public SecurityIdentifier UserSid => activity.UserSid == null ? null : new SecurityIdentifier(activity.UserSid);
         public DateTime Timestamp => activity.Time;
-        public ActivityType ActivityType
+        public ActivityType ActivityType => TypeOf(activity.Kind);
+        internal static ActivityType TypeOf(Core.ActivityKind kind)
         {
-            get
             {
-                switch (activity.Kind)
+                switch (kind)
                 {
                     case Core.ActivityKind.CreateEntry: return ActivityType.CreateEntry;
                     case Core.ActivityKind.CopyEntry: return ActivityType.CopyEntry;
@@ -83,8 +83,8 @@ namespace Obnevio.RepositoryAccess.Activity
     public enum VersioningActivityType { PutUnderVersionControl, CheckIn, CheckOut, UndoCheckOut }
     public class ReleaseEntryActivity : ActivityRecord
     {
-        public NotificationActivities ActivityMask => NotificationActivities.NotificationActivityReleaseEntry;
-        public bool HasActivity(ActivityType type) => type == ActivityType.ReleaseEntry;
+        public NotificationActivities ActivityMask => (activity.Released ?? new Core.ActivityKind[0]).Aggregate(NotificationActivities.NotificationActivityReleaseEntry, (m, k) => m | NotificationManager.Bit(k));
+        public bool HasActivity(ActivityType type) => type == ActivityType.ReleaseEntry || (activity.Released ?? new Core.ActivityKind[0]).Any(k => TypeOf(k) == type);
     }
     public class CopyEntryActivity : ActivityRecord
     {
@@ -95,12 +95,14 @@ namespace Obnevio.RepositoryAccess.Activity
         public Guid DestinationUuid => activity.EntryGuid;
         public string DestinationPath => activity.Path;
     }
+    /// <summary>A move, or a rename (a move within the entry's folder). Its two paths are the entry's before and after:
+    /// the client's callers take the parent folders from them.</summary>
     public class MoveEntryActivity : ActivityRecord
     {
         public int SourceParentId => activity.ParentId;
-        public string SourceParentPath => PathOf(activity.ParentId);
+        public string SourceParentPath => activity.Path;
         public int DestinationParentId => activity.DestinationParentId;
-        public string DestinationParentPath => PathOf(activity.DestinationParentId);
+        public string DestinationParentPath => activity.DestinationPath;
     }
     public class DeleteEntryActivity : ActivityRecord
     {
@@ -171,7 +173,7 @@ namespace Obnevio.RepositoryAccess.Activity
         public void Unsubscribe(int id) => subscriptions.RemoveAll(s => s.Id == id);
         public void Unsubscribe(NotificationSubscription subscription) => Unsubscribe(subscription.Id);
 
-        static NotificationActivities Bit(Core.ActivityKind kind)
+        internal static NotificationActivities Bit(Core.ActivityKind kind)
         {
             switch (kind)
             {

@@ -199,6 +199,8 @@ namespace Obnevio.RepositoryServer
         public string UserName, UserSid;
         public int SessionId;
         public DateTime Time = DateTime.Now;
+        /// <summary>A release: the activities on its entry that it takes in (an entry's creation).</summary>
+        [System.Runtime.Serialization.OptionalField] public ActivityKind[] Released;
     }
 
     /// <summary>A business process of the repository.</summary>

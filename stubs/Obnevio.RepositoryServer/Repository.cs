@@ -485,8 +485,9 @@ namespace Obnevio.RepositoryServer
                 throw new RepositoryError(ErrorCodes.InvalidName, "Invalid entry name: '" + name + "'.");
         }
 
-        /// <summary>Creates a folder, document or shortcut under <paramref name="parent"/>.</summary>
-        public Entry Create(Session session, Entry parent, string name, EntryKind kind, bool autoRename, int volumeId = 0, int targetId = 0)
+        /// <summary>Creates a folder, document or shortcut under <paramref name="parent"/>, journalled as its creation and
+        /// the release that takes the creation in (<paramref name="release"/> false: a copy, journalled as such).</summary>
+        public Entry Create(Session session, Entry parent, string name, EntryKind kind, bool autoRename, int volumeId = 0, int targetId = 0, bool release = true)
         {
             CheckName(name);
             using (Change())
@@ -504,10 +505,12 @@ namespace Obnevio.RepositoryServer
                 };
                 entries.Add(e.Id, e);
                 Record(session, ActivityKind.CreateEntry, e);
+                if (release) Record(session, ActivityKind.ReleaseEntry, e).Released = new[] { ActivityKind.CreateEntry };
                 return e;
             }
         }
 
+        /// <summary>Renames an entry, journalled as a move within its folder.</summary>
         public void Rename(Session session, Entry e, string name)
         {
             CheckName(name);
@@ -516,7 +519,10 @@ namespace Obnevio.RepositoryServer
                 Demand(session, e, Rights.WriteMetadata);
                 if (Children(FindEntry(e.ParentId)).Any(c => c.Id != e.Id && string.Equals(c.Name, name, StringComparison.OrdinalIgnoreCase)))
                     throw new RepositoryError(ErrorCodes.AlreadyExists, "An entry named '" + name + "' already exists.");
+                string oldPath = PathOf(e);
                 e.Name = name; e.Modified = DateTime.Now;
+                Activity a = Record(session, ActivityKind.MoveEntry, e);
+                a.DestinationParentId = e.ParentId; a.Path = oldPath; a.DestinationPath = PathOf(e);
             }
         }
 
@@ -551,7 +557,7 @@ namespace Obnevio.RepositoryServer
             using (Change())
             {
                 Demand(session, source, Rights.Read);
-                Entry copy = Create(session, destination, string.IsNullOrEmpty(name) ? source.Name : name, source.Kind, autoRename, source.VolumeId, source.TargetId);
+                Entry copy = Create(session, destination, string.IsNullOrEmpty(name) ? source.Name : name, source.Kind, autoRename, source.VolumeId, source.TargetId, false);
                 copy.TemplateId = source.TemplateId;
                 foreach (var f in source.Fields) copy.Fields[f.Key] = new List<object>(f.Value);
                 foreach (var t in source.Tags) copy.Tags[t.Key] = t.Value;

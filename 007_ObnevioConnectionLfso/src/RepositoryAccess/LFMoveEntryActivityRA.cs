@@ -33,8 +33,6 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
         {
             get
             {
-                // This is the parent folder path of the destination, not the path of the moved
-                // entry.
                 return this.Info.DestinationParentPath;
             }
         }
@@ -105,7 +103,6 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
         {
             get
             {
-                // This is the parent folder path of the source.
                 return this.Info.SourceParentPath;
             }
         }

@@ -71,19 +71,21 @@ namespace Obnevio.Workflow.Runtime
             get { return Activity != null ? Activity.SequenceNumber : 0; }
         }
 
-        private ILFEntryActivity EntryActivity
+        /// <summary>What the activity tells of its entry (a copy's of the copy, a move's of the entry where it went); null
+        /// for an activity on no entry.</summary>
+        private LFActivityData ActivityData
         {
-            get { return Activity as ILFEntryActivity; }
+            get { return Activity != null ? LFActivityData.Create(Activity) : null; }
         }
 
         public int EntryId
         {
-            get { return this.entry != null ? this.entry.ID : EntryActivity != null ? EntryActivity.EntryId : 0; }
+            get { return this.entry != null ? this.entry.ID : ActivityData?.GetProperty<int>(LFActivityProperty.EntryId) ?? 0; }
         }
 
         public string FullPath
         {
-            get { return this.entry != null ? this.entry.FullPath : EntryActivity != null ? EntryActivity.EntryPath : null; }
+            get { return this.entry != null ? this.entry.FullPath : (string)ActivityData?.GetProperty(LFActivityProperty.EntryPath); }
         }
 
         public string EntryName
@@ -101,7 +103,7 @@ namespace Obnevio.Workflow.Runtime
 
         public string EntryGuid
         {
-            get { return this.entry != null ? this.entry.EntryGUID : EntryActivity != null ? EntryActivity.EntryGUID : null; }
+            get { return this.entry != null ? this.entry.EntryGUID : (string)ActivityData?.GetProperty(LFActivityProperty.EntryGuid); }
         }
 
         /// <summary>The entry, read from the repository on first use; null when it no longer exists.</summary>
