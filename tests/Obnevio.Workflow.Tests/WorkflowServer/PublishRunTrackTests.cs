@@ -142,8 +142,9 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                 return false;
             }
 
-            // The designer's Workflow > Delete: the workflow checked in the server's list is deleted on the server. The list
-            // of File > Open published (closed here unanswered) and that of Delete bear their commands' titles.
+            // The designer's Workflow > Delete: the workflow checked in the server's list is deleted on the server, and
+            // then read by its name as one that must be there: the server's name and the deleted workflow's. The list of
+            // File > Open published (closed here unanswered) and that of Delete bear their commands' titles.
             public string[] DeleteFromTheDesigner()
             {
                 var wcf = new WcfSubsystem(new DefaultCommunicationFactory(), new CustomCommunicationFactory());
@@ -186,7 +187,9 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                             new Obnevio.Workflow.Actions.OpenWorkflowAction().Invoke();
                             new Obnevio.Workflow.Actions.DeleteWorkflowsAction().Invoke();
                             chooser.Dispose();
-                            titles.Add((connection.Database.GetPublishedWorkflow(name, false) == null).ToString());
+                            Assert.Null(connection.Database.GetPublishedWorkflow(name, false));
+                            titles.Add(name);
+                            titles.Add(Assert.ThrowsAny<Exception>(() => connection.Database.GetPublishedWorkflow(name, true)).Message);
                             return titles.ToArray();
                         }
                     }
@@ -400,7 +403,9 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
         [Fact]
         public void AWorkflowIsDeletedFromTheDesigner()
         {
-            Assert.Equal(new[] { "Open published workflows", "Delete workflow", "True" }, ManagementHost.InServerDomain<IsolatedRun>("Delete").DeleteFromTheDesigner());
+            string[] deleted = ManagementHost.InServerDomain<IsolatedRun>("Delete").DeleteFromTheDesigner();
+            Assert.Equal(new[] { "Open published workflows", "Delete workflow" }, deleted.Take(2));
+            Assert.Contains("Workflow has not been found: " + deleted[2], deleted[3]);
         }
 
         [Fact]
