@@ -962,7 +962,8 @@ namespace Obnevio.Workflow.Actions
 
                     if (activity != null)
                     {
-                        WorkflowConnectionProfileCollection profiles = AttachedPropertyUtils.GetProfiles(activity, false);
+                        // A workflow that never had a profile collection has no profile either.
+                        WorkflowConnectionProfileCollection profiles = AttachedPropertyUtils.GetProfiles(activity, false) ?? new WorkflowConnectionProfileCollection();
                         if (profiles != null)
                         {
                             if (profiles.Count == 0)

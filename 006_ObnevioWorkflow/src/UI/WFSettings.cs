@@ -164,8 +164,14 @@ namespace Obnevio.Workflow.UI
         /// <summary>The publisher's e-mail address that publishing subscribes to the workflow's termination e-mails.</summary>
         public string EmailAddressForPublisher { get; set; }
 
-        /// <summary>The connection profile that new activities take; empty for none.</summary>
-        public string DefaultConnectionProfileName { get; set; }
+        /// <summary>The connection profile the designer's profile choices take first (ConnectionOptionsProvider.DefaultProfileName); empty for none.</summary>
+        public string DefaultConnectionProfileName
+        {
+            get { return this.defaultConnectionProfileName; }
+            set { Obnevio.Connection.ConnectionOptionsProvider.ApplicationDefaultProfile = this.defaultConnectionProfileName = value ?? string.Empty; }
+        }
+
+        private string defaultConnectionProfileName = string.Empty;
 
         /// <summary>Whether saving a workflow leaves its edit history (who saved it where) as it was.</summary>
         public bool DoNotTrackWorkflowFileVersions { get; set; }

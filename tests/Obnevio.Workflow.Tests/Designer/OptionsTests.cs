@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
@@ -13,7 +14,8 @@ using Xunit;
 namespace Obnevio.Workflow.Tests.Designer
 {
     // Tools > Options: the designer's option pages (the types of its assembly that load) open on the general page,
-    // which shows the settings and gives back those the user changed when OK is clicked.
+    // which shows the settings and gives back those the user changed when OK is clicked; its Manage profiles lists
+    // the profiles added there.
     public class OptionsTests : IClassFixture<EditControlTests.Display>
     {
         [Fact]
@@ -45,6 +47,53 @@ namespace Obnevio.Workflow.Tests.Designer
 
                 Assert.Equal(new[] { "3", "CanvasOptions", "DUIOptions", "True" }, shown.OrderBy(t => t, System.StringComparer.Ordinal).ToArray());
                 Assert.Equal(7, WFSettings.Current.RecentFilesToShow);
+            }
+        }
+
+        // Manage profiles: a profile added there (the editor's profile, once it validated) is listed with the others
+        // before OK saves them all.
+        [Fact]
+        public void AProfileAddedInManageProfilesIsListed()
+        {
+            using (ConnectionProfileMgrDlg dialog = new ConnectionProfileMgrDlg())
+            {
+                var listed = new List<string>();
+                var user = new Timer { Interval = 200 };
+                user.Tick += (s, e) =>
+                {
+                    ConnectionProfileEditor editor = Application.OpenForms.OfType<ConnectionProfileEditor>().FirstOrDefault();
+                    if (editor != null)
+                    {
+                        editor.Profile = new Obnevio.Connection.ConnectionProfile("Added here", "localhost", "Repo1", "admin", "secret");
+                        editor.DialogResult = DialogResult.OK;
+                    }
+                    else if (listed.Count == 0 && dialog.Visible)
+                    {
+                        listed.Add("shown");
+                        // Clicked once this tick is over: Mono's timer doesn't tick again while its handler runs (here, the editor's loop).
+                        dialog.BeginInvoke((Action)(() =>
+                        {
+                            Find<Button>(dialog).Single(b => b.Text == "Add").PerformClick();
+                            listed.AddRange(Find<ListBox>(dialog).Single().Items.Cast<object>().Select(item => item.ToString()));
+                            dialog.DialogResult = DialogResult.Cancel;
+                        }));
+                    }
+                };
+                user.Start();
+                dialog.ShowDialog();
+                user.Dispose();
+                Assert.Contains(listed, item => item.StartsWith("Added here"));
+            }
+        }
+
+        private static IEnumerable<T> Find<T>(Control parent) where T : Control
+        {
+            foreach (Control child in parent.Controls)
+            {
+                if (child is T)
+                    yield return (T)child;
+                foreach (T inner in Find<T>(child))
+                    yield return inner;
             }
         }
 

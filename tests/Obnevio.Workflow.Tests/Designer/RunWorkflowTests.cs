@@ -23,19 +23,21 @@ using Xunit;
 namespace Obnevio.Workflow.Tests.Designer
 {
     // Workflow > Run on a workflow published from the canvas: the run dialog's choices are kept for the workflow
-    // and the direct start reaches the server, whose refusal (no licence here) the designer shows as an error.
+    // and the direct start reaches the server, whose refusal (no licence here) the designer shows as an error;
+    // Browse... for a starting entry of a workflow that has no connection profile tells the user so.
     public class RunWorkflowTests : IClassFixture<EditControlTests.Display>
     {
 
         public class IsolatedRun : MarshalByRefObject
         {
-            public string[] RunFromTheDesigner(out bool optionsKept)
+            /// <summary>The designer's messages while the user clicks the button of the run dialog (then Cancel, for another than Run).</summary>
+            public string[] RunFromTheDesigner(string button, int port, out bool optionsKept)
             {
                 var wcf = new WcfSubsystem(new DefaultCommunicationFactory(), new CustomCommunicationFactory());
                 wcf.Create("wcfOperations");
                 using (new Obnevio.Workflow.Tests.Runtime.Server(wcf))
                 {
-                    var registration = new WorkflowServerRegistration("localhost:18741");
+                    var registration = new WorkflowServerRegistration("localhost:" + port);
                     var host = ManagementHost.Open(wcf, registration);
                     try
                     {
@@ -54,20 +56,33 @@ namespace Obnevio.Workflow.Tests.Designer
 
                             // The user runs it from the dialog with the options as they stand; the designer's messages are answered and read.
                             var shown = new List<string>();
+                            bool clicked = false;
                             var user = new Timer { Interval = 200 };
                             user.Tick += (s, e) =>
                             {
                                 foreach (Form open in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
                                 {
-                                    if (open is RunWorkflowDialog)
-                                        open.Controls.OfType<Button>().Single(b => b.Text == "Run").PerformClick();
+                                    if (open is RunWorkflowDialog && clicked && button != "Run")
+                                        open.DialogResult = DialogResult.Cancel;
+                                    else if (open is RunWorkflowDialog)
+                                    {
+                                        clicked = true;
+                                        // Clicked once this tick is over: Mono's timer doesn't tick again while its handler runs (here, a message box's loop).
+                                        Button clickedButton = open.Controls.OfType<Button>().Single(b => b.Text == button);
+                                        open.BeginInvoke((Action)clickedButton.PerformClick);
+                                    }
                                     else if (open is ShortErrorDialog)
                                     {
                                         shown.Add(((ShortErrorDialog)open).Error.Message);
                                         open.DialogResult = DialogResult.OK;
                                     }
                                     else
+                                    {
+                                        var text = open.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+                                        if (text != null)
+                                            shown.Add((string)text.GetValue(open));
                                         open.DialogResult = DialogResult.OK;
+                                    }
                                 }
                             };
                             user.Start();
@@ -89,9 +104,17 @@ namespace Obnevio.Workflow.Tests.Designer
         public void ARunReachesTheServerWhichRefusesItUnlicensed()
         {
             bool optionsKept;
-            string[] shown = ManagementHost.InServerDomain<IsolatedRun>("Run").RunFromTheDesigner(out optionsKept);
+            string[] shown = ManagementHost.InServerDomain<IsolatedRun>("Run").RunFromTheDesigner("Run", 18741, out optionsKept);
             Assert.True(optionsKept);
             Assert.Equal(WER.NewInvalidOperationException(WFErr.WorkflowServerNeedsLicense).Message, Assert.Single(shown));
+        }
+
+        [Fact]
+        public void BrowseForAnEntryOfAWorkflowWithoutAProfileTellsTheUser()
+        {
+            bool optionsKept;
+            string[] shown = ManagementHost.InServerDomain<IsolatedRun>("Browse").RunFromTheDesigner("Browse...", 19906, out optionsKept);
+            Assert.Equal(Obnevio.Workflow.Designer.Resources.WorkflowHasNoConnectionProfile, Assert.Single(shown));
         }
     }
 }

@@ -19,12 +19,16 @@ namespace Obnevio.Workflow.ComponentModel.AttachedProperties
         /// <summary>
         /// The connection profile the workflow server keeps under this name (through the server's
         /// options when none are given), with the user of the token when one is given; null when
-        /// the server has none.
+        /// the server has none. Outside the server (the designer) the user's connection profile of
+        /// this name on this machine, which the server was given when the workflow took it.
         /// </summary>
         public ConnectionProfile GetProfile(OptionsSystem options, string userTokenXml)
         {
             options = options ?? ServerApplication.GetOptions();
-            string xml = options == null ? null : options.GetExternalObjectXml(this.Name, WorkflowExternalObjectType.ConnectionProfile, true);
+            if (options == null)
+                using (ConnectionProfileManager manager = new ConnectionProfileManager())
+                    return manager.FindProfile(this.Name);
+            string xml = options.GetExternalObjectXml(this.Name, WorkflowExternalObjectType.ConnectionProfile, true);
             if (string.IsNullOrEmpty(xml))
                 return null;
             ConnectionProfile profile = new ConnectionProfile();

@@ -8,7 +8,8 @@ namespace Obnevio.Workflow.Operations.Subscriber
 {
     /// <summary>
     /// Keeps a repository profile (a system profile: server, repository, user and password) as a connection profile
-    /// of the server, for subscribers to be linked to; answers its id. A profile of the same name is replaced.
+    /// of the server, for subscribers to be linked to (or a profile given whole, which workflows name); answers its id.
+    /// A profile of the same name is replaced.
     /// </summary>
     sealed class RegisterProfileOperation : WcfOperationBase
     {
@@ -34,6 +35,9 @@ namespace Obnevio.Workflow.Operations.Subscriber
             }
 
             profile = new ConnectionProfile(repository + " (" + server + ")", server, repository, context.Parameters.GetParameter<string>("User"), context.Parameters.GetParameter<string>("Password"));
+            // A profile the designer gives whole (a user's profile that a workflow takes) keeps its name and password as they are.
+            if (context.Parameters.GetParameter<string>("Profile") != null)
+                profile.FromXML(context.Parameters.GetParameter<string>("Profile"));
             PermissionChecker.CheckPermission(WorkflowServerActionTypes.ManageSubscribers);
             base.Initialize(context);
         }

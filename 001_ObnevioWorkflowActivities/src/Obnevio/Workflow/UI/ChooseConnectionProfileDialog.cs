@@ -6,7 +6,7 @@ using Obnevio.Workflow.ComponentModel.AttachedProperties;
 
 namespace Obnevio.Workflow.UI
 {
-    /// <summary>Lets the user pick one of the connection profiles of this machine (the user's, then the system's).</summary>
+    /// <summary>Lets the user pick one of the connection profiles of this machine (the user's, then the system's; the default profile chosen first).</summary>
     public class ChooseConnectionProfileDialog : AbstractDialogForm
     {
         private readonly ListBox uxProfiles = new ListBox();
@@ -22,8 +22,9 @@ namespace Obnevio.Workflow.UI
                     this.uxProfiles.Items.Add(profile);
                 foreach (ConnectionProfile profile in manager.SystemProfiles)
                     this.uxProfiles.Items.Add(profile);
+                this.uxProfiles.SelectedItem = manager.FindProfile(new ConnectionOptionsProvider().DefaultProfileName);
             }
-            Button ok = new Button { Text = CommonWorkflowStrings.OK, Left = 152, Top = 245, DialogResult = DialogResult.OK, Enabled = false };
+            Button ok = new Button { Text = CommonWorkflowStrings.OK, Left = 152, Top = 245, DialogResult = DialogResult.OK, Enabled = this.uxProfiles.SelectedItem != null };
             Button cancel = new Button { Text = CommonWorkflowStrings.Cancel, Left = 233, Top = 245, DialogResult = DialogResult.Cancel };
             this.uxProfiles.SelectedIndexChanged += (s, e) => ok.Enabled = this.uxProfiles.SelectedItem != null;
             this.uxProfiles.DoubleClick += (s, e) => { if (this.uxProfiles.SelectedItem != null) this.DialogResult = DialogResult.OK; };

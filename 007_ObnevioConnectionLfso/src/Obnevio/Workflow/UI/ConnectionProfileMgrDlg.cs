@@ -47,6 +47,11 @@ namespace Obnevio.Workflow.UI
                 this.uxProfiles.Items.Add(profile);
             foreach (ConnectionProfile profile in this.manager.SystemProfiles)
                 this.uxProfiles.Items.Add(profile);
+            // A profile added here is kept by the manager apart from the ones read until OK saves them.
+            foreach (ConnectionProfile profile in this.manager.AddedUserProfiles)
+                this.uxProfiles.Items.Add(profile);
+            foreach (ConnectionProfile profile in this.manager.AddedSystemProfiles)
+                this.uxProfiles.Items.Add(profile);
         }
 
         /// <summary>Edits the profile (a new user profile for null) and keeps the change.</summary>

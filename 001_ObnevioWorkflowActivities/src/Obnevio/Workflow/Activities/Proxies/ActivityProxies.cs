@@ -45,6 +45,7 @@ namespace Obnevio.Workflow.Activities.Proxies
         private Guid profileId;
 
         [Sortable(1)]
+        [EditControl(typeof(Obnevio.Workflow.UI.ActivityConnEditControl), false)]
         public Guid ProfileId
         {
             get { return this.profileId; }

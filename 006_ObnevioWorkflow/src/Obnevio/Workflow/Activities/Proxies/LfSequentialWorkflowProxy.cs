@@ -28,9 +28,19 @@ namespace Obnevio.Workflow.Activities.Proxies
 
         private Dictionary<string, IAttachedPropertyCollection> collections = new Dictionary<string, IAttachedPropertyCollection>();
 
+        /// <summary>The workflow's connection profiles, which its steps name; the properties pane adds the user's profiles to them.</summary>
+        [Obnevio.ComponentModel.EditControl(typeof(Obnevio.Workflow.UI.WorkflowProfilesEditControl), false)]
         public WorkflowConnectionProfileCollection ProfileCollection
         {
             get { return this.GetProfiles(); }
+            set
+            {
+                WorkflowConnectionProfileCollection old = this.GetProfiles();
+                value = value ?? new WorkflowConnectionProfileCollection();
+                this.SetAttachedPropertyContainer(value.Name, value);
+                this.OnPropertyChanged("ProfileCollection", old, value);
+                this.NotifyPropertyRefresh("ProfileCollection", false, false);
+            }
         }
 
         /// <summary>Whether and how the workflow runs as a business process; null when never set. The workflow file keeps them after the collections.</summary>

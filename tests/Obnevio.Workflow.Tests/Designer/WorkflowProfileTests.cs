@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Obnevio.Connection;
+using Obnevio.RepositoryServer;
+using Obnevio.Workflow.Activities.Proxies;
+using Obnevio.Workflow.Activities.RenameEntry;
+using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.Designer;
+using Obnevio.Workflow.Designer.UI;
+using Obnevio.Workflow.Tests.UI;
+using Obnevio.Workflow.UI;
+using Xunit;
+
+namespace Obnevio.Workflow.Tests.Designer
+{
+    // A workflow's connection profile given in the properties pane: the user's own profile (Tools > Options, the default
+    // one) added to the new workflow there is what its Rename Entry step, naming no profile, works through once published.
+    public class WorkflowProfileTests : IClassFixture<EditControlTests.Display>
+    {
+        public class IsolatedDesign : MarshalByRefObject
+        {
+            /// <summary>The path of the starting entry after the run.</summary>
+            public string RenameThroughTheProfileAddedInThePane()
+            {
+                // The user's profiles in a configuration folder of the test's own.
+                string config = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), "profiles" + Guid.NewGuid().ToString("N")));
+                try
+                {
+                    using (DesignedRun run = new DesignedRun(19905))
+                    {
+                        using (var manager = new ConnectionProfileManager())
+                        {
+                            manager.AddUserProfile(new ConnectionProfile("Mine", "localhost", run.Name, "admin", "secret"));
+                            manager.Save();
+                        }
+                        Entry invoice = run.Repository.Create(null, run.Repository.Root, "Invoice 7", EntryKind.Document, false);
+                        WFSettings.Current = new WFSettings { DefaultConnectionProfileName = "Mine" };
+                        using (MainForm form = new MainForm { Size = new Size(900, 700) })
+                        {
+                            DUIManager.Instance.Initialize(form);
+                            WorkflowApplication.Default.Registration = run.Registration;
+                            // The document tabs tell which document is in front (and so which canvas the pane follows) once they have a window.
+                            Assert.NotEqual(IntPtr.Zero, form.Controls.Find("Documents", false).Single().Handle);
+                            IWorkflowUIDocument document = DUIManager.Instance.CreateNewCanvas(typeof(SequentialWorkflowCanvas), new LfSequentialWorkflowProxy(), run.Name);
+                            var root = (LfSequentialWorkflowProxyBase)document.Workflow.RootActivity;
+                            document.WorkflowUI.SelectionManager.SelectActivity(root, true);
+
+                            // Add... under the workflow's connection profiles; the chooser offers the default profile, which the user takes.
+                            var user = new Timer { Interval = 200 };
+                            user.Tick += (s, e) =>
+                            {
+                                foreach (ChooseConnectionProfileDialog chooser in Application.OpenForms.OfType<ChooseConnectionProfileDialog>().ToList())
+                                    ((Button)chooser.AcceptButton).PerformClick();
+                            };
+                            user.Start();
+                            // (The button's click as PerformClick would give it: the window is not shown, so its buttons can't take the focus.)
+                            Button add = Find<Button>(DUIManager.Instance.PropertiesViewer).Single(b => b.Text == CommonWorkflowStrings.Add + "...");
+                            typeof(Button).GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(add, new object[] { EventArgs.Empty });
+                            user.Dispose();
+
+                            root.AddChild(new RenameEntryActivityProxy { DisplayName = "Rename", NewName = "Invoice 8" });
+                            run.Complete(root, invoice);
+                            return run.Repository.PathOf(invoice);
+                        }
+                    }
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+                }
+            }
+
+            private static IEnumerable<T> Find<T>(Control parent) where T : Control
+            {
+                foreach (Control child in parent.Controls)
+                {
+                    if (child is T)
+                        yield return (T)child;
+                    foreach (T inner in Find<T>(child))
+                        yield return inner;
+                }
+            }
+        }
+
+        [Fact]
+        public void AStepWorksThroughTheUsersProfileAddedInThePane()
+        {
+            Assert.Equal("\\Invoice 8", ManagementHost.InServerDomain<IsolatedDesign>("WorkflowProfile").RenameThroughTheProfileAddedInThePane());
+        }
+    }
+}
