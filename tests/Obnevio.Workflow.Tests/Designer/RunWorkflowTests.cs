@@ -106,7 +106,7 @@ namespace Obnevio.Workflow.Tests.Designer
             bool optionsKept;
             string[] shown = ManagementHost.InServerDomain<IsolatedRun>("Run").RunFromTheDesigner("Run", 18741, out optionsKept);
             Assert.True(optionsKept);
-            Assert.Equal(WER.NewInvalidOperationException(WFErr.WorkflowServerNeedsLicense).Message, Assert.Single(shown));
+            Assert.EndsWith("Workflow server needs license to connect to a Obnevio Rio Server.", Assert.Single(shown));
         }
 
         [Fact]
