@@ -15,6 +15,7 @@ using Org.BouncyCastle.Asn1.X509;
 using Org.BouncyCastle.Crypto;
 using Org.BouncyCastle.Crypto.Generators;
 using Org.BouncyCastle.Crypto.Operators;
+using Org.BouncyCastle.Crypto.Parameters;
 using Org.BouncyCastle.Math;
 using Org.BouncyCastle.Pkcs;
 using Org.BouncyCastle.Security;
@@ -106,12 +107,22 @@ namespace Obnevio.Workflow.Tests.Activities
             }
         }
 
-        // The server's signing certificate with its key, valid for the next day.
+        // The server's signing certificate with its key, valid for the next day. Mono's key store keeps no key one of whose
+        // private values is shorter than the modulus (the exponent) or than half of it (the primes and the CRT values): its
+        // certificate comes back without a key, and the sign step, rightly, refuses it. About one key in thirty is so, so
+        // the key is one that the store keeps, as a certificate installed for the server has to have.
         static X509Certificate2 NewCertificate()
         {
             var keys = new RsaKeyPairGenerator();
             keys.Init(new KeyGenerationParameters(new SecureRandom(), 2048));
-            AsymmetricCipherKeyPair pair = keys.GenerateKeyPair();
+            AsymmetricCipherKeyPair pair;
+            RsaPrivateCrtKeyParameters key;
+            do
+            {
+                pair = keys.GenerateKeyPair();
+                key = (RsaPrivateCrtKeyParameters)pair.Private;
+            }
+            while (key.Exponent.ToByteArrayUnsigned().Length != 256 || new[] { key.P, key.Q, key.DP, key.DQ, key.QInv }.Any(value => value.ToByteArrayUnsigned().Length != 128));
             var generator = new X509V3CertificateGenerator();
             generator.SetSerialNumber(BigInteger.ValueOf(DateTime.UtcNow.Ticks));
             generator.SetIssuerDN(new X509Name("CN=Workflow Signer"));
