@@ -46,6 +46,7 @@ namespace Obnevio.Workflow.Activities.Proxies
 
         [Sortable(1)]
         [EditControl(typeof(Obnevio.Workflow.UI.ActivityConnEditControl), false)]
+        [ProfileSummary(null)]
         public Guid ProfileId
         {
             get { return this.profileId; }
