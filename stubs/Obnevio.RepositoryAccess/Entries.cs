@@ -526,9 +526,12 @@ namespace Obnevio.RepositoryAccess
         public List<string> FieldColumns { get; } = new List<string>();
         public void AddColumn(SystemColumn column) => Columns.Add(column);
         public void AddColumn(string fieldName) => FieldColumns.Add(fieldName);
+        public bool IncludeShortcuts { get; set; } = true;
         internal bool Accepts(Core.Entry e)
         {
-            if (EntryTypeFilter == 0) return true;
+            if (e.IsShortcut && !IncludeShortcuts) return false;
+            // Abstracts: entries of every type.
+            if (EntryTypeFilter == 0 || (EntryTypeFilter & EntryTypeFilter.Abstracts) != 0) return true;
             if (e.IsFolder) return (EntryTypeFilter & (EntryTypeFilter.Folders | EntryTypeFilter.FolderAndDocuments | EntryTypeFilter.FolderAndShortcutFolders)) != 0;
             if (e.IsDocument) return (EntryTypeFilter & (EntryTypeFilter.Documents | EntryTypeFilter.FolderAndDocuments | EntryTypeFilter.ShortcutFolderAndDocuments)) != 0;
             return (EntryTypeFilter & (EntryTypeFilter.Shortcuts | EntryTypeFilter.ShortcutFolders | EntryTypeFilter.ShortcutFolderAndDocuments | EntryTypeFilter.FolderAndShortcutFolders)) != 0;
@@ -546,7 +549,23 @@ namespace Obnevio.RepositoryAccess
         Core.Entry Row(int row) => row >= 1 && row <= rows.Count ? rows[row - 1] : throw new ObnevioRepositoryException("Row out of range: " + row, Core.ErrorCodes.OutOfRange);
         public EntryInfo GetEntryInfo(int row) => EntryInfo.Wrap(session, Row(row));
         public int GetEntryId(int row) => Row(row).Id;
-        public object GetDatum(int row, SystemColumn column) => column == SystemColumn.FullPath ? session.Repo.PathOf(Row(row)) : column == SystemColumn.ID ? Row(row).Id : (object)(int)session.Repo.EffectiveRights(session.Core, Row(row));
+        public object GetDatum(int row, SystemColumn column)
+        {
+            Core.Entry e = Row(row);
+            switch (column)
+            {
+                case SystemColumn.FullPath: return session.Repo.PathOf(e);
+                case SystemColumn.ID: return e.Id;
+                case SystemColumn.Name: case SystemColumn.DisplayName: return e.Name;
+                case SystemColumn.EntryType: return e.IsFolder ? EntryType.Folder : e.IsDocument ? EntryType.Document : EntryType.Shortcut;
+                // The repository's entry flags: folder 256, record folder 64, electronic document 16.
+                case SystemColumn.Flags: return (e.IsFolder ? 256 : 0) | (e.IsRecordFolder ? 64 : 0) | (e.ElectronicFile != null ? 16 : 0);
+                case SystemColumn.LinkTo: return e.IsShortcut ? (object)e.TargetId : null;
+                case SystemColumn.HasChildFolders: return e.IsFolder && session.Repo.Children(e).Any(c => c.IsFolder);
+                case SystemColumn.UserOrGroupRights: return (int)session.Repo.EffectiveRights(session.Core, e);
+                default: return null;
+            }
+        }
         public object GetDatum(int row, string fieldName) => Row(row).Fields.TryGetValue(fieldName, out List<object> v) && v.Count > 0 ? v[0] : null;
         public string GetDatumAsString(int row, string fieldName) => Convert.ToString(GetDatum(row, fieldName));
         public string GetDatumAsString(int row, SystemColumn column) => Convert.ToString(GetDatum(row, column));

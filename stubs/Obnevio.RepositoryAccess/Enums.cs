@@ -268,11 +268,18 @@ namespace Obnevio.RepositoryAccess
         RequireSignatureConfirmation = 16
     }
 
+    /// <summary>The listing's columns, numbered as the connection layer's column types (LFColumnType) that its callers cast.</summary>
     public enum SystemColumn
     {
-        FullPath = 0,
-        UserOrGroupRights = 1,
-        ID = 2
+        ID = 1,
+        Name = 2,
+        LinkTo = 6,
+        Flags = 7,
+        HasChildFolders = 34,
+        DisplayName = 38,
+        EntryType = 39,
+        UserOrGroupRights = 133,
+        FullPath = 134
     }
 
     public enum TrusteeType

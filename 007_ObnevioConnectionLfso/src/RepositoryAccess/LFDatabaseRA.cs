@@ -373,7 +373,7 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
 
         public override LFEntryListingParams CreateEntryListingParams()
         {
-            throw new System.NotImplementedException();
+            return new LFEntryListingParamsRA(Connection);
         }
 
         public override LFCertificateStore GetCertificateStore()

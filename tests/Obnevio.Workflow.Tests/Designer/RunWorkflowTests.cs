@@ -24,7 +24,8 @@ namespace Obnevio.Workflow.Tests.Designer
 {
     // Workflow > Run on a workflow published from the canvas: the run dialog's choices are kept for the workflow
     // and the direct start reaches the server, whose refusal (no licence here) the designer shows as an error;
-    // Browse... for a starting entry of a workflow that has no connection profile tells the user so.
+    // Browse... for a starting entry of a workflow that has no connection profile tells the user so; with the repository's
+    // profile it lists the repository's entries, and the run starts on the one picked.
     public class RunWorkflowTests : IClassFixture<EditControlTests.Display>
     {
 
@@ -98,6 +99,70 @@ namespace Obnevio.Workflow.Tests.Designer
                     }
                 }
             }
+        }
+
+        public class IsolatedBrowse : MarshalByRefObject
+        {
+            /// <summary>Run > Browse... on a published workflow with the repository's profile: what the browser lists under the repository, then the designer's messages once the user picked the document and ran.</summary>
+            public string[] BrowseAndRun(int port, out string[] listed)
+            {
+                using (DesignedRun run = new DesignedRun(port))
+                using (MainForm form = new MainForm())
+                {
+                    run.Repository.Create(null, run.Repository.Root, "Inbox", Obnevio.RepositoryServer.EntryKind.Folder, false);
+                    run.Repository.Create(null, run.Repository.Root, "Invoice 7", Obnevio.RepositoryServer.EntryKind.Document, false);
+                    WFSettings.Current = new WFSettings { ShowNoRulesPromptForNewWorkflows = false };
+                    DUIManager.Instance.Initialize(form);
+                    WorkflowApplication.Default.Registration = run.Registration;
+                    IWorkflowUIDocument document = DUIManager.Instance.CreateNewCanvas(typeof(SequentialWorkflowCanvas), run.Design(), run.Name);
+                    Assert.Null(new PublishWorkflowAction(document, PublishWorkflowActionFlags.HideResultPrompt).Invoke().Error);
+
+                    var shown = new List<string>();
+                    string[] nodes = null;
+                    bool browsed = false;
+                    var user = new Timer { Interval = 200 };
+                    user.Tick += (s, e) =>
+                    {
+                        // The window in front.
+                        Form open = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
+                        if (open is RunWorkflowDialog)
+                        {
+                            // Browse... first, then Run (clicked once this tick is over).
+                            Button button = open.Controls.OfType<Button>().Single(b => b.Text == (browsed ? "Run" : "Browse..."));
+                            browsed = true;
+                            open.BeginInvoke((Action)button.PerformClick);
+                        }
+                        else if (open is LfFolderBrowserDialog)
+                        {
+                            TreeView tree = open.Controls.OfType<EntryTreeView>().Single();
+                            nodes = tree.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray();
+                            tree.SelectedNode = tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Invoice 7");
+                            open.DialogResult = DialogResult.OK;
+                        }
+                        else if (open is ShortErrorDialog)
+                        {
+                            shown.Add(((ShortErrorDialog)open).Error.Message);
+                            open.DialogResult = DialogResult.OK;
+                        }
+                        else if (open != null)
+                            open.DialogResult = DialogResult.OK;
+                    };
+                    user.Start();
+                    new RunWorkflowAction().Invoke();
+                    user.Dispose();
+                    listed = nodes;
+                    return shown.ToArray();
+                }
+            }
+        }
+
+        [Fact]
+        public void BrowseListsTheRepositoryAndRunsOnThePickedEntry()
+        {
+            string[] listed;
+            string[] shown = ManagementHost.InServerDomain<IsolatedBrowse>("BrowseRun").BrowseAndRun(19940, out listed);
+            Assert.Equal(new[] { "Inbox", "Invoice 7" }, listed);
+            Assert.EndsWith("Workflow server needs license to connect to a Obnevio Rio Server.", Assert.Single(shown));
         }
 
         [Fact]

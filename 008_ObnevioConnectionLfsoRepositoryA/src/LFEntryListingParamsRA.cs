@@ -1,0 +1,101 @@
+using RaLf = Obnevio.RepositoryAccess;
+
+namespace Obnevio.Connection.Lfso.RepositoryAccess91
+{
+    /// <summary>
+    /// The settings of a folder listing (the repository's EntryListingSettings, which LFFolderRA.GetEntryListing
+    /// opens): its standard columns, entry type filter and whether shortcuts are listed. Sorting and the other
+    /// options are not held here.
+    /// </summary>
+    internal class LFEntryListingParamsRA : LFEntryListingParams
+    {
+        internal LFEntryListingParamsRA(LFConnection connection)
+            : base(new RaLf.EntryListingSettings(), connection)
+        {
+        }
+
+        private RaLf.EntryListingSettings Settings
+        {
+            get { return (RaLf.EntryListingSettings)this.BackingObject; }
+        }
+
+        public override bool IncludeShortcuts
+        {
+            get { return this.Settings.IncludeShortcuts; }
+            set { this.Settings.IncludeShortcuts = value; }
+        }
+
+        public override LFEntryFilter EntryFilter
+        {
+            get { return EnumRA.Parse(this.Settings.EntryTypeFilter); }
+            set { this.Settings.EntryTypeFilter = EnumRA.Parse(value); }
+        }
+
+        /// <summary>Columns with no repository match are dropped, as the other libraries' listing parameters do.</summary>
+        public override void AddStandardColumn(LFColumnType column)
+        {
+            RaLf.SystemColumn? ra = EnumRA.Parse(column);
+            if (ra.HasValue)
+            {
+                this.Settings.AddColumn(ra.Value);
+            }
+        }
+
+        public override bool GroupByEType
+        {
+            get { throw new System.NotImplementedException(); }
+            set { throw new System.NotImplementedException(); }
+        }
+
+        public override bool OmitOldVersions
+        {
+            get { throw new System.NotImplementedException(); }
+            set { throw new System.NotImplementedException(); }
+        }
+
+        public override int SortColumnCount
+        {
+            get { throw new System.NotImplementedException(); }
+        }
+
+        public override void AddColumnTypeToSortBy(LFColumnType column, bool sortAscending)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public override void AddTemplateFieldColumn(string fieldName)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public override void AddTemplateFieldToSortBy(string fieldName, bool sortAscending)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public override void ClearSortColumns()
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public override void GetSortColumnAndDirection(int index, out object column, out bool sortedAscending)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public override void RemoveSortColumn(int index)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public override void SetColumnTypeToSortBy(int index, LFColumnType columnType, bool sortAscending)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public override void SetTemplateFieldToSortBy(int index, string fieldName, bool sortAscending)
+        {
+            throw new System.NotImplementedException();
+        }
+    }
+}
