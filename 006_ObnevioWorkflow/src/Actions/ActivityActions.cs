@@ -130,7 +130,7 @@ namespace Obnevio.Workflow.Actions
             {
                 FolderBrowserResults results = connection.Repository.ShowFolderBrowser(new FolderBrowserOptions { InitialPath = initialPath, ParentWindow = owner, ReturnId = returnId, FoldersOnly = foldersOnly });
                 if (results.Result == DialogResult.OK)
-                    return results.SelectedPath;
+                    return returnId ? results.SelectedEntryId.ToString() : results.SelectedPath;
                 if (results.Error != null)
                     ShortErrorDialog.ShowDialog(results.Error, owner);
                 return null;

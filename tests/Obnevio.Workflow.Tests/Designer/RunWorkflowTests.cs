@@ -103,14 +103,17 @@ namespace Obnevio.Workflow.Tests.Designer
 
         public class IsolatedBrowse : MarshalByRefObject
         {
-            /// <summary>Run > Browse... on a published workflow with the repository's profile: what the browser lists under the repository, then the designer's messages once the user picked the document and ran.</summary>
-            public string[] BrowseAndRun(int port, out string[] listed)
+            /// <summary>
+            /// Run > Browse... on a published workflow with the repository's profile: what the browser lists under the repository,
+            /// the starting entry id that the run dialog then shows (the document picked), and the designer's messages once run.
+            /// </summary>
+            public string[] BrowseAndRun(int port, out string[] listed, out bool pickedShown)
             {
                 using (DesignedRun run = new DesignedRun(port))
                 using (MainForm form = new MainForm())
                 {
                     run.Repository.Create(null, run.Repository.Root, "Inbox", Obnevio.RepositoryServer.EntryKind.Folder, false);
-                    run.Repository.Create(null, run.Repository.Root, "Invoice 7", Obnevio.RepositoryServer.EntryKind.Document, false);
+                    int invoice = run.Repository.Create(null, run.Repository.Root, "Invoice 7", Obnevio.RepositoryServer.EntryKind.Document, false).Id;
                     WFSettings.Current = new WFSettings { ShowNoRulesPromptForNewWorkflows = false };
                     DUIManager.Instance.Initialize(form);
                     WorkflowApplication.Default.Registration = run.Registration;
@@ -119,7 +122,7 @@ namespace Obnevio.Workflow.Tests.Designer
 
                     var shown = new List<string>();
                     string[] nodes = null;
-                    bool browsed = false;
+                    bool browsed = false, picked = false;
                     var user = new Timer { Interval = 200 };
                     user.Tick += (s, e) =>
                     {
@@ -127,7 +130,8 @@ namespace Obnevio.Workflow.Tests.Designer
                         Form open = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
                         if (open is RunWorkflowDialog)
                         {
-                            // Browse... first, then Run (clicked once this tick is over).
+                            // Browse... first, then Run (clicked once this tick is over); the entry id box is the dialog's first.
+                            picked |= browsed && open.Controls.OfType<TextBox>().First().Text == invoice.ToString();
                             Button button = open.Controls.OfType<Button>().Single(b => b.Text == (browsed ? "Run" : "Browse..."));
                             browsed = true;
                             open.BeginInvoke((Action)button.PerformClick);
@@ -151,6 +155,7 @@ namespace Obnevio.Workflow.Tests.Designer
                     new RunWorkflowAction().Invoke();
                     user.Dispose();
                     listed = nodes;
+                    pickedShown = picked;
                     return shown.ToArray();
                 }
             }
@@ -160,8 +165,10 @@ namespace Obnevio.Workflow.Tests.Designer
         public void BrowseListsTheRepositoryAndRunsOnThePickedEntry()
         {
             string[] listed;
-            string[] shown = ManagementHost.InServerDomain<IsolatedBrowse>("BrowseRun").BrowseAndRun(19940, out listed);
+            bool pickedShown;
+            string[] shown = ManagementHost.InServerDomain<IsolatedBrowse>("BrowseRun").BrowseAndRun(19940, out listed, out pickedShown);
             Assert.Equal(new[] { "Inbox", "Invoice 7" }, listed);
+            Assert.True(pickedShown);
             Assert.EndsWith("Workflow server needs license to connect to a Obnevio Rio Server.", Assert.Single(shown));
         }
 

@@ -23,6 +23,7 @@ namespace Obnevio.Workflow.UI
         private Button uxHelp;
         private Label uxDescriptionLabel;
         private EntryTreeView uxFolderTree;
+        private BrowsableTreeNode selectedNode;
 
         public LfFolderBrowserDialog()
         {
@@ -52,9 +53,9 @@ namespace Obnevio.Workflow.UI
         {
             get
             {
-                // This is valid only while a BrowsableTreeNode is selected, which is the case
-                // whenever OK is enabled.
-                return ((BrowsableTreeNode)this.uxFolderTree.SelectedNode).EntryId;
+                // The node selected last, which OK needs: read once the dialog closed, where the tree
+                // (under Mono) no longer holds a selection.
+                return this.selectedNode.EntryId;
             }
         }
 
@@ -90,6 +91,7 @@ namespace Obnevio.Workflow.UI
             BrowsableTreeNode rootTreeNode = e.Node as BrowsableTreeNode;
             // Only BrowsableTreeNode selections enable OK.
             this.uxOK.Enabled = !(rootTreeNode == null);
+            this.selectedNode = rootTreeNode;
         }
 
         #region ILfSerializable Members
