@@ -258,7 +258,8 @@ namespace Obnevio.Workflow.Tests.Designer
             }
         }
 
-        private static System.Collections.Generic.IEnumerable<T> Find<T>(Control parent) where T : Control
+        /// <summary>The controls of type T within the parent, at any depth.</summary>
+        internal static System.Collections.Generic.IEnumerable<T> Find<T>(Control parent) where T : Control
         {
             foreach (Control child in parent.Controls)
             {

@@ -73,8 +73,8 @@ namespace Obnevio.Workflow.Tests.Designer
                         // Clicked once this tick is over: Mono's timer doesn't tick again while its handler runs (here, the editor's loop).
                         dialog.BeginInvoke((Action)(() =>
                         {
-                            Find<Button>(dialog).Single(b => b.Text == "Add").PerformClick();
-                            listed.AddRange(Find<ListBox>(dialog).Single().Items.Cast<object>().Select(item => item.ToString()));
+                            CanvasDocumentTests.Find<Button>(dialog).Single(b => b.Text == "Add").PerformClick();
+                            listed.AddRange(CanvasDocumentTests.Find<ListBox>(dialog).Single().Items.Cast<object>().Select(item => item.ToString()));
                             dialog.DialogResult = DialogResult.Cancel;
                         }));
                     }
@@ -83,17 +83,6 @@ namespace Obnevio.Workflow.Tests.Designer
                 dialog.ShowDialog();
                 user.Dispose();
                 Assert.Contains(listed, item => item.StartsWith("Added here"));
-            }
-        }
-
-        private static IEnumerable<T> Find<T>(Control parent) where T : Control
-        {
-            foreach (Control child in parent.Controls)
-            {
-                if (child is T)
-                    yield return (T)child;
-                foreach (T inner in Find<T>(child))
-                    yield return inner;
             }
         }
 

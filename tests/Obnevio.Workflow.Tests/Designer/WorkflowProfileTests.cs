@@ -59,7 +59,7 @@ namespace Obnevio.Workflow.Tests.Designer
                             };
                             user.Start();
                             // (The button's click as PerformClick would give it: the window is not shown, so its buttons can't take the focus.)
-                            Button add = Find<Button>(DUIManager.Instance.PropertiesViewer).Single(b => b.Text == CommonWorkflowStrings.Add + "...");
+                            Button add = CanvasDocumentTests.Find<Button>(DUIManager.Instance.PropertiesViewer).Single(b => b.Text == CommonWorkflowStrings.Add + "...");
                             typeof(Button).GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(add, new object[] { EventArgs.Empty });
                             user.Dispose();
 
@@ -72,17 +72,6 @@ namespace Obnevio.Workflow.Tests.Designer
                 finally
                 {
                     Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
-                }
-            }
-
-            private static IEnumerable<T> Find<T>(Control parent) where T : Control
-            {
-                foreach (Control child in parent.Controls)
-                {
-                    if (child is T)
-                        yield return (T)child;
-                    foreach (T inner in Find<T>(child))
-                        yield return inner;
                 }
             }
         }
