@@ -41,31 +41,29 @@ namespace LFSO90Lib
         public Activity_Type Type => TypeOf(activity.Kind);
         internal static Activity_Type TypeOf(ActivityKind kind)
         {
+            switch (kind)
             {
-                switch (kind)
-                {
-                    case ActivityKind.CreateEntry: return Activity_Type.CreateEntry;
-                    case ActivityKind.CopyEntry: return Activity_Type.CopyEntry;
-                    case ActivityKind.MoveEntry: return Activity_Type.MoveEntry;
-                    case ActivityKind.DeleteEntry: return Activity_Type.DeleteEntry;
-                    case ActivityKind.ReleaseEntry: return Activity_Type.ReleaseEntry;
-                    case ActivityKind.RestoreEntry: return Activity_Type.RestoreEntry;
-                    case ActivityKind.SetFieldValue: return Activity_Type.SetTemplateFieldValue;
-                    case ActivityKind.AssignTemplate: return Activity_Type.AssignTemplate;
-                    case ActivityKind.AssignTag: return Activity_Type.AssignTag;
-                    case ActivityKind.UnassignTag: return Activity_Type.UnassignTag;
-                    case ActivityKind.WriteContent: return Activity_Type.WriteEdoc;
-                    case ActivityKind.WritePage: return Activity_Type.WritePage;
-                    case ActivityKind.CreatePage: return Activity_Type.CreatePage;
-                    case ActivityKind.DeletePage: return Activity_Type.DeletePage;
-                    case ActivityKind.CreateAnnotation: return Activity_Type.CreateAnnotation;
-                    case ActivityKind.DeleteAnnotation: return Activity_Type.DeleteAnnotation;
-                    case ActivityKind.ModifyAnnotation: return Activity_Type.ModifyAnnotation;
-                    case ActivityKind.ModifyOption: return Activity_Type.ModifyDatabaseOption;
-                    case ActivityKind.ModifyField: return Activity_Type.ModifyTemplateField;
-                    case ActivityKind.DeleteField: return Activity_Type.DeleteTemplateField;
-                    default: return Activity_Type.Unknown;
-                }
+                case ActivityKind.CreateEntry: return Activity_Type.CreateEntry;
+                case ActivityKind.CopyEntry: return Activity_Type.CopyEntry;
+                case ActivityKind.MoveEntry: return Activity_Type.MoveEntry;
+                case ActivityKind.DeleteEntry: return Activity_Type.DeleteEntry;
+                case ActivityKind.ReleaseEntry: return Activity_Type.ReleaseEntry;
+                case ActivityKind.RestoreEntry: return Activity_Type.RestoreEntry;
+                case ActivityKind.SetFieldValue: return Activity_Type.SetTemplateFieldValue;
+                case ActivityKind.AssignTemplate: return Activity_Type.AssignTemplate;
+                case ActivityKind.AssignTag: return Activity_Type.AssignTag;
+                case ActivityKind.UnassignTag: return Activity_Type.UnassignTag;
+                case ActivityKind.WriteContent: return Activity_Type.WriteEdoc;
+                case ActivityKind.WritePage: return Activity_Type.WritePage;
+                case ActivityKind.CreatePage: return Activity_Type.CreatePage;
+                case ActivityKind.DeletePage: return Activity_Type.DeletePage;
+                case ActivityKind.CreateAnnotation: return Activity_Type.CreateAnnotation;
+                case ActivityKind.DeleteAnnotation: return Activity_Type.DeleteAnnotation;
+                case ActivityKind.ModifyAnnotation: return Activity_Type.ModifyAnnotation;
+                case ActivityKind.ModifyOption: return Activity_Type.ModifyDatabaseOption;
+                case ActivityKind.ModifyField: return Activity_Type.ModifyTemplateField;
+                case ActivityKind.DeleteField: return Activity_Type.DeleteTemplateField;
+                default: return Activity_Type.Unknown;
             }
         }
         public int SequenceNumber => (int)activity.Sequence;
@@ -83,9 +81,10 @@ namespace LFSO90Lib
     public class ILFReleaseEntryActivity : ILFActivity
     {
         /// <summary>The activities that the release took in, as flags: an activity type n is bit n - 1.</summary>
-        public uint Activities => (activity.Released ?? new ActivityKind[0]).Aggregate(0u, (m, k) => m | 1u << ((int)TypeOf(k) - 1));
+        public uint Activities => Released.Aggregate(0u, (m, k) => m | 1u << ((int)TypeOf(k) - 1));
         public bool IsVersionControlled => Repo.FindEntry(activity.EntryId)?.VersionControlled ?? false;
-        public bool get_HasActivity(Activity_Type type) => Type == type || (activity.Released ?? new ActivityKind[0]).Any(k => TypeOf(k) == type);
+        public bool get_HasActivity(Activity_Type type) => Type == type || Released.Any(k => TypeOf(k) == type);
+        IEnumerable<ActivityKind> Released => activity.Released ?? Enumerable.Empty<ActivityKind>();
     }
     public class ILFRestoreEntryActivity : ILFActivity { }
     public class ILFVersioningActivity : ILFActivity

@@ -35,32 +35,30 @@ namespace Obnevio.RepositoryAccess.Activity
         public ActivityType ActivityType => TypeOf(activity.Kind);
         internal static ActivityType TypeOf(Core.ActivityKind kind)
         {
+            switch (kind)
             {
-                switch (kind)
-                {
-                    case Core.ActivityKind.CreateEntry: return ActivityType.CreateEntry;
-                    case Core.ActivityKind.CopyEntry: return ActivityType.CopyEntry;
-                    case Core.ActivityKind.MoveEntry: return ActivityType.MoveEntry;
-                    case Core.ActivityKind.DeleteEntry: return ActivityType.DeleteEntry;
-                    case Core.ActivityKind.ReleaseEntry: return ActivityType.ReleaseEntry;
-                    case Core.ActivityKind.RestoreEntry: return ActivityType.RestoreEntry;
-                    case Core.ActivityKind.SetFieldValue: return ActivityType.SetTemplateFieldValue;
-                    case Core.ActivityKind.AssignTemplate: return ActivityType.AssignTemplate;
-                    case Core.ActivityKind.AssignTag: return ActivityType.AssignTag;
-                    case Core.ActivityKind.UnassignTag: return ActivityType.UnassignTag;
-                    case Core.ActivityKind.WriteContent: return ActivityType.WriteEdoc;
-                    case Core.ActivityKind.WritePage: return ActivityType.WritePage;
-                    case Core.ActivityKind.CreatePage: return ActivityType.CreatePage;
-                    case Core.ActivityKind.DeletePage: return ActivityType.DeletePage;
-                    case Core.ActivityKind.CreateAnnotation: return ActivityType.CreateAnnotation;
-                    case Core.ActivityKind.DeleteAnnotation: return ActivityType.DeleteAnnotation;
-                    case Core.ActivityKind.ModifyAnnotation: return ActivityType.ModifyAnnotation;
-                    case Core.ActivityKind.Versioning: return ActivityType.AddVersion;
-                    case Core.ActivityKind.ModifyOption: return ActivityType.ModifyDatabaseOption;
-                    case Core.ActivityKind.ModifyField: return ActivityType.ModifyTemplateField;
-                    case Core.ActivityKind.DeleteField: return ActivityType.DeleteTemplateField;
-                    default: return ActivityType.Unknown;
-                }
+                case Core.ActivityKind.CreateEntry: return ActivityType.CreateEntry;
+                case Core.ActivityKind.CopyEntry: return ActivityType.CopyEntry;
+                case Core.ActivityKind.MoveEntry: return ActivityType.MoveEntry;
+                case Core.ActivityKind.DeleteEntry: return ActivityType.DeleteEntry;
+                case Core.ActivityKind.ReleaseEntry: return ActivityType.ReleaseEntry;
+                case Core.ActivityKind.RestoreEntry: return ActivityType.RestoreEntry;
+                case Core.ActivityKind.SetFieldValue: return ActivityType.SetTemplateFieldValue;
+                case Core.ActivityKind.AssignTemplate: return ActivityType.AssignTemplate;
+                case Core.ActivityKind.AssignTag: return ActivityType.AssignTag;
+                case Core.ActivityKind.UnassignTag: return ActivityType.UnassignTag;
+                case Core.ActivityKind.WriteContent: return ActivityType.WriteEdoc;
+                case Core.ActivityKind.WritePage: return ActivityType.WritePage;
+                case Core.ActivityKind.CreatePage: return ActivityType.CreatePage;
+                case Core.ActivityKind.DeletePage: return ActivityType.DeletePage;
+                case Core.ActivityKind.CreateAnnotation: return ActivityType.CreateAnnotation;
+                case Core.ActivityKind.DeleteAnnotation: return ActivityType.DeleteAnnotation;
+                case Core.ActivityKind.ModifyAnnotation: return ActivityType.ModifyAnnotation;
+                case Core.ActivityKind.Versioning: return ActivityType.AddVersion;
+                case Core.ActivityKind.ModifyOption: return ActivityType.ModifyDatabaseOption;
+                case Core.ActivityKind.ModifyField: return ActivityType.ModifyTemplateField;
+                case Core.ActivityKind.DeleteField: return ActivityType.DeleteTemplateField;
+                default: return ActivityType.Unknown;
             }
         }
         public int EntryId => activity.EntryId;
@@ -83,8 +81,9 @@ namespace Obnevio.RepositoryAccess.Activity
     public enum VersioningActivityType { PutUnderVersionControl, CheckIn, CheckOut, UndoCheckOut }
     public class ReleaseEntryActivity : ActivityRecord
     {
-        public NotificationActivities ActivityMask => (activity.Released ?? new Core.ActivityKind[0]).Aggregate(NotificationActivities.NotificationActivityReleaseEntry, (m, k) => m | NotificationManager.Bit(k));
-        public bool HasActivity(ActivityType type) => type == ActivityType.ReleaseEntry || (activity.Released ?? new Core.ActivityKind[0]).Any(k => TypeOf(k) == type);
+        public NotificationActivities ActivityMask => Released.Aggregate(NotificationActivities.NotificationActivityReleaseEntry, (m, k) => m | NotificationManager.Bit(k));
+        public bool HasActivity(ActivityType type) => type == ActivityType.ReleaseEntry || Released.Any(k => TypeOf(k) == type);
+        IEnumerable<Core.ActivityKind> Released => activity.Released ?? Enumerable.Empty<Core.ActivityKind>();
     }
     public class CopyEntryActivity : ActivityRecord
     {
