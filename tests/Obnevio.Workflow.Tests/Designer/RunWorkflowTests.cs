@@ -22,8 +22,9 @@ using Xunit;
 
 namespace Obnevio.Workflow.Tests.Designer
 {
-    // Workflow > Run on a workflow published from the canvas: the run dialog's choices are kept for the workflow
-    // and the direct start reaches the server, whose refusal (no licence here) the designer shows as an error;
+    // Workflow > Run on a workflow published from the canvas, the focus left in an empty box of the properties pane: the
+    // run dialog's choices are kept for the workflow and the direct start reaches the server, whose refusal (no licence
+    // here) the designer shows as an error;
     // Browse... for a starting entry of a workflow that has no connection profile tells the user so; with the repository's
     // profile it lists the repository's entries, and the run starts on the one picked.
     public class RunWorkflowTests : IClassFixture<EditControlTests.Display>
@@ -51,6 +52,8 @@ namespace Obnevio.Workflow.Tests.Designer
                             // A canvas published from the designer (Workflow > Publish): the publish keeps the server's id and version on it.
                             DUIManager.Instance.Initialize(form);
                             WorkflowApplication.Default.Registration = registration;
+                            // The document tabs tell which document is in front (and so which canvas the pane follows) once they have a window.
+                            Assert.NotEqual(IntPtr.Zero, form.Controls.Find("Documents", false).Single().Handle);
                             IWorkflowUIDocument document = DUIManager.Instance.CreateNewCanvas(typeof(SequentialWorkflowCanvas), new LfSequentialWorkflowProxy(), name);
                             Assert.Null(new PublishWorkflowAction(document, PublishWorkflowActionFlags.HideResultPrompt).Invoke().Error);
                             PublishedWorkflow published = connection.Database.GetPublishedWorkflow(name, true);
@@ -87,6 +90,19 @@ namespace Obnevio.Workflow.Tests.Designer
                                 }
                             };
                             user.Start();
+                            // The root selected (as a click on the canvas selects it) and the focus left in its BusinessProcessOptions box (as a
+                            // Tab after its name leaves it): a text that isn't the options' XML is refused, the options' XML taken, and the box
+                            // emptied again is no value.
+                            var root = (LfSequentialWorkflowProxy)document.Workflow.RootActivity;
+                            document.WorkflowUI.SelectionManager.SelectActivity(root, true);
+                            DUIManager.Instance.PropertiesViewer.SelectProperty("BusinessProcessOptions");
+                            TextBox box = CanvasDocumentTests.Find<TextBox>(((Obnevio.UI.Properties.PropertyEditPanelContainer)DUIManager.Instance.PropertiesViewer.PropertySelector).SelectedProperty).Single();
+                            box.Text = "x";
+                            box.Text = System.ComponentModel.TypeDescriptor.GetConverter(typeof(Obnevio.Workflow.ComponentModel.BusinessProcess.WorkflowBusinessProcessOptions))
+                                .ConvertToString(new Obnevio.Workflow.ComponentModel.BusinessProcess.WorkflowBusinessProcessOptions());
+                            Assert.NotNull(root.BusinessProcessOptions);
+                            box.Text = string.Empty;
+                            Assert.Null(root.BusinessProcessOptions);
                             new RunWorkflowAction().Invoke();
                             user.Dispose();
                             optionsKept = WFSettings.Current.DebugOptions.ContainsSetting(RunWorkflowAction.GetRunWorkflowXmlKey(connection.ServerId, published.Id.ToString()));

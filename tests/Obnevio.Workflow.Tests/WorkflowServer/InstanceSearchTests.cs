@@ -20,7 +20,7 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
 {
     // The server's instance search (its given SQL Server text on the PostgreSQL stand-in) finds the runs of a workflow by
     // name, status and starting entry, page after page, among the active and the archived instances; the designer's
-    // search lists them in its results pane, and a double click there opens one.
+    // search lists them in its results pane, each with its starting entry's full path, and a double click there opens one.
     public class InstanceSearchTests : IClassFixture<EditControlTests.Display>
     {
         public class IsolatedRun : MarshalByRefObject
@@ -30,8 +30,9 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                 using (DesignedRun run = new DesignedRun(19503))
                 {
                     LfSequentialWorkflowProxy designed = run.Design();
+                    Entry inbox = run.Repository.Create(null, run.Repository.Root, "Inbox", EntryKind.Folder, false);
                     foreach (string name in new[] { "Invoice 1", "Invoice 2", "Invoice 3", "Receipt 1" })
-                        run.Complete(designed, run.Repository.Create(null, run.Repository.Root, name, EntryKind.Document, false));
+                        run.Complete(designed, run.Repository.Create(null, name == "Receipt 1" ? inbox : run.Repository.Root, name, EntryKind.Document, false));
                     var found = new List<string>();
                     using (var connection = new WorkflowConnection(WorkflowApplication.Default, run.Registration, "Search test"))
                     {
@@ -106,7 +107,7 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                 "Active: Invoice 1 Completed, Invoice 2 Completed", "Active: Invoice 3 Completed", "Active: ",
                 "Archived: Invoice 1 Completed, Invoice 2 Completed", "Archived: Invoice 3 Completed", "Archived: ",
                 "Idle: 0",
-                @"Listed: \Invoice 1, \Invoice 2, \Invoice 3, \Receipt 1",
+                @"Listed: \Invoice 1, \Invoice 2, \Invoice 3, \Inbox\Receipt 1",
                 "Opened: True",
             }, ManagementHost.InServerDomain<IsolatedRun>("Search").SearchRuns());
         }

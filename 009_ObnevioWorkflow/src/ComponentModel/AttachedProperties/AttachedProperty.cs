@@ -322,6 +322,9 @@ namespace Obnevio.Workflow.ComponentModel.AttachedProperties
             string text = value as string;
             if (text == null)
                 return base.ConvertFrom(context, culture, value);
+            // An empty text is no value, as the property holds before it is set.
+            if (text.Length == 0)
+                return null;
             ILfSerializable read = (ILfSerializable)Activator.CreateInstance(this.type);
             using (XmlReader reader = XmlReader.Create(new StringReader(text), new XmlReaderSettings { IgnoreWhitespace = true }))
             {

@@ -84,7 +84,7 @@ namespace Obnevio.UI.EditPanel
             {
                 this.Value = this.Converter.ConvertFromString(this.Context, System.Globalization.CultureInfo.CurrentCulture, this.textBox.Text);
             }
-            catch (Exception ex) when (ex is FormatException || ex is NotSupportedException || ex.InnerException is FormatException)
+            catch (Exception ex) when (ex is FormatException || ex is NotSupportedException || ex is System.Xml.XmlException || ex.InnerException is FormatException)
             {
                 // A value the type cannot take is left in the box until it becomes one.
             }

@@ -55,7 +55,7 @@ namespace Obnevio.Workflow.Objects.Instances
             get
             {
                 string path = this.data.StartingEntryPath ?? string.Empty;
-                string fullPath = path.EndsWith(@"") ? path + this.data.StartingEntryName : path + @"" + this.data.StartingEntryName;
+                string fullPath = path.EndsWith(@"\") ? path + this.data.StartingEntryName : path + @"\" + this.data.StartingEntryName;
                 return new StartingEntry(this.data.StartingEntryId, fullPath, this.data.StartingEntryGuid, this.data.StartingEntryRepository, this.data.StartingEntryServer);
             }
         }
