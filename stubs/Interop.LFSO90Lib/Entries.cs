@@ -357,6 +357,7 @@ namespace LFSO90Lib
                         bad.Add(In(new LFErrorObject { ErrorCode = e.ErrorCode, ErrorString = e.Message, ObjectName = name }));
                     }
                 }
+                Repo.Release(session, entry);
             }
             templateChanged = false; changed.Clear();
             BadFieldValues = new ILFCollection(bad);

@@ -99,7 +99,7 @@ namespace Obnevio.RepositoryAccess
 
         public void Lock(LockType type) => Call.Run(() => Repo.Lock(S, E));
         public void Unlock() => Call.Run(() => Repo.Unlock(S, E));
-        public void Save() => Call.Run(() => { Repo.Demand(S, E, Core.Rights.Browse); E.Modified = DateTime.Now; });
+        public void Save() => Call.Run(() => { Repo.Demand(S, E, Core.Rights.Browse); E.Modified = DateTime.Now; Repo.Release(S, E); });
         public void Delete() => Call.Run(() => Repo.Delete(S, E));
         public void Dispose() { }
 

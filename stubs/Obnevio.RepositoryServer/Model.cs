@@ -199,7 +199,7 @@ namespace Obnevio.RepositoryServer
         public string UserName, UserSid;
         public int SessionId;
         public DateTime Time = DateTime.Now;
-        /// <summary>A release: the activities on its entry that it takes in (an entry's creation).</summary>
+        /// <summary>A release: the activities on its entry that it takes in (an entry's creation, or the template and field values of a save).</summary>
         [System.Runtime.Serialization.OptionalField] public ActivityKind[] Released;
     }
 

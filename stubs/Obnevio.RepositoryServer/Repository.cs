@@ -699,6 +699,18 @@ namespace Obnevio.RepositoryServer
             }
         }
 
+        /// <summary>A client's save of an entry's metadata: journals the release that takes in the template and field values
+        /// set on the entry since its last release (none when nothing was set).</summary>
+        public void Release(Session session, Entry e)
+        {
+            using (Change())
+            {
+                ActivityKind[] set = journal.AsEnumerable().Reverse().TakeWhile(a => a.EntryId != e.Id || a.Kind != ActivityKind.ReleaseEntry)
+                    .Where(a => a.EntryId == e.Id && (a.Kind == ActivityKind.AssignTemplate || a.Kind == ActivityKind.SetFieldValue)).Select(a => a.Kind).Distinct().ToArray();
+                if (set.Length > 0) Record(session, ActivityKind.ReleaseEntry, e).Released = set;
+            }
+        }
+
         static object Convert(Field f, object v)
         {
             try

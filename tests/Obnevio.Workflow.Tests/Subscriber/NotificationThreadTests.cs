@@ -1,12 +1,19 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Messaging;
+using System.ServiceModel;
 using System.Threading;
 using Obnevio.Connection;
 using Obnevio.Connection.Lfso;
 using Obnevio.RepositoryServer;
+using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.ComponentModel.DataContracts;
+using Obnevio.Workflow.ComponentModel.DataContracts.Creation;
+using Obnevio.Workflow.Objects;
 using Obnevio.Workflow.Subscriber.Runtime;
+using Obnevio.Workflow.Subscriber.Runtime.Evaluators;
 using Obnevio.Workflow.Subscriber.Runtime.Threads;
 using Xunit;
 
@@ -16,7 +23,8 @@ namespace Obnevio.Workflow.Tests.Subscriber
     // the repository version it takes by default (the .NET client, RepositoryAccess102), in a domain that reads the
     // repository folder (OBNEVIO_REPOSITORY_ROOT): an entry that another domain, as another process would, creates,
     // renames and moves reaches the starting-rule queue each time, and the parent-condition queue with the folder it was
-    // created or renamed in, and with both folders of its move.
+    // created or renamed in, and with both folders of its move; a save of its template and field values reaches them once,
+    // and a starting rule on a changed entry starts on it.
     public class NotificationThreadTests
     {
         static readonly ConnectionProfile Profile = new ConnectionProfile("notices", "localhost", "SubscriberNotices", "admin", "secret");
@@ -25,7 +33,9 @@ namespace Obnevio.Workflow.Tests.Subscriber
         {
             public void MakeFolders()
             {
-                Server.Open("localhost").CreateRepository(Profile.Repository, "admin", "secret");
+                var repository = Server.Open("localhost").CreateRepository(Profile.Repository, "admin", "secret");
+                repository.AddField("Customer", 1);
+                repository.AddTemplate("Invoice", "Customer");
                 using (LFConnection connection = LFConnection.OpenConnection(Profile.ToConnectionInfo(), LfsoVersion.RepositoryAccess102))
                 {
                     LFDatabase db = connection.Repository;
@@ -43,6 +53,21 @@ namespace Obnevio.Workflow.Tests.Subscriber
                     doc.Create("Invoice", (ILFFolder)db.GetEntryByPath("\\Inbox"), null, false);
                     doc.Name = "Bill";
                     doc.Move((ILFFolder)db.GetEntryByPath("\\Archive"), false);
+                    return doc.ID;
+                }
+            }
+
+            public int CreateAndFill()
+            {
+                using (LFConnection connection = LFConnection.OpenConnection(Profile.ToConnectionInfo(), LfsoVersion.RepositoryAccess102))
+                {
+                    LFDatabase db = connection.Repository;
+                    var doc = (ILFDocument)db.CreateNewEntry(LFEntryType.Document);
+                    doc.Create("Fielded", (ILFFolder)db.GetEntryByPath("\\Inbox"), null, false);
+                    LFFieldData fields = doc.FieldData;
+                    fields.Template = db.GetTemplateByName("Invoice");
+                    fields.SetFieldValue("Customer", "Acme");
+                    fields.Update();
                     return doc.ID;
                 }
             }
@@ -65,29 +90,41 @@ namespace Obnevio.Workflow.Tests.Subscriber
                     && SpinWait.SpinUntil(() => thread.Tracker.Notifications.LastEventProcessed == -1, TimeSpan.FromSeconds(10));
             }
 
-            /// <summary>The entries of three starting-rule items, the entries and folders of four parent-condition items,
-            /// and the events counted.</summary>
-            public string[] Queued()
+            /// <summary>The entries of <paramref name="starting"/> starting-rule items, each evaluated against a rule that starts
+            /// on a changed entry in \Inbox (its creation service at <paramref name="address"/>), the entries and
+            /// folders of <paramref name="parent"/> parent-condition items, and the events counted.</summary>
+            public string[] Queued(int starting, int parent, string address = null)
             {
+                var rule = new WorkflowStartingRuleInfo
+                {
+                    Name = "Changed", WorkflowId = 8, WorkflowName = "Review change", IsActive = true, TriggerOnEntry = true, CreationTrigger = CreationTriggers.MetadataChanged,
+                    ConditionXml = "<Composite Conjunction=\"true\" Negated=\"false\"><Condition Operator=\"Equals\" Value=\"\\Inbox\" Type=\"Path\" /></Composite>",
+                };
                 try
                 {
-                    var queued = Enumerable.Range(0, 7).Select(i =>
+                    using (LFConnection connection = LFConnection.OpenConnection(Profile.ToConnectionInfo(), LfsoVersion.Lfso90))
+                    using (var tracker = new SubscriberUsageTracker(true, Profile.Repository))
                     {
-                        try
+                        var queued = Enumerable.Range(0, starting + parent).Select(i =>
                         {
-                            using (Message message = (i < 3 ? context.MessageQueueMap.StartingRuleQueue : context.MessageQueueMap.ParentWaitConditionQueue).Receive(TimeSpan.FromSeconds(5)))
+                            try
                             {
-                                var item = new EvaluationItem(message);
-                                item.Load();
-                                return item.EntryId + " " + item.ParentPath;
+                                using (Message message = (i < starting ? context.MessageQueueMap.StartingRuleQueue : context.MessageQueueMap.ParentWaitConditionQueue).Receive(TimeSpan.FromSeconds(5)))
+                                {
+                                    var item = new EvaluationItem(message);
+                                    item.Load();
+                                    if (i < starting && address != null)
+                                        new StartingRuleEvaluator(connection, Profile, item, new List<ConditionStartingRule> { new ConditionStartingRule(rule, address) }, tracker) { TraceConditions = false }.Run();
+                                    return item.EntryId + " " + item.ParentPath;
+                                }
                             }
-                        }
-                        catch (MessageQueueException)
-                        {
-                            return "none";
-                        }
-                    }).ToList();
-                    return queued.Concat(thread.Tracker.Notifications.Events.OrderBy(e => e.Key).Select(e => e.Key + "=" + e.Value)).ToArray();
+                            catch (MessageQueueException)
+                            {
+                                return "none";
+                            }
+                        }).ToList();
+                        return queued.Concat(thread.Tracker.Notifications.Events.OrderBy(e => e.Key).Select(e => e.Key + "=" + e.Value)).ToArray();
+                    }
                 }
                 finally
                 {
@@ -97,8 +134,9 @@ namespace Obnevio.Workflow.Tests.Subscriber
             }
         }
 
-        [Fact]
-        public void EntryCreatedRenamedAndMovedInAnotherProcessReachesTheQueues()
+        /// <summary>Another domain, as another process would, makes the folders, the subscriber's domain listens, and the other
+        /// makes its <paramref name="change"/> (the entry's id given back).</summary>
+        static void Notified(Func<OtherProcess, int> change, Action<SubscriberSide, int> check)
         {
             string dir = Path.Combine(Path.GetTempPath(), "notices-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("OBNEVIO_REPOSITORY_ROOT", dir);
@@ -110,14 +148,44 @@ namespace Obnevio.Workflow.Tests.Subscriber
                 other.MakeFolders();
                 var subscriber = In<SubscriberSide>("subscriber");
                 Assert.True(subscriber.Listen());
-                int id = other.CreateRenameAndMove();
-                Assert.Equal(new[] { id + " ", id + " ", id + " ", id + " \\Inbox", id + " \\Inbox", id + " \\Archive", id + " \\Inbox",
-                    "EntryCreated=1", "EntryMoved=1", "MetadataChanged=1" }, subscriber.Queued());
+                check(subscriber, change(other));
             }
             finally
             {
                 Environment.SetEnvironmentVariable("OBNEVIO_REPOSITORY_ROOT", null);
                 Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void EntryCreatedRenamedAndMovedInAnotherProcessReachesTheQueues()
+        {
+            Notified(other => other.CreateRenameAndMove(), (subscriber, id) =>
+                Assert.Equal(new[] { id + " ", id + " ", id + " ", id + " \\Inbox", id + " \\Inbox", id + " \\Archive", id + " \\Inbox",
+                    "EntryCreated=1", "EntryMoved=1", "MetadataChanged=1" }, subscriber.Queued(3, 4)));
+        }
+
+        [Fact]
+        public void FieldsSavedInAnotherProcessStartTheRuleOnAChangedEntry()
+        {
+            var queue = new StartingRuleTests.CreationQueue();
+            string address = "http://localhost:19979/Workflow/CreationService";
+            var host = new ServiceHost(queue);
+            host.AddServiceEndpoint(typeof(ICreationService), new BasicHttpBinding(), address);
+            host.Open();
+            try
+            {
+                // The creation and the save each queue one starting-rule item and one parent-condition item for \Inbox.
+                Notified(other => other.CreateAndFill(), (subscriber, id) =>
+                    Assert.Equal(new[] { id + " ", id + " ", "none", id + " \\Inbox", id + " \\Inbox", "none", "EntryCreated=1", "MetadataChanged=1" },
+                        subscriber.Queued(3, 3, address)));
+                Assert.True(queue.Received.TryTake(out WorkflowCreationDetails started, TimeSpan.FromSeconds(10)));
+                Assert.Equal("\\Inbox\\Fielded", started.Parameters["LfEntryPath"]);
+                Assert.False(queue.Received.TryTake(out started, TimeSpan.FromSeconds(2)));
+            }
+            finally
+            {
+                host.Close();
             }
         }
     }

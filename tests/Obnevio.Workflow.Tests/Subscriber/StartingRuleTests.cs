@@ -23,7 +23,7 @@ namespace Obnevio.Workflow.Tests.Subscriber
     public class StartingRuleTests
     {
         [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
-        class CreationQueue : ICreationService
+        internal class CreationQueue : ICreationService
         {
             public readonly BlockingCollection<WorkflowCreationDetails> Received = new BlockingCollection<WorkflowCreationDetails>();
             public void CreateWorkflow(InstanceCreationData instanceCreationData) { }
