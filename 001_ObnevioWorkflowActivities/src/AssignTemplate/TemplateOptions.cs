@@ -14,6 +14,7 @@ namespace Obnevio.Workflow.Activities.AssignTemplate
   /// <summary>
   ///This class represents contains user options for Assigning a template to an entry.
   /// </summary>
+  [Serializable]
   [PrimitiveSerializable]
   public class TemplateOptions : ILfSerializable, ICloneable, IEquatable<TemplateOptions>
   {

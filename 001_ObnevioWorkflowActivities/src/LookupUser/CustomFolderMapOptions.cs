@@ -14,6 +14,7 @@ namespace Obnevio.Workflow.Activities.LookupUser
     /// workflows stored the per-user folder list inline; reading one of those moves it into an
     /// attached folder map.
     /// </summary>
+    [Serializable]
     [PrimitiveSerializable]
     public class CustomFolderMapOptions : ILfSerializable, ICloneable, IEquatable<CustomFolderMapOptions>
     {

@@ -7,6 +7,7 @@ using System.Workflow.Runtime;
 using Obnevio.Connection;
 using Obnevio.Connection.Lfso;
 using Obnevio.Workflow.Activities;
+using Obnevio.Workflow.Activities.AssignTemplate;
 using Obnevio.Workflow.Activities.Common;
 using Obnevio.Workflow.Activities.CreateToken;
 using Obnevio.Workflow.Activities.FindEntry;
@@ -50,6 +51,32 @@ namespace Obnevio.Workflow.Tests.Runtime
                     ConnectionInfo.DefaultLFSOVersion = LfsoVersion.Lfso90;
                     run.Complete(designed, null);
                     return new[] { "\\Cases\\Invoice 7", "\\Cases\\Invoice 8" }.Select(path => run.Repository.FindPath(path)?.IsShortcut == true).ToArray();
+                }
+            }
+
+            /// <summary>The template names of the folder's documents after a loop whose body assigns Invoice to each.</summary>
+            public string[] TemplateEachEntryAssigned()
+            {
+                using (DesignedRun run = new DesignedRun(19961))
+                {
+                    run.Repository.AddTemplate("Invoice");
+                    var inbox = run.Repository.Create(null, run.Repository.Root, "Inbox", Obnevio.RepositoryServer.EntryKind.Folder, false);
+                    var bills = new[] { "Bill 1", "Bill 2" }.Select(name => run.Repository.Create(null, inbox, name, Obnevio.RepositoryServer.EntryKind.Document, false)).ToArray();
+                    FindEntriesActivityProxy find = new FindEntriesActivityProxy { DisplayName = "Find", ProfileId = run.Profile.ProfileId };
+                    find.EntryPath.FindById = false;
+                    find.EntryPath.Path = "\\Inbox";
+                    find.FilterOptions.Types = FindEntriesTypeOptions.Documents;
+                    ForEachEntryActivityProxy loop = new ForEachEntryActivityProxy { DisplayName = "Loop" };
+                    LfSequentialWorkflowProxy designed = run.Design(find, loop);
+                    loop.SetBinding(ForEachActivityProxyBase.CollectionPropertyName, new ActivityBindingProxy(find, "OutputEntries"));
+                    AssignTemplateActivityProxy assign = new AssignTemplateActivityProxy { DisplayName = "Assign", ProfileId = run.Profile.ProfileId };
+                    loop.AddChild(assign);
+                    assign.Template = new TemplateProxyOptions { Action = AssignTemplateAction.AssignByName, TemplateName = "Invoice" };
+                    assign.SetBinding("EntryInformation", new ActivityBindingProxy(loop, ForEachEntryActivityProxy.CurrentEntryPropertyName));
+                    // The server's UseLFSO option, as in ShortcutEachEntryFound.
+                    ConnectionInfo.DefaultLFSOVersion = LfsoVersion.Lfso90;
+                    run.Complete(designed, null);
+                    return bills.Select(bill => bill.TemplateId == 0 ? null : run.Repository.GetTemplate(bill.TemplateId).Name).ToArray();
                 }
             }
 
@@ -136,6 +163,13 @@ namespace Obnevio.Workflow.Tests.Runtime
         public void DesignedLoopRunsItsBodyOnEachEntryFound()
         {
             Assert.Equal(new[] { true, true }, ManagementHost.InServerDomain<IsolatedRun>("Entries").ShortcutEachEntryFound());
+        }
+
+        // A loop whose body assigns a template (its options cloned for each pass) assigns it to each entry found.
+        [Fact]
+        public void DesignedLoopAssignsTheTemplateToEachEntryFound()
+        {
+            Assert.Equal(new[] { "Invoice", "Invoice" }, ManagementHost.InServerDomain<IsolatedRun>("Templates").TemplateEachEntryAssigned());
         }
 
         // Designed for-each-row and for-each-entry loops over the results of a search run their body once per entry found,
