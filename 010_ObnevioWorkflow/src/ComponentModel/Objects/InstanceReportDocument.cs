@@ -128,7 +128,10 @@ namespace Obnevio.Workflow.ComponentModel.Objects
             return activity;
         }
 
-        /// <summary>Adds the message to the activity it was logged by (the message's activity id).</summary>
+        /// <summary>
+        /// Adds the message to the activity it was logged by: the message's activity id, else the activity of the caller's
+        /// safe name (a dynamic activity carries its canvas activity's); one with an empty safe name to the root activity.
+        /// </summary>
         public void SetActivityMessage(DataItem item, string safeName, MessageStatus status, object additionalInformation)
         {
             var message = new XElement("Message",
@@ -144,7 +147,8 @@ namespace Obnevio.Workflow.ComponentModel.Objects
                     Attribute("Guid", entry.EntryGUID), Attribute("Id", entry.EntryID), Attribute("Path", entry.Path),
                     Attribute("Name", entry.Name), Attribute("Repository", entry.EntryRepository), Attribute("Server", entry.EntryServer)));
             }
-            ActivityReport activity = this.activities.FirstOrDefault(a => a.Detail.ActivityId == item.ActivityId);
+            ActivityReport activity = this.activities.FirstOrDefault(a => a.Detail.ActivityId == item.ActivityId)
+                ?? this.activities.FirstOrDefault(a => safeName.Length == 0 ? a.IsRootActivity : a.Detail.Name == safeName || a.SafeName == safeName);
             if (activity != null)
                 activity.Messages.Add(message);
         }
