@@ -6,6 +6,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Obnevio.Connection;
 using Obnevio.RepositoryServer;
+using Obnevio.Workflow.Activities.FindEntry;
 using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.Activities.RenameEntry;
 using Obnevio.Workflow.ComponentModel;
@@ -18,7 +19,8 @@ using Xunit;
 namespace Obnevio.Workflow.Tests.Designer
 {
     // A workflow's connection profile given in the properties pane: the user's own profile (Tools > Options, the default
-    // one) added to the new workflow there is what its Rename Entry step, naming no profile, works through once published.
+    // one) added to the new workflow there is what its Rename Entry step, naming no profile, works through once published,
+    // and what a Find Entries step's entry is edited through.
     public class WorkflowProfileTests : IClassFixture<EditControlTests.Display>
     {
         public class IsolatedDesign : MarshalByRefObject
@@ -63,9 +65,17 @@ namespace Obnevio.Workflow.Tests.Designer
                             typeof(Button).GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(add, new object[] { EventArgs.Empty });
                             user.Dispose();
 
+                            // A step that needs a profile for its entry (Find Entries) is edited through that one, the pane's only profile.
+                            var find = new FindEntriesActivityProxy { DisplayName = "Find" };
+                            root.AddChild(find);
+                            document.WorkflowUI.SelectionManager.SelectActivity(find, true);
+                            form.Enabled = true; // (as the window is once it shows, which it doesn't here)
+                            bool entryEditable = CanvasDocumentTests.Find<Obnevio.UI.Properties.PropertyEditPanelContainer>(DUIManager.Instance.PropertiesViewer).Single().GetProperty("EntryPath").Enabled;
+                            root.RemoveChild(find);
+
                             root.AddChild(new RenameEntryActivityProxy { DisplayName = "Rename", NewName = "Invoice 8" });
                             run.Complete(root, invoice);
-                            return run.Repository.PathOf(invoice);
+                            return run.Repository.PathOf(invoice) + " " + entryEditable;
                         }
                     }
                 }
@@ -79,7 +89,7 @@ namespace Obnevio.Workflow.Tests.Designer
         [Fact]
         public void AStepWorksThroughTheUsersProfileAddedInThePane()
         {
-            Assert.Equal("\\Invoice 8", ManagementHost.InServerDomain<IsolatedDesign>("WorkflowProfile").RenameThroughTheProfileAddedInThePane());
+            Assert.Equal("\\Invoice 8 True", ManagementHost.InServerDomain<IsolatedDesign>("WorkflowProfile").RenameThroughTheProfileAddedInThePane());
         }
     }
 }

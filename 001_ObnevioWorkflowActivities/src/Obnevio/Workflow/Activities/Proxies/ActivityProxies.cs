@@ -49,7 +49,9 @@ namespace Obnevio.Workflow.Activities.Proxies
         [ProfileSummary(null)]
         public Guid ProfileId
         {
-            get { return this.profileId; }
+            // An activity that names no profile works through the workflow's default one: the pane shows it, and the
+            // properties that need a profile (PropertyDependency on ProfileId) take it.
+            get { return this.profileId == Guid.Empty && this.WorkflowProfile != null ? this.WorkflowProfile.ProfileId : this.profileId; }
             set
             {
                 if (this.profileId == value)
@@ -106,6 +108,12 @@ namespace Obnevio.Workflow.Activities.Proxies
         protected virtual bool TreatProfileErrorAsWarning
         {
             get { return false; }
+        }
+
+        /// <summary>A copy keeps naming no profile where this activity names none.</summary>
+        public override object GetProperty(string propertyName)
+        {
+            return propertyName == ProfileIdPropertyName ? this.profileId : base.GetProperty(propertyName);
         }
 
         public override bool SetProperty(string propertyName, object value)
