@@ -7,12 +7,14 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using System.Workflow.ComponentModel.Compiler;
+using Obnevio.Connection.Lfso;
 using Obnevio.Project;
 using Obnevio.Workflow.Actions;
 using Obnevio.Workflow.Activities.AssignTag;
 using Obnevio.Workflow.Activities.CreateToken;
 using Obnevio.Workflow.Activities.DeleteEntry;
 using Obnevio.Workflow.Activities.Delay;
+using Obnevio.Workflow.Activities.FindEntry;
 using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Designer;
@@ -113,6 +115,25 @@ namespace Obnevio.Workflow.Tests.Designer
                 var step = (CreateTokenActivityProxy)document.Workflow.RootActivity.Children.Single();
                 step.CreateToken = new List<CreateTokenInformation> { new CreateTokenInformation("Amount", new[] { "5" }, false, Guid.NewGuid()) };
                 Assert.Equal("Tokens:" + Environment.NewLine + "\u2022 Assign 5 to %(Amount)", step.Description.Summary);
+            }
+        }
+
+        // A Find Entries step's summary on the canvas leaves out the extra columns, fields and sorting while none are chosen,
+        // and lists the chosen ones under their labels, never naming their option classes.
+        [Fact]
+        public void AFindEntriesSummaryListsOnlyTheChosenOptions()
+        {
+            WFSettings.Current = WFSettings.Current ?? new WFSettings();
+            using (MainForm form = new MainForm { Size = new Size(900, 700) })
+            {
+                DUIManager.Instance.Initialize(form);
+                IWorkflowUIDocument document = DUIManager.Instance.CreateNewCanvas(typeof(SequentialWorkflowCanvas), new LfSequentialWorkflowProxy(), "Listing");
+                DropFromToolbox(document, typeof(FindEntriesActivityProxy), 0);
+                var step = (FindEntriesActivityProxy)document.Workflow.RootActivity.Children.Single();
+                string summary = step.Description.Summary;
+                Assert.DoesNotContain("Options", summary);
+                step.AdditionalColumns = new AdditionalColumnOptions { Columns = new List<int> { (int)LFColumnType.CreateDate } };
+                Assert.Equal(summary + Environment.NewLine + "Additional properties:" + Environment.NewLine + "\u2022 Creation Date", step.Description.Summary);
             }
         }
 

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
@@ -127,14 +128,16 @@ namespace Obnevio.Workflow.ComponentModel
     public static class SummaryGenerationUtil
     {
         /// <summary>
-        /// The summary of one property: its summary attribute's, else its value as text (the
-        /// display name of an enumeration value); empty for a null value.
+        /// The summary of one property: its summary attribute's, else that on its value's class (its
+        /// own before its base class's), else its value as text (the display name of an enumeration
+        /// value); empty for a null value.
         /// </summary>
         public static string GetSummary(IActivityProxyEx activity, string propertyName)
         {
             object value = activity.GetProperty(propertyName);
             PropertyInfo property = activity.GetType().GetProperty(propertyName, BindingFlags.Instance | BindingFlags.Public);
             SummaryGenerationAttribute attribute = property == null ? null : (SummaryGenerationAttribute)Attribute.GetCustomAttribute(property, typeof(SummaryGenerationAttribute), true);
+            attribute = attribute ?? (value == null ? null : (SummaryGenerationAttribute)value.GetType().GetCustomAttributes(typeof(SummaryGenerationAttribute), true).FirstOrDefault());
             if (attribute != null)
                 return attribute.GetSummary(new ActivitySummaryContext(activity, propertyName, value, null)) ?? string.Empty;
             return SummaryGenerationAttribute.FormatValue(value);
@@ -287,7 +290,8 @@ namespace Obnevio.Workflow.ComponentModel
 
     /// <summary>
     /// The summary made by a format whose arguments are the values of the named properties (or,
-    /// with none named, the value itself); EmptyValueReplacement stands in for empty values.
+    /// with none named, the value itself); EmptyValueReplacement stands in for empty values. A value
+    /// whose own named properties are all empty (an option with nothing chosen) has no summary.
     /// </summary>
     public class FormatSummaryAttribute : SummaryGenerationAttribute
     {
@@ -306,6 +310,7 @@ namespace Obnevio.Workflow.ComponentModel
         public override string GetSummary(ActivitySummaryContext context)
         {
             List<object> args = new List<object>();
+            bool own = this.PropertyNames.Length > 0;
             if (this.PropertyNames.Length == 0)
             {
                 args.Add(FormatValue(context.Value));
@@ -316,12 +321,15 @@ namespace Obnevio.Workflow.ComponentModel
                 {
                     // A list item's summary (ListSummaryAttribute.ValueSummaryAttributeType) names the item's own properties.
                     PropertyInfo itemProperty = context.Value == null ? null : context.Value.GetType().GetProperty(property);
+                    own &= itemProperty != null;
                     args.Add(itemProperty != null ? FormatValue(itemProperty.GetValue(context.Value, null)) : context.Activity == null ? string.Empty : SummaryGenerationUtil.GetSummary(context.Activity, property));
                 }
             }
             for (int i = 0; i < args.Count; i++)
                 if (string.IsNullOrEmpty((string)args[i]) && this.EmptyValueReplacement != null)
                     args[i] = this.EmptyValueReplacement;
+            if (own && args.TrueForAll(arg => string.IsNullOrEmpty((string)arg)))
+                return string.Empty;
             return string.Format(CultureInfo.CurrentCulture, this.Format ?? "{0}", args.ToArray());
         }
     }
