@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
 using Obnevio.Project;
+using Obnevio.Workflow.Activities.Data;
+using Obnevio.Workflow.Activities.ForEach;
 using Obnevio.Workflow.Designer;
 using Obnevio.Workflow.Designer.UI;
 using Obnevio.Workflow.Tests.UI;
@@ -13,6 +15,20 @@ namespace Obnevio.Workflow.Tests.Designer
     // takes every error reported while the designer runs.
     public class DesignerWindowTests : IClassFixture<EditControlTests.Display>
     {
+        [Fact]
+        public void TheToolboxOffersForEachEntryAndTheDataStepsButNoHelperProxies()
+        {
+            WFSettings.Current = WFSettings.Current ?? new WFSettings();
+            using (MainForm form = new MainForm())
+            {
+                DUIManager.Instance.Initialize(form);
+                ActivityToolbox toolbox = DUIManager.Instance.Toolbox;
+                Assert.Equal("For Each Entry", toolbox.GetItemRepresentingDataKey(typeof(ForEachEntryActivityProxy).AssemblyQualifiedName).Name);
+                Assert.Equal("Insert Data", toolbox.GetItemRepresentingDataKey(typeof(InsertDataActivityProxy).AssemblyQualifiedName).Name);
+                Assert.Null(toolbox.GetItemRepresentingDataKey(typeof(Obnevio.Workflow.Activities.Proxies.SequenceActivityProxy).AssemblyQualifiedName));
+            }
+        }
+
         [Fact]
         public void AReportedErrorIsLoggedAndItsIdSelectsIt()
         {

@@ -14,7 +14,8 @@ namespace Obnevio.Workflow.Designer.UI
 {
     /// <summary>
     /// An activity type as the toolbox offers it: a designer proxy (ProxyFor) with the name,
-    /// description and categories its attributes give; DesignerVisible(false) hides it.
+    /// description and categories its attributes give; DesignerVisible(false) hides it (the
+    /// type's own visibility attribute over its base's).
     /// </summary>
     public class ActivityTypeInfo
     {
@@ -25,7 +26,7 @@ namespace Obnevio.Workflow.Designer.UI
             DisplayNameAttribute name = (DisplayNameAttribute)attributes[typeof(DisplayNameAttribute)];
             this.DisplayName = name == null || string.IsNullOrEmpty(name.DisplayName) ? type.Name : name.DisplayName;
             this.Description = ((DescriptionAttribute)attributes[typeof(DescriptionAttribute)]).Description;
-            DesignerVisibleAttribute visible = (DesignerVisibleAttribute)attributes[typeof(DesignerVisibleAttribute)];
+            DesignerVisibleAttribute visible = AttributeHelper.GetAttribute<DesignerVisibleAttribute>(type, true);
             this.IsVisible = visible == null || visible.Visible;
             List<string> categories = new List<string>();
             foreach (CategoryAttribute category in type.GetCustomAttributes(typeof(CategoryAttribute), true))
@@ -70,12 +71,12 @@ namespace Obnevio.Workflow.Designer.UI
             return item;
         }
 
-        /// <summary>The activity types of the assembly: its public, creatable designer proxies.</summary>
+        /// <summary>The activity types of the assembly: its public, creatable designer proxies (ProxyFor, their own or a base's) that carry a display name.</summary>
         public static IEnumerable<ActivityTypeInfo> GetActivityTypes(Assembly assembly)
         {
             foreach (Type type in assembly.GetExportedTypes())
                 if (!type.IsAbstract && typeof(IActivityProxyEx).IsAssignableFrom(type)
-                    && type.IsDefined(typeof(ProxyForAttribute), false) && type.GetConstructor(Type.EmptyTypes) != null)
+                    && type.IsDefined(typeof(ProxyForAttribute), true) && type.IsDefined(typeof(DisplayNameAttribute), true) && type.GetConstructor(Type.EmptyTypes) != null)
                     yield return new ActivityTypeInfo(type);
         }
     }
