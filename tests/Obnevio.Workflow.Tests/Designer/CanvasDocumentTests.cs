@@ -12,6 +12,7 @@ using Obnevio.Project;
 using Obnevio.Workflow.Actions;
 using Obnevio.Workflow.Activities.AssignTag;
 using Obnevio.Workflow.Activities.CreateToken;
+using Obnevio.Workflow.Activities.Data;
 using Obnevio.Workflow.Activities.DeleteEntry;
 using Obnevio.Workflow.Activities.Delay;
 using Obnevio.Workflow.Activities.FindEntry;
@@ -134,6 +135,22 @@ namespace Obnevio.Workflow.Tests.Designer
                 Assert.DoesNotContain("Options", summary);
                 step.AdditionalColumns = new AdditionalColumnOptions { Columns = new List<int> { (int)LFColumnType.CreateDate } };
                 Assert.Equal(summary + Environment.NewLine + "Additional properties:" + Environment.NewLine + "\u2022 Creation Date", step.Description.Summary);
+            }
+        }
+
+        // An Insert Data step dropped on the canvas is laid out with its summary: its columns' summary attribute
+        // is the one on its own property, over the one on the property it overrides (the two made the summary throw).
+        [Fact]
+        public void ADroppedInsertDataIsLaidOutWithItsSummary()
+        {
+            WFSettings.Current = WFSettings.Current ?? new WFSettings();
+            using (MainForm form = new MainForm { Size = new Size(900, 700) })
+            {
+                DUIManager.Instance.Initialize(form);
+                IWorkflowUIDocument document = DUIManager.Instance.CreateNewCanvas(typeof(SequentialWorkflowCanvas), new LfSequentialWorkflowProxy(), "Orders");
+                DropFromToolbox(document, typeof(InsertDataActivityProxy), 0);
+                Assert.IsType<InsertDataActivityProxy>(Assert.Single(document.Workflow.RootActivity.Children));
+                Assert.Empty(DUIManager.Instance.ErrorLog.Entries);
             }
         }
 

@@ -128,15 +128,15 @@ namespace Obnevio.Workflow.ComponentModel
     public static class SummaryGenerationUtil
     {
         /// <summary>
-        /// The summary of one property: its summary attribute's, else that on its value's class (its
-        /// own before its base class's), else its value as text (the display name of an enumeration
-        /// value); empty for a null value.
+        /// The summary of one property: its summary attribute's (an override's before the overridden
+        /// property's), else that on its value's class (its own before its base class's), else its
+        /// value as text (the display name of an enumeration value); empty for a null value.
         /// </summary>
         public static string GetSummary(IActivityProxyEx activity, string propertyName)
         {
             object value = activity.GetProperty(propertyName);
             PropertyInfo property = activity.GetType().GetProperty(propertyName, BindingFlags.Instance | BindingFlags.Public);
-            SummaryGenerationAttribute attribute = property == null ? null : (SummaryGenerationAttribute)Attribute.GetCustomAttribute(property, typeof(SummaryGenerationAttribute), true);
+            SummaryGenerationAttribute attribute = property == null ? null : (SummaryGenerationAttribute)Attribute.GetCustomAttributes(property, typeof(SummaryGenerationAttribute), true).FirstOrDefault();
             attribute = attribute ?? (value == null ? null : (SummaryGenerationAttribute)value.GetType().GetCustomAttributes(typeof(SummaryGenerationAttribute), true).FirstOrDefault());
             if (attribute != null)
                 return attribute.GetSummary(new ActivitySummaryContext(activity, propertyName, value, null)) ?? string.Empty;
