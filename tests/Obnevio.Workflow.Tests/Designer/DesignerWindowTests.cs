@@ -1,8 +1,13 @@
 using System;
 using System.Linq;
+using System.Windows.Forms;
 using Obnevio.Project;
+using Obnevio.UI.Properties;
 using Obnevio.Workflow.Activities.Data;
+using Obnevio.Workflow.Activities.FindEntry;
 using Obnevio.Workflow.Activities.ForEach;
+using Obnevio.Workflow.Activities.Proxies;
+using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Designer;
 using Obnevio.Workflow.Designer.UI;
 using Obnevio.Workflow.Tests.UI;
@@ -26,6 +31,39 @@ namespace Obnevio.Workflow.Tests.Designer
                 Assert.Equal("For Each Entry", toolbox.GetItemRepresentingDataKey(typeof(ForEachEntryActivityProxy).AssemblyQualifiedName).Name);
                 Assert.Equal("Insert Data", toolbox.GetItemRepresentingDataKey(typeof(InsertDataActivityProxy).AssemblyQualifiedName).Name);
                 Assert.Null(toolbox.GetItemRepresentingDataKey(typeof(Obnevio.Workflow.Activities.Proxies.SequenceActivityProxy).AssemblyQualifiedName));
+            }
+        }
+
+        // A For Each Entry step selected in the designer shows its Entries (the base's hidden Collection, shown by the
+        // override), which offers a Find Entries step's result to loop over; For Each File's, hidden itself, stays hidden.
+        [Fact]
+        public void AForEachEntryStepShowsItsEntriesWhichOfferAFindEntriesResult()
+        {
+            WFSettings.Current = WFSettings.Current ?? new WFSettings();
+            using (MainForm form = new MainForm())
+            {
+                DUIManager.Instance.Initialize(form);
+                // (The document tabs tell which document the pane follows once they have a window.)
+                Assert.NotEqual(IntPtr.Zero, form.Controls.Find("Documents", false).Single().Handle);
+                IWorkflowUIDocument document = DUIManager.Instance.CreateNewCanvas(typeof(SequentialWorkflowCanvas), new LfSequentialWorkflowProxy(), "Loop");
+                var root = (LfSequentialWorkflowProxyBase)document.Workflow.RootActivity;
+                var find = new FindEntriesActivityProxy { DisplayName = "Find" };
+                var loop = new ForEachEntryActivityProxy { DisplayName = "Loop" };
+                var files = new ForEachFileActivityProxy { DisplayName = "Files" };
+                root.AddChild(find);
+                root.AddChild(loop);
+                root.AddChild(files);
+                var pane = CanvasDocumentTests.Find<PropertyEditPanelContainer>(DUIManager.Instance.PropertiesViewer).Single();
+                document.WorkflowUI.SelectionManager.SelectActivity(loop, true);
+
+                PropertyEditPanel entries = pane.GetProperty(ForEachActivityProxyBase.CollectionPropertyName);
+                Assert.Equal("Entries", entries.Title);
+                ComboBox sources = CanvasDocumentTests.Find<ComboBox>((Control)entries.EditControl).Single();
+                sources.SelectedIndex = 1;
+                Assert.Equal(find.SafeName, loop.GetBinding(ForEachActivityProxyBase.CollectionPropertyName).BoundActivity);
+
+                document.WorkflowUI.SelectionManager.SelectActivity(files, true);
+                Assert.Null(pane.GetProperty(ForEachActivityProxyBase.CollectionPropertyName));
             }
         }
 

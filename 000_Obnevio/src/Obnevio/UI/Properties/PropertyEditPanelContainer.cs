@@ -512,7 +512,11 @@ namespace Obnevio.UI.Properties
                 foreach (PropertyDescriptor property in TypeDescriptor.GetProperties(this.selectedObject))
                 {
                     DesignerVisibleAttribute visible = (DesignerVisibleAttribute)property.Attributes[typeof(DesignerVisibleAttribute)];
-                    if (property.IsBrowsable && (visible == null || visible.Visible))
+                    // Browsable as the property's own declaration says: an override (a For Each step's Collection) shows
+                    // unless it is marked hidden itself, whatever the overridden property says.
+                    PropertyInfo declaration = property.ComponentType.GetProperty(property.Name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+                    BrowsableAttribute browsable = declaration == null ? (BrowsableAttribute)property.Attributes[typeof(BrowsableAttribute)] : (BrowsableAttribute)Attribute.GetCustomAttribute(declaration, typeof(BrowsableAttribute), false);
+                    if ((browsable == null || browsable.Browsable) && (visible == null || visible.Visible))
                         properties.Add(property);
                 }
                 properties.Sort((a, b) => Order(a).CompareTo(Order(b)));

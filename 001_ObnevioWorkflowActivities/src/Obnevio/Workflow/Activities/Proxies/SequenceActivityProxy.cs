@@ -17,6 +17,7 @@ namespace Obnevio.Workflow.Activities.Proxies
             AddInitialChildActivity(typeof(SequenceActivityProxy), 2);
         }
 
+        [System.ComponentModel.Browsable(false)]
         public override ChildrenExecutionStyle ExecutionStyle
         {
             get { return ChildrenExecutionStyle.Parallel; }
