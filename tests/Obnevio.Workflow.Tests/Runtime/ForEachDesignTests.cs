@@ -33,22 +33,9 @@ namespace Obnevio.Workflow.Tests.Runtime
             {
                 using (DesignedRun run = new DesignedRun(19109))
                 {
-                    var inbox = run.Repository.Create(null, run.Repository.Root, "Inbox", Obnevio.RepositoryServer.EntryKind.Folder, false);
-                    run.Repository.Create(null, inbox, "Invoice 7", Obnevio.RepositoryServer.EntryKind.Document, false);
-                    run.Repository.Create(null, inbox, "Invoice 8", Obnevio.RepositoryServer.EntryKind.Document, false);
-                    FindEntriesActivityProxy find = new FindEntriesActivityProxy { DisplayName = "Find", ProfileId = run.Profile.ProfileId };
-                    find.EntryPath.FindById = false;
-                    find.EntryPath.Path = "\\Inbox";
-                    find.FilterOptions.Types = FindEntriesTypeOptions.Documents;
-                    ForEachEntryActivityProxy loop = new ForEachEntryActivityProxy { DisplayName = "Loop" };
-                    LfSequentialWorkflowProxy designed = run.Design(find, loop);
-                    loop.SetBinding(ForEachActivityProxyBase.CollectionPropertyName, new ActivityBindingProxy(find, "OutputEntries"));
                     MoveEntryTaskActivityProxy shortcut = new MoveEntryTaskActivityProxy { DisplayName = "Shortcut", ProfileId = run.Profile.ProfileId };
-                    loop.AddChild(shortcut);
+                    LfSequentialWorkflowProxy designed = LoopOverInbox(run, new[] { "Invoice 7", "Invoice 8" }, shortcut);
                     shortcut.Options = new MoveEntryOptions { Action = MoveEntryAction.CreateShortcut, Destination = new EntryPath("\\Cases", EntryPathValidation.CreateIt) };
-                    shortcut.SetBinding("EntryInformation", new ActivityBindingProxy(loop, ForEachEntryActivityProxy.CurrentEntryPropertyName));
-                    // The server's UseLFSO option: listings go through LFSO 9, as in FindEntryTests.
-                    ConnectionInfo.DefaultLFSOVersion = LfsoVersion.Lfso90;
                     run.Complete(designed, null);
                     return new[] { "\\Cases\\Invoice 7", "\\Cases\\Invoice 8" }.Select(path => run.Repository.FindPath(path)?.IsShortcut == true).ToArray();
                 }
@@ -60,24 +47,34 @@ namespace Obnevio.Workflow.Tests.Runtime
                 using (DesignedRun run = new DesignedRun(19961))
                 {
                     run.Repository.AddTemplate("Invoice");
-                    var inbox = run.Repository.Create(null, run.Repository.Root, "Inbox", Obnevio.RepositoryServer.EntryKind.Folder, false);
-                    var bills = new[] { "Bill 1", "Bill 2" }.Select(name => run.Repository.Create(null, inbox, name, Obnevio.RepositoryServer.EntryKind.Document, false)).ToArray();
-                    FindEntriesActivityProxy find = new FindEntriesActivityProxy { DisplayName = "Find", ProfileId = run.Profile.ProfileId };
-                    find.EntryPath.FindById = false;
-                    find.EntryPath.Path = "\\Inbox";
-                    find.FilterOptions.Types = FindEntriesTypeOptions.Documents;
-                    ForEachEntryActivityProxy loop = new ForEachEntryActivityProxy { DisplayName = "Loop" };
-                    LfSequentialWorkflowProxy designed = run.Design(find, loop);
-                    loop.SetBinding(ForEachActivityProxyBase.CollectionPropertyName, new ActivityBindingProxy(find, "OutputEntries"));
                     AssignTemplateActivityProxy assign = new AssignTemplateActivityProxy { DisplayName = "Assign", ProfileId = run.Profile.ProfileId };
-                    loop.AddChild(assign);
+                    LfSequentialWorkflowProxy designed = LoopOverInbox(run, new[] { "Bill 1", "Bill 2" }, assign);
                     assign.Template = new TemplateProxyOptions { Action = AssignTemplateAction.AssignByName, TemplateName = "Invoice" };
-                    assign.SetBinding("EntryInformation", new ActivityBindingProxy(loop, ForEachEntryActivityProxy.CurrentEntryPropertyName));
-                    // The server's UseLFSO option, as in ShortcutEachEntryFound.
-                    ConnectionInfo.DefaultLFSOVersion = LfsoVersion.Lfso90;
                     run.Complete(designed, null);
-                    return bills.Select(bill => bill.TemplateId == 0 ? null : run.Repository.GetTemplate(bill.TemplateId).Name).ToArray();
+                    return new[] { "\\Inbox\\Bill 1", "\\Inbox\\Bill 2" }.Select(path => run.Repository.FindPath(path)).Select(bill => bill.TemplateId == 0 ? null : run.Repository.GetTemplate(bill.TemplateId).Name).ToArray();
                 }
+            }
+
+            /// <summary>
+            /// \Inbox holding the documents named, and a workflow whose Find Entries lists them and whose For Each Entry runs the body
+            /// on each (bound to the loop's current entry); the server's UseLFSO option on: listings go through LFSO 9, as in FindEntryTests.
+            /// </summary>
+            private static LfSequentialWorkflowProxy LoopOverInbox(DesignedRun run, string[] documents, IActivityProxyEx body)
+            {
+                var inbox = run.Repository.Create(null, run.Repository.Root, "Inbox", Obnevio.RepositoryServer.EntryKind.Folder, false);
+                foreach (string name in documents)
+                    run.Repository.Create(null, inbox, name, Obnevio.RepositoryServer.EntryKind.Document, false);
+                FindEntriesActivityProxy find = new FindEntriesActivityProxy { DisplayName = "Find", ProfileId = run.Profile.ProfileId };
+                find.EntryPath.FindById = false;
+                find.EntryPath.Path = "\\Inbox";
+                find.FilterOptions.Types = FindEntriesTypeOptions.Documents;
+                ForEachEntryActivityProxy loop = new ForEachEntryActivityProxy { DisplayName = "Loop" };
+                LfSequentialWorkflowProxy designed = run.Design(find, loop);
+                loop.SetBinding(ForEachActivityProxyBase.CollectionPropertyName, new ActivityBindingProxy(find, "OutputEntries"));
+                loop.AddChild(body);
+                body.SetBinding("EntryInformation", new ActivityBindingProxy(loop, ForEachEntryActivityProxy.CurrentEntryPropertyName));
+                ConnectionInfo.DefaultLFSOVersion = LfsoVersion.Lfso90;
+                return designed;
             }
 
             /// <summary>
