@@ -51,7 +51,11 @@ namespace Obnevio.Workflow.Activities.Proxies
         {
             // An activity that names no profile works through the workflow's default one: the pane shows it, and the
             // properties that need a profile (PropertyDependency on ProfileId) take it.
-            get { return this.profileId == Guid.Empty && this.WorkflowProfile != null ? this.WorkflowProfile.ProfileId : this.profileId; }
+            get
+            {
+                WorkflowConnectionProfile profile = this.profileId == Guid.Empty ? this.WorkflowProfile : null;
+                return profile == null ? this.profileId : profile.ProfileId;
+            }
             set
             {
                 if (this.profileId == value)
