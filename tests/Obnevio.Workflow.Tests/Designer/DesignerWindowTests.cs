@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Windows.Forms;
 using Obnevio.Project;
+using Obnevio.Workflow.Activities.Condition;
 using Obnevio.UI.Properties;
 using Obnevio.Workflow.Activities.Data;
 using Obnevio.Workflow.Activities.FindEntry;
@@ -12,6 +13,7 @@ using Obnevio.Workflow.Designer;
 using Obnevio.Workflow.Designer.UI;
 using Obnevio.Workflow.Tests.UI;
 using Obnevio.Workflow.UI;
+using Obnevio.Workflow.UI.Conditions;
 using Xunit;
 
 namespace Obnevio.Workflow.Tests.Designer
@@ -64,6 +66,36 @@ namespace Obnevio.Workflow.Tests.Designer
 
                 document.WorkflowUI.SelectionManager.SelectActivity(files, true);
                 Assert.Null(pane.GetProperty(ForEachActivityProxyBase.CollectionPropertyName));
+            }
+        }
+
+        // A Conditional Sequence dropped on the canvas edits its condition in the pane: Add offers the step's kinds of
+        // conditions, and the value of the one added is typed in the condition's grid; the step then holds the condition.
+        [Fact]
+        public void AConditionalSequenceTakesItsConditionFromThePane()
+        {
+            WFSettings.Current = WFSettings.Current ?? new WFSettings();
+            using (MainForm form = new MainForm())
+            {
+                DUIManager.Instance.Initialize(form);
+                // (The document tabs tell which document the pane follows once they have a window.)
+                Assert.NotEqual(IntPtr.Zero, form.Controls.Find("Documents", false).Single().Handle);
+                IWorkflowUIDocument document = DUIManager.Instance.CreateNewCanvas(typeof(SequentialWorkflowCanvas), new LfSequentialWorkflowProxy(), "Invoices");
+                CanvasDocumentTests.DropFromToolbox(document, typeof(ConditionalSequenceActivityProxy), 0);
+                var branch = Assert.IsType<ConditionalSequenceActivityProxy>(Assert.Single(document.Workflow.RootActivity.Children));
+                var pane = CanvasDocumentTests.Find<PropertyEditPanelContainer>(DUIManager.Instance.PropertiesViewer).Single();
+
+                ConditionExEditor editor = Assert.IsType<ConditionExEditControl>(pane.GetProperty("Condition").EditControl).Editor;
+                var kinds = (ContextMenuStrip)typeof(ConditionExEditor).GetField("uxKinds", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(editor);
+                kinds.Items.Cast<ToolStripItem>().Single(k => k.Text == "EntryTemplateConditionProxy").PerformClick();
+                PropertyGrid grid = CanvasDocumentTests.Find<PropertyGrid>(editor).Single();
+                System.ComponentModel.PropertyDescriptor value = System.ComponentModel.TypeDescriptor.GetProperties(grid.SelectedObject)["Value"];
+                value.SetValue(grid.SelectedObject, value.Converter.ConvertFromString("Invoice"));
+                typeof(PropertyGrid).GetMethod("OnPropertyValueChanged", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(grid, new object[] { new PropertyValueChangedEventArgs(grid.SelectedGridItem, null) });
+
+                var clause = Assert.Single(branch.Condition.EntryConditions);
+                Assert.Equal(Obnevio.Workflow.BusinessProcess.Filters.EntryConditionType.Template, clause.ConditionType);
+                Assert.Equal("Invoice", clause.Value);
             }
         }
 

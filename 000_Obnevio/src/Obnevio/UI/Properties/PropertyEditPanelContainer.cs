@@ -171,6 +171,8 @@ namespace Obnevio.UI.Properties
                 return new EditCheckboxControl();
             if (type.IsEnum && !type.IsDefined(typeof(FlagsAttribute), false))
                 return new EditRadioEnumControl(type);
+            if (typeof(Obnevio.Workflow.ComponentModel.CompositeConditionEx).IsAssignableFrom(type))
+                return new Obnevio.Workflow.UI.Conditions.ConditionExEditControl();
             return new EditTextControl();
         }
     }

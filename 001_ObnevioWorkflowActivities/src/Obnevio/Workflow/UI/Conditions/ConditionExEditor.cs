@@ -267,6 +267,54 @@ namespace Obnevio.Workflow.UI.Conditions
         }
     }
 
+    /// <summary>
+    /// Edits a step's condition (a Conditional Sequence's, a branch's, a loop's) in the properties pane: a ConditionExEditor
+    /// over a copy of it, the step as its factory. Each change sets a new copy, as the steps note a new condition by reference.
+    /// </summary>
+    public class ConditionExEditControl : Obnevio.UI.EditPanel.EditPanelControlBase
+    {
+        private readonly ConditionExEditor editor = new ConditionExEditor { Dock = DockStyle.Fill };
+        private bool loading;
+
+        public ConditionExEditControl()
+        {
+            this.Height = 240;
+            this.Controls.Add(this.editor);
+            this.editor.ConditionChanged += (s, e) => { if (!this.loading) this.Save(); };
+        }
+
+        public ConditionExEditor Editor
+        {
+            get { return this.editor; }
+        }
+
+        protected override void LoadInternal()
+        {
+            this.loading = true;
+            try
+            {
+                this.editor.Provider = this.Context;
+                this.editor.Factory = this.Context == null ? null : this.Context.Instance as IConditionExFactory;
+                this.editor.Condition = this.Value == null ? null : (CompositeConditionEx)((CompositeConditionEx)this.Value).Clone();
+            }
+            finally
+            {
+                this.loading = false;
+            }
+        }
+
+        protected override void SaveInternal()
+        {
+            this.Value = this.editor.Condition == null ? null : this.editor.Condition.Clone();
+        }
+
+        protected override void OnReadOnlyChanged()
+        {
+            base.OnReadOnlyChanged();
+            this.editor.ReadOnly = this.ReadOnly;
+        }
+    }
+
     /// <summary>The label of a <see cref="ConditionExViewer"/>: the text of the condition it shows.</summary>
     public class ConditionLabel : Label
     {
