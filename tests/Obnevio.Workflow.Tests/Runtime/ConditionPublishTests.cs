@@ -143,6 +143,20 @@ namespace Obnevio.Workflow.Tests.Runtime
             Assert.Contains("The activity 'Loop' has iterated 3 times. This is too many iterations as the limit is 3.", result[3]);
         }
 
+        // A field condition made in the editor is saved with its field's name and type: a number field compares as a
+        // number (10 is greater than 9; as text it is not).
+        [Fact]
+        public void FieldConditionComparesAsItsFieldsType()
+        {
+            IConditionExFactory factory = new ConditionalSequenceActivityProxy();
+            EntryFieldConditionProxy amount = (EntryFieldConditionProxy)factory.CreateCondition(typeof(EntryFieldConditionProxy), factory.CreateBlankCondition());
+            amount.FieldName = "Amount";
+            amount.FieldType = MetadataFieldType.Numeric;
+            amount.Operator = EntryConditionOperator.GreaterThan;
+            amount.Value = "9";
+            Assert.True(amount.EvaluteAgainst(new MetadataFilterData(new EntryFilterData(), field => field == "Amount" ? "10" : null, tag => false), true));
+        }
+
         // An activity waiting on its condition is saved with the instance (persistence, a loop's copy of its body) and read back whole.
         [Fact]
         public void ConditionOfAWaitingActivityIsSavedWithTheInstance()

@@ -1,3 +1,5 @@
+using System;
+using System.Xml;
 using Obnevio.Workflow.BusinessProcess.Filters;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.Conditions;
@@ -33,11 +35,39 @@ namespace Obnevio.Workflow.Conditions.Proxies
         public bool AllowChangeOperator { get; set; }
     }
 
-    public class EntryFieldConditionProxy : EntryConditionProxy { }
+    /// <summary>A condition on a field's value, saved with the field's name and type as the metadata field filter reads them.</summary>
+    public class EntryFieldConditionProxy : EntryConditionProxy
+    {
+        public EntryFieldConditionProxy() : base(EntryConditionType.Field) { }
+
+        public string FieldName { get; set; }
+
+        public MetadataFieldType FieldType { get; set; }
+
+        protected override void SaveXmlInternal(XmlElement myElement, IServiceProvider provider)
+        {
+            myElement.SetAttribute("FieldType", this.FieldType.ToString());
+            myElement.SetAttribute("FieldName", this.FieldName);
+        }
+    }
+
     public class EntryNameConditionProxy : EntryConditionProxy { public EntryNameConditionProxy() : base(EntryConditionType.Name) { } }
     public class EntryParentConditionProxy : EntryConditionProxy { public EntryParentConditionProxy() : base(EntryConditionType.Parent) { } }
     public class EntryPathConditionProxy : EntryConditionProxy { public EntryPathConditionProxy() : base(EntryConditionType.Path) { } }
-    public class EntryTagConditionProxy : EntryConditionProxy { public EntryTagConditionProxy() : base(EntryConditionType.Tag) { } }
+
+    /// <summary>A condition on whether a tag is set, saved with the tag's name as the metadata tag filter reads it.</summary>
+    public class EntryTagConditionProxy : EntryConditionProxy
+    {
+        public EntryTagConditionProxy() : base(EntryConditionType.Tag) { }
+
+        public string TagName { get; set; }
+
+        protected override void SaveXmlInternal(XmlElement myElement, IServiceProvider provider)
+        {
+            myElement.SetAttribute("Tag", this.TagName);
+        }
+    }
+
     public class EntryTemplateConditionProxy : EntryConditionProxy { public EntryTemplateConditionProxy() : base(EntryConditionType.Template) { } }
     public class EntryVolumeConditionProxy : EntryConditionProxy { }
     public class IsRecordConditionProxy : EntryConditionProxy { }
