@@ -23,6 +23,7 @@ namespace Obnevio.Workflow.BusinessProcess.Filters
         /// <summary>
         /// Gets value
         /// </summary>
+        [System.ComponentModel.TypeConverter(typeof(System.ComponentModel.StringConverter))]
         public object Value { get; set; }
 
         /// <summary>
