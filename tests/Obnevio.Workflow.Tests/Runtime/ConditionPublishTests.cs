@@ -59,6 +59,23 @@ namespace Obnevio.Workflow.Tests.Runtime
                 }
             }
 
+            /// <summary>The branches that ran (each notes its name in Ran) on a one-page pdf, Match, and on a document with neither, Plain.</summary>
+            public string[] DecideOnTheDocument()
+            {
+                using (DesignedRun run = new DesignedRun(19604))
+                {
+                    var match = run.Repository.Create(null, run.Repository.Root, "Match", EntryKind.Document, false);
+                    match.Extension = "pdf";
+                    match.MimeType = "application/pdf";
+                    match.Pages.Add(new Obnevio.RepositoryServer.Page());
+                    var plain = run.Repository.Create(null, run.Repository.Root, "Plain", EntryKind.Document, false);
+                    LfSequentialWorkflowProxy designed = run.Design(Sequence(run, "Pdf", "pdf", typeof(DocExtensionConditionProxy), EntryConditionOperator.Equals),
+                        Sequence(run, "Paged", "0", typeof(DocPageCountConditionProxy), EntryConditionOperator.GreaterThan));
+                    return new[] { match, plain }.Select(entry => run.Complete(designed, entry).WorkflowDefinition)
+                        .Select(root => WorkflowTokenManager.ForActivity(root).ResolveTokens(root, "%(Lane)")).ToArray();
+                }
+            }
+
             /// <summary>The token the loop's body added to in each pass, for a loop its limit ends and one its condition ends (and that entry's name).</summary>
             public string[] RepeatWhileTheEntryMatches()
             {
@@ -103,26 +120,26 @@ namespace Obnevio.Workflow.Tests.Runtime
                 }
             }
 
-            // A conditional sequence that makes its lane token when the entry's name starts with the prefix.
-            private static ConditionalSequenceActivityProxy Sequence(DesignedRun run, string name, string namePrefix)
+            // A conditional sequence that adds its name to the lane token when its condition holds (by default: the entry's name starts with the value).
+            private static ConditionalSequenceActivityProxy Sequence(DesignedRun run, string name, string value, Type kind = null, EntryConditionOperator op = EntryConditionOperator.StartsWith)
             {
                 ConditionalSequenceActivityProxy sequence = new ConditionalSequenceActivityProxy { DisplayName = name, ProfileId = run.Profile.ProfileId };
                 sequence.Condition = ((IConditionExFactory)sequence).CreateRootCondition();
-                sequence.Condition.EntryConditions.Add(Condition(sequence, EntryConditionOperator.StartsWith, namePrefix));
+                sequence.Condition.EntryConditions.Add(Condition(sequence, op, value, kind));
                 CreateTokenActivityProxy lane = new CreateTokenActivityProxy { DisplayName = name + "Lane" };
-                lane.CreateToken.Add(new CreateTokenInformation("Lane", new[] { name }, false, Guid.NewGuid()));
+                lane.CreateToken.Add(new CreateTokenInformation("Lane", new[] { "%(Lane)" + name }, false, Guid.NewGuid()));
                 sequence.AddChild(lane);
                 return sequence;
             }
         }
 
-        // A condition on the entry's name, made by the activity's own factory.
-        private static ConditionEx Condition(IConditionExFactory factory, EntryConditionOperator op, string value)
+        // A condition of the kind (by default: on the entry's name), made by the activity's own factory.
+        private static ConditionEx Condition(IConditionExFactory factory, EntryConditionOperator op, string value, Type kind = null)
         {
-            ConditionEx byName = factory.CreateCondition(typeof(EntryNameConditionProxy), factory.CreateBlankCondition());
-            byName.Operator = op;
-            byName.Value = value;
-            return byName;
+            ConditionEx condition = factory.CreateCondition(kind ?? typeof(EntryNameConditionProxy), factory.CreateBlankCondition());
+            condition.Operator = op;
+            condition.Value = value;
+            return condition;
         }
 
         [Fact]
@@ -131,6 +148,13 @@ namespace Obnevio.Workflow.Tests.Runtime
             string[] result = ManagementHost.InServerDomain<IsolatedRun>("Condition").DecideOnTheEntry();
             Assert.Equal("Pens", result[0]);
             Assert.Equal("<Parameters><Parameter Name=\"Lane\" Type=\"Single\"><Value>Pens</Value></Parameter></Parameters>", result[1]);
+        }
+
+        // The conditions on a document's electronic file extension and page count decide which sequences run on it.
+        [Fact]
+        public void DesignedConditionsOnTheDocumentDecideWhichSequencesRun()
+        {
+            Assert.Equal(new[] { "PdfPaged", "" }, ManagementHost.InServerDomain<IsolatedRun>("Document").DecideOnTheDocument());
         }
 
         // The loop's limit ends a loop whose condition keeps holding, and the loop tells its name, passes and limit; a

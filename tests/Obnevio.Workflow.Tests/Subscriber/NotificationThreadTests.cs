@@ -8,9 +8,12 @@ using System.Threading;
 using Obnevio.Connection;
 using Obnevio.Connection.Lfso;
 using Obnevio.RepositoryServer;
+using Obnevio.Workflow.BusinessProcess.Filters;
 using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.ComponentModel.Conditions.Rules;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.ComponentModel.DataContracts.Creation;
+using Obnevio.Workflow.Conditions.Proxies;
 using Obnevio.Workflow.Objects;
 using Obnevio.Workflow.Subscriber.Runtime;
 using Obnevio.Workflow.Subscriber.Runtime.Evaluators;
@@ -36,6 +39,7 @@ namespace Obnevio.Workflow.Tests.Subscriber
                 var repository = Server.Open("localhost").CreateRepository(Profile.Repository, "admin", "secret");
                 repository.AddField("Customer", 1);
                 repository.AddTemplate("Invoice", "Customer");
+                repository.AddTag("Approved", false);
                 using (LFConnection connection = LFConnection.OpenConnection(Profile.ToConnectionInfo(), LfsoVersion.RepositoryAccess102))
                 {
                     LFDatabase db = connection.Repository;
@@ -71,6 +75,25 @@ namespace Obnevio.Workflow.Tests.Subscriber
                     return doc.ID;
                 }
             }
+
+            /// <summary>\Inbox\Match: an Invoice of the customer Acme, tagged Approved; \Inbox\Plain: none of these.</summary>
+            public int CreateMatchAndPlain()
+            {
+                using (LFConnection connection = LFConnection.OpenConnection(Profile.ToConnectionInfo(), LfsoVersion.RepositoryAccess102))
+                {
+                    LFDatabase db = connection.Repository;
+                    var match = (ILFDocument)db.CreateNewEntry(LFEntryType.Document);
+                    match.Create("Match", (ILFFolder)db.GetEntryByPath("\\Inbox"), null, false);
+                    LFFieldData fields = match.FieldData;
+                    fields.Template = db.GetTemplateByName("Invoice");
+                    fields.SetFieldValue("Customer", "Acme");
+                    fields.Update();
+                    match.TagData.AddTag(db.GetTagByName("Approved"), "");
+                    var plain = (ILFDocument)db.CreateNewEntry(LFEntryType.Document);
+                    plain.Create("Plain", (ILFFolder)db.GetEntryByPath("\\Inbox"), null, false);
+                    return match.ID;
+                }
+            }
         }
 
         public class SubscriberSide : MarshalByRefObject
@@ -90,19 +113,19 @@ namespace Obnevio.Workflow.Tests.Subscriber
                     && SpinWait.SpinUntil(() => thread.Tracker.Notifications.LastEventProcessed == -1, TimeSpan.FromSeconds(10));
             }
 
-            /// <summary>The entries of <paramref name="starting"/> starting-rule items, each evaluated against a rule that starts
-            /// on a changed entry in \Inbox (its creation service at <paramref name="address"/>), the entries and
+            /// <summary>The entries of <paramref name="starting"/> starting-rule items, each evaluated against the rules (by default
+            /// one that starts on a changed entry in \Inbox; their creation service at <paramref name="address"/>), the entries and
             /// folders of <paramref name="parent"/> parent-condition items, and the events counted.</summary>
-            public string[] Queued(int starting, int parent, string address = null)
+            public string[] Queued(int starting, int parent, string address = null, params WorkflowStartingRuleInfo[] rules)
             {
-                var rule = new WorkflowStartingRuleInfo
+                var changed = new WorkflowStartingRuleInfo
                 {
                     Name = "Changed", WorkflowId = 8, WorkflowName = "Review change", IsActive = true, TriggerOnEntry = true, CreationTrigger = CreationTriggers.MetadataChanged,
                     ConditionXml = "<Composite Conjunction=\"true\" Negated=\"false\"><Condition Operator=\"Equals\" Value=\"\\Inbox\" Type=\"Path\" /></Composite>",
                 };
                 try
                 {
-                    using (LFConnection connection = LFConnection.OpenConnection(Profile.ToConnectionInfo(), LfsoVersion.Lfso90))
+                    using (LFConnection connection = LFConnection.OpenConnection(Profile.ToConnectionInfo(), context.LfsoVersion))
                     using (var tracker = new SubscriberUsageTracker(true, Profile.Repository))
                     {
                         var queued = Enumerable.Range(0, starting + parent).Select(i =>
@@ -114,7 +137,7 @@ namespace Obnevio.Workflow.Tests.Subscriber
                                     var item = new EvaluationItem(message);
                                     item.Load();
                                     if (i < starting && address != null)
-                                        new StartingRuleEvaluator(connection, Profile, item, new List<ConditionStartingRule> { new ConditionStartingRule(rule, address) }, tracker) { TraceConditions = false }.Run();
+                                        new StartingRuleEvaluator(connection, Profile, item, (rules.Length == 0 ? new[] { changed } : rules).Select(rule => new ConditionStartingRule(rule, address)).ToList(), tracker) { TraceConditions = false }.Run();
                                     return item.EntryId + " " + item.ParentPath;
                                 }
                             }
@@ -182,6 +205,46 @@ namespace Obnevio.Workflow.Tests.Subscriber
                 Assert.True(queue.Received.TryTake(out WorkflowCreationDetails started, TimeSpan.FromSeconds(10)));
                 Assert.Equal("\\Inbox\\Fielded", started.Parameters["LfEntryPath"]);
                 Assert.False(queue.Received.TryTake(out started, TimeSpan.FromSeconds(2)));
+            }
+            finally
+            {
+                host.Close();
+            }
+        }
+
+        /// <summary>A rule that starts on an entry's creation when its condition holds, made as the publishing wizard's editor makes it.</summary>
+        static WorkflowStartingRuleInfo Rule(string name, Type kind, EntryConditionOperator op, string value)
+        {
+            var factory = new RuleFactory { IsCreationEvent = true };
+            CompositeConditionEx root = factory.CreateRootCondition();
+            ConditionEx condition = factory.CreateCondition(kind, factory.CreateBlankCondition());
+            condition.Operator = op;
+            condition.Value = value;
+            root.Add(condition);
+            return new WorkflowStartingRuleInfo { Name = name, WorkflowId = 9, WorkflowName = name, IsActive = true, TriggerOnEntry = true,
+                CreationTrigger = CreationTriggers.AddEntry, ConditionXml = ConditionSerializer.SaveCondition(root) };
+        }
+
+        // Rules on the creation of an entry in another process, made in the publishing wizard's editor: what the subscriber
+        // reads of the entry decides which of them start on it.
+        [Fact]
+        public void TemplateDecidesTheRulesThatStartOnEntriesCreatedInAnotherProcess()
+        {
+            var queue = new StartingRuleTests.CreationQueue();
+            string address = "http://localhost:19605/Workflow/CreationService";
+            var host = new ServiceHost(queue);
+            host.AddServiceEndpoint(typeof(ICreationService), new BasicHttpBinding(), address);
+            host.Open();
+            try
+            {
+                // Match's creation and its save each queue one starting-rule item, Plain's creation one.
+                Notified(other => other.CreateMatchAndPlain(), (subscriber, id) => subscriber.Queued(3, 0, address,
+                    Rule("Invoice", typeof(EntryTemplateConditionProxy), EntryConditionOperator.Equals, "Invoice"),
+                    Rule("Other", typeof(EntryTemplateConditionProxy), EntryConditionOperator.DoesNotEqual, "Invoice")));
+                var started = new List<string>();
+                while (queue.Received.TryTake(out WorkflowCreationDetails start, TimeSpan.FromSeconds(5)))
+                    started.Add(start.RuleName + " " + start.Parameters["LfEntryPath"]);
+                Assert.Equal(new[] { "Invoice \\Inbox\\Match", "Other \\Inbox\\Plain" }, started.OrderBy(start => start, StringComparer.Ordinal));
             }
             finally
             {

@@ -63,11 +63,7 @@ namespace Obnevio.Workflow.ComponentModel
             data.User = entryEvent.UserName;
             data.EntryFullPath = entryEvent.FullPath;
             if (entryEvent.Entry != null)
-            {
-                EntryTypeChoices type;
-                Enum.TryParse(entryEvent.Entry.EntryType.ToString(), out type);
-                data.EntryType = type;
-            }
+                data = EntryConditionData.Describe(entryEvent.Entry, data);
             return Evaluate(data, trace);
         }
 

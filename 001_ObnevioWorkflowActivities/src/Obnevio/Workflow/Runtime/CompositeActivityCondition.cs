@@ -95,13 +95,7 @@ namespace Obnevio.Workflow.Runtime
 
         private bool Evaluate(ILFEntry entry, ConditionTraceContext trace)
         {
-            EntryFilterData data = new EntryFilterData { EntryFullPath = entry.FullPath };
-            EntryTypeChoices type;
-            Enum.TryParse(entry.EntryType.ToString(), out type);
-            data.EntryType = type;
-            ILFHasTemplate withFields = entry as ILFHasTemplate;
-            if (withFields != null && withFields.FieldData.Template != null)
-                data.EntryTemplateName = withFields.FieldData.Template.Name;
+            EntryFilterData data = EntryConditionData.Describe(entry, new EntryFilterData { EntryFullPath = entry.FullPath });
             return (Condition == null || Condition.Evaluate(data, trace)) != IsNegated;
         }
 

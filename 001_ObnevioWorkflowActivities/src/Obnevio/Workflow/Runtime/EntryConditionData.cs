@@ -1,0 +1,36 @@
+using System;
+using System.Linq;
+using Obnevio.Connection.Lfso;
+using Obnevio.Workflow.BusinessProcess.Filters;
+
+namespace Obnevio.Workflow.Runtime
+{
+    /// <summary>
+    /// An entry as the conditions of starting rules and activities are evaluated against it, described as the server's
+    /// client rules describe a starting entry (ClientRuleRequirementsCheck): its type, template name, and a document's
+    /// electronic file extension, MIME type and page count; its field values and tags read when a condition asks.
+    /// </summary>
+    public static class EntryConditionData
+    {
+        /// <summary>The path and user that <paramref name="data"/> holds, with what the entry tells.</summary>
+        public static MetadataFilterData Describe(ILFEntry entry, EntryFilterData data)
+        {
+            EntryTypeChoices type;
+            Enum.TryParse(entry.EntryType.ToString(), out type);
+            data.EntryType = type;
+            ILFHasTemplate withFields = entry as ILFHasTemplate;
+            if (withFields != null && withFields.FieldData.Template != null)
+                data.EntryTemplateName = withFields.FieldData.Template.Name;
+            ILFDocument document = entry as ILFDocument;
+            if (document != null)
+            {
+                data.Extension = document.ElectFile.Extension;
+                data.Mimetype = document.ElectFile.Mimetype;
+                data.PageCount = document.Pages.Count;
+            }
+            return new MetadataFilterData(data,
+                field => withFields == null ? null : withFields.FieldData.GetFieldValue(field),
+                tag => entry.TagData.Any(set => string.Equals(set.Name, tag, StringComparison.OrdinalIgnoreCase)));
+        }
+    }
+}
