@@ -48,7 +48,7 @@ namespace Obnevio.Workflow.Properties
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to History entry.
+        ///   Looks up a localized string similar to {11}.
         /// </summary>
         internal static string HistoryEntry
         {
@@ -56,7 +56,7 @@ namespace Obnevio.Workflow.Properties
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Starting history entry.
+        ///   Looks up a localized string similar to {12}.
         /// </summary>
         internal static string StartingHistoryEntry
         {
@@ -64,7 +64,7 @@ namespace Obnevio.Workflow.Properties
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Activity error.
+        ///   Looks up a localized string similar to {20}.
         /// </summary>
         internal static string ActivityError
         {
@@ -72,7 +72,7 @@ namespace Obnevio.Workflow.Properties
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Activity warning.
+        ///   Looks up a localized string similar to {21}.
         /// </summary>
         internal static string ActivityWarning
         {
@@ -80,7 +80,7 @@ namespace Obnevio.Workflow.Properties
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Activity information.
+        ///   Looks up a localized string similar to {22}.
         /// </summary>
         internal static string ActivityInformation
         {

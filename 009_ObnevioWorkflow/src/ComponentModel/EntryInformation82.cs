@@ -146,14 +146,12 @@ namespace Obnevio.Workflow.ComponentModel
             this.FullPath = reader.ReadElementContentAsString();
         }
 
+        /// <summary>An entry as the tracking search hands it on: the object serializer's "EntryInformation" element.</summary>
         public static EntryInformation82 DeserializeFromXml(string xml)
         {
             using (XmlReader reader = XmlReader.Create(new StringReader(xml)))
             {
-                reader.MoveToContent();
-                EntryInformation82 entry = new EntryInformation82();
-                entry.ReadXml(reader);
-                return entry;
+                return ObjectSerializer.Instance.Deserialize<EntryInformation82>(reader, XmlElementName);
             }
         }
     }

@@ -4,8 +4,10 @@ using System.Linq;
 using System.Xml.Linq;
 using Obnevio.RepositoryServer;
 using Obnevio.Workflow.Activities.CreateToken;
+using Obnevio.Workflow.Activities.MoveEntry;
 using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.Activities.RenameEntry;
+using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Objects.Instances;
 using Xunit;
 
@@ -50,7 +52,9 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                 using (DesignedRun run = new DesignedRun(19472))
                 using (var connection = new WorkflowConnection(WorkflowApplication.Default, run.Registration, "Report"))
                 {
-                    LfSequentialWorkflowProxy designed = run.Design(new RenameEntryActivityProxy { DisplayName = "Rename", ProfileId = run.Profile.ProfileId, NewName = "bad*name?<x>" });
+                    LfSequentialWorkflowProxy designed = run.Design(
+                        new MoveEntryTaskActivityProxy { DisplayName = "Copy", ProfileId = run.Profile.ProfileId, Action = MoveEntryAction.Copy, NewPath = new EntryPath("\\Cases", EntryPathValidation.CreateIt) },
+                        new RenameEntryActivityProxy { DisplayName = "Rename", ProfileId = run.Profile.ProfileId, NewName = "bad*name?<x>" });
                     Guid instanceId = run.Run(designed, run.Repository.Create(null, run.Repository.Root, "Order", EntryKind.Document, false)).WorkflowInstance.InstanceId;
                     connection.Connect();
                     string file = Path.GetTempFileName();
@@ -68,15 +72,18 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
         }
 
         // A step's error is under its activity (tracked by its name, without an activity id); the starting entry, with its
-        // path, and the workflow-level copy of the error are under the root activity.
+        // path, and the workflow-level copy of the error are under the root activity; each by its category. The entry that a
+        // step tracks (the Copy step's copy) is given as the report's Entry element.
         [Fact]
         public void ReportShowsTheFailedStepsErrorAndTheStartingEntry()
         {
             XElement[] activities = XElement.Parse(ManagementHost.InServerDomain<IsolatedRun>("Failed report").ReportFailedRun()).Element("Activities").Elements("Activity").ToArray();
-            Assert.Equal(new[] { "Invalid entry name: 'bad*name?<x>'." }, activities.Single(a => (string)a.Attribute("Name") == "Rename").Elements("Message").Select(m => m.Value));
-            string[] root = activities.Single(a => (bool)a.Attribute("Root")).Elements("Message").Select(m => m.Value).ToArray();
-            Assert.Contains(root, m => m.Contains("<FullPath>\\Order</FullPath>"));
-            Assert.Contains("Invalid entry name: 'bad*name?<x>'.", root);
+            Func<string, XElement[]> messages = name => activities.Single(a => name == null ? (bool)a.Attribute("Root") : (string)a.Attribute("Name") == name).Elements("Message").ToArray();
+            Assert.Equal(new[] { "Terminated Invalid entry name: 'bad*name?<x>'." }, messages("Rename").Select(m => m.Attribute("Status").Value + " " + m.Value));
+            Assert.Contains(messages(null), m => m.Attribute("Status").Value == "EntryId" && m.Value.Contains("<FullPath>\\Order</FullPath>"));
+            Assert.Contains(messages(null), m => m.Attribute("Status").Value == "Terminated" && m.Value == "Invalid entry name: 'bad*name?<x>'.");
+            XElement copy = messages("Copy").Single(m => m.Attribute("Status").Value == "EntryGuid").Element("Entry");
+            Assert.Equal("\\Cases Order", copy.Attribute("Path").Value + " " + copy.Attribute("Name").Value);
         }
     }
 }
