@@ -59,18 +59,22 @@ namespace Obnevio.Workflow.Tests.Runtime
                 }
             }
 
-            /// <summary>The branches that ran (each notes its name in Ran) on a one-page pdf, Match, and on a document with neither, Plain.</summary>
+            /// <summary>The branches that ran (each adds its name to Lane) on a one-page pdf of the customer Acme, Match, and on a document with none of these, Plain.</summary>
             public string[] DecideOnTheDocument()
             {
                 using (DesignedRun run = new DesignedRun(19604))
                 {
+                    run.Repository.AddField("Customer", 1);
                     var match = run.Repository.Create(null, run.Repository.Root, "Match", EntryKind.Document, false);
                     match.Extension = "pdf";
                     match.MimeType = "application/pdf";
                     match.Pages.Add(new Obnevio.RepositoryServer.Page());
+                    run.Repository.SetField(null, match, "Customer", new[] { "Acme" });
                     var plain = run.Repository.Create(null, run.Repository.Root, "Plain", EntryKind.Document, false);
+                    ConditionalSequenceActivityProxy acme = Sequence(run, "Acme", "Acme", typeof(EntryFieldConditionProxy), EntryConditionOperator.Equals);
+                    ((EntryFieldConditionProxy)acme.Condition.EntryConditions[0]).FieldName = "Customer";
                     LfSequentialWorkflowProxy designed = run.Design(Sequence(run, "Pdf", "pdf", typeof(DocExtensionConditionProxy), EntryConditionOperator.Equals),
-                        Sequence(run, "Paged", "0", typeof(DocPageCountConditionProxy), EntryConditionOperator.GreaterThan));
+                        Sequence(run, "Paged", "0", typeof(DocPageCountConditionProxy), EntryConditionOperator.GreaterThan), acme);
                     return new[] { match, plain }.Select(entry => run.Complete(designed, entry).WorkflowDefinition)
                         .Select(root => WorkflowTokenManager.ForActivity(root).ResolveTokens(root, "%(Lane)")).ToArray();
                 }
@@ -150,11 +154,11 @@ namespace Obnevio.Workflow.Tests.Runtime
             Assert.Equal("<Parameters><Parameter Name=\"Lane\" Type=\"Single\"><Value>Pens</Value></Parameter></Parameters>", result[1]);
         }
 
-        // The conditions on a document's electronic file extension and page count decide which sequences run on it.
+        // The conditions on a document's electronic file extension, page count and a field decide which sequences run on it.
         [Fact]
         public void DesignedConditionsOnTheDocumentDecideWhichSequencesRun()
         {
-            Assert.Equal(new[] { "PdfPaged", "" }, ManagementHost.InServerDomain<IsolatedRun>("Document").DecideOnTheDocument());
+            Assert.Equal(new[] { "PdfPagedAcme", "" }, ManagementHost.InServerDomain<IsolatedRun>("Document").DecideOnTheDocument());
         }
 
         // The loop's limit ends a loop whose condition keeps holding, and the loop tells its name, passes and limit; a

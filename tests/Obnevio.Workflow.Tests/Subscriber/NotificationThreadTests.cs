@@ -212,14 +212,16 @@ namespace Obnevio.Workflow.Tests.Subscriber
             }
         }
 
-        /// <summary>A rule that starts on an entry's creation when its condition holds, made as the publishing wizard's editor makes it.</summary>
-        static WorkflowStartingRuleInfo Rule(string name, Type kind, EntryConditionOperator op, string value)
+        /// <summary>A rule that starts on an entry's creation when its condition holds, made as the publishing wizard's editor makes it
+        /// (<paramref name="set"/> sets the rest of the condition's values, as the editor's property grid does).</summary>
+        static WorkflowStartingRuleInfo Rule(string name, Type kind, EntryConditionOperator op, string value, Action<ConditionEx> set = null)
         {
             var factory = new RuleFactory { IsCreationEvent = true };
             CompositeConditionEx root = factory.CreateRootCondition();
             ConditionEx condition = factory.CreateCondition(kind, factory.CreateBlankCondition());
             condition.Operator = op;
             condition.Value = value;
+            set?.Invoke(condition);
             root.Add(condition);
             return new WorkflowStartingRuleInfo { Name = name, WorkflowId = 9, WorkflowName = name, IsActive = true, TriggerOnEntry = true,
                 CreationTrigger = CreationTriggers.AddEntry, ConditionXml = ConditionSerializer.SaveCondition(root) };
@@ -228,7 +230,7 @@ namespace Obnevio.Workflow.Tests.Subscriber
         // Rules on the creation of an entry in another process, made in the publishing wizard's editor: what the subscriber
         // reads of the entry decides which of them start on it.
         [Fact]
-        public void TemplateDecidesTheRulesThatStartOnEntriesCreatedInAnotherProcess()
+        public void TemplateFieldAndTagDecideTheRulesThatStartOnEntriesCreatedInAnotherProcess()
         {
             var queue = new StartingRuleTests.CreationQueue();
             string address = "http://localhost:19605/Workflow/CreationService";
@@ -240,11 +242,13 @@ namespace Obnevio.Workflow.Tests.Subscriber
                 // Match's creation and its save each queue one starting-rule item, Plain's creation one.
                 Notified(other => other.CreateMatchAndPlain(), (subscriber, id) => subscriber.Queued(3, 0, address,
                     Rule("Invoice", typeof(EntryTemplateConditionProxy), EntryConditionOperator.Equals, "Invoice"),
-                    Rule("Other", typeof(EntryTemplateConditionProxy), EntryConditionOperator.DoesNotEqual, "Invoice")));
+                    Rule("Other", typeof(EntryTemplateConditionProxy), EntryConditionOperator.DoesNotEqual, "Invoice"),
+                    Rule("Acme", typeof(EntryFieldConditionProxy), EntryConditionOperator.Equals, "Acme", field => ((EntryFieldConditionProxy)field).FieldName = "Customer"),
+                    Rule("Approved", typeof(EntryTagConditionProxy), EntryConditionOperator.Equals, null, tag => ((EntryTagConditionProxy)tag).TagName = "Approved")));
                 var started = new List<string>();
                 while (queue.Received.TryTake(out WorkflowCreationDetails start, TimeSpan.FromSeconds(5)))
                     started.Add(start.RuleName + " " + start.Parameters["LfEntryPath"]);
-                Assert.Equal(new[] { "Invoice \\Inbox\\Match", "Other \\Inbox\\Plain" }, started.OrderBy(start => start, StringComparer.Ordinal));
+                Assert.Equal(new[] { "Acme \\Inbox\\Match", "Approved \\Inbox\\Match", "Invoice \\Inbox\\Match", "Other \\Inbox\\Plain" }, started.OrderBy(start => start, StringComparer.Ordinal));
             }
             finally
             {

@@ -24,8 +24,11 @@ namespace Obnevio.Workflow.Runtime
             ILFDocument document = entry as ILFDocument;
             if (document != null)
             {
-                data.Extension = document.ElectFile.Extension;
-                data.Mimetype = document.ElectFile.Mimetype;
+                using (LFElectFile file = document.ElectFile)
+                {
+                    data.Extension = file.Extension;
+                    data.Mimetype = file.Mimetype;
+                }
                 data.PageCount = document.Pages.Count;
             }
             return new MetadataFilterData(data,
