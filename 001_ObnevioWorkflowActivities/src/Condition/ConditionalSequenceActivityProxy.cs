@@ -67,6 +67,7 @@ namespace Obnevio.Workflow.Activities.Condition
         /// </summary>
         [SRDisplayName("IfElseBranchActivity_Condition_Name")]
         [HelpTopic("Using Condition Editors")]
+        [ConditionSummary]
         [Sortable(20)]
         public virtual CompositeConditionEx Condition
         {

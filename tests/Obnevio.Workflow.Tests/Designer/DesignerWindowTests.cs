@@ -70,7 +70,8 @@ namespace Obnevio.Workflow.Tests.Designer
         }
 
         // A Conditional Sequence dropped on the canvas edits its condition in the pane: Add offers the step's kinds of
-        // conditions, and the value of the one added is typed in the condition's grid; the step then holds the condition.
+        // conditions, and the value of the one added is typed in the condition's grid; the step then holds the condition,
+        // which its shape's summary shows (not the condition's class, nor the empty id of the profile it names none of).
         [Fact]
         public void AConditionalSequenceTakesItsConditionFromThePane()
         {
@@ -96,6 +97,7 @@ namespace Obnevio.Workflow.Tests.Designer
                 var clause = Assert.Single(branch.Condition.EntryConditions);
                 Assert.Equal(Obnevio.Workflow.BusinessProcess.Filters.EntryConditionType.Template, clause.ConditionType);
                 Assert.Equal("Invoice", clause.Value);
+                Assert.Equal("Template Equals Invoice", branch.Description.Summary);
             }
         }
 

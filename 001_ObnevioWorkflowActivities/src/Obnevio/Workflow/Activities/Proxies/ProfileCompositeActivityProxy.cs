@@ -19,6 +19,7 @@ namespace Obnevio.Workflow.Activities.Proxies
         private Guid profileId;
 
         [Sortable(1)]
+        [ProfileSummary(null)]
         public virtual Guid ProfileId
         {
             get { return this.profileId; }
