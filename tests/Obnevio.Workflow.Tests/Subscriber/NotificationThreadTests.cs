@@ -64,16 +64,7 @@ namespace Obnevio.Workflow.Tests.Subscriber
             public int CreateAndFill()
             {
                 using (LFConnection connection = LFConnection.OpenConnection(Profile.ToConnectionInfo(), LfsoVersion.RepositoryAccess102))
-                {
-                    LFDatabase db = connection.Repository;
-                    var doc = (ILFDocument)db.CreateNewEntry(LFEntryType.Document);
-                    doc.Create("Fielded", (ILFFolder)db.GetEntryByPath("\\Inbox"), null, false);
-                    LFFieldData fields = doc.FieldData;
-                    fields.Template = db.GetTemplateByName("Invoice");
-                    fields.SetFieldValue("Customer", "Acme");
-                    fields.Update();
-                    return doc.ID;
-                }
+                    return CreateInvoice(connection.Repository, "Fielded").ID;
             }
 
             /// <summary>\Inbox\Match: an Invoice of the customer Acme, tagged Approved; \Inbox\Plain: none of these.</summary>
@@ -82,17 +73,24 @@ namespace Obnevio.Workflow.Tests.Subscriber
                 using (LFConnection connection = LFConnection.OpenConnection(Profile.ToConnectionInfo(), LfsoVersion.RepositoryAccess102))
                 {
                     LFDatabase db = connection.Repository;
-                    var match = (ILFDocument)db.CreateNewEntry(LFEntryType.Document);
-                    match.Create("Match", (ILFFolder)db.GetEntryByPath("\\Inbox"), null, false);
-                    LFFieldData fields = match.FieldData;
-                    fields.Template = db.GetTemplateByName("Invoice");
-                    fields.SetFieldValue("Customer", "Acme");
-                    fields.Update();
+                    ILFDocument match = CreateInvoice(db, "Match");
                     match.TagData.AddTag(db.GetTagByName("Approved"), "");
                     var plain = (ILFDocument)db.CreateNewEntry(LFEntryType.Document);
                     plain.Create("Plain", (ILFFolder)db.GetEntryByPath("\\Inbox"), null, false);
                     return match.ID;
                 }
+            }
+
+            /// <summary>A document of the name in \Inbox, saved as an Invoice of the customer Acme.</summary>
+            static ILFDocument CreateInvoice(LFDatabase db, string name)
+            {
+                var doc = (ILFDocument)db.CreateNewEntry(LFEntryType.Document);
+                doc.Create(name, (ILFFolder)db.GetEntryByPath("\\Inbox"), null, false);
+                LFFieldData fields = doc.FieldData;
+                fields.Template = db.GetTemplateByName("Invoice");
+                fields.SetFieldValue("Customer", "Acme");
+                fields.Update();
+                return doc;
             }
         }
 
