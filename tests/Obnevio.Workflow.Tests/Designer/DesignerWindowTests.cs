@@ -71,7 +71,8 @@ namespace Obnevio.Workflow.Tests.Designer
 
         // A Conditional Sequence dropped on the canvas edits its condition in the pane: Add offers the step's kinds of
         // conditions, and the value of the one added is typed in the condition's grid; the step then holds the condition,
-        // which its shape's summary shows (not the condition's class, nor the empty id of the profile it names none of).
+        // which its shape's summary and the editor's clause list show (not the condition's class, nor the empty id of the
+        // profile it names none of).
         [Fact]
         public void AConditionalSequenceTakesItsConditionFromThePane()
         {
@@ -98,6 +99,7 @@ namespace Obnevio.Workflow.Tests.Designer
                 Assert.Equal(Obnevio.Workflow.BusinessProcess.Filters.EntryConditionType.Template, clause.ConditionType);
                 Assert.Equal("Invoice", clause.Value);
                 Assert.Equal("Template Equals Invoice", branch.Description.Summary);
+                Assert.Equal("Template Equals Invoice", CanvasDocumentTests.Find<ListBox>(editor).Single().SelectedItem);
             }
         }
 

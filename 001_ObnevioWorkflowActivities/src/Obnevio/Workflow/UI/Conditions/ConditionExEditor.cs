@@ -76,7 +76,7 @@ namespace Obnevio.Workflow.UI.Conditions
             this.uxAdd.Click += (s, e) => this.uxKinds.Show(this.uxAdd, new Point(0, this.uxAdd.Height));
             this.uxRemove.Click += (s, e) => this.RemoveSelected();
             this.uxClauses.SelectedIndexChanged += (s, e) => this.ShowSelected();
-            this.uxClause.PropertyValueChanged += (s, e) => this.OnConditionChanged(false);
+            this.uxClause.PropertyValueChanged += (s, e) => this.OnClauseEdited();
             this.UpdateState();
         }
 
@@ -241,19 +241,32 @@ namespace Obnevio.Workflow.UI.Conditions
                 this.uxClauses.Items.Clear();
                 if (this.condition != null)
                 {
-                    foreach (EntryConditionBase clause in this.condition.EntryConditions)
-                    {
-                        CompositeConditionEx one = new CompositeConditionEx();
-                        one.EntryConditions.Add(clause);
-                        string text = ActivityConditionUtil.GetSummary(null, one, this.Provider);
-                        this.uxClauses.Items.Add(this.DrawRootLineNumber ? (this.uxClauses.Items.Count + 1) + ". " + text : text);
-                    }
+                    for (int i = 0; i < this.condition.EntryConditions.Count; i++)
+                        this.uxClauses.Items.Add(this.ClauseText(i));
                 }
                 this.ShowSelected();
             }
             this.UpdateState();
             this.ConditionChanged?.Invoke(this, EventArgs.Empty);
             this.ConditionValidationChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>A clause edited in the grid: its line in the list tells it anew.</summary>
+        private void OnClauseEdited()
+        {
+            int index = this.uxClauses.SelectedIndex;
+            if (index >= 0)
+                this.uxClauses.Items[index] = this.ClauseText(index);
+            this.OnConditionChanged(false);
+        }
+
+        /// <summary>The clause's line in the list: its summary, numbered when DrawRootLineNumber is set.</summary>
+        private string ClauseText(int index)
+        {
+            CompositeConditionEx one = new CompositeConditionEx();
+            one.EntryConditions.Add(this.condition.EntryConditions[index]);
+            string text = ActivityConditionUtil.GetSummary(null, one, this.Provider);
+            return this.DrawRootLineNumber ? (index + 1) + ". " + text : text;
         }
 
         private void UpdateState()
