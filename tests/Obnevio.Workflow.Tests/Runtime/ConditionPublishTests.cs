@@ -59,7 +59,8 @@ namespace Obnevio.Workflow.Tests.Runtime
                 }
             }
 
-            /// <summary>The branches that ran (each adds its name to Lane) on a one-page pdf of the customer Acme, Match, and on a document with none of these, Plain.</summary>
+            /// <summary>The branches that ran (each adds its name to Lane) on a one-page pdf of the customer Acme, Match, on a document with none of these, Plain,
+            /// and on a shortcut to Match.</summary>
             public string[] DecideOnTheDocument()
             {
                 using (DesignedRun run = new DesignedRun(19604))
@@ -71,11 +72,12 @@ namespace Obnevio.Workflow.Tests.Runtime
                     match.Pages.Add(new Obnevio.RepositoryServer.Page());
                     run.Repository.SetField(null, match, "Customer", new[] { "Acme" });
                     var plain = run.Repository.Create(null, run.Repository.Root, "Plain", EntryKind.Document, false);
+                    var shortcut = run.Repository.Create(null, run.Repository.Root, "To Match", EntryKind.Shortcut, false, targetId: match.Id);
                     ConditionalSequenceActivityProxy acme = Sequence(run, "Acme", "Acme", typeof(EntryFieldConditionProxy), EntryConditionOperator.Equals);
                     ((EntryFieldConditionProxy)acme.Condition.EntryConditions[0]).FieldName = "Customer";
                     LfSequentialWorkflowProxy designed = run.Design(Sequence(run, "Pdf", "pdf", typeof(DocExtensionConditionProxy), EntryConditionOperator.Equals),
                         Sequence(run, "Paged", "0", typeof(DocPageCountConditionProxy), EntryConditionOperator.GreaterThan), acme);
-                    return new[] { match, plain }.Select(entry => run.Complete(designed, entry).WorkflowDefinition)
+                    return new[] { match, plain, shortcut }.Select(entry => run.Complete(designed, entry).WorkflowDefinition)
                         .Select(root => WorkflowTokenManager.ForActivity(root).ResolveTokens(root, "%(Lane)")).ToArray();
                 }
             }
@@ -154,11 +156,12 @@ namespace Obnevio.Workflow.Tests.Runtime
             Assert.Equal("<Parameters><Parameter Name=\"Lane\" Type=\"Single\"><Value>Pens</Value></Parameter></Parameters>", result[1]);
         }
 
-        // The conditions on a document's electronic file extension, page count and a field decide which sequences run on it.
+        // The conditions on a document's electronic file extension, page count and a field decide which sequences run on it;
+        // a shortcut has no electronic file, and its field is that of the document it points to.
         [Fact]
         public void DesignedConditionsOnTheDocumentDecideWhichSequencesRun()
         {
-            Assert.Equal(new[] { "PdfPagedAcme", "" }, ManagementHost.InServerDomain<IsolatedRun>("Document").DecideOnTheDocument());
+            Assert.Equal(new[] { "PdfPagedAcme", "", "Acme" }, ManagementHost.InServerDomain<IsolatedRun>("Document").DecideOnTheDocument());
         }
 
         // The loop's limit ends a loop whose condition keeps holding, and the loop tells its name, passes and limit; a

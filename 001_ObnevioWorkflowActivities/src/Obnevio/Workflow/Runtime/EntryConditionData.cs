@@ -8,7 +8,8 @@ namespace Obnevio.Workflow.Runtime
     /// <summary>
     /// An entry as the conditions of starting rules and activities are evaluated against it, described as the server's
     /// client rules describe a starting entry (ClientRuleRequirementsCheck): its type, template name, and a document's
-    /// electronic file extension, MIME type and page count; its field values and tags read when a condition asks.
+    /// electronic file extension, MIME type and page count; its field values and tags (a shortcut's: those of the entry it
+    /// points to) read when a condition asks.
     /// </summary>
     public static class EntryConditionData
     {
@@ -31,9 +32,11 @@ namespace Obnevio.Workflow.Runtime
                 }
                 data.PageCount = document.Pages.Count;
             }
+            // Field values and tags are read from the entry a shortcut points to, as the client rules read them.
+            Lazy<ILFEntry> target = new Lazy<ILFEntry>(() => entry.IsShortcut ? ((ILFShortcut)entry).EntryReferenced : entry);
             return new MetadataFilterData(data,
-                field => withFields == null ? null : withFields.FieldData.GetFieldValue(field),
-                tag => entry.TagData.Any(set => string.Equals(set.Name, tag, StringComparison.OrdinalIgnoreCase)));
+                field => target.Value is ILFHasTemplate ? ((ILFHasTemplate)target.Value).FieldData.GetFieldValue(field) : null,
+                tag => target.Value.TagData.Any(set => string.Equals(set.Name, tag, StringComparison.OrdinalIgnoreCase)));
         }
     }
 }
