@@ -189,12 +189,8 @@ namespace Obnevio.Workflow.Tests.Subscriber
         [Fact]
         public void FieldsSavedInAnotherProcessStartTheRuleOnAChangedEntry()
         {
-            var queue = new StartingRuleTests.CreationQueue();
             string address = "http://localhost:19979/Workflow/CreationService";
-            var host = new ServiceHost(queue);
-            host.AddServiceEndpoint(typeof(ICreationService), new BasicHttpBinding(), address);
-            host.Open();
-            try
+            using (var queue = StartingRuleTests.CreationQueue.Open(address))
             {
                 // The creation and the save each queue one starting-rule item and one parent-condition item for \Inbox.
                 Notified(other => other.CreateAndFill(), (subscriber, id) =>
@@ -203,10 +199,6 @@ namespace Obnevio.Workflow.Tests.Subscriber
                 Assert.True(queue.Received.TryTake(out WorkflowCreationDetails started, TimeSpan.FromSeconds(10)));
                 Assert.Equal("\\Inbox\\Fielded", started.Parameters["LfEntryPath"]);
                 Assert.False(queue.Received.TryTake(out started, TimeSpan.FromSeconds(2)));
-            }
-            finally
-            {
-                host.Close();
             }
         }
 
@@ -230,12 +222,8 @@ namespace Obnevio.Workflow.Tests.Subscriber
         [Fact]
         public void TemplateFieldAndTagDecideTheRulesThatStartOnEntriesCreatedInAnotherProcess()
         {
-            var queue = new StartingRuleTests.CreationQueue();
             string address = "http://localhost:19605/Workflow/CreationService";
-            var host = new ServiceHost(queue);
-            host.AddServiceEndpoint(typeof(ICreationService), new BasicHttpBinding(), address);
-            host.Open();
-            try
+            using (var queue = StartingRuleTests.CreationQueue.Open(address))
             {
                 // Match's creation and its save each queue one starting-rule item, Plain's creation one.
                 Notified(other => other.CreateMatchAndPlain(), (subscriber, id) => subscriber.Queued(3, 0, address,
@@ -247,10 +235,6 @@ namespace Obnevio.Workflow.Tests.Subscriber
                 while (queue.Received.TryTake(out WorkflowCreationDetails start, TimeSpan.FromSeconds(5)))
                     started.Add(start.RuleName + " " + start.Parameters["LfEntryPath"]);
                 Assert.Equal(new[] { "Acme \\Inbox\\Match", "Approved \\Inbox\\Match", "Invoice \\Inbox\\Match", "Other \\Inbox\\Plain" }, started.OrderBy(start => start, StringComparer.Ordinal));
-            }
-            finally
-            {
-                host.Close();
             }
         }
     }

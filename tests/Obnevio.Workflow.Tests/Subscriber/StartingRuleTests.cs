@@ -23,9 +23,22 @@ namespace Obnevio.Workflow.Tests.Subscriber
     public class StartingRuleTests
     {
         [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
-        internal class CreationQueue : ICreationService
+        internal class CreationQueue : ICreationService, IDisposable
         {
             public readonly BlockingCollection<WorkflowCreationDetails> Received = new BlockingCollection<WorkflowCreationDetails>();
+            private ServiceHost host;
+
+            /// <summary>A creation queue that a creation service at the address fills until it is disposed.</summary>
+            public static CreationQueue Open(string address)
+            {
+                var queue = new CreationQueue();
+                queue.host = new ServiceHost(queue);
+                queue.host.AddServiceEndpoint(typeof(ICreationService), new BasicHttpBinding(), address);
+                queue.host.Open();
+                return queue;
+            }
+
+            public void Dispose() { host.Close(); }
             public void CreateWorkflow(InstanceCreationData instanceCreationData) { }
             public void CreateWorkflow(WorkflowCreationDetails workflowCreationDetails) { Received.Add(workflowCreationDetails); }
             public void CreateWorkflow(WorkflowCreationDetails workflowCreationDetails, Guid instanceId) { Received.Add(workflowCreationDetails); }
@@ -36,12 +49,8 @@ namespace Obnevio.Workflow.Tests.Subscriber
         {
             var repository = Server.Open("localhost").CreateRepository("SubscriberRules", "admin", "secret");
             var profile = new ConnectionProfile("rules", "localhost", "SubscriberRules", "admin", "secret");
-            var queue = new CreationQueue();
             string address = "http://localhost:18731/Workflow/CreationService";
-            var host = new ServiceHost(queue);
-            host.AddServiceEndpoint(typeof(ICreationService), new BasicHttpBinding(), address);
-            host.Open();
-            try
+            using (var queue = CreationQueue.Open(address))
             {
                 var info = new WorkflowStartingRuleInfo
                 {
@@ -74,10 +83,6 @@ namespace Obnevio.Workflow.Tests.Subscriber
                 Assert.Equal("admin", started.Parameters["LfUser"]);
                 // The entry filed under \Archive does not satisfy the rule: nothing else is started.
                 Assert.False(queue.Received.TryTake(out started, TimeSpan.FromSeconds(2)));
-            }
-            finally
-            {
-                host.Close();
             }
         }
     }
