@@ -3,9 +3,9 @@ using RaLf = Obnevio.RepositoryAccess;
 namespace Obnevio.Connection.Lfso.RepositoryAccess91
 {
     /// <summary>
-    /// The settings of a folder listing (the repository's EntryListingSettings, which LFFolderRA.GetEntryListing
-    /// opens): its standard columns, entry type filter and whether shortcuts are listed. Sorting and the other
-    /// options are not held here.
+    /// The settings of a listing (the repository's EntryListingSettings, which LFFolderRA.GetEntryListing and
+    /// LFDatabaseRA.GetSingleEntryListing open): its standard and field columns, sort order, entry type filter and
+    /// whether shortcuts are listed. The other options are not held here.
     /// </summary>
     internal class LFEntryListingParamsRA : LFEntryListingParams
     {
@@ -60,17 +60,17 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
 
         public override void AddColumnTypeToSortBy(LFColumnType column, bool sortAscending)
         {
-            throw new System.NotImplementedException();
+            this.Settings.AddSortColumn((RaLf.SystemColumn)column, sortAscending);
         }
 
         public override void AddTemplateFieldColumn(string fieldName)
         {
-            throw new System.NotImplementedException();
+            this.Settings.AddColumn(fieldName);
         }
 
         public override void AddTemplateFieldToSortBy(string fieldName, bool sortAscending)
         {
-            throw new System.NotImplementedException();
+            this.Settings.AddSortColumn(fieldName, sortAscending);
         }
 
         public override void ClearSortColumns()

@@ -229,7 +229,7 @@ namespace Obnevio.RepositoryAccess
 
     public class SearchResultListing : EntryListingBase
     {
-        internal SearchResultListing(Session s, List<Core.Entry> rows) : base(s, rows) { }
+        internal SearchResultListing(Session s, List<Core.Entry> rows) : base(s, rows, null) { }
         /// <summary>The entry of a zero-based result row.</summary>
         public new EntryInfo GetEntryInfo(int row) => base.GetEntryInfo(row + 1);
     }

@@ -32,6 +32,9 @@ namespace Obnevio.RepositoryAccess
             return info != null;
         }
         public static FieldValueCollection GetFieldValues(int id, Session session) => GetEntryInfo(id, session).GetFieldValues();
+        /// <summary>A listing of one row: the entry <paramref name="id"/>.</summary>
+        public static EntryListingBase OpenEntryListing(int id, EntryListingSettings settings, Session session) =>
+            Call.Run(() => new EntryListingBase(session, new List<Core.Entry> { session.Repo.GetEntry(session.Core, id) }, settings));
         public static EntryGeography GetGeographyData(int id, Session session) =>
             Call.Run(() => { Core.Entry e = session.Repo.GetEntry(session.Core, id); return new EntryGeography { GeoObject = e.GeoObject, Text = e.GeoText }; });
         public static void SetGeographyData(int id, EntryGeography geography, Session session) =>
@@ -190,7 +193,7 @@ namespace Obnevio.RepositoryAccess
         }
         public FolderListing OpenFolderListing(EntryListingSettings settings) => OpenFolderListing(settings, 0);
         public FolderListing OpenFolderListing(EntryListingSettings settings, int rowsToPreload) =>
-            new FolderListing(session, Repo.Children(E).Where(e => settings == null || settings.Accepts(e)).ToList());
+            new FolderListing(session, Repo.Children(E).Where(e => settings == null || settings.Accepts(e)).ToList(), settings);
     }
 
     public partial class DocumentInfo : EntryInfo
@@ -526,6 +529,10 @@ namespace Obnevio.RepositoryAccess
         public List<string> FieldColumns { get; } = new List<string>();
         public void AddColumn(SystemColumn column) => Columns.Add(column);
         public void AddColumn(string fieldName) => FieldColumns.Add(fieldName);
+        /// <summary>The order of the rows: each a column (a SystemColumn or a field's name) and whether it ascends, the first the strongest.</summary>
+        public List<KeyValuePair<object, bool>> SortColumns { get; } = new List<KeyValuePair<object, bool>>();
+        public void AddSortColumn(SystemColumn column, bool ascending) => SortColumns.Add(new KeyValuePair<object, bool>(column, ascending));
+        public void AddSortColumn(string fieldName, bool ascending) => SortColumns.Add(new KeyValuePair<object, bool>(fieldName, ascending));
         public bool IncludeShortcuts { get; set; } = true;
         internal bool Accepts(Core.Entry e)
         {
@@ -543,16 +550,26 @@ namespace Obnevio.RepositoryAccess
     {
         internal readonly Session session;
         internal readonly List<Core.Entry> rows;
-        internal EntryListingBase(Session session, List<Core.Entry> rows) { this.session = session; this.rows = rows; }
+        internal EntryListingBase(Session session, List<Core.Entry> rows, EntryListingSettings settings)
+        {
+            this.session = session;
+            IEnumerable<Core.Entry> ordered = rows;
+            // Stable sorts from the weakest column to the strongest leave the rows in the settings' order.
+            foreach (KeyValuePair<object, bool> sort in Enumerable.Reverse(settings?.SortColumns ?? new List<KeyValuePair<object, bool>>()))
+                ordered = sort.Value ? ordered.OrderBy(e => Datum(e, sort.Key), Comparer<object>.Default) : ordered.OrderByDescending(e => Datum(e, sort.Key), Comparer<object>.Default);
+            this.rows = ordered.ToList();
+        }
         public int RowCount => rows.Count;
         public int RowsCount => rows.Count;
         Core.Entry Row(int row) => row >= 1 && row <= rows.Count ? rows[row - 1] : throw new ObnevioRepositoryException("Row out of range: " + row, Core.ErrorCodes.OutOfRange);
         public EntryInfo GetEntryInfo(int row) => EntryInfo.Wrap(session, Row(row));
         public int GetEntryId(int row) => Row(row).Id;
-        public object GetDatum(int row, SystemColumn column)
+        public object GetDatum(int row, SystemColumn column) => Datum(Row(row), column);
+        /// <summary>The value of a column (a SystemColumn or a field's name) for the entry: null where it holds none.</summary>
+        object Datum(Core.Entry e, object column)
         {
-            Core.Entry e = Row(row);
-            switch (column)
+            if (column is string fieldName) return e.Fields.TryGetValue(fieldName, out List<object> v) && v.Count > 0 ? v[0] : null;
+            switch ((SystemColumn)column)
             {
                 case SystemColumn.FullPath: return session.Repo.PathOf(e);
                 case SystemColumn.ID: return e.Id;
@@ -563,17 +580,26 @@ namespace Obnevio.RepositoryAccess
                 case SystemColumn.LinkTo: return e.IsShortcut ? (object)e.TargetId : null;
                 case SystemColumn.HasChildFolders: return e.IsFolder && session.Repo.Children(e).Any(c => c.IsFolder);
                 case SystemColumn.UserOrGroupRights: return (int)session.Repo.EffectiveRights(session.Core, e);
+                // The folder that holds the entry; none for the root.
+                case SystemColumn.Path: return e.Id == session.Repo.Root.Id ? "" : session.Repo.PathOf(session.Repo.FindEntry(e.ParentId));
+                case SystemColumn.Uuid: return e.Guid;
+                case SystemColumn.TemplateName: case SystemColumn.TemplateName2: return e.TemplateId == 0 ? null : session.Repo.GetTemplate(e.TemplateId).Name;
+                case SystemColumn.CreateDate: return e.Created;
+                case SystemColumn.LastDate: return e.Modified;
+                case SystemColumn.NumPages: return e.IsDocument ? (object)e.Pages.Count : null;
+                case SystemColumn.Extension: return e.IsDocument ? e.Extension : null;
+                case SystemColumn.MimeType: return e.IsDocument ? e.MimeType : null;
                 default: return null;
             }
         }
-        public object GetDatum(int row, string fieldName) => Row(row).Fields.TryGetValue(fieldName, out List<object> v) && v.Count > 0 ? v[0] : null;
+        public object GetDatum(int row, string fieldName) => Datum(Row(row), fieldName);
         public string GetDatumAsString(int row, string fieldName) => Convert.ToString(GetDatum(row, fieldName));
         public string GetDatumAsString(int row, SystemColumn column) => Convert.ToString(GetDatum(row, column));
         public string GetDatumAsString(int row, int column) => GetDatumAsString(row, (SystemColumn)column);
         public void Dispose() { }
     }
 
-    public class FolderListing : EntryListingBase { internal FolderListing(Session s, List<Core.Entry> rows) : base(s, rows) { } }
+    public class FolderListing : EntryListingBase { internal FolderListing(Session s, List<Core.Entry> rows, EntryListingSettings settings) : base(s, rows, settings) { } }
 
     // ---- rights
 

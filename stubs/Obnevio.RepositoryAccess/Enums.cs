@@ -273,13 +273,22 @@ namespace Obnevio.RepositoryAccess
     {
         ID = 1,
         Name = 2,
+        TemplateName = 4,
         LinkTo = 6,
         Flags = 7,
+        CreateDate = 8,
+        LastDate = 9,
+        NumPages = 10,
+        MimeType = 12,
+        Extension = 13,
         HasChildFolders = 34,
+        Path = 36,
         DisplayName = 38,
         EntryType = 39,
+        Uuid = 51,
         UserOrGroupRights = 133,
-        FullPath = 134
+        FullPath = 134,
+        TemplateName2 = 136
     }
 
     public enum TrusteeType

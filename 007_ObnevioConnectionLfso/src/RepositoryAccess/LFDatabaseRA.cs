@@ -118,7 +118,7 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
 
         public override LFEntryListing GetSingleEntryListing(int entryId, LFEntryListingParams options)
         {
-            throw new System.NotImplementedException();
+            return new LFEntryListingRA(ML.Entry.OpenEntryListing(entryId, (EntryListingSettings)options.BackingObject, this.GetSession()), Connection);
         }
 
         public override ILFSecurableTrustee GetTrustee(string name)
