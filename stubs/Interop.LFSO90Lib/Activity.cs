@@ -345,7 +345,7 @@ namespace LFSO90Lib
                 foreach (var s in Enumerable.Reverse(listingParams.sort))
                 {
                     var key = s.Key;
-                    bool desc = s.Value.ToString().ToLowerInvariant().Contains("desc") || s.Value.ToString() == "below";
+                    bool desc = s.Value.ToString().ToLowerInvariant().Contains("desc") || s.Value.ToString() == "above";
                     list = desc ? list.OrderByDescending(e => Datum(e, key) as IComparable) : list.OrderBy(e => Datum(e, key) as IComparable);
                 }
             if (listingParams != null && listingParams.GroupByEType) list = list.OrderBy(e => e.Kind == EntryKind.Folder ? 0 : 1);

@@ -556,7 +556,7 @@ namespace Obnevio.RepositoryAccess
             IEnumerable<Core.Entry> ordered = rows;
             // Stable sorts from the weakest column to the strongest leave the rows in the settings' order.
             foreach (KeyValuePair<object, bool> sort in Enumerable.Reverse(settings?.SortColumns ?? new List<KeyValuePair<object, bool>>()))
-                ordered = sort.Value ? ordered.OrderBy(e => Datum(e, sort.Key), Comparer<object>.Default) : ordered.OrderByDescending(e => Datum(e, sort.Key), Comparer<object>.Default);
+                ordered = sort.Value ? ordered.OrderBy(e => Datum(e, sort.Key) as IComparable) : ordered.OrderByDescending(e => Datum(e, sort.Key) as IComparable);
             this.rows = ordered.ToList();
         }
         public int RowCount => rows.Count;

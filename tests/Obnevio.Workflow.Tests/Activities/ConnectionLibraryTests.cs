@@ -52,10 +52,9 @@ namespace Obnevio.Workflow.Tests.Activities
             {
                 using (DesignedRun run = new DesignedRun(19451))
                 {
-                    run.Repository.Create(null, run.Repository.Create(null, run.Repository.Root, "Inbox", Obnevio.RepositoryServer.EntryKind.Folder, false), "Invoice 7", Obnevio.RepositoryServer.EntryKind.Document, false);
                     FindEntriesActivityProxy find = new FindEntriesActivityProxy { DisplayName = "Find", ProfileId = run.Profile.ProfileId };
                     find.EntryPath.FindById = false;
-                    find.EntryPath.Path = "\\Inbox";
+                    find.EntryPath.Path = "\\Outbox";
                     ForEachEntryActivityProxy loop = new ForEachEntryActivityProxy { DisplayName = "Loop" };
                     LfSequentialWorkflowProxy designed = run.Design(find, loop);
                     loop.SetBinding(ForEachActivityProxyBase.CollectionPropertyName, new ActivityBindingProxy(find, "OutputEntries"));
@@ -80,11 +79,11 @@ namespace Obnevio.Workflow.Tests.Activities
             Assert.Equal("\\jdoe found Berlin|\\Archive\\jdoe found", ManagementHost.InServerDomain<IsolatedRun>("Com").ComLibrarySteps());
         }
 
-        // The repository access library lists no folder: Find Entries tracks why it found nothing, and the loop after it runs no pass.
+        // Find Entries on a folder that isn't there tracks why it found nothing, and the workflow goes on to its end.
         [Fact]
-        public void FindEntriesTracksItsFailedListing()
+        public void FindEntriesTracksTheFolderItDidNotFind()
         {
-            Assert.Equal(new[] { "The method or operation is not implemented." }, ManagementHost.InServerDomain<IsolatedRun>("Find").FindEntriesWarnings());
+            Assert.Equal(new[] { "Error message of: Can not find a Entry with the name: '\\Outbox'" }, ManagementHost.InServerDomain<IsolatedRun>("Find").FindEntriesWarnings());
         }
     }
 }

@@ -73,7 +73,7 @@ namespace Obnevio.Workflow.Tests.Activities
                 ((ILFDocument)db.CreateNewEntry(LFEntryType.Document)).Create("Invoice 8", inbox, null, false);
             }
 
-            // The server's UseLFSO option: listings go through LFSO 9 (the repository access wrappers have none).
+            // The server's UseLFSO option: listings go through LFSO 9.
             LfsoVersion version = ConnectionInfo.DefaultLFSOVersion;
             ConnectionInfo.DefaultLFSOVersion = LfsoVersion.Lfso90;
             try

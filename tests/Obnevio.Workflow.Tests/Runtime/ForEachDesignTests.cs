@@ -55,11 +55,24 @@ namespace Obnevio.Workflow.Tests.Runtime
                 }
             }
 
+            /// <summary>The names of the loop's current entries, pass by pass, after a loop over the folder's documents found sorted by name, descending.</summary>
+            public string NamesOfEachPass()
+            {
+                using (DesignedRun run = new DesignedRun(19737))
+                {
+                    CreateTokenActivityProxy note = new CreateTokenActivityProxy { DisplayName = "Note" };
+                    note.CreateToken.Add(new CreateTokenInformation("Seen", new[] { "%(Seen)%(Loop_CurrentEntry_Name)/" }, false, Guid.NewGuid()));
+                    SortingProperty byName = new SortingProperty(SortingPropertyType.Column, LFColumnType.Name) { SortAscending = false };
+                    Activity root = run.Complete(LoopOverInbox(run, new[] { "Memo A", "Memo C", "Memo B" }, note, byName), null).WorkflowDefinition;
+                    return WorkflowTokenManager.ForActivity(root).ResolveTokens(root, "%(Seen)");
+                }
+            }
+
             /// <summary>
             /// \Inbox holding the documents named, and a workflow whose Find Entries lists them and whose For Each Entry runs the body
-            /// on each (bound to the loop's current entry); the server's UseLFSO option on: listings go through LFSO 9, as in FindEntryTests.
+            /// on each (bound to the loop's current entry), under the server's default connection setting; sorted as named, else by name.
             /// </summary>
-            private static LfSequentialWorkflowProxy LoopOverInbox(DesignedRun run, string[] documents, IActivityProxyEx body)
+            private static LfSequentialWorkflowProxy LoopOverInbox(DesignedRun run, string[] documents, IActivityProxyEx body, SortingProperty sort = null)
             {
                 var inbox = run.Repository.Create(null, run.Repository.Root, "Inbox", Obnevio.RepositoryServer.EntryKind.Folder, false);
                 foreach (string name in documents)
@@ -68,12 +81,13 @@ namespace Obnevio.Workflow.Tests.Runtime
                 find.EntryPath.FindById = false;
                 find.EntryPath.Path = "\\Inbox";
                 find.FilterOptions.Types = FindEntriesTypeOptions.Documents;
+                if (sort != null)
+                    find.SortingPriority.SortPriorityList.Add(sort);
                 ForEachEntryActivityProxy loop = new ForEachEntryActivityProxy { DisplayName = "Loop" };
                 LfSequentialWorkflowProxy designed = run.Design(find, loop);
                 loop.SetBinding(ForEachActivityProxyBase.CollectionPropertyName, new ActivityBindingProxy(find, "OutputEntries"));
                 loop.AddChild(body);
                 body.SetBinding("EntryInformation", new ActivityBindingProxy(loop, ForEachEntryActivityProxy.CurrentEntryPropertyName));
-                ConnectionInfo.DefaultLFSOVersion = LfsoVersion.Lfso90;
                 return designed;
             }
 
@@ -102,7 +116,7 @@ namespace Obnevio.Workflow.Tests.Runtime
                     CreateTokenActivityProxy list = new CreateTokenActivityProxy { DisplayName = "List" };
                     list.CreateToken.Add(new CreateTokenInformation("Listed", new[] { "%(Listed)%(Entries_CurrentEntry_TemplateName)/" }, false, Guid.NewGuid()));
                     entries.AddChild(list);
-                    // The server's UseLFSO option: the search's listing goes through LFSO 9, as in ShortcutEachEntryFound.
+                    // The server's UseLFSO option: the search's listing goes through LFSO 9.
                     ConnectionInfo.DefaultLFSOVersion = LfsoVersion.Lfso90;
                     Activity root = run.Complete(designed, null).WorkflowDefinition;
                     return WorkflowTokenManager.ForActivity(root).ResolveTokens(root, "%(Seen)|%(Listed)");
@@ -167,6 +181,14 @@ namespace Obnevio.Workflow.Tests.Runtime
         public void DesignedLoopAssignsTheTemplateToEachEntryFound()
         {
             Assert.Equal(new[] { "Invoice", "Invoice" }, ManagementHost.InServerDomain<IsolatedRun>("Templates").TemplateEachEntryAssigned());
+        }
+
+        // Under the server's default connection setting, Find Entries lists the folder's documents in its sort order (by
+        // name, descending) and the loop runs its passes in that order.
+        [Fact]
+        public void DesignedLoopRunsItsPassesInTheSortOrder()
+        {
+            Assert.Equal("Memo C/Memo B/Memo A/", ManagementHost.InServerDomain<IsolatedRun>("Names").NamesOfEachPass());
         }
 
         // Designed for-each-row and for-each-entry loops over the results of a search run their body once per entry found,
