@@ -103,6 +103,27 @@ namespace Obnevio.Workflow.Tests.Designer
             }
         }
 
+        // A Read XML step dropped on the canvas has two categories of properties: the pane shows its category strip, which
+        // the viewer's title bar renderer draws in the pane's colours.
+        [Fact]
+        public void AStepWithTwoCategoriesShowsTheCategoryStrip()
+        {
+            WFSettings.Current = WFSettings.Current ?? new WFSettings();
+            using (MainForm form = new MainForm())
+            {
+                DUIManager.Instance.Initialize(form);
+                Assert.NotEqual(IntPtr.Zero, form.Controls.Find("Documents", false).Single().Handle);
+                IWorkflowUIDocument document = DUIManager.Instance.CreateNewCanvas(typeof(SequentialWorkflowCanvas), new LfSequentialWorkflowProxy(), "Xml");
+                CanvasDocumentTests.DropFromToolbox(document, typeof(Obnevio.Workflow.Activities.Xml.ReadXmlActivityProxy), 0);
+                var pane = CanvasDocumentTests.Find<PropertyEditPanelContainer>(DUIManager.Instance.PropertiesViewer).Single();
+                ToolStrip strip = pane.Controls.OfType<ToolStrip>().Single();
+
+                Assert.Equal(2, strip.Items.Count);
+                using (var bitmap = new System.Drawing.Bitmap(strip.Width, strip.Height))
+                    strip.DrawToBitmap(bitmap, strip.ClientRectangle);
+            }
+        }
+
         [Fact]
         public void AReportedErrorIsLoggedAndItsIdSelectsIt()
         {

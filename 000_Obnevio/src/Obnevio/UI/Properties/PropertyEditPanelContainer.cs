@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Drawing;
+using System.Drawing.Drawing2D;
 using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
@@ -182,9 +183,10 @@ namespace Obnevio.UI.Properties
     /// (browsable, DesignerVisible, not hidden by PropertyVisibleOverrides), in Sortable order,
     /// grouped by category when the header style is Category. It tracks the selected panel, keeps
     /// panels whose PropertyDependency is unmet disabled, and raises PropertyValueChanged for
-    /// every edit.
+    /// every edit. Its category strip carries the container as its Tag, for the title bar renderer
+    /// that draws it: the theme's title colour fading into the panel colour, with the panels' border.
     /// </summary>
-    public class PropertyEditPanelContainer : EditPanelContainer, IPropertySelector
+    public class PropertyEditPanelContainer : EditPanelContainer, IPropertySelector, ITitleBarRendererSupportable
     {
         private static string cachedCategory;
         private readonly List<PropertyEditPanel> panels = new List<PropertyEditPanel>();
@@ -213,6 +215,7 @@ namespace Obnevio.UI.Properties
             this.message.TextAlign = ContentAlignment.MiddleCenter;
             this.categoryStrip.Dock = DockStyle.Top;
             this.categoryStrip.Visible = false;
+            this.categoryStrip.Tag = this;
             this.Controls.Add(this.message);
             this.Controls.Add(this.body);
             this.Controls.Add(this.categoryStrip);
@@ -241,6 +244,16 @@ namespace Obnevio.UI.Properties
             get { return this.categoryStrip.Renderer; }
             set { this.categoryStrip.Renderer = value; }
         }
+
+        Color ITitleBarRendererSupportable.BackColor { get { return this.Theme.TitleBackColor; } }
+
+        Color ITitleBarRendererSupportable.GradientColor { get { return this.Theme.PanelBackColor; } }
+
+        LinearGradientMode ITitleBarRendererSupportable.GradientMode { get { return LinearGradientMode.Vertical; } }
+
+        Color ITitleBarRendererSupportable.BorderColor { get { return this.Theme.TitleForeColor; } }
+
+        int ITitleBarRendererSupportable.BorderWidth { get { return this.DefaultDisplayOptions.Border; } }
 
         public bool ApplySpacingVerticallyOnly { get; set; }
 
