@@ -370,6 +370,7 @@ namespace LFSO90Lib
                 case 10: return e.Pages.Count;
                 case 12: return e.MimeType;
                 case 13: return e.Extension;
+                case 15: return e.IsShortcut ? (int?)Repo.FindEntry(e.TargetId)?.Kind : null;
                 case 26: return e.VolumeId;
                 case 27: return e.TemplateId;
                 case 36: return e.Id == Repo.Root.Id ? "" : Repo.PathOf(Repo.FindEntry(e.ParentId));

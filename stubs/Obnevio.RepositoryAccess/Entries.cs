@@ -578,6 +578,8 @@ namespace Obnevio.RepositoryAccess
                 // The repository's entry flags: folder 256, record folder 64, electronic document 16.
                 case SystemColumn.Flags: return (e.IsFolder ? 256 : 0) | (e.IsRecordFolder ? 64 : 0) | (e.ElectronicFile != null ? 16 : 0);
                 case SystemColumn.LinkTo: return e.IsShortcut ? (object)e.TargetId : null;
+                // A shortcut's target's entry type, numbered as the server objects' (document -2, folder 0): the wrapper hands it on unmapped.
+                case SystemColumn.LinkType: return e.IsShortcut ? (int?)session.Repo.FindEntry(e.TargetId)?.Kind : null;
                 case SystemColumn.HasChildFolders: return e.IsFolder && session.Repo.Children(e).Any(c => c.IsFolder);
                 case SystemColumn.UserOrGroupRights: return (int)session.Repo.EffectiveRights(session.Core, e);
                 // The folder that holds the entry; none for the root.

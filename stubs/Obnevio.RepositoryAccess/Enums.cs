@@ -281,6 +281,7 @@ namespace Obnevio.RepositoryAccess
         NumPages = 10,
         MimeType = 12,
         Extension = 13,
+        LinkType = 15,
         HasChildFolders = 34,
         Path = 36,
         DisplayName = 38,

@@ -69,10 +69,30 @@ namespace Obnevio.Workflow.Tests.Runtime
             }
 
             /// <summary>
-            /// \Inbox holding the documents named, and a workflow whose Find Entries lists them and whose For Each Entry runs the body
-            /// on each (bound to the loop's current entry), under the server's default connection setting; sorted as named, else by name.
+            /// The names of the loop's passes over \Inbox (the document A doc and B link, a shortcut to the document \Target) found
+            /// with documents and document shortcuts, the shortcut kept or resolved.
             /// </summary>
-            private static LfSequentialWorkflowProxy LoopOverInbox(DesignedRun run, string[] documents, IActivityProxyEx body, SortingProperty sort = null)
+            public string NamesOfDocumentsAndShortcuts(bool resolve)
+            {
+                using (DesignedRun run = new DesignedRun(resolve ? 25201 : 25200))
+                {
+                    CreateTokenActivityProxy note = new CreateTokenActivityProxy { DisplayName = "Note" };
+                    note.CreateToken.Add(new CreateTokenInformation("Seen", new[] { "%(Seen)%(Loop_CurrentEntry_Name)/" }, false, Guid.NewGuid()));
+                    var filter = new FindEntriesFilterOptions { Types = FindEntriesTypeOptions.Documents | FindEntriesTypeOptions.DocumentsShortcuts, ResolveDocumentShortcuts = resolve };
+                    LfSequentialWorkflowProxy designed = LoopOverInbox(run, new[] { "A doc" }, note, filter: filter);
+                    var target = run.Repository.Create(null, run.Repository.Root, "Target", Obnevio.RepositoryServer.EntryKind.Document, false);
+                    run.Repository.Create(null, run.Repository.FindPath("\\Inbox"), "B link", Obnevio.RepositoryServer.EntryKind.Shortcut, false, targetId: target.Id);
+                    Activity root = run.Complete(designed, null).WorkflowDefinition;
+                    return WorkflowTokenManager.ForActivity(root).ResolveTokens(root, "%(Seen)");
+                }
+            }
+
+            /// <summary>
+            /// \Inbox holding the documents named, and a workflow whose Find Entries lists them (or the entries the filter asks for)
+            /// and whose For Each Entry runs the body on each (bound to the loop's current entry), under the server's default
+            /// connection setting; sorted as named, else by name.
+            /// </summary>
+            private static LfSequentialWorkflowProxy LoopOverInbox(DesignedRun run, string[] documents, IActivityProxyEx body, SortingProperty sort = null, FindEntriesFilterOptions filter = null)
             {
                 var inbox = run.Repository.Create(null, run.Repository.Root, "Inbox", Obnevio.RepositoryServer.EntryKind.Folder, false);
                 foreach (string name in documents)
@@ -80,7 +100,7 @@ namespace Obnevio.Workflow.Tests.Runtime
                 FindEntriesActivityProxy find = new FindEntriesActivityProxy { DisplayName = "Find", ProfileId = run.Profile.ProfileId };
                 find.EntryPath.FindById = false;
                 find.EntryPath.Path = "\\Inbox";
-                find.FilterOptions.Types = FindEntriesTypeOptions.Documents;
+                find.FilterOptions = filter ?? new FindEntriesFilterOptions { Types = FindEntriesTypeOptions.Documents };
                 if (sort != null)
                     find.SortingPriority.SortPriorityList.Add(sort);
                 ForEachEntryActivityProxy loop = new ForEachEntryActivityProxy { DisplayName = "Loop" };
@@ -189,6 +209,16 @@ namespace Obnevio.Workflow.Tests.Runtime
         public void DesignedLoopRunsItsPassesInTheSortOrder()
         {
             Assert.Equal("Memo C/Memo B/Memo A/", ManagementHost.InServerDomain<IsolatedRun>("Names").NamesOfEachPass());
+        }
+
+        // Under the server's default connection setting, Find Entries lists a folder's document shortcut with its documents,
+        // kept as the shortcut or resolved to the document it points to, and the loop runs a pass on each.
+        [Theory]
+        [InlineData(false, "A doc/B link/")]
+        [InlineData(true, "A doc/Target/")]
+        public void DesignedLoopRunsOnTheDocumentShortcutsFoundKeptOrResolved(bool resolve, string seen)
+        {
+            Assert.Equal(seen, ManagementHost.InServerDomain<IsolatedRun>("Shortcuts").NamesOfDocumentsAndShortcuts(resolve));
         }
 
         // Designed for-each-row and for-each-entry loops over the results of a search run their body once per entry found,
