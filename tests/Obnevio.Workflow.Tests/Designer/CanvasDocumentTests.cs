@@ -154,6 +154,36 @@ namespace Obnevio.Workflow.Tests.Designer
             }
         }
 
+        // Every step of the toolbox, in a new workflow, is laid out on its canvas with its summary: a property that a step
+        // declares anew (Invoke Workflow's Workflow) and a class with two summary attributes (Web Access) made it throw.
+        [Fact]
+        public void EveryToolboxStepIsLaidOutOnANewWorkflowWithItsSummary()
+        {
+            WFSettings.Current = WFSettings.Current ?? new WFSettings();
+            var failures = new List<string>();
+            using (MainForm form = new MainForm { Size = new Size(900, 700) })
+            {
+                DUIManager.Instance.Initialize(form);
+                foreach (ActivityTypeInfo info in ActivityTypeInfo.GetActivityTypes(typeof(IActivityProxyEx).Assembly).Where(info => info.IsVisible))
+                {
+                    var root = new LfSequentialWorkflowProxy();
+                    var step = (IActivityProxyEx)Activator.CreateInstance(info.Type);
+                    root.AddChild(step);
+                    try
+                    {
+                        IWorkflowUIDocument document = DUIManager.Instance.CreateNewCanvas(typeof(SequentialWorkflowCanvas), root, "Orders");
+                        Assert.False(((SequentialWorkflowCanvasUI)document.WorkflowUI).GetActivityUI(step).Bounds.IsEmpty);
+                    }
+                    catch (Exception e)
+                    {
+                        failures.Add(info.DisplayName + ": " + e.Message);
+                    }
+                }
+                Assert.Empty(failures);
+                Assert.Empty(DUIManager.Instance.ErrorLog.Entries);
+            }
+        }
+
         // An Assign Tag activity dropped on the canvas is selected and its properties, the tags grid among them,
         // fill the properties pane (the grid's name column is sized no narrower than its minimum: Mono's column
         // refuses a narrower width, which ended the drop and left the pane blank).

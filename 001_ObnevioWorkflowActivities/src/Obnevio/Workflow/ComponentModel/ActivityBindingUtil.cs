@@ -206,7 +206,7 @@ namespace Obnevio.Workflow.ComponentModel
             ISupportBindingValidation validation = proxy as ISupportBindingValidation;
             if (validation != null)
                 return validation.GetBindingTypes(propertyName) ?? new Type[0];
-            PropertyInfo property = proxy.GetType().GetProperty(propertyName, BindingFlags.Instance | BindingFlags.Public);
+            PropertyInfo property = ActivityProxyEx.GetPropertyInfo(proxy.GetType(), propertyName);
             return property == null ? new Type[0] : new[] { property.PropertyType };
         }
 

@@ -198,8 +198,23 @@ namespace Obnevio.Workflow.ComponentModel
                 case DescriptionPropertyName: return this.description.Description;
                 case EnabledPropertyName: return this.Enabled;
             }
-            PropertyInfo property = this.GetType().GetProperty(propertyName, BindingFlags.Instance | BindingFlags.Public);
+            PropertyInfo property = GetPropertyInfo(this.GetType(), propertyName);
             return property != null && property.CanRead && property.GetIndexParameters().Length == 0 ? property.GetValue(this, null) : null;
+        }
+
+        /// <summary>
+        /// The type's public instance property of the name as the type nearest to it declares it (an override, or a
+        /// property that hides the base's one of that name, as Invoke Workflow's Workflow does); null when none has it.
+        /// </summary>
+        public static PropertyInfo GetPropertyInfo(Type type, string propertyName)
+        {
+            for (; type != null; type = type.BaseType)
+            {
+                PropertyInfo property = type.GetProperty(propertyName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly);
+                if (property != null)
+                    return property;
+            }
+            return null;
         }
 
         public virtual bool SetProperty(string propertyName, object value)

@@ -135,7 +135,7 @@ namespace Obnevio.Workflow.ComponentModel
         public static string GetSummary(IActivityProxyEx activity, string propertyName)
         {
             object value = activity.GetProperty(propertyName);
-            PropertyInfo property = activity.GetType().GetProperty(propertyName, BindingFlags.Instance | BindingFlags.Public);
+            PropertyInfo property = ActivityProxyEx.GetPropertyInfo(activity.GetType(), propertyName);
             SummaryGenerationAttribute attribute = property == null ? null : (SummaryGenerationAttribute)Attribute.GetCustomAttributes(property, typeof(SummaryGenerationAttribute), true).FirstOrDefault();
             attribute = attribute ?? (value == null ? null : (SummaryGenerationAttribute)value.GetType().GetCustomAttributes(typeof(SummaryGenerationAttribute), true).FirstOrDefault());
             if (attribute != null)
@@ -168,10 +168,13 @@ namespace Obnevio.Workflow.ComponentModel
             return ((SummaryGenerationAttribute)Activator.CreateInstance(SummaryType)).GetSummary(context);
         }
 
-        /// <summary>The summary of the activity: that of the summary attribute on its class.</summary>
+        /// <summary>
+        /// The summary of the activity: that of the summary attribute on its class, the first that the class itself
+        /// declares where it carries several (Web Access's own before the list of its properties), else its base class's.
+        /// </summary>
         public static string GetActivitySummary(IActivityProxyEx activity)
         {
-            SummaryGenerationAttribute attribute = (SummaryGenerationAttribute)Attribute.GetCustomAttribute(activity.GetType(), typeof(SummaryGenerationAttribute), true);
+            SummaryGenerationAttribute attribute = (SummaryGenerationAttribute)Attribute.GetCustomAttributes(activity.GetType(), typeof(SummaryGenerationAttribute), true).FirstOrDefault();
             return attribute == null ? string.Empty : attribute.GetSummary(new ActivitySummaryContext(activity, null, null, null)) ?? string.Empty;
         }
 
