@@ -6,9 +6,11 @@ using System.Threading;
 using System.Windows.Forms;
 using Obnevio.UI.Properties;
 using Obnevio.Workflow.Activities.AssignTemplate;
+using Obnevio.Workflow.Activities.BusinessProcess;
 using Obnevio.Workflow.Activities.DeleteEntry;
 using Obnevio.Workflow.Activities.ScheduleOcr;
 using Obnevio.Workflow.Activities.Sequence;
+using Obnevio.Workflow.UI;
 using Xunit;
 
 namespace Obnevio.Workflow.Tests.UI
@@ -85,6 +87,25 @@ namespace Obnevio.Workflow.Tests.UI
 
                 Assert.Equal("English", ocr.OcrSettingOptions.Language);
                 Assert.Equal(OmniPageOcrOptimization.Speed, ocr.OcrSettingOptions.Optimization);
+            }
+        }
+
+        // The Business Process Step's due-date control: its duration control shows the options' DueDate and writes
+        // nothing to the step itself; the due date ticked and its days typed reach the step through the outer control.
+        [Fact]
+        public void DueDateSetInTheBusinessProcessStepsDueDateEditControlReachesTheStep()
+        {
+            EntityStepActivityProxy step = new EntityStepActivityProxy();
+            using (PropertyEditPanelContainer pane = new PropertyEditPanelContainer())
+            {
+                pane.SelectedObject = step;
+                Control control = (Control)pane.GetProperty("DueDate").EditControl;
+
+                ((CheckBox)control.Controls.Find("uxHasADueDate", true).Single()).Checked = true;
+                ((TokenSpinControlWithMenu)control.Controls.Find("uxDays", true).Single()).Value = "3";
+
+                Assert.True(step.DueDate.Enabled);
+                Assert.Equal("3", step.DueDate.DueDate.Days);
             }
         }
 

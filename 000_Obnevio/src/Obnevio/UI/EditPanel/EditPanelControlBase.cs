@@ -68,9 +68,10 @@ namespace Obnevio.UI.EditPanel
     /// <summary>
     /// The base of the controls that edit a property in an edit panel. Value holds the property's
     /// value: Load shows it in the controls, Save takes it back from them. Setting Value (when it
-    /// differs, as AreValuesEqual says) writes it to the property through Context and raises
-    /// ValueChanged; RefreshValue reads the property again. Context, ReadOnly and the value each
-    /// have a virtual method that derived controls override to follow them.
+    /// differs, as AreValuesEqual says) writes it to the property through Context (unless the control
+    /// shows a part of the value of an edit control it lies in) and raises ValueChanged; RefreshValue
+    /// reads the property again. Context, ReadOnly and the value each have a virtual method that
+    /// derived controls override to follow them.
     /// </summary>
     public class EditPanelControlBase : RtlUserControl, IEditPanelControl, IHeightDependsOnWidth
     {
@@ -322,9 +323,18 @@ namespace Obnevio.UI.EditPanel
             }
         }
 
+        /// <summary>Whether the control lies within another edit control and shows a part of its value: that control's save writes the property.</summary>
+        private bool IsPartOfAnotherControl()
+        {
+            for (Control parent = this.Parent; parent != null; parent = parent.Parent)
+                if (parent is EditPanelControlBase)
+                    return true;
+            return false;
+        }
+
         private void WriteProperty()
         {
-            if (this.writingProperty || this.context == null || this.context.PropertyDescriptor == null || this.context.Instance == null || this.context.PropertyDescriptor.IsReadOnly)
+            if (this.writingProperty || this.IsPartOfAnotherControl() || this.context == null || this.context.PropertyDescriptor == null || this.context.Instance == null || this.context.PropertyDescriptor.IsReadOnly)
                 return;
             this.writingProperty = true;
             try
