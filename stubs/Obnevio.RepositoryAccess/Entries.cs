@@ -571,17 +571,19 @@ namespace Obnevio.RepositoryAccess
             if (column is string fieldName) return e.Fields.TryGetValue(fieldName, out List<object> v) && v.Count > 0 ? v[0] : null;
             switch ((SystemColumn)column)
             {
-                case SystemColumn.FullPath: return session.Repo.PathOf(e);
                 case SystemColumn.ID: return e.Id;
-                case SystemColumn.Name: case SystemColumn.DisplayName: return e.Name;
+                case SystemColumn.Name: case SystemColumn.DisplayName: case SystemColumn.DefaultName: return e.Name;
                 case SystemColumn.EntryType: return e.IsFolder ? EntryType.Folder : e.IsDocument ? EntryType.Document : EntryType.Shortcut;
+                // The entry's type as the client's entry type numbers it (document -2, shortcut -1, folder 0); an entry of
+                // this repository is its own source.
+                case SystemColumn.EntryType2: case SystemColumn.SourceRepoType: return e.IsFolder ? 0 : e.IsDocument ? -2 : -1;
                 // The repository's entry flags: folder 256, record folder 64, electronic document 16.
                 case SystemColumn.Flags: return (e.IsFolder ? 256 : 0) | (e.IsRecordFolder ? 64 : 0) | (e.ElectronicFile != null ? 16 : 0);
                 case SystemColumn.LinkTo: return e.IsShortcut ? (object)e.TargetId : null;
                 case SystemColumn.HasChildFolders: return e.IsFolder && session.Repo.Children(e).Any(c => c.IsFolder);
                 case SystemColumn.UserOrGroupRights: return (int)session.Repo.EffectiveRights(session.Core, e);
                 // The folder that holds the entry; none for the root.
-                case SystemColumn.Path: return e.Id == session.Repo.Root.Id ? "" : session.Repo.PathOf(session.Repo.FindEntry(e.ParentId));
+                case SystemColumn.Path: case SystemColumn.FullPath: return e.Id == session.Repo.Root.Id ? "" : session.Repo.PathOf(session.Repo.FindEntry(e.ParentId));
                 case SystemColumn.Uuid: return e.Guid;
                 case SystemColumn.TemplateName: case SystemColumn.TemplateName2: return e.TemplateId == 0 ? null : session.Repo.GetTemplate(e.TemplateId).Name;
                 case SystemColumn.CreateDate: return e.Created;

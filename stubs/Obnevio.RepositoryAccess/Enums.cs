@@ -288,7 +288,10 @@ namespace Obnevio.RepositoryAccess
         Uuid = 51,
         UserOrGroupRights = 133,
         FullPath = 134,
-        TemplateName2 = 136
+        DefaultName = 135,
+        TemplateName2 = 136,
+        EntryType2 = 137,
+        SourceRepoType = 138
     }
 
     public enum TrusteeType
