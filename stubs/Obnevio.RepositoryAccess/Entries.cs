@@ -576,7 +576,7 @@ namespace Obnevio.RepositoryAccess
                 case SystemColumn.EntryType: return e.IsFolder ? EntryType.Folder : e.IsDocument ? EntryType.Document : EntryType.Shortcut;
                 // The entry's type as the client's entry type numbers it (document -2, shortcut -1, folder 0); an entry of
                 // this repository is its own source.
-                case SystemColumn.EntryType2: case SystemColumn.SourceRepoType: return e.IsFolder ? 0 : e.IsDocument ? -2 : -1;
+                case SystemColumn.EntryType2: case SystemColumn.SourceRepoType: return (int)e.Kind;
                 // The repository's entry flags: folder 256, record folder 64, electronic document 16.
                 case SystemColumn.Flags: return (e.IsFolder ? 256 : 0) | (e.IsRecordFolder ? 64 : 0) | (e.ElectronicFile != null ? 16 : 0);
                 case SystemColumn.LinkTo: return e.IsShortcut ? (object)e.TargetId : null;
