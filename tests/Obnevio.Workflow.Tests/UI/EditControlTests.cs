@@ -91,7 +91,8 @@ namespace Obnevio.Workflow.Tests.UI
         }
 
         // The Business Process Step's due-date control: its duration control shows the options' DueDate and writes
-        // nothing to the step itself; the due date ticked and its days typed reach the step through the outer control.
+        // nothing to the step itself; the due date ticked and its days typed reach the step through the outer control
+        // and stay there when the pane shows the due date again.
         [Fact]
         public void DueDateSetInTheBusinessProcessStepsDueDateEditControlReachesTheStep()
         {
@@ -103,6 +104,7 @@ namespace Obnevio.Workflow.Tests.UI
 
                 ((CheckBox)control.Controls.Find("uxHasADueDate", true).Single()).Checked = true;
                 ((TokenSpinControlWithMenu)control.Controls.Find("uxDays", true).Single()).Value = "3";
+                pane.UpdatePropertyValue("DueDate"); // as the designer does when a token in the due date is renamed
 
                 Assert.True(step.DueDate.Enabled);
                 Assert.Equal("3", step.DueDate.DueDate.Days);

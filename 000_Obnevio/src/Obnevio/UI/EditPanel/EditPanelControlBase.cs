@@ -70,8 +70,9 @@ namespace Obnevio.UI.EditPanel
     /// value: Load shows it in the controls, Save takes it back from them. Setting Value (when it
     /// differs, as AreValuesEqual says) writes it to the property through Context (unless the control
     /// shows a part of the value of an edit control it lies in) and raises ValueChanged; RefreshValue
-    /// reads the property again. Context, ReadOnly and the value each have a virtual method that
-    /// derived controls override to follow them.
+    /// reads the property again (such a part reads nothing: the outer control loads it). Context,
+    /// ReadOnly and the value each have a virtual method that derived controls override to follow
+    /// them.
     /// </summary>
     public class EditPanelControlBase : RtlUserControl, IEditPanelControl, IHeightDependsOnWidth
     {
@@ -229,7 +230,7 @@ namespace Obnevio.UI.EditPanel
         /// <summary>Reads the property's value again, as when it was changed from outside the control.</summary>
         public virtual void RefreshValue()
         {
-            if (this.context == null || this.context.PropertyDescriptor == null || this.context.Instance == null)
+            if (this.IsPartOfAnotherControl() || this.context == null || this.context.PropertyDescriptor == null || this.context.Instance == null)
                 return;
             object current = this.context.PropertyDescriptor.GetValue(this.context.Instance);
             this.writingProperty = true;
