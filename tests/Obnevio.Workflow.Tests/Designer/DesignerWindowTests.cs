@@ -72,7 +72,7 @@ namespace Obnevio.Workflow.Tests.Designer
         // A Conditional Sequence dropped on the canvas edits its condition in the pane: Add offers the step's kinds of
         // conditions, and the value of the one added is typed in the condition's grid; the step then holds the condition,
         // which its shape's summary and the editor's clause list show (not the condition's class, nor the empty id of the
-        // profile it names none of).
+        // profile it names none of; a field clause with its field, a tag clause with its tag).
         [Fact]
         public void AConditionalSequenceTakesItsConditionFromThePane()
         {
@@ -89,17 +89,30 @@ namespace Obnevio.Workflow.Tests.Designer
 
                 ConditionExEditor editor = Assert.IsType<ConditionExEditControl>(pane.GetProperty("Condition").EditControl).Editor;
                 var kinds = (ContextMenuStrip)typeof(ConditionExEditor).GetField("uxKinds", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(editor);
-                kinds.Items.Cast<ToolStripItem>().Single(k => k.Text == "EntryTemplateConditionProxy").PerformClick();
                 PropertyGrid grid = CanvasDocumentTests.Find<PropertyGrid>(editor).Single();
-                System.ComponentModel.PropertyDescriptor value = System.ComponentModel.TypeDescriptor.GetProperties(grid.SelectedObject)["Value"];
-                value.SetValue(grid.SelectedObject, value.Converter.ConvertFromString("Invoice"));
-                typeof(PropertyGrid).GetMethod("OnPropertyValueChanged", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(grid, new object[] { new PropertyValueChangedEventArgs(grid.SelectedGridItem, null) });
+                Action<string> add = kind => kinds.Items.Cast<ToolStripItem>().Single(k => k.Text == kind).PerformClick();
+                Action<string, string> type = (property, text) =>
+                {
+                    System.ComponentModel.PropertyDescriptor value = System.ComponentModel.TypeDescriptor.GetProperties(grid.SelectedObject)[property];
+                    value.SetValue(grid.SelectedObject, value.Converter.ConvertFromString(text));
+                    typeof(PropertyGrid).GetMethod("OnPropertyValueChanged", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(grid, new object[] { new PropertyValueChangedEventArgs(grid.SelectedGridItem, null) });
+                };
+                add("EntryTemplateConditionProxy");
+                type("Value", "Invoice");
 
                 var clause = Assert.Single(branch.Condition.EntryConditions);
                 Assert.Equal(Obnevio.Workflow.BusinessProcess.Filters.EntryConditionType.Template, clause.ConditionType);
                 Assert.Equal("Invoice", clause.Value);
                 Assert.Equal("Template Equals Invoice", branch.Description.Summary);
                 Assert.Equal("Template Equals Invoice", CanvasDocumentTests.Find<ListBox>(editor).Single().SelectedItem);
+
+                add("EntryFieldConditionProxy");
+                type("FieldName", "Customer");
+                type("Value", "Acme");
+                add("EntryTagConditionProxy");
+                type("TagName", "Approved");
+                Assert.Equal(string.Join(Environment.NewLine + "or ", "Template Equals Invoice", "Field Customer Equals Acme", "Tag Equals Approved"), branch.Description.Summary);
+                Assert.Equal(new[] { "Template Equals Invoice", "Field Customer Equals Acme", "Tag Equals Approved" }, CanvasDocumentTests.Find<ListBox>(editor).Single().Items.Cast<string>());
             }
         }
 

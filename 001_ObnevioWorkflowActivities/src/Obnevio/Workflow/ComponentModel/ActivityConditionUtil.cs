@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Linq;
 using Obnevio.Workflow.BusinessProcess.Filters;
 using Obnevio.Workflow.ComponentModel.Conditions;
+using Obnevio.Workflow.Conditions.Proxies;
 
 namespace Obnevio.Workflow.ComponentModel
 {
@@ -27,8 +28,11 @@ namespace Obnevio.Workflow.ComponentModel
             foreach (EntryConditionBase condition in composite.EntryConditions)
             {
                 CompositeEntryCondition nested = condition as CompositeEntryCondition;
+                // A field's name follows the type, a tag's stands for the (empty) value; the editor holds proxies, a saved condition filters.
+                string field = (condition as EntryFieldConditionProxy)?.FieldName ?? (condition as MetadataFieldCondition)?.FieldName;
+                string tag = (condition as EntryTagConditionProxy)?.TagName ?? (condition as MetadataTagCondition)?.TagName;
                 parts.Add(nested != null ? "(" + GetSummary(nested) + ")"
-                    : string.Format(CultureInfo.CurrentCulture, "{0} {1} {2}", SummaryGenerationAttribute.FormatValue(condition.ConditionType), SummaryGenerationAttribute.FormatValue(condition.Operator), condition.Value));
+                    : string.Format(CultureInfo.CurrentCulture, "{0} {1} {2}", (SummaryGenerationAttribute.FormatValue(condition.ConditionType) + " " + field).TrimEnd(), SummaryGenerationAttribute.FormatValue(condition.Operator), tag ?? condition.Value));
             }
             string summary = string.Join(composite.Conjunction ? Environment.NewLine + "and " : Environment.NewLine + "or ", parts.ToArray());
             return composite.Negated ? "not " + summary : summary;
