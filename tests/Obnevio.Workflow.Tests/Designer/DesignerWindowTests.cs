@@ -9,6 +9,8 @@ using Obnevio.Workflow.Activities.FindEntry;
 using Obnevio.Workflow.Activities.ForEach;
 using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.ComponentModel;
+using Obnevio.Workflow.ComponentModel.Conditions;
+using Obnevio.Workflow.Conditions.Proxies;
 using Obnevio.Workflow.Designer;
 using Obnevio.Workflow.Designer.UI;
 using Obnevio.Workflow.Tests.UI;
@@ -66,6 +68,39 @@ namespace Obnevio.Workflow.Tests.Designer
 
                 document.WorkflowUI.SelectionManager.SelectActivity(files, true);
                 Assert.Null(pane.GetProperty(ForEachActivityProxyBase.CollectionPropertyName));
+            }
+        }
+
+        // A Wait for Entry Change step's condition (Template = Invoice, made by its own factory as the condition editor
+        // makes it while the step's entry is the starting entry) follows the entry then chosen for the step in the pane.
+        [Fact]
+        public void AWaitForEntryChangeConditionFollowsTheEntryChosenInThePane()
+        {
+            WFSettings.Current = WFSettings.Current ?? new WFSettings();
+            using (MainForm form = new MainForm())
+            {
+                DUIManager.Instance.Initialize(form);
+                Assert.NotEqual(IntPtr.Zero, form.Controls.Find("Documents", false).Single().Handle);
+                IWorkflowUIDocument document = DUIManager.Instance.CreateNewCanvas(typeof(SequentialWorkflowCanvas), new LfSequentialWorkflowProxy(), "Invoices");
+                var root = (LfSequentialWorkflowProxyBase)document.Workflow.RootActivity;
+                var find = new FindEntryActivityProxy { DisplayName = "Find" };
+                var wait = new WaitForEntryChangedActivityProxy { DisplayName = "Wait" };
+                root.AddChild(find);
+                root.AddChild(wait);
+                IConditionExFactory factory = wait;
+                CompositeConditionEx condition = factory.CreateRootCondition();
+                condition.EntryConditions.Add(factory.CreateCondition(typeof(EntryTemplateConditionProxy), factory.CreateBlankCondition()));
+                condition.EntryConditions[0].Value = "Invoice";
+                wait.Condition = condition;
+                var pane = CanvasDocumentTests.Find<PropertyEditPanelContainer>(DUIManager.Instance.PropertiesViewer).Single();
+                document.WorkflowUI.SelectionManager.SelectActivity(wait, true);
+
+                CanvasDocumentTests.Find<ComboBox>((Control)pane.GetProperty("EntryInformation").EditControl).Single().SelectedIndex = 1;
+                Assert.Equal("Find.OutputEntry", wait.GetBinding("EntryInformation").BoundActivity + "." + wait.GetBinding("EntryInformation").BoundProperty);
+                ActivityBindingProxy entry = ((EntryConditionProxy)wait.Condition.EntryConditions.Single()).EntryInformation;
+                Assert.Equal("Find.OutputEntry", entry == null ? "(no binding)" : entry.BoundActivity + "." + entry.BoundProperty);
+                // (The change leaves no undo step that would put back nothing.)
+                Assert.DoesNotContain(((IMultiUndo)document.Workflow.UndoManager).UndoTransactions, undo => undo.Contains("BindingChanged"));
             }
         }
 

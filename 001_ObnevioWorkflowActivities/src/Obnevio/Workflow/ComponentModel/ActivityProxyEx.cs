@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Text;
 using System.Workflow.ComponentModel.Compiler;
 using System.Xml;
+using Obnevio.Collections;
 using Obnevio.ComponentModel;
 using Obnevio.Serialization;
 
@@ -253,7 +254,8 @@ namespace Obnevio.Workflow.ComponentModel
 
         /// <summary>
         /// Raises PropertyChanged and tells the workflow; renames the tokens that the change renames
-        /// (for an ITokenRenamedSource); validates the property again and refreshes the summary.
+        /// (for an ITokenRenamedSource); validates the property again (for "BindingChanged: " and a
+        /// property, that property) and refreshes the summary.
         /// </summary>
         protected virtual void OnPropertyChanged(string property, object oldValue, object newValue)
         {
@@ -277,7 +279,7 @@ namespace Obnevio.Workflow.ComponentModel
                 }
             }
             if (property != DisplayNamePropertyName && property != SafeNamePropertyName && property != DescriptionPropertyName)
-                this.RefreshPropertyValidationErrors(property);
+                this.RefreshPropertyValidationErrors(property.StartsWith("BindingChanged: ") ? property.Substring("BindingChanged: ".Length) : property);
             this.description.RefreshSummary();
         }
 
@@ -447,9 +449,13 @@ namespace Obnevio.Workflow.ComponentModel
             this.SetBinding(propertyName, binding, false);
         }
 
-        /// <summary>Sets the binding; when silent, the workflow is neither marked modified nor told.</summary>
+        /// <summary>
+        /// Sets the binding; unless silent, tells the workflow's notify targets and raises OnPropertyChanged for
+        /// "BindingChanged: " and the property, with the property's name paired with its old and its new binding.
+        /// </summary>
         public void SetBinding(string propertyName, ActivityBindingProxy binding, bool silent)
         {
+            ActivityBindingProxy oldBinding = this.GetBinding(propertyName);
             if (binding == null)
             {
                 this.bindings.Remove(propertyName);
@@ -463,12 +469,8 @@ namespace Obnevio.Workflow.ComponentModel
                 return;
             IWorkflow wf = this.Workflow;
             if (wf != null)
-            {
-                wf.Modified = true;
                 wf.NotifyActivityUpdated(this, "BindingChanged: " + propertyName);
-            }
-            this.RefreshPropertyValidationErrors(propertyName);
-            this.description.RefreshSummary();
+            this.OnPropertyChanged("BindingChanged: " + propertyName, new Pair<string, ActivityBindingProxy>(propertyName, oldBinding), new Pair<string, ActivityBindingProxy>(propertyName, binding));
         }
 
         public bool IsBound(string propertyName)

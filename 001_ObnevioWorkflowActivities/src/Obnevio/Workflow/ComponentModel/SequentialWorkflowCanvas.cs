@@ -99,12 +99,13 @@ namespace Obnevio.Workflow.ComponentModel
 
         /// <summary>
         /// Tells the subscribers; the change is recorded for undo unless the activity leaves its changes of the
-        /// property out (IFilterPropertyChangeUndoEvents), or the property is the safe name, which follows the display name.
+        /// property out (IFilterPropertyChangeUndoEvents), or the property is the safe name, which follows the display name,
+        /// or it is a binding's change ("BindingChanged: " and the property), which no property setter puts back.
         /// </summary>
         public void NotifyPropertyChanged(IActivityProxyEx activity, PropertyChangedEventArgs e)
         {
             IFilterPropertyChangeUndoEvents filter = activity as IFilterPropertyChangeUndoEvents;
-            if (e.PropertyName != ActivityProxyEx.SafeNamePropertyName && (filter == null || filter.ShouldAddPropertyChangeToUndo(e.PropertyName) != false))
+            if (e.PropertyName != ActivityProxyEx.SafeNamePropertyName && !e.PropertyName.StartsWith("BindingChanged: ") && (filter == null || filter.ShouldAddPropertyChangeToUndo(e.PropertyName) != false))
                 this.RecordUndo(UndoOperation.PropertyChanged, new UndoDataForPropertyChanged(activity, e.PropertyName, e.OldValue),
                     string.Format(Resources.UndoTransaction_PropertyChanged, e.PropertyName, activity.DisplayName));
             this.ActivityPropertyChanged?.Invoke(activity, e);
