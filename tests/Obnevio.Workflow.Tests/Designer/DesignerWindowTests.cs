@@ -1,8 +1,10 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
+using System.Workflow.ComponentModel.Compiler;
 using Obnevio.Project;
 using Obnevio.Workflow.Activities.Condition;
+using Obnevio.Workflow.Activities.CreateLink;
 using Obnevio.UI.Properties;
 using Obnevio.Workflow.Activities.Data;
 using Obnevio.Workflow.Activities.FindEntry;
@@ -101,6 +103,39 @@ namespace Obnevio.Workflow.Tests.Designer
                 Assert.Equal("Find.OutputEntry", entry == null ? "(no binding)" : entry.BoundActivity + "." + entry.BoundProperty);
                 // (The change leaves no undo step that would put back nothing.)
                 Assert.DoesNotContain(((IMultiUndo)document.Workflow.UndoManager).UndoTransactions, undo => undo.Contains("BindingChanged"));
+            }
+        }
+
+        // A Create Link step in a For Each Entry loop links the loop's current entry: the loop's Entries, chosen in the
+        // pane, bring the profile of the Find step that gives them, which Link's check (OnAnyActivityPropertyChanged) then
+        // tells from the step's own. The Find step renamed, the loop's summary (OnAnyActivityDisplayNameChanged) follows.
+        [Fact]
+        public void ACreateLinkFollowsTheStepItIsBoundTo()
+        {
+            WFSettings.Current = WFSettings.Current ?? new WFSettings();
+            using (MainForm form = new MainForm())
+            {
+                DUIManager.Instance.Initialize(form);
+                Assert.NotEqual(IntPtr.Zero, form.Controls.Find("Documents", false).Single().Handle);
+                IWorkflowUIDocument document = DUIManager.Instance.CreateNewCanvas(typeof(SequentialWorkflowCanvas), new LfSequentialWorkflowProxy(), "Links");
+                var root = (LfSequentialWorkflowProxyBase)document.Workflow.RootActivity;
+                var find = new FindEntriesActivityProxy { DisplayName = "Find", ProfileId = Guid.NewGuid() };
+                var loop = new ForEachEntryActivityProxy { DisplayName = "Loop" };
+                var link = new CreateLinkActivityProxy();
+                root.AddChild(find);
+                root.AddChild(loop);
+                loop.AddChild(link);
+                link.Link = new CreateLinkInformation { SourceName = "Parent", Source = new ActivityBindingProxy(loop, ForEachEntryActivityProxy.CurrentEntryPropertyName) };
+                Func<bool> profileError = () => link.ValidationErrors.Cast<ValidationError>().Any(error => error.ErrorText.Contains("connection profile"));
+                Assert.False(profileError());
+                var pane = CanvasDocumentTests.Find<PropertyEditPanelContainer>(DUIManager.Instance.PropertiesViewer).Single();
+                document.WorkflowUI.SelectionManager.SelectActivity(loop, true);
+
+                CanvasDocumentTests.Find<ComboBox>((Control)pane.GetProperty(ForEachActivityProxyBase.CollectionPropertyName).EditControl).Single().SelectedIndex = 1;
+                Assert.True(profileError());
+                Assert.Contains("Find", loop.Description.Summary);
+                find.DisplayName = "Found";
+                Assert.Contains("Found", loop.Description.Summary);
             }
         }
 

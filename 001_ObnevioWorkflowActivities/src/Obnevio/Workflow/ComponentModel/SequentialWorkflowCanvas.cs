@@ -98,9 +98,10 @@ namespace Obnevio.Workflow.ComponentModel
         }
 
         /// <summary>
-        /// Tells the subscribers; the change is recorded for undo unless the activity leaves its changes of the
-        /// property out (IFilterPropertyChangeUndoEvents), or the property is the safe name, which follows the display name,
-        /// or it is a binding's change ("BindingChanged: " and the property), which no property setter puts back.
+        /// Tells the subscribers and every activity of the workflow (OnAnyActivityPropertyChanged, the changed one too); the
+        /// change is recorded for undo unless the activity leaves its changes of the property out (IFilterPropertyChangeUndoEvents),
+        /// or the property is the safe name, which follows the display name, or it is a binding's change ("BindingChanged: " and
+        /// the property), which no property setter puts back.
         /// </summary>
         public void NotifyPropertyChanged(IActivityProxyEx activity, PropertyChangedEventArgs e)
         {
@@ -109,6 +110,8 @@ namespace Obnevio.Workflow.ComponentModel
                 this.RecordUndo(UndoOperation.PropertyChanged, new UndoDataForPropertyChanged(activity, e.PropertyName, e.OldValue),
                     string.Format(Resources.UndoTransaction_PropertyChanged, e.PropertyName, activity.DisplayName));
             this.ActivityPropertyChanged?.Invoke(activity, e);
+            foreach (IActivityProxyEx each in this.GetAllActivities())
+                ActivityProxyEx.RaiseAnyActivityPropertyChanged(each, activity, e);
         }
 
         /// <summary>Records the change in a transaction of its own, described as given (within a transaction a caller opened, as part of it).</summary>
@@ -119,9 +122,12 @@ namespace Obnevio.Workflow.ComponentModel
             this.UndoManager.EndTransaction(description);
         }
 
+        /// <summary>Tells the subscribers and every activity of the workflow (OnAnyActivityDisplayNameChanged, the renamed one too).</summary>
         public void NotifyDisplayNameChanged(IActivityProxyEx activity, ChangedEventArgs<string> e)
         {
             this.ActivityDisplayNameChanged?.Invoke(activity, e);
+            foreach (IActivityProxyEx each in this.GetAllActivities())
+                ActivityProxyEx.RaiseAnyActivityDisplayNameChanged(each, activity, e);
         }
 
         public System.Collections.ObjectModel.ReadOnlyCollection<IActivityProxyEx> GetAllActivities()
