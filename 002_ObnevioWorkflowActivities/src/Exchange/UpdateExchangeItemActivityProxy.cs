@@ -301,7 +301,7 @@ namespace Obnevio.Workflow.Activities.Exchange
            
             // Fields are copied into a new list first, so that the dictionary is not read while it
             // is being changed.
-            if (UpdateNameOfTokens(new List<ExchangeItemFieldData>(options.ExchangeItem.Fields.Values), oldName, newName, part, data, out newFieldValues))
+            if (options.ExchangeItem != null && UpdateNameOfTokens(new List<ExchangeItemFieldData>(options.ExchangeItem.Fields.Values), oldName, newName, part, data, out newFieldValues))
             {
                 // Options is cloned before the renamed fields are applied, so the instance that
                 // was previously shared is left untouched.

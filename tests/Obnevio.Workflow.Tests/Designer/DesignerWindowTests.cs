@@ -108,7 +108,8 @@ namespace Obnevio.Workflow.Tests.Designer
 
         // A Create Link step in a For Each Entry loop links the loop's current entry: the loop's Entries, chosen in the
         // pane, bring the profile of the Find step that gives them, which Link's check (OnAnyActivityPropertyChanged) then
-        // tells from the step's own. The Find step renamed, the loop's summary (OnAnyActivityDisplayNameChanged) follows.
+        // tells from the step's own. The Find step renamed, the loop's summary (OnAnyActivityDisplayNameChanged) follows,
+        // though an Update Exchange Item step with no item chosen stands between them.
         [Fact]
         public void ACreateLinkFollowsTheStepItIsBoundTo()
         {
@@ -123,6 +124,7 @@ namespace Obnevio.Workflow.Tests.Designer
                 var loop = new ForEachEntryActivityProxy { DisplayName = "Loop" };
                 var link = new CreateLinkActivityProxy();
                 root.AddChild(find);
+                root.AddChild(new Obnevio.Workflow.Activities.Exchange.UpdateExchangeItemActivityProxy());
                 root.AddChild(loop);
                 loop.AddChild(link);
                 link.Link = new CreateLinkInformation { SourceName = "Parent", Source = new ActivityBindingProxy(loop, ForEachEntryActivityProxy.CurrentEntryPropertyName) };
