@@ -815,8 +815,10 @@ namespace Obnevio.Workflow.Activities.Exchange
         {
             StringBuilder summary = new StringBuilder();
 
-            // The context value must be an ExchangeItem, or the cast throws.
+            // The context value must be an ExchangeItem, or the cast throws; none (no item chosen yet) has no summary.
             ExchangeItem item = (ExchangeItem)context.Value;
+            if (item == null)
+                return string.Empty;
             summary.AppendPropertySummary(Obnevio.Workflow.CommonWorkflowStrings.Type, AttributeHelper.GetDisplayName(item.ItemType));
             summary.AppendLine();
             summary.Append(String.Format("{0}:", Resources.ExchangeItem_Fields));

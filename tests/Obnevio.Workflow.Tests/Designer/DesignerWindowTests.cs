@@ -109,7 +109,7 @@ namespace Obnevio.Workflow.Tests.Designer
         // A Create Link step in a For Each Entry loop links the loop's current entry: the loop's Entries, chosen in the
         // pane, bring the profile of the Find step that gives them, which Link's check (OnAnyActivityPropertyChanged) then
         // tells from the step's own. The Find step renamed, the loop's summary (OnAnyActivityDisplayNameChanged) follows,
-        // though an Update Exchange Item step with no item chosen stands between them.
+        // though an Update Exchange Item step with no item chosen stands between them. Link's summary names its options.
         [Fact]
         public void ACreateLinkFollowsTheStepItIsBoundTo()
         {
@@ -127,7 +127,8 @@ namespace Obnevio.Workflow.Tests.Designer
                 root.AddChild(new Obnevio.Workflow.Activities.Exchange.UpdateExchangeItemActivityProxy());
                 root.AddChild(loop);
                 loop.AddChild(link);
-                link.Link = new CreateLinkInformation { SourceName = "Parent", Source = new ActivityBindingProxy(loop, ForEachEntryActivityProxy.CurrentEntryPropertyName) };
+                link.Link = new CreateLinkInformation { SourceName = "Parent", Source = new ActivityBindingProxy(loop, ForEachEntryActivityProxy.CurrentEntryPropertyName), Targets = { null } };
+                Assert.Equal(string.Join(Environment.NewLine, "Source: (Loop::CurrentEntry)", "Relationship: Parent", "Targets:", "\u2022 Starting Entry", "Warn if the link already exists"), link.Description.Summary);
                 Func<bool> profileError = () => link.ValidationErrors.Cast<ValidationError>().Any(error => error.ErrorText.Contains("connection profile"));
                 Assert.False(profileError());
                 var pane = CanvasDocumentTests.Find<PropertyEditPanelContainer>(DUIManager.Instance.PropertiesViewer).Single();

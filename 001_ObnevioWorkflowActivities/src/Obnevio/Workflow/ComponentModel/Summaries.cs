@@ -134,8 +134,12 @@ namespace Obnevio.Workflow.ComponentModel
         /// </summary>
         public static string GetSummary(IActivityProxyEx activity, string propertyName)
         {
-            object value = activity.GetProperty(propertyName);
-            PropertyInfo property = ActivityProxyEx.GetPropertyInfo(activity.GetType(), propertyName);
+            return GetSummary(activity, propertyName, ActivityProxyEx.GetPropertyInfo(activity.GetType(), propertyName), activity.GetProperty(propertyName));
+        }
+
+        /// <summary>The summary of a property of the activity or of a value of the activity's, holding the value, as above.</summary>
+        public static string GetSummary(IActivityProxyEx activity, string propertyName, PropertyInfo property, object value)
+        {
             SummaryGenerationAttribute attribute = property == null ? null : (SummaryGenerationAttribute)Attribute.GetCustomAttributes(property, typeof(SummaryGenerationAttribute), true).FirstOrDefault();
             attribute = attribute ?? (value == null ? null : (SummaryGenerationAttribute)value.GetType().GetCustomAttributes(typeof(SummaryGenerationAttribute), true).FirstOrDefault());
             if (attribute != null)
@@ -213,7 +217,10 @@ namespace Obnevio.Workflow.ComponentModel
         }
     }
 
-    /// <summary>The summary of an activity made of the summaries of the named properties, one per line.</summary>
+    /// <summary>
+    /// The summary of an activity, or of a value (an option class), made of the summaries of the named properties, one per
+    /// line: the value's own property where the value holds one of the name, else the activity's.
+    /// </summary>
     public class CombinedPropertiesSummaryAttribute : SummaryGenerationAttribute
     {
         public CombinedPropertiesSummaryAttribute(params string[] propertyNames)
@@ -228,7 +235,9 @@ namespace Obnevio.Workflow.ComponentModel
             List<string> lines = new List<string>();
             foreach (string property in this.PropertyNames)
             {
-                string summary = SummaryGenerationUtil.GetSummary(context.Activity, property);
+                PropertyInfo own = context.Value == null ? null : ActivityProxyEx.GetPropertyInfo(context.Value.GetType(), property);
+                string summary = own != null ? SummaryGenerationUtil.GetSummary(context.Activity, property, own, own.GetValue(context.Value, null))
+                    : SummaryGenerationUtil.GetSummary(context.Activity, property);
                 if (!string.IsNullOrEmpty(summary))
                     lines.Add(summary);
             }
@@ -385,20 +394,17 @@ namespace Obnevio.Workflow.ComponentModel
         public override string GetSummary(ActivitySummaryContext context)
         {
             IEnumerable list = context.Value as IEnumerable;
+            // A missing list, and a null item of a list (a target that stands for the starting entry), by NullValueSummaryAttributeType.
+            SummaryGenerationAttribute nullSummary = this.NullValueSummaryAttributeType == null ? null : (SummaryGenerationAttribute)Activator.CreateInstance(this.NullValueSummaryAttributeType, this.NullValueSummaryAttributeArgs ?? new object[0]);
             if (list == null || context.Value is string)
-            {
-                if (this.NullValueSummaryAttributeType == null)
-                    return FormatValue(context.Value);
-                SummaryGenerationAttribute nullSummary = (SummaryGenerationAttribute)Activator.CreateInstance(this.NullValueSummaryAttributeType, this.NullValueSummaryAttributeArgs ?? new object[0]);
-                return nullSummary.GetSummary(context);
-            }
+                return nullSummary == null ? FormatValue(context.Value) : nullSummary.GetSummary(context);
             StringBuilder summary = new StringBuilder();
             SummaryGenerationAttribute valueSummary = this.ValueSummaryAttributeType == null ? null : (SummaryGenerationAttribute)Activator.CreateInstance(this.ValueSummaryAttributeType, this.ValueSummaryAttributeArgs ?? new object[0]);
             foreach (object item in list)
             {
                 if (this.Filter(context, item))
                     continue;
-                SummaryGenerationAttribute itemSummary = valueSummary ?? (item == null || item is IActivityProxyEx ? null : (SummaryGenerationAttribute)Attribute.GetCustomAttribute(item.GetType(), typeof(SummaryGenerationAttribute), true));
+                SummaryGenerationAttribute itemSummary = item == null && nullSummary != null ? nullSummary : valueSummary ?? (item == null || item is IActivityProxyEx ? null : (SummaryGenerationAttribute)Attribute.GetCustomAttribute(item.GetType(), typeof(SummaryGenerationAttribute), true));
                 string text = item is ActivityBindingProxy ? ((ActivityBindingProxy)item).GetSummary() : itemSummary != null ? itemSummary.GetSummary(new ActivitySummaryContext(context.Activity, context.PropertyName, item, context.Options)) : FormatValue(item);
                 if (!string.IsNullOrEmpty(this.ItemFormat))
                     text = string.Format(CultureInfo.CurrentCulture, this.ItemFormat, text);
