@@ -119,6 +119,18 @@ namespace Obnevio.Workflow.Tests.Designer
             }
         }
 
+        // The options that a step's value class summarizes (CombinedPropertiesSummary on Email, on EntryPath) are named by
+        // their own properties' summaries: an email's common labels before their values, a path's check by what it does.
+        [Fact]
+        public void AStepsOptionsAreSummarizedByTheirOwnProperties()
+        {
+            var email = new Obnevio.Workflow.Activities.Email.EmailActivityProxy();
+            email.Email = new Obnevio.Workflow.Activities.Email.Email { ToAddresses = new List<string> { "ann@example.com" }, Subject = "Hello", Body = "See attached" };
+            Assert.Equal(string.Join(Environment.NewLine, "To: ann@example.com", "Subject: Hello", "Body: See attached", "Normal"), email.Description.Summary);
+            var create = new Obnevio.Workflow.Activities.CreateEntry.CreateEntryActivityProxy { ParentPath = new EntryPath(@"\Invoices\2024", EntryPathValidation.Abort) };
+            Assert.EndsWith(@"Path: \Invoices\2024" + Environment.NewLine + "Terminate if the destination path does not exist", create.Description.Summary);
+        }
+
         // A Find Entries step's summary on the canvas leaves out the extra columns, fields and sorting while none are chosen,
         // and lists the chosen ones under their labels, never naming their option classes.
         [Fact]

@@ -190,6 +190,9 @@ namespace Obnevio.Workflow
                 if (!string.IsNullOrEmpty(base.Format))
                 {
                     base.Format = SummaryResources.GetString(base.Format, this.UseCommonWorkflowResources);
+                    // A common resource is a label ("Subject"), shown before the value as ConditionSummaryAttribute shows one.
+                    if (this.UseCommonWorkflowResources && !base.Format.Contains("{0}"))
+                        base.Format += ": {0}";
                 }
                 if (this.IncludeBulletPoint)
                 {
@@ -261,6 +264,8 @@ namespace Obnevio.Workflow
             if (!replaced)
             {
                 base.Format = SummaryResources.GetString(base.Format, this.UseCommonWorkflowResources);
+                if (this.UseCommonWorkflowResources && base.Format.Length > 0 && !base.Format.Contains("{0}"))
+                    base.Format += ":" + Environment.NewLine + "{0}";
                 base.ItemFormat = SummaryResources.GetString(base.ItemFormat, this.UseCommonWorkflowResources);
                 replaced = true;
             }
@@ -632,6 +637,8 @@ namespace Obnevio.Workflow
                 if (!string.IsNullOrEmpty(base.Format))
                 {
                     base.Format = SummaryResources.GetString(base.Format, this.UseCommonWorkflowResources);
+                    if (this.UseCommonWorkflowResources && !base.Format.Contains("{0}"))
+                        base.Format += ": {0}";
                 }
 
                 // LocalizeConstructorArguments defaults to false, so arguments stay as given

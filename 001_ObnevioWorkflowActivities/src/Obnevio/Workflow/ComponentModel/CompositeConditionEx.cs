@@ -8,8 +8,10 @@ namespace Obnevio.Workflow.ComponentModel
 {
     /// <summary>
     /// The root of a starting rule's or an activity's entry condition: the composite of the
-    /// business-process filters, evaluated against the entry of a repository event.
+    /// business-process filters, evaluated against the entry of a repository event. Summarized by its clauses where
+    /// the property that holds it names no summary (a routing step's options).
     /// </summary>
+    [ConditionSummary]
     public class CompositeConditionEx : CompositeEntryCondition, IConditionEvaluator, ICloneable
     {
         /// <summary>The workflow's connection profile that the entry is read with (the activity's, given before publishing).</summary>

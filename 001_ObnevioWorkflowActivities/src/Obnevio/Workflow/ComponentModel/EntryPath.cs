@@ -25,6 +25,8 @@ namespace Obnevio.Workflow.ComponentModel
 
         public string Path { get; set; }
 
+        /// <summary>Summarized as the routing step summarizes its destination's: nothing for CreateIt.</summary>
+        [SREnumSummary(typeof(EntryPathValidation), new object[] { EntryPathValidation.CreateAndReport, EntryPathValidation.Abort }, new[] { "RouteToPath_Warn", "RouteToPath_Terminate" })]
         public EntryPathValidation ValidateFolderStructure { get; set; }
 
         public EntryPath Clone()
