@@ -72,6 +72,7 @@ namespace Obnevio.UI
         private System.Windows.Forms.ToolTip tip;
         private object lastValue;
         private bool loading;
+        private bool loadedForOpening;
 
         public ComboBoxEx()
         {
@@ -186,6 +187,14 @@ namespace Obnevio.UI
 
         protected override void OnDropDown(EventArgs e)
         {
+            if (!loadedForOpening) DelayLoad();
+            loadedForOpening = false;
+            if (DropDownWidthAutoSize) AutoSizeDropDown();
+            base.OnDropDown(e);
+        }
+
+        private void DelayLoad()
+        {
             if (ShouldDelayLoad && (AlwaysDelayLoad || !IsDataLoaded))
             {
                 IsDataLoaded = false;
@@ -194,8 +203,34 @@ namespace Obnevio.UI
                 try { LoadData(); }
                 finally { Cursor.Current = old; }
             }
-            if (DropDownWidthAutoSize) AutoSizeDropDown();
-            base.OnDropDown(e);
+        }
+
+        // Mono sizes and shows the list before it raises DropDown, and shows none while it is empty:
+        // the items load when a click or a key is about to open the list, and that opening loads no more.
+        // F4 opens the list here, as Alt+Down does, for Mono opens none on F4.
+        private void LoadBeforeOpening()
+        {
+            if (DroppedDown) return;
+            DelayLoad();
+            loadedForOpening = true;
+        }
+
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            if (e.Button == MouseButtons.Left) LoadBeforeOpening();
+            base.OnMouseDown(e);
+        }
+
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            bool f4 = e.KeyCode == Keys.F4 && !e.Alt && !DroppedDown;
+            if (f4 || e.KeyCode == Keys.Down && e.Alt) LoadBeforeOpening();
+            base.OnKeyDown(e);
+            if (f4 && !e.Handled && !DroppedDown)
+            {
+                DroppedDown = true;
+                e.SuppressKeyPress = true;
+            }
         }
 
         private void AutoSizeDropDown()
