@@ -206,8 +206,7 @@ namespace Obnevio.UI
         }
 
         // Mono sizes and shows the list before it raises DropDown, and shows none while it is empty:
-        // the items load when a click or a key is about to open the list, and that opening loads no more.
-        // F4 opens the list here, as Alt+Down does, for Mono opens none on F4.
+        // the items load when a click or Alt+Down is about to open the list, and that opening loads no more.
         private void LoadBeforeOpening()
         {
             if (DroppedDown) return;
@@ -223,14 +222,21 @@ namespace Obnevio.UI
 
         protected override void OnKeyDown(KeyEventArgs e)
         {
-            bool f4 = e.KeyCode == Keys.F4 && !e.Alt && !DroppedDown;
-            if (f4 || e.KeyCode == Keys.Down && e.Alt) LoadBeforeOpening();
+            if (e.KeyCode == Keys.Down && e.Alt) LoadBeforeOpening();
             base.OnKeyDown(e);
-            if (f4 && !e.Handled && !DroppedDown)
-            {
-                DroppedDown = true;
-                e.SuppressKeyPress = true;
-            }
+        }
+
+        // A click or a key that opened no list leaves no load behind for a later opening.
+        protected override void OnMouseUp(MouseEventArgs e)
+        {
+            loadedForOpening = false;
+            base.OnMouseUp(e);
+        }
+
+        protected override void OnKeyUp(KeyEventArgs e)
+        {
+            loadedForOpening = false;
+            base.OnKeyUp(e);
         }
 
         private void AutoSizeDropDown()
