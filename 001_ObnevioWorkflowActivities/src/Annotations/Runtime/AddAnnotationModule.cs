@@ -270,6 +270,7 @@ namespace Obnevio.Workflow.Activities.Annotations.Runtime
                         mrec.Bottom = placement.Y + placement.AnnotationHeight;
                         mergeAnnotation.Rectangle = mrec;
                         page.RemoveAnnotation((LFSO.LFAnnotation)annotation);
+                        annotation = mergeAnnotation;
                     }
                 }
             }
@@ -279,7 +280,7 @@ namespace Obnevio.Workflow.Activities.Annotations.Runtime
             if (mergeAnnotation != null)
                 mergeAnnotation.Save();
             page.Update();
-            // After an append, this still reports the id of the removed carrier box.
+            // After an append, this reports the id of the box that now holds the text.
             AnnotationInformation results = new AnnotationInformation(annotation.ID, Options.EntryId, page.PageNum);
             results.SetLocationProperty("Left", placement.CenterX);
             results.SetLocationProperty("Top", placement.CenterY);
