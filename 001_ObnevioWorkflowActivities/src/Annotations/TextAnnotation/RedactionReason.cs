@@ -63,7 +63,7 @@ namespace Obnevio.Workflow.Activities.Annotations.TextAnnotation
             {
                 this.Text = XmlUtility.GetAttributeAsString(reader, XmlElementText, "");
                 // A missing attribute gives -1, the no-reason value.
-                this.ID = XmlUtility.GetAttributeAsInt16(reader, XmlElementID, -1);
+                this.ID = XmlUtility.GetAttributeAsInt32(reader, XmlElementID, -1);
             }
         }
 
