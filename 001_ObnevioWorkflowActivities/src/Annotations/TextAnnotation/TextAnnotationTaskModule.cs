@@ -92,6 +92,10 @@ namespace Obnevio.Workflow.Activities.Annotations.TextAnnotation
                                         for (int i = 1; i < match.Groups.Count; i++)
                                         {
                                             var group = match.Groups[i];
+                                            if (!group.Success)
+                                            {
+                                                continue;
+                                            }
                                             int start = group.Index;
                                             int end = start + group.Length - 1;
                                             CreateAnnotation(page, start, end);
@@ -240,7 +244,7 @@ namespace Obnevio.Workflow.Activities.Annotations.TextAnnotation
         {
             int totalLength = wordTextLocs.Count;
             int startIndex = totalLength / 2;
-            if (startIndex == 0)
+            if (startIndex == 0 && totalLength > 1)
             {
                 startIndex = 1;
             }
