@@ -50,7 +50,7 @@ namespace Obnevio.Workflow.Activities.Annotations.UI
             {
                 // The old value is kept so listeners get both the previous and the new properties.
                 AnnotationProperties oldValue = this.currentValue;
-                if (!object.ReferenceEquals(this.currentValue, value) || AnnotationProperties.Equals(this.currentValue, value))
+                if (!object.ReferenceEquals(this.currentValue, value))
                 {
                     this.currentValue = value;
                     // Listeners are told before the editors reload. The reload runs with loading
