@@ -206,6 +206,11 @@ namespace Obnevio.Workflow.Activities.Arithmetic
             bool changedParameter = false;
             List<FormulaTokenProxy> updatedTokenProxies = new List<FormulaTokenProxy>();
 
+            if (this.options.FormulaTokenProxies == null)
+            {
+                return;
+            }
+
             foreach (FormulaTokenProxy tokenProxy in this.options.FormulaTokenProxies)
             {
                 string updatedExpression;

@@ -318,6 +318,10 @@ namespace Obnevio.Workflow.Activities.Formula
         {
             bool isChanged = false;
             List<FormulaTokenProxy> tempTokenProxies = new List<FormulaTokenProxy>();
+            if (options.FormulaTokenProxies == null)
+            {
+                return;
+            }
             foreach (FormulaTokenProxy match in options.FormulaTokenProxies)
             {
                 string tempExpression;
