@@ -249,8 +249,8 @@ namespace Obnevio.Workflow.Activities.Arithmetic
                 }
             }
 
-            // If the endIndex is somehow more than the expression length, throw an error. This occurs when there is an incomplete parenth pair
-            if (endIndex > expression.Length)
+            // If the endIndex is somehow more than the expression length, or the parenthesis counts differ, throw an error. This occurs when there is an incomplete parenth pair
+            if (endIndex > expression.Length || leftParenthCount != rightParenthCount)
             {
                 throw new Exception(ActivityWarnings.Validation_Arithmetic_InvalidFunction);
             }

@@ -59,5 +59,12 @@ namespace Obnevio.Workflow.Tests.Formula
         {
             Assert.Equal(new[] { "2*3+1", "7" }, ManagementHost.InServerDomain<IsolatedRun>("Formula").CalculateTypedToken());
         }
+
+        // A function left without its closing parenthesis is refused rather than cut short.
+        [Fact]
+        public void FunctionWithoutItsClosingParenthesisIsRefused()
+        {
+            Assert.ThrowsAny<Exception>(() => new ArithmeticActivityModule().EvaluateExpression("SUM(1, 23", null, null));
+        }
     }
 }
