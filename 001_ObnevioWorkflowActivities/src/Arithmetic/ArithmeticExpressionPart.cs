@@ -260,7 +260,7 @@ namespace Obnevio.Workflow.Activities.Arithmetic
                         // argCount counts resolved values rather than written arguments, so a
                         // token that expands to three numbers adds three to the divisor, and a
                         // token value that fails to parse adds nothing.
-                        resultString.Append(argCount);
+                        resultString.Append(Math.Max(argCount, 1));
                     }
                     else
                     {
@@ -286,6 +286,7 @@ namespace Obnevio.Workflow.Activities.Arithmetic
         {
             // The counter for sum
             argCount = 0;
+            bool countedExpression = false;
             string result = string.Empty;
 
             foreach (ArithmeticExpressionPart expressNode in part.SubParts)
@@ -339,7 +340,12 @@ namespace Obnevio.Workflow.Activities.Arithmetic
                 }
                 else
                 {
-                    ++argCount;
+                    // The parts besides tokens form one expression, e.g. "1+2", and so one value.
+                    if (!countedExpression)
+                    {
+                        countedExpression = true;
+                        ++argCount;
+                    }
                     result += expressNode.ConvertPartsToString(expandFunctions, tokenService, activity);
                 }
             }

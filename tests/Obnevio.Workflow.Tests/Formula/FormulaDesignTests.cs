@@ -60,6 +60,13 @@ namespace Obnevio.Workflow.Tests.Formula
             Assert.Equal(new[] { "2*3+1", "7" }, ManagementHost.InServerDomain<IsolatedRun>("Formula").CalculateTypedToken());
         }
 
+        // An argument written as an expression is one value of the average.
+        [Fact]
+        public void AverageCountsAnExpressionArgumentAsOneValue()
+        {
+            Assert.Equal("5", new ArithmeticActivityModule().EvaluateExpression("AVERAGE(2*3, 4)", null, null));
+        }
+
         // A function left without its closing parenthesis is refused rather than cut short.
         [Fact]
         public void FunctionWithoutItsClosingParenthesisIsRefused()
