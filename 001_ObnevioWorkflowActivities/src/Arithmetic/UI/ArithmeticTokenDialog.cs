@@ -14,7 +14,7 @@ namespace Obnevio.Workflow.Activities.Arithmetic.UI
         private List<ArithmeticTokenProxy> tokens;
         private List<Token> selfTokens = new List<Token>();
         private bool expressionValid;
-        private string nameError = string.Empty;
+        private string nameError = ActivityWarnings.Token_NoName;
         private bool readOnly;
         private Obnevio.UI.ToolTip uxToolTip;
         private IActivityProxyEx proxy;
