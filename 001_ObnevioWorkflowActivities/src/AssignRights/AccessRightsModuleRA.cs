@@ -127,7 +127,7 @@ namespace Obnevio.Workflow.Activities.AssignRights
 
                 // Documents and other non-container entries have no child scope, so scope is
                 // forced to Default; otherwise the match above would miss their existing rules.
-                if (sourceEntry.EntryType != LFEntryType.Folder && sourceEntry.EntryType != LFEntryType.Shortcut)
+                if (sourceEntry.EntryType != LFEntryType.Folder)
                 {
                     scope = LFEntryAceScope.Default;
                 }
