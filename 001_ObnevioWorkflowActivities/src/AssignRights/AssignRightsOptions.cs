@@ -113,20 +113,22 @@ namespace Obnevio.Workflow.Activities.AssignRights
             if (aceScope != options.aceScope) return false;
             if (inheritRights != options.inheritRights) return false;
             // Rights are matched by AccessRight in any order. A right with no match in the other
-            // list is not treated as a difference, so lists of equal count can compare equal even
-            // when their rights differ.
+            // list is treated as a difference.
             if (accessRights.Count == options.accessRights.Count)
             {
                 foreach (var accessRight in accessRights)
                 {
+                    bool matched = false;
                     foreach (var accessRight2 in options.accessRights)
                     {
                         if (accessRight.AccessRight == accessRight2.AccessRight)
                         {
                             if (accessRight.Access != accessRight2.Access) return false;
+                            matched = true;
                             break;
                         }
                     }
+                    if (!matched) return false;
                 }
             }
             else return false;
