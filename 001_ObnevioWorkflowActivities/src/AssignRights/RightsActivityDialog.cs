@@ -725,7 +725,7 @@ namespace Obnevio.Workflow.Activities.AssignRights
             this.uxColumnAllow.Name = "uxColumnAllow";
             this.uxColumnAllow.ReadOnly = true;
             this.uxColumnAllow.Resizable = DataGridViewTriState.False;
-            this.uxColumnAllow.SortMode = DataGridViewColumnSortMode.Automatic;
+            this.uxColumnAllow.SortMode = DataGridViewColumnSortMode.NotSortable;
             //
             // uxColumnDeny
             //
@@ -735,7 +735,7 @@ namespace Obnevio.Workflow.Activities.AssignRights
             this.uxColumnDeny.Name = "uxColumnDeny";
             this.uxColumnDeny.ReadOnly = true;
             this.uxColumnDeny.Resizable = DataGridViewTriState.False;
-            this.uxColumnDeny.SortMode = DataGridViewColumnSortMode.Automatic;
+            this.uxColumnDeny.SortMode = DataGridViewColumnSortMode.NotSortable;
             //
             // uxAllowAll
             //
