@@ -272,10 +272,10 @@ namespace Obnevio.Workflow.Activities.AssignTag
           out AssignTagTag newTags)
         {
             var temp = new AssignTagTag();
-            // The || short-circuits: when a set-tag comment changes, remove-tag comments are not
-            // visited on this call.
+            // The | does not short-circuit: set-tag and remove-tag comments are both visited on
+            // this call.
             if (UpdateComment(tagValues.SetTagData, oldName, newName, part, data)
-              || UpdateComment(tagValues.RemoveTagData, oldName, newName, part, data))
+              | UpdateComment(tagValues.RemoveTagData, oldName, newName, part, data))
             {
                 temp.SetTagData = new List<TagValue>();
                 foreach (var setTag in tagValues.SetTagData)
