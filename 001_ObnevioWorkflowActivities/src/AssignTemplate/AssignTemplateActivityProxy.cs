@@ -499,8 +499,8 @@ namespace Obnevio.Workflow.Activities.AssignTemplate
         bool changedThis = false;
         List<string> customFieldValueResult = new List<string>();
 
-        // Assumes Value is not null for every field; a null array throws here.
-        foreach (string customActivityField in fieldValue.Value)
+        // A field with a null value array has no values to update.
+        foreach (string customActivityField in fieldValue.Value ?? new string[0])
         {
           if (ActivityTokenUtil.UpdateNameOfTokens(customActivityField, oldName,
             newName, part, data, out fieldValueResult))
