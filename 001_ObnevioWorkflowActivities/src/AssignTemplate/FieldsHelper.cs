@@ -140,6 +140,12 @@ namespace Obnevio.Workflow.Activities.AssignTemplate
                     result.TemplateId = template.ID;
                     result.TemplateName = template.Name;
                 }
+                else if (templateOptions.Action != AssignTemplateAction.Remove && formerTemplate != null)
+                {
+                    // No new template was applied, so the entry keeps its current template.
+                    result.TemplateId = formerTemplate.ID;
+                    result.TemplateName = formerTemplate.Name;
+                }
                 else
                 {
                     // The resolved template was empty, which is valid if they
@@ -519,15 +525,15 @@ namespace Obnevio.Workflow.Activities.AssignTemplate
                                 // field "{2}" value has invalid format ({3}).
 
                                 // Only looking for the middle part
-                                int start = lfsoEx.Message.IndexOf("\"") + 1;
+                                int start = lfsoEx.Message.IndexOf("field \"") + "field \"".Length;
                                 // For example, with the message Failed to update fields in table
-                                // "T" (row 1) field "F" value…, start points just after the first
-                                // quote and end points before the last quote-space-parenthesis.
-                                // IndexOf returns -1 when the quote is missing, which makes start
-                                // 0, so that check can never fail.
-                                int end = lfsoEx.Message.LastIndexOf("\" (") - 1;
+                                // "T" (row 1) field "F" value…, start points just after the quote
+                                // following "field" and end points before the quote-space-"value".
+                                // IndexOf returns -1 when the text is missing, so start is never
+                                // -1 and that check can never fail.
+                                int end = lfsoEx.Message.LastIndexOf("\" value") - 1;
 
-                                if (start != -1 && end != -1 && start < end)
+                                if (start != -1 && end != -1 && start <= end)
                                 {
                                     BadFieldValue badFieldValue = new BadFieldValue();
                                     badFieldValue.FieldName = lfsoEx.Message.Substring(start, (end - start) + 1);

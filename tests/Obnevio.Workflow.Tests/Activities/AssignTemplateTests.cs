@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Obnevio.RepositoryServer;
+using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.Activities.AssignTemplate;
 using Obnevio.Workflow.Activities.AssignTemplate.UI;
@@ -39,12 +40,34 @@ namespace Obnevio.Workflow.Tests.Activities
                     return new[] { run.Repository.GetTemplate(entry.TemplateId).Name }.Concat(entry.Fields["Customer"].Select(value => (string)value)).ToArray();
                 }
             }
+
+            /// <summary>The template name the step reports when the entry already has the template it assigns.</summary>
+            public string AssignTheTemplateTheEntryHas()
+            {
+                using (DesignedRun run = new DesignedRun(19117))
+                {
+                    run.Repository.AddField("Customer", 1);
+                    Entry entry = run.Repository.Create(null, run.Repository.Root, "Bill", EntryKind.Document, false);
+                    run.Repository.SetTemplate(null, entry, run.Repository.AddTemplate("Invoice", "Customer").Id);
+                    AssignTemplateActivityProxy assign = new AssignTemplateActivityProxy { DisplayName = "Assign", ProfileId = run.Profile.ProfileId };
+                    assign.Template = new TemplateProxyOptions { Action = AssignTemplateAction.AssignByName, TemplateName = "Invoice" };
+                    LfSequentialWorkflowProxy designed = run.Design(assign);
+                    System.Workflow.ComponentModel.Activity root = run.Complete(designed, entry).WorkflowDefinition;
+                    return WorkflowTokenManager.ForActivity(root).ResolveTokens(root, "%(Assign_Template Name)");
+                }
+            }
         }
 
         [Fact]
         public void ValueTypedForATemplateFieldIsAssignedWithTheTemplate()
         {
             Assert.Equal(new[] { "Invoice", "Acme" }, ManagementHost.InServerDomain<IsolatedRun>("Assign").AssignTypedValue());
+        }
+
+        [Fact]
+        public void AssigningTheTemplateTheEntryHasReportsThatTemplate()
+        {
+            Assert.Equal("Invoice", ManagementHost.InServerDomain<IsolatedRun>("Assign").AssignTheTemplateTheEntryHas());
         }
 
         internal static IEnumerable<System.Windows.Forms.Control> All(System.Windows.Forms.Control parent)
