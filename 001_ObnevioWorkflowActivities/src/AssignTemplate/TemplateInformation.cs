@@ -111,6 +111,7 @@ namespace Obnevio.Workflow.Activities.AssignTemplate
             var result = new TemplateInformation();
             result.id = id;
             result.name = name;
+            result.requiredFields = new List<string>(RequiredFields);
             return result;
         }
 
