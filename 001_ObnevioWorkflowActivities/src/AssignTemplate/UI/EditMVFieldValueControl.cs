@@ -89,7 +89,15 @@ namespace Obnevio.Workflow.Activities.AssignTemplate.UI
         public Func<Token, object, bool> TokenFilter
         {
             get { return tokenFilter; }
-            set { tokenFilter = value; }
+            set
+            {
+                tokenFilter = value;
+                foreach (MultivaluedItem item in Controls)
+                {
+                    var control = (EditFieldValueControl)item.ValueControl;
+                    control.TokenFilter = tokenFilter;
+                }
+            }
         }
 
         /// <summary>
@@ -102,7 +110,15 @@ namespace Obnevio.Workflow.Activities.AssignTemplate.UI
         public object TokenFilterUserState
         {
             get { return tokenFilterState; }
-            set { tokenFilterState = value; }
+            set
+            {
+                tokenFilterState = value;
+                foreach (MultivaluedItem item in Controls)
+                {
+                    var control = (EditFieldValueControl)item.ValueControl;
+                    control.TokenFilterUserState = tokenFilterState;
+                }
+            }
         }
 
         /// <summary>
