@@ -263,7 +263,7 @@ namespace Obnevio.Workflow.Activities.Briefcases
         {
             // Covers Entries, EntryList and EntryOptions; these report the bound property's own
             // type.
-            if (property.StartsWith("Entry"))
+            if (property.StartsWith("Entry") || property == ExportBriefcaseActivityProxy.EntriesPropertyName)
             {
                 return binding.GetBoundPropertyType();
             }
