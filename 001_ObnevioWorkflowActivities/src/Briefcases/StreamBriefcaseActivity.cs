@@ -174,7 +174,7 @@ namespace Obnevio.Workflow.Activities.Briefcases
                     // The source connection follows the first entry: it is filled in when blank,
                     // and replaced only when exactly one entry is set, so a mixed list never
                     // overwrites a chosen source.
-                    if (value.Entries.Count > 0)
+                    if (value != null && value.Entries.Count > 0)
                     {
                         var entryId = value.GetProfileId(value.Entries[0], this.RootActivity);
                         if (ProfileId == Guid.Empty)
