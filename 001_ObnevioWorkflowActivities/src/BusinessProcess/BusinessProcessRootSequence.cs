@@ -166,8 +166,8 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
 
             ObnevioWorkflowInformation obnevioWorkflowInformation = (ObnevioWorkflowInformation)workflow.GetValue(ObnevioWorkflowInformation.WorkflowInformationProperty);
             options.Definition = new BusinessProcessDefinition();
-            // This dereferences obnevioWorkflowInformation before the null check below it.
-            options.Definition.Name = obnevioWorkflowInformation.DisplayName;
+            // The name comes from the workflow information when it is set.
+            options.Definition.Name = obnevioWorkflowInformation?.DisplayName;
             options.Definition.Id = rootOptions.LfProcessId;
             if (obnevioWorkflowInformation != null)
             {
@@ -179,7 +179,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
 
             // Default name, for example "Order Review - 3/4/2024 10:15:00 AM", built from local
             // time and the current culture.
-            var fallbackEntityName = string.Format("{0} - {1}", obnevioWorkflowInformation.DisplayName, DateTime.Now);
+            var fallbackEntityName = string.Format("{0} - {1}", obnevioWorkflowInformation?.DisplayName, DateTime.Now);
             if (rootOptions.Flags.HasFlag(WorkflowBusinessProcessFlags.CustomInstanceName))
             {
                 fallbackEntityName = tokenService.ResolveTokens(context.Activity, rootOptions.CustomInstanceName);
@@ -188,7 +188,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
             // if custom instance name is null or empty use the default name
             if (string.IsNullOrWhiteSpace(fallbackEntityName))
             {
-                fallbackEntityName = string.Format("{0} - {1}", obnevioWorkflowInformation.DisplayName, DateTime.Now);
+                fallbackEntityName = string.Format("{0} - {1}", obnevioWorkflowInformation?.DisplayName, DateTime.Now);
                 this.TrackWarning(WER.NewInvalidOperationException(667));
             }
 
