@@ -778,16 +778,18 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
                 int index = -1;
                 foreach (BusinessProcessParticipantProxy singleParticipant in _options.Participants)
                 {
-                    index++;
+                    if (singleParticipant.Method == ParticipantLookupMethod.FromActivity)
+                    {
+                        index++;
+                    }
                     if (singleParticipant.RoleName == roleName)
                     {
                         break;
                     }
                 }
 
-                // This index counts every participant, whereas Publish numbers only participants
-                // looked up from an activity. The two agree only when all earlier participants are
-                // looked up from an activity.
+                // This index counts only participants looked up from an activity, matching the
+                // numbering used in Publish.
                 string boundProperty = LookupTrustee.GetTrusteePropertyName(index);
                 //Set the binding on the participant
                 publisher.AddBinding(proxy, property, typeof(LookupTrustee), binding.BoundActivityProxy.SafeName, boundProperty);
@@ -944,9 +946,9 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
             {
                 if (participant.Method == ParticipantLookupMethod.FromActivity)
                 {
-                    // Only participants looked up from an activity are examined. ParticipantProxy
-                    // is dereferenced without a null check in that case.
-                    if (participant.ParticipantProxy.BoundActivityProxy == activity)
+                    // Only participants looked up from an activity are examined. A participant
+                    // without a binding yet is skipped.
+                    if (participant.ParticipantProxy != null && participant.ParticipantProxy.BoundActivityProxy == activity)
                     {
                         base.NotifyPropertyRefresh(ParticipantsPropertyName, true, false, false);
                         this.Description.RefreshSummary();
