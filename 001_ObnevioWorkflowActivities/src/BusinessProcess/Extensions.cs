@@ -54,7 +54,9 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
                 // A new Regex is built for each pattern on every call, and each pattern runs on
                 // the result of the one before.
                 System.Text.RegularExpressions.Regex regex =
-                    new System.Text.RegularExpressions.Regex(pattern);
+                    new System.Text.RegularExpressions.Regex(pattern,
+                        System.Text.RegularExpressions.RegexOptions.IgnoreCase
+                        | System.Text.RegularExpressions.RegexOptions.Singleline);
                 sourceFiltered = regex.Replace(sourceFiltered, string.Empty);
             }
             return sourceFiltered;
