@@ -162,9 +162,9 @@ namespace Obnevio.Workflow.Activities.BusinessProcess.Runtime.Common
                 List<BusinessProcessParticipantData> roleParts;
                 if (roleMap.TryGetValue(newParticipant.DatabaseRoleId, out roleParts))
                 {
-                    // Throws if StartDate is null whenever the role already has participants;
+                    // StartDate may be null here, in which case the default is taken;
                     // startTime itself is not used afterwards.
-                    DateTime startTime = options.StartDate.Value;
+                    DateTime startTime = options.StartDate.GetValueOrDefault();
                     foreach (BusinessProcessParticipantData part in roleParts)
                     {
                         // If several participants in the role are still open, the last one in the
