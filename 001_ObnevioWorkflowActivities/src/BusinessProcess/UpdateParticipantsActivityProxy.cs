@@ -442,12 +442,17 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
             {
                 // Bound property is a participant role
                 string participantRoleName = binding.BoundProperty.Substring("Participant:".Length);
-                // This index counts every participant, unlike the counter in Publish, which counts
-                // only FromActivity entries. When no role name matches, the loop finishes at the
-                // last index (Count - 1), and an empty collection leaves it at -1.
+                // This index counts only FromActivity entries, like the counter in Publish. When no
+                // role name matches, the loop finishes at the last looked-up index, and no looked-up
+                // entries leave it at -1.
                 int index = -1;
                 foreach (BusinessProcessParticipantProxy participant in options.UpdatesToParticipants)
                 {
+                    if (participant.Method != ParticipantLookupMethod.FromActivity)
+                    {
+                        continue;
+                    }
+
                     index++;
 
                     if (participant.RoleName == participantRoleName)
@@ -621,9 +626,8 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
 
             foreach (BusinessProcessParticipantProxy participant in UpdatesToParticipants)
             {
-                // This reads ParticipantProxy without a null check, unlike GetBindings, so a
-                // FromActivity entry is expected to have a binding here.
-                if (participant.Method == ParticipantLookupMethod.FromActivity && object.ReferenceEquals(participant.ParticipantProxy.BoundActivityProxy, activity))
+                // A FromActivity entry with no binding chosen yet is skipped, as in GetBindings.
+                if (participant.Method == ParticipantLookupMethod.FromActivity && participant.ParticipantProxy != null && object.ReferenceEquals(participant.ParticipantProxy.BoundActivityProxy, activity))
                 {
                     NotifyPropertyRefresh(UpdatesToParticipantsPropertyName, true, false, false);
                     this.Description.RefreshSummary();
