@@ -160,7 +160,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
                     ActivityBindingProxy binding = GetBinding(StepReferencePropertyName);
                     // The cast yields null for a binding without a proxy, and Contains(null) is
                     // false, so such a binding is cleared here.
-                    if (binding != null && !ancestors.Contains((EntityStepActivityProxy)binding.BoundActivityProxy))
+                    if (binding != null && !ancestors.Contains(binding.BoundActivityProxy as EntityStepActivityProxy))
                     {
                         SetBinding(StepReferencePropertyName, null);
                     }
