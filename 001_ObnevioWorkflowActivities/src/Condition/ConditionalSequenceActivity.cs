@@ -20,11 +20,19 @@ namespace Obnevio.Workflow.Activities.Condition
         /// <param name="e">ActivityExecutionStatusChangedEventArgs</param>
         void IActivityEventListener<ActivityExecutionStatusChangedEventArgs>.OnEvent(object sender, ActivityExecutionStatusChangedEventArgs e)
         {
-            // Only the first child is registered, so its close closes this activity.
+            // Each closed child starts the next enabled child; the last one closes this activity.
             ActivityExecutionContext contextSender = sender as ActivityExecutionContext;
 
             ActivityExecutionContextManager manager = contextSender.ExecutionContextManager;
             e.Activity.UnregisterForStatusChange(Activity.ClosedEvent, this);
+            int nextIndex = EnabledActivities.IndexOf(e.Activity) + 1;
+            if (ExecutionStatus == ActivityExecutionStatus.Executing && nextIndex > 0 && nextIndex < EnabledActivities.Count)
+            {
+                Activity nextChild = EnabledActivities[nextIndex];
+                nextChild.RegisterForStatusChange(Activity.ClosedEvent, this);
+                contextSender.ExecuteActivity(nextChild);
+                return;
+            }
             contextSender.CloseActivity();
         }
 
@@ -107,7 +115,7 @@ namespace Obnevio.Workflow.Activities.Condition
                         firstChild.RegisterForStatusChange(Activity.ClosedEvent, this);
                         executionContext.ExecuteActivity(firstChild);
                         executeChildActivities = true;
-                        // Keeps the activity open until the first child closes and OnEvent closes
+                        // Keeps the activity open until the last child closes and OnEvent closes
                         // it.
                         results.ExecutionStatus = ActivityExecutionStatus.Executing;
                     }
@@ -141,7 +149,7 @@ namespace Obnevio.Workflow.Activities.Condition
                 {
                     executionContext.CancelActivity(child);
                     allChildrenIdleOrClosed = false;
-                    // Only the first child is ever started, so at most one can be active; the loop
+                    // Children run one at a time, so at most one can be active; the loop
                     // stops at the first one found.
                     break;
                 }

@@ -180,6 +180,39 @@ namespace Obnevio.Workflow.Tests.Activities
             Assert.Null(TokenProbe.Seen);
         }
 
+        // A branch whose condition holds runs each of its steps in turn.
+        public class TwoSteps : Cleanup
+        {
+            public TwoSteps()
+            {
+                this.Activities.Clear();
+                ConditionalSequenceActivity branch = Branch("IsInvoice", "Inv", new Counter { Name = "First" });
+                branch.Activities.Add(new Counter { Name = "Second" });
+                this.Activities.Add(branch);
+            }
+        }
+
+        [Fact]
+        public void ABranchRunsAllItsSteps()
+        {
+            var repository = Repository();
+            var invoice = repository.Create(null, repository.Root, "Invoice 9", EntryKind.Document, false);
+            ConnectionProfile profile = new ConnectionProfile(ProfileName, "localhost", repository.Name, "admin", "secret");
+
+            TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
+            tasks.Create("workflowTasks");
+            using (Runtime.Server server = new Runtime.Server(tasks))
+            using (WorkflowRuntime runtime = new WorkflowRuntime())
+            {
+                ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = ProfileName, Type = WorkflowExternalObjectType.ConnectionProfile, Value = profile.ToXML() });
+                server.NotifyRuntimeStarted(runtime);
+                Counter.Runs = 0;
+                EntryInformation82 start = new EntryInformation82("\\Invoice 9", invoice.Id, repository.Name, "localhost", Guid.NewGuid());
+                Assert.Null(Run(runtime, typeof(TwoSteps), new Dictionary<string, object> { { "StartingEntry", start } }));
+            }
+            Assert.Equal(2, Counter.Runs);
+        }
+
         // The repository of the workflows' profile, one for all the tests of the class (a profile name stands for one repository).
         private static Obnevio.RepositoryServer.Repository Repository()
         {
