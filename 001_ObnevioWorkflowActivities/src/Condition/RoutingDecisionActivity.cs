@@ -45,7 +45,8 @@ namespace Obnevio.Workflow.Activities.Condition
                 WorkflowActivityCondition condition = (WorkflowActivityCondition)branches[0].GetValue(WorkflowActivityCondition.ConditionProperty);
                 if (condition == null)
                 {
-                    // No listener is registered on this path, unlike in ProcessResults.
+                    // Registers before executing, as in ProcessResults, so this activity closes with the branch.
+                    branches[0].RegisterForStatusChange(Activity.ClosedEvent, this);
                     executionContext.ExecuteActivity(branches[0]);
                     return ActivityExecutionStatus.Executing;
                 }

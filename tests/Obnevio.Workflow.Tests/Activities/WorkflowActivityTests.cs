@@ -213,6 +213,29 @@ namespace Obnevio.Workflow.Tests.Activities
             Assert.Equal(2, Counter.Runs);
         }
 
+        // A routing decision whose first branch has no condition runs that branch and closes with it.
+        public class Route : SequenceActivity
+        {
+            public Route()
+            {
+                this.Name = "Route";
+                SequenceActivity otherwise = new SequenceActivity { Name = "Otherwise" };
+                otherwise.Activities.Add(new Counter { Name = "Count" });
+                RoutingDecisionActivity decision = new RoutingDecisionActivity { Name = "Decision" };
+                decision.Activities.Add(otherwise);
+                this.Activities.Add(decision);
+            }
+        }
+
+        [Fact]
+        public void ABranchWithoutConditionEndsTheDecision()
+        {
+            Counter.Runs = 0;
+            using (WorkflowRuntime runtime = new WorkflowRuntime())
+                Assert.Null(Run(runtime, typeof(Route), new Dictionary<string, object>()));
+            Assert.Equal(1, Counter.Runs);
+        }
+
         // The repository of the workflows' profile, one for all the tests of the class (a profile name stands for one repository).
         private static Obnevio.RepositoryServer.Repository Repository()
         {
