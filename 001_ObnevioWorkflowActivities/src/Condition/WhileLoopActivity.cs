@@ -134,6 +134,7 @@ namespace Obnevio.Workflow.Activities.Condition
                 }
             }
 
+            bool ownLimitApplies = maxIterationsEnabled;
             // When no valid activity limit applies, the server option decides whether a limit
             // exists and how large it is.
             if (!maxIterationsEnabled)
@@ -150,12 +151,12 @@ namespace Obnevio.Workflow.Activities.Condition
             {
                 // With a limit of 3 and a zero-based count, the loop stops when the count reaches
                 // 3, after passes 0, 1 and 2.
-                maximumIterationBreach = (iteration >= maximumIterations);
+                maximumIterationBreach = ((iteration - ((options != null && options.OneBasedIteration) ? 1 : 0)) >= maximumIterations);
                 if (maximumIterationBreach)
                 {
                     // Reaching a limit the activity set itself is informational; reaching the
                     // server-wide limit is tracked as a warning.
-                    if (Options.MaxIterationsEnabled)
+                    if (ownLimitApplies)
                     {
                         this.TrackInformation(WER.NewException(WorkflowAdapterEnum.MaxIterationsReached, this.Name, iteration, maximumIterations).Message);
                     }

@@ -236,6 +236,36 @@ namespace Obnevio.Workflow.Tests.Activities
             Assert.Equal(1, Counter.Runs);
         }
 
+        // The same loop counting its passes from 1: its limit of 3 still gives 3 passes.
+        public class OneBasedLoop : Loop
+        {
+            public OneBasedLoop()
+            {
+                ((WhileLoopActivity)this.Activities[0]).Options.OneBasedIteration = true;
+            }
+        }
+
+        [Fact]
+        public void AOneBasedLoopRunsAsManyPassesAsItsLimit()
+        {
+            var repository = Repository();
+            var invoice = repository.Create(null, repository.Root, "Invoice 10", EntryKind.Document, false);
+            ConnectionProfile profile = new ConnectionProfile(ProfileName, "localhost", repository.Name, "admin", "secret");
+
+            TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
+            tasks.Create("workflowTasks");
+            using (Runtime.Server server = new Runtime.Server(tasks))
+            using (WorkflowRuntime runtime = new WorkflowRuntime())
+            {
+                ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = ProfileName, Type = WorkflowExternalObjectType.ConnectionProfile, Value = profile.ToXML() });
+                server.NotifyRuntimeStarted(runtime);
+                Counter.Runs = 0;
+                EntryInformation82 start = new EntryInformation82("\\Invoice 10", invoice.Id, repository.Name, "localhost", Guid.NewGuid());
+                Assert.Null(Run(runtime, typeof(OneBasedLoop), new Dictionary<string, object> { { "StartingEntry", start } }));
+            }
+            Assert.Equal(3, Counter.Runs);
+        }
+
         // The repository of the workflows' profile, one for all the tests of the class (a profile name stands for one repository).
         private static Obnevio.RepositoryServer.Repository Repository()
         {
