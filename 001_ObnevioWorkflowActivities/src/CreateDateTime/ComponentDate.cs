@@ -94,9 +94,11 @@ namespace Obnevio.Workflow.Activities.CreateDateTime
             int parseYear;
             // Components that are all numeric are shown as a culture short date. Otherwise, for
             // example when a part is a token, the raw parts are joined with the date separator or
-            // with new lines. Numbers outside the valid range, such as month 13, make the DateTime
-            // constructor throw.
-            if (int.TryParse(Month, out parseMonth) && int.TryParse(Day, out parseDay) && int.TryParse(Year, out parseYear))
+            // with new lines. Numbers that do not form a valid date, such as month 13, are also
+            // shown as raw parts.
+            if (int.TryParse(Month, out parseMonth) && int.TryParse(Day, out parseDay) && int.TryParse(Year, out parseYear)
+                && parseYear >= 1 && parseYear <= 9999 && parseMonth >= 1 && parseMonth <= 12
+                && parseDay >= 1 && parseDay <= DateTime.DaysInMonth(parseYear, parseMonth))
             {
                 // The year, month and day order matches the DateTime constructor, not the order of
                 // the fields.
