@@ -256,27 +256,26 @@ namespace Obnevio.Workflow.Activities.CreateDateTime
                 }
             }
 
-            // When no date was given, the date portion becomes the offset from today, clamped to
-            // at least year 1, month 1, day 1; the time of day keeps the adjusted value.
+            // When no date was given, the date portion becomes the offset from today counted from
+            // 1/1/0001, clamped at that date; the time of day keeps the adjusted value.
             if (defaultedToday)
             {
-                DateTime now = DateTime.Now;
-                int year = dateTime.Year - now.Year;
-                if (year < 1)
+                DateTime now = DateTime.Now.Date;
+                int months = (dateTime.Year - now.Year) * 12 + dateTime.Month - now.Month;
+                if (dateTime.Date < now.AddMonths(months))
                 {
-                    year = 1;
+                    months--;
                 }
-                int month = dateTime.Month - now.Month;
-                if (month < 1)
+                int days = 0;
+                if (months < 0)
                 {
-                    month = 1;
+                    months = 0;
                 }
-                int day = dateTime.Day - now.Day;
-                if (day < 1)
+                else
                 {
-                    day = 1;
+                    days = (dateTime.Date - now.AddMonths(months)).Days;
                 }
-                dateTime = new DateTime(year, month, day, dateTime.Hour, dateTime.Minute, dateTime.Second);
+                dateTime = new DateTime(1, 1, 1, dateTime.Hour, dateTime.Minute, dateTime.Second).AddMonths(months).AddDays(days);
             }
 
             return dateTime;
