@@ -413,14 +413,16 @@ namespace Obnevio.Workflow.Activities.CreateDateTime
                 }
                 reader.ReadEndElement();  // Time
 
-                // The Adjustments element is required. An empty element leaves the current
-                // adjustments and the ApplyAdjustments flag unchanged. A missing element raises
+                // The Adjustments element is required. An empty element gives an empty adjustment
+                // list and still reads the ApplyAdjustments flag. A missing element raises
                 // the unexpected-element error.
                 if (reader.IsStartElement("Adjustments"))
                 {
                     if (reader.IsEmptyElement)
                     {
+                        applyAdjustments = XmlUtility.GetAttributeAsBoolean(reader, XmlAttributeApplyAdjustments, true);
                         reader.Read();
+                        this.adjustments = new List<Adjustment>().AsReadOnly();
                     }
                     else
                     {
@@ -539,7 +541,7 @@ namespace Obnevio.Workflow.Activities.CreateDateTime
 
             writer.WriteStartElement("Adjustments");
             // ApplyAdjustments is written as an attribute even when the list is empty. Reading an
-            // empty Adjustments element does not restore it.
+            // empty Adjustments element restores it as well.
             XmlUtility.WriteAttributeString(writer, CreateDateTimeTokenProxy.XmlAttributeApplyAdjustments, this.ApplyAdjustments);
             if (adjustments != null)
             {
