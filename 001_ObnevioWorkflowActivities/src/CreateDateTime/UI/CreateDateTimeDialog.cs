@@ -343,7 +343,7 @@ namespace Obnevio.Workflow.Activities.CreateDateTime.UI
             var tokenListMenuBuilder = new TokenMenuBuilder(dateTimeMenuItems);
             // The date/time menu is built with a wide exclude mask. The numeric menu below uses a
             // narrower mask, so the two lists differ for the same root tokens.
-            tokenListMenuBuilder.ExcludeFilter = TokenMetaTypes.Datetime | TokenMetaTypes.String | TokenMetaTypes.Numeric
+            tokenListMenuBuilder.ExcludeFilter = TokenMetaTypes.String | TokenMetaTypes.Numeric
                                                  | TokenMetaTypes.CustomSupported | TokenMetaTypes.Self | TokenMetaTypes.Reset
                                                  | TokenMetaTypes.ReadOnly | TokenMetaTypes.Structure | TokenMetaTypes.Unsupported;
             tokenListMenuBuilder.BuildList(rootToken);
