@@ -167,7 +167,10 @@ namespace Obnevio.Workflow.Activities.CreateLink
                 // A null Source is added as is and stands for the starting entry, so the array may
                 // hold null items.
                 allBindings.Add(options.CreateLinkInfo.Source);
-                allBindings.AddRange(options.CreateLinkInfo.Targets);
+                if (options.CreateLinkInfo.Targets != null)
+                {
+                    allBindings.AddRange(options.CreateLinkInfo.Targets);
+                }
                 return allBindings.ToArray();
             }
 
@@ -334,6 +337,7 @@ namespace Obnevio.Workflow.Activities.CreateLink
             }
 
             //Targets
+            if (options.CreateLinkInfo.Targets != null)
             foreach (ActivityBindingProxy targetBinding in options.CreateLinkInfo.Targets)
             {
                 if (GetProfileId(targetBinding) != profileID)
@@ -379,6 +383,7 @@ namespace Obnevio.Workflow.Activities.CreateLink
                 return true;
             }
 
+            if (options.CreateLinkInfo.Targets != null)
             foreach (ActivityBindingProxy target in options.CreateLinkInfo.Targets)
             {
                 if (target != null && target.BoundActivityProxy == activity)
