@@ -208,7 +208,7 @@ namespace Obnevio.Workflow.Activities.CreateLink
             {
                 List<ActivityBindingProxy> proxies = new List<ActivityBindingProxy>();
                 proxies.Add(options.DeleteLinkInfo.Source);
-                if (!options.DeleteLinkInfo.AllEntries)
+                if (!options.DeleteLinkInfo.AllEntries && options.DeleteLinkInfo.Targets != null)
                 {
                     proxies.AddRange(options.DeleteLinkInfo.Targets);
                 }
@@ -373,7 +373,7 @@ namespace Obnevio.Workflow.Activities.CreateLink
                 string proxyName = proxy != null ? proxy.GetSummary() : String.Format("({0}::{1})", flow.DisplayName, Obnevio.Workflow.CommonWorkflowStrings.StartingEntry);
                 profileIDErrors.Add(String.Format(ActivityWarnings.Validation_CreateLink_SourceHasDifferentProfileID, proxyName));
             }
-            foreach (ActivityBindingProxy proxy in options.DeleteLinkInfo.Targets)
+            foreach (ActivityBindingProxy proxy in (IEnumerable<ActivityBindingProxy>)options.DeleteLinkInfo.Targets ?? new ActivityBindingProxy[0])
             {
                 if (GetProfileId(proxy) != profileID)
                 {
@@ -399,6 +399,7 @@ namespace Obnevio.Workflow.Activities.CreateLink
             {
                 return true;
             }
+            if (options.DeleteLinkInfo.Targets != null)
             foreach (ActivityBindingProxy proxy in options.DeleteLinkInfo.Targets)
             {
                 if (proxy != null && proxy.BoundActivityProxy == activity)
