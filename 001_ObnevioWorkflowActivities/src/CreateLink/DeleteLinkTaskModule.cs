@@ -85,10 +85,9 @@ namespace Obnevio.Workflow.Activities.CreateLink
                             string.Equals(this.Options.TargetName, relationship.LinkType.SourceName, StringComparison.OrdinalIgnoreCase) &&
                             (id.ID == relationship.Target.ID || this.Options.DeleteReverseAlso)))
                     {
-                        // Unless every link or every entry is chosen, a link is deleted only when
+                        // Unless every entry is chosen, a link is deleted only when
                         // one of its ends is among the target entries.
-                        if (this.Options.RemoveAll
-                            || this.Options.AllEntries
+                        if (this.Options.AllEntries
                             || targetIdsHash.Contains(relationship.Target.ID)
                             || targetIdsHash.Contains(relationship.Source.ID))
                         {
