@@ -87,6 +87,22 @@ namespace Obnevio.Workflow.Activities.CreateLink.UI
                     && IsReversed == other.LinkIsReversed;
             }
 
+            public override bool Equals(object obj)
+            {
+                DocumentLinkType other = obj as DocumentLinkType;
+                return other != null
+                    && string.Equals(SourceName, other.SourceName, StringComparison.OrdinalIgnoreCase)
+                    && string.Equals(TargetName, other.TargetName, StringComparison.OrdinalIgnoreCase)
+                    && IsReversed == other.IsReversed;
+            }
+
+            public override int GetHashCode()
+            {
+                int hash = (SourceName == null) ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(SourceName);
+                hash ^= (TargetName == null) ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(TargetName);
+                return IsReversed ? ~hash : hash;
+            }
+
             /// <summary>
             /// Orders by source name, then target name (both case-insensitive), then display text,
             /// then direction. When only the direction differs the result is -1 both ways, so the
