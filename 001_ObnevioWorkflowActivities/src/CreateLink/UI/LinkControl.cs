@@ -48,34 +48,40 @@ namespace Obnevio.Workflow.Activities.CreateLink.UI
         public override void Load()
         {
             isLoading = true;
-            base.Load();
+            try
+            {
+                base.Load();
 
-            IConnectionProfile currentProxy = (Context == null) ? null : Context.Instance as IConnectionProfile;
-            ConnectionProfile profile = (currentProxy != null) ? currentProxy.ConnectionProfile : null;
-            // Link names are fetched only when the profile name changes, not on every load.
-            if (profile != null && this.profileName != profile.ProfileName)
-            {
-                this.profileName = profile.ProfileName;
-                GetAllLinkType();
-            }
-
-            if (uxRelationshipComboBox.Items.Contains(this.Relationship))
-            {
-                this.uxRelationshipComboBox.SelectedIndex = uxRelationshipComboBox.Items.IndexOf(this.Relationship);
-            }
-            else
-            {
-                this.uxRelationshipComboBox.SelectedIndex = -1;
-                if (!String.IsNullOrEmpty(this.Relationship))
+                IConnectionProfile currentProxy = (Context == null) ? null : Context.Instance as IConnectionProfile;
+                ConnectionProfile profile = (currentProxy != null) ? currentProxy.ConnectionProfile : null;
+                // Link names are fetched only when the profile name changes, not on every load.
+                if (profile != null && this.profileName != profile.ProfileName)
                 {
-                    // Setting Value raises OnValueChanged, which calls Load again while the flag
-                    // is still set. That nested call finds the empty relationship and stops there.
-                    this.Value = string.Empty;
+                    this.profileName = profile.ProfileName;
+                    GetAllLinkType();
+                }
+
+                if (uxRelationshipComboBox.Items.Contains(this.Relationship))
+                {
+                    this.uxRelationshipComboBox.SelectedIndex = uxRelationshipComboBox.Items.IndexOf(this.Relationship);
+                }
+                else
+                {
+                    this.uxRelationshipComboBox.SelectedIndex = -1;
+                    if (!String.IsNullOrEmpty(this.Relationship))
+                    {
+                        // Setting Value raises OnValueChanged, which calls Load again while the flag
+                        // is still set. That nested call finds the empty relationship and stops there.
+                        this.Value = string.Empty;
+                    }
                 }
             }
-            // The flag is not reset inside a finally, so an exception in the fetch leaves Save
-            // switched off.
-            isLoading = false;
+            finally
+            {
+                // The flag is reset inside a finally, so an exception in the fetch does not leave
+                // Save switched off.
+                isLoading = false;
+            }
         }
 
         public override void Save()
@@ -109,9 +115,9 @@ namespace Obnevio.Workflow.Activities.CreateLink.UI
             if (proxy != null)
             {
                 ConnectionInfo info = proxy.ConnectionProfile.ToConnectionInfo();
-                using (LFConnection connection = LFConnection.OpenConnection(info, info.Version))
+                try
                 {
-                    try
+                    using (LFConnection connection = LFConnection.OpenConnection(info, info.Version))
                     {
                         LFDatabase repository = connection.Repository;
 
@@ -128,13 +134,13 @@ namespace Obnevio.Workflow.Activities.CreateLink.UI
 
 
                     }
-                    catch (Exception ex)
-                    {
-                        string errMessage = String.Format(WorkflowErrors.ServerNotFound, proxy.ConnectionProfile.Server);
-                        RtlMessageBox.ShowError(this.FindForm(), errMessage, BaseProject.Name);
-                        BaseProject.ShowErrorMessage(errMessage, ex);
-                        uxRelationshipComboBox.Items.Clear();
-                    }
+                }
+                catch (Exception ex)
+                {
+                    string errMessage = String.Format(WorkflowErrors.ServerNotFound, proxy.ConnectionProfile.Server);
+                    RtlMessageBox.ShowError(this.FindForm(), errMessage, BaseProject.Name);
+                    BaseProject.ShowErrorMessage(errMessage, ex);
+                    uxRelationshipComboBox.Items.Clear();
                 }
             }
         }
