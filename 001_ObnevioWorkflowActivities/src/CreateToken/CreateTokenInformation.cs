@@ -126,9 +126,9 @@ namespace Obnevio.Workflow.Activities.CreateToken
             this.fullName = copy.FullTokenName;
             this.isMultivalued = copy.IsMultivalued;
             this.appendValues = copy.AppendToExistingTokenValues;
-            // Values are copied into a new array so renames can change the copy alone. This throws
-            // if copy.TokenValue is null.
-            this.tokenValue = (string[])copy.TokenValue.Clone();
+            // Values are copied into a new array so renames can change the copy alone. A null
+            // copy.TokenValue stays null in the copy.
+            this.tokenValue = copy.TokenValue == null ? null : (string[])copy.TokenValue.Clone();
             this.tokenId = copy.tokenId;
             this.tokenTypes = copy.TokenType;
         }
