@@ -145,7 +145,7 @@ namespace Obnevio.Workflow.Activities.CreateToken.UI
                 }
             }
 
-            if (existingItems.Count > 0)
+            if (this.selfTokens.Count > 0)
             {
                 // there are self tokens
                 List<Token> selfTokens = new List<Token>();
@@ -165,7 +165,7 @@ namespace Obnevio.Workflow.Activities.CreateToken.UI
 
                 // The entry for this activity's own new tokens goes at index 1, so it follows the
                 // first context entry instead of sitting at the end.
-                this.uxActivities.Items.Insert(1, new ActivityTokenSet(proxy.DisplayName, proxy.SafeName, selfTokens));
+                this.uxActivities.Items.Insert(Math.Min(1, this.uxActivities.Items.Count), new ActivityTokenSet(proxy.DisplayName, proxy.SafeName, selfTokens));
             }
         }
 
@@ -372,6 +372,7 @@ namespace Obnevio.Workflow.Activities.CreateToken.UI
                     // we will have just a name to represent the token, while historcally we used to have the actual
                     // full name, such as [6].Inside Group.[5].Token. This reverse check here is implemented for backwards
                     // compatability.
+                    activity = act;
                     foreach (Token tkn in act.Tokens)
                     {
                         // A token matches by its full name, or, when the stored name is in
