@@ -189,7 +189,7 @@ namespace Obnevio.Workflow.Activities.Delay
                 queue = queueService.CreateWorkflowQueue(((IEventActivity)this).QueueName, false);
             }
 
-            queue.RegisterForQueueItemAvailable(this, QualifiedName);
+            queue.RegisterForQueueItemAvailable(parentEventHandler, QualifiedName);
 
             // Registering with the queue comes before the timer is set, so an item delivered for
             // that timer always has a listener.
@@ -212,7 +212,7 @@ namespace Obnevio.Workflow.Activities.Delay
 
             if (queue != null)
             {
-                queue.UnregisterForQueueItemAvailable(this);
+                queue.UnregisterForQueueItemAvailable(parentEventHandler);
 
                 queueService.DeleteWorkflowQueue(RuntimeData.QueueName);
             }
