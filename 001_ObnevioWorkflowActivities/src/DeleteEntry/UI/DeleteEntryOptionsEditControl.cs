@@ -55,7 +55,7 @@ namespace Obnevio.Workflow.Activities.DeleteEntry.UI
         /// </summary>
         public override void EditValue()
         {
-            if (this.uxPurgeCheckbox.Focused == false)
+            if (this.uxPurgeCheckbox.Focused == false && this.uxEmptyFolderOnly.Focused == false)
             {
                 this.uxPurgeCheckbox.Focus();
             }
