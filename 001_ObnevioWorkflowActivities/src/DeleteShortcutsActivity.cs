@@ -30,30 +30,42 @@ namespace Obnevio.Workflow.Activities
             Activity root = ActivityUtils.GetRootActivity(this);
             ConnectionInfo connectionInfo = this.GetProfile(executionContext).Profile.ToConnectionInfo();
             // The repository connection is opened with the profile of this activity.
-            LFDatabase database = LFConnection.OpenConnection(connectionInfo, connectionInfo.Version).Repository;
+            var connection = LFConnection.OpenConnection(connectionInfo, connectionInfo.Version);
+            LFDatabase database = connection.Repository;
 
-            // Only shortcuts recorded under the first subscription of the workflow are deleted.
-            Guid subscription = ActivityUtils.GetFirstSubscription(this);
-
-            if (root != null)
+            try
             {
-                EntryShortcutCollection shortcuts = (EntryShortcutCollection)
-                    root.GetValue(EntryShortcutCollection.EntryShortcutCollectionProperty);
+                // Only shortcuts recorded under the first subscription of the workflow are deleted.
+                Guid subscription = ActivityUtils.GetFirstSubscription(this);
 
-                if (shortcuts != null)
+                if (root != null)
                 {
-                    foreach (EntryShortcut shortcut in shortcuts.GetShortucts(subscription))
+                    EntryShortcutCollection shortcuts = (EntryShortcutCollection)
+                        root.GetValue(EntryShortcutCollection.EntryShortcutCollectionProperty);
+
+                    if (shortcuts != null)
                     {
-                        ILFEntry linkedEntry = null;
-                        // Shortcuts whose entry can no longer be found are skipped with no error.
-                        if (database.TryGetEntryById(shortcut.EntryShortcutId, out linkedEntry))
+                        foreach (EntryShortcut shortcut in shortcuts.GetShortucts(subscription))
                         {
-                            // Each deleted entry is disposed at once so its handle is released
-                            // before the next one.
-                            linkedEntry.Delete();
-                            linkedEntry.Dispose();
+                            ILFEntry linkedEntry = null;
+                            // Shortcuts whose entry can no longer be found are skipped with no error.
+                            if (database.TryGetEntryById(shortcut.EntryShortcutId, out linkedEntry))
+                            {
+                                // Each deleted entry is disposed at once so its handle is released
+                                // before the next one.
+                                linkedEntry.Delete();
+                                linkedEntry.Dispose();
+                            }
                         }
                     }
+                }
+            }
+            finally
+            {
+                IDisposable disposableConnection = (object)connection as IDisposable;
+                if (disposableConnection != null)
+                {
+                    disposableConnection.Dispose();
                 }
             }
 
