@@ -71,7 +71,7 @@ namespace Obnevio.Workflow.Activities.DownloadEntry
         protected ActivityExecutionStatus CreateTask(ActivityExecutionContext executionContext, IDownloadEntryService service, 
             ITokenService tokenService, ExportedEntryOptions options)
         {
-            // Captured before OutputPath is token-resolved. This captured value is what gets made
+            // Captured before OutputPath is token-resolved. The resolved value is what gets made
             // absolute and stored at the end.
             string outputPath = options.OutputPath;
             var entry = GetEntryInformation(executionContext);
@@ -87,7 +87,7 @@ namespace Obnevio.Workflow.Activities.DownloadEntry
                 WorkflowTokenManager.SetLocalizedTokensToCustomTokenMap(executionContext.Activity, CommonWorkflowTokens.ResourceManager, "AttachedEntryIDToken", entry.Id, localizedTokenToValueMap);
             }
 
-            options.OutputPath = tokenService.ResolveTokens(this, options.OutputPath);
+            outputPath = options.OutputPath = tokenService.ResolveTokens(this, options.OutputPath);
             options.Name = tokenService.ResolveTokens(this, localizedTokenToValueMap, options.Name, true);
             options.PageRangeFilter = tokenService.ResolveTokens(this, options.PageRangeFilter);
             options.ExcludeFilter = tokenService.ResolveTokens(this, options.ExcludeFilter);
