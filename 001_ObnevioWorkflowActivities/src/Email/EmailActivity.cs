@@ -208,11 +208,12 @@ namespace Obnevio.Workflow.Activities.Email
             
 			if (!savedBodyTokenValue)
 			{
-                // Token values are HTML-encoded and spreadsheet reports use their HTML form, even
-                // when the body will be sent as plain text.
+                // Token values are HTML-encoded and spreadsheet reports use their HTML form only
+                // when the body will be sent as HTML.
                 var opts = new ResolveTokenOptions(email.Body, activity, true, ResolveTokenMethod.FirstAvailableValue);
-                opts.HtmlEncodeTokenValues = true;
-                opts.ReplaceWithSpecialFormatWhenAvailable = SpecialTextFormat.SpreadsheetReportHTML;
+                opts.HtmlEncodeTokenValues = !email.TextOnlyBodyFormat;
+                if (!email.TextOnlyBodyFormat)
+                    opts.ReplaceWithSpecialFormatWhenAvailable = SpecialTextFormat.SpreadsheetReportHTML;
 
                 options.Body = tokenService.ResolveTokens(opts).ResultText;
 				if (options.Body != null)

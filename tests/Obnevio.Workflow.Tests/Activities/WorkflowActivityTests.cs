@@ -346,7 +346,7 @@ namespace Obnevio.Workflow.Tests.Activities
             }
         }
 
-        // Mails the clerk through the workflow's mail server; the body's token value goes in HTML-encoded.
+        // Mails the clerk through the workflow's mail server; the plain-text body takes the token value as it is.
         public class Mail : SequenceActivity
         {
             public static string Server;
@@ -389,7 +389,7 @@ namespace Obnevio.Workflow.Tests.Activities
                 string message = received.Result;
                 Assert.Contains("RCPT TO:<clerk@example.com>", message);
                 Assert.Contains("Subject: Invoice 7", message);
-                Assert.Contains(Convert.ToBase64String(Encoding.UTF8.GetBytes("Paid &lt;7&gt;")), message);
+                Assert.Contains(Convert.ToBase64String(Encoding.UTF8.GetBytes("Paid <7>")), message);
             }
             listener.Stop();
 
