@@ -43,6 +43,7 @@ namespace Obnevio.Workflow.Activities.Email
 			: base()
 		{
 			this.SubscribeToAnyActivityDisplayNameChanged = true;
+			this.emailOptions.ValueChanged += Email_ValueChanged;
 		}
 
 		#endregion
@@ -497,10 +498,12 @@ namespace Obnevio.Workflow.Activities.Email
 			Email newEmailOptions;
 			if (UpdateNameOfTokens(this.emailOptions, oldName, newName, part, data, out newEmailOptions))
 			{
-				// The field is assigned directly rather than through the Email setter, so no
-				// ValueChanged handlers are moved. The refresh below replaces the setter's change
+				// The field is assigned directly rather than through the Email setter, so the
+				// ValueChanged handler is moved here. The refresh below replaces the setter's change
 				// notification.
+				emailOptions.ValueChanged -= Email_ValueChanged;
 				emailOptions = newEmailOptions;
+				emailOptions.ValueChanged += Email_ValueChanged;
 				NotifyPropertyRefresh(EmailPropertyName, false, true, true);
 				this.Description.RefreshSummary();
 			}
