@@ -91,11 +91,25 @@ namespace Obnevio.Workflow.Activities.Email.Runtime
             // changed value.
             int serverDefaultTimeout = (int)(ServerApplication.GetOptions().GetServerOption(Obnevio.Workflow.ComponentModel.WorkflowServerOptionType.DefaultEmailServerTimeout));
 
-            if (this.clientCache.TryGetValue(keyCode, out client))
+            bool found;
+            this.cacheLock.AcquireReaderLock(Timeout.Infinite);
+            try
+            {
+                found = this.clientCache.TryGetValue(keyCode, out client);
+            }
+            finally
+            {
+                this.cacheLock.ReleaseReaderLock();
+            }
+
+            if (found)
             {
                 client.Access();
 
-                UpdateClientTimeout(client, serverDefaultTimeout);
+                if (serverOptions.SendTimeout < 0)
+                {
+                    UpdateClientTimeout(client, serverDefaultTimeout);
+                }
 
                 return client;
             }
@@ -127,7 +141,15 @@ namespace Obnevio.Workflow.Activities.Email.Runtime
             // after the timeout setup.
             client.Initialize(serverOptions);
 
-            this.clientCache[keyCode] = client;
+            this.cacheLock.AcquireWriterLock(Timeout.Infinite);
+            try
+            {
+                this.clientCache[keyCode] = client;
+            }
+            finally
+            {
+                this.cacheLock.ReleaseWriterLock();
+            }
 
             return client;
         }
