@@ -342,8 +342,8 @@ namespace Obnevio.Workflow.Activities.Email.UI
         if (this.uxAttachments.SelectedNode != null)
         {
           AttachmentNode node = this.uxAttachments.SelectedNode as AttachmentNode;
-          // The menu's Tag is not set here, so it still holds the node from the last right-click,
-          // or null if there was none.
+          // The menu's Tag is set to the selected node so menu actions apply to it.
+          this.uxContextMenu.Tag = node;
           this.uxContextMenu.Show(this.uxAttachments, node.Bounds.Left + 16, node.Bounds.Bottom);
         }
         return true;
