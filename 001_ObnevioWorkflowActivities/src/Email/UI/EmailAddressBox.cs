@@ -115,15 +115,15 @@ namespace Obnevio.Workflow.Activities.Email.UI
                 {
                     m_providers = new List<TrusteeDirectory>(ActivityActions.GetTrusteeDirectories());
                     m_lastRefreshTime = DateTime.UtcNow;
-                    // The same options object is reused, so the retry still reads the old
-                    // directory list captured in the options, not the reloaded m_providers.
+                    // New options are built so the retry reads the reloaded m_providers.
+                    options = new GenerateEmailOptions(m_providers, Value, this);
                     results = GenerateEmailAddresses(options, autoResolveEmails, ref m_shownMultiUserResolveDialog);
                 }
-                catch
+                catch (Exception e)
                 {
-                    // After a failed reload m_providers is null, and later calls pass that null
-                    // into the options and into ResolveQualifiedName.
-                    m_providers = null;
+                    // After a failed reload the error is reported and m_providers keeps its
+                    // previous list.
+                    ExceptionHandler.ReportSilentUIError(e);
                 }
             }
             return results.Addresses;
@@ -146,11 +146,12 @@ namespace Obnevio.Workflow.Activities.Email.UI
                 {
                     m_providers = new List<TrusteeDirectory>(ActivityActions.GetTrusteeDirectories());
                     m_lastRefreshTime = DateTime.UtcNow;
+                    options = new GenerateEmailOptions(m_providers, Value, this, context);
                     results = GenerateEmailAddresses(options, autoResolveEmails, ref m_shownMultiUserResolveDialog);
                 }
-                catch
+                catch (Exception e)
                 {
-                    m_providers = null;
+                    ExceptionHandler.ReportSilentUIError(e);
                 }
             }
             return results;
