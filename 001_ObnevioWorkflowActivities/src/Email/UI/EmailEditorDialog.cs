@@ -1013,7 +1013,7 @@ namespace Obnevio.Workflow.Activities.Email.UI
         protected override void OnFormClosing(FormClosingEventArgs e)
         {
             base.OnFormClosing(e);
-            if (this.DialogResult == DialogResult.Cancel && hasChanged && !cancelButtonClicked && Obnevio.Workflow.UI.WFSettings.Current.ConfirmDialogCancel)
+            if (this.DialogResult == DialogResult.Cancel && hasChanged && !cancelButtonClicked && Obnevio.Workflow.UI.WFSettings.Current != null && Obnevio.Workflow.UI.WFSettings.Current.ConfirmDialogCancel)
             {
                 using (MessagePromptDialog prompt = new MessagePromptDialog(Resources.EmailDialogClosingConfirmation,
                     MessageBoxButtons.YesNoCancel, MessageBoxDefaultButton.Button1, MessageBoxIcon.Warning,
