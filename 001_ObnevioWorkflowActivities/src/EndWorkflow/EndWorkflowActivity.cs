@@ -151,6 +151,11 @@ namespace Obnevio.Workflow.Activities.EndWorkflow
                         // host.
                         terminated = TerminateViaContext(executionContext, resolvedReason);
                     }
+                    catch (System.Reflection.TargetInvocationException)
+                    {
+                        // The reflected terminate method throws by design once it has run.
+                        terminated = true;
+                    }
                     catch (Exception exception)
                     {
                         WfLog.HandleActivityWarning(exception);
