@@ -240,14 +240,22 @@ namespace Obnevio.Workflow.Activities.Escalation
                 timerActivity.TrackData("{21}", e);
             }
             else if (!double.TryParse(stringValue, NumberStyles.Any, CultureInfo.InvariantCulture, out ret) &&
-                !double.TryParse(stringValue, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out ret) &&
+                !TryParseHexDouble(stringValue, CultureInfo.InvariantCulture, out ret) &&
                 !double.TryParse(stringValue, NumberStyles.Any, CultureInfo.CurrentCulture, out ret) &&
-                !double.TryParse(stringValue, NumberStyles.HexNumber, CultureInfo.CurrentCulture, out ret))
+                !TryParseHexDouble(stringValue, CultureInfo.CurrentCulture, out ret))
             {
                 Exception e = WER.NewInvalidOperationException(238, stringValue);
                 timerActivity.TrackData("{21}", e);
             }
             return ret;
+        }
+
+        private static bool TryParseHexDouble(string stringValue, IFormatProvider provider, out double result)
+        {
+            long value;
+            bool parsed = long.TryParse(stringValue, NumberStyles.HexNumber, provider, out value);
+            result = value;
+            return parsed;
         }
 
         private static int GetTimerValue(ITokenService service, TimerEventActivity timerActivity, string textValue, int defaultValue)
