@@ -160,8 +160,8 @@ namespace Obnevio.Workflow.Activities.Escalation.UI
       this.uxRepeatContainer.Enabled = this.uxEscalate.Checked;
       this.uxWaitLabel.Enabled = this.uxEscalate.Checked;
       this.uxFrequency.Enabled = this.uxEscalate.Checked;
-      this.uxFrequencyUnits.Enabled = this.uxEscalate.Checked;
-      this.uxWeekendAware.Enabled = this.uxEscalate.Checked;
+      this.uxFrequencyUnits.Enabled = (this.uxEscalate.Checked && !this.ReadOnly);
+      this.uxWeekendAware.Enabled = (this.uxEscalate.Checked && !this.ReadOnly);
       this.Save();
     }
 
