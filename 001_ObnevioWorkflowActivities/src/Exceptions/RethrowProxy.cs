@@ -58,7 +58,7 @@ namespace Obnevio.Workflow.Activities.Exceptions
                 ActivityBindingProxy binding = new ActivityBindingProxy();
                 // The binding is set only for the length of the publish, then removed so it is
                 // never saved with the designer state.
-                binding.BoundActivity = base.SafeName;
+                binding.BoundActivity = faultHandler.SafeName;
                 binding.BoundActivityProxy = faultHandler;
                 binding.BoundProperty = FaultProperty;
                 base.SetBinding(FaultProperty, binding);
