@@ -477,6 +477,10 @@ namespace Obnevio.Workflow.Activities.FindEntry
         void ITokenRenamedTarget.OnTokenRenamed(string oldName, string newName, IActivityProxyEx source, TokenRenamedPart part, object data)
         {
             bool changed = false;
+            if (options.SearchInformation == null)
+            {
+                return;
+            }
             // Both values are checked. The OR keeps a rename in either the ID or the path.
             changed |= ActivityTokenUtil.UpdateNameOfTokens(options.SearchInformation.EntryID, oldName, newName, part, data, out string newEntryIDName);
             changed |= ActivityTokenUtil.UpdateNameOfTokens(options.SearchInformation.Path, oldName, newName, part, data, out string newPath);
