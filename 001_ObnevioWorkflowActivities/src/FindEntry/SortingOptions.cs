@@ -176,12 +176,12 @@ public class SortingOptions : ICloneable, IEquatable<SortingOptions>, ILfSeriali
             return false;
         }
 
-        if (other.SortPriorityList.Where((t, i) => this.SortPriorityList[i] != t).Any())
+        if (other.SortPriorityList.Where((t, i) => !this.SortPriorityList[i].Equals(t)).Any())
         {
             return false;
         }
 
-        if (other.AvailablePropertyList.Where((t, i) => this.AvailablePropertyList[i] != t).Any())
+        if (other.AvailablePropertyList.Where((t, i) => !this.AvailablePropertyList[i].Equals(t)).Any())
         {
             return false;
         }

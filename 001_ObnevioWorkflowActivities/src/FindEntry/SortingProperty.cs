@@ -153,7 +153,7 @@ public class SortingProperty : ICloneable, ILfSerializable, IEquatable<SortingPr
                 arePropertiesEqual = this.column == other.column;
                 break;
             case SortingPropertyType.Field:
-                arePropertiesEqual = this.field == other.field;
+                arePropertiesEqual = this.field?.Field == other.field?.Field;
                 break;
         }
 
