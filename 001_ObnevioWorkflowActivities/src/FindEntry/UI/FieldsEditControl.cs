@@ -148,12 +148,12 @@ namespace Obnevio.Workflow.Activities.FindEntry.UI
                                     retrieveFields.Add(field, new List<int>());
                                 }
 
-                                // A multivalued entry with no index keeps an empty index list for
-                                // its field, so the field is still selected but none of its
-                                // positions are listed.
+                                // A multivalued entry with no index adds 0 to the index list for
+                                // its field, the value that means all values.
                                 if (!fieldNameInformationToRetrieve.Index.HasValue)
                                 {
                                     //all of the multivalued fields
+                                    retrieveFields[field].Add(0);
                                     break;
                                 }
                                 retrieveFields[field].Add(fieldNameInformationToRetrieve.Index.Value);
