@@ -51,7 +51,7 @@ namespace Obnevio.Workflow.Activities.ForEach.Controllers
 			{
 				// The current value is published as a token before being returned, so later steps
 				// can read it.
-				tokenService.SetTokenValue(Resources.ResourceManager, context.Activity, "ForEachValue_CurrentValue", resolvedItems[currentIteration]);
+				tokenService?.SetTokenValue(Resources.ResourceManager, context.Activity, "ForEachValue_CurrentValue", resolvedItems[currentIteration]);
 				return resolvedItems[currentIteration];
 			}
 			return null;
