@@ -207,7 +207,7 @@ namespace Obnevio.Workflow.Activities.ForEach
             manager.CompleteExecutionContext(manager.GetExecutionContext(e.Activity));
 
             // determine if there is more (otherwise we are done with the loop)
-            bool moreIterations = this.MoveNext(executionContext);
+            bool moreIterations = this.ExecutionStatus != ActivityExecutionStatus.Canceling && this.MoveNext(executionContext);
             // When MoveNext returns false, the loop reaches CloseActivity below.
             ActivityExecutionStatus status = moreIterations ? ActivityExecutionStatus.Executing : ActivityExecutionStatus.Closed;
 
