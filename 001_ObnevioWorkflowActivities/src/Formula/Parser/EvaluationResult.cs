@@ -105,9 +105,8 @@ namespace Obnevio.Workflow.Activities.Formula.Parser
                 case EvalType.DATE:
                 case EvalType.DATETIME: return DateVal.GetHashCode();
                 case EvalType.STRING: return SVal.GetHashCode();
-                // Hashes the list reference, while Equals compares elements, so equal arrays held
-                // in different lists can hash differently.
-                case EvalType.ARRAY: return ArrayVal.GetHashCode();
+                // Combines the element hashes in order, matching the element-wise Equals.
+                case EvalType.ARRAY: return ArrayVal.Aggregate(17, (h, e) => unchecked(h * 31 + (e == null ? 0 : e.GetHashCode())));
                 default: return base.GetHashCode();
             }
         }
