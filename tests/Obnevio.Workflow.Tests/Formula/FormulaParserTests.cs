@@ -81,6 +81,14 @@ namespace Obnevio.Workflow.Tests.Formula
             Assert.Equal(6m, Eval("SUM(%(Row#[%(i)]#), 1)", ("%(Row#[%(i)]#)", new List<object> { 2, 3 }, TokenMetaTypes.Number)).DVal);
         }
 
+        [Fact]
+        public void AnEmptySlotAmongParamsArgumentsKeepsTheLastArgument()
+        {
+            Assert.Equal(6m, Eval("SUM(1, , 2, 3)").DVal);
+            Assert.Equal("c", Eval("CHOOSE(3, \"a\", , \"c\")").SVal);
+            Assert.Equal(1m, Eval("COUNTBLANK(1, , 2)").DVal);
+        }
+
         [Theory]
         [InlineData("1 +", FormulaErrorCode.InvalidExpression)]
         [InlineData("1 $ 2", FormulaErrorCode.InvalidExpression)]

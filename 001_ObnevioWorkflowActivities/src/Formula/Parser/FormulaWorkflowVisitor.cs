@@ -891,10 +891,9 @@ namespace Obnevio.Workflow.Activities.Formula.Parser
             var literalEvaluation = new EvaluationResult { Type = EvalType.DECIMAL };
 
             decimal num;
-            // This parse uses the current culture. In locales where the decimal separator is a
-            // comma, a literal such as "1.5" may fail or be read differently from the e-notation
-            // path.
-            if (!decimal.TryParse(context.NUM().GetText(), out num))
+            // This parse uses the invariant culture, so a literal such as "1.5" reads the same in
+            // every locale, as on the e-notation path.
+            if (!decimal.TryParse(context.NUM().GetText(), NumberStyles.Number, CultureInfo.InvariantCulture, out num))
             {
                 throw FormulaException.NewInvalidNumException("Parser matched an invalid token as a number.");
             }
@@ -984,7 +983,7 @@ namespace Obnevio.Workflow.Activities.Formula.Parser
             var paramCount = context._e.Count;
             var formulaEvalResults = new EvaluationResult[paramCount];
 
-            for (var index = 0; index < paramCount; index++)
+            for (var index = 0; index < formulaEvalResults.Length; index++)
             {
                 formulaEvalResults[index] = Visit(context._e[index]);
 
@@ -1015,11 +1014,12 @@ namespace Obnevio.Workflow.Activities.Formula.Parser
             if (isLastParamsArray)
             {
                 var paramArrayIdx = funcParams.Length - 1;
-                // The params array size is counted from the adjusted count. For example, with 1
-                // fixed parameter and 4 arguments of which 1 is UNDEFINED, the params array holds
-                // 3 - 1 = 2 entries. These are taken from positions 1 and 2, so the last visited
-                // argument is not passed.
-                var paramArray = new EvaluationResult[paramCount - paramArrayIdx];
+                // The params array holds every argument from its position onward, an empty slot
+                // staying UNDEFINED in its place as it does for a fixed parameter. For example, with
+                // 1 fixed parameter and 4 arguments of which the one at position 2 is UNDEFINED,
+                // the params array holds positions 1, 2 and 3.
+                var paramSource = formulaEvalResults.Skip(paramArrayIdx).ToArray();
+                var paramArray = new EvaluationResult[paramSource.Length];
 
                 for (int i = 0; i < paramArrayIdx; i++)
                 {
@@ -1028,7 +1028,7 @@ namespace Obnevio.Workflow.Activities.Formula.Parser
 
                 for (int i = 0; i < paramArray.Length; i++)
                 {
-                    paramArray[i] = formulaEvalResults[i + paramArrayIdx];
+                    paramArray[i] = paramSource[i];
                 }
 
                 funcArguments[paramArrayIdx] = paramArray;
