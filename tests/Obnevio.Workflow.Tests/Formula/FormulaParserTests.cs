@@ -89,6 +89,16 @@ namespace Obnevio.Workflow.Tests.Formula
             Assert.Equal(1m, Eval("COUNTBLANK(1, , 2)").DVal);
         }
 
+        // MOD takes the sign of the divisor; DATEDIF "M" counts the months across a year end.
+        [Theory]
+        [InlineData("7 # -3", -2)]
+        [InlineData("MOD(-7, 3)", 2)]
+        [InlineData("DATEDIF(DATE(2020, 11, 15), DATE(2021, 2, 15), \"M\")", 3)]
+        public void ModAndMonthDifferenceCountAsDefined(string formula, double expected)
+        {
+            Assert.Equal((decimal)expected, Eval(formula).DVal);
+        }
+
         [Theory]
         [InlineData("1 +", FormulaErrorCode.InvalidExpression)]
         [InlineData("1 $ 2", FormulaErrorCode.InvalidExpression)]

@@ -407,9 +407,13 @@ namespace Obnevio.Workflow.Activities.Formula.Parser
                         {
                             throw FormulaException.NewDivByZeroException(result.DVal);
                         }
-                        // The decimal remainder takes the sign of the dividend. For example, -7 %
-                        // 3 gives -1 and 7 % -3 gives 1.
+                        // As in MOD, the remainder takes the sign of the divisor. For example,
+                        // -7 # 3 gives 2 and 7 # -3 gives -2.
                         result.DVal %= evalCast.Item2;
+                        if (result.DVal != 0 && (result.DVal < 0) != (evalCast.Item2 < 0))
+                        {
+                            result.DVal += evalCast.Item2;
+                        }
                         break;
                     case FormulaLexer.INTDIV:
                         if (evalCast.Item2 == (decimal)0.0)

@@ -1195,9 +1195,11 @@ namespace Obnevio.Workflow.Activities.Formula.Parser
             }
             else if ((a.DVal > 0 && b.DVal < 0) || (a.DVal < 0 && b.DVal > 0))
             {
-                // With opposite signs the result is the negated C# remainder, and its sign follows
-                // the divisor. For example, 7 # -3 gives -(1) = -1 and -7 # 3 gives -(-1) = 1.
-                a.DVal = -(a.DVal % b.DVal);
+                // With opposite signs a non-zero C# remainder is shifted by the divisor, so its
+                // sign follows the divisor. For example, 7 # -3 gives 1 + (-3) = -2 and -7 # 3
+                // gives -1 + 3 = 2.
+                decimal remainder = a.DVal % b.DVal;
+                a.DVal = remainder == 0 ? 0 : remainder + b.DVal;
             }
             else if (b.DVal == 0)
             {
@@ -3258,16 +3260,16 @@ namespace Obnevio.Workflow.Activities.Formula.Parser
 
             EvaluationResult result = new EvaluationResult { Type = startDate.Type, DateVal = startDate.DateVal };
             // Moves one calendar day at a time and only counts days the holiday service reports as
-            // work days. The start date itself is never counted. A fractional offset such as 1.5
-            // never reaches exactly 0, and a service that reports no work days keeps the loop
-            // running.
-            while (Math.Abs(offset.DVal) > 0)
+            // work days. The start date itself is never counted. The fractional part of an offset
+            // is ignored, so 1.5 moves one work day. A service that reports no work days keeps
+            // the loop running.
+            while (Math.Abs(offset.DVal) >= 1)
             {
                 result.DateVal = result.DateVal.AddDays(sign);
                 if (HolidayService.IsWorkday(result.DateVal, holidaySetting, workdaySetting))
                 {
                     // The offset argument object is decremented in place, so the caller's value
-                    // ends at 0.
+                    // ends at its fractional part.
                     offset.DVal -= sign;
                 }
             }
@@ -3410,7 +3412,7 @@ namespace Obnevio.Workflow.Activities.Formula.Parser
 
                 case "M":
                     // Full months: the month difference, minus one if the end day has not reached
-                    // the start day, added to 12 per complete year. For example, 15 Jan 2020 to 14
+                    // the start day, added to 12 per calendar year between them. For example, 15 Jan 2020 to 14
                     // Mar 2021 gives 12 * 1 + (2 - 1) = 13.
                     int monthDiff = endDate.DateVal.Month - startDate.DateVal.Month;
                     int dayDiff = endDate.DateVal.Day - startDate.DateVal.Day;
@@ -3418,7 +3420,7 @@ namespace Obnevio.Workflow.Activities.Formula.Parser
                     {
                         monthDiff--;
                     }
-                    result.DVal = 12 * CalculateCompleteYearDiff(startDate, endDate) + monthDiff;
+                    result.DVal = 12 * (endDate.DateVal.Year - startDate.DateVal.Year) + monthDiff;
                     break;
 
                 case "D":
@@ -4151,7 +4153,7 @@ namespace Obnevio.Workflow.Activities.Formula.Parser
             {
                 Type = EvalType.STRING,
                 SVal =
-                    CultureInfo.CurrentCulture.TextInfo.ToTitleCase(text.SVal.ToLower())
+                    CultureInfo.CurrentCulture.TextInfo.ToTitleCase(retObj.ToLower())
             };
         }
 
