@@ -252,10 +252,11 @@ namespace Obnevio.Workflow.Activities.Geolocation
         {
             if (reader.Name == XmlElementName)
             {
-                // Throws if the element is self-closing, because ReadEndElement then finds no end
-                // tag.
+                // A self-closing element has no end tag, so ReadEndElement is only called otherwise.
+                bool isEmpty = reader.IsEmptyElement;
                 reader.ReadStartElement(XmlElementName);
-                reader.ReadEndElement();
+                if (!isEmpty)
+                    reader.ReadEndElement();
             }
         }
 
