@@ -46,8 +46,8 @@ namespace Obnevio.Workflow.Activities.Geolocation.UI
         }
 
         /// <summary>
-        /// This is wired to MouseClick, not Click, so the Enter key is handled separately in
-        /// uxOK_PreviewKeyDown.
+        /// This is wired to Click, so it runs for mouse and keyboard activation of OK; the Enter
+        /// key is also handled in uxOK_PreviewKeyDown.
         /// </summary>
         public void uxOK_Click(object sender, EventArgs e)
         {
@@ -111,7 +111,7 @@ namespace Obnevio.Workflow.Activities.Geolocation.UI
             this.uxOK.DialogResult = System.Windows.Forms.DialogResult.OK;
             this.uxOK.Name = "uxOK";
             this.uxOK.UseVisualStyleBackColor = true;
-            this.uxOK.MouseClick += new System.Windows.Forms.MouseEventHandler(this.uxOK_Click);
+            this.uxOK.Click += new System.EventHandler(this.uxOK_Click);
             this.uxOK.PreviewKeyDown += new System.Windows.Forms.PreviewKeyDownEventHandler(this.uxOK_PreviewKeyDown);
             // 
             // uxCancel
