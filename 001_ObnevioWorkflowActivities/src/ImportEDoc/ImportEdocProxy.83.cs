@@ -201,7 +201,7 @@ namespace Obnevio.Workflow.Activities.ImportEDoc
             {
                 // Returns null for non-attachment files, for an empty attachment path, and when
                 // the root activity holds no attachment collection.
-                if (!this.options.FilePath.Flags.HasFlag(WorkflowFileFlags.Attachment))
+                if (this.options.FilePath == null || !this.options.FilePath.Flags.HasFlag(WorkflowFileFlags.Attachment))
                 {
                     return null;
                 }
@@ -464,7 +464,7 @@ namespace Obnevio.Workflow.Activities.ImportEDoc
                 if (!IsBound(FilePathProperty))
                 {
                     WorkflowAttachmentFile attachment = this.Attachment;
-                    if (string.IsNullOrEmpty(options.FilePath.WorkflowPath)
+                    if ((options.FilePath == null || string.IsNullOrEmpty(options.FilePath.WorkflowPath))
                         && attachment == null)
                     {
                         collection.AddError(ActivityWarnings.Validation_UploadFileNotSet, ErrorType.Warning);
