@@ -337,14 +337,14 @@ namespace Obnevio.Workflow.Activities.InvokeWorkflow
             base.Publish(publisher);
 
             // determine workflow id, if selected workflows point to local machine
-            int workflowId = IsWorkflowIdValid() ? this.Workflow.WorkflowId : -1;
+            int workflowId = this.Workflow != null && IsWorkflowIdValid() ? this.Workflow.WorkflowId : -1;
 
             InvokeServerOptions workflowServerNameProxy = WorkflowServerName;
 
             // An empty machine name in the options means the current server.
             string machineName = workflowServerNameProxy.UseCurrentServer ? string.Empty : workflowServerNameProxy.SpecificServerName;
 
-            InvokeWorkflowOptions options = new InvokeWorkflowOptions(machineName, workflowId, this.Workflow.WorkflowName, this.SyncMode, this.EntryRefresh);
+            InvokeWorkflowOptions options = new InvokeWorkflowOptions(machineName, workflowId, this.Workflow != null ? this.Workflow.WorkflowName : null, this.SyncMode, this.EntryRefresh);
 
             // The invoking rule name is this activity's display name.
             options.InvokingRuleName = this.DisplayName;
