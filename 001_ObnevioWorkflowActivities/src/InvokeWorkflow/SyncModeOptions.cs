@@ -4,7 +4,7 @@ using System.ComponentModel;
 namespace Obnevio.Workflow.Activities.InvokeWorkflow
 {
     #region SyncModeOptions enum
-    [DefaultValue(Asynchronous)]
+    [DefaultValue(SyncModeOptions.Asynchronous)]
     public enum SyncModeOptions
     {
         [SRDisplayName("SyncModeOptions_Asynchronous")]
