@@ -623,8 +623,8 @@ namespace Obnevio.Workflow.Activities.InvokeWorkflow
 		}
 
 		/// <summary>
-		/// An exception result, or any result that is not a parameter list, is silently ignored and
-		/// the grids keep their current contents.
+		/// An exception result is shown in an error dialog, and any other result that is not a
+		/// parameter list is ignored; in both cases the grids keep their current contents.
 		/// </summary>
 		private void ProcessGetParametersResult(object result, bool keepValues)
 		{
@@ -636,6 +636,10 @@ namespace Obnevio.Workflow.Activities.InvokeWorkflow
 				{
 					ApplyParametersFromServer(paramters, keepValues);
 				}
+			}
+			else
+			{
+				ShortErrorDialog.ShowDialog(exception, this);
 			}
 		}
 
