@@ -18,9 +18,11 @@ namespace Obnevio.Workflow.Activities.LfAdmin
             // reader is on it.
             if(reader.Name == XmlElementName)
             {
+                bool isEmpty = reader.IsEmptyElement;
                 reader.Read();
-                // ReadEndElement expects the reader on the closing tag after Read.
-                reader.ReadEndElement();
+                // For a non-empty element, ReadEndElement expects the reader on the closing tag after Read.
+                if(!isEmpty)
+                    reader.ReadEndElement();
             }
         }
 
