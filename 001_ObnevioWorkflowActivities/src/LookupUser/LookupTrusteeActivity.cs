@@ -273,7 +273,9 @@ namespace Obnevio.Workflow.Activities.LookupUser {
                         ITokenService tokenService = ActivityUtils.GetTokenService(context);
                         // Folder paths returned for users may hold tokens. Here they are resolved
                         // against this activity.
-                        this.ResolveTokensInResult(context, tokenService, this.Result);
+                        if (tokenService != null) {
+                            this.ResolveTokensInResult(context, tokenService, this.Result);
+                        }
                     }
 
                     #region Process Warnings
