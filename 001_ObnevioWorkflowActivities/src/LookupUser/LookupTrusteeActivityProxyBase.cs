@@ -291,9 +291,15 @@ namespace Obnevio.Workflow.Activities.LookupUser {
                 {
                     WorkflowTrusteeReferenceCollection trustees = AttachedPropertyUtils.GetTrustees(container, true);
                     WorkflowTrusteeReference trustee = trustees.Find(this.proxyOptions.TrusteeInternalId);
-                    // If the id no longer matches any trustee, Find's result is dereferenced
-                    // without a null check.
-                    options.SearchValue = trustee.QualifiedName;
+                    // If the id no longer matches any trustee, the free-text lookup value is used.
+                    if (trustee != null)
+                    {
+                        options.SearchValue = trustee.QualifiedName;
+                    }
+                    else
+                    {
+                        options.SetOption(LookupTrusteeOptionFlags.QualifiedNameSearch, false);
+                    }
                 }
                 else
                 {
