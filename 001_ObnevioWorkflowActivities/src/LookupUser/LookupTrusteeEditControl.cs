@@ -206,6 +206,7 @@ namespace Obnevio.Workflow.Activities.LookupUser
                     {
                         // Did not find the user... load his/her name only
                         uxSpecificUser.Text = proxyOptions.LookupValueDisplay;
+                        uxSpecificUser.Tag = null;
                     }
 
                     // Set the Token Value to Empty
