@@ -181,7 +181,7 @@ namespace Obnevio.Workflow.Activities.LookupUser.Runtime
                 {
                     // The group address list is shared unchanged by the round-robin user, since
                     // both describe the same group's members.
-                    lookupTaskResult.FirstUser.GroupEmail = GetEmailToken(options, workflowUser, provider, lookupTaskResult);
+                    lookupTaskResult.FirstUser.GroupEmail = GetEmailToken(options, originalGroup, provider, lookupTaskResult);
                     if (lookupTaskResult.RoundRobinUser != null)
                         lookupTaskResult.RoundRobinUser.GroupEmail = lookupTaskResult.FirstUser.GroupEmail;
                 }
@@ -246,9 +246,9 @@ namespace Obnevio.Workflow.Activities.LookupUser.Runtime
             // so other lookups avoid fetching them.
             resolutionContext.ResolveGroupMembers = (options.HasOption(LookupTrusteeOptionFlags.GetGroupMembers) || options.HasOption(LookupTrusteeOptionFlags.CreateGroupEmailToken));
             resolutionContext.ResolveGroups = false; // we dont need to know the user's groups
-            // Managers are loaded for the manager token only. RetrieveManagers reads
-            // workflowUser.Managers without setting this flag.
-            resolutionContext.ResolveManagers = options.HasOption(LookupTrusteeOptionFlags.CreateManagerToken);
+            // Managers are loaded for the manager token and for RetrieveManagers, which reads
+            // workflowUser.Managers.
+            resolutionContext.ResolveManagers = (options.HasOption(LookupTrusteeOptionFlags.CreateManagerToken) || options.HasOption(LookupTrusteeOptionFlags.RetrieveManagers));
 
             // try search for exact user -- prefix first 
             if (proxy != null)
