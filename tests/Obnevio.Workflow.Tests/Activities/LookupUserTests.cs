@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Xml;
 using System.Workflow.ComponentModel;
 using System.Workflow.Runtime;
 using Obnevio.Connection;
@@ -150,6 +152,31 @@ namespace Obnevio.Workflow.Tests.Activities
             string[] result = ManagementHost.InServerDomain<IsolatedRun>("NoDirectory").PublishWithoutTheDirectory();
             Assert.Contains("Unable to find directory", result[0]);
             Assert.Equal("not kept", result[1]);
+        }
+
+        // A look up's result with a warning, read back from inside the element that carries it, leaves the reader after its end.
+        [Fact]
+        public void AResultWithAWarningReadsBackToItsEnd()
+        {
+            LookupTrusteeTaskResult written = new LookupTrusteeTaskResult { ResultCount = 1 };
+            written.Warnings.Add("No folder for jdoe");
+            StringWriter text = new StringWriter();
+            using (XmlWriter writer = XmlWriter.Create(text, new XmlWriterSettings { OmitXmlDeclaration = true }))
+            {
+                writer.WriteStartElement("Results");
+                written.WriteXml(writer, null);
+                writer.WriteElementString("Next", "after");
+                writer.WriteEndElement();
+            }
+            using (XmlReader reader = XmlReader.Create(new StringReader(text.ToString())))
+            {
+                reader.MoveToContent();
+                reader.ReadStartElement("Results");
+                LookupTrusteeTaskResult read = new LookupTrusteeTaskResult();
+                read.ReadXml(reader, null, null);
+                Assert.Equal(new[] { "No folder for jdoe" }, read.Warnings);
+                Assert.Equal("after", reader.ReadElementContentAsString("Next", ""));
+            }
         }
     }
 }

@@ -152,6 +152,7 @@ namespace Obnevio.Workflow.Activities.LookupUser.Runtime
                     {
                         warnings.Add(reader.ReadElementContentAsString());
                     } while (reader.Name != "Warnings" && reader.NodeType == XmlNodeType.Element);
+                    reader.ReadEndElement();
                 }
                 reader.ReadEndElement();
             }
