@@ -79,7 +79,7 @@ namespace Obnevio.Workflow.Activities.MigrateEntry
         int sleepTime = 125;
 
         // Wait for the progress to complete
-        while( !progress.IsComplete )
+        while( !progress.IsComplete && !Cancelled )
         {
           System.Threading.Thread.Sleep( sleepTime );
           progress.Refresh();
@@ -87,8 +87,13 @@ namespace Obnevio.Workflow.Activities.MigrateEntry
             sleepTime *= 2;
         }
 
+        // Cancel the progress if the migration has been aborted but is not
+        // yet complete.
+        if( Cancelled && !progress.IsComplete )
+          progress.Cancel();
+
         // Errors recorded during the move surface only after the wait, once the progress reports
-        // completion.
+        // completion or is cancelled.
         progress.ThrowLastError();
       }
     }
