@@ -126,7 +126,7 @@ namespace Obnevio.Workflow.Activities.MigrateEntry
             string newValue;
             // Only the search value can contain tokens. A new VolumeLookup replaces the old one
             // while keeping the same lookup type.
-            if (ActivityTokenUtil.UpdateNameOfTokens(options.VolumeInfo.SearchValue, oldName, newName, part, data, out newValue))
+            if (options.VolumeInfo != null && ActivityTokenUtil.UpdateNameOfTokens(options.VolumeInfo.SearchValue, oldName, newName, part, data, out newValue))
             {
                 options.VolumeInfo = new Obnevio.Workflow.ComponentModel.VolumeLookup(options.VolumeInfo.LookupType, newValue);
                 NotifyPropertyRefresh(TargetVolumePropertyName, false, true, true);
