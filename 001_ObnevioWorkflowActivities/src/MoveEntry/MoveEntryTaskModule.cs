@@ -206,7 +206,7 @@ namespace Obnevio.Workflow.Activities.MoveEntry
             // result is still returned for it.
             if (string.Equals(parentPath, destinationFolder.FullPath) == false)
             {
-                sourceEntry.Move(destinationFolder, true);
+                sourceEntry.Move(destinationFolder, this.AutoRename);
             }
             return CreateTaskEntry(sourceEntry, this.Options.Profile.Profile);
         }
