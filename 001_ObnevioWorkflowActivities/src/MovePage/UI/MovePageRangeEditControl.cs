@@ -30,6 +30,8 @@ namespace Obnevio.Workflow.Activities.MovePage.UI
             : base()
         {
             this.InitializeComponent();
+            this.uxExpressionTokenBox.Enabled = this.uxPages.Checked;
+            this.uxPageRangeDescription.Enabled = this.uxPages.Checked;
             this.uxExpressionTokenBox.ValueChanged += new System.EventHandler<Obnevio.ChangedEventArgs<string>>(this.HandleExpressionTokenBoxValueChanged);
         }
 
