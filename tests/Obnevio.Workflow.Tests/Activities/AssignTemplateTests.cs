@@ -70,6 +70,24 @@ namespace Obnevio.Workflow.Tests.Activities
             Assert.Equal("Invoice", ManagementHost.InServerDomain<IsolatedRun>("Assign").AssignTheTemplateTheEntryHas());
         }
 
+        [Fact]
+        public void NumberValueWithMoreThanFiveDecimalsIsRefused()
+        {
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
+            try
+            {
+                FieldDefinition amount = new FieldDefinition("Amount") { FieldType = Obnevio.ComponentModel.FieldType.Decimal };
+                string error;
+                Assert.True(new FieldValidation().ValidateField(amount, "12.34567", out error));
+                Assert.False(new FieldValidation().ValidateField(amount, "12.345678", out error));
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
         internal static IEnumerable<System.Windows.Forms.Control> All(System.Windows.Forms.Control parent)
         {
             return parent.Controls.Cast<System.Windows.Forms.Control>().SelectMany(child => new[] { child }.Concat(All(child)));
