@@ -115,10 +115,10 @@ namespace Obnevio.Workflow.ComponentModel
                 else if (value == null)
                 {
                     // Null and unsupported values look up the binding to describe it in the error
-                    // message. bind.Name is read without a null check.
+                    // message. Without a binding, the property name describes it instead.
                     ActivityBind bind = context.Activity.GetBinding(property);
 
-                    string boundInfo = string.Format("{0}:{1}", bind.Name, bind.Path);
+                    string boundInfo = bind != null ? string.Format("{0}:{1}", bind.Name, bind.Path) : target.PropertyName;
                     context.TrackData(TrackingKey, WER.NewInvalidOperationException(WER.EntryPropertyIsNotSet, boundInfo));
                 }
                 else
