@@ -352,7 +352,7 @@ namespace Obnevio.Workflow.UI
         {
             // Delete is consumed only when an item is selected. Otherwise the key passes on to the
             // base handler.
-            if (keyData == Keys.Delete && uxBindings.SelectedItems.Count > 0)
+            if (keyData == Keys.Delete && uxBindings.SelectedItems.Count > 0 && !this.ReadOnly)
             {
                 DeleteSelectedBindings();
                 return true;
