@@ -73,7 +73,7 @@ namespace Obnevio.Workflow.UI
                 if (keyData == Keys.Space)
                 {
                     DataGridViewCell currentCell = this.CurrentCell;
-                    if ((currentCell.ColumnIndex >= 0) && (currentCell.RowIndex >= 0))
+                    if ((currentCell != null) && (currentCell.ColumnIndex >= 0) && (currentCell.RowIndex >= 0))
                     {
                         // Space on a non-empty link cell in a single selected row is left to the
                         // base class so it can activate the link. Every other case toggles the
