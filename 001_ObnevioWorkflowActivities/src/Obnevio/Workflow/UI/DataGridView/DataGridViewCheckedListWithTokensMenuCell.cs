@@ -123,18 +123,17 @@ namespace Obnevio.Workflow.UI.DataGridView
 
         protected override bool SetValue(int rowIndex, object value)
         {
-            List<string> valList = value as List<string>;
-            // Precondition: value must be a List<string> and Items must already have been read at
-            // least once. A null value, or items never created, throws here. An empty list or a
-            // lone empty string counts as a list of choices with none checked.
-            displayingToken = valList.Count == 1 && !String.IsNullOrEmpty(valList[0]) && !items.Contains(valList[0]);
+            List<string> valList = value as List<string> ?? new List<string>();
+            // A value that is not a List<string> is shown as a list with nothing checked. An
+            // empty list or a lone empty string counts as a list of choices with none checked.
+            displayingToken = valList.Count == 1 && !String.IsNullOrEmpty(valList[0]) && !Items.Contains(valList[0]);
             if (!displayingToken)
             {
                 displayControl = new CheckedListBox();
                 displayControl.BorderStyle = BorderStyle.None;
                 // Checks every choice found anywhere in the value; entries in the value that are
                 // not choices are dropped from the display.
-                for (int i = 0; i < items.Count; i++)
+                for (int i = 0; i < Items.Count; i++)
                 {
                     displayControl.Items.Add(items[i]);
                     if (valList.Contains(items[i]))
@@ -169,12 +168,12 @@ namespace Obnevio.Workflow.UI.DataGridView
             base.InitializeEditingControl(rowIndex, initialFormattedValue, dataGridViewCellStyle);
 
             DataGridViewCheckedListWithTokensMenuEditingControl ctl = this.DataGridView.EditingControl as DataGridViewCheckedListWithTokensMenuEditingControl;
-            // The handler is added on every edit without removing it first, and before the null
-            // check below.
-            ctl.ValidateToken += HandleValidateTokens;
-
             if (ctl != null)
             {
+                // The handler is attached for this edit and removed when the editor is detached.
+                ctl.ValidateToken -= HandleValidateTokens;
+                ctl.ValidateToken += HandleValidateTokens;
+
                 // Gives the editing panel the selection colour so no gap of another colour shows
                 // around the editor.
                 if ((this.GetInheritedState(rowIndex) & DataGridViewElementStates.Selected) == DataGridViewElementStates.Selected)
@@ -198,6 +197,19 @@ namespace Obnevio.Workflow.UI.DataGridView
                     ctl.EditingControlFormattedValue = initialFormattedValue;
                 }
             }
+        }
+
+        /// <summary>
+        /// Detaches the editing control from the cell.
+        /// </summary>
+        public override void DetachEditingControl()
+        {
+            DataGridViewCheckedListWithTokensMenuEditingControl ctl = this.DataGridView == null ? null : this.DataGridView.EditingControl as DataGridViewCheckedListWithTokensMenuEditingControl;
+            if (ctl != null)
+            {
+                ctl.ValidateToken -= HandleValidateTokens;
+            }
+            base.DetachEditingControl();
         }
 
         /// <summary>
@@ -311,24 +323,28 @@ namespace Obnevio.Workflow.UI.DataGridView
                             }
 
                             // The list is drawn into a bitmap and copied onto the cell, since a
-                            // control cannot paint straight into the grid's Graphics. Neither the
-                            // bitmap nor the ImageAttributes is disposed here.
-                            Bitmap bmp = new Bitmap(listRect.Width, listRect.Height);
-                            displayControl.DrawToBitmap(bmp, new Rectangle(0, 0, bmp.Width, bmp.Height));
-
-                            ImageAttributes imgAttr = new ImageAttributes();
-                            if (this.ReadOnly)
+                            // control cannot paint straight into the grid's Graphics.
+                            if (listRect.Width > 0 && listRect.Height > 0)
                             {
-                                // When read-only only pixels of exactly the normal text colour are
-                                // turned grey; a selected cell draws with the selection text
-                                // colour, so it is not remapped.
-                                ColorMap defMap = new ColorMap();
-                                defMap.OldColor = cellStyle.ForeColor;
-                                defMap.NewColor = SystemColors.GrayText;
-                                imgAttr.SetRemapTable(new ColorMap[] { defMap });
-                            }
+                                using (Bitmap bmp = new Bitmap(listRect.Width, listRect.Height))
+                                using (ImageAttributes imgAttr = new ImageAttributes())
+                                {
+                                    displayControl.DrawToBitmap(bmp, new Rectangle(0, 0, bmp.Width, bmp.Height));
 
-                            graphics.DrawImage(bmp, listRect, 0, 0, listRect.Width, listRect.Height, GraphicsUnit.Pixel, imgAttr);
+                                    if (this.ReadOnly)
+                                    {
+                                        // When read-only only pixels of exactly the normal text colour are
+                                        // turned grey; a selected cell draws with the selection text
+                                        // colour, so it is not remapped.
+                                        ColorMap defMap = new ColorMap();
+                                        defMap.OldColor = cellStyle.ForeColor;
+                                        defMap.NewColor = SystemColors.GrayText;
+                                        imgAttr.SetRemapTable(new ColorMap[] { defMap });
+                                    }
+
+                                    graphics.DrawImage(bmp, listRect, 0, 0, listRect.Width, listRect.Height, GraphicsUnit.Pixel, imgAttr);
+                                }
+                            }
                         }
 
                         Color textColor;
@@ -379,11 +395,13 @@ namespace Obnevio.Workflow.UI.DataGridView
                     case DataGridViewContentAlignment.MiddleCenter:
                     case DataGridViewContentAlignment.MiddleRight:
                         editingControlBounds.Y += (editingControlBounds.Height - preferredHeight) / 2;
+                        editingControlBounds.Height -= (editingControlBounds.Height - preferredHeight) / 2;
                         break;
                     case DataGridViewContentAlignment.BottomLeft:
                     case DataGridViewContentAlignment.BottomCenter:
                     case DataGridViewContentAlignment.BottomRight:
                         editingControlBounds.Y += editingControlBounds.Height - preferredHeight;
+                        editingControlBounds.Height = preferredHeight;
                         break;
                 }
             }
