@@ -264,7 +264,8 @@ namespace Obnevio.Workflow.UI.DataGridView
             }
             else
             {
-                using (SolidBrush gridBrush = new SolidBrush(this.Selected ? cellStyle.SelectionBackColor : cellStyle.BackColor))
+                bool selected = (cellState & DataGridViewElementStates.Selected) != 0;
+                using (SolidBrush gridBrush = new SolidBrush(selected ? cellStyle.SelectionBackColor : cellStyle.BackColor))
                 {
 
                     //paint background
@@ -311,7 +312,7 @@ namespace Obnevio.Workflow.UI.DataGridView
                             displayControl.Height = listRect.Height;
                             displayControl.Width = listRect.Width;
 
-                            if (this.Selected)
+                            if (selected)
                             {
                                 displayControl.BackColor = cellStyle.SelectionBackColor;
                                 displayControl.ForeColor = cellStyle.SelectionForeColor;
@@ -352,7 +353,7 @@ namespace Obnevio.Workflow.UI.DataGridView
                         {
                             textColor = Color.Gray;
                         }
-                        else if (this.Selected)
+                        else if (selected)
                         {
                             textColor = cellStyle.SelectionForeColor;
                         }

@@ -270,8 +270,7 @@ namespace Obnevio.Workflow.UI.DataGridView
         }
 
         /// <summary>
-        /// Only the CustomizeTokens handler is removed here; the ShowTokenDialog handler is only
-        /// replaced on the next attach.
+        /// Both the CustomizeTokens and the ShowTokenDialog handlers are removed here.
         /// </summary>
         public override void DetachEditingControl()
         {
@@ -281,6 +280,7 @@ namespace Obnevio.Workflow.UI.DataGridView
             {
                 this.OnDetachingEditor(tokenControl);
                 tokenControl.CustomizeTokens -= HandleCustomizeTokens;
+                tokenControl.ShowTokenDialogEvent -= HandleShowTokenDialog;
             }
 
             base.DetachEditingControl();
@@ -379,7 +379,8 @@ namespace Obnevio.Workflow.UI.DataGridView
             {
                 return;
             }
-            using (SolidBrush gridBrush = new SolidBrush(this.Selected ? cellStyle.SelectionBackColor : cellStyle.BackColor))
+            bool selected = (cellState & DataGridViewElementStates.Selected) != 0;
+            using (SolidBrush gridBrush = new SolidBrush(selected ? cellStyle.SelectionBackColor : cellStyle.BackColor))
             {
                 //paint background
                 if ((paintParts & DataGridViewPaintParts.Background) != 0)
@@ -425,7 +426,7 @@ namespace Obnevio.Workflow.UI.DataGridView
                     {
                         textColor = Color.Gray;
                     }
-                    else if (this.Selected)
+                    else if (selected)
                     {
                         textColor = cellStyle.SelectionForeColor;
                     }
