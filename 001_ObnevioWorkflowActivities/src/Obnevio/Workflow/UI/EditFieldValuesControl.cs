@@ -422,6 +422,11 @@ namespace Obnevio.Workflow.UI
             }
 
             // Add a token for the current activity.
+            if (this.activity == null)
+            {
+                return;
+            }
+
             Token token = new Token(this.activity.SafeName, Resources.ParentToken, typeof(object), null, true, TokenMetaTypes.ActivityToken);
 
             // True once the activity's token has been added to an existing TokenData owned by this
