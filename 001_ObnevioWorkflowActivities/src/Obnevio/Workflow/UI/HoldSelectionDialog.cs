@@ -140,9 +140,9 @@ namespace Obnevio.Workflow.UI
                     {
                         foreach (FreezeInfo freezeInfo in freezeInfoReader)
                         {
-                            // Dictionary.Add throws ArgumentException on a repeated Reason, so two
-                            // holds with the same reason abort the listing.
-                            holds.Add(freezeInfo.Reason, freezeInfo.ExpectedEndDate.ToShortDateString());
+                            // A repeated Reason keeps the first hold listed with that reason.
+                            if (!holds.ContainsKey(freezeInfo.Reason))
+                                holds.Add(freezeInfo.Reason, freezeInfo.ExpectedEndDate.ToShortDateString());
                         }
                     }
                 }
@@ -182,6 +182,10 @@ namespace Obnevio.Workflow.UI
                 if (components != null)
                 {
                     components.Dispose();
+                }
+                if (connection != null)
+                {
+                    CloseConnection();
                 }
             } // if
 
