@@ -219,6 +219,11 @@ namespace Obnevio.Workflow.UI
             {
                 components.Dispose();
             }
+            if (disposing && this.connection != null)
+            {
+                CloseConnection();
+                this.connection = null;
+            }
             base.Dispose(disposing);
         }
         #endregion
