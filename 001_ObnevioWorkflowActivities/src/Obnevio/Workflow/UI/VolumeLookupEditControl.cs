@@ -247,7 +247,7 @@ namespace Obnevio.Workflow.UI
                             dialog.HelpTopic = "Volume";
                         }
 
-                        if (dialog.ShowDialogRtl(this) == DialogResult.OK)
+                        if (dialog.ShowDialogRtl(this) == DialogResult.OK && dialog.SelectedVolume != null)
                         {
                             // Saved at once because the text box may never get or lose focus on
                             // this path.
