@@ -164,7 +164,7 @@ namespace Obnevio.Workflow.Activities.PatternMatching
 
         void ITokenRenamedTarget.OnTokenRenamed(string oldName, string newName, IActivityProxyEx source, TokenRenamedPart part, object data)
         {
-            // Only InputData is renamed. Token names inside RegExp are left as they are, even when
+            // InputData is renamed, and token names inside RegExp are renamed when
             // ResolveTokensInPattern is set.
             List<PatternMatchingInformation> newValue = GetValueWithRenamedTokens(oldName, newName, part, data);
             if (newValue != null)
@@ -183,12 +183,22 @@ namespace Obnevio.Workflow.Activities.PatternMatching
             foreach (PatternMatchingInformation patternInfo in options.Patterns)
             {
                 string newInputData;
-                if (ActivityTokenUtil.UpdateNameOfTokens(patternInfo.InputData, oldName, newName, part, data, out newInputData))
+                string newRegExp = patternInfo.RegExp;
+                bool inputChanged = ActivityTokenUtil.UpdateNameOfTokens(patternInfo.InputData, oldName, newName, part, data, out newInputData);
+                bool regExpChanged = patternInfo.ResolveTokensInPattern && ActivityTokenUtil.UpdateNameOfTokens(patternInfo.RegExp, oldName, newName, part, data, out newRegExp);
+                if (inputChanged || regExpChanged)
                 {
                     // Changed entries are cloned and unchanged ones are shared, so the old list
                     // stays intact for undo and change tracking.
                     PatternMatchingInformation newPatternInfo = patternInfo.Clone();
-                    newPatternInfo.InputData = newInputData;
+                    if (inputChanged)
+                    {
+                        newPatternInfo.InputData = newInputData;
+                    }
+                    if (regExpChanged)
+                    {
+                        newPatternInfo.RegExp = newRegExp;
+                    }
                     newValue.Add(newPatternInfo);
                     anyChanged = true;
                 }
