@@ -252,6 +252,7 @@ namespace Obnevio.Workflow.Activities.RecordsManagement
             else if (propertyName == OptionsOptionsName)
             {
                 Options = (RecordsManagementOptions)value;
+                return true;
             }
 
             return base.SetProperty(propertyName, value);
