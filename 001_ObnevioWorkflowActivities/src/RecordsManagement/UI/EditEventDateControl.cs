@@ -73,7 +73,10 @@ namespace Obnevio.Workflow.Activities.RecordsManagement.UI
             set
             {
                 if (readOnly != value)
+                {
                     readOnly = value;
+                    uxContainer.ReadOnly = readOnly;
+                }
             }
         }
 
