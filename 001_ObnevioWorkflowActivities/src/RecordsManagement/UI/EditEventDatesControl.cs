@@ -102,9 +102,10 @@ namespace Obnevio.Workflow.Activities.RecordsManagement.UI
                 if (this.readOnly != value)
                 {
                     this.readOnly = value;
-                    // Only the Choose Events button is disabled here. Other paths check ReadOnly
-                    // themselves.
+                    // The Choose Events button and the date editor follow ReadOnly here. Other
+                    // paths check ReadOnly themselves.
                     this.uxChooseEvents.Enabled = !this.ReadOnly;
+                    this.uxEventDateValue.ReadOnly = this.ReadOnly;
                 }
             }
         }
@@ -236,6 +237,7 @@ namespace Obnevio.Workflow.Activities.RecordsManagement.UI
         /// </summary>
         private void LoadEvents(ReadOnlyCollection<RecordsManagementEventDate> eventItems)
         {
+            this.uxErrorMessage.Text = String.Empty;
             foreach (var eventItem in eventItems)
             {
                 //Single select is required for this property, so we need to reset the value to null
@@ -371,7 +373,7 @@ namespace Obnevio.Workflow.Activities.RecordsManagement.UI
             this.doingEventDateChange = true;
 
             this.uxEventDateValue.Visible = false;
-            this.uxErrorMessage.Visible = false;
+            this.uxErrorMessage.Visible = !String.IsNullOrEmpty(this.uxErrorMessage.Text);
             // The date area is shown whenever some row is selected. The editor itself is shown
             // only when exactly one row is selected.
             this.uxEventDateValueContainer.Visible = this.uxEvents.SelectedRows.Count > 0;
@@ -482,7 +484,7 @@ namespace Obnevio.Workflow.Activities.RecordsManagement.UI
         {
             // Commits are applied only when they come from the user, not while the selection is
             // being loaded.
-            if (!this.doingEventDateChange)
+            if (!this.doingEventDateChange && !this.ReadOnly)
             {
                 if (this.uxEvents.SelectedRows.Count > 0)
                 {
