@@ -40,6 +40,9 @@ namespace Obnevio.Workflow.Activities.RetrieveShortcuts
                     IEnumerator<ILFShortcut> e = shortcuts.GetEnumerator();
                     bool done = false;
                     bool fileExists = false;
+                    // Handled errors so far. The enumerator reads each item at most once, so more
+                    // errors than items means it is stuck at one position.
+                    int handledErrors = 0;
                     if (shortcuts.Count > 0)
                     {
                         // Current is read before the first MoveNext, so it is normally null and
@@ -53,8 +56,8 @@ namespace Obnevio.Workflow.Activities.RetrieveShortcuts
                                 {
                                     list.AddEntry(current);
                                 }
-                                // When MoveNext itself throws, done stays false and the loop
-                                // retries the same position.
+                                // When MoveNext itself throws, the loop calls it again, which moves
+                                // past the unreadable item where the enumerator has already advanced.
                                 done = !e.MoveNext();
                                 current = e.Current;
                                 // fileExists is true only when ProcessException handled an error.
@@ -66,6 +69,10 @@ namespace Obnevio.Workflow.Activities.RetrieveShortcuts
                             {
                                 if (ProcessException(ex, current))
                                 {
+                                    // An enumerator that does not advance past an item it cannot
+                                    // read would throw forever, so enumeration ends once there are
+                                    // more handled errors than items.
+                                    done = ++handledErrors > shortcuts.Count;
                                     fileExists = true;
                                 }
                                 else
