@@ -634,6 +634,7 @@ namespace Obnevio.Workflow.Activities.Routing
         public override void Publish(IWorkflowProxyPublisher publisher)
         {
             this.PublishChildContainer = false;
+            this.moveEntryProxy = null;
 
             // The subscription id is created lazily and shared by the cleanup steps.
             // WriteProperties does the same, so a saved activity keeps a stable id.
@@ -1636,7 +1637,7 @@ namespace Obnevio.Workflow.Activities.Routing
 
 
             //User/Group Folder
-            if (this.routingOptions.RouteToGroup && this.routingOptions.GroupRoutingOption == RouteToGroupMembersStyle.All)
+            if (this.routingOptions.RouteToGroup && this.routingOptions.RouteToGroupMemberFolders && this.routingOptions.GroupRoutingOption == RouteToGroupMembersStyle.All)
             {
                 MoveEntryTaskActivityProxy currentUserFolderMove = RoutingActivityPublisher.StartPublishActivity<MoveEntryTaskActivityProxy>(this, this.MoveEntryName);
                 currentUserFolderMove.Options = this.routingOptions.MoveEntryOptions.Clone();
@@ -1847,8 +1848,15 @@ namespace Obnevio.Workflow.Activities.Routing
                     break;
                 case RoutingActivityConditionTarget.Destination:
                     // This binding uses moveEntryProxy, which only exists if PublishMoveEntry ran
-                    // earlier in this Publish call.
-                    publisher.AddBinding(entryChange, "EntryInformation", typeof(EntryInformation82), this.moveEntryProxy, "ParentFolder");
+                    // earlier in this Publish call; otherwise the input entry is watched.
+                    if (this.moveEntryProxy != null)
+                    {
+                        publisher.AddBinding(entryChange, "EntryInformation", typeof(EntryInformation82), this.moveEntryProxy, "ParentFolder");
+                    }
+                    else
+                    {
+                        RoutingActivityPublisher.BindEntryInformation(publisher, this, entryChange);
+                    }
                     break;
                 case RoutingActivityConditionTarget.None:
                 default:

@@ -66,6 +66,31 @@ namespace Obnevio.Workflow.Tests.Activities
                 }, (run, root) => run.Repository.PathOf(run.Repository.FindEntry(this.entryId)));
             }
 
+            /// <summary>The path the entry has after a route to all members of a group, to the folder given rather than to the members' folders, and the move steps published.</summary>
+            public string RouteToGroupWithoutMemberFolders()
+            {
+                return Run(19102, (run, directory) =>
+                {
+                    run.Repository.AddGroup("Claims team").Members.Add("jdoe");
+                    RoutingGroupProxy route = new RoutingGroupProxy { DisplayName = "Route", ProfileId = run.Profile.ProfileId };
+                    RoutingActivityOptions options = route.RoutingOptions.Clone();
+                    options.RoutingSelectionOption = RoutingActivityUserSelectionOption.FromToken;
+                    options.RoutingDirectoryId = directory.InternalId;
+                    options.RoutingLookupFormatName = directory.Properties.Single(p => p.PropertyName == "account").PropertyName;
+                    options.RoutingUserData = "Claims team";
+                    options.GroupRoutingOption = RouteToGroupMembersStyle.All;
+                    options.RouteToGroupMemberFolders = false;
+                    options.RouteToGroupFolder = false;
+                    options.RouteToSpecifiedFolder = true;
+                    options.SpecifiedFolder = "\\Routed";
+                    route.RoutingOptions = options;
+                    return new IActivityProxyEx[] { route };
+                }, (run, root) => run.Repository.PathOf(run.Repository.FindEntry(this.entryId)) + ", moves: " + Moves(root));
+            }
+
+            static int Moves(Activity activity) =>
+                (activity is Obnevio.Workflow.Activities.MoveEntry.MoveEntryTaskActivity ? 1 : 0) + (activity is CompositeActivity composite ? composite.Activities.Sum(Moves) : 0);
+
             /// <summary>What the publish of a look up whose directory the workflow lacks answered, and whether the server kept the workflow.</summary>
             public string[] PublishWithoutTheDirectory()
             {
@@ -143,6 +168,13 @@ namespace Obnevio.Workflow.Tests.Activities
         public void RouteToUserMovesTheEntryForTheUserFound()
         {
             Assert.Equal("\\Routed\\Claim 9", ManagementHost.InServerDomain<IsolatedRun>("Route").RouteToUser());
+        }
+
+        // Route to all members of a group with the members' folders off: one move, to the folder given.
+        [Fact]
+        public void RouteToGroupWithoutMemberFoldersMovesTheEntryOnce()
+        {
+            Assert.Equal("\\Routed\\Claim 9, moves: 1", ManagementHost.InServerDomain<IsolatedRun>("RouteGroup").RouteToGroupWithoutMemberFolders());
         }
 
         // A look up whose directory the workflow does not hold: the publish answers the compiler's error and the server keeps nothing.
