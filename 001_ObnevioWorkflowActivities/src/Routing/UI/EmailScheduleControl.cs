@@ -339,7 +339,7 @@ namespace Obnevio.Workflow.Activities.Routing.UI
         /// </summary>
         private void HandleRepeatCheckedChanged(object sender, EventArgs e)
         {
-            if (!isLoading)
+            if (!isLoading && options != null)
             {
                 options.ActiveSchedule = uxRepeat.Checked;
                 options.TimerOptions.RepeatOptions.RetryMultipleTimes = uxRepeat.Checked;                
@@ -371,7 +371,7 @@ namespace Obnevio.Workflow.Activities.Routing.UI
         /// </summary>
         private void HandleEmailNameChanged(object sender, EventArgs e)
         {
-            if (!isLoading && options.Name != uxName.Text)
+            if (!isLoading && options != null && options.Name != uxName.Text)
             {
                 options.Name = uxName.Text;
             }
@@ -446,7 +446,7 @@ namespace Obnevio.Workflow.Activities.Routing.UI
         private void uxUseDate_CheckedChanged(object sender, EventArgs e)
         {
             // Toggle other button automatically
-            if (!isLoading)
+            if (!isLoading && options != null)
                 options.TimerOptions.InitialWait.UseSpecificDateTime = uxUseDate.Checked;
             uxDateTimeContainer.Enabled = uxUseDate.Checked;
             OnValueChanged();
@@ -522,13 +522,13 @@ namespace Obnevio.Workflow.Activities.Routing.UI
         private void uxRepeatCount_ValueChanged(object sender, ChangedEventArgs<string> e)
         {
             // Call this last after all the others have been set correctly to prevent a feedback loop
-            if (!isLoading) options.TimerOptions.RepeatOptions.MaximumExecutionCount = uxRepeatCount.Value;
+            if (!isLoading && options != null) options.TimerOptions.RepeatOptions.MaximumExecutionCount = uxRepeatCount.Value;
             OnValueChanged();
         }
 
         private void uxFrequencyUnit_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (!isLoading)
+            if (!isLoading && options != null)
             {
                 options.TimerOptions.RepeatOptions.WaitTimeUnit = ((Display<UnitsOfTime>)uxFrequencyUnit.SelectedItem).Value;
             }
@@ -538,7 +538,7 @@ namespace Obnevio.Workflow.Activities.Routing.UI
 
         private void uxInitialFrequencyUnit_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (!isLoading)
+            if (!isLoading && options != null)
             {
                 SetInitialFrequencyToOptions();                
             }
@@ -549,13 +549,13 @@ namespace Obnevio.Workflow.Activities.Routing.UI
         private void uxInitialWeekendAware_CheckedChanged(object sender, EventArgs e)
         {
             // Call this last after all the others have been set correctly to prevent a feedback loop
-            if (!isLoading) options.TimerOptions.InitialWait.ExcludeWeekendsAndHolidays = uxInitialWeekendAware.Checked;
+            if (!isLoading && options != null) options.TimerOptions.InitialWait.ExcludeWeekendsAndHolidays = uxInitialWeekendAware.Checked;
             OnValueChanged();
         }
 
         private void uxWeekendAware_CheckedChanged(object sender, EventArgs e)
         {
-            if (!isLoading)
+            if (!isLoading && options != null)
             {
                 options.TimerOptions.RepeatOptions.ExcludeWeekendsAndHolidays = uxWeekendAware.Checked;
             }
@@ -566,20 +566,20 @@ namespace Obnevio.Workflow.Activities.Routing.UI
         private void uxInitialFrequency_ValueChanged(object sender, ChangedEventArgs<string> e)
         {
             // Call this last after all the others have been set correctly to prevent a feedback loop
-            if (!isLoading) SetInitialFrequencyToOptions();
+            if (!isLoading && options != null) SetInitialFrequencyToOptions();
             OnValueChanged();
         }
 
         private void uxFrequency_ValueChanged(object sender, ChangedEventArgs<string> e)
         {
             // Call this last after all the others have been set correctly to prevent a feedback loop
-            if (!isLoading) options.TimerOptions.RepeatOptions.WaitTime = uxFrequency.Value;
+            if (!isLoading && options != null) options.TimerOptions.RepeatOptions.WaitTime = uxFrequency.Value;
             OnValueChanged();
         }
 
         private void uxDateTime_TextChanged(object sender, EventArgs e)
         {
-            if (!isLoading)
+            if (!isLoading && options != null)
             {
                 // Convert from local time to invariant time
                 string invariantValueText = uxDateTimeContainer.TextBox.FieldValue as string;
