@@ -78,7 +78,7 @@ namespace Obnevio.Workflow.Activities.Routing.UI
             // This must come before LoadTokens and the Activity lookup below, which both read
             // context.Instance.
             this.Context = context;
-            this.provider = provider;
+            this.Provider = provider;
             // force an exception if we are not connecting to a Routing Activity
             if (!(this.context.Instance is RoutingActivityProxy))
                 Workflow.WER.NewNotSupportedException();
