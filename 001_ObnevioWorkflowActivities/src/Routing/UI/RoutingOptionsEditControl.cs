@@ -80,13 +80,16 @@ namespace Obnevio.Workflow.Activities.Routing.UI
 			RoutingActivityOptions options = (RoutingActivityOptions)Value;
 			// The button set depends on RouteToGroup and RouteToUser, so it is rebuilt only on
 			// first load or when either flag has changed since the previous load.
-			if (this.buttonListBox1.Controls.Count == 0 || prevRouteToGroup != options.RouteToGroup || prevRouteToUserOnly != options.RouteToUser)
+			if (options != null && (this.buttonListBox1.Controls.Count == 0 || prevRouteToGroup != options.RouteToGroup || prevRouteToUserOnly != options.RouteToUser))
 				CreateButtons();
 			UpdateButtonDescriptions();
 			// These flags are recorded after the rebuild check so that the next Load compares
 			// against the values the current buttons were built from.
-			prevRouteToUserOnly = options.RouteToUser;
-			prevRouteToGroup = options.RouteToGroup;
+			if (options != null)
+			{
+				prevRouteToUserOnly = options.RouteToUser;
+				prevRouteToGroup = options.RouteToGroup;
+			}
 
 			// Update wait conditions 
 			if (options != null)
