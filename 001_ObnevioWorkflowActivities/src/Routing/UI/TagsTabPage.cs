@@ -18,6 +18,7 @@ namespace Obnevio.Workflow.Activities.Routing.UI
         IList<TagValue> tagsToRemove = null;  //save these for when tags are first loaded
 
         private ITypeDescriptorContext context;
+        private BackgroundWorker tagLoader;
         private bool readOnly;
         private bool tagsAreLoaded;
 
@@ -148,6 +149,7 @@ namespace Obnevio.Workflow.Activities.Routing.UI
                 if (this.context != value)
                 {
                     this.context = value;
+                    this.tagLoader = null;
                     // Loading starts only when the instance is an activity proxy. Any other
                     // non-null context is stored without loading, so the "loading" message is not
                     // shown and the getters keep returning the saved lists.
@@ -155,6 +157,11 @@ namespace Obnevio.Workflow.Activities.Routing.UI
                         context.Instance is IActivityProxyEx)
                     {
                         uxTags.NoTagsMessage = Resources.TagsControl_LoadingTags;
+                        if (tagsAreLoaded)
+                        {
+                            this.tagsToAdd = this.uxTags.TagsToSet;
+                            this.tagsToRemove = this.uxTags.TagsToRemove;
+                        }
                         tagsAreLoaded = false;
 
                         //kick off the asynchronous tag loading
@@ -163,6 +170,7 @@ namespace Obnevio.Workflow.Activities.Routing.UI
                         bw.RunWorkerCompleted += new RunWorkerCompletedEventHandler(TagLoader_RunWorkerCompleted);
                         // The profile is read here on the UI thread and passed to the worker,
                         // which then never touches the context.
+                        this.tagLoader = bw;
                         bw.RunWorkerAsync(this.ConnectionProfile);
                     }
                 }
@@ -206,15 +214,14 @@ namespace Obnevio.Workflow.Activities.Routing.UI
         {
             // The page can be disposed while the worker is still running. Without this check, the
             // completion would touch disposed controls.
-            if (!this.IsDisposed)
+            if (!this.IsDisposed && sender == this.tagLoader)
             {
                 if (e.Result is IEnumerable<TagInformation>)
                 {
                     IEnumerable<TagInformation> tags = e.Result as IEnumerable<TagInformation>;
 
-                    // Runs on the UI thread after the worker finishes. This reads context.Instance
-                    // as it is now, so a Context swapped during loading supplies a different proxy
-                    // than the one that started the load.
+                    // Runs on the UI thread after the worker finishes. Only the load started for
+                    // the current Context gets here, so context.Instance is the proxy it was started for.
                     this.uxTags.InitializeTags(tags, this.context.Instance as IActivityProxyEx, true);
                     // Hands the tags saved by InitializeTags to the control only once the
                     // available tags exist. Until then TagsToAdd and TagsToRemove return the saved
