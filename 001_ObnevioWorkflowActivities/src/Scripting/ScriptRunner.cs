@@ -213,7 +213,7 @@ namespace Obnevio.Workflow.Activities.Scripting
                 parameters.WorkflowName = ((IActivityProxyEx)proxy.RootActivity).DisplayName;
             }
 
-            var assemblyName = string.Format("{0}, Version=0.0.0.0, Culture=neutral, PublicKeyToken=null", ((IActivityProxyEx)proxy.RootActivity).DisplayName);
+            var assemblyName = string.Format("{0}, Version=0.0.0.0, Culture=neutral, PublicKeyToken=null", proxy.RootActivity != null ? ((IActivityProxyEx)proxy.RootActivity).DisplayName : string.Empty);
 
             var obnevioApiService = new ObnevioApi(parameters.StartingEntry, parameters.BoundEntry, parameters.Profile);
             var designTimeTools = new DesignTimeTools(parameters, currentWatch);
