@@ -60,6 +60,7 @@ namespace Obnevio.Workflow.Activities.Scripting.UI
         private void HandleCheckChanged(object sender, EventArgs e)
         {
             this.Save();
+            UpdateEnabledStatus();
         }
 
         protected override void OnReadOnlyChanged()
