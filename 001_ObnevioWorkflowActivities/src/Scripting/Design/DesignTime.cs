@@ -838,9 +838,9 @@ namespace Obnevio.Workflow.Activities.Scripting.Design
                             {
                                 
                                 // Any ';' in an answer makes it multi-valued. "a; b" becomes
-                                // {"a"," b"}, keeping the space left by the join, and text with no
+                                // {"a","b"}, dropping the space left by the join, and text with no
                                 // ';' stays a single string.
-                                string[] stringArray = ((string)value).Split(new char[] { ';' });
+                                string[] stringArray = ((string)value).Split(new string[] { "; ", ";" }, StringSplitOptions.None);
                                 if (stringArray.Length > 1)
                                 {
                                     value = stringArray;

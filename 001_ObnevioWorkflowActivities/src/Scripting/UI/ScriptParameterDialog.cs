@@ -251,7 +251,7 @@ namespace Obnevio.Workflow.Activities.Scripting.UI
               {
                 // "a;b;c" becomes a three-element array. Text without ';' stays a single string.
                 // "a;" becomes {"a", ""}.
-                string[] split = tokenValue.Split(';');
+                string[] split = tokenValue.Split(new string[] { "; ", ";" }, StringSplitOptions.None);
                 if (split.Length > 1)
                 {
                   // we have multiple values. Need split
@@ -300,6 +300,15 @@ namespace Obnevio.Workflow.Activities.Scripting.UI
             parameters.StartingEntry = new ObnevioTaskEntry();
           }
         }
+        else if (connection.Repository.TryGetEntryByPath(parameters.StartingEntryValue, out starting))
+        {
+          parameters.StartingEntry = new ObnevioTaskEntry();
+          parameters.StartingEntry.EntryGuid = starting.EntryGUID;
+          parameters.StartingEntry.FullPath = starting.FullPath;
+          parameters.StartingEntry.Id = starting.ID;
+          parameters.StartingEntry.Repository = connection.DatabaseName;
+          parameters.StartingEntry.Server = connection.ServerName;
+        }
         else
         {
           parameters.StartingEntry = new ObnevioTaskEntry();
@@ -341,6 +350,16 @@ namespace Obnevio.Workflow.Activities.Scripting.UI
             parameters.BoundEntry = new ObnevioTaskEntry();
             return;
           }
+        }
+        else if (connection.Repository.TryGetEntryByPath(parameters.BoundEntryValue, out bound))
+        {
+          parameters.BoundEntry = new ObnevioTaskEntry();
+          parameters.BoundEntry.EntryGuid = bound.EntryGUID;
+          parameters.BoundEntry.FullPath = bound.FullPath;
+          parameters.BoundEntry.Id = bound.ID;
+          parameters.BoundEntry.Repository = connection.DatabaseName;
+          parameters.BoundEntry.Server = connection.ServerName;
+          return;
         }
         else
         {
