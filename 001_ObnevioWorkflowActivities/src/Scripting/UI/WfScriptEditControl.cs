@@ -226,7 +226,7 @@ namespace Obnevio.Workflow.Activities.Scripting.UI
                 {
                     LanguageSet<IScriptFolder> value = (LanguageSet<IScriptFolder>)this.Value;
                     IScriptFolder root = value[scriptActivity.Language];
-                    if (root.Documents.Count > 0) { documentToOpenKey = root.Documents[0].Key; }
+                    if (root != null && root.Documents.Count > 0) { documentToOpenKey = root.Documents[0].Key; }
                 }
                 ScriptCompilerMessage[] errors;
                 service.ShowEditor(scriptActivity, documentToOpenKey, out errors);
@@ -262,7 +262,7 @@ namespace Obnevio.Workflow.Activities.Scripting.UI
         #region Event Handling
         private void Preview_MouseClick(object sender, System.Windows.Forms.MouseEventArgs e)
         {
-            if (this.ReadOnly == false)
+            if (this.ReadOnly == false && uxFileStructure.SelectedNode != null)
             {
                 // A folder node has no key, so clicking the preview while a folder is selected
                 // opens the root's first document.
@@ -272,7 +272,7 @@ namespace Obnevio.Workflow.Activities.Scripting.UI
 
         private void Preview_MouseDoubleClick(object sender, System.Windows.Forms.MouseEventArgs e)
         {
-            if (this.ReadOnly == false)
+            if (this.ReadOnly == false && uxFileStructure.SelectedNode != null)
             {
                 this.ShowEditor(uxFileStructure.SelectedNode.Tag as string);
             }
