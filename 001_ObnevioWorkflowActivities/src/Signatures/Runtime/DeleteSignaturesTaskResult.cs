@@ -34,8 +34,12 @@ namespace Obnevio.Workflow.Activities.Signatures.Runtime
         {
             if (reader.Name == XmlElementName)
             {
+                bool isEmpty = reader.IsEmptyElement;
                 reader.ReadStartElement(XmlElementName);
-                reader.ReadEndElement();
+                if (!isEmpty)
+                {
+                    reader.ReadEndElement();
+                }
             }
             else
             {
