@@ -120,7 +120,7 @@ namespace Obnevio.Workflow.Activities.Signatures.UI
             if (this.uxThumbnail.SizeMode == PictureBoxSizeMode.CenterImage)
             {
                 var noImageText = Resources.NoImageSelected;
-                var attachmentId = (string)this.Value;
+                var attachmentId = ((CertificateOptions)this.Value).SignatureImage;
                 var attachmentFile = this.GetAttachmentFile(attachmentId);
                 if (attachmentFile != null)
                     this.ReloadThumbnail(attachmentId, attachmentFile);
