@@ -102,7 +102,7 @@ namespace Obnevio.Workflow.Activities.Tracking.UI
 
                 // Comparing contents first avoids replacing Value, and so firing OnValueChanged
                 // and Load, when nothing differs.
-                if (currentOptions.TrackTokenManager != managerMode || !valTokens.HasSameContents(opts, false))
+                if (currentOptions == null || currentOptions.TrackTokenManager != managerMode || !valTokens.HasSameContents(opts, false))
                 {
                     // A new instance is assigned instead of mutating the existing one, so the base
                     // class sees a changed reference and records the edit.
