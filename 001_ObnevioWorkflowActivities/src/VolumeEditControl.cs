@@ -192,8 +192,17 @@ namespace Obnevio.Workflow.Activities
                     {
                         // A kept selection that is missing from the new list falls back to the
                         // first real volume (index 1), or to the parent-folder entry (index 0)
-                        // when the repository returned no volumes or the load failed.
-                        this.uxVolumes.SelectedIndex = this.uxVolumes.Items.Count > 1 ? 1 : 0;
+                        // when the repository returned no volumes. When the load failed the list
+                        // is empty and the kept volume is shown as text, as Load shows an unlisted
+                        // value, so the Save below keeps it.
+                        if (this.uxVolumes.Items.Count > 0)
+                        {
+                            this.uxVolumes.SelectedIndex = this.uxVolumes.Items.Count > 1 ? 1 : 0;
+                        }
+                        else
+                        {
+                            this.uxVolumes.Text = oldValue.Name;
+                        }
                     }
                 }
                 this.refreshingVolumes = false;
@@ -223,8 +232,9 @@ namespace Obnevio.Workflow.Activities
         public override void EditValue()
         {
             this.uxVolumes.DroppedDown = true;
-            // The designer already attaches this handler; the handler removes one copy per close,
-            // so the extra subscription here does not pile up across calls.
+            // The designer already attaches this handler; detaching first keeps a single
+            // subscription, so the handler runs once per close and does not pile up across calls.
+            this.uxVolumes.DropDownClosed -= new EventHandler(this.uxVolumesCombobox_DropDownClosed);
             this.uxVolumes.DropDownClosed += new EventHandler(this.uxVolumesCombobox_DropDownClosed);
         }
         #endregion
@@ -285,7 +295,6 @@ namespace Obnevio.Workflow.Activities
 
         private void uxVolumesCombobox_DropDownClosed(object sender, EventArgs e)
         {
-            this.uxVolumes.DropDownClosed -= new EventHandler(this.uxVolumesCombobox_DropDownClosed);
             // Closing the drop-down moves focus to the next property, as a completed edit.
             this.SelectNextProperty();
         }
@@ -435,7 +444,7 @@ namespace Obnevio.Workflow.Activities
             this.uxVolumesContainer.SuspendLayout();
             this.SuspendLayout();
             resources.ApplyResources(this.uxVolumes, "uxVolumes");
-            this.uxVolumes.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+            this.uxVolumes.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDown;
             this.uxVolumes.FormattingEnabled = true;
             this.uxVolumes.Name = "uxVolumes";
             this.uxVolumes.UseInternalContextMenu = true;
