@@ -28,8 +28,8 @@ namespace Obnevio.Workflow.Activities.Web
 
             if (webRequestActivityProxy.WebRequestOptions != null)
             {
-                // Token strings are checked only when WebRequestOptions is set, but the timeout
-                // check further down reads WebRequestOptions without that test.
+                // Token strings are checked only when WebRequestOptions is set, and the timeout
+                // check further down applies the same test.
                 ValidateTokenString(context, webRequestActivityProxy.WebRequestOptions.UrlFragment, Resources.HttpWebRequestActivityProxy_RequestOptions);
                 ValidateTokenString(context, webRequestActivityProxy.WebRequestOptions.Timeout, Resources.HttpWebRequestActivityProxy_RequestOptions);
 
@@ -58,7 +58,8 @@ namespace Obnevio.Workflow.Activities.Web
             // A timeout passes when it parses as an integer or when it holds tokens that are
             // resolved later. For example, "30" passes, text containing a token passes, and "abc"
             // is reported.
-            if (!int.TryParse(webRequestActivityProxy.WebRequestOptions.Timeout, out timeout) &&
+            if (webRequestActivityProxy.WebRequestOptions != null &&
+                !int.TryParse(webRequestActivityProxy.WebRequestOptions.Timeout, out timeout) &&
                 !TokenParser.HasTokens(webRequestActivityProxy.WebRequestOptions.Timeout))
             {
                 this.AddError(ActivityWarnings.Validation_HttpWebRequest_InvalidTimeout, webRequestActivityProxy, ErrorLevel.Design, false);
