@@ -173,10 +173,10 @@ namespace Obnevio.Workflow.Activities.Web.UI
         private void CalculateUIValues(HttpWebRequestTaskResults results, List<object> warnings)
         {
             hasWarnings = warnings.Count > 0;
-            hasHeaders = (results.ResponseHeaders != null && results.ResponseHeaders.Count > 0);
+            hasHeaders = (results != null && results.ResponseHeaders != null && results.ResponseHeaders.Count > 0);
             // Cookies count as present only when the container built from the plate holds at least
             // one cookie; a plate with none leaves the cookie panel hidden.
-            hasCookies = ((results.ResponseCookies != null) && (results.ResponseCookies.ToCookieContainer().Count > 0));
+            hasCookies = ((results != null) && (results.ResponseCookies != null) && (results.ResponseCookies.ToCookieContainer().Count > 0));
             if (hasHeaders)
             {
                 numberPanelsVisible++;
