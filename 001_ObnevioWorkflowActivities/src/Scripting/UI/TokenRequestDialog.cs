@@ -43,16 +43,24 @@ namespace Obnevio.Workflow.Activities.Scripting.UI
             // anything else is stored as its string.
             this.tokens[this.uxTokens[0, e.RowIndex].Value.ToString()] = value != null ? value.ToString() : null;
             // After a value is committed, editing moves to the next row so tokens can be typed in
-            // sequence. After the last row, focus moves to OK so Enter accepts.
-            if (this.uxTokens.Rows.Count - 1 > e.RowIndex)
+            // sequence. After the last row, focus moves to OK so Enter accepts. This runs after
+            // the grid's own cell change, and a cell the user chose in another row is kept.
+            int rowIndex = e.RowIndex;
+            this.BeginInvoke((MethodInvoker)delegate
             {
-                this.uxTokens.CurrentCell = uxTokens[1, e.RowIndex + 1];
-                this.uxTokens.BeginEdit(true);
-            }
-            else
-            {
-                this.uxOK.Focus();
-            }
+                DataGridViewCell current = this.uxTokens.CurrentCell;
+                if (current != null && current.RowIndex != rowIndex && !(current.RowIndex == rowIndex + 1 && current.ColumnIndex == 1))
+                    return;
+                if (this.uxTokens.Rows.Count - 1 > rowIndex)
+                {
+                    this.uxTokens.CurrentCell = uxTokens[1, rowIndex + 1];
+                    this.uxTokens.BeginEdit(true);
+                }
+                else
+                {
+                    this.uxOK.Focus();
+                }
+            });
         }
         private void HandleParametersCellEnter(object sender, DataGridViewCellEventArgs e)
         {

@@ -121,15 +121,23 @@ namespace Obnevio.Workflow.Activities.Web.UI
 
         // Moves editing to the next row's value cell; after the last row focus goes to the Test
         // button so Enter accepts the dialog.
-        if (uxTokens.Rows.Count - 1 > e.RowIndex)
+        var rowIndex = e.RowIndex;
+        this.BeginInvoke((MethodInvoker)delegate
         {
-          uxTokens.CurrentCell = uxTokens[1, e.RowIndex + 1];
-          uxTokens.BeginEdit(true);
-        }
-        else
-        {
-          this.uxTest.Focus();
-        }
+          // A cell the user chose in another row is kept.
+          var current = uxTokens.CurrentCell;
+          if (current != null && current.RowIndex != rowIndex && !(current.RowIndex == rowIndex + 1 && current.ColumnIndex == 1))
+            return;
+          if (uxTokens.Rows.Count - 1 > rowIndex)
+          {
+            uxTokens.CurrentCell = uxTokens[1, rowIndex + 1];
+            uxTokens.BeginEdit(true);
+          }
+          else
+          {
+            this.uxTest.Focus();
+          }
+        });
       }
     }
 
