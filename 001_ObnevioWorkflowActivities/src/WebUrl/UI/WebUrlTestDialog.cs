@@ -127,13 +127,20 @@ namespace Obnevio.Workflow.Activities.WebUrl.UI
 
                 // After a value is committed, editing moves to the next row's value cell. On the
                 // last row, focus moves to OK.
-                if (uxTokens.Rows.Count - 1 > e.RowIndex)
+                var rowIndex = e.RowIndex;
+                BeginInvoke(new Action(() =>
                 {
-                    uxTokens.CurrentCell = uxTokens[1, e.RowIndex + 1];
-                    uxTokens.BeginEdit(true);
-                }
-                else
-                    uxOK.Focus();
+                    var current = uxTokens.CurrentCell;
+                    if (current != null && current.RowIndex != rowIndex && !(current.RowIndex == rowIndex + 1 && current.ColumnIndex == 1))
+                        return;
+                    if (uxTokens.Rows.Count - 1 > rowIndex)
+                    {
+                        uxTokens.CurrentCell = uxTokens[1, rowIndex + 1];
+                        uxTokens.BeginEdit(true);
+                    }
+                    else
+                        uxOK.Focus();
+                }));
             }
         }
 

@@ -135,16 +135,25 @@ namespace Obnevio.Workflow.Activities.WebUrl.SearchUrl.UI
 
                 // After a value is committed, editing moves to the next row's value cell. After
                 // the last row, focus goes to OK, the accept button, so Enter closes the dialog.
-                if (this.uxTokens.Rows.Count - 1 > e.RowIndex)
+                // This runs after the grid's own cell change, and a cell the user chose in another
+                // row is kept.
+                var rowIndex = e.RowIndex;
+                this.BeginInvoke(new Action(() =>
                 {
-                    DataGridViewCell nextCell = this.uxTokens[1, e.RowIndex + 1];
-                    this.uxTokens.CurrentCell = nextCell;
-                    this.uxTokens.BeginEdit(true);
-                }
-                else
-                {
-                    this.uxOK.Focus();
-                }
+                    var current = this.uxTokens.CurrentCell;
+                    if (current != null && current.RowIndex != rowIndex && !(current.RowIndex == rowIndex + 1 && current.ColumnIndex == 1))
+                        return;
+                    if (this.uxTokens.Rows.Count - 1 > rowIndex)
+                    {
+                        DataGridViewCell nextCell = this.uxTokens[1, rowIndex + 1];
+                        this.uxTokens.CurrentCell = nextCell;
+                        this.uxTokens.BeginEdit(true);
+                    }
+                    else
+                    {
+                        this.uxOK.Focus();
+                    }
+                }));
             }
         }
 
