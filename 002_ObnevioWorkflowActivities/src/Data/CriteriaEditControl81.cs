@@ -462,7 +462,7 @@ namespace Obnevio.Workflow.Activities.Data
                 // setting. This happens even when Value itself did not change.
                 if (this.Context.Instance is IActivityProxyEx)
                 {
-                    ((IActivityProxyEx)this.Context.Instance).SetProperty("Table", info.Table);
+                    ((IActivityProxyEx)this.Context.Instance).SetProperty("Table", ((Criteria)this.Value).Table);
                 }
             }
             catch (Exception ex)
