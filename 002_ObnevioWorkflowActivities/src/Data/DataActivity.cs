@@ -328,7 +328,7 @@ namespace Obnevio.Workflow.Activities.Data
       }
 
       // Validates the fields
-      if (this.ResultSetSize != null)
+      if (this.ResultSetSize != null && !(taskOptions.CommandType == DataQueryType.Insert && taskOptions.Criteria.IsCreateIdentityTokenEnabled))
       {
         // The clone keeps token resolution from writing back into the designed property value.
         taskOptions.ResultSetSize = this.ResultSetSize.Clone();
