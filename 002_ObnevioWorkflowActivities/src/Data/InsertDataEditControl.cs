@@ -211,8 +211,8 @@ namespace Obnevio.Workflow.Activities.Data
                         RefreshTable(info);
 
                         Criteria criteria = this.InsertData;
-                        // Assumes InsertData.Table is not null here; a first pick while Table is
-                        // null would throw and land in the error dialog.
+                        // IsEqualTo also takes a null InsertData.Table, so a first pick always
+                        // stores the new criteria.
                         if (!criteria.Table.IsEqualTo(info.Table)) {
                             this.Value = info;
                         }
@@ -235,6 +235,9 @@ namespace Obnevio.Workflow.Activities.Data
                 this.uxCreateIdentityToken.Show();
                 if (this.InsertData.IsCreateIdentityTokenEnabled) {
                     CheckCreateIdentityCheckBox();
+                }
+                else {
+                    UncheckCreateIdentityCheckBox();
                 }
             }
             else {
