@@ -153,7 +153,7 @@ namespace Obnevio.Workflow.Activities.Data.UI
             this.uxParameters.TabStop = this.ReadOnly;
             // When read-only the link panel is hidden, so the grid grows to the control's bottom;
             // otherwise it stops above the links. Both leave a 3-pixel gap.
-            this.uxParameters.Height = this.ReadOnly ? this.Bottom - this.uxParameters.Top - 3 : this.uxLinkFlowPanel.Top - this.uxParameters.Top - 3;
+            this.uxParameters.Height = this.ReadOnly ? this.ClientSize.Height - this.uxParameters.Top - 3 : this.uxLinkFlowPanel.Top - this.uxParameters.Top - 3;
             this.uxParameters.Cursor = this.ReadOnly ? Cursors.Default : Cursors.Hand;
             this.uxParameters.MultiSelect = this.ReadOnly;
             this.uxParameters.SelectionMode = this.ReadOnly ? DataGridViewSelectionMode.FullRowSelect : DataGridViewSelectionMode.RowHeaderSelect;
