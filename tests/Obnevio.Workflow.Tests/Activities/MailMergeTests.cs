@@ -63,6 +63,42 @@ namespace Obnevio.Workflow.Tests.Activities
             AssertMerged(results.FileBookmark.WorkflowPath, "Dear Alice from Berlin");
         }
 
+        // An image item may name its field with the prefix in lower case; the picture of its data URI replaces the field.
+        [Fact]
+        public void AnImageItemWithTheLowerCasePrefixInsertsItsPicture()
+        {
+            Directory.CreateDirectory(directory);
+            string template = Path.Combine(directory, "Badge.docx");
+            using (WordprocessingDocument document = WordprocessingDocument.Create(template, DocumentFormat.OpenXml.WordprocessingDocumentType.Document))
+            {
+                document.AddMainDocumentPart().Document = new W.Document(new W.Body(new W.Paragraph(
+                    new W.SimpleField(new W.Run(new W.Text("«Image:Logo»"))) { Instruction = " MERGEFIELD Image:Logo " })));
+            }
+            string png;
+            using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(2, 2))
+            using (MemoryStream stream = new MemoryStream())
+            {
+                bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+                png = Convert.ToBase64String(stream.ToArray());
+            }
+            ManipulationOptions manipulations = new ManipulationOptions();
+            MailMergeOptions merge = new MailMergeOptions();
+            merge.SimpleMergeItems.Add(new SimpleMergeItem { FieldName = "image:Logo", FieldValue = "data:image/png;base64," + png });
+            manipulations.MailMergeOptions.Add(merge);
+            ManipulateWordDocumentTaskOptions options = new ManipulateWordDocumentTaskOptions
+            {
+                FileDirectory = directory,
+                InputDocument = new WorkflowFileData(template, WorkflowFileFlags.TemporaryFile),
+                ManipulationOptions = manipulations,
+                SaveOptions = new SaveDocumentOptions { RenameFile = true, FileName = "Badge with logo" },
+            };
+
+            ManipulateWordDocumentTaskResults results = new MailMergeTaskModule().Execute(options);
+
+            using (WordprocessingDocument merged = WordprocessingDocument.Open(WFFile.OpenRead(results.FileBookmark.WorkflowPath), false))
+                Assert.Single(merged.MainDocumentPart.Document.Body.Descendants<W.Drawing>());
+        }
+
         public class IsolatedRun : MarshalByRefObject
         {
             /// <summary>The name of the step's result file and the text of the merged copy.</summary>

@@ -477,7 +477,7 @@ namespace Obnevio.Workflow.Activities.DocumentEditing.Runtime
     private class FieldCallback : IFieldMergingCallback
     {
       private readonly MailMergeTaskModule module;
-      private readonly Dictionary<string, SimpleMergeItem> callbackItems = new Dictionary<string, SimpleMergeItem>();
+      private readonly Dictionary<string, SimpleMergeItem> callbackItems = new Dictionary<string, SimpleMergeItem>(StringComparer.OrdinalIgnoreCase);
       private DocumentBuilder builder;
       public FieldCallback(MailMergeTaskModule module, IEnumerable<SimpleMergeItem> items, ManipulationItemType itemType)
       {
@@ -485,13 +485,13 @@ namespace Obnevio.Workflow.Activities.DocumentEditing.Runtime
         foreach (var item in items)
         {
           // Stores checkbox, barcode and image items under their field name.
-          if (item.FieldOptions.RenderType != MailMergeRenderType.Standard || item.FieldName.StartsWith("image:", StringComparison.OrdinalIgnoreCase))
+          if (!string.IsNullOrEmpty(item.FieldName) && (item.FieldOptions.RenderType != MailMergeRenderType.Standard || item.FieldName.StartsWith("image:", StringComparison.OrdinalIgnoreCase)))
           {
             callbackItems[item.FieldName] = item;
           }
           // In region merges the item is also keyed by its FieldValue, the data column name. A
           // later item with the same key replaces an earlier one.
-          if (itemType == ManipulationItemType.RegionMerge)
+          if (itemType == ManipulationItemType.RegionMerge && item.FieldValue != null)
           {
             callbackItems[item.FieldValue] = item;
           }
