@@ -58,15 +58,15 @@ namespace Obnevio.Workflow.Activities.DocumentEditing.UI
 
                 try
                 {
-                    // Value must be a ManipulationOptions instance. A null or a value of another
-                    // type throws at GetManipulationItems below.
+                    // Value is expected to be a ManipulationOptions instance. A null or a value of
+                    // another type loads as an empty list.
                     ManipulationOptions options = Value as ManipulationOptions;
                     RecordList.ClearRecords();
 
                     List<Pair<string, object[]>> values = new List<Pair<string, object[]>>();
                     // The list's records keep references to these items as tags. SaveInternal
                     // reads those same objects back.
-                    List<ManipulationItem> clonedOptions = options.GetManipulationItems();
+                    List<ManipulationItem> clonedOptions = options != null ? options.GetManipulationItems() : new List<ManipulationItem>();
 
                     foreach (ManipulationItem option in clonedOptions)
                     {
