@@ -94,8 +94,7 @@ namespace Obnevio.Workflow.Activities.Exchange
             // lookup of a named web service below throws instead.
             if (taskOptions.ServerName == null)
             {
-                // ServerName equals taskOptions.ServerName here, because CreateTaskOptions copies
-                // it without resolving tokens.
+                // The configured ServerName is reported, because the resolved name is null.
                 TrackError(WER.NewInvalidOperationException(Common.Resources.CannotFindWebService, ServerName));
                 return ActivityExecutionStatus.Closed;
             }
@@ -165,7 +164,7 @@ namespace Obnevio.Workflow.Activities.Exchange
             // Options must be non-null here; a null value throws NullReferenceException before
             // anything is sent.
             taskOptions.ProxyOptions = Options.Clone();
-            taskOptions.ServerName = ServerName;
+            taskOptions.ServerName = ServerName == null ? null : tokenService.ResolveTokens(executionContext == null ? this : executionContext.Activity, ServerName);
             // Tokens resolve against the activity currently executing. Without a context, this
             // activity is used.
             Activity containingActivity = executionContext == null ? this : executionContext.Activity;
