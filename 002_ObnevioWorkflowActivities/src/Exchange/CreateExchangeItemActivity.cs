@@ -191,7 +191,7 @@ namespace Obnevio.Workflow.Activities.Exchange
                     {
                         // The values are cloned before they are resolved for the token, leaving
                         // the stored options untouched.
-                        List<string> tokenValues = this.GetResolvedTokens(executionContext, tokenService, fieldData.Values.Clone() as string[]);
+                        List<string> tokenValues = this.GetResolvedTokens(executionContext, tokenService, fieldData.Values == null ? new string[0] : fieldData.Values.Clone() as string[]);
                         tokenService.SetTokenValue(this, fieldData.FieldName.ToString(), tokenValues); 
                     }
 

@@ -228,7 +228,7 @@ namespace Obnevio.Workflow.Activities.Exchange
                     {
                         // The Values are cloned before resolving, so the stored options keep their
                         // token text.
-                        var tokenValues = GetResolvedTokens(executionContext, tokenService, item.Values.Clone() as string[]);
+                        var tokenValues = GetResolvedTokens(executionContext, tokenService, item.Values == null ? new string[0] : item.Values.Clone() as string[]);
                         tokenService.SetTokenValue(this, item.FieldName.ToString(), tokenValues);
                     }
                     if (item.FieldName == ExchangeItemField.ICalSummary)
