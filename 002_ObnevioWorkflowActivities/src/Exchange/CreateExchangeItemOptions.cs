@@ -134,11 +134,16 @@ namespace Obnevio.Workflow.Activities.Exchange
 
         public bool Equals(CreateExchangeItemOptions other)
         {
-            // Throws when other is null or when this side's ExchangeItem or AdvancedOptions is
-            // null.
+            // Returns false when other is null; an unset item equals only an unset item. Throws
+            // when this side's AdvancedOptions is null.
+            if (ReferenceEquals(other, null))
+            {
+                return false;
+            }
+
             return 
                 this.Action == other.Action &&
-                this.ExchangeItem.Equals(other.ExchangeItem) &&
+                (this.ExchangeItem == null ? other.ExchangeItem == null : this.ExchangeItem.Equals(other.ExchangeItem)) &&
                 this.AdvancedOptions.Equals(other.AdvancedOptions);
         }
 
