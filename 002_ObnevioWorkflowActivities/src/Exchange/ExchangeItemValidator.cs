@@ -53,9 +53,14 @@ namespace Obnevio.Workflow.Activities.Exchange
                                 else
                                 {
                                     // The action field name is set before the lookup, so a cached
-                                    // error is shown against that attachment. The lookup assumes
-                                    // the id exists in the defined attachments.
+                                    // error is shown against that attachment. An id missing from
+                                    // the defined attachments is an error.
                                     var bookmark = definedAttachments.GetProperty(value.InternalId);
+                                    if (bookmark == null)
+                                    {
+                                        AddError(ActivityWarnings.Validation_ICalendarServerAttachmentParseProblem, context.Proxy, ErrorLevel.Error, false);
+                                        continue;
+                                    }
                                     SetAction(context.Form, MetadataType.ActionFieldName, value.DisplayName);
                                     var validationResult = ValidationCacheHelper.GetAttachment(bookmark.Name, bookmark.Id, context.Proxy, context.Cache);
                                     if (validationResult is MetadataValidationError)
