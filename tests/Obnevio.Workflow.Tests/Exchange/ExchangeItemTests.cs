@@ -156,6 +156,36 @@ namespace Obnevio.Workflow.Tests.Exchange
             }
         }
 
+        // Optional attendees are written with their role and the free/busy setting under its iCalendar name, TRANSP.
+        [Fact]
+        public void AnICalendarEventKeepsOptionalAttendeesAndTransparency()
+        {
+            ExchangeItem item = ExchangeItem.CreateExchangeItemInstanceFromItemType(ExchangeItemType.ICalendarEvent);
+            item.SetField(ExchangeItemField.StartDate, new[] { "2027-03-01 09:00" });
+            item.SetField(ExchangeItemField.EndDate, new[] { "2027-03-01 10:00" });
+            item.SetField(ExchangeItemField.OptionalAttendees, new[] { "bob@corp.example" });
+            item.SetField(ExchangeItemField.ICalTransparency, new[] { "TRANSPARENT" });
+            item.SetField(ExchangeItemField.ICalFileName, new[] { "optional" });
+            CreateICalItemTaskOptions options = new CreateICalItemTaskOptions { FileDirectory = store };
+            options.ProxyOptions.ExchangeItem = item;
+            using (WindowsFileRef folder = new WFDirectoryInfo(store).GetWindowsFileReference())
+            {
+                Directory.CreateDirectory(folder.WindowsPath);
+                try
+                {
+                    new ExchangeActivityTaskExecutor().Execute(options, new TaskExecutorContext());
+
+                    string ics = File.ReadAllText(Path.Combine(folder.WindowsPath, "optional.ics"));
+                    Assert.Contains("ATTENDEE;ROLE=OPT-PARTICIPANT:MAILTO:bob@corp.example", ics);
+                    Assert.Contains("TRANSP:TRANSPARENT", ics);
+                }
+                finally
+                {
+                    Directory.Delete(folder.WindowsPath, true);
+                }
+            }
+        }
+
         public class IsolatedRun : MarshalByRefObject
         {
             /// <summary>The subject and due date of the task item made, and the mailbox's out-of-office state and replies.</summary>

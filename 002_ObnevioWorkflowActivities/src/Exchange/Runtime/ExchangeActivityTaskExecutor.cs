@@ -423,14 +423,14 @@ namespace Obnevio.Workflow.Activities.Exchange.Runtime
             DoIfValueExists(item, ExchangeItemField.ICalOrganizer, writer, "ORGANIZER:{0}", AppendLineToWriter, item.GetFieldValueOrNull);
             AppendICalendarUIDAndTimeStamp(writer);
             DoForEachFieldValue(item, ExchangeItemField.RequiredAttendees, writer, "ATTENDEE;ROLE=REQ-PARTICIPANT:MAILTO:{0}", AppendLineToWriter);
-            DoForEachFieldValue(item, ExchangeItemField.OptionalAttendees, writer, "ATTENDEE:MAILTO:{0}", AppendLineToWriter);
+            DoForEachFieldValue(item, ExchangeItemField.OptionalAttendees, writer, "ATTENDEE;ROLE=OPT-PARTICIPANT:MAILTO:{0}", AppendLineToWriter);
             DoForEachFieldValueJoined(item, ExchangeItemField.Categories, writer, "CATEGORIES:{0}", ",", AppendLineToWriter);
             DoIfValueExists(item, ExchangeItemField.Location, writer, "LOCATION:{0}", AppendLineToWriter, item.GetFieldValueOrNull);
             DoIfValueExists(item, ExchangeItemField.ICalUrl, writer, "URL:{0}", AppendLineToWriter, item.GetFieldValueOrNull);
             DoIfValueExists(item, ExchangeItemField.ICalClass, writer, "CLASS:{0}", AppendLineToWriter, item.GetFieldValueOrNull);
             DoIfValueExists(item, ExchangeItemField.ICalEventStatus, writer, "STATUS:{0}", AppendLineToWriter, item.GetFieldValueOrNull);
             DoIfValueExists(item, ExchangeItemField.ICalPriority, writer, "PRIORITY:{0}", AppendLineToWriter, item.GetFieldValueAsEnumDisplayName<CalendarItemPriority>);
-            DoIfValueExists(item, ExchangeItemField.ICalTransparency, writer, "TRANSPARENCY:{0}", AppendLineToWriter, item.GetFieldValueOrNull);
+            DoIfValueExists(item, ExchangeItemField.ICalTransparency, writer, "TRANSP:{0}", AppendLineToWriter, item.GetFieldValueOrNull);
             // Only the event description is escaped for iCalendar text; all other values,
             // including the to-do description, are written as given.
             DoIfValueExists(item, ExchangeItemField.ICalDescription, writer, "DESCRIPTION:{0}", AppendLineToWriter, item.GetFieldValueOrNull, true);
