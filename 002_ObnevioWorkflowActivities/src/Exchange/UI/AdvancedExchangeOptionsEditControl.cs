@@ -23,9 +23,10 @@ namespace Obnevio.Workflow.Activities.Exchange.UI
         {
             base.OnLoadValue();
             AdvancedOptions value = (AdvancedOptions)this.Value;
-            // Only the save-to-folder radio is set from the value; any AssignToMethod other than
-            // SaveToFolder leaves it unchecked.
+            // Each radio is set from the value; any AssignToMethod other than SaveToFolder leaves
+            // the save-to-folder radio unchecked.
             uxSaveToFolderRadio.Checked = value.AssignToMethod == AssignMethod.SaveToFolder;
+            uxImpersonationRadio.Checked = value.AssignToMethod == AssignMethod.Impersonation;
         }
 
         protected override void OnReadOnlyChanged()
