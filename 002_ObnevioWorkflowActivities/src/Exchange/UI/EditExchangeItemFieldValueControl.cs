@@ -346,6 +346,10 @@ namespace Obnevio.Workflow.Activities.Exchange.UI
                     {
                         this.uxContainer.UseAsTokenSelector = true;
                     }
+                    else
+                    {
+                        this.uxContainer.UseAsTokenSelector = false;
+                    }
                     // Token filtering depends on the field type, so it is refreshed only after the
                     // new field is assigned.
                     this.RefreshTokens();
