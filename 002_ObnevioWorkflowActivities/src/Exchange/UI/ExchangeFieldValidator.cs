@@ -88,15 +88,15 @@ namespace Obnevio.Workflow.Activities.Exchange.UI
 
             if (field.FieldType == ExchangeItemFieldType.Choice || field.FieldType == ExchangeItemFieldType.TimeZone)
             {
-                // The stored value may match either the display text or the underlying value of a
+                // The value may match either the display text or the underlying value of a
                 // choice.
-                if (field.Values.Length > 0 && !TokenParser.HasTokens(field.Values[0]))
+                if (!TokenParser.HasTokens(value))
                 {
                     List<Obnevio.Collections.Display<string>> choices = field.GetChoices();
                     bool validChoice = false;
                     foreach (var choice in choices)
                     {
-                        if (field.Values[0] == choice.DisplayValue || field.Values[0] == choice.Value)
+                        if (value == choice.DisplayValue || value == choice.Value)
                         {
                             validChoice = true;
                             break;
