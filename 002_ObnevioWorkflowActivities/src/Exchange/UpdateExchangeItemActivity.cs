@@ -108,7 +108,7 @@ namespace Obnevio.Workflow.Activities.Exchange
             executeTaskOptions.NeverExecuteDirectly = ws.RunActivitiesAsTasks;
 
             options.SetWebService(ws);
-            executeTaskOptions.NeverExecuteDirectly = IsLongRunning;
+            executeTaskOptions.NeverExecuteDirectly = ws.RunActivitiesAsTasks || IsLongRunning;
 
             ExecuteTaskResult result = service.Execute(executeTaskOptions, options);
 

@@ -109,9 +109,8 @@ namespace Obnevio.Workflow.Activities.SharePoint
 
             taskOptions.SetWebService(webService);
 
-            // Overwrites the value set from RunActivitiesAsTasks above, so only IsLongRunning
-            // decides how the task runs.
-            executeOptions.NeverExecuteDirectly = this.IsLongRunning;
+            // A long-running step also runs as a task, whatever RunActivitiesAsTasks says.
+            executeOptions.NeverExecuteDirectly = webService.RunActivitiesAsTasks || this.IsLongRunning;
             ExecuteTaskResult result = sharepointService.Execute(executeOptions, taskOptions);
             this.TaskToken = result.TaskToken;
             // Executing means the task runs apart from this step and its results come back later
