@@ -1020,7 +1020,7 @@ namespace Obnevio.Workflow.Activities.Forms
                 case FormFieldType.Time:
                     return TokenMetaTypes.DateTime | TokenMetaTypes.Time;
                 case FormFieldType.Number:
-                    return TokenMetaTypes.DateTime | TokenMetaTypes.Numeric;
+                    return TokenMetaTypes.Numeric;
                 case FormFieldType.Email:
                     return TokenMetaTypes.String | TokenMetaTypes.Email;
                 case FormFieldType.Currency:
@@ -1034,7 +1034,7 @@ namespace Obnevio.Workflow.Activities.Forms
                 case FormFieldType.Signature:
                     return TokenMetaTypes.ByteArray;
                 default:
-                    return TokenMetaTypes.DateTime | TokenMetaTypes.String;
+                    return TokenMetaTypes.String;
             }
         }
 
@@ -1129,8 +1129,8 @@ namespace Obnevio.Workflow.Activities.Forms
                         {
                             string tokenName = FormAttributeFieldChoice.GetOtherIsSetTokenName(this.AttributeName);
                             // When the parsed result does not say whether "Other" was checked
-                            // (null), the row records it as checked.
-                            dataRow[tokenName] = result.IsOtherChecked ?? true;
+                            // (null), the row records it as not checked.
+                            dataRow[tokenName] = result.IsOtherChecked ?? false;
 
                             tokenName = FormAttributeFieldChoice.GetOtherValueTokenName(this.AttributeName);
                             dataRow[tokenName] = result.OtherValue;
