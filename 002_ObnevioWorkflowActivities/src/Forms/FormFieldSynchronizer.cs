@@ -257,10 +257,10 @@ namespace Obnevio.Workflow.Activities.Forms
                 }
 
                 // Here, "missing" means the id and name lookups did not agree on one field. If
-                // only the name matches, the name match is used. If only the id matches, or
-                // neither does, the field gets a warning and is dropped. The id comparison runs
-                // only when both lookups matched, because then legacyActualField is set.
-                bool isMissing = (!hasAttributeId && !hasLegacyAttributeName) || (hasAttributeId ^ hasLegacyAttributeName) || !string.Equals(requestedField.AttributeId, legacyActualField.AttributeId);
+                // only the name matches, the name match is used. If only the id matches, the id
+                // match is used. If neither does, the field gets a warning and is dropped. The id
+                // comparison runs only when both lookups matched, because then legacyActualField is set.
+                bool isMissing = !hasAttributeId || (hasLegacyAttributeName && !string.Equals(requestedField.AttributeId, legacyActualField.AttributeId));
 
                 if (isMissing)
                 {
