@@ -63,7 +63,6 @@ namespace Obnevio.Workflow.Activities.Forms
                         // We do this because the logic below checks to see if the current token.FullName
                         // corresponds with an attributeId that is different from what the current token.FullName's attributeId is
                         tokenNameToattributeIdDictionary[token.FullName] = field.AttributeId;
-                        conflictingTokenNames.Add(token.FullName);
                         continue;
                     }
 
