@@ -323,10 +323,11 @@ namespace Obnevio.Workflow.Activities.Forms.Runtime
                 }
 
                 // The other text is added to the output only when the posted XML has an
-                // IsOtherChecked attribute, even if its value is false.
+                // IsOtherChecked attribute whose value is true.
                 if (checkboxResult.IsOtherChecked.HasValue)
                 {
-                    checkedValuesOutput.Add(checkboxResult.OtherValue);
+                    if (checkboxResult.IsOtherChecked.Value)
+                        checkedValuesOutput.Add(checkboxResult.OtherValue);
                     isOtherSetValues.Add(checkboxResult.IsOtherChecked.Value);
                     otherValues.Add(checkboxResult.OtherValue);
                 }
