@@ -3,11 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.ServiceModel;
 using System.Threading;
 using System.Workflow.Activities;
 using System.Workflow.ComponentModel;
 using System.Workflow.Runtime;
+using System.Xml;
 using Obnevio.FormsServer;
 using FormsHost = Obnevio.FormsServer.Server;
 using Obnevio.Serialization;
@@ -157,6 +159,19 @@ namespace Obnevio.Workflow.Tests.Forms
                     }
                 }
             }
+        }
+
+        // A submission's collection whose later row has only empty values: that row is left out, the rows before it stay.
+        [Fact]
+        public void AnEmptyCollectionRowKeepsTheRowsBeforeIt()
+        {
+            XmlDocument submission = new XmlDocument();
+            submission.LoadXml("<Response><InstanceData><dataset><Items repeat_id='1'><Qty>3</Qty></Items><Items repeat_id='2'><Qty/></Items></dataset></InstanceData></Response>");
+            var map = new Dictionary<string, FormAttributeInfo> { { "Items\\Qty", new FormAttributeInfo { AttributeId = "2", AttributeName = "Qty", FieldType = FormFieldType.Text } } };
+            var collections = new Dictionary<string, List<KeyValuePair<int, Dictionary<string, string>>>>();
+            typeof(FormsTaskExecutor).GetMethod("ProcessResponse", BindingFlags.NonPublic | BindingFlags.Static)
+                .Invoke(null, new object[] { new RetrieveFormFieldsTaskOptions(), new RetrieveFormFieldsTaskResults(), null, map, collections, submission });
+            Assert.Equal(new[] { "3" }, collections["Items"].Select(row => row.Value["Items\\Qty"]));
         }
 
         // A process the server does not hold: the task ends with the server's refusal and nothing starts.

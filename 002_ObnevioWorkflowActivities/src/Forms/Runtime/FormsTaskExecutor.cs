@@ -536,9 +536,9 @@ namespace Obnevio.Workflow.Activities.Forms.Runtime
             // This allows us to omit those members from being returned as output fields for Workflow
             if (!isFirstMemberInCollection && collectionIsEmpty)
             {
-                // Clearing drops every row collected so far for this collection, not just the
-                // current one, and the empty list still reaches the collection file writer.
-                rows.Clear();
+                // Only the current row is dropped; if no rows remain, the empty list still
+                // reaches the collection file writer.
+                rows.RemoveAt(rows.Count - 1);
             }
         }
 
