@@ -294,6 +294,7 @@ try
 {
 // Only web services whose type passes the forms check are listed; others attached to the workflow
 // are left out.
+if (null != servers)
 foreach (WorkflowWebService server in servers)
 {
 if (forms.CheckServiceType(server.Type))

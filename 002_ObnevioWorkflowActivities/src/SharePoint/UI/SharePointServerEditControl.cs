@@ -247,13 +247,13 @@ namespace Obnevio.Workflow.Activities.SharePoint.UI
         private void HandleServersDelayLoadData(object sender, Obnevio.UI.ComboBoxEx.DelayLoadEventArgs e)
         {
             WorkflowWebServiceOptions serviceOptions = WorkflowWebServiceOptions.CreateForSharePoint();
-            // RefreshServers returns null when there is no root container, and the foreach below
-            // would then throw.
+            // RefreshServers returns null when there is no root container; then only the manage
+            // link is listed.
             var synchronizedWebServices = this.RefreshServers(false);
             this.isRefreshingServerList = true;
             try
             {
-                foreach (var server in synchronizedWebServices)
+                foreach (var server in synchronizedWebServices ?? new WorkflowWebServiceCollection())
                 {
                     // Only SharePoint-type services are listed.
                     if (serviceOptions.CheckServiceType(server.Type))
