@@ -626,8 +626,8 @@ namespace Obnevio.Workflow.Activities.Forms.UI
                         // This allows scenarios where the form was renamed, but the ID is the same.
                         this.refreshClicked = false;
                         // On refresh, re-match the previous selection against the reloaded list: a
-                        // same ID and same name match wins outright; otherwise a name match is
-                        // preferred over an ID-only match, and if neither exists the previous item
+                        // same ID and same name match wins outright; otherwise an ID match is
+                        // preferred over a name-only match, and if neither exists the previous item
                         // is kept as it was.
                         Display<ObnevioFormBusinessProcessReferenceOptions> exactMatch = null;
                         Display<ObnevioFormBusinessProcessReferenceOptions> idMatchingForm = null;
@@ -653,15 +653,15 @@ namespace Obnevio.Workflow.Activities.Forms.UI
 
                         if (exactMatch == null)
                         {
-                            // A name match outranks an ID-only match here, so when one form took
-                            // another's name, the selection follows the name rather than the ID.
-                            if (nameMatchingForm != null)
-                            {
-                                exactMatch = nameMatchingForm;
-                            }
-                            else if (idMatchingForm != null)
+                            // An ID match outranks a name-only match here, so when one form took
+                            // another's name, the selection follows the ID rather than the name.
+                            if (idMatchingForm != null)
                             {
                                 exactMatch = idMatchingForm;
+                            }
+                            else if (nameMatchingForm != null)
+                            {
+                                exactMatch = nameMatchingForm;
                             }
                             else
                             {
