@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Workflow.ComponentModel;
@@ -134,6 +135,35 @@ namespace Obnevio.Workflow.Tests.Activities
         public void DesignedWordStepIsPublishedAndMergesTheDocumentOfItsOptions()
         {
             Assert.Equal(new[] { "Offer.docx", "Dear Bob from CITY", "0" }, ManagementHost.InServerDomain<IsolatedRun>("Word").MergeDesignedStep(Template()));
+        }
+
+        // A bar code field whose colour is given as red, green and blue components is drawn in that colour.
+        [Fact]
+        public void BarcodeFieldIsDrawnInTheColourOfItsComponents()
+        {
+            string template = Template();
+            ManipulationOptions manipulations = new ManipulationOptions();
+            MailMergeOptions merge = new MailMergeOptions();
+            SimpleMergeItem code = new SimpleMergeItem { FieldName = "Name", FieldValue = "Alice" };
+            code.FieldOptions.RenderType = MailMergeRenderType.Barcode;
+            code.FieldOptions.BarcodeType = DocumentBarcodeType.QR;
+            code.FieldOptions.OptionValue = "ForeColor=0,128,0";
+            merge.SimpleMergeItems.Add(code);
+            manipulations.MailMergeOptions.Add(merge);
+            ManipulateWordDocumentTaskOptions options = new ManipulateWordDocumentTaskOptions
+            {
+                FileDirectory = directory,
+                InputDocument = new WorkflowFileData(template, WorkflowFileFlags.TemporaryFile),
+                ManipulationOptions = manipulations,
+                SaveOptions = new SaveDocumentOptions { RenameFile = true, FileName = "Label" },
+            };
+
+            ManipulateWordDocumentTaskResults results = new MailMergeTaskModule().Execute(options);
+
+            using (WordprocessingDocument merged = WordprocessingDocument.Open(WFFile.OpenRead(results.FileBookmark.WorkflowPath), false))
+            using (Stream image = merged.MainDocumentPart.ImageParts.Single().GetStream())
+            using (Bitmap picture = new Bitmap(image))
+                Assert.Contains(Enumerable.Range(0, picture.Width * picture.Height), i => picture.GetPixel(i % picture.Width, i / picture.Width).ToArgb() == Color.FromArgb(0, 128, 0).ToArgb());
         }
 
         private static void AssertMerged(string file, string text)

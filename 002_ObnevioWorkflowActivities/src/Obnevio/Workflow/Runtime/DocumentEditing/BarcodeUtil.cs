@@ -172,9 +172,9 @@ namespace Obnevio.Workflow.Runtime.DocumentEditing
         {
             int argb;
             Color colorValue;
-            // NumberStyles.Any also admits thousands separators, so "1,2,3" does not parse here as
-            // an integer and falls through to the component split below.
-            if (int.TryParse(value, NumberStyles.Any, CultureInfo.InvariantCulture, out argb))
+            // Thousands separators are excluded from NumberStyles.Any, so "1,2,3" does not parse here
+            // as an integer and falls through to the component split below.
+            if (int.TryParse(value, NumberStyles.Any & ~NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out argb))
             {
                 colorValue = Color.FromArgb(argb);
             }
