@@ -130,10 +130,11 @@ namespace Obnevio.Workflow.Activities.PDF.Field
 
                 object resolvedValue;
                 ResolveTokenResults results = tokenService.ResolveTokens(activity, value, ResolveTokenMethod.Object, true);
-                // A list result uses its first element; an empty list would throw here.
+                // A list result uses its first element; an empty list resolves to null.
                 if (results.ResultValue is List<object>)
                 {
-                    resolvedValue = (results.ResultValue as List<object>)[0];
+                    var list = results.ResultValue as List<object>;
+                    resolvedValue = list.Count > 0 ? list[0] : null;
                 }
                 else
                 {
