@@ -25,11 +25,12 @@ namespace Obnevio.Workflow.Activities.PDF
                 return;
             }
 
-            // Assumes an attachment is set; Attachment returns null when no id is set.
-            SetAction(context.Form, MetadataType.Attachment, proxy.Attachment.Name);
+            // Attachment returns null when no id is set; the attachment checks are skipped then.
+            if (proxy.Attachment != null)
+                SetAction(context.Form, MetadataType.Attachment, proxy.Attachment.Name);
 
             // Check that the attachment actually exists.
-            object cached = ValidationCacheHelper.GetAttachment(proxy.Attachment.Name, proxy.Attachment.Id, context.Proxy, context.Cache);
+            object cached = proxy.Attachment == null ? null : ValidationCacheHelper.GetAttachment(proxy.Attachment.Name, proxy.Attachment.Id, context.Proxy, context.Cache);
             if (cached is MetadataValidationError)
             {
                 AddError((MetadataValidationError)cached, context);
