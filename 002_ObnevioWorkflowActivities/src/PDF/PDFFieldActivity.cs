@@ -104,7 +104,7 @@ namespace Obnevio.Workflow.Activities.PDF
         ReplaceNonBreakingSpaces = Options.ReplaceNonBreakingSpaces,
         GenerateAppearances = Options.GenerateAppearances,
         UseAdvancedFont = Options.EmbedCustomFont,
-        AdvancedFont = tokenService.ResolveTokens(executionContext.Activity, Options.CustomFont),
+        AdvancedFont = tokenService != null ? tokenService.ResolveTokens(executionContext.Activity, Options.CustomFont) : Options.CustomFont,
         Password = Options.Password != null ? Options.Password.Decrypt() : null,
         PDFFields = Options.PDFFields.Clone(),
         PDFGroups = Options.CloneGroups(),
