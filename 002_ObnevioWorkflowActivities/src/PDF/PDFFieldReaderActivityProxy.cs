@@ -163,9 +163,9 @@ namespace Obnevio.Workflow.Activities.PDF
                 }
             }
 
-            // The metadata tokens are added even when Options is null, but reading the flag goes
-            // through Options, so that case throws first.
-            if (ReadStandardMetadata)
+            // The metadata tokens are added only when Options is set, because the flag is read
+            // through Options.
+            if (Options != null && ReadStandardMetadata)
             {
                 foreach (string tokenName in PDFFormFieldOptions.GetStandardMetadata)
                 {
