@@ -27,10 +27,15 @@ namespace Obnevio.Workflow.Activities.PDF
         internal const int MinimumImgDpi = 72;
 
         /// <summary>
-        /// The single capture group takes the last run of digits because the leading ".*" is
-        /// greedy; for "Group12" it captures "2".
+        /// The single capture group takes the whole last run of digits, since the optional
+        /// prefix must end on a non-digit; for "Group12" it captures "12".
         /// </summary>
-        public static string DefaultGroupRegex = ".*(\\d+)";
+        public static string DefaultGroupRegex = "(?:.*\\D)?(\\d+)";
+
+        /// <summary>
+        /// The default pattern before it captured whole numbers; groups saved with it still hold it.
+        /// </summary>
+        public static string LegacyGroupRegex = ".*(\\d+)";
 
         /// <summary>
         /// Written to a checkbox as its unchecked state when the field has no unchecked export

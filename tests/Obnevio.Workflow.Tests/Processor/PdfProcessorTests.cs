@@ -119,6 +119,47 @@ namespace Obnevio.Workflow.Tests.Processor
             Directory.Delete(dir, true);
         }
 
+        // A group of the designer's default pattern lists its fields in the order of their numbers, ten after two.
+        [Fact]
+        public void FieldReaderRunOrdersAGroupsFieldsByTheirWholeNumber()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "pdfg-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string pdf = Path.Combine(dir, "lines.pdf");
+            using (FileStream output = File.Create(pdf))
+            {
+                Document document = new Document();
+                PdfWriter writer = PdfWriter.GetInstance(document, output);
+                document.Open();
+                document.Add(new Paragraph("Order lines"));
+                writer.AddAnnotation(new TextField(writer, new Rectangle(50, 700, 250, 720), "Line2") { Text = "Bolts" }.GetTextField());
+                writer.AddAnnotation(new TextField(writer, new Rectangle(50, 650, 250, 670), "Line10") { Text = "Nuts" }.GetTextField());
+                writer.AddAnnotation(new TextField(writer, new Rectangle(50, 600, 250, 620), "Line1") { Text = "Screws" }.GetTextField());
+                document.Close();
+            }
+            var profile = new ConnectionProfile("pdf", "localhost", "PdfJobs", "admin", "secret");
+            var options = new PDFFormFieldTaskOptions
+            {
+                TaskType = PDFFormFieldTaskType.FieldReader,
+                ConnectionProfile = profile,
+                EntryInformation = new EntryInformation82 { Id = AddDocument(profile, pdf) },
+                PDFFields = new PDFFieldProxyCollection(),
+                PDFGroups = new List<PDFFieldGroup> { new PDFFieldGroup("Lines", string.Empty, "Line" + PDFUtility.DefaultGroupRegex) },
+                ResultPath = Path.Combine(dir, "result.xml"),
+                TargetPDFDestination = string.Empty
+            };
+            string optionFile = Path.Combine(dir, "run.PDFFields");
+            using (XmlWriter writer = XmlWriter.Create(optionFile))
+                options.WriteXml(writer, null);
+
+            new ProcessPDF().Execute(optionFile);
+
+            var result = new ExecutorResultFile();
+            result.Load(options.ResultPath);
+            Assert.Equal(new[] { "Line1", "Line2", "Line10" }, result.Groups.Single().Results.Select(field => field.Name));
+            Directory.Delete(dir, true);
+        }
+
         // The metadata run reads the document information of the input PDF into the result file.
         [Fact]
         public void MetadataRunReadsTheDocumentInformation()

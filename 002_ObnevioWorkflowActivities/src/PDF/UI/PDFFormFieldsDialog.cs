@@ -906,13 +906,13 @@ namespace Obnevio.Workflow.Activities.PDF.UI
         /// <param name="row">  The row index that changed. </param>
         private void HandleGroupNameChanged(int row)
         {
-            // The pattern is only regenerated while it is empty or still the default built from
-            // the previous name, so a pattern the user edited is kept. For example, renaming
-            // "Item" to "Line" replaces "Item" plus the default suffix with "Line" plus the same
-            // suffix.
+            // The pattern is only regenerated while it is empty or still the default (or the earlier
+            // default) built from the previous name, so a pattern the user edited is kept. For
+            // example, renaming "Item" to "Line" replaces "Item" plus the default suffix with "Line"
+            // plus the same suffix.
             string oldPattern = this.oldGroupName + PDFUtility.DefaultGroupRegex;
             string pattern = this.uxConfigureGroups[this.uxGroupPattern.Index, row].Value as string;
-            if (string.IsNullOrEmpty(pattern) || pattern == oldPattern)
+            if (string.IsNullOrEmpty(pattern) || pattern == oldPattern || pattern == this.oldGroupName + PDFUtility.LegacyGroupRegex)
             {
                 string newPattern = (this.uxConfigureGroups[this.uxGroupName.Index, row].Value as string) + PDFUtility.DefaultGroupRegex;
                 this.uxConfigureGroups[this.uxGroupPattern.Index, row].Value = newPattern;
