@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Xml;
 using System.Workflow.ComponentModel;
 using System.Workflow.Runtime;
 using Obnevio.Connection;
@@ -63,6 +65,31 @@ namespace Obnevio.Workflow.Tests.Activities
                     return new IActivityProxyEx[] { route };
                 }, (run, root) => run.Repository.PathOf(run.Repository.FindEntry(this.entryId)));
             }
+
+            /// <summary>The path the entry has after a route to all members of a group, to the folder given rather than to the members' folders, and the move steps published.</summary>
+            public string RouteToGroupWithoutMemberFolders()
+            {
+                return Run(19102, (run, directory) =>
+                {
+                    run.Repository.AddGroup("Claims team").Members.Add("jdoe");
+                    RoutingGroupProxy route = new RoutingGroupProxy { DisplayName = "Route", ProfileId = run.Profile.ProfileId };
+                    RoutingActivityOptions options = route.RoutingOptions.Clone();
+                    options.RoutingSelectionOption = RoutingActivityUserSelectionOption.FromToken;
+                    options.RoutingDirectoryId = directory.InternalId;
+                    options.RoutingLookupFormatName = directory.Properties.Single(p => p.PropertyName == "account").PropertyName;
+                    options.RoutingUserData = "Claims team";
+                    options.GroupRoutingOption = RouteToGroupMembersStyle.All;
+                    options.RouteToGroupMemberFolders = false;
+                    options.RouteToGroupFolder = false;
+                    options.RouteToSpecifiedFolder = true;
+                    options.SpecifiedFolder = "\\Routed";
+                    route.RoutingOptions = options;
+                    return new IActivityProxyEx[] { route };
+                }, (run, root) => run.Repository.PathOf(run.Repository.FindEntry(this.entryId)) + ", moves: " + Moves(root));
+            }
+
+            static int Moves(Activity activity) =>
+                (activity is Obnevio.Workflow.Activities.MoveEntry.MoveEntryTaskActivity ? 1 : 0) + (activity is CompositeActivity composite ? composite.Activities.Sum(Moves) : 0);
 
             /// <summary>What the publish of a look up whose directory the workflow lacks answered, and whether the server kept the workflow.</summary>
             public string[] PublishWithoutTheDirectory()
@@ -143,6 +170,13 @@ namespace Obnevio.Workflow.Tests.Activities
             Assert.Equal("\\Routed\\Claim 9", ManagementHost.InServerDomain<IsolatedRun>("Route").RouteToUser());
         }
 
+        // Route to all members of a group with the members' folders off: one move, to the folder given.
+        [Fact]
+        public void RouteToGroupWithoutMemberFoldersMovesTheEntryOnce()
+        {
+            Assert.Equal("\\Routed\\Claim 9, moves: 1", ManagementHost.InServerDomain<IsolatedRun>("RouteGroup").RouteToGroupWithoutMemberFolders());
+        }
+
         // A look up whose directory the workflow does not hold: the publish answers the compiler's error and the server keeps nothing.
         [Fact]
         public void WithoutItsDirectoryTheStepIsNotPublished()
@@ -150,6 +184,31 @@ namespace Obnevio.Workflow.Tests.Activities
             string[] result = ManagementHost.InServerDomain<IsolatedRun>("NoDirectory").PublishWithoutTheDirectory();
             Assert.Contains("Unable to find directory", result[0]);
             Assert.Equal("not kept", result[1]);
+        }
+
+        // A look up's result with a warning, read back from inside the element that carries it, leaves the reader after its end.
+        [Fact]
+        public void AResultWithAWarningReadsBackToItsEnd()
+        {
+            LookupTrusteeTaskResult written = new LookupTrusteeTaskResult { ResultCount = 1 };
+            written.Warnings.Add("No folder for jdoe");
+            StringWriter text = new StringWriter();
+            using (XmlWriter writer = XmlWriter.Create(text, new XmlWriterSettings { OmitXmlDeclaration = true }))
+            {
+                writer.WriteStartElement("Results");
+                written.WriteXml(writer, null);
+                writer.WriteElementString("Next", "after");
+                writer.WriteEndElement();
+            }
+            using (XmlReader reader = XmlReader.Create(new StringReader(text.ToString())))
+            {
+                reader.MoveToContent();
+                reader.ReadStartElement("Results");
+                LookupTrusteeTaskResult read = new LookupTrusteeTaskResult();
+                read.ReadXml(reader, null, null);
+                Assert.Equal(new[] { "No folder for jdoe" }, read.Warnings);
+                Assert.Equal("after", reader.ReadElementContentAsString("Next", ""));
+            }
         }
     }
 }

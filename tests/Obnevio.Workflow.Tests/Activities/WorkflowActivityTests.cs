@@ -180,6 +180,92 @@ namespace Obnevio.Workflow.Tests.Activities
             Assert.Null(TokenProbe.Seen);
         }
 
+        // A branch whose condition holds runs each of its steps in turn.
+        public class TwoSteps : Cleanup
+        {
+            public TwoSteps()
+            {
+                this.Activities.Clear();
+                ConditionalSequenceActivity branch = Branch("IsInvoice", "Inv", new Counter { Name = "First" });
+                branch.Activities.Add(new Counter { Name = "Second" });
+                this.Activities.Add(branch);
+            }
+        }
+
+        [Fact]
+        public void ABranchRunsAllItsSteps()
+        {
+            var repository = Repository();
+            var invoice = repository.Create(null, repository.Root, "Invoice 9", EntryKind.Document, false);
+            ConnectionProfile profile = new ConnectionProfile(ProfileName, "localhost", repository.Name, "admin", "secret");
+
+            TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
+            tasks.Create("workflowTasks");
+            using (Runtime.Server server = new Runtime.Server(tasks))
+            using (WorkflowRuntime runtime = new WorkflowRuntime())
+            {
+                ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = ProfileName, Type = WorkflowExternalObjectType.ConnectionProfile, Value = profile.ToXML() });
+                server.NotifyRuntimeStarted(runtime);
+                Counter.Runs = 0;
+                EntryInformation82 start = new EntryInformation82("\\Invoice 9", invoice.Id, repository.Name, "localhost", Guid.NewGuid());
+                Assert.Null(Run(runtime, typeof(TwoSteps), new Dictionary<string, object> { { "StartingEntry", start } }));
+            }
+            Assert.Equal(2, Counter.Runs);
+        }
+
+        // A routing decision whose first branch has no condition runs that branch and closes with it.
+        public class Route : SequenceActivity
+        {
+            public Route()
+            {
+                this.Name = "Route";
+                SequenceActivity otherwise = new SequenceActivity { Name = "Otherwise" };
+                otherwise.Activities.Add(new Counter { Name = "Count" });
+                RoutingDecisionActivity decision = new RoutingDecisionActivity { Name = "Decision" };
+                decision.Activities.Add(otherwise);
+                this.Activities.Add(decision);
+            }
+        }
+
+        [Fact]
+        public void ABranchWithoutConditionEndsTheDecision()
+        {
+            Counter.Runs = 0;
+            using (WorkflowRuntime runtime = new WorkflowRuntime())
+                Assert.Null(Run(runtime, typeof(Route), new Dictionary<string, object>()));
+            Assert.Equal(1, Counter.Runs);
+        }
+
+        // The same loop counting its passes from 1: its limit of 3 still gives 3 passes.
+        public class OneBasedLoop : Loop
+        {
+            public OneBasedLoop()
+            {
+                ((WhileLoopActivity)this.Activities[0]).Options.OneBasedIteration = true;
+            }
+        }
+
+        [Fact]
+        public void AOneBasedLoopRunsAsManyPassesAsItsLimit()
+        {
+            var repository = Repository();
+            var invoice = repository.Create(null, repository.Root, "Invoice 10", EntryKind.Document, false);
+            ConnectionProfile profile = new ConnectionProfile(ProfileName, "localhost", repository.Name, "admin", "secret");
+
+            TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
+            tasks.Create("workflowTasks");
+            using (Runtime.Server server = new Runtime.Server(tasks))
+            using (WorkflowRuntime runtime = new WorkflowRuntime())
+            {
+                ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = ProfileName, Type = WorkflowExternalObjectType.ConnectionProfile, Value = profile.ToXML() });
+                server.NotifyRuntimeStarted(runtime);
+                Counter.Runs = 0;
+                EntryInformation82 start = new EntryInformation82("\\Invoice 10", invoice.Id, repository.Name, "localhost", Guid.NewGuid());
+                Assert.Null(Run(runtime, typeof(OneBasedLoop), new Dictionary<string, object> { { "StartingEntry", start } }));
+            }
+            Assert.Equal(3, Counter.Runs);
+        }
+
         // The repository of the workflows' profile, one for all the tests of the class (a profile name stands for one repository).
         private static Obnevio.RepositoryServer.Repository Repository()
         {
@@ -260,7 +346,7 @@ namespace Obnevio.Workflow.Tests.Activities
             }
         }
 
-        // Mails the clerk through the workflow's mail server; the body's token value goes in HTML-encoded.
+        // Mails the clerk through the workflow's mail server; the plain-text body takes the token value as it is.
         public class Mail : SequenceActivity
         {
             public static string Server;
@@ -303,7 +389,7 @@ namespace Obnevio.Workflow.Tests.Activities
                 string message = received.Result;
                 Assert.Contains("RCPT TO:<clerk@example.com>", message);
                 Assert.Contains("Subject: Invoice 7", message);
-                Assert.Contains(Convert.ToBase64String(Encoding.UTF8.GetBytes("Paid &lt;7&gt;")), message);
+                Assert.Contains(Convert.ToBase64String(Encoding.UTF8.GetBytes("Paid <7>")), message);
             }
             listener.Stop();
 

@@ -81,6 +81,24 @@ namespace Obnevio.Workflow.Tests.Formula
             Assert.Equal(6m, Eval("SUM(%(Row#[%(i)]#), 1)", ("%(Row#[%(i)]#)", new List<object> { 2, 3 }, TokenMetaTypes.Number)).DVal);
         }
 
+        [Fact]
+        public void AnEmptySlotAmongParamsArgumentsKeepsTheLastArgument()
+        {
+            Assert.Equal(6m, Eval("SUM(1, , 2, 3)").DVal);
+            Assert.Equal("c", Eval("CHOOSE(3, \"a\", , \"c\")").SVal);
+            Assert.Equal(1m, Eval("COUNTBLANK(1, , 2)").DVal);
+        }
+
+        // MOD takes the sign of the divisor; DATEDIF "M" counts the months across a year end.
+        [Theory]
+        [InlineData("7 # -3", -2)]
+        [InlineData("MOD(-7, 3)", 2)]
+        [InlineData("DATEDIF(DATE(2020, 11, 15), DATE(2021, 2, 15), \"M\")", 3)]
+        public void ModAndMonthDifferenceCountAsDefined(string formula, double expected)
+        {
+            Assert.Equal((decimal)expected, Eval(formula).DVal);
+        }
+
         [Theory]
         [InlineData("1 +", FormulaErrorCode.InvalidExpression)]
         [InlineData("1 $ 2", FormulaErrorCode.InvalidExpression)]
