@@ -281,26 +281,9 @@ namespace Obnevio.Workflow.Activities.Scripting.UI
       {
         int id = 0;
         ILFEntry starting = null;
-        // see if this is an id value
-        if (int.TryParse(parameters.StartingEntryValue, out id))
-        {
-          // this is an ID -- try to get by id first, then by path -- we do support numerical path starting with id.
-          if (connection.Repository.TryGetEntryById(id, out starting) || connection.Repository.TryGetEntryByPath(parameters.StartingEntryValue, out starting))
-          {
-            parameters.StartingEntry = new ObnevioTaskEntry();
-            parameters.StartingEntry.EntryGuid = starting.EntryGUID;
-            parameters.StartingEntry.FullPath = starting.FullPath;
-            parameters.StartingEntry.Id = starting.ID;
-            parameters.StartingEntry.Repository = connection.DatabaseName;
-            parameters.StartingEntry.Server = connection.ServerName;
-          }
-          else
-          {
-            // we can't find the entry by ID or path. Create an empty entry
-            parameters.StartingEntry = new ObnevioTaskEntry();
-          }
-        }
-        else if (connection.Repository.TryGetEntryByPath(parameters.StartingEntryValue, out starting))
+        // An id value is looked up by id first, then by path -- we do support numerical path starting with id.
+        // Any other value is looked up by path.
+        if ((int.TryParse(parameters.StartingEntryValue, out id) && connection.Repository.TryGetEntryById(id, out starting)) || connection.Repository.TryGetEntryByPath(parameters.StartingEntryValue, out starting))
         {
           parameters.StartingEntry = new ObnevioTaskEntry();
           parameters.StartingEntry.EntryGuid = starting.EntryGUID;
@@ -311,6 +294,7 @@ namespace Obnevio.Workflow.Activities.Scripting.UI
         }
         else
         {
+          // we can't find the entry by ID or path. Create an empty entry
           parameters.StartingEntry = new ObnevioTaskEntry();
         }
       }
@@ -330,28 +314,9 @@ namespace Obnevio.Workflow.Activities.Scripting.UI
       {
         int id = 0;
         ILFEntry bound = null;
-        // see if this is an id value
-        if (int.TryParse(parameters.BoundEntryValue, out id))
-        {
-          // this is an ID -- try to get by id first, then by path -- we do support numerical path starting with id.
-          if (connection.Repository.TryGetEntryById(id, out bound) || connection.Repository.TryGetEntryByPath(parameters.BoundEntryValue, out bound))
-          {
-            parameters.BoundEntry = new ObnevioTaskEntry();
-            parameters.BoundEntry.EntryGuid = bound.EntryGUID;
-            parameters.BoundEntry.FullPath = bound.FullPath;
-            parameters.BoundEntry.Id = bound.ID;
-            parameters.BoundEntry.Repository = connection.DatabaseName;
-            parameters.BoundEntry.Server = connection.ServerName;
-            return;
-          }
-          else
-          {
-            // We can't find the object by id or path -- so create an empty entry
-            parameters.BoundEntry = new ObnevioTaskEntry();
-            return;
-          }
-        }
-        else if (connection.Repository.TryGetEntryByPath(parameters.BoundEntryValue, out bound))
+        // An id value is looked up by id first, then by path -- we do support numerical path starting with id.
+        // Any other value is looked up by path.
+        if ((int.TryParse(parameters.BoundEntryValue, out id) && connection.Repository.TryGetEntryById(id, out bound)) || connection.Repository.TryGetEntryByPath(parameters.BoundEntryValue, out bound))
         {
           parameters.BoundEntry = new ObnevioTaskEntry();
           parameters.BoundEntry.EntryGuid = bound.EntryGUID;
@@ -363,6 +328,7 @@ namespace Obnevio.Workflow.Activities.Scripting.UI
         }
         else
         {
+          // We can't find the object by id or path -- so create an empty entry
           parameters.BoundEntry = new ObnevioTaskEntry();
           return;
         }
