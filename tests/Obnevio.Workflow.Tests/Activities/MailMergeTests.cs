@@ -82,19 +82,7 @@ namespace Obnevio.Workflow.Tests.Activities
                 bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
                 png = Convert.ToBase64String(stream.ToArray());
             }
-            ManipulationOptions manipulations = new ManipulationOptions();
-            MailMergeOptions merge = new MailMergeOptions();
-            merge.SimpleMergeItems.Add(new SimpleMergeItem { FieldName = "image:Logo", FieldValue = "data:image/png;base64," + png });
-            manipulations.MailMergeOptions.Add(merge);
-            ManipulateWordDocumentTaskOptions options = new ManipulateWordDocumentTaskOptions
-            {
-                FileDirectory = directory,
-                InputDocument = new WorkflowFileData(template, WorkflowFileFlags.TemporaryFile),
-                ManipulationOptions = manipulations,
-                SaveOptions = new SaveDocumentOptions { RenameFile = true, FileName = "Badge with logo" },
-            };
-
-            ManipulateWordDocumentTaskResults results = new MailMergeTaskModule().Execute(options);
+            ManipulateWordDocumentTaskResults results = Merge(template, "Badge with logo", new SimpleMergeItem { FieldName = "image:Logo", FieldValue = "data:image/png;base64," + png });
 
             using (WordprocessingDocument merged = WordprocessingDocument.Open(WFFile.OpenRead(results.FileBookmark.WorkflowPath), false))
                 Assert.Single(merged.MainDocumentPart.Document.Body.Descendants<W.Drawing>());
@@ -142,28 +130,33 @@ namespace Obnevio.Workflow.Tests.Activities
         public void BarcodeFieldIsDrawnInTheColourOfItsComponents()
         {
             string template = Template();
-            ManipulationOptions manipulations = new ManipulationOptions();
-            MailMergeOptions merge = new MailMergeOptions();
             SimpleMergeItem code = new SimpleMergeItem { FieldName = "Name", FieldValue = "Alice" };
             code.FieldOptions.RenderType = MailMergeRenderType.Barcode;
             code.FieldOptions.BarcodeType = DocumentBarcodeType.QR;
             code.FieldOptions.OptionValue = "ForeColor=0,128,0";
-            merge.SimpleMergeItems.Add(code);
-            manipulations.MailMergeOptions.Add(merge);
-            ManipulateWordDocumentTaskOptions options = new ManipulateWordDocumentTaskOptions
-            {
-                FileDirectory = directory,
-                InputDocument = new WorkflowFileData(template, WorkflowFileFlags.TemporaryFile),
-                ManipulationOptions = manipulations,
-                SaveOptions = new SaveDocumentOptions { RenameFile = true, FileName = "Label" },
-            };
 
-            ManipulateWordDocumentTaskResults results = new MailMergeTaskModule().Execute(options);
+            ManipulateWordDocumentTaskResults results = Merge(template, "Label", code);
 
             using (WordprocessingDocument merged = WordprocessingDocument.Open(WFFile.OpenRead(results.FileBookmark.WorkflowPath), false))
             using (Stream image = merged.MainDocumentPart.ImageParts.Single().GetStream())
             using (Bitmap picture = new Bitmap(image))
                 Assert.Contains(Enumerable.Range(0, picture.Width * picture.Height), i => picture.GetPixel(i % picture.Width, i / picture.Width).ToArgb() == Color.FromArgb(0, 128, 0).ToArgb());
+        }
+
+        // The task's mail merge of the one item on the template, saved under the given name in the test's folder.
+        private ManipulateWordDocumentTaskResults Merge(string template, string fileName, SimpleMergeItem item)
+        {
+            ManipulationOptions manipulations = new ManipulationOptions();
+            MailMergeOptions merge = new MailMergeOptions();
+            merge.SimpleMergeItems.Add(item);
+            manipulations.MailMergeOptions.Add(merge);
+            return new MailMergeTaskModule().Execute(new ManipulateWordDocumentTaskOptions
+            {
+                FileDirectory = directory,
+                InputDocument = new WorkflowFileData(template, WorkflowFileFlags.TemporaryFile),
+                ManipulationOptions = manipulations,
+                SaveOptions = new SaveDocumentOptions { RenameFile = true, FileName = fileName },
+            });
         }
 
         private static void AssertMerged(string file, string text)

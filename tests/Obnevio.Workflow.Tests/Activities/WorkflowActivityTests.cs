@@ -195,22 +195,7 @@ namespace Obnevio.Workflow.Tests.Activities
         [Fact]
         public void ABranchRunsAllItsSteps()
         {
-            var repository = Repository();
-            var invoice = repository.Create(null, repository.Root, "Invoice 9", EntryKind.Document, false);
-            ConnectionProfile profile = new ConnectionProfile(ProfileName, "localhost", repository.Name, "admin", "secret");
-
-            TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
-            tasks.Create("workflowTasks");
-            using (Runtime.Server server = new Runtime.Server(tasks))
-            using (WorkflowRuntime runtime = new WorkflowRuntime())
-            {
-                ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = ProfileName, Type = WorkflowExternalObjectType.ConnectionProfile, Value = profile.ToXML() });
-                server.NotifyRuntimeStarted(runtime);
-                Counter.Runs = 0;
-                EntryInformation82 start = new EntryInformation82("\\Invoice 9", invoice.Id, repository.Name, "localhost", Guid.NewGuid());
-                Assert.Null(Run(runtime, typeof(TwoSteps), new Dictionary<string, object> { { "StartingEntry", start } }));
-            }
-            Assert.Equal(2, Counter.Runs);
+            Assert.Equal(2, CounterRunsOnANewInvoice("Invoice 9", typeof(TwoSteps)));
         }
 
         // A routing decision whose first branch has no condition runs that branch and closes with it.
@@ -248,8 +233,14 @@ namespace Obnevio.Workflow.Tests.Activities
         [Fact]
         public void AOneBasedLoopRunsAsManyPassesAsItsLimit()
         {
+            Assert.Equal(3, CounterRunsOnANewInvoice("Invoice 10", typeof(OneBasedLoop)));
+        }
+
+        // Runs the workflow on a new document of the profile's repository, through the workflow server's services, and gives how often its Counters ran.
+        private static int CounterRunsOnANewInvoice(string name, Type workflow)
+        {
             var repository = Repository();
-            var invoice = repository.Create(null, repository.Root, "Invoice 10", EntryKind.Document, false);
+            var invoice = repository.Create(null, repository.Root, name, EntryKind.Document, false);
             ConnectionProfile profile = new ConnectionProfile(ProfileName, "localhost", repository.Name, "admin", "secret");
 
             TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
@@ -260,10 +251,10 @@ namespace Obnevio.Workflow.Tests.Activities
                 ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = ProfileName, Type = WorkflowExternalObjectType.ConnectionProfile, Value = profile.ToXML() });
                 server.NotifyRuntimeStarted(runtime);
                 Counter.Runs = 0;
-                EntryInformation82 start = new EntryInformation82("\\Invoice 10", invoice.Id, repository.Name, "localhost", Guid.NewGuid());
-                Assert.Null(Run(runtime, typeof(OneBasedLoop), new Dictionary<string, object> { { "StartingEntry", start } }));
+                EntryInformation82 start = new EntryInformation82("\\" + name, invoice.Id, repository.Name, "localhost", Guid.NewGuid());
+                Assert.Null(Run(runtime, workflow, new Dictionary<string, object> { { "StartingEntry", start } }));
             }
-            Assert.Equal(3, Counter.Runs);
+            return Counter.Runs;
         }
 
         // The repository of the workflows' profile, one for all the tests of the class (a profile name stands for one repository).

@@ -35,15 +35,7 @@ namespace Obnevio.Workflow.Tests.Processor
             string dir = Path.Combine(Path.GetTempPath(), "pdf-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             string pdf = Path.Combine(dir, "form.pdf");
-            using (FileStream output = File.Create(pdf))
-            {
-                Document document = new Document();
-                PdfWriter writer = PdfWriter.GetInstance(document, output);
-                document.Open();
-                document.Add(new Paragraph("Order form"));
-                writer.AddAnnotation(new TextField(writer, new Rectangle(50, 700, 250, 720), "Customer") { Text = "Acme" }.GetTextField());
-                document.Close();
-            }
+            WriteForm(pdf, "Order form", "Customer", "Acme");
 
             var profile = new ConnectionProfile("pdf", "localhost", "PdfJobs", "admin", "secret");
             int entryId = AddDocument(profile, pdf);
@@ -58,11 +50,7 @@ namespace Obnevio.Workflow.Tests.Processor
                 ResultPath = Path.Combine(dir, "result.xml"),
                 TargetPDFDestination = string.Empty
             };
-            string optionFile = Path.Combine(dir, "run.PDFFields");
-            using (XmlWriter writer = XmlWriter.Create(optionFile))
-                options.WriteXml(writer, null);
-
-            new ProcessPDF().Execute(optionFile);
+            Run(options, dir);
 
             var result = new ExecutorResultFile();
             result.Load(options.ResultPath);
@@ -78,15 +66,7 @@ namespace Obnevio.Workflow.Tests.Processor
             string dir = Path.Combine(Path.GetTempPath(), "pdfw-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             string pdf = Path.Combine(dir, "order.pdf");
-            using (FileStream output = File.Create(pdf))
-            {
-                Document document = new Document();
-                PdfWriter writer = PdfWriter.GetInstance(document, output);
-                document.Open();
-                document.Add(new Paragraph("Order form"));
-                writer.AddAnnotation(new TextField(writer, new Rectangle(50, 700, 250, 720), "Customer") { Text = "Acme" }.GetTextField());
-                document.Close();
-            }
+            WriteForm(pdf, "Order form", "Customer", "Acme");
             var profile = new ConnectionProfile("pdf", "localhost", "PdfJobs", "admin", "secret");
             int entryId = AddDocument(profile, pdf);
             PDFFieldProxy customer = PDFFieldProxyFactory.CreatePDFFieldProxy("Customer", "Customer", PDFFieldType.TextBox, 1, 0);
@@ -102,11 +82,7 @@ namespace Obnevio.Workflow.Tests.Processor
                 ResultPath = Path.Combine(dir, "result.xml"),
                 TargetPDFDestination = string.Empty
             };
-            string optionFile = Path.Combine(dir, "run.PDFFields");
-            using (XmlWriter writer = XmlWriter.Create(optionFile))
-                options.WriteXml(writer, null);
-
-            new ProcessPDF().Execute(optionFile);
+            Run(options, dir);
 
             string stored = Path.Combine(dir, "stored.pdf");
             using (LFConnection connection = LFConnection.OpenConnection(profile.ToConnectionInfo(), LfsoVersion.Lfso90))
@@ -126,17 +102,7 @@ namespace Obnevio.Workflow.Tests.Processor
             string dir = Path.Combine(Path.GetTempPath(), "pdfg-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             string pdf = Path.Combine(dir, "lines.pdf");
-            using (FileStream output = File.Create(pdf))
-            {
-                Document document = new Document();
-                PdfWriter writer = PdfWriter.GetInstance(document, output);
-                document.Open();
-                document.Add(new Paragraph("Order lines"));
-                writer.AddAnnotation(new TextField(writer, new Rectangle(50, 700, 250, 720), "Line2") { Text = "Bolts" }.GetTextField());
-                writer.AddAnnotation(new TextField(writer, new Rectangle(50, 650, 250, 670), "Line10") { Text = "Nuts" }.GetTextField());
-                writer.AddAnnotation(new TextField(writer, new Rectangle(50, 600, 250, 620), "Line1") { Text = "Screws" }.GetTextField());
-                document.Close();
-            }
+            WriteForm(pdf, "Order lines", "Line2", "Bolts", "Line10", "Nuts", "Line1", "Screws");
             var profile = new ConnectionProfile("pdf", "localhost", "PdfJobs", "admin", "secret");
             var options = new PDFFormFieldTaskOptions
             {
@@ -148,11 +114,7 @@ namespace Obnevio.Workflow.Tests.Processor
                 ResultPath = Path.Combine(dir, "result.xml"),
                 TargetPDFDestination = string.Empty
             };
-            string optionFile = Path.Combine(dir, "run.PDFFields");
-            using (XmlWriter writer = XmlWriter.Create(optionFile))
-                options.WriteXml(writer, null);
-
-            new ProcessPDF().Execute(optionFile);
+            Run(options, dir);
 
             var result = new ExecutorResultFile();
             result.Load(options.ResultPath);
@@ -187,6 +149,31 @@ namespace Obnevio.Workflow.Tests.Processor
             result.Load(options.ResultPath);
             Assert.Equal("Quote 7", result.Metadata["Title"]);
             Directory.Delete(dir, true);
+        }
+
+        // Writes a one-page form under the title with text fields, given as name and value pairs, one under the other.
+        internal static void WriteForm(string pdf, string title, params string[] fields)
+        {
+            using (FileStream output = File.Create(pdf))
+            {
+                Document document = new Document();
+                PdfWriter writer = PdfWriter.GetInstance(document, output);
+                document.Open();
+                document.Add(new Paragraph(title));
+                for (int i = 0; i < fields.Length; i += 2)
+                    writer.AddAnnotation(new TextField(writer, new Rectangle(50, 700 - 25 * i, 250, 720 - 25 * i), fields[i]) { Text = fields[i + 1] }.GetTextField());
+                document.Close();
+            }
+        }
+
+        // The external processor's PDF run on the option file that the options write into the folder.
+        private static void Run(PDFFormFieldTaskOptions options, string dir)
+        {
+            string optionFile = Path.Combine(dir, "run.PDFFields");
+            using (XmlWriter writer = XmlWriter.Create(optionFile))
+                options.WriteXml(writer, null);
+
+            new ProcessPDF().Execute(optionFile);
         }
 
         internal static int AddDocument(ConnectionProfile profile, string pdf)
@@ -256,11 +243,7 @@ namespace Obnevio.Workflow.Tests.Processor
                 ResultPath = Path.Combine(dir, "signatures.xml"),
                 TargetPDFDestination = string.Empty
             };
-            string optionFile = Path.Combine(dir, "run.PDFFields");
-            using (XmlWriter writer = XmlWriter.Create(optionFile))
-                options.WriteXml(writer, null);
-
-            new ProcessPDF().Execute(optionFile);
+            Run(options, dir);
 
             using (PDFSignatureListing listing = PDFSignatureListing.CreateForRead(options.ResultPath, options.ResultPath))
             {

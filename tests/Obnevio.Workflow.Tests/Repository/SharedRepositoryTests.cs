@@ -137,15 +137,7 @@ namespace Obnevio.Workflow.Tests.Repository
             string dir = Path.Combine(Path.GetTempPath(), "shared-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             string pdf = Path.Combine(dir, "order.pdf");
-            using (FileStream output = File.Create(pdf))
-            {
-                var document = new Document();
-                PdfWriter writer = PdfWriter.GetInstance(document, output);
-                document.Open();
-                document.Add(new Paragraph("Order form"));
-                writer.AddAnnotation(new TextField(writer, new Rectangle(50, 700, 250, 720), "Customer") { Text = "Acme" }.GetTextField());
-                document.Close();
-            }
+            PdfProcessorTests.WriteForm(pdf, "Order form", "Customer", "Acme");
             Environment.SetEnvironmentVariable("OBNEVIO_REPOSITORY_ROOT", Path.Combine(dir, "repositories"));
             try
             {
