@@ -202,7 +202,7 @@ namespace Obnevio.Workflow.Activities.PDF.UI
             if (keyData == Keys.Tab)
             {
                 // On the last row Tab is passed on, so focus can leave the grid.
-                if (DataGridView.CurrentCell.RowIndex < DataGridView.Rows.Count - 1)
+                if (DataGridView.CurrentCell != null && DataGridView.CurrentCell.RowIndex < DataGridView.Rows.Count - 1)
                 {
                     DataGridView.CurrentCell = DataGridView[0, DataGridView.CurrentCell.RowIndex + 1];
                     return true;
@@ -235,7 +235,7 @@ namespace Obnevio.Workflow.Activities.PDF.UI
         private void DataGridViewRowPostPaint(object sender, DataGridViewRowPostPaintEventArgs e)
         {
             // Only the current row gets the outline.
-            if (DataGridView.CurrentCell.RowIndex == e.RowIndex)
+            if (DataGridView.CurrentCell != null && DataGridView.CurrentCell.RowIndex == e.RowIndex)
             {
                 // Width and height are cut by 1 and 2 so the outline stays inside the row and is
                 // not clipped at its right and bottom edges.
