@@ -414,7 +414,7 @@ namespace Obnevio.Workflow.Activities.PDF.UI
         /// <param name="e">Arguments</param>
         private void DataGridViewDragDrop(object sender, DragEventArgs e)
         {
-            if (this.readOnly && this.DataGridView != sender)
+            if (this.readOnly)
             {
                 return;
             }
