@@ -870,6 +870,7 @@ namespace Obnevio.Workflow.Activities.PDF.UI
             {
                 this.pdfGroups.Remove(this.uxConfigureGroups.Rows[e.RowIndex].Tag as PDFFieldGroup);
                 this.uxConfigureGroups.Rows.RemoveAt(e.RowIndex);
+                return;
             }
             else if (savedGroup == null)
             {
