@@ -737,7 +737,7 @@ namespace Obnevio.Workflow.Activities.PDF.UI
         {
             // The preview is read-only on the automatic tab, so fields are enabled through groups
             // and not by clicking the image.
-            this.uxImage.ReadOnly = this.uxEditModeTab.SelectedTab == this.uxAutomaticTab;
+            this.uxImage.ReadOnly = this.ReadOnly || this.uxEditModeTab.SelectedTab == this.uxAutomaticTab;
             if (this.uxEditModeTab.SelectedTab == this.uxAutomaticTab)
             {
                 this.uxConfigureGroups.Focus();

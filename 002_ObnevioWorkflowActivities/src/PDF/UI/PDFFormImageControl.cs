@@ -796,7 +796,7 @@ namespace Obnevio.Workflow.Activities.PDF.UI
             {
                 e.IsInputKey = true;
                 PDFFieldImageSubject imageSubject = CurrentPageImageSubjects.FocusedSubject as PDFFieldImageSubject;
-                if (imageSubject != null)
+                if (!this.ReadOnly && imageSubject != null)
                 {
                     imageSubject.Status = PDFFieldStatus.Enable;
                     if (this.selectedFieldsStatusChanged != null)
@@ -842,7 +842,7 @@ namespace Obnevio.Workflow.Activities.PDF.UI
                 if (i.IsHit(e.X, e.Y, uxImage.ImageTopLeft.X, uxImage.ImageTopLeft.Y))
                 {
                     PDFFieldImageSubject imageSubject = (PDFFieldImageSubject)i;
-                    if (imageSubject.Status == PDFFieldStatus.Disable)
+                    if (!this.ReadOnly && imageSubject.Status == PDFFieldStatus.Disable)
                     {
                         imageSubject.Status = PDFFieldStatus.Enable;
                         if (this.selectedFieldsStatusChanged != null)
@@ -885,7 +885,11 @@ namespace Obnevio.Workflow.Activities.PDF.UI
         {
             if (e.Control && e.KeyCode == Keys.A)
             {
-                this.selectAll(this, e);
+                EventHandler<System.EventArgs> handler = this.selectAll;
+                if (handler != null)
+                {
+                    handler(this, e);
+                }
             }
             OnKeyDown(e);
         }
