@@ -277,7 +277,7 @@ namespace Obnevio.Workflow.Activities.PDF.UI
                 {
                     // Wait only when the queue is empty. A pulse sent while the loader is
                     // rendering would otherwise be lost.
-                    if (pageLoadQueue.Count == 0)
+                    if (pageLoadQueue.Count == 0 && !closed)
                     {
                         Monitor.Wait(this);
                     }
