@@ -77,6 +77,11 @@ namespace Obnevio.Workflow.Activities.SharePoint.Operations
         /// <returns>The newly created download instance.</returns>
         public override ItemDownloadBase CreateDownload(ItemData data)
         {
+            if (data.ItemType != KnownTransfer.SharePointTransferListData && data.ItemType != KnownTransfer.SharePointTransferFieldData)
+            {
+                return base.CreateDownload(data);
+            }
+
             int? node = data.GetIdParameter<int>();
             if (node.HasValue == false)
             {
@@ -227,8 +232,6 @@ namespace Obnevio.Workflow.Activities.SharePoint.Operations
 
         private static void ProcessFieldData(XmlElement fieldElement, SharePointFieldData fieldData, bool hidden, bool readOnly, bool reallyReadOnly)
         {
-            fieldData.SetAttribute(SharePointFieldData.FieldAttributes.DisplayNameHidden, readOnly || reallyReadOnly);
-            fieldData.SetAttribute(SharePointFieldData.FieldAttributes.NameHidden, hidden);
             fieldData.DisplayName = fieldElement.GetAttribute("DisplayName");
             fieldData.Id = fieldElement.GetAttribute("ID");
             fieldData.Name = fieldElement.GetAttribute("Name");
@@ -238,6 +241,9 @@ namespace Obnevio.Workflow.Activities.SharePoint.Operations
                 bool isSet = string.Equals(fieldElement.GetAttribute(attr.ToString()), bool.TrueString, System.StringComparison.OrdinalIgnoreCase);
                 fieldData.SetAttribute(attr, isSet);
             }
+
+            fieldData.SetAttribute(SharePointFieldData.FieldAttributes.DisplayNameHidden, readOnly || reallyReadOnly);
+            fieldData.SetAttribute(SharePointFieldData.FieldAttributes.NameHidden, hidden);
 
             string userSelectionMode = fieldElement.GetAttribute("UserSelectionMode");
             fieldData.SetAttribute(SharePointFieldData.FieldAttributes.UserSelectionPeopleEnabled, string.Equals(userSelectionMode, "PeopleOnly", System.StringComparison.OrdinalIgnoreCase));
