@@ -551,7 +551,7 @@ namespace Obnevio.Workflow.Activities.SharePoint.UI
             if (allowMultiSelect)
             {
                 // Is the column that was clicked on the check box column?
-                if (e.ColumnIndex == this.uxColumnInclude.Index)
+                if (e.ColumnIndex == this.uxColumnInclude.Index && e.RowIndex >= 0)
                 {
                     // Is the value of the read only cell false? (Note that the value could be set to null if the check box was clicked on but the mouse
                     // was moved before releasing it. That should be taken care of by the cell validating event.)
@@ -674,6 +674,7 @@ namespace Obnevio.Workflow.Activities.SharePoint.UI
             this.uxFields.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
             this.uxFields.StandardTab = true;
             this.uxFields.CellMouseClick += new DataGridViewCellMouseEventHandler(this.HandleFieldsCellMouseClickedEvent);
+            this.uxFields.CellValueChanged += new DataGridViewCellEventHandler(this.uxFields_CellValueChanged);
             // 
             // uxColumnInclude
             // 
@@ -849,7 +850,7 @@ namespace Obnevio.Workflow.Activities.SharePoint.UI
 
                                 foreach (DataGridViewRow row in this.SelectedRows)
                                 {
-                                    if (row.Visible)
+                                    if (row.Visible && !row.Cells[0].ReadOnly)
                                     {
                                         row.Cells[0].Value = !value;
                                     }
