@@ -255,8 +255,8 @@ namespace Obnevio.Workflow.Activities.SharePoint.UI
             this.uxURLLabel.Visible = isDocumentLibrary;
 
             // Set properties on list object
-            options.IsDocumentLibrary = ListIsDocumentLibrary(selectedList);
-            options.DefaultViewUrl = SelectedList.DefaultViewUrl;
+            options.IsDocumentLibrary = isDocumentLibrary;
+            options.DefaultViewUrl = selectedList != null ? SelectedList.DefaultViewUrl : null;
 
             // A value left in a hidden box would still reach options, because the change handlers
             // copy the box into options.Folder and options.Url.
