@@ -27,6 +27,9 @@ namespace Obnevio.Workflow.Zip
         // flag to indicate if we added any files
         private bool filesAdded;
 
+        // flag to indicate if this builder created the zipfile
+        private bool fileCreated;
+
         /// <summary>
         /// Gets the exception thrown during the zip, if any.
         /// </summary>
@@ -64,6 +67,7 @@ namespace Obnevio.Workflow.Zip
                     // just want to create
                 }
             }
+            this.fileCreated = true;
 
             // Calling Open(true) turns off delete-if-empty, so an empty archive stays on disk.
             if (append)
@@ -89,6 +93,7 @@ namespace Obnevio.Workflow.Zip
             // we never added files and have a file object
             // that is not null, delete the file.
             if (this.deleteIfEmpty
+                && this.fileCreated
                 && !this.filesAdded
                 && this.zipFileInfo != null)
             {

@@ -35,5 +35,26 @@ namespace Obnevio.Workflow.Tests.Processor
             }
             Directory.Delete(root, true);
         }
+
+        // An archive already in the output folder is the one the run adds to: a run with nothing to add leaves it as it was.
+        [Fact]
+        public void ZipRunWithNothingToAddKeepsTheArchiveAlreadyThere()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "zip-" + Guid.NewGuid().ToString("N"));
+            string input = Path.Combine(root, "in");
+            Directory.CreateDirectory(input);
+            using (ZipArchive zip = ZipFile.Open(Path.Combine(root, "out.zip"), ZipArchiveMode.Create))
+                zip.CreateEntry("old.txt");
+            var options = new ZipFilesTaskOptions { InputPath = input, OutputPath = root, ZipFileName = "out.zip", VolumeZip = false };
+            string optionFile = Path.Combine(root, "run.ZipFiles");
+            using (XmlWriter writer = XmlWriter.Create(optionFile))
+                options.WriteXml(writer, null);
+
+            new ZipFileHandler().Execute(optionFile);
+
+            using (ZipArchive zip = ZipFile.OpenRead(Path.Combine(root, "out.zip")))
+                Assert.Equal("old.txt", Assert.Single(zip.Entries).FullName);
+            Directory.Delete(root, true);
+        }
     }
 }
