@@ -44,7 +44,7 @@ namespace Obnevio.Workflow.Zip
             // the archive itself in a new volume.
             if (zipOptions.VolumeZip)
             {
-                string fullDirectory = System.IO.Path.GetDirectoryName(zipOptions.OutputPath);
+                string fullDirectory = zipOptions.OutputPath;
                 // The base name, without ".zip", names both the volume and the attachment.
                 string fileNameToRemoveExtension = System.IO.Path.GetFileNameWithoutExtension(zipOptions.ZipFileName); // will remove ".zip", if present
                 string fullZipFileName = System.IO.Path.Combine(fullDirectory, zipOptions.ZipFileName);
