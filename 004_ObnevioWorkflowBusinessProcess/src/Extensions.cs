@@ -126,7 +126,7 @@ namespace Obnevio.Workflow.BusinessProcess
         /// <param name="element">The element containing the attribute value being sought.</param>
         /// <param name="attributeName">The name of the attribute.</param>
         /// <param name="defaultValue">The default value to be returned in the absence of the attribute or when parsing fails.</param>
-        /// <param name="assumeUniversal">Not applied; the value is parsed with the invariant culture and no additional date time styles.</param>
+        /// <param name="assumeUniversal">When true, a value without zone information is taken as UTC and the result is returned as UTC.</param>
         /// <returns>If the attribute value is present and parsing succeeds, the value parsed from the attribute value; otherwise, the default value.</returns>
         public static DateTime GetAttributeAsInvariantDateTime(this XmlElement element, string attributeName, DateTime? defaultValue, bool assumeUniversal)
         {
@@ -136,7 +136,7 @@ namespace Obnevio.Workflow.BusinessProcess
                 string attributeValue = element.GetAttribute(attributeName);
                 // Without AssumeUniversal a value with no zone comes back as Kind Unspecified, and
                 // one with an offset is converted to local time.
-                DateTimeStyles style = DateTimeStyles.None;
+                DateTimeStyles style = assumeUniversal ? (DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal) : DateTimeStyles.None;
 
                 if ((string.IsNullOrEmpty(attributeValue) == false) && DateTime.TryParse(attributeValue, CultureInfo.InvariantCulture, style, out value))
                 {
