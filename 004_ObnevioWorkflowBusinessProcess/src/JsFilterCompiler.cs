@@ -1,6 +1,7 @@
 using Obnevio.Workflow.BusinessProcess.Filters;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 
@@ -154,8 +155,8 @@ namespace Obnevio.Workflow.BusinessProcess
             else
             {
                 // Values that are not strings, such as numbers, are emitted as raw text using
-                // current-culture formatting.
-                return Convert.ToString(value);
+                // invariant-culture formatting.
+                return Convert.ToString(value, CultureInfo.InvariantCulture);
             }
         }
 
