@@ -256,7 +256,7 @@ namespace Obnevio.Workflow.BusinessProcess.Messages
                 DateTime start;
                 //we want universal time. The 2nd argument "AssumeUniversal" refers to source format, not the
                 //time output.
-                if (DateTime.TryParse(strStart, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out start))
+                if (DateTime.TryParse(strStart, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out start))
                 {
                     this.StartTimeUTC = start;
                 }
@@ -264,14 +264,14 @@ namespace Obnevio.Workflow.BusinessProcess.Messages
                 DateTime end;
                 // If End is absent, TryParse fails, so endDate keeps its prior value and stays
                 // null on a new message.
-                if (DateTime.TryParse(strEnd, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out end))
+                if (DateTime.TryParse(strEnd, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out end))
                 {
                     this.EndTimeUTC = end;
                 }
 
                 var strDueDate = reader.GetAttribute("DueDate");
                 DateTime dueDate;
-                if (DateTime.TryParse(strDueDate, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out dueDate))
+                if (DateTime.TryParse(strDueDate, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out dueDate))
                 {
                     this.DueDateUTC = dueDate;
                 }
