@@ -85,6 +85,7 @@ namespace Obnevio.Workflow.BusinessProcess.Security
 
             this.securityPolicy = doc;
             this.securityProvider = securityProvider;
+            this.ClearSecurityCache();
         }
 
         /// <summary>
@@ -189,10 +190,11 @@ namespace Obnevio.Workflow.BusinessProcess.Security
             }
 
             HashSet<string> entryRights;
-            if (!entryRightsCache.TryGetValue(securityIdentifier, out entryRights))
+            string entryRightsKey = securityIdentifier + "|" + accessType.ToString();
+            if (!entryRightsCache.TryGetValue(entryRightsKey, out entryRights))
             {
                 entryRights = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-                entryRightsCache[securityIdentifier] = entryRights;
+                entryRightsCache[entryRightsKey] = entryRights;
             }
             else
             {
