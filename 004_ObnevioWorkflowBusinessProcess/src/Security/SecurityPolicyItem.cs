@@ -254,10 +254,11 @@ namespace Obnevio.Workflow.BusinessProcess.Security
         /// <param name="provider">The provider.</param>
         internal void ReadXml(XmlElement myElement, IServiceProvider provider)
         {
-            // The required entry access rights are not cleared here, so reading into a reused item
-            // adds to the previous set.
+            // The required entry access rights are cleared here, so reading into a reused item
+            // replaces the previous set.
             this.rights.Clear();
             this.unknownRights.Clear();
+            this.requiredEntryAccessRights.Clear();
 
             this.DisplayValue = myElement.GetAttribute(XmlAttributeDisplay);
             this.Identifier = myElement.GetAttribute(XmlAttributeIdentifier);
