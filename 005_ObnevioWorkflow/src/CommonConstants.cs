@@ -158,7 +158,7 @@ namespace Obnevio.Workflow
 
     public const string ObnevioProjectAssemblyQualifiedName = "Obnevio.Project, Version=8.3.1.0, Culture=neutral, PublicKeyToken=" + ObnevioComponentPublicKeySimple;
 
-    public const string ObnevioProject831AssemblyQualifiedName = "Obnevio.Project, Version=9.0.0.0, Culture=neutral, PublicKeyToken=" + ObnevioComponentPublicKeySimple;
+    public const string ObnevioProject831AssemblyQualifiedName = "Obnevio.Project, Version=8.3.1.0, Culture=neutral, PublicKeyToken=" + ObnevioComponentPublicKeySimple;
 
     public const string ObnevioProject90AssemblyQualifiedName = "Obnevio.Project, Version=9.0.0.0, Culture=neutral, PublicKeyToken=" + ObnevioComponentPublicKeySimple;
 
