@@ -955,35 +955,34 @@ namespace Obnevio.Workflow
 
             public static void CalculateMonthToDate(DateTime time, Calendar calendar, out DateTime startDate, out DateTime endDate)
             {
-                // A given calendar interprets Year and Month in that calendar, but time.Year and
-                // time.Month are Gregorian values, so non-Gregorian calendars can produce a
-                // different month.
+                // A given calendar interprets Year and Month in that calendar, so the year and
+                // month of time are read through the same calendar.
                 if (calendar != null)
-                    startDate = new DateTime(time.Year, time.Month, 1, calendar);
+                    startDate = new DateTime(calendar.GetYear(time), calendar.GetMonth(time), 1, calendar);
                 else
                     startDate = new DateTime(time.Year, time.Month, 1);
-                endDate = startDate.AddMonths(1).AddMilliseconds(-1);
+                endDate = (calendar != null ? calendar.AddMonths(startDate, 1) : startDate.AddMonths(1)).AddMilliseconds(-1);
             }
 
             public static void CalculateLastMonthToDate(DateTime time, Calendar calendar, out DateTime startDate, out DateTime endDate)
             {
                 if (calendar != null)
-                    startDate = new DateTime(time.Year, time.Month, 1, calendar);
+                    startDate = new DateTime(calendar.GetYear(time), calendar.GetMonth(time), 1, calendar);
                 else
                     startDate = new DateTime(time.Year, time.Month, 1);
                 // The start of the current month is found first, then moved back one month, so the
                 // range is the whole previous month.
-                startDate = startDate.AddMonths(-1);
-                endDate = startDate.AddMonths(1).AddMilliseconds(-1);
+                startDate = calendar != null ? calendar.AddMonths(startDate, -1) : startDate.AddMonths(-1);
+                endDate = (calendar != null ? calendar.AddMonths(startDate, 1) : startDate.AddMonths(1)).AddMilliseconds(-1);
             }
 
             public static void CalculateThisYear(DateTime time, Calendar calendar, out DateTime startDate, out DateTime endDate)
             {
                 if (calendar != null)
-                    startDate = new DateTime(time.Year, 1, 1, calendar);
+                    startDate = new DateTime(calendar.GetYear(time), 1, 1, calendar);
                 else
                     startDate = new DateTime(time.Year, 1, 1);
-                endDate = startDate.AddYears(1).AddMilliseconds(-1);
+                endDate = (calendar != null ? calendar.AddYears(startDate, 1) : startDate.AddYears(1)).AddMilliseconds(-1);
             }
 
             /// <summary>
@@ -1182,8 +1181,8 @@ namespace Obnevio.Workflow
             public static void WriteStandardValueXml(XmlElement valueElement, object value)
             {
                 // The CLR short name is written, such as Int32, Boolean or DateTime. Boolean
-                // lowercases to "boolean", which the parser switch does not list, so it comes back
-                // as a string; "Int32" lowercases to "int32" and is listed.
+                // lowercases to "boolean" and "Int32" lowercases to "int32", and both are listed
+                // in the parser switch.
                 string typeName = "unknown";
                 if (value != null)
                     typeName = value.GetType().Name;
@@ -1265,6 +1264,7 @@ namespace Obnevio.Workflow
                     switch (type)
                     {
                         case "bool":
+                        case "boolean":
                             // The text is lowercased before Boolean.Parse, even though
                             // Boolean.Parse is already case-insensitive.
                             return Boolean.Parse(valueOfElement.ToLowerInvariant());
@@ -1405,7 +1405,7 @@ namespace Obnevio.Workflow
                 AssemblyName curAssemblyName = new AssemblyName(assemblyName);
                 StringBuilder tokenString = new StringBuilder();
                 byte[] bytes = curAssemblyName.GetPublicKeyToken();
-                for (int i = 0; i < bytes.Length; i++)
+                for (int i = 0; bytes != null && i < bytes.Length; i++)
                 {
                     tokenString.AppendFormat("{0:x2}", bytes[i]);
                 }
