@@ -98,6 +98,8 @@ namespace Obnevio.Workflow.ComponentModel.Objects
                 XmlNodeList reportItemElements = root.GetElementsByTagName("I");
                 foreach (XmlElement reportItemElement in reportItemElements)
                 {
+                    if (reportItemElement.ParentNode == cacheElement)
+                        continue;
                     // Read attributes
                     BusinessProcessDataReportItem item = new BusinessProcessDataReportItem();
                     // The Guid constructor throws when IId is missing or malformed, which aborts
@@ -116,10 +118,10 @@ namespace Obnevio.Workflow.ComponentModel.Objects
                     item.StepEndDate = XmlUtility.GetAttributeAsNullableDateTime(reportItemElement, "SEnd");
                     item.StepAvgDurationMS = XmlUtility.GetAttributeAsInt64(reportItemElement, "AvgSDur");
                     item.StepDueDate = XmlUtility.GetAttributeAsNullableDateTime(reportItemElement, "SDue");
-                    // SIns and SRes are written as cache IDs by WriteDatabaseMessage but read here
-                    // as raw text, so these values hold the ID strings.
-                    item.Instructions = reportItemElement.GetAttribute("SIns");
-                    item.Resolution = reportItemElement.GetAttribute("SRes");
+                    // SIns and SRes are written as cache IDs by WriteDatabaseMessage and are
+                    // resolved back to text here.
+                    item.Instructions = GetCachedAttribute(reportItemElement, cache, "SIns", "SIns");
+                    item.Resolution = GetCachedAttribute(reportItemElement, cache, "SRes", "SRes");
                     item.ParticipantID = XmlUtility.GetAttributeAsNullableInt64(reportItemElement, "PID");
                     item.ParticipantStartTime = XmlUtility.GetAttributeAsNullableDateTime(reportItemElement, "PStart");
                     item.ParticipantEndTime = XmlUtility.GetAttributeAsNullableDateTime(reportItemElement, "PEnd");
@@ -248,12 +250,11 @@ namespace Obnevio.Workflow.ComponentModel.Objects
             // Null and empty text are looked up under the same empty key.
             if (!cache.TryGetValue(String.IsNullOrEmpty(value) ? String.Empty : value, out cachedValue))
             {
-                // IDs start at 1 and increase with the dictionary size, for example the third
-                // distinct value gets 3.
-                cachedValue = cache.Count + 1;
-                // This stores under the original value. A null value throws here, although the
-                // lookup above used the empty key.
-                cache[value] = cachedValue;
+                // IDs start at 2, as the reader keeps 1 for the empty string, and increase with the
+                // dictionary size, for example the third distinct value gets 4.
+                cachedValue = cache.Count + 2;
+                // This stores under the same key used by the lookup above.
+                cache[String.IsNullOrEmpty(value) ? String.Empty : value] = cachedValue;
             }
             XmlUtility.WriteAttributeString(writer, name, cachedValue);
         }

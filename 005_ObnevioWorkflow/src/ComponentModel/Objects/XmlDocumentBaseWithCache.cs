@@ -84,7 +84,8 @@ namespace Obnevio.Workflow.ComponentModel.Objects {
     /// <param name="idAttr">Message ID XML attribute.</param>
     /// <returns>The message, resolved from either an ID or direct string value.</returns>
     protected static String GetCachedAttribute(XmlElement element, Dictionary<Int64, String> messageCache, string messageAttr, string idAttr) {
-      if (element.HasAttribute(messageAttr)) {
+      // Where the message and ID attributes share a name, the attribute holds an ID.
+      if (messageAttr != idAttr && element.HasAttribute(messageAttr)) {
         return element.GetAttribute(messageAttr);
       } else {
         // If neither attribute is present, the default ID 1 resolves to the empty string. An ID
