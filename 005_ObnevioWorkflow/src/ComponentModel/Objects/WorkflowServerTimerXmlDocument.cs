@@ -76,10 +76,10 @@ namespace Obnevio.Workflow.ComponentModel.Objects {
     /// Parses the timer options element.
     /// </summary>
     protected override void ParseDocument(XmlDocument document) {
-      // Custom elements are not cleared here, so entries set before parsing survive unless the
-      // document overwrites them.
+      // Custom elements are cleared here too, so only entries from the parsed document remain.
       segments.Clear();
       attributes.Clear();
+      otherElements.Clear();
 
       XmlElement optionsElement = document[XmlElementName];
       if (optionsElement != null) {
