@@ -405,9 +405,9 @@ namespace Obnevio.Workflow.ComponentModel
 		{
             if (value is double)
             {
-                // This uses the current culture, so a comma may appear as the decimal separator,
-                // which the invariant-culture parse above does not read the same way.
-                return Convert.ToString(value);
+                // This uses the invariant culture, so the text reads back the same way through
+                // the invariant-culture parse above.
+                return Convert.ToString(value, CultureInfo.InvariantCulture);
             }
             else
             {
