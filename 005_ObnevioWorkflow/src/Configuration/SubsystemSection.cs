@@ -103,18 +103,25 @@ namespace Obnevio.Workflow.Configuration
                 string filePath = Path.GetFullPath(file).Replace(Path.GetFileName(file),string.Empty) + fileName;
 
                 // Create empty file
-                File.Create(filePath).Close();
+                bool createdFile = !File.Exists(filePath);
+                if (createdFile)
+                {
+                    File.Create(filePath).Close();
+                }
 
-                // The executable path has to exist for this call, so an empty file is created just
-                // before it and deleted right after.
+                // The executable path has to exist for this call, so when none exists an empty file
+                // is created just before it and deleted right after.
                 config = ConfigurationManager.OpenExeConfiguration(filePath);
 
                 // Delete the empty file
-                File.Delete(filePath);
+                if (createdFile)
+                {
+                    File.Delete(filePath);
+                }
             }
 
             // Remove 'Read Only" attribute
-            if ((File.GetAttributes(config.FilePath) & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
+            if (File.Exists(config.FilePath) && (File.GetAttributes(config.FilePath) & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
             {
                 // XOR clears the flag here because the check above proved it is set, which leaves
                 // the file writable for a later Save.

@@ -56,5 +56,24 @@ namespace Obnevio.Workflow.Tests.Configuration
                 Directory.Delete(directory, true);
             }
         }
+
+        [Fact]
+        public void ReadingAProgramsConfigurationKeepsTheProgram()
+        {
+            string directory = Path.Combine(Path.GetTempPath(), "i3b-config-" + Path.GetRandomFileName());
+            Directory.CreateDirectory(directory);
+            string program = Path.Combine(directory, "Server.exe");
+            File.WriteAllText(program, "program");
+            File.WriteAllText(program + ".config", Config);
+            try
+            {
+                Assert.Equal(2, SubsystemSection.GetSection(program + ".config").WorkflowSubsections.Count);
+                Assert.Equal("program", File.ReadAllText(program));
+            }
+            finally
+            {
+                Directory.Delete(directory, true);
+            }
+        }
     }
 }
