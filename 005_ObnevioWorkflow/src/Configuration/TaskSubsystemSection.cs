@@ -97,18 +97,26 @@ namespace Obnevio.Workflow.Configuration
                     System.IO.Path.GetFileName( file ),string.Empty) +fileName;             
                 
                 // Create empty file
-                System.IO.File.Create( filePath ).Close();
+                bool fileExisted = System.IO.File.Exists( filePath );
+                if( !fileExisted )
+                {
+                    System.IO.File.Create( filePath ).Close();
+                }
 
-                // The executable path must exist for this call, so an empty file of that name
-                // exists only around it.
+                // The executable path must exist for this call, so when none exists an empty file
+                // of that name exists only around it.
                 config = ConfigurationManager.OpenExeConfiguration( filePath );
 
                 // Delete the empty file
-                System.IO.File.Delete( filePath );
+                if( !fileExisted )
+                {
+                    System.IO.File.Delete( filePath );
+                }
             }
 
            // Remove 'Read Only" attribute
-            if( ( System.IO.File.GetAttributes(config.FilePath) & System.IO.FileAttributes.ReadOnly )
+            if( System.IO.File.Exists( config.FilePath ) &&
+                ( System.IO.File.GetAttributes(config.FilePath) & System.IO.FileAttributes.ReadOnly )
                 == System.IO.FileAttributes.ReadOnly )
             {
                 // XOR clears the flag because the check above proved it is set, which leaves the
