@@ -83,9 +83,18 @@ namespace Obnevio.Workflow.Configuration
         public WorkflowConfigurationFileType FileType
         {
             get { return this.fileType; }
-            // Setting FileType does not recompute TypeString, and only TypeString is passed to the
-            // search.
-            set { this.fileType = value; }
+            // Setting FileType recomputes TypeString unless the value is Custom, and only
+            // TypeString is passed to the search.
+            set
+            {
+                this.fileType = value;
+                if (value != WorkflowConfigurationFileType.Custom)
+                {
+                    this.typeString = value == WorkflowConfigurationFileType.ActivityAssembly
+                        ? "ActivityAssembly"
+                        : value.ToString().ToLowerInvariant();
+                }
+            }
         }
 
         /// <summary>
