@@ -425,14 +425,21 @@ namespace Obnevio.Workflow.Configuration
                 string fileName = Path.GetFileNameWithoutExtension(file);
                 // OpenExeConfiguration expects an executable path and appends ".config" to it. The
                 // extension is stripped so that "x.config" maps back to "x", and an empty
-                // placeholder file is created because the method requires the executable to exist.
+                // placeholder file is created when none exists because the method requires the executable to exist.
                 string fileMap = Path.GetFullPath(file).Replace(Path.GetFileName(file), string.Empty) + fileName;
-                File.Create(fileMap).Close();
+                bool placeholderCreated = !File.Exists(fileMap);
+                if (placeholderCreated)
+                {
+                    File.Create(fileMap).Close();
+                }
 
                 configFile = ConfigurationManager.OpenExeConfiguration(fileMap);
                 // The placeholder is deleted right after opening. Only the path is needed from
                 // this point on.
-                File.Delete(fileMap);
+                if (placeholderCreated)
+                {
+                    File.Delete(fileMap);
+                }
             }
 
             // The read-only flag is cleared so that a later Save does not fail. The XOR only
