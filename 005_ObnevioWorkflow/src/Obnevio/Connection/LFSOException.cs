@@ -114,12 +114,11 @@ namespace Obnevio.Connection
             MultiStatusException multiStatus = (MultiStatusException)InnerException;
             if (multiStatus.ExtraErrorCount == 1)
             {
-              // When there is exactly one sub-error, the cache keeps that sub-error's code, while
-              // this first read returns errorCodeRA from the outer exception, so the first and
-              // later reads can differ. GetExtraError(0) must be a ObnevioRepositoryException or
+              // When there is exactly one sub-error, the cache keeps that sub-error's code, and
+              // every read returns it. GetExtraError(0) must be a ObnevioRepositoryException or
               // the cast throws.
               errorCode = ((ObnevioRepositoryException)multiStatus.GetExtraError(0)).ErrorCode;
-              return errorCodeRA;
+              return errorCode.Value;
             }
           }
           else if (InnerException is NoConnectionException)
@@ -152,7 +151,7 @@ namespace Obnevio.Connection
     /// </summary>
     public override string Message
     {
-      get { return GetMessage(InnerException); }
+      get { return InnerException == null ? base.Message : GetMessage(InnerException); }
     }
     #endregion
 
@@ -485,8 +484,7 @@ namespace Obnevio.Connection
           }
       }
 
-      // Throws NullReferenceException when there is no inner exception, because Message passes
-      // InnerException here.
+      // Any other exception keeps its own message.
       return error.Message;
     }
     #endregion
