@@ -123,9 +123,9 @@ namespace Obnevio.Workflow.Runtime
             {
                 foreach (CertificateRegistration registration in registrations)
                 {
-                    if (httpWebRequest.RequestUri.Host.ToLowerInvariant().Contains(registration.Host)
+                    if (string.Equals(httpWebRequest.RequestUri.Host, registration.Host, StringComparison.OrdinalIgnoreCase)
                         || (registration.UriHost.Length > 0
-                            && httpWebRequest.RequestUri.Host.ToLowerInvariant().Contains(registration.UriHost)))
+                            && string.Equals(httpWebRequest.RequestUri.Host, registration.UriHost, StringComparison.OrdinalIgnoreCase)))
                     {
                         return true;
                     }
