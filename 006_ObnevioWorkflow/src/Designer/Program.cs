@@ -87,7 +87,7 @@ namespace Obnevio.Workflow.Designer
                 // log, and a failure while writing is ignored.
                 try
                 {
-                    EventLog.WriteEntry(null, ex.ToString());
+                    EventLog.WriteEntry("Obnevio Workflow Designer", ex.ToString());
                 }
                 catch { }
             }
