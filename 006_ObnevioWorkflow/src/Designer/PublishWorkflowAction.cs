@@ -459,36 +459,36 @@ namespace Obnevio.Workflow.Designer
             {
                 var terminationOptions = publishedWorkflow.GetTerminationOptions();
                 var processEmailString = terminationOptions.ProcessEmails;
-                // When the workflow has no termination addresses yet, nothing is added and nothing
-                // is updated.
+                // When the workflow has no termination addresses yet, the list starts empty and
+                // the publisher's address is still added.
+                var mailAddresses = new System.Net.Mail.MailAddressCollection();
                 if (!string.IsNullOrEmpty(processEmailString))
                 {
-                    var mailAddresses = new System.Net.Mail.MailAddressCollection();
                     mailAddresses.Add(processEmailString);
-                    System.Net.Mail.MailAddressCollection mailAddressCollection = new System.Net.Mail.MailAddressCollection();
-                    mailAddressCollection.Add(emailAddress);
-                    foreach (var mailAddress in mailAddressCollection)
+                }
+                System.Net.Mail.MailAddressCollection mailAddressCollection = new System.Net.Mail.MailAddressCollection();
+                mailAddressCollection.Add(emailAddress);
+                foreach (var mailAddress in mailAddressCollection)
+                {
+                    var duplicateFound = false;
+                    foreach (var existingAddress in mailAddresses)
                     {
-                        var duplicateFound = false;
-                        foreach (var existingAddress in mailAddresses)
+                        if (string.Equals(existingAddress.Address, mailAddress.Address, StringComparison.OrdinalIgnoreCase))
                         {
-                            if (string.Equals(existingAddress.Address, mailAddress.Address, StringComparison.OrdinalIgnoreCase))
-                            {
-                                duplicateFound = true;
-                                break;
-                            }
-                        }
-
-                        if (!duplicateFound)
-                        {
-                            mailAddresses.Add(mailAddress);
+                            duplicateFound = true;
+                            break;
                         }
                     }
-                    // The merged list is written back as one comma-separated string before the
-                    // server object is updated.
-                    terminationOptions.ProcessEmails = mailAddresses.ToString();
-                    terminationOptions.Update();
+
+                    if (!duplicateFound)
+                    {
+                        mailAddresses.Add(mailAddress);
+                    }
                 }
+                // The merged list is written back as one comma-separated string before the
+                // server object is updated.
+                terminationOptions.ProcessEmails = mailAddresses.ToString();
+                terminationOptions.Update();
             }
             catch (Exception ex)
             {

@@ -236,6 +236,35 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                 }
             }
 
+            // Published from the designer with the publisher's address to be subscribed (the options' termination e-mails): a
+            // new workflow, which has no addresses yet, gets it.
+            public string PublishSubscribingThePublisher()
+            {
+                var wcf = new WcfSubsystem(new DefaultCommunicationFactory(), new CustomCommunicationFactory());
+                wcf.Create("wcfOperations");
+                using (var server = new Server(wcf))
+                {
+                    var registration = new WorkflowServerRegistration("localhost:19363");
+                    var host = ManagementHost.Open(wcf, registration);
+                    try
+                    {
+                        WFSettings.Current = new WFSettings { ShowNoRulesPromptForNewWorkflows = false, AutoSubscribeToTerminationEmails = true, EmailAddressForPublisher = "designer@localhost" };
+                        using (MainForm form = new MainForm())
+                        {
+                            DUIManager.Instance.Initialize(form);
+                            WorkflowApplication.Default.Registration = registration;
+                            IWorkflowUIDocument document = DUIManager.Instance.CreateNewCanvas(typeof(SequentialWorkflowCanvas), new Obnevio.Workflow.Activities.Proxies.LfSequentialWorkflowProxy(), "Subscribed " + Guid.NewGuid().ToString("N"));
+                            var published = (Notifications.WorkflowPublishedNotification)new PublishWorkflowAction(document, PublishWorkflowActionFlags.HideResultPrompt).Invoke();
+                            return published.WorkflowObject.GetTerminationOptions().ProcessEmails;
+                        }
+                    }
+                    finally
+                    {
+                        host.Close();
+                    }
+                }
+            }
+
             // Publishing a business process whose name a live process of another source (a forms server) holds in the
             // repository asks first; answered Yes, the process is taken over (its source becomes this server) and the
             // workflow is published.
@@ -421,6 +450,12 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
             Assert.Equal(ids[0], ids[1]);
             Assert.Equal(ids[0], ids[2]);
             Assert.Equal(ids[3] + 1, ids[4]);
+        }
+
+        [Fact]
+        public void PublishingFromTheDesignerSubscribesThePublisherToTerminationEmails()
+        {
+            Assert.Equal("designer@localhost", ManagementHost.InServerDomain<IsolatedRun>("Subscribe").PublishSubscribingThePublisher());
         }
 
         [Fact]
