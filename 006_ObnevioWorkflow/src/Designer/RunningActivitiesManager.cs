@@ -118,6 +118,8 @@ namespace Obnevio.Workflow.Designer
                     DUIManager.Instance.Items.Add(reportResultsUI);
                 }
                 reportResultsUI.ClearSearchResults();
+                activitiesReportRunning = true;
+                activitiesReportCompleted = false;
                 ThreadPool.QueueUserWorkItem(new WaitCallback(CompleteReport), data);
                 DUIManager.Instance.Form.Activate(reportResultsUI);
                 return true;
@@ -145,10 +147,7 @@ namespace Obnevio.Workflow.Designer
         /// <param name="state">The search criteria to run against the database.</param>
         private void CompleteReport(object state)
         {
-            // The flags are set on the worker thread when it starts, not when the work item is
-            // queued.
-            activitiesReportRunning = true;
-            activitiesReportCompleted = false;
+            // The flags are set by RunActivitiesReport before the work item is queued.
             try
             {
                 BaseProject.SetThreadCulture();
@@ -221,6 +220,10 @@ namespace Obnevio.Workflow.Designer
                         if (DateTime.UtcNow - lastUiUpdate >= updateDelta && activitiesReportRunning)
                         {
                             reportResultsUI.UpdateResults(activitiesToAddInOrder, resultsUpdated);
+                            lock (resultsLock)
+                            {
+                                currentResults.AddRange(activitiesToAddInOrder);
+                            }
                             activitiesToAddInOrder.Clear();
                             resultsUpdated.Clear();
                             lastUiUpdate = DateTime.UtcNow;
