@@ -91,7 +91,7 @@ namespace Obnevio.Workflow.Designer.Scripting
                                     // Only unescaped quotes up to the caret are counted. An odd
                                     // count means the quote at the caret opens a string, so the
                                     // caret is inside quotes; an even count means it closes one.
-                                    for (int i = 0; i <= curCol; i++)
+                                    for (int i = 0; i <= Math.Min(curCol, curPos); i++)
                                     {
                                         if (curLine[i] == '\"')
                                         {
