@@ -274,5 +274,32 @@ namespace Obnevio.Workflow.Tests.Designer
             Assert.True(step.ScriptTokens.Last().GlobalToken);
             Assert.False(step.ScriptTokens.ElementAt(1).GlobalToken);
         }
+
+        // A token that two of the step's scripts set is detected once.
+        [Fact]
+        public void ATokenSetByTwoScriptsIsDetectedOnce()
+        {
+            var root = new LfSequentialWorkflowProxy { DisplayName = "Orders" };
+            var workflow = new SequentialWorkflowCanvas(root);
+            var step = new ScriptingActivityProxy { DisplayName = "Check order" };
+            root.AddChild(step);
+            IScriptDocument script = step.CurrentScriptFolder.Documents.Single();
+            script.Code = script.Code.Insert(script.Code.IndexOf('{', script.Code.IndexOf("void Execute()")) + 1, "SetTokenValue(\"Approved\", true);");
+
+            using (var projects = new ScriptStudioProjectManager())
+            using (var window = new ScriptTokenRegistration())
+            {
+                IScriptProject project = root.ScriptProjects[step.Language];
+                projects.AddItem(null, project, -1);
+                projects.AddItem(project, step.CurrentScriptFolder, -1);
+                projects.AddItem(step.CurrentScriptFolder, script.Clone(), -1);
+                ScriptManager.Instance.ProjectManager = projects;
+                window.SetContext(step, new Token[0]);
+                window.Tokens = new ScriptToken[0];
+
+                window.AutoDetectTokens();
+                Assert.Equal(new[] { "Approved" }, window.Tokens.Select(token => token.Name));
+            }
+        }
     }
 }

@@ -200,6 +200,7 @@ namespace Obnevio.Workflow.Designer.Scripting
               }
 
               SetTokenOnRow(token, null);
+              existingTokens.Add(token.Name);
             }
           }
         }
