@@ -80,7 +80,7 @@ namespace Obnevio.Workflow.Designer.Scripting
 
 					bool valueChanged = false;
 
-					if (cmp1 != null && cmp2 != null)
+					if (cmp1 != null && cmp2 != null && cmp1.GetType() == cmp2.GetType())
 					{
 						valueChanged = cmp1.CompareTo(cmp2) != 0;
 					}
