@@ -93,8 +93,8 @@ namespace Obnevio.Workflow.Designer.UI
 
         protected override void Dispose(bool disposing)
         {
-            // Frees the bitmap built in the constructor, whether or not disposing is true.
-            if (uxIcon != null)
+            // Frees the bitmap built in the constructor when disposing is true.
+            if (disposing && uxIcon != null)
             {
                 if (uxIcon.Image != null)
                 {
