@@ -179,10 +179,10 @@ namespace Obnevio.Workflow.Designer.UI
                 this.Title = title;
                 DetailsControl.Text = title;
             }
-            else
+            else if (context.Instance != null)
             {
-                // When there is no usable starting entry, the workflow name is used. This line
-                // reads context.Instance before the null check below.
+                // When there is no usable starting entry, the workflow name of the instance is
+                // used.
                 this.Title = context.Instance.WorkflowName;
                 DetailsControl.Text = context.Instance.WorkflowName;
             }
@@ -297,6 +297,7 @@ namespace Obnevio.Workflow.Designer.UI
             SetProgressText(CommonWorkflowStrings.LoadingDotDotDot);
             
             Obnevio.Workflow.UI.Search.SearchDetailsContext searchDetailsContext = null;
+            bool loadFailed = false;
 
             try
             {                
@@ -534,13 +535,17 @@ namespace Obnevio.Workflow.Designer.UI
             }
             catch (Exception ex)
             {
+                loadFailed = true;
                 this.SetLoadingError(ex);
             }
             finally
             {
-                // The finally block hides the panel on success and on error, and also after the
-                // early return for a missing instance.
-                SetLoadingPanelVisible(false);  
+                // The finally block hides the panel on success and after the early return for a
+                // missing instance; on error it stays visible to show the error link.
+                if (!loadFailed)
+                {
+                    SetLoadingPanelVisible(false);
+                }
             }
         }
 
