@@ -426,10 +426,10 @@ namespace Obnevio.Workflow.Designer.UI
             tbiTracking.ItemType = LfToolbarItemType.Toggle;
             toolbarItems.Add(tbiTracking);
 
-            // ApplicationData is joined to the file name by plain string concatenation, with no
-            // separator added.
-            string toolbarState = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) +
-                                        "Obnevio\\WorkflowDesigner.xml";
+            // ApplicationData is joined to the file name with Path.Combine, which adds the
+            // separator.
+            string toolbarState = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
+                                        "Obnevio\\WorkflowDesigner.xml");
 
             if (File.Exists(toolbarState))
             {

@@ -48,7 +48,7 @@ namespace Obnevio.Workflow.Designer.UI
     {
       // The old toolbox file always ends in the default toolbox, both when it is missing and when
       // it cannot be read. Returns true only when it was read without error.
-      var filePath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"Obnevio\WorkflowDesignerToolbox.xml";
+      var filePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), @"Obnevio\WorkflowDesignerToolbox.xml");
       if (File.Exists(filePath))
       {
         try
@@ -103,7 +103,7 @@ namespace Obnevio.Workflow.Designer.UI
     public static bool LoadDesignerFileOld()
     {
       bool success = false;
-      string filePath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"Obnevio\WorkflowDesigner.xml";
+      string filePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), @"Obnevio\WorkflowDesigner.xml");
       if (File.Exists(filePath))
       {
         try
@@ -380,7 +380,7 @@ namespace Obnevio.Workflow.Designer.UI
     /// </summary>
     public static bool LoadFormPositionOld()
     {
-      string filePath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"Obnevio\WorkflowDesignerSettings.xml";
+      string filePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), @"Obnevio\WorkflowDesignerSettings.xml");
       if (File.Exists(filePath))
       {
         try
