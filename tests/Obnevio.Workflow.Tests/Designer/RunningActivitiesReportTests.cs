@@ -48,5 +48,31 @@ namespace Obnevio.Workflow.Tests.Designer
                 }
             }
         }
+
+        // Versions the search reports later, the first workflow's versions shown: each workflow's rows are its versions, once.
+        [Fact]
+        public void VersionsReportedLaterReplaceTheWorkflowsVersionRows()
+        {
+            WFSettings.Current = WFSettings.Current ?? new WFSettings();
+            using (MainForm form = new MainForm())
+            {
+                DUIManager.Instance.Initialize(form);
+                var results = new DUIRunningActivitiesResults(new RunningActivitiesManager { CurrentSearch = new SearchFilterOptions() });
+                DUIManager.Instance.Items.Add(results);
+                var invoices = new WorkflowReportCollection(new RunningActivitiesResult(new RunningActivityFullData { Id = 7, Name = "Invoices", Version = 1, Count = 1 }));
+                invoices.AddResult(new RunningActivitiesResult(new RunningActivityFullData { Id = 7, Name = "Invoices", Version = 2, Count = 1 }));
+                var orders = new WorkflowReportCollection(new RunningActivitiesResult(new RunningActivityFullData { Id = 8, Name = "Orders", Version = 1, Count = 1 }));
+                results.UpdateResults(new List<WorkflowReportCollection> { invoices, orders }, new List<WorkflowReportCollection>());
+                var grid = results.Controls.OfType<Obnevio.UI.TreeGridView>().Single();
+                grid.Nodes[0].Expand();
+
+                invoices.AddResult(new RunningActivitiesResult(new RunningActivityFullData { Id = 7, Name = "Invoices", Version = 3, Count = 1 }));
+                orders.AddResult(new RunningActivitiesResult(new RunningActivityFullData { Id = 8, Name = "Orders", Version = 2, Count = 1 }));
+                results.UpdateResults(new List<WorkflowReportCollection>(), new List<WorkflowReportCollection> { invoices, orders });
+
+                Assert.Equal(new[] { 1, 2, 3 }, grid.Nodes[0].Nodes.Select(row => ((RunningActivitiesResult)row.Tag).Version));
+                Assert.Equal(new[] { 1, 2 }, grid.Nodes[1].Nodes.Select(row => ((RunningActivitiesResult)row.Tag).Version));
+            }
+        }
     }
 }

@@ -132,11 +132,11 @@ namespace Obnevio.Workflow.Designer.UI
             foreach (var modifiedNode in modifiedNodes)
             {
 
-                // Rows are matched by the Id of the WorkflowReportCollection stored in Tag; a row
-                // whose Tag holds another type would make the cast yield null and throw here. When
+                // Rows are matched by the Id of the WorkflowReportCollection stored in Tag; rows
+                // whose Tag holds another type are skipped. When
                 // no row matches, UpdateRow receives null and does nothing.
                 var row = this.uxResults.Rows.Cast<TreeGridViewRow>().
-                    FirstOrDefault(x => x.Tag != null && (x.Tag as WorkflowReportCollection).Id == modifiedNode.Id);
+                    FirstOrDefault(x => x.Tag is WorkflowReportCollection collection && collection.Id == modifiedNode.Id);
                 this.UpdateRow(modifiedNode, row);
             }
             BaseProject.SetStatusMessage();
@@ -225,9 +225,8 @@ namespace Obnevio.Workflow.Designer.UI
         }
 
         /// <summary>
-        /// Overwrites the parent row's totals and appends child rows for every result in the
-        /// collection; existing children are not removed first, so each call adds
-        /// modifiedNode.Results.Count more rows.
+        /// Overwrites the parent row's totals and replaces its child rows with one row for every
+        /// result in the collection.
         /// </summary>
         private void UpdateRow(WorkflowReportCollection modifiedNode, TreeGridViewRow row)
         {
@@ -240,6 +239,7 @@ namespace Obnevio.Workflow.Designer.UI
                 this.uxResults[this.uxColAvgTime.Index, row.Index].Value = modifiedNode.AverageTime;
                 this.uxResults[this.uxColMinTime.Index, row.Index].Value = modifiedNode.MinTime;
                 this.uxResults[this.uxColMaxTime.Index, row.Index].Value = modifiedNode.MaxTime;
+                row.Nodes.Clear();
                 foreach (RunningActivitiesResult processInstanceDescriptorExtended in modifiedNode.Results)
                 {
                     AddRow(row.Nodes, processInstanceDescriptorExtended).Tag = processInstanceDescriptorExtended;
@@ -410,8 +410,7 @@ namespace Obnevio.Workflow.Designer.UI
         }
 
         /// <summary>
-        /// Shows the selected row's grid index plus one; for a child row this is its position among
-        /// all rows, not its root number.
+        /// Shows the 1-based number of the root that owns the selected row.
         /// </summary>
         private void UpdateResultTextBox()
         {
@@ -423,7 +422,7 @@ namespace Obnevio.Workflow.Designer.UI
                 }
                 else
                 {
-                    this.pageTextBox.Text = (this.uxResults.SelectedRows[0].Index + 1).ToString();
+                    this.pageTextBox.Text = (this.GetSelectedRootIndex() + 1).ToString();
                 }
             }
             else
