@@ -523,10 +523,9 @@ namespace Obnevio.Workflow.Designer.UI
                 }
 
                 int indexNext;
-                // Skips entries that are not workflow documents. Adding Count before the modulo
-                // keeps a backward index non-negative: with 3 documents and index -1, the result
-                // is (-1 + 3) % 3 = 2. The loop only ends if at least one entry is a workflow
-                // document.
+                // Skips entries that are not workflow documents. Stepping back from index 0 or -1
+                // wraps to the last index: with 3 documents and index -1, the result is 2. The
+                // loop only ends if at least one entry is a workflow document.
                 do
                 {
                     if (forward)
@@ -536,7 +535,7 @@ namespace Obnevio.Workflow.Designer.UI
                     }
                     else
                     {
-                        currentIndex--;
+                        currentIndex = (currentIndex <= 0 ? docs.Count : currentIndex) - 1;
                         indexNext = (currentIndex + docs.Count) % docs.Count;
                     }
                 } while (!(docs[indexNext] is IWorkflowUIDocument));
