@@ -1085,7 +1085,7 @@ namespace Obnevio.Workflow.Designer.UI.Publishing
                 case ConditionStartingRuleTrigger.Signature:
                     this.uxUseOtherEntry.Text = string.Format("{0} {1}", Obnevio.Workflow.UI.StartingRuleUtil.UseOtherEntry, Obnevio.Workflow.UI.StartingRuleUtil.EntryFolder);
                     this.uxOtherEntry.Visible = false;
-                    if ((defaultEntry != ConditionStartingRuleTarget.Default) || (defaultEntry != ConditionStartingRuleTarget.CurrentEntry))
+                    if ((defaultEntry != ConditionStartingRuleTarget.Default) && (defaultEntry != ConditionStartingRuleTarget.CurrentEntry))
                     {
                         defaultEntry = ConditionStartingRuleTarget.Default;
                     }
