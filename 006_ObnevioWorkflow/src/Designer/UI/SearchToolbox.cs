@@ -434,6 +434,7 @@ namespace Obnevio.Workflow.Designer.UI {
                 // either case the panel-wide Include Running / Include Completed choice applies
                 // instead.
                 if (searchOptions.ArchivalStatus == null || searchOptions.Statuses == null) {
+                    searchOptions = searchOptions.Clone();
                     searchOptions.ArchivalStatus = SearchManager.Instance.ArchiveStatus;
                 }
 
@@ -1092,8 +1093,8 @@ namespace Obnevio.Workflow.Designer.UI {
                             try {
                                 Guid id = Obnevio.Serialization.XmlUtility.GetAttributeAsGuid(reader, "ID");
                                 this.sortOrder.Add(id);
-                                reader.Read();
                             } catch { }
+                            reader.Read();
                         }
                         reader.ReadEndElement();
                     }
