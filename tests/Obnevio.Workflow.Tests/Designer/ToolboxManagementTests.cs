@@ -42,5 +42,35 @@ namespace Obnevio.Workflow.Tests.Designer
             IToolboxItem added = toolbox.GetItemRepresentingDataKey(other.DataKey);
             Assert.Equal(other.DisplayName, added.Name);
         }
+
+        // An assembly imported again (it is listed already) and then removed is gone from the toolbox's assemblies on apply.
+        [Fact]
+        public void AnAssemblyImportedAgainThenRemovedIsGoneOnApply()
+        {
+            WFSettings.Current = WFSettings.Current ?? new WFSettings();
+            var toolbox = new ActivityToolbox();
+            var delete = new ActivityTypeInfo(typeof(DeleteEntryActivityProxy));
+            toolbox.RegisterActivityTypeInfo(delete);
+            toolbox.RestoreDefault(false);
+            AssemblyName assembly = typeof(DeleteEntryActivityProxy).Assembly.GetName();
+            var assemblies = new List<AssemblyName> { assembly };
+            using (var dialog = new ToolboxManagementDialog())
+            using (var user = new Timer { Interval = 200 })
+            {
+                dialog.Show();
+                dialog.Initialize(toolbox, assemblies.AsReadOnly(), new ReadOnlyDictionary<string, ActivityTypeInfo>(new Dictionary<string, ActivityTypeInfo> { { delete.DataKey, delete } }), new List<AssemblyName>().AsReadOnly());
+                typeof(ToolboxManagementDialog).GetMethod("ImportAssembly", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dialog, new object[] { assembly, new System.Text.StringBuilder() });
+                var rows = (ListView)typeof(ToolboxManagementDialog).GetField("uxAssemblies", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+                foreach (ListViewItem row in rows.Items)
+                    row.Selected = row.Tag != null;
+                // The user answers Yes to the warning about removing it.
+                user.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList().ForEach(f => f.DialogResult = DialogResult.Yes);
+                user.Start();
+                typeof(ToolboxManagementDialog).GetMethod("Remove_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dialog, new object[] { null, System.EventArgs.Empty });
+                dialog.ApplyChanges(toolbox, assemblies);
+                dialog.Close();
+            }
+            Assert.Empty(assemblies);
+        }
     }
 }

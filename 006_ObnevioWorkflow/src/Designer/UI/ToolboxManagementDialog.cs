@@ -856,6 +856,7 @@ namespace Obnevio.Workflow.Designer.UI
                     // An assembly imported in this session and then removed is neither added nor
                     // left listed.
                     assembliesAdded.Remove(item);
+                    assembliesUpdated.Remove(item);
                 }
             }
 
