@@ -327,7 +327,15 @@ namespace Obnevio.Workflow.Designer.UI
                 // CellEndEdit.
                 if (linkedObject.Properties.WindowsAuthentication)
                 {
-                    importer.CheckLinkedObjectAuthentication(linkedObject);
+                    try
+                    {
+                        importer.CheckLinkedObjectAuthentication(linkedObject);
+                    }
+                    catch (Exception ex)
+                    {
+                        BaseProject.ShowErrorMessage(ex, true);
+                        linkedObject.Properties.AuthenticationError = ex.Message;
+                    }
                 }
                 UpdatePasswordErrors();
             }
