@@ -433,8 +433,8 @@ namespace Obnevio.Workflow.UI.Search
                     using (WorkflowConnection.CreateDefaultConnection())
                     {
                         this.WorkflowServerIssue = false;
-                        new QueueNotificationAction(new ConnectionHealthNotification(true));
-                        action.BeginInvoke();
+                        QueueNotificationAction notification = new QueueNotificationAction(new ConnectionHealthNotification(true));
+                        notification.BeginInvoke();
                     }
                 }
             }
