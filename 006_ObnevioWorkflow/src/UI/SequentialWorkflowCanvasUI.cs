@@ -216,8 +216,8 @@ namespace Obnevio.Workflow.UI
                 // If this Activity specified a word wrap width, respect it both vertically and horizontally. Otherwise, take a default text width and vertical word wrap.
                 int punLayoutDescriptionWidth = this.MaxDescriptionWidth.HasValue ? this.MaxDescriptionWidth.Value : WFSettings.Current.DefaultMaxDescriptionSummaryWidth;
                 // int.MaxValue means no wrap width is set, so lines are shortened by the summary
-                // rule instead of being scaled. Note that the measurement below always uses the
-                // canvas width and does not use punLayoutDescriptionWidth.
+                // rule instead of being scaled. The measurement below wraps at the smaller of
+                // punLayoutDescriptionWidth and the padded canvas width.
                 if (punLayoutDescriptionWidth == int.MaxValue)
                 {
                     description = ActivityDescription.EnforceSummaryLineLength(description);
@@ -228,8 +228,8 @@ namespace Obnevio.Workflow.UI
                 }
 
                 // The unbounded height lets the text grow downward as far as wrapping at the
-                // padded canvas width requires.
-                Size descriptionSize = this.MeasureText(description, new Size(width - this.Padding.Horizontal, Int32.MaxValue), this.DescriptionFlags);
+                // wrap width requires.
+                Size descriptionSize = this.MeasureText(description, new Size(Math.Min(punLayoutDescriptionWidth, width - this.Padding.Horizontal), Int32.MaxValue), this.DescriptionFlags);
 
                 // Always centers the description
                 int descriptionX = (int)Math.Ceiling((width - descriptionSize.Width) / 2.0) - 1;
