@@ -94,8 +94,14 @@ namespace Obnevio.Connection.Lfso.LFSO80
                 }
                 // The volume change is made only between LockObject and UnlockObject.
                 this.LFSO.LockObject((LFSO80Lib.Lock_Type)1);
-                this.LFSO.Volume = newVolume;
-                this.LFSO.UnlockObject();
+                try
+                {
+                    this.LFSO.Volume = newVolume;
+                }
+                finally
+                {
+                    this.LFSO.UnlockObject();
+                }
             }
             catch (Exception ex)
             {
