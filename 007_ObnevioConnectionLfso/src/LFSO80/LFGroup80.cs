@@ -39,8 +39,7 @@ namespace Obnevio.Connection.Lfso.LFSO80
 
 		public ICollection<ILFSecurableTrustee> RetrieveDomainAccounts(RetrieveDomainAccountOption option)
 		{
-			// AllUsers sets the recursive flag and DirectUsersAndGroups sets includeGroup, but the
-			// helper reads neither flag.
+			// AllUsers sets the recursive flag and DirectUsersAndGroups sets includeGroup.
 			return ProcessDomainAccounts(this.Connection, (LFSO80Lib.ILFLinkedDomainAccountCollection)LFSO.LinkedDomainAccounts, option == RetrieveDomainAccountOption.AllUsers, option == RetrieveDomainAccountOption.DirectUsersAndGroups);
 		}
 
@@ -72,10 +71,23 @@ namespace Obnevio.Connection.Lfso.LFSO80
 				if (nameGuard.Add(accountName))
 				{
 					ILFSecurableTrustee trustee = connection.Repository.LookupDomainAccount(accountName);
-					// Only users go into the list; groups are looked up and then dropped.
+					// Users always go into the list; groups go in when includeGroup is set and are
+					// expanded when recursive is set.
 					if (trustee.IsUser)
 					{
 						returnList.Add(trustee);
+					}
+					else
+					{
+						if (includeGroup)
+						{
+							returnList.Add(trustee);
+						}
+						LFGroup80 group = trustee as LFGroup80;
+						if (recursive && group != null)
+						{
+							ProcessDomainAccounts(connection, (LFSO80Lib.ILFLinkedDomainAccountCollection)group.LFSO.LinkedDomainAccounts, recursive, includeGroup, returnList, nameGuard);
+						}
 					}
 				}
 			}
