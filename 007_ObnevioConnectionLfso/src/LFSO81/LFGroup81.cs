@@ -87,6 +87,15 @@ namespace Obnevio.Connection.Lfso.LFSO81
                             {
                                 returnList.Add(LFSecurableTrustee81.CreateTrustee(member, connection));
                             }
+
+                            if (recursive)
+                            {
+                                LFSO81Lib.ILFGroup subGroup = member as LFSO81Lib.ILFGroup;
+                                if (subGroup != null)
+                                {
+                                    ProcessDomainAccounts(connection, subGroup.LinkedDomainAccountsEx, recursive, includeGroup, returnList, nameGuard);
+                                }
+                            }
                         }
                     }
                 }
