@@ -65,7 +65,7 @@ namespace Obnevio.Connection.Lfso.LFSO81
             // Releases the native task first and then the base object. The disposing flag is not
             // consulted, so both run on every call.
             LFSO.Dispose();
-            base.Dispose();
+            base.Dispose(disposing);
         }
 
         /// <summary>
