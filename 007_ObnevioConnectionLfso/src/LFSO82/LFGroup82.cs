@@ -94,6 +94,10 @@ namespace Obnevio.Connection.Lfso.LFSO82
                     {
                         returnList.Add(LFSecurableTrustee82.CreateTrustee(lfTrustee, connection));
                     }
+                    if (recursive && lfTrustee is LFSO82Lib.ILFGroup)
+                    {
+                        ProcessDomainAccounts(connection, ((LFSO82Lib.ILFGroup)lfTrustee).LinkedDomainAccountsEx, recursive, includeGroup, returnList, nameGuard);
+                    }
                 }
             }
 
