@@ -80,7 +80,7 @@ namespace Obnevio.Connection.Lfso.LFSO82
         protected override void Dispose(bool disposing)
         {
             LFSO.Dispose();
-            this.Dispose();
+            base.Dispose(disposing);
         }
 
         /// <summary>

@@ -80,8 +80,8 @@ namespace Obnevio.Connection.Lfso.LFSO90
 		protected override void Dispose(bool disposing)
 		{
 			this.LFSO.Dispose();
-			// Disposes the COM object first, then calls the parameterless Dispose of this object.
-			this.Dispose();
+			// Disposes the COM object first, then the base object.
+			base.Dispose(disposing);
 		}
 		public override void CreateLogFile(string filePath)
 		{
