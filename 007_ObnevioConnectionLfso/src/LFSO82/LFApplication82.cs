@@ -142,7 +142,7 @@ namespace Obnevio.Connection.Lfso.LFSO82
             string serverVersion = server.Version;
             string pattern = @"Server (\d+)\.(\d+)";
             Match regexMatch = Regex.Match(serverVersion, pattern, RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
-            if (regexMatch != null && regexMatch.Groups.Count == 3)
+            if (regexMatch != null && regexMatch.Success && regexMatch.Groups.Count == 3)
             {
                 serverVersion = string.Format("{0}.{1}", regexMatch.Groups[1], regexMatch.Groups[2]);
                 Version ver = new Version(serverVersion);

@@ -145,14 +145,14 @@ namespace Obnevio.Connection.Lfso.LFSO83
             string serverVersion = server.Version;
             string pattern = @"Server (\d+)\.(\d+)";
             Match m = Regex.Match(serverVersion, pattern, RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
-            // A failed match still has three groups, so a version text without that pattern
-            // reaches new Version with empty parts and throws.
-            if (m != null && m.Groups.Count == 3)
+            // A failed match still has three groups, so success is checked before the parts are
+            // used.
+            if (m != null && m.Success && m.Groups.Count == 3)
             {
                 serverVersion = string.Format("{0}.{1}", m.Groups[1], m.Groups[2]);
                 return new Version(serverVersion);
             }
-            // Only reached if the regex result lacks exactly three groups.
+            // Reached when the version text does not match the pattern.
             return new Version(8, 0, 0, 0);
         }
     }

@@ -194,9 +194,9 @@ namespace Obnevio.Connection
                 string versionPattern = @"Server (\d+)\.(\d+)";
                 System.Text.RegularExpressions.Match versionMatch = System.Text.RegularExpressions.Regex.Match(versionString, versionPattern, System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.CultureInvariant);
 
-                // Match never returns null. When there is no match, Groups.Count is still 3 and
-                // the groups are empty, so new Version would throw rather than reach the fallback.
-                if (versionMatch != null && versionMatch.Groups.Count == 3)
+                // Match never returns null. When there is no match, Groups.Count is still 3, so
+                // success is checked before the parts are used.
+                if (versionMatch != null && versionMatch.Success && versionMatch.Groups.Count == 3)
                 {
                     versionString = string.Format("{0}.{1}", versionMatch.Groups[1], versionMatch.Groups[2]);
                     return new Version(versionString);
