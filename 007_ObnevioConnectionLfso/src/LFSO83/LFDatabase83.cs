@@ -454,11 +454,11 @@ namespace Obnevio.Connection.Lfso.LFSO83
 
                     switch (status)
                     {
+                        // As in the listing search, an initializing status just polls again.
+                        case LFSO83Lib.Search_Status.SEARCH_INITIALIZING:
+                            break;
                         case LFSO83Lib.Search_Status.SEARCH_TERMINATED:
                         case LFSO83Lib.Search_Status.SEARCH_TIMEOUT:
-                        // Unlike the listing search, an initializing status ends enumeration with
-                        // no results instead of polling again.
-                        case LFSO83Lib.Search_Status.SEARCH_INITIALIZING:
                             // The search is not running, so stop without results.
                             yield break;
                         case LFSO83Lib.Search_Status.SEARCH_ERROR:
