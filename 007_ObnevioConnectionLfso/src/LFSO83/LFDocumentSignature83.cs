@@ -124,10 +124,10 @@ namespace Obnevio.Connection.Lfso.LFSO83
         public override bool EnsureCertificateIsInStore(System.Security.Cryptography.X509Certificates.X509Store certificateStore)
         {
             string thumbprint = SigningCertificateThumbprint;
-            // The final argument limits the search to valid certificates, so an invalid copy
-            // already in the store is not counted and a copy is fetched and added.
+            // The final argument does not limit the search to valid certificates, so any copy
+            // already in the store is counted whether or not its chain is valid.
             System.Security.Cryptography.X509Certificates.X509Certificate2Collection certs =
-                certificateStore.Certificates.Find(System.Security.Cryptography.X509Certificates.X509FindType.FindByThumbprint, thumbprint, true);
+                certificateStore.Certificates.Find(System.Security.Cryptography.X509Certificates.X509FindType.FindByThumbprint, thumbprint, false);
             if (certs.Count == 0)
             {
                 // Fetches the certificate by the same thumbprint from the repository's own

@@ -163,9 +163,8 @@ namespace Obnevio.Connection.Lfso.LFSO90
         public override bool EnsureCertificateIsInStore(X509Store certificateStore)
         {
             string thumbprint = SigningCertificateThumbprint;
-            // The final true argument means only certificates that pass validation count as found.
-            // An invalid certificate that is already in the store is fetched and added again.
-            X509Certificate2Collection certs = certificateStore.Certificates.Find(X509FindType.FindByThumbprint, thumbprint, true);
+            // The final false argument counts any copy already in the store, valid or not.
+            X509Certificate2Collection certs = certificateStore.Certificates.Find(X509FindType.FindByThumbprint, thumbprint, false);
 
             if (certs.Count == 0)
             {
@@ -176,8 +175,8 @@ namespace Obnevio.Connection.Lfso.LFSO90
                 byte[] certData = (byte[])lfsoCert.RawData;
                 X509Certificate2 cert = new X509Certificate2(certData);
                 certificateStore.Add(cert);
-                // True means the store was changed; false means a valid matching certificate was
-                // already there.
+                // True means the store was changed; false means a matching certificate was already
+                // there.
                 return true;
             }
             return false;
