@@ -101,11 +101,15 @@ namespace Obnevio.Connection.Lfso.LFSO83
 					}
 					else if (includeGroup || recursive)
 					{
-						// With recursive set but includeGroup clear, a group is not added here and
-						// its members are not read, so only direct users come back.
+						// With recursive set but includeGroup clear, a group is not added here but
+						// its members are read, so users of nested groups come back too.
 						if (includeGroup)
 						{
 							returnList.Add(LFSecurableTrustee83.CreateTrustee(trustee, connection));
+						}
+						if (recursive && trustee is LFSO83Lib.ILFGroup)
+						{
+							LFGroup83.ProcessDomainAccounts(connection, ((LFSO83Lib.ILFGroup)trustee).LinkedDomainAccountsEx, recursive, includeGroup, returnList, nameGuard);
 						}
 					}
 				}
