@@ -39,17 +39,17 @@ namespace Obnevio.Connection.Lfso.LFSO90
 
         public override DateTime Created
         {
-            get { return Created; }
+            get { return LFSO.Created; }
         }
 
         public override string CreatorName
         {
-            get { return CreatorName; }
+            get { return LFSO.CreatorName; }
         }
 
         public override string CreatorSID
         {
-            get { return CreatorSID; }
+            get { return LFSO.CreatorSID; }
         }
 
         public override int ID
