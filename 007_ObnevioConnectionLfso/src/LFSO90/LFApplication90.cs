@@ -138,7 +138,7 @@ namespace Obnevio.Connection.Lfso.LFSO90
             // Reads major and minor from text such as "Server 9.1 ...", which gives version 9.1.
             string regexPattern = "Server (\\d+)\\.(\\d+)";
             Match versionMatches = Regex.Match(serverVersion, regexPattern, RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
-            if (versionMatches != null && versionMatches.Groups.Count == 3)
+            if (versionMatches != null && versionMatches.Success && versionMatches.Groups.Count == 3)
             {
                 serverVersion = String.Format("{0}.{1}", versionMatches.Groups[1], versionMatches.Groups[2]);
                 Version version = new Version(serverVersion);
