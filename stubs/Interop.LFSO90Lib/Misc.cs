@@ -449,6 +449,8 @@ namespace LFSO90Lib
         public void DeleteProcessByID(int id) { Repository r = Repo; using (r.Change()) r.BusinessProcesses.RemoveAll(p => p.Id == id); }
         public ILFBusinessProcessEntity LookupEntityByID(long id) => E.FirstOrDefault(p => p.ID == id) ?? throw new RepositoryError(ErrorCodes.EntryNotFound, "Entity not found: " + id);
         public void DeleteEntityByID(long id, int flags) { Repository r = Repo; using (r.Change()) r.BusinessProcessEntities.RemoveAll(e => e.Id == id); }
+        /// <summary>Removes the entities tied to an entry; gives how many there were.</summary>
+        public int DeleteEntitiesByEntryID(int entryId) { Repository r = Repo; using (r.Change()) return r.BusinessProcessEntities.RemoveAll(e => e.EntryIds.Contains(entryId)); }
         public ILFCollection GetEntitiesByEntryID(int entryId) => new ILFCollection(E.Where(x => ((int[])x.AssociatedEntryIDs).Contains(entryId)).Cast<object>());
         public ILFCollection GetEntitiesByParentID(long parentId) => new ILFCollection(E.Where(x => x.ParentEntityID != null && Convert.ToInt64(x.ParentEntityID) == parentId).Cast<object>());
         public ILFCollection GetEntitiesBySource(string sourceId) => new ILFCollection(E.Where(x => x.SourceID == sourceId).Cast<object>());

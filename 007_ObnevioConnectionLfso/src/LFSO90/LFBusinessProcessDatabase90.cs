@@ -66,7 +66,7 @@ namespace Obnevio.Connection.Lfso.LFSO90
 
         public override int DeleteEntitiesByEntryId(int id)
         {
-            return DeleteEntitiesByEntryId(id);
+            return LFSO.DeleteEntitiesByEntryID(id);
         }
 
         /// <summary>
