@@ -38,9 +38,8 @@ namespace Obnevio.Connection.Lfso.LFSO90
 
         public override void RemoveCertificate(LFX509Certificate certificate)
         {
-            // The common-layer object is cast directly to the library certificate type, so this
-            // throws unless the object passed in is that library type itself.
-            LFSO90Lib.LFX509Certificate lfsoCert = (LFSO90Lib.LFX509Certificate)(object)certificate;
+            // The library certificate is taken from the common-layer wrapper's backing object.
+            LFSO90Lib.LFX509Certificate lfsoCert = (LFSO90Lib.LFX509Certificate)certificate.BackingObject;
             this.Store.RemoveCertificate(lfsoCert);
         }
 
