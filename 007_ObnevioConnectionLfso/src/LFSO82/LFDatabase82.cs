@@ -184,6 +184,7 @@ namespace Obnevio.Connection.Lfso.LFSO82
                     searchBriefcase.FullTextSearchLimit = options.FullTextSearchLimit;
                 if (options.Timeout > 0)
                     searchBriefcase.Timeout = options.Timeout;
+                searchBriefcase.EnableStemming = options.EnableStemming;
                 searchBriefcase.IncludeShortcut = options.IncludeShortcuts;
                 searchBriefcase.Fuzzy = Enum82.ParseFuzzyType(options.FuzzyLevel);
                 // Only the percentage and letter-number levels carry a fuzzy value; other levels
@@ -341,7 +342,6 @@ namespace Obnevio.Connection.Lfso.LFSO82
                     search.Timeout = options.Timeout;
                 }
 
-                // Stemming is set only in the listing search; RunSearch leaves the server default.
                 search.EnableStemming = options.EnableStemming;
                 search.IncludeShortcut = options.IncludeShortcuts;
                 search.Fuzzy = Enum82.ParseFuzzyType(options.FuzzyLevel);

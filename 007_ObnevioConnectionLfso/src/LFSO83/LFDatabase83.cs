@@ -308,7 +308,6 @@ namespace Obnevio.Connection.Lfso.LFSO83
                     search.Timeout = options.Timeout;
                 }
 
-                // Stemming is set only in the listing search; RunSearch leaves the server default.
                 search.EnableStemming = options.EnableStemming;
                 search.IncludeShortcut = options.IncludeShortcuts;
                 search.Fuzzy = Enum83.ParseFuzzyType(options.FuzzyLevel);
@@ -422,6 +421,7 @@ namespace Obnevio.Connection.Lfso.LFSO83
                     search.Timeout = options.Timeout;
                 }
 
+                search.EnableStemming = options.EnableStemming;
                 search.IncludeShortcut = options.IncludeShortcuts;
                 search.Fuzzy = Enum83.ParseFuzzyType(options.FuzzyLevel);
                 switch (options.FuzzyLevel)

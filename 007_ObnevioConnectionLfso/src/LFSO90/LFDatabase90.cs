@@ -450,7 +450,7 @@ namespace Obnevio.Connection.Lfso.LFSO90
         /// <summary>
         /// Iterator: nothing, not even the search, runs until enumeration starts. The search is
         /// released only when enumeration finishes or the enumerator is disposed, so callers that
-        /// stop early must dispose it. Unlike RunSearchListing, EnableStemming is not applied here.
+        /// stop early must dispose it. As in RunSearchListing, EnableStemming is applied here.
         /// </summary>
         public override IEnumerable<ILFEntry> RunSearch(LFSearchOptions options, LFSearchProgress progress)
         {
@@ -480,6 +480,7 @@ namespace Obnevio.Connection.Lfso.LFSO90
                     search.Timeout = options.Timeout;
                 }
 
+                search.EnableStemming = options.EnableStemming;
                 search.IncludeShortcut = options.IncludeShortcuts;
                 search.Fuzzy = Enum90.ParseFuzzyType(options.FuzzyLevel);
 
