@@ -59,10 +59,14 @@ namespace Obnevio.Connection.Lfso.LFSO90
                         continue;
                     }
                     // This reduces to includeGroup, so groups are added only with that option and
-                    // are never expanded.
+                    // are expanded only when recursive is set.
                     if ((includeGroup || recursive) && includeGroup)
                     {
                         returnList.Add(LFSecurableTrustee90.CreateTrustee(trustee, connection));
+                    }
+                    if (recursive && trustee is LFSO90Lib.ILFGroup)
+                    {
+                        LFGroup90.ProcessDomainAccounts(connection, ((LFSO90Lib.ILFGroup)trustee).LinkedDomainAccountsEx, recursive, includeGroup, returnList, nameGuard);
                     }
                 }
             }
