@@ -140,9 +140,9 @@ namespace Obnevio.Connection.Lfso
                         toReturn.Append('\'');
                     }
                 }
-                if (escapeStar)
+                if (escapeStar && escapeAsString)
                 {
-                    // This replacement also runs when escapeAsString is false, although the
+                    // This replacement only runs when escapeAsString is true, as the
                     // parameter text says it needs escapeAsString.
                     toReturn.Replace("*", "%");
                 }
