@@ -224,6 +224,7 @@ namespace Obnevio.Connection
             {
                 if (Settings.Default.DefaultSharedConnection != value)
                 {
+                    Settings.Default.DefaultSharedConnection = value;
                     Settings.Default.Save();
                 }
             }
@@ -279,6 +280,7 @@ namespace Obnevio.Connection
                 {
                     builder.AppendFormat("{0};", error);
                 }
+                Settings.Default.DefaultErrorList = builder.ToString();
             }
         }
 
@@ -356,6 +358,7 @@ namespace Obnevio.Connection
             {
                 if (Settings.Default.DefaultUserName != value)
                 {
+                    Settings.Default.DefaultUserName = value;
                     Settings.Default.Save();
                 }
             }

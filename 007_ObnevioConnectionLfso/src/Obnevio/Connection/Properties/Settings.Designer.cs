@@ -50,11 +50,14 @@ namespace Obnevio.Connection.Properties {
         }
         
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("True")]
         public bool DefaultSharedConnection {
             get {
                 return ((bool)(this["DefaultSharedConnection"]));
+            }
+            set {
+                this["DefaultSharedConnection"] = value;
             }
         }
         
@@ -86,12 +89,15 @@ namespace Obnevio.Connection.Properties {
         }
         
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("780; 781; 784; 797; 9008; 9014; 9018; 9022; 9024;  9030; 9035; 9042; 9043; 9045; 9047; " +
             "9059; 9063; 9067; 9165; 9167; 9240")]
         public string DefaultErrorList {
             get {
                 return ((string)(this["DefaultErrorList"]));
+            }
+            set {
+                this["DefaultErrorList"] = value;
             }
         }
         
@@ -125,10 +131,13 @@ namespace Obnevio.Connection.Properties {
         
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("")]
-        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Configuration.UserScopedSettingAttribute()]
         public string DefaultUserName {
             get {
                 return ((string)(this["DefaultUserName"]));
+            }
+            set {
+                this["DefaultUserName"] = value;
             }
         }
     }
