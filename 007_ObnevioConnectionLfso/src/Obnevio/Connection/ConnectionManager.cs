@@ -652,8 +652,11 @@ namespace Obnevio.Connection
             newItem.ConnectionEx = CreateConnectionEx(connectionInformation);
 
             newItem.Information = connectionInformation;
-            // Added without cacheLock or the item lock.
-            instanceCache.Add(newItem);
+            // Added under the cacheLock write lock so concurrent adds and enumeration do not overlap.
+            using (WriteLock cacheRW = new WriteLock(cacheLock))
+            {
+                instanceCache.Add(newItem);
+            }
             return newItem.ConnectionEx;
         }
 
@@ -1029,8 +1032,11 @@ namespace Obnevio.Connection
                     if (updateModifyTime)
                     {
                         // The modified time is written to a shared dictionary while holding only a
-                        // read lock.
-                        modifiedTimes[cacheKey] = DateTime.UtcNow;
+                        // read lock, so writers among readers are serialized on the dictionary.
+                        lock (modifiedTimes)
+                        {
+                            modifiedTimes[cacheKey] = DateTime.UtcNow;
+                        }
                     }
 
                     return instanceCache != null;
