@@ -483,7 +483,7 @@ namespace Obnevio.Connection
         /// <returns>ConnectionInfo</returns>
         public ConnectionInfo ToConnectionInfo(string applicationName)
         {
-            ConnectionInfo ccReturn = new ConnectionInfo(this.Server, this.Repository, this.User, this.password, this.WindowsAuthentication, false);
+            ConnectionInfo ccReturn = new ConnectionInfo(this.Server, this.Repository, this.User, this.password, this.WindowsAuthentication, this.useSSL);
             ccReturn.AppName = applicationName;
             return ccReturn;
         }
@@ -496,7 +496,7 @@ namespace Obnevio.Connection
         /// <returns>ConnectionInfo</returns>
         public ConnectionInfo ToConnectionInfo(string applicationName, bool readOnly)
         {
-            ConnectionInfo ccReturn = new ConnectionInfo(this.Server, this.Repository, this.User, this.password, this.WindowsAuthentication, false);
+            ConnectionInfo ccReturn = new ConnectionInfo(this.Server, this.Repository, this.User, this.password, this.WindowsAuthentication, this.useSSL);
             ccReturn.AppName = applicationName;
             ccReturn.ReadOnly = readOnly;
             return ccReturn;
@@ -513,7 +513,7 @@ namespace Obnevio.Connection
         /// <returns><see cref="ConnectionInfo"/></returns>
         public ConnectionInfo ToConnectionInfo(string applicationName, bool readOnly, string instanceId)
         {
-            ConnectionInfo ccReturn = new ConnectionInfo(this.Server, this.Repository, this.User, this.password, this.WindowsAuthentication, false);
+            ConnectionInfo ccReturn = new ConnectionInfo(this.Server, this.Repository, this.User, this.password, this.WindowsAuthentication, this.useSSL);
             ccReturn.AppName = applicationName;
             ccReturn.ReadOnly = readOnly;
             ccReturn.SetInstanceId(instanceId);
