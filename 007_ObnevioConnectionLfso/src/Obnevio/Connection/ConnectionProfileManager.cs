@@ -437,7 +437,7 @@ namespace Obnevio.Connection
         /// <param name="profile"></param>
         public void UpdateSystemProfile(ConnectionProfile profile)
         {
-            UpdateProfile(changedSystemProfile, addedUserProfile, profile);
+            UpdateProfile(changedSystemProfile, addedSystemProfile, profile);
         }
         /// <summary>
         /// Updates a profile by swaping out current a profile to be updated with a new version
