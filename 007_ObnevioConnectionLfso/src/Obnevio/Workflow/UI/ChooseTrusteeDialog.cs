@@ -193,7 +193,10 @@ namespace Obnevio.Workflow.UI
                         for (int i = 1; i <= ldapAccounts.Count; i++)
                         {
                             ILFSecurableTrustee ithAccount = ldapAccounts[i];
-                            securableTrustees.Add(ithAccount);
+                            if (ithAccount.IsUser || this.ShowGroups)
+                            {
+                                securableTrustees.Add(ithAccount);
+                            }
                         }
                     }
                 }
@@ -204,8 +207,7 @@ namespace Obnevio.Workflow.UI
                     for (int i = 1; i <= domainAccounts.Count; i++)
                     {
                         ILFSecurableTrustee ithAccount = domainAccounts[i];
-                        // Domain groups appear only with ShowGroups, but LDAP accounts above are
-                        // added whatever ShowGroups is.
+                        // Domain groups appear only with ShowGroups, as LDAP groups above do.
                         if (ithAccount.IsUser || this.ShowGroups)
                         {
                             securableTrustees.Add(ithAccount);
