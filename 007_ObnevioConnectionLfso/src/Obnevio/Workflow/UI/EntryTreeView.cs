@@ -390,13 +390,13 @@ namespace Obnevio.Workflow.UI
 				for(int i = 1; i <= listing.RowCount; i++)
 				{
 					BrowsableTreeNode node = new BrowsableTreeNode();
+					ILFEntry eTmp = null;
 
 					try
 					{
 						LFEntryFlag flags = ( LFEntryFlag )listing.GetDatumByColType(i, LFColumnType.Flags);
 						LFEntryType type = ( LFEntryType )listing.GetDatumByColType(i, LFColumnType.EntryType);
 						node.EntryId = ( int )listing.GetDatumByColType(i, LFColumnType.Id);
-						ILFEntry eTmp = null;
 						try
 						{
 							eTmp = this.database.GetEntryById( node.EntryId );
@@ -478,6 +478,13 @@ namespace Obnevio.Workflow.UI
 						e.Data[ "Entry Name" ] = node.Text;
 
 						ExceptionHandler.DiagnosticException(e);
+					}
+					finally
+					{
+						if( eTmp != null )
+						{
+							eTmp.Dispose();
+						}
 					}
 				}
 			}
