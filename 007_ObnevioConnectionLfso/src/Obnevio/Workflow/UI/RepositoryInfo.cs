@@ -190,7 +190,7 @@ namespace Obnevio.Workflow.UI
         {
             // Tab and Shift do not count as editing, so tabbing into the box keeps the loaded
             // password.
-            if (e.KeyCode == Keys.Control || e.KeyCode == Keys.Shift || e.KeyCode == Keys.Tab)
+            if (e.KeyCode == Keys.ControlKey || e.KeyCode == Keys.ShiftKey || e.KeyCode == Keys.Tab)
             {
                 return;
             }
