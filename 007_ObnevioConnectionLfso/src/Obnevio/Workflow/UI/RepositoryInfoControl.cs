@@ -172,13 +172,13 @@ namespace Obnevio.Workflow.UI
         {
             if (profile == null)
             {
-                // For a null profile the fields are blanked, but the password kept from an earlier
-                // load stays in userPassword.
+                // For a null profile the fields are blanked, and the blank password box is used as
+                // the password rather than one kept from an earlier load.
                 uxServer.Text = string.Empty;
                 uxRepository.Text = string.Empty;
                 uxUser.Text = string.Empty;
                 uxPassword.Text = string.Empty;
-                hasPasswordBeenModified = false;
+                hasPasswordBeenModified = true;
                 return;
             }
 
@@ -380,8 +380,8 @@ namespace Obnevio.Workflow.UI
         private void ClearPassword(object sender, KeyEventArgs e)
         {
             // These keys never clear the password.
-            if (e.KeyCode == Keys.Control
-                || e.KeyCode == Keys.Shift
+            if (e.KeyCode == Keys.ControlKey
+                || e.KeyCode == Keys.ShiftKey
                 || e.KeyCode == Keys.Tab)
             {
                 return;
