@@ -11,8 +11,8 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
     internal class LFDocumentPagesRA : LFDocumentPages
     {
         /// <summary>
-        /// Marks are never cleared here, so they accumulate across repeated CopyMarkedPages and
-        /// MoveMarkedPages calls on the same instance.
+        /// Marks are cleared after each CopyMarkedPages and MoveMarkedPages call on the same
+        /// instance.
         /// </summary>
         private PageSet markedPages = new PageSet();
 
@@ -48,6 +48,7 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
         public override void CopyMarkedPages(Int32 targetIndex, LFDocumentPages targetDocumentPages)
         {
             Info.CopyPagesTo(markedPages, (DocumentInfo)targetDocumentPages.BackingObject, targetIndex);
+            markedPages = new PageSet();
         }
 
         public override LFPage GetPage(Int32 index)
@@ -79,6 +80,7 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
         public override void MoveMarkedPages(Int32 targetIndex, LFDocumentPages targetDocumentPages)
         {
             Info.MovePagesTo(markedPages, (DocumentInfo)targetDocumentPages.BackingObject, targetIndex);
+            markedPages = new PageSet();
         }
 
         public override void UnlockObject()
