@@ -123,8 +123,8 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
             // implementation throws InvalidCastException here.
             FolderInfo parentFolderInfo = (FolderInfo)lfFolder.BackingObject;
 
-            // OverwriteOne is always set; autoRename only adds Rename to it.
-            EntryNameOption entryNameOption = EntryNameOption.OverwriteOne;
+            // No option is set by default; autoRename adds Rename.
+            EntryNameOption entryNameOption = default(EntryNameOption);
 
             if (autoRename)
             {
@@ -149,7 +149,7 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
         public void Create(string name, ILFFolder parentFolder, string volumeName, bool autoRename)
         {
             FolderInfo parentFolderInfo = (FolderInfo)((LFObject)parentFolder).BackingObject;
-            EntryNameOption entryNameOption = autoRename ? EntryNameOption.OverwriteOne | EntryNameOption.Rename : EntryNameOption.OverwriteOne;
+            EntryNameOption entryNameOption = autoRename ? EntryNameOption.Rename : default(EntryNameOption);
             if (string.IsNullOrEmpty(volumeName))
                 Info.Create(parentFolderInfo, name, entryNameOption);
             else
