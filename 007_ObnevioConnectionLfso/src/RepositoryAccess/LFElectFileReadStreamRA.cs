@@ -70,8 +70,8 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
             String directory = System.IO.Path.GetDirectoryName(filepath);
 
             // Creates a missing parent folder so the FileStream can be made. A bare file name
-            // gives an empty directory, which these calls do not accept.
-            if (!System.IO.Directory.Exists(directory))
+            // gives an empty directory, which needs no folder to be created.
+            if (!String.IsNullOrEmpty(directory) && !System.IO.Directory.Exists(directory))
             {
                 System.IO.Directory.CreateDirectory(directory);
             }
@@ -125,12 +125,16 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
         /// <returns>An object containing data that has been read.</returns>
         public override object ReadData(int amountRequested)
         {
-            // The buffer is always amountRequested long even when fewer bytes are read, so the
-            // bytes after a short read stay zero and the caller cannot tell how many are valid.
+            // The buffer is trimmed to the number of bytes actually read, so after a short read
+            // it holds only valid bytes.
             byte[] portion = new byte[amountRequested];
             if (readStream != null)
             {
-                readStream.Read(portion, 0, amountRequested);
+                int read = readStream.Read(portion, 0, amountRequested);
+                if (read < amountRequested)
+                {
+                    Array.Resize(ref portion, read);
+                }
                 return portion;
             }
 
