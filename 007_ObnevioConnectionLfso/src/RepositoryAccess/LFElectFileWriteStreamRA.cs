@@ -77,7 +77,7 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
                 byte[] bytes = new byte[4096];
 
                 using (System.IO.Stream reader = file.OpenRead())
-                using (System.IO.Stream writer = this.Info.WriteEdoc(string.Empty, file.Length))
+                using (System.IO.Stream writer = this.Info.WriteEdoc(this.Info.Extension, file.Length))
                 {
                     int eaten = reader.Read(bytes, 0, bytes.Length);
                     // Copies in 4096-byte blocks until Read returns 0.
