@@ -30,9 +30,9 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
         {
             get
             {
-                // The entry is cast to ILFDocument, so a source entry of any other kind raises
-                // InvalidCastException.
-                return (ILFDocument)LFEntryRA.CreateLFEntry(Entry.GetEntryInfo(this.Info.SourceId, this.GetSession()), this.Connection);
+                // The entry is returned as ILFEntry, so a source entry of any kind is
+                // accepted.
+                return (ILFEntry)LFEntryRA.CreateLFEntry(Entry.GetEntryInfo(this.Info.SourceId, this.GetSession()), this.Connection);
             }
         }
 
@@ -43,9 +43,9 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
         {
             get
             {
-                // Same cast as Source: a target that is not a document raises
-                // InvalidCastException.
-                return (ILFDocument)LFEntryRA.CreateLFEntry(Entry.GetEntryInfo(this.Info.TargetId, this.GetSession()), this.Connection);
+                // Same as Source: the target entry is returned as ILFEntry, whatever its
+                // kind.
+                return (ILFEntry)LFEntryRA.CreateLFEntry(Entry.GetEntryInfo(this.Info.TargetId, this.GetSession()), this.Connection);
             }
         }
 
