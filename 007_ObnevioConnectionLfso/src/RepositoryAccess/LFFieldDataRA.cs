@@ -83,9 +83,16 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess
         /// </summary>
         public override LFTemplate Template
         {
-            // Looks the template up by name each time; the summary's promise of null when there is
-            // no template depends on that lookup.
-            get { return new LFTemplateRA(Obnevio.RepositoryAccess.Template.GetInfo(this.Info.TemplateName, this.GetSession()), this.Connection); }
+            // Looks the template up by name each time; returns null when the entry has no template name.
+            get
+            {
+                if (string.IsNullOrEmpty(this.Info.TemplateName))
+                {
+                    return null;
+                }
+
+                return new LFTemplateRA(Obnevio.RepositoryAccess.Template.GetInfo(this.Info.TemplateName, this.GetSession()), this.Connection);
+            }
             set
             {
                 if (value == null)
@@ -239,9 +246,8 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess
         /// <param name="fieldValue">Field value to set.</param>
         public override void SetFieldValue(string field, object fieldValue)
         {
-            // Convert.ToString gives an empty string for DBNull, not null, so this check does not
-            // catch DBNull; only a null fieldValue removes the field.
-            if (fieldValue == null || Convert.ToString(fieldValue) == null) //the string convert will check for a DBNull.
+            // A null or DBNull fieldValue removes the field.
+            if (fieldValue == null || Convert.IsDBNull(fieldValue)) //checks for a DBNull.
             {
                 this.Fields.Remove(field);
             }
