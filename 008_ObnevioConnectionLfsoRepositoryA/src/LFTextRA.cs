@@ -224,7 +224,7 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
             public override void Export(string filepath)
             {
                 var dir = Path.GetDirectoryName(filepath);
-                if (!Directory.Exists(dir))
+                if (!string.IsNullOrEmpty(dir) && !Directory.Exists(dir))
                 {
                     Directory.CreateDirectory(dir);
                 }

@@ -170,7 +170,7 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess
             public override void Export(string filepath)
             {
                 string folder = Path.GetDirectoryName(filepath);
-                if (!Directory.Exists(folder))
+                if (!string.IsNullOrEmpty(folder) && !Directory.Exists(folder))
                 {
                     Directory.CreateDirectory(folder);
                 }
