@@ -66,9 +66,9 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess
             // not derived from LFEntryRA, so entries from another adapter cannot be passed here.
             LFEntryRA lfFolder = (LFEntryRA)folder;
             LFEntryRA lfEntry = (LFEntryRA)entry;
-            // With autoRename false, OverwriteExisting is passed, so a name clash is handled by
-            // that option instead of by renaming.
-            this.Info.Create((RepositoryAccess.FolderInfo)lfFolder.BackingObject, name, (RepositoryAccess.EntryInfo)lfEntry.BackingObject, autoRename ? RepositoryAccess.EntryNameOption.AutoRename : RepositoryAccess.EntryNameOption.OverwriteExisting);
+            // With autoRename false, None is passed, so a name clash causes creation to be refused
+            // instead of renaming.
+            this.Info.Create((RepositoryAccess.FolderInfo)lfFolder.BackingObject, name, (RepositoryAccess.EntryInfo)lfEntry.BackingObject, autoRename ? RepositoryAccess.EntryNameOption.AutoRename : RepositoryAccess.EntryNameOption.None);
         }
 
         // Helper property - Gets the casted chained back-end object.
