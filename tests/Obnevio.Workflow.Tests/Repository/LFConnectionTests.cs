@@ -64,6 +64,17 @@ namespace Obnevio.Workflow.Tests.Repository
             }
         }
 
+        // The script API's reflected connections (ConnectRA90 and the like) find an entry through the
+        // library's own Entry type, called with the session that the connection holds.
+        [Fact]
+        public void ReflectedConnectionFindsAnEntry()
+        {
+            using (LFConnection connection = Open(LfsoVersion.RepositoryAccess90))
+            {
+                Assert.NotNull(connection.Repository.GetEntryByPath("\\"));
+            }
+        }
+
         // TryGetEntryById answers false only for an entry that does not exist; an entry the user
         // may not see is an error that reaches the caller.
         [Fact]

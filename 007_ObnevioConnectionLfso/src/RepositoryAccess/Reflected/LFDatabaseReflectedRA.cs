@@ -54,7 +54,7 @@ namespace Obnevio.Connection.Lfso.Reflected
         /// </summary>
         private LFReflectedSessionWrapperRA Data
         {
-            get { return (LFReflectedSessionWrapperRA)BackingObject; }
+            get { return (LFReflectedSessionWrapperRA)base.BackingObject; }
         }
 
         public override LFQueryResult RunQuery(String queryCommand)
