@@ -88,6 +88,11 @@ namespace Obnevio.Connection.Lfso.Reflected
                 {
                     type.GetMethod(methodName).Invoke(instance, args);
                 }
+                else if (argumentTypes.Contains(null))
+                {
+                    // A null argument has no runtime type, so the default binder chooses the overload.
+                    type.InvokeMember(methodName, BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static, null, instance, args);
+                }
                 else
                 {
                     type.GetMethod(methodName, argumentTypes.ToArray()).Invoke(instance, args);
@@ -116,9 +121,6 @@ namespace Obnevio.Connection.Lfso.Reflected
             // below keeps 9.0.0.0.
             string fullClassVersion = "9.0.0.0";
             string assemblyName = "Obnevio.RepositoryAccess";
-            // The namespace prefix is fixed here, before the switch, so it stays
-            // Obnevio.RepositoryAccess even when 8.3 changes the assembly name.
-            relativeClassName = string.Format("{0}.{1}", assemblyName, relativeClassName);
 
             switch (version)
             {
@@ -147,6 +149,9 @@ namespace Obnevio.Connection.Lfso.Reflected
                     fullClassVersion = "8.2.0.0";
                     break;
             }
+
+            // The namespace prefix is set after the switch, so it follows the assembly name chosen there.
+            relativeClassName = string.Format("{0}.{1}", assemblyName, relativeClassName);
 
             return string.Format("{0}, {1}, Version={2}, Culture=neutral, PublicKeyToken=3f98b3eaee6c16a6", relativeClassName, assemblyName, fullClassVersion);
         }
