@@ -221,9 +221,9 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
       var longOp = Exporter.GetLongOperation();
       if (longOp != null)
       {
-        // OpenOrCreate does not truncate, so a longer existing file keeps its old trailing bytes
+        // Create truncates an existing file, so no old trailing bytes remain
         // after the copy.
-        using (var filestream = new FileStream(filename, FileMode.OpenOrCreate, FileAccess.Write, FileShare.ReadWrite | FileShare.Delete))
+        using (var filestream = new FileStream(filename, FileMode.Create, FileAccess.Write, FileShare.ReadWrite | FileShare.Delete))
         using (System.IO.Stream readstream = longOp.GetLogFile())
           readstream.CopyTo(filestream);
       }
@@ -353,15 +353,15 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
     }
 
     /// <summary>
-    /// Same log copy as the exporter: it does nothing without a long operation and does not
-    /// truncate an existing file.
+    /// Same log copy as the exporter: it does nothing without a long operation and
+    /// truncates an existing file.
     /// </summary>
     public override void ExportLog(string filename)
     {      
       var longOp = Importer.LongOperation;
       if (longOp != null)
       {
-        using (var filestream = new FileStream(filename, FileMode.OpenOrCreate, FileAccess.Write, FileShare.ReadWrite | FileShare.Delete))
+        using (var filestream = new FileStream(filename, FileMode.Create, FileAccess.Write, FileShare.ReadWrite | FileShare.Delete))
         using (System.IO.Stream readstream = longOp.GetLogFile())
           readstream.CopyTo(filestream);
       }
