@@ -40,20 +40,22 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
         }
 
         /// <summary>
-        /// True only when every flag of the mapped right is set on the rule.
+        /// True only when the rule is an allow rule and every flag of the mapped right is set on it.
         /// </summary>
         public override bool GetIsAllowed(LFAccessRight right)
         {
-            return Info.EntryRights.HasFlag(EnumRA.Parse(right));
+            return Info.AccessControlType == System.Security.AccessControl.AccessControlType.Allow
+                && Info.EntryRights.HasFlag(EnumRA.Parse(right));
         }
 
         /// <summary>
-        /// Reports denied whenever the flag is absent, so for any right exactly one of allowed and
-        /// denied is true.
+        /// Reports denied only when the rule is a deny rule and every flag of the mapped right is set
+        /// on it.
         /// </summary>
         public override bool GetIsDenied(LFAccessRight right)
 		{
-			return !Info.EntryRights.HasFlag(EnumRA.Parse(right));
+			return Info.AccessControlType == System.Security.AccessControl.AccessControlType.Deny
+				&& Info.EntryRights.HasFlag(EnumRA.Parse(right));
 		}
 
         /// <summary>
