@@ -45,9 +45,6 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
         {
             using (Obnevio.RepositoryAccess.Server backingObject = CreateServer(server, useSSL))
             {
-                // Overwrites the secure flag that CreateServer derived, so a false useSSL turns
-                // security off even when the global SSL setting asks for it.
-                backingObject.IsConnectionSecure = useSSL;
                 foreach (RepositoryRegistration repository in backingObject.GetRepositories())
                 {
                     if (string.Equals(repository.Name, database, StringComparison.OrdinalIgnoreCase))
