@@ -237,7 +237,7 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
         {
             var column = Lf.SystemColumn.UserOrGroupRights;
             var datum = Listing.GetDatum(row, column);
-            if (datum is DBNull) return null;
+            if (datum == null || datum is DBNull) return null;
             var rights = (Lf.EntryRights)datum;
             var result = LFAccessRight.None;
             foreach (Lf.EntryRights right in Enum.GetValues(typeof(Lf.EntryRights)))
