@@ -249,8 +249,9 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
                             throw extraError;
                         }
                     }
+                    return null;
                 }
-                // When every extra error is 9054, or the code is not 9039, the original exception
+                // When the code is not 9039 or there are no extra errors, the original exception
                 // is rethrown unchanged.
                 throw;
             }
