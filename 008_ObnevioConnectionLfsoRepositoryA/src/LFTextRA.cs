@@ -247,15 +247,19 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
             }
 
             /// <summary>
-            /// The returned array always has the requested length; if fewer bytes remain, the tail
-            /// stays zero. Returns null when not opened.
+            /// The returned array holds only the bytes actually read, so it is shorter than requested
+            /// when fewer bytes remain and empty at the end. Returns null when not opened.
             /// </summary>
             public override object ReadData(int amountRequested)
             {
                 var byteArray = new byte[amountRequested];
                 if (this.innerStream != null) //Do we have a stream?
                 {
-                    this.innerStream.Read(byteArray, 0, amountRequested);
+                    int bytesRead = this.innerStream.Read(byteArray, 0, amountRequested);
+                    if (bytesRead < amountRequested)
+                    {
+                        System.Array.Resize(ref byteArray, bytesRead);
+                    }
                     return byteArray;
                 }
 

@@ -194,15 +194,19 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess
             }
 
             /// <summary>
-            /// Returns a buffer of exactly the requested size even when fewer bytes are left; the
-            /// tail stays zero and the real count is lost. Returns null if not opened.
+            /// The returned array holds only the bytes actually read, so it is shorter than requested
+            /// when fewer bytes remain and empty at the end. Returns null if not opened.
             /// </summary>
             public override object ReadData(int amountRequested)
             {
                 Byte[] bytes = new Byte[amountRequested];
                 if (innerStream != null)
                 {
-                    innerStream.Read(bytes, 0, amountRequested);
+                    int bytesRead = innerStream.Read(bytes, 0, amountRequested);
+                    if (bytesRead < amountRequested)
+                    {
+                        Array.Resize(ref bytes, bytesRead);
+                    }
                     return bytes;
                 }
                 return null;
