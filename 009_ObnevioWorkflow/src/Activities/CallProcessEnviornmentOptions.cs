@@ -100,6 +100,9 @@ namespace Obnevio.Workflow.Activities
                     }
                     RedirectMaps = redirectMaps;
                 }
+                reader.ReadEndElement();
+                ReadElements(reader);
+                reader.ReadEndElement();
             }
             else
             {
