@@ -127,7 +127,7 @@ namespace Obnevio.Workflow.Activities
             }
             else if (metaType.HasFlag(TokenMetaTypes.LFDate) || metaType.HasFlag(TokenMetaTypes.LFTime))
             {
-                return string.Empty;
+                return System.DateTime.MinValue;
             }
             else if (metaType.HasFlag(TokenMetaTypes.LFBinary | TokenMetaTypes.Object))
             {

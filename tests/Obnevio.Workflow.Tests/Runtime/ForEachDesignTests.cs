@@ -143,6 +143,27 @@ namespace Obnevio.Workflow.Tests.Runtime
                 }
             }
 
+            /// <summary>Seen after a for-each-row loop over a search's results with the Signature Date column, which the unsigned document found has no value in.</summary>
+            public string LoopOverSearchResultsWithAnEmptyDateColumn()
+            {
+                using (DesignedRun run = new DesignedRun(19463))
+                {
+                    var inbox = run.Repository.Create(null, run.Repository.Root, "Inbox", Obnevio.RepositoryServer.EntryKind.Folder, false);
+                    run.Repository.Create(null, inbox, "Invoice 7", Obnevio.RepositoryServer.EntryKind.Document, false);
+                    SearchActivityProxy search = new SearchActivityProxy { DisplayName = "Search", ProfileId = run.Profile.ProfileId, Query = new AdvancedQuery("{LF:Name=\"Invoice*\"}", false), ResultSetSize = new ResultSetSize { Rows = ResultSetSizeType.AllRows } };
+                    search.AdditionalColumns.Columns.Add((int)LFColumnType.SignatureDate);
+                    ForEachResultActivityProxy loop = new ForEachResultActivityProxy { DisplayName = "Loop" };
+                    LfSequentialWorkflowProxy designed = run.Design(search, loop);
+                    loop.SetBinding(ForEachActivityProxyBase.CollectionPropertyName, new ActivityBindingProxy(search, "OutputEntries"));
+                    CreateTokenActivityProxy note = new CreateTokenActivityProxy { DisplayName = "Note" };
+                    note.CreateToken.Add(new CreateTokenInformation("Seen", new[] { "%(Seen)%(Loop_ID)/" }, false, Guid.NewGuid()));
+                    loop.AddChild(note);
+                    ConnectionInfo.DefaultLFSOVersion = LfsoVersion.Lfso90;
+                    Activity root = run.Complete(designed, null).WorkflowDefinition;
+                    return WorkflowTokenManager.ForActivity(root).ResolveTokens(root, "%(Seen)");
+                }
+            }
+
             /// <summary>Seen after a for-each-value loop over the values of Items (Pen, Ink).</summary>
             public string LoopOverValues()
             {
@@ -227,6 +248,14 @@ namespace Obnevio.Workflow.Tests.Runtime
         public void DesignedLoopsOverSearchResultsGiveEachPassItsRowsTokens()
         {
             Assert.Equal("\\Inbox\\Invoice 7=3/\\Inbox\\Invoice 8=4/|/Invoice/", ManagementHost.InServerDomain<IsolatedRun>("Search").LoopOverSearchResults());
+        }
+
+        // A designed for-each-row loop over a search's results runs on the row of an entry that has no value in the
+        // search's date column.
+        [Fact]
+        public void DesignedLoopOverSearchResultsRunsOnARowWithAnEmptyDateColumn()
+        {
+            Assert.Equal("3/", ManagementHost.InServerDomain<IsolatedRun>("EmptyDate").LoopOverSearchResultsWithAnEmptyDateColumn());
         }
 
         // A designed for-each-value loop over a multi-value token runs its body once per value, its CurrentValue the value.
