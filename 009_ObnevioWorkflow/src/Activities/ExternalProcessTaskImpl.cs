@@ -141,11 +141,24 @@ namespace Obnevio.Workflow.Activities
                     if (process != null)
                     {
                         // Polls every WaitCompleteDuration milliseconds so a cancel is noticed. On
-                        // cancel the loop ends without killing the process, and ProcessResult then
-                        // reads ExitCode from a process that may still be running.
+                        // cancel the loop ends and the process is killed, so ProcessResult reads
+                        // ExitCode only after it has exited, and the task is run again.
                         do
                         {
                         } while (!process.WaitForExit(WaitCompleteDuration) && !status.IsCanceled);
+                        if (!process.HasExited)
+                        {
+                            result.Retry = true;
+                            try
+                            {
+                                process.Kill();
+                            }
+                            catch (InvalidOperationException)
+                            {
+                                // the process exited before it could be killed
+                            }
+                            process.WaitForExit();
+                        }
                     }
 
                     // process the result, recording an error if the process failed
