@@ -55,11 +55,10 @@ namespace Obnevio.Workflow.Activities
             WorkflowAttachmentFileCollection attachmentCollection = (WorkflowAttachmentFileCollection)ActivityUtils.GetAttachedPropertyContainer(executionContext, WorkflowAttachmentFileCollection.AttachmentCollectionProperty);
             if (attachmentCollection != null)
             {
-                // No null check follows, so an unknown id makes attachment null and the next use
-                // of it throws.
+                // An unknown id makes attachment null, which falls through to the not found path.
                 WorkflowAttachmentFile attachment = attachmentCollection.GetProperty(attachmentInternalId);
                 OptionsSystem opts = ServerApplication.GetOptions();
-                if (opts != null)
+                if (opts != null && attachment != null)
                 {
                     string optionsString = opts.GetExternalObjectXml(attachment.Name, WorkflowExternalObjectType.Attachment, true);
                     AttachmentOptionSerializer deserializer = new AttachmentOptionSerializer();
