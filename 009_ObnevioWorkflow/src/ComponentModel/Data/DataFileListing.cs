@@ -185,8 +185,8 @@ public class DataFileListing : WorkflowFileData, IDisposable
     /// <returns>The row data of the requested row number. Returns null if the row does not exists.</returns>
     public static WorkflowDataRow GetRow(string fileName, int rowNumber)
     {
-        // This temporary listing and its reader are not disposed here.
-        DataFileListing dataFile = new DataFileListing(fileName);
+        // This temporary listing and its reader are disposed when this method returns.
+        using DataFileListing dataFile = new DataFileListing(fileName);
         dataFile.reader = new WorkflowDataTableReader(fileName);
         // Only real data rows are returned; attribute rows and other row types give null.
         WorkflowDataRow row = dataFile.reader.GetNthRow(rowNumber);
