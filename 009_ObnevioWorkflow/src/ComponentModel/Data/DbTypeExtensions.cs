@@ -241,7 +241,7 @@ public static class DbTypeExtensions
             return null;
         }
 
-        if (value is byte[])
+        if (value.GetDbType() == DbType.Binary)
         {
             byte[] bytes = value as byte[];
             if (bytes == null && value.GetType().IsSerializable)
