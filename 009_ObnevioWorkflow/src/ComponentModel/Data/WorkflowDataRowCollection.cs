@@ -97,6 +97,7 @@ public class WorkflowDataRowCollection : List<WorkflowDataRow>, ILfSerializable
                     this.Add(row);
                 }
                 while (reader.Name != XmlElementName && reader.NodeType == XmlNodeType.Element);
+                reader.ReadEndElement();
             }
         }
     }
