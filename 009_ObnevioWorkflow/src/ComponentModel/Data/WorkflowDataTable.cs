@@ -138,6 +138,7 @@ namespace Obnevio.Workflow.ComponentModel.Data
                     {
                         yield return attributesRow;
                     }
+                    w.Read();
                     ReadTypeMap(w, typeMap, metaTypeMap);
                     // After the schema the reader may already sit on a Row element; checking the
                     // name first keeps that row from being skipped by ReadToFollowing.
