@@ -227,7 +227,7 @@ namespace Obnevio.Workflow.ComponentModel.Data
             WorkflowDataRow firstRow = GetNthRow(rowNumber);
             // Keys start at rowNumber and go up by one per row, so MapNRows(10, 3) gives keys 10,
             // 11 and 12 when that many rows remain; fewer remain means fewer entries.
-            for (WorkflowDataRow row = firstRow; row != null && mappedDataRow.Count < count; row = GetNextRow())
+            for (WorkflowDataRow row = firstRow; row != null && row.RowType != WorkflowDataRowType.Eof && mappedDataRow.Count < count; row = GetNextRow())
             {
                 mappedDataRow[rowNumber++] = row;
             }
