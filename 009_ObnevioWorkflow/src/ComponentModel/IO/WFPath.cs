@@ -143,6 +143,10 @@ namespace Obnevio.Workflow.ComponentModel.IO
             {
                 restOfPath = string.Empty;
             }
+            if (!IsPathRelative(restOfPath))
+            {
+                return restOfPath;
+            }
             if (restOfPath != null && restOfPath.StartsWith("\\"))
             {
                 return Path.Combine(prefix, restOfPath.Substring(1));
@@ -193,7 +197,7 @@ namespace Obnevio.Workflow.ComponentModel.IO
         {
             // Builds a regex character class from the invalid characters. If every character is
             // removed, "file" is used so the result is never empty.
-            string invalidChars = string.Format("[{0}]", new string(Path.GetInvalidFileNameChars()));
+            string invalidChars = string.Format("[{0}]", Regex.Escape(new string(Path.GetInvalidFileNameChars())));
 
             filename = System.Text.RegularExpressions.Regex.Replace(filename, invalidChars, string.Empty);
 
