@@ -142,7 +142,7 @@ namespace Obnevio.Workflow.ComponentModel.IO
             foreach (WFVolumeCache cache in keptCaches)
             {
                 cache.Clear(filesToKeep);
-                if (cache.CacheFileCount > 0)
+                if (cache.CacheFileCount > 0 || cache.subCaches.Count > 0)
                 {
                     AddSubCache(cache);
                 }
