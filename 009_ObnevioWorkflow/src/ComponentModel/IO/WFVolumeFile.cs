@@ -124,6 +124,7 @@ namespace Obnevio.Workflow.ComponentModel.IO
             writer.WriteAttributeString("volumeName", this.VolumeName);
             if (Attributes != null)
             {
+                HashSet<string> writtenNames = new HashSet<string>(StringComparer.Ordinal) { "size", "relativePath", "name", "ext", "volumePath", "volumeName" };
                 for (int i = 0; i < Attributes.Length - 1; i += 2)
                 {
                     // An attribute the writer rejects, such as an invalid name or a duplicate, is
@@ -132,6 +133,11 @@ namespace Obnevio.Workflow.ComponentModel.IO
                     {
                         string key = Attributes[i];
                         string value = Attributes[i + 1];
+                        XmlConvert.VerifyNCName(key);
+                        if (string.Equals(key, "xmlns") || !writtenNames.Add(key))
+                        {
+                            continue;
+                        }
                         writer.WriteAttributeString(key, value);
                     }catch
                     { }
