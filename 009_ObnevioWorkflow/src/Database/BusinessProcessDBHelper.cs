@@ -379,12 +379,15 @@ namespace Obnevio.Workflow.Database
                 TimeSpan? expectedDuration =
                    TypeKernel.Get<IEntityStepStatsCacheHandler>().GetStepAverageNullable(reportingId, transaction);
 
-                // Opens and begins a transaction only when the stats lookup left the connection
-                // closed. This way a transaction the lookup already started is reused rather than
-                // started a second time.
+                // Opens the connection only when the stats lookup left it closed, and begins a
+                // transaction only when none exists yet. This way a transaction the lookup already
+                // started is reused rather than started a second time.
                 if (transaction.Connection.State != System.Data.ConnectionState.Open)
                 {
                     transaction.Connection.Open();
+                }
+                if (transaction.Transaction == null)
+                {
                     transaction.Transaction = transaction.Connection.BeginTransaction();
                 }
 

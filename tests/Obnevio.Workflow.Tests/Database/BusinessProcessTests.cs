@@ -54,6 +54,25 @@ namespace Obnevio.Workflow.Tests.Database
             Assert.Equal("Approver", participant.RoleData.RoleName);
         }
 
+        // A step created for a reporting id not yet in the statistics cache, its transaction not committed, is not kept.
+        [Fact]
+        public void StepOfANewReportingIdIsNotKeptWithoutCommit()
+        {
+            TypeKernel.DefaultKernel.RegisterSingleton<IServerCache, PrimaryServerCache>();
+            RuntimeTypeKernelInitializer.InitializeKernel(TypeKernel.DefaultKernel);
+            var helper = new BusinessProcessDBHelper();
+            long instanceId = DateTime.UtcNow.Ticks;
+            using (BusinessProcessTransaction tx = helper.StartTransactionForStepUpdate(0))
+            {
+                helper.InsertBusinessProcessInstance(tx, instanceId, "Order 19", "Open", 7, 0, null, TimeSpan.Zero);
+                tx.Commit();
+            }
+            using (BusinessProcessTransaction tx = helper.StartTransactionForStepCreation(instanceId, "Check", "check-" + instanceId, null, "Check the order", null, 0))
+            {
+            }
+            Assert.Empty(helper.GetInstanceSteps(instanceId, true));
+        }
+
         // A client downloads an instance's steps and participants from the workflow server.
         [Fact]
         public void StepsAndParticipantsAreDownloadedFromTheServer()
