@@ -54,7 +54,7 @@ namespace Obnevio.Workflow.Operations.Certificates
                 }
 
                 x509Store.Add(x509Certificate);
-                if (!string.IsNullOrEmpty(originalThumbprint))
+                if (!string.IsNullOrEmpty(originalThumbprint) && !string.Equals(originalThumbprint, x509Certificate.Thumbprint, System.StringComparison.OrdinalIgnoreCase))
                 {
                     X509Certificate2Collection collection = x509Store.Certificates.Find(X509FindType.FindByThumbprint, originalThumbprint, false);
                     x509Store.RemoveRange(collection);
