@@ -720,7 +720,7 @@ namespace Obnevio.Workflow.Runtime
                             // stored.
                             bpEntity.SetStatusSafe(statusOnEnded);
                             statusOnEnded = bpEntity.Status;
-                            if (oldStatus != statusOnEnded && options.Flags.HasFlag(WorkflowBusinessProcessFlags.JournalStatusUpdate))
+                            if (oldStatus != statusOnEnded && options != null && options.Flags.HasFlag(WorkflowBusinessProcessFlags.JournalStatusUpdate))
                             {
                                 var msg = new StatusUpdateMessage(oldStatus, statusOnEnded, Context.TimeStamp);
                                 msg.Schema = BusinessProcessMessage.CreateJournalSchema("application/x-wf-status-change", "Workflow 9.0");
@@ -728,7 +728,7 @@ namespace Obnevio.Workflow.Runtime
                             }
                         }
 
-                        if (options.Flags.HasFlag(WorkflowBusinessProcessFlags.JournalStepCompletion))
+                        if (options != null && options.Flags.HasFlag(WorkflowBusinessProcessFlags.JournalStepCompletion))
                         {
                             ProcessUserInstructions(entityId, profile, bpEntity, bpMessages);
                         }
