@@ -135,7 +135,7 @@ namespace Obnevio.Workflow.Runtime
             {
                 ThrowRunningInstanceError();
             }
-            if (this.IsBusinessProcess && this.Context.VersionInfo != null)
+            if (this.IsBusinessProcess && this.Context.VersionInfo != null && this.Context.WorkflowVersion != null)
             {
                 // The newest version of a business process is refused, because the linked process
                 // in the repository still points at it.
@@ -166,6 +166,12 @@ namespace Obnevio.Workflow.Runtime
             if (this.Context.VersionInfo.NumberOfVersions == 1)
             {
                 ThrowLastVersionError();
+            }
+            // The newest version of a business process is refused, because the linked process
+            // in the repository still points at it.
+            if (this.IsBusinessProcess && this.Context.VersionInfo.MaxVersion == this.Context.WorkflowVersion.Value)
+            {
+                ThrowMaxVersionError();
             }
         }
 
