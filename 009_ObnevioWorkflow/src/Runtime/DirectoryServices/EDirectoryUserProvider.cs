@@ -175,12 +175,11 @@ namespace Obnevio.Workflow.Runtime.DirectoryServices
 
                 if (OptionsData.Server.ToLowerInvariant().Contains(server))
                 {
-                    // If both checks match, the same search runs twice and its matches can be
+                    // If both checks match, the search runs only once so its matches are not
                     // added to results twice.
                     this.SearchForEntryByProperty(GetRootEntry(), Properties.AccountNameProperty.SearchValue, searchChild, true, true, null, results);
                 }
-
-                if (OptionsData.DistinguishedName.ToLowerInvariant().Contains(tree))
+                else if (OptionsData.DistinguishedName.ToLowerInvariant().Contains(tree))
                 {
                     this.SearchForEntryByProperty(GetRootEntry(), Properties.AccountNameProperty.SearchValue, searchChild, true, true, null, results);
                 }
