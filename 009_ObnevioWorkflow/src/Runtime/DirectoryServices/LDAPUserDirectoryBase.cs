@@ -1111,12 +1111,14 @@ namespace Obnevio.Workflow.Runtime.DirectoryServices
                 }
                 else
                 {
-                    var foundResults = Searcher.FindAll();
-                    foreach (SearchResult foundResult in foundResults)
+                    using (var foundResults = Searcher.FindAll())
                     {
-                        if (foundResult != null)
+                        foreach (SearchResult foundResult in foundResults)
                         {
-                            results.Add(foundResult);
+                            if (foundResult != null)
+                            {
+                                results.Add(foundResult);
+                            }
                         }
                     }
                 }
@@ -1202,7 +1204,7 @@ namespace Obnevio.Workflow.Runtime.DirectoryServices
                 }
                 catch (DirectoryServicesCOMException)
                 {
-                    // try again without authentication
+                    // try again with a simple bind (no authentication flags)
                     rootEntry = new DirectoryEntry(path.ToString(), OptionsData.User, pwd, AuthenticationTypes.None);
                 }
             }
