@@ -144,6 +144,9 @@ namespace Obnevio.Workflow.Runtime.DirectoryServices
             //create LF connection
             using (var connection = this.CreateConnection())
             {
+                if (connection == null)
+                    return false;
+
                 CheckConnection(connection, this);
 
                 //execute query for the property
@@ -220,6 +223,9 @@ namespace Obnevio.Workflow.Runtime.DirectoryServices
             //create LF connection
             using (var trustees = this.CreateConnection())
             {
+                if (trustees == null)
+                    return outUsers;
+
                 CheckConnection(trustees, this);
 
                 //execute query for the property
@@ -452,6 +458,9 @@ namespace Obnevio.Workflow.Runtime.DirectoryServices
             {
                 using (var connection = this.CreateConnection())
                 {
+                    if (connection == null)
+                        return;
+
                     CheckConnection(connection, this);
 
                     foreach (var name in values.Keys)
@@ -839,6 +848,9 @@ namespace Obnevio.Workflow.Runtime.DirectoryServices
                 if (result.Id == "0")
                 {
                     result.Id = trustee.SID;
+                    workflowUser.Id = result.Id;
+                    workflowUser.QualifiedName = this.CreateQualifiedName(workflowUser);
+                    context.ProxyCache[workflowUser.AccountName] = WorkflowUserProxy.Create(workflowUser.QualifiedName, workflowUser.ToString(), workflowUser.IsGroup);
                 }
 
                 // Populate Groups
@@ -876,6 +888,7 @@ namespace Obnevio.Workflow.Runtime.DirectoryServices
             if (trustee != null)
             {
                 workflowUser.OtherProperties["LFUserType"] = trustee.TrusteeType.ToString();
+                ((IDisposable)trustee).Dispose();
             }
 
             return workflowUser;
