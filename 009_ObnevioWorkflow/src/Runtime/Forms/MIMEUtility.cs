@@ -56,7 +56,7 @@ namespace Obnevio.Workflow.Runtime.Forms
                     }
 
                     // A registry miss with one of the listed extensions maps to a fixed type.
-                    // wasFound is then set true even when the extension is unknown and the default
+                    // wasFound is then set true; an unknown extension leaves it false and the default
                     // octet-stream is returned.
                     if (!hasMimeTypeBeenFound)
                     {
@@ -71,6 +71,8 @@ namespace Obnevio.Workflow.Runtime.Forms
                             mimeType = "application/xml";
                         else if (String.Equals(extension, ".pdf", StringComparison.OrdinalIgnoreCase))
                             mimeType = "application/pdf";
+                        else
+                            hasMimeTypeBeenFound = false;
                     }
                     // Any registry exception skips this assignment, so wasFound stays false and
                     // the default type is returned.
