@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.ServiceModel;
+using System.Text;
 using System.Threading;
 using System.Workflow.Activities;
 using System.Workflow.ComponentModel;
@@ -20,6 +22,7 @@ using Obnevio.Workflow.Activities.Formula;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
 using Obnevio.Workflow.ComponentModel.DataContracts;
+using Obnevio.Workflow.ComponentModel.IO;
 using Obnevio.Workflow.ComponentModel.Objects;
 using Obnevio.Workflow.Connection;
 using Obnevio.Workflow.Objects;
@@ -186,6 +189,22 @@ namespace Obnevio.Workflow.Tests.Forms
                     Assert.ThrowsAny<Exception>(() => new FormsTaskExecutor().Execute(start, new TaskExecutorContext()));
                 Assert.Empty(forms.Instances);
             }
+        }
+
+        // A submission's attachments as the forms server sends them: each part is stored as a file, and the closing
+        // boundary ends the reading.
+        [Fact]
+        public void ASubmissionsAttachmentIsStored()
+        {
+            string directory = Path.Combine(Path.GetTempPath(), "attachments-" + Guid.NewGuid().ToString("N"));
+            byte[] body = Encoding.UTF8.GetBytes("--b1\r\nContent-Id: 5|0|note.txt\r\nContent-Length: 5\r\n\r\nHello\r\n--b1--\r\n");
+            var processor = new Obnevio.Workflow.Runtime.Forms.ResponseProcessor("b1", directory, body.Length);
+            processor.RetrieveAndStoreAttachment(new MemoryStream(body));
+            FileBookmark stored = Assert.Single(processor.GetDownloadedAttachments());
+            using (StreamReader reader = new StreamReader(WFFile.OpenRead(stored.WorkflowPath)))
+                Assert.Equal("Hello", reader.ReadToEnd());
+            using (WindowsFileRef files = new WFDirectoryInfo(directory).GetWindowsFileReference())
+                Directory.Delete(files.WindowsPath, true);
         }
     }
 }

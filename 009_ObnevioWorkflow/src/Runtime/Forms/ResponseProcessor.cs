@@ -26,9 +26,8 @@ namespace Obnevio.Workflow.Runtime.Forms
             this.Boundary = boundary;
             // Boundary lines in the body carry a "--" prefix, and the closing line ends with "--".
             this.BoundaryWithPrefix = ApiConstant.DOUBLE_HYPHEN + this.Boundary;
-            // This is the suffixed boundary without the leading "--", so a comparison against a
-            // line read raw from the body only matches a line that lacks the prefix.
-            this.EndBoundary = this.Boundary + ApiConstant.DOUBLE_HYPHEN;
+            // This is the closing boundary line, with both the leading and trailing "--".
+            this.EndBoundary = this.BoundaryWithPrefix + ApiConstant.DOUBLE_HYPHEN;
             this.temporaryDirectory = temporaryDirectory;
         }
 
@@ -314,15 +313,15 @@ namespace Obnevio.Workflow.Runtime.Forms
 
                 while (data != -1)
                 {
-                    // A '\r' not followed by '\n' is kept, and the byte after it is read and
-                    // dropped. Only CRLF ends a line, and a line can also end at end of stream.
+                    // A '\r' not followed by '\n' is kept, and the byte after it is processed
+                    // next. Only CRLF ends a line, and a line can also end at end of stream.
                     if (data != '\r')
                     {
                         buffer.Add((byte)data);
                         data = this.Read();
                     }
-                    else if (this.Read() != '\n')
-                        buffer.Add((byte)data);
+                    else if ((data = this.Read()) != '\n')
+                        buffer.Add((byte)'\r');
                     else
                         break;
                 }
@@ -375,7 +374,7 @@ namespace Obnevio.Workflow.Runtime.Forms
             long totalBytesRead = 0;
             int bytesRead = 0;
             // Never asks for more than the remaining length. A read that returns 0 before
-            // binaryLength is reached keeps looping without progress.
+            // binaryLength is reached throws EndOfStreamException.
             while (totalBytesRead < binaryLength)
             {
                 if (binaryLength - totalBytesRead < bytearray.Length)
@@ -388,6 +387,10 @@ namespace Obnevio.Workflow.Runtime.Forms
                 {
                     bytesRead = stream.Read(bytearray, 0, bytearray.Length);
                     fileStream.Write(bytearray, 0, bytesRead);
+                }
+                if (bytesRead == 0)
+                {
+                    throw new EndOfStreamException("Multipart response ended before the declared part length");
                 }
                 fileStream.Flush();
                 totalBytesRead += bytesRead;
