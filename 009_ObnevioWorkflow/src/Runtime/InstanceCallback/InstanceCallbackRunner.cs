@@ -86,18 +86,17 @@ namespace Obnevio.Workflow.Runtime.InstanceCallback
                     //Append data to the query if not null or empty since the result types are of string type
                     if (!String.IsNullOrEmpty(instanceCallbackInformation.Data))
                     {
-                        // With no existing query, data is appended unescaped. When a query exists,
-                        // data goes through EscapeUriString. For example, "a=1" becomes
-                        // "a=1&data=x".
+                        // Data goes through EscapeDataString, with or without an existing query. For
+                        // example, "a=1" becomes "a=1&data=x".
                         if (String.IsNullOrWhiteSpace(address.Query))
                         {
-                            address.Query = String.Format("data={0}", instanceCallbackInformation.Data);
+                            address.Query = String.Format("data={0}", Uri.EscapeDataString(instanceCallbackInformation.Data));
                         }
                         else
                         {
                             // The UriBuilder.Query getter includes a leading '?' and the setter
                             // adds one, so it is trimmed here to avoid "??".
-                            address.Query = String.Format("{0}&data={1}", address.Query.TrimStart('?'), Uri.EscapeUriString(instanceCallbackInformation.Data));
+                            address.Query = String.Format("{0}&data={1}", address.Query.TrimStart('?'), Uri.EscapeDataString(instanceCallbackInformation.Data));
                         }
                     }
 
