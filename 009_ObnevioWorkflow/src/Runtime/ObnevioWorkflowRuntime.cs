@@ -44,25 +44,29 @@ namespace Obnevio.Workflow.Runtime
         /// </summary>
         int emailsRequestedToBeSent = 0;
         int hour = 0;
+        DateTime day = DateTime.MinValue;
 
         /// <summary>
         /// Counts termination e-mail requests against a cap that resets when the UTC hour changes.
         /// The hour is checked twice, once outside the lock and once inside, so only one thread
-        /// resets the counter. A later hour, or hour 0 after 23, starts a new window. An earlier
-        /// hour other than 0 leaves the counter as it is.
+        /// resets the counter. A later hour on the same UTC day, or any hour on a later day, starts
+        /// a new window. An earlier time leaves the counter as it is.
         /// </summary>
         internal bool RegisterToSendTerminationEmail(int terminationEmailsPerHour)
         {
-            var checkHour = DateTime.UtcNow.Hour;
-            if (checkHour != hour)
+            var now = DateTime.UtcNow;
+            var checkHour = now.Hour;
+            var checkDay = now.Date;
+            if (checkHour != hour || checkDay != day)
             {
                 lock (this)
                 {
-                    if (checkHour != hour)
+                    if (checkHour != hour || checkDay != day)
                     {
-                        if (checkHour > hour || checkHour == 0)
+                        if (checkDay > day || (checkDay == day && checkHour > hour))
                         {
                             hour = checkHour;
+                            day = checkDay;
                             emailsRequestedToBeSent = 0;
                         }
                     }
