@@ -86,8 +86,7 @@ namespace Obnevio.Workflow.Runtime
             // The host cache is keyed by the numeric ID looked up from the invariant name, so
             // different names that resolve to one ID share one host.
             var workflowId = this.database.GetWorkflowId(invariantName);
-            // Never set to true by the code below, so callers always see false, even when a host
-            // was just created.
+            // Set to true below only when a new host is created.
             createdNew = false;
             if (string.IsNullOrEmpty(configuration))
             {
@@ -124,6 +123,7 @@ namespace Obnevio.Workflow.Runtime
                 // The host is cached before Start, so if Start throws, the stored host is still
                 // returned by later calls without another start attempt.
                 this.workflowRuntimes[workflowId] = workflowRuntime;
+                createdNew = true;
                 workflowRuntime.Start();
                 return workflowRuntime;
             }
@@ -193,6 +193,7 @@ namespace Obnevio.Workflow.Runtime
                 workflowRuntime.SetDatabase(this.database);
                 ((this.runtimeHost.GetSubsystemManager() as ISubsystemRuntime)).NotifyRuntimeStarted(workflowRuntime.WorkflowRuntime);
                 this.workflowRuntimes[workflowId] = workflowRuntime;
+                createdNew = true;
                 workflowRuntime.Start();
                 return workflowRuntime;
             }
