@@ -91,19 +91,25 @@ namespace Obnevio.Workflow.Runtime.Scripting
           object result = null;
           WorkflowRuntime workflowRuntime = null;
           var requestId = String.Empty;
+          bool closed = false;
+          object sync = new object();
 
           // Subscribed before the request id is known; an empty id accepts any reply, which covers
           // a reply arriving early.
-          context.DataReceived += (sender, args) =>
+          EventHandler<TaskDataEventArgs> dataHandler = (sender, args) =>
             {
               // Replies for other requests on the same context are ignored.
-              if (String.IsNullOrEmpty(requestId) || String.Equals(requestId, args.CorrelationId))
+              lock (sync)
               {
-                done = true;
-                result = args.Data;
-                completion.Set();
+                if (!closed && (String.IsNullOrEmpty(requestId) || String.Equals(requestId, args.CorrelationId)))
+                {
+                  done = true;
+                  result = args.Data;
+                  completion.Set();
+                }
               }
             };
+          context.DataReceived += dataHandler;
 
           // Abort, termination and completion all end the wait, since the instance can no longer
           // answer.
@@ -170,7 +176,12 @@ namespace Obnevio.Workflow.Runtime.Scripting
               workflowRuntime.WorkflowAborted -= abortedHandler;
               workflowRuntime.WorkflowCompleted -= completedHandler;
             }
-            completion.Close();
+            context.DataReceived -= dataHandler;
+            lock (sync)
+            {
+              closed = true;
+              completion.Close();
+            }
           }
 
           return result;
