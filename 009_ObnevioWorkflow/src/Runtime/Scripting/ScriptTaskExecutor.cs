@@ -198,7 +198,7 @@ namespace Obnevio.Workflow.Runtime.Scripting
                       {
                         // A match both requests a retry and records the error as critical so it is
                         // logged when retries run out.
-                        if (taskDbModule.CompareErrors(errorHandlerData, item, errorHandlerRetryAttempts))
+                        if (taskDbModule.CompareErrors(errorHandlerData, errorToLog, errorHandlerRetryAttempts))
                         {
                           //We want to retry this script, so mark it as such
                           result.Retry = true;
