@@ -492,10 +492,13 @@ namespace Obnevio.Workflow.Runtime
             {
                 lock (this)
                 {
-                    if (this.activeScriptDomains.TryGetValue(domainKey, out scriptAppDomain))
+                    using (new ReadLock(this.activeDomainLock))
                     {
-                        scriptAppDomain.AddInstance();
-                        return scriptAppDomain;
+                        if (this.activeScriptDomains.TryGetValue(domainKey, out scriptAppDomain))
+                        {
+                            scriptAppDomain.AddInstance();
+                            return scriptAppDomain;
+                        }
                     }
 
                     // The new domain is registered under the active-domain write lock inside
@@ -514,10 +517,13 @@ namespace Obnevio.Workflow.Runtime
                 // In this mode you want to single thread scripting per workflow
                 lock (syncObject)
                 {
-                    if (this.activeScriptDomains.TryGetValue(domainKey, out scriptAppDomain))
+                    using (new ReadLock(this.activeDomainLock))
                     {
-                        scriptAppDomain.AddInstance();
-                        return scriptAppDomain;
+                        if (this.activeScriptDomains.TryGetValue(domainKey, out scriptAppDomain))
+                        {
+                            scriptAppDomain.AddInstance();
+                            return scriptAppDomain;
+                        }
                     }
 
                     scriptAppDomain = this.CreateScriptAppDomain(assemblyFile, controller, domainSetupCallback, domainKey, scriptingIsolationLevel);
