@@ -56,6 +56,8 @@ namespace Obnevio.Workflow.Runtime.Synchronization
 		public IDisposable AcquireLock(bool isWorkflowScoped, string scopingCriteria, int timeoutInMilliseconds)
 		{
 			string instanceId = System.Workflow.Runtime.WorkflowEnvironment.WorkflowInstanceId.ToString();
+			if (scopingCriteria == null)
+				scopingCriteria = instanceId;
 			var map = isWorkflowScoped? workflowMap: globalMap;
 			SpinWaitLock spLock;
 			bool spinLockAcquired;
@@ -111,6 +113,8 @@ namespace Obnevio.Workflow.Runtime.Synchronization
 			var map = isWorkflowScoped? workflowMap: globalMap;
 			var mapLock  = isWorkflowScoped? workflowMapLock: globalLock ;
 			SpinWaitLock spLock;
+			if (scopingCriteria == null)
+				scopingCriteria = System.Workflow.Runtime.WorkflowEnvironment.WorkflowInstanceId.ToString();
 			// First check runs without the lock to skip taking the write lock in the common case;
 			// it is repeated under the write lock because a waiter may have raised the count in
 			// between.
