@@ -146,12 +146,13 @@ namespace Obnevio.Workflow.Runtime
         public List<WorkflowServerTimerData> GetAllTimers(WcfClientVersion clientVersionFilter)
         {
             // The returned list is a copy, but the timer objects in it are the cached instances.
-            // Setting TimerType to Unknown below therefore also changes the shared cache.
+            // Timers reported as Unknown below are replaced by copies, so the shared cache keeps its types.
             var allTimers = InitializeTimers(true);
 
             // Fix timer types for older clients that don't understand them
-            foreach (var timer in allTimers)
+            for (int i = 0; i < allTimers.Count; i++)
             {
+                var timer = allTimers[i];
                 // Timer types not listed in the switch are always reported as Unknown, whatever
                 // the client version.
                 var replaceTimerTypeWithUnknown = true;
@@ -177,11 +178,29 @@ namespace Obnevio.Workflow.Runtime
 
                 if (replaceTimerTypeWithUnknown)
                 {
-                    timer.TimerType = WorkflowServerTimerType.Unknown;
+                    var copy = CopyTimer(timer);
+                    copy.TimerType = WorkflowServerTimerType.Unknown;
+                    allTimers[i] = copy;
                 }
             }
 
             return allTimers;
+        }
+
+        private static WorkflowServerTimerData CopyTimer(WorkflowServerTimerData source)
+        {
+            WorkflowServerTimerData copy = new WorkflowServerTimerData();
+            copy.TimerId = source.TimerId;
+            copy.TimerFlags = source.TimerFlags;
+            copy.TimerName = source.TimerName;
+            copy.TimerType = source.TimerType;
+            copy.TimerTypeRaw = source.TimerTypeRaw;
+            copy.TimerOptions = source.TimerOptions;
+            copy.LastRun = source.LastRun;
+            copy.LastRunInMillseconds = source.LastRunInMillseconds;
+            copy.LastRunResult = source.LastRunResult;
+            copy.NextRun = source.NextRun;
+            return copy;
         }
 
         /// <summary>

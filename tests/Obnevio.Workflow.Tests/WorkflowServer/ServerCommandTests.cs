@@ -99,5 +99,24 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                 timers.NotifyStopping();
             }
         }
+
+        // An older console gets the timer types it does not know as Unknown; the server's own timers keep their types.
+        [Fact]
+        public void AnOlderConsolesTimerListLeavesTheServersTimerTypes()
+        {
+            var timers = new TimerSystem();
+            try
+            {
+                using (new Server(timers))
+                {
+                    Assert.DoesNotContain(timers.GetAllTimers(WcfClientVersion.LF10_2), t => t.TimerType == WorkflowServerTimerType.TerminationEmails);
+                    Assert.Single(timers.GetAllTimers(), t => t.TimerType == WorkflowServerTimerType.TerminationEmails);
+                }
+            }
+            finally
+            {
+                timers.NotifyStopping();
+            }
+        }
     }
 }
