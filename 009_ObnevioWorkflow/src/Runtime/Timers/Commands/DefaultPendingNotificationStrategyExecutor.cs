@@ -50,6 +50,18 @@ namespace Obnevio.Workflow.Runtime.Timers.Commands
                     {
                         if (!emails.TryGetValue(notification.AccountName, out email))
                         {
+                            foreach (PendingEmail existing in emails.Values)
+                            {
+                                PendingBPNotificationEmail existingEmail = existing as PendingBPNotificationEmail;
+                                if (existingEmail != null && existingEmail.AccountName == notification.AccountName)
+                                {
+                                    email = existing;
+                                    break;
+                                }
+                            }
+                        }
+                        if (email == null)
+                        {
                             newEmail = strategy.CreateEmail();
                             email = newEmail;
                             newEmail.IsFromAccountName = true;
