@@ -152,14 +152,24 @@ namespace Obnevio.Workflow.Runtime
                     catch (Exception ex)
                     {
                         // On a failed reconnect the exception is logged and swallowed, and the
-                        // entry is replaced below, so the caller still receives a connection.
+                        // entry's connection is replaced below, so the caller still receives a connection.
                         connInfo.Connection.Disconnect();
                         ExceptionHandler.DiagnosticException(ex);
                     }
                 }
                 // Create a new connection.
-                connInfo = new CacheItem(WorkflowConnection.CreateConnection(workflowServerName, applicationName));
-                connections[key] = connInfo;
+                WorkflowConnection connection = WorkflowConnection.CreateConnection(workflowServerName, applicationName);
+                if (connInfo != null)
+                {
+                    // Existing holders keep their counts on the same entry.
+                    connInfo.Connection = connection;
+                    connInfo.AddRef();
+                }
+                else
+                {
+                    connInfo = new CacheItem(connection);
+                    connections[key] = connInfo;
+                }
 
                 return new WorkflowConnectionRef(workflowServerName, applicationName, connInfo.Connection, this);
             }
@@ -182,8 +192,8 @@ namespace Obnevio.Workflow.Runtime
             using (new WriteLock(this.connectionsLock))
             {
                 CacheItem connInfo;
-                // If the key has been evicted or replaced, the reference is left unreleased and no
-                // count changes.
+                // If the key has been evicted, the reference is left unreleased and no count
+                // changes.
                 if( connections.TryGetValue(key, out connInfo ) ) 
                 { 
                     connInfo.Release();
