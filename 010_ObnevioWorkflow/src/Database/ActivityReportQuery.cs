@@ -64,8 +64,9 @@ namespace Obnevio.Workflow.Database
                             // by the run count gives the mean. For example, a sum of 120 over 4
                             // runs gives 30.
                             long totalProcessedInstances = activity.ExecutingCount + activity.FinishedCount + activity.CanceledCount;
-                            // Avoid dividing by zero when no instances were counted.
-                            if (totalProcessedInstances == 0)
+                            // Avoid dividing by zero when no instances were counted, and leave the
+                            // activity report's database average undivided.
+                            if (totalProcessedInstances == 0 || activityReport)
                             {
                                 totalProcessedInstances = 1;
                             }
@@ -254,6 +255,9 @@ namespace Obnevio.Workflow.Database
             // a constant that is not read.
             query.AppendLine("select WRL.workflow_name, WRL.workflow_id, WRL.instance_id, WRL.version, WRL.rule_name, WRL.initiator as user_name, WRL.status, WRL.start_time, WRL.end_time, 0 as idle_time ");
             query.Append(" from workflow_reporting_log_view WRL ");
+            if (searchOptions.WorkflowVersion == -1)
+                query.Append(" left join workflow WF " +
+                             " on WRL.workflow_name = WF.name ");
             query.Append(" where WRL.workflow_id = " + CommandBuilder.CreateProcedureParameterName("workflow_id_1"));
             AppendLikeableStringParameter(query, searchOptions.WorkflowName, 1, "WRL", "workflow_name", "workflow_name", true);
             AppendVersionParameter(query, searchOptions, 1, "WRL");

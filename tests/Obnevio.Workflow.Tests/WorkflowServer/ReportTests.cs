@@ -2,16 +2,22 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Security.Principal;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Linq;
+using Npgsql;
 using Obnevio.RepositoryServer;
 using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.ComponentModel.DataContracts;
+using Obnevio.Workflow.Connection;
+using Obnevio.Workflow.Database;
 using Obnevio.Workflow.Designer;
 using Obnevio.Workflow.Designer.UI;
 using Obnevio.Workflow.Objects;
 using Obnevio.Workflow.Objects.Instances;
+using Obnevio.Workflow.Operations;
+using Obnevio.Workflow.Operations.Tracking;
 using Obnevio.Workflow.Tests.UI;
 using Obnevio.Workflow.UI;
 using Xunit;
@@ -82,6 +88,75 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
             // Each run published the workflow anew: the activity report counts each of the two versions.
             Assert.Equal(new[] { "Running activities: True 2 finished 2", "Activity: 1 finished 1", "Activity: 1 finished 1", "Instance: True True" },
                 ManagementHost.InServerDomain<IsolatedRun>("Reports").ReportRuns());
+        }
+
+        // The activity report averages a version's ended runs: its runs of 2 and 4 hours took 3 hours on average.
+        [Fact]
+        public void TheActivityReportAveragesTheRunsOfAVersion()
+        {
+            RunningActivityFullData line = WithRuns(id => Execute<RunningActivityFullData>(new ActivityReportOperation(), KnownOperation.RetrieveActivityReportData, new FilterOptions())
+                .Single(l => l.Id == id && l.Version == 1));
+            Assert.Equal(2, line.FinishedCount);
+            Assert.Equal(180, Math.Round(line.AverageTime.TotalMinutes));
+        }
+
+        // The history of the workflow's current version (-1): the one run of version 2.
+        [Fact]
+        public void TheHistoryGivesTheRunsOfTheCurrentVersion()
+        {
+            Assert.Equal(new[] { 2 }, WithRuns(id => Execute<WorkflowInstanceData>(new RetrieveReportDataOperation(), KnownOperation.RetrieveReportData,
+                new FilterOptions { SearchId = id, WorkflowVersion = -1 }).Select(i => i.Version).ToArray()));
+        }
+
+        // A workflow of its own (current version 2) with three ended runs in the tracking tables: two of version 1, of 2 and
+        // 4 hours, and one of version 2; reported on a server, by its own account. Its rows and saved search go again afterwards.
+        private static T WithRuns<T>(Func<int, T> report)
+        {
+            int id = new Random().Next(1000000, int.MaxValue);
+            Sql("insert into workflow (workflow_id, name, current_ver) values (@id, @name, 2); insert into index_workflow_name (workflow_id, workflow_name) values (@id, @name)", id);
+            foreach (var run in new[] { Tuple.Create(1, 2), Tuple.Create(1, 4), Tuple.Create(2, 1) })
+                Sql("with SI as (insert into search_instance (instance_id, workflow_id, version) values (@instance, @id, @version) returning search_id) "
+                    + "insert into search_status (search_id, start_time, status_time, status) select search_id, @start, @start + @hours * interval '1 hour', 6 from SI", id, run.Item1, run.Item2);
+            IPrincipal caller = Thread.CurrentPrincipal;
+            Thread.CurrentPrincipal = new GenericPrincipal(new GenericIdentity(WindowsIdentity.GetCurrent().Name), new string[0]);
+            try
+            {
+                using (new Tests.Runtime.Server())
+                    return report(id);
+            }
+            finally
+            {
+                Thread.CurrentPrincipal = caller;
+                Sql("delete from search_status where search_id in (select search_id from search_instance where workflow_id = @id); delete from search_instance where workflow_id = @id; "
+                    + "delete from index_workflow_name where workflow_id = @id; delete from workflow where workflow_id = @id; delete from search_filter where filter_name = @name", id);
+            }
+        }
+
+        private static void Sql(string text, int id, int version = 0, int hours = 0)
+        {
+            using (var connection = new NpgsqlConnection(DbHelper.ConnectionString))
+            using (var command = new NpgsqlCommand(text, connection))
+            {
+                connection.Open();
+                command.Parameters.AddWithValue("id", id);
+                command.Parameters.AddWithValue("name", "Report " + id);
+                command.Parameters.AddWithValue("instance", Guid.NewGuid());
+                command.Parameters.AddWithValue("version", version);
+                command.Parameters.AddWithValue("hours", hours);
+                command.Parameters.AddWithValue("start", new DateTime(2026, 1, 1, 8, 0, 0));
+                command.ExecuteNonQuery();
+            }
+        }
+
+        // The operation run as the server runs a client's command; the lines it answers with, inline or as a download.
+        private static List<T> Execute<T>(WcfOperationBase operation, KnownOperation known, object value)
+        {
+            var command = new OperationCommand(known);
+            command.SetParameter("Value", value);
+            var context = new WcfOperationContext(command, Thread.CurrentPrincipal);
+            operation.Initialize(context);
+            object result = operation.Execute(context).Value;
+            return context.PendingDownload != null ? ItemDownloadBase.ReadItems<T>(context.PendingDownload.GetContent()) : result as List<T>;
         }
     }
 }
