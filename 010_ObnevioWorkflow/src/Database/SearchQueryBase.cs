@@ -290,7 +290,7 @@ namespace Obnevio.Workflow.Database
         /// <summary>
         /// Keeps '*' wildcards through CodeIdentifier.MakeValid, which would otherwise change them.
         /// Leading and trailing stars are put back at the ends. Inner stars go back at their old
-        /// indices, which assumes MakeValid leaves the length before each star unchanged. On any
+        /// indices less the leading star, which assumes MakeValid drops only the stars. On any
         /// exception the input is logged and returned as it was.
         /// </summary>
         private string FixUpActivityName(string activityName)
@@ -319,7 +319,7 @@ namespace Obnevio.Workflow.Database
                     }
                     else
                     {
-                        starPositions.Add(pos);
+                        starPositions.Add(hasLeadingStar ? pos - 1 : pos);
                     }
 
                     // Where will we look for another star
