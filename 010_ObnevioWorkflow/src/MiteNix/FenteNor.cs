@@ -14,6 +14,9 @@ namespace MiteNix
     {
         private System.ComponentModel.IContainer components;
 
+        // Number of startup steps completed, so a retry resumes after the last one that succeeded.
+        private int startedSteps;
+
         static FenteNor()
         {
         }
@@ -31,6 +34,7 @@ namespace MiteNix
         protected override void OnStart(string[] args)
         {
             ManualResetEvent manualEvent = new ManualResetEvent(false);
+            startedSteps = 0;
             // Startup runs on a pool thread so a slow or failing start does not block the service
             // control manager.
             ThreadPool.QueueUserWorkItem(StartService, manualEvent);
@@ -93,8 +97,16 @@ namespace MiteNix
                 // Falls back to "9.0" when the entry assembly has no file version attribute.
                 string version = o.Length == 0 ? "9.0" : ((AssemblyFileVersionAttribute)o[0]).Version;
 
-                WorkflowManager.Instance.Start();
-                WorkflowManagementServiceHost.StartService();
+                if (startedSteps < 1)
+                {
+                    WorkflowManager.Instance.Start();
+                    startedSteps = 1;
+                }
+                if (startedSteps < 2)
+                {
+                    WorkflowManagementServiceHost.StartService();
+                    startedSteps = 2;
+                }
 
                 // Released before the notification and tracing services start, so OnStart does not
                 // wait for them.
@@ -103,14 +115,18 @@ namespace MiteNix
                 WfLog.Log(String.Format("Version: {0}.", version));
                 WfLog.Log("Communication service started.");
 
-                NotificationServiceHost.StartService();
+                if (startedSteps < 3)
+                {
+                    NotificationServiceHost.StartService();
+                    startedSteps = 3;
+                }
                 SubscriberTracingServiceHost.StartService();
             }
             catch (Exception ex)
             {
                 WfLog.HandleException(ex);
-                // Retries every 60 seconds with the same event, indefinitely; a failure after Set
-                // re-runs the whole startup.
+                // Retries every 60 seconds with the same event, indefinitely; a retry skips the
+                // steps that already completed.
                 Thread.Sleep(TimeSpan.FromSeconds(60));
                 ThreadPool.QueueUserWorkItem(StartService, state);
             }
