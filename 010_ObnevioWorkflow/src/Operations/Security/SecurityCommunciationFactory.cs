@@ -85,6 +85,8 @@ namespace Obnevio.Workflow.Operations.Security
         {
             using (UserDbHelper helper = new UserDbHelper())
             {
+                //we return workflow user permission data so require the same permission as the other user downloads.
+                PermissionChecker.CheckPermission(Obnevio.Workflow.ComponentModel.WorkflowServerActionTypes.ModifyWorkflowUser);
                 var blob = data.GetParameter<byte[]>("Id");
                 var assemblyName = data.GetParameter<string>("Id");
                 if (blob == null && String.IsNullOrEmpty(assemblyName))
