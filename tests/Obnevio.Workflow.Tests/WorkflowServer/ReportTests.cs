@@ -100,6 +100,14 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
             Assert.Equal(180, Math.Round(line.AverageTime.TotalMinutes));
         }
 
+        // A saved search (its id in the options) runs the activity report on its own criteria: version 2 only.
+        [Fact]
+        public void TheActivityReportRunsASavedSearch()
+        {
+            Assert.Equal(new[] { 2 }, WithRuns(id => Execute<RunningActivityFullData>(new ActivityReportOperation(), KnownOperation.RetrieveActivityReportData,
+                new FilterOptions { FilterId = Save(id, new FilterOptions { WorkflowVersion = 2 }) }).Where(l => l.Id == id).Select(l => l.Version).ToArray()));
+        }
+
         // The history of the workflow's current version (-1): the one run of version 2.
         [Fact]
         public void TheHistoryGivesTheRunsOfTheCurrentVersion()
@@ -146,6 +154,14 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                 command.Parameters.AddWithValue("start", new DateTime(2026, 1, 1, 8, 0, 0));
                 command.ExecuteNonQuery();
             }
+        }
+
+        // The search saved (under the workflow's name) as the designer's Save Search does; its id.
+        private static Guid Save(int id, FilterOptions options)
+        {
+            var filter = new Filter { FilterId = Guid.NewGuid(), Name = "Report " + id, Options = options };
+            Execute<Filter>(new SaveSearchFilterOperation(), KnownOperation.SaveSearchFilter, filter);
+            return filter.FilterId;
         }
 
         // The operation run as the server runs a client's command; the lines it answers with, inline or as a download.

@@ -36,7 +36,7 @@ namespace Obnevio.Workflow.Operations.Tracking
             this.activityReport = context.Parameters.GetNullableParameter<bool>("Flag") ?? true;
             // A filter id replaces the given options with a saved filter. If there are no options
             // and no id, options stay null and Execute returns an empty list.
-            if (this.options == null || !this.options.FilterId.HasValue)
+            if (this.options == null || this.options.FilterId.HasValue)
             {
                 Guid? filterId = null;
                 if (this.options != null)
