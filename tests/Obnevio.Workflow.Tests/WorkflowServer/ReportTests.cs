@@ -116,6 +116,14 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                 new FilterOptions { SearchId = id, WorkflowVersion = -1 }).Select(i => i.Version).ToArray()));
         }
 
+        // A saved search (its id in the options) reads the history on its own criteria: the workflow's three runs.
+        [Fact]
+        public void TheHistoryRunsASavedSearch()
+        {
+            Assert.Equal(3, WithRuns(id => Execute<WorkflowInstanceData>(new RetrieveReportDataOperation(), KnownOperation.RetrieveReportData,
+                new FilterOptions { FilterId = Save(id, new FilterOptions { SearchId = id }) }).Count));
+        }
+
         // A workflow of its own (current version 2) with three ended runs in the tracking tables: two of version 1, of 2 and
         // 4 hours, and one of version 2; reported on a server, by its own account. Its rows and saved search go again afterwards.
         private static T WithRuns<T>(Func<int, T> report)

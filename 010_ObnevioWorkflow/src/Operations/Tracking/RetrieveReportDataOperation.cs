@@ -34,7 +34,7 @@ namespace Obnevio.Workflow.Operations.Tracking
             this.options = context.Parameters.GetParameter<FilterOptions>("Value");
             // A filter id replaces the given options with a saved filter. Without options or an
             // id, options may stay null when the query runs.
-            if (this.options == null || !this.options.FilterId.HasValue)
+            if (this.options == null || this.options.FilterId.HasValue)
             {
                 Guid? filterId = null;
                 if (this.options != null)
