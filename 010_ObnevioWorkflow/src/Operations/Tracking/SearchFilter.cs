@@ -284,7 +284,9 @@ namespace Obnevio.Workflow.Operations.Tracking
         {
             using (var filterProvider = new SearchFilterProvider())
             {
-                WcfTrusteeInformation trustee = WcfTrusteeInformation.CreateUser(this.filter.AuthorName);
+                IPrincipal caller = Thread.CurrentPrincipal;
+                string authorName = caller != null && caller.Identity != null ? caller.Identity.Name : this.filter.AuthorName;
+                WcfTrusteeInformation trustee = WcfTrusteeInformation.CreateUser(authorName);
 
                 this.filter.AuthorId = trustee.UserId;
                 this.filter.AuthorName = trustee.UserName;
