@@ -66,6 +66,13 @@ namespace Obnevio.Workflow.Operations.Workflow
                 throw WER.NewArgumentNullException("Value");
             }
 
+            // The language forms part of a cache folder name, so it must be a single plain segment.
+            string language = formatOptions.Language;
+            if (!string.IsNullOrEmpty(language) && (language.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0 || language.Contains("..")))
+            {
+                throw new ArgumentException("Invalid language.", "Value");
+            }
+
 
             // If the workflow presented is for the business process designer (format = 1), then we need to check when the rules were last refreshed if at all
             if (formatOptions.FormatType == FormatWorkflowTypeData.HtmlBusinessProcessDesigner)
