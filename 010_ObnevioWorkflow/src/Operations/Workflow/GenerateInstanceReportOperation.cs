@@ -170,7 +170,7 @@ namespace Obnevio.Workflow.Operations.Workflow
           }
         }
       }
-      if (generateActivityDetails)
+      if (generateActivityDetails && details != null)
       {
         GenerateActivityDetails(context, document, details, data, canvas, instanceReportOptionData);
       }
