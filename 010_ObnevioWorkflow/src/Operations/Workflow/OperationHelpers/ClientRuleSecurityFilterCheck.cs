@@ -54,7 +54,7 @@ namespace Obnevio.Workflow.Operations.Workflow.OperationHelpers
             using (var connection = LFConnection.OpenConnection(CreationContext.LoadBPConnectionProfile().ToConnectionInfo()))
             {
                 ISecurityGroupProvider securityGroupProvider = new SecurityGroupProvider(connection);
-                SecurityPolicyEvaluator evaluator = new SecurityPolicyEvaluator(securityGroupProvider);
+                SecurityPolicyEvaluator evaluator = new SecurityPolicyEvaluator(this.SecurityPolicy, securityGroupProvider);
                 if (!evaluator.IsAuthorized(initiatorWriteBack.SID, SecurityPolicyAccessType.Start))
                 {
                     Exception ex = WER.NewAccessDeniedException(initiatorWriteBack.Name, 742);
