@@ -339,7 +339,7 @@ namespace Obnevio.Workflow.Operations.Workflow.OperationHelpers
                         {
                             // A calling time with no zone is taken as UTC. If it fails to parse,
                             // the drift stays 0 and the drift check below passes.
-                            if (DateTime.TryParse(fullWebAPIToken[1], CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out callingTime))
+                            if (DateTime.TryParse(fullWebAPIToken[1], CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out callingTime))
                             {
                                 TimeSpan diff = DateTime.UtcNow - callingTime;
                                 // The drift is absolute, so a token dated 7 minutes in the future
