@@ -109,9 +109,12 @@ namespace Obnevio.Workflow.Operations.Workflow
             // parameters.
             details.Parameters["$Perf_DirectStartTime"] = DateTime.UtcNow.ToString("o");
 
-            // When direct start is disabled in the server options, none of the security checks
-            // below run.
-            if ((bool)systemOption.GetServerOption(WorkflowServerOptionType.AllowDirectStartOperation))
+            // When direct start is disabled in the server options, the request is rejected.
+            if (!(bool)systemOption.GetServerOption(WorkflowServerOptionType.AllowDirectStartOperation))
+            {
+                throw WER.NewAccessDeniedException(string.Empty, (int)LFErrorCodes.NoAccessToWorkflowCreation);
+            }
+            else
             {
                 // Security
                 StartWorkflowDirectlyContext startContext = new StartWorkflowDirectlyContext(context, this.CreationDetails);
