@@ -348,7 +348,9 @@ namespace Obnevio.Workflow.Operations.Workflow
               safeName = activity.SafeName;
               // The suffix after SafeName is the dynamic part; for example SafeName "Loop1" and
               // name "Loop1_3" give "Loop Display\n(_3)".
-              string appendedDynamicAppendedInformation = activityDetail.Name.Substring(activity.SafeName.Length);
+              string appendedDynamicAppendedInformation = activityDetail.Name.StartsWith(activity.SafeName)
+                ? activityDetail.Name.Substring(activity.SafeName.Length)
+                : activityDetail.Name.Substring(((INameValidationService)activity).GetSafeName(activity.DisplayName).Length);
 
               StringBuilder builder = new StringBuilder(activity.DisplayName);
               builder.AppendLine();
@@ -479,7 +481,9 @@ namespace Obnevio.Workflow.Operations.Workflow
           activityProxy = context.GetActivityForDynamicActivity(item.Activity);
           if (activityProxy != null)
           {
-            string appendedDynamicAppendedInformation = item.Activity.Substring(activityProxy.SafeName.Length);
+            string appendedDynamicAppendedInformation = item.Activity.StartsWith(activityProxy.SafeName)
+              ? item.Activity.Substring(activityProxy.SafeName.Length)
+              : item.Activity.Substring(((INameValidationService)activityProxy).GetSafeName(activityProxy.DisplayName).Length);
             var builder = new StringBuilder(activityProxy.DisplayName);
             builder.AppendLine();
             builder.AppendFormat("({0})", appendedDynamicAppendedInformation);

@@ -75,6 +75,11 @@ namespace Obnevio.Workflow.Operations.Workflow
         {
             BuildMessageMap();
             List<DataItem> result = new List<DataItem>();
+            if (messageMap == null)
+            {
+                return result;
+            }
+
             foreach(string name in messageMap.Keys)
             {
                 result.AddRange(messageMap[name]);
@@ -118,7 +123,9 @@ namespace Obnevio.Workflow.Operations.Workflow
                     // "Approve" and safe name "Approve3" give "Approve\n(3)".
                     string suffix = "{0}{2}({1})";
 
-                    string dynamicStepNumber = safeName.Substring(proxy.SafeName.Length);
+                    string dynamicStepNumber = safeName.StartsWith(proxy.SafeName)
+                        ? safeName.Substring(proxy.SafeName.Length)
+                        : safeName.Substring(((INameValidationService)proxy).GetSafeName(proxy.DisplayName).Length);
 
                     string name = string.Format(suffix, proxy.DisplayName, dynamicStepNumber, Environment.NewLine);
                     ActivityNameMap[safeName] = name;
