@@ -490,7 +490,7 @@ namespace Obnevio.Workflow.Runtime
                 connections.Add(id, connection);
                 // A new connection starts with the header-row flag set, so its first page carries
                 // column names.
-                addmetas.Add(id, true);
+                lock (addmetas) { addmetas.Add(id, true); }
                 // Check if the request is for ADO Query. 
                 if (isADOQuery) { ADOQueryCount++; }
 
@@ -582,7 +582,7 @@ namespace Obnevio.Workflow.Runtime
                     {
                         curReader.Close();
                         readers.Remove(instanceId);
-                        addmetas[instanceId] = true;
+                        lock (addmetas) { addmetas[instanceId] = true; }
                     }
 
                     command.CommandText = queryString;
@@ -636,7 +636,9 @@ namespace Obnevio.Workflow.Runtime
                 return results;
             }
 
-            if (addmetas[queryId])
+            bool addMeta;
+            lock (addmetas) { addMeta = addmetas[queryId]; }
+            if (addMeta)
             {
                 results.Data.Add(new ArrayList());
                 int fieldCount = reader.FieldCount;
@@ -647,7 +649,7 @@ namespace Obnevio.Workflow.Runtime
                 results.Flags |= TrackingQueryFlags.HasMetaTag;
                 ++count; // if meta tag was added, then payload was 1 row shorter
                 rowStart = 1;
-                addmetas[queryId] = false;
+                lock (addmetas) { addmetas[queryId] = false; }
             }
 
             readerLock.ExitReadLock();
@@ -751,7 +753,7 @@ namespace Obnevio.Workflow.Runtime
                     readerLock.ExitWriteLock();
                 }
 
-                addmetas[queryId] = true;
+                lock (addmetas) { addmetas[queryId] = true; }
 
                 return results;
             }
@@ -775,7 +777,7 @@ namespace Obnevio.Workflow.Runtime
                 connection.Close();
                 connections.Remove(instanceID);
             }
-            addmetas.Remove(instanceID);
+            lock (addmetas) { addmetas.Remove(instanceID); }
             connectionLock.ExitWriteLock();
         }
 
@@ -784,7 +786,7 @@ namespace Obnevio.Workflow.Runtime
         /// </summary>
         public static void Reset(Guid id)
         {
-            addmetas[id] = true;
+            lock (addmetas) { addmetas[id] = true; }
         }
 
         #endregion
