@@ -256,10 +256,9 @@ namespace Obnevio.Workflow.Runtime
                 string logName = logFile.Name;
                 if (logName != null && logName.Contains("_"))
                 {
-                    string[] nameSplit = logName.Split(new char[] { '_' });
-                    // Both name parts must parse as long; with NumberStyles.Any, "12_34.zip" fails
-                    // because "34.zip" does not parse, so only names whose second part parses,
-                    // extension included, pass.
+                    string[] nameSplit = Path.GetFileNameWithoutExtension(logName).Split(new char[] { '_' });
+                    // Both name parts, taken without the extension, must parse as long, so
+                    // "12_34.zip" passes.
                     if (nameSplit.Length == 2 && long.TryParse(nameSplit[0], NumberStyles.Any, CultureInfo.InvariantCulture, out long taskIdInDb) && long.TryParse(nameSplit[1], NumberStyles.Any, CultureInfo.InvariantCulture, out var traceSubChunkId))
                         {
                             return true;
