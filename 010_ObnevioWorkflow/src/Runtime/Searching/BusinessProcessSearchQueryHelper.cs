@@ -16,8 +16,7 @@ namespace Obnevio.Workflow.Runtime.Searching
     {
         /// <summary>
         /// Shifts each of the four date ranges through the query's own adjustment. A null
-        /// searchData leaves the query untouched. InstanceDueDate is adjusted here, but
-        /// ProcessParameters binds no instance due-date parameters.
+        /// searchData leaves the query untouched.
         /// </summary>
         internal static void ProcessDateTimeFilterOptions(BusinessProcessSearchData searchData, SearchQueryBase query)
         {
@@ -122,6 +121,18 @@ namespace Obnevio.Workflow.Runtime.Searching
                 if (!command.Parameters.Contains(parameterName))
                     CommandBuilder.AddParameterValue(command, "max_bps_end_date", searchData.StepEndDate.MaxTime, CommandBuilder.OracleProxyType.Default);
             }
+            if (searchData.InstanceDueDate.MinTime != null)
+            {
+                var parameterName = CommandBuilder.CreateParameterName("min_bpi_due_date");
+                if (!command.Parameters.Contains(parameterName))
+                    CommandBuilder.AddParameterValue(command, "min_bpi_due_date", searchData.InstanceDueDate.MinTime, CommandBuilder.OracleProxyType.Default);
+            }
+            if (searchData.InstanceDueDate.MaxTime != null)
+            {
+                var parameterName = CommandBuilder.CreateParameterName("max_bpi_due_date");
+                if (!command.Parameters.Contains(parameterName))
+                    CommandBuilder.AddParameterValue(command, "max_bpi_due_date", searchData.InstanceDueDate.MaxTime, CommandBuilder.OracleProxyType.Default);
+            }
         }
 
         internal static void AppendBusinessProcessQueries(StringBuilder query, FilterOptions searchOptions, int postFix)
@@ -131,10 +142,6 @@ namespace Obnevio.Workflow.Runtime.Searching
             {
                 return;
             }
-
-            // False is folded into null, so "not overdue" gets no step-overdue clause. ActiveStep
-            // alone then decides the step filter, and step tables are joined only for it.
-            if (searchData.IsStepOverdue == false) searchData.IsStepOverdue = null;
             
             // This dry run only finds which tables would be joined. The text itself is thrown
             // away.
