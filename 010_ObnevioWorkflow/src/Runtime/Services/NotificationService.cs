@@ -176,7 +176,10 @@ namespace Obnevio.Workflow.Runtime.Services
                     }
                 }
 
-                throw;
+                if (writeWarning)
+                {
+                    throw;
+                }
             }
         }
         /// <summary>
