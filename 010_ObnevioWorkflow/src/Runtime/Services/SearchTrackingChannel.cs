@@ -397,6 +397,8 @@ namespace Obnevio.Workflow.Runtime.Services
             }
             // If the workflow exception event carried no exception, ex is still null at this point
             // and the Data writes below depend on it being set.
+            if (ex == null)
+                return;
             if (LFSOException.IsLFSOException(ex))
                 ex = new LFSOException(ex);
 
