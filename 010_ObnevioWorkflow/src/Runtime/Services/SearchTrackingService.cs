@@ -43,7 +43,7 @@ namespace Obnevio.Workflow.Runtime.Services
         internal bool ShouldDelayWorkflowRecording(int? workflowId)
         {
             if (!workflowId.HasValue) workflowId = this.Runtime.GetWorkflowId();
-            return ! (bool)ServerApplication.GetOptions().GetWorkflowOption(workflowId.Value, WorkflowServerOptionType.UseDelayedTracingServiceWriting, true);
+            return (bool)ServerApplication.GetOptions().GetWorkflowOption(workflowId.Value, WorkflowServerOptionType.UseDelayedTracingServiceWriting, true);
         }
 
         /// <summary>
