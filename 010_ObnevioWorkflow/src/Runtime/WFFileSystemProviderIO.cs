@@ -383,9 +383,9 @@ namespace Obnevio.Workflow.Runtime
                     {
                         // Cuts the physical parent path plus one separator to get the relative
                         // part. For example, root\C\Data\Sub with parent root\C\Data gives "Sub",
-                        // which is then joined to the workflow parent path. This relies on the
-                        // parent FullName having no trailing separator.
-                        string originalPath = actualDirectoryInfo.FullName.Substring(info.FullName.Length + 1);
+                        // which is then joined to the workflow parent path. Trailing separators
+                        // on the parent FullName are ignored when measuring its length.
+                        string originalPath = actualDirectoryInfo.FullName.Substring(info.FullName.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar).Length + 1);
                         string wfPath = Path.Combine(directoryInfo.FullName, originalPath);
 
                         WFDirectoryInfo wfDirectoryInfo = this.CreateBlankDirectoryObject();
@@ -422,7 +422,7 @@ namespace Obnevio.Workflow.Runtime
                 {
                     if (includeMarkedForDeletion || (actualFileInfo.Attributes & FileAttributes.Hidden) != FileAttributes.Hidden)
                     {
-                        string originalPath = actualFileInfo.FullName.Substring(info.FullName.Length + 1);
+                        string originalPath = actualFileInfo.FullName.Substring(info.FullName.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar).Length + 1);
                         string wfPath = Path.Combine(directoryInfo.FullName, originalPath);
 
                         WFFileInfo wfFileInfo = this.CreateBlankFileObject();
