@@ -308,7 +308,6 @@ namespace Obnevio.Connection.Lfso.LFSO83
                     search.Timeout = options.Timeout;
                 }
 
-                // Stemming is set only in the listing search; RunSearch leaves the server default.
                 search.EnableStemming = options.EnableStemming;
                 search.IncludeShortcut = options.IncludeShortcuts;
                 search.Fuzzy = Enum83.ParseFuzzyType(options.FuzzyLevel);
@@ -422,6 +421,7 @@ namespace Obnevio.Connection.Lfso.LFSO83
                     search.Timeout = options.Timeout;
                 }
 
+                search.EnableStemming = options.EnableStemming;
                 search.IncludeShortcut = options.IncludeShortcuts;
                 search.Fuzzy = Enum83.ParseFuzzyType(options.FuzzyLevel);
                 switch (options.FuzzyLevel)
@@ -454,11 +454,11 @@ namespace Obnevio.Connection.Lfso.LFSO83
 
                     switch (status)
                     {
+                        // As in the listing search, an initializing status just polls again.
+                        case LFSO83Lib.Search_Status.SEARCH_INITIALIZING:
+                            break;
                         case LFSO83Lib.Search_Status.SEARCH_TERMINATED:
                         case LFSO83Lib.Search_Status.SEARCH_TIMEOUT:
-                        // Unlike the listing search, an initializing status ends enumeration with
-                        // no results instead of polling again.
-                        case LFSO83Lib.Search_Status.SEARCH_INITIALIZING:
                             // The search is not running, so stop without results.
                             yield break;
                         case LFSO83Lib.Search_Status.SEARCH_ERROR:

@@ -737,7 +737,7 @@ namespace Obnevio.Workflow.Activities.PDF.UI
         {
             // The preview is read-only on the automatic tab, so fields are enabled through groups
             // and not by clicking the image.
-            this.uxImage.ReadOnly = this.uxEditModeTab.SelectedTab == this.uxAutomaticTab;
+            this.uxImage.ReadOnly = this.ReadOnly || this.uxEditModeTab.SelectedTab == this.uxAutomaticTab;
             if (this.uxEditModeTab.SelectedTab == this.uxAutomaticTab)
             {
                 this.uxConfigureGroups.Focus();
@@ -870,6 +870,7 @@ namespace Obnevio.Workflow.Activities.PDF.UI
             {
                 this.pdfGroups.Remove(this.uxConfigureGroups.Rows[e.RowIndex].Tag as PDFFieldGroup);
                 this.uxConfigureGroups.Rows.RemoveAt(e.RowIndex);
+                return;
             }
             else if (savedGroup == null)
             {
