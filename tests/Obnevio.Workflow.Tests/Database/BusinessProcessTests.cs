@@ -15,15 +15,8 @@ namespace Obnevio.Workflow.Tests.Database
         [Fact]
         public void StepIsOpenedAndClosedWithItsParticipant()
         {
-            TypeKernel.DefaultKernel.RegisterSingleton<IServerCache, PrimaryServerCache>();
-            RuntimeTypeKernelInitializer.InitializeKernel(TypeKernel.DefaultKernel);
-            var helper = new BusinessProcessDBHelper();
             long instanceId = DateTime.UtcNow.Ticks;
-            using (BusinessProcessTransaction tx = helper.StartTransactionForStepUpdate(0))
-            {
-                helper.InsertBusinessProcessInstance(tx, instanceId, "Order 17", "Open", 7, 0, null, TimeSpan.Zero);
-                tx.Commit();
-            }
+            BusinessProcessDBHelper helper = WithInstance(instanceId, "Order 17");
             int roleId = helper.InsertBusinessProcessRole(7, "Approver", 0);
             int trusteeId = helper.InsertBusinessProcessTrustee("S-1-5-21-1-2-3-" + (instanceId % 100000), "alice", "Alice", "alice@example.com", false);
 
@@ -58,15 +51,8 @@ namespace Obnevio.Workflow.Tests.Database
         [Fact]
         public void StepOfANewReportingIdIsNotKeptWithoutCommit()
         {
-            TypeKernel.DefaultKernel.RegisterSingleton<IServerCache, PrimaryServerCache>();
-            RuntimeTypeKernelInitializer.InitializeKernel(TypeKernel.DefaultKernel);
-            var helper = new BusinessProcessDBHelper();
             long instanceId = DateTime.UtcNow.Ticks;
-            using (BusinessProcessTransaction tx = helper.StartTransactionForStepUpdate(0))
-            {
-                helper.InsertBusinessProcessInstance(tx, instanceId, "Order 19", "Open", 7, 0, null, TimeSpan.Zero);
-                tx.Commit();
-            }
+            BusinessProcessDBHelper helper = WithInstance(instanceId, "Order 19");
             using (BusinessProcessTransaction tx = helper.StartTransactionForStepCreation(instanceId, "Check", "check-" + instanceId, null, "Check the order", null, 0))
             {
             }
@@ -116,6 +102,20 @@ namespace Obnevio.Workflow.Tests.Database
                     host.Close();
                 }
             }
+        }
+
+        // The database helper as the server sets it up, with a new business process instance of the given name.
+        private static BusinessProcessDBHelper WithInstance(long instanceId, string name)
+        {
+            TypeKernel.DefaultKernel.RegisterSingleton<IServerCache, PrimaryServerCache>();
+            RuntimeTypeKernelInitializer.InitializeKernel(TypeKernel.DefaultKernel);
+            var helper = new BusinessProcessDBHelper();
+            using (BusinessProcessTransaction tx = helper.StartTransactionForStepUpdate(0))
+            {
+                helper.InsertBusinessProcessInstance(tx, instanceId, name, "Open", 7, 0, null, TimeSpan.Zero);
+                tx.Commit();
+            }
+            return helper;
         }
     }
 }

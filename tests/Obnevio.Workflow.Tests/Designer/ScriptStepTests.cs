@@ -249,26 +249,8 @@ namespace Obnevio.Workflow.Tests.Designer
         [Fact]
         public void DetectingTokensKeepsLockedOnesAndAddsThoseTheScriptsSet()
         {
-            var root = new LfSequentialWorkflowProxy { DisplayName = "Orders" };
-            var workflow = new SequentialWorkflowCanvas(root);
-            var step = new ScriptingActivityProxy { DisplayName = "Check order" };
-            root.AddChild(step);
-            IScriptDocument script = step.CurrentScriptFolder.Documents.Single();
-            script.Code = script.Code.Insert(script.Code.IndexOf('{', script.Code.IndexOf("void Execute()")) + 1, "SetActivityTokenValue(\"Total\", 3); SetTokenValue(\"Approved\", true);");
-
-            using (var projects = new ScriptStudioProjectManager())
-            using (var window = new ScriptTokenRegistration())
-            {
-                IScriptProject project = root.ScriptProjects[step.Language];
-                projects.AddItem(null, project, -1);
-                projects.AddItem(project, step.CurrentScriptFolder, -1);
-                ScriptManager.Instance.ProjectManager = projects;
-                window.SetContext(step, new Token[0]);
-                window.Tokens = new[] { new ScriptToken { Name = "Kept", Locked = true }, new ScriptToken { Name = "Stale" } };
-
-                window.AutoDetectTokens();
-                step.ScriptTokens = window.Tokens;
-            }
+            var step = DetectTokens("SetActivityTokenValue(\"Total\", 3); SetTokenValue(\"Approved\", true);", false,
+                new ScriptToken { Name = "Kept", Locked = true }, new ScriptToken { Name = "Stale" });
 
             Assert.Equal(new[] { "Kept", "Total", "Approved" }, step.ScriptTokens.Select(token => token.Name));
             Assert.True(step.ScriptTokens.Last().GlobalToken);
@@ -279,12 +261,20 @@ namespace Obnevio.Workflow.Tests.Designer
         [Fact]
         public void ATokenSetByTwoScriptsIsDetectedOnce()
         {
+            Assert.Equal(new[] { "Approved" }, DetectTokens("SetTokenValue(\"Approved\", true);", true).ScriptTokens.Select(token => token.Name));
+        }
+
+        // A script step whose script runs the given code first (and with twice a second script of the same code beside it),
+        // its token window set up as the script editor sets it up, holding the given tokens; the window's detection runs and
+        // the step takes its tokens.
+        private static ScriptingActivityProxy DetectTokens(string code, bool twice, params ScriptToken[] tokens)
+        {
             var root = new LfSequentialWorkflowProxy { DisplayName = "Orders" };
             var workflow = new SequentialWorkflowCanvas(root);
             var step = new ScriptingActivityProxy { DisplayName = "Check order" };
             root.AddChild(step);
             IScriptDocument script = step.CurrentScriptFolder.Documents.Single();
-            script.Code = script.Code.Insert(script.Code.IndexOf('{', script.Code.IndexOf("void Execute()")) + 1, "SetTokenValue(\"Approved\", true);");
+            script.Code = script.Code.Insert(script.Code.IndexOf('{', script.Code.IndexOf("void Execute()")) + 1, code);
 
             using (var projects = new ScriptStudioProjectManager())
             using (var window = new ScriptTokenRegistration())
@@ -292,14 +282,16 @@ namespace Obnevio.Workflow.Tests.Designer
                 IScriptProject project = root.ScriptProjects[step.Language];
                 projects.AddItem(null, project, -1);
                 projects.AddItem(project, step.CurrentScriptFolder, -1);
-                projects.AddItem(step.CurrentScriptFolder, script.Clone(), -1);
+                if (twice)
+                    projects.AddItem(step.CurrentScriptFolder, script.Clone(), -1);
                 ScriptManager.Instance.ProjectManager = projects;
                 window.SetContext(step, new Token[0]);
-                window.Tokens = new ScriptToken[0];
+                window.Tokens = tokens;
 
                 window.AutoDetectTokens();
-                Assert.Equal(new[] { "Approved" }, window.Tokens.Select(token => token.Name));
+                step.ScriptTokens = window.Tokens;
             }
+            return step;
         }
     }
 }

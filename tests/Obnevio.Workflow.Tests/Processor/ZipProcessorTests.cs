@@ -20,12 +20,7 @@ namespace Obnevio.Workflow.Tests.Processor
             Directory.CreateDirectory(Path.Combine(input, "sub"));
             File.WriteAllText(Path.Combine(input, "a.txt"), "alpha");
             File.WriteAllText(Path.Combine(input, "sub", "b.txt"), "beta");
-            var options = new ZipFilesTaskOptions { InputPath = input, OutputPath = root, ZipFileName = "out.zip", VolumeZip = false };
-            string optionFile = Path.Combine(root, "run.ZipFiles");
-            using (XmlWriter writer = XmlWriter.Create(optionFile))
-                options.WriteXml(writer, null);
-
-            new ZipFileHandler().Execute(optionFile);
+            Run(input, root);
 
             using (ZipArchive zip = ZipFile.OpenRead(Path.Combine(root, "out.zip")))
             {
@@ -45,16 +40,22 @@ namespace Obnevio.Workflow.Tests.Processor
             Directory.CreateDirectory(input);
             using (ZipArchive zip = ZipFile.Open(Path.Combine(root, "out.zip"), ZipArchiveMode.Create))
                 zip.CreateEntry("old.txt");
+            Run(input, root);
+
+            using (ZipArchive zip = ZipFile.OpenRead(Path.Combine(root, "out.zip")))
+                Assert.Equal("old.txt", Assert.Single(zip.Entries).FullName);
+            Directory.Delete(root, true);
+        }
+
+        // The zip processor run on the option file of a task that archives the input folder into out.zip in the root.
+        private static void Run(string input, string root)
+        {
             var options = new ZipFilesTaskOptions { InputPath = input, OutputPath = root, ZipFileName = "out.zip", VolumeZip = false };
             string optionFile = Path.Combine(root, "run.ZipFiles");
             using (XmlWriter writer = XmlWriter.Create(optionFile))
                 options.WriteXml(writer, null);
 
             new ZipFileHandler().Execute(optionFile);
-
-            using (ZipArchive zip = ZipFile.OpenRead(Path.Combine(root, "out.zip")))
-                Assert.Equal("old.txt", Assert.Single(zip.Entries).FullName);
-            Directory.Delete(root, true);
         }
     }
 }
