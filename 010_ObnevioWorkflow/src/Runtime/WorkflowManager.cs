@@ -22,7 +22,7 @@ namespace Obnevio.Workflow.Runtime
         /// touch of this class does all that work. A failure there surfaces as a
         /// TypeInitializationException.
         /// </summary>
-        private static WorkflowManager instance = new WorkflowManager();
+        private static WorkflowManager instance;
         private Dictionary<string, string> customAssemblyCache = new Dictionary<string, string>();
         /// <summary>
         /// Guards the cache against writes from UpdateCustomActivityAssembly while assembly
@@ -49,8 +49,8 @@ namespace Obnevio.Workflow.Runtime
         private bool isShuttingDown = false;
 
         /// <summary>
-        /// The static constructor runs before the instance field initializer above, so the default
-        /// provider is already set before subsystems are created.
+        /// The static constructor sets the default provider before it creates the instance above,
+        /// so the default provider is already set before subsystems are created.
         /// </summary>
         static WorkflowManager()
         {
@@ -58,6 +58,8 @@ namespace Obnevio.Workflow.Runtime
             // Set the default file-system provider
             //
             WFFileSystemProviderBase.DefaultProviderType = typeof(WFFileSystemProviderIO);
+
+            instance = new WorkflowManager();
         }
 
         private WorkflowManager()
