@@ -156,6 +156,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime
                 result = null;
             }
 
+            Dispose(true);
             GC.SuppressFinalize(this);
         }
 
