@@ -70,6 +70,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Commands
             }
             catch
             {
+                throw;
             }
 
             {
