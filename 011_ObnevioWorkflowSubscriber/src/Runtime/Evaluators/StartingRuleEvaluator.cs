@@ -136,6 +136,9 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Evaluators
                     }
                     catch (LFSOException lfEx)
                     {
+                        if (lfEx.ErrorCode == 1043)
+                            throw;
+
                         WfLog.HandleException(lfEx);
                         item.Processed = ShouldRetryLater(lfEx) == false;
                     }

@@ -70,9 +70,9 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Threads
                 // Only LFSO error code 1043 is turned into a retry; every other failure is thrown
                 // again to the base worker.
                 bool throwException = true;
-                if (LFSOException.IsLFSOException(e))
+                if (e is LFSOException || LFSOException.IsLFSOException(e))
                 {
-                    LFSOException lfsoE = new LFSOException(e);
+                    LFSOException lfsoE = e as LFSOException ?? new LFSOException(e);
                     if (lfsoE.ErrorCode == 1043)
                     {
                         try
