@@ -80,6 +80,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime
             {
                 var existing = keypair.Value;
                 ConnectionProfile newProfile = null;
+                string newKey = null;
                 foreach(var newKeyPair in profiles)
                 {
                     var newConn = newKeyPair.Value;
@@ -92,6 +93,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime
                     if (!String.Equals(existing.PasswordCipher, newConn.PasswordCipher))
                         continue;
                     newProfile = newConn;
+                    newKey = newKeyPair.Key;
                     break;
                 }
 
@@ -103,10 +105,10 @@ namespace Obnevio.Workflow.Subscriber.Runtime
                 else
                 {
                     // remove the new connection since we already know about it
-                    profiles.Remove(keypair.Key);
+                    profiles.Remove(newKey);
 
                     SubscriberRepositoryOptions options;
-                    if (optionMap.TryGetValue(keypair.Key, out options))
+                    if (optionMap.TryGetValue(newKey, out options))
                     {
                         stillOpenRepos[keypair.Key] = options;
                     }
