@@ -239,14 +239,15 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Threads
                 }
 
                 // After the loop ends, by stop or error, anything still in memory is sent back to
-                // the queue at high priority so it is not lost.
+                // the queue at high priority so it is not lost; an item leaves memory once sent.
                 try
                 {
                     // Requeue work in modified priority
-                    foreach (var item in pendingWork)
+                    while (pendingWork.TryPeek(out var item))
                     {
                         item.Message.Priority = MessagePriority.High;
                         RequeueItem(item);
+                        pendingWork.TryDequeue(out item);
                     }
                 }
                 catch (Exception error)
