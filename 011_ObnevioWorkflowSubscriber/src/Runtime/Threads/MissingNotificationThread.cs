@@ -73,7 +73,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Threads
                         receiveNextImmediately = false;
                         if (receiveResult == null)
                         {
-                            receiveResult = queue.BeginReceive();
+                            receiveResult = RetryQueue.BeginReceive();
                             WaitForOtherEvent(receiveResult.AsyncWaitHandle, TimeSpan.FromMilliseconds(50), false);
                         }
 
@@ -96,7 +96,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Threads
                                 {
                                     // event was just entered into queue
                                     context.ClearRecoveryData("Retry");
-                                    queue.Send(message);
+                                    RetryQueue.Send(message);
                                     break;
                                 }
 
@@ -128,7 +128,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Threads
                                     if (requeue)
                                     {
                                         var body = MissingNotification.CreateBody(missedNotification.SequenceNumber, flags);
-                                        queue.Send(body, missedNotification.SequenceNumber.ToString());
+                                        RetryQueue.Send(body, missedNotification.SequenceNumber.ToString());
                                     }
                                 }
                                 context.ClearRecoveryData("Retry");
@@ -181,7 +181,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Threads
                     {
                         message.Label = notification.SequenceNumber.ToString();
                         message.Priority = MessagePriority.High;
-                        queue.Send(message);
+                        RetryQueue.Send(message);
                     }
                     context.ClearRecoveryData("Retry");
                 }
