@@ -282,7 +282,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Threads
 
                                 // Caching is skipped when optimization is set to None; with
                                 // SkipRuleAfterMatch, it is also skipped once any condition has
-                                // been satisfied.
+                                // been satisfied. A failed evaluation is never cached.
                                 bool doCache = Context.ParentConditionOptimizationLevel != ParentConditionOptimizationLevel.None;
                                 // If a condition is satisifed on the first activity, it is likely that the entry and the condition will be deleted.  Don't cache as an optimization
                                 // unless we've not discovered any elligability on the first activity.
@@ -291,7 +291,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Threads
                                     doCache = false;
                                 }
 
-                                if (doCache)
+                                if (doCache && result)
                                 {
                                     Context.SetParentConditionEvaluation(parentEntryId, dirOnly, kind, lastProcessed);
                                 }
