@@ -19,7 +19,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Threads
         /// Master rule list, replaced as a whole by UpdateRules under the write lock and read only
         /// through CloneLatestStartingRules.
         /// </summary>
-        private List<ConditionStartingRule> startingRules = new List<ConditionStartingRule>();
+        private List<ConditionStartingRule> startingRules;
 
         /// <summary>
         /// Snapshot used by the dispatch loop; refreshed only when a newer rule load has happened
@@ -97,6 +97,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Threads
                     // If the timer's refresh is already running, this call returns at once and the
                     // loop simply tries again.
                     RefreshRules(this);
+                    localRuleRefreshTime = ruleRefreshTime;
                     activeRules = CloneLatestStartingRules();
                     needToLoadRules = activeRules == null;
                     if (needToLoadRules)
@@ -120,19 +121,17 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Threads
                     }
                 }
             }
-            // Stamped after the load, so BeforeWorkAssignment only recopies the rules once
-            // ruleRefreshTime moves past this moment.
-            localRuleRefreshTime = DateTime.UtcNow;
         }
 
         protected override void BeforeWorkAssignment()
         {
             // ruleRefreshTime holds the server's last-modified time of the rules, so a newer rule
             // change makes this true and the snapshot is copied again.
-            if (localRuleRefreshTime <= ruleRefreshTime)
+            DateTime latestRuleTime = ruleRefreshTime;
+            if (localRuleRefreshTime < latestRuleTime)
             {
                 activeRules = CloneLatestStartingRules();
-                localRuleRefreshTime = DateTime.UtcNow;
+                localRuleRefreshTime = latestRuleTime;
             }
         }
 
@@ -155,12 +154,18 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Threads
         }
 
         /// <summary>
-        /// Clears the rules and disposes the lock; the timer is not stopped here and can still fire
-        /// RefreshRules.
+        /// Clears the rules, stops the refresh timer and disposes the lock.
         /// </summary>
         protected override void Dispose(bool disposing)
         {
-            this.startingRules.Clear();
+            if (this.ruleRefreshTimer != null)
+            {
+                this.ruleRefreshTimer.Dispose();
+            }
+            if (this.startingRules != null)
+            {
+                this.startingRules.Clear();
+            }
             this.activeRules = null;
             this.ruleLock.Dispose();
             this.lastRuleRefreshError = null;
@@ -254,7 +259,6 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Threads
                 {
                     // Advanced only after a completed call; on error or timeout the same time is
                     // asked for again on the next refresh.
-                    thread.ruleRefreshTime = cmd.LastRulesModifiedUTC;
                     if (cmd.RetrievedNewRules)
                     {
 
@@ -264,9 +268,8 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Threads
                         {
                             oldRules = thread.startingRules;
                             thread.startingRules = cmd.StartingRules;
-                            // oldRules is assumed to be non-null here; the list is never set to
-                            // null inside this class except on Dispose.
-                            WfLog.Log(string.Format("Updated starting rules. # of old rules {0}, # of new rules {1}", oldRules.Count, cmd.StartingRules.Count));
+                            // oldRules is null before the first load.
+                            WfLog.Log(string.Format("Updated starting rules. # of old rules {0}, # of new rules {1}", oldRules == null ? 0 : oldRules.Count, cmd.StartingRules.Count));
                         }
                         finally
                         {
@@ -293,6 +296,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Threads
                             //ignore
                         }
                     }
+                    thread.ruleRefreshTime = cmd.LastRulesModifiedUTC;
                 }
             }
             finally
