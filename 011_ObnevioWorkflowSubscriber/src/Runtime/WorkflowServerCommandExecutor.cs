@@ -43,12 +43,12 @@ namespace Obnevio.Workflow.Subscriber.Runtime
         /// </summary>
         public bool ExecuteCommand(SubscriberCommand command)
         {
-            // For the first 3 minutes a timed-out wait forces the gate open; after that callers
-            // keep waiting until the reconnect sets it or shutdown begins.
+            // For the first 3 minutes callers keep waiting until the reconnect sets the gate or
+            // shutdown begins; after that a timed-out wait forces the gate open.
             DateTime endTime = DateTime.UtcNow.AddMinutes(3);
             while (!shuttingDown && !waitForExecute.Wait(500))
             {
-                if (DateTime.UtcNow < endTime)
+                if (DateTime.UtcNow > endTime)
                 {
                     waitForExecute.Set();
                 }
@@ -127,7 +127,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime
                 {
                     // exit is also set by ordinary command errors; since connected is still true
                     // then, no reconnect happens for them.
-                    if (exit || workflowConnection == null)
+                    if (exit || workflowConnection == null || !connected)
                     {
                         DateTime requestTime = DateTime.UtcNow;
                         reconnectLock.EnterWriteLock();
