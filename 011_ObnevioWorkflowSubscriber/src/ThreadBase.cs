@@ -114,6 +114,7 @@ namespace Obnevio.Workflow.Subscriber
             AddRef(this);
             this.thread = new Thread(this.InternalRun);
             this.stopThread = new ManualResetEventSlim(false);
+            this.threadStopped = new ManualResetEventSlim(true);
         }
         #endregion
 
@@ -126,7 +127,10 @@ namespace Obnevio.Workflow.Subscriber
         {
             get
             {
-                return threads;
+                lock (threads)
+                {
+                    return threads.ToArray();
+                }
             }
         }
 
@@ -309,7 +313,7 @@ namespace Obnevio.Workflow.Subscriber
         {
             this.Initialize();
 
-            if (!string.IsNullOrEmpty(this.name))
+            if (!string.IsNullOrEmpty(this.name) && this.thread.Name == null)
                 this.thread.Name = this.name;
 
             // Start only starts the thread while it is in the Unstarted state, so repeated calls
@@ -411,9 +415,9 @@ namespace Obnevio.Workflow.Subscriber
             if (IsDisposed)
                 return true;
 
-            // This returns true when the stop event fires and false when the timeout elapses. The
-            // application closing event does not wake this wait.
-            return StopEvent.Wait(timeout);
+            // This returns true when the stop event or the application closing event fires and
+            // false when the timeout elapses.
+            return WaitHandle.WaitAny(new WaitHandle[] { StopEvent.WaitHandle, appClosingEvent.WaitHandle }, timeout, exitContext) != WaitHandle.WaitTimeout;
         }
 
         /// <summary>
@@ -445,9 +449,12 @@ namespace Obnevio.Workflow.Subscriber
         /// </summary>
         private static void AddRef(ThreadBase thread)
         {
-            // The threads list is not locked, so adds and removes from several threads can
-            // overlap. Only the counter is updated atomically.
-            threads.Add(thread);
+            // The threads list is locked, so adds and removes from several threads do not
+            // overlap. The counter is updated atomically.
+            lock (threads)
+            {
+                threads.Add(thread);
+            }
             Interlocked.Increment(ref threadRefCount);
         }
 
@@ -457,7 +464,10 @@ namespace Obnevio.Workflow.Subscriber
         private static void Release(ThreadBase thread)
         {
             Interlocked.Decrement(ref threadRefCount);
-            threads.Remove(thread);
+            lock (threads)
+            {
+                threads.Remove(thread);
+            }
         }
 
 
