@@ -135,8 +135,7 @@ namespace Obnevio.Workflow.Runtime
         /// <returns>All the timers.</returns>
         public List<WorkflowServerTimerData> GetAllTimers()
         {
-            var allTimers = InitializeTimers(true);
-            return allTimers;
+            return InitializeTimers(true);
         }
 
         /// <summary>
