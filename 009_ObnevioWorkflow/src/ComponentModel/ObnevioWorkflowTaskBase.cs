@@ -94,7 +94,7 @@ namespace Obnevio.Workflow.Activities
                     }
                     LFSOException lfsoex = new LFSOException(ex);
                     // 9067 means a lost connection
-                    if (lfsoex.ErrorCode == 790 || lfsoex.ErrorCode == 9067) //connection pool has been closed
+                    if (lfsoex.ErrorCode == (int)LfsoErrorEnum.InvalidConnection || lfsoex.ErrorCode == (int)CrErrorEnum.LFCR_E_SESSION_TERMINATED) //connection pool has been closed
                     {
                         checkForTermination = true;
                         results.Clear();
