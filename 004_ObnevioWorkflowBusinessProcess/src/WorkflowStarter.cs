@@ -144,9 +144,9 @@ namespace Obnevio.Workflow.BusinessProcess
                     contractSerializer.WriteObject(rs, this.instanceCreationData);
                 }
 
-                using (WebResponse wsrsp = request.GetResponse())
+                using (WebResponse webResponse = request.GetResponse())
                 {
-                    using (Stream streamReader = wsrsp.GetResponseStream())
+                    using (Stream streamReader = webResponse.GetResponseStream())
                     {
                         DataContractSerializer serilizer = new DataContractSerializer(typeof(InstanceCreationResultData));
                         InstanceCreationResultData resultData = (InstanceCreationResultData)serilizer.ReadObject(streamReader);
@@ -234,12 +234,12 @@ namespace Obnevio.Workflow.BusinessProcess
                     contractSerializer.WriteObject(rs, this.instanceCreationData);
                 }
 
-                using (WebResponse wsrsp = request.GetResponse())
+                using (WebResponse webResponse = request.GetResponse())
                 {
                     // Stopped as soon as the response arrives; if an exception is thrown first the
                     // stopwatch keeps running.
                     stopWatch.Stop();
-                    using (Stream streamReader = wsrsp.GetResponseStream())
+                    using (Stream streamReader = webResponse.GetResponseStream())
                     {
                         DataContractSerializer serilizer = new DataContractSerializer(typeof(InstanceCreationResultData));
                         InstanceCreationResultData resultData = (InstanceCreationResultData)serilizer.ReadObject(streamReader);
