@@ -462,8 +462,7 @@ namespace Obnevio.Workflow
         public static WorkflowFault GenerateWorkflowFault(Exception exception, FaultCode faultCode)
         {
             WorkflowError error = CreateWorkflowError(exception);
-            WorkflowFault fault = new WorkflowFault(error, faultCode);
-            return fault;
+            return new WorkflowFault(error, faultCode);
         }
 
         public static string FormatTrackingMessage(int errorCode)

@@ -796,8 +796,7 @@ namespace Obnevio.Workflow.BusinessProcess.Filters.FieldEvaluators
         /// </summary>
         private DateTime ConvertFieldToDateTime(object fieldValue)
         {
-            DateTime dateTime = Convert.ToDateTime(fieldValue);
-            return dateTime;
+            return Convert.ToDateTime(fieldValue);
         }
 
         /// <summary>
