@@ -503,7 +503,7 @@ namespace Obnevio.Workflow
                     StackFrame frame = stackTrace.GetFrame(1);
                     MethodBase method = frame.GetMethod();
                     int linenumber = frame.GetFileLineNumber();
-                    return new ObnevioException(FormatErrorMessage((int)ErrorType.InvalidOperation, 109, method.ReflectedType.Name, method.Name, linenumber));
+                    return new ObnevioException(FormatErrorMessage((int)ErrorType.InvalidOperation, WFErr.GenericInvalidOperationWithInfo, method.ReflectedType.Name, method.Name, linenumber));
                 }
             }
 
@@ -514,7 +514,7 @@ namespace Obnevio.Workflow
 
             // Any failure while reading the stack falls back to message 108. This path returns an
             // InvalidOperationException, while the path above returns a ObnevioException.
-            return new InvalidOperationException(FormatErrorMessage((int)ErrorType.InvalidOperation, 108));
+            return new InvalidOperationException(FormatErrorMessage((int)ErrorType.InvalidOperation, WFErr.GenericInvalidOperation));
         }
 
         ///<exclude/>
