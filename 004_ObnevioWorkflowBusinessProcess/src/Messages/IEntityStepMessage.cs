@@ -1,68 +1,61 @@
-using System;
-
 namespace Obnevio.Workflow.BusinessProcess.Messages
 {
+    using System;
+    using System.Runtime.InteropServices;
+
+
     /// <summary>
-    /// Contract a journal step record exposes to notification code. The non-nullable EndTime and
-    /// DueDate use DateTime.MinValue for a missing value, so check HasEndTime and HasDueDate first.
-    /// StepAverage is in seconds.
+    /// Carries the same journal fields as IBusinessProcessMessage but no Type. EndTime, DueDate and
+    /// the parent step values are paired with HasEndTime, HasDueDate and HasParentStep, which say
+    /// whether each value is present.
     /// </summary>
-    public interface IEntityStepMessage : IBusinessProcessMessage
+    [Guid("E179178E-1B35-4795-BAE3-EA34FE9C8DD7")]
+    public interface IEntityStepMessage
     {
         /// <summary>
-        /// The name of the step
+        /// The text the verbose journaling subscription would have followed.
+        /// </summary>
+        string JournalText { get; set; }
+        /// <summary>
+        /// A guide to determine the contents of the journal text.
+        /// </summary>
+        string Schema { get; set; }
+        /// <summary>
+        /// The timestamp when the journal event happened.
+        /// </summary>
+        DateTime JournalTimeStamp { get; set; }
+        /// <summary>
+        /// The IJournalEventEntry.EntryID.
+        /// </summary>
+        long JournalEntryId { get; set; }
+        /// <summary>
+        /// Indicates the ID of the step when the event occurred.
+        /// </summary>
+        long StepId { get; set; }
+
+        /// <summary>
+        /// The step's name.
         /// </summary>
         string StepName { get; set; }
 
-        /// <summary>
-        /// The start time
-        /// </summary>
-        DateTime StartTimeUTC { get; set; }
-
-        /// <summary>
-        /// The End Time of the step. 
-        /// </summary>
-        DateTime? EndTimeUTC { get; set; }
-
-        /// <summary>
-        /// The Due Date of the step. 
-        /// </summary>
-        DateTime? DueDateUTC { get; set; }
-
-        /// <summary>
-        /// The start time
-        /// </summary>
         DateTime StartTime { get; set; }
 
-        /// <summary>
-        /// The End Time of the step. Used for step notifications.
-        /// </summary>
         DateTime EndTime { get; }
 
-        /// <summary>
-        /// The Due Date of the step. Used for step notifications.
-        /// </summary>
-        DateTime DueDate { get; }
-
-        /// <summary>
-        /// Whether or not this step has an end time.
-        /// </summary>
         bool HasEndTime { get; }
 
-        /// <summary>
-        /// Whether or not this step has a due date.
-        /// </summary>
+        DateTime DueDate { get; }
+
         bool HasDueDate { get; }
 
-        /// <summary>
-        /// The average amount of time the step is supposed to take, in seconds.
-        /// </summary>
         double StepAverage { get; }
 
-        /// <summary>
-        /// The to-do mesage that instructs the user what to do.
-        /// </summary>
         string ResolutionMessage { get; set; }
-    }
 
+        string ParentStepName { get; }
+
+        long ParentStepId { get; }
+
+        bool HasParentStep { get; }
+    }
 }
