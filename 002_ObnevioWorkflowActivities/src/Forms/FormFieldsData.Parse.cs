@@ -60,12 +60,12 @@ namespace Obnevio.Workflow.Activities.Forms
             List<ParserLineInfo> lines = new List<ParserLineInfo>();
             using (var streader = new System.IO.StringReader(value))
             {
-                string cordToken = streader.ReadLine();
-                while (cordToken != null)
+                string line = streader.ReadLine();
+                while (line != null)
                 {
                     var parserLine = new ParserLineInfo()
                     {
-                        Line = cordToken,
+                        Line = line,
                         LineNumber = lines.Count + 1,
                         Token = ParserToken.Empty
                     };
@@ -81,7 +81,7 @@ namespace Obnevio.Workflow.Activities.Forms
                             throw new InvalidOperationException(Resources.FormFieldParser_UnexpectedState + state);
                     }
                     lines.Add(parserLine);
-                    cordToken = streader.ReadLine();
+                    line = streader.ReadLine();
                 }
             }
             return lines;

@@ -613,12 +613,12 @@ namespace Obnevio.Workflow.Activities.DocumentEditing.Runtime
       /// </summary>
       public void Warning(WarningInfo info)
       {
-        string foo = forSave ? "Saving" : "Loading";
+        string operation = forSave ? "Saving" : "Loading";
         if (isHtml)
         {
-          foo += " HTML";
+          operation += " HTML";
         }
-        var warning = string.Format("{0} [{1}]: {2}", foo, info.WarningType, info.Description);
+        var warning = string.Format("{0} [{1}]: {2}", operation, info.WarningType, info.Description);
         WfLog.TraceActivity(warning);
         if (isDebugging)
         {
