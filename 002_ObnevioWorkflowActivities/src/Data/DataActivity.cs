@@ -222,8 +222,7 @@ namespace Obnevio.Workflow.Activities.Data
       // runs directly or later; the count starts at zero and is never updated here.
       this.ResultFile = new DataSetResult(taskOptions.ResultPath, 0);
 
-      ActivityExecutionStatus status = QueueTask(executionContext, taskService, taskOptions);
-      return status;
+      return QueueTask(executionContext, taskService, taskOptions);
     }
 
     /// <summary>

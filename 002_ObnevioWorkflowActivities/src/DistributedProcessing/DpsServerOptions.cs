@@ -72,8 +72,7 @@ namespace Obnevio.Workflow.Activities.DistributedProcessing
         {
             // The only fields are a string and a bool, so the copy shares no mutable state with
             // the original.
-            DpsServerOptions clone = (DpsServerOptions)this.MemberwiseClone();
-            return clone;
+            return (DpsServerOptions)this.MemberwiseClone();
         }
 
         #region IEquatable<DpsServerOptions> Members

@@ -481,8 +481,7 @@ namespace Obnevio.Workflow.Activities.Exchange
         public CreateAutoReplyOptions Clone()
         {
             // A shallow copy is enough because every field is a string, a bool or an enum.
-            CreateAutoReplyOptions newOptions = (CreateAutoReplyOptions)this.MemberwiseClone();
-            return newOptions;
+            return (CreateAutoReplyOptions)this.MemberwiseClone();
         }
         #endregion
 

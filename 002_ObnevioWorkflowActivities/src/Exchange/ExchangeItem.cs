@@ -376,8 +376,7 @@ namespace Obnevio.Workflow.Activities.Exchange
                 if (timeZoneId != null)
                 {
                     // FindSystemTimeZoneById throws if the id is not registered on this machine.
-                    TimeZoneInfo info = TimeZoneInfo.FindSystemTimeZoneById(timeZoneId);
-                    return info;
+                    return TimeZoneInfo.FindSystemTimeZoneById(timeZoneId);
                 }
             }
             return null;

@@ -121,8 +121,7 @@ namespace Obnevio.Workflow.Activities.Forms
         {
             // A shallow copy is enough because the only fields are strings, which cannot be
             // changed in place.
-            ObnevioFormBusinessProcessReferenceOptions newObj = (ObnevioFormBusinessProcessReferenceOptions)this.MemberwiseClone();
-            return newObj;
+            return (ObnevioFormBusinessProcessReferenceOptions)this.MemberwiseClone();
         }
 
         object ICloneable.Clone()

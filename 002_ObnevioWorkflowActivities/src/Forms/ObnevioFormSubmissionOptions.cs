@@ -93,8 +93,7 @@ namespace Obnevio.Workflow.Activities.Forms
         /// <returns>The copy of the object.</returns>
         public ObnevioFormSubmissionOptions Clone()
         {
-            ObnevioFormSubmissionOptions newObj = (ObnevioFormSubmissionOptions)this.MemberwiseClone();
-            return newObj;
+            return (ObnevioFormSubmissionOptions)this.MemberwiseClone();
         }
 
         object ICloneable.Clone()

@@ -293,8 +293,7 @@ namespace Obnevio.Workflow.Activities.SharePoint
             if (property == ListItemPropertyName)
             {
                 ActivityBindingProxy binding = this.GetBinding(property);
-                ActivityBindingProxy[] result = new ActivityBindingProxy[] { binding };
-                return result;
+                return new ActivityBindingProxy[] { binding };
             }
 
             return null;
@@ -310,8 +309,7 @@ namespace Obnevio.Workflow.Activities.SharePoint
             {
                 // The bound output must be a SharePointListItemReference, to match the EditControl
                 // type on ListItem.
-                System.Type[] result = new System.Type[] { typeof(SharePointListItemReference) };
-                return result;
+                return new System.Type[] { typeof(SharePointListItemReference) };
             }
 
             return null;

@@ -33,8 +33,7 @@ namespace Obnevio.Workflow.Activities.SharePoint
 		public DeleteSharePointListItemOptions Clone()
 		{
 			// A shallow copy is enough because the class has no fields.
-			DeleteSharePointListItemOptions result = (DeleteSharePointListItemOptions)this.MemberwiseClone();
-			return result;
+			return (DeleteSharePointListItemOptions)this.MemberwiseClone();
 		}
 
 		public void ReadXml(XmlReader reader, Version version, IServiceProvider provider)

@@ -286,8 +286,7 @@ namespace Obnevio.Workflow.Activities.DocumentEditing.Runtime
         result = document.Save(stream, saveOptions);
       }
 
-      FileBookmark fileBookmark = CreateBookmark(options, result, outputFile);
-      return fileBookmark;
+      return CreateBookmark(options, result, outputFile);
     }
 
     /// <summary>

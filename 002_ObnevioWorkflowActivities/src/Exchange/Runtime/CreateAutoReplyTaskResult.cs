@@ -67,8 +67,7 @@ namespace Obnevio.Workflow.Activities.Exchange.Runtime
         {
             // All fields are value types or strings, and strings are immutable, so the shallow
             // copy shares no mutable state with the original.
-            CreateAutoReplyTaskResult clone = (CreateAutoReplyTaskResult)MemberwiseClone();
-            return clone;
+            return (CreateAutoReplyTaskResult)MemberwiseClone();
         }
 
         /// <summary>Deserializes and load this object from XML.</summary>

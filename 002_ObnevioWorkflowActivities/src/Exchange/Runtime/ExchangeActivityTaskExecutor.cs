@@ -203,8 +203,7 @@ namespace Obnevio.Workflow.Activities.Exchange.Runtime
         {
             try
             {
-                var settings = service.GetUserOofSettings(smtpAddress);
-                return settings;
+                return service.GetUserOofSettings(smtpAddress);
             }
             catch (Exception)
             {
@@ -1072,8 +1071,7 @@ namespace Obnevio.Workflow.Activities.Exchange.Runtime
                 properties.LoadXml(xml, "WebService", null, null, true);
             }
                        
-            ExchangeService result = ExchangeConnector.GetExchangeService(properties);
-            return result;
+            return ExchangeConnector.GetExchangeService(properties);
         }
 
 

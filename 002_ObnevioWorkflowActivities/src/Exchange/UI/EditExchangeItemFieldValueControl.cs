@@ -136,8 +136,7 @@ namespace Obnevio.Workflow.Activities.Exchange.UI
                 // get the text in the inner textboxbase control
                 if (this.uxContainer.InputControl is IValueControl)
                 {
-                    string ret = ((IValueControl)this.uxContainer.InputControl).Value;
-                    return ret;
+                    return ((IValueControl)this.uxContainer.InputControl).Value;
                 }
                 else
                 {

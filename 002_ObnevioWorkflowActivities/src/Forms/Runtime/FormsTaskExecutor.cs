@@ -700,8 +700,7 @@ namespace Obnevio.Workflow.Activities.Forms.Runtime
                     writer.WriteEndElement();
                 }
 
-                string xml = builder.ToString();
-                return xml;
+                return builder.ToString();
             }
         }
 
@@ -808,8 +807,7 @@ namespace Obnevio.Workflow.Activities.Forms.Runtime
                 bookmarks.Add(bookmark);
             }
 
-            string bookmarkXml = bookmarks.SaveXml();
-            return bookmarkXml;
+            return bookmarks.SaveXml();
         }
 
         private void AddAdvancedQueryOptions(List<SubmissionAttributeData> attributeData, StartFormsProcessTaskOptions options, TaskResult result)

@@ -112,8 +112,7 @@ namespace Obnevio.Workflow.Activities.PDF.Field
         {
             // A shallow copy is complete here, since every field is a value type or an immutable
             // string.
-            PDFSignatureValue signature = (PDFSignatureValue)this.MemberwiseClone();
-            return signature;
+            return (PDFSignatureValue)this.MemberwiseClone();
         }
 
         /// <summary>

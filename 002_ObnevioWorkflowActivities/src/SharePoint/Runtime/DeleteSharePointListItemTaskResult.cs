@@ -44,8 +44,7 @@ namespace Obnevio.Workflow.Activities.SharePoint.Runtime
 
 		public DeleteSharePointListItemTaskResult Clone()
 		{
-			DeleteSharePointListItemTaskResult result = (DeleteSharePointListItemTaskResult)this.MemberwiseClone();
-			return result;
+			return (DeleteSharePointListItemTaskResult)this.MemberwiseClone();
 		}
 
 		object ICloneable.Clone()

@@ -205,8 +205,7 @@ namespace Obnevio.Workflow.ComponentModel.PDF.Field
             {
             // This is a shallow copy; all fields are strings or an enum, so nothing is shared that
             // can change.
-            PDFCheckBoxFieldData obj = (PDFCheckBoxFieldData)this.MemberwiseClone();
-            return obj;
+            return (PDFCheckBoxFieldData)this.MemberwiseClone();
             }
 
          object ICloneable.Clone()

@@ -195,8 +195,7 @@ namespace Obnevio.Workflow.ComponentModel.PDF.Field
             {
                 // Every field is a value type or a string, so a memberwise copy shares no mutable
                 // state.
-                PDFSignatureFieldData clone = (PDFSignatureFieldData)this.MemberwiseClone();
-                return clone;
+                return (PDFSignatureFieldData)this.MemberwiseClone();
             } // End method Clone
 
             object ICloneable.Clone()
