@@ -644,7 +644,7 @@ namespace Obnevio.Workflow.Activities.Data
 					}
 					else if (dataSource.Id <= 0)
 					{
-						collection.AddError(WER.FormatErrorMessage(452, dataSource.Name));
+						collection.AddError(WER.FormatErrorMessage(WFErr.DataSourceNotFound, dataSource.Name));
 					}
 					else
 					{
@@ -708,7 +708,7 @@ namespace Obnevio.Workflow.Activities.Data
 						if (!TokenParser.HasTokens(this.resultSetSize.CountWithTokens)
 							&& !Int32.TryParse(this.resultSetSize.CountWithTokens, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out tmp))
 						{
-							string errorMsg = WER.FormatErrorMessage(659, this.resultSetSize.CountWithTokens,
+							string errorMsg = WER.FormatErrorMessage(WFErr.InvalidNumber, this.resultSetSize.CountWithTokens,
 								CommonWorkflowStrings.Rows);
 
 							collection.AddError(errorMsg);
@@ -734,7 +734,7 @@ namespace Obnevio.Workflow.Activities.Data
 						if (!TokenParser.HasTokens(this.queryOptions.ActivityTimeoutInSeconds)
 							&& !Int32.TryParse(this.queryOptions.ActivityTimeoutInSeconds, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out tmp))
 						{
-							string errorMsg = WER.FormatErrorMessage(659, this.queryOptions.ActivityTimeoutInSeconds,
+							string errorMsg = WER.FormatErrorMessage(WFErr.InvalidNumber, this.queryOptions.ActivityTimeoutInSeconds,
 								CommonWorkflowStrings.Timeout);
 							collection.AddError(errorMsg);
 						}

@@ -93,7 +93,7 @@ namespace Obnevio.Workflow.Activities.DocumentEditing
             {
                 // A missing service is tracked as a warning and the activity closes instead of
                 // faulting.
-                base.TrackWarning(WER.NewInvalidOperationException(512, new object[] { "IDocumentEditingTaskService" }));
+                base.TrackWarning(WER.NewInvalidOperationException(WFErr.FailedToFindService, new object[] { "IDocumentEditingTaskService" }));
 
 
 

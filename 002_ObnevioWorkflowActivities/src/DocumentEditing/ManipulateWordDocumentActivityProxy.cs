@@ -525,7 +525,7 @@ namespace Obnevio.Workflow.Activities.DocumentEditing
                     // An attachment with an id of zero or less is an error, not a warning.
                     if (attachment != null && attachment.Id <= 0)
                     {
-                        collection.AddError(WER.FormatErrorMessage(654, attachment.Name));
+                        collection.AddError(WER.FormatErrorMessage(WFErr.AttachmentNotFound, attachment.Name));
                     }
                 }
                 else

@@ -52,7 +52,7 @@ namespace Obnevio.Workflow.Activities.Exchange
             {
                 // With no Exchange task service or token service the step logs a warning and
                 // closes straight away, so the item is never created.
-                TrackWarning(WER.NewInvalidOperationException(512, service == null ? "IExchangeActivityTaskService" : "ITokenService"));
+                TrackWarning(WER.NewInvalidOperationException(WFErr.FailedToFindService, service == null ? "IExchangeActivityTaskService" : "ITokenService"));
                 Unsubscribe(executionContext, this);
                 return ActivityExecutionStatus.Closed;
             }

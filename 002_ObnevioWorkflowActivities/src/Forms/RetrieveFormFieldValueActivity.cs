@@ -166,7 +166,7 @@ namespace Obnevio.Workflow.Activities.Forms
             // workflow carries on instead of faulting.
             if (taskService == null)
             {
-                this.TrackWarning(WER.NewInvalidOperationException(512, "IFormsTaskService"));
+                this.TrackWarning(WER.NewInvalidOperationException(WFErr.FailedToFindService, "IFormsTaskService"));
                 Unsubscribe(executionContext, this);
                 return ActivityExecutionStatus.Closed;
             }

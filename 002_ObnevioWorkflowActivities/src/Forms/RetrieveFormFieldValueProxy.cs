@@ -226,7 +226,7 @@ namespace Obnevio.Workflow.Activities.Forms
                 // out-of-range argument is rethrown unchanged.
                 if (e.ParamName == "index")
                 {
-                    throw WER.NewInvalidOperationException(719, e, 20);
+                    throw WER.NewInvalidOperationException(WFErr.MaximumFileUsingFormFieldsRetrieved, e, 20);
                 }
                 else
                 {
@@ -388,7 +388,7 @@ namespace Obnevio.Workflow.Activities.Forms
                     }
                     else if (linkedWebServer.Id < 0)
                     {
-                        collection.AddError(WER.FormatErrorMessage(728, linkedWebServer.Name), 728);
+                        collection.AddError(WER.FormatErrorMessage(WFErr.WebServiceNotSynchronized, linkedWebServer.Name), WFErr.WebServiceNotSynchronized);
                     }
                 }
             }

@@ -322,7 +322,7 @@ namespace Obnevio.Workflow.Activities.Forms
                     }
                     else if (webService.Id < 0) // Validate if WorkflowWebService Id is disabled
                     {
-                        collection.AddError(WER.FormatErrorMessage(728, webService.Name), 728);
+                        collection.AddError(WER.FormatErrorMessage(WFErr.WebServiceNotSynchronized, webService.Name), WFErr.WebServiceNotSynchronized);
                     }
                 }
             }

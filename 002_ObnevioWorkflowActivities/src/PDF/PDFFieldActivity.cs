@@ -75,7 +75,7 @@ namespace Obnevio.Workflow.Activities.PDF
       // nothing is published and the workflow goes on.
       if (service == null)
       {
-        TrackWarning(Obnevio.Workflow.WER.NewInvalidOperationException(512, "IPDFFormFieldService"));
+        TrackWarning(Obnevio.Workflow.WER.NewInvalidOperationException(Obnevio.Workflow.WFErr.FailedToFindService, "IPDFFormFieldService"));
         return ActivityExecutionStatus.Closed;
       }
 

@@ -460,7 +460,7 @@ namespace Obnevio.Workflow.Activities.PDF
 					// attachment.
 					if ( attachment != null && attachment.Id <= 0 )
 					{
-						collection.AddError( WER.FormatErrorMessage( 654, attachment.Name ) );
+						collection.AddError( WER.FormatErrorMessage( WFErr.AttachmentNotFound, attachment.Name ) );
 					}
 				}
 				else // data is bound

@@ -74,7 +74,7 @@ namespace Obnevio.Workflow.Activities.SharePoint
             // with nothing deleted.
             if (sharepointService == null || tokenService == null)
             {
-                TrackWarning(WER.NewInvalidOperationException(512, new object[1] { "ISharePointActivityTaskService" }));
+                TrackWarning(WER.NewInvalidOperationException(WFErr.FailedToFindService, new object[1] { "ISharePointActivityTaskService" }));
                 Unsubscribe(executionContext, this);
                 return ActivityExecutionStatus.Closed;
             }
@@ -83,13 +83,13 @@ namespace Obnevio.Workflow.Activities.SharePoint
             // closing with a warning.
             if (this.ListItem == null || string.IsNullOrWhiteSpace(this.ListItem.ListItemId) || string.IsNullOrWhiteSpace(this.ListItem.List))
             {
-                throw new SharePointActivityException(WER.FormatErrorMessage(668), 668);
+                throw new SharePointActivityException(WER.FormatErrorMessage(WFErr.SharePointListItemCouldNotBeFound), WFErr.SharePointListItemCouldNotBeFound);
             }
 
             // An id of "-1" is rejected separately with its own error code.
             if (this.ListItem.ListItemId == "-1")
             {
-                throw new SharePointActivityException(WER.FormatErrorMessage(669), 669);
+                throw new SharePointActivityException(WER.FormatErrorMessage(WFErr.SharePointListItemCouldNotBeDeleted), WFErr.SharePointListItemCouldNotBeDeleted);
             }
 
             DeleteSharePointListItemTaskOptions taskOptions = CreateTaskOptions(executionContext, tokenService);
@@ -99,7 +99,7 @@ namespace Obnevio.Workflow.Activities.SharePoint
             // The server name must resolve to a configured web service, or the step throws.
             if (string.IsNullOrWhiteSpace(webServiceXml))
             {
-                throw WER.NewInvalidOperationException(662, new object[] { taskOptions.ListItem.ServerName });
+                throw WER.NewInvalidOperationException(WFErr.SharePointServerNotFound, new object[] { taskOptions.ListItem.ServerName });
             }
             WebServiceProperties webService = new WebServiceProperties();
             webService.LoadXml(webServiceXml, "WebService", null, null, true);

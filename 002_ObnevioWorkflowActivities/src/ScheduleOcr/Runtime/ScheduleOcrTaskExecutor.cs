@@ -310,7 +310,7 @@ namespace Obnevio.Workflow.Activities.ScheduleOcr.Runtime
 			{
 				// The host, port and name go into the exception data so the log shows which server
 				// could not be reached.
-				result.CriticalError = new DPSEndpointNotFoundException(WER.FormatErrorMessage(724), ex);
+				result.CriticalError = new DPSEndpointNotFoundException(WER.FormatErrorMessage(WFErr.DpsEndPointNotFound), ex);
 				result.CriticalError.Data["Host"] = serverProperties.Host;
 				result.CriticalError.Data["Port"] = serverProperties.Port;
 				result.CriticalError.Data["Name"] = serverProperties.Name;
