@@ -1,168 +1,99 @@
-#region Using Directives
-
-using System;
-using System.Drawing.Design;
-using System.ComponentModel.Design;
-using System.Workflow.ComponentModel;
-using System.Workflow.ComponentModel.Compiler;
+using System.Reflection;
 using System.Resources;
-using Obnevio.Workflow.ComponentModel;
-
-#endregion
 
 namespace Obnevio.Workflow
 {
-    internal class SRBooleanSummaryAttribute : BooleanSummaryAttribute
+    /// <summary>
+    /// A resources class that is only applicable inside the Obnevio Workflow assembly.
+    /// </summary>
+    internal sealed class SummaryResources
     {
-        public SRBooleanSummaryAttribute(string trueValueID, string falseValueID) : base(trueValueID, falseValueID)
+        /// <summary>
+        /// A wrapper for the resources. This is only accessible to classes within the Obnevio.Workflow namespace of the
+        /// assembly containing this class. The name of the .resx file is Summaries.resx.
+        /// </summary>
+        private static SummaryResources instance = null;
+        /// <summary>
+        /// The ResourceManager object used to get string resources from the Summaries.resx resource.
+        /// </summary>
+        private ResourceManager resources;
+
+        /// <summary>
+        /// Private constructor for the resources providing access to resource strings.
+        /// </summary>
+        private SummaryResources()
         {
+            // Resource names must be unique in the namespace and must follow the following pattern:
+            // Namespace.Summaries.resources
+            string resourceName = this.GetType().Namespace + ".Summaries";
+            // The name resolves to "Obnevio.Workflow.Summaries" and must match the embedded
+            // resource's manifest name, or lookups throw MissingManifestResourceException.
+            resources = new ResourceManager(resourceName, GetType().Assembly);
         }
 
-        public SRBooleanSummaryAttribute(string trueValueID, string falseValueID, string nullValueID) : base(trueValueID, falseValueID, nullValueID)
-        {
-        }
-
-        public SRBooleanSummaryAttribute(string format) : base(format)
-        {
-        }
-
-        public override sealed string TrueValue
+        /// <summary>
+        /// Internal static property providing access to the resource singleton.
+        /// </summary>
+        private static SummaryResources Instance
         {
             get
             {
-                CheckReplacement();
-                return base.TrueValue;
-            }
-            protected set
-            {
-                base.TrueValue = value;
-            }
-        }
-
-        public override sealed string FalseValue
-        {
-            get
-            {
-                CheckReplacement();
-                return base.FalseValue;
-            }
-            protected set
-            {
-                base.FalseValue = value;
-            }
-        }
-
-        public override sealed string NullValue
-        {
-            get
-            {
-                CheckReplacement();
-                return base.NullValue;
-            }
-            protected set
-            {
-                base.NullValue = value;
-            }
-        }
-
-        public override sealed string Format
-        {
-            get
-            {
-                // In format-only mode the format itself is a resource key and must be localized
-                // first; otherwise the stored value is returned as it is.
-                if (FormatOnly)
+                if (instance == null)
                 {
-                    CheckReplacement();
+                    instance = new SummaryResources();
                 }
-                return base.Format;
-            }
-            set
-            {
-                base.Format = value;
+                return instance;
             }
         }
-
 
         /// <summary>
-        /// Stays false until the first read of a text property; after that the stored values are
-        /// localized text, so a later lookup would treat that text as a resource key.
+        /// Gets the <see cref="ResourceManager" /> object used to get string resources from Summaries.resx.
         /// </summary>
-        private bool replaced;
-        /// <summary>
-        /// Replaces the true, false and null resource keys with localized text in one pass. Format
-        /// is replaced only in format-only mode, because otherwise it is not a key.
-        /// </summary>
-        private void CheckReplacement()
-        {
-            if (!replaced)
-            {
-                base.TrueValue = SummaryResources.GetString(base.TrueValue, false);
-                base.FalseValue = SummaryResources.GetString(base.FalseValue, false);
-                base.NullValue = SummaryResources.GetString(base.NullValue, false);
-                if(FormatOnly)
-                {
-                    // Assigns through the public Format setter rather than base.Format; the
-                    // override only forwards to the base, so the result is the same, but a change
-                    // to that setter would now run during replacement.
-                    Format = SummaryResources.GetString(base.Format, false);
-                }
-                replaced = true;
-            }
-        }
-    }
-
-    internal class SRFormatSummaryAttribute : FormatSummaryAttribute
-    {
-        public SRFormatSummaryAttribute(string formatID, params string[] propertyNames) : base(formatID, propertyNames)
-        {
-        }
-
-        public override sealed string Format
+        public static ResourceManager Resources
         {
             get
             {
-                CheckReplacement();
-                return base.Format;
-            }
-            protected set
-            {
-                base.Format = value;
+                return SummaryResources.Instance.resources;
             }
         }
 
-        private bool replaced;
         /// <summary>
-        /// UseCommonWorkflowResources picks which resource set is searched, so it must be set
-        /// before the first read of Format or EmptyValueReplacement.
+        /// Gets the specified object from the assembly resources.
         /// </summary>
-        private void CheckReplacement()
+        /// <param name="name">Name of the resource file to get.</param>
+        /// <returns>The requested object.</returns>
+        public static object GetObject(string name)
         {
-            if (!replaced)
+            if (Instance == null)
             {
-                // Empty or null keys are skipped so that nothing is looked up for them, and they
-                // keep their value.
-                if(!string.IsNullOrEmpty(base.Format))
-                    base.Format = SummaryResources.GetString(base.Format, UseCommonWorkflowResources);
-                if(!string.IsNullOrEmpty(base.EmptyValueReplacement))
-                    base.EmptyValueReplacement = SummaryResources.GetString(base.EmptyValueReplacement, UseCommonWorkflowResources);
-                replaced = true;
+                return null;
             }
+
+            return Instance.resources.GetObject(name);
         }
 
-        public bool UseCommonWorkflowResources { get; set; }
-
-        public override String EmptyValueReplacement
+        /// <summary>
+        /// Gets the text of the specified resource.
+        /// </summary>
+        /// <param name="name">The resource name to get a string of.</param>
+        /// <returns>The text of the string requested in the native language.</returns>
+        public static string GetString(string name, bool useCommonResources = false)
         {
-            get
+            // Null or empty names yield an empty string before any lookup, even when
+            // useCommonResources is set.
+            if (string.IsNullOrEmpty(name))
+                return string.Empty;
+            else if (useCommonResources)
+                return CommonWorkflowSR.GetString(name);
+
+            if (Instance == null)
             {
-                CheckReplacement();
-                return base.EmptyValueReplacement;
+                return null;
             }
-            set
-            {
-                base.EmptyValueReplacement = value;
-            }
+
+            // Looks up in the current UI culture, falling back to neutral resources; a name absent
+            // from every resource set returns null.
+            return Instance.resources.GetString(name);
         }
     }
 }
