@@ -715,8 +715,8 @@ namespace Obnevio.Workflow.Designer.UI
                 // if the workflow they selected a specific version of a workflow, make sure there is an entry for the entire workflow
                 if (!chart.Results.Exists(x => x.Id == kvp.Key))
                 {
-                    var ww = kvp.Value[0];
-                    var rootResult = new WorkflowReportCollection(ww.Name, ww.Id);
+                    var firstVersion = kvp.Value[0];
+                    var rootResult = new WorkflowReportCollection(firstVersion.Name, firstVersion.Id);
                     foreach (var item in kvp.Value)
                     {
                         rootResult.AddResult(item);
@@ -748,18 +748,18 @@ namespace Obnevio.Workflow.Designer.UI
         {
             if (index >= 0 && index < this.uxResults.Nodes.Count)
             {
-                int num = this.uxResults.Nodes[index].RowIndex;
+                int rowIndex = this.uxResults.Nodes[index].RowIndex;
                 this.uxResults.ClearSelection();
-                int num2 = (this.uxResults.CurrentCell == null) ? 0 : this.uxResults.CurrentCell.ColumnIndex;
-                this.uxResults.CurrentCell = this.uxResults[num2, num];
-                this.uxResults.Rows[num].Selected = true;
-                if (!this.uxResults.Rows[num].Displayed)
+                int columnIndex = (this.uxResults.CurrentCell == null) ? 0 : this.uxResults.CurrentCell.ColumnIndex;
+                this.uxResults.CurrentCell = this.uxResults[columnIndex, rowIndex];
+                this.uxResults.Rows[rowIndex].Selected = true;
+                if (!this.uxResults.Rows[rowIndex].Displayed)
                 {
                     // Setting the first displayed row can throw when the grid has no room to show
                     // rows; the scroll is skipped in that case and the selection still stands.
                     try
                     {
-                        this.uxResults.FirstDisplayedScrollingRowIndex = num;
+                        this.uxResults.FirstDisplayedScrollingRowIndex = rowIndex;
                     }
                     catch
                     {

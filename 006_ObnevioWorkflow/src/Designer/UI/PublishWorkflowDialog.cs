@@ -173,9 +173,9 @@ namespace Obnevio.Workflow.Designer.UI
             else
             {
                 PublishWorkflowDialog publishWorkflowDialog = this;
-                int num = publishWorkflowDialog.currentDot + 1;
-                publishWorkflowDialog.currentDot = num;
-                this.SetDotTrail(num);
+                int nextDot = publishWorkflowDialog.currentDot + 1;
+                publishWorkflowDialog.currentDot = nextDot;
+                this.SetDotTrail(nextDot);
                 this.dotArray[this.currentDot].BackColor = this.activatedDotColor;
             }
             // This flag only goes from false to true. It is first set when the head reaches index
@@ -203,26 +203,26 @@ namespace Obnevio.Workflow.Designer.UI
         }
 
         /// <summary>
-        /// With 12 dots and dotTrail 3: head 5 gives num 2 and lights 3 and 4. Head 1 gives num 10
+        /// With 12 dots and dotTrail 3: head 5 gives trailStart 2 and lights 3 and 4. Head 1 gives trailStart 10
         /// and lights 11 and 0, or only 0 on the first pass.
         /// </summary>
         private bool IsInDotTrail(int i, int index)
         {
-            int num = index - this.dotTrail;
-            if (num < 0)
-                num += this.dotArray.Count;
+            int trailStart = index - this.dotTrail;
+            if (trailStart < 0)
+                trailStart += this.dotArray.Count;
             if (i == index)
                 return false;
-            // num > index means the trail wraps past the end of the list.
-            if (num <= index || !this.initialTrailFinished)
+            // trailStart > index means the trail wraps past the end of the list.
+            if (trailStart <= index || !this.initialTrailFinished)
             {
-                if (num > index && !this.initialTrailFinished)
+                if (trailStart > index && !this.initialTrailFinished)
                     return i < index;
-                if (i > num)
+                if (i > trailStart)
                     return i < index;
                 return false;
             }
-            if (i <= num)
+            if (i <= trailStart)
                 return i < index;
             return true;
         }
