@@ -189,10 +189,7 @@ namespace Obnevio.Workflow.Designer
             // A cancelled server change does not start the import wizard.
             if (!String.IsNullOrWhiteSpace(importFileAfterLoad) && notification.Type != DesignerNotificationType.Cancel)
             {
-                Obnevio.Workflow.Actions.ShowImportWizardAction importProcActiondAction =
-                    new Obnevio.Workflow.Actions.ShowImportWizardAction(importFileAfterLoad);
-
-                DUIManager.Instance.Processor.QueueCommand(importProcActiondAction);
+                DUIManager.Instance.Processor.QueueCommand(new Obnevio.Workflow.Actions.ShowImportWizardAction(importFileAfterLoad));
             }
         }
         #endregion

@@ -207,7 +207,7 @@ namespace Obnevio.Workflow.Designer.UI
                 name = result.Name;
             }
 
-            var row = root.Add(new object[]
+            return root.Add(new object[]
             {
             name,
             result.Id,
@@ -221,7 +221,6 @@ namespace Obnevio.Workflow.Designer.UI
 
 
             });
-            return row;
         }
 
         /// <summary>

@@ -172,9 +172,8 @@ namespace Obnevio.Workflow.Designer.UI
             }
             else
             {
-                PublishWorkflowDialog publishWorkflowDialog = this;
-                int nextDot = publishWorkflowDialog.currentDot + 1;
-                publishWorkflowDialog.currentDot = nextDot;
+                int nextDot = this.currentDot + 1;
+                this.currentDot = nextDot;
                 this.SetDotTrail(nextDot);
                 this.dotArray[this.currentDot].BackColor = this.activatedDotColor;
             }
