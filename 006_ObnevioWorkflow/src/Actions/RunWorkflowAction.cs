@@ -623,7 +623,7 @@ namespace Obnevio.Workflow.Actions
                     {
                         // Error code 9001 is turned into a message naming the missing entry id.
                         // Any other repository error is rethrown unchanged.
-                        if (Obnevio.Connection.LFSOException.IsLFSOException(err) && new Obnevio.Connection.LFSOException(err).ErrorCode == 9001)
+                        if (Obnevio.Connection.LFSOException.IsLFSOException(err) && new Obnevio.Connection.LFSOException(err).ErrorCode == (int)CrErrorEnum.LFCR_E_ENTRY_NOT_FOUND)
                         {
                             throw new Exception(string.Format(Obnevio.Workflow.Designer.Resources.RunWorkflow_SpecificStartingEntryDoesntExist, startingEntry.Id));
                         }
@@ -685,7 +685,7 @@ namespace Obnevio.Workflow.Actions
                 }
                 catch (Exception err)
                 {
-                    if (Obnevio.Connection.LFSOException.IsLFSOException(err) && new Obnevio.Connection.LFSOException(err).ErrorCode == 9001)
+                    if (Obnevio.Connection.LFSOException.IsLFSOException(err) && new Obnevio.Connection.LFSOException(err).ErrorCode == (int)CrErrorEnum.LFCR_E_ENTRY_NOT_FOUND)
                     {
                         throw new Exception(string.Format(Obnevio.Workflow.Designer.Resources.RunWorkflow_SpecificStartingEntryDoesntExist, startingEntry.Id));
                     }
@@ -862,7 +862,7 @@ namespace Obnevio.Workflow.Actions
                 }
             }
 
-            throw WER.NewException(679, new object[] { server, repo });
+            throw WER.NewException(WFErr.UnableToFindConnectionProfile, new object[] { server, repo });
         }
 
         private string GetServerStringWithoutPortBinding(string initialString)

@@ -160,7 +160,7 @@ namespace Obnevio.Workflow.Designer
                     // failure is wrapped with the workflow name and the inner message.
                     if (this.workflow.RootActivity == null)
                     {
-                        ex = WER.NewInvalidOperationException(641, this.name);
+                        ex = WER.NewInvalidOperationException(WFErr.PublishedFailed_ClosedWindow, this.name);
                     }
                     else
                     {

@@ -59,7 +59,7 @@ namespace Obnevio.Workflow.Designer
                         if ( report.Length == 0 )
                         {
                             report.AppendLine(
-                                WER.FormatErrorMessage( 530 ) );
+                                WER.FormatErrorMessage( WFErr.PublishAllReport_CanvasesWithErrors ) );
                         }
                         report.AppendLine( string.Format( "    - {0}", ( ( IActivityProxyEx ) workflow.RootActivity ).DisplayName ) );
                     }
@@ -111,7 +111,7 @@ namespace Obnevio.Workflow.Designer
                         {
                             report.AppendLine();
                         }
-                        report.AppendLine(WER.FormatErrorMessage(531));
+                        report.AppendLine(WER.FormatErrorMessage(WFErr.PublishAllReport_FailedToPublishCanvases));
                         failed = true;
                     }
                     report.AppendLine(string.Format("    - {0}", workflowAction.WorkflowName));

@@ -255,7 +255,7 @@ namespace Obnevio.Workflow.Designer
             {
                 // Errors on the worker are shown and passed to finished subscribers. The finally
                 // block still clears the running state.
-                BaseProject.ShowErrorMessage(WER.NewException(385, ex), true);
+                BaseProject.ShowErrorMessage(WER.NewException(WFErr.ErrorCompletingSearch, ex), true);
                 if (ActivitiesReportFinished != null)
                 {
                     ActivitiesReportFinished(this, new EventArgs<Exception>(ex));

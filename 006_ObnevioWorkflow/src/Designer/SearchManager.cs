@@ -204,7 +204,7 @@ namespace Obnevio.Workflow.Designer
             catch (Exception ex)
             {
                 error = ex;
-                BaseProject.ShowErrorMessage(WER.NewException(385, ex), true);
+                BaseProject.ShowErrorMessage(WER.NewException(WFErr.ErrorCompletingSearch, ex), true);
             }
             finally
             {

@@ -134,7 +134,7 @@ namespace Obnevio.Workflow.Designer.Scripting
                 where !CommonWorkflowSR.Applications.AssemblyIsAuthorized(r.FullName, allowGAC, allowLfso, keyTokens, allowedAssemblyNames, true)
                 select r)
             {
-                ScriptManager.Instance.ErrorList.ReportError(Resources.CompileError, ScriptErrorSeverity.Warning, WER.FormatErrorMessage(232, unauthorizedAssembly.FullName));
+                ScriptManager.Instance.ErrorList.ReportError(Resources.CompileError, ScriptErrorSeverity.Warning, WER.FormatErrorMessage(WFErr.AccessIsDenied_UnauthorizedScriptingReference, unauthorizedAssembly.FullName));
             }
         }
 
@@ -448,7 +448,7 @@ namespace Obnevio.Workflow.Designer.Scripting
             {
                 if (currentDomain != null)
                 {
-                    string message = WER.FormatErrorMessage(635, (int)timeout.TotalSeconds);
+                    string message = WER.FormatErrorMessage(WFErr.DesignerScriptExecuteTimeout, (int)timeout.TotalSeconds);
                     // Shown without an owner because this runs off the UI thread; Yes, the
                     // default, lets the script keep running and the timer prompts again after the
                     // next period.

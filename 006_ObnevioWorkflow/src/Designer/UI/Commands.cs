@@ -1707,7 +1707,7 @@ namespace Obnevio.Workflow.Designer.UI
                         }
                         else
                         {
-                            string errMsg = WER.FormatErrorMessage(532, ((IActivityProxyEx)doc.Workflow.RootActivity).DisplayName);
+                            string errMsg = WER.FormatErrorMessage(WFErr.SaveSkippedBecauseWorkflowHasProxyStubs, ((IActivityProxyEx)doc.Workflow.RootActivity).DisplayName);
                             DUIManager.Instance.ShowMessageBox(errMsg, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                         }
                     }
@@ -1726,7 +1726,7 @@ namespace Obnevio.Workflow.Designer.UI
                             }
                             else
                             {
-                                string errMsg = WER.FormatErrorMessage(532, ((IActivityProxyEx)wpd.Workflow.RootActivity).DisplayName);
+                                string errMsg = WER.FormatErrorMessage(WFErr.SaveSkippedBecauseWorkflowHasProxyStubs, ((IActivityProxyEx)wpd.Workflow.RootActivity).DisplayName);
                                 DUIManager.Instance.ShowMessageBox(errMsg, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                             }
                         }
@@ -2610,7 +2610,7 @@ namespace Obnevio.Workflow.Designer.UI
 
                     if (doc != null && DUIManager.Instance.CurrentDocument.WorkflowUI.ReadOnly)
                     {
-                        DUIManager.Instance.ShowErrorBox(WER.FormatErrorMessage(529));
+                        DUIManager.Instance.ShowErrorBox(WER.FormatErrorMessage(WFErr.ErrorReadOnlyWorkflow));
                         break;
                     }
 

@@ -99,7 +99,7 @@ namespace Obnevio.Workflow.Designer.UI
                         }
                         catch (Exception ex)
                         {
-                            BaseProject.ShowErrorMessage(WER.NewException(403, ex, file));
+                            BaseProject.ShowErrorMessage(WER.NewException(WFErr.FailedToLoadCanvas, ex, file));
                         }
                     }
                 }
@@ -168,7 +168,7 @@ namespace Obnevio.Workflow.Designer.UI
                         }
                         catch (Exception exception)
                         {
-                            BaseProject.ShowErrorMessage(WER.NewException(403, exception, new object[] { texts[i] }));
+                            BaseProject.ShowErrorMessage(WER.NewException(WFErr.FailedToLoadCanvas, exception, new object[] { texts[i] }));
                         }
                     }
                 }

@@ -23,7 +23,7 @@ namespace Obnevio.Workflow.Designer.UI
     /// <summary>
     /// Error id passed to WER.NewException when the toolbar layout fails to load.
     /// </summary>
-    private const int ToolbarLayoutCouldNotBeLoaded = 427;
+    private const int ToolbarLayoutCouldNotBeLoaded = WFErr.ToolbarLayoutFailedToLoad;
 
     private static List<string> autosaveFiles = new List<string>();
     private static List<string> canvasesToOpen = new List<string>();
