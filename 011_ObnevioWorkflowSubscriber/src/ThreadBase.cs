@@ -287,8 +287,7 @@ namespace Obnevio.Workflow.Subscriber
             this.OnStop();
 
             // Wait for thread to stop
-            bool wait = this.threadStopped.Wait(1500);
-            return wait;
+            return this.threadStopped.Wait(1500);
         }
         /// <summary>
         /// Calls stop event to stop the thread (waits for a stop event)
@@ -301,8 +300,7 @@ namespace Obnevio.Workflow.Subscriber
             this.OnStop();
 
             // Wait for thread to stop
-            bool wait = this.threadStopped.Wait(timeOut);
-            return wait;
+            return this.threadStopped.Wait(timeOut);
         }
 
         /// <summary>

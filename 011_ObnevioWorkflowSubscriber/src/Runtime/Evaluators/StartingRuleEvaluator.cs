@@ -232,7 +232,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Evaluators
         /// </summary>
         private static bool ShouldRetryLater(LFSOException error)
         {
-            bool retryEvent = error.ErrorCode == 781
+            return error.ErrorCode == 781
                                 || error.ErrorCode == 797
                                 || error.ErrorCode == 780
                                 || error.ErrorCode == 784
@@ -245,7 +245,6 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Evaluators
                                 || error.ErrorCode == 9067
                                 || error.ErrorCode == 9165
                                 || error.ErrorCode == 9008;
-            return retryEvent;
         }
 
         private CreationTriggers EvaluateRules(EvaluationItem item, ObnevioEntryEvent entryEvent, List<Obnevio.Workflow.ComponentModel.DataContracts.RuleLog> startingRules)
