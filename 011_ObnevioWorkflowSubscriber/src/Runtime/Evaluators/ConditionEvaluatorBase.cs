@@ -27,19 +27,19 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Evaluators
         {
             // Codes in this set are treated as transient, so the caller leaves the work for a
             // later retry instead of failing it. Any code not listed here is not retried.
-            return error.ErrorCode == 781 ||
-                    error.ErrorCode == 797 ||
-                    error.ErrorCode == 780 ||
-                    error.ErrorCode == 784 ||
-                    error.ErrorCode == 9042 ||
-                    error.ErrorCode == 9043 ||
-                    error.ErrorCode == 9107 ||
-                    error.ErrorCode == 9106 || 
-                    error.ErrorCode == 9009 ||
-                    error.ErrorCode == 9035 ||
-                    error.ErrorCode == 9067 ||
-                    error.ErrorCode == 9165 ||
-                    error.ErrorCode == 9008;
+            return error.ErrorCode == (int)LfsoErrorEnum.BadResponse ||
+                    error.ErrorCode == (int)LfsoErrorEnum.CouldNotConnect ||
+                    error.ErrorCode == (int)LfsoErrorEnum.NoResponse ||
+                    error.ErrorCode == (int)LfsoErrorEnum.OperationTimedOut ||
+                    error.ErrorCode == (int)CrErrorEnum.LFCR_E_REQUEST_TIMEOUT ||
+                    error.ErrorCode == (int)CrErrorEnum.LFCR_E_DBCONN ||
+                    error.ErrorCode == (int)CrErrorEnum.LFCR_E_HTTP_ERROR ||
+                    error.ErrorCode == (int)CrErrorEnum.LFCR_E_INVALID_HTTP_RESPONSE || 
+                    error.ErrorCode == (int)CrErrorEnum.LFCR_E_NO_SPACE ||
+                    error.ErrorCode == (int)CrErrorEnum.LFCR_E_SESSION_BUSY ||
+                    error.ErrorCode == (int)CrErrorEnum.LFCR_E_SESSION_TERMINATED ||
+                    error.ErrorCode == (int)CrErrorEnum.LFCR_E_SQL_CONNECT ||
+                    error.ErrorCode == (int)CrErrorEnum.LFCR_E_DATABASE;
         }
 
         /// <summary>
@@ -307,7 +307,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Evaluators
                         {
                             // An invalid entry id means the entry is gone. The condition is told
                             // so and dropped before the exception is rethrown.
-                            case 9001: // invalid entry id       
+                            case (int)CrErrorEnum.LFCR_E_ENTRY_NOT_FOUND: // invalid entry id       
                                 condition.NotifyEntryDeleted();
                                 conditions.Remove(condition);
                                 break;

@@ -118,7 +118,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Evaluators
                             // Error 1043 is rethrown so the caller can handle it. The finally
                             // block below still records the sequence number and disposes the
                             // activity.
-                            if (ex.ErrorCode == 1043)
+                            if (ex.ErrorCode == (int)LfsoErrorEnum.SequenceNumberNotFound)
                                 throw;
 
                             // For the listed error codes the item stays unprocessed so it can be
@@ -136,7 +136,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Evaluators
                     }
                     catch (LFSOException lfEx)
                     {
-                        if (lfEx.ErrorCode == 1043)
+                        if (lfEx.ErrorCode == (int)LfsoErrorEnum.SequenceNumberNotFound)
                             throw;
 
                         WfLog.HandleException(lfEx);
@@ -147,7 +147,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Evaluators
                         if (LFSOException.IsLFSOException(ex))
                         {
                             LFSOException lfEx = new LFSOException(ex);
-                            if (lfEx.ErrorCode == 1043)
+                            if (lfEx.ErrorCode == (int)LfsoErrorEnum.SequenceNumberNotFound)
                                 throw;
 
                             item.Processed = ShouldRetryLater(lfEx) == false;
@@ -232,19 +232,19 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Evaluators
         /// </summary>
         private static bool ShouldRetryLater(LFSOException error)
         {
-            return error.ErrorCode == 781
-                                || error.ErrorCode == 797
-                                || error.ErrorCode == 780
-                                || error.ErrorCode == 784
-                                || error.ErrorCode == 9042
-                                || error.ErrorCode == 9043
-                                || error.ErrorCode == 9107
-                                || error.ErrorCode == 9106
-                                || error.ErrorCode == 9009
-                                || error.ErrorCode == 9035
-                                || error.ErrorCode == 9067
-                                || error.ErrorCode == 9165
-                                || error.ErrorCode == 9008;
+            return error.ErrorCode == (int)LfsoErrorEnum.BadResponse
+                                || error.ErrorCode == (int)LfsoErrorEnum.CouldNotConnect
+                                || error.ErrorCode == (int)LfsoErrorEnum.NoResponse
+                                || error.ErrorCode == (int)LfsoErrorEnum.OperationTimedOut
+                                || error.ErrorCode == (int)CrErrorEnum.LFCR_E_REQUEST_TIMEOUT
+                                || error.ErrorCode == (int)CrErrorEnum.LFCR_E_DBCONN
+                                || error.ErrorCode == (int)CrErrorEnum.LFCR_E_HTTP_ERROR
+                                || error.ErrorCode == (int)CrErrorEnum.LFCR_E_INVALID_HTTP_RESPONSE
+                                || error.ErrorCode == (int)CrErrorEnum.LFCR_E_NO_SPACE
+                                || error.ErrorCode == (int)CrErrorEnum.LFCR_E_SESSION_BUSY
+                                || error.ErrorCode == (int)CrErrorEnum.LFCR_E_SESSION_TERMINATED
+                                || error.ErrorCode == (int)CrErrorEnum.LFCR_E_SQL_CONNECT
+                                || error.ErrorCode == (int)CrErrorEnum.LFCR_E_DATABASE;
         }
 
         private CreationTriggers EvaluateRules(EvaluationItem item, ObnevioEntryEvent entryEvent, List<Obnevio.Workflow.ComponentModel.DataContracts.RuleLog> startingRules)

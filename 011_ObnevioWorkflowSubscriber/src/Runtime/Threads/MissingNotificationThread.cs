@@ -222,7 +222,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Threads
                         NotifyOfObnevioConnectionException(obnevioError);
                         notification.SetFlag(MissingNotificationFlags.Retry, true);
                     }
-                    else if (obnevioError.ErrorCode == 1043)
+                    else if (obnevioError.ErrorCode == (int)Obnevio.Connection.LfsoErrorEnum.SequenceNumberNotFound)
                     {
                         return notification.HasFlag(MissingNotificationFlags.FinalAttempt);
                     }
