@@ -569,7 +569,7 @@ namespace Obnevio.Workflow.Operations
                 }
                 else
                 {
-                    throw WER.NewException(112, "Name");
+                    throw WER.NewException(WFErr.ArgumentInvalid, "Name");
                 }
             }
 
@@ -671,7 +671,7 @@ namespace Obnevio.Workflow.Operations
                 }
             }
 
-            throw WER.NewException(112, "Name");
+            throw WER.NewException(WFErr.ArgumentInvalid, "Name");
         }
 
         /// <summary>

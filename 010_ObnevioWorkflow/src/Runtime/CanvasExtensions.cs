@@ -29,7 +29,7 @@ namespace Obnevio.Workflow.Runtime
                 if (throwErrors)
                 {
                     // Error 753 carries the requested ID and Version in Data.
-                    Exception ex = WER.NewInvalidOperationException(753);
+                    Exception ex = WER.NewInvalidOperationException(WFErr.WorkflowVersionHasBeenDeleted);
                     ex.Data["ID"] = workflowId;
                     ex.Data["Version"] = workflowVersion;
                     throw ex;

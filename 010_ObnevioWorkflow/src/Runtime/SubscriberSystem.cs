@@ -463,7 +463,7 @@ namespace Obnevio.Workflow.Runtime
             if (!allowAnonymous)
             {
                 // Fails when the server options do not allow anonymous database queries at all.
-                throw WER.NewException(507);
+                throw WER.NewException(WFErr.ADODisabled);
             }
             // To reduce Amount of Concurrent Queries
             int ADOPerServerLimit = (int)optionsSystem.GetServerOption(WorkflowServerOptionType.MaxADOConnections);
@@ -479,7 +479,7 @@ namespace Obnevio.Workflow.Runtime
                 // is built by DbHelper.
                 if (string.IsNullOrEmpty(user) || string.IsNullOrEmpty(password))
                 {
-                    throw WER.NewException(508);
+                    throw WER.NewException(WFErr.ADONotConfigured);
                 }
 
                 DbConnection connection = new DbHelper().CreateSqlConnection();
@@ -499,7 +499,7 @@ namespace Obnevio.Workflow.Runtime
             else
             {
                 // Throw An error if the user has exceeded the concurrent ADO Query
-                throw WER.NewException(189);
+                throw WER.NewException(WFErr.MaxADOConnections);
             }
         }
 
@@ -516,7 +516,7 @@ namespace Obnevio.Workflow.Runtime
 
             if (!success)
             {
-                throw WER.NewException(509);
+                throw WER.NewException(WFErr.ADOConnectionNotFound);
             }
 
             using (DbCommand command = connection.CreateCommand())

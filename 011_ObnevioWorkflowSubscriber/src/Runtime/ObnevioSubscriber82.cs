@@ -51,7 +51,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime
             {
                 // With no server machine configured, an error is logged and the default
                 // registration is left unchanged.
-                WfLog.Log(WER.FormatErrorMessage(574), true);
+                WfLog.Log(WER.FormatErrorMessage(WFErr.SubscriberNotConfigured_WorkflowServerIsNotSet), true);
             }
 
             // Set the type
@@ -160,7 +160,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime
             }
             else
             {
-                WfLog.Log(WER.FormatErrorMessage(575), true);
+                WfLog.Log(WER.FormatErrorMessage(WFErr.SubscriberNotConfigured_SubcriberNameIsNotSet), true);
             }
 
             base.Initialize();

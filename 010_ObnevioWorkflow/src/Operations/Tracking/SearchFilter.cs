@@ -306,7 +306,7 @@ namespace Obnevio.Workflow.Operations.Tracking
                 {
                     if (nameMatch.FilterId != this.filter.FilterId)
                     {
-                        throw WER.NewInvalidOperationException(743, this.filter.Name);
+                        throw WER.NewInvalidOperationException(WFErr.DuplicateSearchFilterName, this.filter.Name);
                     }
                 }
 

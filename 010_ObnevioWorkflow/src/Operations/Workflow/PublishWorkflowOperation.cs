@@ -206,7 +206,7 @@ namespace Obnevio.Workflow.Operations.Workflow
                 }
                 else
                 {
-                    throw WER.NewInvalidOperationException(188,
+                    throw WER.NewInvalidOperationException(WFErr.MultiplePublishingErrors,
                         result.Exceptions[0],
                         result.Exceptions.Count, result.Exceptions[0].Message);
                 }

@@ -73,7 +73,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Commands
                             }
                             else
                             {
-                                Exception e = WER.NewInvalidOperationException(628, null, link.ProfileId, repository.Repository);
+                                Exception e = WER.NewInvalidOperationException(WFErr.LinkFailed_ConnectionProfileEmpty, null, link.ProfileId, repository.Repository);
                                 WfLog.HandleException(e);
                             }
                         }

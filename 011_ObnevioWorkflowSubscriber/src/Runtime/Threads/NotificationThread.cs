@@ -302,7 +302,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Threads
                 // Connect failure is swallowed, and subscription is attempted anyway.
                 if (e.ErrorCode == notificationServiceError || e.ErrorCode == generalFailure)
                 {
-                    throw WER.NewInvalidOperationException(716, e, notificationPort, database.ServerName);
+                    throw WER.NewInvalidOperationException(WFErr.NotificationPortProbablyFirewalled, e, notificationPort, database.ServerName);
                 }
             }
 

@@ -239,7 +239,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Threads
                     {
                         // Also thrown when the call ends within the last 250 ms poll, since the
                         // timeout is checked before IsCompleted.
-                        throw WER.NewInvalidOperationException(602);
+                        throw WER.NewInvalidOperationException(WFErr.StartingRuleUpdateQueryTimedOut);
                     }
                 } while (!result.IsCompleted && !thread.StopRequested);
                 WfLog.Trace("Rule update call finished, processing results. Context Id = {0}", activityId);

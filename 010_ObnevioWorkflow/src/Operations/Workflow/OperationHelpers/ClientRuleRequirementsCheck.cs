@@ -139,7 +139,7 @@ namespace Obnevio.Workflow.Operations.Workflow.OperationHelpers
 
                             // Used in error messages; it stays as the not-found text unless the
                             // entry listing is read.
-                            String entryName = WER.FormatErrorMessage(576); // Entry could not be found
+                            String entryName = WER.FormatErrorMessage(WFErr.InvalidEntrySpecified); // Entry could not be found
                             if (startingEntryWriteBack != null && startingEntryWriteBack.Id > 0)
                             {
                                 using (var currentEntryRow = connection.Repository.GetSingleEntryListing(startingEntryWriteBack.Id, lel))
@@ -200,7 +200,7 @@ namespace Obnevio.Workflow.Operations.Workflow.OperationHelpers
                             {
                                 if (!StartingInstructions.MatchesEntryFilterEx(filterData))
                                 {
-                                    Exception ex = WER.NewInvalidOperationException(745, entryName);
+                                    Exception ex = WER.NewInvalidOperationException(WFErr.BPFilterRequirementCheck, entryName);
                                     // Result type 1 tags the error as a rule mismatch for the
                                     // caller; repository exceptions are tagged 3 in the catch
                                     // below.
@@ -215,7 +215,7 @@ namespace Obnevio.Workflow.Operations.Workflow.OperationHelpers
                             if (!StartingInstructions.MatchesMetadataFilter(filterData, GetFieldValue, GetIsTagSet) &&
                                 StartingInstructions.MetadataFilters != null)
                             {
-                                Exception ex = WER.NewInvalidOperationException(746, entryName, StartingInstructions.MetadataFilters.FailReason);
+                                Exception ex = WER.NewInvalidOperationException(WFErr.BPMetadataFilterRequirementCheck, entryName, StartingInstructions.MetadataFilters.FailReason);
                                 ex.Data[WcfConstants.ResultTypeKey] = 1;
                                 throw ex;
                             }
@@ -370,7 +370,7 @@ namespace Obnevio.Workflow.Operations.Workflow.OperationHelpers
                     CreationContext.CreationDetails.Parameters.TryGetValue("$userToken", out userTokenObj)) &&
                     CreationContext.RequireLFAuthenticatedUser)
                 {
-                    throw WER.NewInvalidOperationException(213, WER.NewInvalidOperationException(759));
+                    throw WER.NewInvalidOperationException(WFErr.AccessIsDenied, WER.NewInvalidOperationException(WFErr.LFUserTokenNotPresentAndIsRequired));
                 }
 
                 var userToken = userTokenObj as String;
@@ -386,19 +386,19 @@ namespace Obnevio.Workflow.Operations.Workflow.OperationHelpers
                     catch (Exception x)
                     {
                         WfLog.HandleExceptionNoEvent(x);
-                        throw WER.NewInvalidOperationException(213, WER.NewInvalidOperationException(760));
+                        throw WER.NewInvalidOperationException(WFErr.AccessIsDenied, WER.NewInvalidOperationException(WFErr.LFUserTokenNotUnderstoodUpgradeRequired));
                     }
                 }
                 else
                 {
                     if (CreationContext.RequireLFAuthenticatedUser)
                     {
-                        throw WER.NewInvalidOperationException(213, WER.NewInvalidOperationException(760));
+                        throw WER.NewInvalidOperationException(WFErr.AccessIsDenied, WER.NewInvalidOperationException(WFErr.LFUserTokenNotUnderstoodUpgradeRequired));
                     }
 
                     // Without a token and without the requirement, the start goes on under the
                     // business process profile and only a trace is written.
-                    WfLog.Trace(WER.FormatErrorMessage(760));
+                    WfLog.Trace(WER.FormatErrorMessage(WFErr.LFUserTokenNotUnderstoodUpgradeRequired));
                 }
             }
         }

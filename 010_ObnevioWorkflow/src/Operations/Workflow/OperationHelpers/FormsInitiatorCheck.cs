@@ -51,7 +51,7 @@ namespace Obnevio.Workflow.Operations.Workflow.OperationHelpers
                 Boolean machineIsAuthorized = Context.LoadAuthorizedFormsMachines().MatchesFilter(machineCreatingProcess);
                 if (!machineIsAuthorized)
                 {
-                    throw WER.NewInvalidOperationException(747, machineCreatingProcess);
+                    throw WER.NewInvalidOperationException(WFErr.NotAnAuthorizedFormsMachine, machineCreatingProcess);
                 }
 
                 // Setting this stops InitiatorCheck from replacing the initiator later.

@@ -86,7 +86,7 @@ namespace Obnevio.Workflow.Operations.Workflow.OperationHelpers
                 object option = Context.Options.GetServerOption(WorkflowComponentModel.WorkflowServerOptionType.ServiceIgnoresActivityAuthentication);
                 if (!(bool)option)
                 {
-                    throw WER.NewInvalidOperationException(748);
+                    throw WER.NewInvalidOperationException(WFErr.RemoteEndpointRequired);
                 }
             }
         }

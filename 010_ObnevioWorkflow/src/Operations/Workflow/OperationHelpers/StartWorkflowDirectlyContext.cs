@@ -436,7 +436,7 @@ namespace Obnevio.Workflow.Operations.Workflow.OperationHelpers
                 // reported with the workflow name.
                 if (String.IsNullOrEmpty(clientRuleXml))
                 {
-                    Exception excep = WER.NewInvalidOperationException(735);
+                    Exception excep = WER.NewInvalidOperationException(WFErr.MustBeABusinessProcess);
                     excep.Data["Workflow"] = CreationDetails.WorkflowName;
                     throw excep;
                 }

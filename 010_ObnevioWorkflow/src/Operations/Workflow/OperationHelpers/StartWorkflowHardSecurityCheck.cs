@@ -49,7 +49,7 @@ namespace Obnevio.Workflow.Operations.Workflow.OperationHelpers
                 // InitiatingPrincipal.
                 if ((principal == null || principal.Identity == null || !principal.Identity.IsAuthenticated))
                 {
-                    throw WER.NewInvalidOperationException(213, WER.NewInvalidOperationException(749));
+                    throw WER.NewInvalidOperationException(WFErr.AccessIsDenied, WER.NewInvalidOperationException(WFErr.AuthenticatedUsersAreRequriedToStartWorkflows));
                 }
             }
 
@@ -84,7 +84,7 @@ namespace Obnevio.Workflow.Operations.Workflow.OperationHelpers
                         {
                             if ((principal == null || principal.Identity == null) && authenticated)
                             {
-                                throw WER.NewInvalidOperationException(213);
+                                throw WER.NewInvalidOperationException(WFErr.AccessIsDenied);
                             }
 
                             var demand = new PrincipalPermission(principal.Identity.Name, role, authenticated);
@@ -102,7 +102,7 @@ namespace Obnevio.Workflow.Operations.Workflow.OperationHelpers
                                 e.Data[WcfConstants.AuthenticationType] = identity.AuthenticationType;
                                 e.Data[WcfConstants.IsAuthenticated] = identity.IsAuthenticated;
                             }
-                            throw WER.NewInvalidOperationException(213, e);
+                            throw WER.NewInvalidOperationException(WFErr.AccessIsDenied, e);
                         }
                     }
                 }

@@ -75,7 +75,7 @@ namespace Obnevio.Workflow.Operations.Workflow.OperationHelpers
             if (isClientRuleActive == 0 && !CreationContext.SecurityContext.CanBypassRuleChecks)
             {
                 string workflowName = CreationContext.CreationDetails.WorkflowName;
-                var excep = WER.NewInvalidOperationException(720, workflowName);
+                var excep = WER.NewInvalidOperationException(WFErr.FailedToStartDisabledBusinessProcess, workflowName);
                 // The name and id travel in Data so handlers can report which workflow was
                 // refused.
                 excep.Data["WorkflowName"] = workflowName;

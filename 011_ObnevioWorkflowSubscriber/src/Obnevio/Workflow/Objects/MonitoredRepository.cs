@@ -26,7 +26,7 @@ namespace Obnevio.Workflow.Objects
             List<MonitoredRepositoryData> repositories = this.connection.TransferItems<MonitoredRepositoryData>(data);
             if (repositories.Count == 0)
             {
-                throw WER.NewInvalidOperationException(628, null, ProfileId, Name);
+                throw WER.NewInvalidOperationException(WFErr.LinkFailed_ConnectionProfileEmpty, null, ProfileId, Name);
             }
             return repositories[0];
         }
