@@ -43,7 +43,7 @@ namespace Obnevio.Workflow.Activities.AssignRights
             }
 
             NTAccount ntAccount = null;
-            LFAccountReference selbetoAccount = null;
+            LFAccountReference accountReference = null;
             LFEntrySecurity entrySecurity;
 
             // Determine Whether to Create an NTAccount or a Obnevio Account
@@ -80,7 +80,7 @@ namespace Obnevio.Workflow.Activities.AssignRights
             }
             else
             {
-                selbetoAccount = sourceEntry.Connection.Repository.CreateAccountReference(trustee);
+                accountReference = sourceEntry.Connection.Repository.CreateAccountReference(trustee);
             }
 
             entrySecurity = sourceEntryInfo.GetAccessControl();
@@ -96,13 +96,13 @@ namespace Obnevio.Workflow.Activities.AssignRights
                 {
                     LFEntryAccessRule ruleClone;
 
-                    if (selbetoAccount == null)
+                    if (accountReference == null)
                     {
                         ruleClone = sourceEntry.Connection.Repository.CreateEntryAccessRule(ntAccount, LFAccessRight.Edit, scope, AccessControlType.Allow);
                     }
                     else
                     {
-                        ruleClone = sourceEntry.Connection.Repository.CreateEntryAccessRule(selbetoAccount, LFAccessRight.Edit, scope, AccessControlType.Allow);
+                        ruleClone = sourceEntry.Connection.Repository.CreateEntryAccessRule(accountReference, LFAccessRight.Edit, scope, AccessControlType.Allow);
                     }
 
                     // RemoveAccessRuleAll matches on account, scope and control type, so the Edit
@@ -119,7 +119,7 @@ namespace Obnevio.Workflow.Activities.AssignRights
                 LFAccessRuleCollection accessRules = entrySecurity.GetAccessRules(true, false);
                 // Repository accounts are compared by the name the repository reports, Windows
                 // accounts by the trustee text as given.
-                string currentTrustee = selbetoAccount != null ? selbetoAccount.AccountName : trustee;
+                string currentTrustee = accountReference != null ? accountReference.AccountName : trustee;
 
                 Dictionary<LFAccessRight, List<LFEntryAccessRule>> currentRights = new Dictionary<LFAccessRight, List<LFEntryAccessRule>>();
 
@@ -179,16 +179,16 @@ namespace Obnevio.Workflow.Activities.AssignRights
                 LFEntryAccessRule allowRule = null;
                 LFEntryAccessRule denyRule = null;
 
-                if (selbetoAccount != null)
+                if (accountReference != null)
                 {
                     if (allowRights != LFAccessRight.None)
                     {
-                        allowRule = sourceEntry.Connection.Repository.CreateEntryAccessRule(selbetoAccount, allowRights, scope, AccessControlType.Allow);
+                        allowRule = sourceEntry.Connection.Repository.CreateEntryAccessRule(accountReference, allowRights, scope, AccessControlType.Allow);
                     }
 
                     if (denyRights != LFAccessRight.None)
                     {
-                        denyRule = sourceEntry.Connection.Repository.CreateEntryAccessRule(selbetoAccount, denyRights, scope, AccessControlType.Deny);
+                        denyRule = sourceEntry.Connection.Repository.CreateEntryAccessRule(accountReference, denyRights, scope, AccessControlType.Deny);
                     }
                 }
                 else

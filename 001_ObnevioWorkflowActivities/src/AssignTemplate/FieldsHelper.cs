@@ -594,12 +594,12 @@ namespace Obnevio.Workflow.Activities.AssignTemplate
             LFCollection<LFErrorObject> collection = fields.BadFieldValues;
             foreach (LFErrorObject err in collection)
             {
-                BadFieldValue minivalue = new BadFieldValue();
-                minivalue.FieldName = err.ObjectName;
+                BadFieldValue badValue = new BadFieldValue();
+                badValue.FieldName = err.ObjectName;
                 // A zero code from the error object is replaced with the code of the exception
                 // that triggered this call.
-                minivalue.ErrorCode = err.ErrorCode != 0 ? err.ErrorCode : errorCode;
-                minivalue.ErrorMessage = err.ErrorString;
+                badValue.ErrorCode = err.ErrorCode != 0 ? err.ErrorCode : errorCode;
+                badValue.ErrorMessage = err.ErrorString;
 
                 // Each error object and the collection itself are disposed here, so none of them
                 // can be used after this method returns.
@@ -609,9 +609,9 @@ namespace Obnevio.Workflow.Activities.AssignTemplate
                 const int kFieldValueNotValid = 9054;
                 // Code 9054 errors are dropped and do not count as found, so if only 9054 errors
                 // occur the caller moves on to the safe method.
-                if (minivalue.ErrorCode != kFieldValueNotValid)
+                if (badValue.ErrorCode != kFieldValueNotValid)
                 {
-                    errorHandler.BadFieldValues.Add(minivalue);
+                    errorHandler.BadFieldValues.Add(badValue);
                     foundErr = true;
                 }
             }

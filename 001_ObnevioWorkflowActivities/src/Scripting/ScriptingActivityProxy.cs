@@ -423,15 +423,15 @@ namespace Obnevio.Workflow.Activities.Scripting
         /// <inheritdoc />
         public override void Initialize(IWorkflow workflow)
         {
-            LfSequentialWorkflowProxyBase fenteNor = workflow.RootActivity as LfSequentialWorkflowProxyBase;
+            LfSequentialWorkflowProxyBase rootWorkflow = workflow.RootActivity as LfSequentialWorkflowProxyBase;
 
             // The assembly holding this activity is added to every workflow script project so
             // scripts can use its types.
             AssemblyName scriptActivityAssembly = Assembly.GetExecutingAssembly().GetName();
 
-            if (fenteNor != null)
+            if (rootWorkflow != null)
             {
-                foreach (IScriptProject project in fenteNor.ScriptProjects)
+                foreach (IScriptProject project in rootWorkflow.ScriptProjects)
                 {
                     this.SetAssemblyAsReference(scriptActivityAssembly, project.ReferencesFolder);
                     if (referenceLfso80)
@@ -712,11 +712,11 @@ namespace Obnevio.Workflow.Activities.Scripting
         // or when document or PDF references do not pair with the repository reference.
         private void AnalyzeReferences(ScriptLanguage scriptLanguage, IValidationErrorCollection collection)
         {
-            LfSequentialWorkflowProxyBase fenteNor = this.RootActivity as LfSequentialWorkflowProxyBase;
+            LfSequentialWorkflowProxyBase rootWorkflow = this.RootActivity as LfSequentialWorkflowProxyBase;
 
-            if (fenteNor != null)
+            if (rootWorkflow != null)
             {
-                foreach (IScriptProject project in fenteNor.ScriptProjects)
+                foreach (IScriptProject project in rootWorkflow.ScriptProjects)
                 {
                     if (project.Language == scriptLanguage)
                     {

@@ -68,8 +68,8 @@ namespace Obnevio.Workflow.Activities.Formula.Holiday
             }
             // Holiday status is decided by XDateTime from the chosen weekdays and holidays, not by
             // comparing dates here.
-            var xtestee = new Obnevio.XDateTime(testee, weekDays, holidays);
-            return xtestee.IsHoliday;
+            var testeeDateTime = new Obnevio.XDateTime(testee, weekDays, holidays);
+            return testeeDateTime.IsHoliday;
         }
 
         /// <summary>

@@ -130,9 +130,9 @@ namespace Obnevio.Workflow.Activities.BusinessProcess.Runtime.Common
     private void CreateObnevioBusinessProcessEntity(CreateEntityTaskOptions options, BusinessProcessTransaction transaction, BusinessProcessEntityReference reference,
         EntryInformationCollection associatedEntries)
     {
-      using (var dropDatabase = Connection.Repository.GetBusinessProcessDatabase())
+      using (var bpDatabase = Connection.Repository.GetBusinessProcessDatabase())
       {
-        using (var entity = dropDatabase.CreateBusinessProcessEntity())
+        using (var entity = bpDatabase.CreateBusinessProcessEntity())
         {
           try
           {
@@ -142,7 +142,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess.Runtime.Common
 
             // Runs first because it throws when no business process id can be found, stopping
             // before any entry links are written.
-            SetObnevioBusinessProcessId(options, dropDatabase, entity);
+            SetObnevioBusinessProcessId(options, bpDatabase, entity);
 
             this.SetAssociatedEntryIds(transaction, associatedEntries, UpdateEntityOptionsBase.AssociateMethod.Append, false, reference.DatabaseId, true, options.Definition.DatabaseId);
 

@@ -202,9 +202,9 @@ namespace Obnevio.Workflow.Activities.BusinessProcess.Runtime.Common
                     if (options.EntityId > 0 && options.Profile != null && Connection != null)
                     {
                         //Update the ISE Entity
-                        using (var ddisql = Connection.Repository.GetBusinessProcessDatabase())
+                        using (var bpDatabase = Connection.Repository.GetBusinessProcessDatabase())
                         {
-                            using (var entity = ddisql.LookupEntityByID(options.EntityId))
+                            using (var entity = bpDatabase.LookupEntityByID(options.EntityId))
                             {
                                 //warn if the entity has already been closed
                                 if (entity.EndDate.HasValue)
@@ -289,7 +289,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess.Runtime.Common
                                     // update and the commit still go ahead.
                                     try
                                     {
-                                        using (LFBusinessProcess process = ddisql.LookupProcessByID(entity.BusinessProcessId))
+                                        using (LFBusinessProcess process = bpDatabase.LookupProcessByID(entity.BusinessProcessId))
                                         {
                                             process.AverageDuration = duration2.TotalSeconds;
                                             process.Update();
