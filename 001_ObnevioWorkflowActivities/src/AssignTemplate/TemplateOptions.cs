@@ -121,8 +121,7 @@ namespace Obnevio.Workflow.Activities.AssignTemplate
     {
       // Only value-type and string members here, so a shallow copy is a full copy for this class;
       // subclasses holding collections must override Clone and replace them.
-      TemplateOptions newObj = (TemplateOptions)this.MemberwiseClone();
-      return newObj;
+      return (TemplateOptions)this.MemberwiseClone();
     }
 
     #region ILfSerializable Members

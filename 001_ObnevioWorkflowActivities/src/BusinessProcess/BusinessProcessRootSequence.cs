@@ -91,8 +91,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
         protected override ActivityExecutionStatus Execute(ActivityExecutionContext executionContext)
         {
 
-            var status = this.ExecuteTask(executionContext);
-            return status;
+            return this.ExecuteTask(executionContext);
         }
         protected override ExecuteTaskOptions CreateExecuteOptions(ActivityExecutionContext context)
         {

@@ -190,8 +190,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
         {
             // All fields here are value types or strings, so the memberwise copy needs no further
             // work at this level.
-            UpdateEntityOptionsBase copy = (UpdateEntityOptionsBase) base.BaseClone();
-            return copy;
+            return (UpdateEntityOptionsBase) base.BaseClone();
         }
 
         protected override bool BaseEquals(EntityOptionsBase otherValue)

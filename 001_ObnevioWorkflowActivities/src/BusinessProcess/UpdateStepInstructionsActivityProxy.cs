@@ -400,8 +400,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
         public UpdateStepInstructionsOptions Clone()
         {
             // A shallow copy is enough because the only field is an immutable string.
-            UpdateStepInstructionsOptions options = (UpdateStepInstructionsOptions)this.MemberwiseClone();
-            return options;
+            return (UpdateStepInstructionsOptions)this.MemberwiseClone();
         }
         
         /// <inheritdoc />

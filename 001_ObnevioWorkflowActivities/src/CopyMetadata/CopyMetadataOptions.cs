@@ -45,8 +45,7 @@ namespace Obnevio.Workflow.Activities.CopyMetadata
         public CopyMetadataOptions Clone()
         {
             // A shallow copy is enough here because the only field is an enum value.
-            CopyMetadataOptions newOptions = (CopyMetadataOptions)this.MemberwiseClone();
-            return newOptions;
+            return (CopyMetadataOptions)this.MemberwiseClone();
         }
 
         /// <summary>

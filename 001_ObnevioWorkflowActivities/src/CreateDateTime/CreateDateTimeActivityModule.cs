@@ -87,8 +87,7 @@ namespace Obnevio.Workflow.Activities.CreateDateTime
                         hoursInt -= 12;
                     }
 
-                    TimeSpan value = new TimeSpan(hoursInt, minutesInt, secondsInt);
-                    return value;
+                    return new TimeSpan(hoursInt, minutesInt, secondsInt);
 
                 }
                 catch (Exception ex)
@@ -174,8 +173,7 @@ namespace Obnevio.Workflow.Activities.CreateDateTime
 
                     // Throws on an out-of-range combination such as month 13 or 30 February; the
                     // handler below adds context.
-                    DateTime dateTimeValue = new DateTime(yearInt, monthInt, dayInt);
-                    return dateTimeValue;
+                    return new DateTime(yearInt, monthInt, dayInt);
                 }
                 catch (Exception ex)
                 {

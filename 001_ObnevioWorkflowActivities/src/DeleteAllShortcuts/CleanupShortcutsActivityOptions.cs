@@ -80,8 +80,7 @@ namespace Obnevio.Workflow.Activities.DeleteAllShortcuts
         public CleanupShortcutsActivityOptions Clone()
         {
             // A shallow copy is enough because the only field is a Guid value.
-            CleanupShortcutsActivityOptions options = this.MemberwiseClone() as CleanupShortcutsActivityOptions;
-            return options;
+            return this.MemberwiseClone() as CleanupShortcutsActivityOptions;
         }
 
         object ICloneable.Clone()

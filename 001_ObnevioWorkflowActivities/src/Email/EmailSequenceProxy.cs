@@ -364,8 +364,7 @@ namespace Obnevio.Workflow.Activities.Email
 			ActivityPublisher.StopPublishActivity<ZipFilesActivityProxy>(publisher, zipActivity);
 			// The attachment path is the zip folder joined with the bare attachment name, with no
 			// ".zip" added. It is marked as a Volume, like the downloaded files.
-			EmailAttachmentPath zipPathObject = new EmailAttachmentPath {FullWorkflowPath = Path.Combine(zipDirectory, attachmentFileName), AttachmentType = EmailAttachmentType.Volume};
-			return zipPathObject;
+			return new EmailAttachmentPath {FullWorkflowPath = Path.Combine(zipDirectory, attachmentFileName), AttachmentType = EmailAttachmentType.Volume};
 		}
 
 		/// <summary>

@@ -132,8 +132,7 @@ namespace Obnevio.Workflow.Activities.LookupUser
         private ForEachUserOptions GetOptions(ActivityExecutionContext context)
         {
             // Returns null when nothing was published. Callers then treat skipping as off.
-            ForEachUserOptions options = context.Activity.GetValue( ForEachUserOptions.ForEachUserOptionsProperty ) as ForEachUserOptions;
-            return options;
+            return context.Activity.GetValue( ForEachUserOptions.ForEachUserOptionsProperty ) as ForEachUserOptions;
         }
 
 

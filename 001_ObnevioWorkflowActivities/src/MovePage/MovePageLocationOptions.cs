@@ -66,8 +66,7 @@ namespace Obnevio.Workflow.Activities.MovePage
         public MovePageLocationOptions Clone()
         {
             // A shallow copy is enough because the fields are an enum and an immutable string.
-            MovePageLocationOptions clone = (MovePageLocationOptions)this.MemberwiseClone();            
-            return clone;
+            return (MovePageLocationOptions)this.MemberwiseClone();
         }
 
         /// <summary>

@@ -183,8 +183,7 @@ namespace Obnevio.Workflow.Activities.MovePage
             public MoveAction Clone()
             {
                 // Both fields are value types, so a memberwise copy is already independent.
-                MoveAction copy = (MoveAction)this.MemberwiseClone();
-                return copy;
+                return (MoveAction)this.MemberwiseClone();
             }
 
             object ICloneable.Clone()

@@ -67,8 +67,7 @@ namespace Obnevio.Workflow.Activities.RetrieveFieldValue
         /// </summary>
         public FieldNameInformation Clone()
         {
-            FieldNameInformation clone = (FieldNameInformation)MemberwiseClone();
-            return clone;
+            return (FieldNameInformation)MemberwiseClone();
         }
         object ICloneable.Clone()
         {

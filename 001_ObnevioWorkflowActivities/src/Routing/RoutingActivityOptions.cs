@@ -1033,8 +1033,7 @@ namespace Obnevio.Workflow.Activities.Routing
                         int plength = ", ".Length;
                         sb.Remove(sb.Length - plength, plength);
                     }
-                    string result = sb.ToString();
-                    return result;
+                    return sb.ToString();
                 }
                 else
                 {

@@ -283,8 +283,7 @@ namespace Obnevio.Workflow.Activities.Signatures
         public DocumentSignatureInformation Clone()
         {
             // A shallow copy is enough, since every field is a value type or an immutable string.
-            DocumentSignatureInformation clone = (DocumentSignatureInformation)this.MemberwiseClone();
-            return clone;
+            return (DocumentSignatureInformation)this.MemberwiseClone();
         }
 
         object ICloneable.Clone()

@@ -254,8 +254,7 @@ namespace Obnevio.Workflow.Activities.Signatures
 
         public GetDocumentSignatureOptions Clone()
         {
-            GetDocumentSignatureOptions clone = (GetDocumentSignatureOptions)this.MemberwiseClone();
-            return clone;
+            return (GetDocumentSignatureOptions)this.MemberwiseClone();
         }
 
         object ICloneable.Clone()

@@ -144,8 +144,7 @@ namespace Obnevio.Workflow.Activities.Signatures
                     X509CertificateReferenceCollection certificates = AttachedPropertyUtils.GetCertificates(root, false);
                     if (certificates != null)
                     {
-                        X509CertificateReference certRef = certificates.GetProperty(this.CertificateId);
-                        return certRef;
+                        return certificates.GetProperty(this.CertificateId);
                     }
                 }
                 return null;

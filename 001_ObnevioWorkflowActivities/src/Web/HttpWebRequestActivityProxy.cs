@@ -521,8 +521,7 @@ namespace Obnevio.Workflow.Activities.Web
             if (TokenParser.HasTokens(property))
             {
                 var tokenMatches = TokenParser.RetrieveTokens(property);
-                var tokens = tokenMatches.Distinct().Select(x => x.TokenName);
-                return tokens;
+                return tokenMatches.Distinct().Select(x => x.TokenName);
             }
 
             return new HashSet<string>();

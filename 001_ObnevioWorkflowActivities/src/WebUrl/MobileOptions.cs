@@ -50,8 +50,7 @@ namespace Obnevio.Workflow.Activities.WebUrl
 
         public MobileOptions Clone()
         {
-            MobileOptions field = (MobileOptions)this.MemberwiseClone();
-            return field;
+            return (MobileOptions)this.MemberwiseClone();
         }
 
         public bool Equals(MobileOptions other)

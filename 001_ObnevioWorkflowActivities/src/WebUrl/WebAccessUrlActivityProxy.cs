@@ -69,8 +69,7 @@ namespace Obnevio.Workflow.Activities.WebUrl
 
         public override object GetProperty(string propertyName)
         {
-            object obj = base.GetProperty(propertyName);
-            return obj;
+            return base.GetProperty(propertyName);
         }
 
         /// <summary>

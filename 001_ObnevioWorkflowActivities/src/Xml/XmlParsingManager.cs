@@ -207,8 +207,7 @@ namespace Obnevio.Workflow.Activities.Xml
                     // loads.
                     XmlReader xreader = XmlReader.Create(sr, new XmlReaderSettings() { DtdProcessing = System.Xml.DtdProcessing.Ignore });
                     XPathDocument doc = new XPathDocument(xreader);
-                    XPathNavigator navigator = doc.CreateNavigator();
-                    return navigator;
+                    return doc.CreateNavigator();
                 }
             }
             catch (Exception ex)

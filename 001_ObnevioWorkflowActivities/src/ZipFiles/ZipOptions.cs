@@ -58,8 +58,7 @@ namespace Obnevio.Workflow.Activities.ZipFiles
         public ZipOptions Clone()
         {
             // A shallow copy is enough because every field is a string or a bool.
-            ZipOptions cloned = (ZipOptions)MemberwiseClone();
-            return cloned;
+            return (ZipOptions)MemberwiseClone();
         }
 
         object ICloneable.Clone()

@@ -112,8 +112,7 @@ namespace Obnevio.Workflow.Activities.Formula.Parser
             try
             {
                 var tree = parser.formula();
-                var result = Visit(tree);
-                return result;
+                return Visit(tree);
             }
             catch (ParseCanceledException e)
             {

@@ -1153,8 +1153,7 @@ namespace Obnevio.Workflow.Activities.Formula.Parser
             }
             // Math.Abs of the remainder makes negative odd numbers give 1. For example, -3 % 2 =
             // -1 and |-1| = 1.
-            EvaluationResult result = new EvaluationResult { Type = EvalType.BOOL, BVal = Math.Truncate(Math.Abs(aNum.Item2 % 2)) == 1 };
-            return result;
+            return new EvaluationResult { Type = EvalType.BOOL, BVal = Math.Truncate(Math.Abs(aNum.Item2 % 2)) == 1 };
         }
 
         /// <summary>
@@ -4875,8 +4874,7 @@ namespace Obnevio.Workflow.Activities.Formula.Parser
                     }
                     // (Y2 * 360 + M2 * 30 + D2 - (Y1 * 360 + M1 * 30 + D1)) / 360. For example, 15
                     // Jan to 15 Jul of the same year gives 180 / 360 = 0.5.
-                    EvaluationResult result = new EvaluationResult { Type = EvalType.DECIMAL, DVal = ((endYear * 360) + (endMonth * 30) + endDay - ((startYear * 360) + (startMonth * 30) + startDay)) / 360m };
-                    return result;
+                    return new EvaluationResult { Type = EvalType.DECIMAL, DVal = ((endYear * 360) + (endMonth * 30) + endDay - ((startYear * 360) + (startMonth * 30) + startDay)) / 360m };
                 }
             }
             throw FormulaException.NewInvalidParameterValueException();
@@ -5025,8 +5023,7 @@ namespace Obnevio.Workflow.Activities.Formula.Parser
                     {
                         endDay = 30;
                     }
-                    EvaluationResult result = new EvaluationResult { Type = EvalType.DECIMAL, DVal = ((endYear * 360) + (endMonth * 30) + endDay - ((startYear * 360) + (startMonth * 30) + startDay)) / 360m };
-                    return result;
+                    return new EvaluationResult { Type = EvalType.DECIMAL, DVal = ((endYear * 360) + (endMonth * 30) + endDay - ((startYear * 360) + (startMonth * 30) + startDay)) / 360m };
                 }
             }
             throw FormulaException.NewInvalidParameterValueException();

@@ -431,8 +431,7 @@ namespace Obnevio.Workflow.Activities.Scripting.Design
             }
             else if (value is ICollection<object>)
             {
-                List<object> tempList = new List<object>((ICollection<object>)value);
-                return tempList;
+                return new List<object>((ICollection<object>)value);
             }
 
             return new List<object>() { value };

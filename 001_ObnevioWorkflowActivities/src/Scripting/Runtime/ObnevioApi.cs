@@ -503,8 +503,7 @@ namespace Obnevio.Workflow.Activities.Scripting.Runtime
 
         private ConnectionWrapperRA CreateLFConnectionDelayed( ConnectionInfo connectionInfo )
         {
-            var val = new ConnectionWrapperRA( connectionInfo, this );
-            return val;
+            return new ConnectionWrapperRA( connectionInfo, this );
         }
 
         /// <summary>

@@ -210,8 +210,7 @@ namespace Obnevio.Workflow.Activities.Scripting.Runtime
                 // Only collections typed as ICollection<object> are expanded. A List<string>, for
                 // example, is not one, so it falls through and is wrapped whole as a single
                 // element.
-                var tempList = new List<object>((ICollection<object>)value);
-                return tempList;
+                return new List<object>((ICollection<object>)value);
             }
 
             return new List<object>() { value };

@@ -52,8 +52,7 @@ namespace Obnevio.Workflow.Activities.Signatures.Runtime
         /// </summary>
         public DeleteSignaturesTaskResult Clone()
         {
-            DeleteSignaturesTaskResult result = (DeleteSignaturesTaskResult)this.MemberwiseClone();
-            return result;
+            return (DeleteSignaturesTaskResult)this.MemberwiseClone();
         }
 
         object ICloneable.Clone()

@@ -107,8 +107,7 @@ namespace Obnevio.Workflow.Activities.Signatures.Runtime
         public SignDocumentSignatureTaskResult Clone()
         {
             // A shallow copy is enough because the class holds only an int.
-            SignDocumentSignatureTaskResult retval = (SignDocumentSignatureTaskResult)MemberwiseClone();
-            return retval;
+            return (SignDocumentSignatureTaskResult)MemberwiseClone();
         }
 
         object ICloneable.Clone()

@@ -35,8 +35,7 @@ namespace Obnevio.Workflow.Activities.Tracking.UI
                 var editContext = this.Context;
                 if (editContext != null && editContext.Instance is IActivityProxyEx)
                 {
-                    IActivityProxyEx result = (IActivityProxyEx)editContext.Instance;
-                    return result;
+                    return (IActivityProxyEx)editContext.Instance;
                 }
                 return null;
             }

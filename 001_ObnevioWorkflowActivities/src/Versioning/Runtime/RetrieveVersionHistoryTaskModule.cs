@@ -296,8 +296,7 @@ namespace Obnevio.Workflow.Activities.Versioning.Runtime
             // Uses the unlocalized token name when one is set, and otherwise the enum member name.
             // These names become dictionary keys and headers, so two flags resolving to the same
             // name would share one list.
-            string columnName = tokenInfo != null && !string.IsNullOrEmpty(tokenInfo.Name) ? tokenInfo.Name : column.ToString();
-            return columnName;
+            return tokenInfo != null && !string.IsNullOrEmpty(tokenInfo.Name) ? tokenInfo.Name : column.ToString();
         }
 
         private string GetPropertyByColumnType(LFDocumentVersion documentVersion, DocumentVersionColumns column)

@@ -185,8 +185,7 @@ namespace Obnevio.Workflow.Activities.Web.WebForm
         {
             // All of the fields are value types or strings, so a memberwise copy is fully
             // independent.
-            AdvancedFormOptions copy = (AdvancedFormOptions)MemberwiseClone();
-            return copy;
+            return (AdvancedFormOptions)MemberwiseClone();
         }
 
         #region IEquatable<AdvancedFormOptions> Members

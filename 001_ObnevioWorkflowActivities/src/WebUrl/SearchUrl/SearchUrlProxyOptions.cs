@@ -126,8 +126,7 @@ namespace Obnevio.Workflow.Activities.WebUrl.SearchUrl {
         public SearchUrlProxyOptions Clone() {
             // Shallow copy. All fields are strings, a Guid or an enum, so the copy shares no
             // mutable state and keeps the same TokenId.
-            SearchUrlProxyOptions newProxy = (SearchUrlProxyOptions)this.MemberwiseClone();
-            return newProxy;
+            return (SearchUrlProxyOptions)this.MemberwiseClone();
         }
 
         /// <summary>
@@ -154,8 +153,7 @@ namespace Obnevio.Workflow.Activities.WebUrl.SearchUrl {
         public string GetActionSummary() {
             // Returns empty for link types other than the two search kinds.
             if(this.LinkType == WebAccessLinkType.SearchName) {
-			    string searchNameText = LinkType.ToString(false, false, false);
-			    return searchNameText;
+			    return LinkType.ToString(false, false, false);
             } else {
                 if (this.LinkType == WebAccessLinkType.SearchQuery) {
                     string searchQueryText = LinkType.ToString(false, false, false);

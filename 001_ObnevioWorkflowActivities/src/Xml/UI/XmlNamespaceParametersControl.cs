@@ -32,8 +32,7 @@ namespace Obnevio.Workflow.Activities.Xml.UI
         protected override Control CreateValueControl()
         {
             // Each row carries the dialog set by SetHost, which is null until SetHost is called.
-            var result = new XmlNamespaceParameter(this.host);
-            return result;
+            return new XmlNamespaceParameter(this.host);
         }
 
         /// <summary>

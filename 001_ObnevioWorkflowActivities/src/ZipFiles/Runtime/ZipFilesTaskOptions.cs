@@ -79,8 +79,7 @@ namespace Obnevio.Workflow.Activities.ZipFiles.Runtime
 
 		public ZipFilesTaskOptions Clone()
 		{
-			ZipFilesTaskOptions cloned = (ZipFilesTaskOptions)MemberwiseClone();
-			return cloned;
+			return (ZipFilesTaskOptions)MemberwiseClone();
 		}
 
 		object ICloneable.Clone()

@@ -138,8 +138,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess.Runtime.Common
             messageContent.ParentStepId = options.ParentStep ?? 0;
             messageContent.ParentStepName = options.ParentStepName;
 
-            var xml = messageContent.SaveXml();
-            return xml;
+            return messageContent.SaveXml();
         }
     }
 }

@@ -102,8 +102,7 @@ namespace Obnevio.Workflow.ComponentModel
 
         public ActivityBindingProxy Clone()
         {
-            ActivityBindingProxy copy = (ActivityBindingProxy)this.MemberwiseClone();
-            return copy;
+            return (ActivityBindingProxy)this.MemberwiseClone();
         }
 
         object ICloneable.Clone()

@@ -203,8 +203,7 @@ namespace Obnevio.Workflow.UI
             // The stream is left open because GDI+ needs the source stream to stay alive for as
             // long as the Bitmap is used.
             MemoryStream ms = new MemoryStream(bitmapData);
-            Bitmap bm = new Bitmap(ms);
-            return bm;
+            return new Bitmap(ms);
         }
 
 
