@@ -70,7 +70,7 @@ namespace Obnevio.Workflow.Activities
                         ILFFolder returnFolder = LFEntryHelper.CreateFolder(database, entry.ParentFolder, entry.Name, autoRename, true, null);
                         if (warnings != null)
                         {
-                            Exception warning =  WER.NewInvalidOperationException(299, new object[] { returnFolder.Name, entry.Name, originalFolder.FullPath });
+                            Exception warning =  WER.NewInvalidOperationException(WFErr.DuplicateFolder, new object[] { returnFolder.Name, entry.Name, originalFolder.FullPath });
                             warnings.Add(warning);
                         }
                         return returnFolder;
@@ -132,7 +132,7 @@ namespace Obnevio.Workflow.Activities
                         // a truly missing folder adds no warning.
                         if (warnings != null && e != null)
                         {
-                            Exception warning = WER.NewInvalidOperationException(299, new object[] { createdFolder.Name, pathList[i], dest.FullPath });
+                            Exception warning = WER.NewInvalidOperationException(WFErr.DuplicateFolder, new object[] { createdFolder.Name, pathList[i], dest.FullPath });
                             warnings.Add(warning);    
                         }
                         
@@ -162,7 +162,7 @@ namespace Obnevio.Workflow.Activities
                 {
                     pathError = destination.Path;
                 }
-                throw WER.NewInvalidOperationException(236, new object[] { pathError });
+                throw WER.NewInvalidOperationException(WFErr.FindOrCreateEntryFolderFailed, new object[] { pathError });
             }
         }
     }

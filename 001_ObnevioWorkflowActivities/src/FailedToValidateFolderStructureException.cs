@@ -14,14 +14,14 @@ namespace Obnevio.Workflow.Activities
         /// <summary>
         /// Chains to the string constructor, which sets ErrorCode to 292.
         /// </summary>
-        public FailedToValidateFolderStructureException() : this(WER.FormatTrackingMessage(292)) { }
+        public FailedToValidateFolderStructureException() : this(WER.FormatTrackingMessage(WFErr.FailedToValidateFolderStructure_Default)) { }
 
         public FailedToValidateFolderStructureException(bool createdFolder)
             : this(
                 (
                     createdFolder 
-                    ? WER.FormatTrackingMessage(298)
-                    : WER.FormatTrackingMessage(292))
+                    ? WER.FormatTrackingMessage(WFErr.FailedToValidateFolderStructure_CreatedFolder)
+                    : WER.FormatTrackingMessage(WFErr.FailedToValidateFolderStructure_Default))
             )
         {
             this.Data["ErrorCode"] = createdFolder ? 298 : 292;

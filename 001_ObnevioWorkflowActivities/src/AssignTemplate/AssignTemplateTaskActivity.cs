@@ -160,7 +160,7 @@ namespace Obnevio.Workflow.Activities.AssignTemplate
                             // warning, so the message shows the translated code.
                             int errorCode = LFSOException.TranslateErrorCode(badField.ErrorCode);
                             this.TrackWarning(WER.FormatTrackingMessage(
-                                265,
+                                WFErr.InvalidFieldDataWarning,
                                 badField.FieldName,
                                 errorCode,
                                 badField.ErrorMessage));

@@ -188,7 +188,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
             if (string.IsNullOrWhiteSpace(fallbackEntityName))
             {
                 fallbackEntityName = string.Format("{0} - {1}", obnevioWorkflowInformation?.DisplayName, DateTime.Now);
-                this.TrackWarning(WER.NewInvalidOperationException(667));
+                this.TrackWarning(WER.NewInvalidOperationException(WFErr.NewNameWasBlank));
             }
 
             // Slashes become dashes, so "A/B" is stored as "A-B".
@@ -430,7 +430,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
                 }
 
             }
-            TrackWarning(WER.NewInvalidOperationException(512, typeof(IObnevioTaskService).Name));
+            TrackWarning(WER.NewInvalidOperationException(WFErr.FailedToFindService, typeof(IObnevioTaskService).Name));
             return ActivityExecutionStatus.Closed;
         }
 

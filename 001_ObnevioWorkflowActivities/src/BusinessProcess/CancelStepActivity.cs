@@ -19,7 +19,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
             {
                 // Without a bound step reference there is no step to cancel. Returning null skips
                 // the task.
-                TrackWarning(WER.FormatTrackingMessage(715));
+                TrackWarning(WER.FormatTrackingMessage(WFErr.StepReferenceWasEmptyAndCouldNotBeClosed));
                 return null;
             }
 

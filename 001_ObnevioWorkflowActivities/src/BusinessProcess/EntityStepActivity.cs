@@ -502,7 +502,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
             const int maxReportingIdLength = 64;
             if (taskOptions.ReportingOptions.ReportingId.Length > maxReportingIdLength)
             {
-                this.TrackWarning(WER.FormatTrackingMessage(717, maxReportingIdLength, CommonWorkflowSR.TrimStringToLength(taskOptions.ReportingOptions.ReportingId, maxReportingIdLength)));
+                this.TrackWarning(WER.FormatTrackingMessage(WFErr.BusinessProcessActivity_Warning_ReportingIdTooLong, maxReportingIdLength, CommonWorkflowSR.TrimStringToLength(taskOptions.ReportingOptions.ReportingId, maxReportingIdLength)));
             }
             taskOptions.ReportingOptions.ReportingId = CommonWorkflowSR.TrimStringToLength(taskOptions.ReportingOptions.ReportingId, maxReportingIdLength);
 
@@ -558,7 +558,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
                     else
                     {
                         taskOptions.Participants.Add(new EntityStepTaskParticipant(string.Empty, participant, workflowRole.Id));
-                        this.TrackWarning(WER.FormatTrackingMessage(697));
+                        this.TrackWarning(WER.FormatTrackingMessage(WFErr.NoWorkflowInitiator));
                     }
                 }
                 else if (participant.Method == ParticipantLookupMethod.FromActivity)
@@ -596,7 +596,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
                     if (!trusteeSet)
                     {
                         taskOptions.Participants.Add(new EntityStepTaskParticipant(string.Empty, participant, workflowRole.Id));
-                        this.TrackWarning(WER.FormatTrackingMessage(698, participant.CustomTrusteeName));
+                        this.TrackWarning(WER.FormatTrackingMessage(WFErr.ParticipantCouldNotBeFoundFromValue, participant.CustomTrusteeName));
                     }
                 }
                 else

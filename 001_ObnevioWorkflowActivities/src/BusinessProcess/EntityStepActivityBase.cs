@@ -337,7 +337,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
                         // An empty participant keeps the slot for the role, and a tracking warning
                         // is recorded.
                         taskOptions.Participants.Add(new EntityStepTaskParticipant(string.Empty, participant, pRole.Id));
-                        this.TrackWarning(WER.FormatTrackingMessage(697));
+                        this.TrackWarning(WER.FormatTrackingMessage(WFErr.NoWorkflowInitiator));
                     }
                 }
                 else if (participant.Method == ParticipantLookupMethod.FromActivity)
@@ -381,7 +381,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
                                 // initiator case always warns.
                                 if (reportFailureWarning)
                                 {
-                                    this.TrackWarning(WER.FormatTrackingMessage(698, participant.CustomTrusteeName));
+                                    this.TrackWarning(WER.FormatTrackingMessage(WFErr.ParticipantCouldNotBeFoundFromValue, participant.CustomTrusteeName));
                                 }
                             }
                 }

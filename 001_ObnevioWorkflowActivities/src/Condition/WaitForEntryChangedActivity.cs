@@ -179,7 +179,7 @@ namespace Obnevio.Workflow.Activities.Condition
                         // even when the activity then faults.
                         if (wasEntryDeleted)
                         {
-                            string message = WER.FormatErrorMessage(650, userName);
+                            string message = WER.FormatErrorMessage(WFErr.ConditionEntryWasDeleted, userName);
                             TrackData("{31}", message);
                             throw new ConditionEntryDeletedException(message);
                         }
@@ -210,7 +210,7 @@ namespace Obnevio.Workflow.Activities.Condition
             {
                 // A missing service or condition closes the activity with a warning instead of
                 // faulting.
-                TrackWarning(WER.NewInvalidOperationException(512, "IConditionService"));
+                TrackWarning(WER.NewInvalidOperationException(WFErr.FailedToFindService, "IConditionService"));
                 Unsubscribe(executionContext, this);
                 return ActivityExecutionStatus.Closed;
             }

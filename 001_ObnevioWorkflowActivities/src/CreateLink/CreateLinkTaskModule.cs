@@ -109,7 +109,7 @@ namespace Obnevio.Workflow.Activities.CreateLink
                                     LFSOException lfsoe = new LFSOException( e );
                                     // Only error 9002 is treated as "link already exists"; any
                                     // other code falls through to the general warning.
-                                    if ( lfsoe.ErrorCode == 9002 ) // 9002 is LFSO Error for Link already exists
+                                    if ( lfsoe.ErrorCode == (int)CrErrorEnum.LFCR_E_ALREADY_EXISTS ) // 9002 is LFSO Error for Link already exists
                                     {
                                         showGeneralWarning = false; // We found the specific error, so general warning isn't needed.
                                         // With WarnIfExists off, an existing link is passed over

@@ -302,7 +302,7 @@ namespace Obnevio.Workflow.Activities.Deadline
             }
             catch (Exception e)
             {
-                throw WER.NewInvalidOperationException(239, e);
+                throw WER.NewInvalidOperationException(WFErr.ArgumentNotValid, e);
             }
 
             // Each deadline gets a fresh subscription id, which is its key in Timers; a duplicate

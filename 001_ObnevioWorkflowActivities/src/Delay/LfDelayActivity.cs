@@ -142,7 +142,7 @@ namespace Obnevio.Workflow.Activities.Delay
 
             catch (Exception e)
             {
-                throw WER.NewInvalidOperationException(239, e);
+                throw WER.NewInvalidOperationException(WFErr.ArgumentNotValid, e);
             }
 
             // Timer subscriptions live on the root activity's collection, which is where the

@@ -52,7 +52,7 @@ namespace Obnevio.Workflow.Activities.DeleteAllShortcuts
                 {
                     LFSOException origException = new LFSOException(ex);
 
-                    if ( origException.ErrorCode == 9001 )
+                    if ( origException.ErrorCode == (int)CrErrorEnum.LFCR_E_ENTRY_NOT_FOUND )
                     {
                         return;
                     }
@@ -183,11 +183,11 @@ namespace Obnevio.Workflow.Activities.DeleteAllShortcuts
             {
                 LFSOException origException = new LFSOException(ex);
 
-                if ( origException.ErrorCode == 9001 )
+                if ( origException.ErrorCode == (int)CrErrorEnum.LFCR_E_ENTRY_NOT_FOUND )
                 {
                     return;
                 }
-                if ( shortcutID > 0 && origException.ErrorCode == 9013 )
+                if ( shortcutID > 0 && origException.ErrorCode == (int)CrErrorEnum.LFCR_E_ACCESS_DENIED )
                 {
                     AddWarning(string.Format(ActivityWarnings.DeleteAllShortcuts_UnableToDeleteDueToError, shortcutID, ex.Message));
                     return;

@@ -52,12 +52,12 @@ namespace Obnevio.Workflow.Activities.DownloadEDoc
                         }
                         else
                         {
-                            AddWarning(WER.NewException(754, doc.DisplayName));
+                            AddWarning(WER.NewException(WFErr.EntryHasNoEDoc, doc.DisplayName));
                         }
                     }
                     else
                     {
-                        AddWarning(WER.NewException(287, entry.DisplayName));
+                        AddWarning(WER.NewException(WFErr.SourceEntryIsNotDocument, entry.DisplayName));
                     }
                 }
             }

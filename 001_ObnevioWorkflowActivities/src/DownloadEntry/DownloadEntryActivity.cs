@@ -63,7 +63,7 @@ namespace Obnevio.Workflow.Activities.DownloadEntry
             {
                 // Service, options or token service is unavailable. The activity logs a warning
                 // and closes without downloading.
-                TrackWarning(WER.NewInvalidOperationException(512, typeof(IDownloadEntryService).Name));
+                TrackWarning(WER.NewInvalidOperationException(WFErr.FailedToFindService, typeof(IDownloadEntryService).Name));
                 return ActivityExecutionStatus.Closed;
             }
         }

@@ -433,7 +433,7 @@ namespace Obnevio.Workflow.Activities.Email
                     // caught below and shown in the short error dialog, not propagated.
                     if (selectedDirectory.Properties.BackingObject == null)
                     {
-                        throw WER.NewException(589);
+                        throw WER.NewException(WFErr.TrusteeDirectoryNotFound);
                     }
 
                     // The results list is disabled and emptied before searching and is re-enabled

@@ -187,7 +187,7 @@ namespace Obnevio.Workflow.Activities.Email
             // the generic "must be specified" message.
             if (emailServer == null && emailServerReference != null)
             {
-              string error = string.Format(WER.FormatErrorMessage(756, emailServerReference.Name));
+              string error = string.Format(WER.FormatErrorMessage(WFErr.EmailServerNotFound, emailServerReference.Name));
               errorMessages.Add(error);
             }
             else if (emailServer == null)

@@ -117,7 +117,7 @@ namespace Obnevio.Workflow.Activities.EndWorkflow
                         }
                         catch (InvalidOperationException exception)
                         {
-                            TrackWarning(WER.NewInvalidOperationException(495, exception));
+                            TrackWarning(WER.NewInvalidOperationException(WFErr.FailToEndCompletedParentWorkflow, exception));
                         }
                         catch (Exception exception)
                         {

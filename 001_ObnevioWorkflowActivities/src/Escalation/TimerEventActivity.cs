@@ -194,7 +194,7 @@ namespace Obnevio.Workflow.Activities.Escalation
                 }
                 catch (Exception e)
                 {
-                    throw WER.NewInvalidOperationException(239, e);
+                    throw WER.NewInvalidOperationException(WFErr.ArgumentNotValid, e);
                 }
 
                 if (timeSpan.HasValue)
@@ -207,7 +207,7 @@ namespace Obnevio.Workflow.Activities.Escalation
                             if (holidayService != null)
                                 expirationTime = holidayService.CalculateDateTimeForDuration(timeSpan.Value, DateTime.Now).ToUniversalTime();
                             else
-                                throw WER.NewInvalidOperationException(240, typeof(IHolidayService).FullName);
+                                throw WER.NewInvalidOperationException(WFErr.ServiceMissing, typeof(IHolidayService).FullName);
                         }
                         catch (Exception e)
                         {
@@ -236,7 +236,7 @@ namespace Obnevio.Workflow.Activities.Escalation
             string stringValue = service.ResolveTokens(timerActivity, null, textValue, true);
             if (String.IsNullOrEmpty(stringValue))
             {
-                Exception e = WER.NewInvalidOperationException(237, textValue);
+                Exception e = WER.NewInvalidOperationException(WFErr.TokenNotSet, textValue);
                 timerActivity.TrackData("{21}", e);
             }
             else if (!double.TryParse(stringValue, NumberStyles.Any, CultureInfo.InvariantCulture, out ret) &&
@@ -244,7 +244,7 @@ namespace Obnevio.Workflow.Activities.Escalation
                 !double.TryParse(stringValue, NumberStyles.Any, CultureInfo.CurrentCulture, out ret) &&
                 !TryParseHexDouble(stringValue, CultureInfo.CurrentCulture, out ret))
             {
-                Exception e = WER.NewInvalidOperationException(238, stringValue);
+                Exception e = WER.NewInvalidOperationException(WFErr.ValueConversionFailed, stringValue);
                 timerActivity.TrackData("{21}", e);
             }
             return ret;
@@ -264,7 +264,7 @@ namespace Obnevio.Workflow.Activities.Escalation
             string stringValue = service.ResolveTokens(timerActivity, null, textValue, true);
             if (String.IsNullOrEmpty(stringValue))
             {
-                Exception e = WER.NewInvalidOperationException(237, textValue);
+                Exception e = WER.NewInvalidOperationException(WFErr.TokenNotSet, textValue);
                 timerActivity.TrackData("{21}", e);
             }
             else if (!int.TryParse(stringValue, NumberStyles.Any, CultureInfo.InvariantCulture, out ret) &&
@@ -272,7 +272,7 @@ namespace Obnevio.Workflow.Activities.Escalation
                 !int.TryParse(stringValue, NumberStyles.Any, CultureInfo.CurrentCulture, out ret) &&
                 !int.TryParse(stringValue, NumberStyles.HexNumber, CultureInfo.CurrentCulture, out ret))
             {
-                Exception e = WER.NewInvalidOperationException(238, stringValue);
+                Exception e = WER.NewInvalidOperationException(WFErr.ValueConversionFailed, stringValue);
                 timerActivity.TrackData("{21}", e);
             }
             return ret;
@@ -284,14 +284,14 @@ namespace Obnevio.Workflow.Activities.Escalation
             string stringValue = service.ResolveTokens(timerActivity, null, textValue, true);
             if (String.IsNullOrEmpty(stringValue))
             {
-                Exception e = WER.NewInvalidOperationException(237, textValue);
+                Exception e = WER.NewInvalidOperationException(WFErr.TokenNotSet, textValue);
                 timerActivity.TrackData("{21}", e);
                 return ret;
             }
             else if (!DateTime.TryParse(stringValue, CultureInfo.CurrentCulture, DateTimeStyles.AllowInnerWhite | DateTimeStyles.AllowTrailingWhite | DateTimeStyles.AllowLeadingWhite | DateTimeStyles.AssumeLocal, out ret) &&
                 !DateTime.TryParse(stringValue, CultureInfo.InvariantCulture, DateTimeStyles.AllowInnerWhite | DateTimeStyles.AllowTrailingWhite | DateTimeStyles.AllowLeadingWhite | DateTimeStyles.AssumeLocal, out ret))
             {
-                Exception e = WER.NewInvalidOperationException(238, stringValue);
+                Exception e = WER.NewInvalidOperationException(WFErr.ValueConversionFailed, stringValue);
                 timerActivity.TrackData("{21}", e);
             }
             return ret.ToUniversalTime();
@@ -303,12 +303,12 @@ namespace Obnevio.Workflow.Activities.Escalation
             string stringValue = service.ResolveTokens(timerActivity, null, textValue, true);
             if (String.IsNullOrEmpty(stringValue))
             {
-                Exception e = WER.NewInvalidOperationException(237, textValue);
+                Exception e = WER.NewInvalidOperationException(WFErr.TokenNotSet, textValue);
                 timerActivity.TrackData("{21}", e);
             }
             else if (!TimeSpan.TryParse(stringValue, out ret))
             {
-                Exception e = WER.NewInvalidOperationException(238, stringValue);
+                Exception e = WER.NewInvalidOperationException(WFErr.ValueConversionFailed, stringValue);
                 timerActivity.TrackData("{21}", e);
             }
             return ret;

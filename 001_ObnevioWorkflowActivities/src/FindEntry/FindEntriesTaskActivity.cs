@@ -74,7 +74,7 @@ namespace Obnevio.Workflow.Activities.FindEntry
             // activity; the workflow continues with no output and no count tokens set.
             if (service == null || options == null)
             {
-                this.TrackWarning(WER.NewInvalidOperationException(512, new object[] { "ISearchService" }));
+                this.TrackWarning(WER.NewInvalidOperationException(WFErr.FailedToFindService, new object[] { "ISearchService" }));
                 this.Unsubscribe(executionContext, this);
                 return ActivityExecutionStatus.Closed;
             }

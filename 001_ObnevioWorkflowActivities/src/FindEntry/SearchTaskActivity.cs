@@ -61,7 +61,7 @@ namespace Obnevio.Workflow.Activities.FindEntry
 			// running, so no result tokens are set at all.
 			if (searchService == null || options == null)
 			{
-				TrackWarning(WER.NewInvalidOperationException(512, "ISearchService"));
+				TrackWarning(WER.NewInvalidOperationException(WFErr.FailedToFindService, "ISearchService"));
 				Unsubscribe(executionContext, this);
 				return ActivityExecutionStatus.Closed;
 			}

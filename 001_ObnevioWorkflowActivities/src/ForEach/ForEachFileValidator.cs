@@ -35,7 +35,7 @@ namespace Obnevio.Workflow.Activities.ForEach
             // default connection settings.
             if (proxy.Options.TokenObjectType == ForEachFileObjectType.WindowsDirectory && !WorkflowConnection.DefaultConnection.Settings.FileBrowserOptions.Enabled)
             {
-                AddError(WER.GetErrorMessage(620), context.Proxy, ErrorLevel.Error, true);
+                AddError(WER.GetErrorMessage(WFErr.FileBrowserNotEnabled), context.Proxy, ErrorLevel.Error, true);
             }
 
             ValidateTokenString(context, proxy.Options.TokenValue, Resources.ForEachFileActivity_Options_Name);

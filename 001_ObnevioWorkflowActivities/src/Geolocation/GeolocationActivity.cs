@@ -131,7 +131,7 @@ namespace Obnevio.Workflow.Activities.Geolocation
                     {
                         if (geoSettings.PointLongitude == String.Empty)
                         {
-                            TrackWarning(Obnevio.Workflow.WER.NewArgumentException(765, Obnevio.Workflow.Resources.GeolocationExceptionArgumentLongitude));
+                            TrackWarning(Obnevio.Workflow.WER.NewArgumentException(Obnevio.Workflow.WFErr.LongitudeCannotBeEmpty, Obnevio.Workflow.Resources.GeolocationExceptionArgumentLongitude));
                             // Returning null produces no task options, so nothing is sent to the
                             // repository.
                             return null;
@@ -139,7 +139,7 @@ namespace Obnevio.Workflow.Activities.Geolocation
 
                         if (geoSettings.PointLatitude == String.Empty)
                         {
-                            TrackWarning(Obnevio.Workflow.WER.NewArgumentException(766, Obnevio.Workflow.Resources.GeolocationExceptionArgumentLatitude));
+                            TrackWarning(Obnevio.Workflow.WER.NewArgumentException(Obnevio.Workflow.WFErr.LatitudeCannotBeEmpty, Obnevio.Workflow.Resources.GeolocationExceptionArgumentLatitude));
                             return null;
                         }
 
@@ -153,7 +153,7 @@ namespace Obnevio.Workflow.Activities.Geolocation
                         }
                         catch (ArgumentException)
                         {
-                            TrackWarning(Obnevio.Workflow.WER.NewArgumentException(767,
+                            TrackWarning(Obnevio.Workflow.WER.NewArgumentException(Obnevio.Workflow.WFErr.GeoCoordinateNotValid,
                                 Obnevio.Workflow.Resources.GeolocationExceptionArgumentLatitude,
                                 geoSettings.PointLatitude));
                             return null;
@@ -165,7 +165,7 @@ namespace Obnevio.Workflow.Activities.Geolocation
                         }
                         catch (ArgumentException)
                         {
-                            TrackWarning(Obnevio.Workflow.WER.NewArgumentException(767,
+                            TrackWarning(Obnevio.Workflow.WER.NewArgumentException(Obnevio.Workflow.WFErr.GeoCoordinateNotValid,
                                 Obnevio.Workflow.Resources.GeolocationExceptionArgumentLongitude,
                                 geoSettings.PointLongitude));
                             return null;
@@ -173,7 +173,7 @@ namespace Obnevio.Workflow.Activities.Geolocation
                         
                         if (!(-90.0 <= latitude && latitude <= 90.0))
                         {
-                            TrackWarning(Obnevio.Workflow.WER.NewArgumentException(768,
+                            TrackWarning(Obnevio.Workflow.WER.NewArgumentException(Obnevio.Workflow.WFErr.GeoCoordinateOutOfRange,
                                 Obnevio.Workflow.Resources.GeolocationExceptionArgumentLatitude,
                                 latitude));
                             return null;
@@ -181,7 +181,7 @@ namespace Obnevio.Workflow.Activities.Geolocation
 
                         if (!(-180.0 <= longitude && longitude <= 180.0))
                         {
-                            TrackWarning(Obnevio.Workflow.WER.NewArgumentException(768,
+                            TrackWarning(Obnevio.Workflow.WER.NewArgumentException(Obnevio.Workflow.WFErr.GeoCoordinateOutOfRange,
                                 Obnevio.Workflow.Resources.GeolocationExceptionArgumentLongitude,
                                 longitude));
                             return null;

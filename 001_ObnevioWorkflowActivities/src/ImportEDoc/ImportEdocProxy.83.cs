@@ -472,7 +472,7 @@ namespace Obnevio.Workflow.Activities.ImportEDoc
 
                     if (attachment != null && attachment.Id <= 0)
                     {
-                        collection.AddError(WER.FormatErrorMessage(654, attachment.Name));
+                        collection.AddError(WER.FormatErrorMessage(WFErr.AttachmentNotFound, attachment.Name));
                     }
                 }
                 else if (GetBinding(FilePathProperty) == null)

@@ -152,7 +152,7 @@ namespace Obnevio.Workflow.Activities.InvokeWorkflow
 
             var connectionService = executionContext.GetService<IWorkflowConnectionService>();
             if (connectionService == null)
-                throw WER.NewInvalidOperationException(512, new object[] { typeof(IWorkflowConnectionService).Name });
+                throw WER.NewInvalidOperationException(WFErr.FailedToFindService, new object[] { typeof(IWorkflowConnectionService).Name });
 
             // Passes null as the start activity when the root is not a SequentialWorkflow.
             module.Invoke(this.Options, entry, rootWorkflow as SequentialWorkflow, this.WorkflowInstanceId, this.Name, connectionService);

@@ -336,7 +336,7 @@ namespace Obnevio.Workflow.Activities.InvokeWorkflow
 
             if (service == null)
             {
-                throw WER.NewInvalidOperationException(512, typeof(IWorkflowConnectionService).Name);
+                throw WER.NewInvalidOperationException(WFErr.FailedToFindService, typeof(IWorkflowConnectionService).Name);
             }
 
             // limit number of active workflows we can invoke until we are out of resources
@@ -363,7 +363,7 @@ namespace Obnevio.Workflow.Activities.InvokeWorkflow
             // The step closes without invoking; the queue subscribed above is left as it is.
             if (creationOptions.InvokeDepth > workflowLimit)
             {
-                this.TrackWarning(WER.FormatTrackingMessage(700, options.WorkflowName, workflowLimit));
+                this.TrackWarning(WER.FormatTrackingMessage(WFErr.MaximumInvokeDepthReached, options.WorkflowName, workflowLimit));
                 results.CloseActivity = true;
                 return;
             }
@@ -376,7 +376,7 @@ namespace Obnevio.Workflow.Activities.InvokeWorkflow
 
             if (missingCallback)
             {
-                this.TrackWarning(WER.FormatTrackingMessage(694, options.WorkflowServerName));
+                this.TrackWarning(WER.FormatTrackingMessage(WFErr.InvokeSynchronizationDisabledOnServer, options.WorkflowServerName));
             }
             else if (this.Options.SyncMode == SyncModeOptions.Synchronous)
             {
@@ -490,7 +490,7 @@ namespace Obnevio.Workflow.Activities.InvokeWorkflow
             // raised and CloseActivity is left as set by the caller.
             if (string.IsNullOrEmpty(info.Address))
             {
-                TrackWarning(WER.FormatTrackingMessage(693));
+                TrackWarning(WER.FormatTrackingMessage(WFErr.InvokeSynchronizationDisabled));
             }
             else if (this.Options.SyncMode == SyncModeOptions.Synchronous)
             {

@@ -28,7 +28,7 @@ namespace Obnevio.Workflow.Activities.Json
             var tokenService = ActivityUtils.GetTokenService(executionContext);
             if (tokenService == null)
             {
-                TrackWarning(WER.NewInvalidOperationException(512, "ITokenService"));
+                TrackWarning(WER.NewInvalidOperationException(WFErr.FailedToFindService, "ITokenService"));
                 // Without a token service the step closes with a warning instead of faulting the
                 // workflow.
                 return System.Workflow.ComponentModel.ActivityExecutionStatus.Closed;

@@ -28,14 +28,14 @@ namespace Obnevio.Workflow.Activities.LfAdmin
             {
                 // A missing or non-list field is reported as a warning and the step ends without
                 // changing anything.
-                this.AddWarning(WER.GetValidationError(661, fieldName));
+                this.AddWarning(WER.GetValidationError(WFErr.FieldNotFound, fieldName));
                 return;
             }
 
             // Ensure value field refers to a List field
             if (list.GetFieldType() != FieldType.LtList)
             {
-                this.AddWarning(WER.GetValidationError(660, fieldName));
+                this.AddWarning(WER.GetValidationError(WFErr.NotAListField, fieldName));
                 return;
             }
 

@@ -26,7 +26,7 @@ namespace Obnevio.Workflow.Activities.LfAdmin
                 // A field is flagged only when it was found and is not a list; a lookup failure
                 // comes back as a validation error object and is reported as it is.
                 if (field is LFTemplateField && ((LFTemplateField)field).Type != LFFieldType.List)
-                    AddError(new MetadataValidationError(WER.GetValidationError(660, listFieldName), context.Proxy, ErrorLevel.Error), context);
+                    AddError(new MetadataValidationError(WER.GetValidationError(WFErr.NotAListField, listFieldName), context.Proxy, ErrorLevel.Error), context);
                 else if (field is MetadataValidationError)
                     AddError(((MetadataValidationError)field), context);
             }

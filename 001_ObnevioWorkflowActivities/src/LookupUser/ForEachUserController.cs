@@ -89,7 +89,7 @@ namespace Obnevio.Workflow.Activities.LookupUser
                                     // we need to warn them and report the issue.
                                     // attempt to track the warning and continue through the loop.
                                     IActivityTracking tracker = context.Activity as IActivityTracking;
-                                    Exception ex = WER.NewInvalidOperationException(245, currentUser.ToString());
+                                    Exception ex = WER.NewInvalidOperationException(WFErr.UserHadNoFolder, currentUser.ToString());
                                     if (tracker != null) tracker.TrackWarning(ex);
 
                                     // move on to the next one.

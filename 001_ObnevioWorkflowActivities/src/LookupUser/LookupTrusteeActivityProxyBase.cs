@@ -330,7 +330,7 @@ namespace Obnevio.Workflow.Activities.LookupUser {
             // Reached only when the directory id does not resolve to a directory. Publishing then
             // stops with error 561, which carries the directory's display name and this activity's
             // name.
-            throw WER.NewInvalidOperationException(561, this.proxyOptions.ProviderNameDisplay, this.DisplayName);
+            throw WER.NewInvalidOperationException(WFErr.ActivityDirectoryNotFound, this.proxyOptions.ProviderNameDisplay, this.DisplayName);
         }
 
         List<DataToken> ISupportDataTokens.GetTokens(IActivityProxyEx activity, ActivityBindingProxy binding, CultureInfo cultureInfo) {

@@ -100,7 +100,7 @@ namespace Obnevio.Workflow.Activities.MovePage
                 bool isBound = IsBindingSet(EntryInformation82.EntryInformationProperty);
                 if (isBound)
                 {
-                    throw WER.NewInvalidOperationException(261);
+                    throw WER.NewInvalidOperationException(WFErr.MovePageSourceEntryNotFound);
                 }
 
                 // If nothing is bound, the source defaults to the root workflow's entry; a null
@@ -111,7 +111,7 @@ namespace Obnevio.Workflow.Activities.MovePage
                     entryInformation = (EntryInformation82)root.GetValue(EntryInformation82.EntryInformationProperty);
                     if (entryInformation == null)
                     {
-                        throw WER.NewInvalidOperationException(263);
+                        throw WER.NewInvalidOperationException(WFErr.NoEntrySpecified);
                     }
                 }
             }
@@ -132,7 +132,7 @@ namespace Obnevio.Workflow.Activities.MovePage
                 bool isBound = IsBindingSet(EntryInformation82.TargetEntryProperty);
                 if (isBound)
                 {
-                    throw WER.NewInvalidOperationException(262);
+                    throw WER.NewInvalidOperationException(WFErr.MovePageTargetEntryNotFound);
                 }
 
                 Activity root = ActivityUtils.GetRootActivity(context.Activity);
@@ -143,7 +143,7 @@ namespace Obnevio.Workflow.Activities.MovePage
                     entryInformation = (EntryInformation82)root.GetValue(EntryInformation82.EntryInformationProperty);
                     if (entryInformation == null)
                     {
-                        throw WER.NewInvalidOperationException(263);
+                        throw WER.NewInvalidOperationException(WFErr.NoEntrySpecified);
                     }
                 }
             }

@@ -79,7 +79,7 @@ namespace Obnevio.Workflow.Activities.RenameEntry
             {
                 // An empty resolved name only tracks a warning; the options are still returned,
                 // and the module's loop skips the rename for a blank name.
-                string warningMessage = WER.FormatErrorMessage(667);
+                string warningMessage = WER.FormatErrorMessage(WFErr.NewNameWasBlank);
                 TrackWarning(warningMessage);
             }
             else

@@ -64,7 +64,7 @@ namespace Obnevio.Workflow.Activities.RenameEntry
                             {
                                 // Only a name collision is retried; every other repository error
                                 // propagates.
-                                case 9002: // another entry with that name exists
+                                case (int)CrErrorEnum.LFCR_E_ALREADY_EXISTS: // another entry with that name exists
                                     attempts++;
                                     // When the retries run out, a warning is added and no
                                     // exception is raised, so execution falls through and returns

@@ -101,14 +101,14 @@ namespace Obnevio.Workflow.Activities.RetrieveShortcuts
             {
                 LFSOException lferror = new LFSOException(ex);
 
-                if (lferror.ErrorCode == 9001)
+                if (lferror.ErrorCode == (int)CrErrorEnum.LFCR_E_ENTRY_NOT_FOUND)
                 {
                     AddWarning(ex.Message);
                     return true;
                 }
                 // This warning names the shortcut ID, so it is given only when a shortcut is at
                 // hand.
-                if (shortcut != null && lferror.ErrorCode == 9013)
+                if (shortcut != null && lferror.ErrorCode == (int)CrErrorEnum.LFCR_E_ACCESS_DENIED)
                 {
                     this.AddWarning(string.Format(ActivityWarnings.RetrieveShortcuts_UnableToRetrieveDueToError, shortcut.ID, ex.Message));
                     return true;

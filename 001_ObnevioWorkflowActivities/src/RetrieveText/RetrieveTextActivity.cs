@@ -104,7 +104,7 @@ namespace Obnevio.Workflow.Activities.RetrieveText
                 }
                 else
                 {
-                    TrackWarning(WER.NewInvalidOperationException(453, fileInfo.FullName));
+                    TrackWarning(WER.NewInvalidOperationException(WFErr.FileNotFound, fileInfo.FullName));
                 }
             }
             tokenService.SetTokenValue(Resources.ResourceManager, executionContext.Activity, "RetrieveTextActivity_TextToken", tokenValue);

@@ -30,14 +30,14 @@ namespace Obnevio.Workflow.Activities.RetrieveText
                 // warning and adds no result.
                 if (doc == null)
                 {
-                    this.AddWarning(WER.NewException(287, entry.DisplayName));
+                    this.AddWarning(WER.NewException(WFErr.SourceEntryIsNotDocument, entry.DisplayName));
                     return;
                 }
 
                 pages = doc.Pages;
                 if (pages == null || pages.Count == 0)
                 {
-                    this.AddWarning(WER.NewException(752));
+                    this.AddWarning(WER.NewException(WFErr.DocumentHadNoPages));
                     return;
                 }
 

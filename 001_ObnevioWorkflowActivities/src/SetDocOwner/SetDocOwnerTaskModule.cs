@@ -73,7 +73,7 @@ namespace Obnevio.Workflow.Activities.SetDocOwner
             else
             {
                 // With no name and no id, the owner stays the same and a warning is recorded.
-                this.Warnings.Add(WER.GetErrorMessage(469));
+                this.Warnings.Add(WER.GetErrorMessage(WFErr.BlankUserName));
                 result.OldUserName = changeOwner.OwnerName;
                 result.NewUserName = changeOwner.OwnerName;
                 results.Add(result);
@@ -83,7 +83,7 @@ namespace Obnevio.Workflow.Activities.SetDocOwner
             //Check for group.
             if(newTrustee.IsUser == false)
             {
-                throw WER.NewException(677);
+                throw WER.NewException(WFErr.TrusteeMustBeAUser);
             }
 
             result.OldUserName = changeOwner.OwnerName;

@@ -118,7 +118,7 @@ namespace Obnevio.Workflow.Activities.Signatures
                     int result;
                     if (!int.TryParse((string)value, out result))
                     {
-                        this.TrackWarning(WER.NewInvalidOperationException(582, value));
+                        this.TrackWarning(WER.NewInvalidOperationException(WFErr.CouldNotParseId, value));
                         return;
                     }
                     else

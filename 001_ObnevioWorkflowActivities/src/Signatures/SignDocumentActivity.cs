@@ -197,7 +197,7 @@ namespace Obnevio.Workflow.Activities.Signatures
                         int intValue;
                         if (!int.TryParse((string)value, out intValue))
                         {
-                            TrackWarning(WER.NewInvalidOperationException(582, value));
+                            TrackWarning(WER.NewInvalidOperationException(WFErr.CouldNotParseId, value));
                             return false;
                         }
                         else
@@ -219,7 +219,7 @@ namespace Obnevio.Workflow.Activities.Signatures
                     }
                     catch (Exception e)
                     {
-                        TrackWarning(WER.NewInvalidOperationException(582, value));
+                        TrackWarning(WER.NewInvalidOperationException(WFErr.CouldNotParseId, value));
                         WfLog.TraceActivity(e.ToString());
                         return false;
                     }
@@ -230,7 +230,7 @@ namespace Obnevio.Workflow.Activities.Signatures
         }
         private void ThrowCertificateNotFoundError(ActivityExecutionContext context, ComponentModel.AttachedProperties.X509CertificateReferenceCollection collection, ComponentModel.AttachedProperties.X509CertificateReference reference, string certificateXml)
         {
-            var error = WER.NewInvalidOperationException(116);
+            var error = WER.NewInvalidOperationException(WFErr.ObjectNotFound);
             error.Data["CertCollCount"] = collection != null ? collection.Count : -1;
             error.Data["CertId "] = reference != null ? reference.Id.ToString() : CommonWorkflowStrings.NotApplicable;
             error.Data["CertIID"] = reference != null ? reference.InternalId.ToString() : CommonWorkflowStrings.NotApplicable;

@@ -571,7 +571,7 @@ namespace Obnevio.Workflow.Activities.Web
                     }
                     else if (webService.Id < 0)
                     {
-                        collection.AddError(WER.FormatErrorMessage(728, webService.Name), 728);
+                        collection.AddError(WER.FormatErrorMessage(WFErr.WebServiceNotSynchronized, webService.Name), WFErr.WebServiceNotSynchronized);
                     }
                 }
             }

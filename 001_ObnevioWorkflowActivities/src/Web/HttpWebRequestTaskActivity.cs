@@ -118,7 +118,7 @@ namespace Obnevio.Workflow.Activities.Web
             IWebTaskService taskService = ActivityUtils.GetService<IWebTaskService>(executionContext);
             if (taskService == null)
             {
-                TrackWarning(WER.NewInvalidOperationException(512, new object[] {"IWebTaskService"}));
+                TrackWarning(WER.NewInvalidOperationException(WFErr.FailedToFindService, new object[] {"IWebTaskService"}));
                 Unsubscribe(executionContext, this);
                 return ActivityExecutionStatus.Closed;
             }
@@ -138,7 +138,7 @@ namespace Obnevio.Workflow.Activities.Web
             string webServiceObjectXml = ServerApplication.GetOptions().GetExternalObjectXml(webService.Name, WorkflowExternalObjectType.ServiceReference, true);
             if (string.IsNullOrWhiteSpace(webServiceObjectXml))
             {
-                throw WER.NewInvalidOperationException(662, new object[] { webService.Name });
+                throw WER.NewInvalidOperationException(WFErr.SharePointServerNotFound, new object[] { webService.Name });
             }
             var webServiceProperties = new WebServiceProperties();
             webServiceProperties.LoadXml(webServiceObjectXml, "WebService", null, null, true);

@@ -83,7 +83,7 @@ namespace Obnevio.Workflow.Activities.Web
                         {
                             // A service the step refers to but the server no longer lists is
                             // reported by name.
-                            this.AddError(WER.FormatErrorMessage(728, webService.Name), webRequestActivityProxy, ErrorLevel.Design, false);
+                            this.AddError(WER.FormatErrorMessage(WFErr.WebServiceNotSynchronized, webService.Name), webRequestActivityProxy, ErrorLevel.Design, false);
                         }
                     }
                 }

@@ -98,7 +98,7 @@ namespace Obnevio.Workflow.Activities.WebUrl
                         // A missing entry is only tracked as a warning; the link still goes out
                         // with entry id 0 so that the other links are produced.
                         TrackWarning(WER.NewInvalidOperationException(
-                            571,
+                            WFErr.BoundEntryNotFound,
                             item.TokenName));
                         urlItem.Entry = new ObnevioTaskEntry();
                         urlItem.Entry.Id = 0;

@@ -199,7 +199,7 @@ namespace Obnevio.Workflow.Activities.Xml
             // a warning.
             if (tokenService == null)
             {
-                this.TrackWarning(WER.NewInvalidOperationException(512, "ITokenService"));
+                this.TrackWarning(WER.NewInvalidOperationException(WFErr.FailedToFindService, "ITokenService"));
                 return ActivityExecutionStatus.Closed;
             }
 

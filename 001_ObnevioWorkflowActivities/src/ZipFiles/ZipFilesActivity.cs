@@ -60,7 +60,7 @@ namespace Obnevio.Workflow.Activities.ZipFiles
             // rather than a fault, so the workflow goes on.
             if (zipService == null || this.Options == null)
             {
-                this.TrackWarning(WER.NewInvalidOperationException(512, "IZipFilesService"));
+                this.TrackWarning(WER.NewInvalidOperationException(WFErr.FailedToFindService, "IZipFilesService"));
                 Unsubscribe(executionContext, this);
                 return ActivityExecutionStatus.Closed;
             }

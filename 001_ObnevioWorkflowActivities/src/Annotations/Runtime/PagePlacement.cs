@@ -551,7 +551,7 @@ namespace Obnevio.Workflow.Activities.Annotations.Runtime
                 AnnotationWidth = 1;
                 if (pageNotFound)
                 {
-                    AddWarning(WER.FormatTrackingMessage(286));
+                    AddWarning(WER.FormatTrackingMessage(WFErr.AnnotationPositionWarning));
                 }
             }
         }
@@ -610,19 +610,19 @@ namespace Obnevio.Workflow.Activities.Annotations.Runtime
                     {
                         x = 0;
                         y = 0;
-                        AddWarning(WER.NewInvalidOperationException(295));
+                        AddWarning(WER.NewInvalidOperationException(WFErr.AnnotationPositionNoCustomPoints));
                         return;
                     }
                     var newCoordinates = options.CustomPoints[0];
                     if (!int.TryParse(newCoordinates.X, out x))
                     {
                         x = 0;
-                        AddWarning(WER.NewArgumentException(296, "X", newCoordinates.X));
+                        AddWarning(WER.NewArgumentException(WFErr.AnnotationPositionValueParseError, "X", newCoordinates.X));
                     }
                     if (!int.TryParse(newCoordinates.Y, out y))
                     {
                         y = 0;
-                        AddWarning(WER.NewArgumentException(296, "Y", newCoordinates.Y));
+                        AddWarning(WER.NewArgumentException(WFErr.AnnotationPositionValueParseError, "Y", newCoordinates.Y));
                     }
                     if (x < 0) { x = 0; }
                     if (y < 0) { y = 0; }

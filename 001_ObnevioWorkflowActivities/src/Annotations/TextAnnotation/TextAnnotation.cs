@@ -551,7 +551,7 @@ namespace Obnevio.Workflow.Activities.Annotations.TextAnnotation
                     // An empty pattern is reported and left out of the resolved list.
                     if (string.IsNullOrEmpty(p.Pattern))
                     {
-                        base.TrackWarning(WER.GetValidationError(764, p.Name));
+                        base.TrackWarning(WER.GetValidationError(WFErr.PatternCannotBeEmpty, p.Name));
                     }
                     else
                     {
@@ -573,7 +573,7 @@ namespace Obnevio.Workflow.Activities.Annotations.TextAnnotation
 
                             if (string.IsNullOrEmpty(p.Pattern))
                             {
-                                base.TrackWarning(WER.GetValidationError(764, p.Name));
+                                base.TrackWarning(WER.GetValidationError(WFErr.PatternCannotBeEmpty, p.Name));
                                 continue;
                             }
                             // A pattern that still has unmatched tokens is dropped rather than

@@ -46,7 +46,7 @@ namespace Obnevio.Workflow.Activities.Annotations.TextAnnotation
                     {
                         // A document without pages fails the step instead of reporting zero
                         // matches.
-                        throw WER.NewException(297);
+                        throw WER.NewException(WFErr.AnnotationDocumentHasNoPages);
                     }
 
                     // Stays true only if no page has text. That case ends in a warning, not a
@@ -125,7 +125,7 @@ namespace Obnevio.Workflow.Activities.Annotations.TextAnnotation
                 else
                 {
                     // Any entry that is not a document fails the step.
-                    throw WER.NewArgumentException(293, AttributeHelper.GetDisplayName(entry.EntryType));
+                    throw WER.NewArgumentException(WFErr.AnnotationCanOnlyBeAddedToDocuments, AttributeHelper.GetDisplayName(entry.EntryType));
                 }
             }
         }

@@ -186,7 +186,7 @@ namespace Obnevio.Workflow.Activities.Condition.Runtime
 					Obnevio.Connection.LFSOException c = new Obnevio.Connection.LFSOException( ex );
 
 					if( c.ErrorCode == 790 ||
-						c.ErrorCode == 9067 )
+						c.ErrorCode == (int)CrErrorEnum.LFCR_E_SESSION_TERMINATED )
 					{
 						appServerInfo.CheckForTermination = true;
 						return ExecuteWaitCondition( options, folderConditionHint, waitCondition, appServerInfo );

@@ -131,7 +131,7 @@ namespace Obnevio.Workflow.Activities.FindEntry.Runtime
                     LFSOException lfsoException = new LFSOException(e);
                     switch (lfsoException.ErrorCode)
                     {
-                        case 9001:
+                        case (int)CrErrorEnum.LFCR_E_ENTRY_NOT_FOUND:
                             AddWarning(e);
                             return;
                         default:
@@ -226,8 +226,8 @@ namespace Obnevio.Workflow.Activities.FindEntry.Runtime
                             LFSOException lfsoException = new LFSOException(e);
                             switch (lfsoException.ErrorCode)
                             {
-                                case 9001:
-                                    throw new FindEntriesException(WER.FormatErrorMessage(680, searchId), e);
+                                case (int)CrErrorEnum.LFCR_E_ENTRY_NOT_FOUND:
+                                    throw new FindEntriesException(WER.FormatErrorMessage(WFErr.EntryWithIdNotFound, searchId), e);
                                 default:
                                     break;
                             }
@@ -253,8 +253,8 @@ namespace Obnevio.Workflow.Activities.FindEntry.Runtime
                         LFSOException lfsoException = new LFSOException(e);
                         switch(lfsoException.ErrorCode)
                         {
-                            case 9001:
-                                throw new FindEntriesException(WER.FormatErrorMessage(681, keyValue), e);
+                            case (int)CrErrorEnum.LFCR_E_ENTRY_NOT_FOUND:
+                                throw new FindEntriesException(WER.FormatErrorMessage(WFErr.EntryWithNameNotFound, keyValue), e);
                             default:
                                 break;
                         }
@@ -306,7 +306,7 @@ namespace Obnevio.Workflow.Activities.FindEntry.Runtime
                 // document's own folder is listed instead.
                 if (returnOption == FindEntriesReturnOptions.Children)
                 {
-                    AddMessage(WER.FormatTrackingMessage(691, keyValue));
+                    AddMessage(WER.FormatTrackingMessage(WFErr.EntryTypeMismatch, keyValue));
                 }
                 ILFFolder parentF = entry.ParentFolder;
                 childListing = parentF.GetEntryListing(childListingOptions, RowsToPreload);

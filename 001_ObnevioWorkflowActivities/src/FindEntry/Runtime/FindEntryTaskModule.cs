@@ -159,7 +159,7 @@ namespace Obnevio.Workflow.Activities.FindEntry.Runtime
                     LFSOException lfsoException = new LFSOException(e);
                     switch (lfsoException.ErrorCode)
                     {
-                        case 9001:
+                        case (int)CrErrorEnum.LFCR_E_ENTRY_NOT_FOUND:
                             if (Options.MessagesToLog.HasFlag(FindEntryMessagesToLog.LogEntryNotFound))
                             {
                                 AddWarning(e);

@@ -248,7 +248,7 @@ namespace Obnevio.Workflow.Activities.FindEntry.Runtime
                         {
                             // if it's not a positive number, the result should be treated as 0, but we should record it as an warning
                             executionContext.TrackData("{21}",
-                                    WER.FormatErrorMessage(659,
+                                    WER.FormatErrorMessage(WFErr.InvalidNumber,
                                             count, CommonWorkflowStrings.Rows));
 
                             taskOptions.RowsToReturn = 0;

@@ -365,7 +365,7 @@ namespace Obnevio.Workflow.Activities.FindEntry.UI
             {
                 // A search cannot be run without a connection profile, so the test stops here
                 // before opening any connection when the context instance does not supply one.
-                throw WER.NewInvalidOperationException(290);
+                throw WER.NewInvalidOperationException(WFErr.NoProfileSpecified);
             }
             var connInfo = this.Profile.ToConnectionInfo();
 

@@ -101,9 +101,9 @@ namespace Obnevio.Workflow.Activities.LookupUser.Runtime
                     // Error 708 means the input was found but has no usable manager. Error 247
                     // means the search value found nothing of the requested kind.
                     if (inputWasFound && options.HasOption(LookupTrusteeOptionFlags.RetrieveManagers))
-                        throw WER.NewInvalidOperationException(708, managerSearchValue, options.ProviderName);
+                        throw WER.NewInvalidOperationException(WFErr.NoManagerWasFoundForTrustee, managerSearchValue, options.ProviderName);
                     else
-                        throw WER.NewInvalidOperationException(247, managerSearchValue, options.ProviderName);
+                        throw WER.NewInvalidOperationException(WFErr.LookupUserFailed, managerSearchValue, options.ProviderName);
                 }
 
                 // FirstUser is the resolved trustee, or its first manager. In round robin it stays
@@ -150,7 +150,7 @@ namespace Obnevio.Workflow.Activities.LookupUser.Runtime
                     // rotation has none, and error 248 ends the loop instead of spinning forever.
                     if (options.HasOption(LookupTrusteeOptionFlags.RoundRobinRouting) && originalGroup.IsGroup && string.IsNullOrWhiteSpace(folder))
                     {
-                        Exception innerException = WER.NewInvalidOperationException(245, workflowUser.ToString());
+                        Exception innerException = WER.NewInvalidOperationException(WFErr.UserHadNoFolder, workflowUser.ToString());
                         lookupTaskResult.Warnings.Add(innerException.Message);
                         goToNextGroup = true;
 
@@ -162,7 +162,7 @@ namespace Obnevio.Workflow.Activities.LookupUser.Runtime
                         {
                             // if we have already come back to the same user after finding none of the users have any folder assignment 
                             // then we will stop the search for any potential user.
-                            throw WER.NewInvalidOperationException(248);
+                            throw WER.NewInvalidOperationException(WFErr.NoValidFolders);
                         }
                     }
                     else if (options.HasOption(LookupTrusteeOptionFlags.ReturnUserWithValidFolderOnly) && string.IsNullOrWhiteSpace(folder))

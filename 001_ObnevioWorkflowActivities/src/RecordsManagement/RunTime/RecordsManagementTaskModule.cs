@@ -42,7 +42,7 @@ namespace Obnevio.Workflow.Activities.RecordsManagement.RunTime
             // quiet no-op.
             if (Options.Entries.Count == 0)
             {
-                throw WER.NewInvalidOperationException(472);
+                throw WER.NewInvalidOperationException(WFErr.EntryNotFound);
             }
 
             foreach (ObnevioTaskEntry entry in Options.Entries)
@@ -517,7 +517,7 @@ namespace Obnevio.Workflow.Activities.RecordsManagement.RunTime
                         LFSOException lfsoException = new LFSOException(ex);
                         // Only repository error 9184 becomes a warning. Any other exception is
                         // rethrown with its stack intact.
-                        if (lfsoException.ErrorCode == 9184)
+                        if (lfsoException.ErrorCode == (int)CrErrorEnum.LFCR_E_FREEZE_NOT_FOUND)
                         {
                             throwException = false;
                             AddWarning(String.Format(ActivityWarnings.RecordsManagement_Unfreeze_HoldDoesNotExistInRepo, unfreezeOptions.Reason, entryName));
@@ -539,7 +539,7 @@ namespace Obnevio.Workflow.Activities.RecordsManagement.RunTime
             bool correctedDate = entry.AddHold(freezeOptions.Reason, freezeOptions.DueDate);
             if (correctedDate)
             {
-                AddWarning(WER.NewInvalidOperationException(112,
+                AddWarning(WER.NewInvalidOperationException(WFErr.ArgumentInvalid,
                     new object[] { Options.Options.FreezeOptions.AddFreezeOptions.DueDate }));
             }
         }

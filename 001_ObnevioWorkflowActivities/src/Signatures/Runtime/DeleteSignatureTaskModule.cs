@@ -20,7 +20,7 @@ namespace Obnevio.Workflow.Activities.Signatures.Runtime
             {
                 if (LFEntryType.Document != entry.EntryType)
                 {
-                    AddWarning(WER.NewInvalidOperationException(287, entry.FullPath));
+                    AddWarning(WER.NewInvalidOperationException(WFErr.SourceEntryIsNotDocument, entry.FullPath));
                     return;
                 }
 

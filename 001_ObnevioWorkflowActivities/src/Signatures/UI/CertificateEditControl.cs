@@ -638,7 +638,7 @@ namespace Obnevio.Workflow.Activities.Signatures.UI
                 {
                     if (tempFile == null)
                     {
-                        throw WER.NewInvalidOperationException(585);
+                        throw WER.NewInvalidOperationException(WFErr.ErrorDownloadingCertificateImage);
                     }
                     if (image == null && !File.Exists(tempFile))
                     {

@@ -619,7 +619,7 @@ namespace Obnevio.Workflow.Activities.WebUrl.UI
             var profiles = AttachedPropertyUtils.GetProfiles((IAttachedPropertyContainer)((WebAccessUrlActivityProxy)Context.Instance).RootActivity);
             if (profiles.Count == 0)
             {
-                RtlMessageBox.ShowError(this, WER.FormatErrorMessage(290), this.Text);
+                RtlMessageBox.ShowError(this, WER.FormatErrorMessage(WFErr.NoProfileSpecified), this.Text);
                 return;
             }
             var tokensInString = new List<string>();

@@ -372,7 +372,7 @@ namespace Obnevio.Workflow.Activities.WebUrl.UI
             // 290 and stops.
             if (profiles.Count == 0)
             {
-                RtlMessageBox.ShowError(this, WER.FormatErrorMessage(290), this.Text);
+                RtlMessageBox.ShowError(this, WER.FormatErrorMessage(WFErr.NoProfileSpecified), this.Text);
                 return;
 
             }

@@ -77,7 +77,7 @@ namespace Obnevio.Workflow.Activities.Annotations.TextAnnotation.UI
                     }
                     catch (RepositoryAccess.ObnevioRepositoryException)
                     {
-                        throw WER.NewNotSupportedException(763);
+                        throw WER.NewNotSupportedException(WFErr.RequiresLFS103OrHigher);
                     }
                 }
             }

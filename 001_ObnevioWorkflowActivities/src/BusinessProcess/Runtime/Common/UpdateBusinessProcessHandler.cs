@@ -58,7 +58,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess.Runtime.Common
                                     // only adds a warning.
                                     if (entity.EndDate.HasValue)
                                     {
-                                        Module.Warnings.Add(WER.FormatTrackingMessage(705, options.EntityId));
+                                        Module.Warnings.Add(WER.FormatTrackingMessage(WFErr.BusinessProcessInstanceWasAlreadyClosed, options.EntityId));
                                     }
                                     //Update the entry IDs on the business process entity.
                                     SetAssociatedEntryIds(tx, entries, options.AssociateEntryMethod, options.WarnOnEmpty, tx.InternalId, creatingInstance: false, options.WorkflowId);
@@ -115,7 +115,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess.Runtime.Common
                     {
                         // A missing instance row is only a warning, so the repository entity can
                         // still be updated below using its own status.
-                        Module.Warnings.Add(WER.FormatTrackingMessage(687, options.DatabaseId));
+                        Module.Warnings.Add(WER.FormatTrackingMessage(WFErr.BusinessProcessNotFoundNameId, options.DatabaseId));
                     }
                     else
                     {
@@ -142,7 +142,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess.Runtime.Common
 	                        {
 								//the user gave us a blank name; since we must always set a
 								//name for the process, we must raise an error here
-	                            Module.Warnings.Add(WER.NewInvalidOperationException(667));
+	                            Module.Warnings.Add(WER.NewInvalidOperationException(WFErr.NewNameWasBlank));
 	                        }
 	                    }
 
@@ -157,7 +157,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess.Runtime.Common
 	                    {
 	                        // Closing an instance that already has an end date is allowed; it only
 	                        // produces a warning and the end date is overwritten below.
-	                        Module.Warnings.Add(WER.FormatTrackingMessage(705, tx.InstanceData.InstanceName));
+	                        Module.Warnings.Add(WER.FormatTrackingMessage(WFErr.BusinessProcessInstanceWasAlreadyClosed, tx.InstanceData.InstanceName));
 	                    }
 
                         // A history event is written only when the status really differs, so
@@ -209,7 +209,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess.Runtime.Common
                                 //warn if the entity has already been closed
                                 if (entity.EndDate.HasValue)
                                 {
-                                    Module.Warnings.Add(WER.FormatTrackingMessage(705, options.EntityId));
+                                    Module.Warnings.Add(WER.FormatTrackingMessage(WFErr.BusinessProcessInstanceWasAlreadyClosed, options.EntityId));
                                 }
 
                                 // With no service row, the old status comes from the entity so
@@ -241,7 +241,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess.Runtime.Common
                                         {
                                             //the user gave us a blank name; since we must always set a
                                             //name for the process, we must raise an error here
-                                            Module.Warnings.Add(WER.NewInvalidOperationException(667));
+                                            Module.Warnings.Add(WER.NewInvalidOperationException(WFErr.NewNameWasBlank));
                                         }
                                     }
                                 }

@@ -152,7 +152,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess.Runtime.Common
                 // for its role stays undelegated.
                 if (trustee == null)
                 {
-                    Module.Warnings.Add(WER.FormatTrackingMessage(698, newParticipant.Trustee.AccountName));
+                    Module.Warnings.Add(WER.FormatTrackingMessage(WFErr.ParticipantCouldNotBeFoundFromValue, newParticipant.Trustee.AccountName));
                     continue;
                 }
 

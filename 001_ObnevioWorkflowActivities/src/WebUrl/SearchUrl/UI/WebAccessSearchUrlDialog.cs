@@ -282,7 +282,7 @@ namespace Obnevio.Workflow.Activities.WebUrl.SearchUrl.UI
             {
                 RtlMessageBox.ShowError(
                     this,
-                    WER.FormatErrorMessage(290),
+                    WER.FormatErrorMessage(WFErr.NoProfileSpecified),
                     this.Text);
                 return;
             }
