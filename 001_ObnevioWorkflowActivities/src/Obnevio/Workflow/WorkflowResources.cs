@@ -2,7 +2,7 @@ using System.Drawing;
 
 namespace Obnevio.Workflow
 {
-    /// <summary>The workflow designer's shared images. The first commit holds none of them: each is a blank placeholder of its size.</summary>
+    /// <summary>The workflow designer's shared images, each a blank placeholder of its size.</summary>
     internal static class WorkflowResources
     {
         /// <summary>The busy indicator shown while something loads (16x16).</summary>
