@@ -91,8 +91,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
         protected override ActivityExecutionStatus Execute(ActivityExecutionContext executionContext)
         {
 
-            var status = this.ExecuteTask(executionContext);
-            return status;
+            return this.ExecuteTask(executionContext);
         }
         protected override ExecuteTaskOptions CreateExecuteOptions(ActivityExecutionContext context)
         {
@@ -189,7 +188,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
             if (string.IsNullOrWhiteSpace(fallbackEntityName))
             {
                 fallbackEntityName = string.Format("{0} - {1}", obnevioWorkflowInformation?.DisplayName, DateTime.Now);
-                this.TrackWarning(WER.NewInvalidOperationException(667));
+                this.TrackWarning(WER.NewInvalidOperationException(WFErr.NewNameWasBlank));
             }
 
             // Slashes become dashes, so "A/B" is stored as "A-B".
@@ -431,7 +430,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
                 }
 
             }
-            TrackWarning(WER.NewInvalidOperationException(512, typeof(IObnevioTaskService).Name));
+            TrackWarning(WER.NewInvalidOperationException(WFErr.FailedToFindService, typeof(IObnevioTaskService).Name));
             return ActivityExecutionStatus.Closed;
         }
 

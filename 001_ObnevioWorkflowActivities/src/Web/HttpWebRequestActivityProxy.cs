@@ -521,8 +521,7 @@ namespace Obnevio.Workflow.Activities.Web
             if (TokenParser.HasTokens(property))
             {
                 var tokenMatches = TokenParser.RetrieveTokens(property);
-                var tokens = tokenMatches.Distinct().Select(x => x.TokenName);
-                return tokens;
+                return tokenMatches.Distinct().Select(x => x.TokenName);
             }
 
             return new HashSet<string>();
@@ -572,7 +571,7 @@ namespace Obnevio.Workflow.Activities.Web
                     }
                     else if (webService.Id < 0)
                     {
-                        collection.AddError(WER.FormatErrorMessage(728, webService.Name), 728);
+                        collection.AddError(WER.FormatErrorMessage(WFErr.WebServiceNotSynchronized, webService.Name), WFErr.WebServiceNotSynchronized);
                     }
                 }
             }
