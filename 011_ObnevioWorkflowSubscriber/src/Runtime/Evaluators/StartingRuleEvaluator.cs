@@ -118,7 +118,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Evaluators
                             // Error 1043 is rethrown so the caller can handle it. The finally
                             // block below still records the sequence number and disposes the
                             // activity.
-                            if (ex.ErrorCode == (int)LfsoErrorEnum.SequenceNumberNotFound)
+                            if (ex.ErrorCode == 1043)
                                 throw;
 
                             // For the listed error codes the item stays unprocessed so it can be
@@ -136,7 +136,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Evaluators
                     }
                     catch (LFSOException lfEx)
                     {
-                        if (lfEx.ErrorCode == (int)LfsoErrorEnum.SequenceNumberNotFound)
+                        if (lfEx.ErrorCode == 1043)
                             throw;
 
                         WfLog.HandleException(lfEx);
@@ -147,7 +147,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Evaluators
                         if (LFSOException.IsLFSOException(ex))
                         {
                             LFSOException lfEx = new LFSOException(ex);
-                            if (lfEx.ErrorCode == (int)LfsoErrorEnum.SequenceNumberNotFound)
+                            if (lfEx.ErrorCode == 1043)
                                 throw;
 
                             item.Processed = ShouldRetryLater(lfEx) == false;

@@ -222,7 +222,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Threads
                         NotifyOfObnevioConnectionException(obnevioError);
                         notification.SetFlag(MissingNotificationFlags.Retry, true);
                     }
-                    else if (obnevioError.ErrorCode == (int)Obnevio.Connection.LfsoErrorEnum.SequenceNumberNotFound)
+                    else if (obnevioError.ErrorCode == 1043)
                     {
                         return notification.HasFlag(MissingNotificationFlags.FinalAttempt);
                     }

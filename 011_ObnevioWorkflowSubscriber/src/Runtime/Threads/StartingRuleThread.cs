@@ -73,7 +73,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Threads
                 if (e is LFSOException || LFSOException.IsLFSOException(e))
                 {
                     LFSOException lfsoE = e as LFSOException ?? new LFSOException(e);
-                    if (lfsoE.ErrorCode == (int)LfsoErrorEnum.SequenceNumberNotFound)
+                    if (lfsoE.ErrorCode == 1043)
                     {
                         try
                         {
