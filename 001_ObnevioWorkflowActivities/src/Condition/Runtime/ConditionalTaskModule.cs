@@ -185,7 +185,7 @@ namespace Obnevio.Workflow.Activities.Condition.Runtime
 				{
 					Obnevio.Connection.LFSOException c = new Obnevio.Connection.LFSOException( ex );
 
-					if( c.ErrorCode == 790 ||
+					if( c.ErrorCode == (int)Obnevio.Connection.LfsoErrorEnum.InvalidConnection ||
 						c.ErrorCode == (int)CrErrorEnum.LFCR_E_SESSION_TERMINATED )
 					{
 						appServerInfo.CheckForTermination = true;
