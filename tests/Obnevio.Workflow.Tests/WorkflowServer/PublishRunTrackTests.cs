@@ -283,7 +283,7 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                         Obnevio.RepositoryServer.Server.Open("localhost").CreateRepository(name, "admin", "secret");
                         var profile = new Obnevio.Connection.ConnectionProfile(name, "localhost", name, "admin", "secret");
                         ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = name, Type = WorkflowExternalObjectType.ConnectionProfile, Value = profile.ToXML() });
-                        // The repository access library has no business-process database (its first commit throws NotImplemented): the COM library's.
+                        // The repository access library has no business-process database (it throws NotImplemented there): the COM library's.
                         Obnevio.Connection.ConnectionInfo.DefaultLFSOVersion = Obnevio.Connection.LfsoVersion.Lfso90;
                         Obnevio.Connection.Lfso.LFBusinessProcess process;
                         using (var repository = Obnevio.Connection.Lfso.LFConnection.OpenConnection(profile.ToConnectionInfo()))

@@ -79,7 +79,7 @@ namespace Obnevio.Workflow.UI
             return made;
         }
 
-        /// <summary>The image of the activity type: a blank placeholder (the first commit holds no activity images), greyed when disabled.</summary>
+        /// <summary>The image of the activity type: a blank placeholder, greyed when disabled.</summary>
         public static Image GetActivityImage(Type type, decimal zoomLevel, bool disabled = false)
         {
             int size = Math.Max(1, (int)(32 * zoomLevel));
