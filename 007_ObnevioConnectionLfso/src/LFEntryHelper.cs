@@ -58,16 +58,16 @@ namespace Obnevio.Connection.Lfso
             
             // One lock object per full path: runs creating the same path serialize on it, while
             // runs on different paths proceed in parallel.
-            object fplock = null;
+            object folderPathLock = null;
             // The dictionary itself is shared by all callers, so lookup and insert must happen
             // under the dictionary lock or two runs could each store their own lock object for the
             // same path.
             lock (folderPathDictionaryLock)
             {
-                if (!folderPathLocks.TryGetValue(path, out fplock))
+                if (!folderPathLocks.TryGetValue(path, out folderPathLock))
                 {
-                    fplock = new object();
-                    folderPathLocks[path] = fplock;
+                    folderPathLock = new object();
+                    folderPathLocks[path] = folderPathLock;
                 }
             }
 
@@ -75,7 +75,7 @@ namespace Obnevio.Connection.Lfso
 
             //We want to lock so multiple run at the same time, to get the folder.
             //Otherwise they could both try to create the same folder, and one would fail.
-            lock(fplock)
+            lock(folderPathLock)
             {
                 // The finally block removes the path's entry whether creation succeeds or throws,
                 // so the dictionary does not grow with every path ever created.

@@ -186,7 +186,7 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
                     if (data is Lf.EntryRights)
                     {
                         var rights = (Lf.EntryRights)data;
-                        var test = EnumRA.FromRA(rights);
+                        var convertedRights = EnumRA.FromRA(rights);
                         var convertedList = new List<string>();
                         var addedRights = new HashSet<LFAccessRight>();
                         // Builds a pipe-separated list of short names, for example Read and Delete
@@ -202,7 +202,7 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
                             }
                             // The set stops a flag from being listed twice when the enum defines
                             // two names for the same value.
-                            if (test.HasFlag(right) && addedRights.Add(right))
+                            if (convertedRights.HasFlag(right) && addedRights.Add(right))
                             {
                                 convertedList.Add(right.GetShortName());
                             }
