@@ -55,8 +55,7 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
 
         public override object GetDatumByField(int row, string fieldName)
         {
-            var datum = Listing.GetDatum(row, fieldName);
-            return datum;
+            return Listing.GetDatum(row, fieldName);
         }
 
         public override string GetDatumByFieldAsString(int row, string fieldName)

@@ -172,10 +172,9 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
             }
             set
             {
-                Int32 test = value;
                 // Only exactly 90, 180 and 270 are kept. Any other angle, such as 45, -90 or 360,
                 // is stored as left-to-right and reads back as 0.
-                switch (test)
+                switch (value)
                 {
                     case 90:
                         TextBox.Direction = TextDirection.RA_TD_TOP_BOTTOM;

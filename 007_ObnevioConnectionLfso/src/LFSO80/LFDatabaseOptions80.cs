@@ -58,8 +58,7 @@ namespace Obnevio.Connection.Lfso.LFSO80
         /// </summary>
         public override System.Collections.Generic.IEnumerable<LFActivityType> GetAllEntryWriteActivities()
         {
-            System.Collections.Generic.List<LFActivityType> activities = new System.Collections.Generic.List<LFActivityType>();
-            return activities;
+            return new System.Collections.Generic.List<LFActivityType>();
         }
     }
 }

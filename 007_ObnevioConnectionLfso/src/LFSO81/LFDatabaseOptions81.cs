@@ -57,8 +57,7 @@ namespace Obnevio.Connection.Lfso.LFSO81
         /// </summary>
         public override IEnumerable<LFActivityType> GetAllEntryWriteActivities()
         {
-            List<LFActivityType> eventTypes = new List<LFActivityType>();
-            return eventTypes;
+            return new List<LFActivityType>();
         }
     }
 }

@@ -145,8 +145,7 @@ namespace Obnevio.Connection.Lfso.LFSO82
             if (regexMatch != null && regexMatch.Success && regexMatch.Groups.Count == 3)
             {
                 serverVersion = string.Format("{0}.{1}", regexMatch.Groups[1], regexMatch.Groups[2]);
-                Version ver = new Version(serverVersion);
-                return ver;
+                return new Version(serverVersion);
             }
             else
             {

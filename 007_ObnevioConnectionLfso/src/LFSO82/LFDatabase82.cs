@@ -290,14 +290,12 @@ namespace Obnevio.Connection.Lfso.LFSO82
 
         public override LFSecuredLDAPAccountCollection GetAllSecuredLDAPAccounts()
         {
-            LFSecuredLDAPAccountCollection82 collection = new LFSecuredLDAPAccountCollection82(LFSO.GetAllSecuredLDAPAccounts(), this.Connection);
-            return collection;
+            return new LFSecuredLDAPAccountCollection82(LFSO.GetAllSecuredLDAPAccounts(), this.Connection);
         }
 
         public override LFSecuredDomainAccountCollection GetSecuredDomainAccounts()
         {
-            LFSecuredDomainAccountCollection82 collection = new LFSecuredDomainAccountCollection82(LFSO.SecuredDomainAccounts, this.Connection);
-            return collection;
+            return new LFSecuredDomainAccountCollection82(LFSO.SecuredDomainAccounts, this.Connection);
         }
 
         public override LFEntryListingParams CreateEntryListingParams()
@@ -411,8 +409,7 @@ namespace Obnevio.Connection.Lfso.LFSO82
                 {
                     // The search is complete and successful. 
                     var opts = (LFSO82Lib.LFSearchListingParams)listingOptions.BackingObject;
-                    var results = new LFSearchResultListing82(search.GetSearchResultListing(opts, options.ResultCount), this.Connection);
-                    return results;
+                    return new LFSearchResultListing82(search.GetSearchResultListing(opts, options.ResultCount), this.Connection);
                 }
 
                 // Null is returned for timeout, termination or cancellation alike; callers cannot

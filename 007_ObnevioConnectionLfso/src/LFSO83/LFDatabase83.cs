@@ -377,8 +377,7 @@ namespace Obnevio.Connection.Lfso.LFSO83
                 {
                     // The search is complete and successful. 
                     var opts = (LFSO83Lib.LFSearchListingParams)listingOptions.BackingObject;
-                    var results = new LFSearchResultListing83(search.GetSearchResultListing(opts, options.ResultCount), this.Connection);
-                    return results;
+                    return new LFSearchResultListing83(search.GetSearchResultListing(opts, options.ResultCount), this.Connection);
                 }
 
                 // Null is returned for timeout, termination or cancellation alike; callers cannot

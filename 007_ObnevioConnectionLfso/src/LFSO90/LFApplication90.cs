@@ -141,8 +141,7 @@ namespace Obnevio.Connection.Lfso.LFSO90
             if (versionMatches != null && versionMatches.Success && versionMatches.Groups.Count == 3)
             {
                 serverVersion = String.Format("{0}.{1}", versionMatches.Groups[1], versionMatches.Groups[2]);
-                Version version = new Version(serverVersion);
-                return version;
+                return new Version(serverVersion);
             }
             // Falls back to 8.0, the lowest level that the feature checks compare against.
             return new Version(8, 0, 0, 0);

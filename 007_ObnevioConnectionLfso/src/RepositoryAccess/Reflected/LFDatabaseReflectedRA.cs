@@ -209,8 +209,7 @@ namespace Obnevio.Connection.Lfso.Reflected
                 Object retVal = method.Invoke(null, new Object[2] { new System.Guid(guid), BackingObject });
                 // The returned entry is wrapped in BackedEntry, whose members all throw, so the
                 // result carries the backing object but exposes no readable details.
-                ILFEntry result = new BackedEntry(retVal, Connection);
-                return result;
+                return new BackedEntry(retVal, Connection);
             }
             catch (TargetInvocationException ex)
             {
@@ -244,8 +243,7 @@ namespace Obnevio.Connection.Lfso.Reflected
                 MethodInfo method = type.GetMethod("GetEntryInfo",
                     new Type[2] { typeof(System.Int32), BackingObject.GetType() });
                 Object retVal = method.Invoke(null, new Object[2] { id, BackingObject });
-                ILFEntry result = new BackedEntry(retVal, Connection);
-                return result;
+                return new BackedEntry(retVal, Connection);
             }
             catch (TargetInvocationException ex)
             {
@@ -270,8 +268,7 @@ namespace Obnevio.Connection.Lfso.Reflected
                 MethodInfo method = type.GetMethod("GetEntryInfo",
                     new Type[2] { typeof(String), BackingObject.GetType() });
                 Object retVal = method.Invoke(null, new Object[2] { path, BackingObject });
-                ILFEntry result = new BackedEntry(retVal, Connection);
-                return result;
+                return new BackedEntry(retVal, Connection);
             }
             catch (TargetInvocationException ex)
             {

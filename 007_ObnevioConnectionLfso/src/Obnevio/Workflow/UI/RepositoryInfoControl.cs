@@ -437,8 +437,7 @@ namespace Obnevio.Workflow.UI
                 // only the message.
                 if (-2147467259 == exception.ErrorCode) //E_FAIL
                 {
-                    var newException1 = WER.NewException(459, exception);
-                    this.errorDetails = newException1.Message;
+                    this.errorDetails = WER.NewException(459, exception).Message;
 
                 }
                 else
