@@ -89,7 +89,7 @@ namespace Obnevio.Connection.Lfso
 				// A name-length error becomes WER error 657, which carries the stamp name. All
 				// other errors are rethrown unchanged.
 				if (LFSOException.IsCRException(ex, CrErrorEnum.LFCR_E_INVALID_NAME))
-					throw WER.NewException(657, stampName);
+					throw WER.NewException(WFErr.StampNotFound, stampName);
 				throw;
 			}
 		}
@@ -113,7 +113,7 @@ namespace Obnevio.Connection.Lfso
 				if (LFSOException.IsLFSOException(ex))
 				{
 					LFSOException lex = new LFSOException(ex);
-					if (lex.ErrorCode == (int)CrErrorEnum.LFCR_E_ENTRY_NOT_FOUND)
+					if (lex.ErrorCode == 9001)
 					{	// documented behavior: no exception if the entry is not found
 						return false;
 					}
@@ -156,7 +156,7 @@ namespace Obnevio.Connection.Lfso
 				if (LFSOException.IsLFSOException(ex))
 				{
 					LFSOException lex = new LFSOException(ex);
-					if (lex.ErrorCode == (int)CrErrorEnum.LFCR_E_ENTRY_NOT_FOUND)
+					if (lex.ErrorCode == 9001)
 					{	// documented behavior: no exception if the entry is not found
 						return false;
 					}

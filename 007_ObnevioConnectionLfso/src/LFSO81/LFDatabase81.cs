@@ -239,7 +239,7 @@ namespace Obnevio.Connection.Lfso.LFSO81
                     return new LFShortcut81(this.Connection);
                 default:
                     // Any other entry type, including values outside the enum, is rejected.
-                    throw WER.NewInvalidOperationException(467, entryType);
+                    throw WER.NewInvalidOperationException(WFErr.UnsupportedEntryType, entryType);
             }
         }
         public override LFEntryLink CreateEntryLink()

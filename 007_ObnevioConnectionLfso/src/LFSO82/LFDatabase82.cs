@@ -128,7 +128,7 @@ namespace Obnevio.Connection.Lfso.LFSO82
                 case LFEntryType.Shortcut:
                     return new LFShortcut82(this.Connection);
                 default:
-                    throw WER.NewInvalidOperationException(467, entryType);
+                    throw WER.NewInvalidOperationException(WFErr.UnsupportedEntryType, entryType);
             }
         }
 

@@ -231,7 +231,7 @@ namespace Obnevio.Connection.Lfso.LFSO83
 
             // Any entry type other than document, shortcut, folder or series throws; series
             // entries are created as folders.
-            throw WER.NewInvalidOperationException(467, entryType);
+            throw WER.NewInvalidOperationException(WFErr.UnsupportedEntryType, entryType);
         }
 
         public override LFEntryLink CreateEntryLink()

@@ -281,7 +281,7 @@ namespace Obnevio.Connection.Lfso.LFSO90
                     return new LFFolder90(this.Connection);
                 default:
                     // The entry type is passed to the exception for its message.
-                    throw WER.NewInvalidOperationException(467, entryType);
+                    throw WER.NewInvalidOperationException(WFErr.UnsupportedEntryType, entryType);
             }
         }
 

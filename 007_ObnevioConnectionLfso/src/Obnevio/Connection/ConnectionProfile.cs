@@ -340,7 +340,7 @@ namespace Obnevio.Connection
                         toReturn.Password = reader.GetAttribute("token");
                         if (string.IsNullOrEmpty(toReturn.user))
                         {
-                            throw WER.NewArgumentException(469, "username");
+                            throw WER.NewArgumentException(WFErr.BlankUserName, "username");
                         }
                     }
                     else
@@ -714,7 +714,7 @@ namespace Obnevio.Connection
                     string guid = reader.ReadElementContentAsString();
                     if (integrity != guid)
                     {
-                        throw WER.NewInvalidOperationException(457, this.ProfileName);
+                        throw WER.NewInvalidOperationException(WFErr.ConnectionProfileXmlNotValid, this.ProfileName);
                     }
 
                     if (reader.Name == "UseSSL")

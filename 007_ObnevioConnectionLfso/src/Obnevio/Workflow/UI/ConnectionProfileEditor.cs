@@ -181,7 +181,7 @@ namespace Obnevio.Workflow.UI
                     // The duplicate-name error (466, with the typed name) is shown in a message
                     // box and passed to ShowErrorMessage. Returning leaves the dialog open so the
                     // name can be changed.
-                    Exception x = WER.NewException(466, null, tbProfileName.Text);                  
+                    Exception x = WER.NewException(WFErr.ProfileNameDuplication, null, tbProfileName.Text);                  
                         RtlMessageBox.ShowError(this, x.Message, "Obnevio Workflow");                   
                     BaseProject.ShowErrorMessage(x, true);
                     return;

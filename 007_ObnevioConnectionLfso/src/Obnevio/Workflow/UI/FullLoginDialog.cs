@@ -283,7 +283,7 @@ namespace Obnevio.Workflow.UI
             }
             catch (Exception ex)
             {
-                BaseProject.ShowErrorMessage(WER.NewException(761, ex.Message));
+                BaseProject.ShowErrorMessage(WER.NewException(WFErr.LFServerConnectionError, ex.Message));
             }
             finally
             {

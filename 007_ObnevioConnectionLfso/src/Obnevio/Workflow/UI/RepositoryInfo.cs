@@ -181,7 +181,7 @@ namespace Obnevio.Workflow.UI
             catch (Exception ex)
             {
                 // Errors are shown, not rethrown, because this runs as a focus event handler.
-                Exception newEx = WER.NewException(761, ex.Message);
+                Exception newEx = WER.NewException(WFErr.LFServerConnectionError, ex.Message);
                 BaseProject.ShowErrorMessage(newEx);
             }
         }
@@ -237,7 +237,7 @@ namespace Obnevio.Workflow.UI
             }
             catch (LFSOException ex)
             {
-                Exception newEx = WER.NewException(458, ex, ex.Message);
+                Exception newEx = WER.NewException(WFErr.ConnectionValidationError, ex, ex.Message);
                 RtlMessageBox.ShowError(this, newEx.Message, "Obnevio Workflow");
                 BaseProject.ShowErrorMessage(newEx, true);
                 this.HasBeenValidated = false;
@@ -248,13 +248,13 @@ namespace Obnevio.Workflow.UI
                 // errors carry ex.Message.
                 if (ex.ErrorCode == -2147467259)
                 {
-                    Exception newEx = WER.NewException(459, ex);
+                    Exception newEx = WER.NewException(WFErr.ConnectionValidationError_Windows, ex);
                     RtlMessageBox.ShowError(this, newEx.Message, "Obnevio Workflow");
                     BaseProject.ShowErrorMessage(newEx, true);
                 }
                 else
                 {
-                    Exception newEx = WER.NewException(458, ex, ex.Message);
+                    Exception newEx = WER.NewException(WFErr.ConnectionValidationError, ex, ex.Message);
                     RtlMessageBox.ShowError(this, newEx.Message, "Obnevio Workflow");
                     BaseProject.ShowErrorMessage(newEx, true);
                 }
@@ -263,7 +263,7 @@ namespace Obnevio.Workflow.UI
             catch (Exception ex)
             {
                 this.HasBeenValidated = false;
-                Exception newEx = WER.NewException(458, ex, ex.Message);
+                Exception newEx = WER.NewException(WFErr.ConnectionValidationError, ex, ex.Message);
                 RtlMessageBox.ShowError(this, newEx.Message, "Obnevio Workflow");
                 BaseProject.ShowErrorMessage(newEx, true);
             }

@@ -356,7 +356,7 @@ namespace Obnevio.Workflow.UI
             {
                 // A failed query is reported as error 761 with the server name attached, and the
                 // selection step below still runs.
-                Exception newException = WER.NewException(761, exception.Message);
+                Exception newException = WER.NewException(WFErr.LFServerConnectionError, exception.Message);
                 newException.Data["Server"] = uxServer.Text;
                 Obnevio.Project.BaseProject.ShowErrorMessage(newException);
             }
@@ -416,7 +416,7 @@ namespace Obnevio.Workflow.UI
                 // allowed.
                 if (string.IsNullOrEmpty(profile.User) && !this.allowWindowsAuthentication)
                 {
-                    throw WER.NewInvalidOperationException(469);
+                    throw WER.NewInvalidOperationException(WFErr.BlankUserName);
                 }
                 ConnectionInfo info = profile.ToConnectionInfo();
                 if (Obnevio.Connection.Lfso.LFConnection.Validate(info, Progress))
@@ -427,7 +427,7 @@ namespace Obnevio.Workflow.UI
             }
             catch (LFSOException exception)
             {
-                Exception newException = WER.NewException(458, exception, exception.Message);
+                Exception newException = WER.NewException(WFErr.ConnectionValidationError, exception, exception.Message);
                 this.errorDetails = newException.Message;
             }
             catch (System.ComponentModel.Win32Exception exception)
@@ -437,19 +437,19 @@ namespace Obnevio.Workflow.UI
                 // only the message.
                 if (-2147467259 == exception.ErrorCode) //E_FAIL
                 {
-                    this.errorDetails = WER.NewException(459, exception).Message;
+                    this.errorDetails = WER.NewException(WFErr.ConnectionValidationError_Windows, exception).Message;
 
                 }
                 else
                 {
                     Exception newException =
-                        WER.NewException(458, exception, exception.Message);
+                        WER.NewException(WFErr.ConnectionValidationError, exception, exception.Message);
                     this.errorDetails = newException.ToString();
                 }
             }
             catch (Exception exception)
             {
-                Exception newException = WER.NewException(458, exception, exception.Message);
+                Exception newException = WER.NewException(WFErr.ConnectionValidationError, exception, exception.Message);
                 this.errorDetails = newException.ToString();
             }
             // This is reached after a caught exception, or when Validate returned false. In the
