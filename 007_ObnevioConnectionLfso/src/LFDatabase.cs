@@ -185,7 +185,7 @@ namespace Obnevio.Connection.Lfso
 					LFSOException lex = new LFSOException(ex);
 					// Only error code 9001 maps to false. Every other failure is rethrown with the
 					// GUID attached.
-					if (lex.ErrorCode == 9001)
+					if (lex.ErrorCode == (int)CrErrorEnum.LFCR_E_ENTRY_NOT_FOUND)
                     {
                         return false;
                     }

@@ -329,12 +329,12 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
                 // For a multi-status error 9039, the first extra error other than 9054 is rethrown
                 // with the outer message stored under "FullTrace". If every extra error is 9054,
                 // the original exception is rethrown.
-                if (ex.ErrorCode == 9039 && ex.ExtraErrorCount > 0)
+                if (ex.ErrorCode == (int)CrErrorEnum.LFCR_E_MULTISTATUS && ex.ExtraErrorCount > 0)
                 {
                     for (int i = 0; i < ex.ExtraErrorCount; i++)
                     {
                         var inner = ex.GetExtraError(i);
-                        if (inner.ErrorCode == 9054)
+                        if (inner.ErrorCode == (int)CrErrorEnum.LFCR_E_FAILED_DEPENDENCY)
                         {
                             continue;
                         }

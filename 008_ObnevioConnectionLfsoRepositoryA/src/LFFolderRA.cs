@@ -234,14 +234,14 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
             catch (RepositoryAccess.MultiStatusException mse)
             {
                 // ignore child items with the same entry name
-                if (mse.ErrorCode == 9039 && mse.ExtraErrorCount > 0)
+                if (mse.ErrorCode == (int)CrErrorEnum.LFCR_E_MULTISTATUS && mse.ExtraErrorCount > 0)
                 {
                     // This loop runs only for error code 9039 with extra errors. Extra errors with
                     // code 9054 are skipped.
                     for (int extraErrorIndex = 0; extraErrorIndex < mse.ExtraErrorCount; extraErrorIndex++)
                     {
                         RepositoryAccess.InnerExtraException extraError = mse.GetExtraError(extraErrorIndex);
-                        if (extraError.ErrorCode != 9054)
+                        if (extraError.ErrorCode != (int)CrErrorEnum.LFCR_E_FAILED_DEPENDENCY)
                         {
                             // The first other extra error is thrown in place of the outer
                             // exception. The outer message is kept under "FullTrace".

@@ -127,7 +127,7 @@ namespace Obnevio.Connection.Lfso.LFSO83
                 if (LFSOException.IsLFSOException(exc))
                 {
                     LFSOException LFSOEx = new LFSOException(exc);
-                    if (LFSOEx.ErrorCode == 9047)
+                    if (LFSOEx.ErrorCode == (int)CrErrorEnum.LFCR_E_MODIFIED_SINCE)
                     {
                         //relock and try again
                         BackingObject = this.Connection.Repository.GetEntryById(this.ID); 
