@@ -157,8 +157,8 @@ namespace Obnevio.Connection.Lfso
             {
                 using (LFDocumentPages targetPages = targetDoc.Pages)
                 {
-                    bool locked1 = false;
-                    bool locked2 = false;
+                    bool sourcePagesLocked = false;
+                    bool targetPagesLocked = false;
                     try
                     {
                         // If the source pages are already locked, nothing is moved and 0 is
@@ -168,13 +168,13 @@ namespace Obnevio.Connection.Lfso
                         {
                             // lock the pages for the source doc 
                             sourcePages.LockObject(LFLockType.Write);
-                            locked1 = true;
+                            sourcePagesLocked = true;
 
                             if (!targetPages.IsLocked)
                             {
                                 // lock the page for the target doc 
                                 targetPages.LockObject(LFLockType.Write);
-                                locked2 = true;
+                                targetPagesLocked = true;
 
                                 int sourcePageCount = sourcePages.Count;
                                 // The count before the move is kept so that a document that was
@@ -214,11 +214,11 @@ namespace Obnevio.Connection.Lfso
                     finally
                     {
                         // unlock pages if we locked it
-                        if (locked2 && targetPages != null && targetPages.IsLocked)
+                        if (targetPagesLocked && targetPages != null && targetPages.IsLocked)
                         {
                             targetPages.UnlockObject();
                         }
-                        if (locked1 && sourcePages != null && sourcePages.IsLocked)
+                        if (sourcePagesLocked && sourcePages != null && sourcePages.IsLocked)
                         {
                             sourcePages.UnlockObject();
                         }
@@ -272,21 +272,21 @@ namespace Obnevio.Connection.Lfso
             {
                 using (LFDocumentPages targetPages = targetDoc.Pages)
                 {
-                    bool locked1 = false;
-                    bool locked2 = false;
+                    bool sourcePagesLocked = false;
+                    bool targetPagesLocked = false;
                     try
                     {
                         // lock the pages for the source doc 
                         if (!sourcePages.IsLocked)
                         {
                             sourcePages.LockObject(LFLockType.Write);
-                            locked1 = true;
+                            sourcePagesLocked = true;
 
                             // lock the page for the target doc
                             if (!targetPages.IsLocked)
                             {
                                 targetPages.LockObject(LFLockType.Write);
-                                locked2 = true;
+                                targetPagesLocked = true;
 
                                 int sourcePageCount = sourcePages.Count;
 
@@ -314,11 +314,11 @@ namespace Obnevio.Connection.Lfso
                     finally
                     {
                         // unlock pages if we locked it
-                        if (locked2 && targetPages != null && targetPages.IsLocked)
+                        if (targetPagesLocked && targetPages != null && targetPages.IsLocked)
                         {
                             targetPages.UnlockObject();
                         }
-                        if (locked1 && sourcePages != null && sourcePages.IsLocked)
+                        if (sourcePagesLocked && sourcePages != null && sourcePages.IsLocked)
                         {
                             sourcePages.UnlockObject();
                         }
