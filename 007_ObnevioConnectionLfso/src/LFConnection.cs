@@ -378,7 +378,7 @@ namespace Obnevio.Connection.Lfso
                         // On either of these two LFSO error codes, the open is retried once with
                         // CheckForTermination set. The retried connection does not have closed
                         // reset, unlike the first attempt.
-                        if (error.ErrorCode == 790 || error.ErrorCode == (int)CrErrorEnum.LFCR_E_SESSION_TERMINATED)
+                        if (error.ErrorCode == (int)LfsoErrorEnum.InvalidConnection || error.ErrorCode == (int)CrErrorEnum.LFCR_E_SESSION_TERMINATED)
                         {
                             info.CheckForTermination = true;
                             return ConnectionManager.OpenConnection(info);
@@ -417,7 +417,7 @@ namespace Obnevio.Connection.Lfso
                     {
                         LFSOException error = new LFSOException(e);
 
-                        if (error.ErrorCode == 790 || error.ErrorCode == (int)CrErrorEnum.LFCR_E_SESSION_TERMINATED)
+                        if (error.ErrorCode == (int)LfsoErrorEnum.InvalidConnection || error.ErrorCode == (int)CrErrorEnum.LFCR_E_SESSION_TERMINATED)
                         {
                             info.CheckForTermination = true;
                             return ConnectionManager.OpenConnection(info);
