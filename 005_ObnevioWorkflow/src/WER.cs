@@ -702,7 +702,7 @@ namespace Obnevio.Workflow
             ArgumentNullException exception = new ArgumentNullException(param, FormatErrorMessage((int)ErrorType.Argument, WFErr.ArgumentNull, param));
             // This code is stored so that GetErrorNumber reports it in the WorkflowError. The
             // other builders leave ErrorNumber at -1 unless a code is stored elsewhere.
-            exception.Data["ErrorCode"] = (int)WFErr.ArgumentNull;
+            exception.Data["ErrorCode"] = WFErr.ArgumentNull;
             return exception;
         }
 

@@ -534,7 +534,7 @@ namespace Obnevio.Connection.Lfso
         {
             // The cast to object forces a reference comparison, so any == overload on Pair is
             // bypassed.
-            if ((object)pageLoc == null)
+            if (pageLoc == null)
             {
                 return false;
             }

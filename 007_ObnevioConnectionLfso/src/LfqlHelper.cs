@@ -244,7 +244,7 @@ namespace Obnevio.Connection.Lfso
                         curMatch.TokenFunctions.Add(sqlEscapeTokenMatch);
                         string tokenFunctions = TokenParser.JoinTokenFunctions(curMatch.TokenFunctions.ToArray());
 
-                        string tokenText = TokenParser.CreateToken(curMatch.TokenName, curMatch.RegExpText, curMatch.IndexText, curMatch.FormatText, curMatch.BindingText, true /* escapeDashes */, (System.Globalization.CultureInfo)null, true /* escapeTokenDelimiter */, tokenFunctions, true /* escapeFunctionSeparator */);
+                        string tokenText = TokenParser.CreateToken(curMatch.TokenName, curMatch.RegExpText, curMatch.IndexText, curMatch.FormatText, curMatch.BindingText, true /* escapeDashes */, null, true /* escapeTokenDelimiter */, tokenFunctions, true /* escapeFunctionSeparator */);
                         
                         sb.Append(tokenText);
                     }

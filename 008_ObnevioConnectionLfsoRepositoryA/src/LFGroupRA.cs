@@ -72,7 +72,7 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
             var session = connection.GetSession();
             for (int i = 0; i < collection.Count; i++)
             {
-                SecurityIdentifier linkAccount = (SecurityIdentifier)collection[i];
+                SecurityIdentifier linkAccount = collection[i];
                 // Add returns false for a SID already seen, so a repeated link is resolved and
                 // returned once.
                 if (nameGuard.Add(linkAccount.Value))

@@ -60,7 +60,7 @@ namespace Obnevio.Workflow
         }
 
         public WorkflowCreationDetails(int workflowId, string ruleName, Dictionary<string, object> parameters)
-            : this((string)null, ruleName, parameters)
+            : this(null, ruleName, parameters)
         {
             WorkflowId = workflowId;
         }

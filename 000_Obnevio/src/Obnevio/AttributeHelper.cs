@@ -55,7 +55,7 @@ namespace Obnevio
         /// <summary>The display name of an enum value; values without one give the enum converter's text.</summary>
         public static string GetEnumDisplayName(this Enum value)
         {
-            return value == null ? string.Empty : GetDisplayName(value.GetType(), (object)value);
+            return value == null ? string.Empty : GetDisplayName(value.GetType(), value);
         }
 
         /// <summary>As GetEnumDisplayName, with resources read in the invariant culture.</summary>

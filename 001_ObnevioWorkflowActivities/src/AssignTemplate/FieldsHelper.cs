@@ -708,7 +708,7 @@ namespace Obnevio.Workflow.Activities.AssignTemplate
                 {
                     fields.OverrideDefaultForBlank = overrideDefaultForBlank;
                 }
-                fields.SetFieldValue(fieldName, (string)null);
+                fields.SetFieldValue(fieldName, null);
                 return;
             }
             else

@@ -27,7 +27,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
             EntityStepRuntimeData runtimeData = new EntityStepRuntimeData();
             this.RuntimeData = runtimeData;
             EntityStepTaskOptions options = new EntityStepTaskOptions();
-            options.Phase = (Byte)2;
+            options.Phase = 2;
             options.Profile = this.GetProfile(context);
             Activity workflow = context.Activity.GetRootActivity();
             options.StepId = reference.StepId;

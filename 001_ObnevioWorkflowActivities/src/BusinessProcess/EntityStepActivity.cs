@@ -444,7 +444,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
         {
             // Options are cloned so that resolving tokens for this run never changes the
             // configured options.
-            EntityStepActivityOptions options = (EntityStepActivityOptions)Options.Clone();
+            EntityStepActivityOptions options = Options.Clone();
             EntityStepRuntimeData runtimeData = new EntityStepRuntimeData();
             // Fresh runtime data on every start. InitialTaskRun tells ProcessResults that the
             // coming results are for the opening task.
@@ -758,7 +758,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
                         data.InitialTaskRun = false;
 
                         data.StepId = results.StepId;
-                        data.StartDate = (DateTime)results.StartTime;
+                        data.StartDate = results.StartTime;
 
                         var enabledActivities = EnabledActivities;
                         var root = ActivityUtils.GetRootActivity(executionContext.Activity);

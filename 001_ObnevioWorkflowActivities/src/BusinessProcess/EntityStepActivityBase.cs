@@ -755,7 +755,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
             string name = string.Format("{0}_{1}", tokenActivity.Name, invariantName);
             customTokenMap[name] = value;
 
-            if ((object)list != null)
+            if (list != null)
             {
                 foreach (string culture in (List<string>)list)
                 {

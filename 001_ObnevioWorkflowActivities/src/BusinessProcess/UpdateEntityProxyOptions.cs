@@ -73,7 +73,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess
                     }
                     else
                     {
-                        copy.associatedEntries.Add((ActivityBindingProxy)null);
+                        copy.associatedEntries.Add(null);
                     }
                 }
             }

@@ -549,7 +549,7 @@ namespace Obnevio.Workflow.Activities.CreateToken
 
                         // Created tokens are owned by this activity's SafeName, so renaming the
                         // activity renames them too.
-                        managedTokens.Add(new Obnevio.Workflow.ComponentModel.Token(SafeName, info.TokenName, typeof(String), (string)null, true, types, metaFlags));
+                        managedTokens.Add(new Obnevio.Workflow.ComponentModel.Token(SafeName, info.TokenName, typeof(String), null, true, types, metaFlags));
                     }
                 }
             }

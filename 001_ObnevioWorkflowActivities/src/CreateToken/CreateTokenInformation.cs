@@ -415,7 +415,7 @@ namespace Obnevio.Workflow.Activities.CreateToken
             XmlUtility.WriteAttributeString(writer, CreateTokenInformation.XmlAttributeIsMultivalued, this.IsMultivalued);
             XmlUtility.WriteAttributeString(writer, CreateTokenInformation.XmlAttributeUpdateExistingTokens, this.IsExistingToken);
             XmlUtility.WriteAttributeString(writer, CreateTokenInformation.XmlAttributeAppendValues, this.AppendToExistingTokenValues);
-            XmlUtility.WriteAttributeString(writer, CreateTokenInformation.XmlAttributeTokenType, (Enum)this.TokenType);
+            XmlUtility.WriteAttributeString(writer, CreateTokenInformation.XmlAttributeTokenType, this.TokenType);
 
             writer.WriteElementString(CreateTokenInformation.XmlElementTokenName, this.TokenName);
             writer.WriteElementString(CreateTokenInformation.XmlElementFullTokenName, this.FullTokenName);

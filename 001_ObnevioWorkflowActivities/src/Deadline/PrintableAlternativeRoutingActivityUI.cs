@@ -145,7 +145,7 @@ namespace Obnevio.Workflow.Activities.Deadline
         protected override IActivityUIAdornment[] CreateAdornments()
         {
             IActivityUIAdornment[] adornments = base.CreateAdornments();
-            
+
             // Hide the expand/collapse adornments for printing (so children are always expanded)
             ((AdornmentBase)ExpandCollapseAdornment).Visible = false;
 

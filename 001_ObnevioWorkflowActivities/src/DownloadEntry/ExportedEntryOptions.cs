@@ -89,7 +89,7 @@ namespace Obnevio.Workflow.Activities.DownloadEntry
         {
             // New instances take their name from the attached-entry-name token, so a default name
             // is a token rather than an empty string.
-            name = (string)Obnevio.TokenParser.CreateToken(Obnevio.Workflow.CommonWorkflowTokens.AttachedEntryNameToken);
+            name = Obnevio.TokenParser.CreateToken(Obnevio.Workflow.CommonWorkflowTokens.AttachedEntryNameToken);
         }
 
         /// <summary>

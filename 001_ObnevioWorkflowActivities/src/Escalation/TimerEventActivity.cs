@@ -35,7 +35,7 @@ namespace Obnevio.Workflow.Activities.Escalation
 
         IComparable IEventActivity.QueueName
         {
-            get { return (IComparable)this.RuntimeData.QueueName; }
+            get { return this.RuntimeData.QueueName; }
         }
 
         #endregion
@@ -448,7 +448,7 @@ namespace Obnevio.Workflow.Activities.Escalation
             
             if (foundToken)
             {
-                newOptions = (TimerEventOptions)options.Clone();
+                newOptions = options.Clone();
                 newOptions.InitialWait = new DurationInformation(options.InitialWait.UseSpecificDateTime, days, hours, minutes, options.InitialWait.ExcludeWeekendsAndHolidays, specifedDateTime);
                 newOptions.RepeatOptions.WaitTime = waitTime;
                 newOptions.RepeatOptions.MaximumExecutionCount = maxExecutionCount;

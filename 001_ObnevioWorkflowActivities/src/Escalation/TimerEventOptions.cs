@@ -97,7 +97,7 @@ namespace Obnevio.Workflow.Activities.Escalation
 
     object ICloneable.Clone()
     {
-      return (object) this.Clone();
+      return this.Clone();
     }
 
     /// <summary>
@@ -112,7 +112,7 @@ namespace Obnevio.Workflow.Activities.Escalation
       writer.WriteEndElement();
       writer.WriteStartElement(TimerEventOptions.XmlElementRetryOptions);
       XmlUtility.WriteAttributeString(writer, TimerEventOptions.XmlAttributeRepeat, this.RepeatOptions.RetryMultipleTimes);
-      XmlUtility.WriteAttributeString(writer, TimerEventOptions.XmlAttributeUnit, (Enum) this.RepeatOptions.WaitTimeUnit);
+      XmlUtility.WriteAttributeString(writer, TimerEventOptions.XmlAttributeUnit, this.RepeatOptions.WaitTimeUnit);
       XmlUtility.WriteAttributeString(writer, TimerEventOptions.XmlAttributeWeekendAware, this.RepeatOptions.ExcludeWeekendsAndHolidays);
       writer.WriteAttributeString(TimerEventOptions.XmlAttributeRetries, this.RepeatOptions.MaximumExecutionCount);
       writer.WriteValue(this.RepeatOptions.WaitTime);
@@ -127,7 +127,7 @@ namespace Obnevio.Workflow.Activities.Escalation
       if (reader.Name == TimerEventOptions.OldXmlElementName)
       {
         TimerEventOptionsFlags flags = XmlUtility.GetAttributeAsEnum<TimerEventOptionsFlags>(reader, TimerEventOptions.XmlAttributeFlags);
-        this.RepeatOptions.ExcludeWeekendsAndHolidays = flags.HasFlag((Enum) TimerEventOptionsFlags.WeekendAware);
+        this.RepeatOptions.ExcludeWeekendsAndHolidays = flags.HasFlag(TimerEventOptionsFlags.WeekendAware);
         string attribute = reader.GetAttribute(TimerEventOptions.XmlAttributeRetries);
         int retries;
         if (int.TryParse(attribute, out retries))
@@ -151,7 +151,7 @@ namespace Obnevio.Workflow.Activities.Escalation
         UnitsOfTime unit = XmlUtility.GetAttributeAsEnum<UnitsOfTime>(reader, TimerEventOptions.XmlAttributeUnit);
         string wait = reader.ReadElementContentAsString();
         this.InitialWait.UseSpecificDateTime = false;
-        this.InitialWait.ExcludeWeekendsAndHolidays = flags.HasFlag((Enum) TimerEventOptionsFlags.WeekendAware);
+        this.InitialWait.ExcludeWeekendsAndHolidays = flags.HasFlag(TimerEventOptionsFlags.WeekendAware);
         // The initial wait has only days, hours and minutes. Weeks are turned into days, e.g. 3
         // weeks becomes "21". A value that does not parse is kept as the text expression "7 *
         // value".

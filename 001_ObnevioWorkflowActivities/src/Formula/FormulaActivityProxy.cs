@@ -162,7 +162,7 @@ namespace Obnevio.Workflow.Activities.Formula
             var tokenSet = activityProxy.GetTokenService();
             // The cast assumes GetAllTokens returns a List; the activity's own tokens are then
             // appended to the context tokens.
-            var result = (List<Token>)tokenSet.RetrieveTokenDataFromContextActivity(activityProxy).GetAllTokens();
+            var result = tokenSet.RetrieveTokenDataFromContextActivity(activityProxy).GetAllTokens();
             result.AddRange(tokenSet.RetrieveActivityTokens(activityProxy, true).GetAllTokens());
             return result;
         }

@@ -84,8 +84,8 @@ namespace Obnevio.Workflow.Activities.Geolocation
                 // run.
                 reader.Read();
 
-                this.Profile.ReadXml(reader, (Version)null, provider);
-                this.Entry.ReadXml(reader, (Version)null, provider);
+                this.Profile.ReadXml(reader, null, provider);
+                this.Entry.ReadXml(reader, null, provider);
                 Options.ReadXml(reader, null, provider);
 
                 reader.ReadEndElement();

@@ -37,11 +37,11 @@ namespace Obnevio.Workflow.Activities.Json
                 // Those fall through to the unknown-format error at the end.
                 if (deserializedContent is JObject)
                 {
-                    return Tuple.Create(ParsingResult.JObject, (object)deserializedContent);
+                    return Tuple.Create(ParsingResult.JObject, deserializedContent);
                 }
                 else if (deserializedContent is JArray)
                 {
-                    return Tuple.Create(ParsingResult.JArray, (object)deserializedContent);
+                    return Tuple.Create(ParsingResult.JArray, deserializedContent);
                 }       
             }
             catch (JsonException jsonEx)

@@ -49,7 +49,7 @@ namespace Obnevio.Workflow.Activities.LfAdmin
 
                 // Options must be read before Profile because WriteXml writes them in that order.
                 Options.ReadXml(reader, null, provider);
-                Profile.ReadXml(reader, (Version)null, provider);
+                Profile.ReadXml(reader, null, provider);
                 // Consumes the closing tag so the reader is left after this element for the next
                 // sibling.
                 reader.ReadEndElement();

@@ -31,7 +31,7 @@ namespace Obnevio.Workflow.Activities.LookupUser
         /// </summary>
         [Browsable(false), BindingSource(true)]
         [SRDisplayName("LookupManager_Manager")]
-        [SRPropertyToken((string)null, MetaTypes = TokenMetaTypes.String | TokenMetaTypes.DateTime | TokenMetaTypes.Boolean | TokenMetaTypes.Double | TokenMetaTypes.Int16  | TokenMetaTypes.Int32 | TokenMetaTypes.LookupTrustee, UseParentTokenName=false, IsParentToken=true)]
+        [SRPropertyToken(null, MetaTypes = TokenMetaTypes.String | TokenMetaTypes.DateTime | TokenMetaTypes.Boolean | TokenMetaTypes.Double | TokenMetaTypes.Int16  | TokenMetaTypes.Int32 | TokenMetaTypes.LookupTrustee, UseParentTokenName=false, IsParentToken=true)]
         [DynamicActivityToken(typeof(DynamicTrusteeTokenProvider))]
         public LookupTrustee FoundTrustee
         {

@@ -479,7 +479,7 @@ namespace Obnevio.Workflow.Activities.LookupUser {
                                 WorkflowTrusteeReferenceCollection trustees = AttachedPropertyUtils.GetTrustees(container, false);
                                 if (trustees != null)
                                 {
-                                    trusteeReference = (WorkflowTrusteeReference)trustees.GetProperty(this.proxyOptions.TrusteeInternalId);
+                                    trusteeReference = trustees.GetProperty(this.proxyOptions.TrusteeInternalId);
                                 }
                             }
                         }

@@ -487,11 +487,11 @@ namespace Obnevio.Workflow.Activities.Routing
             writer.WriteStartElement(XmlElementName);
 
             // General properties
-            XmlUtility.WriteAttributeString(writer, XmlAttributeActivity, (Enum)routingType);
-            XmlUtility.WriteAttributeString(writer, XmlAttributeFlags, (Enum)optionFlags);
-            XmlUtility.WriteAttributeString(writer, XmlAttributeGroupRouting, (Enum)groupRoutingOption);
+            XmlUtility.WriteAttributeString(writer, XmlAttributeActivity, routingType);
+            XmlUtility.WriteAttributeString(writer, XmlAttributeFlags, optionFlags);
+            XmlUtility.WriteAttributeString(writer, XmlAttributeGroupRouting, groupRoutingOption);
 
-            XmlUtility.WriteAttributeString(writer, XmlAttributeConditionTarget, (Enum)conditionTarget);
+            XmlUtility.WriteAttributeString(writer, XmlAttributeConditionTarget, conditionTarget);
 
             // Move Entry Options
             moveEntryOptions.WriteXml(writer, provider, XmlElementMoveOptions);
@@ -524,7 +524,7 @@ namespace Obnevio.Workflow.Activities.Routing
 
             writer.WriteStartElement(RoutingActivityOptions.XmlElementTrusteeOptions);
 
-            XmlUtility.WriteAttributeString(writer, RoutingActivityOptions.XmlAttributeUserSelection, (Enum)userSelectionOption);
+            XmlUtility.WriteAttributeString(writer, RoutingActivityOptions.XmlAttributeUserSelection, userSelectionOption);
             // UserName, Data and DefaultFolder must stay in this order. ReadXml reads them one
             // after another by position, not by name.
             writer.WriteElementString(RoutingActivityOptions.XmlElementUserName, routingUserName);

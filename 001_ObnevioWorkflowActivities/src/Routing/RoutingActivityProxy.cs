@@ -1262,11 +1262,11 @@ namespace Obnevio.Workflow.Activities.Routing
             List<Token> managedTokens = new List<Token>();
             if (this.RoutingOptions.ConditionEx != null)
             {
-                managedTokens.Add(new Token(this.SafeName, Resources.ResourceManager.GetString("Routing_ConditionEventInitSatisfied", cultureInfo), typeof(bool), (string)null, false, TokenMetaTypes.Boolean));
-                managedTokens.Add(new Token(this.SafeName, Resources.ResourceManager.GetString("Routing_ConditionEventDuration", cultureInfo), typeof(TimeSpan), (string)null, false, TokenMetaTypes.TimeSpan));
-                managedTokens.Add(new Token(this.SafeName, Resources.ResourceManager.GetString("Routing_ConditionEventIdToken", cultureInfo), typeof(long), (string)null, false, TokenMetaTypes.Number | TokenMetaTypes.Identifier));
-                managedTokens.Add(new Token(this.SafeName, Resources.ResourceManager.GetString("Routing_ConditionEventUser", cultureInfo), typeof(long), (string)null, false, TokenMetaTypes.String | TokenMetaTypes.User));
-                managedTokens.Add(new Token(this.SafeName, Resources.ResourceManager.GetString("Routing_ConditionEventUserSID", cultureInfo), typeof(long), (string)null, false, TokenMetaTypes.String | TokenMetaTypes.Identifier | TokenMetaTypes.SecurityIdentifier));
+                managedTokens.Add(new Token(this.SafeName, Resources.ResourceManager.GetString("Routing_ConditionEventInitSatisfied", cultureInfo), typeof(bool), null, false, TokenMetaTypes.Boolean));
+                managedTokens.Add(new Token(this.SafeName, Resources.ResourceManager.GetString("Routing_ConditionEventDuration", cultureInfo), typeof(TimeSpan), null, false, TokenMetaTypes.TimeSpan));
+                managedTokens.Add(new Token(this.SafeName, Resources.ResourceManager.GetString("Routing_ConditionEventIdToken", cultureInfo), typeof(long), null, false, TokenMetaTypes.Number | TokenMetaTypes.Identifier));
+                managedTokens.Add(new Token(this.SafeName, Resources.ResourceManager.GetString("Routing_ConditionEventUser", cultureInfo), typeof(long), null, false, TokenMetaTypes.String | TokenMetaTypes.User));
+                managedTokens.Add(new Token(this.SafeName, Resources.ResourceManager.GetString("Routing_ConditionEventUserSID", cultureInfo), typeof(long), null, false, TokenMetaTypes.String | TokenMetaTypes.Identifier | TokenMetaTypes.SecurityIdentifier));
             }
 
             return managedTokens;

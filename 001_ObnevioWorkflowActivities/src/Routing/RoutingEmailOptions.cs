@@ -162,7 +162,7 @@ namespace Obnevio.Workflow.Activities.Routing
             RoutingEmailOptions clone = (RoutingEmailOptions)MemberwiseClone();
             if (email != null)
             {
-                clone.email = (Email.Email)email.Clone();
+                clone.email = email.Clone();
             }           
             clone.TimerOptions = timerOptions.Clone();
             return clone;

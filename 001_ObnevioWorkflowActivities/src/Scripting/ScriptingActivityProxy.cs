@@ -639,7 +639,7 @@ namespace Obnevio.Workflow.Activities.Scripting
                         do
                         {
                             ScriptToken token = new ScriptToken();
-                            token.ReadXml(reader, (Version)null, (IServiceProvider)null);
+                            token.ReadXml(reader, null, null);
                             scriptTokens.Add(token);
                         }
                         while (reader.Name != ScriptTokensName);
@@ -674,7 +674,7 @@ namespace Obnevio.Workflow.Activities.Scripting
             writer.WriteStartElement(ScriptTokensName);
             foreach (ScriptToken token in scriptTokens)
             {
-                token.WriteXml(writer, (IServiceProvider)null);
+                token.WriteXml(writer, null);
             }
             writer.WriteEndElement();
         }

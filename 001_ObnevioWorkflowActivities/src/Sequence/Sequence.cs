@@ -319,7 +319,7 @@ namespace Obnevio.Workflow.Activities.Sequence
             {
                 // With no lock service the children still run, without any lock. This is tracked
                 // whatever MessagesToLog says.
-                this.TrackData("{21}", WER.NewInvalidOperationException((int)ErrorCodes.InvalidService, new object[] { "ISpinLockService" }));
+                this.TrackData("{21}", WER.NewInvalidOperationException(ErrorCodes.InvalidService, new object[] { "ISpinLockService" }));
             }
             //Got valid service - continue with acquisition
             else if (!string.IsNullOrEmpty(runtimeOptions.LockingCriteria))
@@ -343,7 +343,7 @@ namespace Obnevio.Workflow.Activities.Sequence
                     // rather than the configured value.
                     TimeSpan span = TimeSpan.FromMilliseconds(runtimeOptions.LockingTimeout);
                     string shortSpan = span.ConvertTimeSpanToShortString(2, false);
-                    Exception ex = WER.NewInvalidOperationException((int)ErrorCodes.SynchronizationLockExpired, runtimeOptions.LockingCriteria, shortSpan);
+                    Exception ex = WER.NewInvalidOperationException(ErrorCodes.SynchronizationLockExpired, runtimeOptions.LockingCriteria, shortSpan);
                     this.TrackData("{22}", ex);
                 }
             }
@@ -351,7 +351,7 @@ namespace Obnevio.Workflow.Activities.Sequence
             else if (runtimeOptions.MessagesToLog.HasFlag(SimpleSynchronizationSequenceMessages.EmptyContextCriteria))
             {
                 // An empty or null key skips locking altogether, so the children run unserialized.
-                Exception ex = WER.NewInvalidOperationException((int)ErrorCodes.SimpleSynchronizationSequenceEmptyLockName);
+                Exception ex = WER.NewInvalidOperationException(ErrorCodes.SimpleSynchronizationSequenceEmptyLockName);
                 this.TrackData("{21}", ex);
             }
 
@@ -674,7 +674,7 @@ namespace Obnevio.Workflow.Activities.Sequence
                 // The run-time clamp to 10 ms covers designs that skip this check.
                 if (this.options.LockingTimeout <= 0)
                 {
-                    collection.AddError(WER.FormatErrorMessage((int)ErrorCodes.PropertyCannotBeNegativeOrZero,
+                    collection.AddError(WER.FormatErrorMessage(ErrorCodes.PropertyCannotBeNegativeOrZero,
                         CommonWorkflowStrings.Timeout));
                 }
             }

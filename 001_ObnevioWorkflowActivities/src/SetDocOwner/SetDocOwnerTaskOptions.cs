@@ -56,8 +56,8 @@ namespace Obnevio.Workflow.Activities.SetDocOwner
                 // Steps past the start tag so each child reader sees its own element, then
                 // consumes the closing tag.
                 reader.Read();
-                this.Profile.ReadXml(reader, (Version)null, provider);
-                this.Entry.ReadXml(reader, (Version)null, provider);
+                this.Profile.ReadXml(reader, null, provider);
+                this.Entry.ReadXml(reader, null, provider);
                 this.Options.ReadXml(reader, null, provider);
                 reader.ReadEndElement();
             }

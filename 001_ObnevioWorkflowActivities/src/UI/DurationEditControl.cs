@@ -613,7 +613,7 @@ namespace Obnevio.Workflow.Activities.UI
         /// </summary>
         private bool UpdateDateField(DateTime dateTime)
         {
-            string existingValue = (string)this.uxDateTime.FieldValue;
+            string existingValue = this.uxDateTime.FieldValue;
             string newDateString = Obnevio.Workflow.StringConvert.GetDateString(dateTime);
             string existingDate = DateTimeUtility.ExtractDatePart(existingValue);
             if (newDateString != existingDate)

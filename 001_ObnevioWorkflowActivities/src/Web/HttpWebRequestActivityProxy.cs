@@ -495,7 +495,7 @@ namespace Obnevio.Workflow.Activities.Web
             if (RootActivity != null && newlyCreated)
             {
                 ActivityBindingProxy cookieJarBinding = new ActivityBindingProxy();
-                cookieJarBinding.BoundActivityProxy = (IActivityProxyEx)RootActivity;
+                cookieJarBinding.BoundActivityProxy = RootActivity;
                 cookieJarBinding.BoundProperty = "WorkflowCookies";
                 SetBinding(InputCookiesPropertyName, cookieJarBinding, true);
             }

@@ -48,7 +48,7 @@ namespace Obnevio.Workflow.Activities.DistributedProcessing
             // subscriptions and closes instead of failing the workflow.
             if (taskService == null)
             {
-                TrackWarning(WER.NewInvalidOperationException((int)WFErr.ServiceMissing, "IDpsTaskService"));
+                TrackWarning(WER.NewInvalidOperationException(WFErr.ServiceMissing, "IDpsTaskService"));
                 Unsubscribe(executionContext, this);
                 return ActivityExecutionStatus.Closed;
             }

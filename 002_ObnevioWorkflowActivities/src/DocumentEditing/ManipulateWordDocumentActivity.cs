@@ -54,10 +54,10 @@ namespace Obnevio.Workflow.Activities.DocumentEditing
             // overwrite the configured token text; without the clone, the second run would see
             // already-resolved strings.
             retVal.ManipulationOptions = ProcessManipulations(context, tokenService,
-                 (ManipulationOptions)Options.Manipulations.Clone());
+                 Options.Manipulations.Clone());
 
             retVal.SaveOptions = ProcessSaveDocumentOptions(context, tokenService,
-                (SaveDocumentOptions)Options.SaveOptions.Clone());
+                Options.SaveOptions.Clone());
 
             // The Email token is cleared before the task runs, so a value from an earlier
             // execution cannot leak into this run if the task later fails.

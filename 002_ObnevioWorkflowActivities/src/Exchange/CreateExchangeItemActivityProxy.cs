@@ -525,7 +525,7 @@ namespace Obnevio.Workflow.Activities.Exchange
                     }
                     else if (webServiceInstance.Id < 0)
                     {
-                        collection.AddError(WER.FormatErrorMessage((int)WEC.CustomWorkflowActivity_WorkflowRef_Removed, webServiceInstance.Name), (int)WEC.CustomWorkflowActivity_WorkflowRef_Removed);
+                        collection.AddError(WER.FormatErrorMessage(WEC.CustomWorkflowActivity_WorkflowRef_Removed, webServiceInstance.Name), WEC.CustomWorkflowActivity_WorkflowRef_Removed);
                     }
                 }
             }
@@ -539,7 +539,7 @@ namespace Obnevio.Workflow.Activities.Exchange
                     // checks run.
                     if (fieldData.Count == 0)
                     {
-                        collection.AddError(WER.GetErrorMessage((int)WEC.ExchangeItemActivity_Exchange_EmptyOptionsError));
+                        collection.AddError(WER.GetErrorMessage(WEC.ExchangeItemActivity_Exchange_EmptyOptionsError));
                         return;
                     }
                     foreach (ExchangeItemFieldData field in fieldData)
@@ -570,7 +570,7 @@ namespace Obnevio.Workflow.Activities.Exchange
                                 if (!exchangeFieldValidator.ValidateField(field, string.Empty, out errorMessage))
                                 {
                                     // required field will not be empty
-                                    collection.AddError(WER.GetErrorMessage((int)WEC.ExchangeItemActivity_Exchange_EmptyOptionsError));
+                                    collection.AddError(WER.GetErrorMessage(WEC.ExchangeItemActivity_Exchange_EmptyOptionsError));
                                 }
                             }
                         }
@@ -578,7 +578,7 @@ namespace Obnevio.Workflow.Activities.Exchange
                 }
                 else
                 {
-                    collection.AddError(WER.GetErrorMessage((int)WEC.ExchangeItemActivity_Exchange_EmptyOptionsError));
+                    collection.AddError(WER.GetErrorMessage(WEC.ExchangeItemActivity_Exchange_EmptyOptionsError));
                     return;
                 }
             }

@@ -128,7 +128,7 @@ namespace Obnevio.Workflow.Activities.Forms
             // WriteNullableObject handles the null inside the element, so output always has the
             // shape ReadXml accepts.
             writer.WriteStartElement(XmlElementTrustee);
-            XmlUtility.WriteNullableObject(writer, provider, (ILfSerializable)this.TrusteeBinding, "BindingPath");
+            XmlUtility.WriteNullableObject(writer, provider, this.TrusteeBinding, "BindingPath");
             writer.WriteEndElement();
 
             writer.WriteEndElement();

@@ -425,7 +425,7 @@ namespace Obnevio.Workflow.Activities.Forms
                     }
                     else if (service.Id < 0)
                     {
-                        collection.AddError(WER.FormatErrorMessage(ActivityError.OperationInvalid_UnableToUseAttachedProperty, service.Name), (int)ActivityError.OperationInvalid_UnableToUseAttachedProperty);
+                        collection.AddError(WER.FormatErrorMessage(ActivityError.OperationInvalid_UnableToUseAttachedProperty, service.Name), ActivityError.OperationInvalid_UnableToUseAttachedProperty);
                     }
                 }
             }

@@ -17,7 +17,7 @@ namespace Obnevio.Workflow.Activities.Forms
 
             var startFormProcessActivityProxy = context.Proxy as StartFormProcessActivityProxy;
             // Taken before the null check; it is only used after the check confirms the proxy.
-            IContainFieldValidationErrors containsField = startFormProcessActivityProxy as IContainFieldValidationErrors;
+            IContainFieldValidationErrors containsField = startFormProcessActivityProxy;
 
             if (startFormProcessActivityProxy == null)
             {

@@ -636,7 +636,7 @@ namespace Obnevio.Workflow.Activities.PDF
 				{
 					// Only read items produce tokens, typed as string and owned by this activity's
 					// safe name.
-					list.Add( new Token( SafeName, item.TokenName, typeof( string ), (string)null, false, item.TokenType ) );
+					list.Add( new Token( SafeName, item.TokenName, typeof( string ), null, false, item.TokenType ) );
 				}
 			}
 			return list;

@@ -292,7 +292,7 @@ namespace Obnevio.Workflow.Activities.PDF
             // loading.
             writer.WriteAttributeString(XmlAttributeId, tokenId);
             writer.WriteAttributeString(XmlAttributeIsReadMetadata, IsReadMetadata);
-            writer.WriteAttributeString(XmlAttributeTokenType, (Enum)TokenType);
+            writer.WriteAttributeString(XmlAttributeTokenType, TokenType);
             writer.WriteElementString(XmlElementTokenName, TokenName);
             writer.WriteElementString(XmlElementTokenValue, TokenValue);
             writer.WriteEndElement();

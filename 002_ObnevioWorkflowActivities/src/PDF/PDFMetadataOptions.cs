@@ -76,7 +76,7 @@ namespace Obnevio.Workflow.Activities.PDF
                 reader.ReadStartElement(XmlElementName);
                 // The items list comes before the file element; ReadXml and WriteXml must keep
                 // this same order.
-                items = (List<PDFMetadataItem>)reader.ReadList<PDFMetadataItem>("Items", version, provider);
+                items = reader.ReadList<PDFMetadataItem>("Items", version, provider);
                 // Reads into the existing file object instead of replacing it, so the flags set in
                 // the constructor remain.
                 pdfFile.ReadXml(reader, version, provider);

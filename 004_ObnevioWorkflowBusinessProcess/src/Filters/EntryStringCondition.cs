@@ -36,7 +36,7 @@ namespace Obnevio.Workflow.BusinessProcess.Filters
 
             string valueToQuery = (string)this.Value;
 
-            StringComparison compareString = (StringComparison)(ignoreCase ? StringComparison.CurrentCultureIgnoreCase : StringComparison.CurrentCulture);
+            StringComparison compareString = ignoreCase ? StringComparison.CurrentCultureIgnoreCase : StringComparison.CurrentCulture;
 
             switch (this.Operator)
             {

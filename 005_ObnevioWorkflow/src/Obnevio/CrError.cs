@@ -20,7 +20,7 @@ namespace Obnevio
             {
                 // Built lazily on first use. Two threads racing here can each create a manager,
                 // and the last one assigned wins.
-                if ((object)m_RM == null)
+                if (m_RM == null)
                 {
                     m_RM = new ResourceManager("Obnevio.CrError", typeof(CrError).Assembly);
                 }

@@ -23,7 +23,7 @@ namespace Obnevio
             get
             {
                 // Built lazily on first use; concurrent first calls may each construct a manager.
-                if ((object)m_RM == null)
+                if (m_RM == null)
                 {
                     m_RM = new ResourceManager("Obnevio.LfError", typeof(LfError).Assembly);
                 }

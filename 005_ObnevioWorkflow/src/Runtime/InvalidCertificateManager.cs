@@ -88,7 +88,7 @@ namespace Obnevio.Workflow.Runtime
             {
                 registrations.Remove(registration);
                 if (registrations.Capacity > 50
-                    && ((float)registrations.Count / (float)registrations.Capacity) < 0.25)
+                    && (registrations.Count / (float)registrations.Capacity) < 0.25)
                 {
                     registrations = new List<CertificateRegistration>(registrations);
                 }

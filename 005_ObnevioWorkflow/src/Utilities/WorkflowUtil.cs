@@ -42,7 +42,7 @@ namespace Obnevio.Workflow.Utilities
                 }
                 else
                 {
-                    int intOfC = (int)c;
+                    int intOfC = c;
                     builder.Append(intOfC.ToString("X"));
                 }
             }

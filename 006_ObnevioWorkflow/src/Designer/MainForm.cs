@@ -82,7 +82,7 @@ namespace Obnevio.Workflow.Designer
 
         private void InitializeTheme()
         {
-            IAbstractUIFormTheme theme = (IAbstractUIFormTheme)this;
+            IAbstractUIFormTheme theme = this;
             // With safe Windows colors the custom palette and renderers are skipped and the system
             // look stays.
             if (!Theme.UseSafeWindowsColors)

@@ -289,7 +289,7 @@ namespace Obnevio.Workflow.Designer
             using (WorkflowConnection connection = WorkflowConnection.CreateDefaultConnection())
             {
                 PublishedWorkflow workflow = connection.Database.GetPublishedWorkflow(workflowId);
-                WorkflowObject version = (WorkflowObject)workflow.GetVersion(versionNumber);
+                WorkflowObject version = workflow.GetVersion(versionNumber);
                 using (StreamWrapper stream = version.DownloadXml())
                 {
                     definition = stream.StreamToString();

@@ -175,7 +175,7 @@ namespace Obnevio.Connection.Lfso.LFSO83
 				// These activities are tested against the Activities bit mask; enum value n maps
 				// to bit n-1, so value 3 checks mask 4.
 				int flag = 1 << ((int)activityType - 1);
-				return ((long)(ulong)this.Activities & (long)flag) == (long)flag;
+				return ((long)(ulong)this.Activities & flag) == flag;
 			}
 
 			if (activityType != default(global::LFSO83Lib.Activity_Type))
@@ -187,7 +187,7 @@ namespace Obnevio.Connection.Lfso.LFSO83
 					uint sourcePath = cachedData.GetProperty<uint>(LFActivityProperty.SourcePath);
 
 					int flag = 1 << ((int)activityType - 1);
-					return ((long)(ulong)sourcePath & (long)flag) == (long)flag;
+					return ((long)(ulong)sourcePath & flag) == flag;
 				}
 
 				return this.LFSO.get_HasActivity(activityType);

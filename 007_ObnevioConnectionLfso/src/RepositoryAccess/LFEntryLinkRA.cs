@@ -32,7 +32,7 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
             {
                 // The entry is returned as ILFEntry, so a source entry of any kind is
                 // accepted.
-                return (ILFEntry)LFEntryRA.CreateLFEntry(Entry.GetEntryInfo(this.Info.SourceId, this.GetSession()), this.Connection);
+                return LFEntryRA.CreateLFEntry(Entry.GetEntryInfo(this.Info.SourceId, this.GetSession()), this.Connection);
             }
         }
 
@@ -45,7 +45,7 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
             {
                 // Same as Source: the target entry is returned as ILFEntry, whatever its
                 // kind.
-                return (ILFEntry)LFEntryRA.CreateLFEntry(Entry.GetEntryInfo(this.Info.TargetId, this.GetSession()), this.Connection);
+                return LFEntryRA.CreateLFEntry(Entry.GetEntryInfo(this.Info.TargetId, this.GetSession()), this.Connection);
             }
         }
 

@@ -232,7 +232,7 @@ namespace Obnevio.Workflow.Database
                 {
                     while (reader.Read())
                     {
-                        int status = (int)CommandReader.GetReaderByte(reader, 1);
+                        int status = CommandReader.GetReaderByte(reader, 1);
                         string userName = CommandReader.GetReaderStringNull(reader, 2);
                         // Rows without a user are grouped under the Unknown label.
                         if (string.IsNullOrEmpty(userName))

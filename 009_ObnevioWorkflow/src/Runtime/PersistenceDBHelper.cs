@@ -338,7 +338,7 @@ namespace Obnevio.Workflow.Runtime
                         result.DbType = (DbType.Int32);
                         result.Direction = (ParameterDirection.Output);
                         CommandBuilder.SetParameterName(result, "result");
-                        command.Parameters.Add((object) result);
+                        command.Parameters.Add(result);
                         // Oracle needs a cursor parameter to return rows from the command. The
                         // result output parameter is added but not read here.
                         CommandBuilder.AddOracleCursor(command);

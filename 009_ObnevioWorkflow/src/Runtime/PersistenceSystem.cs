@@ -214,7 +214,7 @@ namespace Obnevio.Workflow.Runtime
             
             if(Int32.TryParse(configurationString, out interval))
             {
-                options.Interval = TimeSpan.FromSeconds((double)interval);
+                options.Interval = TimeSpan.FromSeconds(interval);
             }
         }
 

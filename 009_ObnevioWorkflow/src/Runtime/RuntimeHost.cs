@@ -777,9 +777,9 @@ namespace Obnevio.Workflow.Runtime
             WfLog.TraceVerbose(step);
 
             // These indexes serve only diagnostics; int.MinValue marks a stage not yet reached.
-            int pIndex = (int)int.MinValue;
-            int NewIndex = (int)int.MinValue;
-            int tIndex = (int)int.MinValue;
+            int pIndex = int.MinValue;
+            int NewIndex = int.MinValue;
+            int tIndex = int.MinValue;
             try
             {
                 // Attached properties and token bindings are copied only at the workflow root,

@@ -206,7 +206,7 @@ namespace Obnevio.Workflow.Runtime
             var runtime = this.GetRuntime(workflowDetails.WorkflowId);
             // The cast throws InvalidCastException if Parameters holds something other than a
             // Dictionary<string, object>.
-            return runtime.StartWorkflowInstance((Dictionary<string, object>)workflowDetails.Parameters, instanceId, throwErrors);
+            return runtime.StartWorkflowInstance(workflowDetails.Parameters, instanceId, throwErrors);
         }
 
         public void StopAll()

@@ -136,7 +136,7 @@ namespace Obnevio.Workflow.Runtime
         {
             using (SubscriberConditionHelper helper = new SubscriberConditionHelper())
             {
-                helper.AddEntryToCondition(conditionId, entry, repository, (int)entryType);
+                helper.AddEntryToCondition(conditionId, entry, repository, entryType);
             }
         }
 

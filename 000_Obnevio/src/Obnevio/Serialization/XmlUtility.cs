@@ -140,7 +140,7 @@ namespace Obnevio.Serialization
 
         public static bool GetAttributeAsBoolean(this XmlReader reader, string name)
         {
-            return GetAttributeAsBoolean(reader, name, (bool?)null);
+            return GetAttributeAsBoolean(reader, name, null);
         }
 
         public static bool GetAttributeAsBoolean(this XmlReader reader, string name, bool? defaultValue)
@@ -243,7 +243,7 @@ namespace Obnevio.Serialization
 
         public static bool GetAttributeAsBoolean(XmlElement element, string name)
         {
-            return GetAttributeAsBoolean(element, name, (bool?)null);
+            return GetAttributeAsBoolean(element, name, null);
         }
 
         public static bool GetAttributeAsBoolean(XmlElement element, string name, bool? defaultValue)

@@ -16,7 +16,7 @@ namespace Obnevio.UI
         public bool UseInternalContextMenu
         {
             get { return useInternalContextMenu; }
-            set { useInternalContextMenu = value; ContextMenuStrip = value ? EditContextMenu.Create((ISupportEditMenu)this) : null; }
+            set { useInternalContextMenu = value; ContextMenuStrip = value ? EditContextMenu.Create(this) : null; }
         }
 
         private bool Editable { get { return DropDownStyle != ComboBoxStyle.DropDownList && Enabled; } }

@@ -34,12 +34,12 @@ namespace Obnevio.Workflow.Activities.AssignTemplate.UI
         {
             get
             {
-                return (string)base.FieldValue;
+                return base.FieldValue;
             }
             set
             {
                 // Assigning an equal value does nothing, so prevValue keeps its current baseline.
-                if ((string)base.FieldValue != value)
+                if (base.FieldValue != value)
                 {
                     base.FieldValue = value;
                     // Reading back through the getter stores the value as the base control reports

@@ -40,7 +40,7 @@ namespace Obnevio.Workflow.Activities.Briefcases.Runtime
         /// Starts with a null path and no flags, so ExportPath is never null until a caller assigns
         /// one.
         /// </summary>
-        private WorkflowFileData exportPath = new WorkflowFileData((string)null, WorkflowFileFlags.None);
+        private WorkflowFileData exportPath = new WorkflowFileData(null, WorkflowFileFlags.None);
 
         /// <summary>
         /// Cipher for the destination briefcase file. Used when the briefcase is encrypted with a password.

@@ -58,7 +58,7 @@ namespace Obnevio.Workflow.Activities.Briefcases.UI
 
             // Value is assumed to hold an EntryExportCollection here; any other type throws
             // InvalidCastException.
-            EntryExportCollection entries = (EntryExportCollection)(object)this.Value;
+            EntryExportCollection entries = (EntryExportCollection)this.Value;
             this.Entries = entries.Entries;
             // Holds a reference to the loaded options. The Advanced dialog is later passed this
             // value and replaced by its result.

@@ -133,7 +133,7 @@ namespace Obnevio.Workflow.Activities.CreateToken.UI
             var records = new List<CreateTokenInformation>();
             foreach (var r in base.RecordList.Records)
             {
-                if ((object)record == (object)r)
+                if (record == r)
                 {
                     records.Add(this.MakeExistingActivityTokenInfo(info));
                 }
@@ -149,7 +149,7 @@ namespace Obnevio.Workflow.Activities.CreateToken.UI
 
         private bool ShowConvertTokenAction(Record record)
         {
-            if ((object)record == null)
+            if (record == null)
             {
                 return false;
             }
@@ -439,7 +439,7 @@ namespace Obnevio.Workflow.Activities.CreateToken.UI
 
             for (var i = 0; i < oldValues.Count; i++)
             {
-                if ((object)oldValues[i] != (object)newValues[i])
+                if (oldValues[i] != newValues[i])
                 {
                     return false;
                 }
@@ -490,7 +490,7 @@ namespace Obnevio.Workflow.Activities.CreateToken.UI
             get
             {
                 var proxy = this.Context.Instance as CreateTokenActivityProxy;
-                if ((object)proxy != null && proxy.PreviousEditedActivity != null)
+                if (proxy != null && proxy.PreviousEditedActivity != null)
                 {
                     return proxy.PreviousEditedActivity;
                 }
@@ -499,7 +499,7 @@ namespace Obnevio.Workflow.Activities.CreateToken.UI
             set
             {
                 var proxy = this.Context.Instance as CreateTokenActivityProxy;
-                if ((object)proxy != null)
+                if (proxy != null)
                 {
                     proxy.PreviousEditedActivity = value;
                 }

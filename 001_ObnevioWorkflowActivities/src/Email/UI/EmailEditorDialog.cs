@@ -40,12 +40,12 @@ namespace Obnevio.Workflow.Activities.Email.UI
 
         #region Constructor
         public EmailEditorDialog(ITypeDescriptorContext context, IServiceProvider provider)
-            : this(context, provider, (IEnumerable<TrusteeDirectory>)null)
+            : this(context, provider, null)
         {
         }
 
         public EmailEditorDialog(ITypeDescriptorContext context, IServiceProvider provider, IEnumerable<TrusteeDirectory> userProviders)
-            : this(context, provider, userProviders, (EventHandler<CustomizeTokensArgs>)null, (Func<Token, Object, Boolean>)null, null)
+            : this(context, provider, userProviders, null, null, null)
         {
         }
 
@@ -940,7 +940,7 @@ namespace Obnevio.Workflow.Activities.Email.UI
             proxy = this.context.Instance as IActivityProxyEx;
             if (proxy != null)
             {
-                using (TokenBindingDialog dialog = new TokenBindingDialog(proxy, proxy.GetTokenService(), (List<Token>)null, typeof(Object), (TokenResolver)null, (Func<Token, Object, Boolean>)null, (Object)null))
+                using (TokenBindingDialog dialog = new TokenBindingDialog(proxy, proxy.GetTokenService(), null, typeof(Object), null, null, null))
                 {
                     dialog.TokenValue = initialTokenValue;
                     dialog.SelectAllTextInitially = true;

@@ -133,7 +133,7 @@ namespace Obnevio.Workflow.Activities.FindEntry.UI
             {
                 AdvancedQuery args = (AdvancedQuery)Value;
 
-                this.SelectedCaseAccent = (AdvancedQuery.CaseAccentSensitivity)args.CaseAccentSensitivityType;
+                this.SelectedCaseAccent = args.CaseAccentSensitivityType;
                 uxUseFuzzySearch.Checked = args.FuzzySearch;
                 uxUsePercentage.Checked = args.UsePercentageOfWord;
                 // Both radio buttons are set explicitly, so the stored choice is shown even when

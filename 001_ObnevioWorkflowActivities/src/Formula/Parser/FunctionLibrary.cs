@@ -1370,7 +1370,7 @@ namespace Obnevio.Workflow.Activities.Formula.Parser
                 // Equals and GetHashCode, separate elements holding the same value are counted as
                 // different.
                 int distinctEumsLength = listArray.ArrayVal.Distinct().Count();
-                return new EvaluationResult { Type = EvalType.DECIMAL, DVal = (decimal) distinctEumsLength };
+                return new EvaluationResult { Type = EvalType.DECIMAL, DVal = distinctEumsLength };
             }
             else
             {
@@ -1397,7 +1397,7 @@ namespace Obnevio.Workflow.Activities.Formula.Parser
         {
             // Arrays are not flattened. An ARRAY argument is not DECIMAL, so it is not counted.
             int number = args.Count(element => element.Type == EvalType.DECIMAL);
-            return new EvaluationResult { Type = EvalType.DECIMAL, DVal = (decimal)number };
+            return new EvaluationResult { Type = EvalType.DECIMAL, DVal = number };
         }
 
         /// <summary>
@@ -1421,7 +1421,7 @@ namespace Obnevio.Workflow.Activities.Formula.Parser
             // Counts everything except UNKNOWN and UNDEFINED, so an empty string of type STRING
             // still counts.
             int number = args.Count(x => (x.Type != EvalType.UNKNOWN && x.Type != EvalType.UNDEFINED));
-            return new EvaluationResult { Type = EvalType.DECIMAL, DVal = (decimal)number };
+            return new EvaluationResult { Type = EvalType.DECIMAL, DVal = number };
         }
 
         /// <summary>
@@ -1445,7 +1445,7 @@ namespace Obnevio.Workflow.Activities.Formula.Parser
         {
             // Blank means UNDEFINED. An empty string argument of type STRING is not counted.
             int number = args.Count(x => x.Type == EvalType.UNDEFINED);
-            return new EvaluationResult { Type = EvalType.DECIMAL, DVal = (decimal)number };
+            return new EvaluationResult { Type = EvalType.DECIMAL, DVal = number };
         }
 
         /// <summary>
@@ -1725,7 +1725,7 @@ namespace Obnevio.Workflow.Activities.Formula.Parser
                 // Scales by 10^digits, rounds halves away from zero, then scales back, all in
                 // double. For example, 2.15 * 10 = 21.5 rounds to 22, giving 2.2. Binary floating
                 // point can still miss a half that is not stored exactly.
-                return new EvaluationResult { Type = EvalType.DECIMAL, DVal = Convert.ToDecimal(Math.Round(Convert.ToDouble(number.DVal) * Math.Pow((double)10, Convert.ToDouble(digits.DVal)), MidpointRounding.AwayFromZero) / Math.Pow((double)10, Convert.ToDouble(digits.DVal))) };
+                return new EvaluationResult { Type = EvalType.DECIMAL, DVal = Convert.ToDecimal(Math.Round(Convert.ToDouble(number.DVal) * Math.Pow(10, Convert.ToDouble(digits.DVal)), MidpointRounding.AwayFromZero) / Math.Pow(10, Convert.ToDouble(digits.DVal))) };
             }
             else
             {
@@ -1824,11 +1824,11 @@ namespace Obnevio.Workflow.Activities.Formula.Parser
                 // always moves away from zero. For example, ROUNDUP(-2.31, 1) = -2.4.
                 if (number.DVal > 0)
                 {
-                    return new EvaluationResult { Type = EvalType.DECIMAL, DVal = Convert.ToDecimal(Math.Ceiling(Convert.ToDouble(number.DVal) * Math.Pow((double)10, Convert.ToDouble(digits.DVal))) / Math.Pow((double)10, Convert.ToDouble(digits.DVal))) };
+                    return new EvaluationResult { Type = EvalType.DECIMAL, DVal = Convert.ToDecimal(Math.Ceiling(Convert.ToDouble(number.DVal) * Math.Pow(10, Convert.ToDouble(digits.DVal))) / Math.Pow(10, Convert.ToDouble(digits.DVal))) };
                 }
                 else
                 {
-                    return new EvaluationResult { Type = EvalType.DECIMAL, DVal = Convert.ToDecimal(Math.Floor(Convert.ToDouble(number.DVal) * Math.Pow((double)10, Convert.ToDouble(digits.DVal))) / Math.Pow((double)10, Convert.ToDouble(digits.DVal))) };
+                    return new EvaluationResult { Type = EvalType.DECIMAL, DVal = Convert.ToDecimal(Math.Floor(Convert.ToDouble(number.DVal) * Math.Pow(10, Convert.ToDouble(digits.DVal))) / Math.Pow(10, Convert.ToDouble(digits.DVal))) };
                 }
             }
             else
@@ -1862,11 +1862,11 @@ namespace Obnevio.Workflow.Activities.Formula.Parser
                 // ROUNDDOWN(-2.39, 1) = -2.3.
                 if (number.DVal > 0)
                 {
-                    return new EvaluationResult { Type = EvalType.DECIMAL, DVal = Convert.ToDecimal(Math.Floor(Convert.ToDouble(number.DVal) * Math.Pow((double)10, Convert.ToDouble(digits.DVal))) / Math.Pow((double)10, Convert.ToDouble(digits.DVal))) };
+                    return new EvaluationResult { Type = EvalType.DECIMAL, DVal = Convert.ToDecimal(Math.Floor(Convert.ToDouble(number.DVal) * Math.Pow(10, Convert.ToDouble(digits.DVal))) / Math.Pow(10, Convert.ToDouble(digits.DVal))) };
                 }
                 else
                 {
-                    return new EvaluationResult { Type = EvalType.DECIMAL, DVal = Convert.ToDecimal(Math.Ceiling(Convert.ToDouble(number.DVal) * Math.Pow((double)10, Convert.ToDouble(digits.DVal))) / Math.Pow((double)10, Convert.ToDouble(digits.DVal))) };
+                    return new EvaluationResult { Type = EvalType.DECIMAL, DVal = Convert.ToDecimal(Math.Ceiling(Convert.ToDouble(number.DVal) * Math.Pow(10, Convert.ToDouble(digits.DVal))) / Math.Pow(10, Convert.ToDouble(digits.DVal))) };
                 }
             }
             else
@@ -1890,7 +1890,7 @@ namespace Obnevio.Workflow.Activities.Formula.Parser
         {
             if (number.Type == EvalType.DECIMAL)
             {
-                return new EvaluationResult { Type = EvalType.DECIMAL, DVal = (decimal)Math.Sign(number.DVal) };
+                return new EvaluationResult { Type = EvalType.DECIMAL, DVal = Math.Sign(number.DVal) };
             }
             else
             {
@@ -2253,7 +2253,7 @@ namespace Obnevio.Workflow.Activities.Formula.Parser
             }
             if (number.Type == EvalType.DECIMAL && digit.Type == EvalType.DECIMAL)
             {
-                return new EvaluationResult { Type = EvalType.DECIMAL, DVal = Convert.ToDecimal(Math.Truncate(Convert.ToDouble(number.DVal) * Math.Pow((double)10, Convert.ToDouble(digit.DVal))) / Math.Pow((double)10, Convert.ToDouble(digit.DVal))) };
+                return new EvaluationResult { Type = EvalType.DECIMAL, DVal = Convert.ToDecimal(Math.Truncate(Convert.ToDouble(number.DVal) * Math.Pow(10, Convert.ToDouble(digit.DVal))) / Math.Pow(10, Convert.ToDouble(digit.DVal))) };
             }
             else
             {
@@ -2653,7 +2653,7 @@ namespace Obnevio.Workflow.Activities.Formula.Parser
             {
                 // The component is written into the argument object, which becomes DECIMAL and is
                 // returned.
-                a.DVal = (decimal)a.DateVal.Second;
+                a.DVal = a.DateVal.Second;
                 a.Type = EvalType.DECIMAL;
                 return a;
             }
@@ -2678,7 +2678,7 @@ namespace Obnevio.Workflow.Activities.Formula.Parser
         {
             if (a.Type == EvalType.DATE || a.Type == EvalType.DATETIME)
             {
-                a.DVal = (decimal)a.DateVal.Minute;
+                a.DVal = a.DateVal.Minute;
                 a.Type = EvalType.DECIMAL;
                 return a;
             }
@@ -2703,7 +2703,7 @@ namespace Obnevio.Workflow.Activities.Formula.Parser
         {
             if (a.Type == EvalType.DATE || a.Type == EvalType.DATETIME)
             {
-                a.DVal = (decimal)a.DateVal.Hour;
+                a.DVal = a.DateVal.Hour;
                 a.Type = EvalType.DECIMAL;
                 return a;
             }
@@ -2728,7 +2728,7 @@ namespace Obnevio.Workflow.Activities.Formula.Parser
         {
             if (a.Type == EvalType.DATE || a.Type == EvalType.DATETIME)
             {
-                a.DVal = (decimal)a.DateVal.Day;
+                a.DVal = a.DateVal.Day;
                 a.Type = EvalType.DECIMAL;
                 return a;
             }
@@ -2753,7 +2753,7 @@ namespace Obnevio.Workflow.Activities.Formula.Parser
         {
             if (a.Type == EvalType.DATE || a.Type == EvalType.DATETIME)
             {
-                a.DVal = (decimal)a.DateVal.Month;
+                a.DVal = a.DateVal.Month;
                 a.Type = EvalType.DECIMAL;
                 return a;
             }
@@ -2854,7 +2854,7 @@ namespace Obnevio.Workflow.Activities.Formula.Parser
             EvaluationResult result = new EvaluationResult();
             if (date.Type == EvalType.DATE || date.Type == EvalType.DATETIME)
             {
-                result.DVal = (decimal)date.DateVal.Year;
+                result.DVal = date.DateVal.Year;
                 result.Type = EvalType.DECIMAL;
                 return result;
             }
@@ -3210,7 +3210,7 @@ namespace Obnevio.Workflow.Activities.Formula.Parser
                         date.DateVal = date.DateVal.AddDays(3);
                     }
                     int weekNum2 = calendar.GetWeekOfYear(date.DateVal, CalendarWeekRule.FirstFourDayWeek, firstDayOfWeek);
-                    return new EvaluationResult { Type = EvalType.DECIMAL, DVal = (decimal)weekNum2 };
+                    return new EvaluationResult { Type = EvalType.DECIMAL, DVal = weekNum2 };
 
                 default:
                     throw FormulaException.NewInvalidParameterValueException();
@@ -3219,7 +3219,7 @@ namespace Obnevio.Workflow.Activities.Formula.Parser
             // FirstDay means week 1 is the week containing 1 January, so a week can be partial.
             weekNum = calendar.GetWeekOfYear(date.DateVal, CalendarWeekRule.FirstDay, firstDayOfWeek);
 
-            return new EvaluationResult { Type = EvalType.DECIMAL, DVal = (decimal)weekNum };
+            return new EvaluationResult { Type = EvalType.DECIMAL, DVal = weekNum };
         }
 
         /// <summary>

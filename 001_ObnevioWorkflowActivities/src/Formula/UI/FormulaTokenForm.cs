@@ -633,7 +633,7 @@ namespace Obnevio.Workflow.Activities.Formula.UI
                     var returnType = this.FindFunctionReturnType( this.UnescapeExpression );
                     // The result-type tag is overwritten only when the leading function name has a
                     // known type.
-                    if ( returnType != (TokenMetaTypes)0 )
+                    if ( returnType != 0)
                     {
                         this.uxTokenTags.MetaTypes = returnType;
                     }

@@ -255,7 +255,7 @@ namespace Obnevio.Workflow.Activities.LookupUser.UI
                 {
                     IAttachedPropertyContainer attachedContainer = ContextActivity.RootActivity as IAttachedPropertyContainer;
                     WorkflowFolderMapCollection folderMaps = ComponentModel.AttachedProperties.AttachedPropertyUtils.GetFolderMaps(attachedContainer);
-                    WorkflowFolderMap folderMap = folderMaps.GetProperty(pair.Value) as WorkflowFolderMap;
+                    WorkflowFolderMap folderMap = folderMaps.GetProperty(pair.Value);
                     ComponentModel.AttachedPropertyCollectionDesigner designer = attachedContainer.CreateDesigner(folderMaps);
                     if (designer != null)
                     {

@@ -11,7 +11,7 @@ namespace Obnevio.Workflow
 	internal sealed class SRBindingPropertiesAttribute : BindingPropertiesAttribute
 	{
 		public SRBindingPropertiesAttribute(string propertyName, string propertyNotSelectedText, string browseDialogTitle)
-			: this(propertyName, propertyNotSelectedText, browseDialogTitle, (string)null)
+			: this(propertyName, propertyNotSelectedText, browseDialogTitle, null)
 		{
 		}
 

@@ -582,7 +582,7 @@ namespace Obnevio.Workflow.Activities.Routing.UI
             if (!isLoading && options != null)
             {
                 // Convert from local time to invariant time
-                string invariantValueText = uxDateTimeContainer.TextBox.FieldValue as string;
+                string invariantValueText = uxDateTimeContainer.TextBox.FieldValue;
 
                 InvariantCultureDateTime parser = new InvariantCultureDateTime(invariantValueText, true, true);
                 if (parser.ConversionSuccessful)

@@ -29,7 +29,7 @@ namespace Obnevio.Workflow.Activities.Routing.UI
             this.Controls.Add(row);
             this.uxBrowse.Click += (s, e) =>
             {
-                RequestEventArgs<string, string> args = new RequestEventArgs<string, string>((string)null, this.uxFolder.Value);
+                RequestEventArgs<string, string> args = new RequestEventArgs<string, string>(null, this.uxFolder.Value);
                 this.ShowFolderBrowser?.Invoke(this, args);
                 if (args.Handled)
                     this.uxFolder.Value = args.Value;

@@ -350,7 +350,7 @@ namespace Obnevio.Workflow.Activities.Routing.UI
                 // The current folder is passed as the starting value; the text is replaced only
                 // when a handler marks the request as handled, so cancelling the browser keeps the
                 // old path.
-                RequestEventArgs<string, string> args = new RequestEventArgs<string, string>((string)null, uxFolder.Value);
+                RequestEventArgs<string, string> args = new RequestEventArgs<string, string>(null, uxFolder.Value);
                 temp(this, args);
 
                 if (args.Handled)

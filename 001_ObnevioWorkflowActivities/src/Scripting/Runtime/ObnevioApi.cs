@@ -497,7 +497,7 @@ namespace Obnevio.Workflow.Activities.Scripting.Runtime
             var val = new ConnectionWrapper( repositoryConnection, this );
             // Each wrapper is recorded so that disposing this API closes every connection a script
             // left open.
-            this.connections.Add( ( IDisposable ) val );
+            this.connections.Add(val);
             return val;
         }
 

@@ -182,7 +182,7 @@ namespace Obnevio.Workflow.Activities.Sequence.UI
             // Stored timeouts outside the spinner's 100 to 60000 range are clamped before
             // assigning, since NumericUpDown.Value throws on out-of-range values; for example, 50
             // loads as 100.
-            decimal timeoutValue = (decimal)options.LockingTimeout;
+            decimal timeoutValue = options.LockingTimeout;
 
             if (timeoutValue < uxTimeout.Minimum)
             {

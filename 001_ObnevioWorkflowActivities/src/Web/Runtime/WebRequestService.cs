@@ -726,7 +726,7 @@ namespace Obnevio.Workflow.Activities.Web.Runtime
             }
             else
             {
-                byte[] bodyText = Encoding.UTF8.GetBytes((string)field.Value);
+                byte[] bodyText = Encoding.UTF8.GetBytes(field.Value);
                 requestStream.Write(bodyText, 0, bodyText.Length);
             }
 

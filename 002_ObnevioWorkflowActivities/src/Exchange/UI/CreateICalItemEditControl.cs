@@ -26,7 +26,7 @@ namespace Obnevio.Workflow.Activities.Exchange.UI
                     // Fill in form data
                     form.ReadOnly = this.ReadOnly;
                     // The dialog works on the live options object, not a copy.
-                    form.Options = (CreateExchangeItemOptions)options;
+                    form.Options = options;
                     
                     // Open the dialog
                     if (form.ShowDialogRtl(this) == DialogResult.OK)

@@ -454,7 +454,7 @@ namespace Obnevio.Workflow.Activities.Forms.Runtime
         /// </summary>
         private void SetChoiceToken(ITokenService tokenService, ActivityExecutionContext executionContext, string tokenName, string valueName, object value, CultureList list, ResourceManager resourceManager)
         {
-            if ((object)list != null)
+            if (list != null)
             {
                 foreach (string cultureString in (List<string>)list)
                 {

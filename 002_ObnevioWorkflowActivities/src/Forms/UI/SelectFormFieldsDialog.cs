@@ -468,7 +468,7 @@ namespace Obnevio.Workflow.Activities.Forms.UI
                     if ( field.ParentField != null )
                     {
                         parentName = field.ParentField.Label;
-                        parentFieldType = (FormFieldType)field.ParentField.FieldType;
+                        parentFieldType = field.ParentField.FieldType;
                     }
 
                     if ( field.ParentCollectionField != null )

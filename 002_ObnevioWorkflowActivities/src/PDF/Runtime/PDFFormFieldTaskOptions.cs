@@ -26,7 +26,7 @@ namespace Obnevio.Workflow.Activities.PDF.Runtime
         /// <summary>
         /// Written as the Version attribute; ReadXml never checks it.
         /// </summary>
-        const byte XmlVersion = (byte)0;
+        const byte XmlVersion = 0;
         Hashtable metadataTable = new Hashtable();
         private string advancedFont;
         private bool useAdvancedFont;

@@ -810,7 +810,7 @@ namespace Obnevio.Workflow.Activities.PDF.UI
                         {
                             if (string.Equals(property.Extension, ".pdf", StringComparison.OrdinalIgnoreCase))
                             {
-                                WorkflowAttachmentFile file = property as WorkflowAttachmentFile;
+                                WorkflowAttachmentFile file = property;
                                 var item = new Display<WorkflowAttachmentFile>(file, file.ToString());
                                 this.uxAttachments.Items.Add(item);
                             }

@@ -253,7 +253,7 @@ namespace Obnevio.Workflow.Activities.PDF.UI
                 double zoomFactorValue;
                 // Fit takes its factor from the image control's own fit computation and leaves the
                 // zoom in and zoom out buttons as they were.
-                if ((int)value == (int)ZoomFactor.PercentFit)
+                if (value == (int)ZoomFactor.PercentFit)
                 {
                     zoomFactorValue = uxImage.ZoomFactorFit;
                     uxZoomScale.Text = CommonWorkflowStrings.ZoomFactor_PercentFit;
@@ -1065,7 +1065,7 @@ namespace Obnevio.Workflow.Activities.PDF.UI
             for (int i = 0; i < this.uxZoomScale.Items.Count; i++)
             {
                 Display<ZoomFactor> d = (Display<ZoomFactor>)this.uxZoomScale.Items[i];
-                if ((int)d.Value != (int)ZoomFactor.PercentFit && (int)d.Value > currentZoomFactor)
+                if (d.Value != (int)ZoomFactor.PercentFit && (int)d.Value > currentZoomFactor)
                 {
                     uxZoomScale.SelectedItem = d;
                     return;
@@ -1086,7 +1086,7 @@ namespace Obnevio.Workflow.Activities.PDF.UI
             for (int i = this.uxZoomScale.Items.Count - 1; i >= 0; i--)
             {
                 Display<ZoomFactor> d = (Display<ZoomFactor>)this.uxZoomScale.Items[i];
-                if ((int)d.Value != (int)ZoomFactor.PercentFit && (int)d.Value < currentZoomFactor)
+                if (d.Value != (int)ZoomFactor.PercentFit && (int)d.Value < currentZoomFactor)
                 {
                     uxZoomScale.SelectedItem = d;
                     return;

@@ -236,7 +236,7 @@ namespace Obnevio.Workflow.Activities.ScheduleOcr.Runtime
 					// A container path that no longer exists is skipped with no error.
 					if (wffile.Exists)
 					{
-						using (WindowsFileRef windowsFileReference = (WindowsFileRef)wffile.GetWindowsFileReference())
+						using (WindowsFileRef windowsFileReference = wffile.GetWindowsFileReference())
 						{
 							EntryInformationCollection subEntries = EntryListing.GetEntries(windowsFileReference.WindowsPath);
 							entryIds.AddRange(subEntries.Select(x => x.Id));

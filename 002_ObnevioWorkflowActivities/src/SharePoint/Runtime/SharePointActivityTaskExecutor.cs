@@ -1003,7 +1003,7 @@ namespace Obnevio.Workflow.Activities.SharePoint.Runtime
                 // Likewise for 'Group' instead of 'Groups'.
                 string elementName = isGroup ? "Groups" : "Users";
                 string itemName = isGroup ? "Group" : "User";
-                XmlElement resultNode = resultResponse[elementName] as XmlElement;
+                XmlElement resultNode = resultResponse[elementName];
 
                 if (resultNode != null)
                 {

@@ -89,7 +89,7 @@ namespace Obnevio.Workflow.Activities.SharePoint.UI
                         fieldControl.ResolveTokens += resolveTokensHandler;
                         fieldControl.ValidateToken += validateTokenHandler;
 
-                        Control controlAsObject = (Control)fieldControl;
+                        Control controlAsObject = fieldControl;
                         // The field size is copied for every text-like column, including Note and
                         // DateTime.
                         fieldControl.FieldSize = field.FieldSize;

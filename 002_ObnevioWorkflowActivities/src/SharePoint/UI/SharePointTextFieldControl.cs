@@ -19,10 +19,10 @@ namespace Obnevio.Workflow.Activities.SharePoint.UI
 
     public string Value
     {
-      get { return (string) this.FieldValue; }
+      get { return this.FieldValue; }
       set
       {
-        if (((string) this.FieldValue) != value)
+        if (FieldValue != value)
         {
           this.FieldValue = value;
           // Records the value just set so the next commit reports it as the old value.

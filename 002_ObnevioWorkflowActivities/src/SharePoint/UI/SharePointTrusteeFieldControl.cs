@@ -87,7 +87,7 @@ namespace Obnevio.Workflow.Activities.SharePoint.UI
       }
       set
       {
-        string setValue = value as string;
+        string setValue = value;
         TrusteeTypes setType = TrusteeTypes.Trustee;
         string setTrustee = null;
 

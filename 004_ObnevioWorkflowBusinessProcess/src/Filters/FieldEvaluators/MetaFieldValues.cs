@@ -745,7 +745,7 @@ namespace Obnevio.Workflow.BusinessProcess.Filters.FieldEvaluators
             }
 
             //if number of digits found is less than 50% of the string, consider it an invalid number and throw original exception.
-            if ((float)charCount / (float)fieldValueStr.Length < 0.5f)
+            if (charCount / (float)fieldValueStr.Length < 0.5f)
             {
                 throw invalidCastConversion;
             }

@@ -95,7 +95,7 @@ namespace Obnevio.Workflow.Designer.Scripting
                     //editing session
 
                     //Get the composites
-                    IScriptProject configProject = root.ScriptProjects[activity.Language] as IScriptProject;    //We will need to pass this to the compilation steps
+                    IScriptProject configProject = root.ScriptProjects[activity.Language];    //We will need to pass this to the compilation steps
                     // The project must be added before the folder, because the folder is added
                     // under it as its parent. The folder is removed again after the editor closes.
                     projectManager.AddItem(null, configProject, -1);
@@ -440,8 +440,8 @@ namespace Obnevio.Workflow.Designer.Scripting
             List<IScriptItem> items = new List<IScriptItem>();
             // Items from both language projects are collected, parents before their children, so
             // stored keys can match in either project.
-            GetScriptItems(items, root.ScriptProjects.CSharp as IScriptProject);
-            GetScriptItems(items, root.ScriptProjects.VB as IScriptProject);
+            GetScriptItems(items, root.ScriptProjects.CSharp);
+            GetScriptItems(items, root.ScriptProjects.VB);
             return items.ToArray();
         }
 

@@ -1984,7 +1984,7 @@ namespace Obnevio.Workflow.Designer.UI
                             // to the DisplayName property.
                             if (DUIManager.Instance.ToolboxContainer.ContainsFocus)
                             {
-                                Obnevio.Workflow.ComponentModel.IActivityToolbox kit = DUIManager.Instance.Toolbox as Obnevio.Workflow.ComponentModel.IActivityToolbox;
+                                Obnevio.Workflow.ComponentModel.IActivityToolbox kit = DUIManager.Instance.Toolbox;
                                 if (kit.SelectedMember != null && kit.SelectedMember.CanRename && !kit.IsFilterApplied)
                                     kit.SelectedMember.BeginEdit();
                             }

@@ -1098,7 +1098,7 @@ namespace Obnevio.Workflow.Designer.UI
           // also keeps it out of the later reopen pass.
           if (File.GetLastWriteTime(autosavePath) > File.GetLastWriteTime(sourcePath))
           {
-            DialogResult result = RtlMessageBox.Show(DUIManager.Instance.Form as IWin32Window
+            DialogResult result = RtlMessageBox.Show(DUIManager.Instance.Form
             , string.Format(Resources.OpenMoreRecentDocument, sourcePath),
             "Workflow Designer", MessageBoxButtons.YesNoCancel, MessageBoxIcon.None);
             if (result == DialogResult.No)

@@ -54,7 +54,7 @@ namespace Obnevio.Workflow.Designer.UI
             this.InitializeComponent();
             // A null or empty name keeps the caption from the resources.
             if (!string.IsNullOrEmpty(workflowName))
-                this.Text = string.Format(Resources.PublishWorkflowDialogText, (object)workflowName);
+                this.Text = string.Format(Resources.PublishWorkflowDialogText, workflowName);
             // Insertion order is the animation order. The wrap arithmetic in IsInDotTrail expects
             // more dots here than dotTrail.
             this.dotArray.Add(this.uxDot1);
@@ -72,9 +72,9 @@ namespace Obnevio.Workflow.Designer.UI
             // ToBitmap returns a separate bitmap, so the icon can be disposed at once; the bitmap
             // then belongs to the dialog.
             using (Icon icon = new Icon(Resources.Workflow, 32, 32))
-                this.StartImage = (Image) icon.ToBitmap();
+                this.StartImage = icon.ToBitmap();
             using (Icon icon = new Icon(Resources.Publish, 32, 32))
-                this.EndImage = (Image) icon.ToBitmap();
+                this.EndImage = icon.ToBitmap();
         }
 
         public Image StartImage
@@ -90,7 +90,7 @@ namespace Obnevio.Workflow.Designer.UI
                 if (this.uxWorkflow.Image != null)
                 {
                     this.uxWorkflow.Image.Dispose();
-                    this.uxWorkflow.Image = (Image) null;
+                    this.uxWorkflow.Image = null;
                 }
                 this.uxWorkflow.Image = value;
             }
@@ -107,7 +107,7 @@ namespace Obnevio.Workflow.Designer.UI
                 if (this.uxServer.Image != null)
                 {
                     this.uxServer.Image.Dispose();
-                    this.uxServer.Image = (Image) null;
+                    this.uxServer.Image = null;
                 }
                 this.uxServer.Image = value;
             }
@@ -264,19 +264,19 @@ namespace Obnevio.Workflow.Designer.UI
               if (this.uxWorkflow != null && this.uxWorkflow.Image != null)
               {
                 this.uxWorkflow.Image.Dispose();
-                this.uxWorkflow.Image = (Image) null;
+                this.uxWorkflow.Image = null;
               }
               if (this.uxServer != null && this.uxServer.Image != null)
               {
                 this.uxServer.Image.Dispose();
-                this.uxServer.Image = (Image) null;
+                this.uxServer.Image = null;
               }
               if (this.uxDot1 != null)
               {
                 if (this.uxDot1.Image != null)
                 {
                   this.uxDot1.Image.Dispose();
-                  this.uxDot1.Image = (Image) null;
+                  this.uxDot1.Image = null;
                 }
                 this.uxDot1.Dispose();
               }
@@ -285,7 +285,7 @@ namespace Obnevio.Workflow.Designer.UI
                 if (this.uxDot2.Image != null)
                 {
                   this.uxDot2.Image.Dispose();
-                  this.uxDot2.Image = (Image) null;
+                  this.uxDot2.Image = null;
                 }
                 this.uxDot2.Dispose();
               }
@@ -294,7 +294,7 @@ namespace Obnevio.Workflow.Designer.UI
                 if (this.uxDot3.Image != null)
                 {
                   this.uxDot3.Image.Dispose();
-                  this.uxDot3.Image = (Image) null;
+                  this.uxDot3.Image = null;
                 }
                 this.uxDot3.Dispose();
               }
@@ -303,7 +303,7 @@ namespace Obnevio.Workflow.Designer.UI
                 if (this.uxDot4.Image != null)
                 {
                   this.uxDot4.Image.Dispose();
-                  this.uxDot4.Image = (Image) null;
+                  this.uxDot4.Image = null;
                 }
                 this.uxDot4.Dispose();
               }
@@ -312,7 +312,7 @@ namespace Obnevio.Workflow.Designer.UI
                 if (this.uxDot5.Image != null)
                 {
                   this.uxDot5.Image.Dispose();
-                  this.uxDot5.Image = (Image) null;
+                  this.uxDot5.Image = null;
                 }
                 this.uxDot5.Dispose();
               }
@@ -321,7 +321,7 @@ namespace Obnevio.Workflow.Designer.UI
                 if (this.uxDot6.Image != null)
                 {
                   this.uxDot6.Image.Dispose();
-                  this.uxDot6.Image = (Image) null;
+                  this.uxDot6.Image = null;
                 }
                 this.uxDot6.Dispose();
               }
@@ -330,7 +330,7 @@ namespace Obnevio.Workflow.Designer.UI
                 if (this.uxDot7.Image != null)
                 {
                   this.uxDot7.Image.Dispose();
-                  this.uxDot7.Image = (Image) null;
+                  this.uxDot7.Image = null;
                 }
                 this.uxDot7.Dispose();
               }
@@ -339,7 +339,7 @@ namespace Obnevio.Workflow.Designer.UI
                 if (this.uxDot8.Image != null)
                 {
                   this.uxDot8.Image.Dispose();
-                  this.uxDot8.Image = (Image) null;
+                  this.uxDot8.Image = null;
                 }
                 this.uxDot8.Dispose();
               }
@@ -348,7 +348,7 @@ namespace Obnevio.Workflow.Designer.UI
                 if (this.uxDot9.Image != null)
                 {
                   this.uxDot9.Image.Dispose();
-                  this.uxDot9.Image = (Image) null;
+                  this.uxDot9.Image = null;
                 }
                 this.uxDot9.Dispose();
               }
@@ -357,7 +357,7 @@ namespace Obnevio.Workflow.Designer.UI
                 if (this.uxDot10.Image != null)
                 {
                   this.uxDot10.Image.Dispose();
-                  this.uxDot10.Image = (Image) null;
+                  this.uxDot10.Image = null;
                 }
                 this.uxDot10.Dispose();
               }
@@ -366,7 +366,7 @@ namespace Obnevio.Workflow.Designer.UI
                 if (this.uxDot11.Image != null)
                 {
                   this.uxDot11.Image.Dispose();
-                  this.uxDot11.Image = (Image) null;
+                  this.uxDot11.Image = null;
                 }
                 this.uxDot11.Dispose();
               }
@@ -375,7 +375,7 @@ namespace Obnevio.Workflow.Designer.UI
                 if (this.uxDot12.Image != null)
                 {
                   this.uxDot12.Image.Dispose();
-                  this.uxDot12.Image = (Image) null;
+                  this.uxDot12.Image = null;
                 }
                 this.uxDot12.Dispose();
               }

@@ -45,7 +45,7 @@ namespace Obnevio.Workflow.Designer.UI
                     if (this.pictureBox1.Image != null)
                     {
                         this.pictureBox1.Image.Dispose();
-                        this.pictureBox1.Image = (Image) null;
+                        this.pictureBox1.Image = null;
                     }
                     // The form takes the image size. With no image it goes back to 446 by 334.
                     if (value != null)
@@ -64,7 +64,7 @@ namespace Obnevio.Workflow.Designer.UI
                 if (this.pictureBox1.Image != null)
                 {
                     this.pictureBox1.Image.Dispose();
-                    this.pictureBox1.Image = (Image) null;
+                    this.pictureBox1.Image = null;
                 }
                 this.pictureBox1.Dispose();
             }

@@ -208,7 +208,7 @@ public static class DbTypeExtensions
             case DbType.Int16:
                 return (short)0;
             case DbType.Int32:
-                return (int)0;
+                return 0;
             case DbType.Int64:
             // DateTimeOffset has a default of long zero here, not a DateTimeOffset value.
             case DbType.DateTimeOffset:

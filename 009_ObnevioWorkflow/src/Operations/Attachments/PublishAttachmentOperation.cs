@@ -80,7 +80,7 @@ namespace Obnevio.Workflow.Operations.Attachments
             // in Initialize, so Execute sees the same file either way.
             if (data.ParameterName == "Source" && data.UploadData is BinaryFileUpload)
             {
-                BinaryFileUpload fileUpload = (BinaryFileUpload)data.UploadData;
+                BinaryFileUpload fileUpload = data.UploadData;
 
                 using (WindowsFileRef windowsRef = attachmentFile.GetWindowsFileReference())
                 {

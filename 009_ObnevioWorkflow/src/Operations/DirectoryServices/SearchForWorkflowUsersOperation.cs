@@ -102,10 +102,10 @@ namespace Obnevio.Workflow.Operations.DirectoryServices
       }
       BinaryFileDownload download;
       if (trusteeResultData != null)
-        download = new BinaryFileDownload((System.Collections.IEnumerable) trusteeResultData.ToArray());
+        download = new BinaryFileDownload(trusteeResultData.ToArray());
       else
-        download = new BinaryFileDownload((System.Collections.IEnumerable) trusteeData.ToArray());
-      context.PendingDownload = (ItemDownloadBase) download;
+        download = new BinaryFileDownload(trusteeData.ToArray());
+      context.PendingDownload = download;
       return WcfOperationResult.Create(download.TransferId);
     }
   }

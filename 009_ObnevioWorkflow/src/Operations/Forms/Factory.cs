@@ -26,7 +26,7 @@ namespace Obnevio.Workflow.Operations.Forms
     {
       KnownOperation operation = data.Operation;
       if (operation == KnownOperation.TestObnevioFormService)
-        return (WcfOperationBase) new TestObnevioFormServiceOperation();
+        return new TestObnevioFormServiceOperation();
       return base.CreateOperation(data);
     }
 
@@ -45,7 +45,7 @@ namespace Obnevio.Workflow.Operations.Forms
         WebServiceProperties webServiceProperties1 = new WebServiceProperties();
         webServiceProperties1.LoadXml(externalObjectXml1, "WebService");
         using (GetBusinessProcessDefinitionAction processDefinitionAction = new GetBusinessProcessDefinitionAction(webServiceProperties1))
-          itemDownloadBase1 = (ItemDownloadBase) new BinaryFileDownload(processDefinitionAction.RetrieveProcessFields(parameter1));
+          itemDownloadBase1 = new BinaryFileDownload(processDefinitionAction.RetrieveProcessFields(parameter1));
       }
       else if (data.ItemType == KnownTransfer.FormListing)
       {
@@ -56,7 +56,7 @@ namespace Obnevio.Workflow.Operations.Forms
         WebServiceProperties webServiceProperties2 = new WebServiceProperties();
         webServiceProperties2.LoadXml(externalObjectXml2, "WebService");
         using (GetBusinessProcessListingAction processListingAction = new GetBusinessProcessListingAction(webServiceProperties2))
-          itemDownloadBase1 = (ItemDownloadBase) new BinaryFileDownload(processListingAction.RetrieveForms());
+          itemDownloadBase1 = new BinaryFileDownload(processListingAction.RetrieveForms());
       }
       else
         itemDownloadBase1 = base.CreateDownload(data);

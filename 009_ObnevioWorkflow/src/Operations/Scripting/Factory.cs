@@ -24,7 +24,7 @@ namespace Obnevio.Workflow.Operations.Scripting
     public override WcfOperationBase CreateOperation(OperationCommand data)
     {
       if (data.Operation == KnownOperation.ResolveAssembly)
-        return (WcfOperationBase) new ResolveAssemblyOperation();
+        return new ResolveAssemblyOperation();
       if (data.Operation == KnownOperation.SaveScriptReference)
         return new SaveScriptReferenceOperation();
       return base.CreateOperation(data);
@@ -54,13 +54,13 @@ namespace Obnevio.Workflow.Operations.Scripting
         using (BinaryFileDownloadStream fileDownloadStream = binaryFileDownload.OpenItemStream())
         {
           foreach (ExternalObjectData allScriptReference in system.GetAllScriptReferences())
-            fileDownloadStream.WriteItem((Object) allScriptReference);
+            fileDownloadStream.WriteItem(allScriptReference);
           num = fileDownloadStream.ItemsWritten;
         }
         if (num != 0)
-          return (ItemDownloadBase) binaryFileDownload;
+          return binaryFileDownload;
       }
-      return (ItemDownloadBase) new MemoryDownload<ExternalObjectData>();
+      return new MemoryDownload<ExternalObjectData>();
     }
   }
 }

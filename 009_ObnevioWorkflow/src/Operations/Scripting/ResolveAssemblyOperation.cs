@@ -80,7 +80,7 @@ namespace Obnevio.Workflow.Operations.Scripting
         Type = WorkflowExternalObjectType.ScriptReference,
         Value = referenceInformation.SaveValue()
       };
-      return WcfOperationResult.Create((Object) result);
+      return WcfOperationResult.Create(result);
     }
   }
 }

@@ -199,7 +199,7 @@ namespace Obnevio.Workflow.Operations.Workflow
                     this.details.WorkflowId = workflowId;
                 }
 
-                BinaryFileUpload binaryFile = (BinaryFileUpload)data.UploadData;
+                BinaryFileUpload binaryFile = data.UploadData;
                 // The stored file keeps the uploaded file's extension, e.g. attachment "Invoice"
                 // with upload "scan.pdf" becomes "Invoice.pdf".
                 string path = WFPath.CreateAbsolutePath(workflowId, workflowInstanceId, data.ParameterName + Path.GetExtension(binaryFile.FileName));

@@ -18,7 +18,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Commands
 
         protected internal override void Run(WorkflowConnection connection, WorkflowSubscriber subscriber)
         {
-            var lfsubstats = subscriber.ConstructNewStats() as ObnevioSubscriberStats;
+            var lfsubstats = subscriber.ConstructNewStats();
             
             lfsubstats.UpdateStats(stats);
             lfsubstats.Update();

@@ -642,7 +642,7 @@ namespace Obnevio.Workflow.Subscriber.Runtime.Evaluators
             {
                 CompositeConditionEx conditions = ConditionSerializer.CreateCondition(startingRule.ConditionXml);
 
-                IConditionEvaluator evaluator = conditions as IConditionEvaluator;
+                IConditionEvaluator evaluator = conditions;
                 if (evaluator != null)
                 {
                     ConditionTraceContext context = new ConditionTraceContext();

@@ -351,7 +351,7 @@ namespace Obnevio.Workflow.Activities.BusinessProcess.Runtime.Common
                         //create journal
                         var message = new StatusUpdateMessage(oldStatus, entity.Status, DateTime.UtcNow);
                         LFJournal journal = Connection.Repository.CreateJournal();
-                        journal.CreateJournal((ISupportJournals)entity);
+                        journal.CreateJournal(entity);
 
                         //create entry
                         string schema = BusinessProcessMessage.CreateJournalSchema("application/x-wf-status-change", "Workflow 9.0");

@@ -309,7 +309,7 @@ namespace Obnevio.Workflow.ComponentModel
         protected void RefreshRootSummary()
         {
             IActivityProxyEx root = this.RootActivity;
-            if (root != null && root != (IActivityProxyEx)this)
+            if (root != null && root != this)
                 root.Description.RefreshSummary();
         }
 
@@ -426,7 +426,7 @@ namespace Obnevio.Workflow.ComponentModel
                 return name;
             HashSet<string> used = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             foreach (IActivityProxyEx activity in wf.GetAllActivities())
-                if (activity != (IActivityProxyEx)this)
+                if (activity != this)
                     used.Add(activity.SafeName);
             string candidate = name;
             for (int i = 1; used.Contains(candidate); i++)

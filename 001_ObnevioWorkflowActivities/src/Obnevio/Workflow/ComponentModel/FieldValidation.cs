@@ -182,7 +182,7 @@ namespace Obnevio.Workflow.ComponentModel
                             }
                         }
                         //check precision
-                        if (nDecimalPoint > MaxDecimalDigits || Math.Abs(doubleValue) > (decimal)9999999999999)
+                        if (nDecimalPoint > MaxDecimalDigits || Math.Abs(doubleValue) > 9999999999999)
                         {
                             error = WER.GetValidationError(WER.DecimalFormatOutOfRange);
                         }

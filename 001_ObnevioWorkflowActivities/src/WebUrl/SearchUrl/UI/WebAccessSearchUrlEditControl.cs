@@ -174,7 +174,7 @@ namespace Obnevio.Workflow.Activities.WebUrl.SearchUrl.UI
 
         foreach (var record in RecordList.Records)
         {
-          existingItems.Add((ITokenProxyOptions)(SearchUrlProxyOptions)record.Tag);
+          existingItems.Add((SearchUrlProxyOptions)record.Tag);
         }
 
         // We will have to add existing tokens from the activity to the menu

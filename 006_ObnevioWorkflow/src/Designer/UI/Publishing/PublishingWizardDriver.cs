@@ -642,7 +642,7 @@ namespace Obnevio.Workflow.Designer.UI.Publishing
                 // Both buttons stay disabled while the rule is sent from a thread-pool thread.
                 wizard.WizardControl.NextEnabled = false;
                 wizard.WizardControl.BackEnabled = false;
-                System.Threading.ThreadPool.QueueUserWorkItem(PublishRule, (StartingRule)this.startingRuleToPublish);
+                System.Threading.ThreadPool.QueueUserWorkItem(PublishRule, this.startingRuleToPublish);
             }
         }
 
@@ -681,7 +681,7 @@ namespace Obnevio.Workflow.Designer.UI.Publishing
             {
                 // The failure is wrapped with the rule-publishing message before being reported to
                 // the wizard.
-                Exception inner = WER.NewInvalidOperationException((int)WFErr.PublishRule, e);
+                Exception inner = WER.NewInvalidOperationException(WFErr.PublishRule, e);
                 wizard.NotifyConditionPublishFinished(false, inner);
             }
         }
@@ -704,7 +704,7 @@ namespace Obnevio.Workflow.Designer.UI.Publishing
                 // wizard is told it failed, with no error.
                 if (ValidateCurrentWorkflow())
                 {
-                    System.Threading.ThreadPool.QueueUserWorkItem(PublishWorkflowThreaded, (PublishedWorkflow)publishedWorkflow);
+                    System.Threading.ThreadPool.QueueUserWorkItem(PublishWorkflowThreaded, publishedWorkflow);
                 }
                 else
                 {
@@ -738,7 +738,7 @@ namespace Obnevio.Workflow.Designer.UI.Publishing
             }
             catch (Exception e)
             {
-                Exception inner = WER.NewInvalidOperationException((int)WFErr.PublishWorkflow, e);
+                Exception inner = WER.NewInvalidOperationException(WFErr.PublishWorkflow, e);
                 wizard.Invoke(new Action<bool, Exception>(wizard.NotifyWorkflowPublishFinished), new object[] { false, inner });
             }
         }

@@ -37,7 +37,7 @@ namespace Obnevio.Connection.Configuration
         public string Server
         {
             get { return this["server"] as string; }
-            set { this["server"] = value as string; }
+            set { this["server"] = value; }
         }
 
         /// <summary>
@@ -47,7 +47,7 @@ namespace Obnevio.Connection.Configuration
         public string Repository
         {
             get { return this["repository"] as string; }
-            set { this["repository"] = value as string; }
+            set { this["repository"] = value; }
         }
 
         /// <summary>
@@ -59,7 +59,7 @@ namespace Obnevio.Connection.Configuration
             // The attribute is spelled "uer" in the config file. Renaming it would orphan user
             // names that are already saved.
             get { return this["uer"] as string; }
-            set { this["uer"] = value as string; }
+            set { this["uer"] = value; }
         }
 
         /// <summary>
@@ -69,7 +69,7 @@ namespace Obnevio.Connection.Configuration
         public string Password
         {
             get { return this["password"] as string; }
-            set { this["password"] = value as string; }
+            set { this["password"] = value; }
         }
 
         #region IObjectWithKey Members

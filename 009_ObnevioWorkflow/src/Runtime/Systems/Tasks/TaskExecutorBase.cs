@@ -72,7 +72,7 @@ namespace Obnevio.Workflow.Runtime.Systems.Tasks
 
         public IResult Execute(object options, SubsystemContextBase statusContext)
         {
-            return (IResult)this.Execute((T)options, (TaskExecutorContext)statusContext);
+            return this.Execute((T)options, (TaskExecutorContext)statusContext);
         }
 
         protected abstract ITaskResult Execute(T options, TaskExecutorContext status);

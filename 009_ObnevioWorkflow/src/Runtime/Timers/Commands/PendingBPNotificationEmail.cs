@@ -92,11 +92,11 @@ namespace Obnevio.Workflow.Runtime.Timers.Commands
 
                 // Each count appears only when it is above zero and its server option is on; the
                 // option value is cast to bool.
-                if (OverDueCount > 0 && (bool)optionSystem.GetServerOption((Obnevio.Workflow.ComponentModel.WorkflowServerOptionType)Obnevio.Workflow.ComponentModel.WorkflowServerOptionType.ShowOverdueCountInNotificationSubject))
+                if (OverDueCount > 0 && (bool)optionSystem.GetServerOption(Obnevio.Workflow.ComponentModel.WorkflowServerOptionType.ShowOverdueCountInNotificationSubject))
                 {
                     subOptionsList.Add($"{OverDueCount} {CommonWorkflowStrings.Overdue.ToLowerInvariant()}");
                 }
-                if (AtRiskCount > 0 && (bool)optionSystem.GetServerOption((Obnevio.Workflow.ComponentModel.WorkflowServerOptionType)Obnevio.Workflow.ComponentModel.WorkflowServerOptionType.ShowAtRiskCountInNotificationSubject))
+                if (AtRiskCount > 0 && (bool)optionSystem.GetServerOption(Obnevio.Workflow.ComponentModel.WorkflowServerOptionType.ShowAtRiskCountInNotificationSubject))
                 {
                     subOptionsList.Add($"{AtRiskCount} {CommonWorkflowStrings.AtRisk.ToLowerInvariant()}");
                 }

@@ -210,7 +210,7 @@ namespace Obnevio.Project.Script.UI
             scripts.ErrorList = this.CreateErrorList();
             scripts.FindReplace = this.CreateFindReplaceManager();
             form.Items.Add((IBackendItem)explorer);
-            form.Items.Add((IBackendItem)scripts.ErrorList);
+            form.Items.Add(scripts.ErrorList);
             form.Items.Add(scripts.FindReplace.ResultsControl);
             this.OnFormConstructed(form, manager);
 
@@ -240,7 +240,7 @@ namespace Obnevio.Project.Script.UI
             IBackendItem explorer = (IBackendItem)scripts.ProjectExplorer;
             form.SetDockedSize(explorer, new Size(220, 220));
             form.DockTo(explorer, null, form.RightToLeft == RightToLeft.Yes ? DockLocation.Fill_Right : DockLocation.Fill_Left);
-            IBackendItem errorList = (IBackendItem)scripts.ErrorList;
+            IBackendItem errorList = scripts.ErrorList;
             form.SetDockedSize(errorList, new Size(200, 160));
             form.DockTo(errorList, null, DockLocation.Fill_Bottom);
             form.DockTo(scripts.FindReplace.ResultsControl, errorList, DockLocation.Fill_Tab);

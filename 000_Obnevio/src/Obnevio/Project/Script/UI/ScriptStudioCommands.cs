@@ -170,7 +170,7 @@ namespace Obnevio.Project.Script.UI
             switch (id)
             {
                 case "Scripting.View.ProjectExplorer": return (IBackendItem)scripts.ProjectExplorer;
-                case "Scripting.View.ErrorList": return (IBackendItem)scripts.ErrorList;
+                case "Scripting.View.ErrorList": return scripts.ErrorList;
                 case "Scripting.View.FindResults": return scripts.FindReplace.ResultsControl;
                 default: return null;
             }
@@ -219,7 +219,7 @@ namespace Obnevio.Project.Script.UI
         {
             CompilerResults results = this.Build(this.CurrentProject);
             if (results != null && results.Errors.HasErrors)
-                ScriptManager.Instance.Form.Activate((IBackendItem)ScriptManager.Instance.ErrorList);
+                ScriptManager.Instance.Form.Activate(ScriptManager.Instance.ErrorList);
         }
 
         protected virtual void RunScript(IScriptDocument document, Type returnType, ScriptParameter[] parameters)

@@ -46,7 +46,7 @@ namespace Obnevio.Workflow.UI.DropZones
                 // Height (H - imageH)/2 rounds down here, and the lower part rounds up. For H=41
                 // and imageH=20 that gives 10 and 11, which add up to 21.
                 g.FillRectangle(CanvasTheme.ActivityDropZoneLineBrush, centerx, myBounds.Top, lineWidth, (myBounds.Height - middleImageBounds.Height) / 2);
-                g.FillRectangle(CanvasTheme.ActivityDropZoneLineBrush, centerx, myBounds.Top + (myBounds.Height - middleImageBounds.Height) / 2 + middleImageBounds.Height, lineWidth, (int)Math.Ceiling(((double)(myBounds.Height - middleImageBounds.Height)) / 2.0));
+                g.FillRectangle(CanvasTheme.ActivityDropZoneLineBrush, centerx, myBounds.Top + (myBounds.Height - middleImageBounds.Height) / 2 + middleImageBounds.Height, lineWidth, (int)Math.Ceiling((myBounds.Height - middleImageBounds.Height) / 2.0));
                 return;
             }
             int spaceAboveChildren = Target.LayoutConstants["SpaceAboveChildren"];

@@ -88,7 +88,7 @@ namespace Obnevio.Workflow.ComponentModel.PDF.Field
          internal void FillData( AcroFields acroFields, string fieldName )
             {
             AcroFields.Item item = acroFields.GetFieldItem( fieldName );
-            PdfDictionary dict = (PdfDictionary)item.Values[0];
+            PdfDictionary dict = item.Values[0];
 
             PdfObject ro = dict.Get( PdfName.As );
             if ( ro != null && ro.IsName() )

@@ -64,7 +64,7 @@ namespace Obnevio.Workflow.ComponentModel.PDF.Field
 
                foreach ( var entry in form.Fields )
                   {
-                  string name = (string)entry.Key;
+                  string name = entry.Key;
 
                   PDFFieldType type = PDFFieldTypeConverter.ToWorkflowType( form.GetFieldType( name ) );
 
@@ -72,7 +72,7 @@ namespace Obnevio.Workflow.ComponentModel.PDF.Field
                   // for which the factory returns null.
                   if ( !escapedTypes.Contains( type ) )
                      {
-                     PDFField field = PDFFieldFactory.CreatePDFField( name, form, (AcroFields.Item)entry.Value );
+                     PDFField field = PDFFieldFactory.CreatePDFField( name, form, entry.Value);
 
                      if ( field != null )
                         {

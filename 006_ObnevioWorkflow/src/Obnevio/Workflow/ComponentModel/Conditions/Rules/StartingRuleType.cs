@@ -11,9 +11,9 @@ namespace Obnevio.Workflow.ComponentModel.Conditions.Rules
     public enum StartingRuleType
     {
         Unknown = 0,
-        BusinessProcess = (int)WorkflowStartType.User,
-        StartWorkflowCondition = (int)WorkflowStartType.EventedActivity,
-        StartWorkflowSchedule = (int)WorkflowStartType.Scheduled,
+        BusinessProcess = WorkflowStartType.User,
+        StartWorkflowCondition = WorkflowStartType.EventedActivity,
+        StartWorkflowSchedule = WorkflowStartType.Scheduled,
         Condition = StartWorkflowCondition,
         Schedule = StartWorkflowSchedule,
     }
