@@ -349,12 +349,12 @@ namespace Obnevio.Workflow.Activities.Exchange
         /// <returns>Bool of the field.</returns>
         public bool GetFieldValueAsBool(ExchangeItemField @field)
         {
-            bool num;
+            bool value;
             // Anything other than "true" or "false", ignoring case, yields false, same as an unset
             // field.
-            if (bool.TryParse(GetFieldValueOrNull(field) ?? string.Empty, out num))
+            if (bool.TryParse(GetFieldValueOrNull(field) ?? string.Empty, out value))
             {
-                return num;
+                return value;
             }
             return false;
         }

@@ -150,8 +150,8 @@ namespace Obnevio.Connection.Lfso.LFSO83
         /// </summary>
         public void PopulateAttributeDictionary(IDictionary<string, string> attributes)
         {
-            int num = this.AttributeCount;
-            for (int i = 1; i <= num; i++)
+            int attributeCount = this.AttributeCount;
+            for (int i = 1; i <= attributeCount; i++)
             {
                 string attributeName = LFSO.get_AttributeName(i);
                 attributes[attributeName] = LFSO.get_Attribute(attributeName);
