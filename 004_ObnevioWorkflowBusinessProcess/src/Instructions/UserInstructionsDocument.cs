@@ -53,6 +53,7 @@ namespace Obnevio.Workflow.BusinessProcess.Instructions
             StepInstructions item = new StepInstructions();
             item.StepId = stepId;
             item.StepName = stepName;
+            item.Text = message;
             List<StepParticipant> participantList = new List<StepParticipant>();
 
             if (participants != null)
