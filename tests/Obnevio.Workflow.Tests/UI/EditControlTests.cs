@@ -8,6 +8,8 @@ using Obnevio.UI.Properties;
 using Obnevio.Workflow.Activities.AssignTemplate;
 using Obnevio.Workflow.Activities.BusinessProcess;
 using Obnevio.Workflow.Activities.DeleteEntry;
+using Obnevio.Workflow.Activities.DocumentEditing;
+using Obnevio.Workflow.Activities.DocumentEditing.UI;
 using Obnevio.Workflow.Activities.ScheduleOcr;
 using Obnevio.Workflow.Activities.Sequence;
 using Obnevio.Workflow.UI;
@@ -108,6 +110,20 @@ namespace Obnevio.Workflow.Tests.UI
 
                 Assert.True(step.DueDate.Enabled);
                 Assert.Equal("3", step.DueDate.DueDate.Days);
+            }
+        }
+
+        // The Word document step's dialog for one modification opens a data merge item that holds no merge items on its
+        // data panel, and gives it back with its table and no merge items.
+        [Fact]
+        public void ADataMergeWithoutMergeItemsOpensInTheWordStepsModificationDialog()
+        {
+            MailMergeOptions merge = new MailMergeOptions { ItemType = ManipulationItemType.RegionMerge, TableName = "Orders", SimpleMergeItems = null };
+            using (ConfigureModificationsDialog dialog = new ConfigureModificationsDialog(new ManipulateWordDocumentActivityProxy(), merge))
+            {
+                MailMergeOptions result = (MailMergeOptions)dialog.GetResult();
+                Assert.Equal("Orders", result.TableName);
+                Assert.Empty(result.SimpleMergeItems);
             }
         }
 

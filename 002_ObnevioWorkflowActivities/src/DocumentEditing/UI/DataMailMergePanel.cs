@@ -128,9 +128,11 @@ namespace Obnevio.Workflow.Activities.DocumentEditing.UI
 
                 foreach (Display<DataToken> column in this.uxValueColumn.Items)
                 {
-                    if (value != null)
-                        activityColumnLookupByColumnName[column.Value.ColumnName] = column;
+                    activityColumnLookupByColumnName[column.Value.ColumnName] = column;
                 }
+
+                if (value == null)
+                    return;
 
                 foreach (SimpleMergeItem item in value)
                 {
