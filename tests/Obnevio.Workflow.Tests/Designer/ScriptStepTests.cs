@@ -177,6 +177,36 @@ namespace Obnevio.Workflow.Tests.Designer
             }
         }
 
+        // A script file imported into the step's folder takes the folder's namespace, also when its namespace line is
+        // the file's last line.
+        [Fact]
+        public void AnImportedScriptTakesTheFoldersNamespace()
+        {
+            WFSettings.Current = WFSettings.Current ?? new WFSettings();
+            var root = new LfSequentialWorkflowProxy { DisplayName = "Orders" };
+            var workflow = new SequentialWorkflowCanvas(root);
+            var step = new ScriptingActivityProxy { DisplayName = "Check order" };
+            root.AddChild(step);
+            string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".cs");
+            File.WriteAllText(file, "using System;\nnamespace Imported { public class Extra { } }");
+            using (var projects = new ScriptStudioProjectManager())
+            using (var editor = new WFScriptEditor(step))
+            {
+                IScriptProject project = root.ScriptProjects[step.Language];
+                projects.AddItem(null, project, -1);
+                projects.AddItem(project, step.CurrentScriptFolder, -1);
+                editor.Initialize(projects);
+                editor.Show();
+
+                IScriptDocument imported = ((ScriptStudioDocumentManager)ScriptManager.Instance.DocumentManager).Import(step.CurrentScriptFolder,
+                    new ScriptTemplate(step.CurrentScriptFolder.Documents.First().GetType()), file);
+
+                Assert.Equal("using System;\nnamespace WorkflowActivity.Scripting." + step.SafeName + " { public class Extra { } }", imported.Code);
+                projects.RemoveItem(step.CurrentScriptFolder);
+            }
+            File.Delete(file);
+        }
+
         // The designer's script editor for a step (what the step's edit control opens): it shows the script asked for, builds
         // the scripts when it closes and keeps what was open for the next time.
         [Fact]

@@ -108,10 +108,9 @@ namespace Obnevio.Workflow.Designer.Scripting
                 if (namespaceIndex >= 0)
                 {
                     namespaceIndex += namespaceString.Length;
-                    // Takes the rest of the namespace line including its newline. This assumes the
-                    // line ends with Environment.NewLine; with any other ending IndexOf gives -1
-                    // and Substring throws.
-                    string suffix = options.Code.Substring(namespaceIndex, options.Code.IndexOf(System.Environment.NewLine, namespaceIndex) - namespaceIndex + System.Environment.NewLine.Length);
+                    // Takes the rest of the code after the keyword, so the namespace line may end
+                    // with any line break, or be the last line.
+                    string suffix = options.Code.Substring(namespaceIndex);
 
                     // For "WorkflowActivity.Scripting.Common\r\n" the word ends at the first
                     // whitespace after it, so only the namespace name is kept.
