@@ -668,7 +668,8 @@ namespace Obnevio.Workflow.Actions
         /// <summary>
         /// Starts one instance per entry listed in the folder, following a shortcut to its target
         /// first. It returns false only when the entry is not a folder, so the caller then runs on
-        /// the entry itself. An empty folder shows a warning and counts as handled.
+        /// the entry itself. An empty folder shows a warning and counts as handled. It throws when
+        /// the server reports an error for an entry's start.
         /// </summary>
         private bool RunWorkflowOnFolderContents(RunWorkflowOptions options, PublishedWorkflow workflow, Initiator initiator, StartingEntry startingEntry)
         {
@@ -735,6 +736,10 @@ namespace Obnevio.Workflow.Actions
                             // set before each start. Otherwise every item would reuse one id.
                             workflowCreationOptions.WorkflowInstanceId = Guid.NewGuid();
                             Obnevio.Workflow.ComponentModel.DataContracts.StartWorkflowResultData results = workflow.StartWorkflowDirectly(Obnevio.Workflow.Designer.Resources.RunWorkflowRuleName, newStartingEntry, initiator, workflowCreationOptions, options.Parameters);
+                            if (!string.IsNullOrEmpty(results.ErrorMessage))
+                            {
+                                throw new Exception(results.ErrorMessage);
+                            }
                             instanceIds.Add(results.InstanceId);
                             startingEntries.Add(newStartingEntry);
                         }
