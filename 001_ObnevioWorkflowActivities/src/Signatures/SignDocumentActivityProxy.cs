@@ -436,8 +436,8 @@ namespace Obnevio.Workflow.Activities.Signatures
                     }
                     else
                     {
-                        // Reached also when no image is requested, so a missing attachment is
-                        // reported even with IncludeImage off.
+                        // Reached also when no image is requested, so an attachment without an id
+                        // is reported even with IncludeImage off; a missing one only when requested.
                         WorkflowAttachmentFile attachment = this.Attachment;
                         // An attachment that exists by name but has no positive repository id is
                         // reported as not found.
@@ -445,7 +445,7 @@ namespace Obnevio.Workflow.Activities.Signatures
                         {
                             collection.AddError(WER.FormatErrorMessage((int)WMillNativeMethods.RepositoryAccessCodes.EFM_E_ATTACHMENT_ID_NOT_FOUND, attachment.Name));
                         }
-                        else if (attachment == null)
+                        else if (attachment == null && this.CertificateOptions.IncludeImage)
                         {
                             collection.AddError(ActivityWarnings.Validation_SignDocumentImageRequired, 1);
                         }

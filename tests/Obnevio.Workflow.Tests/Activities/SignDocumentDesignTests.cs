@@ -33,5 +33,22 @@ namespace Obnevio.Workflow.Tests.Activities
             Assert.DoesNotContain("CertificateOptions: " + ActivityWarnings.Validation_SignDocumentImageRequired, errors);
             Assert.Contains("TargetProperties: " + ActivityWarnings.SignaturesRequired, errors);
         }
+
+        // Signing with a certificate and no image asked for needs no image.
+        [Fact]
+        public void NoImageIsRequiredWhenNoneIsIncluded()
+        {
+            SignDocumentActivityProxy step = new SignDocumentActivityProxy { DisplayName = "Sign" };
+            Obnevio.Workflow.Activities.Proxies.LfSequentialWorkflowProxy designed = new Obnevio.Workflow.Activities.Proxies.LfSequentialWorkflowProxy { DisplayName = "Contracts" };
+            designed.AddChild(step);
+            new SequentialWorkflowCanvas(designed);
+            X509CertificateReference certificate = new X509CertificateReference { Name = "Signer" };
+            designed.GetCertificates(true).Add(certificate);
+
+            step.CertificateOptions = new CertificateOptions(certificate.InternalId, false, null, false, null);
+            step.RefreshPropertyValidationErrors(SignDocumentActivityProxy.CertificateOptionsPropertyName);
+
+            Assert.DoesNotContain(step.ValidationErrors, e => e.PropertyName == SignDocumentActivityProxy.CertificateOptionsPropertyName);
+        }
     }
 }
