@@ -11,8 +11,8 @@ namespace Obnevio.Workflow.Activities.RetrieveFieldValue
 #pragma warning disable CA1502
         protected override void OnExecute(List<object> results)
         {
-            // The cast can give null when the entry does not take a template, and the
-            // PreloadFields call below assumes that it does.
+            // The cast gives null when the entry does not take a template; such an entry has no
+            // template name and no fields.
             using (ILFEntry entry = GetEntryById(Options.Entry.Id, true))
             {
                 ILFHasTemplate hasTemplate = entry as ILFHasTemplate;
@@ -28,11 +28,14 @@ namespace Obnevio.Workflow.Activities.RetrieveFieldValue
 
                 RetrieveFieldValueTaskResult result = new RetrieveFieldValueTaskResult();
 
-                string retrievedTemplateName;
-                List<RetrieveFieldValueData> retrievedFieldValueData;
-                using (LFFieldData fieldData = hasTemplate.PreloadFields())
+                string retrievedTemplateName = string.Empty;
+                List<RetrieveFieldValueData> retrievedFieldValueData = new List<RetrieveFieldValueData>();
+                if (hasTemplate != null)
                 {
-                    retrievedFieldValueData = RetrieveFieldData(fieldData, fieldNames, out retrievedTemplateName);
+                    using (LFFieldData fieldData = hasTemplate.PreloadFields())
+                    {
+                        retrievedFieldValueData = RetrieveFieldData(fieldData, fieldNames, out retrievedTemplateName);
+                    }
                 }
 
 

@@ -56,6 +56,40 @@ namespace Obnevio.Workflow.Tests.Activities
                 Assert.True(connection.Repository.GetEntryByPath("\\Cases\\Invoice 7").IsShortcut);
         }
 
+        // A shortcut found without resolving it has no template: the fields asked for come back empty and the entry is found.
+        [Fact]
+        public void FieldsOfAShortcutFoundUnresolvedAreEmpty()
+        {
+            string name = "FindShortcut" + Guid.NewGuid().ToString("N");
+            Server.Open("localhost").CreateRepository(name, "admin", "secret");
+            ConnectionProfile profile = new ConnectionProfile("find", "localhost", name, "admin", "secret");
+            using (LFConnection connection = LFConnection.OpenConnection(profile.ToConnectionInfo(), LfsoVersion.Lfso90))
+            {
+                LFDatabase db = connection.Repository;
+                ILFDocument invoice = (ILFDocument)db.CreateNewEntry(LFEntryType.Document);
+                invoice.Create("Invoice 7", db.RootFolder, null, false);
+                ((ILFShortcut)db.CreateNewEntry(LFEntryType.Shortcut)).Create("To Invoice 7", db.RootFolder, invoice, false);
+            }
+
+            TaskDatabaseSubsystem tasks = new TaskDatabaseSubsystem();
+            tasks.Create("workflowTasks");
+            using (Runtime.Server server = new Runtime.Server(tasks))
+            {
+                ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = name, Type = WorkflowExternalObjectType.ConnectionProfile, Value = profile.ToXML() }, true);
+                WorkflowConnectionProfile link = new WorkflowConnectionProfile { Id = 1, Name = name };
+                SequentialWorkflow workflow = new SequentialWorkflow { Name = "Workflow" };
+                workflow.SetValue(WorkflowConnectionProfileCollection.ProfileCollectionProperty, new WorkflowConnectionProfileCollection { link });
+                FindEntryOptions find = new FindEntryOptions();
+                find.SearchInformation.FindById = false;
+                find.SearchInformation.Path = "\\To Invoice 7";
+                find.FieldOptions.Fields.Add(new Obnevio.Workflow.Activities.RetrieveFieldValue.FieldNameInformation("Amount", null, Obnevio.ComponentModel.FieldType.String));
+                workflow.Activities.Add(new FindEntryTaskActivity { Name = "Find", ProfileId = link.ProfileId, Options = find });
+                workflow.Activities.Add(new FindEntryProbe { Name = "Probe" });
+                Assert.IsType<WorkflowCompletedEventArgs>(server.Run(server.Publish(name, workflow)));
+            }
+            Assert.Equal("True|", FindEntryProbe.Seen);
+        }
+
         // Find entries lists a folder's children through the search service; the filter keeps the documents only,
         // and the count token the next step reads counts what the listing holds.
         [Fact]
@@ -101,6 +135,17 @@ namespace Obnevio.Workflow.Tests.Activities
                 ConnectionInfo.DefaultLFSOVersion = version;
             }
             Assert.Equal("2", FindEntriesProbe.Seen);
+        }
+    }
+
+    public class FindEntryProbe : System.Workflow.ComponentModel.Activity
+    {
+        public static string Seen;
+
+        protected override ActivityExecutionStatus Execute(ActivityExecutionContext context)
+        {
+            Seen = ActivityUtils.GetTokenService(context).ResolveTokens(this, "%(Find_Entry Found)|%(Find_Amount)");
+            return ActivityExecutionStatus.Closed;
         }
     }
 

@@ -108,8 +108,8 @@ namespace Obnevio.Workflow.Activities.FindEntry.Runtime
                         }
                     }
                     if (Options.FieldOptions != null && Options.FieldOptions.Count > 0)                     {
-                        // The as-cast yields null for an entry without a template, so requesting
-                        // fields on such an entry fails at PreloadFields.
+                        // The as-cast yields null for an entry without a template (a shortcut
+                        // not resolved), which has no template name and no fields.
                         ILFHasTemplate templateEntry = resultEntry as ILFHasTemplate;
                         HashSet<string> fields = new HashSet<string>();
                         foreach (FieldNameInformation fieldOption in Options.FieldOptions.Fields)
@@ -119,11 +119,14 @@ namespace Obnevio.Workflow.Activities.FindEntry.Runtime
                             fields.Add(fieldOption.Field.ToLowerInvariant());
                         }
 
-                        List<RetrieveFieldValueData> fieldData;
-                        String templateName;
-                        using (LFFieldData lffielddata = templateEntry.PreloadFields())
+                        List<RetrieveFieldValueData> fieldData = new List<RetrieveFieldValueData>();
+                        String templateName = string.Empty;
+                        if (templateEntry != null)
                         {
-                            fieldData = RetrieveFieldValueTaskModule.RetrieveFieldData(lffielddata, fields, out templateName);
+                            using (LFFieldData lffielddata = templateEntry.PreloadFields())
+                            {
+                                fieldData = RetrieveFieldValueTaskModule.RetrieveFieldData(lffielddata, fields, out templateName);
+                            }
                         }
                         result.TemplateName = templateName;
 
