@@ -4,10 +4,13 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using Obnevio.UI;
 using Obnevio.UI.Properties;
 using Obnevio.Workflow.Activities.AssignTemplate;
 using Obnevio.Workflow.Activities.BusinessProcess;
 using Obnevio.Workflow.Activities.DeleteEntry;
+using Obnevio.Workflow.Activities.Json;
+using Obnevio.Workflow.Activities.Json.UI;
 using Obnevio.Workflow.Activities.ScheduleOcr;
 using Obnevio.Workflow.Activities.Sequence;
 using Obnevio.Workflow.UI;
@@ -34,6 +37,43 @@ namespace Obnevio.Workflow.Tests.UI
                 Assert.True(delete.Options.PurgeEntry);
                 Assert.False(delete.Options.EmptyFoldersOnly);
             }
+        }
+
+        // The Read JSON step's expression dialog, opened on the second of three expressions: its token list offers the
+        // expressions before it as previous items, not those after it, and its own unchanged name is no duplicate.
+        [Fact]
+        public void ReadJsonDialogOffersOnlyTheExpressionsBeforeTheOneEdited()
+        {
+            ReadJsonActivityProxy step = new ReadJsonActivityProxy { DisplayName = "Order" };
+            step.Options = new System.Collections.Generic.List<JsonParsingOptions> { new JsonParsingOptions { Name = "First", JPathExpression = "$.a" }, new JsonParsingOptions { Name = "Second", JPathExpression = "$.b" }, new JsonParsingOptions { Name = "Third", JPathExpression = "$.c" } };
+            string[] offered = null;
+            bool canConfirm = false;
+            using (Form host = new Form())
+            using (PropertyEditPanelContainer pane = new PropertyEditPanelContainer())
+            using (System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer { Interval = 50 })
+            {
+                pane.SelectedObject = step;
+                host.Controls.Add(pane);
+                host.Show(); // a record is selected only in a list that shows
+                RecordList records = ((Control)pane.GetProperty("Options").EditControl).Controls.OfType<RecordList>().Single();
+                answer.Tick += (s, e) =>
+                {
+                    ReadJsonDialog dialog = Application.OpenForms.OfType<ReadJsonDialog>().FirstOrDefault();
+                    if (dialog == null)
+                        return;
+                    answer.Stop();
+                    ControlWithTokensMenu expression = (ControlWithTokensMenu)dialog.Controls.Find("uxJPathControlWithTokensMenu", true).Single();
+                    expression.TokenButton.PerformClick();
+                    offered = expression.Tokens.Single(t => t.Text == Obnevio.Workflow.Resources.PreviousItems).Children.Select(t => t.Text).ToArray();
+                    canConfirm = dialog.Controls.Find("uxOK", true).Single().Enabled;
+                    ((Button)dialog.Controls.Find("uxCancel", true).Single()).PerformClick();
+                };
+                answer.Start();
+                records.Controls.OfType<ListView>().Single().Items[1].Selected = true;
+                records.EditSelected();
+            }
+            Assert.Equal(new[] { "First" }, offered);
+            Assert.True(canConfirm);
         }
 
         // The assign-template step's template control refreshes its context (tokens, template list) when it is shown.

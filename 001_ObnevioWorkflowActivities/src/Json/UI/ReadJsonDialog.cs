@@ -15,8 +15,8 @@ namespace Obnevio.Workflow.Activities.Json.UI
     {
         private static string lastTestInput;
         /// <summary>
-        /// Items of the edited list other than the one being edited; the constructor removes the
-        /// edited item from the caller's list, so the list passed in is changed.
+        /// The item being edited; it stays in existingItems, where the duplicate-name check skips
+        /// it and the previous-item tokens stop at it.
         /// </summary>
         private readonly JsonParsingOptions item;
         private string nameError;
@@ -106,13 +106,6 @@ namespace Obnevio.Workflow.Activities.Json.UI
 
             uxJPathControlWithTokensMenu.SetProxyTokens(proxy);
             uxSurrogateToken.SetProxyTokens(proxy);
-
-            // Taking the edited item out of the list keeps the duplicate-name check from flagging
-            // its own unchanged name.
-            if (this.item != null && this.existingItems != null && this.existingItems.Contains(this.item))
-            {
-                this.existingItems.Remove(this.item);
-            }
 
             if (this.item != null)
             {
@@ -328,7 +321,7 @@ namespace Obnevio.Workflow.Activities.Json.UI
                 NameError = ActivityWarnings.Token_NoName;
             }
             else if (existingItems != null && existingItems.Count > 0
-                && existingItems.Any(a => a.Name == name))
+                && existingItems.Any(a => a != item && a.Name == name))
             {
                 NameError = string.Format(ActivityWarnings.ReadJson_ExpressionNameExists, name);
             }
