@@ -263,7 +263,7 @@ namespace Obnevio.Workflow.Activities.Email
 		{
 			base.Publish(publisher);
 
-			// With attachments, the published steps run in this order: one download step per file
+			// With attachments, the published steps run in this order: one download step per entry
 			// attachment, an optional zip, the send, then deletion of the temporary folders. Each
 			// later step reads the folder the earlier one filled.
 			if ((Email != null) && (Email.Attachments.ExportedEntries.Count > 0))
@@ -283,13 +283,13 @@ namespace Obnevio.Workflow.Activities.Email
 
 				//Set up the file attachments
 				int count = 0;
-				// count advances only for File attachments, so the download steps and volume files
-				// are numbered 0, 1, 2 across file attachments alone, even when other kinds are
-				// mixed in.
+				// count advances only for Entry attachments, so the download steps and volume files
+				// are numbered 0, 1, 2 across entry attachments alone, even when files are
+				// mixed in; the send step adds the files itself.
 				foreach (ExportedEntryProxy attachment in Email.Attachments.ExportedEntries)
 				{
-					//if its a file attachment
-					if (attachment.TypeOfAttachment == AttachmentType.File)
+					//if its an entry attachment
+					if (attachment.TypeOfAttachment == AttachmentType.Entry)
 					{
 						//set up the download entry section
 						EmailAttachmentPath path = PublishAttachment(publisher, attachment, exportPath, count++);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -9,9 +10,12 @@ using System.Workflow.ComponentModel;
 using System.Workflow.Runtime;
 using Obnevio.Serialization;
 using Obnevio.Workflow.Activities;
+using Obnevio.Workflow.Activities.DownloadEntry;
 using Obnevio.Workflow.Activities.Email;
+using Obnevio.Workflow.Activities.Web;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
+using Obnevio.Workflow.ComponentModel.Compiler;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.ComponentModel.Objects;
 using Obnevio.Workflow.Runtime;
@@ -77,6 +81,32 @@ namespace Obnevio.Workflow.Tests.Activities
             Assert.Contains("MAIL FROM:<workflow@localhost>", received);
             Assert.Contains("RCPT TO:<someone@localhost>", received);
             Assert.Contains("Subject: Report", received);
+        }
+
+        // An email step of the designer attaching the starting entry and a file (the result file of a web request): the entry
+        // is downloaded by a step of its own into the send step's attachments, the file goes into a file slot of the send step.
+        [Fact]
+        public void EntryAndFileAttachmentsArePublishedEachTheirWay()
+        {
+            Activity root = PublishMail(AttachmentType.Entry, AttachmentType.File);
+            Assert.NotNull(root.GetActivityByName("Notify_Entry_0"));
+            EmailActivity send = (EmailActivity)root.GetActivityByName("Notify_EmailWithAttachments");
+            Assert.Equal(new[] { EmailAttachmentType.Volume, EmailAttachmentType.File }, send.Attachments.Attachments.Select(a => a.AttachmentType).ToArray());
+        }
+
+        // A workflow of a web request and the email step Notify with attachments of these types (a file: the request's result
+        // file; an entry: the starting entry), published as the server's compiler does.
+        private static Activity PublishMail(params AttachmentType[] attachments)
+        {
+            HttpWebRequestActivityProxy fetch = new HttpWebRequestActivityProxy { DisplayName = "Fetch" };
+            Email email = Mail(null);
+            foreach (AttachmentType type in attachments)
+                email.Attachments.ExportedEntries.Add(new ExportedEntryProxy { TypeOfAttachment = type, Entry = type == AttachmentType.File ? new ActivityBindingProxy(fetch, "ResultFile") : null });
+            SequentialWorkflowActivityProxy designed = new SequentialWorkflowActivityProxy { DisplayName = "Mails" };
+            designed.AddChild(fetch);
+            designed.AddChild(new EmailSequenceProxy { DisplayName = "Notify", Email = email });
+            new SequentialWorkflowCanvas(designed);
+            return new ProxyPublisher().Publish(designed);
         }
 
         private static Email Mail(string serverReference)
