@@ -138,14 +138,12 @@ namespace Obnevio.Workflow.Activities.Email
                         if (attachment.Options != null && !string.IsNullOrWhiteSpace(attachment.Options.Name))
                             email.AttachmentName = attachment.Options.Name;
                         // Zip mode appends to the end; otherwise the entry is inserted at the
-                        // position of its export entry and the slot index skips an extra step, so
-                        // non-zipped files use every second slot.
+                        // position of its export entry.
                         if (Email.AdvancedOptions.UseZipFile)
                             attachments.Attachments.Add(email);
                         else
                         {
                             attachments.Attachments.Insert(attachmentIndex, email);
-                            straightFileIndex++;
                         }
                     }
                     // The position counts every exported entry, not just files, keeping inserted

@@ -94,6 +94,15 @@ namespace Obnevio.Workflow.Tests.Activities
             Assert.Equal(new[] { EmailAttachmentType.Volume, EmailAttachmentType.File }, send.Attachments.Attachments.Select(a => a.AttachmentType).ToArray());
         }
 
+        // Five file attachments take the first five of the send step's eight file slots.
+        [Fact]
+        public void FileAttachmentsArePublishedIntoTheFileSlotsInTurn()
+        {
+            EmailActivity send = (EmailActivity)PublishMail(Enumerable.Repeat(AttachmentType.File, 5).ToArray()).GetActivityByName("Notify_EmailWithAttachments");
+            Assert.Equal(new[] { "WorkflowFileData0", "WorkflowFileData1", "WorkflowFileData2", "WorkflowFileData3", "WorkflowFileData4" },
+                send.Attachments.Attachments.Select(a => a.FilePropertyName));
+        }
+
         // A workflow of a web request and the email step Notify with attachments of these types (a file: the request's result
         // file; an entry: the starting entry), published as the server's compiler does.
         private static Activity PublishMail(params AttachmentType[] attachments)
