@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Obnevio.Workflow;
 using System.Xml;
 using System.Globalization;
+using System.Runtime.Serialization;
 using Obnevio.ComponentModel;
 using Obnevio.Serialization;
 using System.Drawing;
@@ -17,6 +18,14 @@ namespace Obnevio.Workflow.Activities.Annotations
         public const string XmlElementName = "Properties";
         public const string XmlElementProperty = "Property";
         public const string XmlAttributeId = "Id";
+
+        public AnnotationProperties()
+        {
+        }
+
+        protected AnnotationProperties(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
 
         public string Text
         {

@@ -3,6 +3,7 @@ using System.IO;
 using System.Text;
 using System.Xml;
 using Obnevio.Serialization;
+using Obnevio.Workflow.Activities.Annotations;
 using Obnevio.Workflow.Activities.RecordsManagement;
 using Xunit;
 using static Obnevio.Workflow.Activities.RecordsManagement.RecordsManagementCutoffInstructionOptions;
@@ -86,6 +87,15 @@ namespace Obnevio.Workflow.Tests.Serialization
             Assert.Equal(3, XmlUtility.ReadNullableObject<CutoffInstructionInfo>(reader, null, null, "CutoffInstructionInfo").Id);
             reader.ReadEndElement();
             Assert.Throws<XmlException>(() => XmlUtility.ReadList<CutoffInstructionInfo>(Reader("<Other/>"), "Items", null, null));
+        }
+
+        // The annotation properties are [Serializable]; their binary form (BinarySerialize, as persisted values are) reads back.
+        [Fact]
+        public void AnnotationPropertiesReadBackFromTheirBinaryForm()
+        {
+            AnnotationProperties properties = new AnnotationProperties { Text = "Approved", Color = System.Drawing.Color.Red, Opacity = 100 };
+            using (MemoryStream stream = BinarySerialize.SerializeToCompressedMemoryStream(properties))
+                Assert.True(properties.Equals(stream.DeserializeCompressedMemoryStream<AnnotationProperties>()));
         }
     }
 }
