@@ -161,6 +161,7 @@ namespace Obnevio.Workflow.Activities.FindEntry.Runtime
             listingOptions.AddStandardColumn(LFColumnType.CreatorSID);
             listingOptions.AddStandardColumn(LFColumnType.EntryType);
             listingOptions.AddStandardColumn(LFColumnType.LinkTo);
+            listingOptions.AddStandardColumn(LFColumnType.LinkType);
 
             if (columnOptions != null && columnOptions.Count > 0)
             {
