@@ -4,6 +4,7 @@ using System.Text;
 using System.Xml;
 using Obnevio.Serialization;
 using Obnevio.Workflow.Activities.Annotations;
+using Obnevio.Workflow.Activities.FindEntry.Runtime;
 using Obnevio.Workflow.Activities.RecordsManagement;
 using Xunit;
 using static Obnevio.Workflow.Activities.RecordsManagement.RecordsManagementCutoffInstructionOptions;
@@ -87,6 +88,19 @@ namespace Obnevio.Workflow.Tests.Serialization
             Assert.Equal(3, XmlUtility.ReadNullableObject<CutoffInstructionInfo>(reader, null, null, "CutoffInstructionInfo").Id);
             reader.ReadEndElement();
             Assert.Throws<XmlException>(() => XmlUtility.ReadList<CutoffInstructionInfo>(Reader("<Other/>"), "Items", null, null));
+        }
+
+        // Search options with a plain query (the legacy layout: query, output path, shortcut choice) read back as written.
+        [Fact]
+        public void SearchOptionsOfAPlainQueryReadBack()
+        {
+            SearchTaskOptions written = new SearchTaskOptions { Query = "{LF:Name=\"Invoice*\"}", WorkflowPath = "Results\\Invoices", ResolveShortcuts = true };
+            SearchTaskOptions read = new SearchTaskOptions();
+            read.ReadXml(Reader(Write(w => written.WriteXml(w, null))), null, null);
+
+            Assert.Equal(written.Query, read.Query);
+            Assert.Equal(written.WorkflowPath, read.WorkflowPath);
+            Assert.True(read.ResolveShortcuts);
         }
 
         // The annotation properties are [Serializable]; their binary form (BinarySerialize, as persisted values are) reads back.

@@ -139,9 +139,9 @@ namespace Obnevio.Workflow.Activities.FindEntry.Runtime
                 else
                 {
                     // Read the remaining search options in legacy order.
-                    this.resolveShortcuts = reader.ReadElementContentAsBoolean();
-                    this.workflowPath = reader.ReadElementContentAsString();
                     this.query = reader.ReadElementContentAsString();
+                    this.workflowPath = reader.ReadElementContentAsString();
+                    this.resolveShortcuts = reader.ReadElementContentAsBoolean();
                     //Simplified query
                     this.QueryParams = null;
                 }
