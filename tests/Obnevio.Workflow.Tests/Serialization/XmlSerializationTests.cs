@@ -4,6 +4,7 @@ using System.Text;
 using System.Xml;
 using Obnevio.Serialization;
 using Obnevio.Workflow.Activities.Annotations;
+using Obnevio.Workflow.Activities.FindEntry;
 using Obnevio.Workflow.Activities.FindEntry.Runtime;
 using Obnevio.Workflow.Activities.RecordsManagement;
 using Xunit;
@@ -99,6 +100,19 @@ namespace Obnevio.Workflow.Tests.Serialization
             read.ReadXml(Reader(Write(w => written.WriteXml(w, null))), null, null);
 
             Assert.Equal(written.Query, read.Query);
+            Assert.Equal(written.WorkflowPath, read.WorkflowPath);
+            Assert.True(read.ResolveShortcuts);
+        }
+
+        // Search options of an advanced query read back its query and its shortcut choice, which the search reads.
+        [Fact]
+        public void SearchOptionsOfAnAdvancedQueryReadBack()
+        {
+            SearchTaskOptions written = new SearchTaskOptions { QueryParams = new AdvancedQuery("{LF:Name=\"Invoice*\"}", true), ResolveShortcuts = true, WorkflowPath = "Results\\Invoices" };
+            SearchTaskOptions read = new SearchTaskOptions();
+            read.ReadXml(Reader(Write(w => written.WriteXml(w, null))), null, null);
+
+            Assert.Equal("{LF:Name=\"Invoice*\"}", read.QueryParams.Query);
             Assert.Equal(written.WorkflowPath, read.WorkflowPath);
             Assert.True(read.ResolveShortcuts);
         }

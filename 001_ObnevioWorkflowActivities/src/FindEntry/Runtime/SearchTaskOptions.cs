@@ -129,11 +129,12 @@ namespace Obnevio.Workflow.Activities.FindEntry.Runtime
                 reader.Read();
                 this.Profile.ReadXml(reader, null, provider);
                 // An AdvancedQuery element marks the newer layout. In that layout,
-                // ResolveShortcuts is not read here and keeps its current value.
+                // ResolveShortcuts is taken from the advanced query, as Create sets it.
                 if (reader.Name == "AdvancedQuery")
                 {
                     this.QueryParams = new AdvancedQuery();
                     this.QueryParams.ReadXml(reader, null, provider);
+                    this.resolveShortcuts = this.QueryParams.ResolveShortcuts;
                     this.workflowPath = reader.ReadElementContentAsString();    // read WorkflowPath
                 }
                 else
