@@ -3,6 +3,9 @@ using System.IO;
 using System.Text;
 using System.Xml;
 using Obnevio.Serialization;
+using Obnevio.Workflow.Activities.Annotations;
+using Obnevio.Workflow.Activities.FindEntry;
+using Obnevio.Workflow.Activities.FindEntry.Runtime;
 using Obnevio.Workflow.Activities.RecordsManagement;
 using Xunit;
 using static Obnevio.Workflow.Activities.RecordsManagement.RecordsManagementCutoffInstructionOptions;
@@ -86,6 +89,41 @@ namespace Obnevio.Workflow.Tests.Serialization
             Assert.Equal(3, XmlUtility.ReadNullableObject<CutoffInstructionInfo>(reader, null, null, "CutoffInstructionInfo").Id);
             reader.ReadEndElement();
             Assert.Throws<XmlException>(() => XmlUtility.ReadList<CutoffInstructionInfo>(Reader("<Other/>"), "Items", null, null));
+        }
+
+        // Search options with a plain query (the legacy layout: query, output path, shortcut choice) read back as written.
+        [Fact]
+        public void SearchOptionsOfAPlainQueryReadBack()
+        {
+            SearchTaskOptions written = new SearchTaskOptions { Query = "{LF:Name=\"Invoice*\"}", WorkflowPath = "Results\\Invoices", ResolveShortcuts = true };
+            SearchTaskOptions read = new SearchTaskOptions();
+            read.ReadXml(Reader(Write(w => written.WriteXml(w, null))), null, null);
+
+            Assert.Equal(written.Query, read.Query);
+            Assert.Equal(written.WorkflowPath, read.WorkflowPath);
+            Assert.True(read.ResolveShortcuts);
+        }
+
+        // Search options of an advanced query read back its query and its shortcut choice, which the search reads.
+        [Fact]
+        public void SearchOptionsOfAnAdvancedQueryReadBack()
+        {
+            SearchTaskOptions written = new SearchTaskOptions { QueryParams = new AdvancedQuery("{LF:Name=\"Invoice*\"}", true), ResolveShortcuts = true, WorkflowPath = "Results\\Invoices" };
+            SearchTaskOptions read = new SearchTaskOptions();
+            read.ReadXml(Reader(Write(w => written.WriteXml(w, null))), null, null);
+
+            Assert.Equal("{LF:Name=\"Invoice*\"}", read.QueryParams.Query);
+            Assert.Equal(written.WorkflowPath, read.WorkflowPath);
+            Assert.True(read.ResolveShortcuts);
+        }
+
+        // The annotation properties are [Serializable]; their binary form (BinarySerialize, as persisted values are) reads back.
+        [Fact]
+        public void AnnotationPropertiesReadBackFromTheirBinaryForm()
+        {
+            AnnotationProperties properties = new AnnotationProperties { Text = "Approved", Color = System.Drawing.Color.Red, Opacity = 100 };
+            using (MemoryStream stream = BinarySerialize.SerializeToCompressedMemoryStream(properties))
+                Assert.True(properties.Equals(stream.DeserializeCompressedMemoryStream<AnnotationProperties>()));
         }
     }
 }
