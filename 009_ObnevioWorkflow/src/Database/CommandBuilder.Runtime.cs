@@ -111,7 +111,7 @@ namespace Obnevio.Workflow.Database
 
             public static void BuildGetConditionXmlCommand(DbCommand command)
             {
-                Text(command, "select condition from wait_condition where condition_id = @condition_id");
+                Text(command, "select condition, workflow_id from wait_condition where condition_id = @condition_id");
             }
 
             /// <summary>

@@ -56,9 +56,11 @@ namespace Obnevio.Workflow.Runtime
         /// <summary>
         /// Returns the first column of the first row, or null when the condition id matches
         /// nothing.
+        /// workflowId is the condition's workflow, 0 when nothing matches.
         /// </summary>
-        public string RetrieveConditionXml(long conditionId, bool systemCall = false)
+        public string RetrieveConditionXml(long conditionId, out int workflowId, bool systemCall = false)
         {
+            workflowId = 0;
             List<ComponentModel.DataContracts.SubscriberCondition> conditions = new List<ComponentModel.DataContracts.SubscriberCondition>();
 
             using (DbCommand q = connection.CreateCommand())
@@ -69,6 +71,7 @@ namespace Obnevio.Workflow.Runtime
                 {
                     if (reader.Read())
                     {
+                        workflowId = Database.CommandReader.GetReaderInt32(reader, 1);
                         return Database.CommandReader.GetReaderString(reader, 0);
                     }
                 }

@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Security.Principal;
+using System.Text;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.DataContracts;
 using Obnevio.Workflow.Connection;
@@ -11,7 +13,8 @@ using Xunit;
 namespace Obnevio.Workflow.Tests.WorkflowServer
 {
     // The server's security through the management API, for an account of this machine: its rights set (by the server's
-    // own account, as a call from this machine runs) and read back by its SID, in string and in binary form.
+    // own account, as a call from this machine runs) and read back by its SID, in string and in binary form; a download
+    // asked for a user without the right to view workflows holds none of theirs.
     public class SecurityInformationTests
     {
         [Fact]
@@ -50,6 +53,41 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                 finally
                 {
                     host.Close();
+                }
+            }
+        }
+
+        // A wait condition asked for by its id: the server's own account gets its condition, a user who may not view its workflow does not.
+        [Fact]
+        public void AConditionIsDownloadedOnlyForWhoMayViewItsWorkflow()
+        {
+            const string condition = "<Composite Conjunction=\"true\" Negated=\"false\"><Condition Operator=\"StartsWith\" Value=\"Pen\" Type=\"Name\" /></Composite>";
+            long conditionId;
+            using (var helper = new SubscriberConditionHelper())
+                conditionId = helper.Create(Guid.NewGuid(), 1, Guid.NewGuid(), condition, "Arrived", 5, SubscriberConditionType.Normal);
+            var wcf = new WcfSubsystem(new DefaultCommunicationFactory(), new CustomCommunicationFactory());
+            wcf.Create("wcfOperations");
+            using (new Server(wcf))
+            {
+                var registration = new WorkflowServerRegistration("localhost:19306");
+                var host = ManagementHost.Open(wcf, registration);
+                try
+                {
+                    using (var connection = new WorkflowConnection(WorkflowApplication.Default, registration, "Security test"))
+                    {
+                        connection.Connect();
+                        var data = new ItemData(KnownTransfer.SubscriberCondition);
+                        data.SetParameter("Id", conditionId);
+                        Assert.Equal(condition, Encoding.UTF8.GetString(connection.Transfer(data).Content));
+                        data.SetParameter("DelegatedUser", "nobody");
+                        Assert.Contains("has not been found", Assert.ThrowsAny<Exception>(() => connection.Transfer(data)).Message);
+                    }
+                }
+                finally
+                {
+                    host.Close();
+                    using (var helper = new SubscriberConditionHelper())
+                        helper.Remove(conditionId);
                 }
             }
         }

@@ -123,7 +123,12 @@ namespace Obnevio.Workflow.Operations.SubscriberCondition
                 string xml = String.Empty;
                 using (var helper = new SubscriberConditionHelper())
                 {
-                    xml = helper.RetrieveConditionXml(id.Value, false);
+                    int workflowId;
+                    xml = helper.RetrieveConditionXml(id.Value, out workflowId, false);
+                    if (!itemIsUDAC && !PermissionChecker.IsAuthorizedToViewWorkflow(workflowId, data))
+                    {
+                        xml = null;
+                    }
                 }
                 if (xml == null)
                 {
