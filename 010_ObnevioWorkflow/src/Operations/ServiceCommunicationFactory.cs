@@ -4,6 +4,7 @@ namespace Obnevio.Workflow.Operations
     using System.Collections.Generic;
     using System.Diagnostics;
     using System.IO;
+    using System.Linq;
     using System.Reflection;
     using System.Runtime.InteropServices;
     using System.Security.Principal;
@@ -259,7 +260,7 @@ namespace Obnevio.Workflow.Operations
         /// WorkflowId is required and zero counts as missing. With an instance Id the raw instance
         /// state is returned as a binary file; without one the list of instances for the workflow
         /// is returned. An unauthorized caller gets an empty download of the matching kind, not an
-        /// error.
+        /// error, and so does an instance Id of another workflow's instance.
         /// </summary>
         private ItemDownloadBase CreatePersistedInstanceDownload(ItemData data)
         {
@@ -282,7 +283,8 @@ namespace Obnevio.Workflow.Operations
                         throw WER.NewArgumentOutOfRangeException("Value", instanceId);
                     }
 
-                    if (!PermissionChecker.IsAuthorizedToViewWorkflow(workflowId.Value, data))
+                    if (!PermissionChecker.IsAuthorizedToViewWorkflow(workflowId.Value, data)
+                        || !helper.GetAllInstanceData(workflowId.Value).Any(instance => instance.InstanceId == id.ToString()))
                     {
                         return new BinaryFileDownload();
                     }

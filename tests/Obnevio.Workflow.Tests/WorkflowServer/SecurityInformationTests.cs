@@ -14,7 +14,8 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
 {
     // The server's security through the management API, for an account of this machine: its rights set (by the server's
     // own account, as a call from this machine runs) and read back by its SID, in string and in binary form; a download
-    // asked for a user without the right to view workflows holds none of theirs.
+    // asked for a user without the right to view workflows holds none of theirs, and one asked for a workflow holds
+    // nothing of another's.
     public class SecurityInformationTests
     {
         [Fact]
@@ -88,6 +89,43 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                     host.Close();
                     using (var helper = new SubscriberConditionHelper())
                         helper.Remove(conditionId);
+                }
+            }
+        }
+
+        // A persisted instance's state asked for with its own workflow is downloaded; asked for with another workflow, it is not.
+        [Fact]
+        public void AnInstanceStateIsDownloadedOnlyWithItsOwnWorkflow()
+        {
+            var wcf = new WcfSubsystem(new DefaultCommunicationFactory(), new CustomCommunicationFactory());
+            wcf.Create("wcfOperations");
+            using (Server server = new Server(wcf))
+            {
+                int viewed = server.Publish("Viewed" + DateTime.UtcNow.Ticks, FlakyModule.Workflow(0, 0));
+                int other = server.Publish("Other" + DateTime.UtcNow.Ticks, FlakyModule.Workflow(0, 0));
+                var state = new PersistWorkItem { InstanceId = Guid.NewGuid(), SerializedActivity = new byte[] { 1, 2, 3 }, Unlocked = true, ActivityVersion = "Version=1.0.1" };
+                new PersistenceDBHelper(true).InsertInstanceState(state, other);
+                var registration = new WorkflowServerRegistration("localhost:19307");
+                var host = ManagementHost.Open(wcf, registration);
+                try
+                {
+                    using (var connection = new WorkflowConnection(WorkflowApplication.Default, registration, "Security test"))
+                    {
+                        connection.Connect();
+                        var data = new ItemData(KnownTransfer.PersistedInstanceData);
+                        data.SetParameter("Value", state.InstanceId.ToString());
+                        data.SetParameter("WorkflowId", other);
+                        Assert.NotEmpty(connection.Transfer(data).Content);
+                        data.SetParameter("WorkflowId", viewed);
+                        Assert.Empty(connection.Transfer(data).Content);
+                    }
+                }
+                finally
+                {
+                    host.Close();
+                    // Saved as completed, the instance's state is deleted.
+                    state.Status = 1;
+                    new PersistenceDBHelper(true).InsertInstanceState(state, other);
                 }
             }
         }
