@@ -8,6 +8,7 @@ using System.Text;
 using System.Threading;
 using System.Workflow.ComponentModel;
 using System.Workflow.Runtime;
+using Obnevio.Connection.Lfso;
 using Obnevio.Serialization;
 using Obnevio.Workflow.Activities;
 using Obnevio.Workflow.Activities.DownloadEntry;
@@ -44,8 +45,11 @@ namespace Obnevio.Workflow.Tests.Activities
 
         public class IsolatedRun : MarshalByRefObject
         {
-            /// <summary>The lines the SMTP listener received from the designed email step, its server one of the workflow's.</summary>
-            public string[] SendDesignedMail()
+            /// <summary>
+            /// The lines the SMTP listener received from the designed email step, its server one of the workflow's; with an
+            /// electronic file given, the step attaches the starting entry, a document holding that file.
+            /// </summary>
+            public string[] SendDesignedMail(string edoc = null)
             {
                 TcpListener smtp = new TcpListener(IPAddress.Loopback, 0);
                 smtp.Start();
@@ -53,14 +57,30 @@ namespace Obnevio.Workflow.Tests.Activities
                 new Thread(() => Serve(smtp, received)) { IsBackground = true }.Start();
                 try
                 {
-                    using (DesignedRun run = new DesignedRun(19114))
+                    // The server makes each workflow's folder of files as its runtime starts (WorkflowFileSystem): the
+                    // download step's options and the entry it downloads for the send step are kept there.
+                    using (DesignedRun run = new DesignedRun(19114, new WorkflowFileSystem()))
                     {
                         EmailServerProperties properties = new EmailServerProperties { Name = run.Name, Host = "127.0.0.1", Port = ((IPEndPoint)smtp.LocalEndpoint).Port, FromAddress = "workflow@localhost" };
                         int id = ServerApplication.GetOptions().SetExternalObject(new ExternalObjectData { Name = run.Name, Type = WorkflowExternalObjectType.EmailServer, Value = properties.SaveXml() }, true);
                         EmailServerReference link = new EmailServerReference { Id = id, Name = run.Name };
-                        var designed = run.Design(new EmailSequenceProxy { DisplayName = "Notify", Email = Mail(link.InternalId) });
+                        Email email = Mail(link.InternalId);
+                        Obnevio.RepositoryServer.Entry invoice = null;
+                        if (edoc != null)
+                        {
+                            invoice = run.Repository.Create(null, run.Repository.Root, "Invoice 7", Obnevio.RepositoryServer.EntryKind.Document, false);
+                            using (run.Repository.Change())
+                            {
+                                invoice.ElectronicFile = Encoding.ASCII.GetBytes(edoc);
+                                invoice.Extension = "txt";
+                            }
+                            // No binding: the starting entry, its electronic file exported.
+                            email.Attachments.ExportedEntries.Add(new ExportedEntryProxy { TypeOfAttachment = AttachmentType.Entry, Type = LFEntryType.Document,
+                                Options = new ExportedEntryOptions { DocumentExportOption = DocumentExportStyle.ExportContents } });
+                        }
+                        var designed = run.Design(new EmailSequenceProxy { DisplayName = "Notify", Email = email });
                         designed.GetEmailServers(true).Add(link);
-                        run.Complete(designed, null);
+                        run.Complete(designed, invoice);
                     }
                 }
                 finally
@@ -81,6 +101,26 @@ namespace Obnevio.Workflow.Tests.Activities
             Assert.Contains("MAIL FROM:<workflow@localhost>", received);
             Assert.Contains("RCPT TO:<someone@localhost>", received);
             Assert.Contains("Subject: Report", received);
+        }
+
+        // The email step attaching the starting entry: its download step (the processor's run, in a process of its own that
+        // reaches the repository through the folder that the server's side names) puts the entry's electronic file among
+        // the send step's attachments.
+        [Fact]
+        public void DesignedEmailStepAttachesTheStartingEntry()
+        {
+            string repositories = Path.Combine(Path.GetTempPath(), "mail-repositories-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("OBNEVIO_REPOSITORY_ROOT", repositories);
+            try
+            {
+                string[] received = ManagementHost.InServerDomain<IsolatedRun>("Mail").SendDesignedMail("order 7");
+                Assert.Contains(Convert.ToBase64String(Encoding.ASCII.GetBytes("order 7")), received);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("OBNEVIO_REPOSITORY_ROOT", null);
+                try { Directory.Delete(repositories, true); } catch (IOException) { }
+            }
         }
 
         // An email step of the designer attaching the starting entry and a file (the result file of a web request): the entry
