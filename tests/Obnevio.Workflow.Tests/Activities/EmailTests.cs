@@ -18,6 +18,7 @@ using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.ComponentModel.AttachedProperties;
 using Obnevio.Workflow.ComponentModel.Compiler;
 using Obnevio.Workflow.ComponentModel.DataContracts;
+using Obnevio.Workflow.ComponentModel.IO;
 using Obnevio.Workflow.ComponentModel.Objects;
 using Obnevio.Workflow.Runtime;
 using Xunit;
@@ -90,6 +91,28 @@ namespace Obnevio.Workflow.Tests.Activities
                 lock (received)
                     return received.ToArray();
             }
+
+            /// <summary>
+            /// The files in the volume that a designed download step, its options as new (named by the entry's name token),
+            /// writes into its output folder (one of the instance's) of the starting entry, the document "Invoice 7" holding a text file.
+            /// </summary>
+            public string[] DownloadDesignedEntry()
+            {
+                using (DesignedRun run = new DesignedRun(19116, new WorkflowFileSystem()))
+                {
+                    Obnevio.RepositoryServer.Entry invoice = run.Repository.Create(null, run.Repository.Root, "Invoice 7", Obnevio.RepositoryServer.EntryKind.Document, false);
+                    using (run.Repository.Change())
+                    {
+                        invoice.ElectronicFile = Encoding.ASCII.GetBytes("order 7");
+                        invoice.Extension = "txt";
+                    }
+                    var download = new DownloadEntryActivityProxy { DisplayName = "Download", ProfileId = run.Profile.ProfileId, OutputPath = "Exports" };
+                    WorkflowCompletedEventArgs done = run.Complete(run.Design(download), invoice);
+                    string volume = WFPath.CreateAbsolutePath(ActivityUtils.GetWorkflowId(done.WorkflowDefinition), done.WorkflowInstance.InstanceId, @"Exports\" + WFVolumeBase.VolumeFileExtension);
+                    using (WFVolumeReader reader = WFVolume.OpenReader(volume, WFVolumePathType.Workflow))
+                        return reader.Select(file => file.Name + file.Extension).ToArray();
+                }
+            }
         }
 
         // The email step of the designer, published through the server (a sequence holding the send step it publishes,
@@ -115,6 +138,23 @@ namespace Obnevio.Workflow.Tests.Activities
             {
                 string[] received = ManagementHost.InServerDomain<IsolatedRun>("Mail").SendDesignedMail("order 7");
                 Assert.Contains(Convert.ToBase64String(Encoding.ASCII.GetBytes("order 7")), received);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("OBNEVIO_REPOSITORY_ROOT", null);
+                try { Directory.Delete(repositories, true); } catch (IOException) { }
+            }
+        }
+
+        // A download step as new names the exported file by the entry's name token: the processor gets the entry's name.
+        [Fact]
+        public void DesignedDownloadStepNamesTheFileAfterTheEntry()
+        {
+            string repositories = Path.Combine(Path.GetTempPath(), "download-repositories-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("OBNEVIO_REPOSITORY_ROOT", repositories);
+            try
+            {
+                Assert.Equal(new[] { "Invoice 7.lfe" }, ManagementHost.InServerDomain<IsolatedRun>("Mail").DownloadDesignedEntry());
             }
             finally
             {

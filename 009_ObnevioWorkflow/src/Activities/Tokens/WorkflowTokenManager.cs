@@ -108,13 +108,13 @@ namespace Obnevio.Workflow.Activities
         }
 
         /// <summary>
-        /// Puts the activity's token named by the resource, in the current and the invariant
-        /// language, into a map of custom tokens.
+        /// Puts the token named by the resource, in the current and the invariant language, into
+        /// a map of custom tokens under its plain name, as the texts that the map resolves name it.
         /// </summary>
         public static void SetLocalizedTokensToCustomTokenMap(Activity activity, ResourceManager resources, string resourceKey, object value, IDictionary<string, object> customTokenMap)
         {
             foreach (string name in LocalizedNames(resources, resourceKey))
-                customTokenMap[CommonWorkflowSR.Tokens.CreateActivityToken(activity.Name, name, false)] = value;
+                customTokenMap[name] = value;
         }
 
         public string ResolveTokens(string text)
