@@ -69,12 +69,7 @@ namespace Obnevio.Workflow.Tests.Activities
                         Obnevio.RepositoryServer.Entry invoice = null;
                         if (edoc != null)
                         {
-                            invoice = run.Repository.Create(null, run.Repository.Root, "Invoice 7", Obnevio.RepositoryServer.EntryKind.Document, false);
-                            using (run.Repository.Change())
-                            {
-                                invoice.ElectronicFile = Encoding.ASCII.GetBytes(edoc);
-                                invoice.Extension = "txt";
-                            }
+                            invoice = Invoice(run, edoc);
                             // No binding: the starting entry, its electronic file exported.
                             email.Attachments.ExportedEntries.Add(new ExportedEntryProxy { TypeOfAttachment = AttachmentType.Entry, Type = LFEntryType.Document,
                                 Options = new ExportedEntryOptions { DocumentExportOption = DocumentExportStyle.ExportContents } });
@@ -100,18 +95,25 @@ namespace Obnevio.Workflow.Tests.Activities
             {
                 using (DesignedRun run = new DesignedRun(19116, new WorkflowFileSystem()))
                 {
-                    Obnevio.RepositoryServer.Entry invoice = run.Repository.Create(null, run.Repository.Root, "Invoice 7", Obnevio.RepositoryServer.EntryKind.Document, false);
-                    using (run.Repository.Change())
-                    {
-                        invoice.ElectronicFile = Encoding.ASCII.GetBytes("order 7");
-                        invoice.Extension = "txt";
-                    }
+                    Obnevio.RepositoryServer.Entry invoice = Invoice(run, "order 7");
                     var download = new DownloadEntryActivityProxy { DisplayName = "Download", ProfileId = run.Profile.ProfileId, OutputPath = "Exports" };
                     WorkflowCompletedEventArgs done = run.Complete(run.Design(download), invoice);
                     string volume = WFPath.CreateAbsolutePath(ActivityUtils.GetWorkflowId(done.WorkflowDefinition), done.WorkflowInstance.InstanceId, @"Exports\" + WFVolumeBase.VolumeFileExtension);
                     using (WFVolumeReader reader = WFVolume.OpenReader(volume, WFVolumePathType.Workflow))
                         return reader.Select(file => file.Name + file.Extension).ToArray();
                 }
+            }
+
+            /// <summary>The document "Invoice 7" in the run's repository, its electronic file a text file holding the text.</summary>
+            private static Obnevio.RepositoryServer.Entry Invoice(DesignedRun run, string text)
+            {
+                Obnevio.RepositoryServer.Entry invoice = run.Repository.Create(null, run.Repository.Root, "Invoice 7", Obnevio.RepositoryServer.EntryKind.Document, false);
+                using (run.Repository.Change())
+                {
+                    invoice.ElectronicFile = Encoding.ASCII.GetBytes(text);
+                    invoice.Extension = "txt";
+                }
+                return invoice;
             }
         }
 
@@ -132,29 +134,26 @@ namespace Obnevio.Workflow.Tests.Activities
         [Fact]
         public void DesignedEmailStepAttachesTheStartingEntry()
         {
-            string repositories = Path.Combine(Path.GetTempPath(), "mail-repositories-" + Guid.NewGuid().ToString("N"));
-            Environment.SetEnvironmentVariable("OBNEVIO_REPOSITORY_ROOT", repositories);
-            try
-            {
-                string[] received = ManagementHost.InServerDomain<IsolatedRun>("Mail").SendDesignedMail("order 7");
-                Assert.Contains(Convert.ToBase64String(Encoding.ASCII.GetBytes("order 7")), received);
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("OBNEVIO_REPOSITORY_ROOT", null);
-                try { Directory.Delete(repositories, true); } catch (IOException) { }
-            }
+            string[] received = InSharedRepositories(() => ManagementHost.InServerDomain<IsolatedRun>("Mail").SendDesignedMail("order 7"));
+            Assert.Contains(Convert.ToBase64String(Encoding.ASCII.GetBytes("order 7")), received);
         }
 
         // A download step as new names the exported file by the entry's name token: the processor gets the entry's name.
         [Fact]
         public void DesignedDownloadStepNamesTheFileAfterTheEntry()
         {
-            string repositories = Path.Combine(Path.GetTempPath(), "download-repositories-" + Guid.NewGuid().ToString("N"));
+            Assert.Equal(new[] { "Invoice 7.lfe" }, InSharedRepositories(() => ManagementHost.InServerDomain<IsolatedRun>("Mail").DownloadDesignedEntry()));
+        }
+
+        // What the run gives with the repositories kept in a fresh folder (OBNEVIO_REPOSITORY_ROOT), which the external
+        // processor's own process reaches too.
+        private static T InSharedRepositories<T>(Func<T> run)
+        {
+            string repositories = Path.Combine(Path.GetTempPath(), "mail-repositories-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("OBNEVIO_REPOSITORY_ROOT", repositories);
             try
             {
-                Assert.Equal(new[] { "Invoice 7.lfe" }, ManagementHost.InServerDomain<IsolatedRun>("Mail").DownloadDesignedEntry());
+                return run();
             }
             finally
             {
