@@ -265,15 +265,16 @@ namespace Obnevio.RepositoryAccess
 namespace Obnevio.RepositoryAccess.Data
 {
     /// <summary>A connection that runs queries of the form "SELECT id, name FROM ENTRY [WHERE search]", the condition in
-    /// the search syntax.</summary>
+    /// the search syntax. Closing or disposing it closes the readers its commands opened, as an ADO.NET connection does.</summary>
     public class LfConnection : IDisposable
     {
         internal readonly Session session;
+        internal bool closed;
         public LfConnection(Session session) { this.session = session; }
         public LfCommand CreateCommand() => new LfCommand(this);
         public void Open() { }
-        public void Close() { }
-        public void Dispose() { }
+        public void Close() { closed = true; }
+        public void Dispose() { closed = true; }
     }
 
     public class LfCommand : IDisposable
@@ -297,12 +298,12 @@ namespace Obnevio.RepositoryAccess.Data
                     : x.Attributes.Any(a => (!t.Groups[2].Success || string.Equals(a.Key, t.Groups[2].Value, StringComparison.OrdinalIgnoreCase)) && pattern.IsMatch(a.Value ?? "")));
                 return new LfDataReader(t.Groups[1].Success
                     ? found.SelectMany(x => x.Attributes.Select(a => new[] { a.Key, a.Value })).ToList()
-                    : found.Select(x => new[] { (trustees.IndexOf(x) + 1).ToString(), x.Name, x.IsUser ? "U" : "G", x.Sid }).ToList());
+                    : found.Select(x => new[] { (trustees.IndexOf(x) + 1).ToString(), x.Name, x.IsUser ? "U" : "G", x.Sid }).ToList()) { connection = connection };
             }
             var m = System.Text.RegularExpressions.Regex.Match(CommandText ?? "", @"^\s*SELECT\s+.+?\s+FROM\s+\w+(?:\s+WHERE\s+(.+))?\s*$", System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Singleline);
             if (!m.Success) throw new ObnevioRepositoryException("Unsupported query: " + CommandText, Core.ErrorCodes.InvalidOperation);
             Session s = connection.session;
-            return new LfDataReader(Call.Run(() => s.Repo.Search(s.Core, m.Groups[1].Success ? m.Groups[1].Value : "{LF:Name=\"*\"}")).ToList());
+            return new LfDataReader(Call.Run(() => s.Repo.Search(s.Core, m.Groups[1].Success ? m.Groups[1].Value : "{LF:Name=\"*\"}")).ToList()) { connection = connection };
         }
         public void Dispose() { }
     }
@@ -312,10 +313,12 @@ namespace Obnevio.RepositoryAccess.Data
         readonly List<Core.Entry> rows;
         readonly List<string[]> values; // a trustee query's rows, whose callers read them from column 1
         int row = -1;
+        internal LfConnection connection;
         internal LfDataReader(List<Core.Entry> rows) { this.rows = rows; }
         internal LfDataReader(List<string[]> values) { this.values = values; }
         public int FieldCount => values == null ? 2 : values.Count == 0 ? 0 : values[0].Length;
-        public bool Read() => ++row < (values == null ? rows.Count : values.Count);
+        public bool Read() => connection.closed ? throw new InvalidOperationException("Invalid attempt to call Read when reader is closed.")
+            : ++row < (values == null ? rows.Count : values.Count);
         public int GetInt32(int index) => values != null ? int.Parse(values[row][index - 1]) : index == 0 ? rows[row].Id : int.Parse(rows[row].Name);
         public string GetString(int index) => values != null ? values[row][index - 1] : index == 0 ? rows[row].Id.ToString() : rows[row].Name;
         public void Dispose() { }

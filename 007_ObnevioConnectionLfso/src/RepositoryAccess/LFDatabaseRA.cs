@@ -85,20 +85,16 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
         }
 
         /// <summary>
-        /// The reader is wrapped and returned while the command and connection are disposed on
-        /// return, so the result holds a reader whose owning connection has already been closed.
+        /// The reader is wrapped and returned together with its connection, which stays open
+        /// until the result is disposed.
         /// </summary>
         public override LFQueryResult RunQuery(string queryCommand)
         {
-            using (LfConnection conn = new LfConnection(this.GetSession()))
-            {
-                using(LfCommand comm = conn.CreateCommand())
-                {
-                    comm.CommandText = queryCommand;
-                    LfDataReader reader = comm.ExecuteReader();
-                    return new LFQueryResultRA(reader, Connection);
-                }
-            }
+            LfConnection conn = new LfConnection(this.GetSession());
+            LfCommand comm = conn.CreateCommand();
+            comm.CommandText = queryCommand;
+            LfDataReader reader = comm.ExecuteReader();
+            return new LFQueryResultRA(reader, Connection, conn);
         }
 
         /// <summary>

@@ -8,9 +8,12 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
     /// </summary>
     internal class LFQueryResultRA : LFQueryResult
     {
-        internal LFQueryResultRA(LfDataReader reader, LFConnection connection)
+        private LfConnection queryConnection;
+
+        internal LFQueryResultRA(LfDataReader reader, LFConnection connection, LfConnection queryConnection)
             : base(reader, connection)
         {
+            this.queryConnection = queryConnection;
         }
 
         public override int Count
@@ -52,8 +55,9 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
         protected override void Dispose(bool disposing)
         {
             // The reader is disposed whether or not disposing is true, and before the base class
-            // is disposed.
+            // is disposed; the connection that ran the query is disposed after the reader.
             this.Reader.Dispose();
+            this.queryConnection.Dispose();
             base.Dispose(disposing);
         }
     }

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Obnevio.Connection;
 using Obnevio.Connection.Lfso;
+using Obnevio.Connection.Utilities;
 using Obnevio.RepositoryServer;
 using Xunit;
 
@@ -61,6 +62,18 @@ namespace Obnevio.Workflow.Tests.Repository
                 // A missing entry is the repository's "entry not found" (9001) whichever library reports it.
                 Exception missing = Record.Exception(() => db.GetEntryByPath("\\Done\\Invoice 7"));
                 Assert.Equal(9001, new LFSOException(missing).ErrorCode);
+            }
+        }
+
+        // A query's rows are read from the result after RunQuery has returned it (the .NET client wrappers).
+        [Fact]
+        public void QueryRowsAreReadAfterRunQueryReturns()
+        {
+            using (LFConnection connection = Open(LfsoVersion.RepositoryAccess102))
+            {
+                LFDatabase db = connection.Repository;
+                LFEntryHelper.CreateFolder(db, db.RootFolder, "Queried", true, true, null);
+                Assert.Equal(new[] { "Queried" }, LfqlQueryUtil.RunSingleColumnQuery(db, "SELECT id, name FROM ENTRY WHERE {LF:Name=\"Queried\"}"));
             }
         }
 
