@@ -89,7 +89,7 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
         public override int GetAnnotationCount(LFAnnotationType type)
         {
             List<AnnotationBase> annotations = new List<AnnotationBase>();
-            foreach (var annotation in annotations)
+            foreach (var annotation in Info.GetAnnotations())
             {
                 LFAnnotationType annotationType = EnumRA.ParseAnnotationType(annotation.AnnotationType);
                 if (annotationType == type)
@@ -103,7 +103,7 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
         public override LFAnnotation GetAnnotation(LFAnnotationType type, int index)
         {
             List<AnnotationBase> annotations = new List<AnnotationBase>();
-            foreach (var annotation in annotations)
+            foreach (var annotation in Info.GetAnnotations())
             {
                 LFAnnotationType annotationType = EnumRA.ParseAnnotationType(annotation.AnnotationType);
                 if (annotationType == type)

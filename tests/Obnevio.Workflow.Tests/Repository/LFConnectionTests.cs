@@ -64,6 +64,24 @@ namespace Obnevio.Workflow.Tests.Repository
             }
         }
 
+        // A page's annotations of one type are counted and found by their 1-based index among that type.
+        [Fact]
+        public void PageAnnotationsOfATypeAreCountedAndFound()
+        {
+            using (LFConnection connection = Open(LfsoVersion.RepositoryAccess102))
+            {
+                LFDatabase db = connection.Repository;
+                var doc = (ILFDocument)db.CreateNewEntry(LFEntryType.Document);
+                doc.Create("Annotated", db.RootFolder, null, true);
+                LFPage page = doc.Pages.CreateNewPage(1);
+                LFAnnotation line = page.AddAnnotation(LFAnnotationType.Line);
+                page.Update();
+
+                Assert.Equal(1, page.GetAnnotationCount(LFAnnotationType.Line));
+                Assert.Equal(line.ID, page.GetAnnotation(LFAnnotationType.Line, 1).ID);
+            }
+        }
+
         // The script API's reflected connections (ConnectRA90 and the like) find an entry through the
         // library's own Entry type, called with the session that the connection holds.
         [Fact]
