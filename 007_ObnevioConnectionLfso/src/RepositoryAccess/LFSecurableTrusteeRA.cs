@@ -228,8 +228,12 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
         /// </summary>
         public virtual void Update()
         {
-            // Saves the trustee info, which is where the cached attribute edits are expected to
-            // take effect.
+            // Writes the cached attribute edits, if the attributes were loaded, into the trustee
+            // info, then saves it.
+            if (this.attributes != null)
+            {
+                this.Info.SetAttributes(this.attributes);
+            }
             this.Info.Save();
         }
 

@@ -82,6 +82,20 @@ namespace Obnevio.Workflow.Tests.Repository
             }
         }
 
+        // A trustee's attribute set through the connection is kept once the trustee is updated.
+        [Fact]
+        public void TrusteeAttributeIsKeptByUpdate()
+        {
+            using (LFConnection connection = Open(LfsoVersion.RepositoryAccess102))
+            {
+                ILFSecurableTrustee admin = connection.Repository.GetTrusteeByName("admin");
+                admin.SetAttribute("Department", "Sales");
+                admin.Update();
+
+                Assert.Equal("Sales", connection.Repository.GetTrusteeByName("admin").GetAttribute("Department"));
+            }
+        }
+
         // The script API's reflected connections (ConnectRA90 and the like) find an entry through the
         // library's own Entry type, called with the session that the connection holds.
         [Fact]
