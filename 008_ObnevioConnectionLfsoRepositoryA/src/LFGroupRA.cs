@@ -87,10 +87,13 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
                     }
                     else if (includeGroup || recursive)
                     {
-                        //no recursive
                         if (includeGroup)
                         {
                             returnList.Add(CreateTrustee(ldapAccount, connection));
+                        }
+                        if (recursive && ldapAccount.TrusteeType == Obnevio.RepositoryAccess.TrusteeType.Group)
+                        {
+                            ProcessDomainAccounts(connection, ((GroupInfo)Account.GetInfo(linkAccount, session)).LinkedAccounts, recursive, includeGroup, returnList, nameGuard);
                         }
                     }
                     

@@ -74,8 +74,8 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess
         }
 
         /// <summary>
-        /// The optional list and guard are there for shared use across calls, but nothing here
-        /// recurses into groups, so recursive only affects the branch taken.
+        /// The optional list and guard are shared with the calls that recurse into nested groups'
+        /// linked accounts when recursive is set.
         /// </summary>
         private static List<ILFSecurableTrustee> ProcessDomainAccounts(LFConnection connection, Obnevio.RepositoryAccess.SecurityIdentifierCollection collection, bool recursive, bool includeGroup, List<ILFSecurableTrustee> returnList = null, HashSet<string> nameGuard = null)
         {
@@ -113,6 +113,10 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess
                         if (includeGroup)
                         {
                             returnList.Add(CreateTrustee(info, connection));
+                        }
+                        if (recursive && info.TrusteeType == Obnevio.RepositoryAccess.TrusteeType.Group)
+                        {
+                            ProcessDomainAccounts(connection, ((GroupInfo)Account.GetInfo(sid, session)).LinkedAccounts, recursive, includeGroup, returnList, nameGuard);
                         }
                     }
                 }
