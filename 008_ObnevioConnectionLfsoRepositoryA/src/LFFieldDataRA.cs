@@ -276,8 +276,7 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
 
         /// <summary>
         /// Converts text to the field's native type when parsing succeeds, otherwise leaves the
-        /// string as is. Single-line string fields are also turned into long when the text is
-        /// numeric, such as "42" becoming 42L.
+        /// string as is.
         /// </summary>
         private object MassageValue(string field, string value)
         {
@@ -291,7 +290,7 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
                     x = dt;
                 }
             }
-            else if (type == LFFieldType.Long || type == LFFieldType.StringSingleLine)
+            else if (type == LFFieldType.Long)
             {
                 long l;
                 if (long.TryParse(value, out l))
