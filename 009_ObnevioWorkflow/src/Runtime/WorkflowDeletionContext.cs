@@ -138,7 +138,7 @@ namespace Obnevio.Workflow.Runtime
         {
             Options = ServerApplication.GetOptions();
             WorkflowName = ServerApplication.Instance.GetWorkflowDisplayName(WorkflowId);
-            WorkflowType = (string)Options.GetWorkflowOption(WorkflowId, WorkflowServerOptionType.Version, true);
+            WorkflowType = (string)Options.GetWorkflowOption(WorkflowId, WorkflowServerOptionType.WorkflowRootProxyType, true);
             DefaultWorkflowDeleter deleter = null;
             // Every type gets the default deleter; an unrecognized type is only logged (error
             // 588), with its type string attached, and deletion goes ahead.

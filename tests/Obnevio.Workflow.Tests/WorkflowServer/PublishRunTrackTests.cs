@@ -200,6 +200,41 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                 }
             }
 
+            // A workflow deleted through the server (the designer's delete command) is of the type a published workflow has:
+            // the lines the server logs meanwhile, which name no unrecognized type.
+            public string DeleteThroughTheServer()
+            {
+                var wcf = new WcfSubsystem(new DefaultCommunicationFactory(), new CustomCommunicationFactory());
+                wcf.Create("wcfOperations");
+                using (var server = new Server(wcf))
+                {
+                    var registration = new WorkflowServerRegistration("localhost:18744");
+                    var host = ManagementHost.Open(wcf, registration);
+                    var log = new StringWriter();
+                    var listener = new System.Diagnostics.TextWriterTraceListener(log);
+                    try
+                    {
+                        using (var connection = new WorkflowConnection(WorkflowApplication.Default, registration, "Delete test"))
+                        {
+                            connection.Connect();
+                            var publish = new OperationCommand(KnownOperation.PublishDefinition);
+                            var source = new BinaryFileUpload { FileName = "deleted.wfx", Content = Encoding.UTF8.GetBytes("<SequentialWorkflowActivityProxy><Name>Deleted " + Guid.NewGuid().ToString("N") + "</Name></SequentialWorkflowActivityProxy>") };
+                            int workflowId = ((WorkflowPublishResults)connection.ExecuteCommand(publish, new Dictionary<string, BinaryFileUpload> { { "Source", source } }).Results[WcfOperationResult.ValueName]).WorkflowId;
+                            System.Diagnostics.Trace.Listeners.Add(listener);
+                            var delete = new OperationCommand(KnownOperation.DeleteDbXml);
+                            delete.SetParameter(ParameterSet.IdParameter, workflowId);
+                            connection.ExecuteCommand(delete);
+                            return log.ToString();
+                        }
+                    }
+                    finally
+                    {
+                        System.Diagnostics.Trace.Listeners.Remove(listener);
+                        host.Close();
+                    }
+                }
+            }
+
             // The designer's Workflow > Publish: the workflow open on the canvas is published new, then again over itself as
             // its next version; the canvas keeps the server's id and version.
             public int[] PublishFromTheDesigner()
@@ -435,6 +470,12 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
             string[] deleted = ManagementHost.InServerDomain<IsolatedRun>("Delete").DeleteFromTheDesigner();
             Assert.Equal(new[] { "Open published workflows", "Delete workflow" }, deleted.Take(2));
             Assert.Contains("Workflow has not been found: " + deleted[2], deleted[3]);
+        }
+
+        [Fact]
+        public void AWorkflowIsDeletedWithoutAnUnrecognizedTypeError()
+        {
+            Assert.DoesNotContain("Unrecognized type", ManagementHost.InServerDomain<IsolatedRun>("DeleteType").DeleteThroughTheServer());
         }
 
         [Fact]
