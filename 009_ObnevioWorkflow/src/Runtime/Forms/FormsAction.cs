@@ -95,6 +95,11 @@ namespace Obnevio.Workflow.Runtime.Forms
             //the data is sent as JSON, so we need to serialize the object to the request string
 
             DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(ProcessSubmissionData));
+            // The content type is a custom value rather than application/json, so the forms server
+            // must accept this exact string. It is set before the request stream is opened, after
+            // which the request's headers can no longer change.
+            request.ContentType = "x-workflow/json";
+
             // Writing to the request stream must happen before the base processing that sends the
             // request; no content length is set (see SetRequestLength), so the body length is left
             // to the request stream.
@@ -102,10 +107,6 @@ namespace Obnevio.Workflow.Runtime.Forms
             {
                 serializer.WriteObject(stream, submissionData);
             }
-
-            // The content type is a custom value rather than application/json, so the forms server
-            // must accept this exact string.
-            request.ContentType = "x-workflow/json";
 
             base.ProcessRequest(request);
         }
