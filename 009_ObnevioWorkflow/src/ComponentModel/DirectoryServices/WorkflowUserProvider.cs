@@ -26,6 +26,7 @@ namespace Obnevio.Workflow.ComponentModel.DirectoryServices
         /// </summary>
         Boolean isClone;
         ResolutionContext resolutionContext;
+        String providerDisplayName;
         #endregion
 
         #region << Properties >>
@@ -77,9 +78,9 @@ namespace Obnevio.Workflow.ComponentModel.DirectoryServices
         /// </summary>
         public virtual String ProviderDisplayName
         {
-            // Reads and writes the same Name field as Name, so setting one changes the other.
-            get { return optionsData.Name; }
-            set { optionsData.Name = value; }
+            // Until a display name is set, the provider's Name is shown; setting one leaves Name as it is.
+            get { return providerDisplayName ?? optionsData.Name; }
+            set { providerDisplayName = value; }
         }
 
         /// <summary>
@@ -643,8 +644,7 @@ namespace Obnevio.Workflow.ComponentModel.DirectoryServices
         /// <returns></returns>
         public override String ToString()
         {
-                // Both names read optionsData.Name, so the fallback to Name returns the same empty
-                // value.
+                // An empty display name falls back to Name.
                 if (String.IsNullOrEmpty(ProviderDisplayName))
                     return this.Name;
                 return this.ProviderDisplayName;
