@@ -113,10 +113,10 @@ namespace Obnevio.Workflow.Runtime
                     else if (cmd.StartsWith("Post ", StringComparison.OrdinalIgnoreCase))
                     {
                         // Substring(5) removes the "Post " prefix, and what is left is used as the
-                        // request URL. A malformed URL throws here, before the try block.
-                        HttpWebRequest request = (HttpWebRequest)WebRequest.Create(cmd.Substring(5).Trim());
+                        // request URL. A malformed URL is reported like a failed request.
                         try
                         {
+                            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(cmd.Substring(5).Trim());
                             request.Method = "POST";
                             // The request is sent with an empty body.
                             request.ContentLength = 0;

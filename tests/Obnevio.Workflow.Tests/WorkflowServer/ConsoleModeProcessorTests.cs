@@ -95,6 +95,14 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
             Assert.DoesNotContain("not read", written);
         }
 
+        // An address typed without its scheme is reported, and the console answers the next command.
+        [Fact]
+        public void PostOfAnAddressWithoutSchemeIsReported()
+        {
+            string written = Run("post localhost:8086/Workflow/api\ndecode base64 aGVsbG8gd29ybGQ=\nexit\n");
+            Assert.Contains("hello world", written);
+        }
+
         // setoption on the thread that started the server's hosts (the web API's first, as console mode starts them): the
         // value is in server_option for every other connection.
         [Fact]
