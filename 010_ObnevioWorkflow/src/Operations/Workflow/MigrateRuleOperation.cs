@@ -25,6 +25,7 @@ namespace Obnevio.Workflow.Operations.Workflow
         private TextWriter logfile;
         private RuleMigrator migrator;
         private MigrationResultData resultData = new MigrationResultData();
+        private MigrationWorkflowResultData workflowResult = new MigrationWorkflowResultData();
 
         public MigrateRuleOperation()
         {
@@ -88,6 +89,7 @@ namespace Obnevio.Workflow.Operations.Workflow
                     // returned to the client.
                     context.PendingDownload = new BinaryFileDownload(new FileInfo(saveFileRef.WindowsPath));
 
+                    this.resultData.AddWorkflowResult(this.workflowResult);
                     this.resultData.MigratedXmlFileId = this.savePath.Name;
                     this.resultData.MigrationLogFile = this.logPath.Name;
                     return WcfOperationResult.Create(resultData);
@@ -119,12 +121,14 @@ namespace Obnevio.Workflow.Operations.Workflow
         void Context_WarningRecorded(object sender, Obnevio.EventArgs<Exception> e)
         {
             var record = new MigrationAlertData(e.Value, true);
+            this.workflowResult.AddAlert(record);
             this.LogMessage(e.Value.Message);
         }
 
         void Context_ErrorRecorded(object sender, Obnevio.EventArgs<Exception> e)
         {
             var record = new MigrationAlertData(e.Value);
+            this.workflowResult.AddAlert(record);
             this.LogMessage(e.Value.Message);
         }
 
