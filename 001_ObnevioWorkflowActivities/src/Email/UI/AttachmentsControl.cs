@@ -329,7 +329,7 @@ namespace Obnevio.Workflow.Activities.Email.UI
         if (this.uxAttachments.SelectedNode != null)
         {
           AttachmentNode node = this.uxAttachments.SelectedNode as AttachmentNode;
-          if (this.ShowPropertiesDialog(node.Attachment.Type))
+          if (this.ShowPropertiesDialog(node))
           {
             this.OnAttachmentsChanged();
           }
@@ -455,7 +455,7 @@ namespace Obnevio.Workflow.Activities.Email.UI
 
       if (e.ClickedItem == this.uxProperties)
       {
-        if (this.ShowPropertiesDialog(node.Attachment.Type))
+        if (this.ShowPropertiesDialog(node))
         {
           this.OnAttachmentsChanged();
         }
@@ -532,17 +532,14 @@ namespace Obnevio.Workflow.Activities.Email.UI
     }
 
     /// <summary>
-    /// Shows a dialog that allows the user to edit the properties of the selected attachment.
+    /// Shows a dialog that allows the user to edit the properties of the node's attachment.
     /// </summary>
-    private bool ShowPropertiesDialog(LFEntryType type)
+    private bool ShowPropertiesDialog(AttachmentNode node)
     {
-      using (AttachedEntryPropertiesDialog dlg = new AttachedEntryPropertiesDialog(type))
+      using (AttachedEntryPropertiesDialog dlg = new AttachedEntryPropertiesDialog(node.Attachment.Type))
       {
-        // This works on the tree's SelectedNode, not on the type passed in, so callers must make
-        // sure the node whose type they pass is the selected one. Right-click and MouseDown both
-        // select the node under the pointer before the menu opens.
-        AttachmentNode node = this.uxAttachments.SelectedNode as AttachmentNode;
-
+        // The dialog's type and the options it edits both come from the node passed in: the
+        // context menu passes its Tag, F4 the selected node.
         dlg.Text = string.Format(Resources.EmailAttachment_PropertiesDialogTitleFormat, node.Attachment.DisplayName);
 
         dlg.Properties = node.Attachment.Options;
@@ -624,8 +621,7 @@ namespace Obnevio.Workflow.Activities.Email.UI
 
     /// <summary>
     /// Selecting the node on any mouse button, including right, makes SelectedNode match the
-    /// context menu's Tag, which ShowPropertiesDialog relies on. Clicking empty space clears the
-    /// selection.
+    /// context menu's Tag. Clicking empty space clears the selection.
     /// </summary>
     private void uxAttachments_MouseDown(object sender, MouseEventArgs e)
     {
