@@ -78,6 +78,28 @@ namespace Obnevio.Workflow.Tests.UI
             Assert.True(canConfirm);
         }
 
+        // The Read JSON step's expression dialog: all matches as multiple values stored into a token that holds one value is
+        // an error that keeps OK off; choosing to generate a token instead clears it.
+        [Fact]
+        public void ReadJsonDialogClearsTheMultiValueErrorWhenATokenIsGenerated()
+        {
+            var root = new Obnevio.Workflow.Activities.Proxies.LfSequentialWorkflowProxy { DisplayName = "Orders" };
+            var workflow = new Obnevio.Workflow.ComponentModel.SequentialWorkflowCanvas(root);
+            root.AddChild(new ReadJsonActivityProxy { DisplayName = "First", Options = new System.Collections.Generic.List<JsonParsingOptions> { new JsonParsingOptions { Name = "Total", JPathExpression = "$.t", GenerateToken = true } } });
+            ReadJsonActivityProxy step = new ReadJsonActivityProxy { DisplayName = "Order" };
+            root.AddChild(step);
+            JsonParsingOptions item = new JsonParsingOptions { Name = "Totals", JPathExpression = "$.a", GenerateToken = false, SurrogateTokenName = "%(First_Total)", MatchType = Obnevio.Workflow.Activities.PatternMatching.PatternMatchingMatchType.AllMatchesMV };
+            using (ReadJsonDialog dialog = new ReadJsonDialog(step, item, new System.Collections.Generic.List<JsonParsingOptions> { item }))
+            {
+                Control ok = dialog.Controls.Find("uxOK", true).Single();
+                Assert.False(ok.Enabled);
+
+                ((RadioButton)dialog.Controls.Find("uxGenerateTokenRadio", true).Single()).Checked = true;
+
+                Assert.True(ok.Enabled);
+            }
+        }
+
         // The assign-template step's template control refreshes its context (tokens, template list) when it is shown.
         [Fact]
         public void RemoveChosenInTheTemplateEditControlReachesTheActivity()

@@ -512,6 +512,9 @@ namespace Obnevio.Workflow.Activities.Json.UI
                 uxStoreResultsRadio.Checked = !uxGenerateTokenRadio.Checked;
                 UpdateAfterRadioCheckedState();
                 radiosBeingChecked = false;
+                // The multi-value check depends on the radio choice, so it runs again once both
+                // radios are settled.
+                this.CheckSubstitutedTokenMvState();
                 RefreshOkState();
             }
         }
