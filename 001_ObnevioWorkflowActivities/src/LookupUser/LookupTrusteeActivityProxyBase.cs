@@ -356,10 +356,10 @@ namespace Obnevio.Workflow.Activities.LookupUser {
 
             // Check the custom folder name first
             if (ActivityTokenUtil.UpdateNameOfTokens(this.folderOptions.CustomFolderValue, oldName, newName, part, data, out newValue)) {
-                // Builds new folder options that carry only the custom folder value and the
-                // existing FolderMapOptions instance, which stays shared with the old object.
-                // Other fields of the old options are not copied.
-                LookupTrusteeProxyFolderOptions newOption = new LookupTrusteeProxyFolderOptions();
+                // Builds new folder options from a clone of the old ones, with the new custom folder
+                // value and the existing FolderMapOptions instance, which stays shared with the old
+                // object.
+                LookupTrusteeProxyFolderOptions newOption = this.folderOptions.Clone();
                 newOption.CustomFolderValue = newValue;
                 newOption.FolderMapOptions = this.folderOptions.FolderMapOptions;
                 this.folderOptions = newOption;

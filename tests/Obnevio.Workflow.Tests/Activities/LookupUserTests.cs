@@ -186,6 +186,24 @@ namespace Obnevio.Workflow.Tests.Activities
             Assert.Equal("not kept", result[1]);
         }
 
+        // Renaming the step whose token the custom folder names rewrites the folder and keeps the step's folder choices.
+        [Fact]
+        public void RenamingATokenOfTheCustomFolderKeepsTheFolderChoices()
+        {
+            var root = new LfSequentialWorkflowProxy { DisplayName = "Claims" };
+            var workflow = new SequentialWorkflowCanvas(root);
+            var manager = new LookupManagerActivityProxy { DisplayName = "Find manager" };
+            var lookup = new LookupUserActivityProxy { DisplayName = "Find user" };
+            root.AddChild(manager);
+            root.AddChild(lookup);
+            lookup.FolderOptions = new LookupTrusteeProxyFolderOptions { CustomFolderValueChecked = true, CustomFolderValue = "\\Staff\\%(Find_manager_Account)" };
+
+            manager.DisplayName = "Boss";
+
+            Assert.Equal("\\Staff\\%(Boss_Account)", lookup.FolderOptions.CustomFolderValue);
+            Assert.True(lookup.FolderOptions.CustomFolderValueChecked);
+        }
+
         // A look up's result with a warning, read back from inside the element that carries it, leaves the reader after its end.
         [Fact]
         public void AResultWithAWarningReadsBackToItsEnd()
