@@ -207,6 +207,37 @@ namespace Obnevio.Workflow.Tests.Designer
             File.Delete(file);
         }
 
+        // A script made at the project's top level (namespace WorkflowActivity.Scripting) moved into the step's folder: its
+        // namespace is not that of its old place, so its code stays as it is.
+        [Fact]
+        public void AScriptMovedFromTheProjectIntoTheStepsFolderKeepsItsCode()
+        {
+            WFSettings.Current = WFSettings.Current ?? new WFSettings();
+            var root = new LfSequentialWorkflowProxy { DisplayName = "Orders" };
+            var workflow = new SequentialWorkflowCanvas(root);
+            var step = new ScriptingActivityProxy { DisplayName = "Check order" };
+            root.AddChild(step);
+            using (var projects = new ScriptStudioProjectManager())
+            using (var editor = new WFScriptEditor(step))
+            {
+                IScriptProject project = root.ScriptProjects[step.Language];
+                projects.AddItem(null, project, -1);
+                projects.AddItem(project, step.CurrentScriptFolder, -1);
+                editor.Initialize(projects);
+                editor.Show();
+                IScriptDocument helper = ((ScriptStudioDocumentManager)ScriptManager.Instance.DocumentManager).CreateDocument(project,
+                    new ScriptTemplate(step.CurrentScriptFolder.Documents.First().GetType()), "Helper.cs", null);
+                string code = helper.Code;
+
+                projects.AddItem(step.CurrentScriptFolder, helper, -1);
+
+                Assert.Same(step.CurrentScriptFolder, helper.Parent);
+                Assert.Equal(code, helper.Code);
+                projects.RemoveItem(helper);
+                projects.RemoveItem(step.CurrentScriptFolder);
+            }
+        }
+
         // The designer's script editor for a step (what the step's edit control opens): it shows the script asked for, builds
         // the scripts when it closes and keeps what was open for the next time.
         [Fact]

@@ -164,7 +164,8 @@ namespace Obnevio.Workflow.Designer.Scripting
         /// <summary>
         /// Runs only when the parent changes and the root folder name differs; the namespace
         /// declaration derived from the old root folder is swapped for the one from the new root.
-        /// The declaration must be present: if IndexOf gives -1, Substring throws.
+        /// Code without that declaration (its namespace no longer matches the old root folder) is
+        /// left as it is, as GetReadOnlyRegions leaves it.
         /// </summary>
         private void UpdateNamespace(IScriptDocument document, ICompositeScriptItem previousParent)
         {
@@ -179,7 +180,8 @@ namespace Obnevio.Workflow.Designer.Scripting
                     string namespaceString = GetNamespace(oldRootFolderName, document);
                     string newNamespaceString = GetNamespace(newRootFolderName, document);
                     int namespaceIndex = document.Code.IndexOf(namespaceString);
-                    document.Code = document.Code.Substring(0, namespaceIndex) + newNamespaceString + document.Code.Remove(0, namespaceIndex + namespaceString.Length);
+                    if (namespaceIndex >= 0)
+                        document.Code = document.Code.Substring(0, namespaceIndex) + newNamespaceString + document.Code.Remove(0, namespaceIndex + namespaceString.Length);
 
                     // An open editor is closed and reopened so that it shows the rewritten code.
                     if (OpenDocuments.Contains(document))
@@ -229,7 +231,8 @@ namespace Obnevio.Workflow.Designer.Scripting
                         string namespaceString = GetNamespace(oldRootFolderName, document);
                         string newNamespaceString = GetNamespace(newRootFolderName, document);
                         int namespaceIndex = document.Code.IndexOf(namespaceString);
-                        document.Code = document.Code.Substring(0, namespaceIndex) + newNamespaceString + document.Code.Remove(0, namespaceIndex + namespaceString.Length);
+                        if (namespaceIndex >= 0)
+                            document.Code = document.Code.Substring(0, namespaceIndex) + newNamespaceString + document.Code.Remove(0, namespaceIndex + namespaceString.Length);
 
                         if (openDocuments.Contains(document))
                         {
