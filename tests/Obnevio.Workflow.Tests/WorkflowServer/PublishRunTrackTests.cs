@@ -143,8 +143,9 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
             }
 
             // The designer's Workflow > Delete: the workflow checked in the server's list is deleted on the server, and
-            // then read by its name as one that must be there: the server's name and the deleted workflow's. The list of
-            // File > Open published (closed here unanswered) and that of Delete bear their commands' titles.
+            // then read by its name as one that must be there: the server's name and the deleted workflow's, then what the
+            // server logged while deleting (its deleter made for the workflow's type). The list of File > Open published
+            // (closed here unanswered) and that of Delete bear their commands' titles.
             public string[] DeleteFromTheDesigner()
             {
                 var wcf = new WcfSubsystem(new DefaultCommunicationFactory(), new CustomCommunicationFactory());
@@ -185,51 +186,21 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                             };
                             chooser.Start();
                             new Obnevio.Workflow.Actions.OpenWorkflowAction().Invoke();
+                            var log = new StringWriter();
+                            var listener = new System.Diagnostics.TextWriterTraceListener(log);
+                            System.Diagnostics.Trace.Listeners.Add(listener);
                             new Obnevio.Workflow.Actions.DeleteWorkflowsAction().Invoke();
+                            System.Diagnostics.Trace.Listeners.Remove(listener);
                             chooser.Dispose();
                             Assert.Null(connection.Database.GetPublishedWorkflow(name, false));
                             titles.Add(name);
                             titles.Add(Assert.ThrowsAny<Exception>(() => connection.Database.GetPublishedWorkflow(name, true)).Message);
+                            titles.Add(log.ToString());
                             return titles.ToArray();
                         }
                     }
                     finally
                     {
-                        host.Close();
-                    }
-                }
-            }
-
-            // A workflow deleted through the server (the designer's delete command) is of the type a published workflow has:
-            // the lines the server logs meanwhile, which name no unrecognized type.
-            public string DeleteThroughTheServer()
-            {
-                var wcf = new WcfSubsystem(new DefaultCommunicationFactory(), new CustomCommunicationFactory());
-                wcf.Create("wcfOperations");
-                using (var server = new Server(wcf))
-                {
-                    var registration = new WorkflowServerRegistration("localhost:18744");
-                    var host = ManagementHost.Open(wcf, registration);
-                    var log = new StringWriter();
-                    var listener = new System.Diagnostics.TextWriterTraceListener(log);
-                    try
-                    {
-                        using (var connection = new WorkflowConnection(WorkflowApplication.Default, registration, "Delete test"))
-                        {
-                            connection.Connect();
-                            var publish = new OperationCommand(KnownOperation.PublishDefinition);
-                            var source = new BinaryFileUpload { FileName = "deleted.wfx", Content = Encoding.UTF8.GetBytes("<SequentialWorkflowActivityProxy><Name>Deleted " + Guid.NewGuid().ToString("N") + "</Name></SequentialWorkflowActivityProxy>") };
-                            int workflowId = ((WorkflowPublishResults)connection.ExecuteCommand(publish, new Dictionary<string, BinaryFileUpload> { { "Source", source } }).Results[WcfOperationResult.ValueName]).WorkflowId;
-                            System.Diagnostics.Trace.Listeners.Add(listener);
-                            var delete = new OperationCommand(KnownOperation.DeleteDbXml);
-                            delete.SetParameter(ParameterSet.IdParameter, workflowId);
-                            connection.ExecuteCommand(delete);
-                            return log.ToString();
-                        }
-                    }
-                    finally
-                    {
-                        System.Diagnostics.Trace.Listeners.Remove(listener);
                         host.Close();
                     }
                 }
@@ -470,12 +441,7 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
             string[] deleted = ManagementHost.InServerDomain<IsolatedRun>("Delete").DeleteFromTheDesigner();
             Assert.Equal(new[] { "Open published workflows", "Delete workflow" }, deleted.Take(2));
             Assert.Contains("Workflow has not been found: " + deleted[2], deleted[3]);
-        }
-
-        [Fact]
-        public void AWorkflowIsDeletedWithoutAnUnrecognizedTypeError()
-        {
-            Assert.DoesNotContain("Unrecognized type", ManagementHost.InServerDomain<IsolatedRun>("DeleteType").DeleteThroughTheServer());
+            Assert.DoesNotContain("Unrecognized type", deleted[4]);
         }
 
         [Fact]
