@@ -107,6 +107,17 @@ namespace Obnevio.Workflow.Tests.Data
             Assert.Equal(0L, Run("SELECT count(*) FROM \"" + table + "\""));
         }
 
+        // The result file's schema, read back, keeps each column's display name.
+        [Fact]
+        public void TheResultFileKeepsTheDisplayNameOfEachColumn()
+        {
+            DataTaskOptions select = Options(DataQueryType.Select, Criteria(), new ResultSetSize { Rows = ResultSetSizeType.AllRows });
+            new InProcessDataExecutor(select).Execute();
+            WorkflowDataTable result = new WorkflowDataTable();
+            result.ReadXml(select.ResultPath);
+            Assert.Equal("name", result.Columns[1].DisplayName);
+        }
+
         private DataListing Execute(DataQueryType command, Criteria criteria, ResultSetSizeType rows, string count = null)
         {
             DataTaskOptions options = Options(command, criteria, new ResultSetSize { Rows = rows, CountWithTokens = count });

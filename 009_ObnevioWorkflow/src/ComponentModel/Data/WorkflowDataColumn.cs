@@ -30,6 +30,11 @@ public class WorkflowDataColumn : ILfSerializable
     /// </summary>
     public const string XmlAttributeMetaType = "MetaType";
 
+    /// <summary>
+    /// The xml attribute name for the display name of the column.
+    /// </summary>
+    public const string XmlAttributeDisplayName = "DisplayName";
+
     private string name;
     private Type columnType;
     private string displayName;
@@ -168,6 +173,7 @@ public class WorkflowDataColumn : ILfSerializable
 
             // A missing or unknown MetaType attribute gives Empty.
             this.metaType = XmlUtility.GetAttributeAsEnum<TokenMetaTypes>(reader, XmlAttributeMetaType, TokenMetaTypes.Empty);
+            this.displayName = reader.GetAttribute(XmlAttributeDisplayName);
             XmlUtility.ReadEmptyElement(reader, null);
         }
     }
@@ -182,6 +188,7 @@ public class WorkflowDataColumn : ILfSerializable
         string columnTypeString = this.columnType.FullName.StartsWith("System.", StringComparison.Ordinal) ? this.columnType.FullName : this.columnType.AssemblyQualifiedName;
         writer.WriteAttributeString(XmlAttributeColumnType, columnTypeString);
         XmlUtility.WriteAttributeString(writer, XmlAttributeMetaType, this.metaType);
+        writer.WriteAttributeString(XmlAttributeDisplayName, this.displayName);
         writer.WriteEndElement();
     }
 }
