@@ -243,7 +243,13 @@ namespace Obnevio.Workflow.Operations.Workflow
             // The map is assigned before filling, so repeated calls reuse it and later calls
             // return at the null check.
             this.messageMap = new Dictionary<string, List<DataItem>>();
-            foreach (var message in this.GetAllMessages())
+            WorkflowDetails details;
+            using (SearchQuery query = new SearchQuery())
+            {
+                details = query.TryRetrieveWorkflowDetails(this.WorkflowInstance.InstanceId, false, true);
+            }
+
+            foreach (var message in details.DataItems)
             {
                 List<DataItem> list = null;
                 string name = message.Name;
