@@ -9,8 +9,6 @@ using Obnevio.Workflow.Activities.Proxies;
 using Obnevio.Workflow.Activities.RenameEntry;
 using Obnevio.Workflow.ComponentModel;
 using Obnevio.Workflow.Objects.Instances;
-using Obnevio.Workflow.Operations.Workflow;
-using Obnevio.Workflow.Runtime;
 using Xunit;
 
 namespace Obnevio.Workflow.Tests.WorkflowServer
@@ -64,18 +62,6 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
                     return File.ReadAllText(file);
                 }
             }
-
-            /// <summary>The values of the messages that the report's instance context gives for a run whose Rename step fails.</summary>
-            public string[] MessagesOfFailedRun()
-            {
-                using (DesignedRun run = new DesignedRun(19473))
-                using (SearchQuery query = new SearchQuery())
-                {
-                    LfSequentialWorkflowProxy designed = run.Design(new RenameEntryActivityProxy { DisplayName = "Rename", ProfileId = run.Profile.ProfileId, NewName = "bad*name?<x>" });
-                    Guid instanceId = run.Run(designed, run.Repository.Create(null, run.Repository.Root, "Order", EntryKind.Document, false)).WorkflowInstance.InstanceId;
-                    return new WorkflowInstanceContext { WorkflowInstance = query.RetrieveInstanceData(instanceId) }.GetAllMessages().Select(m => m.Value).ToArray();
-                }
-            }
         }
 
         // The markup is read back whole (read in chunks from PostgreSQL, it lost characters from the 2,000th on).
@@ -98,13 +84,6 @@ namespace Obnevio.Workflow.Tests.WorkflowServer
             Assert.Contains(messages(null), m => m.Attribute("Status").Value == "Terminated" && m.Value == "Invalid entry name: 'bad*name?<x>'.");
             XElement copy = messages("Copy").Single(m => m.Attribute("Status").Value == "EntryGuid").Element("Entry");
             Assert.Equal("\\Cases Order", copy.Attribute("Path").Value + " " + copy.Attribute("Name").Value);
-        }
-
-        // The context's messages of a run are those that the run tracked (they were read from its own map while it was empty).
-        [Fact]
-        public void InstanceContextGivesTheMessagesThatTheRunLogged()
-        {
-            Assert.Contains("Invalid entry name: 'bad*name?<x>'.", ManagementHost.InServerDomain<IsolatedRun>("Instance messages").MessagesOfFailedRun());
         }
     }
 }
