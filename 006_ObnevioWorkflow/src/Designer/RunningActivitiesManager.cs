@@ -427,7 +427,6 @@ namespace Obnevio.Workflow.Designer
                     }
                     else
                     {
-                        asteriskLocations.Add(index);
                         index = -1;
                     }
                 }

@@ -74,5 +74,17 @@ namespace Obnevio.Workflow.Tests.Designer
                 Assert.Equal(new[] { 1, 2 }, grid.Nodes[1].Nodes.Select(row => ((RunningActivitiesResult)row.Tag).Version));
             }
         }
+
+        // The activity filter as the report starts: a trailing asterisk stays one asterisk.
+        [Theory]
+        [InlineData("Assign*")]
+        public void AnActivityFilterKeepsItsAsterisks(string activity)
+        {
+            var manager = new RunningActivitiesManager();
+            string searched = null;
+            manager.ActivitiesReportStarting += (sender, e) => { searched = e.Value.ExecutingActivity; e.Cancel = true; };
+            manager.RunActivitiesReport(new SearchFilterOptions { ExecutingActivity = activity });
+            Assert.Equal(activity, searched);
+        }
     }
 }
