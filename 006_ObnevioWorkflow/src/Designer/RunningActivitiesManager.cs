@@ -430,7 +430,7 @@ namespace Obnevio.Workflow.Designer
                         index = -1;
                     }
                 }
-                string criteria = System.Xml.Serialization.CodeIdentifier.MakeValid(filter.ExecutingActivity);
+                string criteria = filter.ExecutingActivity.Trim('*').Length == 0 ? string.Empty : System.Xml.Serialization.CodeIdentifier.MakeValid(filter.ExecutingActivity);
                 for (int i = 0; i < asteriskLocations.Count; i++)
                 {
                     // A recorded position beyond the end of the cleaned text is skipped and not

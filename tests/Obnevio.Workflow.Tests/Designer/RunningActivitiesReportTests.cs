@@ -75,9 +75,10 @@ namespace Obnevio.Workflow.Tests.Designer
             }
         }
 
-        // The activity filter as the report starts: a trailing asterisk stays one asterisk.
+        // The activity filter as the report starts: a trailing asterisk stays one asterisk, and a lone asterisk stays alone.
         [Theory]
         [InlineData("Assign*")]
+        [InlineData("*")]
         public void AnActivityFilterKeepsItsAsterisks(string activity)
         {
             var manager = new RunningActivitiesManager();
