@@ -28,7 +28,7 @@ namespace Obnevio.Workflow.Designer.Feedback
                     IsSuspended = true;
                     return false;
                 }
-                // Off only skips this round and is asked again next time, unlike Suspended.
+                // None only skips this round and is asked again next time, unlike Suspended.
                 return (feedbackLevel != FeedbackLevel.None);
             }
         }
