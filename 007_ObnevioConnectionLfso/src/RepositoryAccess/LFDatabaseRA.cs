@@ -91,10 +91,12 @@ namespace Obnevio.Connection.Lfso.RepositoryAccess91
         public override LFQueryResult RunQuery(string queryCommand)
         {
             LfConnection conn = new LfConnection(this.GetSession());
-            LfCommand comm = conn.CreateCommand();
-            comm.CommandText = queryCommand;
-            LfDataReader reader = comm.ExecuteReader();
-            return new LFQueryResultRA(reader, Connection, conn);
+            using(LfCommand comm = conn.CreateCommand())
+            {
+                comm.CommandText = queryCommand;
+                LfDataReader reader = comm.ExecuteReader();
+                return new LFQueryResultRA(reader, Connection, conn);
+            }
         }
 
         /// <summary>
